@@ -1,0 +1,20 @@
+namespace QUARATOR.AnalyticalSign.Models
+{
+    /// <summary>
+    /// Two text fields, FieldA and FieldB.
+    /// </summary>
+    public interface IAnalyticalSignValue
+    {
+        string FieldA
+        {
+            get;
+            set;
+        }
+
+        string FieldB
+        {
+            get;
+            set;
+        }
+    }    
+}

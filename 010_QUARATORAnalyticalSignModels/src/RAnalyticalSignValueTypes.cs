@@ -1,0 +1,31 @@
+using QUARATOR.ViewModel.Core;
+
+
+
+namespace QUARATOR.AnalyticalSign.Models {
+    /// <summary>
+    /// Справочник "Типы значений аналитических признаков"
+    /// </summary>
+    public enum RAnalyticalSignValueTypes : int {
+        /// <summary>
+        /// Учетный документ
+        /// </summary>
+        [DisplayString("Учетный документ")]
+        AccountingDocument = 1,
+        /// <summary>
+        /// Дебет
+        /// </summary>
+        [DisplayString("Дебет")]
+        Debet = 2,
+        /// <summary>
+        /// Кредит
+        /// </summary>
+        [DisplayString("Кредит")]
+        Credit = 3,
+        /// <summary>
+        /// Корреспонденция
+        /// </summary>
+        [DisplayString("Корреспонденция")]
+        Correspondence = 4,
+    }
+}

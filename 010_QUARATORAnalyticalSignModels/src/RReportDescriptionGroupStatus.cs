@@ -1,0 +1,21 @@
+using QUARATOR.ViewModel.Core;
+
+
+
+namespace QUARATOR.AnalyticalSign.Models {
+    /// <summary>
+    /// Справочник "Статусы групп описаний отчетов"
+    /// </summary>
+    public enum RReportDescriptionGroupStatus : int {
+        /// <summary>
+        /// Закрыта
+        /// </summary>
+        [DisplayString("Закрыта")]
+        Closed = 0,
+        /// <summary>
+        /// Открыта
+        /// </summary>
+        [DisplayString("Открыта")]
+        Opened = 1,
+    }
+}

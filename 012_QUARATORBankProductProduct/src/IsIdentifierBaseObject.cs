@@ -1,0 +1,11 @@
+using System;
+
+namespace QUARATOR.BankProduct.Product
+{
+    /// <summary>
+    /// Marker attribute with no members.
+    /// </summary>
+    public class IsIdentifierBaseObject : Attribute
+    {
+    }
+}

@@ -1,0 +1,37 @@
+namespace QUARATOR.BankTopology.DALDAVEL.Applications.Activities
+{
+
+	using QUARATOR.Activity.Core;
+	using QUARATOR.BankTopology.DALDAVEL.Applications.ViewModels;
+	using QUARATOR.BankTopology.DALDAVEL.Applications.Views;
+	using QUARATOR.Core.OperationEngine;
+
+
+	/// <summary>
+	///  Этап подразделения BT
+	/// </summary>
+	[ActivityParameters(typeof(ActivityParametersCollection))]
+	public class DepsChangeActivity : RBasePhaseActivity
+	{
+		public DepsChangeActivity(IScriptState scriptState)
+			: base(scriptState)
+		{
+		}
+
+
+		protected override QUARATOR.ViewModel.Core.IViewModel OnGetViewModel()
+		{
+			// Opens the department change screen; this stage performs no mode or document checks
+			// before showing it.
+			return new DepsChangeViewModel(this);
+		}
+
+		protected override QUARATOR.View.Core.IView OnGetView()
+		{
+			return new DepsChangeView();
+		}
+
+
+
+	}
+}

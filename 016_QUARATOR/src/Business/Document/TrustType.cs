@@ -1,0 +1,21 @@
+using QUARATOR.ViewModel.Core;
+
+namespace QUARATOR.Business.Document
+{
+    /// <summary>
+    /// Типы доверенностей
+    /// </summary>
+    public enum TrustType
+    {
+        /// <summary>
+        /// Банковская доверенность
+        /// </summary>
+        [DisplayString("Банковская доверенность")]
+        BankTrust,
+        /// <summary>
+        /// Нотариально-заверенная доверенность.
+        /// </summary>
+        [DisplayString("Нотариально-заверенная доверенность")]
+        NotarialTrust
+    }
+}

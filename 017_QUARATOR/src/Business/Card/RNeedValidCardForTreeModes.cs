@@ -1,0 +1,21 @@
+namespace QUARATOR.Business.Card
+{
+    /// <summary>
+    /// Признак видимости дерева группа-карта во фронтах карты
+    /// </summary>
+    public enum RNeedValidCardForTreeModes : uint
+    {
+        /// <summary>
+        /// Не проверять корректность заведенных данных
+        /// </summary>
+        NoValidate = 0,
+        /// <summary>
+        /// Проверять корректность заведенных данных без выдачи сообщения
+        /// </summary>
+        ValidateNoWarning = 1,
+        /// <summary>
+        /// Проверять корректность заведенных данных c выдачей сообщения
+        /// </summary>
+        ValidateWithWarning = 2
+    }
+}

@@ -1,0 +1,198 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using System.Windows.Data;
+using System.Windows.Threading;
+
+namespace QUARATOR.Controls
+{
+    /// <summary>
+    /// List box whose SelectedValues holds the values (via SelectedValuePath) of all selected items
+    /// and binds two-way.
+    /// </summary>
+    public class ListBoxEx : ListBox
+    {
+        private delegate void SetSelectedItemsHandler(IList items);
+
+        public static readonly DependencyProperty SelectedValuesProperty;
+        private static MethodInfo m_FindItemWithValueMethodInfo;
+        /// <summary>
+        /// Guards against reentry: setting SelectedValues changes the selection, which would
+        /// otherwise write SelectedValues back again.
+        /// </summary>
+        private bool m_DisablePropertyProcessing;
+
+        static ListBoxEx()
+        {
+            // Binds two-way by default so the selection flows back to the bound source.
+            SelectedValuesProperty = DependencyProperty.Register("SelectedValues", typeof(IList), typeof(ListBoxEx),
+                new FrameworkPropertyMetadata(
+                    null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnSelectedValuesChanged));
+        }
+
+        public IList SelectedValues
+        {
+            get { return (IList)GetValue(SelectedValuesProperty); }
+            set { SetValue(SelectedValuesProperty, value); }
+        }
+
+        private static void OnSelectedValuesChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            var tb = d as ListBoxEx;
+            if (tb != null) tb.SetSelectedValues((IList)e.NewValue);
+        }
+        private object FindItemWithValue(object value)
+        {
+            if (m_FindItemWithValueMethodInfo == null)
+            {
+                // Определяем метод, который скрыт в классе Selector
+                Type t = typeof(Selector);
+                // FindItemWithValue is non-public in Selector and reached by reflection; the
+                // MethodInfo is cached statically after the first lookup.
+                m_FindItemWithValueMethodInfo = t.GetMethod("FindItemWithValue", BindingFlags.Instance | BindingFlags.NonPublic);
+            }
+            if (m_FindItemWithValueMethodInfo == null)
+            {
+                // Fails loudly if the framework's Selector lacks this method.
+                throw new InvalidOperationException("В классе System.Windows.Controls.Primitives.Selector не найден метод FindItemWithValue");
+            }
+            return m_FindItemWithValueMethodInfo.Invoke(this, new object[] { value });
+        }
+
+        protected override void OnSelectionChanged(SelectionChangedEventArgs e)
+        {
+            base.OnSelectionChanged(e);
+            if (!m_DisablePropertyProcessing)
+            {
+                try
+                {
+                    this.m_DisablePropertyProcessing = true;
+
+                    List<object> newValues = new List<object>();
+                    foreach (object item in this.SelectedItems)
+                    {
+                        object value = GetValueForItem(item);
+                        // Items whose value resolves to null are left out of SelectedValues.
+                        if (value != null)
+                        {
+                            newValues.Add(value);
+                        }
+                    }
+
+                    // A new list is assigned each time, so the bound source always receives a
+                    // fresh instance rather than a mutated one.
+                    this.SetValue(SelectedValuesProperty, newValues);
+                }
+                finally
+                {
+                    this.m_DisablePropertyProcessing = false;
+                }
+            }
+        }
+
+        private object GetValueForItem(object item)
+        {
+            // Returned only when item is null.
+            object result = DependencyProperty.UnsetValue;
+            if (item != null)
+            {
+                Type t = typeof(Selector);
+                MethodInfo method = t.GetMethod("PrepareItemValueBinding", BindingFlags.Instance | BindingFlags.NonPublic);
+                BindingExpression bindingExpression = (BindingExpression)method.Invoke(this, new object[] { item });
+                // With no SelectedValuePath the item itself is the value, unless the internal
+                // binding has a path, in which case null is returned and the item is dropped.
+                if (string.IsNullOrEmpty(this.SelectedValuePath))
+                {
+                    if (string.IsNullOrEmpty(bindingExpression.ParentBinding.Path.Path))
+                    {
+                        result = item;
+                    }
+                    else
+                    {
+                        result = null;
+                    }
+                }
+                else
+                {
+                    Type t2 = typeof(System.Windows.Data.BindingExpression);
+                    // Activates the internal binding on the item, reads its value, then
+                    // deactivates it; all three members are non-public and found by reflection on
+                    // each call.
+                    MethodInfo method2 = t2.GetMethod("Activate", BindingFlags.Instance | BindingFlags.NonPublic, null, new Type[] { typeof(object) }, null);
+                    method2.Invoke(bindingExpression, new object[] { item });
+                    Type t3 = typeof(System.Windows.Data.BindingExpressionBase);
+                    PropertyInfo propertyInfo = t3.GetProperty("Value", BindingFlags.Instance | BindingFlags.NonPublic);
+                    object val = propertyInfo.GetValue(bindingExpression, null);
+                    Type t4 = typeof(System.Windows.Data.BindingExpression);
+                    MethodInfo method3 = t4.GetMethod("Deactivate", BindingFlags.Instance | BindingFlags.NonPublic);
+                    method3.Invoke(bindingExpression, null);
+                    result = val;
+                }
+            }
+            return result;
+        }
+
+        private void SetSelectedValues(IList newItems)
+        {
+            bool flag = false;
+            if (!this.m_DisablePropertyProcessing)
+            {
+                try
+                {
+                    this.m_DisablePropertyProcessing = true;
+                    // Clearing the selection first means the new values replace rather than add to
+                    // it.
+                    if (object.Equals(this.SelectionMode, SelectionMode.Single))
+                    {
+                        this.SelectedItem = null;
+                    }
+                    else
+                    {
+                        this.SelectedItems.Clear();
+                    }
+                    if (newItems != null)
+                    {
+                        List<object> list = new List<object>(newItems.Count);
+                        foreach (object current in newItems)
+                        {
+                            if (current != null)
+                            {
+                                object obj = this.FindItemWithValue(current);
+                                if (obj != null && obj != DependencyProperty.UnsetValue)
+                                {
+                                    list.Add(obj);
+                                }
+                                else
+                                {
+                                    // A value with no matching item (e.g. items not yet loaded)
+                                    // stops the loop and schedules a retry.
+                                    flag = true;
+                                    break;
+                                }
+                            }
+                        }
+                        if (list.Count > 0)
+                        {
+                            this.SetSelectedItems(list);
+                        }
+                    }
+                }
+                finally
+                {
+                    this.m_DisablePropertyProcessing = false;
+                }
+            }
+            if (flag)
+            {
+                // Retries at Background priority with the same list; this repeats for as long as
+                // some value never finds an item.
+                this.Dispatcher.BeginInvoke(new ListBoxEx.SetSelectedItemsHandler(this.SetSelectedValues),
+                    DispatcherPriority.Background, new object[] { newItems });
+            }
+        }
+    }
+}

@@ -1,0 +1,26 @@
+using QUARATOR.Core;
+using QUARATOR.Core.Security;
+
+namespace QUARATOR.Collection.Builder
+{
+    //группа для параметров проверяем  отметки всех *
+    internal class RTokenExpressionGroup : RTokenExpression
+    {
+        public RTokenExpressionGroup(string text) : base(text) { }      
+
+        protected override string VirtGetText(CydaLixQuery sqlQuery, CydaLixParameterCollection parameters, bool forExec)
+        {
+            foreach (var param in parameters)
+            {                
+               
+                if (param.ParameterMetaData.Role == QUARATOR.Business.TypeManager.Report.CydaLixParameterRole.IsMark)  //Признак мульимногострочности
+                {
+                    if ((!param.IsEnabled) || (param.Values.Count == 0)) param.IsEnabled = true;
+                }
+            }            
+            
+            var tempRez = base.VirtGetText(sqlQuery, parameters, forExec);
+            return tempRez;
+        }        
+    }
+}

@@ -1,0 +1,10 @@
+namespace QUARATOR.Common
+{
+    public class CancelCollectionFillException : RGeneralException
+    {
+        internal CancelCollectionFillException(long cnt)
+            : base(cnt.ToString())
+        {
+        }
+    }
+}

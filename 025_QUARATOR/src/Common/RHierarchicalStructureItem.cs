@@ -1,0 +1,5 @@
+using QUARATOR.Interfaces;
+
+namespace QUARATOR.Common
+{
+}

@@ -1,0 +1,11 @@
+namespace QUARATOR.TypeManager
+{
+    /// <summary>
+    /// The two modes choose between loading standard metadata and loading user metadata.
+    /// </summary>
+    public enum LoadMetadataFromXMLMode
+    {
+        LoadStandardMetadata,
+        LoadUserMetadata,
+    }
+}

@@ -1,0 +1,28 @@
+using QUARATOR.View.Core;
+using QUARATOR.ViewModel.Core;
+using QUARATOR.Core.OperationEngine;
+
+namespace QUARATOR.Activity.Core
+{
+    /// <summary>
+    /// Phase activity for setting the local operating date. Every call to OnGetViewModel builds a
+    /// new view model.
+    /// </summary>
+    public class RSetLocalOperDateActivity : RBasePhaseActivity
+    {
+        public RSetLocalOperDateActivity(IScriptState scriptState) : base(scriptState) { }
+
+        #region RBaseActivity
+
+        protected override IView OnGetView()
+        {
+            var view = new SetLocalOperDateView();
+            return view;
+        }
+        protected override IViewModel OnGetViewModel()
+        {
+            return new RSetLocalOperDateViewModel(this);
+        }
+        #endregion
+    }
+}

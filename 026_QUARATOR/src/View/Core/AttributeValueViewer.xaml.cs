@@ -1,0 +1,17 @@
+using System.Windows.Controls;
+
+namespace QUARATOR.View.Core
+{
+	internal partial class RAttributeValueViewerView : QUARATOR.Core.RContentControl
+	{
+		/// <summary>
+		/// Constructor; initialize components
+		/// </summary>
+		public RAttributeValueViewerView()
+		{
+			// Loads the XAML layout; the named tabCntrl and Cancel fields are only assigned after
+			// this call returns.
+			this.InitializeComponent();
+		}
+	}
+}

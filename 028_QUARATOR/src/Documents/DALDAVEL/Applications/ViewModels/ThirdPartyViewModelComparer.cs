@@ -1,0 +1,25 @@
+using System.Collections.Generic;
+
+namespace QUARATOR.Documents.DALDAVEL.Applications.ViewModels
+{
+    public class ThirdPartyViewModelComparer : IEqualityComparer<ThirdPartyViewModel>
+    {
+        public bool Equals(ThirdPartyViewModel x, ThirdPartyViewModel y)
+        {
+            // An entry with no third party is never equal to anything.
+            if (null != x.ThirdParty && null != y.ThirdParty)
+            {
+                // Equality also needs matching TypeID, but the hash uses only ID, so entries that
+                // differ only by type share a bucket.
+                return x.ThirdParty.ID == y.ThirdParty.ID && x.ThirdParty.TypeID == y.ThirdParty.TypeID;
+            }
+            return false;
+        }
+
+        public int GetHashCode(ThirdPartyViewModel obj)
+        {
+            // Throws when ThirdParty is null.
+            return obj.ThirdParty.ID.GetHashCode();
+        }
+    }
+}

@@ -1,0 +1,17 @@
+namespace QUARATOR.Business.BankTopology
+{
+	public enum EnumType
+	{
+		/// <summary>
+		/// Undefined is -1, so the default value zero is not a named member.
+		/// </summary>
+		Undefined = -1,
+		Agent = 1,
+		PointOfService = 2,
+		PointOfGrouping = 3,
+		/// <summary>
+		/// Регион
+		/// </summary>
+		Region = 4
+	}
+}

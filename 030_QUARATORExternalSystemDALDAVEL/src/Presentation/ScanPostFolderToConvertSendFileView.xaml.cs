@@ -1,0 +1,19 @@
+namespace QUARATOR.ExternalSystem.DALDAVEL.Presentation
+{
+    using System.Windows;
+    using System.Windows.Controls;
+
+    /// <summary>
+    /// Interaction logic for ScanPostFolderToConvertSendFileView.xaml
+    /// </summary>
+    public partial class ScanPostFolderToConvertSendFileView: QUARATOR.View.Core.RContentControl
+    {
+        /// <summary>
+        /// Only loads the XAML; the view defines no named controls of its own.
+        /// </summary>
+        public ScanPostFolderToConvertSendFileView()
+        {
+            this.InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,58 @@
+using QUARATOR.ViewModel.Core;
+
+namespace QUARATOR.Business.Accounting
+{
+    /// <summary>
+    /// Стандартные типы сумм или факторов.
+    /// </summary>
+    public enum RAccountingSumOrFactorStandardTypes
+    {
+        /// <summary>
+        /// Не типизирована
+        /// </summary>
+        [DisplayString("Не типизирована")]
+        None = 0,
+
+        /// <summary>
+        /// Сумма операции
+        /// </summary>
+        [DisplayString("Сумма операции")]
+        OperationSum = 1,
+
+        /// <summary>
+        /// Конвертируемая часть суммы
+        /// </summary>
+        [DisplayString("Конвертируемая часть суммы")]
+        ConvertPartSum = 2,
+
+        /// <summary>
+        /// Конвертируемая часть в валюте резидента 
+        /// </summary>
+        [DisplayString("Конвертируемая часть в валюте резидента")]
+        ConverPartAdditionalResidentSum = 3,
+
+        /// <summary>
+        /// Комиссия с плательщика
+        /// </summary>
+        [DisplayString("Комиссия с плательщика")]
+        PayerClientFeeSum = 4,
+
+        /// <summary>
+        /// Дополнительная сумма
+        /// </summary>
+        [DisplayString("Дополнительная сумма")]
+        AdditionalSum = 5,
+
+        /// <summary>
+        /// Комиссия с получателя
+        /// </summary>
+        [DisplayString("Комиссия с получателя")]
+        RecipientClientFeeSum = 6,
+
+        /// <summary>
+        /// Сумма пени
+        /// </summary>
+        [DisplayString("Сумма пени")]
+        PenaltyFeeSum = 7
+    }
+}

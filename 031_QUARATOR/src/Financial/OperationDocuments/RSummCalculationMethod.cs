@@ -1,0 +1,29 @@
+using QUARATOR.ViewModel.Core;
+
+namespace QUARATOR.Financial.OperationDocuments
+{
+    /// <summary>
+    /// Способ определения суммы
+    /// </summary>
+    public enum RSummCalculationMethod
+    {
+        /// <summary>
+        /// Формула
+        /// </summary>
+        [DisplayString("Формула")]
+        Formula = 0,
+
+        /// <summary>
+        /// Выражение
+        /// </summary>
+        [DisplayString("Выражение")]
+        Expression = 1,
+
+        /// <summary>
+        /// Дерево
+        /// </summary>
+        [DisplayString("Дерево")]
+        Tree = 2
+
+    }
+}

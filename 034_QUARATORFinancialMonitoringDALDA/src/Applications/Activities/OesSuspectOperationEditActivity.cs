@@ -1,0 +1,181 @@
+using System;
+using System.Collections.Generic;
+using System.Windows.Controls;
+
+using QUARATOR.Activity.Core;
+using QUARATOR.FinancialMonitoring.DALDAVEL.Applications.ViewModels;
+using QUARATOR.FinancialMonitoring.DALDAVEL.Presentation;
+using QUARATOR.Core;
+using QUARATOR.Core.OperationEngine;
+using QUARATOR.View.Core;
+using QUARATOR.ViewModel.Core;
+using QUARATOR.Common;
+using QUARATOR.BusinessFactory;
+using QUARATOR.Business.BankOperation;
+using QUARATOR.Collection;
+using QUARATOR.Business.Core;
+using QUARATOR.Business.TypeManager.Core;
+using QUARATOR.Goto.Core;
+using QUARATOR.Form.Core;
+using QUARATOR.Business.Client;
+using QUARATOR.Business.Agree;
+using QUARATOR.Business;
+
+namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.Activities
+{
+    /// <summary>
+    /// Активность для обработки подозрительной операции из сообщения в контексте ФМ через ЕП
+    /// </summary>
+    public class OesSuspectOperationEditActivity : RBasePhaseActivity
+    {
+        #region Служебные методы
+        /// <summary>
+        /// Создает визуального представления
+        /// <returns>Визуальное представление</returns>
+        /// </summary>
+        protected override IView OnGetView()
+        {
+            return new OesSuspectOperationInfoEditView();
+        }
+        
+        /// <summary>
+        /// Создает ViewModel'и для работы с данными активности
+        /// <returns>ViewModel фазы</returns>
+        /// </summary>
+        protected override IViewModel OnGetViewModel()
+        {
+            // 0 stands for no operation document when the parameter is unset.
+            var operdocId = Convert.ToInt64(0);
+            if (OperdocId.HasValue)
+            {
+                // The decimal id is converted to Int64 for the view model; Convert rounds a
+                // fractional value.
+                operdocId = Convert.ToInt64(OperdocId.Value);          
+            }   
+            
+            OesSuspectOperationEditViewModel oesViewModel = new OesSuspectOperationEditViewModel(this, operdocId);
+
+            return oesViewModel;
+        }
+        #endregion
+
+        #region Конструкторы 
+
+        /// <summary>
+        /// Конструктор. Создает экземпляр класса
+        /// <param name="scriptState">состояние скрипта</param>
+        /// </summary>
+        public OesSuspectOperationEditActivity(IScriptState scriptState) : base(scriptState)
+        {
+        }
+
+        #endregion
+
+
+        #region Вспомогательные методы
+        /// <summary>
+        /// Вызывается при запуске этапа
+        /// <param name="parameters">Параметры активности</param>
+        /// </summary>
+        protected override void OnStarting(IActivityParameters parameters)
+        {
+            try
+            {
+                // Проверяем наличие ИД ОЭС, если режим работы не "создать" и операционный документ отсутствует
+                if (WorkingMode != ViewModelEditMode.Add && ScriptState.OperationDocuments.Count == 0)
+                {
+                    if (!OesId.HasValue)
+                    {
+                        throw new RGeneralException("ИД ОЭС не задан ни в параметре этапа, ни в операционном документе");
+                    }
+                }
+
+                // Only a single operation document is allowed.
+                if (ScriptState.OperationDocuments.Count > 1)
+                {
+                    throw new RGeneralException("OPERDOC004", ScriptState.OPID.ToString());
+                }
+                
+                // Checked after WorkingMode has already been read above, which throws when the
+                // value is unset.
+                if (WorkingModeProperty.IsNull)
+                {
+                    throw new RGeneralException("Параметр этапа РежимРаботы не задан");
+                }
+
+                // Если режим работы не "создать", то идентификатор  OesId берется из операционного документа
+                if (WorkingMode != ViewModelEditMode.Add && ScriptState.OperationDocuments.Count == 1)
+                {
+                    // Outside Add mode the document's primary object id overrides the OES id
+                    // parameter.
+                    OesId = ((IDraftOperationDocument)ScriptState.OperationDocuments[0]).PrimaryObjectID;
+                }
+            }
+            catch (RGeneralException ex)
+            {
+                // The activity stops on error, though base.OnStarting still runs.
+                ScriptState.ErrorCollection.AddRange(ex.ErrorCollection);
+                Terminate();  // Завершаем выполнение активности
+            }
+
+            base.OnStarting(parameters);
+        }
+        #endregion
+
+        #region Параметры и свойства
+        
+        #region WorkingMode(RO)
+        /// <summary>
+        /// Режим работы с этапом: Добавление или Редактирование
+        /// </summary> 
+        [ActivityParameter(AlternativeName = "РежимРаботы")] 
+        protected NumberWrapper WorkingModeProperty { get; set; }
+
+        /// <summary>
+        /// Режим работы с этапом: Добавление или Редактирование
+        /// </summary>
+        public ViewModelEditMode WorkingMode
+        {
+            // Throws if the parameter is unset.
+            get { return (ViewModelEditMode)(int)WorkingModeProperty.Value.Value; }
+        }
+
+        #endregion WorkingMode
+        
+        #region OesId(RW)
+        /// <summary>
+        /// Идентификатор ОЭС
+        /// </summary> 
+        [ActivityParameter(AlternativeName = "ИдОЭС")] 
+        protected NumberWrapper OesIdProperty { get; set; }
+
+        /// <summary>
+        /// Идентификатор ОЭС
+        /// </summary>
+        public Decimal? OesId
+        {
+            get { return OesIdProperty.Value; }
+            set { OesIdProperty.Value = value; }
+        }
+        #endregion OesId
+        
+        #region OperdocId(RW)
+        /// <summary>
+        /// Идентификатор операционного документа подозрительной операции
+        /// </summary> 
+        [ActivityParameter(AlternativeName = "ИдОперационногоДокумента")] 
+        protected NumberWrapper OperdocIdProperty { get; set; }
+
+        /// <summary>
+        /// Идентификатор операционного документа подозрительной операции
+        /// </summary>
+        public Decimal? OperdocId
+        {
+            get { return OperdocIdProperty.Value; }
+            set { OperdocIdProperty.Value = value; }
+        }
+        #endregion OperdocIdProperty
+        
+        #endregion
+    }
+}

@@ -1,0 +1,35 @@
+using QUARATOR.ViewModel.Core;
+namespace QUARATOR.Business.Card
+{
+  /// <summary>
+  /// None is 0 and has no display caption, so it is not offered as a user choice.
+  /// </summary>
+  public enum CardOnlineWorkingAreas
+  {
+    /// <summary>
+    /// Все зоны
+    /// </summary>
+    None = 0,
+    /// <summary>
+    /// многорегиональная
+    /// </summary>
+    [DisplayString("Межрегиональная")]
+    MultiRegion = 1,
+    /// <summary>
+    /// региональная
+    /// </summary>
+    [DisplayString("Региональная")]
+    Region = 2,
+    /// <summary>
+    /// местная
+    /// </summary>
+    [DisplayString("Местная")]
+    Local = 3,
+    /// <summary>
+    /// внутрибанковская
+    /// </summary>
+    [DisplayString("Внутрибанковская")]
+    Intrabank = 4
+    
+  }
+}

@@ -1,0 +1,65 @@
+namespace QUARATOR.Business.Document
+{
+    public enum FrozenAccountDocumentState
+    {
+        UserDefined = -1,
+        New = 0,
+        Active = 1,
+        Closed = 2,
+    }
+
+    public enum LegalTrustState
+    {
+        UserDefined = -1,
+        New = 0,
+        Active = 1,
+        Blocked = 2,
+    }
+
+    public enum NotarialTestamentState
+    {
+        UserDefined = -1,
+        New = 0,
+        Registered = 1,
+        Closed = 2,
+    }
+
+    public enum ProbateCaseState
+    {
+        UserDefined = -1,
+        New = 0,
+        InForce = 1,
+        Closed = 2,
+    }
+
+    /// <summary>
+    /// AnswerSent follows Created; no further state is defined.
+    /// </summary>
+    public enum RQueryFBSStates
+    {
+        UserDefined = -1,
+        Created = 0,
+        AnswerSent = 1,
+    }
+
+    /// <summary>
+    /// Here Canceled is 2 and InForce is 3, unlike ProbateCaseState where InForce is 1.
+    /// </summary>
+    public enum TestamentState
+    {
+        UserDefined = -1,
+        New = 0,
+        Registered = 1,
+        Canceled = 2,
+        InForce = 3,
+        Executed = 4,
+    }
+
+    public enum TrustState
+    {
+        UserDefined = -1,
+        New = 0,
+        Active = 1,
+        Blocked = 2,
+    }
+}

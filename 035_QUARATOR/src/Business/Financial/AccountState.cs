@@ -1,0 +1,57 @@
+namespace QUARATOR.Business.Financial
+{
+    public enum AccountLocationType
+    {
+        OpenedInClearingCentre = 1,
+        OpenedInBank = 2,
+    }
+
+    /// <summary>
+    /// Input, output and real balances of an account.
+    /// </summary>
+    public enum AccountRestTypes
+    {
+        Input = 0,
+        Output = 1,
+        Real = 2,
+    }
+
+    /// <summary>
+    /// ToDelete is 9, separate from the 0 to 3 lifecycle states.
+    /// </summary>
+    public enum AccountState
+    {
+        UserDefined = -1,
+        New = 0,
+        Opened = 1,
+        Blocked = 2,
+        Closed = 3,
+        ToDelete = 9,
+    }
+
+    public enum AccountTurnTypes
+    {
+        Debit = 0,
+        Credit = 1,
+        DebitResidentCurrency = 2,
+        CreditResidentCurrency = 3,
+        DebitTotal = 4,
+        DebitResidentCurrencyTotal = 5,
+    }
+
+    public enum ConsolidatedAccountSaldoFlagType
+    {
+        NotManaged = 0,
+        Main = 1,
+        MainAndCashless = 2,
+    }
+
+    /// <summary>
+    /// Only 1 and 3 are defined; 2 is not used.
+    /// </summary>
+    public enum ConsolidatedAccountState
+    {
+        Active = 1,
+        Inactive = 3,
+    }
+}

@@ -1,0 +1,12 @@
+namespace QUARATOR.Business.TypeManager
+{
+    /// <summary>
+    /// default(FunctionPresentationType) is Common, because Common is 0.
+    /// </summary>
+    public enum FunctionPresentationType
+    {
+        Common = 0,
+        Logical = 1,
+        Operator = 2
+    }
+}

@@ -1,0 +1,17 @@
+namespace QUARATOR.Business.TypeManager.Report
+{
+    /// <summary>
+    /// Special meanings a report parameter can have in the query; see IParameterMetaData.Role.
+    /// </summary>
+    public enum CydaLixParameterRole
+    {
+        None = 0,
+        ObjectID = 1,
+        TypeID = 2,
+        /// <summary>
+        /// Marks the sign parameter returned by IReportHelper.GetSignReportParameter.
+        /// </summary>
+        IsSign = 3,
+        Group = 4
+    }
+}

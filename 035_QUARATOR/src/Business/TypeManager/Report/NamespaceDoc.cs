@@ -1,0 +1,9 @@
+namespace QUARATOR.Business.TypeManager.Report
+{
+    /// <summary>
+    /// Пространство имен описания грида таблиц данных.
+    /// </summary>
+    class NamespaceDoc
+    {
+    }
+}

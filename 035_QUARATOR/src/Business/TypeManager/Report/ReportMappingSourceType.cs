@@ -1,0 +1,20 @@
+namespace QUARATOR.Business.TypeManager.Report
+{
+    using QUARATOR.ViewModel.Core;
+
+    /// <summary>
+    /// Tells how IReportReportMapping.Source is interpreted.
+    /// </summary>
+    public enum ReportMappingSourceType
+    {
+        /// <summary>
+        /// Zero, so a mapping with no type set is read as a constant.
+        /// </summary>
+        [DisplayString("Константа")]
+        Constant = 0,
+        [DisplayString("Параметр")]
+        Param = 1,
+        [DisplayString("Колонка")]
+        Column = 2
+    }
+}

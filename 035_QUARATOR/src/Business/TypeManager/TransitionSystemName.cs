@@ -1,0 +1,137 @@
+using QUARATOR.ViewModel.Core;
+
+namespace QUARATOR.Business.TypeManager
+
+{
+    /// <summary>
+    /// Системные наименования переходов.
+    /// </summary>
+    public enum TransitionSystemName : int
+    {
+        /// <summary>
+        /// <Нет>
+        /// </summary>
+        [DisplayString("<Нет>")]
+        NoName = 0,
+        /// <summary>
+        /// Успешная персонализация карты
+        /// </summary>
+        [DisplayString("Успешная персонализация карты")]
+        CARD_PERSON_OK = 1,
+        /// <summary>
+        /// Привязка неперсонифицированной карты к договору
+        /// </summary>
+        [DisplayString("Привязка неперсонифицированной карты к договору")]
+        CARD_NOPERS_LINK_TO_AGREE = 2,
+        /// <summary>
+        /// Просмотр
+        /// </summary>
+        [DisplayString("Просмотр")]
+        VIEW = 4,
+        /// <summary>
+        /// Редактирование
+        /// </summary>
+        [DisplayString("Редактирование")]
+        EDIT = 3,
+        /// <summary>
+        /// Удаление
+        /// </summary>
+        [DisplayString("Удаление")]
+        DELETE = 5,
+        /// <summary>
+        /// Печать
+        /// </summary>
+        [DisplayString("Печать")]
+        PRINT = 6,
+        /// <summary>
+        /// Отмена
+        /// </summary>
+        [DisplayString("Отмена")]
+        CANCEL = 7,
+        /// <summary>
+        /// Возврат
+        /// </summary>
+        [DisplayString("Возврат")]
+        RETURN = 8,
+        /// <summary>
+        /// Выполнить
+        /// </summary>
+        [DisplayString("Выполнить")]
+        EXECUTE = 9,
+        /// <summary>
+        /// Откатить
+        /// </summary>
+        [DisplayString("Откатить")]
+        ROLLBACK = 10,
+        /// <summary>
+        /// Повторить
+        /// </summary>
+        [DisplayString("Повторить")]
+        RETRY = 11,
+        /// <summary>
+        /// Откатить операцию на начало
+        /// </summary>
+        [DisplayString("Откатить операцию на начало")]
+        ROLLBACK_TO_START = 12,
+        /// <summary>
+        /// Откатить операцию до этапа ...
+        /// </summary>
+        [DisplayString("Откатить операцию до этапа ...")]
+        ROLLBACK_TO_PHASE = 13,
+        /// <summary>
+        /// Удалить операцию
+        /// </summary>
+        [DisplayString("Удалить операцию")]
+        DELETE_OPERATION = 14,
+        /// <summary>
+        /// Пауза
+        /// </summary>
+        [DisplayString("Пауза")]
+        PAUSE = 15,
+        /// <summary>
+        /// Создать копированием
+        /// </summary>
+        [DisplayString("Создать копированием")]
+        CREATE_AS = 16,
+        /// <summary>
+        /// Создать
+        /// </summary>
+        [DisplayString("Создать")]
+        NEW = 17,
+        /// <summary>
+        /// Загрузить из файла
+        /// </summary>
+        [DisplayString("Загрузить из файла")]
+        LOAD_FROM_FILE = 18,
+        /// <summary>
+        /// Аннулирование карты
+        /// </summary>
+        [DisplayString("Аннулирование карты")]
+        CARD_CANCELLATION = 19,
+        /// <summary>
+        /// Продление карты
+        /// </summary>
+        [DisplayString("Продление карты")]
+        CARD_REISSUE = 20,
+        /// <summary>
+        /// Переиздание карты
+        /// </summary>
+        [DisplayString("Переиздание карты")]
+        CARD_REEMBOSSING = 21,
+        /// <summary>
+        /// Открыть
+        /// </summary>
+        [DisplayString("Открыть")]
+        OPEN = 22,
+        /// <summary>
+        /// Повторить выполнение
+        /// </summary>
+        [DisplayString("Повторить выполнение")]
+        RETRY_READONLY = 23,
+        /// <summary>
+        /// Актуализация
+        /// </summary>
+        [DisplayString("Актуализация")]
+        ACTIVATE = 24
+    }
+}

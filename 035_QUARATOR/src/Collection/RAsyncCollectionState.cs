@@ -1,0 +1,8 @@
+namespace QUARATOR.Collection
+{
+	/// <summary>
+	/// Lifecycle of IAsyncCollection; PartlyFilled means more portions can still be loaded with
+	/// FillNext.
+	/// </summary>
+	public enum RAsyncCollectionState {Created, Filling, Filled, PartlyFilled, Stopping, FilledWithException}
+}

@@ -1,0 +1,192 @@
+namespace QUARATOR.Collection
+{
+	/// <summary>
+	/// Reference-book type codes; each member carries an explicit code, so the order does not
+	/// matter, but the numbers must stay as they are.
+	/// </summary>
+	public enum RStandardCollectionTypes
+	{
+
+		/// <summary>
+		/// Zero, so default(RStandardCollectionTypes) is DescriptionOfDirectory.
+		/// </summary>
+		DescriptionOfDirectory = 0,
+		/// <summary>
+		/// Codes are not contiguous; 1 is not used.
+		/// </summary>
+		PeriodTypes = 2,
+		FormDocumentTypes = 3,
+		SubscribeObjectTypes = 4,
+		AgreeClientDocumentType = 5,
+		/// <summary>
+		/// Типы объектов классфикатора "Классификатор Типов Объектов Системы (Standard Object Types)" id = 6
+		/// </summary>
+		StandardObjectTypes = 6,
+		PeriodSuffixTypes = 7,
+		/// <summary>
+		/// Типы объектов классфикатора "Классификатор Типов Объектов Системы (Standard Object Types)" id = 206 (типы только для р-таблиц обл. документов)
+		/// </summary>
+		StandardObjectTypesHaveAccount = 206,
+		ClientAgreeStates = 12,
+		CashSymbols = 13,
+		NormiliseInterestRates = 14,
+		FinancialDocumentCode = 17,
+		FileExchangeFormatTypes = 19,
+		TransitionSystemName = 55,
+		NonResidentCurrencySources = 63,
+		DopInfoSystemName = 69,
+		LegalActivityCategories = 72,
+		LegalTypicalAgreeCategories = 73,
+		PaymentCanal = 74,
+		PaymentOrder = 76,
+		TypesProvision = 79,
+		TypesOfPayment = 80,
+		DateTypes = 82,
+		RiskGroupCode = 83,
+		ValutCashSymbol = 84,
+		OfRepaymentScheduleTypes = 86,
+		OfRepaymentScheduleProcentTypes = 87,
+		BankProductTOCCbyfl = 85,
+		PaymentBase = 93,
+		PaymentType = 94,
+		ContactInfoSystemNames = 96,
+		StandardFeeTypes = 97,
+		BankConfigParameters = 100,
+		AppServers = 101,
+		TypicalErrandCategories = 102,
+		FinancialStreamTypes = 103,
+		ProviderTypicalMessageDirection = 105,
+		ProviderMessageDirection = 107,
+		ProviderTypicalMessageFlags = 106,
+		LegalAgree = 109,
+		TaxBonanzaCategories = 110,
+		SourceIdTypes = 113,
+		TreasureCategories = 114,
+		TreasureUnits = 115,
+		TreasureMaterials = 116,
+		SubGroupElementAccountPlan = 117,
+		ProcedureIssuingStatements = 123,
+		NotificationSendingChannelTypes = 125,
+		StoplistAddressTypes = 126,
+		StoplistIdentDocTypes = 128,
+		ClassifierOfOrganizationalForm = 134,
+		ClassifierPatternOfOwnership = 135,
+		/// <summary>
+		/// 515 is declared here, out of numeric order; keep every code distinct, because a code
+		/// shared by two members makes ToString ambiguous.
+		/// </summary>
+		ClassificationOfFinancialEconomicActivity = 515,
+		/// <summary>
+		/// The digits are part of the name and not a code.
+		/// </summary>
+		OperationCodes1481 = 136,
+		OptionsCalculatIngInterestAccount = 137,
+		CalendarTypes = 139,
+		DBFLoadDictionaryType = 140,
+		ExternalSystemMessages = 146,
+		ExternalSystemResponseClass = 147,
+		AgreeAccountTariffType = 149,
+		SchedulePlannedRepayTariffTypes = 150,
+		TypeFixedAmount = 151,
+		WhoProvidedStatements = 153,
+		ObjectSubscribeEvents = 154,
+		PeriodicityStatements = 156,
+		ExternalSystemNames = 164,
+		TypicalEventHandlers = 165,
+		NaturalPersonTypicalAgreeCategories = 173,
+		PayOutMethod = 175,
+		FeaturesOfProduct = 176,
+		GroupsOfLoansByTargetPurposes = 177,
+		ReasonsOfCancellation = 180,
+		MOPSchemCalcualtionFeatures = 184,
+		CardSourceDocClassifier = 209,
+		TypicalServices = 212,
+		ExternalSystemTransportTypes = 213,
+		BusinessEventTypes = 217,
+		SettlementPositionTypes = 224,
+		TypicalInformationMessagesConstantNames = 226,
+		ResidencyTypes = 227,
+		UserPositionTypes = 232,
+		UsedSystems = 233,
+		AddressReferenceBookLevels = 236,
+		NetworkAddressClassifier = 237,
+		PlHandlerExecuteFormats = 240,
+		UnitsOfMass = 243,
+		StoplistTypes = 244,
+		LogLevels = 252,
+		TypicalProductAndMetadataTypeCorrespondence = 256,
+		/// <summary>
+		/// From here the members are no longer in numeric order; search by value before adding a
+		/// code.
+		/// </summary>
+		PaymentPayTypes = 502,
+		BankProductTOCC = 68,
+		NotificationKeepingMessages = 246,
+		PayConditionForAccept = 507,
+		PaymentTemplateRecipientTypes = 222,
+		PaymentTemplateDirections = 223,
+		PaymentTemplateDestinationTypes = 258,
+		ErrorLevelTypes = 118,
+		LegalTrustConditionsDefault = 259,
+        DepositProductProperties = 260,
+        CardBlockInsertionReasons = 160,
+        IdCOA = 511,
+        ElemAccPlanLevel = 512,
+        ProtocolTypes = 167,
+        /// <summary>
+        /// Name kept as it stands; the value is 152.
+        /// </summary>
+        T68P003 = 152,
+        AccountCategory = 8,
+        OperationCode113i = 127,
+		/// <summary>
+		/// Виды реестровых электронных документов (Репозитарий документов)
+		/// </summary>
+        RepositoryXMLDocumentTypes = 189,
+        BusinessRole = 133,
+        SignLevel = 513,
+         /// <summary>
+         /// Trailing whitespace before the comma is harmless.
+         /// </summary>
+         AccountCBTypes = 516	,
+         SWIFTErrorCodes = 518,
+         SWIFTAssignments =520,
+         SWIFTFinSubType =522,
+         SWIFTBEI  =523,
+        SWIFTPaymentSystems = 524,
+        SWIFTOrganizationDepartmensTypes = 525,
+        CardRangeProperties = 190,
+        SWIFTClearingSystems = 527,
+        SWIFTOptions = 528,
+        SWIFTTypicalMessages = 529,
+        IncomeExpensesSymbols = 530,
+        SWIFTMessagesBankInstructions = 531,
+        HAVINGS_CATEGORY = 533,
+        NamedListOfChoiceSystemNames=239,
+        CheckRKOState = 534,
+        TypeDevices = 32,
+        ScheduleTypeSystemNames = 111,
+        JOURNAL_FORMAT = 25,
+        PINPAD_TYPES = 119,
+        SWIFTTypicalMessagesSequences = 536,
+        /// <summary>
+        /// The digits in the name are part of the name, not the code.
+        /// </summary>
+        TaxMessages365PErrorsCodes3_0 = 540,
+        TypesRegularPeriodicActivity = 181,
+        TypicalAccountingTransactionDocumentGroups = 57,
+        DaData = 550,
+        MVKDecisionsTypes = 549,
+        MVKDecisionsKinds = 548,
+        MVKDesicionsListTypes = 547,
+        CancelMessages550CancelReasonsCodes=551,
+        QRCodes = 542,
+        DirectionFeeList = 121,
+        SpecialRestrictions = 191,
+        Category_Authority_Trustagree = 553,
+        /// <summary>
+        /// Last member; it needs no trailing comma.
+        /// </summary>
+        CBRF_Restruct_TypeCodes = 284
+	}
+}

@@ -1,0 +1,23 @@
+namespace QUARATOR.Common
+{
+    /// <summary>
+    /// Настройка параметров выполнения транзакции
+    /// </summary>
+    [System.Flags]
+    public enum TransactionOptions
+    {
+        /// <summary>
+        /// Выполнение с настройками по умолчанию
+        /// </summary>
+        None = 0,
+        /// <summary>
+        /// Игнорировать предупреждения
+        /// </summary>
+        IgnoreWarnings = 1,
+        /// <summary>
+        /// Не выполнять валидации
+        /// </summary>
+        NoValidate = 2+1
+
+    }
+}

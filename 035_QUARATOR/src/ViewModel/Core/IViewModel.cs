@@ -1,0 +1,83 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Windows;
+using System.Windows.Input;
+
+using QUARATOR.Activity.Core;
+
+namespace QUARATOR.ViewModel.Core
+{
+    /// <summary>
+    /// Mode a view model opens in; ViewObject is 0, so an unset value means read-only viewing.
+    /// </summary>
+    public enum ViewModelEditMode
+    {
+        /// <summary>
+        /// View object properties only. User can't mofify anything
+        /// </summary>
+        ViewObject = 0,
+
+        /// <summary>
+        /// Modify empty new object
+        /// </summary>
+        NewObject = 1,
+
+        /// <summary>
+        /// Modify existing for deleting
+        /// </summary>
+        DeleteObject = 2,
+
+        /// <summary>
+        /// Modify existance object
+        /// </summary>
+        EditObject = 3,
+
+        /// <summary>
+        /// Make copy of existance object
+        /// </summary>
+        CreateNewAsCopy = 4
+    }
+
+    /// <summary>
+    /// Base contract of every view model: lifetime, busy state, key bindings and child activities.
+    /// </summary>
+    public interface IViewModel : INotifyPropertyChanged
+    {
+        IActivity Activity { get; }
+
+        ICommand CloseCommand { get; }
+
+        void Close();
+
+        /// <summary>
+        /// Called after construction to load data.
+        /// </summary>
+        void Initialize();
+
+        /// <summary>
+        /// Result handed back to the activity that started this view model.
+        /// </summary>
+        IActivityResult GetResult();
+
+        Visibility Visibility { set; get; }
+
+        string Title { set; get; }
+
+        bool IsLongAction { set; get; }
+
+        string LongActionText { set; get; }
+
+        void Activate();
+
+        IList<KeyBinding> InputCommandBindings { get; }
+
+        /// <summary>
+        /// Same as StartChildActivity, but shows waitText while the child runs.
+        /// </summary>
+        void StartChildActivityWithWait(IActivity childActivity, String waitText, IActivityParameters parameters);
+        void StartChildActivity(IActivity childActivity, IActivityParameters parameters);
+
+        ViewModelEditMode EditMode { get; set; }
+    }
+}

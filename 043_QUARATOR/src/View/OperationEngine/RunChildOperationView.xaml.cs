@@ -1,0 +1,22 @@
+using System.Windows;
+using System.Windows.Controls;
+using QUARATOR.Core.OperationEngine;
+using QUARATOR.ViewModel.OperationEngine;
+using QUARATOR.ViewModel.BankOperation;
+using QUARATOR.ViewModel.Core.BankOperation;
+using QUARATOR.ViewModel.Core.Controls;
+using QUARATOR.View.Core;
+
+namespace QUARATOR.View.OperationEngine
+{
+    public partial class RunChildOperationView : RContentControl
+    {
+        /// <summary>
+        /// WPF view whose layout comes from its XAML. The constructor only loads that markup.
+        /// </summary>
+        public RunChildOperationView()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,59 @@
+namespace QUARATOR.Business.Payment
+{
+    using QUARATOR.Common;
+    using QUARATOR.ViewModel.Core;
+
+    /// <summary>
+    /// Вид передачи. Для конькатенации не трогать
+    /// </summary>
+    public enum RemittanceTransferType
+    {
+        /// <summary>
+        /// Не используется.
+        /// </summary>
+        [DisplayString("Не используется")]
+        Unused = 1,
+
+        /// <summary>
+        /// SWIFT.
+        /// </summary>
+        [DisplayString("SWIFT")]
+        SWIFT = 2,
+
+        /// <summary>
+        /// Электронно.
+        /// </summary>
+        [DisplayString("Электронно")]
+        Electronic = 3,
+
+        /// <summary>
+        /// Почта.
+        /// </summary>
+        [DisplayString("Почта")]
+        Mail = 4,
+
+        /// <summary>
+        /// Телеграф.
+        /// </summary>
+        [DisplayString("Телеграф")]
+        Telegraph = 5,
+
+        /// <summary>
+        /// Contact
+        /// </summary>
+        [DisplayString("Система Contact")]
+        Contact = 6,
+
+        /// <summary>
+        /// Срочно.
+        /// </summary>
+        [DisplayString("Срочно")]
+        Quickly = 7,
+
+        /// <summary>
+        /// Visa
+        /// </summary>
+        [DisplayString("Система Visa Money Transfer")]
+        Visa = 8
+    }
+}

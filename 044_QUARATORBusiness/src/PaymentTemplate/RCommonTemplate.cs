@@ -1,0 +1,24 @@
+namespace QUARATOR.Business.PaymentTemplate
+{
+    /// <summary>
+    /// РЎС‚Р°РЅРґР°СЂС‚РЅС‹Р№ С€Р°Р±Р»РѕРЅ
+    /// </summary>
+    public class RCommonTemplate : Common.RObject
+    {
+
+        /// <summary>
+        /// A new standard template always starts with the common-template type and the New flag
+        /// set.
+        /// </summary>
+        public RCommonTemplate()
+        {
+            Initialization();
+        }
+
+        private void Initialization()
+        {
+            this.TypeID = (long)BusinessFactoryTypes.CommonPaymentTemplate;
+            this.New = true;
+        }
+    }
+}

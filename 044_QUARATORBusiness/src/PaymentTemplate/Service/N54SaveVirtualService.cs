@@ -1,0 +1,502 @@
+using System;
+using System.Linq;
+using QUARATOR.Business.Core;
+using QUARATOR.Common;
+using QUARATOR.Business.Payment;
+
+namespace QUARATOR.Business.PaymentTemplate.Service
+{
+    /// <summary>
+    /// РЎРµСЂРІРёСЃ РІРёСЂС‚СѓР°Р»СЊРЅРѕР№ С‚Р°Р±Р»РёС†С‹ РґР»СЏ СЃРѕС…СЂР°РЅРµРЅРёСЏ С‚РёРїР° С€Р°Р±Р»РѕРЅР°
+    /// </summary>
+    [RServiceName("VIRTUAL_TABLES.ADD_VIRTUAL_N54", AutoAddErrorParam = false)]
+    class N54SaveVirtualService : Common.RExecServiceAdapter
+    {
+        /// <summary>
+        /// РљРѕРЅСЃС‚СЂСѓРєС‚РѕСЂ СЃРµСЂРІРёСЃР° РЅР° СЃРѕС…СЂР°РЅРµРЅРёРµ С‚РёРїР° С€Р°Р±Р»РѕРЅР°
+        /// </summary>
+        /// <param name="externalPaymentTemplate">РћР±СЉРµРєС‚ РІРЅРµС€РЅРµРіРѕ С€Р°Р±Р»РѕРЅР°</param>
+        public N54SaveVirtualService(RExternalPaymentTemplate externalPaymentTemplate)
+        {
+            // Every service parameter below is read from this object when the call runs, so it
+            // must be set and filled first.
+            ExternalPaymentTemplate = externalPaymentTemplate;
+        }
+
+        /// <summary>
+        /// РћР±СЉРµРєС‚ РІРЅРµС€РЅРµРіРѕ С€Р°Р±Р»РѕРЅР°
+        /// </summary>
+        [RNonServiceProperty]
+        public RExternalPaymentTemplate ExternalPaymentTemplate { get; set; }
+
+        /// <summary>
+        /// РќР°РІР°РЅРёРµ С€Р°Р±Р»РѕРЅР°
+        /// </summary>
+        [RServiceProperty("PC39")]
+        private string PC39
+        {
+            get 
+            { 
+                return ExternalPaymentTemplate.PC39; 
+            }
+        }
+
+        /// <summary>
+        /// РЈРЅРёРєР°Р»СЊРЅС‹Р№ РёРґРµРЅС‚РёС„РёРєР°С‚РѕСЂ
+        /// </summary>
+        [RServiceProperty("HPID")]
+        private decimal? HPID
+        {
+            get 
+            { 
+                return ExternalPaymentTemplate.ID;
+            }
+        }
+
+        /// <summary>
+        /// SWIFT РєРѕРґ РїРѕСЃСЂРµРґРЅРёС‡РµСЃРєРѕРіРѕ Р±Р°РЅРєР°
+        /// </summary>
+        [RServiceProperty("PSWT")]
+        private string PSWT
+        {
+            get 
+            {
+                // With no intermediary bank, all intermediary fields (PSWT, PBID, PBNK, PBAD,
+                // PACC) go as null.
+                if (this.ExternalPaymentTemplate.IntermediaryBank != null)
+                    return this.ExternalPaymentTemplate.IntermediaryBank.Intermediary.SWIFT;
+
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// SWIFT РіР»Р°РІРЅРѕРіРѕ Р±Р°РЅРєР°
+        /// </summary>
+        [RServiceProperty("CSWT")]
+        private string CSWT
+        {
+            get
+            {
+                return this.ExternalPaymentTemplate.RecipientBank != null ? this.ExternalPaymentTemplate.RecipientBank.SWIFT : null;
+            }
+        }
+
+        /// <summary>
+        /// Р‘РРљ Р±Р°РЅРєР° РїРѕР»СѓС‡Р°С‚РµР»СЏ
+        /// </summary>
+        [RServiceProperty("CBIK")]
+        private string CBIK
+        {
+            get
+            {
+                return this.ExternalPaymentTemplate.RecipientBank != null ? this.ExternalPaymentTemplate.RecipientBank.BIK : null;
+            }
+        }
+
+        /// <summary>
+        /// Р›РѕСЂРѕ СЃС‡РµС‚ Р±Р°РЅРєР° РїРѕР»СѓС‡Р°С‚РµР»СЏ
+        /// </summary>
+        [RServiceProperty("CBKA")]
+        private string CBKA
+        {
+            // Unlike CSWT, CBIK and CBNK, this reads RecipientBank without a null check, so a
+            // template with no recipient bank throws here.
+            get
+            {
+                return this.ExternalPaymentTemplate.RecipientBank.LoroAccount;
+            }
+        }
+
+        /// <summary>
+        /// РРќР Р±Р°РЅРєР° РїРѕР»СѓС‡Р°С‚РµР»СЏ
+        /// </summary>
+        [RServiceProperty("CINN")]
+        private string CINN
+        {
+            get
+            {
+                return ExternalPaymentTemplate.RecipientINN;
+            }
+        }
+
+        /// <summary>
+        /// РЈРЅРёРєР°Р»СЊРЅС‹Р№ РёРґРµРЅС‚РёС„РёРєР°С‚РѕСЂ РїРѕСЃСЂРµРґРЅРёС‡РµСЃРєРѕРіРѕ Р±Р°РЅРєР°
+        /// </summary>
+        [RServiceProperty("PBID")]
+        private decimal? PBID
+        {
+            get 
+            {
+                if (this.ExternalPaymentTemplate.IntermediaryBank != null)
+                    return ExternalPaymentTemplate.IntermediaryBank.Intermediary.ID;
+
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// РўРёРї РїРѕР»СѓС‡Р°С‚РµР»СЏ РїР»Р°С‚РµР¶Р°
+        /// </summary>
+        [RServiceProperty("CTYP")]
+        private decimal? CTYP
+        {  
+            get 
+            {
+                // Recipient type, direction, bank department, currency and payer department are
+                // each sent as their ID, or null when unset.
+                return this.ExternalPaymentTemplate.RecipientType != null ? (decimal)this.ExternalPaymentTemplate.RecipientType.ID : (decimal?)null;
+            }
+        }
+
+        /// <summary>
+        /// РќР°РїСЂР°РІР»РµРЅРёРµ РѕСЂРґРµСЂР°
+        /// </summary>
+        [RServiceProperty("DIRT")]
+        private decimal? DIRT
+        {
+            get 
+            {
+                return this.ExternalPaymentTemplate.Direction != null ? (decimal)this.ExternalPaymentTemplate.Direction.ID : (decimal?)null;
+            }
+        }
+
+        /// <summary>
+        /// Р?Р”РќР—, РРќР , ... РїРѕР»СѓС‡Р°С‚РµР»СЏ РїР»Р°С‚РµР¶Р°
+        /// </summary>
+        [RServiceProperty("CAID")]
+        private decimal? CAID
+        {
+            get
+            {
+                return this.ExternalPaymentTemplate.RecipientID;
+            }
+        }
+
+        /// <summary>
+        /// РљРџРџ РїРѕР»СѓС‡Р°С‚РµР»СЏ РїР»Р°С‚РµР¶Р°
+        /// </summary>
+        [RServiceProperty("CKPP")]
+        private string CKPP
+        {  
+            get
+            {
+                return this.ExternalPaymentTemplate.RecipientKPP;
+            }
+        }
+
+        /// <summary>
+        /// РќР°РёРјРµРЅРѕРІР°РЅРёРµ С€Р°Р±Р»РѕРЅР°
+        /// </summary>
+        [RServiceProperty("NAME")]
+        private string NAME
+        {
+            get
+            {
+                return this.ExternalPaymentTemplate.Name;
+            }
+        }
+
+        /// <summary>
+        /// РђРґСЂРµСЃ РїРѕР»СѓС‡Р°С‚РµР»СЏ СЃС‚СЂРѕРєРѕР№ (Р· 2.56)
+        /// </summary>
+        [RServiceProperty("ADPR")]
+        private string ADPR
+        {
+            // Always sent as null.
+            get
+            {
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// РўРёРї С‚СЂР°РЅР·Р°РєС†РёРё (FIN / FX / SWAP / MM)
+        /// </summary>
+        [RServiceProperty("CANL")]
+        private decimal? CANL
+        {
+            // Transfer type is sent as the numeric value of its enum member.
+            get 
+            { 
+                return (decimal)(int)this.ExternalPaymentTemplate.TransferType; 
+            }
+        }
+
+        /// <summary>
+        /// РЈРЅРёРєР°Р»СЊРЅС‹Р№ РёРґРµРЅС‚РёС„РёРєР°С‚РѕСЂ СЂРµРєРІРёР·РёС‚РѕРІ Р±Р°РЅРєР° РїРѕР»СѓС‡Р°С‚РµР»СЏ
+        /// </summary>
+        [RServiceProperty("CBID")]
+        private decimal? CBID
+        {
+            get
+            {
+                return this.ExternalPaymentTemplate.RecipientBankDepartment != null ? ExternalPaymentTemplate.RecipientBankDepartment.ID : ((decimal?)null);
+            }
+        }
+
+        /// <summary>
+        /// РўРёРї РєР»РёРµРЅС‚Р°
+        /// </summary>
+        [RServiceProperty("CLTP")]
+        private decimal? CLTP
+        {
+            get
+            {
+                return this.ExternalPaymentTemplate.Owner != null ? (decimal?)this.ExternalPaymentTemplate.Owner.TypeID : null;
+            }
+
+        }
+
+        /// <summary>
+        /// Р’Р°Р»СЋС‚Р° РїР»Р°С‚РµР¶Р°
+        /// </summary>
+        [RServiceProperty("CURC")]
+        private decimal? CURC
+        {
+            get 
+            {
+                return this.ExternalPaymentTemplate.Currency != null ? (decimal?)this.ExternalPaymentTemplate.Currency.ID : null;
+            }
+        }
+
+        /// <summary>
+        /// РРЅС‚РµСЂРїСЂРµС‚РёСЂРѕРІРєР° РїР»Р°С‚РµР¶РЅРѕР№ РёРЅСЃС‚СЂСѓРєС†РёРё ( OUR/BEN/SHA )
+        /// </summary>
+        [RServiceProperty("IOOL")]
+        private string IOOL
+        {
+            // Payer maps to OUR, Recipient to BEN, and every other charges value falls through to
+            // SHA.
+            get 
+            {
+                if (this.ExternalPaymentTemplate.Charges == RemittanceCharges.Payer)
+                    return "OUR";
+
+                if (this.ExternalPaymentTemplate.Charges == RemittanceCharges.Recipient)
+                    return "BEN";
+
+                return "SHA";
+            }
+        }
+
+        /// <summary>
+        /// РЈРЅРёРєР°Р»СЊРЅС‹Р№ РёРґРµРЅС‚РёС„РёРєР°С‚РѕСЂ РѕС‚РґРµР»РµРЅРёСЏ Р±Р°РЅРєР° РїР»Р°С‚РµР»СЋС‰РёРєР°
+        /// </summary>
+        [RServiceProperty("OWID")]
+        private decimal? OWID
+        {
+            get 
+            {
+                return this.ExternalPaymentTemplate.Department != null ? this.ExternalPaymentTemplate.Department.ID : (decimal?)null;
+            }
+        }
+
+        /// <summary>
+        /// РўРёРї С€Р°Р±Р»РѕРЅР°
+        /// </summary>
+        [RServiceProperty("PTYP")]
+        private string PTYP
+        {
+            // Always sent as null.
+            get 
+            {
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// РўРµРєСЃС‚ РІ Р±Р°РЅРєРѕРІСЃРєРѕРј СЃРїРµС†С‚РѕРєРµРЅРµ ":70" (РќР°Р·РЅР°С‡РµРЅРёРµ РїР»Р°С‚РµР¶Р°)
+        /// </summary>
+        [RServiceProperty("DESP")]
+        private string DESP
+        {
+            get 
+            {
+                return this.ExternalPaymentTemplate.DESP;
+            }
+        }
+
+        /// <summary>
+        /// РЈРЅРёРєР°Р»СЊРЅС‹Р№ РёРґРµРЅС‚РёС„РёРєР°С‚РѕСЂ РєР»РёРµРЅС‚Р°
+        /// </summary>
+        [RServiceProperty("CLID")]
+        private decimal? CLID
+        {
+            // Unlike CLTP, this reads Owner without a null check, so a template with no owner
+            // throws here.
+            get
+            {
+                return this.ExternalPaymentTemplate.Owner.ID;
+            }
+        }
+
+        /// <summary>
+        /// РЎС‡РµС‚ РїРѕР»СѓС‡Р°С‚РµР»СЏ РїР»Р°С‚РµР¶Р°
+        /// </summary>
+        [RServiceProperty("CACN")]
+        private string CACN
+        {
+            get 
+            {
+                return this.ExternalPaymentTemplate.RecipientAccount;
+            }
+        }
+
+        /// <summary>
+        /// РќР°РёРјРµРЅРѕРІР°РЅРёРµ РїРѕР»СѓС‡Р°С‚РµР»СЏ
+        /// </summary>
+        [RServiceProperty("CNAM")]
+        private string CNAM
+        {
+            get
+            {
+                return this.ExternalPaymentTemplate.RecipientName;
+            }
+        }
+
+        /// <summary>
+        /// РђРґСЂРµСЃ РїРѕР»СѓС‡Р°С‚РµР»СЏ
+        /// </summary>
+        [RServiceProperty("CADR")]
+        private string CADR
+        {
+            get
+            {
+                return this.ExternalPaymentTemplate.RecipientAddress;
+            }
+        }
+
+        /// <summary>
+        /// РўРµРєСЃС‚РѕРІРѕРµ РїРѕР»Рµ РЅР°Р·РЅР°С‡РµРЅРёСЏ РїР»Р°С‚РµР¶Р°
+        /// </summary>
+        [RServiceProperty("DESK")]
+        private string DESK
+        {
+            get 
+            {
+                return this.ExternalPaymentTemplate.Description;
+            }
+        }
+
+        /// <summary>
+        /// РќР°РёРјРµРЅРѕРІР°РЅРёРµ Р±Р°РЅРєР° РїРѕР»СѓС‡Р°С‚РµР»СЏ
+        /// </summary>
+        [RServiceProperty("CBNK")]
+        private string CBNK
+        {
+            get 
+            {
+                return this.ExternalPaymentTemplate.RecipientBank != null ? this.ExternalPaymentTemplate.RecipientBank.Name : null;
+            }
+        }
+
+        /// <summary>
+        /// РђРґСЂРµСЃ Р±Р°РЅРєР° РїРѕР»СѓС‡Р°С‚РµР»СЏ
+        /// </summary>
+        [RServiceProperty("CBAD")]
+        private string CBAD
+        {
+            // Uses the address name when present, otherwise the address text, cut to at most 100
+            // characters; with no recipient bank it sends an empty string, not null. Example: a
+            // 130-character address is sent as its first 100.
+            get
+            {
+                string tempStr = string.Empty;
+
+                if (this.ExternalPaymentTemplate.RecipientBank != null)
+                {
+                    if (string.IsNullOrEmpty(this.ExternalPaymentTemplate.RecipientBank.BankJurAddress.Name))
+                        tempStr = this.ExternalPaymentTemplate.RecipientBank.BankJurAddress.ToString;
+                    else
+                        tempStr = this.ExternalPaymentTemplate.RecipientBank.BankJurAddress.Name;
+                }
+
+                return tempStr.Substring(0,Math.Min(tempStr.Length, 100));
+            }
+        }
+
+        /// <summary>
+        /// Id СЃС‚СЂР°РЅС‹ Р±Р°РЅРєР° РїРѕР»СѓС‡Р°С‚РµР»СЏ
+        /// </summary>
+        [RServiceProperty("CCNT")]
+        private decimal? CCNT
+        {
+            get 
+            {
+                return this.ExternalPaymentTemplate.RecipientBank != null ? (decimal?)this.ExternalPaymentTemplate.RecipientBank.Country.ID : (decimal?)null;
+            }
+        }
+
+        /// <summary>
+        /// РќР°РёРјРµРЅРѕРІР°РЅРёРµ РїРѕСЃСЂРµРґРЅРёС‡РµСЃРєРѕРіРѕ Р±Р°РЅРєР°
+        /// </summary>
+        [RServiceProperty("PBNK")]
+        private string PBNK
+        {
+            get
+            {
+                return this.ExternalPaymentTemplate.IntermediaryBank != null ? this.ExternalPaymentTemplate.IntermediaryBank.Intermediary.Name : null;
+            }
+        }
+
+        /// <summary>
+        /// РђРґСЂРµСЃ РїРѕСЃСЂРµРґРЅРёС‡РµСЃРєРѕРіРѕ Р±Р°РЅРєР°
+        /// </summary>
+        [RServiceProperty("PBAD")]
+        private string PBAD
+        {
+            // With an intermediary bank this returns the address as is, without the 100-character
+            // cut; the cut only ever applies to the empty string.
+            get
+            {
+                string tempStr = string.Empty;
+                if (this.ExternalPaymentTemplate.IntermediaryBank != null)
+                {
+                    if (string.IsNullOrEmpty(this.ExternalPaymentTemplate.IntermediaryBank.Intermediary.BankJurAddress.Name))
+                        return this.ExternalPaymentTemplate.IntermediaryBank.Intermediary.BankJurAddress.ToString;
+                    else
+                        return ExternalPaymentTemplate.IntermediaryBank.Intermediary.BankJurAddress.Name;
+                }
+                return tempStr.Substring(0, Math.Min(tempStr.Length, 100));
+            }
+        }
+
+        /// <summary>
+        /// Р›РѕСЂРѕ СЃС‡РµС‚ РїРѕСЃСЂРµРґРЅРёС‡РµСЃРєРѕРіРѕ Р±Р°РЅРєР°
+        /// </summary>
+        [RServiceProperty("PACC")]
+        private string PACC
+        {
+            get
+            {
+                return this.ExternalPaymentTemplate.IntermediaryBank != null ? this.ExternalPaymentTemplate.IntermediaryBank.Intermediary.LoroAccount : null;
+            }
+        }
+
+        /// <summary>
+        /// РўРёРї РґР°РЅРЅС‹С… РІРЅРµС€РЅРµР№ СЃРёСЃС‚РµРјС‹ РґР»СЏ РїРѕРґСЃС‚Р°РЅРѕРІРєРё РєСѓРґР° РїСЂРѕРёР·РІРѕРґРёС‚СЃСЏ РїР»Р°С‚РµР¶
+        /// </summary>
+        [RServiceProperty("DTYP")]
+        private decimal? DTYP
+        {
+            get 
+            {
+                return (this.ExternalPaymentTemplate.DestinationTypeItem != null) ? (decimal?)this.ExternalPaymentTemplate.DestinationTypeItem.ID : (decimal?)null;
+            }
+        }
+
+        /// <summary>
+        /// РЎС‚Р°С‚СѓСЃ
+        /// </summary>
+        [RServiceProperty("STAT")]
+        private int STAT
+        {
+            // The template state goes as its application state ID.
+            get 
+            {
+                return this.ExternalPaymentTemplate.State.ApplicationStateID;
+            }
+        }
+    }
+}

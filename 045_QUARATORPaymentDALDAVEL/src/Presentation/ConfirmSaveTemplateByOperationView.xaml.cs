@@ -1,0 +1,16 @@
+using QUARATOR.View.Core;
+
+namespace QUARATOR.Payment.DALDAVEL.Presentation
+{
+    /// <summary>
+    /// Логика взаимодействия для ConfirmSaveTemplateByOperationView.xaml
+    /// </summary>
+    public partial class ConfirmSaveTemplateByOperationView : RContentControl
+    {
+        public ConfirmSaveTemplateByOperationView()
+        {
+            // Loads an empty Grid; this view has no named elements.
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,29 @@
+using System.Linq.Expressions;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using QUARATOR.Business;
+using QUARATOR.Business.Client;
+using QUARATOR.Business.Financial;
+using QUARATOR.Business.Money;
+using QUARATOR.Business.Payment;
+using QUARATOR.Common;
+using QUARATOR.Controls.Xaml;
+using QUARATOR.Core;
+using QUARATOR.View.Core;
+using QUARATOR.View.Presenter;
+
+namespace QUARATOR.Payment.DALDAVEL.Presentation
+{
+	public partial class LetterOfCreditView : RContentControl
+	{
+		/// <summary>
+		/// Only loads the XAML layout with its five named radio buttons; no code-behind behaviour
+		/// is added.
+		/// </summary>
+		public LetterOfCreditView()
+		{
+			this.InitializeComponent();
+		}
+	}
+}

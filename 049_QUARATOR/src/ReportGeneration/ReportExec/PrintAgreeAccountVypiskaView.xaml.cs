@@ -1,0 +1,19 @@
+using System.Windows;
+using System.Windows.Controls;
+
+namespace QUARATOR.ReportGeneration.ReportExec
+{
+    /// <summary>
+    /// Interaction logic for PrintAgreeAccountVypiska.xaml
+    /// </summary>
+    public partial class PrintAgreeAccountVypiska : Window
+    {
+		/// <summary>
+		/// Code-behind only loads the window's markup.
+		/// </summary>
+		public PrintAgreeAccountVypiska()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace QUARATOR.Business.TypeManager.Reglament
+{
+	public class RReglamentDiagramTransition : RDiagramRelation
+	{
+		public RReglamentDiagramTransition()
+		{
+		}
+	}
+}

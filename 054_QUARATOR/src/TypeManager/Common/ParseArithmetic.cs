@@ -1,0 +1,81 @@
+using System;
+using System.Text.RegularExpressions;
+
+namespace QUARATOR.TypeManager.Common
+{
+    /// <summary>Сложение или вычитание чисел</summary>
+    public class ParseArithmetic1 : ParseFunction
+    {
+        public ParseArithmetic1()
+        {
+            RegexList.Add(new Regex(@"^\s*(" + _pattern + @")\s*(?'fun'[+-])\s*(" + _pattern + @")\s*$", RegexOptions.Compiled));
+            AvaiableFunctionDescription.Add(RBaseFunction.GetFunction("+", true));
+            AvaiableFunctionDescription.Add(RBaseFunction.GetFunction("-", true));
+        }
+        /// <summary>
+        /// Splits at the first top-level '+' or '-' that has a non-empty left side. The regex in
+        /// RegexList is not used here.
+        /// </summary>
+        public override bool Parse(string condition)
+        {
+            Condition = condition;
+            
+            bool ret = false;
+            Collection.Builder.CydaLixQuery.CommType isComment = 0;
+            int i = 0;
+            for (int indx = 0; indx < condition.Length; indx++)
+            {
+                char chr = condition[indx];
+                if (chr == '\'' && isComment == Collection.Builder.CydaLixQuery.CommType.Inquire)
+                {
+                    isComment = 0;
+                }
+                else if (chr == '\'' && isComment == Collection.Builder.CydaLixQuery.CommType.No)
+                {
+                    isComment = Collection.Builder.CydaLixQuery.CommType.Inquire;
+                }
+                else if (chr == '(' && isComment == Collection.Builder.CydaLixQuery.CommType.No)
+                {
+                    i++;
+                }
+                else if (chr == ')' && isComment == Collection.Builder.CydaLixQuery.CommType.No)
+                {
+                    i--;
+                }
+                // '+' and '-' are tested even inside comments; only the quote check guards them. A
+                // leading sign such as "-5" is skipped because its left side is empty.
+                if (chr == '+' || chr == '-')
+                {
+                    if (i == 0 && isComment == Collection.Builder.CydaLixQuery.CommType.No)
+                    {
+                        string str1 = condition.Substring(0, indx).Trim();
+                        string str2 = condition.Substring(indx + 1).Trim();
+                        if (!string.IsNullOrWhiteSpace(str1))
+                        {
+                            // An operator with nothing after it ends the parse as a failure, and
+                            // later operators are not tried.
+                            if (string.IsNullOrWhiteSpace(str2))
+                                break;
+                            StrFunction = chr.ToString();
+                            StringArguments.Add(str1);
+                            StringArguments.Add(str2);
+                            ret = true;
+                            break;
+                        }
+                    }
+                }
+            }
+            return ret;
+        }
+    }
+    /// <summary>Умножение или деление чисел</summary>
+    public class ParseArithmetic2 : ParseFunction
+    {
+        public ParseArithmetic2()
+        {
+            RegexList.Add(new Regex(@"^\s*(" + _pattern + @")\s*(?'fun'[\*\/])\s*(" + _pattern + @")\s*$", RegexOptions.Compiled));
+            AvaiableFunctionDescription.Add(RBaseFunction.GetFunction("*", true));
+            AvaiableFunctionDescription.Add(RBaseFunction.GetFunction("/", true));
+        }
+    }
+}
