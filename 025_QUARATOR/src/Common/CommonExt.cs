@@ -311,13 +311,13 @@ namespace QUARATOR.Common
             DataTypeWrapper val;
             switch (parType)
             {
-                case TypeOfParameter.Decimal:
+                case TypeOfParameter.Number:
                     if (paramValue == DBNull.Value)
                         val = new NumberWrapper();
                     else
                         val = new NumberWrapper(Convert.ToDecimal(paramValue));
                     break;
-                case TypeOfParameter.Date:
+                case TypeOfParameter.DateTime:
                     if (paramValue == DBNull.Value)
                         val = new DateWrapper();
                     else

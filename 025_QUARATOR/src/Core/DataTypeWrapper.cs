@@ -24,7 +24,7 @@ namespace QUARATOR.Core
 
         public virtual bool IsChanged { get { return false; } }
 
-        public virtual TypeOfParameter DataType { get { return TypeOfParameter.NONE; } }
+        public virtual TypeOfParameter DataType { get { return TypeOfParameter.Unknown; } }
 
         /// <summary>
         /// Two wrappers that are both null are treated as equal; in every other case reference

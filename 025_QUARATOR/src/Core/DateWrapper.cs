@@ -249,7 +249,7 @@ namespace QUARATOR.Core
         {
             get
             {
-                return TypeOfParameter.Date;
+                return TypeOfParameter.DateTime;
             }
         }
 

@@ -324,7 +324,7 @@ namespace QUARATOR.Activity.Core
 
 			if (RProtocolManager.Current.DebugMode)
 			{
-				RProtocolManager.Current.PutMessage(RProtocolMessageTypes.MessageLevelDebug, "Activity: Call StartInternal " + ToString());
+				RProtocolManager.Current.PutMessage(RProtocolMessageTypes.Debug, "Activity: Call StartInternal " + ToString());
 			}
 
 			// OnStarting and OnStarted run on a new background thread after the lock is released,
@@ -373,7 +373,7 @@ namespace QUARATOR.Activity.Core
 		private void ThrowExceptionOnStartInvalid()
 		{
 			string s = ToString() + ", Метод Start может быть вызван только для деятельности, находящейся в состоянии 'Created'";
-			RProtocolManager.Current.PutMessage(RProtocolMessageTypes.MessageLevelError, s);
+			RProtocolManager.Current.PutMessage(RProtocolMessageTypes.Error, s);
 			throw new InvalidActivityOperationException(s);
 		}
 
@@ -416,7 +416,7 @@ namespace QUARATOR.Activity.Core
 
 			if (RProtocolManager.Current.DebugMode)
 			{
-				RProtocolManager.Current.PutMessage(RProtocolMessageTypes.MessageLevelDebug, "Activity: Exit StartInternal " + ToString());
+				RProtocolManager.Current.PutMessage(RProtocolMessageTypes.Debug, "Activity: Exit StartInternal " + ToString());
 			}
 
 			// OnFinallyStarted runs only when startup was neither cancelled nor failed.
@@ -459,7 +459,7 @@ namespace QUARATOR.Activity.Core
 
 			if (RProtocolManager.Current.DebugMode)
 			{
-				RProtocolManager.Current.PutMessage(RProtocolMessageTypes.MessageLevelDebug, "Activity: Exit StartInternal " + ToString());
+				RProtocolManager.Current.PutMessage(RProtocolMessageTypes.Debug, "Activity: Exit StartInternal " + ToString());
 			}
 
 			if (InternalRequestToTerminating)
@@ -535,7 +535,7 @@ namespace QUARATOR.Activity.Core
 				SetState(ActivityState.Terminating);
 				DUMPTerminate();
 
-				RProtocolManager.Current.PutMessage(RProtocolMessageTypes.MessageLevelDebug, "Activity: Terminate " + ToString());
+				RProtocolManager.Current.PutMessage(RProtocolMessageTypes.Debug, "Activity: Terminate " + ToString());
 
 				// Shutdown of the children and OnTerminating run on a separate background thread
 				// so that Terminate returns without waiting for them.
@@ -621,12 +621,12 @@ namespace QUARATOR.Activity.Core
 		{
 			if (parentActivity != null)
 			{
-				RProtocolManager.Current.PutMessage(RProtocolMessageTypes.MessageLevelDebug,
+				RProtocolManager.Current.PutMessage(RProtocolMessageTypes.Debug,
 					string.Format("Activity: У деятельности {0} установили родительскую деятельность {1}", ToString(), parentActivity.ToString()));
 			}
 			else
 			{
-				RProtocolManager.Current.PutMessage(RProtocolMessageTypes.MessageLevelDebug,
+				RProtocolManager.Current.PutMessage(RProtocolMessageTypes.Debug,
 					string.Format("Activity: У деятельности {0} отключили родительскую деятельность", ToString()));
 			}
 
@@ -723,7 +723,7 @@ namespace QUARATOR.Activity.Core
 		{
 			if (RProtocolManager.Current.DebugMode)
 			{
-				RProtocolManager.Current.PutMessage(RProtocolMessageTypes.MessageLevelDebug, "Activity: TerminateInternal " + ToString());
+				RProtocolManager.Current.PutMessage(RProtocolMessageTypes.Debug, "Activity: TerminateInternal " + ToString());
 			}
 			BeforeTerminate();
 
@@ -748,7 +748,7 @@ namespace QUARATOR.Activity.Core
 						}
 						catch (Exception e)
 						{
-							RProtocolManager.Current.PutMessage(RProtocolMessageTypes.MessageLevelDebug, "Activity: Исключение в TerminateInternal");
+							RProtocolManager.Current.PutMessage(RProtocolMessageTypes.Debug, "Activity: Исключение в TerminateInternal");
 							RProtocolManager.Current.PutExceptionMessage(e);
 						}
 					}
@@ -757,7 +757,7 @@ namespace QUARATOR.Activity.Core
 
 			if (RProtocolManager.Current.DebugMode)
 			{
-				RProtocolManager.Current.PutMessage(RProtocolMessageTypes.MessageLevelDebug, "Activity: Exit TerminateInternal " + ToString());
+				RProtocolManager.Current.PutMessage(RProtocolMessageTypes.Debug, "Activity: Exit TerminateInternal " + ToString());
 			}
 
 			if (bCallOnTerminating)
@@ -771,7 +771,7 @@ namespace QUARATOR.Activity.Core
 				{
 					if (RProtocolManager.Current.DebugMode)
 					{
-						RProtocolManager.Current.PutMessage(RProtocolMessageTypes.MessageLevelDebug, "Activity: Исключение в TerminateInternal");
+						RProtocolManager.Current.PutMessage(RProtocolMessageTypes.Debug, "Activity: Исключение в TerminateInternal");
 					}
 					RProtocolManager.Current.PutExceptionMessage(e);
 				}

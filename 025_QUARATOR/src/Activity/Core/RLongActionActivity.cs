@@ -59,7 +59,7 @@ namespace QUARATOR.Activity.Core
 					if (bDebugMode)
 					{
 						message = "Long Action Start: " + ToString();
-						RProtocolManager.Current.PutMessage(RProtocolMessageTypes.MessageLevelDebug, message);
+						RProtocolManager.Current.PutMessage(RProtocolMessageTypes.Debug, message);
 					}
 
 					try
@@ -68,7 +68,7 @@ namespace QUARATOR.Activity.Core
 						if (bDebugMode)
 						{
 							message = "Long Action Finished: " + ToString() + " with result: " + GetResult().Status;
-							RProtocolManager.Current.PutMessage(RProtocolMessageTypes.MessageLevelDebug, message);
+							RProtocolManager.Current.PutMessage(RProtocolMessageTypes.Debug, message);
 						}
 					}
 					catch (ThreadAbortException)
@@ -77,7 +77,7 @@ namespace QUARATOR.Activity.Core
 						if (bDebugMode)
 						{
 							message = "Long Action Aborted And Finished: " + ToString();
-							RProtocolManager.Current.PutMessage(RProtocolMessageTypes.MessageLevelDebug, message);
+							RProtocolManager.Current.PutMessage(RProtocolMessageTypes.Debug, message);
 						}
 					}
 					catch (Exception e)
@@ -86,7 +86,7 @@ namespace QUARATOR.Activity.Core
 						if (bDebugMode)
 						{
 							message = "Long Action Finished By Exception: " + ToString() + "\n" + e.Message;
-							RProtocolManager.Current.PutMessage(RProtocolMessageTypes.MessageLevelDebug, message);
+							RProtocolManager.Current.PutMessage(RProtocolMessageTypes.Debug, message);
 						}
 					}
 				}

@@ -88,7 +88,7 @@ namespace QUARATOR.Activity.Core
 							}
 							catch (Exception ex)
 							{
-								QUARATOR.Protocol.Core.RProtocolManager.Current.PutMessage(QUARATOR.Protocol.Core.RProtocolMessageTypes.MessageLevelDebug, "SequenceActivity DUMP: m_nCurrentIndex=" + m_nCurrentIndex.ToString() + ", cont=" + cont.ToString());
+								QUARATOR.Protocol.Core.RProtocolManager.Current.PutMessage(QUARATOR.Protocol.Core.RProtocolMessageTypes.Debug, "SequenceActivity DUMP: m_nCurrentIndex=" + m_nCurrentIndex.ToString() + ", cont=" + cont.ToString());
 								MessageBox.Show(ex.Message);
 								throw;
 							}

@@ -1,0 +1,14 @@
+namespace QUARATOR.Activity.Core
+{
+	/// <summary>
+	/// Состояние деятельности
+	/// </summary>
+	public enum ActivityState
+	{
+		Created,
+		Starting,
+		Started,
+		Terminating,
+		Terminated
+	}
+}

@@ -1,0 +1,120 @@
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.ComponentModel;
+
+using QUARATOR.Business.TypeManager.Report;
+using QUARATOR.Collection;
+using QUARATOR.Core;
+
+namespace QUARATOR.Common
+{
+	/// <summary>
+	/// Коллекция бизнес-объектов: читается процедурой атрибута RReadCollection, параметры которой
+	/// берутся из свойств коллекции, проверяется и сохраняется вместе со своими элементами
+	/// </summary>
+	public class RBaseObjectCollection<T> : ObservableCollectionWithViewFactory<T>, IBaseObjectCollection<T>
+	{
+		private bool m_IsLoad;
+
+		public RBaseObjectCollection() : base() { }
+
+		public RBaseObjectCollection(IEnumerable<T> coll) : base(coll) { }
+
+		/// <summary>
+		/// Конструктор для использования в отчётах
+		/// </summary>
+		public RBaseObjectCollection(IReport report) : base()
+		{
+			Report = report;
+		}
+
+		/// <summary>
+		/// Отчёт, для которого построена коллекция
+		/// </summary>
+		public IReport Report { get; private set; }
+
+		/// <summary>
+		/// Коллекция прочитана
+		/// </summary>
+		public bool IsLoad
+		{
+			get { return m_IsLoad; }
+			protected set { m_IsLoad = value; }
+		}
+
+		public override void Load(IRSaveProvider provider)
+		{
+			base.Load(provider);
+			m_IsLoad = true;
+		}
+
+		/// <summary>
+		/// Проверяет коллекцию и сохраняет её элементы. Ошибки, кроме предупреждений, прерывают сохранение
+		/// </summary>
+		public override void Save(IRSaveProvider provider)
+		{
+			IErrorCollection errors = VirtValidateBeforeSaving(provider);
+			if (errors != null && errors.Count > 0)
+			{
+				if (!errors.ContainsOnlyWarnings)
+				{
+					throw new RGeneralException(errors);
+				}
+
+				provider.ErrorCollection.AddRange(errors);
+			}
+
+			base.Save(provider);
+		}
+
+		/// <summary>
+		/// Проверка коллекции перед сохранением
+		/// </summary>
+		protected virtual IErrorCollection VirtValidateBeforeSaving(IRSaveProvider provider)
+		{
+			return new RErrorCollection();
+		}
+
+		protected override ICollectionView VirtCreateView()
+		{
+			return new RBaseObjectCollectionView(this);
+		}
+
+		protected override void OnCollectionChanged(NotifyCollectionChangedEventArgs e)
+		{
+			if (e.OldItems != null)
+			{
+				foreach (object item in e.OldItems)
+				{
+					INotifyPropertyChanged notify = item as INotifyPropertyChanged;
+					if (notify != null)
+					{
+						notify.PropertyChanged -= Object_PropertyChanged;
+					}
+				}
+			}
+
+			if (e.NewItems != null)
+			{
+				foreach (object item in e.NewItems)
+				{
+					INotifyPropertyChanged notify = item as INotifyPropertyChanged;
+					if (notify != null)
+					{
+						notify.PropertyChanged += Object_PropertyChanged;
+					}
+				}
+			}
+
+			base.OnCollectionChanged(e);
+		}
+
+		/// <summary>
+		/// Изменение свойства элемента меняет признак изменения коллекции
+		/// </summary>
+		protected virtual void Object_PropertyChanged(object sender, PropertyChangedEventArgs e)
+		{
+			OnPropertyChanged(new PropertyChangedEventArgs("Changed"));
+		}
+	}
+}
