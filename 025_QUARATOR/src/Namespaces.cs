@@ -1235,7 +1235,6 @@ namespace QUARATOR.Core.Converters { }
 namespace QUARATOR.Core.Core.Core { }
 namespace QUARATOR.Core.CorrectionObject { }
 namespace QUARATOR.Core.CorrespondentDocFlowExchange { }
-namespace QUARATOR.Core.Cursors { }
 namespace QUARATOR.Core.Cydalix { }
 namespace QUARATOR.Core.DALDAVEL { }
 namespace QUARATOR.Core.DALDAVEL.Agree { }
@@ -1292,7 +1291,6 @@ namespace QUARATOR.Core.DynamicMetadataBuilders { }
 namespace QUARATOR.Core.EXE { }
 namespace QUARATOR.Core.Entity { }
 namespace QUARATOR.Core.Enums { }
-namespace QUARATOR.Core.Environment { }
 namespace QUARATOR.Core.Error { }
 namespace QUARATOR.Core.ErrorHandling { }
 namespace QUARATOR.Core.ErrorInfo { }
@@ -1409,7 +1407,6 @@ namespace QUARATOR.Core.PhaseEngine { }
 namespace QUARATOR.Core.Plugin { }
 namespace QUARATOR.Core.PresAccess { }
 namespace QUARATOR.Core.Presentation { }
-namespace QUARATOR.Core.Process { }
 namespace QUARATOR.Core.Properties { }
 namespace QUARATOR.Core.PropertyMetadata { }
 namespace QUARATOR.Core.Prototypes { }
@@ -1700,7 +1697,6 @@ namespace QUARATOR.Engine.Core { }
 namespace QUARATOR.Engineering.DataObject { }
 namespace QUARATOR.Engineering.TypeManager { }
 namespace QUARATOR.Entity.Core { }
-namespace QUARATOR.Environment { }
 namespace QUARATOR.Error { }
 namespace QUARATOR.Errors { }
 namespace QUARATOR.Errors.Business { }
@@ -2097,7 +2093,6 @@ namespace QUARATOR.Privilege { }
 namespace QUARATOR.Process.Core { }
 namespace QUARATOR.Processing { }
 namespace QUARATOR.ProductGroup.Product { }
-namespace QUARATOR.Properties { }
 namespace QUARATOR.Property.RWS { }
 namespace QUARATOR.Provider.Data { }
 namespace QUARATOR.ProviderService.DALDAVEL.Applications.ObjectModel { }
@@ -2150,7 +2145,6 @@ namespace QUARATOR.Reporting.OpenXml { }
 namespace QUARATOR.Reporting.Services { }
 namespace QUARATOR.Reports.Report { }
 namespace QUARATOR.Reports.Sql { }
-namespace QUARATOR.Resources { }
 namespace QUARATOR.Resources.Core { }
 namespace QUARATOR.Resources.DALDAVEL.Messages { }
 namespace QUARATOR.Respond { }
@@ -2529,7 +2523,6 @@ namespace QUARATOR.client { }
 namespace QUARATOR.rWindow { }
 namespace QUARATORReports.РТиповаяХозяйственнаяОперация { }
 namespace Quarator.Core.PropertyBag { }
-namespace Resources { }
 namespace Transition.Controls { }
 namespace Transition.Core { }
 namespace Transition.External_System { }

@@ -1,0 +1,9 @@
+namespace QUARATOR.Collection
+{
+	/// <summary>
+	/// Индивидуальный справочник
+	/// </summary>
+	public interface IUserCollection : IStandardCollection
+	{
+	}
+}

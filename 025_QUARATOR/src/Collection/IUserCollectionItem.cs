@@ -1,0 +1,9 @@
+namespace QUARATOR.Collection
+{
+	/// <summary>
+	/// Элемент индивидуального справочника
+	/// </summary>
+	public interface IUserCollectionItem : IStandardCollectionItem
+	{
+	}
+}

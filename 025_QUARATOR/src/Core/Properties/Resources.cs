@@ -1,0 +1,97 @@
+using System.Resources;
+
+namespace QUARATOR.Core.Properties
+{
+	/// <summary>
+	/// Ресурсы сборки. Interfaces - таблица разделяемых компонентов: интерфейс, класс, который его
+	/// реализует, и признак единственного экземпляра; по ней ServiceLocator создаёт реализации
+	/// </summary>
+	internal static class Resources
+	{
+		private static ResourceManager g_ResourceManager;
+
+		internal static ResourceManager ResourceManager
+		{
+			get
+			{
+				if (g_ResourceManager == null)
+				{
+					g_ResourceManager = new ResourceManager(typeof(Resources));
+				}
+
+				return g_ResourceManager;
+			}
+		}
+
+		internal static string Interfaces
+		{
+			get
+			{
+				return
+					"<SharedComponentsConfiguration>" +
+					"<SharedComponents interfacesAssemblyName=\"QUARATOR.Core\">" +
+					"<assembly assemblyFile=\"QUARATOR.Core.dll\">" +
+						"<component interfaceName=\"QUARATOR.Core.Event.IEventManager\" realizationType=\"QUARATOR.Core.Event.RBaseEventManager\" isSingleton=\"true\"/>" +
+						"<component interfaceName=\"QUARATOR.Core.OperationEngine.IOperationEngineHelper\" realizationType=\"QUARATOR.Core.OperationEngine.ROperationEngineHelper\" isSingleton=\"true\"/>" +
+						"<component interfaceName=\"QUARATOR.View.Core.IMessageBoxService\" realizationType=\"QUARATOR.View.Core.Services.MessageBoxService\" isSingleton=\"true\"/>" +
+						"<component interfaceName=\"QUARATOR.View.Core.IImages\" realizationType=\"QUARATOR.Controls.RImages\" isSingleton=\"true\"/>" +
+						"<component interfaceName=\"QUARATOR.View.Core.IResourceDictionary\" realizationType=\"QUARATOR.PresentationCore.ResourceDictionaryServ\" isSingleton=\"true\"/>" +
+						"<component interfaceName=\"QUARATOR.Serialization.IObjectSerializer\" realizationType=\"QUARATOR.Serialization.ObjectSerializer\" isSingleton=\"true\"/>" +
+						"<component interfaceName=\"QUARATOR.Serialization.IXmlSaveMediator\" realizationType=\"QUARATOR.Serialization.RXmlSaveMediator\" isSingleton=\"false\"/>" +
+						"<component interfaceName=\"QUARATOR.Business.Core.IGuidService\" realizationType=\"QUARATOR.TypeManager.GuidService\" isSingleton=\"true\"/>" +
+						"<component interfaceName=\"QUARATOR.Business.Core.IPredicateChecker\" realizationType=\"QUARATOR.Business.TypeManager.RTransionChecker\" isSingleton=\"true\"/>" +
+						"<component interfaceName=\"QUARATOR.Business.Core.ITreeProvider\" realizationType=\"QUARATOR.TypeManager.ConditionTree.RTreeProvider\" isSingleton=\"true\"/>" +
+						"<component interfaceName=\"QUARATOR.Business.TypeManager.Report.IReportHelper\" realizationType=\"QUARATOR.Business.TypeManager.Report.RReportHelper\" isSingleton=\"true\"/>" +
+						"<component interfaceName=\"QUARATOR.Business.TypeManager.Report.IXAMLParsingService\" realizationType=\"QUARATOR.Business.TypeManager.Report.RXAMLParsingService\" isSingleton=\"true\"/>" +
+						"<component interfaceName=\"QUARATOR.Business.TypeManager.Report.IUserSettingAdapter\" realizationType=\"QUARATOR.Controls.Xaml.RUserSettingAdapter\" isSingleton=\"true\"/>" +
+						"<component interfaceName=\"QUARATOR.Business.TypeManager.Report.IReportTransitionService\" realizationType=\"QUARATOR.CoreActivities.DataGrid.RReportTransitionService\" isSingleton=\"true\"/>" +
+						"<component interfaceName=\"QUARATOR.Activity.Event.IQueueActivity\" realizationType=\"QUARATOR.Activity.Event.QueueActivity\" isSingleton=\"false\"/>" +
+						"<component interfaceName=\"QUARATOR.Activity.Core.IWaitTransactionActivity\" realizationType=\"QUARATOR.Activity.Core.RWaitTransactionActivity\" isSingleton=\"false\"/>" +
+						"<component interfaceName=\"QUARATOR.Activity.OperationEngine.IOperationEngineActivity\" realizationType=\"QUARATOR.Activity.OperationEngine.ROperationEngineActivity\" isSingleton=\"false\"/>" +
+						"<component interfaceName=\"QUARATOR.Business.TypeManager.Report.IDataGridActivity\" realizationType=\"QUARATOR.CoreActivities.DataGrid.DataGridActivity\" isSingleton=\"false\"/>" +
+						"<component interfaceName=\"QUARATOR.Documents.DALDAVEL.Applications.Activities.ILegalTrustEditServiceActivity\" realizationType=\"QUARATOR.Documents.DALDAVEL.Applications.Activities.LegalTrustServiceActivity\" isSingleton=\"false\"/>" +
+						"<component interfaceName=\"QUARATOR.Client.DALDAVEL.Applications.Activities.INaturalClientSimpleViewActivity\" realizationType=\"QUARATOR.Client.DALDAVEL.Applications.Activities.ClientDetailsActivity\" isSingleton=\"false\"/>" +
+						"<component interfaceName=\"QUARATOR.Interfaces.IMetricViewActivity\" realizationType=\"QUARATOR.TypeManager.DALDAVEL.Applications.Activities.MetricViewActivity\" isSingleton=\"false\"/>" +
+						"<component interfaceName=\"QUARATOR.FinancialMonitoring.DALDAVEL.IClientStoplistChangesActivity\" realizationType=\"QUARATOR.FinancialMonitoring.DALDAVEL.Applications.Activities.ClientStoplistChangesActivity\" isSingleton=\"false\"/>" +
+						"<component interfaceName=\"QUARATOR.Business.Money.ICurrencyManager\" realizationType=\"QUARATOR.Business.Money.RCurrencyManager\" isSingleton=\"true\"/>" +
+						"<component interfaceName=\"QUARATOR.Business.Financial.ITypicalOperationDocumentManager\" realizationType=\"QUARATOR.Business.Financial.RTypicalOperationDocumentManager\" isSingleton=\"true\"/>" +
+						"<component interfaceName=\"QUARATOR.Business.Financial.IAccountManager\" realizationType=\"QUARATOR.Business.Financial.RAccountManager\" isSingleton=\"true\"/>" +
+						"<component interfaceName=\"QUARATOR.Business.Client.IClientIdentDocTypeManager\" realizationType=\"QUARATOR.Business.Client.RClientIdentDocTypeManager\" isSingleton=\"true\"/>" +
+						"<component interfaceName=\"QUARATOR.Business.ExternalSystem.IExternalClientIdentDocTypesManager\" realizationType=\"QUARATOR.External_System.RExternalClientIdentDocTypesManager\" isSingleton=\"true\"/>" +
+						"<component interfaceName=\"QUARATOR.Business.Card.ICardManager\" realizationType=\"QUARATOR.Card.Model.Implementation.RCardManger\" isSingleton=\"true\"/>" +
+						"<component interfaceName=\"QUARATOR.Business.Card.ISmartcardReader\" realizationType=\"QUARATOR.Business.SmartCard.RSmartCardReader\" isSingleton=\"true\"/>" +
+						"<component interfaceName=\"QUARATOR.FinancialMonitoring.IStoplistManager\" realizationType=\"QUARATOR.FinancialMonitoring.RStoplistManager\" isSingleton=\"true\"/>" +
+						"<component interfaceName=\"QUARATOR.FinancialMonitoring.IClientStoplistInfoManager\" realizationType=\"QUARATOR.FinancialMonitoring.RClientStoplistInfoManager\" isSingleton=\"true\"/>" +
+						"<component interfaceName=\"QUARATOR.FinancialMonitoring.Oes.ISuspectOperationController\" realizationType=\"QUARATOR.FinancialMonitoring.Oes.RSuspectOperationController\" isSingleton=\"true\"/>" +
+						"<component interfaceName=\"QUARATOR.FinancialMonitoring.Oes.ISuspectOperationCodesManager\" realizationType=\"QUARATOR.FinancialMonitoring.Oes.RSuspectOperationCodesManager\" isSingleton=\"true\"/>" +
+						"<component interfaceName=\"QUARATOR.FinancialMonitoring.Oes.IFreezeAssetsStoplistSubjectCodeHelper\" realizationType=\"QUARATOR.FinancialMonitoring.Oes.Services.RFreezeAssetsStoplistSubjectCodeHelper\" isSingleton=\"true\"/>" +
+						"<component interfaceName=\"QUARATOR.Business.Money.ISum\" realizationType=\"QUARATOR.Business.Money.RSum\" isSingleton=\"false\"/>" +
+						"<component interfaceName=\"QUARATOR.Business.BankOperation.IDraftOperationDocument\" realizationType=\"QUARATOR.BankOperation.RDraftOperationDocument\" isSingleton=\"false\"/>" +
+						"<component interfaceName=\"QUARATOR.Business.BankTopology.IDepartment\" realizationType=\"QUARATOR.Business.BankTopology.RDepartment\" isSingleton=\"false\"/>" +
+						"<component interfaceName=\"QUARATOR.Business.BankTopology.IUser\" realizationType=\"QUARATOR.Business.BankTopology.RUser\" isSingleton=\"false\"/>" +
+						"<component interfaceName=\"QUARATOR.Business.BankTopology.IBank\" realizationType=\"QUARATOR.Business.BankTopology.RBank\" isSingleton=\"false\"/>" +
+						"<component interfaceName=\"QUARATOR.Business.BankTopology.IUserRole\" realizationType=\"QUARATOR.Business.BankTopology.RUserRole\" isSingleton=\"false\"/>" +
+						"<component interfaceName=\"QUARATOR.Business.Card.ICard\" realizationType=\"QUARATOR.Card.Model.Implementation.RCardBase\" isSingleton=\"false\"/>" +
+						"<component interfaceName=\"QUARATOR.Business.Card.ICardGroup\" realizationType=\"QUARATOR.Card.Model.Implementation.RCardGroup\" isSingleton=\"false\"/>" +
+						"<component interfaceName=\"QUARATOR.Business.Card.ICardGroupSeparateParameters\" realizationType=\"QUARATOR.Card.Model.Implementation.RCardGroupSeparateParameters\" isSingleton=\"false\"/>" +
+						"<component interfaceName=\"QUARATOR.Business.Client.IClient\" realizationType=\"QUARATOR.Business.Client.RClient\" isSingleton=\"false\"/>" +
+						"<component interfaceName=\"QUARATOR.Business.Agree.IBaseAgree\" realizationType=\"QUARATOR.Business.Agree.RBaseAgree\" isSingleton=\"false\"/>" +
+						"<component interfaceName=\"QUARATOR.Business.Agree.IShema\" realizationType=\"QUARATOR.Agree.Agree.RShema\" isSingleton=\"false\"/>" +
+						"<component interfaceName=\"QUARATOR.Business.Financial.IAccount\" realizationType=\"QUARATOR.Business.Financial.RAccount\" isSingleton=\"false\"/>" +
+						"<component interfaceName=\"QUARATOR.Business.Financial.IAccountCollection\" realizationType=\"QUARATOR.Business.Financial.RAccountCollection\" isSingleton=\"false\"/>" +
+						"<component interfaceName=\"QUARATOR.Business.Financial.IAccountType\" realizationType=\"QUARATOR.Business.Financial.RAccountType\" isSingleton=\"false\"/>" +
+						"<component interfaceName=\"QUARATOR.Business.Core.IObjectLink\" realizationType=\"QUARATOR.Business.Core.RObjectLink\" isSingleton=\"false\"/>" +
+						"<component interfaceName=\"QUARATOR.Business.PaymentTemplate.IRetailPaymentTemplate\" realizationType=\"QUARATOR.Business.PaymentTemplate.RRetailPaymentTemplate\" isSingleton=\"false\"/>" +
+						"<component interfaceName=\"QUARATOR.Business.PaymentTemplate.IPaymentTemplateCollection\" realizationType=\"QUARATOR.Business.PaymentTemplate.RPaymentTemplateCollection\" isSingleton=\"false\"/>" +
+						"<component interfaceName=\"QUARATOR.Business.PaymentTemplate.IExternalPaymentTemplate\" realizationType=\"QUARATOR.Business.PaymentTemplate.RExternalPaymentTemplate\" isSingleton=\"false\"/>" +
+						"<component interfaceName=\"QUARATOR.Business.PaymentTemplate.IExternalPaymentTemplateCollection\" realizationType=\"QUARATOR.Business.PaymentTemplate.RExternalPaymentTemplateCollection\" isSingleton=\"false\"/>" +
+						"<component interfaceName=\"QUARATOR.Business.ExternalSystem.IExternalSystem\" realizationType=\"QUARATOR.Business.ExternalSystem.RExternalSystem\" isSingleton=\"false\"/>" +
+						"<component interfaceName=\"QUARATOR.Business.ExternalSystem.IExternalSystemSubscribeObjectCollection\" realizationType=\"QUARATOR.Business.ExternalSystem.RExternalSystemSubscribeObjectList\" isSingleton=\"false\"/>" +
+						"<component interfaceName=\"QUARATOR.FinancialMonitoring.IStoplistEntry\" realizationType=\"QUARATOR.FinancialMonitoring.RStoplistEntry\" isSingleton=\"false\"/>" +
+					"</assembly>" +
+					"</SharedComponents>" +
+					"</SharedComponentsConfiguration>";
+			}
+		}
+	}
+}
