@@ -124,7 +124,7 @@ namespace QUARATOR.Core
 			var result = new Dictionary<T, string>();
 			if (list != null)
 			{
-				var pureResult = GetDictionary(list);
+				var pureResult = GetDictionary((IEnumerable)list);
 				foreach (var element in pureResult)
 				{
 					result.Add((T)element.Key, element.Value);

@@ -1,0 +1,13 @@
+namespace QUARATOR.AddInfo
+{
+	/// <summary>
+	/// Формат поля дополнительной информации
+	/// </summary>
+	public enum AddInfoFieldFormatType
+	{
+		None,
+		Number,
+		DateTime,
+		InputMask
+	}
+}

@@ -1,0 +1,15 @@
+namespace QUARATOR.AddInfo
+{
+	/// <summary>
+	/// Вид записи дополнительной информации
+	/// </summary>
+	public enum AddInfoRecordType
+	{
+		Field,
+		SingleList,
+		SingleEditedList,
+		MultiList,
+		MultiEditedList,
+		BynaryData
+	}
+}

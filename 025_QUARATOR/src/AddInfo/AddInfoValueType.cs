@@ -1,0 +1,13 @@
+namespace QUARATOR.AddInfo
+{
+	/// <summary>
+	/// Тип значения дополнительной информации
+	/// </summary>
+	public enum AddInfoValueType
+	{
+		String,
+		Number,
+		DateTime,
+		BynaryData
+	}
+}

@@ -1,0 +1,15 @@
+namespace QUARATOR.Common
+{
+	/// <summary>
+	/// Вид различия при сравнении объектов
+	/// </summary>
+	public enum CompareDifferentType
+	{
+		None,
+		SimpleDif,
+		OnlyBaseValue,
+		OnlyOtherValue,
+		Mixsed,
+		CollectionDiff
+	}
+}
