@@ -372,7 +372,7 @@ namespace QUARATOR.Activity.Core
       {
         foreach (var ca in ChildActivities)
         {
-          if (ca.State == ActivityState.NotStarted)
+          if (ca.State == ActivityState.Created)
             ca.Start(this.Parameters);
         }
       }

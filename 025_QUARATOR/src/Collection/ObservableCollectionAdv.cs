@@ -1,0 +1,38 @@
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Collections.Specialized;
+using System.ComponentModel;
+
+namespace QUARATOR.Collection
+{
+	/// <summary>
+	/// Оповещающая коллекция, в которую набор элементов добавляется с одним оповещением об изменении
+	/// </summary>
+	public class ObservableCollectionAdv<T> : ObservableCollection<T>
+	{
+		public ObservableCollectionAdv() : base() { }
+
+		public ObservableCollectionAdv(IEnumerable<T> collection) : base(collection) { }
+
+		/// <summary>
+		/// Добавить элементы; подписчики получают одно оповещение Reset после добавления всех
+		/// </summary>
+		public void AddRange(IEnumerable<T> items)
+		{
+			if (items == null)
+			{
+				return;
+			}
+
+			CheckReentrancy();
+			foreach (T item in items)
+			{
+				Items.Add(item);
+			}
+
+			OnPropertyChanged(new PropertyChangedEventArgs("Count"));
+			OnPropertyChanged(new PropertyChangedEventArgs("Item[]"));
+			OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
+		}
+	}
+}
