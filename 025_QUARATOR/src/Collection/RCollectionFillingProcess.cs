@@ -512,7 +512,7 @@ namespace QUARATOR.Collection
                     dataReaderAdapter.Stop();
                 // The dispatcher thread is never aborted. There the stop is only signalled through
                 // m_bStopped, which the read loop checks after each row.
-                if (!Equals(Application.Current.Dispatcher.Thread, thread))
+                if (!Equals(System.Windows.Application.Current.Dispatcher.Thread, thread))
                 {
                     thread.Abort();
                 }
@@ -542,8 +542,8 @@ namespace QUARATOR.Collection
 
                 while (!async.IsCompleted)
                 {
-                    if (Equals(Thread.CurrentThread, Application.Current.Dispatcher.Thread))
-                        Application.Current.Dispatcher.DoEvents();
+                    if (Equals(Thread.CurrentThread, System.Windows.Application.Current.Dispatcher.Thread))
+                        System.Windows.Application.Current.Dispatcher.DoEvents();
 
                     Thread.Sleep(10);
                 }

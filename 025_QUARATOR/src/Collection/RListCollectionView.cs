@@ -29,13 +29,13 @@ namespace QUARATOR.Collection
             : base(collection)
         {
             // Construction off the UI thread is logged, not thrown, and the view is still built.
-            if (Application.Current != null)
+            if (System.Windows.Application.Current != null)
             {
-                if (!Application.Current.CheckAccess())
+                if (!System.Windows.Application.Current.CheckAccess())
                 {
                     try
                     {
-                        Application.Current.VerifyAccess();
+                        System.Windows.Application.Current.VerifyAccess();
                     }
                     catch (Exception e)
                     {
@@ -74,7 +74,7 @@ namespace QUARATOR.Collection
                 }
                 else
                 {
-                    Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Normal, (ThreadStart)(delegate()
+                    System.Windows.Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Normal, (ThreadStart)(delegate()
                         {
                             base.Refresh();
                         }));

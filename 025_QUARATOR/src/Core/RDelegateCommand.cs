@@ -27,12 +27,12 @@ namespace QUARATOR.Core
         {
             // InvalidateRequerySuggested is only called on the UI thread; other threads re-post
             // this method through the dispatcher. Application.Current must not be null here.
-            if (Application.Current.CheckAccess())
+            if (System.Windows.Application.Current.CheckAccess())
                 CommandManager.InvalidateRequerySuggested();
             else
             {
                 Action actCanExecChanged = () => RaiseCanExecuteChanged();
-                Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Normal, actCanExecChanged);
+                System.Windows.Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Normal, actCanExecChanged);
             }
         }
 

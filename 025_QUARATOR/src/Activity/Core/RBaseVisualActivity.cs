@@ -46,12 +46,12 @@ namespace QUARATOR.Activity.Core
         // Cleared first so an error left by an earlier call is not rethrown.
         m_InterThreadingException = null;
         if(v == null)
-          if (Application.Current.CheckAccess())
+          if (System.Windows.Application.Current.CheckAccess())
             v = OnGetViewInternal();
           else
           {
             CreateViewHandler handler = OnGetViewInternal;
-            v = Application.Current.Dispatcher.Invoke(DispatcherPriority.Send, handler) as IView;
+            v = System.Windows.Application.Current.Dispatcher.Invoke(DispatcherPriority.Send, handler) as IView;
           }
 
         if(m_InterThreadingException != null)
@@ -190,7 +190,7 @@ namespace QUARATOR.Activity.Core
         if (c == null)
         {
           GetChildContainerHandler handler = GetChildContainer;
-          c = Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, handler) as IAddChild;
+          c = System.Windows.Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, handler) as IAddChild;
 
           m_ChildContainer = c;
         }
@@ -278,7 +278,7 @@ namespace QUARATOR.Activity.Core
         throw new InvalidOperationException("Объект IView не создан при старте деятельности");
       // A visible view with Manual sizing is shown before Initialize, with a waiting state. Any
       // other view is shown only after its data context is set.
-      if (viewModel.Visibility == ViewVisibilityKind.Visible && m_ViewSizeToContent == SizeToContent.Manual)
+      if (viewModel.Visibility == Visibility.Visible && m_ViewSizeToContent == SizeToContent.Manual)
       {
         if (!bDisableAnimation)
           view.LongActionText = "Подождите...";

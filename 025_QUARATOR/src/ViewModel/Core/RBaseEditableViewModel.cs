@@ -298,9 +298,9 @@ namespace QUARATOR.ViewModel.Core
         /// <returns> true - команда может быть выполнена</returns>
         protected virtual bool OnCanOkCommand()
         {
-            // Ok is allowed only when there is no activity or it has completed, and the screen is
+            // Ok is allowed only when there is no activity or it has finished starting, and the screen is
             // neither waiting nor in view-only mode.
-            if (Activity == null || Activity.State == ActivityState.Complete)
+            if (Activity == null || Activity.State == ActivityState.Started)
             {
                 return (!IsWaiting && !IsViewObject);
             }
@@ -316,7 +316,7 @@ namespace QUARATOR.ViewModel.Core
         /// <returns> true - команда может быть выполнена</returns>
         protected virtual bool OnCanOkCommand(object okCommandParam)
         {
-            if (Activity == null || Activity.State == ActivityState.Complete)
+            if (Activity == null || Activity.State == ActivityState.Started)
             {
                 return (!IsWaiting && !IsViewObject);
             }

@@ -1,0 +1,376 @@
+using System;
+using System.Collections.Generic;
+using System.Windows;
+using System.Windows.Input;
+
+using QUARATOR.Activity.Core;
+using QUARATOR.Common;
+using QUARATOR.Core;
+using QUARATOR.Core.Event;
+using QUARATOR.Core.OperationEngine;
+using QUARATOR.View.Core;
+
+namespace QUARATOR.ViewModel.Core
+{
+	/// <summary>
+	/// Модель представления деятельности: заголовок, режим ожидания, команда закрытия,
+	/// результат, который деятельность забирает при завершении, и события сервера,
+	/// передаваемые в OnEvent, пока модель открыта
+	/// </summary>
+	public abstract class RBaseViewModel : RValidateableObject, IViewModel
+	{
+		private readonly IActivity m_Activity;
+		private IActivityResult m_Result;
+		private RDelegateCommand m_CloseCommand;
+		private List<KeyBinding> m_InputCommandBindings;
+		private Visibility m_Visibility = Visibility.Visible;
+		private string m_Title;
+		private bool m_IsLongAction;
+		private string m_LongActionText;
+		private ViewModelEditMode m_EditMode;
+		private OnEventHandler m_EventHandler;
+		private IEventManager m_EventManager;
+
+		protected RBaseViewModel(IActivity activity)
+		{
+			m_Activity = activity;
+			m_Result = RActivityResult.Ok;
+		}
+
+		#region Свойства
+
+		/// <summary>
+		/// Деятельность, которой принадлежит модель
+		/// </summary>
+		public IActivity Activity
+		{
+			get { return m_Activity; }
+		}
+
+		public string Title
+		{
+			get { return m_Title; }
+			set
+			{
+				m_Title = value;
+				RaisePropertyChanged("Title");
+			}
+		}
+
+		public Visibility Visibility
+		{
+			get { return m_Visibility; }
+			set
+			{
+				m_Visibility = value;
+				RaisePropertyChanged("Visibility");
+			}
+		}
+
+		public bool IsLongAction
+		{
+			get { return m_IsLongAction; }
+			set
+			{
+				m_IsLongAction = value;
+				RaisePropertyChanged("IsLongAction");
+			}
+		}
+
+		public string LongActionText
+		{
+			get { return m_LongActionText; }
+			set
+			{
+				m_LongActionText = value;
+				RaisePropertyChanged("LongActionText");
+			}
+		}
+
+		public ViewModelEditMode EditMode
+		{
+			get { return m_EditMode; }
+			set
+			{
+				m_EditMode = value;
+				RaisePropertyChanged("EditMode");
+				OnEditModeChanged(value);
+			}
+		}
+
+		public bool IsViewObject
+		{
+			get { return EditMode == ViewModelEditMode.ViewObject; }
+		}
+
+		public bool IsDeleteObject
+		{
+			get { return EditMode == ViewModelEditMode.DeleteObject; }
+		}
+
+		/// <summary>
+		/// Деятельность ждёт завершения модальной дочерней деятельности
+		/// </summary>
+		public bool IsWaiting
+		{
+			get
+			{
+				RBaseVisualActivity activity = m_Activity as RBaseVisualActivity;
+				return activity != null && activity.IsWaiting;
+			}
+		}
+
+		public ICommand CloseCommand
+		{
+			get
+			{
+				if (m_CloseCommand == null)
+				{
+					lock (SyncObject)
+					{
+						if (m_CloseCommand == null)
+						{
+							RDelegateCommand command = new RDelegateCommand(param => OnCloseCommand(), param => OnCanCloseCommand());
+							command.Text = "Закрыть";
+							m_CloseCommand = command;
+						}
+					}
+				}
+
+				return m_CloseCommand;
+			}
+		}
+
+		public IList<KeyBinding> InputCommandBindings
+		{
+			get
+			{
+				if (m_InputCommandBindings == null)
+				{
+					List<KeyBinding> bindings = new List<KeyBinding>();
+					OnGetInputCommands(bindings);
+					m_InputCommandBindings = bindings;
+				}
+
+				return m_InputCommandBindings;
+			}
+		}
+
+		protected IOperationEngineHelper OperationEngineHelper
+		{
+			get { return REnvironment.Current.OperationEngineHelper; }
+		}
+
+		#endregion
+
+		#region Жизненный цикл
+
+		/// <summary>
+		/// Вызывается деятельностью при запуске: подписывает модель на события сервера и инициализирует её
+		/// </summary>
+		public void Initialize()
+		{
+			SubscribeEvents();
+			OnInitialize();
+			ValidateCommands();
+		}
+
+		protected virtual void OnInitialize()
+		{
+		}
+
+		/// <summary>
+		/// Вызывается деятельностью при завершении
+		/// </summary>
+		public void Close()
+		{
+			UnsubscribeEvents();
+			OnClose();
+		}
+
+		protected virtual void OnClose()
+		{
+		}
+
+		public void Activate()
+		{
+			IVisualActivity activity = m_Activity as IVisualActivity;
+			if (activity != null && activity.IsViewValid)
+			{
+				activity.View.Activate();
+			}
+		}
+
+		/// <summary>
+		/// Закрытие по команде пользователя завершает деятельность
+		/// </summary>
+		protected virtual void OnCloseCommand()
+		{
+			if (m_Activity != null)
+			{
+				m_Activity.Terminate();
+			}
+		}
+
+		protected virtual bool OnCanCloseCommand()
+		{
+			return !IsWaiting;
+		}
+
+		protected virtual void OnEditModeChanged(ViewModelEditMode mode)
+		{
+		}
+
+		protected virtual void OnGetInputCommands(List<KeyBinding> inputCommands)
+		{
+			inputCommands.Add(new KeyBinding(CloseCommand, Key.Escape, ModifierKeys.None));
+		}
+
+		/// <summary>
+		/// Обновить доступность команд
+		/// </summary>
+		protected virtual void ValidateCommands()
+		{
+			if (m_CloseCommand != null)
+			{
+				m_CloseCommand.RaiseCanExecuteChanged();
+			}
+		}
+
+		internal void RaiseValidateCommands()
+		{
+			ValidateCommands();
+		}
+
+		#endregion
+
+		#region Результат и дочерние деятельности
+
+		public IActivityResult GetResult()
+		{
+			return m_Result;
+		}
+
+		protected void SetResult(IActivityResult result)
+		{
+			if (result == null)
+			{
+				throw new ArgumentNullException("result");
+			}
+
+			m_Result = result;
+		}
+
+		public void StartChildActivity(IActivity childActivity, IActivityParameters parameters)
+		{
+			childActivity.Start(parameters);
+		}
+
+		/// <summary>
+		/// Запустить дочернюю деятельность, переведя деятельность модели в режим ожидания до её завершения
+		/// </summary>
+		public void StartChildActivityWithWait(IActivity childActivity, string waitText, IActivityParameters parameters)
+		{
+			childActivity.Start(parameters, m_Activity as IVisualActivity, waitText);
+		}
+
+		/// <summary>
+		/// Завершилась модальная дочерняя деятельность
+		/// </summary>
+		protected virtual void OnChildModalActivityTerminate(IActivity activity)
+		{
+		}
+
+		internal void SetModalActivityResult(IActivity activity)
+		{
+			OnChildModalActivityTerminate(activity);
+			ValidateCommands();
+		}
+
+		internal void SetChildActivityResult(IActivity activity)
+		{
+			ValidateCommands();
+		}
+
+		#endregion
+
+		#region Ошибки
+
+		/// <summary>
+		/// Показать ошибки пользователю
+		/// </summary>
+		/// <returns>true - можно продолжать</returns>
+		protected bool ShowErrors(IErrorCollection errors)
+		{
+			return RValidateResultForm.ShowErrors(errors);
+		}
+
+		protected bool ShowErrors(Exception exception)
+		{
+			RGeneralException generalException = exception as RGeneralException;
+			if (generalException == null)
+			{
+				generalException = new RGeneralException(exception.Message, exception);
+			}
+
+			return ShowErrors(generalException.ErrorCollection);
+		}
+
+		#endregion
+
+		#region Поток интерфейса
+
+		/// <summary>
+		/// Выполнить VirtMainThreadMethod в потоке интерфейса
+		/// </summary>
+		protected void CallVirtMainThreadMethod(object obj)
+		{
+			System.Windows.Application application = System.Windows.Application.Current;
+			if (application == null || application.Dispatcher.CheckAccess())
+			{
+				VirtMainThreadMethod(obj);
+			}
+			else
+			{
+				application.Dispatcher.Invoke(new Action<object>(VirtMainThreadMethod), obj);
+			}
+		}
+
+		protected virtual void VirtMainThreadMethod(object obj)
+		{
+		}
+
+		#endregion
+
+		#region События сервера
+
+		private void SubscribeEvents()
+		{
+			if (m_EventHandler == null)
+			{
+				m_EventManager = REnvironment.Current.EventManager;
+				m_EventHandler = new OnEventHandler(OnEvent);
+				m_EventManager.OnEvent += m_EventHandler;
+			}
+		}
+
+		private void UnsubscribeEvents()
+		{
+			if (m_EventHandler != null)
+			{
+				m_EventManager.OnEvent -= m_EventHandler;
+				m_EventHandler = null;
+				m_EventManager = null;
+			}
+		}
+
+		/// <summary>
+		/// Событие сервера, полученное пока модель открыта
+		/// </summary>
+		protected virtual void OnEvent(IEvent e)
+		{
+		}
+
+		#endregion
+	}
+}
