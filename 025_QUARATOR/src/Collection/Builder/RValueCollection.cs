@@ -1,0 +1,157 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.ComponentModel;
+using System.Globalization;
+using System.Linq;
+
+using QUARATOR.Business.TypeManager;
+
+namespace QUARATOR.Collection.Builder
+{
+	/// <summary>
+	/// Значения параметра запроса заданного примитивного типа. Строкой значения пишутся через
+	/// запятую; между BeginInit и EndInit изменения не оповещаются
+	/// </summary>
+	public class RValueCollection : ObservableCollectionAdv<object>, ISupportInitialize
+	{
+		private const string NullValue = "NULL";
+
+		private readonly string m_Format;
+		private int m_InitCount;
+
+		public RValueCollection(RPrimitiveTypes parameterType)
+		{
+			ParameterType = parameterType;
+		}
+
+		public RValueCollection(string values, RPrimitiveTypes parameterType)
+			: this(values, parameterType, null)
+		{
+		}
+
+		/// <param name="format">Формат даты в строке значений</param>
+		public RValueCollection(string values, RPrimitiveTypes parameterType, string format)
+			: this(parameterType)
+		{
+			m_Format = format;
+			ValuesStr = values;
+		}
+
+		public RPrimitiveTypes ParameterType { get; private set; }
+
+		/// <summary>
+		/// Строка значений - одно значение, запятые не разделяют
+		/// </summary>
+		public bool OnlyOneValue { get; set; }
+
+		/// <summary>
+		/// Значения строкой через запятую
+		/// </summary>
+		public string ValuesStr
+		{
+			get { return ToString(); }
+			set
+			{
+				BeginInit();
+				Clear();
+				if (!string.IsNullOrEmpty(value))
+				{
+					IEnumerable<string> items = OnlyOneValue ? new[] { value } : value.Split(',');
+					foreach (string item in items)
+					{
+						Add(Parse(item));
+					}
+				}
+
+				EndInit(true);
+			}
+		}
+
+		/// <summary>
+		/// Оставить одно значение
+		/// </summary>
+		public void SetOneValue(object value)
+		{
+			BeginInit();
+			Clear();
+			Add(value);
+			EndInit(true);
+		}
+
+		public void BeginInit()
+		{
+			m_InitCount++;
+		}
+
+		public void EndInit()
+		{
+			EndInit(true);
+		}
+
+		/// <param name="raiseChanged">Оповестить подписчиков о смене значений одним сбросом</param>
+		public void EndInit(bool raiseChanged)
+		{
+			if (m_InitCount > 0)
+			{
+				m_InitCount--;
+			}
+
+			if (m_InitCount == 0 && raiseChanged)
+			{
+				OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
+			}
+		}
+
+		protected override void OnCollectionChanged(NotifyCollectionChangedEventArgs e)
+		{
+			if (m_InitCount == 0)
+			{
+				base.OnCollectionChanged(e);
+			}
+		}
+
+		public override string ToString()
+		{
+			return string.Join(",", this.Select(Format));
+		}
+
+		private string Format(object value)
+		{
+			if (value == null)
+			{
+				return NullValue;
+			}
+
+			if (value is DateTime && !string.IsNullOrEmpty(m_Format))
+			{
+				return ((DateTime)value).ToString(m_Format, CultureInfo.InvariantCulture);
+			}
+
+			return Convert.ToString(value);
+		}
+
+		private object Parse(string value)
+		{
+			string text = value.Trim();
+			if (string.Compare(text, NullValue, true) == 0)
+			{
+				return null;
+			}
+
+			switch (ParameterType)
+			{
+				case RPrimitiveTypes.Number:
+					return decimal.Parse(text);
+				case RPrimitiveTypes.Date:
+					return string.IsNullOrEmpty(m_Format)
+						? DateTime.Parse(text)
+						: DateTime.ParseExact(text, m_Format, CultureInfo.InvariantCulture);
+				case RPrimitiveTypes.Boolean:
+					return bool.Parse(text);
+				default:
+					return value;
+			}
+		}
+	}
+}
