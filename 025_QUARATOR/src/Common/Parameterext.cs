@@ -333,7 +333,7 @@ namespace QUARATOR.Common
                 return;
             }
 
-            if (sqlParameter.ParameterType == RPrimitiveTypes.DateTime)
+            if (sqlParameter.ParameterType == RPrimitiveTypes.Date)
             {
                 DateTime datetimeValue;
 
@@ -355,7 +355,7 @@ namespace QUARATOR.Common
                     throw new System.Exception("Неправильно заданo значение параметра \"" + paramName + "\"" + "\n Не удалось привести \"" + val + "\" к типу Data");
                 }
             }
-            else if (sqlParameter.ParameterType == RPrimitiveTypes.Numeric)
+            else if (sqlParameter.ParameterType == RPrimitiveTypes.Number)
             {
                 decimal d;
                 // Decimal.TryParse uses the current culture, so the decimal separator depends on

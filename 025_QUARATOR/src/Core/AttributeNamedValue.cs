@@ -43,7 +43,7 @@ namespace QUARATOR.Core
 					{
 						switch (m_Attribute.Domain.PrimitiveType)
 						{
-						case RPrimitiveTypes.DateTime:
+						case RPrimitiveTypes.Date:
 							// Convert throws a FormatException when the text does not fit the
 							// type, for example "abc" for Number.
 							base.Value = Convert.ToDateTime(value);

@@ -108,7 +108,7 @@ namespace QUARATOR.TypeManager
 
 			this.ParentDomainID = RDomain.RootDomainID;
 			this.SetTypeID(-2L); // Тип Домен
-			this.m_nPrimitiveType = RPrimitiveTypes.Undefined;
+			this.m_nPrimitiveType = RPrimitiveTypes.None;
 			this.m_sSQL = String.Empty;			
 
 			this.m_Children = null;

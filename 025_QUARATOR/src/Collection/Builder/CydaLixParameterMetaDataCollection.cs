@@ -439,7 +439,7 @@ namespace QUARATOR.Collection.Builder
                                                 throw new Exception(string.Format("Невозможно разобрать выражение '{0}' для получения значения по умолчанию у параметра {1} ", defValueString, this.Caption));
                                         }
                                         break;
-                                    case RPrimitiveTypes.DateTime:
+                                    case RPrimitiveTypes.Date:
                                         DateTime date;
 
                                         // Dates are parsed with the current culture, so the same
@@ -449,7 +449,7 @@ namespace QUARATOR.Collection.Builder
                                         else
                                             throw new Exception(string.Format("Невозможно разобрать выражение '{0}' для получения значения по умолчанию у параметра {1} тип дата", defValueString, this.Caption));
                                         break;
-                                    case RPrimitiveTypes.Text:
+                                    case RPrimitiveTypes.String:
                                     default:
                                         value = onlyValue;
                                         break;
@@ -506,10 +506,10 @@ namespace QUARATOR.Collection.Builder
                             // GetDefaultValues this is caught and shown.
                             defaultValues.Add(Convert.ToDecimal(value));
                             break;
-                        case RPrimitiveTypes.Text:
+                        case RPrimitiveTypes.String:
                             defaultValues.Add(value);
                             break;
-                        case RPrimitiveTypes.DateTime:
+                        case RPrimitiveTypes.Date:
                             defaultValues.Add(Convert.ToDateTime(value));
                             break;
                     }
@@ -672,7 +672,7 @@ namespace QUARATOR.Collection.Builder
             // Задаем значения по умолчанию
             this._name = string.Empty;
             this._caption = string.Empty;
-            this._parameterType = RPrimitiveTypes.Text;
+            this._parameterType = RPrimitiveTypes.String;
             this.m_PossibleValuesExpression = RExpression.Empty;
             this.m_DefaultValueExpression = RExpression.Empty;
             this._onlyOneValue = false;

@@ -110,13 +110,13 @@ namespace QUARATOR.Collection.Builder
                     paramValues = new RValueCollection(param.ParameterType);
                     switch (param.ParameterType)
                     {
-                        case RPrimitiveTypes.StringType:
+                        case RPrimitiveTypes.String:
                             paramValues.Add(Guid.NewGuid().ToString());
                             break;
-                        case RPrimitiveTypes.DecimalType:
+                        case RPrimitiveTypes.Number:
                             paramValues.Add(DateTime.Now.Ticks);
                             break;
-                        case RPrimitiveTypes.DateTimeType:
+                        case RPrimitiveTypes.Date:
                             paramValues.Add(DateTime.MaxValue); // max дата, чтоб не превулив указанную дату (например дату начала срока действия договора: с 18-10-2013 по '')
                             break;
                     }                    
@@ -142,15 +142,15 @@ namespace QUARATOR.Collection.Builder
                         {
                             switch (param.ParameterType)
                             {
-                                case RPrimitiveTypes.StringType:
+                                case RPrimitiveTypes.String:
                                     stemp = paramValues[i].ToString();
                                     if (!this.AsIs)
                                         stemp = "'" + stemp.Replace("'", "''") + "'";
                                     break;
-                                case RPrimitiveTypes.DecimalType:
+                                case RPrimitiveTypes.Number:
                                     stemp = paramValues[i].ToString().Replace(",", ".");
                                     break;
-                                case RPrimitiveTypes.DateTimeType:
+                                case RPrimitiveTypes.Date:
                                     DateTime dt = (DateTime)paramValues[i];
                                     stemp = "to_date('" + dt.ToString("dd-MM-yyyy HH:mm:ss", CultureInfo.InvariantCulture) + "', 'dd-MM-yyyy hh24:mi:ss')";
                                     break;
@@ -227,11 +227,11 @@ namespace QUARATOR.Collection.Builder
             {
                 switch (param.ParameterType)
                 {                    
-                    case RPrimitiveTypes.DecimalType:
+                    case RPrimitiveTypes.Number:
                     case RPrimitiveTypes.LONGVARCHARType:
                         tempRez = "to_number("+tempRez+")";
                         break;
-                    case RPrimitiveTypes.DateTimeType:  
+                    case RPrimitiveTypes.Date:  
                         tempRez = "to_date(" + tempRez + ")";
                         break;                    
                 }
@@ -249,7 +249,7 @@ namespace QUARATOR.Collection.Builder
             string sVal;
             switch (param.ParameterType)
             {
-                case QUARATOR.Business.TypeManager.RPrimitiveTypes.StringType:
+                case QUARATOR.Business.TypeManager.RPrimitiveTypes.String:
                     sVal = val.ToString();
                     if (!asIs)
                         sVal = "'" + sVal.Replace("'", "''") + "'";
@@ -257,10 +257,10 @@ namespace QUARATOR.Collection.Builder
                 case QUARATOR.Business.TypeManager.RPrimitiveTypes.LONGVARCHARType:
                     sVal = Convert.ToDecimal(val).ToString().Replace(",", ".");
                     break;
-                case QUARATOR.Business.TypeManager.RPrimitiveTypes.DecimalType:
+                case QUARATOR.Business.TypeManager.RPrimitiveTypes.Number:
                     sVal = val.ToString().Replace(",", ".");
                     break;
-                case QUARATOR.Business.TypeManager.RPrimitiveTypes.DateTimeType:
+                case QUARATOR.Business.TypeManager.RPrimitiveTypes.Date:
                     DateTime dt = (DateTime)val;
                     sVal = "to_date('" + dt.ToString("dd-MM-yyyy HH:mm:ss", CultureInfo.InvariantCulture) + "', 'dd-MM-yyyy hh24:mi:ss')";
                     break;

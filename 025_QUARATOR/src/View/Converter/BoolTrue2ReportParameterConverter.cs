@@ -27,7 +27,7 @@ namespace QUARATOR.View.Converter
 
 		public object ConvertBack(object value, Type targetTypes, object parameter, System.Globalization.CultureInfo culture)
 		{
-			RValueCollection retVal = new RValueCollection(QUARATOR.Business.TypeManager.RPrimitiveTypes.Bool);
+			RValueCollection retVal = new RValueCollection(QUARATOR.Business.TypeManager.RPrimitiveTypes.Boolean);
 			if (value != null)
 			{
 				var boolValue = System.Convert.ToBoolean(value);
