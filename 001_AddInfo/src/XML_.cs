@@ -357,6 +357,8 @@ namespace AddInfo
 			XmlElement xsdRoot = xsdDoc.DocumentElement;
 
 			XmlNode node = Output_doc.SelectNodes("//Root")[0];
+			// Root keeps its attributes; its old values are dropped, the new ones are written below
+			((XmlElement)node).IsEmpty = true;
 			Output_doc.RemoveAll();
 			Output_doc.AppendChild(node);
 			XmlElement root = (XmlElement)Output_doc.DocumentElement;

@@ -8,15 +8,15 @@ namespace AddInfo
     public class XML_T 
     {
         /// <summary>
-        /// Copies every field except id, binary, ValueMaxLen, ValueMaxLine, isCut, CountOne and
-        /// CountTwo, which keep their defaults, so id stays null. Arrays are shared, not cloned, so
+        /// Copies every field except id, binary, ValueMaxLen, ValueMaxLine, isCut, CN1 and
+        /// CN2, which keep their defaults, so id stays null. Arrays are shared, not cloned, so
         /// changing Values of the copy changes the source.
         /// </summary>
         public XML_T(XML_T xml_t)
         {
             incd = xml_t.incd;
-            CurrentName = xml_t.CurrentName;
-            ParentId = xml_t.ParentId;
+            crnt = xml_t.crnt;
+            prnt = xml_t.prnt;
             type = xml_t.type;
             inds = xml_t.inds;
             imic = xml_t.imic;
@@ -31,7 +31,7 @@ namespace AddInfo
             Values = xml_t.Values;
 
             B88RECN = xml_t.B88RECN;
-            ParentRecordNumber = xml_t.ParentRecordNumber;
+            B88PRCN = xml_t.B88PRCN;
             shemaValues = xml_t.shemaValues;
             shemaText = xml_t.shemaText;
             FildNames = xml_t.FildNames;
@@ -53,8 +53,8 @@ namespace AddInfo
             // id joins code, record and parent record: "A1", 3, 0 gives "A1_3_0".
             this.id = incd + "_" + B88RECN + "_" + B88PRCN;
             this.incd = incd;
-            this.CurrentName = crnt;
-            this.ParentId = prnt;
+            this.crnt = crnt;
+            this.prnt = prnt;
             this.type = type;
             this.inds = inds;
             this.imic = imic;
@@ -65,7 +65,7 @@ namespace AddInfo
             this.DEVL = DEVL;
 
             this.B88RECN = B88RECN;
-            this.ParentRecordNumber = B88PRCN;
+            this.B88PRCN = B88PRCN;
 
             this.isRed = isRed;
             this.Requred = Requred;
@@ -79,8 +79,8 @@ namespace AddInfo
 
         public string id;
         public string incd;
-        public string CurrentName;
-        public string ParentId;
+        public string crnt;
+        public string prnt;
         public string type;
         public string inds;
         public int imic;
@@ -99,7 +99,7 @@ namespace AddInfo
         public String[] Values;
 
         public int B88RECN = 0;
-        public int ParentRecordNumber = 0;
+        public int B88PRCN = 0;
         public String[] shemaValues = new String[0];
         public String[] shemaText = new String[0];
         public String[] FildNames = new String[0];
@@ -286,8 +286,8 @@ namespace AddInfo
             return "in=" + id + " TextWidth=" + this.TextWidth + " Name=" +  inds + " Value=" + TextTools.implode(Values,',') + "    low=" + haveLow.ToString() + " Level="+ Level;
         }
 
-       public int CountOne = 0;
-       public int CountTwo = 0;
+       public int CN1 = 0;
+       public int CN2 = 0;
 
     }
 

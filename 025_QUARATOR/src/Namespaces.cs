@@ -2568,5 +2568,4 @@ namespace ZALTAVAN.Property.RWS { }
 namespace client { }
 namespace dadatacsharp { }
 namespace degCalc { }
-namespace my { }
 namespace suggestionscsharp { }
