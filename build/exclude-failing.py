@@ -1,7 +1,8 @@
 #!/usr/bin/env python3
 """Builds the product and the tests, and adds every file that fails to compile to its part's list in build/exclude/,
 with the first error as its reason; repeats until the build passes. Run from the project's root.
-With --check it only builds and prints the files that fail, changing nothing."""
+With --check it only builds and prints the files that fail, changing nothing. With --fresh it first drops
+every line whose reason is a compiler error, keeping the lines written by hand (a second copy of a class)."""
 import os, re, subprocess, sys
 
 root = os.path.dirname(os.path.dirname(os.path.abspath(__file__)))
@@ -17,8 +18,22 @@ def source_of(path):
     m = re.match(r'obj/(?:[^/]+/){2}(.+?)(?:\.g\.i|\.g)\.cs$', path)
     return m.group(1) + '.xaml' if m else path
 
+def fresh():
+    folder = os.path.join(root, 'build', 'exclude')
+    for name in os.listdir(folder):
+        path = os.path.join(folder, name)
+        with open(path) as h:
+            kept = [l for l in h if not re.search(r'#\s*(CS|MC|MSB)\d+:', l)]
+        if kept:
+            with open(path, 'w') as h:
+                h.writelines(kept)
+        else:
+            os.remove(path)
+
 def main():
     check = '--check' in sys.argv
+    if '--fresh' in sys.argv:
+        fresh()
     for project in ('QUARATOR.csproj', 'tests/QUARATOR.Tests.csproj'):
         if fix(project, check):
             return 1

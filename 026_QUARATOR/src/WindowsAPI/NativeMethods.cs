@@ -9,7 +9,7 @@ namespace QUARATOR.WindowsAPI
     ///     NativeMethods for internal use only.
     /// </devdoc>
     /// <internalonly/>
-    internal static class NativeMethods
+    internal static partial class NativeMethods
     {
         #region decl SendMessage
         [DllImport("User32.dll", EntryPoint = "SendMessage", SetLastError = true)]

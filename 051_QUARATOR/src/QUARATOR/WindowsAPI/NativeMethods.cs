@@ -2,7 +2,7 @@ using System;
 using System.Runtime.InteropServices;
 namespace QUARATOR.WindowsAPI
 {
-    internal static class NativeMethods
+    internal static partial class NativeMethods
     {
         public const int WM_COPYDATA = 0x004A;
 
@@ -26,9 +26,6 @@ namespace QUARATOR.WindowsAPI
 
         [DllImport("Kernel32.dll", SetLastError = true)]
         internal static extern int GetPrivateProfileSectionA([MarshalAs(UnmanagedType.LPStr)] string sectionName, IntPtr pBuffer, int nSize, [MarshalAs(UnmanagedType.LPStr)] string fileName);
-
-        [DllImport("User32.dll", SetLastError = true)]
-        internal static extern int SendMessage(IntPtr hWnd, int nMsg, IntPtr nWParam, IntPtr nLParam);
 
 		[DllImport("User32.dll", SetLastError = true)]
 		internal static extern int MessageBoxA(IntPtr hWnd, string text, string caption, int cmd);
