@@ -1,0 +1,63 @@
+using System;
+using System.Text;
+using System.Windows.Forms;
+using QUARATOR.Core;
+
+namespace QUARATOR.Controls
+{
+    /// <summary>
+    /// Base Windows Forms window of the client: a form that edits an object in one of the
+    /// <see cref="RFormEditingMode"/> modes.
+    /// </summary>
+    public class RForm : System.Windows.Forms.Form
+    {
+        /// <summary>
+        /// True while the forms are embedded in the MDI host program.
+        /// </summary>
+        public static bool WorkInGupta { get; set; }
+
+        /// <summary>
+        /// Raised when the object failed validation or could not be saved.
+        /// </summary>
+        public event EventHandler ValidateFailed;
+
+        /// <summary>Режим редактирования</summary>
+        public RFormEditingMode EditingMode { get; set; }
+
+        /// <summary>Редактируемый объект</summary>
+        public object EditingObject { get; set; }
+
+        /// <summary>
+        /// Checks the edited object before it is saved.
+        /// </summary>
+        protected virtual void OnFormValidating()
+        {
+        }
+
+        /// <summary>
+        /// Standard end of a save or delete: the form closes with OK.
+        /// </summary>
+        protected virtual void SaveOrDeleteObject()
+        {
+            DialogResult = DialogResult.OK;
+        }
+
+        /// <summary>
+        /// Shows the errors, one a line.
+        /// </summary>
+        protected virtual void ShowErrorDialog(IErrorCollection errors)
+        {
+            StringBuilder sb = new StringBuilder();
+            foreach (IError error in errors)
+                sb.AppendLine(error.Text);
+            MessageBox.Show(this, sb.ToString(), Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
+        }
+
+        protected void RaiseValidateFailed()
+        {
+            EventHandler handler = ValidateFailed;
+            if (handler != null)
+                handler(this, EventArgs.Empty);
+        }
+    }
+}
