@@ -11,6 +11,7 @@ using QUARATOR.View.Core.Mdi;
 
 namespace QUARATOR.Controls
 {
+    using Process = System.Diagnostics.Process;
     /// <summary>
     /// Control-based WPF host; also opens the phase help on WM_HELP and forwards focus to the
     /// child.

@@ -8,6 +8,7 @@ using System.Reflection;
 
 namespace QUARATOR.Controls
 {
+    using Validation = System.Windows.Controls.Validation;
     /// <summary>
     /// Расширяем класс AdornedElementPlaceholder из дерева валидации
     /// </summary>

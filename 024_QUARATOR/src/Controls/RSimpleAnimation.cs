@@ -6,6 +6,7 @@ using System.Runtime.InteropServices;
 
 namespace QUARATOR.Controls
 {
+    using Container = System.ComponentModel.Container;
     /// <summary>
     /// Hosts a native SysAnimate32 window that plays an animation resource taken from a loaded
     /// module.

@@ -14,6 +14,7 @@ using QUARATOR.Core.Abstract;
 
 namespace QUARATOR.Controls.Xaml
 {
+    using Validation = System.Windows.Controls.Validation;
     /// <summary>
     /// TextBox с проверкой ввода по регулярному выражению
     /// </summary>

@@ -10,6 +10,10 @@ namespace QUARATOR.View.Core
         x16 = 16,
         /// <summary>Размер 32*32 </summary>
         x32 = 32,
+        X16 = x16,
+        X32 = x32,
+        Size16x16 = x16,
+        Size32x32 = x32,
     }
 
     /// <summary>

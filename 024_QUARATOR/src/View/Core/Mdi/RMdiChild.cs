@@ -7,9 +7,9 @@ using System.Windows.Input;
 namespace QUARATOR.View.Core.Mdi
 {
     /// <summary>
-    /// WPF content that behaves as a window of the MDI host: it has a title, a resize mode, a
-    /// window state and a dialog result, and is shown in a Windows Forms host form
-    /// (<see cref="XAMLHostForm"/> as an MDI child, <see cref="XAMLHostFormModal"/> as a dialog).
+    /// WPF content that behaves as a child window: it has a title, a resize mode, a window state
+    /// and a dialog result. Show and ShowDialog put it in a window of its own; the Windows Forms
+    /// hosts of the MDI program (XAMLHostForm, XAMLHostFormModal) take its sizes from it.
     /// </summary>
     public class RMdiChild : ContentControl
     {
@@ -17,7 +17,7 @@ namespace QUARATOR.View.Core.Mdi
             new FrameworkPropertyMetadata(string.Empty, OnTitleChanged));
 
         public static readonly DependencyProperty ResizeModeProperty = DependencyProperty.Register("ResizeMode", typeof(ResizeMode), typeof(RMdiChild),
-            new FrameworkPropertyMetadata(ResizeMode.CanResize));
+            new FrameworkPropertyMetadata(ResizeMode.CanResize, OnResizeChanged));
 
         public static readonly DependencyProperty SizeToContentProperty = DependencyProperty.Register("SizeToContent", typeof(SizeToContent), typeof(RMdiChild),
             new FrameworkPropertyMetadata(SizeToContent.Manual));
@@ -26,7 +26,7 @@ namespace QUARATOR.View.Core.Mdi
             new FrameworkPropertyMetadata(WindowState.Normal, OnWindowStateChanged));
 
         public static readonly DependencyProperty MaximizeBoxProperty = DependencyProperty.Register("MaximizeBox", typeof(bool), typeof(RMdiChild),
-            new FrameworkPropertyMetadata(true, OnMaximizeBoxChanged));
+            new FrameworkPropertyMetadata(true, OnResizeChanged));
 
         public static readonly DependencyProperty HorizontalSizeToContentOnlyOnceProperty = DependencyProperty.Register("HorizontalSizeToContentOnlyOnce", typeof(bool), typeof(RMdiChild),
             new FrameworkPropertyMetadata(false));
@@ -34,7 +34,8 @@ namespace QUARATOR.View.Core.Mdi
         public static readonly DependencyProperty VerticalSizeToContentOnlyOnceProperty = DependencyProperty.Register("VerticalSizeToContentOnlyOnce", typeof(bool), typeof(RMdiChild),
             new FrameworkPropertyMetadata(false));
 
-        private System.Windows.Forms.Form m_HostForm;
+        private Window m_HostWindow;
+        private bool m_IsModal;
         private bool? m_DialogResult;
         private bool m_IsClosing;
 
@@ -119,28 +120,27 @@ namespace QUARATOR.View.Core.Mdi
             set
             {
                 m_DialogResult = value;
-                System.Windows.Forms.Form form = m_HostForm;
-                if (form != null && form.Modal && value.HasValue)
-                    form.DialogResult = value.Value ? System.Windows.Forms.DialogResult.OK : System.Windows.Forms.DialogResult.Cancel;
+                if (m_HostWindow != null && m_IsModal)
+                    m_HostWindow.DialogResult = value;
             }
         }
 
         /// <summary>
-        /// The form that hosts the child while it is shown, or null.
+        /// The window that hosts the child while it is shown, or null.
         /// </summary>
-        protected System.Windows.Forms.Form HostForm
+        protected Window HostWindow
         {
-            get { return m_HostForm; }
+            get { return m_HostWindow; }
         }
 
         /// <summary>
-        /// Shows the child in an MDI host form.
+        /// Shows the child in a window of its own.
         /// </summary>
         public void Show()
         {
-            if (m_HostForm == null)
-                Attach(new XAMLHostForm(this));
-            m_HostForm.Show();
+            if (m_HostWindow == null)
+                Attach(false);
+            m_HostWindow.Show();
         }
 
         /// <summary>
@@ -148,39 +148,37 @@ namespace QUARATOR.View.Core.Mdi
         /// </summary>
         public bool? ShowDialog()
         {
-            if (m_HostForm != null)
+            if (m_HostWindow != null)
                 throw new InvalidOperationException("Окно уже отображено");
             m_DialogResult = null;
-            using (XAMLHostFormModal form = new XAMLHostFormModal(this))
-            {
-                Attach(form);
-                form.ShowDialog();
-            }
+            Attach(true);
+            m_HostWindow.ShowDialog();
             return m_DialogResult;
         }
 
         public void Hide()
         {
-            if (m_HostForm != null)
-                m_HostForm.Hide();
+            if (m_HostWindow != null)
+                m_HostWindow.Hide();
         }
 
         public void Activate()
         {
-            if (m_HostForm != null)
-                m_HostForm.Activate();
+            if (m_HostWindow != null)
+                m_HostWindow.Activate();
             if (PreFocusedElement != null)
                 PreFocusedElement.Focus();
         }
 
         /// <summary>
-        /// Closes the child: Closing may cancel it, then the host form closes and Closed is raised.
+        /// Closes the child: Closing may cancel it, then the host window closes and Closed is
+        /// raised.
         /// </summary>
         public void Close()
         {
-            if (m_HostForm != null)
+            if (m_HostWindow != null)
             {
-                m_HostForm.Close();
+                m_HostWindow.Close();
                 return;
             }
             if (RaiseClosing())
@@ -197,8 +195,8 @@ namespace QUARATOR.View.Core.Mdi
         }
 
         /// <summary>
-        /// Clears the width and height that the markup set, before the child is put in its host
-        /// (the host has taken them as its client size).
+        /// Clears the width and height that the markup set, before the child is put in a host that
+        /// has taken them as its client size.
         /// </summary>
         public void ClearWidthAndHeightNew2()
         {
@@ -217,37 +215,73 @@ namespace QUARATOR.View.Core.Mdi
             Arrange(new Rect(size));
         }
 
-        private void Attach(System.Windows.Forms.Form form)
+        /// <summary>
+        /// The resize mode of the host: without the maximize box a resizable child can only be
+        /// minimised.
+        /// </summary>
+        internal ResizeMode HostResizeMode
         {
-            m_HostForm = form;
-            form.Text = Title;
-            form.MaximizeBox = form.MaximizeBox && MaximizeBox;
-            form.FormClosing += HostForm_FormClosing;
-            form.FormClosed += HostForm_FormClosed;
-            form.Activated += HostForm_Activated;
+            get
+            {
+                if (MaximizeBox || ResizeMode == ResizeMode.NoResize)
+                    return ResizeMode;
+                return ResizeMode.CanMinimize;
+            }
         }
 
-        private void HostForm_Activated(object sender, EventArgs e)
+        private void Attach(bool modal)
+        {
+            Window window = new Window();
+            window.Title = Title;
+            window.ResizeMode = HostResizeMode;
+            window.SizeToContent = SizeToContent;
+            // A manual size is taken from the content the first time, then the content follows
+            // the window.
+            if (SizeToContent == SizeToContent.Manual && !(double.IsNaN(Width) && double.IsNaN(Height)))
+                window.SizeToContent = SizeToContent.WidthAndHeight;
+            window.WindowState = WindowState;
+            window.ShowInTaskbar = false;
+            if (Application.Current != null && Application.Current.MainWindow != null && Application.Current.MainWindow != window && Application.Current.MainWindow.IsLoaded)
+                window.Owner = Application.Current.MainWindow;
+            window.WindowStartupLocation = window.Owner != null ? WindowStartupLocation.CenterOwner : WindowStartupLocation.CenterScreen;
+            window.Content = this;
+            window.Closing += HostWindow_Closing;
+            window.Closed += HostWindow_Closed;
+            window.Activated += HostWindow_Activated;
+            window.StateChanged += HostWindow_StateChanged;
+            m_IsModal = modal;
+            m_HostWindow = window;
+        }
+
+        private void HostWindow_Activated(object sender, EventArgs e)
         {
             if (PreFocusedElement != null)
                 PreFocusedElement.Focus();
         }
 
-        private void HostForm_FormClosing(object sender, System.Windows.Forms.FormClosingEventArgs e)
+        private void HostWindow_StateChanged(object sender, EventArgs e)
+        {
+            WindowState = ((Window)sender).WindowState;
+        }
+
+        private void HostWindow_Closing(object sender, CancelEventArgs e)
         {
             if (!RaiseClosing())
                 e.Cancel = true;
         }
 
-        private void HostForm_FormClosed(object sender, System.Windows.Forms.FormClosedEventArgs e)
+        private void HostWindow_Closed(object sender, EventArgs e)
         {
-            System.Windows.Forms.Form form = m_HostForm;
-            m_HostForm = null;
-            if (form != null)
+            Window window = m_HostWindow;
+            m_HostWindow = null;
+            m_IsModal = false;
+            if (window != null)
             {
-                form.FormClosing -= HostForm_FormClosing;
-                form.FormClosed -= HostForm_FormClosed;
-                form.Activated -= HostForm_Activated;
+                window.Closing -= HostWindow_Closing;
+                window.Closed -= HostWindow_Closed;
+                window.Activated -= HostWindow_Activated;
+                window.StateChanged -= HostWindow_StateChanged;
+                window.Content = null;
             }
             RaiseClosed();
         }
@@ -294,30 +328,22 @@ namespace QUARATOR.View.Core.Mdi
         private static void OnTitleChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             RMdiChild child = (RMdiChild)d;
-            if (child.m_HostForm != null)
-                child.m_HostForm.Text = (string)e.NewValue;
+            if (child.m_HostWindow != null)
+                child.m_HostWindow.Title = (string)e.NewValue;
         }
 
-        private static void OnMaximizeBoxChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        private static void OnResizeChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             RMdiChild child = (RMdiChild)d;
-            if (child.m_HostForm != null)
-                child.m_HostForm.MaximizeBox = (bool)e.NewValue;
+            if (child.m_HostWindow != null)
+                child.m_HostWindow.ResizeMode = child.HostResizeMode;
         }
 
         private static void OnWindowStateChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             RMdiChild child = (RMdiChild)d;
-            System.Windows.Forms.Form form = child.m_HostForm;
-            if (form == null)
-                return;
-            System.Windows.Forms.FormWindowState state = System.Windows.Forms.FormWindowState.Normal;
-            if ((WindowState)e.NewValue == WindowState.Maximized)
-                state = System.Windows.Forms.FormWindowState.Maximized;
-            else if ((WindowState)e.NewValue == WindowState.Minimized)
-                state = System.Windows.Forms.FormWindowState.Minimized;
-            if (form.WindowState != state)
-                form.WindowState = state;
+            if (child.m_HostWindow != null && child.m_HostWindow.WindowState != (WindowState)e.NewValue)
+                child.m_HostWindow.WindowState = (WindowState)e.NewValue;
         }
     }
 }

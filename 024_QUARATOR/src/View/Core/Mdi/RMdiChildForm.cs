@@ -56,17 +56,16 @@ namespace QUARATOR.View.Core.Mdi
             }
         }
 
+        /// <summary>
+        /// The WPF content of the form: the child of the first WPF host control (a control with a
+        /// Child property, such as an ElementHost) that holds an RMdiChild.
+        /// </summary>
         private static RMdiChild FindMdiChild(Control parent)
         {
             foreach (Control control in parent.Controls)
             {
-                RMdiChild child = null;
-                QUARATOR.Controls.RElementHostNew host = control as QUARATOR.Controls.RElementHostNew;
-                if (host != null)
-                    child = host.Child as RMdiChild;
-                System.Windows.Forms.Integration.ElementHost elementHost = control as System.Windows.Forms.Integration.ElementHost;
-                if (elementHost != null)
-                    child = elementHost.Child as RMdiChild;
+                System.Reflection.PropertyInfo childProperty = control.GetType().GetProperty("Child");
+                RMdiChild child = childProperty == null ? null : childProperty.GetValue(control, null) as RMdiChild;
                 if (child == null)
                     child = FindMdiChild(control);
                 if (child != null)
