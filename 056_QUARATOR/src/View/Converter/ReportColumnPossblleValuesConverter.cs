@@ -8,6 +8,7 @@ using QUARATOR.Common;
 
 namespace QUARATOR.View.Converter
 {    
+    using Environment = System.Environment;
     /// <summary>
     /// Конвертер для возможных значений колонок в настройках отчета
     /// </summary>

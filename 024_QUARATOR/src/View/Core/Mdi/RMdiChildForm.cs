@@ -45,6 +45,11 @@ namespace QUARATOR.View.Core.Mdi
         }
 
         /// <summary>
+        /// The largest client size that the MDI host has offered for the maximized form.
+        /// </summary>
+        public System.Drawing.Size DynamicMaxSize { get; set; }
+
+        /// <summary>
         /// Window state of the WPF content hosted in the form.
         /// </summary>
         public System.Windows.WindowState XAMLWindowState
