@@ -1,18 +1,13 @@
 using System;
 using System.Collections;
-using System.Collections.Generic;
-using System.ComponentModel;
 using System.Linq;
-using System.Reflection;
 using System.Windows;
-using System.Windows.Controls;
-using QUARATOR.Wpf.DragDrop.Utilities;
 
 namespace QUARATOR.Wpf.DragDrop
 {
     /// <summary>
-    /// Inserts the dropped data into the target collection at the insert index. Data dragged within
-    /// the same control is moved: it is removed from its source list first.
+    /// Inserts the dragged items into the target collection at the drop position; items dragged
+    /// within the same control are moved, other items are copied.
     /// </summary>
     public class DefaultDropHandler : IDropTarget
     {
@@ -20,107 +15,85 @@ namespace QUARATOR.Wpf.DragDrop
         {
             if (CanAcceptData(dropInfo))
             {
-                dropInfo.Effects = DragDropEffects.Copy;
+                dropInfo.Effects = IsMove(dropInfo) ? DragDropEffects.Move : DragDropEffects.Copy;
                 dropInfo.DropTargetAdorner = DropTargetAdorners.Insert;
             }
         }
 
         public virtual void Drop(DropInfo dropInfo)
         {
-            int insertIndex = dropInfo.InsertIndex;
-            IList destinationList = GetList(dropInfo.TargetCollection);
-            IEnumerable data = ExtractData(dropInfo.Data);
+            if (!CanAcceptData(dropInfo))
+                return;
+            IList destination = GetList(dropInfo.TargetCollection);
+            object[] data = ExtractData(dropInfo.Data).Cast<object>().ToArray();
+            int insertIndex = Math.Max(0, Math.Min(dropInfo.InsertIndex, destination.Count));
 
-            if (dropInfo.DragInfo != null && dropInfo.DragInfo.VisualSource == dropInfo.VisualTarget)
+            if (IsMove(dropInfo))
             {
-                IList sourceList = GetList(dropInfo.DragInfo.SourceCollection);
-
-                foreach (object o in data)
+                IList source = GetList(dropInfo.DragInfo.SourceCollection);
+                foreach (object item in data)
                 {
-                    int index = sourceList.IndexOf(o);
-
-                    if (index != -1)
-                    {
-                        sourceList.RemoveAt(index);
-
-                        // Removing an item before the insert point moves that point up by one.
-                        if (sourceList == destinationList && index < insertIndex)
-                            --insertIndex;
-                    }
+                    int index = source.IndexOf(item);
+                    if (index == -1)
+                        continue;
+                    source.RemoveAt(index);
+                    // Removing an item before the drop position moves that position back by one.
+                    if (source == destination && index < insertIndex)
+                        insertIndex--;
                 }
             }
 
-            foreach (object o in data)
-                destinationList.Insert(insertIndex++, o);
+            foreach (object item in data)
+                destination.Insert(insertIndex++, item);
         }
 
         /// <summary>
-        /// A drag within one collection is accepted when it is a list; a drag from outside or from a
-        /// plain ItemCollection is refused; otherwise the data must fit the target's item type and
-        /// must not be dropped into itself.
+        /// The data can be dropped when the target collection is a list that can grow and takes
+        /// items of the dragged type; a drag within one list needs more than one item in it.
         /// </summary>
         protected static bool CanAcceptData(DropInfo dropInfo)
         {
-            if (dropInfo.DragInfo != null && dropInfo.DragInfo.SourceCollection == dropInfo.TargetCollection)
-                return GetList(dropInfo.TargetCollection) != null;
-
-            if (dropInfo.DragInfo == null || dropInfo.DragInfo.SourceCollection is ItemCollection)
+            if (dropInfo == null || dropInfo.Data == null)
                 return false;
-
-            return TestCompatibleTypes(dropInfo.TargetCollection, dropInfo.Data)
-                   && !IsChildOf(dropInfo.VisualTargetItem, dropInfo.DragInfo.VisualSourceItem);
+            IList destination = dropInfo.TargetCollection as IList;
+            if (destination == null || destination.IsReadOnly || destination.IsFixedSize)
+                return false;
+            if (dropInfo.DragInfo != null && dropInfo.DragInfo.SourceCollection == dropInfo.TargetCollection)
+                return destination.Count > 1;
+            Type itemType = GetItemType(destination);
+            return ExtractData(dropInfo.Data).Cast<object>().All(item => itemType == null || itemType.IsInstanceOfType(item));
         }
 
-        /// <summary>The data as a sequence; a string or a single object is one item.</summary>
+        /// <summary>
+        /// The dragged items: the elements of a collection, or the data itself.
+        /// </summary>
         protected static IEnumerable ExtractData(object data)
         {
             if (data is IEnumerable && !(data is string))
                 return (IEnumerable)data;
-            return Enumerable.Repeat(data, 1);
+            return new[] { data };
         }
 
-        /// <summary>The list behind a collection, or behind a collection view.</summary>
         protected static IList GetList(IEnumerable enumerable)
         {
-            if (enumerable is ICollectionView)
-                return ((ICollectionView)enumerable).SourceCollection as IList;
+            if (enumerable is System.ComponentModel.ICollectionView)
+                return ((System.ComponentModel.ICollectionView)enumerable).SourceCollection as IList;
             return enumerable as IList;
         }
 
-        /// <summary>True when targetItem lies inside the items control sourceItem.</summary>
-        protected static bool IsChildOf(UIElement targetItem, UIElement sourceItem)
+        private static bool IsMove(DropInfo dropInfo)
         {
-            if (targetItem == null)
-                return false;
-
-            for (ItemsControl itemsControl = ItemsControl.ItemsControlFromItemContainer(targetItem);
-                 itemsControl != null;
-                 itemsControl = ItemsControl.ItemsControlFromItemContainer(itemsControl))
-            {
-                if (itemsControl == sourceItem)
-                    return true;
-            }
-
-            return false;
+            return dropInfo.DragInfo != null && dropInfo.DragInfo.VisualSource != null
+                && dropInfo.DragInfo.VisualSource == dropInfo.VisualTarget
+                && GetList(dropInfo.DragInfo.SourceCollection) != null;
         }
 
-        /// <summary>
-        /// True when the data fits an IEnumerable&lt;T&gt; item type of the target, or, for a target
-        /// with no such type, when the target is a list.
-        /// </summary>
-        protected static bool TestCompatibleTypes(IEnumerable target, object data)
+        private static Type GetItemType(IList list)
         {
-            TypeFilter filter = (t, o) => t.IsGenericType && t.GetGenericTypeDefinition() == typeof(IEnumerable<>);
-            IEnumerable<Type> supportedInterfaces = target.GetType().FindInterfaces(filter, null)
-                .Select(i => i.GetGenericArguments().Single());
-
-            if (supportedInterfaces.Any())
-            {
-                Type dataType = TypeUtilities.GetCommonBaseClass(ExtractData(data));
-                return supportedInterfaces.Any(t => t.IsAssignableFrom(dataType));
-            }
-
-            return target is IList;
+            Type listType = list.GetType();
+            Type generic = listType.GetInterfaces().Concat(new[] { listType })
+                .FirstOrDefault(t => t.IsGenericType && t.GetGenericTypeDefinition() == typeof(System.Collections.Generic.IList<>));
+            return generic == null ? null : generic.GetGenericArguments()[0];
         }
     }
 }

@@ -4,27 +4,36 @@ using System.Windows;
 namespace QUARATOR.Wpf.DragDrop
 {
     /// <summary>
-    /// What is being dragged: the item and the collection it comes from, the element that starts the
-    /// drag, and the data and effects that the drag source sets in IDragSource.StartDrag.
+    /// What is being dragged: the source control, its item and collection, and the data and
+    /// effects that the drag handler sets.
     /// </summary>
     public class DragInfo
     {
-        /// <summary>The dragged item.</summary>
-        public object SourceItem { get; set; }
+        public DragInfo(UIElement visualSource, UIElement visualSourceItem, IEnumerable sourceCollection, object sourceItem)
+        {
+            VisualSource = visualSource;
+            VisualSourceItem = visualSourceItem;
+            SourceCollection = sourceCollection;
+            SourceItem = sourceItem;
+            Effects = DragDropEffects.None;
+        }
 
-        /// <summary>The collection that holds the dragged item.</summary>
-        public IEnumerable SourceCollection { get; set; }
+        /// <summary>Элемент управления, из которого начато перетаскивание</summary>
+        public UIElement VisualSource { get; private set; }
 
-        /// <summary>The control the drag starts from.</summary>
-        public UIElement VisualSource { get; set; }
+        /// <summary>Контейнер перетаскиваемого элемента</summary>
+        public UIElement VisualSourceItem { get; private set; }
 
-        /// <summary>The item container the drag starts from.</summary>
-        public UIElement VisualSourceItem { get; set; }
+        /// <summary>Коллекция, из которой перетаскивается элемент</summary>
+        public IEnumerable SourceCollection { get; private set; }
 
-        /// <summary>The data that is carried to the drop target.</summary>
+        /// <summary>Перетаскиваемый элемент</summary>
+        public object SourceItem { get; private set; }
+
+        /// <summary>Перетаскиваемые данные</summary>
         public object Data { get; set; }
 
-        /// <summary>The operations that the source allows.</summary>
+        /// <summary>Разрешённые действия; None отменяет перетаскивание</summary>
         public DragDropEffects Effects { get; set; }
     }
 }

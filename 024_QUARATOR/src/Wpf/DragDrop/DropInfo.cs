@@ -1,40 +1,45 @@
-using System;
 using System.Collections;
 using System.Windows;
 
 namespace QUARATOR.Wpf.DragDrop
 {
     /// <summary>
-    /// Where a drag is over: the target collection and item, the index an insert goes to, and the
-    /// effects and adorner that IDropTarget.DragOver chooses.
+    /// Where the dragged data is over: the target control, its item and collection and the index
+    /// that an insert would take; the drop handler sets the effects and the adorner.
     /// </summary>
     public class DropInfo
     {
-        /// <summary>The dragged data.</summary>
-        public object Data { get; set; }
+        public DropInfo(DragInfo dragInfo, object data, UIElement visualTarget, UIElement visualTargetItem, IEnumerable targetCollection, object targetItem, int insertIndex)
+        {
+            DragInfo = dragInfo;
+            Data = data;
+            VisualTarget = visualTarget;
+            VisualTargetItem = visualTargetItem;
+            TargetCollection = targetCollection;
+            TargetItem = targetItem;
+            InsertIndex = insertIndex;
+            Effects = DragDropEffects.None;
+            DropTargetAdorner = DropTargetAdorners.None;
+        }
 
-        /// <summary>The drag the data comes from; null for data dragged in from outside.</summary>
-        public DragInfo DragInfo { get; set; }
+        /// <summary>Сведения о начале перетаскивания (null, если данные пришли извне)</summary>
+        public DragInfo DragInfo { get; private set; }
 
-        /// <summary>The item under the mouse.</summary>
-        public object TargetItem { get; set; }
+        public object Data { get; private set; }
 
-        /// <summary>The collection the data would be put into.</summary>
-        public IEnumerable TargetCollection { get; set; }
+        public UIElement VisualTarget { get; private set; }
 
-        /// <summary>The index in TargetCollection where the data would be inserted.</summary>
-        public int InsertIndex { get; set; }
+        public UIElement VisualTargetItem { get; private set; }
 
-        /// <summary>The control under the mouse.</summary>
-        public UIElement VisualTarget { get; set; }
+        public IEnumerable TargetCollection { get; private set; }
 
-        /// <summary>The item container under the mouse.</summary>
-        public UIElement VisualTargetItem { get; set; }
+        public object TargetItem { get; private set; }
 
-        /// <summary>The operation the drop would do; None refuses the drop.</summary>
+        /// <summary>Позиция вставки в целевой коллекции</summary>
+        public int InsertIndex { get; private set; }
+
         public DragDropEffects Effects { get; set; }
 
-        /// <summary>The adorner type that shows the drop position, such as DropTargetAdorners.Insert.</summary>
-        public Type DropTargetAdorner { get; set; }
+        public DropTargetAdorners DropTargetAdorner { get; set; }
     }
 }
