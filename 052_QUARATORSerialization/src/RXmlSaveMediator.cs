@@ -4,6 +4,7 @@ using System.ServiceModel;
 using QUARATOR.Business.Core;
 using QUARATOR.Core.OperationEngine;
 using QUARATOR.Common;
+using IObjectReference = QUARATOR.Business.Core.IObjectReference;
 
 namespace QUARATOR.Serialization
 {

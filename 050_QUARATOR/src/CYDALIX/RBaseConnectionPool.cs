@@ -4,6 +4,8 @@ using System.Data.SqlClient;
 using System.Threading;
 using QUARATOR.Protocol.Core;
 using QUARATOR.Core;
+using System.Text;
+using Oracle.DataAccess.Client;
 
 namespace QUARATOR.CYDALIX
 {
@@ -56,6 +58,172 @@ namespace QUARATOR.CYDALIX
 		}
 		internal CYDALIXConnection Connection {get {return m_Connection;} set {m_Connection = value;}}
 
+	}
+
+	/// <summary>
+	/// Base of the connection pools: holds up to maxConnections slots, creates each connection with
+	/// the provider's connection string, takes connections back on release and closes those left
+	/// unused longer than liveTimeUnusedConnection seconds (0 keeps them).
+	/// </summary>
+	public abstract class RBaseConnectionPool : IRSaveProviderPool
+	{
+		internal const string ConnectionPoolMessage1 = "Connection Pool: a connection is taken from the pool";
+
+		private readonly IRConnectionInfoProvider m_ConnectionInfoProvider;
+		private readonly int m_LiveTimeUnusedConnection;
+		private readonly IProtocol m_Protocol;
+		private readonly string[] m_SQLTraceParameters;
+		private readonly RConnectionPoolItem[] m_Connections;
+		private bool m_bSQLTrace;
+
+		protected RBaseConnectionPool(IRConnectionInfoProvider connProvider, int maxConnections,
+			int liveTimeUnusedConnection, IProtocol protocol, String[] sqlTraceParams)
+		{
+			if (connProvider == null)
+			{
+				throw new ArgumentNullException("connProvider");
+			}
+			m_ConnectionInfoProvider = connProvider;
+			m_Connections = new RConnectionPoolItem[maxConnections];
+			m_LiveTimeUnusedConnection = liveTimeUnusedConnection;
+			m_Protocol = protocol ?? RProtocolManager.Current;
+			m_SQLTraceParameters = sqlTraceParams ?? new String[0];
+		}
+
+		internal RConnectionPoolItem[] Connections { get { return m_Connections; } }
+
+		internal IProtocol Protocol { get { return m_Protocol; } }
+
+		internal String[] SQLTraceParameters { get { return m_SQLTraceParameters; } }
+
+		public IRConnectionInfoProvider ConnectionInfoProvider { get { return m_ConnectionInfoProvider; } }
+
+		/// <summary>
+		/// Часовой пояс сессии, как его сообщил сервер при первом подключении
+		/// </summary>
+		public string TimeZone { get; internal set; }
+
+		public int LiveTimeUnusedConnection { get { return m_LiveTimeUnusedConnection; } }
+
+		/// <summary>
+		/// Turns the SQL trace on or off on every connection of the pool; new connections take the
+		/// value when they are created.
+		/// </summary>
+		public bool SQLTrace
+		{
+			get { return m_bSQLTrace; }
+			set
+			{
+				m_bSQLTrace = value;
+				foreach (RConnectionPoolItem item in GetItems())
+				{
+					item.Connection.SQLTrace = value;
+				}
+			}
+		}
+
+		public abstract IRSaveProvider GetConnection();
+
+		public IRSaveProvider GetProvider()
+		{
+			return GetConnection();
+		}
+
+		public void ReleaseProvider(IRSaveProvider conn)
+		{
+			conn.Dispose();
+		}
+
+		/// <summary>
+		/// Reopens every connection of the pool with a fresh connection string.
+		/// </summary>
+		public void Refresh()
+		{
+			foreach (RConnectionPoolItem item in GetItems())
+			{
+				item.Connection.Reconnect();
+			}
+		}
+
+		internal void IncrementUseCount(CYDALIXConnection connection)
+		{
+			lock (m_Connections)
+			{
+				connection.ConnectionPoolItem.IsBusy = true;
+			}
+		}
+
+		/// <summary>
+		/// Takes a connection back: its slot is freed, and connections that have stayed unused
+		/// longer than the pool's lifetime are closed and their slots emptied.
+		/// </summary>
+		internal void ReleaseConnection(CYDALIXConnection connection)
+		{
+			lock (m_Connections)
+			{
+				RConnectionPoolItem released = connection.ConnectionPoolItem;
+				released.IsBusy = false;
+				released.LastTimeReleased = DateTime.Now;
+				if (m_LiveTimeUnusedConnection > 0)
+				{
+					for (int i = 0; i < m_Connections.Length; i++)
+					{
+						RConnectionPoolItem item = m_Connections[i];
+						if (item != null && item != released && !item.IsBusy
+							&& (DateTime.Now - item.LastTimeReleased).TotalSeconds > m_LiveTimeUnusedConnection)
+						{
+							m_Connections[i] = null;
+							item.Connection.InternalClose(true);
+							m_Protocol.PutMessage(RProtocolMessageTypes.Debug, "Connection Pool: an unused connection is closed");
+						}
+					}
+				}
+			}
+		}
+
+		protected void SQLTrace_Changed(object sender, EventArgs e)
+		{
+			CYDALIXConnection connection = (CYDALIXConnection)sender;
+			m_Protocol.PutMessage(RProtocolMessageTypes.Debug, "Connection Pool: SQL trace of a connection is " + (connection.SQLTrace ? "on" : "off"));
+		}
+
+		/// <summary>
+		/// Пишет настройки национальной поддержки сессии
+		/// </summary>
+		internal static void PutGlobalizationInfoMessage(StringBuilder sb, OracleGlobalization info)
+		{
+			sb.AppendLine("\tLanguage = " + info.Language);
+			sb.AppendLine("\tTerritory = " + info.Territory);
+			sb.AppendLine("\tNumericCharacters = " + info.NumericCharacters);
+			sb.AppendLine("\tDateFormat = " + info.DateFormat);
+			sb.AppendLine("\tCurrency = " + info.Currency);
+			sb.AppendLine("\tCalendar = " + info.Calendar);
+			sb.AppendLine("\tSort = " + info.Sort);
+			sb.AppendLine("\tTimeZone = " + info.TimeZone);
+		}
+
+		private RConnectionPoolItem[] GetItems()
+		{
+			lock (m_Connections)
+			{
+				return Array.FindAll(m_Connections, item => item != null);
+			}
+		}
+
+		public void Dispose()
+		{
+			lock (m_Connections)
+			{
+				for (int i = 0; i < m_Connections.Length; i++)
+				{
+					if (m_Connections[i] != null)
+					{
+						m_Connections[i].Connection.InternalClose(true);
+						m_Connections[i] = null;
+					}
+				}
+			}
+		}
 	}
 
 	/// <summary>

@@ -39,7 +39,7 @@ namespace QUARATOR.CYDALIX
 		///														 <para>- 2 элемент - IsProfile ("1" или "0") - код профилировщика</para>
 		///														 <para>- 3 элемент - IsDebug ("1" или "0") - признак режима отладки</para>
 		///														 <para>- 4 элемент - IsSessionTrace ("1" или "0") - программное включение-выключение протоколирования SQL</para></param>
-		public RSharedConnectionPool( IRConnectionInfoProvider connProvider, int maxConnections, int liveTimeUnusedConnection, IProtocol protocol, string[] sqlTraceParams ) :
+		public RSharedConnectionPool( IRConnectionInfoProvider connProvider, int maxConnections, int liveTimeUnusedConnection, IProtocol protocol, params string[] sqlTraceParams ) :
 			base( connProvider, maxConnections, liveTimeUnusedConnection, protocol, sqlTraceParams )
 		{ }
 		//--------------------------------------------------------------------------
