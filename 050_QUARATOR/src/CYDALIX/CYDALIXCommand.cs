@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Data;
+using System.Data.Common;
 using QUARATOR.Common;
 using QUARATOR.Core.Security;
 using Oracle.DataAccess.Client;
@@ -378,7 +379,7 @@ namespace QUARATOR.CYDALIX
             IsDDLPresent = false;
             if (CommandType == CommandType.Text)
             {
-                string sqlType = sql.RemoveCommentAndNormalaze();
+                string sqlType = StringExtensions.RemoveCommentAndNormalaze(sql);
 
                 m_OracleCommand.CommandText = sqlType;
 
@@ -1372,7 +1373,7 @@ namespace QUARATOR.CYDALIX
             OracleDbType ret = OracleDbType.Varchar2;
             switch (dbt)
             {
-                case DbParameterType.Bfile:
+                case DbParameterType.BFile:
                     ret = OracleDbType.BFile;
                     break;
                 case DbParameterType.Blob:
@@ -1423,7 +1424,7 @@ namespace QUARATOR.CYDALIX
                 case DbParameterType.NClob:
                     ret = OracleDbType.NClob;
                     break;
-                case DbParameterType.Nvarchar2:
+                case DbParameterType.NVarchar2:
                     ret = OracleDbType.NVarchar2;
                     break;
                 case DbParameterType.Raw:
@@ -1435,13 +1436,13 @@ namespace QUARATOR.CYDALIX
                 case DbParameterType.Single:
                     ret = OracleDbType.Single;
                     break;
-                case DbParameterType.Timestamp:
+                case DbParameterType.TimeStamp:
                     ret = OracleDbType.TimeStamp;
                     break;
-                case DbParameterType.TimestampLTZ:
+                case DbParameterType.TimeStampLTZ:
                     ret = OracleDbType.TimeStampLTZ;
                     break;
-                case DbParameterType.TimestampTZ:
+                case DbParameterType.TimeStampTZ:
                     ret = OracleDbType.TimeStampTZ;
                     break;
                 case DbParameterType.Varchar2:

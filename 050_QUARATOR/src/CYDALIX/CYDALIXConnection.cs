@@ -232,7 +232,7 @@ namespace QUARATOR.CYDALIX
 
         public IRTransaction BeginTransaction(IScriptState scriptState, bool ignoreWarnings)
         {
-            IRTransaction tResult = BeginTransaction(scriptState, (ignoreWarnings) ? TransactionOptions.IgnoreWarning : TransactionOptions.CheckAll);
+            IRTransaction tResult = BeginTransaction(scriptState, (ignoreWarnings) ? TransactionOptions.IgnoreWarnings : TransactionOptions.None);
             return tResult;
         }
 
@@ -330,7 +330,7 @@ namespace QUARATOR.CYDALIX
             {
                 // Warnings count as ignored only inside an active transaction whose options carry
                 // the IgnoreWarning bit.
-                return IsTransactionActive && BitUtility.BitGet<TransactionOptions>(m_Options, TransactionOptions.IgnoreWarning);
+                return IsTransactionActive && BitUtility.BitGet<TransactionOptions>(m_Options, TransactionOptions.IgnoreWarnings);
             }
         }
 
@@ -340,7 +340,7 @@ namespace QUARATOR.CYDALIX
             {
                 // Validation runs only inside an active transaction, and only while the IgnoreAll
                 // bit is not set.
-                return IsTransactionActive && !BitUtility.BitGet<TransactionOptions>(m_Options, TransactionOptions.IgnoreAll);
+                return IsTransactionActive && !BitUtility.BitGet<TransactionOptions>(m_Options, TransactionOptions.NoValidate);
             }
         }
 

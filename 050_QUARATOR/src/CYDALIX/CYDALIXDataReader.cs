@@ -325,7 +325,7 @@ namespace QUARATOR.CYDALIX
 
             if (commandRowSize > 0 && RProtocolManager.Current.DebugMode)
             {
-                RProtocolManager.Current.PutMessage(RProtocolMessageTypes.DBGDebug, String.Format("---- CYDALIXDataReader: RowSize = {0}", commandRowSize));
+                RProtocolManager.Current.PutMessage(RProtocolMessageTypes.Debug, String.Format("---- CYDALIXDataReader: RowSize = {0}", commandRowSize));
             }
 
             // Interlocked, because readers may be created and disposed on different threads; the
@@ -380,7 +380,7 @@ namespace QUARATOR.CYDALIX
                 {
                     stopWatch.Stop();
                     TimeSpan timeSpend = stopWatch.Elapsed;
-                    RProtocolManager.Current.PutMessage(RProtocolMessageTypes.DBGDebug,
+                    RProtocolManager.Current.PutMessage(RProtocolMessageTypes.Debug,
                         String.Format("Получен объект DataTable из {0} записей за {1}", dt.Rows.Count, timeSpend));
                 }
 
@@ -912,7 +912,7 @@ namespace QUARATOR.CYDALIX
                 sb.AppendLine("---- Fetch SQL: ----");
                 sb.Append(String.Format("Получено {0} записей за {1}", m_RowsFetched, timeSpend));
 
-                RProtocolManager.Current.PutMessage(RProtocolMessageTypes.DBGDebug, sb.ToString());
+                RProtocolManager.Current.PutMessage(RProtocolMessageTypes.Debug, sb.ToString());
             }
         }
 

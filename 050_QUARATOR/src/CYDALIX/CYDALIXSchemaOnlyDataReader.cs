@@ -162,7 +162,7 @@ namespace QUARATOR.CYDALIX
                 {
                     stopWatch.Stop();
                     TimeSpan timeSpend = stopWatch.Elapsed;
-                    RProtocolManager.Current.PutMessage(RProtocolMessageTypes.DBGDebug,
+                    RProtocolManager.Current.PutMessage(RProtocolMessageTypes.Debug,
                         String.Format("Получен объект DataTable из {0} записей за {1}", dt.Rows.Count, timeSpend));
                 }
 

@@ -40,7 +40,7 @@ namespace QUARATOR.SQL.Service
         /// Output error text. The buffer is sized to 1000 characters, so longer text from the
         /// procedure will not fit.
         /// </summary>
-        [RServiceProperty("sPLSQLerror", Direction = ParameterDirection.Output, OutDbType = DbParameterType.VarChar, Size=1000)]
+        [RServiceProperty("sPLSQLerror", Direction = ParameterDirection.Output, OutDbType = DbParameterType.Varchar2, Size=1000)]
         public string ErrorText { get { return m_sErrorText; } private set { m_sErrorText = value; } }
 
     }

@@ -114,7 +114,7 @@ namespace QUARATOR.SaveProvider.Core
             }
             catch (Exception ex)
             {
-                REnvironment.Current.Protocol.PutMessage(RProtocolMessageTypes.Exception, "SaveProviderPoolManager: " + ex.Message + "\n" + ex.StackTrace);
+                REnvironment.Current.Protocol.PutMessage(RProtocolMessageTypes.Error, "SaveProviderPoolManager: " + ex.Message + "\n" + ex.StackTrace);
                 // Logs the error and rethrows, so the success message is written only after
                 // creation succeeds.
                 throw;

@@ -16,7 +16,7 @@ namespace QUARATOR.Core.Event.Service
         /// XML-документ в виде строки, содержащий UDP-сообщения всех подписчиков текущего
         /// клиента
         /// </summary>
-        [RServiceProperty("p_sUDPXML", Direction=ParameterDirection.Output, OutDbType = DbParameterType.VarChar, Size = 32000)]
+        [RServiceProperty("p_sUDPXML", Direction=ParameterDirection.Output, OutDbType = DbParameterType.Varchar2, Size = 32000)]
         public string UDPXML { get; private set; }
 
         /// <summary>
@@ -30,7 +30,7 @@ namespace QUARATOR.Core.Event.Service
         /// XML-документ в виде строки, содержащий новые динамические мнемоники для
         /// текущего клиента
         /// </summary>
-        [RServiceProperty("p_sOperationsXML", Direction=ParameterDirection.Output, OutDbType = DbParameterType.VarChar, Size = 32000)]
+        [RServiceProperty("p_sOperationsXML", Direction=ParameterDirection.Output, OutDbType = DbParameterType.Varchar2, Size = 32000)]
         public string OperationsXML { get; private set; }
 
         /// <summary>
@@ -42,7 +42,7 @@ namespace QUARATOR.Core.Event.Service
         /// <summary>
         /// XML-документ в виде строки, содержащий новые JMS-сообщения.
         /// </summary>
-        [RServiceProperty("p_sJMSXML", Direction=ParameterDirection.Output, OutDbType = DbParameterType.VarChar, Size = 32000)]
+        [RServiceProperty("p_sJMSXML", Direction=ParameterDirection.Output, OutDbType = DbParameterType.Varchar2, Size = 32000)]
         public string JMSXML { get; private set; }
 
         /// <summary>

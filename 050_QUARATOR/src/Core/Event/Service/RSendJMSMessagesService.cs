@@ -16,13 +16,13 @@ namespace QUARATOR.Core.Event.Service
         }
 
 
-        [RServiceProperty("msgBody", Direction=ParameterDirection.Input, OutDbType = DbParameterType.VarChar)]
+        [RServiceProperty("msgBody", Direction=ParameterDirection.Input, OutDbType = DbParameterType.Varchar2)]
         public string Message { get; private set; }
 
-        [RServiceProperty("userTo", Direction=ParameterDirection.Input, OutDbType = DbParameterType.VarChar)]
+        [RServiceProperty("userTo", Direction=ParameterDirection.Input, OutDbType = DbParameterType.Varchar2)]
         public string UserTo { get; private set; }
 
-        [RServiceProperty("compTo", Direction=ParameterDirection.Input, OutDbType = DbParameterType.VarChar)]
+        [RServiceProperty("compTo", Direction=ParameterDirection.Input, OutDbType = DbParameterType.Varchar2)]
         public string CompTo { get; private set; }
 
     }
