@@ -1,0 +1,180 @@
+using System.Windows.Controls;
+using QUARATOR.Business.TypeManager;
+using QUARATOR.Core;
+using QUARATOR.Core.OperationEngine;
+using QUARATOR.View.Core;
+using QUARATOR.ViewModel.Core;
+
+namespace QUARATOR.Activity.Core.LongProcedure
+{
+    /// <summary>
+    /// Этап, выполняющий хранимую процедуру как длительный фоновый процесс сервера.
+    /// Наследник задает имя процедуры и строку ее параметров; при откате используются процедура
+    /// и параметры отката. Ход выполнения и протокол показывает LongProcedureViewModel.
+    /// </summary>
+    public abstract class LongProcedureActivityBase : RBasePhaseActivity
+    {
+        private TextBox m_ProtocolTextBox;
+
+        protected LongProcedureActivityBase(IScriptState scriptState)
+            : base(scriptState)
+        {
+        }
+
+        /// <summary>
+        /// Комментарий к индикатору выполнения.
+        /// </summary>
+        public StringWrapper IterationDiscription { get; set; }
+
+        /// <summary>
+        /// Модель представления длительной процедуры.
+        /// </summary>
+        protected internal LongProcedureViewModel LongProcedureViewModel
+        {
+            get { return ViewModel as LongProcedureViewModel; }
+        }
+
+        /// <summary>
+        /// Поле представления, в которое выводится протокол процедуры.
+        /// </summary>
+        protected internal TextBox ProtocolTextBox
+        {
+            get { return m_ProtocolTextBox; }
+            set { m_ProtocolTextBox = value; }
+        }
+
+        #region Параметры процедуры
+
+        protected abstract string GetProcedureName();
+
+        protected virtual string GetProcedureParams()
+        {
+            return string.Empty;
+        }
+
+        /// <summary>
+        /// Имя процедуры в стеке процедур; по умолчанию совпадает с именем процедуры.
+        /// </summary>
+        protected virtual string GetProcedureUnicName()
+        {
+            return GetProcedureName();
+        }
+
+        /// <summary>
+        /// Пустое имя означает, что откатывать нечего.
+        /// </summary>
+        protected virtual string GetRollbackProcedureName()
+        {
+            return string.Empty;
+        }
+
+        protected virtual string GetRollbackProcedureParams()
+        {
+            return string.Empty;
+        }
+
+        protected virtual decimal? GetIdXaml()
+        {
+            return null;
+        }
+
+        protected virtual string GetIterationDiscription()
+        {
+            if (IterationDiscription != null && !IterationDiscription.IsNull)
+            {
+                return IterationDiscription.Value;
+            }
+            return string.Empty;
+        }
+
+        /// <summary>
+        /// true - ход выполнения в процентах, false - в количестве обработанных записей.
+        /// </summary>
+        protected virtual bool GetIsProgressTypePercent()
+        {
+            return true;
+        }
+
+        protected virtual LongProcedureCloseMode GetCloseModeAfterEnd()
+        {
+            return LongProcedureCloseMode.DoNotCloseIfError;
+        }
+
+        internal LongProcedureDirection Direction
+        {
+            get
+            {
+                return (ScriptState != null && ScriptState.Rollback)
+                    ? LongProcedureDirection.Rollback : LongProcedureDirection.Forward;
+            }
+        }
+
+        /// <summary>
+        /// Имя процедуры для текущего направления выполнения.
+        /// </summary>
+        internal string ProcedureNameForDirection
+        {
+            get
+            {
+                return Direction == LongProcedureDirection.Rollback ? GetRollbackProcedureName() : GetProcedureName();
+            }
+        }
+
+        internal string ProcedureParamsForDirection
+        {
+            get
+            {
+                return Direction == LongProcedureDirection.Rollback ? GetRollbackProcedureParams() : GetProcedureParams();
+            }
+        }
+
+        internal string ProcedureUnicName
+        {
+            get { return GetProcedureUnicName(); }
+        }
+
+        internal string IterationText
+        {
+            get { return GetIterationDiscription(); }
+        }
+
+        internal bool IsProgressTypePercent
+        {
+            get { return GetIsProgressTypePercent(); }
+        }
+
+        internal LongProcedureCloseMode CloseModeAfterEnd
+        {
+            get { return GetCloseModeAfterEnd(); }
+        }
+
+        #endregion
+
+        protected virtual LongProcedureViewModel CreateLongProcedureViewModel()
+        {
+            return new LongProcedureViewModel(this);
+        }
+
+        protected override IView OnGetView()
+        {
+            var view = new LongProcedureDefaultView();
+            ProtocolTextBox = view.textBox;
+            return view;
+        }
+
+        protected override IViewModel OnGetViewModel()
+        {
+            return CreateLongProcedureViewModel();
+        }
+
+        protected override void OnStarted()
+        {
+            base.OnStarted();
+            var viewModel = LongProcedureViewModel;
+            if (viewModel != null)
+            {
+                viewModel.Run();
+            }
+        }
+    }
+}
