@@ -2,7 +2,7 @@ using System.Windows.Controls;
 
 namespace QUARATOR.View.Core
 {
-	internal partial class RAttributeValueViewerNoTabView : QUARATOR.Core.RContentControl
+	internal partial class RAttributeValueViewerNoTabView : RContentControl
 	{
 		/// <summary>
 		/// Constructor; initialize components

@@ -2,7 +2,7 @@ using System.Windows.Controls;
 
 namespace QUARATOR.View.Core
 {
-	internal partial class RAttributeValueViewerView : QUARATOR.Core.RContentControl
+	internal partial class RAttributeValueViewerView : RContentControl
 	{
 		/// <summary>
 		/// Constructor; initialize components
