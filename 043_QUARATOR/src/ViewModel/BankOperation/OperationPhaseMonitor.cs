@@ -439,7 +439,7 @@ namespace QUARATOR.ViewModel.BankOperation
                 IBankPhase phase = BankOperationPhase;
                 if (phase != null)
                 {
-                    phaseState = phase.State;
+                    phaseState = (MonitorPhaseState)phase.State;
                 }
                 else if (bankOperation != null)
                 {

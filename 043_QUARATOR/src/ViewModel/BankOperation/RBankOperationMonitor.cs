@@ -472,9 +472,7 @@ namespace QUARATOR.ViewModel.BankOperation
                 IBankOperation bankOperation = BankOperation;
                 if (bankOperation != null)
                 {
-                    // The operation state is converted to the monitor state type; this depends on
-                    // a conversion that exists outside this file.
-                    operationState = bankOperation.State;
+                    operationState = (MonitorBankOperationState)bankOperation.State;
                 }
                 else if (TypicalOperation != null)
                 {

@@ -258,7 +258,7 @@ namespace QUARATOR.SpecialControls.ConditionBuilder
                     // This goes through the setter. A null result is fine here, because the
                     // PlExpression getter then creates a PL expression and adds it to the function
                     // on its next read.
-                    PlExpression = _selectedFunction.Expressions.FindRealization(LanguagesOfScript.PL) as RExecutingExpr;
+                    PlExpression = _selectedFunction.Expressions.FindRealization(LanguagesOfScript.PL) as RExecutingExpression;
                     foreach (FunctionTypeView f in FunctionTypeList)
                     {//заполняем тип
                         // No break is used, so if two views share a Typ the last one wins. If none
@@ -499,12 +499,12 @@ namespace QUARATOR.SpecialControls.ConditionBuilder
 
         #region expression
 
-        private RExecutingExpr _plExpression = null;
+        private RExecutingExpression _plExpression = null;
 
         /// <summary>
-        /// RExecutingExpr с языком PL
+        /// RExecutingExpression с языком PL
         /// </summary>
-        public RExecutingExpr PlExpression
+        public RExecutingExpression PlExpression
         {
             get
             {
@@ -513,10 +513,10 @@ namespace QUARATOR.SpecialControls.ConditionBuilder
                 // therefore change it.
                 if (_plExpression == null && SelectedFunction != null)
                 {
-                    _plExpression = SelectedFunction.Expressions.FindRealization(LanguagesOfScript.PL) as RExecutingExpr;
+                    _plExpression = SelectedFunction.Expressions.FindRealization(LanguagesOfScript.PL) as RExecutingExpression;
                     if (_plExpression == null)
                     {//если вдруг не было выражения
-                        _plExpression = new RExecutingExpr()
+                        _plExpression = new RExecutingExpression()
                         {
                             Language = LanguagesOfScript.PL
                         };
@@ -846,7 +846,7 @@ namespace QUARATOR.SpecialControls.ConditionBuilder
         private void AddExpr()
         {
             //default - none
-            RExecutingExpr newExpr = new RExecutingExpr(LanguagesOfScript.None, String.Empty);
+            RExecutingExpression newExpr = new RExecutingExpression(LanguagesOfScript.None, String.Empty);
             SelectedFunction.Expressions.Add(newExpr);
         }
 
@@ -1152,7 +1152,7 @@ namespace QUARATOR.SpecialControls.ConditionBuilder
 
                 foreach (IExecutingExpression exec in SelectedFunction.Expressions)
                 {
-                    newFD.Expressions.Add(new RExecutingExpr()
+                    newFD.Expressions.Add(new RExecutingExpression()
                     {
                         Expression = exec.Expression,
                         IsNeedValueForEvaluate = exec.IsNeedValueForEvaluate,
