@@ -42,7 +42,6 @@ namespace QUARATOR.TypeManager.ConditionTree
         private int? _maxReturnCount;
         private int _minReturnCount;
         private bool _forEdit;
-        private string _error;
         private string _comment;
         private bool _isStandard;
 
@@ -258,22 +257,6 @@ namespace QUARATOR.TypeManager.ConditionTree
         public bool IsEmpty
         {
             get { return RootNode.IfNodes.NotDeletedCount == 0; }
-        }
-
-        /// <summary>
-        /// Text of the errors found by the last validation; empty when the tree is valid
-        /// </summary>
-        public string Error
-        {
-            get { return _error; }
-            private set
-            {
-                if (_error != value)
-                {
-                    _error = value;
-                    NotifyPropertyChanged("Error");
-                }
-            }
         }
 
         /// <summary>
@@ -649,33 +632,37 @@ namespace QUARATOR.TypeManager.ConditionTree
         #region Validation
 
         /// <summary>
-        /// Checks the nodes and the number of results against the limits; the text of what is
-        /// wrong goes to Error
+        /// Checks that the tree is filled when it must be, and that the number of objects it can
+        /// return keeps within the limits; what is wrong goes to the errors of the tree
         /// </summary>
-        public override bool OldValidate()
+        public override void ValidateProp()
         {
-            var errors = new List<string>();
-            if (!RootNode.OldValidate())
-                errors.Add("Ошибки в условиях дерева");
+            RemoveError("ConditionTree");
             if (IsEmpty)
             {
                 if (!EnableEmpty)
-                    errors.Add("Дерево не заполнено");
+                    AddError("ConditionTree", "Empty", useException: false, errorString: "Дерево не заполнено");
             }
             else if (ReturnDomain == null || ReturnDomain.IsObject)
             {
                 if (RootNode.RealMinObjCount < MinReturnCount)
-                    errors.Add(String.Format("Дерево может вернуть меньше {0} объектов", MinReturnCount));
+                    AddError("ConditionTree", "MinReturnCount", useException: false,
+                        errorString: String.Format("Дерево может вернуть меньше {0} объектов", MinReturnCount));
                 if (MaxReturnCount.HasValue && RootNode.RealMaxObjCount > MaxReturnCount.Value)
-                    errors.Add(String.Format("Дерево может вернуть больше {0} объектов", MaxReturnCount.Value));
+                    AddError("ConditionTree", "MaxReturnCount", useException: false,
+                        errorString: String.Format("Дерево может вернуть больше {0} объектов", MaxReturnCount.Value));
             }
-            Error = String.Join(Environment.NewLine, errors);
-            return errors.Count == 0;
+            NotifyPropertyChanged("Error");
         }
 
-        public void ValidateProp()
+        /// <summary>
+        /// True when neither the tree nor its nodes have errors
+        /// </summary>
+        public override bool OldValidate()
         {
-            OldValidate();
+            ValidateProp();
+            bool nodesValid = RootNode.OldValidate();
+            return base.OldValidate() && nodesValid;
         }
 
         #endregion
