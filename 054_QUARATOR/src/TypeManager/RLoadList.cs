@@ -344,8 +344,8 @@ namespace QUARATOR.TypeManager
 						// получаем отчет из базы
 						CydaLixReport operationFromBase = CydaLixReport.GetReport(report.ShortName);
 
-						List<CydaLixTransition> ldd = operationFromBase.Transitions;
-						List<CydaLixTransition> ldd2 = fileObject.Transitions;
+						var ldd = operationFromBase.Transitions;
+						var ldd2 = fileObject.Transitions;
 
 						// сравниваем
 						RCompareResalt operationRCompareResalt =

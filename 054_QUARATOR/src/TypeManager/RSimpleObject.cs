@@ -25,7 +25,7 @@ namespace QUARATOR.TypeManager
 
         public void AddError(string PropertyName, string code, bool IsError, string Text)
         {
-            RErrorData edata = new RErrorData(code, IsError, Text, dateTime: System.String.Empty,className: GetType().Name);
+            RErrorData edata = new RErrorData(code, IsError, Text, propertyName: System.String.Empty, typeName: GetType().Name);
             // Only a new property key raises notifications; adding a second code to a key that
             // already has messages stays silent, so the bound view refreshes only when another
             // notification arrives.

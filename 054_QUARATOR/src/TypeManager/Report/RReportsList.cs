@@ -306,7 +306,7 @@ namespace QUARATOR.TypeManager.Report
         /// <param name="e">Аргументы события</param>
         private static void OnEventHandler(IEvent e)
         {
-            if (e.ObjectType == 616)
+            if (e.ObjectTypeID == 616)
             {
                 // Only clears the cache; the next read of Reports reloads it.
                 _cutReports = null;

@@ -58,7 +58,7 @@ namespace QUARATOR.Business.TypeManager.Reglament
         #region TimetableType
         public override TimetableType TimetableType
         {
-            get { return TimetableType.Period; }
+            get { return TimetableType.Periodical; }
         }
         #endregion
 

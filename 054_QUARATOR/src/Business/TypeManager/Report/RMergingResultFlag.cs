@@ -8,5 +8,6 @@ namespace QUARATOR.Business.TypeManager.Report
         NoDif, 
         FromBase,
         FromXml,
+        Ok,
     }
 }

@@ -10,5 +10,10 @@ namespace QUARATOR.Business.TypeManager.Report
         MinParameterRelatation = 3,
         MaxParameterRelatation = 4,
         DefaultParameterRelatation = 5,
+        Formula = 8,
+        Depends = ParameterRelatation,
+        DependsMinKey = MinParameterRelatation,
+        DependsMaxKey = MaxParameterRelatation,
+        DefaultDepends = DefaultParameterRelatation,
     }
 }

@@ -46,6 +46,29 @@ namespace QUARATOR.Business.TypeManager.Report
 
         OpenOfficeTemplate          = 0x10000, 
 
+        /// <summary>
+        /// Табличная форма (то же, что XamlTable)
+        /// </summary>
+        ReportTable                 = XamlTable,
+
+        TableXamlForm               = XamlTable,
+
+        /// <summary>
+        /// Форма строит интерфейс для вывода
+        /// </summary>
+        GenerateUI                  = 0x20000,
+
+        /// <summary>
+        /// Форма отслеживает изменения данных
+        /// </summary>
+        TrackChanges                = 0x40000,
+
+        NotSpecificForm             = 0x80000,
+
+        MasterReportMustAgregate    = 0x100000,
+
+        MasterReportAdd             = 0x200000,
+
 		AllBits						=0xffffffff
 
     }

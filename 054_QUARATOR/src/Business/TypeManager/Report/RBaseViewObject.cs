@@ -1,0 +1,306 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Reflection;
+using System.Xml;
+using QUARATOR.Common;
+using QUARATOR.Core;
+
+namespace QUARATOR.Business.TypeManager.Report
+{
+    /// <summary>
+    /// Объект, редактируемый в окне: хранит свои ошибки и предупреждения по именам свойств
+    /// (для проверки WPF через IDataErrorInfo), проверяет поля перед сохранением и загружается
+    /// из XML, где свойства записаны атрибутами узла, а вложенные коллекции - дочерними узлами.
+    /// </summary>
+    public class RBaseViewObject : RObject, IDataErrorInfo
+    {
+        public RBaseViewObject()
+        {
+        }
+
+        public RBaseViewObject(bool isNew)
+            : base(isNew)
+        {
+        }
+
+        public RBaseViewObject(decimal id)
+            : base(id)
+        {
+        }
+
+        public RBaseViewObject(decimal id, string name)
+            : base(id, name)
+        {
+        }
+
+        #region Режим редактирования
+
+        private bool _forEdit;
+        /// <summary>
+        /// Объект открыт для редактирования; проверки полей выполняются только в этом режиме.
+        /// </summary>
+        public virtual bool ForEdit
+        {
+            get { return _forEdit; }
+            set { _forEdit = value; }
+        }
+
+        #endregion
+
+        #region Ошибки
+
+        private Dictionary<string, RErrorCollection> _errorsDictionry;
+        /// <summary>
+        /// Ошибки и предупреждения по именам свойств; ключ есть только у свойства, у которого
+        /// есть хотя бы одно сообщение.
+        /// </summary>
+        public Dictionary<string, RErrorCollection> ErrorsDictionry
+        {
+            get
+            {
+                if (_errorsDictionry == null)
+                    _errorsDictionry = new Dictionary<string, RErrorCollection>();
+                return _errorsDictionry;
+            }
+        }
+
+        /// <summary>
+        /// Добавляет сообщение с кодом code к свойству; сообщение с тем же кодом заменяется.
+        /// useException - ошибка, иначе предупреждение.
+        /// </summary>
+        public void AddError(string propertyName, string code, bool useException, string errorString)
+        {
+            RErrorData error = new RErrorData(code, useException, errorString, propertyName, GetType().Name);
+            RErrorCollection errors;
+            if (ErrorsDictionry.TryGetValue(propertyName, out errors))
+            {
+                RError old = errors.GetErrorByCode(code);
+                if (old != null)
+                    errors.Remove(old);
+                errors.Add(error);
+            }
+            else
+            {
+                ErrorsDictionry.Add(propertyName, new RErrorCollection(error));
+            }
+            NotifyPropertyChanged(propertyName);
+            NotifyPropertyChanged("Error");
+        }
+
+        /// <summary>
+        /// Убирает сообщение с кодом code у свойства; свойство без сообщений убирается из словаря.
+        /// </summary>
+        public void RemoveError(string propertyName, string code)
+        {
+            RErrorCollection errors;
+            if (!ErrorsDictionry.TryGetValue(propertyName, out errors))
+                return;
+            RError error = errors.GetErrorByCode(code);
+            if (error == null)
+                return;
+            errors.Remove(error);
+            if (errors.Count == 0)
+                ErrorsDictionry.Remove(propertyName);
+            NotifyPropertyChanged(propertyName);
+            NotifyPropertyChanged("Error");
+        }
+
+        /// <summary>
+        /// Убирает все сообщения свойства.
+        /// </summary>
+        public new void RemoveError(string propertyName)
+        {
+            if (ErrorsDictionry.Remove(propertyName))
+            {
+                NotifyPropertyChanged(propertyName);
+                NotifyPropertyChanged("Error");
+            }
+        }
+
+        /// <summary>
+        /// Сообщения всех свойств, по строке на свойство; пусто, если сообщений нет.
+        /// </summary>
+        public string Error
+        {
+            get
+            {
+                string result = String.Empty;
+                foreach (KeyValuePair<string, RErrorCollection> pair in ErrorsDictionry)
+                {
+                    result += "Свойство \"" + pair.Key + "\" " + pair.Value.GetErrorText() + Environment.NewLine;
+                }
+                return result;
+            }
+        }
+
+        string IDataErrorInfo.Error
+        {
+            get { return Error; }
+        }
+
+        /// <summary>
+        /// Сообщения свойства для проверки WPF; к одним предупреждениям добавляется "$W".
+        /// </summary>
+        string IDataErrorInfo.this[string propertyName]
+        {
+            get
+            {
+                RErrorCollection errors;
+                if (!ErrorsDictionry.TryGetValue(propertyName, out errors))
+                    return String.Empty;
+                bool warning;
+                if (errors.HasError(out warning))
+                    return errors.GetErrorText();
+                return errors.GetErrorText() + "$W";
+            }
+        }
+
+        /// <summary>
+        /// Все сообщения объекта; наследники добавляют сообщения вложенных объектов.
+        /// </summary>
+        public virtual List<RErrorData> GetErrorsAndWarnings()
+        {
+            List<RErrorData> result = new List<RErrorData>();
+            foreach (KeyValuePair<string, RErrorCollection> pair in ErrorsDictionry)
+            {
+                foreach (IError error in pair.Value)
+                {
+                    RErrorData data = error as RErrorData;
+                    result.Add(data ?? new RErrorData(error.Code, error.IsError, error.Text, pair.Key, GetType().Name));
+                }
+            }
+            return result;
+        }
+
+        #endregion
+
+        #region Проверка
+
+        /// <summary>
+        /// Проверяет свойства и заполняет ErrorsDictionry.
+        /// </summary>
+        public virtual void ValidateProp()
+        {
+        }
+
+        /// <summary>
+        /// Истина, когда у объекта нет ошибок (предупреждения не мешают).
+        /// </summary>
+        public virtual bool OldValidate()
+        {
+            foreach (RErrorCollection errors in ErrorsDictionry.Values)
+            {
+                bool warning;
+                if (errors.HasError(out warning))
+                    return false;
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// Проверяет строковое свойство fieldName: длину не больше len и, если checkOther,
+        /// уникальность среди неудаленных объектов коллекции.
+        /// </summary>
+        public virtual void TestField<T>(string fieldName, RBaseViewObjCollection<T> collection, bool checkOther, int len)
+            where T : RBaseViewObject
+        {
+            TestField(fieldName, collection, checkOther, len, true);
+        }
+
+        /// <summary>
+        /// То же; checkEmpty - пустое значение считается ошибкой.
+        /// </summary>
+        public void TestField<T>(string fieldName, RBaseViewObjCollection<T> collection, bool checkOther, int len, bool checkEmpty)
+            where T : RBaseViewObject
+        {
+            if (!ForEdit)
+                return;
+            PropertyInfo property = GetType().GetProperty(fieldName);
+            string value = Convert.ToString(property.GetValue(this, null));
+            if (checkEmpty && String.IsNullOrEmpty(value))
+                AddError(fieldName, "Empty", true, "Значение не может быть пустым");
+            else
+                RemoveError(fieldName, "Empty");
+
+            if (value != null && value.Length > len)
+                AddError(fieldName, "Length", true, String.Format("Значение не может быть длиннее {0} символов", len));
+            else
+                RemoveError(fieldName, "Length");
+
+            bool unique = true;
+            if (checkOther && collection != null && !String.IsNullOrEmpty(value))
+            {
+                foreach (T item in collection)
+                {
+                    if (ReferenceEquals(item, this) || item.Deleted)
+                        continue;
+                    if (value == Convert.ToString(property.GetValue(item, null)))
+                    {
+                        unique = false;
+                        break;
+                    }
+                }
+            }
+            if (unique)
+                RemoveError(fieldName, "Unique");
+            else
+                AddError(fieldName, "Unique", true, "Значение должно быть уникальным");
+        }
+
+        #endregion
+
+        #region Загрузка из XML
+
+        /// <summary>
+        /// Загружает объект из узла: атрибуты - значения свойств с теми же именами, дочерние
+        /// узлы - вложенные объекты (SetNodes). Свойство, тип которого не приводится из строки
+        /// (перечисления, шаблоны), передается в SetSpecialAttribute.
+        /// </summary>
+        public virtual void LoadFromXmlNode(XmlNode root)
+        {
+            if (root.Attributes != null)
+            {
+                foreach (XmlAttribute attribute in root.Attributes)
+                {
+                    PropertyInfo property = GetType().GetProperty(attribute.Name,
+                        BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+                    if (property == null || !property.CanWrite)
+                        continue;
+                    Type type = Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType;
+                    if (type == typeof(string) || (type.IsPrimitive || type == typeof(decimal) || type == typeof(DateTime)))
+                    {
+                        if (type != typeof(string) && String.IsNullOrEmpty(attribute.Value))
+                            continue;
+                        property.SetValue(this, ObjectHelper.ConvertType(type, attribute.Value), null);
+                    }
+                    else
+                    {
+                        SetSpecialAttribute(attribute.Name, type.Name, attribute.Value);
+                    }
+                }
+            }
+            foreach (XmlNode node in root.ChildNodes)
+            {
+                if (node.NodeType == XmlNodeType.Element)
+                    SetNodes(node);
+            }
+        }
+
+        /// <summary>
+        /// Устанавливает свойство, значение которого не приводится из строки.
+        /// </summary>
+        protected virtual void SetSpecialAttribute(string name, string typeName, string val)
+        {
+        }
+
+        /// <summary>
+        /// Загружает вложенные объекты из дочернего узла.
+        /// </summary>
+        protected virtual void SetNodes(XmlNode node)
+        {
+        }
+
+        #endregion
+    }
+}
