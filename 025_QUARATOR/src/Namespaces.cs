@@ -1407,7 +1407,6 @@ namespace QUARATOR.Core.PhaseEngine { }
 namespace QUARATOR.Core.Plugin { }
 namespace QUARATOR.Core.PresAccess { }
 namespace QUARATOR.Core.Presentation { }
-namespace QUARATOR.Core.Properties { }
 namespace QUARATOR.Core.PropertyMetadata { }
 namespace QUARATOR.Core.Prototypes { }
 namespace QUARATOR.Core.Provider { }
@@ -2383,7 +2382,6 @@ namespace QUARATOR.View.Core.Controls { }
 namespace QUARATOR.View.Core.Converters { }
 namespace QUARATOR.View.Core.DataBinding { }
 namespace QUARATOR.View.Core.DataBinding.Paginator { }
-namespace QUARATOR.View.Core.Mdi { }
 namespace QUARATOR.View.Core.ObjectSelectors { }
 namespace QUARATOR.View.Core.Presentation { }
 namespace QUARATOR.View.Core.XtraForms { }
@@ -2479,7 +2477,6 @@ namespace QUARATOR.Workflow.BankTransaction { }
 namespace QUARATOR.Workflow.Core { }
 namespace QUARATOR.Workflow.HostingRT.Core { }
 namespace QUARATOR.Wpf.Core { }
-namespace QUARATOR.Wpf.DragDrop.Utilities { }
 namespace QUARATOR.Wrapper.Core { }
 namespace QUARATOR.Wrapper.Core.SmartQuestioner { }
 namespace QUARATOR.Wrappers { }
@@ -2541,3 +2538,6 @@ namespace client { }
 namespace dadatacsharp { }
 namespace degCalc { }
 namespace suggestionscsharp { }
+namespace CrystalDecisions.ReportAppServer.Controllers { }
+namespace Microsoft.Practices.Prism.Commands { }
+namespace Microsoft.Practices.Prism.Regions { }
