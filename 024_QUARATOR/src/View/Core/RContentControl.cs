@@ -1,6 +1,10 @@
 using System.ComponentModel;
+using System.Globalization;
 using System.Windows;
+using System.Windows.Documents;
+using System.Windows.Input;
 using System.Windows.Markup;
+using System.Windows.Media;
 using QUARATOR.View.Core.Mdi;
 using QUARATOR.ViewModel.Core;
 
@@ -12,12 +16,13 @@ namespace QUARATOR.View.Core
     public class RContentControl : RMdiChild, IView, INotifyPropertyChanged
     {
         public static readonly DependencyProperty IsLongActionProperty = DependencyProperty.Register("IsLongAction", typeof(bool), typeof(RContentControl),
-            new FrameworkPropertyMetadata(false, OnViewPropertyChanged));
+            new FrameworkPropertyMetadata(false, OnLongActionChanged));
 
         public static readonly DependencyProperty LongActionTextProperty = DependencyProperty.Register("LongActionText", typeof(string), typeof(RContentControl),
-            new FrameworkPropertyMetadata(string.Empty, OnViewPropertyChanged));
+            new FrameworkPropertyMetadata(string.Empty, OnLongActionChanged));
 
         private IAddChild m_ViewContainer;
+        private LongActionAdorner m_LongActionAdorner;
 
         public RContentControl()
         {
@@ -75,9 +80,63 @@ namespace QUARATOR.View.Core
                 handler(this, new PropertyChangedEventArgs(propertyName));
         }
 
-        private static void OnViewPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        /// <summary>
+        /// While a long action runs the view takes no input, shows the wait cursor and covers its
+        /// content with the action's text.
+        /// </summary>
+        private static void OnLongActionChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            ((RContentControl)d).RaisePropertyChanged(e.Property.Name);
+            RContentControl view = (RContentControl)d;
+            view.UpdateLongActionState();
+            view.RaisePropertyChanged(e.Property.Name);
+        }
+
+        private void UpdateLongActionState()
+        {
+            bool busy = IsLongAction;
+            Cursor = busy ? Cursors.Wait : null;
+            IsHitTestVisible = !busy;
+            AdornerLayer layer = AdornerLayer.GetAdornerLayer(this);
+            if (busy && m_LongActionAdorner == null && layer != null)
+            {
+                m_LongActionAdorner = new LongActionAdorner(this);
+                layer.Add(m_LongActionAdorner);
+            }
+            else if (!busy && m_LongActionAdorner != null)
+            {
+                if (layer != null)
+                    layer.Remove(m_LongActionAdorner);
+                m_LongActionAdorner = null;
+            }
+            if (m_LongActionAdorner != null)
+                m_LongActionAdorner.InvalidateVisual();
+        }
+
+        /// <summary>
+        /// Half-transparent cover of a view with the text of its long action in the middle.
+        /// </summary>
+        private sealed class LongActionAdorner : Adorner
+        {
+            private readonly RContentControl m_View;
+
+            public LongActionAdorner(RContentControl view)
+                : base(view)
+            {
+                m_View = view;
+                IsHitTestVisible = false;
+            }
+
+            protected override void OnRender(DrawingContext drawingContext)
+            {
+                Rect bounds = new Rect(m_View.RenderSize);
+                drawingContext.DrawRectangle(new SolidColorBrush(Color.FromArgb(0x80, 0xFF, 0xFF, 0xFF)), null, bounds);
+                string text = m_View.LongActionText;
+                if (string.IsNullOrEmpty(text))
+                    return;
+                FormattedText formatted = new FormattedText(text, CultureInfo.CurrentUICulture, m_View.FlowDirection,
+                    new Typeface(m_View.FontFamily, m_View.FontStyle, FontWeights.Bold, m_View.FontStretch), m_View.FontSize * 1.5, Brushes.Black);
+                drawingContext.DrawText(formatted, new Point((bounds.Width - formatted.Width) / 2, (bounds.Height - formatted.Height) / 2));
+            }
         }
     }
 }
