@@ -36,6 +36,7 @@ namespace QUARATOR.View.Core.Mdi
 
         private Window m_HostWindow;
         private bool m_IsModal;
+        private bool m_WasHosted;
         private bool? m_DialogResult;
         private bool m_IsClosing;
 
@@ -181,6 +182,10 @@ namespace QUARATOR.View.Core.Mdi
                 m_HostWindow.Close();
                 return;
             }
+            // A child whose window has already closed (for example by its dialog result) is not
+            // closed a second time.
+            if (m_WasHosted)
+                return;
             if (RaiseClosing())
                 RaiseClosed();
         }
@@ -250,6 +255,7 @@ namespace QUARATOR.View.Core.Mdi
             window.Activated += HostWindow_Activated;
             window.StateChanged += HostWindow_StateChanged;
             m_IsModal = modal;
+            m_WasHosted = true;
             m_HostWindow = window;
         }
 
