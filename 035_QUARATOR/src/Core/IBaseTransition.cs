@@ -1,5 +1,4 @@
 using QUARATOR.Business.Core;
-using QUARATOR.Business.TypeManager.Type;
 
 
 using QUARATOR.Collection;

@@ -10,7 +10,6 @@ using QUARATOR.Business.Correspondent;
 using QUARATOR.Business.Legal;
 using QUARATOR.Business.BankTopology;
 using QUARATOR.Business.Core.Globalization;
-using QUARATOR.Utility.Exception;
 using QUARATOR.Utility.Reflection;
 using QUARATOR.Business.Document.Payment;
 using QUARATOR.Utility.Enums;
@@ -23,7 +22,6 @@ using QUARATOR.Business.TypeManager;
 using QUARATOR.Business.CMK;
 using QUARATOR.Utility.Metadata;
 using QUARATOR.BankProduct.Utilites;
-using QUARATOR.BankProduct.Exception;
 
 
 namespace QUARATOR.Business.Agree

@@ -13,6 +13,7 @@ namespace QUARATOR.Core.OperationEngine {
     using QUARATOR.Business.UserObject;
     using QUARATOR.Business.TypeManager;
     using QUARATOR.Activity.Core;
+    using QUARATOR.Common;
     using QUARATOR.ViewModel.Core;
 
     /// <summary>

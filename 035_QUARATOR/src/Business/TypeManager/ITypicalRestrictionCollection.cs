@@ -1,0 +1,11 @@
+namespace QUARATOR.Business.TypeManager
+{
+    using System.Collections.Generic;
+
+    /// <summary>
+    /// Typical restrictions.
+    /// </summary>
+    public interface ITypicalRestrictionCollection : IList<ITypicalRestriction>
+    {
+    }
+}
