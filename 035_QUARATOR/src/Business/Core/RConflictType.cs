@@ -44,5 +44,36 @@ namespace QUARATOR.Business.Core
         /// </summary>
         [DisplayString("Идентификатор был зарезервирован")]
         RezervedId = 1 << 5,
+        /// <summary>
+        /// Same identifier as an object in the database that has another name.
+        /// </summary>
+        [DisplayString("Other name")]
+        AnotherName = 1 << 6,
+        /// <summary>
+        /// The conflicting item is an object of the database itself.
+        /// </summary>
+        [DisplayString("Object")]
+        Object = 1 << 7,
+        /// <summary>
+        /// Conflict flags of a financial accounting scheme.
+        /// </summary>
+        [DisplayString("G26")]
+        G26_CONFLICT = 1 << 8,
+        [DisplayString("G45")]
+        G45_CONFLICT = 1 << 9,
+
+        // Other names of the same flags, as the overloader and its views use them.
+        NoConflict = None,
+        SameId = SameID,
+        ID = SameID,
+        AnotherID = SameID,
+        Name = SameName,
+        Guid = SameGuid,
+        AnotherGuid = SameGuid,
+        SystemName = SameSystemName,
+        SameConstantName = SameSystemName,
+        AnotherConstant = SameSystemName,
+        IdBusyOtherType = OtherTypeId,
+        SameNameAndId = SameID | SameName,
     }
 }
