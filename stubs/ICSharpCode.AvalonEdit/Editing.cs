@@ -1,0 +1,16 @@
+// Stand-in for ICSharpCode.AvalonEdit.Editing (the AvalonEdit text editor library): the editing area,
+// here only the holder of its document.
+using ICSharpCode.AvalonEdit.Document;
+
+namespace ICSharpCode.AvalonEdit.Editing
+{
+    public class TextArea
+    {
+        public TextArea()
+        {
+            Document = new TextDocument();
+        }
+
+        public TextDocument Document { get; set; }
+    }
+}
