@@ -48,7 +48,7 @@ namespace QUARATOR.Activity.Core.LongProcedure
             base.OnStarting(parameters);
         }
 
-        internal static string BuildParameterString(IActivityParameters parameters)
+        protected static string BuildParameterString(IActivityParameters parameters)
         {
             var result = new StringBuilder();
             if (parameters != null)
