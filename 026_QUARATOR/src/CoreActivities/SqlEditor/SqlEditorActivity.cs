@@ -6,7 +6,7 @@ using QUARATOR.Controls.Xaml;
 using QUARATOR.PresentationCore;
 using QUARATOR.Stripe.Core;
 using QUARATOR.Collection.Builder;
-using QUARATOR.Controls.Images;
+using static QUARATOR.Controls.Images;
 using QUARATOR.ViewModel.Core;
 using QUARATOR.Collection;
 using QUARATOR.Core;

@@ -40,9 +40,6 @@ namespace QUARATOR.Activity.Core.LongProcedure
             m_Activity = activity as LongProcedureActivityBase;
             if (m_Activity != null)
             {
-                ProcedureName = m_Activity.ProcedureNameForDirection;
-                ParameterString = m_Activity.ProcedureParamsForDirection;
-                UniqueName = m_Activity.ProcedureUnicName;
                 IterationDiscription = m_Activity.IterationText;
                 m_IsProgressType = m_Activity.IsProgressTypePercent;
             }
@@ -148,6 +145,10 @@ namespace QUARATOR.Activity.Core.LongProcedure
         /// </summary>
         internal void Run()
         {
+            // строка параметров готова только после OnStarting этапа
+            ProcedureName = m_Activity.ProcedureNameForDirection;
+            ParameterString = m_Activity.ProcedureParamsForDirection;
+            UniqueName = m_Activity.ProcedureUnicName;
             if (string.IsNullOrWhiteSpace(ProcedureName))
             {
                 // нет процедуры для этого направления (например, отката) - этап выполнен
@@ -179,7 +180,7 @@ namespace QUARATOR.Activity.Core.LongProcedure
             }
             catch (Exception ex)
             {
-                ScriptState.ErrorCollection.AddRange(new RErrorCollection(ex));
+                ScriptState.ErrorCollection.Add(ex);
             }
             ProcessState = LongProcedureProcessState.Ended;
             OnEnded();
@@ -252,7 +253,7 @@ namespace QUARATOR.Activity.Core.LongProcedure
                 {
                     reader.Dispose();
                 }
-                throw new RGeneralException(new RError(startService.Error, startService.ErrorParam));
+                throw new RGeneralException(startService.Error, startService.ErrorParam);
             }
             return reader;
         }
