@@ -1,6 +1,5 @@
 using System.Windows.Controls;
 using QUARATOR.Business.TypeManager;
-using QUARATOR.Core;
 using QUARATOR.Core.OperationEngine;
 using QUARATOR.View.Core;
 using QUARATOR.ViewModel.Core;
@@ -20,11 +19,6 @@ namespace QUARATOR.Activity.Core.LongProcedure
             : base(scriptState)
         {
         }
-
-        /// <summary>
-        /// Комментарий к индикатору выполнения.
-        /// </summary>
-        public StringWrapper IterationDiscription { get; set; }
 
         /// <summary>
         /// Модель представления длительной процедуры.
@@ -78,12 +72,11 @@ namespace QUARATOR.Activity.Core.LongProcedure
             return null;
         }
 
+        /// <summary>
+        /// Комментарий к индикатору выполнения.
+        /// </summary>
         protected virtual string GetIterationDiscription()
         {
-            if (IterationDiscription != null && !IterationDiscription.IsNull)
-            {
-                return IterationDiscription.Value;
-            }
             return string.Empty;
         }
 
@@ -100,52 +93,45 @@ namespace QUARATOR.Activity.Core.LongProcedure
             return LongProcedureCloseMode.DoNotCloseIfError;
         }
 
-        internal LongProcedureDirection Direction
+        internal LongProcedureDirection GetDirection()
         {
-            get
-            {
-                return (ScriptState != null && ScriptState.Rollback)
-                    ? LongProcedureDirection.Rollback : LongProcedureDirection.Forward;
-            }
+            return (ScriptState != null && ScriptState.Rollback)
+                ? LongProcedureDirection.Rollback : LongProcedureDirection.Forward;
         }
 
         /// <summary>
         /// Имя процедуры для текущего направления выполнения.
         /// </summary>
-        internal string ProcedureNameForDirection
+        internal string GetProcedureNameForDirection()
         {
-            get
-            {
-                return Direction == LongProcedureDirection.Rollback ? GetRollbackProcedureName() : GetProcedureName();
-            }
+            return GetDirection() == LongProcedureDirection.Rollback ? GetRollbackProcedureName() : GetProcedureName();
         }
 
-        internal string ProcedureParamsForDirection
+        internal string GetProcedureParamsForDirection()
         {
-            get
-            {
-                return Direction == LongProcedureDirection.Rollback ? GetRollbackProcedureParams() : GetProcedureParams();
-            }
+            return GetDirection() == LongProcedureDirection.Rollback ? GetRollbackProcedureParams() : GetProcedureParams();
         }
 
-        internal string ProcedureUnicName
+        // Методы, а не свойства: свойства этапа попадают в его карту параметров, где имена
+        // наследников (ProcedureUnicName, IsProgressTypePercent...) не должны повторяться.
+        internal string GetUniqueProcedureName()
         {
-            get { return GetProcedureUnicName(); }
+            return GetProcedureUnicName();
         }
 
-        internal string IterationText
+        internal string GetIterationText()
         {
-            get { return GetIterationDiscription(); }
+            return GetIterationDiscription();
         }
 
-        internal bool IsProgressTypePercent
+        internal bool GetProgressInPercent()
         {
-            get { return GetIsProgressTypePercent(); }
+            return GetIsProgressTypePercent();
         }
 
-        internal LongProcedureCloseMode CloseModeAfterEnd
+        internal LongProcedureCloseMode GetCloseMode()
         {
-            get { return GetCloseModeAfterEnd(); }
+            return GetCloseModeAfterEnd();
         }
 
         #endregion

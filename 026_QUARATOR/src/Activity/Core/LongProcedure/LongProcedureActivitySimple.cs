@@ -18,6 +18,8 @@ namespace QUARATOR.Activity.Core.LongProcedure
 
         public bool ProgressType { get; set; }
 
+        public StringWrapper IterationDiscription { get; set; }
+
         public LongProcedureActivitySimple(IScriptState scriptState) : base(scriptState)
         {
         }
@@ -39,6 +41,15 @@ namespace QUARATOR.Activity.Core.LongProcedure
         protected override bool GetIsProgressTypePercent()
         {
             return ProgressType;
+        }
+
+        protected override string GetIterationDiscription()
+        {
+            if (IterationDiscription != null && !IterationDiscription.IsNull)
+            {
+                return IterationDiscription.Value;
+            }
+            return string.Empty;
         }
     }
 }

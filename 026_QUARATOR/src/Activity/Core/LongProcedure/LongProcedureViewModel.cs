@@ -40,8 +40,8 @@ namespace QUARATOR.Activity.Core.LongProcedure
             m_Activity = activity as LongProcedureActivityBase;
             if (m_Activity != null)
             {
-                IterationDiscription = m_Activity.IterationText;
-                m_IsProgressType = m_Activity.IsProgressTypePercent;
+                IterationDiscription = m_Activity.GetIterationText();
+                m_IsProgressType = m_Activity.GetProgressInPercent();
             }
             TraceFlag = ScriptState != null && ScriptState.IsSQLTrace;
         }
@@ -146,9 +146,9 @@ namespace QUARATOR.Activity.Core.LongProcedure
         internal void Run()
         {
             // строка параметров готова только после OnStarting этапа
-            ProcedureName = m_Activity.ProcedureNameForDirection;
-            ParameterString = m_Activity.ProcedureParamsForDirection;
-            UniqueName = m_Activity.ProcedureUnicName;
+            ProcedureName = m_Activity.GetProcedureNameForDirection();
+            ParameterString = m_Activity.GetProcedureParamsForDirection();
+            UniqueName = m_Activity.GetUniqueProcedureName();
             if (string.IsNullOrWhiteSpace(ProcedureName))
             {
                 // нет процедуры для этого направления (например, отката) - этап выполнен
@@ -229,7 +229,7 @@ namespace QUARATOR.Activity.Core.LongProcedure
         /// </summary>
         protected virtual void OnEnded()
         {
-            var closeMode = m_Activity != null ? m_Activity.CloseModeAfterEnd : LongProcedureCloseMode.Close;
+            var closeMode = m_Activity != null ? m_Activity.GetCloseMode() : LongProcedureCloseMode.Close;
             bool hasErrors = ScriptState != null && ScriptState.ErrorCollection.Count > 0;
             if (closeMode == LongProcedureCloseMode.Close
                 || (closeMode == LongProcedureCloseMode.DoNotCloseIfError && !hasErrors))
