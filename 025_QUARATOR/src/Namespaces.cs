@@ -1061,7 +1061,6 @@ namespace QUARATOR.Common.ProcedureInterfaces { }
 namespace QUARATOR.Common.Product { }
 namespace QUARATOR.Common.Query { }
 namespace QUARATOR.Common.Query.Projection { }
-namespace QUARATOR.Common.REnvironment { }
 namespace QUARATOR.Common.RWS { }
 namespace QUARATOR.Common.Reflection { }
 namespace QUARATOR.Common.Reporting { }
@@ -1071,26 +1070,6 @@ namespace QUARATOR.Common.Security { }
 namespace QUARATOR.Common.Service { }
 namespace QUARATOR.Common.Services { }
 namespace QUARATOR.Common.ShortView { }
-namespace QUARATOR.Common.System.Collections.Generic { }
-namespace QUARATOR.Common.System.Configuration { }
-namespace QUARATOR.Common.System.Data { }
-namespace QUARATOR.Common.System.Data.Common { }
-namespace QUARATOR.Common.System.Drawing { }
-namespace QUARATOR.Common.System.FileSecurity { }
-namespace QUARATOR.Common.System.IO { }
-namespace QUARATOR.Common.System.Linq { }
-namespace QUARATOR.Common.System.Reference { }
-namespace QUARATOR.Common.System.Reflection { }
-namespace QUARATOR.Common.System.Runtime.Serialization { }
-namespace QUARATOR.Common.System.Security.AccessControl { }
-namespace QUARATOR.Common.System.Security.Principal { }
-namespace QUARATOR.Common.System.Text { }
-namespace QUARATOR.Common.System.Text.RegularExpressions { }
-namespace QUARATOR.Common.System.Windows { }
-namespace QUARATOR.Common.System.Windows.Media { }
-namespace QUARATOR.Common.System.Windows.Media.Imaging { }
-namespace QUARATOR.Common.System.Xml { }
-namespace QUARATOR.Common.System.Xml.Serialization { }
 namespace QUARATOR.Common.Unmanaged.UnmanagedPacker { }
 namespace QUARATOR.Common.Utils { }
 namespace QUARATOR.Common.ViewFactoryFilters { }
@@ -1256,7 +1235,6 @@ namespace QUARATOR.Core.Converters { }
 namespace QUARATOR.Core.Core.Core { }
 namespace QUARATOR.Core.CorrectionObject { }
 namespace QUARATOR.Core.CorrespondentDocFlowExchange { }
-namespace QUARATOR.Core.Cursors { }
 namespace QUARATOR.Core.Cydalix { }
 namespace QUARATOR.Core.DALDAVEL { }
 namespace QUARATOR.Core.DALDAVEL.Agree { }
@@ -1313,7 +1291,6 @@ namespace QUARATOR.Core.DynamicMetadataBuilders { }
 namespace QUARATOR.Core.EXE { }
 namespace QUARATOR.Core.Entity { }
 namespace QUARATOR.Core.Enums { }
-namespace QUARATOR.Core.Environment { }
 namespace QUARATOR.Core.Error { }
 namespace QUARATOR.Core.ErrorHandling { }
 namespace QUARATOR.Core.ErrorInfo { }
@@ -1430,8 +1407,6 @@ namespace QUARATOR.Core.PhaseEngine { }
 namespace QUARATOR.Core.Plugin { }
 namespace QUARATOR.Core.PresAccess { }
 namespace QUARATOR.Core.Presentation { }
-namespace QUARATOR.Core.Process { }
-namespace QUARATOR.Core.Properties { }
 namespace QUARATOR.Core.PropertyMetadata { }
 namespace QUARATOR.Core.Prototypes { }
 namespace QUARATOR.Core.Provider { }
@@ -1721,7 +1696,6 @@ namespace QUARATOR.Engine.Core { }
 namespace QUARATOR.Engineering.DataObject { }
 namespace QUARATOR.Engineering.TypeManager { }
 namespace QUARATOR.Entity.Core { }
-namespace QUARATOR.Environment { }
 namespace QUARATOR.Error { }
 namespace QUARATOR.Errors { }
 namespace QUARATOR.Errors.Business { }
@@ -2118,7 +2092,6 @@ namespace QUARATOR.Privilege { }
 namespace QUARATOR.Process.Core { }
 namespace QUARATOR.Processing { }
 namespace QUARATOR.ProductGroup.Product { }
-namespace QUARATOR.Properties { }
 namespace QUARATOR.Property.RWS { }
 namespace QUARATOR.Provider.Data { }
 namespace QUARATOR.ProviderService.DALDAVEL.Applications.ObjectModel { }
@@ -2171,7 +2144,6 @@ namespace QUARATOR.Reporting.OpenXml { }
 namespace QUARATOR.Reporting.Services { }
 namespace QUARATOR.Reports.Report { }
 namespace QUARATOR.Reports.Sql { }
-namespace QUARATOR.Resources { }
 namespace QUARATOR.Resources.Core { }
 namespace QUARATOR.Resources.DALDAVEL.Messages { }
 namespace QUARATOR.Respond { }
@@ -2410,7 +2382,6 @@ namespace QUARATOR.View.Core.Controls { }
 namespace QUARATOR.View.Core.Converters { }
 namespace QUARATOR.View.Core.DataBinding { }
 namespace QUARATOR.View.Core.DataBinding.Paginator { }
-namespace QUARATOR.View.Core.Mdi { }
 namespace QUARATOR.View.Core.ObjectSelectors { }
 namespace QUARATOR.View.Core.Presentation { }
 namespace QUARATOR.View.Core.XtraForms { }
@@ -2506,7 +2477,6 @@ namespace QUARATOR.Workflow.BankTransaction { }
 namespace QUARATOR.Workflow.Core { }
 namespace QUARATOR.Workflow.HostingRT.Core { }
 namespace QUARATOR.Wpf.Core { }
-namespace QUARATOR.Wpf.DragDrop.Utilities { }
 namespace QUARATOR.Wrapper.Core { }
 namespace QUARATOR.Wrapper.Core.SmartQuestioner { }
 namespace QUARATOR.Wrappers { }
@@ -2550,7 +2520,6 @@ namespace QUARATOR.client { }
 namespace QUARATOR.rWindow { }
 namespace QUARATORReports.РТиповаяХозяйственнаяОперация { }
 namespace Quarator.Core.PropertyBag { }
-namespace Resources { }
 namespace Transition.Controls { }
 namespace Transition.Core { }
 namespace Transition.External_System { }
@@ -2568,5 +2537,7 @@ namespace ZALTAVAN.Property.RWS { }
 namespace client { }
 namespace dadatacsharp { }
 namespace degCalc { }
-namespace my { }
 namespace suggestionscsharp { }
+namespace CrystalDecisions.ReportAppServer.Controllers { }
+namespace Microsoft.Practices.Prism.Commands { }
+namespace Microsoft.Practices.Prism.Regions { }
