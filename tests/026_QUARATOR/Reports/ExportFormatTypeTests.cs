@@ -29,6 +29,16 @@ namespace QUARATOR.Tests.Reports
         }
 
         [Test]
+        public void CrystalFormatCodeMapsBackToItsFormat()
+        {
+            // the matrix printer path asks for code 9 and expects plain text
+            var text = new CrystalExportFormatTypes().FindBy3CardRId("TXT");
+
+            Assert.AreEqual(9, text.Value);
+            Assert.AreEqual(CrystalDecisions.Shared.ExportFormatType.Text, CrystalExportFormatTypes.GetFormat(text.Value));
+        }
+
+        [Test]
         public void RealPathTakesTheFormatExtension()
         {
             var pdf = new ThreeCardRExportFormatTypes().FindBy3CardRId("PDF");
