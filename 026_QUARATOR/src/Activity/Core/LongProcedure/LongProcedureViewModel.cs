@@ -40,11 +40,8 @@ namespace QUARATOR.Activity.Core.LongProcedure
             m_Activity = activity as LongProcedureActivityBase;
             if (m_Activity != null)
             {
-                ProcedureName = m_Activity.ProcedureNameForDirection;
-                ParameterString = m_Activity.ProcedureParamsForDirection;
-                UniqueName = m_Activity.ProcedureUnicName;
-                IterationDiscription = m_Activity.IterationText;
-                m_IsProgressType = m_Activity.IsProgressTypePercent;
+                IterationDiscription = m_Activity.GetIterationText();
+                m_IsProgressType = m_Activity.GetProgressInPercent();
             }
             TraceFlag = ScriptState != null && ScriptState.IsSQLTrace;
         }
@@ -148,6 +145,10 @@ namespace QUARATOR.Activity.Core.LongProcedure
         /// </summary>
         internal void Run()
         {
+            // строка параметров готова только после OnStarting этапа
+            ProcedureName = m_Activity.GetProcedureNameForDirection();
+            ParameterString = m_Activity.GetProcedureParamsForDirection();
+            UniqueName = m_Activity.GetUniqueProcedureName();
             if (string.IsNullOrWhiteSpace(ProcedureName))
             {
                 // нет процедуры для этого направления (например, отката) - этап выполнен
@@ -179,7 +180,7 @@ namespace QUARATOR.Activity.Core.LongProcedure
             }
             catch (Exception ex)
             {
-                ScriptState.ErrorCollection.AddRange(new RErrorCollection(ex));
+                ScriptState.ErrorCollection.Add(ex);
             }
             ProcessState = LongProcedureProcessState.Ended;
             OnEnded();
@@ -228,7 +229,7 @@ namespace QUARATOR.Activity.Core.LongProcedure
         /// </summary>
         protected virtual void OnEnded()
         {
-            var closeMode = m_Activity != null ? m_Activity.CloseModeAfterEnd : LongProcedureCloseMode.Close;
+            var closeMode = m_Activity != null ? m_Activity.GetCloseMode() : LongProcedureCloseMode.Close;
             bool hasErrors = ScriptState != null && ScriptState.ErrorCollection.Count > 0;
             if (closeMode == LongProcedureCloseMode.Close
                 || (closeMode == LongProcedureCloseMode.DoNotCloseIfError && !hasErrors))
@@ -252,7 +253,7 @@ namespace QUARATOR.Activity.Core.LongProcedure
                 {
                     reader.Dispose();
                 }
-                throw new RGeneralException(new RError(startService.Error, startService.ErrorParam));
+                throw new RGeneralException(startService.Error, startService.ErrorParam);
             }
             return reader;
         }
