@@ -106,6 +106,7 @@ namespace QUARATOR.TypeManager.ConditionTree
 
         public void SendNodeChanded(object sender, EventArgs e)
         {
+            NotifyPropertyChanged("SingleResult");
             var handler = NodeChanded;
             if (handler != null)
                 handler(sender, e);
@@ -221,7 +222,6 @@ namespace QUARATOR.TypeManager.ConditionTree
             {
                 _maxReturnCount = value;
                 NotifyPropertyChanged("MaxReturnCount");
-                NotifyPropertyChanged("SingleResult");
             }
         }
 
@@ -237,11 +237,22 @@ namespace QUARATOR.TypeManager.ConditionTree
         }
 
         /// <summary>
-        /// The tree returns at most one result
+        /// The result of a tree that holds a single unconditional node: the object of an object
+        /// node, or the condition of a function node; null for any other tree
         /// </summary>
-        public bool SingleResult
+        public object SingleResult
         {
-            get { return _maxReturnCount.HasValue && _maxReturnCount.Value == 1; }
+            get
+            {
+                List<RBaseConditionTreeNode> nodes = RootNode.IfNodes.Where(n => !n.Deleted).ToList();
+                if (nodes.Count != 1 || nodes[0] is RConditionNode)
+                    return null;
+                RObjectNode objectNode = nodes[0] as RObjectNode;
+                if (objectNode != null)
+                    return objectNode.NodeObject;
+                RFunctionNode function = nodes[0] as RFunctionNode;
+                return function == null ? null : function.Condition;
+            }
         }
 
         /// <summary>

@@ -87,11 +87,6 @@ namespace QUARATOR.TypeManager.ConditionTree
             }
         }
 
-        protected override void VirtLoad(IRSaveProvider pConnection)
-        {
-            base.VirtLoad(pConnection);
-        }
-
         protected override void VirtSave(IRSaveProvider pConnection)
         {
             if (New || Changed)

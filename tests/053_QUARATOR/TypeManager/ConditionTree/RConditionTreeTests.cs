@@ -39,7 +39,7 @@ namespace QUARATOR.Tests.TypeManager.ConditionTree
             var condition = (RConditionNode)tree.RootNode.IfNodes.Single();
             Assert.AreEqual(10m, ((RObjectNode)condition.IfNodes.Single()).ObjectID);
             Assert.AreEqual(11m, ((RObjectNode)condition.ElseNodes.Single()).ObjectID);
-            Assert.IsTrue(tree.SingleResult);
+            Assert.IsNull(tree.SingleResult);
 
             XmlElement written = tree.ToXml(new XmlDocument());
             Assert.AreEqual("15", written.GetAttribute("ID"));
@@ -84,6 +84,10 @@ namespace QUARATOR.Tests.TypeManager.ConditionTree
             Assert.IsTrue(tree.RootNode.IfNodes[0].IsSelected);
             Assert.IsFalse(tree.RootNode.IfNodes[1].IsSelected);
             Assert.AreEqual(2, tree.UsedObjects.Count);
+            Assert.IsNull(tree.SingleResult);
+
+            tree.RootNode.IfNodes[1].Deleted = true;
+            Assert.AreSame(returned, tree.SingleResult);
         }
     }
 }
