@@ -12,6 +12,7 @@ using QUARATOR.Core;
 using QUARATOR.Core.Event;
 using QUARATOR.Core.OperationEngine;
 using QUARATOR.TypeManager;
+using QUARATOR.Unity.Core;
 using QUARATOR.TypeManager.Report;
 
 namespace QUARATOR.Business.TypeManager.Report
@@ -404,10 +405,26 @@ namespace QUARATOR.Business.TypeManager.Report
             get { return QUARATOR.Core.Security.RightsHelper.HasRight(this); }
         }
 
+        private IObjectContextMenues _reportContextMenues;
         /// <summary>
-        /// Контекстные меню строк результата
+        /// Контекстные меню строк результата; читаются при первом обращении.
         /// </summary>
-        public IObjectContextMenues ReportContextMenues { get; set; }
+        public IObjectContextMenues ReportContextMenues
+        {
+            get
+            {
+                if (_reportContextMenues == null)
+                {
+                    IObjectContextMenues menues = ServiceLocator.Instance.Resolve<IObjectContextMenues>();
+                    menues.ObjectID = ID;
+                    menues.ObjectTypeID = (decimal)(long)RObjectStandardTypes.Report;
+                    if (!New)
+                        menues.Load();
+                    _reportContextMenues = menues;
+                }
+                return _reportContextMenues;
+            }
+        }
 
         #endregion
 
