@@ -701,15 +701,15 @@ namespace QUARATOR.Business.TypeManager.Report
         }
 
         /// <summary>
-        /// Снимает ошибки проверки со всех параметров и колонок.
+        /// Снимает ошибки проверки с удаленных параметров и колонок: их проверки больше не
+        /// действуют.
         /// </summary>
         public void DeleteCheckers()
         {
-            foreach (RReportParameter parameter in Parameters)
+            foreach (RReportParameter parameter in Parameters.Where(p => p.Deleted))
                 parameter.ErrorsDictionry.Clear();
-            foreach (RReportColumn column in Columns)
+            foreach (RReportColumn column in Columns.Where(c => c.Deleted))
                 column.ErrorsDictionry.Clear();
-            ErrorsDictionry.Clear();
             NotifyPropertyChanged("AllErrorsAndWarnings");
         }
 

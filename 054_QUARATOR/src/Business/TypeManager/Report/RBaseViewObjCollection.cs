@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using QUARATOR.Common;
 
@@ -27,6 +28,47 @@ namespace QUARATOR.Business.TypeManager.Report
                     result = false;
             }
             return result;
+        }
+
+        /// <summary>
+        /// Неудаленный объект с именем name; null, если такого нет.
+        /// </summary>
+        public T FindByName(string name, bool ignoreCase = true)
+        {
+            StringComparison comparison = ignoreCase ? StringComparison.OrdinalIgnoreCase : StringComparison.Ordinal;
+            foreach (T item in this)
+            {
+                if (!item.Deleted && string.Equals(item.Name, name, comparison))
+                    return item;
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// Объект с идентификатором id; null, если такого нет.
+        /// </summary>
+        public T FindByID(decimal id)
+        {
+            foreach (T item in this)
+            {
+                if (item.ID == id)
+                    return item;
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// Пересчитывает ошибки после изменения состава: у удаленных объектов ошибки снимаются,
+        /// остальные проверяются заново (например, снимается ошибка неуникального имени).
+        /// </summary>
+        public void ResetError()
+        {
+            foreach (T item in this)
+            {
+                item.ErrorsDictionry.Clear();
+                if (!item.Deleted)
+                    item.ValidateProp();
+            }
         }
 
         /// <summary>
