@@ -12,6 +12,7 @@ using QUARATOR.Core;
 using QUARATOR.Core.Event;
 using QUARATOR.Core.OperationEngine;
 using QUARATOR.TypeManager;
+using QUARATOR.Unity.Core;
 using QUARATOR.TypeManager.Report;
 
 namespace QUARATOR.Business.TypeManager.Report
@@ -404,10 +405,26 @@ namespace QUARATOR.Business.TypeManager.Report
             get { return QUARATOR.Core.Security.RightsHelper.HasRight(this); }
         }
 
+        private IObjectContextMenues _reportContextMenues;
         /// <summary>
-        /// Контекстные меню строк результата
+        /// Контекстные меню строк результата; читаются при первом обращении.
         /// </summary>
-        public IObjectContextMenues ReportContextMenues { get; set; }
+        public IObjectContextMenues ReportContextMenues
+        {
+            get
+            {
+                if (_reportContextMenues == null)
+                {
+                    IObjectContextMenues menues = ServiceLocator.Instance.Resolve<IObjectContextMenues>();
+                    menues.ObjectID = ID;
+                    menues.ObjectTypeID = (decimal)(long)RObjectStandardTypes.Report;
+                    if (!New)
+                        menues.Load();
+                    _reportContextMenues = menues;
+                }
+                return _reportContextMenues;
+            }
+        }
 
         #endregion
 
@@ -684,15 +701,15 @@ namespace QUARATOR.Business.TypeManager.Report
         }
 
         /// <summary>
-        /// Снимает ошибки проверки со всех параметров и колонок.
+        /// Снимает ошибки проверки с удаленных параметров и колонок: их проверки больше не
+        /// действуют.
         /// </summary>
         public void DeleteCheckers()
         {
-            foreach (RReportParameter parameter in Parameters)
+            foreach (RReportParameter parameter in Parameters.Where(p => p.Deleted))
                 parameter.ErrorsDictionry.Clear();
-            foreach (RReportColumn column in Columns)
+            foreach (RReportColumn column in Columns.Where(c => c.Deleted))
                 column.ErrorsDictionry.Clear();
-            ErrorsDictionry.Clear();
             NotifyPropertyChanged("AllErrorsAndWarnings");
         }
 
