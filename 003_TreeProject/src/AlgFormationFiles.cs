@@ -5,8 +5,8 @@ using System;
 using System.Security.Cryptography;
 using System.Text;
 using QUARATOR.Controls;
-using QUARATOR.ScriptState;
 using QUARATOR.CYDALIX;
+using QUARATOR.Common;
 using Oracle.DataAccess.Client;
 using QUARATOR.RBase;
 using System.Data;
@@ -66,7 +66,7 @@ namespace TreeProject
 
                 try
                 {
-                    OracleDataReader reader = cmd.ExecuteReader();
+                    IRDataReader reader = cmd.ExecuteReader();
 
                     while (reader.Read())
                     {
@@ -102,7 +102,7 @@ namespace TreeProject
             
             try
             {
-                OracleDataReader reader = cmd.ExecuteReader();
+                IRDataReader reader = cmd.ExecuteReader();
                 while (reader.Read())
                 {
                     if (int.Parse(reader["CNT"].ToString()) > 0) flag = true;
@@ -133,7 +133,7 @@ namespace TreeProject
 
             try
             {
-                OracleDataReader reader = cmd.ExecuteReader();
+                IRDataReader reader = cmd.ExecuteReader();
                 
                 while (reader.Read())
                 {
@@ -234,7 +234,7 @@ namespace TreeProject
             oReader.InitialLONGFetchSize = 65535;
             try
             {
-                OracleDataReader reader = oReader.ExecuteReader();
+                IRDataReader reader = oReader.ExecuteReader();
                 // An aggregate always returns one row, but max over no rows is null, and int.Parse
                 // of its empty text throws.
                 reader.Read();

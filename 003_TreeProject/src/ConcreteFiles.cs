@@ -2,7 +2,6 @@ using System.Windows.Forms;
 using System.Data.OleDb;
 using System.Security.Cryptography;
 using QUARATOR.Controls;
-using QUARATOR.ScriptState;
 using QUARATOR.CYDALIX;
 using Oracle.DataAccess.Client;
 using QUARATOR.RBase;

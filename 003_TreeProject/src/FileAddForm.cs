@@ -1635,12 +1635,12 @@ namespace TreeProject
 			for (int i=0; i<FormatsF.Count;i++)
 			{
 				//выбираем формат
-				StructFormatsOfFile FormatF= new StructFormatsOfFile();
-				FormatF=FormatsF.GetByIndex(i);
+				StructFormatsOfFile formatF= new StructFormatsOfFile();
+				formatF=FormatsF.GetByIndex(i);
 				
 				//добавляем в комбо бокс
-				masIndFormat[i+1]=FormatF.Index;
-				CBFormat.Items.Insert(i+1,FormatF.Name.ToString());
+				masIndFormat[i+1]=formatF.Index;
+				CBFormat.Items.Insert(i+1,formatF.Name.ToString());
 			}
 			//добавление обработчиком событий
 			BAddNumbeQuery.Click+= new System.EventHandler(this.OnBAddNumberQuery_Click);

@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using System.Data;
 using Oracle.DataAccess.Client;
 using QUARATOR.CYDALIX;
+using QUARATOR.Common;
 using QUARATOR.RBase;
 
 namespace TreeProject
@@ -69,7 +70,7 @@ namespace TreeProject
 
 			using (oracleCom)
 			{
-				OracleDataReader reader = oracleCom.ExecuteReader();
+				IRDataReader reader = oracleCom.ExecuteReader();
 				while (reader.Read())
 				{
 					StructFormatsOfFile formatsOfFileEx = new StructFormatsOfFile();

@@ -6,7 +6,6 @@ namespace TreeProject
     using System.Windows.Forms;
     using QUARATOR.Controls;
     using QUARATOR.CYDALIX;
-    using QUARATOR.ScriptState;
 
     /// <summary>
     /// Lists rows of table x04 for one algorithm, opens an editor form per row, and updates its

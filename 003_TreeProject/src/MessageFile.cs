@@ -3,6 +3,7 @@ using System.Collections;
 using System.Data;
 using QUARATOR.RBase;
 using QUARATOR.CYDALIX;
+using QUARATOR.Core;
 using Oracle.DataAccess.Client;
 using QUARATOR.Common;
 
@@ -150,7 +151,7 @@ namespace TreeProject
 
 			try
 			{
-				OracleDataReader dataReader = oracleComm.ExecuteReader();
+				IRDataReader dataReader = oracleComm.ExecuteReader();
 				while(dataReader.Read())
 				{
 					StructContMessage messy;
@@ -279,7 +280,7 @@ namespace TreeProject
 			try
 			{
 				oracleComm.ExecuteNonQuery();
-				OracleDataReader dataReader = oracleComm.ExecuteReader();
+				IRDataReader dataReader = oracleComm.ExecuteReader();
 				while(dataReader.Read())
 				{
 					StructContMessage messy;
@@ -403,7 +404,7 @@ namespace TreeProject
 			try
 			{
 				oracleComm.ExecuteNonQuery();
-				OracleDataReader dataReader = oracleComm.ExecuteReader();
+				IRDataReader dataReader = oracleComm.ExecuteReader();
 				while(dataReader.Read())
 				{
 					StructContMessage messy;
@@ -528,7 +529,7 @@ namespace TreeProject
 
 			try
 			{
-				OracleDataReader dataReader = oracleComm.ExecuteReader();
+				IRDataReader dataReader = oracleComm.ExecuteReader();
 				while(dataReader.Read())
 				{
 					// The Rowid is overwritten on every row read. If the cursor returns several

@@ -6,6 +6,7 @@ using Oracle.DataAccess.Client;
 using Oracle.DataAccess.Types;
 using System.Data;
 using QUARATOR.CYDALIX;
+using QUARATOR.Common;
 
 namespace TreeProject
 {
@@ -138,7 +139,7 @@ namespace TreeProject
 			oracleCmd1.InitialLONGFetchSize =65535;
 			try
 			{
-				OracleDataReader dataReader = oracleCmd1.ExecuteReader();
+				IRDataReader dataReader = oracleCmd1.ExecuteReader();
 				while( dataReader.Read() )
 				{
 					StructMessageOfFile abc = new StructMessageOfFile();
@@ -356,7 +357,7 @@ namespace TreeProject
 				// twice for each call.
 				oracleCmd1.ExecuteNonQuery();
 
-				OracleDataReader dataReader = oracleCmd1.ExecuteReader();
+				IRDataReader dataReader = oracleCmd1.ExecuteReader();
 				while( dataReader.Read() )
 				{
 					StructMessageOfFile abc = new StructMessageOfFile();
@@ -471,7 +472,7 @@ namespace TreeProject
 			oracleCmd1.InitialLONGFetchSize =65535;
 			try
 			{
-				OracleDataReader dataReader = oracleCmd1.ExecuteReader();
+				IRDataReader dataReader = oracleCmd1.ExecuteReader();
 				while( dataReader.Read() )
 				{
 					// The Rowid is assigned by the database, and the object is only added to the

@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using System.Data;
 using Oracle.DataAccess.Client;
 using QUARATOR.CYDALIX;
+using QUARATOR.Common;
 using QUARATOR.RBase;
 
 namespace TreeProject
@@ -144,7 +145,7 @@ namespace TreeProject
 			using (oracleCom)
 			{
 				oracleCom.ExecuteNonQuery();
-				OracleDataReader reader = oracleCom.ExecuteReader();
+				IRDataReader reader = oracleCom.ExecuteReader();
 				while (reader.Read())
 				{
 					StrIncQueryAddIExp strI = new StrIncQueryAddIExp();

@@ -4,8 +4,8 @@ using System.Data;
 using System.Windows.Forms;
 
 using QUARATOR.RBase;
-using QUARATOR.ScriptState;
 using QUARATOR.CYDALIX;
+using QUARATOR.Common;
 using Oracle.DataAccess.Client;
 
 namespace TreeProject
@@ -85,7 +85,7 @@ namespace TreeProject
                 oraCommand.ExecuteNonQuery();
                 // The procedure runs twice: once here without reading results, then again to open
                 // the p_ofMessages cursor.
-                OracleDataReader reader = oraCommand.ExecuteReader();
+                IRDataReader reader = oraCommand.ExecuteReader();
                 while (reader.Read())
                 {
                     StrSubFields tmpStruct = new StrSubFields();

@@ -1,5 +1,6 @@
 using System;
 using QUARATOR.OperationEngine;
+using QUARATOR.Core.OperationEngine;
 using System.Windows.Forms;
 using System.Drawing;
 using QUARATOR.CYDALIX;
@@ -7,11 +8,11 @@ namespace TreeProject
 {
 	public class TreeProjectPhase : TypicalPhaseRealization
 	{
-		public override System.Windows.Forms.Form OpenWindow(ScriptState SS)
+		public System.Windows.Forms.Form OpenWindow(IScriptState SS)
 		{
 			SetPhaseWindow(new Form1(QUARATOR.Common.REnvironment.IsDebug));
-			PhaseWindow.CreateControl();
-			return PhaseWindow;
+			((Form)VisualComponent).CreateControl();
+			return (Form)VisualComponent;
 		}
 	}
 	

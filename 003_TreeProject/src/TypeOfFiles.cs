@@ -6,6 +6,8 @@ using System.Collections;
 
 using QUARATOR.RBase;
 using QUARATOR.CYDALIX;
+using QUARATOR.Core;
+using QUARATOR.Common;
 
 namespace TreeProject
 {
@@ -261,7 +263,7 @@ namespace TreeProject
 			{
 				OraCom.ExecuteNonQuery();
 
-				OracleDataReader OraReaderF=(OracleDataReader)OraCom.ExecuteReader();
+				IRDataReader OraReaderF=OraCom.ExecuteReader();
 				while(OraReaderF.Read())
 				{
 					StructTypeOfFile StrT = new StructTypeOfFile();
@@ -371,7 +373,7 @@ namespace TreeProject
 			{
 				OraCom.ExecuteNonQuery();
 
-				OracleDataReader OraReaderF=OraCom.ExecuteReader();
+				IRDataReader OraReaderF=OraCom.ExecuteReader();
 				while(OraReaderF.Read())
 				{
 					if(!OraReaderF["T91MMNB"].ToString().Equals(""))

@@ -53,6 +53,14 @@ namespace QUARATOR.Controls
             MessageBox.Show(this, sb.ToString(), Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
         }
 
+        /// <summary>
+        /// Shows the form without blocking its caller, as a child of its MDI parent when one is set.
+        /// </summary>
+        public void ShowForm()
+        {
+            Show();
+        }
+
         protected void RaiseValidateFailed()
         {
             EventHandler handler = ValidateFailed;

@@ -24,7 +24,7 @@ using QUARATOR.SQL.Service;
 
 namespace QUARATOR.CYDALIX
 {
-    internal class CYDALIXConnection : RDisposableObject, IRSaveProviderInternal
+    public class CYDALIXConnection : RDisposableObject, IRSaveProviderInternal
     {
         internal const string ResourceStringExecuteSQL = @"---- Execute SQL: ----";
         internal const string ResourceStringSpace = @" ";
