@@ -2541,3 +2541,13 @@ namespace suggestionscsharp { }
 namespace CrystalDecisions.ReportAppServer.Controllers { }
 namespace Microsoft.Practices.Prism.Commands { }
 namespace Microsoft.Practices.Prism.Regions { }
+namespace QUARATOR.Controls.Xaml.Configuration { }
+namespace QUARATOR.Controls.Xaml.Grid { }
+namespace QUARATOR.XamlControls.Grid { }
+namespace QUARATOR.Controls.TreeView.Report { }
+namespace QUARATOR.Controls.TreeView.HierarchicalMenu { }
+namespace QUARATOR.Core.AdditionalInfo.Attribute { }
+namespace QUARATOR.CardNET.DALDAVEL.Application.Presentation.CardControl { }
+namespace QUARATOR.BusinessLogic { }
+namespace QUARATOR.Core.OperationEngine.Internal.RBaseOperationEngine { }
+namespace QUARATOR.Activity.Core.ActivityBaseRuntimeImpl { }
