@@ -336,7 +336,9 @@ namespace QUARATOR.TypeManager.ConditionTree
             AvailableObjects = availableObjects;
             Owner = owner;
             MinReturnCount = minReturnCount;
-            MaxReturnCount = maxReturnCount;
+            // With no maximum given the tree keeps its own
+            if (maxReturnCount.HasValue)
+                MaxReturnCount = maxReturnCount;
             ResetAvailableVariables();
             ResetAvailableObjects();
         }
