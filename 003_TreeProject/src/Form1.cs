@@ -214,6 +214,58 @@ namespace TreeProject
 			}
 		}
 
+		/// <summary>
+		/// A new message type of the selected file type: its algorithm and name in the format are
+		/// filled in, and the fields follow the file type's way of forming them.
+		/// </summary>
+		private void AddMessageType_Click(object sender, EventArgs e)
+		{
+			StructTypeOfFile type = SelectedType;
+			if (type == null)
+				return;
+			StructAddTypeOfFile addType = typesF.Read(type.Index, type.NameInFormat, oracleCon1);
+			MessageType messageTypes = new MessageType();
+			messageTypes.Read(type.TypeForm, oracleCon1);
+			StructMessageOfFile message = new StructMessageOfFile();
+			message.Aform = type.TypeForm;
+			message.Ftype = type.NameInFormat;
+			MessageTypeAddForm form = new MessageTypeAddForm(oracleCon1, operationMode, messageTypes);
+			form.Init(message, addType.WayFormFieldsS.IsNull ? 0 : addType.WayFormFields);
+			ShowChild(form);
+		}
+
+		private void AddMessage_Click(object sender, EventArgs e)
+		{
+			StructTypeOfFile type = SelectedType;
+			if (type == null)
+				return;
+			MessageFile messages = new MessageFile();
+			messages.Read(type.TypeForm, oracleCon1);
+			StructContMessage message = new StructContMessage();
+			message.Aform = type.TypeForm;
+			message.Ftype = type.NameInFormat;
+			MessageAddForm form = new MessageAddForm(oracleCon1, operationMode, messages);
+			form.Init(message);
+			ShowChild(form);
+		}
+
+		private void AddIncMessage_Click(object sender, EventArgs e)
+		{
+			StructTypeOfFile type = SelectedType;
+			if (type == null)
+				return;
+			IncTypeMessage incMessages = new IncTypeMessage();
+			incMessages.Read(type.TypeForm, oracleCon1);
+			MessageFile messages = new MessageFile();
+			messages.Read(type.TypeForm, oracleCon1);
+			StructIncMOfFile message = new StructIncMOfFile();
+			message.Aform = type.TypeForm;
+			message.Ftype = type.NameInFormat;
+			IncMesAddForm form = new IncMesAddForm(oracleCon1, operationMode, incMessages, messages);
+			form.Init(message);
+			ShowChild(form);
+		}
+
 		private void Filter_Click(object sender, EventArgs e)
 		{
 			ShowChild(new FiltrForm(formatsF, typesF, oracleCon1));
@@ -249,6 +301,9 @@ namespace TreeProject
 			contextMenuStrip1.Items.Add("Редактировать тип файла", null, new EventHandler(EditFile_Click));
 			contextMenuStrip1.Items.Add("Удалить тип файла", null, new EventHandler(DeleteFile_Click));
 			contextMenuStrip1.Items.Add("Запрос на выборку файла", null, new EventHandler(FileQuery_Click));
+			contextMenuStrip1.Items.Add("Добавить тип сообщения", null, new EventHandler(AddMessageType_Click));
+			contextMenuStrip1.Items.Add("Добавить сообщение", null, new EventHandler(AddMessage_Click));
+			contextMenuStrip1.Items.Add("Добавить входящее сообщение", null, new EventHandler(AddIncMessage_Click));
 			contextMenuStrip1.Items.Add(new ToolStripSeparator());
 			contextMenuStrip1.Items.Add("Фильтр", null, new EventHandler(Filter_Click));
 			//
