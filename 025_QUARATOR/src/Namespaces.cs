@@ -414,7 +414,6 @@ namespace QUARATOR.Business.Collateral.Charge { }
 namespace QUARATOR.Business.Collateral.DataTypes { }
 namespace QUARATOR.Business.Collateral.Deals { }
 namespace QUARATOR.Business.Collateral.Deals.Matrix { }
-namespace QUARATOR.Business.Collection { }
 namespace QUARATOR.Business.CollectionFactory { }
 namespace QUARATOR.Business.Commands { }
 namespace QUARATOR.Business.CommerceType { }
