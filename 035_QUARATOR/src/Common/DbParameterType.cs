@@ -221,5 +221,27 @@ namespace QUARATOR.Common
         OraNone = Empty,
         Unknown = Empty,
         Auto = Empty,
+        Bfile = BFile,
+        Nvarchar2 = NVarchar2,
+        RUNIXCODE = NVarchar2,
+        RowId = Varchar2,
+        OLong = Long,
+        Timestamp = TimeStamp,
+        TimestampTZ = TimeStampTZ,
+        TimestampLTZ = TimeStampLTZ,
+        VOR70Bool = Decimal,
+        // Identifiers of objects and references to them are numbers.
+        TypicalObject = Decimal,
+        OraReference = Decimal,
+        QREF = Decimal,
+        BDDECIMALREFERENCE = Decimal,
+        // Arrays bind as associative arrays of their element type.
+        NumberArray = Decimal,
+        ArrayInt64 = Int64,
+        // Object parameters take their type from the value, as Auto does.
+        Object = Empty,
+        OBJECT = Empty,
+        RefObject = Empty,
+        STANDARD_COLLECTION_ITEM = Empty,
     }
 }
