@@ -25,6 +25,12 @@ namespace QUARATOR.Business.Card
     /// Чужая сеть(чужая страна)
     /// </summary>
     [DisplayString("Чужая сеть(чужая страна)")]
-    AlienAlienCountry = 4
+    AlienAlienCountry = 4,
+
+    // The networks in the order in which the online parameters pack their region restrictions.
+    visa = Own,
+    mastercard = Related,
+    jcb = AlienIssuerCountry,
+    unionPay = AlienAlienCountry,
   }
 }

@@ -13,5 +13,18 @@ namespace QUARATOR.Business.Core
         /// Сохранить метаданные пользователя
         /// </summary>
         KeepUsersMetadata,
+
+        // Other names of the same modes: a complete merge replaces, a merge of standard changes keeps the user's metadata.
+        Complete = Replace,
+        Full = Replace,
+        FullMerge = Replace,
+        FullCopy = Replace,
+        JustReplace = Replace,
+        Overwrite = Replace,
+        HundredPercent = Replace,
+        StandardChanges = KeepUsersMetadata,
+        MergeStandard = KeepUsersMetadata,
+        Standard = KeepUsersMetadata,
+        RestrictedMerge = KeepUsersMetadata,
     }
 }

@@ -132,6 +132,14 @@ namespace QUARATOR.Business.TypeManager
         /// Актуализация
         /// </summary>
         [DisplayString("Актуализация")]
-        ACTIVATE = 24
+        ACTIVATE = 24,
+
+        // Other names of the same transitions, as the screens use them.
+        Empty = NoName,
+        Undefined = NoName,
+        View = VIEW,
+        READ = VIEW,
+        Edit = EDIT,
+        Delete = DELETE,
     }
 }

@@ -99,7 +99,25 @@ namespace QUARATOR.Business.TypeManager
         /// <summary>
         /// Код с универсальным переводом на любой язык
         /// </summary>
-		Universal = 255
+		Universal = 255,
+
+        // Other names of the same languages, as the operation engine and the editors use them.
+        ssNone = None,
+        CSharpScript = CSharp,
+        CSScript = CSharp,
+        Csharp30 = CSharp,
+        PseudoCSharp = CSharp,
+        ssDotNetAssembly = CSharp,
+        PL = PLSQL,
+        PLSql = PLSQL,
+        PlSql = PLSQL,
+        ssPLSQLScript = PLSQL,
+        NativeSQL = PLSQL,
+        SilverLight = SL,
+        Silverlight = SL,
+        Gupta = Centura,
+        ssGuptaScript = Centura,
+        All = Universal,
 	}
 
     /// <summary>
