@@ -21,5 +21,22 @@ namespace QUARATOR.Common
         /// These values are wire codes, so existing numbers must not change.
         /// </summary>
         STRING = 10,
+
+        // Other names of the same codes, as the transport of parameter types uses them.
+        Null = NULL,
+        Int = INT,
+        UInt = UINT,
+        Short = SHORT,
+        Double = DOUBLE,
+        Long = LONG,
+        ULong = ULONG,
+        Decimal = DECIMAL,
+        Date = DATETIME,
+        String = STRING,
+
+        /// <summary>
+        /// Not one of the regular codes: the type of a parameter that has not been set for transport.
+        /// </summary>
+        NotRegular = 0,
     }
 }
