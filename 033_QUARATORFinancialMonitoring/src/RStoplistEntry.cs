@@ -22,7 +22,7 @@ namespace QUARATOR.FinancialMonitoring
   [RDeleteProcedure( "TERROR_PCKG.H02_DELETE", AutoAddErrorParam = false )]
   [RSavedClassProperty( "p_nOBID", "p_nOBID", "ID", LoadDirection = ParameterDirection.Input, LoadOraType = DbParameterType.Number, SavedOraType = DbParameterType.Number, SavedDirection = ParameterDirection.InputOutput )]
   [RSavedClassProperty( "h02stat", "p_nSTAT", "ApplicationStateID" )]
-  [RSavedClassProperty( string.Empty, "p_nNew", "New" )]
+  [RSavedClassProperty( "", "p_nNew", "New" )]
   public class RStoplistEntry : RBusinessObject<StoplistSubjectState>, IStoplistEntry
   {
     private INatural m_client;

@@ -12,7 +12,7 @@ namespace QUARATOR.FinancialMonitoring.Oes
     /// The record key comes from the OES object as ID. p_nOEID is passed as an input both when
     /// loading and when saving.
     /// </summary>
-    [RContextParameter(RContextParameter.SE_ID, "p_nOPID")]
+    [RContextParameter(RContextParameter.SEID, "p_nOPID")]
 	[RSavedClassProperty("p_nOEID", "p_nOEID", "ID", 
         LoadOraType = DbParameterType.OraInt64, LoadDirection = ParameterDirection.Input, 
         SavedOraType = DbParameterType.OraInt64, SavedDirection = ParameterDirection.Input)]

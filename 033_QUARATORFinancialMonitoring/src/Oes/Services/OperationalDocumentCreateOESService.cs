@@ -47,13 +47,13 @@ namespace QUARATOR.FinancialMonitoring.Oes.Services
 		private string ErrorParams { get; set; }
 
 		[RNonServiceProperty]
-		public Core.IErrorCollection Errors
+		public QUARATOR.Core.IErrorCollection Errors
 		{
 			get
 			{
 				// Callers always get a collection, empty when no error codes came back.
 				return !String.IsNullOrWhiteSpace(ErrorCodes)
-					 ? (Core.IErrorCollection)new RErrorCollection(ErrorCodes, ErrorParams)
+					 ? (QUARATOR.Core.IErrorCollection)new RErrorCollection(ErrorCodes, ErrorParams)
 					 : new RErrorCollection();
 			}
 		}

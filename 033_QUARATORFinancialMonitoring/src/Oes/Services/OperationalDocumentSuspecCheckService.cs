@@ -67,12 +67,12 @@ namespace QUARATOR.FinancialMonitoring.Oes.Services
 		private string ErrorParams { get; set; }
 		
 		[RNonServiceProperty]
-		public Core.IErrorCollection Errors 
+		public QUARATOR.Core.IErrorCollection Errors 
 		{
 			// Whitespace-only or null codes mean no errors, giving an empty collection rather than
 			// null.
 			get { return !String.IsNullOrWhiteSpace(ErrorCodes)
-						 ? (Core.IErrorCollection) new RErrorCollection(ErrorCodes, ErrorParams)
+						 ? (QUARATOR.Core.IErrorCollection) new RErrorCollection(ErrorCodes, ErrorParams)
 						 : new RErrorCollection(); }
 		}
 	}

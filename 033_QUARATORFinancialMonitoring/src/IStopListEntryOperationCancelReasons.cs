@@ -1,0 +1,11 @@
+using QUARATOR.Collection;
+
+namespace QUARATOR.FinancialMonitoring
+{
+    /// <summary>
+    /// Cancel reasons of an <see cref="IStoplistEntryOperation"/>.
+    /// </summary>
+    public interface IStopListEntryOperationCancelReasons : IBaseObjectCollection<IStopListEntryOperationCancelReason>
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using QUARATOR.Collection;
+
+namespace QUARATOR.FinancialMonitoring
+{
+    /// <summary>
+    /// Primary documents of an <see cref="IStoplistEntryOperation"/>.
+    /// </summary>
+    public interface IStopListEntryOperationPrimaryDocuments : IBaseObjectCollection<IStoplistEntryOperationPrimaryDocument>
+    {
+    }
+}

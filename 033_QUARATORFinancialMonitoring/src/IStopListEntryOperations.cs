@@ -1,0 +1,11 @@
+using QUARATOR.Collection;
+
+namespace QUARATOR.FinancialMonitoring
+{
+    /// <summary>
+    /// Operations of an <see cref="IStoplistEntry"/>.
+    /// </summary>
+    public interface IStopListEntryOperations : IBaseObjectCollection<IStoplistEntryOperation>
+    {
+    }
+}

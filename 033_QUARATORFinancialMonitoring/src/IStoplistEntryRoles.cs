@@ -1,0 +1,11 @@
+using QUARATOR.Collection;
+
+namespace QUARATOR.FinancialMonitoring
+{
+    /// <summary>
+    /// Roles of an <see cref="IStoplistEntry"/>.
+    /// </summary>
+    public interface IStoplistEntryRoles : IBaseObjectCollection<IStoplistEntryRole>
+    {
+    }
+}

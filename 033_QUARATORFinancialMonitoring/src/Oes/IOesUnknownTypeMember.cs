@@ -1,0 +1,9 @@
+namespace QUARATOR.FinancialMonitoring.Oes
+{
+    /// <summary>
+    /// A member of an OES whose type (legal or natural person) cannot be established.
+    /// </summary>
+    public interface IOesUnknownTypeMember : IOesMemberBase, QUARATOR.Business.Core.IObject, QUARATOR.Business.Core.IObjectReference, QUARATOR.Business.Core.IBDObjectReference, QUARATOR.Business.Core.AdditionalInfo.IDynamicTypeDescriptor, QUARATOR.Business.Core.IBaseObject, QUARATOR.Business.Core.IComparableObject, System.ICloneable, System.ComponentModel.INotifyPropertyChanged, QUARATOR.Business.Core.IValidateableObject, System.ComponentModel.ICustomTypeDescriptor, System.ComponentModel.IDataErrorInfo, QUARATOR.Business.Core.IXmlSerialaze, QUARATOR.Business.Core.IName
+    {
+    }
+}
