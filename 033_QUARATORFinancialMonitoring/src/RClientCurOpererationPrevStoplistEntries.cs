@@ -73,7 +73,7 @@ namespace QUARATOR.FinancialMonitoring
 				rbcmdCommand.Parameters.Add("nPHID", m_nPHID);
 				rbcmdCommand.Parameters.Add("nCLID", m_Client.ID);
 				// The object type is always a private client, whatever client type is passed in.
-				rbcmdCommand.Parameters.Add("nOBTP", (long)RObjectStandardTypes.ClientNatural);
+				rbcmdCommand.Parameters.Add("nOBTP", (long)QUARATOR.Core.RObjectStandardTypes.NaturalClient);
 
 				using (IRDataReader irrdReader = irsProvider.ExecuteReader(rbcmdCommand.SQL, rbcmdCommand.Parameters))
 				{

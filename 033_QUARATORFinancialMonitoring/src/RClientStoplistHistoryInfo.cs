@@ -18,7 +18,7 @@ namespace QUARATOR.FinancialMonitoring
         {
             ID = nCientID;
             ClientType = clientType;
-            this.SetTypeID(ClientType == RObjectStandardTypes.IndividualClient ? RObjectStandardTypes.IndividualClientStoplistCheckHistory : RObjectStandardTypes.LegalClientStoplistCheckHistory);
+            this.SetTypeID(ClientType == RObjectStandardTypes.NaturalClient ? RObjectStandardTypes.ClientStoplistInfo : RObjectStandardTypes.LegalClientStoplistInfo);
         }
 
         public RClientStoplistHistoryInfo(QUARATOR.Business.Client.IClient client)
@@ -27,7 +27,7 @@ namespace QUARATOR.FinancialMonitoring
             ID = client.ID;
             // The cast assumes the client's TypeID is an RObjectStandardTypes value.
             ClientType = (RObjectStandardTypes)client.TypeID;
-            this.SetTypeID(ClientType == RObjectStandardTypes.IndividualClient ? RObjectStandardTypes.IndividualClientStoplistCheckHistory : RObjectStandardTypes.LegalClientStoplistCheckHistory);
+            this.SetTypeID(ClientType == RObjectStandardTypes.NaturalClient ? RObjectStandardTypes.ClientStoplistInfo : RObjectStandardTypes.LegalClientStoplistInfo);
         }
     }
 }

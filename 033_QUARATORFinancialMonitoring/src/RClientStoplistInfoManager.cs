@@ -119,22 +119,22 @@ namespace QUARATOR.FinancialMonitoring
             foreach (RStoplistMatch match in m_ClientStoplistInfo.MatchesToAdd)
             {
                 // Forces an insert: each match in MatchesToAdd is written as a new row owned by
-                // this client with POTENTIAL status.
+                // this client with UnApproved status.
                 match.New = true; 
                 match.MemberID = m_Client.ID;
                 // Assumes the client's TypeID is a valid RObjectStandardTypes value.
                 match.MemberStatus = (RObjectStandardTypes)m_Client.TypeID; 
-                match.MatchStatus = StoplistMatchStatus.POTENTIAL;
+                match.MatchStatus = StoplistMatchStatus.UnApproved;
                 match.Save(provider);
             }
 
             if (DelayedConfirm == false)
             {
-                // Removed matches are kept as EXCLUDED rows, not deleted, so the exclusion stays
+                // Removed matches are kept as Excluded rows, not deleted, so the exclusion stays
                 // recorded.
                 foreach (RStoplistMatch match in m_ClientStoplistInfo.MatchesToDelete)
                 {
-                    match.MatchStatus = StoplistMatchStatus.EXCLUDED;
+                    match.MatchStatus = StoplistMatchStatus.Excluded;
                     // Trim drops the leading space when Remark is null or empty, so the result
                     // never starts with a blank.
                     match.Remark = (match.Remark + " [Принудительное исключение из стоп-листа]").Trim();

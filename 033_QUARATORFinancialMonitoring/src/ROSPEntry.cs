@@ -37,7 +37,7 @@ namespace QUARATOR.FinancialMonitoring
 
     /// <summary>
     /// Creates a new entry in a given list. If no list has that ID, Stoplist stays null. The state
-    /// is set to Working, and the type ID is then taken from the list type.
+    /// is set to Actual, and the type ID is then taken from the list type.
     /// </summary>
     public ROSPEntry(bool isNew, decimal stopListID)
       : base(isNew)
@@ -46,7 +46,7 @@ namespace QUARATOR.FinancialMonitoring
       this.entry = new RStoplistEntry(isNew);
 
       this.entry.Stoplist = stopList;
-      this.entry.ApplicationState = StoplistSubjectState.Working;
+      this.entry.ApplicationState = StoplistSubjectState.Actual;
 
       // Must run after Stoplist is assigned, because the type ID is derived from the list type.
       this.CheckTypeID();
@@ -127,7 +127,7 @@ namespace QUARATOR.FinancialMonitoring
             this.entry.Stoplist = RStoplistCollection.StoplistCollection.Where(stoplist => stoplist.ID == this.StopListID).FirstOrDefault();
             // Entry is already assigned at this point, so this setter does not re-enter the
             // creation branch.
-            this.ApplicationState = StoplistSubjectState.Working;
+            this.ApplicationState = StoplistSubjectState.Actual;
           }
           // Runs again because the record may now carry a list that decides the type ID.
           this.CheckTypeID();
@@ -457,10 +457,10 @@ namespace QUARATOR.FinancialMonitoring
     protected override void VirtSave(IRSaveProvider pConnection)
     {
       //Ищем роль, если её нет - создаём и пишем название субъекта
-      RStoplistEntryName name = Entry.Names.Where(p => p.NameType == StoplistEntryNameType.Name).FirstOrDefault() as RStoplistEntryName;
+      RStoplistEntryName name = Entry.Names.Where(p => p.NameType == StoplistEntryNameType.Main).FirstOrDefault() as RStoplistEntryName;
       if (name == null)
       {
-        name = new RStoplistEntryName(true, StoplistEntryNameType.Name);
+        name = new RStoplistEntryName(true, StoplistEntryNameType.Main);
         Entry.Names.Add(name);
       }
       name.Name = this.Entry.Description;

@@ -80,7 +80,7 @@ namespace QUARATOR.FinancialMonitoring
       {
         // DecisionType is cast without a null check, so reading this while the type is null throws
         // InvalidOperationException. A code missing from the collection fails on the Name access.
-        return RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.StoplistDecisionTypes).FindByID((Int32)DecisionType).Name;
+        return RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.MVKDecisionsTypes).FindByID((Int32)DecisionType).Name;
       }
     }
 
@@ -111,7 +111,7 @@ namespace QUARATOR.FinancialMonitoring
       get
       {
         // Kind is cast without a null check, so a null value throws InvalidOperationException.
-        return RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.StoplistDecisionKinds).FindByID((Int32)Kind).Name;
+        return RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.MVKDecisionsKinds).FindByID((Int32)Kind).Name;
       }
     }
 
@@ -142,7 +142,7 @@ namespace QUARATOR.FinancialMonitoring
       get
       {
         // ListType is cast without a null check, so a null value throws InvalidOperationException.
-        return RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.StoplistListTypes).FindByID((Int32)ListType).Name;
+        return RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.MVKDesicionsListTypes).FindByID((Int32)ListType).Name;
       }
     }
 
@@ -567,7 +567,7 @@ namespace QUARATOR.FinancialMonitoring
       get {
         // Code is truncated to Int32, so a fractional or out-of-range decimal is not
         // representable. Returns whatever FindByID gives when the code is unknown.
-        return RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.StoplistEntryOperationCancelReason).FindByID((Int32)Code);
+        return RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.CancelMessages550CancelReasonsCodes).FindByID((Int32)Code);
       }
     }
 
@@ -642,7 +642,7 @@ namespace QUARATOR.FinancialMonitoring
       }
       else
       {
-        list.AddRange(RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.StoplistEntryIdentDocType, loadIfNotExist: false).Select(item => { return new RStoplistEntryIdentDocType(item); }));
+        list.AddRange(RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.StoplistIdentDocTypes, loadIfNotExist: false).Select(item => { return new RStoplistEntryIdentDocType(item); }));
       }
       // The static field is overwritten on each call, so it holds whichever stoplist was asked for
       // last. Callers should use the returned list rather than this field.
@@ -674,7 +674,7 @@ namespace QUARATOR.FinancialMonitoring
           var list = new List<RStoplistEntryAddressType>();
 
           list.Add(RStoplistEntryAddressType.TypeNotSet as RStoplistEntryAddressType);
-          list.AddRange(RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.StoplistEntryAddressType, loadIfNotExist: false).Select(
+          list.AddRange(RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.StoplistAddressTypes, loadIfNotExist: false).Select(
             item => { return new RStoplistEntryAddressType(item); }));
           m_StoplistEntryAddressTypeCollection = list;
         }
@@ -728,10 +728,10 @@ namespace QUARATOR.FinancialMonitoring
       get
       {
         // Load runs only when the set is not yet loaded. The main name is the first item of type
-        // Full, or null when there is none.
+        // Main, or null when there is none.
         if (!IsLoad)
           Load();
-        return this.Where(sleName => sleName.NameType == StoplistEntryNameType.Full).FirstOrDefault();
+        return this.Where(sleName => sleName.NameType == StoplistEntryNameType.Main).FirstOrDefault();
       }
     }
 
@@ -747,10 +747,10 @@ namespace QUARATOR.FinancialMonitoring
         if (!IsLoad)
         {
           Load();
-          m_AlternativeNames = this.Where(sleName => sleName.NameType != StoplistEntryNameType.Full).ToList();
+          m_AlternativeNames = this.Where(sleName => sleName.NameType != StoplistEntryNameType.Main).ToList();
         }
         if (m_AlternativeNames == null)
-          m_AlternativeNames = this.Where(sleName => sleName.NameType != StoplistEntryNameType.Full).ToList();
+          m_AlternativeNames = this.Where(sleName => sleName.NameType != StoplistEntryNameType.Main).ToList();
         return m_AlternativeNames;
       }
     }

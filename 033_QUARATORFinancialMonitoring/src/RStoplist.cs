@@ -623,7 +623,7 @@ namespace QUARATOR.FinancialMonitoring
         protected override void Initialize()
         {
             base.Initialize();
-            SetTypeID(RObjectStandardTypes.TYPE_ID_STOPLIST);
+            SetTypeID(RObjectStandardTypes.Stoplist);
         }
 
         /// <summary>

@@ -28,7 +28,7 @@ namespace QUARATOR.FinancialMonitoring
         public static void OnEventHandler(IEvent e)
         {
             // Only stoplist events matter; the list is rebuilt lazily on the next access.
-            if (e.ObjectType == (Decimal)RObjectStandardTypes.TYPE_ID_STOPLIST)
+            if (e.ObjectType == QUARATOR.Core.RObjectStandardTypes.Stoplist)
                 Reload();
         }
 

@@ -721,16 +721,16 @@ namespace QUARATOR.FinancialMonitoring
       {
         if ( !GenderID.HasValue )
         {
-          return StoplistSubjectGender.NotFilled;
+          return StoplistSubjectGender.Undefined;
         }
 
         return (StoplistSubjectGender) GenderID.Value;
       }
       set
       {
-        // NotFilled is stored as a database null rather than a number. The getter maps null back
-        // to NotFilled.
-        if ( value == StoplistSubjectGender.NotFilled )
+        // Undefined is stored as a database null rather than a number. The getter maps null back
+        // to Undefined.
+        if ( value == StoplistSubjectGender.Undefined )
         {
           GenderID = null;
         }
@@ -1112,7 +1112,7 @@ namespace QUARATOR.FinancialMonitoring
     {
       // Matches between clients and this subject are removed before the base delete. Number and
       // Stoplist have to be readable here, so they are read before the record goes away.
-      new StoplistMatchDeleter { StoplistID = Stoplist.ID, StoplistSubjectNumber = Number, MatchStatus = StoplistMatchStatus.MatchRemoved }.Execute( provider );
+      new StoplistMatchDeleter { StoplistID = Stoplist.ID, StoplistSubjectNumber = Number, MatchStatus = StoplistMatchStatus.Excluded }.Execute( provider );
 
       base.VirtDelete( provider );
 
@@ -1184,7 +1184,7 @@ namespace QUARATOR.FinancialMonitoring
 
     /// <summary>
     /// Fills a new entry from a bank client. ChangeDate is set to now, and Gender is only ever Male
-    /// or Female here, never NotFilled. Citizenship, Addresses, City and Country on the client are
+    /// or Female here, never Undefined. Citizenship, Addresses, City and Country on the client are
     /// dereferenced without a null check.
     /// </summary>
     protected void LoadByNaturalClient( INatural client )
@@ -1216,8 +1216,8 @@ namespace QUARATOR.FinancialMonitoring
 
       foreach ( IAddress clientAddress in client.Addresses )
       {
-        tmp = new RStoplistEntryAddress( true, StoplistEntryAddressMemberType.StoplistEntry );
-        tmp.AddressType = RStoplistEntryAddressType.GetTypeByClientAddressType( StoplistEntryAddressMemberType.StoplistEntry, (int) clientAddress.AddressType.Type );
+        tmp = new RStoplistEntryAddress( true, StoplistEntryAddressMemberType.PhysicalPerson );
+        tmp.AddressType = RStoplistEntryAddressType.GetTypeByClientAddressType( StoplistEntryAddressMemberType.PhysicalPerson, (int) clientAddress.AddressType.Type );
         tmp.Address = clientAddress.ToString;
         tmp.City = string.Format( "{0} {1}", clientAddress.City.Type, clientAddress.City.Name );
         tmp.Country = clientAddress.Country.Name;
@@ -1240,7 +1240,7 @@ namespace QUARATOR.FinancialMonitoring
 
       cmd.StoplistEntryID = ID;
 
-      cmd.StoplistMatchState = StoplistMatchStatus.MatchRemoved;
+      cmd.StoplistMatchState = StoplistMatchStatus.Excluded;
 
       ( cmd ).Execute();
 
@@ -1249,7 +1249,7 @@ namespace QUARATOR.FinancialMonitoring
         errors.Add( new RError( "TEXT", "Существуют клиенты, имеющие признак принудительной отвязки от данного субъекта стоп-листа. Сначала удалите эти признаки (связи)" ) );
       }
 
-      cmd.StoplistMatchState = StoplistMatchStatus.MatchInProcess;
+      cmd.StoplistMatchState = StoplistMatchStatus.UnApproved;
 
       ( cmd ).Execute();
 
@@ -1272,7 +1272,7 @@ namespace QUARATOR.FinancialMonitoring
       {
         if ( Names.MainName == null )
         {
-          RStoplistEntryName mainName = new RStoplistEntryName( true, StoplistEntryNameType.LegalCurrent );
+          RStoplistEntryName mainName = new RStoplistEntryName( true, StoplistEntryNameType.Main );
 
           mainName.Name = Name;
 

@@ -298,10 +298,10 @@ namespace QUARATOR.FinancialMonitoring
         private StoplistEntryAddressMemberType MemberType {
             get
             {
-                // Only the value 3 maps to Gender. Every other value, including the default 0,
-                // maps to Birth.
-                if (MemberTypeInner == 3) return StoplistEntryAddressMemberType.Gender;
-                else return StoplistEntryAddressMemberType.Birth;
+                // Only the value 3 maps to PhysicalPerson. Every other value, including the default 0,
+                // maps to JuridicalPerson.
+                if (MemberTypeInner == 3) return StoplistEntryAddressMemberType.PhysicalPerson;
+                else return StoplistEntryAddressMemberType.JuridicalPerson;
             }
         }
 

@@ -36,7 +36,7 @@ namespace QUARATOR.FinancialMonitoring
       TypeName = item.Name;
       // The member type uses the same "FIS" test as TypeID, so the two always agree; the StringID
       // check is case-sensitive and fails on a null StringID.
-      MemberType = (item.StringID.Contains("FIS")) ? StoplistEntryAddressMemberType.FIS : StoplistEntryAddressMemberType.Organization;
+      MemberType = (item.StringID.Contains("FIS")) ? StoplistEntryAddressMemberType.PhysicalPerson : StoplistEntryAddressMemberType.JuridicalPerson;
     }
 
     /// <summary>

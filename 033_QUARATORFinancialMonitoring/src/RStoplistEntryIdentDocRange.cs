@@ -24,10 +24,10 @@ namespace QUARATOR.FinancialMonitoring
         private string m_sRangeEnd;
         private string m_sPlaceAndDateOfIssue;
         /// <summary>
-        /// A new range starts as Range even though Series is still empty. Only a later Series
+        /// A new range starts as SeriesRange even though Series is still empty. Only a later Series
         /// assignment brings the two into agreement.
         /// </summary>
-        private StoplistEntryIdentDocRangeType m_RangeType = StoplistEntryIdentDocRangeType.Range;
+        private StoplistEntryIdentDocRangeType m_RangeType = StoplistEntryIdentDocRangeType.SeriesRange;
 
         #endregion
 
@@ -134,12 +134,12 @@ namespace QUARATOR.FinancialMonitoring
             set
             {
                 m_RangeType = value;
-                // Except means no series. Clearing Series here also reassigns m_RangeType inside
-                // the Series setter, which ends as Except and notifies RangeType twice.
-                if (value == StoplistEntryIdentDocRangeType.Except)
+                // NumberRange means no series. Clearing Series here also reassigns m_RangeType inside
+                // the Series setter, which ends as NumberRange and notifies RangeType twice.
+                if (value == StoplistEntryIdentDocRangeType.NumberRange)
                 {
-                    // Choosing Range does not touch Series. With an empty Series the type stays
-                    // Range until Series is set again.
+                    // Choosing SeriesRange does not touch Series. With an empty Series the type stays
+                    // SeriesRange until Series is set again.
                     Series = string.Empty;
                 }
                 NotifyPropertyChanged(() => RangeType);
@@ -202,15 +202,15 @@ namespace QUARATOR.FinancialMonitoring
             set
             {
                 m_sSeries = value;
-                // Series and RangeType are tied together: null or empty gives Except, and any text
-                // gives Range. For example, setting "AB" turns an Except range back into Range.
+                // Series and RangeType are tied together: null or empty gives NumberRange, and any text
+                // gives SeriesRange. For example, setting "AB" turns a NumberRange range back into SeriesRange.
                 if (string.IsNullOrEmpty(value))
                 {
-                    m_RangeType = StoplistEntryIdentDocRangeType.Except;
+                    m_RangeType = StoplistEntryIdentDocRangeType.NumberRange;
                 }
                 else
                 {
-                    m_RangeType = StoplistEntryIdentDocRangeType.Range;
+                    m_RangeType = StoplistEntryIdentDocRangeType.SeriesRange;
                 }
                 NotifyPropertyChanged(() => Series);
                 // RangeType is changed without its setter, so its notice is raised here by hand.

@@ -459,7 +459,7 @@ namespace QUARATOR.FinancialMonitoring
 
 				using (IRDataReader irdrReader = pConnection.ExecuteReader(rbcmdCommand.SQL, rbcmdCommand.Parameters))
 				{
-					DataTable dtblTable = irdrReader.FetchInDataTable();
+					DataTable dtblTable = irdrReader.FetchInDataTable(int.MaxValue);
 					using (DataTableReader dtrReader = new DataTableReader(dtblTable))
 					{
 						if (dtrReader.Read())
@@ -511,7 +511,7 @@ namespace QUARATOR.FinancialMonitoring
 
 				using (IRDataReader irdrReader = irsPProvider.ExecuteReader(rbcmdCommand.SQL, rbcmdCommand.Parameters))
 				{
-					DataTable dtblTable = irdrReader.FetchInDataTable();
+					DataTable dtblTable = irdrReader.FetchInDataTable(int.MaxValue);
 					using (DataTableReader dtrReader = new DataTableReader(dtblTable))
 					{
 						// Only the first row is used. When several rows match, which one comes

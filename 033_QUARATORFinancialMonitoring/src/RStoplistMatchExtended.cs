@@ -87,7 +87,7 @@ namespace QUARATOR.FinancialMonitoring
 				// MemberID and MemberStatus are taken from the client, so they always match the
 				// assigned object.
 				this.MemberID = value.ID;
-				this.MemberStatus = (RObjectStandardTypes)value.TypeID;
+				this.MemberStatus = (QUARATOR.Core.RObjectStandardTypes)value.TypeID;
 				RaisePropertyChanged(() => this.Client);
 			}
 		}

@@ -165,11 +165,11 @@ namespace QUARATOR.FinancialMonitoring
         /// </summary>
         public bool IsDocumentActive
         {
-            get { return BitUtility.BitGet(MaskFlags, StoplistSearchMaskForRegisteredCientFlags.DocumentActive); }
+            get { return BitUtility.BitGet(MaskFlags, StoplistSearchMaskForRegisteredCientFlags.ActualDocument); }
             set
             {
-                if (value) { MaskFlags = BitUtility.BitSet(MaskFlags, StoplistSearchMaskForRegisteredCientFlags.DocumentActive); }
-                else { MaskFlags = BitUtility.BitClear(MaskFlags, StoplistSearchMaskForRegisteredCientFlags.DocumentActive); }
+                if (value) { MaskFlags = BitUtility.BitSet(MaskFlags, StoplistSearchMaskForRegisteredCientFlags.ActualDocument); }
+                else { MaskFlags = BitUtility.BitClear(MaskFlags, StoplistSearchMaskForRegisteredCientFlags.ActualDocument); }
                 RaisePropertyChanged(() => IsDocumentActive);
             }
         }
@@ -179,11 +179,11 @@ namespace QUARATOR.FinancialMonitoring
         /// </summary>
         public bool IsIncompleteAccordance
         {
-            get { return BitUtility.BitGet(MaskFlags, StoplistSearchMaskForRegisteredCientFlags.IsIncompleteAccordance); }
+            get { return BitUtility.BitGet(MaskFlags, StoplistSearchMaskForRegisteredCientFlags.IncompleteAccordance); }
             set
             {
-                if (value) { MaskFlags = BitUtility.BitSet(MaskFlags, StoplistSearchMaskForRegisteredCientFlags.IsIncompleteAccordance); }
-                else { MaskFlags = BitUtility.BitClear(MaskFlags, StoplistSearchMaskForRegisteredCientFlags.IsIncompleteAccordance); }
+                if (value) { MaskFlags = BitUtility.BitSet(MaskFlags, StoplistSearchMaskForRegisteredCientFlags.IncompleteAccordance); }
+                else { MaskFlags = BitUtility.BitClear(MaskFlags, StoplistSearchMaskForRegisteredCientFlags.IncompleteAccordance); }
                 RaisePropertyChanged(() => IsIncompleteAccordance);
             }
         }
@@ -193,11 +193,11 @@ namespace QUARATOR.FinancialMonitoring
         /// </summary>
         public bool IsFuzzyMatch
         {
-            get { return BitUtility.BitGet(MaskFlags, StoplistSearchMaskForRegisteredCientFlags.IsFuzzyMatch); }
+            get { return BitUtility.BitGet(MaskFlags, StoplistSearchMaskForRegisteredCientFlags.FuzzyMatch); }
             set
             {
-                if (value) { MaskFlags = BitUtility.BitSet(MaskFlags, StoplistSearchMaskForRegisteredCientFlags.IsFuzzyMatch); }
-                else { MaskFlags = BitUtility.BitClear(MaskFlags, StoplistSearchMaskForRegisteredCientFlags.IsFuzzyMatch); }
+                if (value) { MaskFlags = BitUtility.BitSet(MaskFlags, StoplistSearchMaskForRegisteredCientFlags.FuzzyMatch); }
+                else { MaskFlags = BitUtility.BitClear(MaskFlags, StoplistSearchMaskForRegisteredCientFlags.FuzzyMatch); }
                 RaisePropertyChanged(() => IsFuzzyMatch);
             }
         }
@@ -207,11 +207,11 @@ namespace QUARATOR.FinancialMonitoring
         /// </summary>
         public bool IsTransliteration
         {
-            get { return BitUtility.BitGet(MaskFlags, StoplistSearchMaskForRegisteredCientFlags.IsTransliteration); }
+            get { return BitUtility.BitGet(MaskFlags, StoplistSearchMaskForRegisteredCientFlags.Transliteration); }
             set
             {
-                if (value) { MaskFlags = BitUtility.BitSet(MaskFlags, StoplistSearchMaskForRegisteredCientFlags.IsTransliteration); }
-                else { MaskFlags = BitUtility.BitClear(MaskFlags, StoplistSearchMaskForRegisteredCientFlags.IsTransliteration); }
+                if (value) { MaskFlags = BitUtility.BitSet(MaskFlags, StoplistSearchMaskForRegisteredCientFlags.Transliteration); }
+                else { MaskFlags = BitUtility.BitClear(MaskFlags, StoplistSearchMaskForRegisteredCientFlags.Transliteration); }
                 RaisePropertyChanged(() => IsTransliteration);
             }
         }
@@ -352,11 +352,11 @@ namespace QUARATOR.FinancialMonitoring
         /// </summary>
         public bool IsFuzzyMatch
         {
-            get { return BitUtility.BitGet(MaskFlags, StoplistSearchMaskForLegalCientFlags.IsFuzzyMatch); }
+            get { return BitUtility.BitGet(MaskFlags, StoplistSearchMaskForLegalCientFlags.FuzzyMatch); }
             set
             {
-                if (value) { MaskFlags = BitUtility.BitSet(MaskFlags, StoplistSearchMaskForLegalCientFlags.IsFuzzyMatch); }
-                else { MaskFlags = BitUtility.BitClear(MaskFlags, StoplistSearchMaskForLegalCientFlags.IsFuzzyMatch); }
+                if (value) { MaskFlags = BitUtility.BitSet(MaskFlags, StoplistSearchMaskForLegalCientFlags.FuzzyMatch); }
+                else { MaskFlags = BitUtility.BitClear(MaskFlags, StoplistSearchMaskForLegalCientFlags.FuzzyMatch); }
                 RaisePropertyChanged(() => IsFuzzyMatch);
             }
         }
@@ -366,11 +366,11 @@ namespace QUARATOR.FinancialMonitoring
         /// </summary>
         public bool IsTransliteration
         {
-            get { return BitUtility.BitGet(MaskFlags, StoplistSearchMaskForLegalCientFlags.IsTransliteration); }
+            get { return BitUtility.BitGet(MaskFlags, StoplistSearchMaskForLegalCientFlags.Transliteration); }
             set
             {
-                if (value) { MaskFlags = BitUtility.BitSet(MaskFlags, StoplistSearchMaskForLegalCientFlags.IsTransliteration); }
-                else { MaskFlags = BitUtility.BitClear(MaskFlags, StoplistSearchMaskForLegalCientFlags.IsTransliteration); }
+                if (value) { MaskFlags = BitUtility.BitSet(MaskFlags, StoplistSearchMaskForLegalCientFlags.Transliteration); }
+                else { MaskFlags = BitUtility.BitClear(MaskFlags, StoplistSearchMaskForLegalCientFlags.Transliteration); }
                 RaisePropertyChanged(() => IsTransliteration);
             }
         }
@@ -380,11 +380,11 @@ namespace QUARATOR.FinancialMonitoring
         /// </summary>
         public bool IsIncompleteAccordance
         {
-            get { return BitUtility.BitGet(MaskFlags, StoplistSearchMaskForLegalCientFlags.IsIncompleteAccordance); }
+            get { return BitUtility.BitGet(MaskFlags, StoplistSearchMaskForLegalCientFlags.IncompleteAccordance); }
             set
             {
-                if (value) { MaskFlags = BitUtility.BitSet(MaskFlags, StoplistSearchMaskForLegalCientFlags.IsIncompleteAccordance); }
-                else { MaskFlags = BitUtility.BitClear(MaskFlags, StoplistSearchMaskForLegalCientFlags.IsIncompleteAccordance); }
+                if (value) { MaskFlags = BitUtility.BitSet(MaskFlags, StoplistSearchMaskForLegalCientFlags.IncompleteAccordance); }
+                else { MaskFlags = BitUtility.BitClear(MaskFlags, StoplistSearchMaskForLegalCientFlags.IncompleteAccordance); }
                 RaisePropertyChanged(() => IsIncompleteAccordance);
             }
         }

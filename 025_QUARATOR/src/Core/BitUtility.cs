@@ -20,7 +20,7 @@ namespace QUARATOR.Core
         /// <param name="val">Проверяемая переменная</param>
         /// <param name="mask">Маска проверяемого бита</param>
         /// <returns>Истина, если бит установлен</returns>
-        public static Boolean BitGet<T>(T val, T mask) where T : IConvertible
+        public static Boolean BitGet<T>(this T val, T mask) where T : IConvertible
         {
             // Both values are widened to UInt64 so one routine serves every integral type and
             // enum; a negative signed value throws here.
@@ -89,7 +89,7 @@ namespace QUARATOR.Core
         /// <summary>
         /// Sets the mask bits when value is true and clears them otherwise; T must be an enum.
         /// </summary>
-        public static T SetFlag<T>(T flags, T mask, Boolean value) where T : IConvertible
+        public static T SetFlag<T>(this T flags, T mask, Boolean value) where T : IConvertible
         {
             if (value)
                 return BitSet<T>(flags, mask);

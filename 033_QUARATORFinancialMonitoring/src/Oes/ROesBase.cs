@@ -454,12 +454,12 @@ namespace QUARATOR.FinancialMonitoring.Oes
         {
             // Defaults for a freshly created report; the caller's user and department supply the
             // author, phone and sending bank.
-            base.ApplicationState = OesState.Prepare;
-            KfmAction = OesKfmAction.NewInformation;
+            base.ApplicationState = OesState.OnCheck;
+            KfmAction = OesKfmAction.Add;
             CreateDate = DateTime.Today;
             EmployeeOriginator = REnvironment.Current.User.Name;
             // A missing phone attribute value becomes an empty string instead of null.
-            ResponsibleEmployeePhone = (REnvironment.Current.User[AttributeSystemName.MainPhone].Value ?? string.Empty).ToString();
+            ResponsibleEmployeePhone = (REnvironment.Current.User[AttributeSystemName.EMPLOYEE_TEL].Value ?? string.Empty).ToString();
             // Assigning through the property also copies the bank's ID into SenderBankID, which is
             // what gets saved.
             SuspectInformationSenderBank = REnvironment.Current.Department.ParentOwner1.Bank;

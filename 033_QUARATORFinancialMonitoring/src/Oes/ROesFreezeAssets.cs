@@ -98,7 +98,7 @@ namespace QUARATOR.FinancialMonitoring.Oes
         protected override void Initialize()
         {
 			base.Initialize();
-			SetTypeID(RObjectStandardTypes.RBFMOesFreezeAssets);
+			SetTypeID(RObjectStandardTypes.OesFreezeAssets);
 		}
 
 		protected override void OnCreateOes()

@@ -78,7 +78,7 @@ namespace QUARATOR.FinancialMonitoring.Oes
 		protected override void Initialize()
 		{
 			base.Initialize();
-			SetTypeID(RObjectStandardTypes.RBFMOesFreezeInspRes);
+			SetTypeID(RObjectStandardTypes.OesFreezeInspectionResults);
 		}
 
 		protected override void OnCreateOes()

@@ -181,7 +181,7 @@ namespace QUARATOR.FinancialMonitoring.Oes
                 INatural natural = m_SaveNatural;
                 if (natural == null)
                 {
-                    natural = (INatural)RBusinessObjectFactory.Current.CreateObject(RObjectStandardTypes.Natural);
+                    natural = (INatural)RBusinessObjectFactory.Current.CreateObject(RObjectStandardTypes.NaturalClient);
                     natural.New = true;
                 }
                 Client = natural;
@@ -191,7 +191,7 @@ namespace QUARATOR.FinancialMonitoring.Oes
             ILegal legal = m_SaveLegal;
             if (legal == null)
             {
-                legal = (ILegal)RBusinessObjectFactory.Current.CreateObject(RObjectStandardTypes.Legal);
+                legal = (ILegal)RBusinessObjectFactory.Current.CreateObject(RObjectStandardTypes.LegalClient);
                 legal.New = true;
             }
             Client = legal;
@@ -244,12 +244,12 @@ namespace QUARATOR.FinancialMonitoring.Oes
                         if (IsNaturalMember)
                         {
                             m_Client =
-                                (IClient)RBusinessObjectFactory.Current.CreateObject(ClientOperationInfoID.Value, RObjectStandardTypes.Natural);
+                                (IClient)RBusinessObjectFactory.Current.CreateObject(ClientOperationInfoID.Value, RObjectStandardTypes.NaturalClient);
                         }
                         else if (IsLegalMember)
                         {
                             m_Client =
-                                (IClient)RBusinessObjectFactory.Current.CreateObject(ClientOperationInfoID.Value, RObjectStandardTypes.Legal);
+                                (IClient)RBusinessObjectFactory.Current.CreateObject(ClientOperationInfoID.Value, RObjectStandardTypes.LegalClient);
                         }
                     }
                 }

@@ -44,7 +44,7 @@ namespace QUARATOR.FinancialMonitoring.Oes
                     else
                     {
                         m_Client =
-                            RBusinessObjectFactory.Current.GetObject(ClientOperationInfoID.Value, RObjectStandardTypes.Natural) as INatural;
+                            RBusinessObjectFactory.Current.GetObject(ClientOperationInfoID.Value, RObjectStandardTypes.NaturalClient) as INatural;
                     }
                 }
                 return m_Client as INatural;
@@ -129,7 +129,7 @@ namespace QUARATOR.FinancialMonitoring.Oes
                     else
                     {
                         m_Client =
-                            RBusinessObjectFactory.Current.GetObject(ClientOperationInfoID.Value, RObjectStandardTypes.Legal) as ILegal;
+                            RBusinessObjectFactory.Current.GetObject(ClientOperationInfoID.Value, RObjectStandardTypes.LegalClient) as ILegal;
                     }
                 }
                 return m_Client as ILegal;
@@ -207,8 +207,8 @@ namespace QUARATOR.FinancialMonitoring.Oes
         protected override void Initialize()
         {
             base.Initialize();
-            SetTypeID(RObjectStandardTypes.OesUnknowTypeMember);
-            OesType = OesMemberType.Unknown;
+            SetTypeID(RObjectStandardTypes.OesUnknownTypeMember);
+            OesType = OesMemberType.UnknownTypeMember;
         }
 
         protected override void VirtLoad(IDataRecord rec)

@@ -73,7 +73,7 @@ namespace QUARATOR.FinancialMonitoring.Oes
 		protected override void Initialize()
 		{
 			base.Initialize();
-			SetTypeID(RObjectStandardTypes.RBFMOesInRejMakAg);
+			SetTypeID(RObjectStandardTypes.OesRejectMakeAgreement);
 		}
 
 		/// <summary>

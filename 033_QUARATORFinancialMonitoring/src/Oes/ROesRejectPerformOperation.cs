@@ -123,7 +123,7 @@ namespace QUARATOR.FinancialMonitoring.Oes
 		protected override void Initialize()
 		{
 			base.Initialize();
-			SetTypeID(RObjectStandardTypes.RBFMOesInRejOp);
+			SetTypeID(RObjectStandardTypes.OesRejectPerformOperation);
 		}
 
 		protected override void VirtLoad(IRSaveProvider pConnection)

@@ -98,7 +98,7 @@ namespace QUARATOR.FinancialMonitoring.Oes
 
 			// The client comes from the business object factory and is flagged new, so it is saved
 			// as a new record with the member.
-			var newClient = (IClient)RBusinessObjectFactory.Current.CreateObject(RObjectStandardTypes.RBClient);
+			var newClient = (IClient)RBusinessObjectFactory.Current.CreateObject(RObjectStandardTypes.RegisteredClient);
 			newClient.New = true;
 			member.Client = newClient;
 		}
@@ -108,7 +108,7 @@ namespace QUARATOR.FinancialMonitoring.Oes
 			// Every hand-made member is added to Members here; callers only assign it to a role.
 			ROesMemberBase newMember = new ROesMemberBase(true);
 			CreateNewClientFor(newMember);
-			newMember.BeneficiaryIdentificationSign = OesOperationBeneficiarySign.Normally_Identify;
+			newMember.BeneficiaryIdentificationSign = OesOperationBeneficiarySign.IdentificationComplete;
 			newMember.CardParams = OesOperationMemberCardSign.NoCard;
 			newMember.IsCanModifyClient = true;
 			Members.Add(newMember);
@@ -339,7 +339,7 @@ namespace QUARATOR.FinancialMonitoring.Oes
 		protected override void Initialize()
 		{
 			base.Initialize();
-			SetTypeID(RObjectStandardTypes.RBFMOesInSuspOp);
+			SetTypeID(RObjectStandardTypes.OesSuspectOperation);
 		}
 
 		protected override void VirtSave(IRSaveProvider pConnection)

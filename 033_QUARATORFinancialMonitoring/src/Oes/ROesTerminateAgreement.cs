@@ -72,7 +72,7 @@ namespace QUARATOR.FinancialMonitoring.Oes
 		protected override void Initialize()
 		{
 			base.Initialize();
-			SetTypeID(RObjectStandardTypes.RBFMOesInTerAg);
+			SetTypeID(RObjectStandardTypes.OesTerminateAgreement);
 		}
 
 		protected override void VirtLoad(IRSaveProvider pConnection)

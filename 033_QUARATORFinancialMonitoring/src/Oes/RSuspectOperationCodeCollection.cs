@@ -9,6 +9,7 @@ using QUARATOR.Business.Core.Services;
 using QUARATOR.FinancialMonitoring.Dictionary.Services;
 using QUARATOR.FinancialMonitoring.Oes.Exceptions;
 using QUARATOR.Collection;
+using System.Collections.ObjectModel;
 
 namespace QUARATOR.FinancialMonitoring.Oes
 {
@@ -47,7 +48,7 @@ namespace QUARATOR.FinancialMonitoring.Oes
                 // not refresh it until Reset runs.
                 if (m_SuspectCodes == null)
                 {
-                    m_SuspectCodes = this.Where(innerCode => innerCode.CodeType == SuspectOperationRefCodeType.SuspectCodes)
+                    m_SuspectCodes = this.Where(innerCode => innerCode.CodeType == SuspectOperationCodeType.SuspectCode)
                                          .Select(innerCode => SuspectOperationCodesReference.SuspectOperationCodes.Where(refCode => refCode.CodeID == innerCode.CodeID).FirstOrDefault()).ToList();
                 }
 
@@ -60,7 +61,7 @@ namespace QUARATOR.FinancialMonitoring.Oes
             {
                 // ToList takes a snapshot so that Remove does not modify the sequence being
                 // enumerated.
-                var allCodes = (from innerCode in this where innerCode.CodeType == SuspectOperationRefCodeType.SuspectCodes select innerCode).ToList();
+                var allCodes = (from innerCode in this where innerCode.CodeType == SuspectOperationCodeType.SuspectCode select innerCode).ToList();
                 foreach (var item in allCodes)
                 {
                     Remove(item);
@@ -254,7 +255,7 @@ namespace QUARATOR.FinancialMonitoring.Oes
             get
             {
                 // When no item is marked main, mainCode is null and the next line throws.
-                var mainCode = this.Where(code => code.CodeType == SuspectOperationRefCodeType.SuspectCodes && code.IsMain).FirstOrDefault();
+                var mainCode = this.Where(code => code.CodeType == SuspectOperationCodeType.SuspectCode && code.IsMain).FirstOrDefault();
                 // The result comes from the cached SuspectCodes. A main code added after the cache
                 // was built is not found, and the result is null.
                 return SuspectCodes.Where(refCode => refCode.CodeID == mainCode.CodeID).FirstOrDefault();
@@ -265,7 +266,7 @@ namespace QUARATOR.FinancialMonitoring.Oes
                 // property.
                 if (value != null)
                 {
-                    var oldMain = this.Where(code => code.CodeType == SuspectOperationRefCodeType.SuspectCodes && code.IsMain).FirstOrDefault();
+                    var oldMain = this.Where(code => code.CodeType == SuspectOperationCodeType.SuspectCode && code.IsMain).FirstOrDefault();
                     var newMain = new RSuspectOperationCode(Oes, value, true);
                     newMain.IsMain = true;
 
@@ -294,7 +295,7 @@ namespace QUARATOR.FinancialMonitoring.Oes
             // Only non-main suspect-code items are replaced, so the main code survives.
             set
             {
-                var allCodes = (from innerCode in this where innerCode.CodeType == SuspectOperationRefCodeType.SuspectCodes && !innerCode.IsMain select innerCode).ToList();
+                var allCodes = (from innerCode in this where innerCode.CodeType == SuspectOperationCodeType.SuspectCode && !innerCode.IsMain select innerCode).ToList();
                 foreach (var item in allCodes)
                 {
                     Remove(item);
@@ -319,7 +320,7 @@ namespace QUARATOR.FinancialMonitoring.Oes
             {
                 if (m_UnusualCodes == null)
                 {
-                    m_UnusualCodes = this.Where(innerCode => innerCode.CodeType == SuspectOperationRefCodeType.UnusualCodes)
+                    m_UnusualCodes = this.Where(innerCode => innerCode.CodeType == SuspectOperationCodeType.UnusualCode)
                                          .Select(innerCode => SuspectOperationCodesReference.UnusualOperationCodes.Where(refCode => refCode.CodeID == innerCode.CodeID).FirstOrDefault()).ToList();
                 }
 
@@ -327,7 +328,7 @@ namespace QUARATOR.FinancialMonitoring.Oes
             }
             set
             {
-                var allCodes = (from innerCode in this where innerCode.CodeType == SuspectOperationRefCodeType.UnusualCodes select innerCode).ToList();
+                var allCodes = (from innerCode in this where innerCode.CodeType == SuspectOperationCodeType.UnusualCode select innerCode).ToList();
                 foreach (var item in allCodes)
                 {
                     Remove(item);
@@ -352,7 +353,7 @@ namespace QUARATOR.FinancialMonitoring.Oes
             {
                 if (m_BankCriterias == null)
                 {
-                    m_BankCriterias = this.Where(innerCode => innerCode.CodeType == SuspectOperationRefCodeType.BankCriterias)
+                    m_BankCriterias = this.Where(innerCode => innerCode.CodeType == SuspectOperationCodeType.BankCriteria)
                                          .Select(innerCode => SuspectOperationCodesReference.SuspectOperationBankCriterias.Where(refCode => refCode.CodeID == innerCode.CodeID).FirstOrDefault()).ToList();
                 }
 
@@ -360,7 +361,7 @@ namespace QUARATOR.FinancialMonitoring.Oes
             }
             set
             {
-                var allCodes = (from innerCode in this where innerCode.CodeType == SuspectOperationRefCodeType.BankCriterias select innerCode).ToList();
+                var allCodes = (from innerCode in this where innerCode.CodeType == SuspectOperationCodeType.BankCriteria select innerCode).ToList();
                 foreach (var item in allCodes)
                 {
                     Remove(item);
@@ -400,7 +401,7 @@ namespace QUARATOR.FinancialMonitoring.Oes
             Clear();
             Reset();
 
-            AddRange(coll);
+            this.AddRange(coll);
             foreach (var item in this)
             {
                 item.New = true;
@@ -441,12 +442,12 @@ namespace QUARATOR.FinancialMonitoring.Oes
                     // second pass finds items with no entry in the cached list.
                     foreach (var outerCode in SuspectCodes)
                     {
-                        result |= this.Count(innerCode => innerCode.CodeType == SuspectOperationRefCodeType.SuspectCodes && innerCode.CodeID == outerCode.CodeID) == 0;
+                        result |= this.Count(innerCode => innerCode.CodeType == SuspectOperationCodeType.SuspectCode && innerCode.CodeID == outerCode.CodeID) == 0;
                     }
                     if (result)
                         return true;
 
-                    foreach (var innerCode in this.Where(innerCode => innerCode.CodeType == SuspectOperationRefCodeType.SuspectCodes))
+                    foreach (var innerCode in this.Where(innerCode => innerCode.CodeType == SuspectOperationCodeType.SuspectCode))
                     {
                         result |= SuspectCodes.Count(outerCode => innerCode.CodeID == outerCode.CodeID) == 0;
                     }
@@ -459,12 +460,12 @@ namespace QUARATOR.FinancialMonitoring.Oes
                 {
                     foreach (var outerCode in UnusualCodes)
                     {
-                        result |= this.Count(innerCode => innerCode.CodeType == SuspectOperationRefCodeType.UnusualCodes && innerCode.CodeID == outerCode.CodeID) == 0;
+                        result |= this.Count(innerCode => innerCode.CodeType == SuspectOperationCodeType.UnusualCode && innerCode.CodeID == outerCode.CodeID) == 0;
                     }
                     if (result)
                         return true;
 
-                    foreach (var innerCode in this.Where(innerCode => innerCode.CodeType == SuspectOperationRefCodeType.UnusualCodes))
+                    foreach (var innerCode in this.Where(innerCode => innerCode.CodeType == SuspectOperationCodeType.UnusualCode))
                     {
                         result |= UnusualCodes.Count(outerCode => innerCode.CodeID == outerCode.CodeID) == 0;
                     }
@@ -477,12 +478,12 @@ namespace QUARATOR.FinancialMonitoring.Oes
                 {
                     foreach (var outerCode in BankCriterias)
                     {
-                        result |= this.Count(innerCode => innerCode.CodeType == SuspectOperationRefCodeType.BankCriterias && innerCode.CodeID == outerCode.CodeID) == 0;
+                        result |= this.Count(innerCode => innerCode.CodeType == SuspectOperationCodeType.BankCriteria && innerCode.CodeID == outerCode.CodeID) == 0;
                     }
                     if (result)
                         return true;
 
-                    foreach (var innerCode in this.Where(innerCode => innerCode.CodeType == SuspectOperationRefCodeType.BankCriterias))
+                    foreach (var innerCode in this.Where(innerCode => innerCode.CodeType == SuspectOperationCodeType.BankCriteria))
                     {
                         result |= BankCriterias.Count(outerCode => innerCode.CodeID == outerCode.CodeID) == 0;
                     }

@@ -102,13 +102,13 @@ namespace QUARATOR.FinancialMonitoring.Oes
     }
 
 	/// <summary>
-	/// A code from the suspicious-operations list. The constructor fixes its type to SUSPECT_OP.
+	/// A code from the suspicious-operations list. The constructor fixes its type to SuspectCode.
 	/// </summary>
 	public class RSuspectOperationRefCode : RSuspectOperationRefCodeBase, ISuspectOperationRefCode
 	{
 		public RSuspectOperationRefCode()
 		{
-            this.CodeType = SuspectOperationCodeType.SUSPECT_OP;
+            this.CodeType = SuspectOperationCodeType.SuspectCode;
 		}
 
         /// <summary>
@@ -129,7 +129,7 @@ namespace QUARATOR.FinancialMonitoring.Oes
     {
         public RUnusualOperationRefCode()
 		{
-            this.CodeType = SuspectOperationCodeType.UNUSUAL_OP;
+            this.CodeType = SuspectOperationCodeType.UnusualCode;
 		}
 	}
 
@@ -140,7 +140,7 @@ namespace QUARATOR.FinancialMonitoring.Oes
     {
         public RSuspectOperationRefBankCriteria()
         {
-            this.CodeType = SuspectOperationCodeType.BANK_CRITERIA;
+            this.CodeType = SuspectOperationCodeType.BankCriteria;
         }
     }
 	

@@ -358,8 +358,8 @@ namespace QUARATOR.FinancialMonitoring.Oes
 
 		public bool IsHandMade
 		{
-			get { return MaskFlags.BitGet(SuspectOperationInfoFlags.IsHandMade); }
-			set { MaskFlags = MaskFlags.SetFlag(SuspectOperationInfoFlags.IsHandMade, value);
+			get { return MaskFlags.BitGet(SuspectOperationInfoFlags.HandMade); }
+			set { MaskFlags = MaskFlags.SetFlag(SuspectOperationInfoFlags.HandMade, value);
 				RaisePropertyChanged(() => this.IsHandMade);
 			}
 		}
@@ -369,7 +369,7 @@ namespace QUARATOR.FinancialMonitoring.Oes
 		{
 			// The type ID is set after the base initialization so the base cannot overwrite it.
 			base.Initialize();
-			this.SetTypeID(RObjectStandardTypes.ObjectSuspectOperationInfoType);
+			this.SetTypeID(RObjectStandardTypes.OesSuspectInformationInfo);
 		}
 	}
 }

@@ -35,12 +35,12 @@ namespace QUARATOR.FinancialMonitoring.Oes.Services
 		{
 			switch (reason)
 			{
-				case FreezeAssetsReason.Decree:
+				case FreezeAssetsReason.Reason2:
 					// The template has as many separators as the reason needs tokens minus one:
-					// three for Decree, two for INOPZ.
+					// three for Reason2, two for Reason1.
 					sIdCode = "__";
 					break;
-				case FreezeAssetsReason.INOPZ:
+				case FreezeAssetsReason.Reason1:
 					sIdCode = "_";
 					break;
 				default:
