@@ -2550,3 +2550,5 @@ namespace QUARATOR.CardNET.DALDAVEL.Application.Presentation.CardControl { }
 namespace QUARATOR.BusinessLogic { }
 namespace QUARATOR.Core.OperationEngine.Internal.RBaseOperationEngine { }
 namespace QUARATOR.Activity.Core.ActivityBaseRuntimeImpl { }
+namespace QUARATOR.TypeManager.Internal.Service { }
+namespace QUARATOR.Core.DbInterlayer { }

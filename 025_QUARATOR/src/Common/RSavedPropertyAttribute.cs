@@ -47,6 +47,14 @@ namespace QUARATOR.Common
         {
         }
 
+        /// <summary>
+        /// A property marked without names: neither loaded nor saved through a parameter.
+        /// </summary>
+        public RSavedPropertyAttribute()
+            : this(null, null, null)
+        {
+        }
+
         #region property
         internal ROraParamDefinition SavedName
         { get { return _SavedPar; } }

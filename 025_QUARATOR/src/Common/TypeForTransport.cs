@@ -1,5 +1,4 @@
 using System;
-using QUARATOR.Properties;
 using QUARATOR.Patterns.Parser;
 
 namespace QUARATOR.Common

@@ -17,8 +17,6 @@ using QUARATOR.Core.Metadata.Internal.Service;
 using QUARATOR.Interfaces;
 using QUARATOR.Interfaces.TypeManager;
 
-using RPermission = QUARATOR.Core.Authorization.RPermission;
-using RPrivilegeKey = QUARATOR.Core.Authorization.RPrivilegeKey;
 
 namespace QUARATOR.TypeManager
 {

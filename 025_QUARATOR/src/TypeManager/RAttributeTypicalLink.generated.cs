@@ -5,7 +5,6 @@ namespace QUARATOR.TypeManager {
 	
 	using QUARATOR.Business;
 	using QUARATOR.Business.TypeManager;
-	using QUARATOR.TypeManager.Action;
 	using QUARATOR.Core;
 	using QUARATOR.Core.Metadata;
 	using QUARATOR.Common;

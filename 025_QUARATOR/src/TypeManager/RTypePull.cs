@@ -6,13 +6,11 @@ using QUARATOR.Collection;
 using QUARATOR.Common;
 using QUARATOR.Core;
 using QUARATOR.Core.RejectionHandling;
-using QUARATOR.Core.Attribute;
 using QUARATOR.Business.TypeManager;
 using QUARATOR.Core.Persistent;
 using QUARATOR.Core.Event;
 using QUARATOR.Core.Metadata.Internal.Service;
 using QUARATOR.BusinessFactory;
-using QUARATOR.Core.Exception;
 
 namespace QUARATOR.TypeManager
 {

@@ -14,7 +14,6 @@ using QUARATOR.BusinessFactory;
 using QUARATOR.ViewModel.Core;
 using QUARATOR.Business.TInformation;
 using QUARATOR.Business.Manual;
-using T = QUARATOR.Business.DocBase.RekTinf;
 
 using TypicalLinkMember = QUARATOR.Business.TypeManager.ITypicalLinkMember;
 using LinkRole = QUARATOR.Business.TypeManager.ITypicalLinkRole;

@@ -18,7 +18,6 @@ namespace QUARATOR.Core.Metadata {
 	using QUARATOR.Extend;
 
 	using QUARATOR.TypeManager;
-	using QUARATOR.TypeManager.Action;
 
 	using QUARATOR.Utils;
 

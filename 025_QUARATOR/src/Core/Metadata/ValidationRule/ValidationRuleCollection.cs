@@ -6,7 +6,6 @@ using QUARATOR.Core;
 using QUARATOR.Core.RBase;
 using QUARATOR.Core.ORM;
 using QUARATOR.Core.Cache.DBClassInfo;
-using QUARATOR.Exception;
 using QUARATOR.Utility.Service;
 using QUARATOR.Utility;
 using QUARATOR.Core.Metadata.Internal.Service;
