@@ -875,7 +875,7 @@ namespace QUARATOR.Business.BankOperation
 
     }
 
-    public interface IBankOperationParametersCollection : Collection.IRCollection<IBankOperationParameter>
+    public interface IBankOperationParametersCollection : QUARATOR.Collection.IRCollection<IBankOperationParameter>
     {
         /// <summary>
         /// Finds a parameter by name.
