@@ -47,6 +47,14 @@ namespace QUARATOR.Common
         {
         }
 
+        /// <summary>
+        /// No parameters until ColumnName and ParameterName are set.
+        /// </summary>
+        public RSavedPropertyAttribute()
+            : this(null, null, null)
+        {
+        }
+
         #region property
         internal ROraParamDefinition SavedName
         { get { return _SavedPar; } }
@@ -226,6 +234,38 @@ namespace QUARATOR.Common
                     _DeletePar = new ROraParamDefinition(value, ParameterDirection.Input, DbParameterType.OraNone);
                 }
                 else _DeletePar.Name = value;
+            }
+        }
+
+        /// <summary>
+        /// Column of the load cursor, the loadname of the positional form.
+        /// </summary>
+        public string ColumnName
+        {
+            get { return _LoadPar == null ? string.Empty : _LoadPar.Name; }
+            set
+            {
+                if (_LoadPar == null)
+                {
+                    _LoadPar = new ROraParamDefinition(value, ParameterDirection.Output, DbParameterType.OraCursor);
+                }
+                else _LoadPar.Name = value;
+            }
+        }
+
+        /// <summary>
+        /// Parameter of the save procedure, the savedname of the positional form.
+        /// </summary>
+        public string ParameterName
+        {
+            get { return _SavedPar == null ? string.Empty : _SavedPar.Name; }
+            set
+            {
+                if (_SavedPar == null)
+                {
+                    _SavedPar = new ROraParamDefinition(value, ParameterDirection.Input, DbParameterType.OraNone);
+                }
+                else _SavedPar.Name = value;
             }
         }
 

@@ -21,7 +21,7 @@ namespace QUARATOR.Business.Core.AdditionalInfo
 	/// <summary>
 	/// Атрибут, который может содержать только единственное значение
 	/// </summary>
-	internal abstract class AttributeSingleValue : AttributeUserValue
+	internal abstract class AttributeSingleValue : AttributeUserValue, IAttributeSingleValue
 	{
 
         /// <summary>
