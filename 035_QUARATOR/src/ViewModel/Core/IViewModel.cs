@@ -36,7 +36,50 @@ namespace QUARATOR.ViewModel.Core
         /// <summary>
         /// Make copy of existance object
         /// </summary>
-        CreateNewAsCopy = 4
+        CreateNewAsCopy = 4,
+
+        // Other names under which the callers use the same modes
+        View = ViewObject,
+        ReadOnly = ViewObject,
+        ViewOnly = ViewObject,
+        Read = ViewObject,
+        Browse = ViewObject,
+        READ = ViewObject,
+        VIEW = ViewObject,
+        ReadObject = ViewObject,
+        ViewingObject = ViewObject,
+        ViewMode = ViewObject,
+        eView = ViewObject,
+        eReadOnly = ViewObject,
+        emForReadOnly = ViewObject,
+        emForView = ViewObject,
+        New = NewObject,
+        Create = NewObject,
+        Add = NewObject,
+        Insert = NewObject,
+        CreateNew = NewObject,
+        AddNew = NewObject,
+        CreateObject = NewObject,
+        NEW = NewObject,
+        ADD = NewObject,
+        eAdd = NewObject,
+        emForNew = NewObject,
+        Delete = DeleteObject,
+        Remove = DeleteObject,
+        DELETE = DeleteObject,
+        Edit = EditObject,
+        Modify = EditObject,
+        Update = EditObject,
+        Edited = EditObject,
+        EditingObject = EditObject,
+        EDIT = EditObject,
+        MODIFY = EditObject,
+        eEdit = EditObject,
+        emForEditing = EditObject,
+        Copy = CreateNewAsCopy,
+        CreateCopy = CreateNewAsCopy,
+        Copiing = CreateNewAsCopy,
+        COPY = CreateNewAsCopy,
     }
 
     /// <summary>
