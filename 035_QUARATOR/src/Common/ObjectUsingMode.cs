@@ -3,5 +3,8 @@ namespace QUARATOR.Common
     /// <summary>
     /// Access mode of an object. Edit is zero, so it is also the default value.
     /// </summary>
-    public enum ObjectUsingMode { Edit = 0, View = 1 }
+    public enum ObjectUsingMode { Edit = 0, View = 1,
+        // Other names under which the callers use the same modes
+        New = Edit, Edited = Edit, Editing = Edit, EditSave = Edit, ReadWrite = Edit, Save = Edit,
+        ReadOnly = View, Read = View, READ_ONLY = View, RoMode = View, DBReadOnly = View }
 }
