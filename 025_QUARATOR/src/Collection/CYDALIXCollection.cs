@@ -1,0 +1,401 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Data;
+using System.Linq;
+using System.Threading;
+using QUARATOR.Business.TypeManager.Report;
+using QUARATOR.Collection.Builder;
+using QUARATOR.Common;
+using QUARATOR.Core;
+
+namespace QUARATOR.Collection
+{
+	/// <summary>
+	/// Коллекция строк, прочитанных SQL-запросом отчета через соединение программы.
+	/// </summary>
+	public class CYDALIXCollection : ObservableCollectionWithViewFactory<CYDALIXDataRowWrapper>, IDisposable
+	{
+		private readonly CydaLixReport m_Report;
+		private readonly IExpression m_Expression;
+		private CydaLixQuery m_SqlQuery;
+		private DataTable m_SourceTable;
+		private DataTable m_SchemaTable;
+		private PropertyDescriptorCollection m_Properties;
+		private RCollectionFillingProcess m_FillingProcess;
+		private RAsyncCollectionState m_State;
+		private Exception m_FillException;
+		private int m_nMaxRecordsFetchAtTime;
+		private double m_nMaxRows = double.NaN;
+
+		/// <summary>
+		/// Заполнение начато
+		/// </summary>
+		public event EventHandler CollectionFillStarted;
+
+		/// <summary>
+		/// Заполнение завершено (успешно или с ошибкой, см. FillException)
+		/// </summary>
+		public event EventHandler CollectionFilled;
+
+		/// <summary>
+		/// Изменены значения строки
+		/// </summary>
+		public event EventHandler RowsUpdated;
+
+		public CYDALIXCollection(CydaLixReport report)
+			: this(report != null ? report.SqlExpression : null)
+		{
+			m_Report = report;
+			if (report != null)
+				Name = report.Name;
+		}
+
+		public CYDALIXCollection(IExpression expression)
+			: this(expression, null)
+		{
+		}
+
+		public CYDALIXCollection(IExpression expression, IEnumerable<INamedValue> parameters)
+		{
+			m_Expression = expression;
+			m_SqlQuery = new CydaLixQuery(expression as RExpression);
+			if (parameters != null)
+				AddParamValues(parameters);
+		}
+
+		public string Name { get; set; }
+
+		public CydaLixReport Report
+		{
+			get { return m_Report; }
+		}
+
+		public CydaLixQuery SqlQuery
+		{
+			get { return m_SqlQuery; }
+		}
+
+		public CydaLixParameterCollection Parameters
+		{
+			get { return m_SqlQuery.Parameters; }
+		}
+
+		private ISqlQueryExpression SqlExpression
+		{
+			get { return m_Expression as ISqlQueryExpression; }
+		}
+
+		public string ObjectIDColumnName
+		{
+			get { return SqlExpression != null ? SqlExpression.ObjectIDColumnName : null; }
+		}
+
+		public string ObjectNameColumnName
+		{
+			get { return SqlExpression != null ? SqlExpression.ObjectNameColumnName : null; }
+		}
+
+		public string TypeIDColumnName
+		{
+			get { return SqlExpression != null ? SqlExpression.TypeIDColumnName : null; }
+		}
+
+		public long BaseTypeID
+		{
+			get { return SqlExpression != null ? SqlExpression.BaseTypeID : 0; }
+		}
+
+		/// <summary>
+		/// Пары "идентификатор - наименование" прочитанных строк
+		/// </summary>
+		public List<NamedValue> ObjectPairList
+		{
+			get { return this.Select(row => new NamedValue(row.Value, row.ToString())).ToList(); }
+		}
+
+		/// <summary>
+		/// Сколько строк читать за один раз (0 - все)
+		/// </summary>
+		public int MaxRecordsFetchAtTime
+		{
+			get { return m_nMaxRecordsFetchAtTime; }
+			set { m_nMaxRecordsFetchAtTime = value; }
+		}
+
+		/// <summary>
+		/// Наибольшее число строк (NaN - без ограничения)
+		/// </summary>
+		public double MaxRows
+		{
+			get { return m_nMaxRows; }
+			set { m_nMaxRows = value; }
+		}
+
+		public RAsyncCollectionState State
+		{
+			get { return m_State; }
+		}
+
+		public Exception FillException
+		{
+			get { return m_FillException; }
+		}
+
+		/// <summary>
+		/// Таблица, в которую читаются строки
+		/// </summary>
+		public DataTable SourceTable
+		{
+			get { return m_SourceTable; }
+			set
+			{
+				m_SourceTable = value;
+				m_Properties = null;
+			}
+		}
+
+		public DataTable ResultTable
+		{
+			get { return m_SourceTable; }
+		}
+
+		public DataColumnCollection Columns
+		{
+			get { return m_SourceTable != null ? m_SourceTable.Columns : null; }
+		}
+
+		public DataTable SchemaTable
+		{
+			get { return m_SchemaTable; }
+		}
+
+		internal void SetSchemaTable(DataTable schemaTable)
+		{
+			m_SchemaTable = schemaTable;
+		}
+
+		/// <summary>
+		/// Передает значения параметрам запроса по имени
+		/// </summary>
+		public void AddParamValues(IEnumerable<INamedValue> parameters)
+		{
+			if (parameters == null)
+				return;
+			foreach (INamedValue value in parameters)
+			{
+				if (value != null && !string.IsNullOrEmpty(value.Name))
+					m_SqlQuery.SetNamedValue(value.Name, value.Value);
+			}
+		}
+
+		/// <summary>
+		/// Текст запроса
+		/// </summary>
+		public string GetQueryText(bool forExec)
+		{
+			return m_SqlQuery.GetQueryText(forExec);
+		}
+
+		/// <summary>
+		/// Параметры запроса как именованные значения
+		/// </summary>
+		public List<INamedValue> SqlParametersToNamedValues()
+		{
+			return Parameters.Select(p => (INamedValue)new NamedValue(p.Value, p.Name)).ToList();
+		}
+
+		/// <summary>
+		/// Обязательные параметры без значения
+		/// </summary>
+		public List<CydaLixParameter> NotCompleteParametersList
+		{
+			get { return Parameters.GetNotValidParameters(); }
+		}
+
+		/// <summary>
+		/// Выполнить запрос и прочитать все строки
+		/// </summary>
+		public void Fill()
+		{
+			Fill(null);
+		}
+
+		public void Fill(IRSaveProvider provider)
+		{
+			RCollectionFillingProcess process = StartFilling(provider);
+			try
+			{
+				process.Execute(true);
+				process.MoveToEnd();
+				m_FillException = null;
+			}
+			catch (Exception ex)
+			{
+				m_FillException = ex;
+			}
+			FinishFilling(process);
+			if (m_FillException != null)
+				throw m_FillException;
+		}
+
+		/// <summary>
+		/// Выполнить запрос в фоновом потоке; по окончании - CollectionFilled
+		/// </summary>
+		public void AsyncFill()
+		{
+			RCollectionFillingProcess process = StartFilling(null);
+			ThreadPool.QueueUserWorkItem(delegate
+			{
+				try
+				{
+					process.Execute(true);
+					process.MoveToEnd();
+					m_FillException = null;
+				}
+				catch (Exception ex)
+				{
+					m_FillException = ex;
+				}
+				var dispatcher = System.Windows.Application.Current != null ? System.Windows.Application.Current.Dispatcher : null;
+				if (dispatcher != null && !dispatcher.CheckAccess())
+					dispatcher.Invoke(new Action(() => FinishFilling(process)));
+				else
+					FinishFilling(process);
+			});
+		}
+
+		/// <summary>
+		/// Перечитать данные
+		/// </summary>
+		public void Refresh()
+		{
+			Fill();
+		}
+
+		public void Stop()
+		{
+			RCollectionFillingProcess process = m_FillingProcess;
+			if (process != null)
+				process.Stop();
+		}
+
+		public void AsyncStop()
+		{
+			RCollectionFillingProcess process = m_FillingProcess;
+			if (process != null)
+				ThreadPool.QueueUserWorkItem(delegate { process.Stop(); });
+		}
+
+		private RCollectionFillingProcess StartFilling(IRSaveProvider provider)
+		{
+			Stop();
+			m_FillException = null;
+			RCollectionFillingProcess process = new RCollectionFillingProcess(this, provider);
+			m_FillingProcess = process;
+			m_State = process.State;
+			EventHandler handler = CollectionFillStarted;
+			if (handler != null)
+				handler(this, EventArgs.Empty);
+			return process;
+		}
+
+		private void FinishFilling(RCollectionFillingProcess process)
+		{
+			m_State = process.State;
+			if (m_FillingProcess == process)
+				m_FillingProcess = null;
+			process.Dispose();
+
+			ClearItems();
+			if (m_SourceTable != null)
+			{
+				foreach (DataRow row in m_SourceTable.Rows)
+					Add(new CYDALIXDataRowWrapper(row, this));
+			}
+			EventHandler handler = CollectionFilled;
+			if (handler != null)
+				handler(this, EventArgs.Empty);
+		}
+
+		internal void RaiseRowsUpdated(CYDALIXDataRowWrapper row)
+		{
+			EventHandler handler = RowsUpdated;
+			if (handler != null)
+				handler(row, EventArgs.Empty);
+		}
+
+		/// <summary>
+		/// Свойства строки - столбцы таблицы
+		/// </summary>
+		internal PropertyDescriptorCollection GetPropertiesInternal()
+		{
+			if (m_Properties == null)
+			{
+				List<PropertyDescriptor> properties = new List<PropertyDescriptor>();
+				if (m_SourceTable != null)
+				{
+					PropertyDescriptorCollection viewProperties = ((ITypedList)m_SourceTable.DefaultView).GetItemProperties(null);
+					foreach (PropertyDescriptor property in viewProperties)
+						properties.Add(new RowColumnPropertyDescriptor(property));
+				}
+				m_Properties = new PropertyDescriptorCollection(properties.ToArray());
+			}
+			return m_Properties;
+		}
+
+		/// <summary>
+		/// Копия с тем же запросом и значениями параметров, без строк
+		/// </summary>
+		public CYDALIXCollection Clone()
+		{
+			CYDALIXCollection result = m_Report != null ? new CYDALIXCollection(m_Report) : new CYDALIXCollection(m_Expression);
+			result.Name = Name;
+			result.MaxRows = MaxRows;
+			result.MaxRecordsFetchAtTime = MaxRecordsFetchAtTime;
+			result.AddParamValues(SqlParametersToNamedValues());
+			return result;
+		}
+
+		public void Dispose()
+		{
+			Stop();
+			ClearItems();
+			m_SourceTable = null;
+		}
+
+		/// <summary>
+		/// Столбец строки: значение читается из DataRow обертки
+		/// </summary>
+		private class RowColumnPropertyDescriptor : PropertyDescriptor
+		{
+			private readonly PropertyDescriptor m_Column;
+
+			public RowColumnPropertyDescriptor(PropertyDescriptor column)
+				: base(column.Name, null)
+			{
+				m_Column = column;
+			}
+
+			public override Type ComponentType { get { return typeof(CYDALIXDataRowWrapper); } }
+			public override bool IsReadOnly { get { return m_Column.IsReadOnly; } }
+			public override Type PropertyType { get { return m_Column.PropertyType; } }
+			public override bool CanResetValue(object component) { return false; }
+			public override void ResetValue(object component) { }
+			public override bool ShouldSerializeValue(object component) { return false; }
+
+			public override object GetValue(object component)
+			{
+				CYDALIXDataRowWrapper wrapper = component as CYDALIXDataRowWrapper;
+				return wrapper != null ? wrapper.Row[Name] : null;
+			}
+
+			public override void SetValue(object component, object value)
+			{
+				CYDALIXDataRowWrapper wrapper = component as CYDALIXDataRowWrapper;
+				if (wrapper != null)
+					wrapper.Row[Name] = value ?? DBNull.Value;
+			}
+		}
+	}
+}
