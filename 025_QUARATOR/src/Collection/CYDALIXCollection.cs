@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.Data;
 using System.Linq;
 using System.Threading;
+using QUARATOR.Business.Core;
 using QUARATOR.Business.TypeManager.Report;
 using QUARATOR.Collection.Builder;
 using QUARATOR.Common;
@@ -48,7 +49,7 @@ namespace QUARATOR.Collection
 		{
 			m_Report = report;
 			if (report != null)
-				Name = report.Name;
+				Name = report.ShortName;
 		}
 
 		public CYDALIXCollection(IExpression expression)
@@ -111,7 +112,7 @@ namespace QUARATOR.Collection
 		/// </summary>
 		public List<NamedValue> ObjectPairList
 		{
-			get { return this.Select(row => new NamedValue(row.Value, row.ToString())).ToList(); }
+			get { return this.Select(row => new NamedValue(row.Value, row.Name)).ToList(); }
 		}
 
 		/// <summary>
@@ -190,6 +191,22 @@ namespace QUARATOR.Collection
 		}
 
 		/// <summary>
+		/// Новые значения параметров запроса
+		/// </summary>
+		public void SetParameters(IEnumerable<INamedValue> parameters)
+		{
+			AddParamValues(parameters);
+		}
+
+		/// <summary>
+		/// Параметры запроса
+		/// </summary>
+		public IList<ICheckedNamedValue> GetParametersAsNamedValues()
+		{
+			return new List<ICheckedNamedValue>(Parameters);
+		}
+
+		/// <summary>
 		/// Текст запроса
 		/// </summary>
 		public string GetQueryText(bool forExec)
@@ -214,27 +231,29 @@ namespace QUARATOR.Collection
 		}
 
 		/// <summary>
+		/// Сообщение об ошибке запроса, не выполняя его
+		/// </summary>
+		public void setExp(string message)
+		{
+			m_FillException = new Exception(message);
+		}
+
+		/// <summary>
 		/// Выполнить запрос и прочитать все строки
 		/// </summary>
 		public void Fill()
 		{
-			Fill(null);
+			Fill(true, true);
 		}
 
-		public void Fill(IRSaveProvider provider)
+		/// <summary>
+		/// exec = false - только описание столбцов; clear = false - прочитанные строки добавляются к имеющимся
+		/// </summary>
+		public void Fill(bool exec, bool clear)
 		{
-			RCollectionFillingProcess process = StartFilling(provider);
-			try
-			{
-				process.Execute(true);
-				process.MoveToEnd();
-				m_FillException = null;
-			}
-			catch (Exception ex)
-			{
-				m_FillException = ex;
-			}
-			FinishFilling(process);
+			RCollectionFillingProcess process = StartFilling();
+			Run(process, exec);
+			FinishFilling(process, clear);
 			if (m_FillException != null)
 				throw m_FillException;
 		}
@@ -244,24 +263,15 @@ namespace QUARATOR.Collection
 		/// </summary>
 		public void AsyncFill()
 		{
-			RCollectionFillingProcess process = StartFilling(null);
+			RCollectionFillingProcess process = StartFilling();
 			ThreadPool.QueueUserWorkItem(delegate
 			{
-				try
-				{
-					process.Execute(true);
-					process.MoveToEnd();
-					m_FillException = null;
-				}
-				catch (Exception ex)
-				{
-					m_FillException = ex;
-				}
+				Run(process, true);
 				var dispatcher = System.Windows.Application.Current != null ? System.Windows.Application.Current.Dispatcher : null;
 				if (dispatcher != null && !dispatcher.CheckAccess())
-					dispatcher.Invoke(new Action(() => FinishFilling(process)));
+					dispatcher.Invoke(new Action(() => FinishFilling(process, true)));
 				else
-					FinishFilling(process);
+					FinishFilling(process, true);
 			});
 		}
 
@@ -271,6 +281,69 @@ namespace QUARATOR.Collection
 		public void Refresh()
 		{
 			Fill();
+		}
+
+		/// <summary>
+		/// Перечитать строки указанных объектов (строки удаленных объектов убираются)
+		/// </summary>
+		public void Refresh(IEnumerable<IBDObjectReference> objects)
+		{
+			MergeObjects(objects, false);
+		}
+
+		/// <summary>
+		/// Добавить строки указанных объектов
+		/// </summary>
+		public void AddObjects(IEnumerable<IBDObjectReference> objects)
+		{
+			MergeObjects(objects, true);
+		}
+
+		private void MergeObjects(IEnumerable<IBDObjectReference> objects, bool add)
+		{
+			if (objects == null || string.IsNullOrWhiteSpace(ObjectIDColumnName))
+				return;
+			HashSet<decimal> ids = new HashSet<decimal>(objects.Where(o => o != null).Select(o => o.ID));
+			if (ids.Count == 0)
+				return;
+			CYDALIXCollection current = Clone();
+			current.Fill();
+			Dictionary<decimal, CYDALIXDataRowWrapper> rows = new Dictionary<decimal, CYDALIXDataRowWrapper>();
+			foreach (CYDALIXDataRowWrapper row in current)
+			{
+				decimal id;
+				if (TryGetID(row, out id) && ids.Contains(id))
+					rows[id] = row;
+			}
+			foreach (CYDALIXDataRowWrapper row in this.ToList())
+			{
+				decimal id;
+				if (!TryGetID(row, out id) || !ids.Contains(id))
+					continue;
+				CYDALIXDataRowWrapper fresh;
+				if (rows.TryGetValue(id, out fresh))
+				{
+					row.UpdateDataRow(fresh.Row.ItemArray);
+					rows.Remove(id);
+				}
+				else if (!add)
+					Remove(row);
+			}
+			if (add && m_SourceTable != null)
+			{
+				foreach (CYDALIXDataRowWrapper fresh in rows.Values)
+					Add(new CYDALIXDataRowWrapper(m_SourceTable.Rows.Add(fresh.Row.ItemArray), this));
+			}
+		}
+
+		private bool TryGetID(CYDALIXDataRowWrapper row, out decimal id)
+		{
+			id = 0;
+			object value = row.Row[ObjectIDColumnName];
+			if (value == null || value == DBNull.Value)
+				return false;
+			id = Convert.ToDecimal(value);
+			return true;
 		}
 
 		public void Stop()
@@ -287,11 +360,25 @@ namespace QUARATOR.Collection
 				ThreadPool.QueueUserWorkItem(delegate { process.Stop(); });
 		}
 
-		private RCollectionFillingProcess StartFilling(IRSaveProvider provider)
+		private void Run(RCollectionFillingProcess process, bool exec)
+		{
+			try
+			{
+				process.Execute(exec);
+				if (exec)
+					process.MoveToEnd();
+			}
+			catch (Exception ex)
+			{
+				m_FillException = ex;
+			}
+		}
+
+		private RCollectionFillingProcess StartFilling()
 		{
 			Stop();
 			m_FillException = null;
-			RCollectionFillingProcess process = new RCollectionFillingProcess(this, provider);
+			RCollectionFillingProcess process = new RCollectionFillingProcess(this);
 			m_FillingProcess = process;
 			m_State = process.State;
 			EventHandler handler = CollectionFillStarted;
@@ -300,14 +387,15 @@ namespace QUARATOR.Collection
 			return process;
 		}
 
-		private void FinishFilling(RCollectionFillingProcess process)
+		private void FinishFilling(RCollectionFillingProcess process, bool clear)
 		{
 			m_State = process.State;
 			if (m_FillingProcess == process)
 				m_FillingProcess = null;
 			process.Dispose();
 
-			ClearItems();
+			if (clear)
+				ClearItems();
 			if (m_SourceTable != null)
 			{
 				foreach (DataRow row in m_SourceTable.Rows)
