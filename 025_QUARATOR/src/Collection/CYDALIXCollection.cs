@@ -406,6 +406,17 @@ namespace QUARATOR.Collection
 				handler(this, EventArgs.Empty);
 		}
 
+		/// <summary>
+		/// Добавить копию строки другой таблицы с теми же столбцами
+		/// </summary>
+		public void ImportRow(DataRow row)
+		{
+			if (row == null || m_SourceTable == null)
+				return;
+			m_SourceTable.ImportRow(row);
+			Add(new CYDALIXDataRowWrapper(m_SourceTable.Rows[m_SourceTable.Rows.Count - 1], this));
+		}
+
 		internal void RaiseRowsUpdated(CYDALIXDataRowWrapper row)
 		{
 			EventHandler handler = RowsUpdated;
