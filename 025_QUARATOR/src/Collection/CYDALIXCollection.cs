@@ -15,7 +15,7 @@ namespace QUARATOR.Collection
 	/// <summary>
 	/// Коллекция строк, прочитанных SQL-запросом отчета через соединение программы.
 	/// </summary>
-	public class CYDALIXCollection : ObservableCollectionWithViewFactory<CYDALIXDataRowWrapper>, IDisposable
+	public class CYDALIXCollection : ObservableCollectionWithViewFactory<CYDALIXDataRowWrapper>, INamedValueCollection, IDisposable
 	{
 		private readonly CydaLixReport m_Report;
 		private readonly IExpression m_Expression;
@@ -112,7 +112,7 @@ namespace QUARATOR.Collection
 		/// </summary>
 		public List<NamedValue> ObjectPairList
 		{
-			get { return this.Select(row => new NamedValue(row.Value, row.Name)).ToList(); }
+			get { return AsEnumerable().Select(row => new NamedValue(row.Value, row.Name)).ToList(); }
 		}
 
 		/// <summary>
@@ -315,7 +315,7 @@ namespace QUARATOR.Collection
 				if (TryGetID(row, out id) && ids.Contains(id))
 					rows[id] = row;
 			}
-			foreach (CYDALIXDataRowWrapper row in this.ToList())
+			foreach (CYDALIXDataRowWrapper row in AsEnumerable().ToList())
 			{
 				decimal id;
 				if (!TryGetID(row, out id) || !ids.Contains(id))
@@ -415,6 +415,104 @@ namespace QUARATOR.Collection
 				return;
 			m_SourceTable.ImportRow(row);
 			Add(new CYDALIXDataRowWrapper(m_SourceTable.Rows[m_SourceTable.Rows.Count - 1], this));
+		}
+
+		/// <summary>
+		/// Строки коллекции (коллекция перечисляет их и как именованные значения)
+		/// </summary>
+		public IEnumerable<CYDALIXDataRowWrapper> AsEnumerable()
+		{
+			return this;
+		}
+
+		/// <summary>
+		/// Строки с указанным идентификатором объекта
+		/// </summary>
+		public INamedValue[] FindByID(object val)
+		{
+			return AsEnumerable().Where(row => Equals(row.Value, val)).Cast<INamedValue>().ToArray();
+		}
+
+		/// <summary>
+		/// Строки таблицы с указанными идентификатором и типом объекта
+		/// </summary>
+		public DataRow[] FindByID(object objectID, object typeID)
+		{
+			if (m_SourceTable == null || string.IsNullOrWhiteSpace(ObjectIDColumnName))
+				return new DataRow[0];
+			bool byType = !string.IsNullOrWhiteSpace(TypeIDColumnName) && m_SourceTable.Columns.Contains(TypeIDColumnName);
+			return m_SourceTable.Rows.Cast<DataRow>()
+				.Where(row => row.RowState != DataRowState.Deleted && SameValue(row[ObjectIDColumnName], objectID)
+					&& (!byType || SameValue(row[TypeIDColumnName], typeID)))
+				.ToArray();
+		}
+
+		private static bool SameValue(object value, object other)
+		{
+			if (value == null || value == DBNull.Value || other == null)
+				return false;
+			try
+			{
+				return Convert.ToDecimal(value) == Convert.ToDecimal(other);
+			}
+			catch (Exception)
+			{
+				return Equals(value, other);
+			}
+		}
+
+		/// <summary>
+		/// Добавить строки; значения, не являющиеся строками коллекции, добавляются как идентификатор и наименование
+		/// </summary>
+		public void AddRange(IEnumerable<INamedValue> collection)
+		{
+			foreach (INamedValue value in collection)
+				((ICollection<INamedValue>)this).Add(value);
+		}
+
+		void ICollection<INamedValue>.Add(INamedValue item)
+		{
+			CYDALIXDataRowWrapper wrapper = item as CYDALIXDataRowWrapper;
+			if (wrapper == null && item != null && m_SourceTable != null && !string.IsNullOrWhiteSpace(ObjectIDColumnName))
+			{
+				DataRow row = m_SourceTable.NewRow();
+				row[ObjectIDColumnName] = item.Value ?? DBNull.Value;
+				if (!string.IsNullOrWhiteSpace(ObjectNameColumnName))
+					row[ObjectNameColumnName] = (object)item.Name ?? DBNull.Value;
+				m_SourceTable.Rows.Add(row);
+				wrapper = new CYDALIXDataRowWrapper(row, this);
+			}
+			if (wrapper != null)
+				Add(wrapper);
+		}
+
+		bool ICollection<INamedValue>.Contains(INamedValue item)
+		{
+			CYDALIXDataRowWrapper wrapper = item as CYDALIXDataRowWrapper;
+			return wrapper != null && Contains(wrapper);
+		}
+
+		void ICollection<INamedValue>.CopyTo(INamedValue[] array, int arrayIndex)
+		{
+			foreach (CYDALIXDataRowWrapper row in this)
+				array[arrayIndex++] = row;
+		}
+
+		bool ICollection<INamedValue>.Remove(INamedValue item)
+		{
+			CYDALIXDataRowWrapper wrapper = item as CYDALIXDataRowWrapper;
+			return wrapper != null && Remove(wrapper);
+		}
+
+		bool ICollection<INamedValue>.IsReadOnly
+		{
+			get { return false; }
+		}
+
+		IEnumerator<INamedValue> IEnumerable<INamedValue>.GetEnumerator()
+		{
+			foreach (CYDALIXDataRowWrapper row in this)
+				yield return row;
 		}
 
 		internal void RaiseRowsUpdated(CYDALIXDataRowWrapper row)
