@@ -246,8 +246,8 @@ namespace QUARATOR.View.Core.Mdi
                 window.SizeToContent = SizeToContent.WidthAndHeight;
             window.WindowState = WindowState;
             window.ShowInTaskbar = false;
-            if (Application.Current != null && Application.Current.MainWindow != null && Application.Current.MainWindow != window && Application.Current.MainWindow.IsLoaded)
-                window.Owner = Application.Current.MainWindow;
+            if (System.Windows.Application.Current != null && System.Windows.Application.Current.MainWindow != null && System.Windows.Application.Current.MainWindow != window && System.Windows.Application.Current.MainWindow.IsLoaded)
+                window.Owner = System.Windows.Application.Current.MainWindow;
             window.WindowStartupLocation = window.Owner != null ? WindowStartupLocation.CenterOwner : WindowStartupLocation.CenterScreen;
             window.Content = this;
             window.Closing += HostWindow_Closing;
