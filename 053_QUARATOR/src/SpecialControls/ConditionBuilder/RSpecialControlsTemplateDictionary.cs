@@ -22,7 +22,7 @@ namespace QUARATOR.SpecialControls.ConditionBuilder
             try
             {
                 Uri dictUri = new Uri("QUARATOR.SpecialControls;component/Themes/Templates.xaml", UriKind.Relative);
-                Dictionary.MergedDictionaries.Add(Application.LoadComponent(dictUri) as ResourceDictionary);
+                Dictionary.MergedDictionaries.Add(System.Windows.Application.LoadComponent(dictUri) as ResourceDictionary);
             }
             catch (System.Exception e)
             {
