@@ -1021,6 +1021,7 @@ namespace QUARATOR.Activity.Core
 		}
 
 		internal delegate void TerminateDelegate();
+		internal delegate void OnStartingDelegate(IActivityParameters parameters);
 
 		private static readonly Object EVENT_STARTED = new Object();
 
