@@ -10,9 +10,7 @@ using System.Windows.Input;
 
 using QUARATOR.Activity;
 using QUARATOR.Activity.Core;
-using QUARATOR.Agree.Application.AgreeOperationActivity;
 using QUARATOR.Common;
-using QUARATOR.Control;
 using QUARATOR.Agree.DALDAVEL.Application.Presentations.Controls;
 using QUARATOR.Agree.Services;
 using QUARATOR.BankOperation;
@@ -20,7 +18,6 @@ using QUARATOR.BankProduct.Product;
 using QUARATOR.BankTopology;
 using QUARATOR.Business.Agree;
 using QUARATOR.Business.BankOperation;
-using QUARATOR.Business.BankProduct.Product;
 using QUARATOR.Business.Card;
 using QUARATOR.Business.Client;
 using QUARATOR.Business.Core;
@@ -31,8 +28,6 @@ using QUARATOR.Business.Money;
 using QUARATOR.Business.TypeManager;
 using QUARATOR.Collection;
 using QUARATOR.CompareInfo.Services;
-using QUARATOR.Control.Core;
-using QUARATOR.Control.Metadata.Attributes;
 using QUARATOR.Controls;
 using QUARATOR.Core;
 using QUARATOR.Core.Metadata.Reflection;
@@ -48,7 +43,6 @@ using QUARATOR.XamlControls;
 using QUARATOR.Agree.DALDAVEL.Agree.AgreeEditView;
 using QUARATOR.SpecialControls.Legal;
 using QUARATOR.Business.BankTopology;
-using QUARATOR.CardNET.DALDAVEL.Application.Presentation.CardBaseView;
 using QUARATOR.View.Core;
 
 namespace QUARATOR.Agree.DALDAVEL

@@ -1,7 +1,6 @@
 using System;
 using QUARATOR.Common;
 using QUARATOR.Core;
-using QUARATOR.Core.Object;
 using QUARATOR.Business.TypeManager;
 using QUARATOR.Core.Collections;
 using QUARATOR.Business.Core;

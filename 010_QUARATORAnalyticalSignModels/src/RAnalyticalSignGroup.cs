@@ -1,7 +1,6 @@
 using System;
 using QUARATOR.Core.Collections;
 using QUARATOR.Business.BankTopology;
-using QUARATOR.Core.Object;
 using QUARATOR.Business.TypeManager.Report;
 using QUARATOR.BusinessFactory;
 using QUARATOR.Business.Core;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 using QUARATOR.Common;
-using QUARATOR.Core.Object;
 
 namespace QUARATOR.AnalyticalSign.Models
 {

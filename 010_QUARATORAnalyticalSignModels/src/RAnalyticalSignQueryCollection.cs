@@ -1,6 +1,5 @@
 using QUARATOR.Common;
 using QUARATOR.Core.Collections;
-using QUARATOR.Core.Object;
 
 namespace QUARATOR.AnalyticalSign.Models
 {

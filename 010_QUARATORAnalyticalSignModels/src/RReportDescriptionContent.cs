@@ -2,7 +2,6 @@ using System;
 using QUARATOR.Common;
 using QUARATOR.Core;
 using System.Data;
-using QUARATOR.Core.Common.IOC;
 using QUARATOR.BusinessFactory;
 using QUARATOR.ABS.Interfaces;
 

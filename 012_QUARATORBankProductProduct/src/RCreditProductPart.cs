@@ -11,7 +11,6 @@ namespace QUARATOR.BankProduct.Product
 	using QUARATOR.Collection;
 	using QUARATOR.Common;
 	using QUARATOR.Core;
-	using QUARATOR.Core.Common;
 	using QUARATOR.Core.Exceptions;
 	using QUARATOR.Core.Metadata.Reflection;
 	using QUARATOR.Money.Common;

@@ -9,7 +9,6 @@ using QUARATOR.Business.Core;
 using QUARATOR.Core;
 using QUARATOR.Money;
 using QUARATOR.AccountPlan;
-using QUARATOR.Message;
 using QUARATOR.BankProduct.Product.Service;
 
 namespace QUARATOR.BankProduct.Product

@@ -1,4 +1,3 @@
-using QUARATOR.System;
 using QUARATOR.Utility;
 using QUARATOR.Common;
 using QUARATOR.Core;

@@ -9,7 +9,6 @@ using QUARATOR.Business.Utils.Logic;
 using QUARATOR.Common;
 using QUARATOR.Core;
 using QUARATOR.Core.Metadata.Reflection;
-using QUARATOR.Resources;
 
 namespace QUARATOR.Business.Client
 {

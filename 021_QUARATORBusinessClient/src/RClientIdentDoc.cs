@@ -2,13 +2,10 @@ using System;
 using QUARATOR.Business.BankTopology;
 using QUARATOR.Business.Client;
 using QUARATOR.Business.Core;
-using QUARATOR.Business.Dictionary;
-using QUARATOR.Business.Dictionary.Collections;
 using QUARATOR.Business.Utils.Logic;
 using QUARATOR.Common;
 using QUARATOR.Core;
 using QUARATOR.Core.Metadata.Reflection;
-using QUARATOR.Resources;
 
 namespace QUARATOR.Business.Client
 {

@@ -7,7 +7,6 @@ using QUARATOR.Business.Utils.Logic;
 using QUARATOR.Common;
 using QUARATOR.Core;
 using QUARATOR.Core.Metadata.Reflection;
-using QUARATOR.Resources;
 using QUARATOR.Business.Client.Services;
 
 namespace QUARATOR.Business.Client

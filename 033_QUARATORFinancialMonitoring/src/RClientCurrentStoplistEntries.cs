@@ -7,7 +7,6 @@ namespace QUARATOR.FinancialMonitoring
 	using QUARATOR.Business.Core;
 
 	using QUARATOR.Business.Client;
-	using QUARATOR.FinancialMonitoring.Client;
 
 	#endregion Using
 

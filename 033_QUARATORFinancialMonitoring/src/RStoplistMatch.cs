@@ -14,7 +14,6 @@ using QUARATOR.Business.Legal;
 using QUARATOR.BusinessFactory;
 
 using QUARATOR.FinancialMonitoring.General;
-using QUARATOR.FinancialMonitoring.Client;
 
 using QUARATOR.Utils;
 

@@ -6,7 +6,6 @@ using QUARATOR.Business.TypeManager;
 using QUARATOR.Common;
 using QUARATOR.Common.Tests.Helpers;
 using QUARATOR.Core;
-using QUARATOR.Core.Utility.Xml;
 using QUARATOR.Object.Tests.ObjectTestsForTransfer;
 
 namespace QUARATOR.Object.Tests

@@ -5,22 +5,18 @@ using NUnit.Framework;
 using QUARATOR.Core;
 using QUARATOR.Core.DataAccess;
 using QUARATOR.Core.OperationEngine;
-using QUARATOR.Core.Activities;
 using System.Activities;
 using QUARATOR.Common;
 using QUARATOR.Common.Tests.Helpers;
 using QUARATOR.Interfaces;
-using QUARATOR.Common.OperationsControl;
 using QUARATOR.TypeManager;
 using QUARATOR.Business.TypeManager;
 using QUARATOR.Business.Core;
 using QUARATOR.Agree.Activities;
 
-using QUARATOR.ExternalOperationRunner.Client;
 using QUARATOR.BusinessFactory;
 using System.Xml;
 using QUARATOR.Business.TypeManager.Service;
-using QUARATOR.Common.ReportsPresentation;
 using REnvironment = QUARATOR.Common.REnvironment;
 using QUARATOR.Object.Tests.ObjectTestsForTransfer;
 

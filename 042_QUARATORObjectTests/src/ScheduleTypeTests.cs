@@ -4,7 +4,6 @@ using NUnit.Framework;
 using QUARATOR.Core;
 using QUARATOR.Common;
 using QUARATOR.Business.TypeManager;
-using QUARATOR.Business.TypeManager.DataAccess;
 using QUARATOR.Business.Core;
 using QUARATOR.Business;
 using QUARATOR.Common.Tests.Helpers;

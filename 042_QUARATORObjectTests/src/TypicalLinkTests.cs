@@ -9,7 +9,6 @@ using QUARATOR.BusinessFactory;
 using QUARATOR.Common;
 using QUARATOR.Common.Tests.Helpers;
 using QUARATOR.Core.OperationEngine;
-using QUARATOR.Core.Utility.Xml;
 using QUARATOR.Object.Tests.ObjectTestsForTransfer;
 using QUARATOR.TypeManager;
 

@@ -7,7 +7,6 @@ using QUARATOR.Business.BankOperation;
 using QUARATOR.Business.BankTopology;
 using QUARATOR.Business.Client;
 using QUARATOR.Business.Core;
-using QUARATOR.Business.DataExport;
 using QUARATOR.Business.Financial;
 using QUARATOR.Business.Money;
 using QUARATOR.Business.Payment;

@@ -4,7 +4,6 @@ using QUARATOR.Common;
 using QUARATOR.Core;
 using QUARATOR.Core.Security;
 using QUARATOR.Collection;
-using QUARATOR.Resources;
 using QUARATOR.Money;
 using System.Data;
 using RFD = QUARATOR.Business.Address.Resources.RSAddress.RHContactInfoType.RFieldDefs;

@@ -4,7 +4,6 @@ using QUARATOR.Core;
 using QUARATOR.ViewModel.Core;
 using QUARATOR.Core.OperationEngine;
 using QUARATOR.Agree.DALDAVEL.Collections;
-using QUARATOR.Client.Client;
 using QUARATOR.Agree.DALDAVEL.ViewModels;
 using QUARATOR.Activity.Core;
 using QUARATOR.CoreActivities;

@@ -3,7 +3,6 @@ using QUARATOR.Core;
 using QUARATOR.Core.OperationEngine;
 using QUARATOR.Common;
 using QUARATOR.View.Core;
-using QUARATOR.Agree.DALDAVEL.Application.Init;
 using QUARATOR.Agree.DALDAVEL.Application.Presentations;
 using QUARATOR.ViewModel.Core;
 using QUARATOR.Agree.DALDAVEL.Application.ViewModels;

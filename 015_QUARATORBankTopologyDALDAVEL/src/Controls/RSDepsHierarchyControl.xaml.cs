@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using QUARATOR.Core;
-using QUARATOR.Core.Environment;
 using QUARATOR.Core.Metadata.Reflection;
 using QUARATOR.Business.BankTopology;
 using QUARATOR.Business.Actions;

@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using QUARATOR.Application.MessageManagement.CoreReferenceBook;
 using QUARATOR.Business.Client;
 using QUARATOR.Controls.Excel.Xaml;
 using QUARATOR.Controls.Reference;

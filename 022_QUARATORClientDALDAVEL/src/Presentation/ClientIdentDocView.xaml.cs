@@ -6,7 +6,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
-using QUARATOR.Application.MessageManagement.MoneyTransfer;
 using QUARATOR.Business.Client;
 using QUARATOR.Business.Core;
 using QUARATOR.Business.TypeManager;

@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
-using QUARATOR.Application.MessageManagement.ClientRecord;
 using QUARATOR.Business;
 using QUARATOR.Business.Client;
 using QUARATOR.Common;

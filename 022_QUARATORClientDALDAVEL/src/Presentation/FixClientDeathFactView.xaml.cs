@@ -1,11 +1,9 @@
 using System.Windows;
 using System.Windows.Controls;
-using QUARATOR.Application.MessageManagement.ClientRecord;
 using QUARATOR.Business.AddressClassifier;
 using QUARATOR.Business.TypeManager;
 using QUARATOR.Controls.Xaml;
 using QUARATOR.Core;
-using QUARATOR.Core.Common;
 using QUARATOR.Core.ReferenceBook.Xaml;
 using QUARATOR.Core.WPF;
 using QUARATOR.Core.WPF.Controls;

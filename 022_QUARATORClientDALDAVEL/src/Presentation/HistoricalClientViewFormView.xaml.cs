@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using QUARATOR.Application.MessageManagement.ClientRecord;
 using QUARATOR.Business;
 using QUARATOR.Business.AddressClassifier;
 using QUARATOR.Business.Client;
@@ -8,7 +7,6 @@ using QUARATOR.Business.Core;
 using QUARATOR.Business.TypeManager;
 using QUARATOR.Core;
 using QUARATOR.Core.ClientAttachedFile;
-using QUARATOR.Core.Common;
 using QUARATOR.Core.ReferenceBook;
 using QUARATOR.Core.WPF;
 using QUARATOR.Core.WPF.Controls;

@@ -4,7 +4,6 @@ using QUARATOR.Collection.Builder;
 using QUARATOR.Collection.Builder.Service;
 using QUARATOR.Common;
 using QUARATOR.Common.Caching;
-using QUARATOR.Core.Common;
 
 namespace QUARATOR.Collection
 {

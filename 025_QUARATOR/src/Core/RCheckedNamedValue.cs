@@ -1,4 +1,3 @@
-using QUARATOR.Core.Common;
 
 using QUARATOR.Business.Core;
 

@@ -24,7 +24,6 @@ using QUARATOR.Core.Event;
 using QUARATOR.Core.Metadata;
 using QUARATOR.Core.Metadata.AccessRestriction;
 using QUARATOR.Core.Metadata.AccessRestriction.OldStyleRestrictions;
-using QUARATOR.Core.Metadata.AccessRestriction.SpecialRestrictions;
 using QUARATOR.Core.Metadata.Internal.Service;
 using QUARATOR.Core.Metadata.ValidationRule;
 using QUARATOR.Core.Metadata.ValueRestriction;

@@ -10,7 +10,6 @@ using QUARATOR.Common;
 using System.Windows;
 using QUARATOR.ViewModel.Core;
 using System.Windows.Controls;
-using QUARATOR.Controls.Core;
 using QUARATOR.Controls.Xaml;
 using QUARATOR.Core.OperationEngine;
 using QUARATOR.Core;

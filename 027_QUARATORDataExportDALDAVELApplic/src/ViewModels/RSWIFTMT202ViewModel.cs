@@ -7,7 +7,6 @@ using System.Windows.Input;
 using QUARATOR.Activity.Core;
 using QUARATOR.BusinessFactory;
 using QUARATOR.Collection;
-using QUARATOR.Command;
 using QUARATOR.Common;
 using QUARATOR.Core;
 using QUARATOR.DataExport.DALDAVEL.Applications.Activities;

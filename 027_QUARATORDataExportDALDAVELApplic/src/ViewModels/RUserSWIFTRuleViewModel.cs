@@ -13,7 +13,6 @@ using QUARATOR.Modeling;
 using QUARATOR.ViewModel.Core;
 using QUARATOR.Activity.Core;
 
-using QUARATOR.Client.Core.ViewModels;
 using QUARATOR.Collection;
 using QUARATOR.PresentationCore.Framework;
 using QUARATOR.PresentationCore.ViewModels;

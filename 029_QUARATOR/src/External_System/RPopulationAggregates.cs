@@ -3,8 +3,6 @@ using System.Linq;
 using System.Linq.Expressions;
 using System.ComponentModel;
 using QUARATOR.Common;
-using QUARATOR.Grid;
-using QUARATOR.Business.Common.T3;
 using QUARATOR.Business.Address;
 using QUARATOR.Core;
 using QUARATOR.Business.Core;

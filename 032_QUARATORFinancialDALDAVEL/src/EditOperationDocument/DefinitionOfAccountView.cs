@@ -4,10 +4,7 @@ using QUARATOR.Payment.Async;
 using QUARATOR.TypeManager;
 using QUARATOR.TypeManager.ConditionTree;
 using System.Windows.Controls;
-using QUARATOR.Client.DALDAVEL.Client.Models.Entity.Reference;
 using QUARATOR.Client.DALDAVEL;
-using QUARATOR.Client.DALDAVEL.Core;
-using QUARATOR.Client.DALDAVEL.Client.Models.Entity.Reference.Organization;
 using QUARATOR.Money.Core;
 
 namespace QUARATOR.Financial.DALDAVEL.EditOperationDocument

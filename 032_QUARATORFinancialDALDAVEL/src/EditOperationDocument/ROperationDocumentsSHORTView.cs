@@ -8,21 +8,13 @@ using System.Windows.Controls;
 using QUARATOR.View.Core;
 using QUARATOR.View.Refence;
 using QUARATOR.Address.Controls.Xaml;
-using QUARATOR.Client.Core;
-using QUARATOR.Client.DALDAVEL.Client;
-using QUARATOR.Client.DALDAVEL.Client.Models.Entity.Document;
 using QUARATOR.Controls.Xaml;
 using QUARATOR.Financial.BankProduct.Core;
-using QUARATOR.Financial.Controls.Xaml;
 using QUARATOR.Financial.DALDAVEL.EditOperationDocument;
 using QUARATOR.Money.Core;
 using QUARATOR.Controls;
 using QUARATOR.Payment;
 using QUARATOR.Client.DALDAVEL;
-using QUARATOR.Client.DALDAVEL.Core;
-using QUARATOR.Client.DALDAVEL.Core.ServerEvents;
-using QUARATOR.Client.DALDAVEL.Client.Models.Entity.Reference;
-using QUARATOR.Client.DALDAVEL.Client.Models.Entity.Reference.Organization;
 
 namespace QUARATOR.Financial.DALDAVEL.EditOperationDocument
 {

@@ -3,7 +3,6 @@ using QUARATOR.Collection;
 using QUARATOR.Common;
 using QUARATOR.Core;
 using QUARATOR.Core.OperationEngine;
-using QUARATOR.Text;
 using QUARATOR.ViewModel.Core;
 
 namespace QUARATOR.Financial.DALDAVEL.TypicalOperationDocument

@@ -11,7 +11,6 @@ using QUARATOR.XamlControls.Xaml;
 using QUARATOR.Controls.Xaml;
 using QUARATOR.BusinessFactory;
 using System.Xml;
-using QUARATOR.Business.Financial.Money.Centura2CSharp;
 using QUARATOR.Business.Financial.TypicalOperationDocument.Centura2CSharp;
 using QUARATOR.Business.Financial;
 

@@ -10,8 +10,6 @@ using QUARATOR.Business.Client;
 using QUARATOR.Business.Employee;
 using QUARATOR.Business.Case;
 using QUARATOR.Business.Case.Stoplist;
-using QUARATOR.Business.Activity;
-using QUARATOR.Business.Dictionary;
 using QUARATOR.Business.Law;
 using QUARATOR.Business.Payment;
 

@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using QUARATOR.View.Core;
 using QUARATOR.Core;
-using QUARATOR.Presentation;
 namespace QUARATOR.Legal.Presentation
 {
     /// <summary>

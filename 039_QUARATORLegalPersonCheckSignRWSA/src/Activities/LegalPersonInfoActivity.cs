@@ -4,7 +4,6 @@ using QUARATOR.Core;
 using QUARATOR.Core.OperationEngine;
 using QUARATOR.LegalPersonCheckSign.RWS.Applications.ViewModels;
 using QUARATOR.LegalPersonCheckSign.RWS.Applications.Views;
-using QUARATOR.Resources;
 using QUARATOR.Security.Core;
 using QUARATOR.ViewModel.Core;
 using QUARATOR.View.Core;

@@ -16,7 +16,6 @@ using QUARATOR.Business.BankTopology;
 using QUARATOR.Business.Money;
 using QUARATOR.Business.Accounting;
 using QUARATOR.Business.Agree;
-using QUARATOR.Service.OperationEngine.SpecialCommand.Response;
 using QUARATOR.QueryAdapter;
 using QUARATOR.Interface.Payment.OperationEngine.SpecialCommand.SpecialActionStatuses;
 using QUARATOR.Business.Operation;

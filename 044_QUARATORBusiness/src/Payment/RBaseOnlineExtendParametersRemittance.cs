@@ -5,7 +5,6 @@ namespace QUARATOR.Business.Payment
     using QUARATOR.Core.OperationEngine;
     using System;
     using QUARATOR.Business.BankTopology;
-    using QUARATOR.Enum;
     using QUARATOR.Business.Client;
     using QUARATOR.Business.Money;
     using QUARATOR.Collection;

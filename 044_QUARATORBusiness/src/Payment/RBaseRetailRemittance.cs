@@ -5,7 +5,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 
-using QUARATOR.System;
 using QUARATOR.Core;
 using QUARATOR.Common;
 using QUARATOR.TypeManager;

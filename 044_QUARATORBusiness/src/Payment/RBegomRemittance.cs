@@ -9,7 +9,6 @@ namespace QUARATOR.Business.Payment
     using QUARATOR.Common;
     using QUARATOR.Core.OperationEngine;
     using QUARATOR.Documents;
-    using QUARATOR.Enum;
     using QUARATOR.Localization;
 
     /// <summary>

@@ -6,7 +6,6 @@ namespace QUARATOR.Business.Payment
     using QUARATOR.Business.Payment.Service;
     using QUARATOR.Common;
     using QUARATOR.Core.OperationEngine;
-    using QUARATOR.Enum;
     using QUARATOR.Localization;
 
     public class RMigom2Remittance : RBaseOnlineRemittance, IUnconditionalForwardingOnlineRemittance, IUniqueCNRDischargeOnlineRemittance, IRegisterDischargeAddOnlineRemittance

@@ -5,7 +5,6 @@ using QUARATOR.Core.OperationEngine;
 using QUARATOR.Business.BankTopology;
 using QUARATOR.Business.Payment.Service;
 using QUARATOR.Business.Money;
-using QUARATOR.Enum;
 using QUARATOR.Business.Client;
 using QUARATOR.Collection;
 using QUARATOR.Localization;

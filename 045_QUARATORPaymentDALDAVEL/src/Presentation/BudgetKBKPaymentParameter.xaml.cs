@@ -7,7 +7,6 @@ using QUARATOR.Business.Payment;
 using QUARATOR.Common;
 using QUARATOR.Core;
 using QUARATOR.Collection;
-using QUARATOR.Dictionary;
 using QUARATOR.Business.LegalPayment.Budget;
 using QUARATOR.View.Core;
 using QUARATOR.DataExport.DALDAVEL;

@@ -8,7 +8,6 @@ using QUARATOR.Business.Payment;
 using QUARATOR.Common;
 using QUARATOR.Core;
 using QUARATOR.Collection;
-using QUARATOR.Dictionary;
 using QUARATOR.Business.LegalPayment.Budget;
 using System.Collections;
 using QUARATOR.View.Core;

@@ -10,17 +10,13 @@ using QUARATOR.Business.Card;
 using QUARATOR.Business.LegalPayment;
 using QUARATOR.Business.Payment;
 using QUARATOR.View.Core;
-using QUARATOR.Dictionary;
 
-using QUARATOR.Report.Excell;
 using QUARATOR.Business.Client;
 using QUARATOR.Business.Client.Rule;
 using QUARATOR.Business.Core.Topology;
 using QUARATOR.Business.Money;
 using QUARATOR.Core.Security;
 using QUARATOR.Core.UI.Controls;
-using QUARATOR.Report;
-using QUARATOR.Report.DALDAVEL;
 using QUARATOR.Security;
 using QUARATOR.View.Controls;
 

@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Markup;
-using QUARATOR.Core.Common.ValidationRules;
 using QUARATOR.Payment.Migom;
 using QUARATOR.Payment.DALDAVEL.Presentation.Validation;
 using QUARATOR.Payment.DALDAVEL.V1_8_14.Methodical.OperationServiceProvider;

@@ -1,9 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 using QUARATOR.Core;
-using QUARATOR.Core.Report;
 using QUARATOR.Core.DALDAVEL.Report;
-using QUARATOR.Payment.DataExport;
 using QUARATOR.View;
 using QUARATOR.View.Core;
 

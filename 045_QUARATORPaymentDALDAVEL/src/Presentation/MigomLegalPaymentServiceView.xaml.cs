@@ -13,8 +13,6 @@ using QUARATOR.Payment.DALDAVEL.BLL;
 using QUARATOR.View.Core;
 using QUARATOR.Core.PresAccess;
 using QUARATOR.View.Query;
-using QUARATOR.Account.DALDAVEL.View;
-using QUARATOR.View.ViewModel;
 using QUARATOR.Client.DALDAVEL.Presentation;
 
 namespace QUARATOR.Payment.DALDAVEL.Presentation

@@ -1,5 +1,4 @@
 using System.Windows.Controls;
-using QUARATOR.Core.Common.ValidationRules;
 using QUARATOR.TypeManager.DALDAVEL.V1_8_14.Methodical.Reference;
 using QUARATOR.TypeManager.DALDAVEL.V1_8_14.Methodical.ReferenceServices;
 using QUARATOR.TypeManager.DALDAVEL.V1_8_14.Methodical.ServiceProvider;

@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
-using QUARATOR.Core.Common.Authorization;
 using QUARATOR.Payment.Migom;
 using QUARATOR.Payment.DALDAVEL.V1_8_14.Methodical.ServiceProvider;
 using QUARATOR.Payment.DALDAVEL.V1_8_14.ReferenceServices;

@@ -41,12 +41,10 @@ namespace QUARATOR.Payment.DALDAVEL.Presentation
     using Transition.Controls;
     using QUARATOR.Business.CSS.Transition.External_System;
     using QUARATOR.Business.BankTopology;
-    using QUARATOR.Activity.Common;
     using Business.Transition.Core.SignalController;
     using QUARATOR.Business.Core.Contracts;
     using Business.Transition.Core;
     using System.Windows.Input;
-    using QUARATOR.Business.Common.Core.Transition.Common;
     using QUARATOR.Activity.OperationEngine;
     using Transition.External_System;
 

@@ -9,8 +9,6 @@ using QUARATOR.Collection;
 using QUARATOR.Common;
 using QUARATOR.Activity.Core;
 using QUARATOR.Application;
-using QUARATOR.Account;
-using QUARATOR.Service;
 using QUARATOR.BankOperation;
 using DALDAVEL.DALDAVELService;
 using QUARATOR.Business.Core.Client;

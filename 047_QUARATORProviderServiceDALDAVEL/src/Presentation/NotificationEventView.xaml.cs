@@ -10,7 +10,6 @@ using QUARATOR.Business.TypeManager;
 using QUARATOR.Collection;
 using QUARATOR.Common;
 using QUARATOR.Core;
-using QUARATOR.Service;
 using QUARATOR.View.Core;
 using QUARATOR.Controls.Xaml;
 

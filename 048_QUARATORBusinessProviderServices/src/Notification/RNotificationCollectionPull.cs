@@ -8,7 +8,6 @@ using QUARATOR.Persistence;
 using QUARATOR.Persistence.ORM;
 using QUARATOR.Persistence.ORM.ADO;
 using QUARATOR.Business.Core;
-using QUARATOR.Business.Object;
 using QUARATOR.Business.Model;
 using QUARATOR.Business.ProviderServices.Notification;
 

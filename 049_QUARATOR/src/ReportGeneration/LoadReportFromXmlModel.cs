@@ -8,7 +8,6 @@ using Microsoft.Win32;
 using QUARATOR.Activity.Core;
 using QUARATOR.ControlsView.Core;
 using QUARATOR.CoreActivities.ProgressBar;
-using QUARATOR.Report.Script;
 using QUARATOR.ViewModel.Core;
 using QUARATOR.Business.TypeManager.Report;
 using QUARATOR.TypeManager.Report;

@@ -15,7 +15,6 @@ using QUARATOR.Core.GeneratedComponent.ReportCore;
 using QUARATOR.Core.OperationEngine;
 using QUARATOR.PresentationCore;
 using QUARATOR.Reports;
-using QUARATOR.Reports.Report;
 using QUARATOR.ReportGeneration;
 using QUARATOR.ReportGeneration.MasterReport;
 using QUARATOR.View.Core;

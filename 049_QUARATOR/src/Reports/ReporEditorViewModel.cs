@@ -22,7 +22,6 @@ using ICSharpCode.AvalonEdit.Highlighting;
 using ICSharpCode.AvalonEdit.Highlighting.Xshd;
 using QUARATOR.Business.Core;
 using QUARATOR.Controls.Xaml;
-using QUARATOR.Controls.Xaml.Controls;
 using QUARATOR.CoreActivities.DataGrid;
 using QUARATOR.Collection;
 using QUARATOR.Collection.Builder;

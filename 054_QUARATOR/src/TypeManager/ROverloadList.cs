@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
-using QUARATOR.Business.Action;
 using QUARATOR.Common;
 using QUARATOR.Core;
 using QUARATOR.Core.Event;

@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Controls;
 using QUARATOR.Common;
 using QUARATOR.Core.Base;
-using QUARATOR.Document.Core;
 using QUARATOR.TypeManager;
 using QUARATOR.View.Core;
 

@@ -13,7 +13,6 @@ using QUARATOR.Core.Reflection;
 using QUARATOR.Core.Collection;
 using QUARATOR.BusinessFactory;
 using QUARATOR.Business;
-using QUARATOR.Business.Collection;
 using QUARATOR.Business.Core;
 using QUARATOR.Business.Agree;
 using QUARATOR.Business.Access;

@@ -1,7 +1,6 @@
 using System;
 using System.Data;
 using QUARATOR.Common;
-using QUARATOR.Client.Core;
 using QUARATOR.Business.Core;
 using QUARATOR.Business.Agree;
 using QUARATOR.Common.Reflection;

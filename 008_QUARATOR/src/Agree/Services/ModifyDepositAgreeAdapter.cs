@@ -3,7 +3,6 @@ using System.Data;
 using QUARATOR.Common;
 using QUARATOR.Business.Core;
 using QUARATOR.Business.Agree;
-using QUARATOR.Client.Core;
 using QUARATOR.Common.Reflection;
 
 namespace QUARATOR.Agree.Services

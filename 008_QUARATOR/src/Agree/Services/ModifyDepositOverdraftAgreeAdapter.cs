@@ -3,7 +3,6 @@ using QUARATOR.Common;
 using System.Data;
 using QUARATOR.Common.Reflection;
 using QUARATOR.Business.Agree;
-using QUARATOR.Client.Core;
 
 namespace QUARATOR.Agree.Services
 {

@@ -2,7 +2,6 @@ using System;
 using System.Data;
 using QUARATOR.Business.Core;
 using QUARATOR.Business.Core.Source;
-using QUARATOR.Client.Core;
 using QUARATOR.Common;
 using QUARATOR.Common.Abstractions;
 using QUARATOR.Common.Reflection;

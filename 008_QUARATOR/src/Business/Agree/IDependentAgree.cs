@@ -7,8 +7,6 @@ using QUARATOR.Business.Customer.Errand;
 using QUARATOR.Business.Bank;
 using QUARATOR.Business.Agree.LegalAgree;
 using QUARATOR.Business.Agree.LegalAgree.PortfolioAgree;
-using QUARATOR.Business.BankProduct.Cession;
-using QUARATOR.Business.BankProduct.Deposit;
 using QUARATOR.Collection;
 using QUARATOR.Business.Agree.BankingDevice;
 using QUARATOR.BankProduct;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using QUARATOR.Agree.Agree;
 using QUARATOR.Business.Agree.Core;
-using QUARATOR.Business.BankProduct.Core;
 using QUARATOR.BusinessFactory;
 using QUARATOR.Common;
 using QUARATOR.Core;

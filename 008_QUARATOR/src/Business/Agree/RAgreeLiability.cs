@@ -3,7 +3,6 @@ using System.Data;
 using QUARATOR.Collection;
 using QUARATOR.Common;
 using QUARATOR.Core;
-using QUARATOR.Core.Common;
 using QUARATOR.Core.Metadata.Reflection;
 using QUARATOR.Business.Money;
 namespace QUARATOR.Business.Agree

@@ -1,10 +1,8 @@
 using System;
 using System.Data;
 using System.Linq;
-using QUARATOR.Business.Account;
 using QUARATOR.Business.AccountManage;
 using QUARATOR.Business.Agree;
-using QUARATOR.Business.BankProduct.Options.ProlongationOption;
 using QUARATOR.Business.CalculateInterest;
 using QUARATOR.Business.Core;
 using QUARATOR.Business.Core.AdditionalInfo;

@@ -1,7 +1,6 @@
 using System;
 using QUARATOR.Agree.Enums;
 using QUARATOR.Agree.Services;
-using QUARATOR.BankProduct.Core;
 using QUARATOR.BankProduct.Product;
 using QUARATOR.Common;
 using QUARATOR.Common.Enums;

@@ -1,6 +1,5 @@
 using System;
 using QUARATOR.Agree.Services;
-using QUARATOR.BankProduct.Core;
 using QUARATOR.BankProduct.Product;
 using QUARATOR.Business.Agree.LegalAgree;
 using QUARATOR.Common;

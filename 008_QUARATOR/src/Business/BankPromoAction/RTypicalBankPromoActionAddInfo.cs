@@ -1,6 +1,5 @@
 namespace QUARATOR.Business.BankPromoAction
 {
-	using QUARATOR.Business.AdditionalInfo;
 	using QUARATOR.BusinessFactory.Report;
 	using QUARATOR.Business.BankPromoAction.Services;
 

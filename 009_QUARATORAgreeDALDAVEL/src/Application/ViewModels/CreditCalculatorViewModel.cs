@@ -19,7 +19,6 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels
     using QUARATOR.Common;
     using QUARATOR.Client;
     using QUARATOR.Core.DALDAVEL;
-    using QUARATOR.Report.Core;
     using QUARATOR.Core.DALDAVEL.Configuration.Extension;
     using QUARATOR.ReportGeneration;
     using System.Data;

@@ -12,7 +12,6 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels
     using QUARATOR.Agree.Agree;
     using QUARATOR.BankProduct.Product;
     using QUARATOR.Money;
-    using QUARATOR.Services.Core;
     using QUARATOR.Business.Agree;
 
     internal partial class GraphCreditPaysViewModel : RBaseEditablePhaseViewModel

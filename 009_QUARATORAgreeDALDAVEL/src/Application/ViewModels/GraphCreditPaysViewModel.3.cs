@@ -13,7 +13,6 @@ using QUARATOR.Currency.Converter;
 using QUARATOR.Globalization;
 using QUARATOR.Interfaces.Config;
 using QUARATOR.Interfaces.EnumTypes;
-using QUARATOR.Message.Factory;
 using QUARATOR.Reporting;
 using QUARATOR.SignProvider;
 using QUARATOR.Agree.Agree.AgreeParams;

@@ -6,7 +6,6 @@ using System.Linq.Expressions;
 using System.Windows;
 using System.Windows.Input;
 using QUARATOR.Agree.Agree;
-using QUARATOR.Agree.DALDAVEL.Application.Views;
 using QUARATOR.Business;
 using QUARATOR.Business.Agree;
 using QUARATOR.Business.Core;
@@ -15,7 +14,6 @@ using QUARATOR.Collection;
 using QUARATOR.Client.DALDAVEL.Views;
 using QUARATOR.Common;
 using QUARATOR.Core;
-using QUARATOR.CoreActivities.Core;
 using QUARATOR.CoreActivities.Criteria;
 using QUARATOR.ViewModel.Core;
 

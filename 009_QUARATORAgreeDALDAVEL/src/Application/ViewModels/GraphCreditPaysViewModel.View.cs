@@ -14,7 +14,6 @@ using QUARATOR.Business.Legal;
 using QUARATOR.Business.Money;
 using QUARATOR.Common;
 using QUARATOR.CoreActivities;
-using QUARATOR.CoreActivities.ActivityState;
 using QUARATOR.CoreActivities.External;
 using QUARATOR.Interfaces;
 using QUARATOR.Money.Account;

@@ -18,14 +18,12 @@ using QUARATOR.Business.Financial;
 using QUARATOR.BankProduct.Product;
 using QUARATOR.ViewModel.Core;
 using QUARATOR.Common;
-using QUARATOR.Agree.DALDAVEL.Enum;
 using QUARATOR.Agree.DALDAVEL.Activity;
 using QUARATOR.Agree.DALDAVEL.Activities;
 using System.Windows;
 using QUARATOR.Controls;
 using System.Windows.Resources;
 using QUARATOR.Agree.DALDAVEL.UserControls;
-using QUARATOR.Report.RWS.RdlReportControl;
 using QUARATOR.XamlControls.UserControls.FinancialOperations.GraphCreditPaysReport;
 
 namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels

@@ -1,7 +1,6 @@
 using System;
 using QUARATOR.Activity.Core;
 using QUARATOR.Core.OperationEngine;
-using QUARATOR.ClientRWS.Base.Application;
 using QUARATOR.Business.Agree;
 using QUARATOR.View.Core;
 using QUARATOR.ViewModel.Core;

@@ -3,8 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using QUARATOR.ViewModel.Core;
 using QUARATOR.Core.TypeManager;
-using QUARATOR.BankProduct.Core;
-using QUARATOR.BankProduct.DALDAVEL.ViewModel;
 using System.Windows.Data;
 using QUARATOR.Core;
 using System.ComponentModel;

@@ -1,6 +1,5 @@
 using QUARATOR.Collection;
 using QUARATOR.Core;
-using QUARATOR.BankProduct.Core;
 using QUARATOR.BankProduct.DALDAVEL.Base;
 using QUARATOR.Common;
 using QUARATOR.ViewModel.Core;

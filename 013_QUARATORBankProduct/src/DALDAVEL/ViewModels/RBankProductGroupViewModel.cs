@@ -15,7 +15,6 @@ using QUARATOR.BankProduct.Calculation;
 using QUARATOR.BankProduct.Calculation.Strategy;
 using QUARATOR.TypeManager;
 using System.Windows;
-using QUARATOR.BankProduct.Core;
 using QUARATOR.Core;
 using QUARATOR.Business.Core;
 using QUARATOR.Business.Money;

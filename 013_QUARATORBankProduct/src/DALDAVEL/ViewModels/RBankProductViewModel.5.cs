@@ -16,8 +16,6 @@ using QUARATOR.Business.TypeManager;
 using QUARATOR.Collection;
 using QUARATOR.Common;
 using QUARATOR.Common.DataAccessService;
-using QUARATOR.Common.Message;
-using QUARATOR.Common.Message.Enum;
 using QUARATOR.Common.Product;
 using QUARATOR.Controls;
 using QUARATOR.Core;

@@ -21,7 +21,6 @@ using QUARATOR.TariffManager;
 using QUARATOR.Business.ProductAccountTariffLink;
 using QUARATOR.Business.Money;
 using QUARATOR.Money;
-using QUARATOR.Business.Account;
 using QUARATOR.Business.Agree;
 using QUARATOR.Common.Service;
 using QUARATOR.Collection.Unify.RichServices;

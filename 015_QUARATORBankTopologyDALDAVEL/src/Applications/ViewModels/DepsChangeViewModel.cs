@@ -14,7 +14,6 @@ using QUARATOR.Collection;
 using QUARATOR.Common;
 using QUARATOR.Common.Services;
 using QUARATOR.Core.Event;
-using QUARATOR.Core.ServiceLocator;
 using QUARATOR.Legal.Services;
 using QUARATOR.Money;
 using QUARATOR.Money.Services;

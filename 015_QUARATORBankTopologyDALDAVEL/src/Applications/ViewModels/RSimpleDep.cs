@@ -4,7 +4,6 @@ using System.Data;
 using System.Linq;
 using QUARATOR.Business.BankTopology;
 using QUARATOR.BankTopology.DALDAVEL.Presentation;
-using QUARATOR.BankTopology.DALDAVEL.Type;
 using QUARATOR.Business.BankTopology;
 using QUARATOR.Business.Core;
 using QUARATOR.Business.Legal;

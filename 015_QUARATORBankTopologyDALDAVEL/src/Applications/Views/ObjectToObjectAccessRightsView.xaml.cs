@@ -5,7 +5,6 @@ using QUARATOR.View.Core;
 using QUARATOR.BankTopology.DALDAVEL.Applications.ViewModels; 
 using QUARATOR.Business.BankTopology;
 using QUARATOR.DB.Framework.LogicalDBManager;
-using QUARATOR.Application.RWS.Commands;
 using QUARATOR.Business;
 using QUARATOR.Core;
 using QUARATOR.Legal.Interfaces;

@@ -8,7 +8,6 @@ using QUARATOR.Business.Core.AdditionalInfo;
 using QUARATOR.Business.TransactionDispatcher.TransInformationDocument.CardImage;
 using QUARATOR.Common;
 using QUARATOR.Core;
-using QUARATOR.Core.Metadata.Reflection.Attribute;
 using QUARATOR.BusinessFactory;
 
 namespace QUARATOR.Business.Document

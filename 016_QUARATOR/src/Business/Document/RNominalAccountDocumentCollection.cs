@@ -10,7 +10,6 @@ using QUARATOR.ReferenceBase;
 using QUARATOR.Framework;
 using QUARATOR.BankProduct.Product;
 using QUARATOR.Business.Core;
-using QUARATOR.Core.Metadata.Reflection.Attribute;
 using QUARATOR.TypeManager;
 
 namespace QUARATOR.Business.Document

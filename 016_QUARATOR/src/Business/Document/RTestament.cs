@@ -6,7 +6,6 @@ using QUARATOR.Business.BankTopology;
 using QUARATOR.Business.Client;
 using QUARATOR.Business.Core;
 using QUARATOR.Business.Core.AdditionalInfo;
-using QUARATOR.Business.Financial.Money;
 using QUARATOR.Business.Legal;
 using QUARATOR.Business.Topography;
 using QUARATOR.Business.TypeManager;

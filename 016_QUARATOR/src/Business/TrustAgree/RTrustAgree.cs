@@ -13,7 +13,6 @@ using QUARATOR.Common.Log;
 
 using QUARATOR.Core;
 using QUARATOR.Core.Metadata.Reflection;
-using QUARATOR.Core.Type;
 
 using QUARATOR.Common;
 

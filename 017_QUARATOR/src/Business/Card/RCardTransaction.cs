@@ -5,7 +5,6 @@ using QUARATOR.Common;
 using QUARATOR.Common.DBProvider.SQL;
 using QUARATOR.Business.TypeManager;
 using QUARATOR.Business.Core;
-using QUARATOR.Common.REnvironment;
 using QUARATOR.Business.Money;
 using QUARATOR.Business.Address;
 using QUARATOR.Business.Client;

@@ -2,7 +2,6 @@ using QUARATOR.Core;
 using QUARATOR.Common;
 using QUARATOR.Core.ExpressionService;
 using System.Linq.Expressions;
-using QUARATOR.Common.REnvironment;
 using QUARATOR.Core.Metadata.Reflection;
 using QUARATOR.Business.ProductBase.AccountHolder;
 using QUARATOR.Business.BankTopology;

@@ -11,7 +11,6 @@ using QUARATOR.CoreActivities.DataGrid;
 using QUARATOR.Core.BackgrounEtl;
 using QUARATOR.ViewModel.Core;
 using QUARATOR.View.Core;
-using QUARATOR.Activity.Common.Phases.Core;
 
 using QUARATOR.Card.DALDAVEL.Application.ViewModels;
 

@@ -1,6 +1,5 @@
 using QUARATOR.Activity.Core;
 using QUARATOR.Activity.Core.EntityWrappers;
-using QUARATOR.Activity.Common.Phases.Core;
 using QUARATOR.Core;
 using QUARATOR.Core.OperationEngine;
 using QUARATOR.ViewModel.Core;

@@ -9,7 +9,6 @@ using QUARATOR.Core.OperationEngine;
 using QUARATOR.CoreActivities.DataGrid;
 using QUARATOR.ViewModel.Core;
 using QUARATOR.View.Core;
-using QUARATOR.Activity.Common.Phases.Core;
 using QUARATOR.Business.BankOperation;
 
 using QUARATOR.Card.DALDAVEL.Application.ViewModels;

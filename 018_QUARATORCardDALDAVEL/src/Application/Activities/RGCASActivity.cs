@@ -9,7 +9,6 @@ using QUARATOR.Legal;
 
 using QUARATOR.Card.DALDAVEL.Views;
 using QUARATOR.Card.DALDAVEL.Application.ViewModels;
-using QUARATOR.Activity.Common.Phases.Core;
 using QUARATOR.BankOperationActivities.Core;
 
 namespace QUARATOR.Card.DALDAVEL.Application.Activities

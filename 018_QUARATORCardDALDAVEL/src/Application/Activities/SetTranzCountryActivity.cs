@@ -4,7 +4,6 @@ using QUARATOR.Card.DALDAVEL.Application.ViewModels;
 using QUARATOR.Card.DALDAVEL.Presentation;
 using QUARATOR.Core;
 using QUARATOR.Core.OperationEngine;
-using QUARATOR.Security.Application;
 using QUARATOR.ViewModel.Core;
 
 namespace QUARATOR.Card.DALDAVEL.Application.Activities

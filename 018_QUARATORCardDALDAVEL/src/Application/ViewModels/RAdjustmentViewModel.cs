@@ -5,7 +5,6 @@ using QUARATOR.Common;
 using QUARATOR.Core;
 using QUARATOR.Core.Metadata.Reflection;
 using QUARATOR.Business.Card;
-using QUARATOR.Business.Dictionary;
 using QUARATOR.Card.Model;
 using QUARATOR.Interfaces.CORE;
 using QUARATOR.Interfaces.DICT;

@@ -22,7 +22,6 @@ using QUARATOR.Core.SQL;
 using QUARATOR.CoreActivities;
 using QUARATOR.CoreActivities.DataGrid;
 using QUARATOR.ExternalSystem.USCI;
-using QUARATOR.Presentation.Core;
 using QUARATOR.Questioner.Core;
 using QUARATOR.Questioner.IndependentMode.Core;
 using QUARATOR.Questioner.IndependentMode.Data;

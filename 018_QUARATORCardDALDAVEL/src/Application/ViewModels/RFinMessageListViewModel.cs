@@ -17,7 +17,6 @@ using QUARATOR.Common;
 using QUARATOR.Controls;
 using QUARATOR.ViewModel.Core;
 using QUARATOR.Card.DALDAVEL.Application.Activities;
-using QUARATOR.Card.DALDAVEL.Application.Adapters;
 
 namespace QUARATOR.Card.DALDAVEL.Application.ViewModels
 {

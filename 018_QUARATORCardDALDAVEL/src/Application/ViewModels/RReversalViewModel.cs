@@ -23,7 +23,6 @@ namespace QUARATOR.Card.DALDAVEL.Application.ViewModels
 	using QUARATOR.Core.Security;
 	using QUARATOR.ExternalSystem.Card.Terminal;
 	using QUARATOR.MfoDialog.Model.Extensions;
-	using QUARATOR.TypeManager.Model.Implementation;
 
 	public class RReversalViewModel : QUARATOR.ViewModel.Core.RBaseEditablePhaseViewModel
 	{

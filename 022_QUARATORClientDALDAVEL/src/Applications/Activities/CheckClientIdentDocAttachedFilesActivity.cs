@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using QUARATOR.Client.DALDAVEL.Application.ViewModels;
 using QUARATOR.Client.DALDAVEL.Applications.ViewModels;
 using QUARATOR.Client.DALDAVEL.Presentation;
 using QUARATOR.Core;

@@ -1,10 +1,8 @@
 namespace QUARATOR.Client.DALDAVEL.Applications.Activities
 {
-	using QUARATOR.Type.Core;
 	using QUARATOR.ViewModel.Core;
 	using QUARATOR.Core.Helpers;
 	using QUARATOR.View.Core;
-    using QUARATOR.Business.Client.Address;
     using QUARATOR.Client.DALDAVEL.Applications.ViewModels;
     using QUARATOR.Client.DALDAVEL.Presentation;
     using QUARATOR.Activity.Core;

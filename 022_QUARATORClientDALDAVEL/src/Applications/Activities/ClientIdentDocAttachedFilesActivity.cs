@@ -1,7 +1,6 @@
 using QUARATOR.Activity.Core;
 using QUARATOR.Core;
 using QUARATOR.Core.OperationEngine;
-using QUARATOR.Client.DALDAVEL.Application.ViewModels;
 using QUARATOR.Client.DALDAVEL.Applications.ViewModels;
 using QUARATOR.Client.DALDAVEL.Presentation;
 using QUARATOR.Business.Client;

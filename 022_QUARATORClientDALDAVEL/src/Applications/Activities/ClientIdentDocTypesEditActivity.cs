@@ -1,5 +1,4 @@
 using QUARATOR.Business.Client;
-using QUARATOR.Client.DALDAVEL.Application.ViewModels;
 using QUARATOR.Client.DALDAVEL.Applications.ViewModels;
 using QUARATOR.Business.Core;
 using QUARATOR.Client.DALDAVEL.Applications.Activities;

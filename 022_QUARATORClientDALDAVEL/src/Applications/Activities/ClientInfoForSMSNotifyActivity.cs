@@ -1,5 +1,4 @@
 using QUARATOR.Activity.Core;
-using QUARATOR.Client.DALDAVEL.Application.ViewModels;
 using QUARATOR.Client.DALDAVEL.Applications.ViewModels;
 using QUARATOR.Client.DALDAVEL.Presentation;
 using QUARATOR.Core;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using QUARATOR.Client.DALDAVEL.Application.ViewModels;
 using QUARATOR.Core.OperationEngine;
 using QUARATOR.Client.DALDAVEL.Applications.ViewModels;
 using QUARATOR.ViewModel.Core;

@@ -8,7 +8,6 @@ using QUARATOR.Common;
 
 using System.Linq;
 using QUARATOR.Core.Security.Internal.Service;
-using QUARATOR.Core.Common;
 using System.Data;
 namespace QUARATOR.Core.Security
 {

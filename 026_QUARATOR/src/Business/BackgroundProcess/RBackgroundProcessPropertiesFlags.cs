@@ -4,7 +4,6 @@ using System.Data.SqlClient;
 using QUARATOR.Core.OperationEngine;
 using QUARATOR.Utils;
 using QUARATOR.Core;
-using QUARATOR.Core.Common;
 using QUARATOR.Logging;
 
 namespace QUARATOR.Business.BackgroundProcess

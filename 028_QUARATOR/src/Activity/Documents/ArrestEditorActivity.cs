@@ -1,6 +1,4 @@
 using System;
-using QUARATOR.Business.BankProduct;
-using QUARATOR.Business.BankProduct.DataAccess;
 using QUARATOR.Business.Core;
 using QUARATOR.Business.Document;
 using QUARATOR.Business.Financial;

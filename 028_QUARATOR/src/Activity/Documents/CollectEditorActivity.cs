@@ -1,5 +1,4 @@
 using System;
-using QUARATOR.Business.BankProduct;
 using QUARATOR.Business.Document;
 using QUARATOR.Business.Financial;
 using QUARATOR.Business.Legal;

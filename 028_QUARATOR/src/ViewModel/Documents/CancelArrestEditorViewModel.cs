@@ -13,7 +13,6 @@ using QUARATOR.Business.Core;
 using QUARATOR.Business.Core.AdditionalInfo;
 using QUARATOR.Business.Document;
 using QUARATOR.Business.Migration;
-using QUARATOR.Business.Services;
 using QUARATOR.Business.TypeManager;
 using QUARATOR.BusinessFactory;
 using QUARATOR.Common;

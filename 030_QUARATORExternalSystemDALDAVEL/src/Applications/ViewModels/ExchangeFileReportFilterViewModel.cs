@@ -4,7 +4,6 @@ using QUARATOR.ViewModel.Core;
 using QUARATOR.Activity.Concrete.Windows;
 using QUARATOR.ExternalSystem.DALDAVEL.Applications.Activities;
 using QUARATOR.Business.ExternalSystem;
-using QUARATOR.Business.Common;
 using QUARATOR.Common;
 using QUARATOR.ExternalSystem.DALDAVEL.ServiceAPI;
 using System.Windows.Controls;

@@ -10,7 +10,6 @@ using QUARATOR.Common;
 using QUARATOR.Core;
 using QUARATOR.Core.Event;
 using QUARATOR.ExternalSystem.DALDAVEL.Applications.Activities;
-using QUARATOR.Resources.DALDAVEL.Messages;
 using QUARATOR.ViewModel.Core;
 
 namespace QUARATOR.ExternalSystem.DALDAVEL.Applications.ViewModels

@@ -7,7 +7,6 @@ using QUARATOR.Core;
 using QUARATOR.Activity.Core;
 using QUARATOR.Collection;
 using QUARATOR.Security;
-using QUARATOR.Service.Script;
 using QUARATOR.Localization;
 using QUARATOR.Business.Core;
 using QUARATOR.Business.ExternalSystem;

@@ -13,7 +13,6 @@ using QUARATOR.Collection.Builder;
 using QUARATOR.Common;
 using QUARATOR.Core;
 using QUARATOR.Core.OperationEngine;
-using QUARATOR.ExternalSystem.DALDAVEL.ViewModels;
 
 namespace QUARATOR.ExternalSystem.DALDAVEL.Applications.ViewModels
 {

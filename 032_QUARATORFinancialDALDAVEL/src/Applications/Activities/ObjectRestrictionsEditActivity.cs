@@ -7,11 +7,8 @@ using QUARATOR.Activity.Core;
 using QUARATOR.Business.TypeManager;
 using QUARATOR.Financial.Interface;
 using QUARATOR.Financial.Data;
-using QUARATOR.Financial.Core;
-using QUARATOR.Financial.Core.Interface;
 using QUARATOR.Indentification;
 using QUARATOR.Common;
-using QUARATOR.Business.BankProduct;
 using QUARATOR.Financial.DALDAVEL.Applications.ViewModels;
 using QUARATOR.Financial.DALDAVEL.Presentation;
 

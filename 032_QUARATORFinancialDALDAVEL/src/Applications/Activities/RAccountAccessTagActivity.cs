@@ -5,8 +5,6 @@ using QUARATOR.ViewModel.Core;
 using QUARATOR.Activity.Core;
 using QUARATOR.Financial.Interface;
 using QUARATOR.Financial.Data;
-using QUARATOR.Financial.Core;
-using QUARATOR.Financial.Core.Interface;
 using QUARATOR.Indentification;
 using QUARATOR.Common;
 using QUARATOR.Financial.DALDAVEL.Applications.ViewModels;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using QUARATOR.Core.OperationEngine;
-using QUARATOR.Presentation.Core.Forms;
 using System.Windows;
 using System.Windows.Controls;
 using QUARATOR.Core;
@@ -12,7 +11,6 @@ using QUARATOR.ViewModel.Workplace.BankDataCatalogs;
 using QUARATOR.Reporting.OpenXml;
 using System;
 using QUARATOR.Activity.Core.LongProcedure;
-using QUARATOR.Control.LogonDialog;
 using QUARATOR.Core.Threading;
 using QUARATOR.Common;
 using QUARATOR.AT.Data;

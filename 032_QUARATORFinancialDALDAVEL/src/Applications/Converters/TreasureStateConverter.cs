@@ -6,7 +6,6 @@ using System.Windows.Data;
 using QUARATOR.Business.BankTopology;
 using QUARATOR.Business.Financial;
 using QUARATOR.Financial.DALDAVEL.Applications.ViewModels;
-using QUARATOR.Service.Financial.MappedObjects;
 
 namespace QUARATOR.Financial.DALDAVEL.Applications.Converters
 {

@@ -8,7 +8,6 @@ using QUARATOR.Business.Agree;
 using QUARATOR.Financial.DALDAVEL.Applications.Activities;
 using QUARATOR.Common;
 using QUARATOR.TypeManager.Report;
-using QUARATOR.TypeManager.Core;
 using QUARATOR.SpecialControls.PageAccountDescriptionTypeSelector;
 using System.Windows.Controls;
 using QUARATOR.Core;

@@ -14,7 +14,6 @@ using QUARATOR.CoreActivities;
 using QUARATOR.CoreActivities.SPFClient;
 using QUARATOR.DataAccess;
 using QUARATOR.Business.BankTopology;
-using QUARATOR.Business.BankProduct.Personal;
 using QUARATOR.Business.Client.Personal;
 using QUARATOR.Business.Core;
 using QUARATOR.Business.Financial;

@@ -2,15 +2,12 @@ using System.Linq;
 using System.Timers;
 using System.Linq.Expressions;
 
-using QUARATOR.Core.Common;
 using QUARATOR.Core.Messages;
 using QUARATOR.Core.Utils;
 using QUARATOR.Core.Client;
-using QUARATOR.Core.Application;
 using QUARATOR.Core.ObjectManager;
 using QUARATOR.Core.SecurityManager;
 using QUARATOR.Core.Journal;
-using QUARATOR.Core.Dictionary;
 using QUARATOR.Core.PhaseEngine;
 using QUARATOR.Core.BusinessProcess;
 using QUARATOR.Core.BusinessProcess.Actions;
@@ -18,7 +15,6 @@ using QUARATOR.Core.CodExhange;
 using QUARATOR.Core.Logger;
 
 using QUARATOR.Client.Viewmodel;
-using QUARATOR.Business.Common;
 using QUARATOR.Business.Document;
 using QUARATOR.Business.Financial;
 using QUARATOR.Business.Payment;
@@ -41,7 +37,6 @@ using QUARATOR.TypeManager.DataType;
 using QUARATOR.TypeManager.Services;
 using QUARATOR.TypeManager.DataType.Iterator;
 using QUARATOR.Collection;
-using QUARATOR.Financial.DALDAVEL.Applications.Common;
 
 namespace QUARATOR.Financial.DALDAVEL.Applications.ViewModels
 {

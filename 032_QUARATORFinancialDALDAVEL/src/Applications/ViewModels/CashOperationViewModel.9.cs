@@ -19,7 +19,6 @@ using ClientBusiness = QUARATOR.Business.Client;
 using ClientCore = QUARATOR.Client.Core.ApplicationService;
 using QUARATOR.Financial.DALDAVEL.Applications.Activities;
 using QUARATOR.Core;
-using QUARATOR.Financial.DALDAVEL.Applications.Controls;
 using QUARATOR.Financial.DALDAVEL.Applications.Services;
 
 

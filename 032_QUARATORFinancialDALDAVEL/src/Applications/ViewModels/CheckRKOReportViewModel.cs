@@ -11,7 +11,6 @@ using QUARATOR.Financial.Banking.RWS.Core.Services;
 using QUARATOR.Interfaces;
 using QUARATOR.ViewModel.Core;
 using System.Collections.ObjectModel;
-using QUARATOR.Financial.DALDAVEL.Core.Services;
 using QUARATOR.Business.Financial;
 using QUARATOR.ViewModel;
 using QUARATOR.Business.Agree;

@@ -20,7 +20,6 @@ using QUARATOR.Business.Money;
 using QUARATOR.Business.TypeManager;
 using QUARATOR.Business.TypeManager.Service;
 using QUARATOR.Business.BankOperation;
-using QUARATOR.Business.BankProduct;
 using QUARATOR.Business.Payment;
 using QUARATOR.Business.Agree;
 using QUARATOR.Business.Address;

@@ -5,7 +5,6 @@ using QUARATOR.Business.Payment.ReplicatedObject.DataGrid.DataGridItem;
 using QUARATOR.Collection;
 using QUARATOR.Core.Event;
 using QUARATOR.CoreActivities.DataGrid;
-using QUARATOR.Services.LimitsOnTheBasisOfAgreement;
 
 namespace QUARATOR.Financial.DALDAVEL.Applications.ViewModels
 {

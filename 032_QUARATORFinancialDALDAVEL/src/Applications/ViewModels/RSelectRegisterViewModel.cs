@@ -5,7 +5,6 @@ using QUARATOR.ViewModel.Core;
 using QUARATOR.Core.OperationEngine;
 using QUARATOR.Activity.Core;
 using QUARATOR.Financial.DALDAVEL.Applications.Activities;
-using QUARATOR.Business.BankProduct;
 using QUARATOR.Interfaces;
 using QUARATOR.Business.BankTopology;
 using QUARATOR.Business.Core;

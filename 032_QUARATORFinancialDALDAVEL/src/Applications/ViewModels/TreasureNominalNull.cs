@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using QUARATOR.Business.Core;
 using QUARATOR.Business.Financial;
 using QUARATOR.Common;
-using QUARATOR.Service.Financial.MappedObjects;
 
 namespace QUARATOR.Financial.DALDAVEL.Applications.ViewModels
 {

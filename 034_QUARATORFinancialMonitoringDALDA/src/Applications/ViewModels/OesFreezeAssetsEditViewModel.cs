@@ -20,7 +20,6 @@ using QUARATOR.BusinessFactory;
 using QUARATOR.Client.DALDAVEL;
 using QUARATOR.Client.DALDAVEL.Applications.Activities;
 using QUARATOR.Common;
-using QUARATOR.Controls.Core;
 using QUARATOR.Core;
 using QUARATOR.DBCommon;
 using QUARATOR.FinancialMonitoring;

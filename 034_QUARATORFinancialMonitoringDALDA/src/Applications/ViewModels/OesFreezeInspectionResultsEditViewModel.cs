@@ -7,7 +7,6 @@ using QUARATOR.ViewModel.Core;
 using QUARATOR.View.Core;
 using QUARATOR.Unity.Core;
 using QUARATOR.FinancialMonitoring.DALDAVEL.Applications.Activities;
-using QUARATOR.Environment;
 using QUARATOR.Common;
 using QUARATOR.FinancialMonitoring.DALDAVEL.Applications.Activities.OES;
 using QUARATOR.BusinessFactory;

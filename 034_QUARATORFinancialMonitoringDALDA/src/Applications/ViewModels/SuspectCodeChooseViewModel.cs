@@ -14,7 +14,6 @@ using QUARATOR.ViewModel.FinancialMonitoring;
 using QUARATOR.FinancialMonitoring.Oes;
 using QUARATOR.FinancialMonitoring.DALDAVEL.Applications.Activities;
 
-using QUARATOR.Presentation.Core;
 
 using QUARATOR.Collection;
 

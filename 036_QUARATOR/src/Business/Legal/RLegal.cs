@@ -9,7 +9,6 @@ using QUARATOR.Business.Client;
 using QUARATOR.Business.Core;
 using QUARATOR.Business.Core.AdditionalInfo;
 using QUARATOR.Business.Core.Logging;
-using QUARATOR.Business.Message;
 using QUARATOR.Business.PaymentTemplate;
 using QUARATOR.Business.TypeManager;
 using QUARATOR.BusinessFactory;

@@ -17,7 +17,6 @@ using QUARATOR.Collection.Expressions.Database.SparseModel.Select;
 using QUARATOR.DataAccess;
 using QUARATOR.Operation.Metacloud.Client.Implementation.MetaTemplate;
 using QUARATOR.TypeManager.Client;
-using QUARATOR.Business.Services;
 using QUARATOR.Business.BankOperation;
 using QUARATOR.Collection.Builder;
 using QUARATOR.Core.OperationEngine;

@@ -28,7 +28,6 @@ using QUARATOR.ViewModel.Core;
 using QUARATOR.Business.Address.Services;
 using QUARATOR.Business.TypeManager.TopologyObjectAdapters;
 using QUARATOR.CoreActivities;
-using QUARATOR.Payment.Applications.ViewModels;
 using QUARATOR.Unity.Core;
 using QUARATOR.View.Core;
 using QUARATOR.XamlControls.Editors;

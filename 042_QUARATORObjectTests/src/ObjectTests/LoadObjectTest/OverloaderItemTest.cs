@@ -2,27 +2,20 @@ using NUnit.Framework;
 using System.Collections.Generic;
 using System;
 using QUARATOR.Common;
-using QUARATOR.Common.ProjectResources;
 using QUARATOR.Common.Tests;
 using QUARATOR.Common.Tests.Helpers;
 using QUARATOR.Core;
 using QUARATOR.Core.OperationEngine;
-using QUARATOR.ImportExport;
 using QUARATOR.Business.Core;
 using QUARATOR.Business.TypeManager;
 using QUARATOR.Business.TypeManager.Report;
-using QUARATOR.Business.Core.RTypes;
 using QUARATOR.Business.BankPromoAction;
 using QUARATOR.TypeManager;
 using QUARATOR.TypeManager.Overloader;
 using QUARATOR.SpecialControls.Overloader;
-using QUARATOR.RunTime;
 using QUARATOR.ORM;
-using QUARATOR.ORM.Services;
 using QUARATOR.BusinessFactory;
 using QUARATOR.TypeManager.Report;
-using QUARATOR.Business.TypeManager.RTypes;
-using QUARATOR.TypicalOperationUserForm.RTypes;
 
 namespace QUARATOR.Object.Tests.ObjectTests.LoadObjectTest
 {

@@ -1,7 +1,5 @@
 using System;
-using QUARATOR.Application.OperationState;
 using QUARATOR.Business.Core;
-using QUARATOR.Business.Service;
 using QUARATOR.Business.BankOperation;
 using QUARATOR.Core.OperationEngine;
 using QUARATOR.Activity.Core;

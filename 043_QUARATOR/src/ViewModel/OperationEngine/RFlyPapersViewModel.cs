@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using QUARATOR.Activity.Core;
-using QUARATOR.Client.Core;
 using QUARATOR.Common;
 using QUARATOR.Core.Collections;
 using QUARATOR.Core.Entity;

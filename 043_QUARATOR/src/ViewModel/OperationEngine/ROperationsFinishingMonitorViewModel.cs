@@ -14,7 +14,6 @@ using QUARATOR.ViewModel.Core;
 using QUARATOR.ViewModel.BankOperation;
 using QUARATOR.ViewModel.SqlCollection;
 using QUARATOR.Business.BankOperation;
-using QUARATOR.Business.TypeManager.Object;
 using QUARATOR.BusinessProxy.WCF.SQL;
 using QUARATOR.Core.DataProvider.Debugging;
 using QUARATOR.Core.Event;

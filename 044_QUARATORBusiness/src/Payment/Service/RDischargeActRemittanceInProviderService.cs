@@ -1,6 +1,5 @@
 using QUARATOR.Common;
 using QUARATOR.Business.Payment.Remittances;
-using QUARATOR.Core.Process;
 using QUARATOR.Core.OperationEngine;
 
 

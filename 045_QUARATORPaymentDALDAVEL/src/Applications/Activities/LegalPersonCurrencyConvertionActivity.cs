@@ -1,7 +1,6 @@
 #region Usings
 
 using QUARATOR.Activity.Core;
-using QUARATOR.Business.BankProduct.Documents;
 using QUARATOR.Business.BankTopology.Financial;
 using QUARATOR.Core;
 using QUARATOR.Core.OperationEngine;

@@ -12,7 +12,6 @@ using QUARATOR.Common;
 using QUARATOR.Payment.DALDAVEL.Applications.ViewModels;
 using QUARATOR.Business.Money;
 using QUARATOR.Business.Address;
-using QUARATOR.Business.BankProduct;
 using QUARATOR.Core_Properties.Macros;
 using QUARATOR.Collection;
 using QUARATOR.Payment.DALDAVEL.Presentation;

@@ -9,7 +9,6 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
     using QUARATOR.Activity.Core.Service;
     using QUARATOR.Activity.Executor;
     using QUARATOR.Activity.OperationEngine;
-    using QUARATOR.CardFile.Application.Services;
     using QUARATOR.CardFile.ExtendedCardEntities;
     using QUARATOR.Common;
     using QUARATOR.Common.Service;

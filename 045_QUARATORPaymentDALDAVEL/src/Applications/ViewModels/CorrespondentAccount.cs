@@ -10,8 +10,6 @@ using QUARATOR.Business.Core;
 using QUARATOR.Business.Financial;
 using QUARATOR.Business.Money;
 using QUARATOR.Business.Agree;
-using QUARATOR.Business.Product;
-using QUARATOR.Business.Product.Account;
 using QUARATOR.Business.Core.Validation;
 using QUARATOR.BusinessFactory;
 

@@ -9,7 +9,6 @@ using System.Windows.Input;
 using QUARATOR.Common;
 using QUARATOR.Interfaces;
 using QUARATOR.Core;
-using QUARATOR.Activities;
 using QUARATOR.Payment.DALDAVEL.Applications.Activities;
 
 using QUARATOR.Business;

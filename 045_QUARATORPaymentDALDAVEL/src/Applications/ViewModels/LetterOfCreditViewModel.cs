@@ -5,7 +5,6 @@ using System.Linq;
 using System.Windows.Input;
 using QUARATOR.Activity.Core;
 using QUARATOR.Agree;
-using QUARATOR.Business.Account;
 using QUARATOR.Business.Agree;
 using QUARATOR.Business.BankOperation;
 using QUARATOR.Business.BankTopology;

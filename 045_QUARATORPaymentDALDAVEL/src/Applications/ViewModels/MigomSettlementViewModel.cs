@@ -27,7 +27,6 @@ using QUARATOR.Business.RightsAndRoles;
 using QUARATOR.Business.Client;
 using QUARATOR.Business.Core;
 using QUARATOR.Business.BankOperation;
-using QUARATOR.Business.Account;
 
 namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
 {

@@ -5,7 +5,6 @@ using QUARATOR.Business.BankOperation;
 using QUARATOR.Business.BankTopology;
 using QUARATOR.Business.Payment;
 using QUARATOR.Business.Money;
-using QUARATOR.Business.BankProduct.CurrencyExchange;
 
 namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
 {

@@ -26,7 +26,6 @@ using QUARATOR.Unity.Core;
 using QUARATOR.BusinessFactory;
 using QUARATOR.Activity.OperationEngine;
 using QUARATOR.Interfaces;
-using QUARATOR.Services.Core;
 using QUARATOR.Business.Money;
 using QUARATOR.ApplicationState;
 using QUARATOR.Business.IO;

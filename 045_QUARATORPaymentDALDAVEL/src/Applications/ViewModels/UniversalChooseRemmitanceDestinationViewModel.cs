@@ -11,7 +11,6 @@ using QUARATOR.Business.Money;
 using QUARATOR.External_System;
 using QUARATOR.Unity.Core;
 using QUARATOR.View.Core;
-using QUARATOR.Business.BankProduct;
 using QUARATOR.Business.External_System;
 using QUARATOR.Business.External_System.Service;
 using QUARATOR.Business.BankTopology;

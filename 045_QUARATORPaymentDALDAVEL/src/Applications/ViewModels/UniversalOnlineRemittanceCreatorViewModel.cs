@@ -3,7 +3,6 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
     using System.Windows.Input;
     
     using QUARATOR.Activity.Core;
-    using QUARATOR.Activity.Core.Enum;
     using QUARATOR.Business;
     using QUARATOR.Business.Accounting;
     using QUARATOR.Business.Agree;
@@ -20,11 +19,9 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
     using QUARATOR.Collection;
     using QUARATOR.CommonDialog;
     using QUARATOR.CommonDialog.Dialog;
-    using QUARATOR.Control.XamlControls;
     using QUARATOR.Controls.Applications.ViewModel;
     using QUARATOR.Controls.Applications.ViewModel.MonoView;
     using QUARATOR.Core;
-    using QUARATOR.Core.Enum;
     using QUARATOR.Core.DALDAVEL;
     using QUARATOR.External_System;
     using QUARATOR.Finance.XamlControls.Applications.Views;

@@ -8,7 +8,6 @@ namespace QUARATOR.ProviderService.DALDAVEL.Applications.ViewModels
     using QUARATOR.Business.BankOperation;
     using QUARATOR.Business.BankTopology;
     using QUARATOR.Business.Payment;
-    using QUARATOR.Client.DALDAVEL.Exception;
     using QUARATOR.Collection;
     using QUARATOR.Common;
     using QUARATOR.Core;

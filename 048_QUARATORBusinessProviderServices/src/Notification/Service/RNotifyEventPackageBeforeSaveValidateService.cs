@@ -1,5 +1,4 @@
 using QUARATOR.Controls.UCommands;
-using QUARATOR.Business.Object;
 using QUARATOR.Business.Model;
 using QUARATOR.Common;
 using QUARATOR.BankTopology;

@@ -1,5 +1,4 @@
 using System.Data;
-using QUARATOR.Business.Attribute;
 using QUARATOR.Business.Core;
 using QUARATOR.Business.Model;
 using QUARATOR.Common;

@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using QUARATOR.Application.ReportGeneration.ReportGenerater;
 using QUARATOR.Controls.Xaml;
 using QUARATOR.Core;
 using QUARATOR.Core.DataConverter;
@@ -8,8 +7,6 @@ using QUARATOR.Data.DataExporter;
 using QUARATOR.Persistence.BusinessEntity;
 using QUARATOR.Persistence.DynamicSql;
 using QUARATOR.Persistence.PersistenceObject;
-using QUARATOR.Presentation.Framework;
-using QUARATOR.Presentation.XamlControls;
 
 namespace QUARATOR.ReportGeneration.MasterReport
 {

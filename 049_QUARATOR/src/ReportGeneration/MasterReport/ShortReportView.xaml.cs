@@ -2,7 +2,6 @@ using System.Windows;
 using QUARATOR.Core;
 using QUARATOR.Data.DataExporter;
 using QUARATOR.Persistence.PersistenceObject;
-using QUARATOR.Presentation.XamlControls;
 using QUARATOR.View.Core;
 
 namespace QUARATOR.ReportGeneration.MasterReport

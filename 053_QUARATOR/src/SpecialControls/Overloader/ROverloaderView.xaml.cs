@@ -10,7 +10,6 @@ using QUARATOR.XamlControls.ObjectControl;
 using QUARATOR.XamlControls.WorkSpace;
 using QUARATOR.XamlExtension;
 using QUARATOR.Controls.NamedValue;
-using QUARATOR.Controls.Object;
 using QUARATOR.CoreActivities.DataGrid;
 using QUARATOR.Controls.Wpf;
 using QUARATOR.CoreActivities;
@@ -18,7 +17,6 @@ using Microsoft.Win32;
 using QUARATOR.View.Core;
 using System.Windows.Controls;
 using System.Windows;
-using QUARATOR.Service;
 
 namespace QUARATOR.SpecialControls.Overloader
 {

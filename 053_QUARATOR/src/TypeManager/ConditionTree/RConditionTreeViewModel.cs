@@ -7,7 +7,6 @@ using QUARATOR.Business.Const;
 using QUARATOR.Business.Core;
 using QUARATOR.Business.TypeManager;
 using QUARATOR.Common;
-using QUARATOR.CoreActivities.Core;
 using QUARATOR.Core;
 using QUARATOR.OldObjects;
 using QUARATOR.OldObjects.Controls;

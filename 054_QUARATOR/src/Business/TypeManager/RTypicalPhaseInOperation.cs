@@ -16,7 +16,6 @@ using QUARATOR.Core;
 using QUARATOR.Core.Metadata;
 using QUARATOR.Core.Reflection;
 using QUARATOR.TRDocument;
-using QUARATOR.TRDocument.Action;
 using QUARATOR.TRDocument.Reverse;
 using QUARATOR.BankTopology;
 using System.Diagnostics;

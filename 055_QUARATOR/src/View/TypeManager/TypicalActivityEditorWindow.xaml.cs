@@ -7,7 +7,6 @@ using QUARATOR.Collection;
 using QUARATOR.Common;
 using QUARATOR.CoreActivities;
 using QUARATOR.CoreActivities.DataGrid;
-using QUARATOR.Views.ListView;
 using QUARATOR.XamlControls.ActivityEditorForms;
 using QUARATOR.Business.TypeManager.Report;
 using QUARATOR.Journal;

@@ -8,7 +8,6 @@ using QUARATOR.BusinessFactory;
 using QUARATOR.Business.Financial;
 using QUARATOR.Common;
 using QUARATOR.Core;
-using QUARATOR.Services;
 using QUARATOR.Unity.Core;
 using QUARATOR.View.Core;
 

@@ -9,7 +9,6 @@ using System.Data.SqlTypes;
 
 using QUARATOR.TypeManager;
 using QUARATOR.Controls.WinForms;
-using QUARATOR.TypeManager.Core;
 
 namespace QUARATOR.Controls.Xaml
 {

@@ -19,7 +19,6 @@ using QUARATOR.View.Core;
 using QUARATOR.ViewModel.Core;
 
 using QUARATOR.ORM;
-using QUARATOR.Core.Cursors;
 
 namespace QUARATOR.XamlControls.SpecialControls
 {

@@ -5,7 +5,6 @@ namespace QUARATOR.Address.DALDAVEL.Presentation
   using QUARATOR.Collection.Data;
   using QUARATOR.Core.Data;
   using QUARATOR.Core.OperationEngine;
-  using QUARATOR.Presentation;
   using QUARATOR.ViewModel.Core;
 
   internal class RCalendarDateActivity : RBasePhaseActivity

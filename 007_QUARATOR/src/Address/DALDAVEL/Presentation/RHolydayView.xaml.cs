@@ -2,7 +2,6 @@ using System.Windows.Controls;
 
 using QUARATOR.View.Core;
 using System.Windows;
-using QUARATOR.Presentation;
 
 
 namespace QUARATOR.Address.DALDAVEL.Presentation

@@ -3,7 +3,6 @@ using QUARATOR.Business.Core;
 using QUARATOR.Core.OperationEngine;
 using QUARATOR.Business.TypeManager;
 using QUARATOR.Business.BankTopology;
-using QUARATOR.Business.BankProduct;
 using QUARATOR.Business.Document;
 using QUARATOR.Business.Money;
 using QUARATOR.Business.Legal;

@@ -4,7 +4,6 @@ using System.Linq.Expressions;
 
 using QUARATOR.Core;
 using QUARATOR.Common;
-using QUARATOR.Business.Common;
 
 namespace QUARATOR.Business.Agree.LegalAgree
 {

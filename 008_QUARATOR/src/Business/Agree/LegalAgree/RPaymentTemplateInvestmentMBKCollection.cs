@@ -10,7 +10,6 @@ using QUARATOR.ViewModel.Core;
 using QUARATOR.Business.Agree;
 using QUARATOR.Core;
 using QUARATOR.WorkFlow;
-using QUARATOR.Type;
 using QUARATOR.BankProduct.Product;
 using QUARATOR.Business.CommerceType;
 using QUARATOR.Financial;
@@ -18,7 +17,6 @@ using QUARATOR.Money;
 using QUARATOR.Business.Commercial;
 using System.Linq.Expressions;
 using System.ComponentModel.DataAnnotations;
-using QUARATOR.Business.PaymentTemplate.ViewModel.Control;
 
 namespace QUARATOR.Business.Agree.LegalAgree
 {

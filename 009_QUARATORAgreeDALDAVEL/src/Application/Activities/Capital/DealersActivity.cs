@@ -2,7 +2,6 @@ namespace QUARATOR.Agree.DALDAVEL.Application.Activities.Capital
 {
     using System.Linq;
     using QUARATOR.Activity.Core;
-    using QUARATOR.Agree.DALDAVEL.Application.Presentation.Capital;
     using QUARATOR.Agree.DALDAVEL.Application.ViewModels.Capital;
     using QUARATOR.Core;
     using QUARATOR.View.Core;

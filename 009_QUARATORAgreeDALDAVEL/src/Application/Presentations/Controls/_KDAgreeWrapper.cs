@@ -15,15 +15,12 @@ using QUARATOR.Business.Payment;
 using QUARATOR.Business.Accounts;
 using QUARATOR.Business.TypeManager;
 using QUARATOR.Business.Legal;
-using QUARATOR.Business.BankProduct;
 using QUARATOR.Business.Financial;
 using QUARATOR.Core.OperationEngine;
 using QUARATOR.Core.Validator;
 using QUARATOR.BankProduct.Product;
-using QUARATOR.Type;
 using QUARATOR.TypeManager;
 using QUARATOR.Agree;
-using QUARATOR.Financial.Action;
 
 
 

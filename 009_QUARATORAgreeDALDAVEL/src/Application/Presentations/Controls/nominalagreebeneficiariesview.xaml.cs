@@ -34,9 +34,6 @@ using QUARATOR.SpecialControls;
 
 using QUARATOR.BankProduct;
 using QUARATOR.Core;
-using QUARATOR.Business.BankProduct;
-using QUARATOR.Business.BankProduct.Product;
-using QUARATOR.BankProduct.View;
 
 using QUARATOR.ClientUI.SpecialControls.ClientSelectionControl;
 using QUARATOR.ClientUI.SpecialControls.LegalSelectionControl;

@@ -7,13 +7,10 @@ using QUARATOR.Core.UnityExtention;
 using QUARATOR.Utility;
 using QUARATOR.Core.IoC;
 using QUARATOR.Client;
-using QUARATOR.Client.DALDAVEL.Application.Presentations;
 using QUARATOR.Core.Exceptions;
 using QUARATOR.Controls;
 using QUARATOR.Interfaces;
 using QUARATOR.View.Core;
-using QUARATOR.Agree.DALDAVEL.Application.BusinessLogic;
-using QUARATOR.Agree.DALDAVEL.Application.Presenters;
 
 namespace QUARATOR.Agree.DALDAVEL.Application.Presentations.LegalAgree
 {

@@ -7,13 +7,9 @@ using QUARATOR.Core.UnityExtention;
 using QUARATOR.Utility;
 using QUARATOR.Core.IoC;
 using QUARATOR.Client;
-using QUARATOR.Client.DALDAVEL.Application.Presentations;
 using QUARATOR.Core.Exceptions;
 using QUARATOR.Controls;
 using QUARATOR.Interfaces;
-using QUARATOR.Agree.DALDAVEL.Application.BusinessLogic;
-using QUARATOR.Agree.DALDAVEL.Application.Presenters;
-using QUARATOR.Agree.DALDAVEL.Application.Presenters.LegalAgree;
 
 using QUARATOR.View.Core;
 namespace QUARATOR.Agree.DALDAVEL.Application.Presentations.LegalAgree

@@ -7,7 +7,6 @@ using QUARATOR.ViewModel.Core;
 using QUARATOR.Money;
 using QUARATOR.Business.Agree;
 using QUARATOR.Business.Framework.Common.Controls;
-using QUARATOR.Business.Common.Panels;
 using QUARATOR.Core.Extension;
 using QUARATOR.Controls.Xaml;
 

@@ -3,7 +3,6 @@ using System.Linq;
 
 using QUARATOR.Activity.Core;
 using QUARATOR.Base;
-using QUARATOR.BaseAgree.RWS.Application.ViewModels;
 using QUARATOR.Client;
 using QUARATOR.Client.DALDAVEL;
 using QUARATOR.Client.DALDAVEL.Helper;
@@ -28,16 +27,11 @@ using QUARATOR.Business.PaymentTemplate;
 
 using System.Windows;
 using System.Windows.Controls;
-using QUARATOR.Business.BankProduct;
-using QUARATOR.Business.BankProduct.PaymentFees;
 using QUARATOR.Business.Payment.Delegates;
 using QUARATOR.Agree.DALDAVEL.Helper;
 using QUARATOR.Agree.DALDAVEL.ViewModels;
-using QUARATORXamlControls.Application.Dialogs;
 using QUARATOR.Technology.Exchange.Generated.Document;
 using QUARATOR.Core.RWS.OperationHandler;
-using QUARATOR.Agree.DALDAVEL.Application.Operations;
-using QUARATOR.Message.UserMessage;
 using QUARATOR.Interfaces.Services.BankCardTransfer;
 
 namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels.LegalAgree {

@@ -9,7 +9,6 @@ using QUARATOR.Contragent.RWS;
 using QUARATOR.Core;
 using QUARATOR.Core.Expressions;
 using QUARATOR.Core.Query;
-using QUARATOR.Dictionary.RWS;
 using QUARATOR.ReportGeneration;
 
 namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels.LegalAgree

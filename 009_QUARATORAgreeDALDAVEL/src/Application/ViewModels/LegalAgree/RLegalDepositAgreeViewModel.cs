@@ -3,14 +3,11 @@ using System;
 
 using QUARATOR.Core;
 using QUARATOR.Data;
-using QUARATOR.Action;
-using QUARATOR.Agree.DALDAVEL.Application.Interfaces;
 using QUARATOR.Activity.Core;
 using QUARATOR.Business.BankOperation;
 using QUARATOR.Common;
 using QUARATOR.Business.TypeManager;
 using QUARATOR.Controls;
-using QUARATOR.Client.DALDAVEL.Application.ViewModels;
 using QUARATOR.Business.Agree;
 
 namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels.LegalAgree

@@ -18,7 +18,6 @@ using QUARATOR.Business.Agree.AgreeContracts;
 using QUARATOR.Business.Agree.AgreeContracts.Services;
 using QUARATOR.Business.Contracts.Service;
 using QUARATOR.Financial.Payment.Enums;
-using QUARATOR.Business.BankProduct;
 using QUARATOR.Activity.Core.Enums;
 using QUARATOR.BankOperation;
 using QUARATOR.Agree.DALDAVEL.Application.Presentations.Controls;

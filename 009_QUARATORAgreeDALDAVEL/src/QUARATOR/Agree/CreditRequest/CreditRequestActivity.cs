@@ -5,7 +5,6 @@ using QUARATOR.Core.OperationEngine;
 using QUARATOR.ViewModel.Core;
 using QUARATOR.View.Core;
 using QUARATOR.Core;
-using QUARATOR.Client.Application;
 using QUARATOR.Client.Server.Interfaces;
 
 namespace QUARATOR.Agree.CreditRequest

@@ -12,7 +12,6 @@ using QUARATOR.Protocol;
 using QUARATOR.QueryBuilder.Core;
 using QUARATOR.QueryBuilder.Operands;
 using QUARATOR.SpecialControls.Framework.Controls.Calculator;
-using QUARATOR.TypeManager.Core;
 using QUARATOR.Business.Address;
 using QUARATOR.Common.Classes;
 using QUARATOR.Framework.Controls.Common;

@@ -1,6 +1,5 @@
 using QUARATOR.Common;
 using System.Data;
-using QUARATOR.Resources;
 using QUARATOR.Collection;
 using QUARATOR.Business.Contractor;
 using QUARATOR.Business.Queries;

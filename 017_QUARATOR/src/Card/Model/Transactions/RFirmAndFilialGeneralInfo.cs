@@ -10,7 +10,6 @@ using QUARATOR.Business.BankStructure.Addresses;
 using QUARATOR.Business.CMNG.LegalStatus;
 using QUARATOR.Business.CMNG.Contractors.GeneralProperties;
 using QUARATOR.Business.MS.Contractors;
-using QUARATOR.Resources;
 using QUARATOR.Business.Money;
 using QUARATOR.Business.Core.CSTC.RegNumbers;
 using QUARATOR.Business.Core.CP.Directories;

@@ -6,7 +6,6 @@ using QUARATOR.Common;
 using QUARATOR.Core;
 using QUARATOR.Core.OperationEngine;
 using QUARATOR.Framework.Presentation.MetaData;
-using QUARATOR.DALDAVEL.Activity;
 using QUARATOR.View.Core;
 using QUARATOR.ViewModel.Core;
 using QUARATOR.CardFile.DALDAVEL.Applications.ViewModels;

@@ -16,12 +16,9 @@ using QUARATOR.Business.CardFile;
 using QUARATOR.Business;
 using QUARATOR.Interfaces.CardFile;
 
-using QUARATOR.Applications.Common.Presenters;
-using QUARATOR.Applications.Common.ViewModels;
 using QUARATOR.CardFile.Applications.Presenters;
 using QUARATOR.CardFile.Applications.Activities;
 
-using QUARATOR.Presentation;
 using QUARATOR.Core.ViewModel;
 using PelmeTec.QUARATOR.Base.Applications.ViewModels;
 using QUARATOR.ExternalSystem.Common;

@@ -10,7 +10,6 @@ using QUARATOR.BusinessFactory;
 using QUARATOR.Common;
 using QUARATOR.Core;
 using QUARATOR.Core.Event;
-using QUARATOR.CoreActivities.Common.Exceptions;
 using QUARATOR.CoreActivities.Document.Activities;
 using QUARATOR.PresentationCore.ViewModels;
 using QUARATOR.ViewModel.Core;

@@ -18,11 +18,8 @@ using QUARATOR.Business.PaymentTimeLine;
 using QUARATOR.Business.ReportUnits;
 using QUARATOR.Interfaces.CardFile;
 
-using QUARATOR.Applications.Common.Presenters;
-using QUARATOR.Applications.Common.ViewModels;
 using QUARATOR.CardFile.Applications.Presenters;
 
-using QUARATOR.Presentation;
 using QUARATOR.Controls.Presentation;
 using QUARATOR.Core.ViewModel;
 using PelmeTec.QUARATOR.Base.Applications.ViewModels;

@@ -5,7 +5,6 @@ using QUARATOR.Business.Card;
 using QUARATOR.Business.Client;
 using QUARATOR.Card.Model.Implementation;
 using QUARATOR.CardFile.DALDAVEL.Applications.Activities;
-using QUARATOR.Client.DALDAVEL.ViewModels;
 using QUARATOR.Common;
 using QUARATOR.Core;
 using QUARATOR.Financial;

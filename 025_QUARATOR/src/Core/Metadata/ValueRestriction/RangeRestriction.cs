@@ -5,8 +5,6 @@ using QUARATOR.Business.Core.AdditionalInfo;
 using QUARATOR.Business.TypeManager;
 using QUARATOR.Core;
 using QUARATOR.Core.Collections;
-using QUARATOR.Core.Common;
-using QUARATOR.Core.Common.Reflection;
 using QUARATOR.Core.Metadata.MetaObject;
 using QUARATOR.Common;
 using System.Linq.Expressions;

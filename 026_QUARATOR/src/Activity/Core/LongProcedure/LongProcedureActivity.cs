@@ -3,7 +3,6 @@ using QUARATOR.Business.TypeManager;
 using QUARATOR.Controls;
 using QUARATOR.Core;
 using QUARATOR.Core.OperationEngine;
-using QUARATOR.Report.ReportManager;
 using QUARATOR.View.Core;
 
 namespace QUARATOR.Activity.Core.LongProcedure

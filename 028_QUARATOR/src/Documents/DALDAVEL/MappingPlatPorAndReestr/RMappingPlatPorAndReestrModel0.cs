@@ -23,7 +23,6 @@ using QUARATOR.Core.DALDAVEL.BankOperation;
 using QUARATOR.Core.DALDAVEL.Client;
 using QUARATOR.Core.DALDAVEL.Legal;
 using QUARATOR.Core.DALDAVEL.TypeManager;
-using QUARATOR.Document.Core.DALDAVEL;
 using QUARATOR.Payment.DALDAVEL;
 using QUARATOR.ReportGeneration;
 using QUARATOR.ReportGeneration.Reports.DataRows;

@@ -1,6 +1,4 @@
 using QUARATOR.Common;
-using QUARATOR.Application.External_System;
-using QUARATOR.Application.BankTopology;
 using QUARATOR.Common.Exceptions;
 using QUARATOR.Business.BankTopology;
 using QUARATOR.External_System;

@@ -14,7 +14,6 @@ using QUARATOR.Funcs;
 using System.Data.Common;
 using QUARATOR.BankOperation;
 using QUARATOR.TypeManager;
-using QUARATOR.TypeManager.Core;
 
 
 namespace QUARATOR.ExternalSystem.Service

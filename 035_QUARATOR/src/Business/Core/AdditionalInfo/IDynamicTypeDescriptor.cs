@@ -10,7 +10,6 @@ using QUARATOR.Parameters.Core;
 using QUARATOR.Business.CardProcessing.PersonalizationCenter;
 using QUARATOR.Parameters;
 using QUARATOR.Parameters.Core.XmlSerializable;
-using QUARATOR.Business.Common.Organizations;
 using QUARATOR.Business.Core.AdditionalInfo.Internal.Attributes.Validation;
 using QUARATOR.Business.Core.AdditionalInfo;
 using QUARATOR.Business.Core.AdditionalInfo.Internal;

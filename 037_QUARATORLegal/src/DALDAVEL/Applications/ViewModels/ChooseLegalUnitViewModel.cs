@@ -5,7 +5,6 @@ using QUARATOR.Collection.Builder.Database.SparseModel.Select;
 using QUARATOR.Collection.Builder.General.Conditions;
 using QUARATOR.Collection.Expressions.Database.SparseModel.Select;
 using QUARATOR.Controls.Xaml;
-using QUARATOR.Controls.Xaml.DataGrid;
 using QUARATOR.Core;
 using QUARATOR.Core.ApplicationEnvironment.Domain;
 using QUARATOR.Legal.DALDAVEL.Applications.Activities;
@@ -35,7 +34,6 @@ using QUARATOR.Collection.Builder;
 using QUARATOR.Address;
 using QUARATOR.Business.TypeManager.Report;
 using QUARATOR.Collection.Builder.Sql.Expressions;
-using QUARATOR.Payment.Client;
 
 namespace QUARATOR.Legal.DALDAVEL.Applications.ViewModels
 {

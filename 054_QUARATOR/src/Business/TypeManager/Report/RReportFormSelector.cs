@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Collections.ObjectModel;
 using System.Xml;
 using QUARATOR.Business.Core;
-using QUARATOR.Business.TypeManager.ConditionTree;
 using QUARATOR.Business.TypeManager.Report.CollectionReportFormCatalog;
 using QUARATOR.Common;
 using QUARATOR.Core;

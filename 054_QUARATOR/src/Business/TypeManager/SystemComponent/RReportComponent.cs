@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using QUARATOR.Business.Core;
 using QUARATOR.Common;
 using QUARATOR.Core;
-using QUARATOR.Business.Common;
 using System.Collections.Specialized;
 using QUARATOR.Business.TypeManager.Report;
 

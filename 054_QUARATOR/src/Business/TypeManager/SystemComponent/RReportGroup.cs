@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Data;
-using QUARATOR.Business.Common;
 using QUARATOR.Business.Core;
 using QUARATOR.Business.TypeManager.Report;
 using QUARATOR.Common;

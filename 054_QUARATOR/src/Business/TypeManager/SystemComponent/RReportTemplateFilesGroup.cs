@@ -1,5 +1,4 @@
 using System;
-using QUARATOR.Business.Common;
 using QUARATOR.Business.Core;
 using QUARATOR.Business.TypeManager.SystemComponent.Internal.Service;
 using QUARATOR.Common;

@@ -5,7 +5,6 @@ using QUARATOR.Business.TypeManager;
 using QUARATOR.Common;
 using QUARATOR.Core;
 using QUARATOR.Business.Core;
-using QUARATOR.Business.Common;
 using System.ComponentModel;
 using System.Collections;
 using System.Collections.Specialized;

@@ -4,7 +4,6 @@ using QUARATOR.Business.TypeManager;
 using QUARATOR.Common;
 using QUARATOR.Core;
 using QUARATOR.Business.Core;
-using QUARATOR.Business.Common;
 
 namespace QUARATOR.Business.TypeManager.SystemComponent
 {

@@ -11,7 +11,6 @@ using QUARATOR.Common;
 using QUARATOR.Core;
 using QUARATOR.TypeManager.Common;
 using QUARATOR.TypeManager.ConditionTree;
-using QUARATOR.TypeManager.Reports;
 using QUARATOR.ViewModel.Core;
 using QUARATOR.BusinessFactory;
 using QUARATOR.Collection;

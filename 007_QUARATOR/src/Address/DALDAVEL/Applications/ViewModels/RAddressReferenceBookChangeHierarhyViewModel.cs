@@ -13,7 +13,6 @@ using QUARATOR.Business.TypeManager;
 using QUARATOR.Common;
 using QUARATOR.View.Core;
 using QUARATOR.Interfaces;
-using QUARATOR.Application.Core;
 namespace QUARATOR.Address.DALDAVEL.Applications.ViewModels
 
 {

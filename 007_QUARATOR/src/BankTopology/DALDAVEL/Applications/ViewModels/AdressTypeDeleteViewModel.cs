@@ -6,7 +6,6 @@ using QUARATOR.ViewModel.Core;
 using QUARATOR.View.Core;
 using QUARATOR.View.Core.BaseControls;
 using QUARATOR.Business.BankDocument;
-using QUARATOR.Business.Common;
 using QUARATOR.Business.Address.DALDAVEL.Applications.ViewModels;
 using QUARATOR.Business.Address;
 using QUARATOR.Interface.SQLBuilder;

@@ -19,7 +19,6 @@ using QUARATOR.Util;
 using QUARATOR.Documents.DALDAVEL.Applications.Activities;
 using QUARATOR.View.Core;
 using QUARATOR.Business.BankOperation;
-using QUARATOR.UserState.Core;
 using System.Windows;
 using QUARATOR.Activity.Core;
 using QUARATOR.Controls;

@@ -1,7 +1,6 @@
 using System.Windows;
 using QUARATOR.Business;
 using QUARATOR.Business.Activities;
-using QUARATOR.Business.BankProduct;
 using QUARATOR.Business.Client;
 using QUARATOR.Business.Core;
 using QUARATOR.Business.Document;

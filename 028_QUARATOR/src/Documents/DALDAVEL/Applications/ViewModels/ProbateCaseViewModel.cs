@@ -6,7 +6,6 @@ using System.Linq.Expressions;
 using QUARATOR.Activity.Core;
 using QUARATOR.Collection.RViews;
 using QUARATOR.Business.Agree;
-using QUARATOR.Business.Common;
 using QUARATOR.Business.Document;
 using QUARATOR.Business.Card;
 using QUARATOR.Business.Client;

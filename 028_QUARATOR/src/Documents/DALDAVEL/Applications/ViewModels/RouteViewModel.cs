@@ -19,8 +19,6 @@ using QUARATOR.Interfaces.GRData;
 using QUARATOR.Documents.DALDAVEL.Applications.Activities;
 using QUARATOR.Collection;
 using QUARATOR.Legal;
-using QUARATOR.Documents.DALDAVEL.Grid;
-using QUARATOR.Business.TypeManager.Type;
 using QUARATOR.BusinessFactory;
 
 using QUARATOR.BankTopology.Office;

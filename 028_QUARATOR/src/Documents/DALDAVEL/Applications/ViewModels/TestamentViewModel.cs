@@ -19,7 +19,6 @@ using QUARATOR.Business.Agree;
 using QUARATOR.Business.Legal;
 using QUARATOR.Business.Money;
 using QUARATOR.Business.Financial;
-using QUARATOR.Business.BankProduct;
 using QUARATOR.Business;
 
 using QUARATOR.ViewModel.Core;

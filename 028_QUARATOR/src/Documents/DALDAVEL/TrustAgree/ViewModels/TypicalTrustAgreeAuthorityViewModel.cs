@@ -18,7 +18,6 @@ using QUARATOR.Business.BankOperation;
 using QUARATOR.Business.TypeManager;
 using QUARATOR.Core.References;
 
-using QUARATOR.Documents.DALDAVEL.Client.ViewModels;
 using QUARATOR.Documents.DALDAVEL.Legal.ViewModels;
 using QUARATOR.Documents.DALDAVEL.Legal.Views;
 using QUARATOR.Documents.DALDAVEL.TrustAgree.Activities;
@@ -26,7 +25,6 @@ using QUARATOR.Documents.DALDAVEL.TrustAgree.TypicalOperation;
 
 using QUARATOR.Documents.DALDAVEL.TrustAgree.TypicalOperations.RTrustAgreeAuthorityСategoryEditorOperation.Views;
 using QUARATOR.Documents.DALDAVEL.TrustAgree.TypicalOperations.RReportRestrictionObjEditorOperation.Views;
-using QUARATOR.Documents.DALDAVEL.Activities.Metadata.ViewModels;
 using QUARATOR.Documents.DALDAVEL.TrustAgree.Utility;
 
 namespace QUARATOR.Documents.DALDAVEL.TrustAgree.ViewModels

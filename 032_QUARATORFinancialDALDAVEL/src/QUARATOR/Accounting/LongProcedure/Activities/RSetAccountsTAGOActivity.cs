@@ -9,7 +9,6 @@ using QUARATOR.Core.Data;
 using QUARATOR.Core.OperationEngine;
 using QUARATOR.Reporting.OpenXml;
 using QUARATOR.Utility.Core.OperationEngine.Json;
-using QUARATOR.Control.LogonDialog;
 using QUARATOR.Core.Globalization;
 using QUARATOR.Common.CompositeStates;
 using System.Windows;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Windows.Input;
 using System.Windows.Navigation;
-using QUARATOR.Business.Account;
 using QUARATOR.Business.BankProd;
 using QUARATOR.Business.Card;
 using QUARATOR.Business.ClientDescription;

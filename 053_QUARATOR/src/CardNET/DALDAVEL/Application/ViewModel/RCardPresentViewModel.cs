@@ -1,5 +1,4 @@
 using System.Windows;
-using QUARATOR.Business.Account;
 using QUARATOR.Business.BankProd;
 using QUARATOR.Business.Card;
 using QUARATOR.Business.ClientDescription;

@@ -1,7 +1,6 @@
 using System;
 using QUARATOR.Core;
 using QUARATOR.Core.OperationEngine;
-using QUARATOR.Business.Common;
 using QUARATOR.Common;
 using QUARATOR.BankTopology;
 using QUARATOR.Financial;

@@ -3,7 +3,6 @@ using System.Data;
 using QUARATOR.Common;
 using QUARATOR.Business.Core;
 using QUARATOR.Business.Financial;
-using QUARATOR.Business.Financial.Money.Centura2CSharp;
 using QUARATOR.BusinessFactory;
 using QUARATOR.Utility;
 using QUARATOR.Collection;

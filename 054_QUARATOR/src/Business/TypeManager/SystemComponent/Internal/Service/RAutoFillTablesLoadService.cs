@@ -1,4 +1,3 @@
-using QUARATOR.Business.Common;
 using QUARATOR.Common;
 using QUARATOR.Core;
 

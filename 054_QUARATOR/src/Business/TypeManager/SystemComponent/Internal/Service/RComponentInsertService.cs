@@ -1,6 +1,5 @@
 using System;
 using System.Data;
-using QUARATOR.Business.Common;
 using QUARATOR.Common;
 using System.ComponentModel;
 

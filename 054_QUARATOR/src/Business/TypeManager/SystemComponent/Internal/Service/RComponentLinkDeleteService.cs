@@ -1,5 +1,4 @@
 using System.Data;
-using QUARATOR.Business.Common;
 using QUARATOR.Common;
 
 namespace QUARATOR.Business.TypeManager.SystemComponent.Internal.Service

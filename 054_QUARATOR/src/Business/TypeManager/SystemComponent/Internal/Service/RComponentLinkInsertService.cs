@@ -1,6 +1,5 @@
 using System;
 using System.Data;
-using QUARATOR.Business.Common;
 using QUARATOR.Common;
 
 namespace QUARATOR.Business.TypeManager.SystemComponent.Internal.Service

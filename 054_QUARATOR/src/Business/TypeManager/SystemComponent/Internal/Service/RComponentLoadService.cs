@@ -1,4 +1,3 @@
-using QUARATOR.Business.Common;
 using QUARATOR.Common;
 
 namespace QUARATOR.Business.TypeManager.SystemComponent.Internal.Service

@@ -1,5 +1,4 @@
 using QUARATOR.Common;
-using QUARATOR.Business.Common;
 
 namespace QUARATOR.Business.TypeManager.SystemComponent.Internal.Service
 {

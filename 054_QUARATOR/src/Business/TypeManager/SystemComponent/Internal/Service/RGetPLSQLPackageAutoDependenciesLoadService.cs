@@ -1,5 +1,4 @@
 using System;
-using QUARATOR.Business.Common;
 using QUARATOR.Common;
 using QUARATOR.Core;
 

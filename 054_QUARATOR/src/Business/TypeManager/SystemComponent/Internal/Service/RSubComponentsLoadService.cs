@@ -1,4 +1,3 @@
-using QUARATOR.Business.Common;
 using QUARATOR.Business.Core;
 using QUARATOR.Common;
 
