@@ -11,7 +11,7 @@ namespace QUARATOR.Collection
 	/// <summary>
 	/// Provides a custom property binding wrapper for strongly and weakly-typed objects for use in bound GUI applications like WPF, etc.
 	/// </summary>
-	public class CYDALIXDataRowWrapper : ObservableObject, IBindableNamedValue
+	public class CYDALIXDataRowWrapper : ObservableObject, IBindableNamedValue, IEditableObject, IDataErrorInfo
 	{
 		#region Private variables 
 		private DataRow					m_DataRow= null;

@@ -13,7 +13,7 @@ namespace QUARATOR.Collection
     ///<summary>
     /// Базовый класс элемента стандартного справочника.
     ///</summary>
-    public class RStandardCollectionItem : RBaseObject, IStandardCollectionItem
+    public class RStandardCollectionItem : RBaseObject, IStandardCollectionItem, QUARATOR.Business.Core.IObject
     {
         #region Конструкторы
         /// <summary>

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Data;
 using System.Collections.Specialized;
 using System.ComponentModel;
 
@@ -46,6 +47,19 @@ namespace QUARATOR.Common
 		{
 			base.Load(provider);
 			m_IsLoad = true;
+		}
+
+		public override void Load(IDataReader reader)
+		{
+			base.Load(reader);
+			OnCollectionFilled(new ExceptionEventArgs(null));
+		}
+
+		/// <summary>
+		/// Вызывается после заполнения коллекции
+		/// </summary>
+		protected virtual void OnCollectionFilled(ExceptionEventArgs ex)
+		{
 		}
 
 		/// <summary>

@@ -10,7 +10,7 @@ namespace QUARATOR.Common
     /// <summary>
     /// Коллекция бизнес-событий
     /// </summary>
-    [RReadCollectionAttribute("TREE.EventRule_GetC54ListCS", Method = QUARATOR.Core.Communication.ReadProvider.RReadMethod.Procedure, ColID = "c54obid", AutoAddErrorParam = false)]
+    [RReadCollectionAttribute("TREE.EventRule_GetC54ListCS", Method = RReadMethod.Procedure, ColID = "c54obid", AutoAddErrorParam = false)]
     public class RBusinessEventCollection : RObjectCollection<RBusinessEvent>
     {
         private QUARATOR.Collection.RStandardCollectionItem eventType;

@@ -331,7 +331,7 @@ namespace QUARATOR.Common
         /// Children are flagged Deleted and their collection is saved before the base delete of
         /// this object runs.
         /// </summary>
-        protected override void  VirtDelete(QUARATOR.Interfaces.IRSaveProvider provider)
+        protected override void  VirtDelete(IRSaveProvider provider)
         {
             object children = ParentChildrenInfo == null ? null : ParentChildrenInfo.GetValue(this, null);
             if (children != null)
@@ -371,7 +371,7 @@ namespace QUARATOR.Common
         /// This object is saved first, so ID holds its saved value before the children are prepared
         /// with it.
         /// </summary>
-        protected override void VirtSave(QUARATOR.Interfaces.IRSaveProvider provider)
+        protected override void VirtSave(IRSaveProvider provider)
         {
             decimal _ID = ID;
 

@@ -402,7 +402,7 @@ namespace QUARATOR.Common
             return coll;
         }
 
-        public override void Save(QUARATOR.Interfaces.IRSaveProvider provider)
+        public override void Save(IRSaveProvider provider)
         {
             
             // Numbers follow current list position from 1 and overwrite loaded values; sorted [5,

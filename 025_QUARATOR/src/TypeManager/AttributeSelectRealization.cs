@@ -1,7 +1,7 @@
 namespace QUARATOR.TypeManager
 {
 	using System;
-	using Business.TypeManager;
+	using QUARATOR.Business.TypeManager;
 
 	/// <summary>
 	/// Реализация выбора объектов

@@ -127,7 +127,7 @@ namespace QUARATOR.TypeManager
 			}
 		}
 
-	    public Business.TypeManager.IType TypeDeclaration
+	    public QUARATOR.Business.TypeManager.IType TypeDeclaration
 		{
 			get { return Attribute.TypeDeclaration; }
 		}

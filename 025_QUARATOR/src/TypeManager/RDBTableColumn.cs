@@ -6,6 +6,7 @@ using System.Linq.Expressions;
 using QUARATOR.BusinessFactory;
 using QUARATOR.Collection;
 using QUARATOR.Common;
+using QUARATOR.Core;
 using QUARATOR.Protocol.Core;
 using QUARATOR.Business.Core;
 using QUARATOR.Business.TypeManager;

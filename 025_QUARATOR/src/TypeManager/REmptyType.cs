@@ -1,8 +1,8 @@
 namespace QUARATOR.TypeManager
 {
-	using Collection;
-	using Core;
-	using Common;
+	using QUARATOR.Collection;
+	using QUARATOR.Core;
+	using QUARATOR.Common;
 	using System.Xml.Serialization;
 
 	using CT = Core.Metadata.Internal;

@@ -28,7 +28,7 @@ namespace QUARATOR.TypeManager
         /// <summary>
         /// Built-in states are never written, so saving does nothing.
         /// </summary>
-        protected override void VirtSave(Common.IRSaveProvider pConnection)
+        protected override void VirtSave(QUARATOR.Common.IRSaveProvider pConnection)
         {
 
         }
@@ -52,7 +52,7 @@ namespace QUARATOR.TypeManager
         {
             return Name;
         }
-        protected override void VirtSave(Common.IRSaveProvider pConnection)
+        protected override void VirtSave(QUARATOR.Common.IRSaveProvider pConnection)
         {
 
         }
@@ -81,7 +81,7 @@ namespace QUARATOR.TypeManager
             return Name;
         }
 
-        protected override void VirtSave(Common.IRSaveProvider pConnection)
+        protected override void VirtSave(QUARATOR.Common.IRSaveProvider pConnection)
         {
 
         }

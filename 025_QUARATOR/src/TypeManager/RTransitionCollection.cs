@@ -1,9 +1,9 @@
 namespace QUARATOR.TypeManager
 {
-	using Business.TypeManager;
-	using Business.Core;
-	using Collection;
-	using Common;
+	using QUARATOR.Business.TypeManager;
+	using QUARATOR.Business.Core;
+	using QUARATOR.Collection;
+	using QUARATOR.Common;
 
 	using CT = QUARATOR.Core.Metadata.Internal;
 

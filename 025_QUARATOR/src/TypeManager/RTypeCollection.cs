@@ -1,13 +1,12 @@
 namespace QUARATOR.TypeManager
 {
 	using System.Collections.Generic;
-	using Business.TypeManager;
-	using Business.Core;
-	using Collection;
-	using Core;
-	using Common;
-	using Core.Common;
-	using Core.Metadata.Internal;
+	using QUARATOR.Business.TypeManager;
+	using QUARATOR.Business.Core;
+	using QUARATOR.Collection;
+	using QUARATOR.Core;
+	using QUARATOR.Common;
+	using QUARATOR.Core.Metadata.Internal;
 
 	/// <summary>
 	/// Коллекция классов

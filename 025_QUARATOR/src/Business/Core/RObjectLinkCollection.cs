@@ -251,6 +251,16 @@ namespace QUARATOR.Business.Core
 			get {	return false;	}
 		}
 
+		public void Load() { }
+
+		public void Load(IRSaveProvider provider) { }
+
+		public void Load(System.Data.IDataReader reader) { }
+
+		public void Save(IRSaveProvider provider) { }
+
+		public void Delete(IRSaveProvider provider) { }
+
 	    #endregion RObjectCollection Members
     }
 }

@@ -171,7 +171,28 @@ namespace QUARATOR.Business.Core
 			}
 		}
 
+		public bool Changed
+		{
+			// The empty collection can never change.
+			get { return false; }
+		}
+
+		public void Load() { }
+
+		public void Load(IRSaveProvider provider) { }
+
+		public void Load(System.Data.IDataReader reader) { }
+
+		public void Save(IRSaveProvider provider) { }
+
+		public void Delete(IRSaveProvider provider) { }
+
 	    #endregion RObjectCollection Members
+
+        public IList<IObjectRoute> FindByRole(decimal? PRoleID)
+        {
+            return new List<IObjectRoute>();
+        }
 
         public IUser RoleExecutor(decimal? PRoleID)
         {

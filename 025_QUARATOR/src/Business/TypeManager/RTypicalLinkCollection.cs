@@ -6,7 +6,7 @@ using QUARATOR.Common;
 
 namespace QUARATOR.Business.TypeManager
 {	
-	[RReadCollection(SProcedureName = "OBJECT_LINK.GetTypicalLinkCollection", AutoAddErrorParam = false, 
+	[RReadCollection("OBJECT_LINK.GetTypicalLinkCollection", AutoAddErrorParam = false, 
 		Method = RReadMethod.Procedure, ColID = "C01LTYP"
 	)]
 	public class RTypicalLinkCollection : RObjectCollection<ITypicalLink>, ITypicalLinkCollection

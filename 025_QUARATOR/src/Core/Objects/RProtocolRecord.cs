@@ -74,7 +74,7 @@ namespace QUARATOR.Core.Objects
 		/// <summary>
 		/// Дата сообщения
 		/// </summary>
-		[RSavedProperty(ColumnName = "A01DATE",	ParameterName = "p_nA01DATE")]
+		[RSavedProperty("A01DATE", "p_nA01DATE")]
 		public DateTime DateMessage { 
 			get 
 			{ 
@@ -93,7 +93,7 @@ namespace QUARATOR.Core.Objects
 		/// <summary>
 		/// Название процесса выполнения действия
 		/// </summary>
-		[RSavedProperty(ColumnName = "A01MESS",	ParameterName = "p_nA01MESS")]
+		[RSavedProperty("A01MESS", "p_nA01MESS")]
 		public string NameProcess { 
 			get 
 			{ 
@@ -112,7 +112,7 @@ namespace QUARATOR.Core.Objects
 		/// <summary>
 		/// Сообщение об ошибке, в случае если таковая произошла
 		/// </summary>
-		[RSavedProperty(ColumnName = "A01ERRM", ParameterName = "p_nA01ERRM")]
+		[RSavedProperty("A01ERRM", "p_nA01ERRM")]
 		public string Message
 		{
 			get 
@@ -132,7 +132,7 @@ namespace QUARATOR.Core.Objects
 		/// <summary>
 		/// Тип процесса
 		/// </summary>
-		[RSavedProperty(ColumnName = "A01AMOD", ParameterName = "p_nA01AMOD")]
+		[RSavedProperty("A01AMOD", "p_nA01AMOD")]
 		private string TagTypeProcess
 		{
 			get
@@ -180,7 +180,7 @@ namespace QUARATOR.Core.Objects
 		/// <summary>
 		/// Код выполнения (результат выполнения бизнес-процесса)
 		/// </summary>
-		[RSavedProperty(ColumnName = "A01LEVL", ParameterName = "p_nA01LEVL")]
+		[RSavedProperty("A01LEVL", "p_nA01LEVL")]
 		public string ErrorLevel
 		{
 			get
@@ -200,7 +200,7 @@ namespace QUARATOR.Core.Objects
 		/// <summary>
 		/// ID документа
 		/// </summary>
-		[RSavedProperty(ColumnName = "A01OPID", ParameterName = "p_nA01OPID")]
+		[RSavedProperty("A01OPID", "p_nA01OPID")]
 		private decimal IdBankOperation
 		{
 			get
@@ -247,7 +247,7 @@ namespace QUARATOR.Core.Objects
 		/// <summary>
 		/// Детальный протокол ошибки
 		/// </summary>
-		[RSavedProperty(ColumnName = "A01PROT", ParameterName = "p_nA01PROT")]
+		[RSavedProperty("A01PROT", "p_nA01PROT")]
 		public string DetailedProtocol
 		{
 			get
@@ -267,7 +267,7 @@ namespace QUARATOR.Core.Objects
 		/// <summary>
 		/// ID объекта, над которым выполнение вызвало сообщение
 		/// </summary>
-		[RSavedProperty(ColumnName = "A01OBID", ParameterName = "p_nA01OBID")]
+		[RSavedProperty("A01OBID", "p_nA01OBID")]
 		private decimal IdObjectOwner
 		{
 			get
@@ -285,7 +285,7 @@ namespace QUARATOR.Core.Objects
 		/// <summary>
 		/// Тип владельца объекта
 		/// </summary>
-		[RSavedProperty(ColumnName = "A01MBST", ParameterName = "p_nA01MBST")]
+		[RSavedProperty("A01MBST", "p_nA01MBST")]
 		private long TypeObjectOwner
 		{
 			get

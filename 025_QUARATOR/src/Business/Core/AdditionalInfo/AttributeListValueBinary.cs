@@ -61,5 +61,9 @@ namespace QUARATOR.Business.Core.AdditionalInfo {
 		IEnumerable ITreeModel.GetChildren(object parent) {
 			return this.AttributeValues;
 		}
+
+		bool ITreeModel.HasChildren(object parent) {
+			return this.AttributeValues.Count > 0;
+		}
 	}
 }

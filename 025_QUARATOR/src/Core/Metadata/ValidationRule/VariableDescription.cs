@@ -2,6 +2,7 @@ using QUARATOR.Business.Core;
 using QUARATOR.Business.TypeManager;
 using QUARATOR.Common;
 using QUARATOR.Core;
+using QUARATOR.Core.Metadata.Domain;
 using QUARATOR.Localization;
 using QUARATOR.TypeManager;
 

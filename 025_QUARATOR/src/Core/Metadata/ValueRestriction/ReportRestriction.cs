@@ -411,7 +411,7 @@ namespace QUARATOR.Core.Metadata.ValueRestriction
         /// Links one report parameter to an attribute; either side may be known only by name until
         /// first resolved.
         /// </summary>
-        internal class ReportParameterMapping : RBaseObject, QUARATOR.Core.Metadata.ValueRestriction.IReportParameterMapping
+        internal class ReportParameterMapping : RBaseObject, QUARATOR.Core.Metadata.IReportParameterMapping
         {
             private IReportRestriction m_ReportRestriction = null;
             private IReportParameter m_ReportParameter = null;

@@ -6,7 +6,7 @@ namespace QUARATOR.Core.Metadata.Internal.Service
 	using System.Collections.Generic;
 	using System.Linq;
 	using System.Text;
-	using Business.TypeManager;
+	using QUARATOR.Business.TypeManager;
 
     [RServiceName("TYPE_MANAGER.GetSQL_SelectFromTables", AutoAddErrorParam = false)]
     internal class GetSQL_SelectFromTablesService : RExecServiceAdapter

@@ -1,0 +1,12 @@
+namespace QUARATOR.Business.Core.Service
+{
+    /// <summary>
+    /// Ответ проверки возможности создания связи.
+    /// </summary>
+    public enum RCheckLinkPermissionResult
+    {
+        Allow,
+        Forbid,
+        CheckLinkError
+    }
+}

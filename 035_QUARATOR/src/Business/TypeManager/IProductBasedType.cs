@@ -1,0 +1,9 @@
+namespace QUARATOR.Business.TypeManager
+{
+    /// <summary>
+    /// Тип, построенный по продукту.
+    /// </summary>
+    public interface IProductBasedType : IType
+    {
+    }
+}
