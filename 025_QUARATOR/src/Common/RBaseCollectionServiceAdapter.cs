@@ -16,7 +16,7 @@ namespace QUARATOR.Common
     }
 
     public RBaseCollectionServiceAdapter(string servicename)
-      : base(servicename)
+      : base(servicename, false)
     {
       this.MaxRows = long.MaxValue;
     }
@@ -26,7 +26,7 @@ namespace QUARATOR.Common
     /// the base constructor.
     /// </summary>
     public RBaseCollectionServiceAdapter(Type proxy, string servicename)
-      : base((Type)null, servicename)
+      : base((Type)null, servicename, false)
     {
       this.MaxRows = long.MaxValue;
       SplitParam(CreateDefParams(proxy));

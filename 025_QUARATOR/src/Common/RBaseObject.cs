@@ -1047,7 +1047,7 @@ namespace QUARATOR.Common
 			new RAddUDPMessageService { EventType = eventType, ObjectID = objectID, ObjectTypeID = objectTypeID, ParentObjectID = parentObjectID }.Execute(provider);
 			// Changes to these structural types also raise a system change event on top of the
 			// object event.
-			if (ost == RObjectStandardTypes.StructureRCS || ost == RObjectStandardTypes.PropertyCS)
+			if (ost == RObjectStandardTypes.StructClass || ost == RObjectStandardTypes.AttributeRealization_TypeProperty)
 			{
 				new RAddRServEventService { EventType = (int)REventType.SystemChange }.Execute(provider);
 			}

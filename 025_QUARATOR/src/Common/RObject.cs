@@ -585,7 +585,7 @@ namespace QUARATOR.Common
 
         protected void SetEvent_AddObject(IRSaveProvider provider, Decimal objectID, Decimal objectTypeID)
         {
-            base.SetEvent(provider, REventType.AddObject, objectID, objectTypeID, 0);
+            base.SetEvent(provider, REventType.ObjectAdded, objectID, objectTypeID, 0);
         }
 
         protected void SetEvent_AddObject(IRSaveProvider provider)
@@ -596,47 +596,47 @@ namespace QUARATOR.Common
 
         protected void SetEvent_AddObject(IRSaveProvider provider, Decimal parentObjectID)
         {
-            SetEvent(provider, REventType.AddObject, ID, TypeID, parentObjectID);
+            SetEvent(provider, REventType.ObjectAdded, ID, TypeID, parentObjectID);
         }
 
         protected void SetEvent_AddObject(IRSaveProvider provider, Decimal objectID, Decimal objectTypeID, Decimal parentObjectID)
         {
-            SetEvent(provider, REventType.AddObject, objectID, objectTypeID, parentObjectID);
+            SetEvent(provider, REventType.ObjectAdded, objectID, objectTypeID, parentObjectID);
         }
 
         protected void SetEvent_ModifyObject(IRSaveProvider provider, Decimal objectID, Decimal objectTypeID)
         {
-            SetEvent(provider, REventType.ModifyObject, objectID, objectTypeID, 0);
+            SetEvent(provider, REventType.ObjectModified, objectID, objectTypeID, 0);
         }
 
         protected void SetEvent_ModifyObject(IRSaveProvider provider)
         {
-            SetEvent(provider, REventType.ModifyObject, ID, TypeID, 0);
+            SetEvent(provider, REventType.ObjectModified, ID, TypeID, 0);
         }
 
 
         protected void SetEvent_ModifyObject(IRSaveProvider provider, Decimal objectID, Decimal objectTypeID, Decimal parentObjectID)
         {
-            SetEvent(provider, REventType.ModifyObject, objectID, objectTypeID, parentObjectID);
+            SetEvent(provider, REventType.ObjectModified, objectID, objectTypeID, parentObjectID);
         }
 
 
         protected internal void SetEvent_ModifyObject(IRSaveProvider provider, IObject ownerObject)
         {
             // A null owner is recorded as parent 0.
-            SetEvent(provider, REventType.ModifyObject, ID, TypeID, ownerObject != null ? ownerObject.ID : 0 );
+            SetEvent(provider, REventType.ObjectModified, ID, TypeID, ownerObject != null ? ownerObject.ID : 0 );
         }
 
 
 
         protected void SetEvent_DeleteObject(IRSaveProvider provider, Decimal objectID, Decimal objectTypeID)
         {
-            SetEvent(provider, REventType.DeleteObject, objectID, objectTypeID, 0);
+            SetEvent(provider, REventType.ObjectDeleted, objectID, objectTypeID, 0);
         }
 
         protected void SetEvent_DeleteObject(IRSaveProvider provider)
         {
-            SetEvent(provider, REventType.DeleteObject, ID, TypeID, 0);
+            SetEvent(provider, REventType.ObjectDeleted, ID, TypeID, 0);
         }
         
         protected override void VirtCreateNewAsCopy()
@@ -700,8 +700,7 @@ namespace QUARATOR.Common
             
             if(service.OperationID != 0)
             {
-                result = (IBankOperation)RBusinessObjectFactory.Current.GetObject((decimal)service.OperationID,
-                                                                               RObjectStandardTypes.ROOperation);
+                result = (IBankOperation)RBusinessObjectFactory.Current.GetObject((decimal)service.OperationID, typeof(IBankOperation));
             }
             return result;
         }

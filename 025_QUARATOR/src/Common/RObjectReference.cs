@@ -64,7 +64,7 @@ namespace QUARATOR.Common
 		///<param name="id">id объекта</param>
 		///<param name="typeID">TypeID объекта</param>
 		public RObjectReference(decimal id, long typeID)
-			: this(id, typeID, ObjectUsingMode.FullInfo)
+			: this(id, typeID, ObjectUsingMode.View)
 		{
 		}
 
@@ -73,7 +73,7 @@ namespace QUARATOR.Common
 		///</summary>
 		///<param name="id">id объекта</param>
 		public RObjectReference(decimal id)
-			: this(id, ObjectUsingMode.FullInfo)
+			: this(id, ObjectUsingMode.View)
 		{
 		}
 
@@ -81,7 +81,7 @@ namespace QUARATOR.Common
 		///  Конструктор
 		///</summary>
 		public RObjectReference()
-			: this(ObjectUsingMode.FullInfo)
+			: this(ObjectUsingMode.View)
 		{
 		}
 

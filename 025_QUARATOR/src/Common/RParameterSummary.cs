@@ -44,7 +44,7 @@ namespace QUARATOR.Common
         {
             try
             {
-                RSavedPropertyAttribute.SetValue(temp, val, _Pinfo, _Path);
+                RSavedPropertyAttribute.SetValue(temp, val, _Pinfo, _Path, null);
             }
             catch (Exception ex)
             {

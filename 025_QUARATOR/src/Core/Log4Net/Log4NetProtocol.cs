@@ -196,7 +196,7 @@ namespace QUARATOR.Core.Log4Net
 			}
 
 			if (string.IsNullOrWhiteSpace(protFileName))
-				protFileName = string.Format("{0}\\{1}-{2}-{3}.ucp", di.FullName, DateTime.Now.ToString("yyyy_MM_dd-HH_mm_ss"), Environment.MachineName, Process.GetCurrentProcess().Id);
+				protFileName = string.Format("{0}\\{1}-{2}-{3}.ucp", di.FullName, DateTime.Now.ToString("yyyy_MM_dd-HH_mm_ss"), Environment.MachineName, System.Diagnostics.Process.GetCurrentProcess().Id);
 
 
 			ProtocolFileName = protFileName;
@@ -265,7 +265,7 @@ namespace QUARATOR.Core.Log4Net
 		{
 
 			// These properties feed %property{TreadId} and %property{levelShort}, e.g. thread 26
-			// becomes "001A" and prwarning becomes "p".
+			// becomes "001A" and Warning becomes "W".
 			LogicalThreadContext.Properties["TreadId"] = Thread.CurrentThread.ManagedThreadId.ToString("X4");
 			LogicalThreadContext.Properties["levelShort"] = messageType.ToString().Substring(0, 1);
 
@@ -273,25 +273,25 @@ namespace QUARATOR.Core.Log4Net
 			{
 				switch (messageType)
 				{
-					case RProtocolMessageTypes.prfatal:
+					case RProtocolMessageTypes.Fatal:
 						log.Fatal(message);
 						break;
-					// prdatum and prend are logged at Debug level, but ShouldLog returns false for
+					// Splash and Trace are logged at Debug level, but ShouldLog returns false for
 					// them, so they are never written.
-					case RProtocolMessageTypes.prdatum:
-					case RProtocolMessageTypes.prend:
+					case RProtocolMessageTypes.Splash:
+					case RProtocolMessageTypes.Trace:
 						log.Debug(message);
 						break;
-					case RProtocolMessageTypes.prerror:
+					case RProtocolMessageTypes.Error:
 						log.Error(message);
 						break;
-					case RProtocolMessageTypes.prwarning:
+					case RProtocolMessageTypes.Warning:
 						log.Warn(message);
 						break;
-					case RProtocolMessageTypes.prinfo:
+					case RProtocolMessageTypes.Information:
 						log.Info(message);
 						break;
-					case RProtocolMessageTypes.prdebug:
+					case RProtocolMessageTypes.Debug:
 						log.Debug(message);
 						break;
 				}
@@ -306,19 +306,19 @@ namespace QUARATOR.Core.Log4Net
 
 				switch (loggingLevel)
 				{
-					case RProtocolMessageTypes.prdebug:
+					case RProtocolMessageTypes.Debug:
 						log.Debug(message, exception);
 						break;
-					case RProtocolMessageTypes.prinfo:
+					case RProtocolMessageTypes.Information:
 						log.Info(message, exception);
 						break;
-					case RProtocolMessageTypes.prwarning:
+					case RProtocolMessageTypes.Warning:
 						log.Warn(message, exception);
 						break;
-					case RProtocolMessageTypes.prerror:
+					case RProtocolMessageTypes.Error:
 						log.Error(message, exception);
 						break;
-					case RProtocolMessageTypes.prfatal:
+					case RProtocolMessageTypes.Fatal:
 						log.Fatal(message, exception);
 						break;
 				}
@@ -352,15 +352,15 @@ namespace QUARATOR.Core.Log4Net
 
 			switch (loggingLevel)
 			{
-				case RProtocolMessageTypes.prdebug:
+				case RProtocolMessageTypes.Debug:
 					return log.IsDebugEnabled;
-				case RProtocolMessageTypes.prinfo:
+				case RProtocolMessageTypes.Information:
 					return log.IsInfoEnabled;
-				case RProtocolMessageTypes.prwarning:
+				case RProtocolMessageTypes.Warning:
 					return log.IsWarnEnabled;
-				case RProtocolMessageTypes.prerror:
+				case RProtocolMessageTypes.Error:
 					return log.IsErrorEnabled;
-				case RProtocolMessageTypes.prfatal:
+				case RProtocolMessageTypes.Fatal:
 					return log.IsFatalEnabled;
 				default:
 					return false;

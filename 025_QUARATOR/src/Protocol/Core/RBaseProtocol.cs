@@ -127,7 +127,7 @@ namespace QUARATOR.Protocol.Core
                 // Toggles the session flag only; while a phase counter is positive, DebugMode can
                 // still read true after switching off.
                 DebugMode = !m_bDebugMode;
-                PutMessage(RProtocolMessageTypes.rpmtInformation, String.Format("Отладочный протокол {0}", DebugMode ? "включен" : "выключен"));
+                PutMessage(RProtocolMessageTypes.Information, String.Format("Отладочный протокол {0}", DebugMode ? "включен" : "выключен"));
             }
             return v;
         }
@@ -165,7 +165,7 @@ namespace QUARATOR.Protocol.Core
         /// </summary>
         public void PutDebugMessage(String message, object context)
         {
-            this.PutMessage(RProtocolMessageTypes.rpmtDebug, message, context);
+            this.PutMessage(RProtocolMessageTypes.Debug, message, context);
         }
 
         /// <summary>
@@ -196,7 +196,7 @@ namespace QUARATOR.Protocol.Core
 
             sb.Append(ex.StackTrace);
 
-            this.PutMessage(RProtocolMessageTypes.rpmtException, sb.ToString(), context);
+            this.PutMessage(RProtocolMessageTypes.Error, sb.ToString(), context);
 
             sb = null;
         }
@@ -208,7 +208,7 @@ namespace QUARATOR.Protocol.Core
         {
             // Debug messages are dropped unless DebugMode is on; all other types are always
             // written.
-            if ((this.DebugMode && mess.MessageType == RProtocolMessageTypes.rpmtDebug) || (mess.MessageType != RProtocolMessageTypes.rpmtDebug))
+            if ((this.DebugMode && mess.MessageType == RProtocolMessageTypes.Debug) || (mess.MessageType != RProtocolMessageTypes.Debug))
                 this.VirtPutMessage(mess);
 
             // Copy to a local so a subscriber removed on another thread cannot leave a null

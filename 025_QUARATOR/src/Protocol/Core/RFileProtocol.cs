@@ -102,7 +102,7 @@ namespace QUARATOR.Protocol.Core
 
 			// The name is one file per day, machine and process, e.g. "20240115-HOST1-4321.ucp",
 			// and FileMode.Append means a restarted process with the same id continues that file.
-			string fileName = string.Format("{0}\\{1}-{2}-{3}.ucp", di.FullName, DateTime.Now.ToString("yyyyMMdd"), Environment.MachineName, Process.GetCurrentProcess().Id);
+			string fileName = string.Format("{0}\\{1}-{2}-{3}.ucp", di.FullName, DateTime.Now.ToString("yyyyMMdd"), Environment.MachineName, System.Diagnostics.Process.GetCurrentProcess().Id);
 
 			ProtocolToFile(fileName);
 
@@ -110,7 +110,7 @@ namespace QUARATOR.Protocol.Core
 			// exists to receive it.
 			if (!isCorrectFile)
 			{
-				PutMessage(RProtocolMessageTypes.prwarning, warnMessageList);
+				PutMessage(RProtocolMessageTypes.Warning, warnMessageList);
 			}
 		}
 
@@ -142,7 +142,7 @@ namespace QUARATOR.Protocol.Core
 			sb.Append("ОТКРЫТИЕ ПРОТОКОЛА");
 			sb.Append(' ');
 			sb.Append('*', 6);
-			PutMessage(RProtocolMessageTypes.prinfo, sb.ToString());
+			PutMessage(RProtocolMessageTypes.Information, sb.ToString());
 		}
 
 		/// <summary>
@@ -169,7 +169,7 @@ namespace QUARATOR.Protocol.Core
 						sb.Append("ЗАКРЫТИЕ ПРОТОКОЛА");
 						sb.Append(' ');
 						sb.Append('*', 6);
-						PutMessage(RProtocolMessageTypes.prinfo, sb.ToString());
+						PutMessage(RProtocolMessageTypes.Information, sb.ToString());
 
 						// A second marker line follows the closing one so that the closing line is
 						// not the last line in the file.
@@ -179,7 +179,7 @@ namespace QUARATOR.Protocol.Core
 						sb.Append("LogView.exe последнюю строку не показывает");
 						sb.Append(' ');
 						sb.Append('*', 6);
-						PutMessage(RProtocolMessageTypes.prinfo, sb.ToString());
+						PutMessage(RProtocolMessageTypes.Information, sb.ToString());
 
 						// Закрытие файла протокола
 						m_ProtocolWriter.Close();

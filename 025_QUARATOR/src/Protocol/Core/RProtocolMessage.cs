@@ -104,19 +104,19 @@ namespace QUARATOR.Protocol.Core
                 String s = String.Empty;
                 switch (this.m_MessageType)
                 {
-                    case RProtocolMessageTypes.rpmtException:
+                    case RProtocolMessageTypes.Error:
                         s = "Ошибка";
                         break;
-                    case RProtocolMessageTypes.rpmtWarning:
+                    case RProtocolMessageTypes.Warning:
                         s = "Предупреждение";
                         break;
-                    case RProtocolMessageTypes.rpmtInformation:
+                    case RProtocolMessageTypes.Information:
                         s = "Информация";
                         break;
-                    case RProtocolMessageTypes.rpmtDebug:
+                    case RProtocolMessageTypes.Debug:
                         s = "Отладка";
                         break;
-                    case RProtocolMessageTypes.rpmtMessage:
+                    case RProtocolMessageTypes.Splash:
                         s = "Сообщение";
                         break;
                 }
@@ -136,19 +136,19 @@ namespace QUARATOR.Protocol.Core
 
                 switch (this.m_MessageType)
                 {
-                    case RProtocolMessageTypes.rpmtDebug:
+                    case RProtocolMessageTypes.Debug:
                         s = "D";
                         break;
-                    case RProtocolMessageTypes.rpmtException:
+                    case RProtocolMessageTypes.Error:
                         s = "E";
                         break;
-                    case RProtocolMessageTypes.rpmtWarning:
+                    case RProtocolMessageTypes.Warning:
                         s = "W";
                         break;
-                    case RProtocolMessageTypes.rpmtInformation:
+                    case RProtocolMessageTypes.Information:
                         s = "I";
                         break;
-                    case RProtocolMessageTypes.rpmtMessage:
+                    case RProtocolMessageTypes.Splash:
                         s = "S";
                         break;
 

@@ -67,6 +67,9 @@ namespace QUARATOR.Core.Event {
     /// <summary>
     /// Kind used for the events described by IUserTextMessageEvent.
     /// </summary>
-    TextMessage
+    TextMessage,
+
+    // Metadata structure changed
+    SystemChange
   }
 }

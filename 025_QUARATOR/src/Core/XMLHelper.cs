@@ -1,0 +1,238 @@
+using System;
+using System.Collections;
+using System.Globalization;
+using System.IO;
+using System.Reflection;
+using System.Security;
+using System.Text;
+using System.Xml;
+using QUARATOR.Business.Core;
+using QUARATOR.Common;
+
+namespace QUARATOR.Core
+{
+    /// <summary>
+    /// Чтение и запись значений в XML-узлах при выгрузке и загрузке объектов.
+    /// A path is an XPath relative to the node; a document stands for its root element.
+    /// </summary>
+    public static class XMLHelper
+    {
+        private static XmlNode Root(XmlNode node)
+        {
+            XmlDocument doc = node as XmlDocument;
+            return (doc != null && doc.DocumentElement != null) ? doc.DocumentElement : node;
+        }
+
+        /// <summary>
+        /// Текст дочернего узла; null, если узла нет
+        /// </summary>
+        public static string GetValueSafety(XmlNode node, string path)
+        {
+            if (node == null)
+                return null;
+            XmlNode child = Root(node).SelectSingleNode(path);
+            return child == null ? null : child.InnerText;
+        }
+
+        /// <summary>
+        /// Значение атрибута узла; null, если атрибута нет
+        /// </summary>
+        public static string GetAttrSafety(XmlNode node, string name)
+        {
+            if (node == null)
+                return null;
+            XmlAttributeCollection attributes = Root(node).Attributes;
+            XmlAttribute attr = attributes == null ? null : attributes[name];
+            return attr == null ? null : attr.Value;
+        }
+
+        /// <summary>
+        /// Число из текста дочернего узла; 0, если узла нет или он пуст
+        /// </summary>
+        public static decimal GetValueDecimal(XmlNode node, string path)
+        {
+            return ParseDecimal(GetValueSafety(node, path), 0);
+        }
+
+        /// <summary>
+        /// Число из атрибута узла; defaultValue, если атрибута нет или он пуст
+        /// </summary>
+        public static decimal GetAttrDecimal(XmlNode node, string name, decimal defaultValue)
+        {
+            return ParseDecimal(GetAttrSafety(node, name), defaultValue);
+        }
+
+        private static decimal ParseDecimal(string text, decimal defaultValue)
+        {
+            if (string.IsNullOrWhiteSpace(text))
+                return defaultValue;
+            return decimal.Parse(text.Trim().Replace(',', '.'), NumberStyles.Any, CultureInfo.InvariantCulture);
+        }
+
+        public static bool Exist(XmlAttributeCollection attributes, string name)
+        {
+            return attributes != null && attributes[name] != null;
+        }
+
+        /// <summary>
+        /// Записать текст в дочерний узел, создав его при отсутствии
+        /// </summary>
+        public static void SetText(XmlNode node, string path, string value)
+        {
+            XmlNode root = Root(node);
+            XmlNode child = root.SelectSingleNode(path) ?? CreateXmlNode(root, path);
+            child.InnerText = value ?? string.Empty;
+        }
+
+        /// <summary>
+        /// Записать значение в существующий атрибут узла
+        /// </summary>
+        public static void SetAttr(XmlNode node, string name, string value)
+        {
+            XmlAttributeCollection attributes = Root(node).Attributes;
+            XmlAttribute attr = attributes == null ? null : attributes[name];
+            if (attr != null)
+                attr.Value = value;
+        }
+
+        /// <summary>
+        /// Записать значение в атрибут, если узел и значение заданы
+        /// </summary>
+        public static void SetAttrSafety(XmlNode node, string name, string value)
+        {
+            if (node != null && value != null)
+                SetOrCreateAttr(node, name, value);
+        }
+
+        /// <summary>
+        /// Записать значение в атрибут узла, создав его при отсутствии
+        /// </summary>
+        public static void SetOrCreateAttr(XmlNode node, string name, string value)
+        {
+            XmlNode root = Root(node);
+            XmlAttribute attr = root.Attributes[name];
+            if (attr == null)
+            {
+                attr = root.OwnerDocument.CreateAttribute(name);
+                root.Attributes.Append(attr);
+            }
+            attr.Value = value;
+        }
+
+        /// <summary>
+        /// Создать элемент и добавить его в родительский узел (в пустой документ - как корень)
+        /// </summary>
+        public static XmlNode CreateXmlNode(XmlNode parent, string name)
+        {
+            XmlDocument doc = parent as XmlDocument ?? parent.OwnerDocument;
+            XmlElement element = doc.CreateElement(name);
+            Root(parent).AppendChild(element);
+            return element;
+        }
+
+        public static string XmlEscape(string text)
+        {
+            return text == null ? null : SecurityElement.Escape(text);
+        }
+
+        /// <summary>
+        /// Отформатировать XML с отступами; текст, который не разбирается, возвращается без изменений
+        /// </summary>
+        public static string FormatXml(string xml)
+        {
+            string error;
+            return FormatXml(xml, out error);
+        }
+
+        public static string FormatXml(string xml, out string error)
+        {
+            error = null;
+            try
+            {
+                XmlDocument doc = new XmlDocument();
+                doc.LoadXml(xml);
+                StringBuilder sb = new StringBuilder();
+                XmlWriterSettings settings = new XmlWriterSettings { Indent = true, OmitXmlDeclaration = true };
+                using (XmlWriter writer = XmlWriter.Create(sb, settings))
+                {
+                    doc.Save(writer);
+                }
+                return sb.ToString();
+            }
+            catch (XmlException ex)
+            {
+                error = ex.Message;
+                return xml;
+            }
+        }
+
+        /// <summary>
+        /// Тип элементов типизированной коллекции; null, если коллекция не типизирована
+        /// </summary>
+        public static Type GetGenericType(IList collection)
+        {
+            if (collection == null)
+                return null;
+            for (Type type = collection.GetType(); type != null; type = type.BaseType)
+            {
+                if (type.IsGenericType && type.GetGenericArguments().Length == 1)
+                    return type.GetGenericArguments()[0];
+            }
+            foreach (Type itf in collection.GetType().GetInterfaces())
+            {
+                if (itf.IsGenericType && itf.GetGenericTypeDefinition() == typeof(System.Collections.Generic.IList<>))
+                    return itf.GetGenericArguments()[0];
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// Выгрузить коллекцию в элемент с именем свойства; каждый элемент коллекции выгружает себя сам
+        /// </summary>
+        public static void AppendCollection(XmlNode parent, string name, object collection)
+        {
+            XmlNode collNode = CreateXmlNode(parent, name);
+            IEnumerable items = collection as IEnumerable;
+            if (items == null)
+                return;
+            foreach (object item in items)
+            {
+                IXmlSerialaze serializable = item as IXmlSerialaze;
+                if (serializable != null)
+                    serializable.AppendToXML(collNode);
+            }
+        }
+
+        /// <summary>
+        /// Загрузить коллекцию из элемента с именем свойства. Each item is made by the owner's
+        /// factory method, which receives the item's node, or else by the item type's constructor
+        /// and then loaded from the node.
+        /// </summary>
+        public static void LoadCollection(XmlNode node, object owner, Type itemType, MethodInfo factoryMethod, IList collection, string name, object[] constructorParameters)
+        {
+            XmlNode collNode = Root(node).SelectSingleNode(name);
+            if (collNode == null || collection == null)
+                return;
+            collection.Clear();
+            foreach (XmlNode itemNode in collNode.ChildNodes)
+            {
+                if (itemNode.NodeType != XmlNodeType.Element)
+                    continue;
+                object item;
+                if (factoryMethod != null)
+                {
+                    item = factoryMethod.Invoke(owner, new object[] { itemNode });
+                }
+                else
+                {
+                    item = constructorParameters != null ? itemType.GetInstance(constructorParameters) : itemType.GetInstance();
+                    IXmlSerialaze serializable = item as IXmlSerialaze;
+                    if (serializable != null)
+                        serializable.LoadFromXML(itemNode);
+                }
+                if (item != null)
+                    collection.Add(item);
+            }
+        }
+    }
+}
