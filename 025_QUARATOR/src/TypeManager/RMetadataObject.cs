@@ -47,7 +47,7 @@ namespace QUARATOR.TypeManager
             return CreateMetadataObject<RMetadataObject>(node, null);
         }
 
-        internal static T CreateMetadataObject<T>(XmlNode node, object[] parameters) where T : RBaseObject
+        internal static T CreateMetadataObject<T>(XmlNode node, params object[] parameters) where T : RBaseObject
         {
             T result = default(T);
 
@@ -100,7 +100,7 @@ namespace QUARATOR.TypeManager
             return result;
         }
 
-        internal static T CreateMetadataObject<T>(RObjectStandardTypes metadataObjectTypeID, object[] parameters)
+        internal static T CreateMetadataObject<T>(RObjectStandardTypes metadataObjectTypeID, params object[] parameters)
             where T : RBaseObject
         {
             T result = default(T);

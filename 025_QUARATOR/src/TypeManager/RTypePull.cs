@@ -11,6 +11,7 @@ using QUARATOR.Core.Persistent;
 using QUARATOR.Core.Event;
 using QUARATOR.Core.Metadata.Internal.Service;
 using QUARATOR.BusinessFactory;
+using QUARATOR.Business.Core;
 
 namespace QUARATOR.TypeManager
 {
