@@ -9,7 +9,7 @@ using QUARATOR.BankOperation.Service;
 
 namespace QUARATOR.BankOperation {
 	[RSavedProcedure("RMON.CreateOperationExNew2", ThisOnly = true)]
-	public class RBankOperation : RObject, IBankOperation {
+	public partial class RBankOperation : RObject, IBankOperation {
 		private const int OperationNotFoundByID = -2;
 
 		private long? m_nSingleOperationDocumentID;

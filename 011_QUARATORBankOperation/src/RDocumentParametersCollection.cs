@@ -6,7 +6,7 @@ namespace QUARATOR.BankOperation
     /// Reads one document's parameters through the named procedure, passing DocumentID as
     /// p_documentId.
     /// </summary>
-    [ReadCollection("RMON.GetOperationDocumentParameters", ColID = "p_nSEID", ThisOnly = true)]
+    [RReadCollection("RMON.GetOperationDocumentParameters", ColID = "p_nSEID", ThisOnly = true)]
     public class RDocumentParametersCollection : RBaseObjectCollection<RBankOperationParameter>
     {
         #region Fields

@@ -12,7 +12,7 @@ namespace QUARATOR.BankOperation.Factory
         /// Returns the document only if it belongs to the given operation; a null from the lookup
         /// passes through unchanged, so callers must still handle a missing document.
         /// </summary>
-        public IOperationDocument GetOperationDocument(BankOperation.IBankOperation bankOperation, decimal id)
+        public IOperationDocument GetOperationDocument(IBankOperation bankOperation, decimal id)
         {
             IOperationDocument document = GetOperationDocument(id);
 
@@ -34,7 +34,7 @@ namespace QUARATOR.BankOperation.Factory
         /// Creates a new unsaved document for the operation and registers it with the factory so it
         /// is tracked for saving.
         /// </summary>
-        public IOperationDocument GetOperationDocument(BankOperation.IBankOperation bankOperation)
+        public IOperationDocument GetOperationDocument(IBankOperation bankOperation)
         {
             IOperationDocument document = new ROperationDocument(bankOperation);
             AddObject(document);

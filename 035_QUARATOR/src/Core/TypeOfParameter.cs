@@ -33,6 +33,12 @@ namespace QUARATOR.Core
         /// <summary>
         /// Является объектом
         /// </summary>
-        Object
+        Object,
+
+        // The same kinds under the other names that the callers use
+        STR = String, STRING = String, Str = String,
+        NUM = Number, NUMBER = Number, Num = Number, Numeric = Number,
+        DATE = DateTime, DATETIME = DateTime, Date = DateTime, Datetime = DateTime,
+        BOOL = Boolean, Bool = Boolean, Logical = Boolean
     }
 }

@@ -7,7 +7,7 @@ namespace QUARATOR.TypeManager.Overloader
     /// <summary>
     /// Коллеция объектов слоя <see cref="ROverloaderItem"/>.
     /// </summary>
-    public class ROverloaderItemCollection : Business.TypeManager.Report.RBaseViewObjCollection<ROverloaderItem>
+    public class ROverloaderItemCollection : global::QUARATOR.Business.TypeManager.Report.RBaseViewObjCollection<ROverloaderItem>
     {
         /// <summary>
         /// Set by item property changes and by inserts; cleared after a full load and after a save,

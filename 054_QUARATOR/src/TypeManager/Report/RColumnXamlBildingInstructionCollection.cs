@@ -1,8 +1,8 @@
 namespace QUARATOR.TypeManager.Report
 {
-    public class RColumnXamlBildingInstructionCollection : RXamlBildingInstructionCollection<Business.TypeManager.Report.RReportColumn>
+    public class RColumnXamlBildingInstructionCollection : RXamlBildingInstructionCollection<global::QUARATOR.Business.TypeManager.Report.RReportColumn>
     {
-        private Business.TypeManager.Report.DirectionMode _directionAdditionalPropery;
+        private global::QUARATOR.Business.TypeManager.Report.DirectionMode _directionAdditionalPropery;
 
         public RColumnXamlBildingInstructionCollection()
             : base()
