@@ -194,7 +194,7 @@ namespace QUARATOR.TypeManager.Common
                 try
                 {
                     // Resolves the ID to a real choice list through the factory.
-                    ChoiceTree = RBusinessObjectFactory.Current.GetObject(value, RObjectStandardTypes.RNamedListOfChoice) as RNamedListOfChoice;
+                    ChoiceTree = RBusinessObjectFactory.Current.GetObject(value, RObjectStandardTypes.NamedListOfChoice) as RNamedListOfChoice;
                 }
                 catch (RDBNotFoundException)
                 {

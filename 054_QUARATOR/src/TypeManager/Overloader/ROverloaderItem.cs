@@ -22,7 +22,7 @@ namespace QUARATOR.TypeManager.Overloader
     /// Item for Overload Object
     /// </summary>
     [DebuggerDisplay( "ROverloaderItem {ItemObject.Name} => {LoadedObjectTypeId}" )]
-    [RSavedClassPropertyAttributeAttribute( "ID", "ID", "ID" )]
+    [RSavedClassPropertyAttribute( "ID", "ID", "ID" )]
     public partial class ROverloaderItem : RBaseViewObject
     {
         private bool _equals;
