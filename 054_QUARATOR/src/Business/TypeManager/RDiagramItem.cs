@@ -35,7 +35,7 @@ namespace QUARATOR.Business.TypeManager
         /// <summary>
         /// Типовая операция, в состав которой входит элемент диаграммы
         /// </summary>
-        public IObject Diagram
+        public QUARATOR.Business.Core.IObject Diagram
         {
             get { return OwnedObject; }
             set

@@ -18,6 +18,7 @@ using QUARATOR.Core.Reflection;
 using QUARATOR.TRDocument;
 using QUARATOR.TRDocument.Reverse;
 using QUARATOR.BankTopology;
+using RBusinessRole = QUARATOR.Business.BankTopology.RBusinessRole;
 using System.Diagnostics;
 using QUARATOR.Distribution.Service;
 using QUARATOR.TypeManager;

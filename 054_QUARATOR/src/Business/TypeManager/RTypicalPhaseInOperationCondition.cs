@@ -6,7 +6,7 @@ namespace QUARATOR.Business.TypeManager
     /// <summary>
     /// Условие запуска фазы в рамках типовой операции
     /// </summary>
-    public class RTypicalPhaseInOperationCondition : ObservableObject
+    public class RTypicalPhaseInOperationCondition : QUARATOR.Core.ObservableObject
     {
         #region Fields
 

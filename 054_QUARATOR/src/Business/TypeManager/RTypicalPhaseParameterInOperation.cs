@@ -6,7 +6,7 @@ namespace QUARATOR.Business.TypeManager
     /// <summary>
     /// Операция, содержащая режим измерений
     /// </summary>
-    public class RTypicalPhaseParameterInOperation : ObservableObject, ITypicalPhaseParameterInOperation
+    public class RTypicalPhaseParameterInOperation : QUARATOR.Core.ObservableObject, ITypicalPhaseParameterInOperation
     {
         #region Fields
 

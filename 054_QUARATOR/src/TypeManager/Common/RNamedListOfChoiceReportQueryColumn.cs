@@ -88,12 +88,11 @@ namespace QUARATOR.TypeManager.Common
         RNamedListOfChoiceReportQueryColumnAvailableValueCollection m_AvailableValues;
 
         /// <summary>
-        /// The child collection is linked by two pairs of values: ShortName to the value's
-        /// ShortName, and ReportShortName to the value's ReportShortName. Renaming either property
-        /// here or on the value class breaks the link.
+        /// The child collection is read for this column: the collection's ShortName and
+        /// ReportShortName take the column's ShortName and ReportShortName.
         /// </summary>
-        [RLinkCollectionProperty(nameof(ShortName), nameof(RNamedListOfChoiceReportQueryColumnAvailableValue.ShortName))]
-        [RLinkCollectionProperty(nameof(ReportShortName), nameof(RNamedListOfChoiceReportQueryColumnAvailableValue.ReportShortName))]
+        [RLinkCollectionProperty(nameof(ShortName), nameof(ShortName))]
+        [RLinkCollectionProperty(nameof(ReportShortName), nameof(ReportShortName))]
         public RNamedListOfChoiceReportQueryColumnAvailableValueCollection AvailableValues
         {
             get

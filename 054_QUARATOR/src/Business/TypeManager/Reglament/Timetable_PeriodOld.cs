@@ -97,6 +97,12 @@ namespace QUARATOR.Business.TypeManager.Reglament
 			return GetPeriodInMinutes(period) * 60; 
 		}
 
+        public override DateTime GetNextDate(DateTime originDate, bool firstTry)
+        {
+            DateTime cutoffFromDate, cutoffToDate;
+            return GetNextDate(originDate, firstTry, out cutoffFromDate, out cutoffToDate);
+        }
+
         /// <summary>
         /// Determines the next date.
         /// </summary>

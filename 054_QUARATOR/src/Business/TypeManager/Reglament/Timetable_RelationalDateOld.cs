@@ -73,6 +73,12 @@ namespace QUARATOR.Business.TypeManager.Reglament
 
 		#region Методы расчета следующих положений периода операции
 
+        public override DateTime GetNextDate(DateTime originDate, bool firstTry)
+        {
+            DateTime cutoffFromDate, cutoffToDate;
+            return GetNextDate(originDate, firstTry, out cutoffFromDate, out cutoffToDate);
+        }
+
         /// <summary>
         /// Determines the next date.
         /// </summary>

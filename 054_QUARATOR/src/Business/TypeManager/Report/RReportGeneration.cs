@@ -66,6 +66,15 @@ namespace QUARATOR.Business.TypeManager.Report
 		}
 		#endregion Парамерты
 		/// <summary>
+		/// Runs the report's query with the current parameter values and returns its rows.
+		/// </summary>
+		public object Generate()
+		{
+			Collection.Fill();
+			return Collection;
+		}
+
+		/// <summary>
 		/// Generates a report to xml.
 		/// </summary>
 		/// <returns></returns>

@@ -256,7 +256,7 @@ namespace QUARATOR.Business.TypeManager.Report
 				NotifyPropertyChanged(() => IsConfirmStart);
 			}
 		}
-		public override bool IsStandard
+		public bool IsStandard
 		{
 			get
 			{

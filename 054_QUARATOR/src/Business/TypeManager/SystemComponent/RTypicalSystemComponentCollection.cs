@@ -11,7 +11,7 @@ namespace QUARATOR.Business.TypeManager.SystemComponent
     /// <summary>
     /// Представляет рабочую коллекцию типовых компонентов ИС
     /// </summary>
-    internal class RTypicalSystemComponentCollection : BaseObjectCollectionAdvanced<ITypicalSystemComponent>, ITypicalSystemComponentCollection
+    internal class RTypicalSystemComponentCollection : BaseObjectCollectionAdvanced<ITypicalSystemComponent>, ITypicalSystemComponentCollection, ITreeModel
     {
         /// <summary>
         /// Создает представление коллекции для отображения упорядоченного объекта с поддержкой указателя

@@ -21,7 +21,7 @@ namespace QUARATOR.Business.TypeManager.SystemComponent
     /// <summary>
     /// Представляет коллекцию связей типового компонента ИС
     /// </summary>
-    internal class RTypicalSystemComponentLinkCollection : BaseObjectCollectionAdvanced<ITypicalSystemComponentLink>, ITypicalSystemComponentLinkCollection
+    internal class RTypicalSystemComponentLinkCollection : QUARATOR.Collection.BaseObjectCollectionAdvanced<ITypicalSystemComponentLink>, ITypicalSystemComponentLinkCollection, ITreeModel
     {
         /// <summary>
         /// Groups links by the name of the linked component's metadata type; links without a linked
