@@ -1,0 +1,93 @@
+using QUARATOR.Common;
+
+namespace QUARATOR.Business.TypeManager
+{
+    /// <summary>
+    /// A script to run: its language and, for a .NET realization, the assembly, class and method;
+    /// for a script or an expression, its text in MethodName. OriginalScript is the text as it was
+    /// written; setting it makes it the text to run.
+    /// </summary>
+    public class RExecutionScript : RBaseObject, IExecutionScript
+    {
+        private LanguagesOfScript m_Language = LanguagesOfScript.None;
+        private string m_AssemblyName = string.Empty;
+        private string m_ClassName = string.Empty;
+        private string m_MethodName = string.Empty;
+        private string m_OriginalScript = string.Empty;
+        private bool m_IsExpression;
+
+        public RExecutionScript()
+        {
+        }
+
+        public RExecutionScript(string originalScript)
+            : this()
+        {
+            OriginalScript = originalScript;
+        }
+
+        public LanguagesOfScript Language
+        {
+            get { return m_Language; }
+            set
+            {
+                m_Language = value;
+                NotifyPropertyChanged(() => Language);
+            }
+        }
+
+        public string AssemblyName
+        {
+            get { return m_AssemblyName; }
+            set
+            {
+                m_AssemblyName = value;
+                NotifyPropertyChanged(() => AssemblyName);
+            }
+        }
+
+        public string ClassName
+        {
+            get { return m_ClassName; }
+            set
+            {
+                m_ClassName = value;
+                NotifyPropertyChanged(() => ClassName);
+            }
+        }
+
+        public string MethodName
+        {
+            get { return m_MethodName; }
+            set
+            {
+                m_MethodName = value;
+                NotifyPropertyChanged(() => MethodName);
+            }
+        }
+
+        /// <summary>
+        /// True when MethodName holds an expression to evaluate rather than a name.
+        /// </summary>
+        public bool IsExpression
+        {
+            get { return m_IsExpression; }
+            set
+            {
+                m_IsExpression = value;
+                NotifyPropertyChanged(() => IsExpression);
+            }
+        }
+
+        public string OriginalScript
+        {
+            get { return m_OriginalScript; }
+            set
+            {
+                m_OriginalScript = value ?? string.Empty;
+                MethodName = m_OriginalScript;
+                NotifyPropertyChanged(() => OriginalScript);
+            }
+        }
+    }
+}
