@@ -20,6 +20,11 @@ namespace QUARATOR.Business.TypeManager
         {
         }
 
+        protected RExecutionScript(ObjectUsingMode usingMode)
+            : base(usingMode)
+        {
+        }
+
         public RExecutionScript(string originalScript)
             : this()
         {

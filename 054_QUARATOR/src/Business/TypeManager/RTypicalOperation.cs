@@ -2129,7 +2129,7 @@ namespace QUARATOR.Business.TypeManager
         #region Export/Import
         public string GetXmlString()
         {
-            RSaveControllerOperationToXmlService service = TypeManager.Service.TypicalOperationXml.OperationToXmlOb(ID, true);
+            var service = TypeManager.Service.TypicalOperationXml.OperationToXmlOb(ID, true);
             return service.Content;
         }
         protected override void VirtLoadFromXML(XmlNode node)
