@@ -559,6 +559,45 @@ namespace QUARATOR.Business.TypeManager.SystemComponent
 
 
         /// <summary>
+        /// The components this one depends on: the members of its stored links (P19).
+        /// </summary>
+        public ITypicalSystemComponentCollection DependsOnComponents
+        {
+            get { return GetLinkedComponents("select P19MBID, P19MBST from P19 where P19OWNR = :nID and P19OWST = :nTP"); }
+        }
+
+        /// <summary>
+        /// The components that depend on this one: the owners of the stored links (P19) whose
+        /// member it is.
+        /// </summary>
+        public ITypicalSystemComponentCollection UsedByComponents
+        {
+            get { return GetLinkedComponents("select P19OWNR, P19OWST from P19 where P19MBID = :nID and P19MBST = :nTP"); }
+        }
+
+        private RTypicalSystemComponentCollection GetLinkedComponents(string sql)
+        {
+            RTypicalSystemComponentCollection result = new RTypicalSystemComponentCollection();
+            if (New)
+                return result;
+            RBaseCommand command = new RBaseCommand(sql);
+            command.Parameters.Add("nID", ID);
+            command.Parameters.Add("nTP", TypeID);
+            using (IRSaveProvider provider = REnvironment.Current.SaveProviderPool.GetProvider())
+            using (IRDataReader reader = provider.ExecuteReader(command.SQL, command.Parameters))
+            {
+                while (reader.Read())
+                {
+                    ITypicalSystemComponent component = RBusinessObjectFactory.Current.GetObject(
+                        Convert.ToDecimal(reader[0]), Convert.ToInt64(reader[1])) as ITypicalSystemComponent;
+                    if (component != null)
+                        result.Add(component);
+                }
+            }
+            return result;
+        }
+
+        /// <summary>
         /// Lazily loaded; a new component has no stored children, so it gets an empty collection.
         /// </summary>
         public ITypicalSystemComponentCollection SubComponents
