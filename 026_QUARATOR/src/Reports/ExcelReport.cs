@@ -10,11 +10,12 @@ using QUARATOR.Collection;
 using QUARATOR.Common;
 using QuaratorDataExort = QUARATOR.DataExport;
 using QUARATOR.TypeManager.DataExchanger.RExport;
-using Application = Microsoft.Office.Interop.Excel.Application;
 using MessageBox = System.Windows.MessageBox;
 
 namespace QUARATOR.Reports
 {
+    using Application = Microsoft.Office.Interop.Excel.Application;
+
     /// <summary>
     /// Fills every worksheet of a workbook template with query rows, then shows, prints or saves it
     /// depending on the chosen export direction.

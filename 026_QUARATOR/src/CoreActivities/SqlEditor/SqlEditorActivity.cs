@@ -12,6 +12,7 @@ using QUARATOR.Collection;
 using QUARATOR.Core;
 using QUARATOR.Core.OperationEngine;
 using QUARATOR.AvalonEdit;
+using Description = QUARATOR.AvalonEdit.Description;
 using QUARATOR.View.Core;
 using System.Text;
 using System.IO;
