@@ -13,13 +13,21 @@ namespace QUARATOR.Activity.Core.LongProcedure
     {
         private readonly string m_ProcedureName;
         private readonly string m_UniqueName;
+        private readonly bool m_IsProgressTypePercent;
         private string m_ProcedureParams = string.Empty;
 
         protected LongPhase(IScriptState scriptState, string procedureName, string uniqueName)
+            : this(scriptState, procedureName, uniqueName, true)
+        {
+        }
+
+        /// <param name="isProgressTypePercent">true - ход выполнения в процентах, false - в количестве обработанных записей.</param>
+        protected LongPhase(IScriptState scriptState, string procedureName, string uniqueName, bool isProgressTypePercent)
             : base(scriptState)
         {
             m_ProcedureName = procedureName;
             m_UniqueName = uniqueName;
+            m_IsProgressTypePercent = isProgressTypePercent;
         }
 
         internal static string ParametersSeparator
@@ -40,6 +48,11 @@ namespace QUARATOR.Activity.Core.LongProcedure
         protected override string GetProcedureParams()
         {
             return m_ProcedureParams;
+        }
+
+        protected override bool GetIsProgressTypePercent()
+        {
+            return m_IsProgressTypePercent;
         }
 
         protected override void OnStarting(IActivityParameters parameters)
