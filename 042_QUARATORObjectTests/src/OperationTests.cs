@@ -30,7 +30,7 @@ namespace QUARATOR.Object.Tests
         /// NUnit runs this test on a single-threaded apartment thread.
         /// </summary>
         [Test]
-        [RequiresSTA]
+        [Apartment(System.Threading.ApartmentState.STA)]
         [TestCaseSource(nameof(GetAllOperations))]
         public void OperationXmlTest(decimal id)
         {

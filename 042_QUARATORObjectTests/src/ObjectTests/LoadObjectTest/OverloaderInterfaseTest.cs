@@ -28,7 +28,7 @@ namespace QUARATOR.Object.Tests.ObjectTests.LoadObjectTest
         /// The connection is opened once for the whole fixture, so every test here needs a live
         /// database reachable through the simple RWS connection.
         /// </summary>
-        [TestFixtureSetUp]
+        [OneTimeSetUp]
         public static void Initialize()
         {
             TestHelper.InitSimpleRwsConnection();

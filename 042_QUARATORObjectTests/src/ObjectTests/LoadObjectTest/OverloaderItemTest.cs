@@ -23,7 +23,7 @@ namespace QUARATOR.Object.Tests.ObjectTests.LoadObjectTest
     public class OverloaderItemTest
     {
 
-        [TestFixtureSetUp]
+        [OneTimeSetUp]
         public static void Initialize()
         {
 
