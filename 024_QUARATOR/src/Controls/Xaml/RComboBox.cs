@@ -12,7 +12,6 @@ using System.Windows.Media;
 using QUARATOR.Collection;
 using QUARATOR.Controls.Base;
 using QUARATOR.Controls.Xaml.Interface;
-using URC = QUARATOR.Controls.Xaml.Configuration;
 using QUARATOR.Controls.Xaml.Search;
 
 

@@ -31,7 +31,9 @@ namespace QUARATOR.Controls.Xaml
     public enum DataGridViewScrollBarMode
     {
         Normal,
-        Light
+        Light,
+        /// <summary>The light scroll bar under the name the remote-session set-up uses.</summary>
+        EnableWithoutBindingOnConnectedDataSource = Light
     }
 
     public enum CollectionBehavior
@@ -42,6 +44,9 @@ namespace QUARATOR.Controls.Xaml
         /// </summary>
         ShowFilterBeforeFull,
         Fill,
-        DoNotFill
+        DoNotFill,
+        LoadOnlyChangedParamaters,
+        MainWindow,
+        PopupWindow
     }
 }
