@@ -13,6 +13,7 @@ using QUARATOR.View.Core;
 
 namespace QUARATOR.PresentationCore
 {
+    using Application = System.Windows.Application;
     /// <summary>
     /// Instance adapter so callers that depend on IResourceDictionary reach the static lookup
     /// below.

@@ -157,7 +157,7 @@ namespace QUARATOR.Controls.Xaml
         {
             base.OnApplyTemplate();
             var style = this.Template;
-            var girs = (Grid)style.FindName("PART_Grid", this);
+            var girs = (System.Windows.Controls.Grid)style.FindName("PART_Grid", this);
             var column = girs.ColumnDefinitions[0];
             Binding breadth = new Binding("ActualWidth");
             breadth.Source = column;
