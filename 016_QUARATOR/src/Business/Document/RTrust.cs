@@ -193,7 +193,7 @@ namespace QUARATOR.Business.Document
     }
 
     [DataContract]
-    public class RNotarialTestamentDocument : RTrust
+    public class RNotarialTestamentDocument : RTrust, INotarialTestamentDocument
     {
         public RNotarialTestamentDocument()
             : base()

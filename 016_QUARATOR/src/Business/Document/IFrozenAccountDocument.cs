@@ -1,0 +1,9 @@
+namespace QUARATOR.Business.Document
+{
+    /// <summary>
+    /// A document that freezes funds on accounts.
+    /// </summary>
+    public interface IFrozenAccountDocument : IDocument
+    {
+    }
+}
