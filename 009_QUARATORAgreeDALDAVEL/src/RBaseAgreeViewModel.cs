@@ -1035,7 +1035,7 @@ namespace QUARATOR.Agree.DALDAVEL
                     // through _card_PropertyChanged.
                     if (AgreeVM.New)
                     {
-                        if (AgreeVM.BankProduct.PosibleLinkingCard == RPosibleLinkingCard.Need)
+                        if (AgreeVM.BankProduct.PosibleLinkingCard == RPosibleLinkingCard.Only)
                         {
                             ICard createcard = REnvironment.Current.BusinessObjectFactory.CreateObject<ICard>();
                             createcard.New = true;
@@ -1105,7 +1105,7 @@ namespace QUARATOR.Agree.DALDAVEL
         {
             get
             {
-                if (AgreeVM.BankProduct.PosibleLinkingCard == RPosibleLinkingCard.Denied || AgreeVM.BankProduct.PosibleLinkingCard == RPosibleLinkingCard.NONE)
+                if (AgreeVM.BankProduct.PosibleLinkingCard == RPosibleLinkingCard.Prohibited || AgreeVM.BankProduct.PosibleLinkingCard == RPosibleLinkingCard.None)
                     return System.Windows.Visibility.Collapsed;
 
                 if (Card != null)
@@ -2385,7 +2385,7 @@ namespace QUARATOR.Agree.DALDAVEL
                     {
                         Card.Save(provider);
                     }
-                    else if (AgreeVM.BankProduct.PosibleLinkingCard == RPosibleLinkingCard.Need)
+                    else if (AgreeVM.BankProduct.PosibleLinkingCard == RPosibleLinkingCard.Only)
                     {
                         if (Card == null || Card.ID == 0)
                         {
@@ -2463,7 +2463,7 @@ namespace QUARATOR.Agree.DALDAVEL
                 ErrorCollection.AddRange(acc.Validate());
 
             //обработка ошибок по карте
-            if (AgreeVM.BankProduct.PosibleLinkingCard == RPosibleLinkingCard.Optional || AgreeVM.BankProduct.PosibleLinkingCard == RPosibleLinkingCard.Need)
+            if (AgreeVM.BankProduct.PosibleLinkingCard == RPosibleLinkingCard.ProductMeta || AgreeVM.BankProduct.PosibleLinkingCard == RPosibleLinkingCard.Only)
             {
                 // Card errors are collected only for products where a card is optional or needed.
                 // The card context is started and finished around the check.

@@ -24,7 +24,7 @@ namespace QUARATOR.BankProduct.Views
                 // InvalidCastException here instead of falling back to false.
                 RPosibleLinkingCard it = (RPosibleLinkingCard)value;
 
-                if (it != RPosibleLinkingCard.Mandatory)
+                if (it != RPosibleLinkingCard.Only)
                 {
                     retValue = true;
                 }

@@ -265,7 +265,7 @@ namespace QUARATOR.BankProduct.Views
 			RPosibleLinkingCard type = (RPosibleLinkingCard)value;
 
 			// Both Impossible and None disable the list. Every other member enables it.
-			if (type == RPosibleLinkingCard.Impossible || type == RPosibleLinkingCard.None)
+			if (type == RPosibleLinkingCard.Prohibited || type == RPosibleLinkingCard.None)
 				result = false;
 
 			return result;
