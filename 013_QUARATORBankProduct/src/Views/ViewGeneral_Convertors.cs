@@ -40,7 +40,7 @@ namespace QUARATOR.BankProduct.Views
 				// Visible only for ListOfValues together with product TypeID 170. If no product
 				// was found, the term keeps its None default, so this test fails before TypeID is
 				// read.
-				if (contractTerm == RContractTerms.ListOfValues && product.TypeID == 170)
+				if (contractTerm == RContractTerms.LimitedListValues && product.TypeID == 170)
 					result = Visibility.Visible;
 			}
 
@@ -83,7 +83,7 @@ namespace QUARATOR.BankProduct.Views
 
 				// Visible only for CalendDate together with product TypeID 170. Any other term or
 				// type collapses the field.
-				if (contractTerm == RContractTerms.CalendDate && product.TypeID == 170)
+				if (contractTerm == RContractTerms.Date && product.TypeID == 170)
 					result = Visibility.Visible;
 			}
 
@@ -114,7 +114,7 @@ namespace QUARATOR.BankProduct.Views
 
 				// Only Period makes this visible. CalendDate, ListOfValues and None all collapse
 				// it.
-				if (contractTerm == RContractTerms.Period)
+				if (contractTerm == RContractTerms.Limited)
 					result = Visibility.Visible;
 			}
 
@@ -144,7 +144,7 @@ namespace QUARATOR.BankProduct.Views
 				RContractTerms contractTerm = (RContractTerms)value;
 
 				// Only CalendDate enables the date controls. Null enables nothing.
-				if (contractTerm == RContractTerms.CalendDate)
+				if (contractTerm == RContractTerms.Date)
 					result = true;
 			}
 
@@ -174,7 +174,7 @@ namespace QUARATOR.BankProduct.Views
 				RContractTerms contractTerm = (RContractTerms)value;
 
 				// Only ListOfValues enables the list controls.
-				if (contractTerm == RContractTerms.ListOfValues)
+				if (contractTerm == RContractTerms.LimitedListValues)
 					result = true;
 			}
 
@@ -205,7 +205,7 @@ namespace QUARATOR.BankProduct.Views
 
 				// Both Period and ListOfValues enable the extra fields. CalendDate and None leave
 				// them disabled.
-				if (contractTerm == RContractTerms.Period || contractTerm == RContractTerms.ListOfValues)
+				if (contractTerm == RContractTerms.Limited || contractTerm == RContractTerms.LimitedListValues)
 					result = true;
 			}
 
@@ -235,7 +235,7 @@ namespace QUARATOR.BankProduct.Views
 				RContractTerms contractTerm = (RContractTerms)value;
 
 				// Only Period enables these controls. ListOfValues has its own converter.
-				if (contractTerm == RContractTerms.Period)
+				if (contractTerm == RContractTerms.Limited)
 					result = true;
 			}
 

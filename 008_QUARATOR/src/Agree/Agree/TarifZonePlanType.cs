@@ -3,28 +3,6 @@ using System;
 namespace QUARATOR.Agree.Agree
 {
     /// <summary>
-    /// Методы расчета уровня процентной ставки (битовые флаги)
-    /// </summary>
-    [Flags]
-    internal enum MethodBitsFlag : ushort
-    {
-        /// <summary>
-        /// The values are single bits so several methods can be combined; AllBits is the OR of the
-        /// eight defined bits (1 through 128 sum to 255).
-        /// </summary>
-        NoBits = 0,
-        PlannedTermAgreement = 1,
-        AgreementAmount = 2,
-        CurrentAccountBalance = 4,
-        PeriodBalanceAccount = 8,
-        SeparateRateInitPayment = 16,
-        ThresholdInterestPeriod = 32,
-        FoldInterestPeriod = 64,
-        CurrentTermAgreement = 128,
-        AllBits = 255
-    }
-
-    /// <summary>
     /// Условия выбора процентной ставки
     /// </summary>
     [Flags]
