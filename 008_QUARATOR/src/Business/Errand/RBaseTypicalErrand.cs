@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using QUARATOR.Collection;
-using Utils = QUARATOR.Utility.RUtility;
 using QUARATOR.Common;
 using QUARATOR.Business.Core;
 using QUARATOR.Business.BankCard;

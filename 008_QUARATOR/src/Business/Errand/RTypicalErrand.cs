@@ -1,6 +1,5 @@
 using System.Data;
 using QUARATOR.Collection;
-using Utils = QUARATOR.Utility.RUtility;
 using QUARATOR.Common;
 using QUARATOR.Business.Core;
 using QUARATOR.Business.BankCard;

@@ -6,7 +6,6 @@ using QUARATOR.Financial;
 using QUARATOR.Legal;
 using QUARATOR.Core;
 using QUARATOR.MoneyDepository;
-using MBBASE = QUARATOR.Business.CommonObject.RMbBaseObject;
 
 namespace QUARATOR.Business.Agree.LegalAgree
 {

@@ -6,7 +6,6 @@ using QUARATOR.Core.OperationEngine;
 using QUARATOR.ViewModel.Core;
 using QUARATOR.Agree.Services;
 using System.Windows.Controls;
-using MONEY = QUARATOR.Business.CommonObject.RMoney;
 
 namespace QUARATOR.Business.Agree.LegalAgree
 {

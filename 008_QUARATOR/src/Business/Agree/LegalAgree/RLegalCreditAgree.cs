@@ -5,7 +5,6 @@ using QUARATOR.Collection;
 using System.ComponentModel.DataAnnotations;
 using QUARATOR.BankProduct;
 using QUARATOR.Legal;
-using MBBASE = QUARATOR.Business.CommonObject.RMbBaseObject;
 using QUARATOR.Money;
 using QUARATOR.Financial;
 

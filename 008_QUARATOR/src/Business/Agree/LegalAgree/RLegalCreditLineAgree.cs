@@ -4,7 +4,6 @@ using QUARATOR.Core;
 using QUARATOR.Core.Collection;
 using System.ComponentModel.DataAnnotations;
 using QUARATOR.BankProduct;
-using MBBASE = QUARATOR.Business.CommonObject.RMbBaseObject;
 
 namespace QUARATOR.Business.Agree.LegalAgree
 {

@@ -7,7 +7,6 @@ using QUARATOR.Core;
 using QUARATOR.Collection;
 using System.ComponentModel.DataAnnotations;
 using QUARATOR.BankProduct;
-using MBBASE = QUARATOR.Business.CommonObject.RMbBaseObject;
 using QUARATOR.Legal;
 using QUARATOR.Business.PaymentTemplate;
 using QUARATOR.Business.Money;

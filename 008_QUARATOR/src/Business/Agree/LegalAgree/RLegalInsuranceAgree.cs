@@ -6,7 +6,6 @@ using QUARATOR.Collection;
 using QUARATOR.Core;
 using QUARATOR.Legal;
 using QUARATOR.Money;
-using MBBASE = QUARATOR.Business.CommonObject.RMbBaseObject;
 using IR = QUARATOR.Common.REnvironment;
 
 namespace QUARATOR.Business.Agree.LegalAgree

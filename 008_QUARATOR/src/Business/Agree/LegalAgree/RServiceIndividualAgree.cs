@@ -6,7 +6,6 @@ using QUARATOR.Core.OperationEngine;
 using QUARATOR.BankProduct;
 using QUARATOR.BankProduct.Product;
 using QUARATOR.Legal;
-using MBBASE = QUARATOR.Business.CommonObject.RMbBaseObject;
 using QUARATOR.Agree.Services;
 using QUARATOR.Business.Legal;
 using QUARATOR.Business.Core;
