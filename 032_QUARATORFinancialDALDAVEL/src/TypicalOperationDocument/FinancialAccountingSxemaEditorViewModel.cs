@@ -19,6 +19,7 @@ using QUARATOR.Business.TypeManager.Report;
 using QUARATOR.Business.Financial;
 using QUARATOR.Business.Financial.Internal.Service;
 using QUARATOR.Business.Financial.TypicalOperationDocument.Centura2CSharp;
+using RTypicalOperationDocument = QUARATOR.Business.Financial.TypicalOperationDocument.Centura2CSharp.RTypicalOperationDocument;
 using QUARATOR.TypeManager.Business;
 using QUARATOR.View.Core;
 using QUARATOR.Unity.Core;

@@ -12,6 +12,7 @@ using QUARATOR.Controls.Xaml;
 using QUARATOR.BusinessFactory;
 using System.Xml;
 using QUARATOR.Business.Financial.TypicalOperationDocument.Centura2CSharp;
+using RTypicalOperationDocument = QUARATOR.Business.Financial.TypicalOperationDocument.Centura2CSharp.RTypicalOperationDocument;
 using QUARATOR.Business.Financial;
 
 namespace QUARATOR.Financial.DALDAVEL.TypicalOperationDocument

@@ -21,6 +21,7 @@ using QUARATOR.Business.TypeManager;
 using QUARATOR.Business.Financial;
 using QUARATOR.Business.Financial.Internal.Service;
 using QUARATOR.Business.Financial.TypicalOperationDocument.Centura2CSharp;
+using RTypicalOperationDocument = QUARATOR.Business.Financial.TypicalOperationDocument.Centura2CSharp.RTypicalOperationDocument;
 
 namespace QUARATOR.Financial.DALDAVEL.TypicalOperationDocument
 {

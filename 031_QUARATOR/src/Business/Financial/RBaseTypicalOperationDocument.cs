@@ -250,6 +250,14 @@ namespace QUARATOR.Business.Financial
                 CashFlags = BitUtility.SetFlag(_cashFlags, RCashFlags.NonCash, value);
             }
         }
+        /// <summary>
+        /// Standard operation types take the IDs below 10000, the bank's own ones the IDs from
+        /// 10000 up.
+        /// </summary>
+        public bool IsStandard
+        {
+            get { return ID < 10000; }
+        }
         public bool IsCash
         {
             get

@@ -18,7 +18,7 @@ namespace QUARATOR.Business.Financial
     /// Cached for the whole process by the business factory, so one instance is shared by every
     /// caller that asks for the same ID.
     /// </summary>
-    [RSavedClassProperty(PropertyName = "T61FTPN", PropertyDBName = "Name")]
+    [RSavedClassProperty("T61FTPN", "Name")]
     [RBusinessFactoryCacheable(KeepForever = true)]
     public class RTypicalAccountingTransactionDocument : RBaseTypicalOperationDocument , ITypicalAccountingTransactionDocument
     {

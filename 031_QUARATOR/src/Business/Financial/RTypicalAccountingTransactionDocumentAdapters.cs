@@ -9,7 +9,7 @@ namespace QUARATOR.Business.Financial
     /// <summary>
     /// Only the ID is passed to the stored procedure.
     /// </summary>
-    [RServiceName(MethodName = "TYPICAL_ACCOUNTINGDOC.Delete_TypicalAccountingDoct", AutoAddErrorParam = true)]
+    [RServiceName("TYPICAL_ACCOUNTINGDOC.Delete_TypicalAccountingDoct", AutoAddErrorParam = true)]
     class DeleteRTypicalAccountingTransactionDocumentAdapter : RExecServiceAdapter
     {
         [RServiceProperty("p_nFHTP")]
@@ -21,7 +21,7 @@ namespace QUARATOR.Business.Financial
         }
     }
 
-    [RServiceName(MethodName = "TYPICAL_ACCOUNTINGDOC.Save_TypicalAccountingDocument", AutoAddErrorParam = true)]
+    [RServiceName("TYPICAL_ACCOUNTINGDOC.Save_TypicalAccountingDocument", AutoAddErrorParam = true)]
     class SaveRTypicalAccountingTransactionDocumentAdapter : RExecServiceAdapter
     {
         /// <summary>

@@ -18,6 +18,7 @@ using QUARATOR.Business.Financial;
 using QUARATOR.Business.Financial.Internal.Service;
 using System.Data;
 using QUARATOR.Business.Financial.TypicalOperationDocument.Centura2CSharp;
+using RTypicalOperationDocument = QUARATOR.Business.Financial.RTypicalOperationDocument;
 using System.Windows.Controls;
 using QUARATOR.TypeManager.ConditionTree;
 using QUARATOR.Business.TypeManager.Report;

@@ -27,6 +27,11 @@ namespace QUARATOR.Business.Financial
         Blocked = 2,
         Closed = 3,
         ToDelete = 9,
+        /// <summary>
+        /// Search filters by name: an open (working) account.
+        /// </summary>
+        Valid = Opened,
+        Actual = Opened,
     }
 
     public enum AccountTurnTypes
