@@ -3,6 +3,7 @@ namespace QUARATOR.Business.Accounting
     using QUARATOR.Business.BankOperation;
     using QUARATOR.Business.Core;
     using QUARATOR.Business.Accounting.Service;
+    using LANVOVO.Financial.DALDAVEL.Service;
 	using QUARATOR.Common;
 	using QUARATOR.Protocol.Core;
 

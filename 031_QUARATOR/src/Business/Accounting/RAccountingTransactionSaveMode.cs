@@ -23,6 +23,13 @@ namespace QUARATOR.Business.Accounting
         /// Обычная проводка для удаления
         /// </summary>
         [DisplayString("удаление проводки")]
-        Delete
+        Delete,
+
+        /// <summary>
+        /// The names the posting screens use for the same modes.
+        /// </summary>
+        Save = Corret,
+        Reverse = Storno,
+        DeleteTransaction = Delete
     }
 }
