@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Xml;
+using JetBrains.Annotations;
 using QUARATOR.Business.Core;
 using QUARATOR.Business.Financial.FinOperationsMemoOrder;
 using QUARATOR.Business.Financial.Internal.Service;
