@@ -6,6 +6,7 @@ using QUARATOR.Financial.TaxAccounting;
 using QUARATOR.View.Core;
 using QUARATOR.ViewModel.Core;
 using QUARATOR.Core;
+using QUARATOR.Core.OperationEngine;
 
 namespace QUARATOR.Financial.DALDAVEL.Applications.Activities
 {

@@ -26,7 +26,7 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.ViewModels
     /// <summary>
     /// Модель представления для "Покупка/продажа валюты наличными"
     /// </summary>
-    public partial class CashOperationViewModel : ViewModel.RBaseEditablePhaseViewModel
+    public partial class CashOperationViewModel : ViewModel::RBaseEditablePhaseViewModel
     {
         private bool OnCalcValidate()
         {

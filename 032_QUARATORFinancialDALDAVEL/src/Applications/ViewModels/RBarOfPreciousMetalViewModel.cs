@@ -5,6 +5,7 @@ using QUARATOR.AddressService.RWS.Applications.ValueConverters;
 using QUARATOR.BusinessFactory;
 using QUARATOR.Collection;
 using QUARATOR.Common;
+using QUARATOR.Activity.Core;
 using QUARATOR.CoreActivities.Applications.RoleDescriptors;
 using QUARATOR.ViewModel.Core;
 using QUARATOR.Financial.DALDAVEL.Applications.Activities;

@@ -3,6 +3,7 @@ using QUARATOR.Activity.Operation;
 using QUARATOR.BusinessFactory;
 using QUARATOR.Common;
 using QUARATOR.Core;
+using QUARATOR.Core.OperationEngine;
 
 using QUARATOR.View.Core;
 using QUARATOR.ViewModel.Core;
