@@ -12,7 +12,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.Activities
     /// <summary>
     /// Действие задачи выбора направления перевода до точки выдачи
     /// </summary>
-    public class UniversalChooseRemmitanceDestinationActivity : RBasePhaseActivity
+    public partial class UniversalChooseRemmitanceDestinationActivity : RBasePhaseActivity
     {
         /// <summary>
         /// Конструктор
