@@ -1151,6 +1151,8 @@ namespace QUARATOR.Business.Payment
         /// <summary>
         /// Сумма документа
         /// </summary>
+        [RSavedProperty("N52SUMM", "p_nSUMM", "AmountInMinimalUnit")]
+        [RSavedProperty("N52CURC", "p_nCURC", "Currency.ID")]
         public RSum Sum
         {
             get
@@ -1166,38 +1168,6 @@ namespace QUARATOR.Business.Payment
             {
                 m_Sum = value;
                 NotifyPropertyChanged("Sum");
-            }
-        }
-
-        /// <summary>
-        /// Сумма документа в минимальных единицах валюты
-        /// </summary>
-        [RSavedProperty("N52SUMM", "p_nSUMM")]
-        protected decimal? SUMM
-        {
-            get
-            {
-                return Sum.AmountInMinimalUnit;
-            }
-            set
-            {
-                Sum.AmountInMinimalUnit = value;
-            }
-        }
-
-        /// <summary>
-        /// Валюта документа
-        /// </summary>
-        [RSavedProperty("N52CURC", "p_nCURC")]
-        protected decimal? CURC
-        {
-            get
-            {
-                return Sum.Currency == null ? (decimal?)null : Sum.Currency.ID;
-            }
-            set
-            {
-                Sum.Currency = value == null ? null : RBusinessObjectFactory.Current.GetObject(value.Value, typeof(RCurrency)) as ICurrency;
             }
         }
 
