@@ -34,9 +34,9 @@ namespace QUARATOR.Business.ProviderServices.Notification
     /// </summary>
     [RSavedProcedure("RNOTIFY.NotifySubscription_Save", CallLoad = false, AutoAddErrorParam = false)]
     [RDeleteProcedure("RNOTIFY.NotifySubscription_Delete", AutoAddErrorParam = false)]
-    [RContextParameter(RContextParameter.Phid, "p_nPHID", "p_nPHID")]
-    [RContextParameter(RContextParameter.Opid, "p_nOPID", "p_nOPID")]
-    [RContextParameter(RContextParameter.Seid, "p_nSEID", "p_nSEID")]
+    [RContextParameter(RContextParameter.PHID, "p_nPHID", "p_nPHID")]
+    [RContextParameter(RContextParameter.OPID, "p_nOPID", "p_nOPID")]
+    [RContextParameter(RContextParameter.SEID, "p_nSEID", "p_nSEID")]
     
     [RSavedClassProperty("i19obid", "p_nOBID", "ID", SavedDirection = ParameterDirection.InputOutput, SavedOraType = DbParameterType.Decimal)]
     [RSavedClassProperty("i19obtp", "p_nOBTP", "TypeID", DeleteName = "")]

@@ -11,15 +11,15 @@ namespace QUARATOR.Payment.LetterOfCredit
     /// </summary>
     [RSavedClassProperty("N42DOCD", "p_sDOCD", "Name")]
     [RSavedClassProperty("", "New", "New")]
-    [RContextParameter(RContextParameter.SessionExecID, "p_nSEID", "p_nSEID")]
+    [RContextParameter(RContextParameter.SEID, "p_nSEID", "p_nSEID")]
     [RSavedClassProperty("N42SCDE", "p_nSCDE", "ApplicationStateID")]
-    [RContextParameter(RContextParameter.EmployeeID, "p_nEMID", "p_nEMID")]
+    [RContextParameter(RContextParameter.EMID, "p_nEMID", "p_nEMID")]
     [RLoadProcedure("LC.LC_Get")]
     [RSavedClassProperty("p_nDOID", "p_nDOID", "ID", LoadOraType = DbParameterType.Double, LoadDirection = System.Data.ParameterDirection.InputOutput, SavedOraType = DbParameterType.Double, SavedDirection = System.Data.ParameterDirection.InputOutput)]
     [RSavedProcedure("LC.LC_Save")]
     [RSavedClassProperty("N42OBTP", "p_nOBTP", "TypeID")]
-    [RContextParameter(RContextParameter.OperationID, "p_nOPID", "p_nOPID")]
-    [RContextParameter(RContextParameter.PhaseID, "p_nPHID", "p_nPHID")]
+    [RContextParameter(RContextParameter.OPID, "p_nOPID", "p_nOPID")]
+    [RContextParameter(RContextParameter.PHID, "p_nPHID", "p_nPHID")]
     public abstract class RBaseLetterCredit : RBusinessObject<IConvertible>
     {
         #region protected properties
