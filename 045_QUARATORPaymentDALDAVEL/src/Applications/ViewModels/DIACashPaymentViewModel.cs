@@ -30,7 +30,7 @@ using QUARATOR.TypeManager;
 using QUARATOR.Business.BankOperation;
 using QUARATOR.Business.Client;
 using IDocument = QUARATOR.Business.Document.IDocument;
-using IState = QUARATOR.TypeManager.IState;
+using IState = QUARATOR.Business.TypeManager.IState;
 using QUARATOR.BankOperation.DALDAVEL.Collections;
 
 namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels

@@ -8,6 +8,7 @@ using QUARATOR.Collection;
 using QUARATOR.Common;
 using QUARATOR.Core;
 using QUARATOR.DataExport;
+using QUARATOR.DataExport.DALDAVEL.Applications.ViewModels;
 using QUARATOR.Business.TypeManager;
 using QUARATOR.Activity.Core;
 using QUARATOR.BankOperation;

@@ -1,6 +1,6 @@
 using QUARATOR.Common;
 
-namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
+namespace QUARATOR.Payment.DALDAVEL
 {
     /// <summary>
     /// Дополнительный аналитический признак операции; its ID is what the source document keeps in

@@ -2,7 +2,7 @@ using System.Data;
 using System.Linq;
 using QUARATOR.Common;
 
-namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
+namespace QUARATOR.Payment.DALDAVEL
 {
     /// <summary>
     /// Дополнительные аналитические признаки, допустимые для типового документа операции.
