@@ -12,7 +12,6 @@ using System.Collections.Generic;
 using QUARATOR.CoreActivities.ProgressBar;
 using QUARATOR.DataExport.DALDAVEL.Applications.ViewModels;
 using QUARATOR.View.Core;
-using ApplicationDirectoriesSection = QUARATOR.Configuration.Core.ApplicationDirectoriesSection;
 using IView = QUARATOR.View.Core.IView;
 using System.Xml;
 using System.Text;

@@ -4,7 +4,6 @@ using QUARATOR.Business.Repository;
 using QUARATOR.BusinessFactory;
 using QUARATOR.Common;
 using QUARATOR.Core.Cloning.Serialization;
-using Res=ExternalSystems.RWS.Applications.NamesAndValues.RResourceNamesNProperty;
 using QUARATOR.Business.Core.Interfaces;
 using System.Collections.Generic;
 using System.Linq;

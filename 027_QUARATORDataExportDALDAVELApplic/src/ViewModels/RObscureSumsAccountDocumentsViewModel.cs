@@ -14,7 +14,6 @@ namespace QUARATOR.DataExport.DALDAVEL.Applications.ViewModels
     using Lot;
     using Payment;
     using Payment.TagsParser;
-    using TypeManager.Collection.SelneFen;
     using TypeManager.Report;
     using TypeManager.TopologyObject;
     using ViewModel;

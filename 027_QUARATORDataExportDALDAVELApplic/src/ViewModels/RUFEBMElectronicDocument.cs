@@ -7,7 +7,6 @@ using QUARATOR.Common;
 using QUARATOR.Collection;
 using QUARATOR.Core.Cloning.Serialization;
 using QUARATOR.Controls.Business.Interfaces;
-using Res = ExternalSystems.RWS.Applications.NamesAndValues.RResourceNamesNProperty;
 
 
 namespace QUARATOR.DataExport.DALDAVEL.Applications.ViewModels

@@ -7,7 +7,6 @@ namespace QUARATOR.Business.Payment
   using QUARATOR.BusinessFactory;
   using QUARATOR.Collection;
   using QUARATOR.Common;
-  using BankOperationFactory = QUARATOR.BusinessFactory.RBankOperationFactory;
   using QUARATOR.Business.Client;
   using QUARATOR.Business.Money;
   using QUARATOR.Business.Address;

@@ -6,7 +6,6 @@ namespace QUARATOR.Business.Payment
   using QUARATOR.Business.Payment.Service;
   using QUARATOR.Collection;
   using QUARATOR.Common;
-  using BankOperationFactory = QUARATOR.BusinessFactory.RBankOperationFactory;
   using QUARATOR.Business.Client;
   using QUARATOR.Business.ExternalSystem.ContactExternalSystem;
 

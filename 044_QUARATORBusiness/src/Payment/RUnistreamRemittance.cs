@@ -8,7 +8,6 @@ namespace QUARATOR.Business.Payment
   using QUARATOR.Business.Payment.Service;
   using QUARATOR.Business.BankTopology;
   using QUARATOR.BusinessFactory;
-  using BankOperationFactory = QUARATOR.BusinessFactory.RBankOperationFactory;
   using QUARATOR.Business.ExternalSystem.ContactExternalSystem;
   using QUARATOR.Core.OperationEngine;
   using QUARATOR.Core;

@@ -5,7 +5,6 @@ using QUARATOR.View.Core;
 using QUARATOR.Core.DataLoader;
 using QUARATOR.Core.RViewManager;
 using System.ServiceModel;
-using StockTypes = QUARATOR.Core.DALDAVEL.ProviderServices.STOCK_TYPE;
 
 namespace QUARATOR.Payment.DALDAVEL.Presentation
 {

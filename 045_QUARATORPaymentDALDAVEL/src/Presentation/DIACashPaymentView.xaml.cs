@@ -17,18 +17,14 @@ using QUARATOR.Payment.DALDAVEL.V1_8_14.ReferenceServices;
 using QUARATOR.Payment.DALDAVEL.V1_8_14.Presentation;
 using QUARATOR.Payment.DALDAVEL.V1_8_14.Handbook;
 
-using RPayment = QUARATOR.Payment.DALDAVEL.V1_8_14.Requisite.Payment;
 using QUARATOR.Payment.DALDAVEL.Presentation.Element;
 using QUARATOR.Payment.DALDAVEL.V1_8_14.OperationCore.Document;
 using QUARATOR.Payment.DALDAVEL.V1_8_14.OperationCore.OperationActivity;
 using QUARATOR.Payment.DALDAVEL.V1_8_14.MakeInitialStagePrintFormsActivity;
 using QUARATOR.Utils.General.HistoricalVersion;
-using PaymentLib = QUARATOR.Core.Common.Libraries.Payment;
 
 namespace QUARATOR.Payment.DALDAVEL.Presentation
 {
-    using ValidateDocTemplate = Func<TemplateDocument, string>;
-    using ValidateDocObjTemplate = Func<TemplateDocument, ReferenceItemObject, string>;
 
     /// <summary>
     /// Логика взаимодействия для DIACashPaymentView.xaml

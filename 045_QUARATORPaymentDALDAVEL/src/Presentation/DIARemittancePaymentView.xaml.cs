@@ -21,13 +21,9 @@ using QUARATOR.Payment.DALDAVEL.V1_8_14.MakeInitialStagePrintFormsActivity;
 using QUARATOR.Payment.DALDAVEL.V1_8_14.Presentation;
 using QUARATOR.Payment.DALDAVEL.V1_8_14.Presentation.Document;
 using QUARATOR.Payment.DALDAVEL.Presentation.Element;
-using RPayment = QUARATOR.Payment.DALDAVEL.V1_8_14.Requisite.Payment;
-using PaymentLib = QUARATOR.Core.Common.Libraries.Payment;
 
 namespace QUARATOR.Payment.DALDAVEL.Presentation
 {
-    using ValidateDocTemplate = Func<TemplateDocument, string>;
-    using ValidateDocObjTemplate = Func<TemplateDocument, ReferenceItemObject, string>;
     /// <summary>
     /// Логика взаимодействия для DIARemittancePaymentView.xaml
     /// </summary>

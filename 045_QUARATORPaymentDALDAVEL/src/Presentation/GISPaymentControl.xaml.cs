@@ -12,7 +12,6 @@ using QUARATOR.View.Core;
 
 using QUARATORResources = QUARATOR.Payment.DALDAVEL;
 using QUARATORControls = QUARATOR.Controls;
-using UBPBOReference = QUARATOR.BankOperation.DALDAVEL.Reference;
 using QUARATOR.Business.Payment;
 using QUARATOR.Business.Client;
 

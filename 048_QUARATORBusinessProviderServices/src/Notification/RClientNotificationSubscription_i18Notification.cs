@@ -16,14 +16,12 @@ using QUARATOR.Business.TypeManager;
 using QUARATOR.Business.Core.Common;
 using QUARATOR.ExternalSystem;
 
-using RMetadataProvider = QUARATOR.Core.Metadata.Service.RMetadataProvider;
 
 
 using QUARATOR.BusinessFactory;
 using QUARATOR.Money;
 using QUARATOR.Protocol.Core;
 using QUARATOR.Business.BankOperation;
-using T01 = QUARATOR.Data.RDomainTypesVALUESKEY1;
 using QUARATOR.Business.ProviderServices.Notification.Service;
 using System.Data;
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
-using System.Ext;
 using System.Linq;
 using System.Windows.Input;
 using QUARATOR.Activity.Core;

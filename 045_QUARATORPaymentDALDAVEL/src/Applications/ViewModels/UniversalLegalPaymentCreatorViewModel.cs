@@ -21,7 +21,6 @@ using QUARATOR.Client;
 using QUARATOR.Business.BankOperation;
 using QUARATOR.External_System;
 using System.ComponentModel;
-using ContractorZero = QUARATOR.Core.ContractorZero;
 using QUARATOR.Business.External_System.Service;
 using QUARATOR.Business.External_System.ClientService;
 using QUARATOR.Business.External_System.Parameters;

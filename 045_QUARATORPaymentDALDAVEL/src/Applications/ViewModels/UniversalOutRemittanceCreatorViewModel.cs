@@ -43,7 +43,6 @@ using QUARATOR.Business.Provider;
 using QUARATOR.Business.Interregional;
 using QUARATOR.Payment.DALDAVEL.Applications.Views;
 using QUARATOR.ExternalSystem;
-using B=QUARATOR.DataExport.DALDAVEL.RBinaryData;
 #endregion
 
 namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
