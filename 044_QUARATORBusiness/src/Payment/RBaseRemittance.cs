@@ -2,6 +2,7 @@ using System;
 using System.Data;
 
 using QUARATOR.Business.Address;
+using QUARATOR.Business.Financial;
 using QUARATOR.Business.Money;
 using QUARATOR.BusinessFactory;
 using QUARATOR.Common;
@@ -10,9 +11,10 @@ using QUARATOR.Core;
 namespace QUARATOR.Business.Payment
 {
     /// <summary>
-    /// Платежный документ (перевод): the common record of every remittance and payment order.
-    /// The payer, recipient and bank columns are virtual, so a derived document can hold them in
-    /// its own contractor objects and the saved columns follow those objects.
+    /// Платежный документ (перевод): the common record of every remittance and payment order, one
+    /// row of the N52 columns. The payer, recipient and bank columns are virtual, so a derived
+    /// document can hold them in its own contractor objects and the saved columns follow those
+    /// objects.
     /// </summary>
     [RLoadProcedure("REMITTANCE.GetRemittance", AutoAddErrorParam = false)]
     [RSavedProcedure("REMITTANCE.SaveRemittance", CallLoad = false)]
@@ -21,8 +23,8 @@ namespace QUARATOR.Business.Payment
     [RSavedClassProperty("p_nSEID", "SEID", "ID", SavedOraType = DbParameterType.Number,
         SavedDirection = ParameterDirection.InputOutput, LoadOraType = DbParameterType.Number, LoadDirection = ParameterDirection.Input)]
     [RSavedClassProperty("n52obtp", "p_nOBTP", "TypeID")]
-    [RSavedClassProperty("n52dnum", "p_sDNUM", "Name")]
-    public class RBaseRemittance : RObject
+    [RSavedClassProperty("n52stat", "p_nSTAT", "ApplicationStateID")]
+    public class RBaseRemittance : RBusinessObject
     {
         #region Constructors
 
@@ -60,12 +62,41 @@ namespace QUARATOR.Business.Payment
 
         #endregion
 
-
         private RSum m_Sum;
+        private RSum m_PayerFeeSum;
+        private RSum m_RecipientFeeSum;
         private RBaseRemittance m_LinkedRemittance;
+        private ITypicalOperationDocument m_Type;
+        private decimal? m_TypeDocumentID;
         private DateTime m_Date;
         private DateTime m_CreateDate;
+        private string m_Number;
         private string m_Description;
+        private string m_ErrorMessage;
+        private string m_Comment;
+        private string m_AdditionalInfo;
+        private DateTime? m_AccountingTransactionDate;
+        private decimal? m_SettlmentID;
+        private decimal? m_PhaseID;
+        private decimal? m_KNFC;
+        private DateTime? m_EDDT;
+        private decimal? m_EXIS;
+        private decimal? m_Order;
+        private decimal? m_FRID;
+        private string m_IOOL;
+        private string m_PC39;
+        private string m_SORT;
+        private decimal? m_FileID;
+        private string m_ADPR;
+        private DateTime? m_RETD;
+        private string m_PSPO;
+        private decimal? m_VOPC;
+        private string m_DCFC;
+        private string m_NTOC;
+        private string m_PayerDocument;
+        private RemittanceDirection m_Direction;
+        private RemittanceTransferType m_TransferType;
+        private AppearanceSourceType m_SourceType;
         private string m_ExternalId;
         private string m_ExternalNumber;
         private decimal? m_BankCorrespondentAgreeID;
@@ -154,9 +185,27 @@ namespace QUARATOR.Business.Payment
         }
 
         /// <summary>
+        /// Номер документа
+        /// </summary>
+        [RSavedProperty("N52DNUM", "p_sDNUM")]
+        public string Number
+        {
+            get
+            {
+                CheckLoad();
+                return m_Number;
+            }
+            set
+            {
+                m_Number = value;
+                NotifyPropertyChanged("Number");
+            }
+        }
+
+        /// <summary>
         /// Назначение платежа
         /// </summary>
-        [RSavedProperty("N52EDSC", "p_sEDSC")]
+        [RSavedProperty("N52DESK", "p_sDESK")]
         public string Description
         {
             get
@@ -168,6 +217,453 @@ namespace QUARATOR.Business.Payment
             {
                 m_Description = value;
                 NotifyPropertyChanged("Description");
+            }
+        }
+
+        /// <summary>
+        /// Описание ошибки обработки
+        /// </summary>
+        [RSavedProperty("N52EDSC", "p_sEDSC")]
+        public string ErrorMessage
+        {
+            get
+            {
+                CheckLoad();
+                return m_ErrorMessage;
+            }
+            set
+            {
+                m_ErrorMessage = value;
+                NotifyPropertyChanged("ErrorMessage");
+            }
+        }
+
+        /// <summary>
+        /// Комментарий
+        /// </summary>
+        [RSavedProperty("N52COMM", "p_sCOMM")]
+        public string Comment
+        {
+            get
+            {
+                CheckLoad();
+                return m_Comment;
+            }
+            set
+            {
+                m_Comment = value;
+                NotifyPropertyChanged("Comment");
+            }
+        }
+
+        /// <summary>
+        /// Дополнительная информация
+        /// </summary>
+        [RSavedProperty("N52ADDI", "p_sADDI")]
+        public string AdditionalInfo
+        {
+            get
+            {
+                CheckLoad();
+                return m_AdditionalInfo;
+            }
+            set
+            {
+                m_AdditionalInfo = value;
+                NotifyPropertyChanged("AdditionalInfo");
+            }
+        }
+
+        /// <summary>
+        /// Дата проводки
+        /// </summary>
+        [RSavedProperty("N52VALD", "p_dVALD", SavedOraType = DbParameterType.DateTime)]
+        public DateTime? AccountingTransactionDate
+        {
+            get
+            {
+                CheckLoad();
+                return m_AccountingTransactionDate;
+            }
+            set
+            {
+                m_AccountingTransactionDate = value;
+                NotifyPropertyChanged("AccountingTransactionDate");
+            }
+        }
+
+        /// <summary>
+        /// Расчет с провайдером
+        /// </summary>
+        [RSavedProperty("N52STID", "p_nSTID")]
+        public decimal? SettlmentID
+        {
+            get
+            {
+                CheckLoad();
+                return m_SettlmentID;
+            }
+            set
+            {
+                m_SettlmentID = value;
+                NotifyPropertyChanged("SettlmentID");
+            }
+        }
+
+        /// <summary>
+        /// Фаза операции
+        /// </summary>
+        [RSavedProperty("N52PHID", "p_nPHID")]
+        public decimal? PhaseID
+        {
+            get
+            {
+                CheckLoad();
+                return m_PhaseID;
+            }
+            set
+            {
+                m_PhaseID = value;
+                NotifyPropertyChanged("PhaseID");
+            }
+        }
+
+        /// <summary>
+        /// KNFC
+        /// </summary>
+        [RSavedProperty("N52KNFC", "p_nKNFC")]
+        public decimal? KNFC
+        {
+            get
+            {
+                CheckLoad();
+                return m_KNFC;
+            }
+            set
+            {
+                m_KNFC = value;
+                NotifyPropertyChanged("KNFC");
+            }
+        }
+
+        /// <summary>
+        /// EDDT
+        /// </summary>
+        [RSavedProperty("N52EDDT", "p_dEDDT", SavedOraType = DbParameterType.DateTime)]
+        public DateTime? EDDT
+        {
+            get
+            {
+                CheckLoad();
+                return m_EDDT;
+            }
+            set
+            {
+                m_EDDT = value;
+                NotifyPropertyChanged("EDDT");
+            }
+        }
+
+        /// <summary>
+        /// EXIS
+        /// </summary>
+        [RSavedProperty("N52EXIS", "p_nEXIS")]
+        public decimal? EXIS
+        {
+            get
+            {
+                CheckLoad();
+                return m_EXIS;
+            }
+            set
+            {
+                m_EXIS = value;
+                NotifyPropertyChanged("EXIS");
+            }
+        }
+
+        /// <summary>
+        /// Очередность платежа
+        /// </summary>
+        [RSavedProperty("N52EXPR", "p_nEXPR")]
+        public decimal? Order
+        {
+            get
+            {
+                CheckLoad();
+                return m_Order;
+            }
+            set
+            {
+                m_Order = value;
+                NotifyPropertyChanged("Order");
+            }
+        }
+
+        /// <summary>
+        /// FRID
+        /// </summary>
+        [RSavedProperty("N52FRID", "p_nFRID")]
+        public decimal? FRID
+        {
+            get
+            {
+                CheckLoad();
+                return m_FRID;
+            }
+            set
+            {
+                m_FRID = value;
+                NotifyPropertyChanged("FRID");
+            }
+        }
+
+        /// <summary>
+        /// IOOL
+        /// </summary>
+        [RSavedProperty("N52IOOL", "p_sIOOL")]
+        public string IOOL
+        {
+            get
+            {
+                CheckLoad();
+                return m_IOOL;
+            }
+            set
+            {
+                m_IOOL = value;
+                NotifyPropertyChanged("IOOL");
+            }
+        }
+
+        /// <summary>
+        /// PC39
+        /// </summary>
+        [RSavedProperty("N52PC39", "p_sPC39")]
+        public string PC39
+        {
+            get
+            {
+                CheckLoad();
+                return m_PC39;
+            }
+            set
+            {
+                m_PC39 = value;
+                NotifyPropertyChanged("PC39");
+            }
+        }
+
+        /// <summary>
+        /// SORT
+        /// </summary>
+        [RSavedProperty("N52SORT", "p_sSORT")]
+        public string SORT
+        {
+            get
+            {
+                CheckLoad();
+                return m_SORT;
+            }
+            set
+            {
+                m_SORT = value;
+                NotifyPropertyChanged("SORT");
+            }
+        }
+
+        /// <summary>
+        /// Файл обмена
+        /// </summary>
+        [RSavedProperty("N52FSID", "p_nFSID")]
+        public decimal? FileID
+        {
+            get
+            {
+                CheckLoad();
+                return m_FileID;
+            }
+            set
+            {
+                m_FileID = value;
+                NotifyPropertyChanged("FileID");
+            }
+        }
+
+        /// <summary>
+        /// ADPR
+        /// </summary>
+        [RSavedProperty("N52ADPR", "p_sADPR")]
+        public string ADPR
+        {
+            get
+            {
+                CheckLoad();
+                return m_ADPR;
+            }
+            set
+            {
+                m_ADPR = value;
+                NotifyPropertyChanged("ADPR");
+            }
+        }
+
+        /// <summary>
+        /// RETD
+        /// </summary>
+        [RSavedProperty("N52RETD", "p_dRETD", SavedOraType = DbParameterType.DateTime)]
+        public DateTime? RETD
+        {
+            get
+            {
+                CheckLoad();
+                return m_RETD;
+            }
+            set
+            {
+                m_RETD = value;
+                NotifyPropertyChanged("RETD");
+            }
+        }
+
+        /// <summary>
+        /// PSPO
+        /// </summary>
+        [RSavedProperty("N52PSPO", "p_sPSPO")]
+        public string PSPO
+        {
+            get
+            {
+                CheckLoad();
+                return m_PSPO;
+            }
+            set
+            {
+                m_PSPO = value;
+                NotifyPropertyChanged("PSPO");
+            }
+        }
+
+        /// <summary>
+        /// Код вида валютной операции
+        /// </summary>
+        [RSavedProperty("N52VOPC", "p_nVOPC")]
+        public decimal? VOPC
+        {
+            get
+            {
+                CheckLoad();
+                return m_VOPC;
+            }
+            set
+            {
+                m_VOPC = value;
+                NotifyPropertyChanged("VOPC");
+            }
+        }
+
+        /// <summary>
+        /// DCFC
+        /// </summary>
+        [RSavedProperty("N52DCFC", "p_sDCFC")]
+        public string DCFC
+        {
+            get
+            {
+                CheckLoad();
+                return m_DCFC;
+            }
+            set
+            {
+                m_DCFC = value;
+                NotifyPropertyChanged("DCFC");
+            }
+        }
+
+        /// <summary>
+        /// NTOC
+        /// </summary>
+        [RSavedProperty("N52NTOC", "p_sNTOC")]
+        public string NTOC
+        {
+            get
+            {
+                CheckLoad();
+                return m_NTOC;
+            }
+            set
+            {
+                m_NTOC = value;
+                NotifyPropertyChanged("NTOC");
+            }
+        }
+
+        /// <summary>
+        /// Документ плательщика
+        /// </summary>
+        [RSavedProperty("N52DDOC", "p_sDDOC")]
+        public string PayerDocument
+        {
+            get
+            {
+                CheckLoad();
+                return m_PayerDocument;
+            }
+            set
+            {
+                m_PayerDocument = value;
+                NotifyPropertyChanged("PayerDocument");
+            }
+        }
+
+        /// <summary>
+        /// Направление платежа
+        /// </summary>
+        public RemittanceDirection Direction
+        {
+            get
+            {
+                CheckLoad();
+                return m_Direction;
+            }
+            set
+            {
+                m_Direction = value;
+                NotifyPropertyChanged("Direction");
+            }
+        }
+
+        /// <summary>
+        /// Вид перевода
+        /// </summary>
+        public RemittanceTransferType TransferType
+        {
+            get
+            {
+                CheckLoad();
+                return m_TransferType;
+            }
+            set
+            {
+                m_TransferType = value;
+                NotifyPropertyChanged("TransferType");
+            }
+        }
+
+        /// <summary>
+        /// Источник появления документа
+        /// </summary>
+        public AppearanceSourceType SourceType
+        {
+            get
+            {
+                CheckLoad();
+                return m_SourceType;
+            }
+            set
+            {
+                m_SourceType = value;
+                NotifyPropertyChanged("SourceType");
             }
         }
 
@@ -1149,6 +1645,69 @@ namespace QUARATOR.Business.Payment
             }
         }
         /// <summary>
+        /// Направление платежа, сохраняемое числом
+        /// </summary>
+        [RSavedProperty("N52DIRT", "p_nDIRT")]
+        protected decimal DIRT
+        {
+            get { return (decimal)Direction; }
+            set { Direction = (RemittanceDirection)(int)value; }
+        }
+
+        /// <summary>
+        /// Вид перевода, сохраняемый числом
+        /// </summary>
+        [RSavedProperty("N52CANL", "p_nCANL")]
+        protected decimal CANL
+        {
+            get { return (decimal)TransferType; }
+            set { TransferType = (RemittanceTransferType)(int)value; }
+        }
+
+        /// <summary>
+        /// Источник появления документа, сохраняемый числом
+        /// </summary>
+        [RSavedProperty("N52SOID", "p_nSOID")]
+        protected decimal SOID
+        {
+            get { return (decimal)SourceType; }
+            set { SourceType = (AppearanceSourceType)(int)value; }
+        }
+
+        /// <summary>
+        /// Типовой документ операции, по которому создан перевод
+        /// </summary>
+        public ITypicalOperationDocument Type
+        {
+            get
+            {
+                CheckLoad();
+                if (m_Type == null && m_TypeDocumentID.HasValue)
+                {
+                    m_Type = RBusinessObjectFactory.Current.GetObject(m_TypeDocumentID.Value, typeof(RTypicalOperationDocument)) as ITypicalOperationDocument;
+                }
+                return m_Type;
+            }
+            set
+            {
+                m_Type = value;
+                m_TypeDocumentID = value == null ? (decimal?)null : value.ID;
+                NotifyPropertyChanged("Type");
+            }
+        }
+
+        [RSavedProperty("N52FHTP", "p_nFHTP")]
+        protected decimal? FHTP
+        {
+            get { return m_Type != null ? m_Type.ID : m_TypeDocumentID; }
+            set
+            {
+                m_TypeDocumentID = value;
+                m_Type = null;
+            }
+        }
+
+        /// <summary>
         /// Сумма документа
         /// </summary>
         [RSavedProperty("N52SUMM", "p_nSUMM", "AmountInMinimalUnit")]
@@ -1172,7 +1731,53 @@ namespace QUARATOR.Business.Payment
         }
 
         /// <summary>
-        /// Связанный документ
+        /// Комиссия с плательщика; its currency is the fee currency of the document.
+        /// </summary>
+        [RSavedProperty("N52FEES", "p_nFEES", "AmountInMinimalUnit")]
+        [RSavedProperty("N52CURF", "p_nCURF", "Currency.ID")]
+        public RSum PayerFeeSum
+        {
+            get
+            {
+                CheckLoad();
+                if (m_PayerFeeSum == null)
+                {
+                    m_PayerFeeSum = new RSum();
+                }
+                return m_PayerFeeSum;
+            }
+            set
+            {
+                m_PayerFeeSum = value;
+                NotifyPropertyChanged("PayerFeeSum");
+            }
+        }
+
+        /// <summary>
+        /// Комиссия агента (получателя), in the fee currency of the document.
+        /// </summary>
+        [RSavedProperty("N52FEED", "p_nFEED", "AmountInMinimalUnit")]
+        [RSavedProperty("N52CURF", "", "Currency.ID")]
+        public RSum RecipientFeeSum
+        {
+            get
+            {
+                CheckLoad();
+                if (m_RecipientFeeSum == null)
+                {
+                    m_RecipientFeeSum = new RSum();
+                }
+                return m_RecipientFeeSum;
+            }
+            set
+            {
+                m_RecipientFeeSum = value;
+                NotifyPropertyChanged("RecipientFeeSum");
+            }
+        }
+
+        /// <summary>
+        /// Связанный документ (возврат или исправление)
         /// </summary>
         public RBaseRemittance LinkedRemittance
         {
@@ -1191,8 +1796,8 @@ namespace QUARATOR.Business.Payment
         /// <summary>
         /// Идентификатор связанного документа
         /// </summary>
-        [RSavedProperty("N52LNID", "p_nLNID")]
-        protected decimal? LNID
+        [RSavedProperty("N52RETP", "p_nRETP")]
+        protected decimal? RETP
         {
             get
             {
