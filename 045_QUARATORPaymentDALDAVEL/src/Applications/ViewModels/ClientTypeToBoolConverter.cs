@@ -19,9 +19,9 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
 			if (value is EClientType && parameter != null)
 			{
 				EClientType v = (EClientType)value;
-				if (v == EClientType.Individual && parameter.ToString() == "INDIVIDUAL")
+				if (v == EClientType.IndividualPerson && parameter.ToString() == "INDIVIDUAL")
 					res = true;
-				else if (v == EClientType.Legal && parameter.ToString() == "LEGAL")
+				else if (v == EClientType.LegalPerson && parameter.ToString() == "LEGAL")
 					res = true;
 			}
 
@@ -40,22 +40,22 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
 				{
 					if (((bool)value) == true)
 					{
-						return EClientType.Individual;
+						return EClientType.IndividualPerson;
 					}
 					else
 					{
-						return EClientType.Legal;
+						return EClientType.LegalPerson;
 					}
 				}
 				else if (parameter.ToString() == "LEGAL")
 				{
 				   if (((bool)value) == true)
 				   {
-					   return EClientType.Legal;
+					   return EClientType.LegalPerson;
 				   }
 				   else
 				   {
-					   return EClientType.Individual;
+					   return EClientType.IndividualPerson;
 				   }
 				}
 			}

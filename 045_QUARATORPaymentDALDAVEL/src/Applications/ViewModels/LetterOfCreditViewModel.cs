@@ -650,7 +650,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                         // individual is restored. The agreement, account and number of the legal
                         // side go into the temporaries first, because the restore below overwrites
                         // them on _lc.
-                        if (_lc.PayerType == EClientType.Individ)
+                        if (_lc.PayerType == EClientType.IndividualPerson)
                         {
                             #region Тип плательщика - Физ. лицо
 
@@ -740,7 +740,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                 // type, so a client chosen under the other flag value cannot stay on the document.
                 case "PayerIsClient":
                     {
-                        if (_lc.PayerType == EClientType.Individ)
+                        if (_lc.PayerType == EClientType.IndividualPerson)
                         {
                             _lc.PayerAgree = null;
                             _lc.PayerIndividual = null;
@@ -780,7 +780,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
             {
                 case "RecipType":
                     {
-                        if (_lc.RecipType == EClientType.Individ)
+                        if (_lc.RecipType == EClientType.IndividualPerson)
                         {
                             #region Тип получателя - Физ. лицо
 
@@ -858,7 +858,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
 
                 case "RecipIsClient":
                     {
-                        if (_lc.RecipType == EClientType.Individ)
+                        if (_lc.RecipType == EClientType.IndividualPerson)
                         {
                             _lc.RecipAgree = null;
                             _lc.RecipIndividual = null;
@@ -1032,7 +1032,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
             {
                 IClient cl = null;
 
-                if (ct == EClientType.Individ)
+                if (ct == EClientType.IndividualPerson)
                 {
                     // The client class is chosen by the side's current type, so the type must be
                     // set before this call.
@@ -1045,14 +1045,14 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
 
                 if (clientVid == EClietVid.Payer)
                 {
-                    if (ct == EClientType.Individ)
+                    if (ct == EClientType.IndividualPerson)
                         lc.PayerIndividualClient = cl as RClient;
                     else
                         lc.PayerLegalClient = cl as RLegal;
                 }
                 else
                 {
-                    if (ct == EClientType.Individ)
+                    if (ct == EClientType.IndividualPerson)
                         lc.RecipIndividualClient = cl as RClient;
                     else
                         lc.RecipLegalClient = cl as RLegal;
@@ -1066,21 +1066,21 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                         RProtocolMessageTypes.Error,
                         string.Format(
                             "Ошибка загрузки {0}. При создании нового Аккредитива произошла ошибка загрузки {0} {1}. ИД={2}. \n\r{3}",
-                            ct == EClientType.Individ ? "ФЛ" : "ЮЛ",
+                            ct == EClientType.IndividualPerson ? "ФЛ" : "ЮЛ",
                             clientVid == EClietVid.Payer ? "Плательщика" : "Получателя",
                             clientId,
                             exc.Message));
 
                 if (clientVid == EClietVid.Payer)
                 {
-                    if (ct == EClientType.Individ)
+                    if (ct == EClientType.IndividualPerson)
                         lc.PayerIndividualClient = null;
                     else
                         lc.PayerLegalClient = null;
                 }
                 else
                 {
-                    if (ct == EClientType.Individ)
+                    if (ct == EClientType.IndividualPerson)
                         lc.RecipIndividualClient = null;
                     else
                         lc.RecipLegalClient = null;
@@ -1208,8 +1208,8 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                 if (clientVid == EClietVid.Payer)
                 {
                     lc.PayerType = ag.TypeID == RBaseIndividualAgree.TypeID
-                        ? EClientType.Individ
-                        : EClientType.Legal;
+                        ? EClientType.IndividualPerson
+                        : EClientType.LegalPerson;
 
                     this.IsVisiblePayerType = false;
 
@@ -1219,8 +1219,8 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                 else
                 {
                     lc.RecipType = ag.TypeID == RBaseIndividualAgree.TypeID
-                        ? EClientType.Individ
-                        : EClientType.Legal;
+                        ? EClientType.IndividualPerson
+                        : EClientType.LegalPerson;
 
                     this.IsVisibleRecipType = false;
 
@@ -1266,10 +1266,10 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                 case EClietVid.Payer:
                     // Returns the individual or the legal client of the side, according to that
                     // side's type.
-                    cl = lc.PayerType == EClientType.Individ ? (IClient)lc.PayerIndividualClient : lc.PayerLegalClient;
+                    cl = lc.PayerType == EClientType.IndividualPerson ? (IClient)lc.PayerIndividualClient : lc.PayerLegalClient;
                     break;
                 case EClietVid.Recip:
-                    cl = lc.RecipType == EClientType.Individ ? (IClient)lc.RecipIndividualClient : lc.RecipLegalClient;
+                    cl = lc.RecipType == EClientType.IndividualPerson ? (IClient)lc.RecipIndividualClient : lc.RecipLegalClient;
                     break;
             }
 
@@ -1502,7 +1502,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                 if (acc.OwnerTypeID == RLegalAgree.TypeID ||
                     acc.OwnerTypeID == RBaseIndividualAgree.TypeID)
                 {
-                    if (LC.PayerType == EClientType.Individ)
+                    if (LC.PayerType == EClientType.IndividualPerson)
                     {
                         if (acc.OwnerTypeID == RBaseIndividualAgree.TypeID)
                         {
@@ -1661,7 +1661,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                 if (acc.OwnerTypeID == RLegalAgree.TypeID ||
                     acc.OwnerTypeID == RBaseIndividualAgree.TypeID)
                 {
-                    if (LC.RecipType == EClientType.Individ)
+                    if (LC.RecipType == EClientType.IndividualPerson)
                     {
                         if (acc.OwnerTypeID == RBaseIndividualAgree.TypeID)
                         {
@@ -2267,7 +2267,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                 itm.TrustPersonType = RLetterCreditTrust.LCTrustPersonType.RespondLC;
                 itm.OIDS = ScriptState.EMID;
 
-                if (LC.PayerType == EClientType.Individ)
+                if (LC.PayerType == EClientType.IndividualPerson)
                     itm.PrincipalClient = LC.PayerIndividual;
                 else
                     itm.PrincipalClient = LC.PayerLegal;
@@ -2344,7 +2344,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                 itm.TrustPersonType = RLetterCreditTrust.LCTrustPersonType.BeneficiaryLC;
                 itm.OIDS = ScriptState.EMID;
 
-                if (LC.RecipType == EClientType.Individ)
+                if (LC.RecipType == EClientType.IndividualPerson)
                     itm.PrincipalClient = LC.RecipIndividual;
                 else
                     itm.PrincipalClient = LC.RecipLegal;
