@@ -329,7 +329,7 @@ namespace QUARATOR.Business.Payment
         }
 
         /// <summary>
-        /// KNFC
+        /// Column N52KNFC of the remittance record, kept as the virtual save passes it on.
         /// </summary>
         [RSavedProperty("N52KNFC", "p_nKNFC")]
         public decimal? KNFC
@@ -347,7 +347,7 @@ namespace QUARATOR.Business.Payment
         }
 
         /// <summary>
-        /// EDDT
+        /// Column N52EDDT of the remittance record, kept as the virtual save passes it on.
         /// </summary>
         [RSavedProperty("N52EDDT", "p_dEDDT", SavedOraType = DbParameterType.DateTime)]
         public DateTime? EDDT
@@ -365,7 +365,7 @@ namespace QUARATOR.Business.Payment
         }
 
         /// <summary>
-        /// EXIS
+        /// Column N52EXIS of the remittance record, kept as the virtual save passes it on.
         /// </summary>
         [RSavedProperty("N52EXIS", "p_nEXIS")]
         public decimal? EXIS
@@ -401,7 +401,7 @@ namespace QUARATOR.Business.Payment
         }
 
         /// <summary>
-        /// FRID
+        /// Column N52FRID of the remittance record, kept as the virtual save passes it on.
         /// </summary>
         [RSavedProperty("N52FRID", "p_nFRID")]
         public decimal? FRID
@@ -419,7 +419,7 @@ namespace QUARATOR.Business.Payment
         }
 
         /// <summary>
-        /// IOOL
+        /// Column N52IOOL of the remittance record, kept as the virtual save passes it on.
         /// </summary>
         [RSavedProperty("N52IOOL", "p_sIOOL")]
         public string IOOL
@@ -437,7 +437,7 @@ namespace QUARATOR.Business.Payment
         }
 
         /// <summary>
-        /// PC39
+        /// Column N52PC39 of the remittance record, kept as the virtual save passes it on.
         /// </summary>
         [RSavedProperty("N52PC39", "p_sPC39")]
         public string PC39
@@ -455,7 +455,7 @@ namespace QUARATOR.Business.Payment
         }
 
         /// <summary>
-        /// SORT
+        /// Column N52SORT of the remittance record, kept as the virtual save passes it on.
         /// </summary>
         [RSavedProperty("N52SORT", "p_sSORT")]
         public string SORT
@@ -491,7 +491,7 @@ namespace QUARATOR.Business.Payment
         }
 
         /// <summary>
-        /// ADPR
+        /// Column N52ADPR of the remittance record, kept as the virtual save passes it on.
         /// </summary>
         [RSavedProperty("N52ADPR", "p_sADPR")]
         public string ADPR
@@ -509,7 +509,7 @@ namespace QUARATOR.Business.Payment
         }
 
         /// <summary>
-        /// RETD
+        /// Column N52RETD of the remittance record, kept as the virtual save passes it on.
         /// </summary>
         [RSavedProperty("N52RETD", "p_dRETD", SavedOraType = DbParameterType.DateTime)]
         public DateTime? RETD
@@ -527,7 +527,7 @@ namespace QUARATOR.Business.Payment
         }
 
         /// <summary>
-        /// PSPO
+        /// Column N52PSPO of the remittance record, kept as the virtual save passes it on.
         /// </summary>
         [RSavedProperty("N52PSPO", "p_sPSPO")]
         public string PSPO
@@ -563,7 +563,7 @@ namespace QUARATOR.Business.Payment
         }
 
         /// <summary>
-        /// DCFC
+        /// Column N52DCFC of the remittance record, kept as the virtual save passes it on.
         /// </summary>
         [RSavedProperty("N52DCFC", "p_sDCFC")]
         public string DCFC
@@ -581,7 +581,7 @@ namespace QUARATOR.Business.Payment
         }
 
         /// <summary>
-        /// NTOC
+        /// Column N52NTOC of the remittance record, kept as the virtual save passes it on.
         /// </summary>
         [RSavedProperty("N52NTOC", "p_sNTOC")]
         public string NTOC
