@@ -16,14 +16,12 @@ using QUARATOR.Business.TypeManager;
 using QUARATOR.Business.Core.Common;
 using QUARATOR.ExternalSystem;
 
-using RMetadataProvider = QUARATOR.Core.Metadata.Service.RMetadataProvider;
 
 
 using QUARATOR.BusinessFactory;
 using QUARATOR.Money;
 using QUARATOR.Protocol.Core;
 using QUARATOR.Business.BankOperation;
-using T01 = QUARATOR.Data.RDomainTypesVALUESKEY1;
 using QUARATOR.Business.ProviderServices.Notification.Service;
 using System.Data;
 
@@ -34,9 +32,9 @@ namespace QUARATOR.Business.ProviderServices.Notification
     /// </summary>
     [RSavedProcedure("RNOTIFY.NotifySubscription_Save", CallLoad = false, AutoAddErrorParam = false)]
     [RDeleteProcedure("RNOTIFY.NotifySubscription_Delete", AutoAddErrorParam = false)]
-    [RContextParameter(RContextParameter.Phid, "p_nPHID", "p_nPHID")]
-    [RContextParameter(RContextParameter.Opid, "p_nOPID", "p_nOPID")]
-    [RContextParameter(RContextParameter.Seid, "p_nSEID", "p_nSEID")]
+    [RContextParameter(RContextParameter.PHID, "p_nPHID", "p_nPHID")]
+    [RContextParameter(RContextParameter.OPID, "p_nOPID", "p_nOPID")]
+    [RContextParameter(RContextParameter.SEID, "p_nSEID", "p_nSEID")]
     
     [RSavedClassProperty("i19obid", "p_nOBID", "ID", SavedDirection = ParameterDirection.InputOutput, SavedOraType = DbParameterType.Decimal)]
     [RSavedClassProperty("i19obtp", "p_nOBTP", "TypeID", DeleteName = "")]
