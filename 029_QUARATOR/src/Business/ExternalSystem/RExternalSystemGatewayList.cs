@@ -1,3 +1,5 @@
+using QUARATOR.Common;
+
 namespace QUARATOR.Business.ExternalSystem
 {
     /// <summary>

@@ -1,0 +1,9 @@
+namespace QUARATOR.Business.Client
+{
+    /// <summary>
+    /// Исторический срез зарегистрированного клиента - физического лица.
+    /// </summary>
+    public interface IHistoricalRegisteredClient : INatural
+    {
+    }
+}
