@@ -18,10 +18,10 @@ namespace QUARATOR.BankTopology.DALDAVEL.Presentation
 
 				switch (state)
 				{
-					case RDepartmentState.Delete:
+					case RDepartmentState.Deleted:
 						returnValue = "Delete";
 						break;
-					case RDepartmentState.Lock:
+					case RDepartmentState.Blocked:
 						returnValue = "Lock";
 						break;
 				}

@@ -19,10 +19,10 @@ namespace QUARATOR.BankTopology.DALDAVEL.Presentation
 				switch (state)
 				{
 					// Deleted units fade more than locked ones: 0.5 against 0.8.
-					case RDepartmentState.Delete:
+					case RDepartmentState.Deleted:
 						opacity = 0.5f;
 						break;
-					case RDepartmentState.Lock:
+					case RDepartmentState.Blocked:
 						opacity = 0.8;
 						break;
 				}

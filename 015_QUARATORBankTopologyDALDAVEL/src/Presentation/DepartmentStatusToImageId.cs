@@ -26,10 +26,10 @@ namespace QUARATOR.BankTopology.DALDAVEL.Presentation
 					case RDepartmentStatus.Branch:
 						returnValue = "Branch";
 						break;
-					case RDepartmentStatus.Office:
+					case RDepartmentStatus.Department:
 						returnValue = "Office";
 						break;
-					case RDepartmentStatus.Depart:
+					case RDepartmentStatus.Division:
 						returnValue = "Depart";
 						break;
 				}

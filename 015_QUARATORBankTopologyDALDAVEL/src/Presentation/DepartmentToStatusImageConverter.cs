@@ -30,10 +30,10 @@ namespace QUARATOR.BankTopology.DALDAVEL.Presentation
 					case RDepartmentStatus.Branch:
 						returnImage = Images.Branch16X16BitmapImage;
 						break;
-					case RDepartmentStatus.Office:
+					case RDepartmentStatus.Department:
 						returnImage = Images.Office16X16BitmapImage;
 						break;
-					case RDepartmentStatus.Depart:
+					case RDepartmentStatus.Division:
 						returnImage = Images.Depart16X16BitmapImage;
 						break;
 				}
