@@ -3,7 +3,7 @@ using QUARATOR.Business.Core;
 namespace QUARATOR.Business.BankTopology
 {
     /// <summary>
-    /// Привязка роли сотрудника к объекту; реализация берётся из локатора служб.
+    /// Binds an employee role to an object; the implementation is resolved from the service locator.
     /// </summary>
     public interface IRoleBinder : IUsedObjectBinder
     {

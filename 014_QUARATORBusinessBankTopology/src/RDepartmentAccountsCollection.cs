@@ -5,7 +5,7 @@ using QUARATOR.Common;
 namespace QUARATOR.Business.BankTopology
 {
     /// <summary>
-    /// Коллекция счетов подразделения
+    /// Accounts of a department
     /// </summary>
     [RReadCollection("Division.DepartmentAccounts_GetCRS", AutoAddErrorParam = false, Method = RReadMethod.Get, ColID = "n67acnc")]
     public class RDepartmentAccountsCollection : RObjectCollection<IAccount>
@@ -21,7 +21,7 @@ namespace QUARATOR.Business.BankTopology
         }
 
         /// <summary>
-        /// Подразделение, которому принадлежат счета
+        /// The department that owns the accounts
         /// </summary>
         [RNonServiceProperty]
         public RDepartment Owner { get; set; }

@@ -4,7 +4,7 @@ using QUARATOR.Common;
 namespace QUARATOR.Business.BankTopology
 {
     /// <summary>
-    /// Подчинённые подразделения в иерархии (связь IdParentDepartment - ID).
+    /// Subordinate departments in the hierarchy (IdParentDepartment to ID link).
     /// </summary>
     [RReadCollection("DIVISION.GetChildDepartments", Method = RReadMethod.Own, ColID = "t28owid")]
     public class RDepartmentStructure : RObjectCollection<RDepartment>
@@ -15,7 +15,7 @@ namespace QUARATOR.Business.BankTopology
             : base(coll) { }
 
         /// <summary>
-        /// Id родительского подразделения.
+        /// Id of the parent department.
         /// </summary>
         [RServiceProperty("p_nOWID")]
         public decimal IdParentDepartment { get; set; }

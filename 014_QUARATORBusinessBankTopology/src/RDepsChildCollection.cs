@@ -4,21 +4,21 @@ using QUARATOR.Common;
 namespace QUARATOR.Business.BankTopology
 {
     /// <summary>
-    /// Коллекция дочерних подразделений. Каждому элементу проставляется ссылка на коллекцию,
-    /// в которой он состоит (<see cref="RDepartment.OwnerCollection"/>).
+    /// Child departments. Each item gets a reference to the collection that holds it
+    /// (<see cref="RDepartment.OwnerCollection"/>).
     /// </summary>
     [RReadCollection("DIVISION.GetChildDepartments", Method = RReadMethod.Own, ColID = "t28owid")]
     public class RDepsChildCollection : RObjectCollection<RDepartment>
     {
         /// <summary>
-        /// Признак загрузки через адаптер дерева подразделений (<see cref="RSpecAdapterSky"/>).
+        /// Set when the collection is loaded through the department tree adapter (<see cref="RSpecAdapterSky"/>).
         /// </summary>
         public bool skyFlag;
 
         /// <summary>
-        /// Конструктор
+        /// Constructor
         /// </summary>
-        /// <param name="parent">Родительское подразделение; null - корень дерева.</param>
+        /// <param name="parent">The parent department; null for the root of the tree.</param>
         public RDepsChildCollection(RDepartment parent)
         {
             Parent = parent;
@@ -26,13 +26,13 @@ namespace QUARATOR.Business.BankTopology
         }
 
         /// <summary>
-        /// Родительское подразделение.
+        /// The parent department.
         /// </summary>
         [RNonServiceProperty]
         public RDepartment Parent { get; private set; }
 
         /// <summary>
-        /// Id родительского подразделения.
+        /// Id of the parent department.
         /// </summary>
         [RServiceProperty("p_nOWID")]
         private decimal OWID

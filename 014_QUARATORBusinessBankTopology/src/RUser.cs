@@ -778,6 +778,11 @@ namespace QUARATOR.Business.BankTopology
 		}
 		#endregion
 
+		/// <summary>
+		/// External systems the user is subscribed to
+		/// </summary>
+		public Object SubscribedExternalSystems { get; set; }
+
 		#region Идентификаторы меню
 		#region Идентификатор быстрого меню
 		private decimal? m_nTypicalMenuID = null;

@@ -1,7 +1,7 @@
 namespace QUARATOR.Business.Client
 {
     /// <summary>
-    /// Исторический срез зарегистрированного клиента - физического лица.
+    /// A history snapshot of a registered natural person client.
     /// </summary>
     public interface IHistoricalRegisteredClient : INatural
     {

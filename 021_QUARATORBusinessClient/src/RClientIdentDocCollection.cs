@@ -6,7 +6,7 @@ using QUARATOR.Common;
 namespace QUARATOR.Business.Client
 {
 	/// <summary>
-	/// Удостоверения личности клиента.
+	/// Identity documents of a client.
 	/// </summary>
 	[RReadCollection("IDENTDOC.GetDocumentsCRS", Method = RReadMethod.InputOutputCursorByNumber)]
 	public class RClientIdentDocCollection : RObjectCollection<RClientIdentDoc>
@@ -23,7 +23,7 @@ namespace QUARATOR.Business.Client
 		}
 
 		/// <summary>
-		/// Клиент, которому принадлежат документы.
+		/// The client that owns the documents.
 		/// </summary>
 		[RNonServiceProperty]
 		public RClient Owner { get; private set; }
@@ -35,7 +35,7 @@ namespace QUARATOR.Business.Client
 		}
 
 		/// <summary>
-		/// Читаются все документы, и недействительные тоже.
+		/// All documents are read, inactive ones included.
 		/// </summary>
 		[RServiceProperty("p_nActiveOnly")]
 		private decimal ActiveOnly
@@ -44,7 +44,7 @@ namespace QUARATOR.Business.Client
 		}
 
 		/// <summary>
-		/// Основной документ: действительный документ с наименьшим порядком типа.
+		/// The main document: the active document whose type sorts first.
 		/// </summary>
 		public RClientIdentDoc MainDocument
 		{
@@ -57,7 +57,7 @@ namespace QUARATOR.Business.Client
 		}
 
 		/// <summary>
-		/// Неудалённый документ заданного типа; null, если такого нет.
+		/// A document of the given type that is not deleted; null when there is none.
 		/// </summary>
 		public RClientIdentDoc FindByDocumentType(decimal p_nDocumentTypeID)
 		{
@@ -65,7 +65,7 @@ namespace QUARATOR.Business.Client
 		}
 
 		/// <summary>
-		/// Документ, равный заданному; null, если такого нет.
+		/// The document equal to the given one; null when there is none.
 		/// </summary>
 		public RClientIdentDoc Find(RBaseClientIdentDoc p_objDoc)
 		{
@@ -73,7 +73,7 @@ namespace QUARATOR.Business.Client
 		}
 
 		/// <summary>
-		/// Есть ли в коллекции документ, равный заданному.
+		/// Whether the collection holds a document equal to the given one.
 		/// </summary>
 		public bool Exist(RBaseClientIdentDoc p_objDoc)
 		{
@@ -81,7 +81,7 @@ namespace QUARATOR.Business.Client
 		}
 
 		/// <summary>
-		/// Документы клиента в срезе истории <paramref name="htid"/>.
+		/// The client's documents in history snapshot <paramref name="htid"/>.
 		/// </summary>
 		public static RClientIdentDocCollection GetObjectHistoricalCollection(decimal htid)
 		{
@@ -93,7 +93,7 @@ namespace QUARATOR.Business.Client
 	}
 
 	/// <summary>
-	/// Удостоверения личности исторического клиента.
+	/// Identity documents of a historical client.
 	/// </summary>
 	[RReadCollection("H_IDENTDOC.GetDocumentsCRS", Method = RReadMethod.InputOutputCursorByNumber)]
 	public class RHistoricalClientIdentDocCollection : RObjectCollection<RHistoricalClientIdentDoc>
@@ -109,7 +109,7 @@ namespace QUARATOR.Business.Client
 		}
 
 		/// <summary>
-		/// Исторический клиент, которому принадлежат документы.
+		/// The historical client that owns the documents.
 		/// </summary>
 		[RNonServiceProperty]
 		public RHistoricalClient Owner { get; private set; }
@@ -127,7 +127,7 @@ namespace QUARATOR.Business.Client
 		}
 
 		/// <summary>
-		/// Неудалённый документ заданного типа; null, если такого нет.
+		/// A document of the given type that is not deleted; null when there is none.
 		/// </summary>
 		public RHistoricalClientIdentDoc FindByDocumentType(decimal p_nDocumentTypeID)
 		{
@@ -135,7 +135,7 @@ namespace QUARATOR.Business.Client
 		}
 
 		/// <summary>
-		/// Документ, равный заданному; null, если такого нет.
+		/// The document equal to the given one; null when there is none.
 		/// </summary>
 		public RHistoricalClientIdentDoc Find(RBaseClientIdentDoc p_objDoc)
 		{

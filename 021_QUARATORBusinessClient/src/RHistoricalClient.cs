@@ -768,14 +768,14 @@ namespace QUARATOR.Business.Client
 
         #region INatural Members
 
-        ICollection<QUARATOR.Business.Core.INaturalIdentDoc> INatural.IdentDocs
+        ICollection<INaturalIdentDoc> INatural.IdentDocs
         {
             get
             {
                 return new List<INaturalIdentDoc>(IdentDocs);
             }
         }
-        ICollection<QUARATOR.Business.Core.INaturalIdentDoc> INatural.ActiveIdentDocs
+        ICollection<INaturalIdentDoc> INatural.ActiveIdentDocs
         {
             get
             {
@@ -783,7 +783,7 @@ namespace QUARATOR.Business.Client
             }
         }
 
-        ICollection<QUARATOR.Business.Core.INaturalIdentDoc> INatural.MakeAgreeActiveIdentDocs
+        ICollection<INaturalIdentDoc> INatural.MakeAgreeActiveIdentDocs
         {
             get
             {
@@ -791,7 +791,7 @@ namespace QUARATOR.Business.Client
             }
         }
 
-        ICollection<QUARATOR.Business.Core.INaturalIdentDoc> INatural.ClientIdentifyActiveIdentDocs
+        ICollection<INaturalIdentDoc> INatural.ClientIdentifyActiveIdentDocs
         {
             get
             {

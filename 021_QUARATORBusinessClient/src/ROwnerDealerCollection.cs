@@ -113,7 +113,7 @@ namespace QUARATOR.Business.Client
         }
         #endregion
 
-        public RDealer Find(IObjectReference p_objDealer)
+        public RDealer Find(QUARATOR.Business.Core.IObjectReference p_objDealer)
         {
             try
             {

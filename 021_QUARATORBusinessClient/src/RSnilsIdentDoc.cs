@@ -1,7 +1,7 @@
 namespace QUARATOR.Business.Client
 {
 	/// <summary>
-	/// Документ клиента СНИЛС.
+	/// The client's SNILS document.
 	/// </summary>
 	public class RSnilsIdentDoc : RClientIdentDoc
 	{
@@ -10,10 +10,10 @@ namespace QUARATOR.Business.Client
 		}
 
 		/// <summary>
-		/// Создаёт новый документ СНИЛС клиента.
+		/// Creates a new SNILS document of the client.
 		/// </summary>
-		/// <param name="p_bIsActive">Характеризует документ, активный или не активный.</param>
-		/// <param name="p_objOwner">Клиент-владелец.</param>
+		/// <param name="p_bIsActive">Whether the document is active.</param>
+		/// <param name="p_objOwner">The owning client.</param>
 		public RSnilsIdentDoc(bool p_bIsActive, RClient p_objOwner)
 			: base(RClientIdentDocTypeCollection.ClientIdentDocTypeCollection.Find((decimal)WellKnownClientIdentDocTypes.Snils), p_bIsActive, p_objOwner)
 		{

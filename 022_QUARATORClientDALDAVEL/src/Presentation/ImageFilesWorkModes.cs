@@ -1,7 +1,7 @@
 namespace QUARATOR.Client.DALDAVEL.Presentation
 {
     /// <summary>
-    /// Режим работы с прикреплёнными файлами (образами) документов.
+    /// Mode of work with the files (images) attached to documents.
     /// </summary>
     public enum ImageFilesWorkModes
     {
@@ -14,7 +14,7 @@ namespace QUARATOR.Client.DALDAVEL.Presentation
     }
 
     /// <summary>
-    /// Решение контролёра по прикреплённому файлу.
+    /// The controller's decision on an attached file.
     /// </summary>
     public enum ControllerDocAttachedFilesAction
     {

@@ -1,7 +1,7 @@
 namespace QUARATOR.ExternalSystem.DALDAVEL.ServiceAPI.RExchangeFileService
 {
     /// <summary>
-    /// Состояние обработки принятого файла обмена; нулевое значение - файл ещё не обработан.
+    /// Processing state of a received exchange file; zero means not processed yet.
     /// </summary>
     public enum RExchangeFileStates
     {

@@ -1,8 +1,8 @@
 namespace QUARATOR.Client.DALDAVEL.Applications.ViewModels
 {
     /// <summary>
-    /// Где обрабатывается замена документа клиента в его картах: в самой карточке клиента
-    /// (Internal) или в вызвавшей её деятельности (External).
+    /// Where a change of the client's document on the client's cards is handled: in the client card itself
+    /// (Internal) or in the activity that called it (External).
     /// </summary>
     public enum CardChangeDocumentStrategy
     {

@@ -1,7 +1,7 @@
 namespace QUARATOR.Client.DALDAVEL.Applications.ViewModels
 {
     /// <summary>
-    /// Режим работы списка клиентов; значение приходит параметром активности "РежимРаботы".
+    /// Working mode of the client list; the value comes in the activity parameter "РежимРаботы".
     /// </summary>
     public enum ClientListWorkingMode
     {

@@ -1,7 +1,7 @@
 namespace QUARATOR.Client.DALDAVEL.Applications.ViewModels
 {
     /// <summary>
-    /// Действие, которым завершается работа с карточкой клиента.
+    /// The action that ends work with the client card.
     /// </summary>
     public enum ClientSaveMode
     {

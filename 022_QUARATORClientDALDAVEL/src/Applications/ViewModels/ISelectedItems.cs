@@ -1,12 +1,12 @@
 namespace QUARATOR.Client.DALDAVEL.Applications.ViewModels
 {
     /// <summary>
-    /// Модель представления, у которой есть выделенные строки.
+    /// A view model with selected rows.
     /// </summary>
     public interface ISelectedItems
     {
         /// <summary>
-        /// Выделенные строки
+        /// Selected rows
         /// </summary>
         System.Collections.IList SelectedItems { get; }
     }

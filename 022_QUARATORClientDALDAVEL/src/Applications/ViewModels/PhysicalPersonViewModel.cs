@@ -7,7 +7,7 @@ using QUARATOR.ViewModel.Core;
 namespace QUARATOR.Client.DALDAVEL.Applications.ViewModels
 {
     /// <summary>
-    /// Модель представления этапа работы с физическим лицом.
+    /// View model of a step that works with a natural person.
     /// </summary>
     public class PhysicalPersonViewModel : RBaseEditablePhaseViewModel
     {
@@ -19,8 +19,8 @@ namespace QUARATOR.Client.DALDAVEL.Applications.ViewModels
         }
 
         /// <summary>
-        /// Физическое лицо. Если оно не задано, загружается по ИД и типу из параметров этапа
-        /// (<see cref="IPhysicalPersonActivity"/>); без ИД остаётся null.
+        /// The natural person. Unless set, it is loaded by the ID and type from the step parameters
+        /// (<see cref="IPhysicalPersonActivity"/>); with no ID it stays null.
         /// </summary>
         protected virtual RBaseClient PhysicalPerson
         {

@@ -3,7 +3,7 @@ using System;
 namespace QUARATOR.Client.DALDAVEL.Applications.ViewModels
 {
     /// <summary>
-    /// Строка списка перечней, в которых значится клиент.
+    /// A row of the list of stop lists the client is in.
     /// </summary>
     public class StoplistSimpleViewModel
     {

@@ -4,7 +4,7 @@ using QUARATOR.Business.Client;
 namespace QUARATOR.Business.ExternalSystem
 {
     /// <summary>
-    /// Типы документов банка, которые соответствуют типу документа внешней системы.
+    /// The bank's document types that correspond to a document type of an external system.
     /// </summary>
     public interface ICorrespondingIdentDocTypes : IEnumerable<INaturalIdentDocType>
     {

@@ -6,26 +6,26 @@ using QUARATOR.Common;
 namespace QUARATOR.Business.ExternalSystem
 {
     /// <summary>
-    /// Типовой протокол обмена с внешними системами.
+    /// A typical protocol of exchange with external systems.
     /// </summary>
     [RLoadProcedure("EXTERNAL_SYSTEM.TypicalProtocol_GetCRS", AutoAddErrorParam = false)]
     [RSavedClassProperty("p_nPRID", "p_nPRID", "ID", LoadOraType = DbParameterType.Number, LoadDirection = ParameterDirection.Input)]
     public class RTypicalExternalSystemProtocol : RObject
     {
         public RTypicalExternalSystemProtocol() :
-            base(/*объект не только для чтения */ false)
+            base(/* not read-only */ false)
         {
         }
     }
 
     /// <summary>
-    /// Список типовых протоколов обмена.
+    /// The typical exchange protocols.
     /// </summary>
     [RReadCollection("EXTERNAL_SYSTEM.TypicalProtocolList_GetCRS", AutoAddErrorParam = false, Method = RReadMethod.Mapping)]
     public class RTypicalExternalSystemProtocolList : RBaseObjectCollection<RTypicalExternalSystemProtocol>
     {
         /// <summary>
-        /// Ищет протокол по идентификатору; null, если такого нет.
+        /// Finds a protocol by its ID; null when there is none.
         /// </summary>
         public RTypicalExternalSystemProtocol FindById(decimal p_nID)
         {

@@ -1,8 +1,8 @@
 namespace QUARATOR.ExternalSystem.DALDAVEL.Applications.Activities
 {
     /// <summary>
-    /// Режим работы с сертификатом; значение приходит параметром активности. Нулевое значение -
-    /// просмотр без сохранения.
+    /// Mode of work with a certificate; the value comes in an activity parameter. Zero means
+    /// viewing without saving.
     /// </summary>
     public enum CertificateWorkMode
     {

@@ -3,17 +3,17 @@ namespace QUARATOR.ExternalSystem.DALDAVEL.Applications.Activities
     using QUARATOR.Core;
 
     /// <summary>
-    /// Деятельность обмена файлами с настройками автоматического заполнения и обработки.
+    /// A file exchange activity with automatic fill and processing settings.
     /// </summary>
     public interface IBaseFileExchangeAutoLoadActivity
     {
         /// <summary>
-        /// Автозаполнение
+        /// Automatic fill
         /// </summary>
         BoolWrapper AutoLoad { get; set; }
 
         /// <summary>
-        /// Автообработка
+        /// Automatic processing
         /// </summary>
         BoolWrapper AutoSave { get; set; }
     }

@@ -1,7 +1,7 @@
 namespace QUARATOR.ExternalSystem.DALDAVEL.Applications.ViewModels
 {
     /// <summary>
-    /// Действие над файлами обмена с клиентом.
+    /// An action on the files exchanged with a client.
     /// </summary>
     public enum ClientFilesWorkModes
     {

@@ -7,7 +7,7 @@ using QUARATOR.Common.Internal.Service;
 namespace QUARATOR.ExternalSystem.DALDAVEL.Applications.ViewModels
 {
     /// <summary>
-    /// Файл, который переносится в CLOB или из CLOB.
+    /// A file moved into or out of a CLOB.
     /// </summary>
     public class FileClobProcessInfo
     {
@@ -23,32 +23,32 @@ namespace QUARATOR.ExternalSystem.DALDAVEL.Applications.ViewModels
         }
 
         /// <summary>
-        /// Имя файла
+        /// File name
         /// </summary>
         public string FileName { get; private set; }
 
         /// <summary>
-        /// Идентификатор CLOB в БД
+        /// Database ID of the CLOB
         /// </summary>
         public decimal? LargeObjectID { get; private set; }
     }
 
     /// <summary>
-    /// Перенос файла в CLOB и обратно порциями в фоновом процессе. Ход работы сообщается
-    /// процессу числом (long) обработанных байт файла или символов CLOB; при отмене процесса
-    /// работа прерывается с e.Cancel.
+    /// Moves a file into a CLOB and back in portions on a background worker. Progress is reported
+    /// to the worker as a long count of file bytes or CLOB characters done; when the worker is
+    /// cancelled, the work stops with e.Cancel set.
     /// </summary>
     public class FileCLOBProcessAsync
     {
         /// <summary>
-        /// Размер порции, если он не задан.
+        /// Portion size used when none is given.
         /// </summary>
         public const int DefaultPortionSize = 32000;
 
         /// <summary>
-        /// Записать файл в новый CLOB.
+        /// Writes the file into a new CLOB.
         /// </summary>
-        /// <returns>Идентификатор CLOB; null, если работа прервана.</returns>
+        /// <returns>The CLOB ID; null when the work was cancelled.</returns>
         public decimal? WriteClobFromFile(IRSaveProvider pConnection, string fileName, int? portionSize, BackgroundWorker worker, DoWorkEventArgs e)
         {
             char[] buffer = new char[portionSize ?? DefaultPortionSize];
@@ -72,7 +72,7 @@ namespace QUARATOR.ExternalSystem.DALDAVEL.Applications.ViewModels
         }
 
         /// <summary>
-        /// Записать CLOB в файл.
+        /// Writes the CLOB into the file.
         /// </summary>
         public void WriteFileFromClob(IRSaveProvider pConnection, string fileName, decimal largeObjectID, BackgroundWorker worker, DoWorkEventArgs e)
         {

@@ -1,7 +1,7 @@
 namespace QUARATOR.Business.Legal
 {
     /// <summary>
-    /// Исторический срез зарегистрированного клиента - юридического лица.
+    /// A history snapshot of a registered legal person client.
     /// </summary>
     public interface IHistoricalRegisteredLegal : ILegal
     {

@@ -5,6 +5,7 @@ using QUARATOR.Common;
 using QUARATOR.Core;
 using QUARATOR.Core.OperationEngine;
 using QUARATOR.Business.Core;
+using QUARATOR.Business.Client;
 using QUARATOR.Business.Converter;
 using QUARATOR.Business.Core.AdditionalInfo;
 using QUARATOR.Business.TypeManager;
