@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using QUARATOR.Core;
 using QUARATOR.Controls;
-using QUARATOR.Core.ViewModel;
 using System.Windows.Controls.Primitives;
 
 namespace QUARATOR.CardFile.Presentation

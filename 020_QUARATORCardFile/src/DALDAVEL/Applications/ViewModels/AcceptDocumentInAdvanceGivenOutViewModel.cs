@@ -19,7 +19,6 @@ using QUARATOR.Interfaces.CardFile;
 using QUARATOR.CardFile.Applications.Presenters;
 using QUARATOR.CardFile.Applications.Activities;
 
-using QUARATOR.Core.ViewModel;
 using PelmeTec.QUARATOR.Base.Applications.ViewModels;
 using QUARATOR.ExternalSystem.Common;
 using QUARATOR.CydalixAPI;

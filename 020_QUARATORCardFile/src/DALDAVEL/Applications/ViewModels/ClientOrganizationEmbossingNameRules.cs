@@ -21,7 +21,6 @@ using QUARATOR.Interfaces.CardFile;
 using QUARATOR.CardFile.Applications.Presenters;
 
 using QUARATOR.Controls.Presentation;
-using QUARATOR.Core.ViewModel;
 using PelmeTec.QUARATOR.Base.Applications.ViewModels;
 using QUARATOR.XamlControls;
 using QUARATOR.FinancialAPI;
