@@ -6,7 +6,7 @@ namespace QUARATOR.Business.ExternalSystem
     /// <summary>
     /// The bank's document types that correspond to a document type of an external system.
     /// </summary>
-    public interface ICorrespondingIdentDocTypes : IEnumerable<INaturalIdentDocType>
+    public interface ICorrespondingIdentDocTypes : ICollection<INaturalIdentDocType>
     {
     }
 }
