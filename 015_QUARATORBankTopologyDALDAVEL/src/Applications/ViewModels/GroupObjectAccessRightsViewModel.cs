@@ -51,7 +51,7 @@ namespace QUARATOR.BankTopology.DALDAVEL.Applications.ViewModels
             EthalonUserAccessFlag = IsWorkModeAccessRightOn;
             // In grant mode the list starts out showing rights that are not yet enabled. In revoke
             // mode it shows the enabled ones.
-            EARightFlag = IsWorkModeAccessRightOn ? EnableAccessRight.Off : EnableAccessRight.On;
+            EARightFlag = IsWorkModeAccessRightOn ? EnableAccessRight.No : EnableAccessRight.Yes;
             Title = ((IName)ScriptState.BankOperation.TypicalOperation).Name + " ";
         }
 

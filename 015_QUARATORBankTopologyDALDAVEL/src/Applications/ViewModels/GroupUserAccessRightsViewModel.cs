@@ -55,7 +55,7 @@ namespace QUARATOR.BankTopology.DALDAVEL.Applications.ViewModels
             EthalonUserAccessFlag = IsWorkModeAccessRightOn;
             // Setting EARightFlag runs reformAccRightsCollection, so this line also builds the
             // first filtered list.
-            EARightFlag = ( IsWorkModeAccessRightOn ? EnableAccessRight.TrueValue : EnableAccessRight.FalseValue );
+            EARightFlag = ( IsWorkModeAccessRightOn ? EnableAccessRight.Yes : EnableAccessRight.No );
             Title = ( ( (IName) ScriptState.BankOperation.TypicalOperation ).Name + " " );
         }
 

@@ -163,7 +163,7 @@ namespace QUARATOR.BankTopology.DALDAVEL.Applications.ViewModels
                     // edited role itself so it cannot include itself.
                     RUsersRoles allRolesTemp = new RUsersRoles();
                     allRolesTemp.Department = REnvironment.Current.Department;
-                    allRolesTemp.HierarchyDirection = DepartmentHierarchyDirection.ViewFromRootToChildren;
+                    allRolesTemp.HierarchyDirection = DepartmentHierarchyDirection.ListDown;
                     allRolesTemp.Load();
 
                     // Each entry starts checked if the edited role already includes a role with

@@ -219,17 +219,17 @@ public class CardFileViewModel : ContextMenuViewModel
 
     private bool CanReorderCardDocument(bool p_bUp)
     {
-        // Only documents still waiting in the queue (InCard) can be moved.
-        if (CurrentCardFile == null || (CurrentCardFile != null && CurrentCardFile.State != RCardDocumentState.InCard))
+        // Only documents still waiting in the queue (Active) can be moved.
+        if (CurrentCardFile == null || (CurrentCardFile != null && CurrentCardFile.State != RCardDocumentState.Active))
             return false;
         if (p_bUp)
             return CurrentCardFile.Order > 1;
         else
         {
             var index = CardFile.IndexOf(CurrentCardFile);
-            // Moving down also needs the next row to be InCard, so a queued document never drops
+            // Moving down also needs the next row to be Active, so a queued document never drops
             // below documents in another state.
-            return index < CardFile.Count - 1 && CardFile[index + 1].State == RCardDocumentState.InCard;
+            return index < CardFile.Count - 1 && CardFile[index + 1].State == RCardDocumentState.Active;
         }
 
     }

@@ -1105,7 +1105,7 @@ namespace QUARATOR.Client.DALDAVEL.Applications.ViewModels
                     checker.Document = doc;
                     checker.Execute();
 
-                    if (checker.Result == ForeignOrInvalidDocumentCheckResult.Error)
+                    if (checker.Result == ForeignOrInvalidDocumentCheckResult.NotPassed)
                     {
                         RFunctionalityErrorLevel level = RFunctionalityErrorLevelCollectionPull.Get(
                             RFunctionalityTypes.Client,

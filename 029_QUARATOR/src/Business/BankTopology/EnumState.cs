@@ -2,6 +2,8 @@ namespace QUARATOR.Business.BankTopology
 {
 	public enum EnumState
 	{
+		Undefined = -1,
+
 		/// <summary>
 		/// Create is zero, so it is this type's default value.
 		/// </summary>

@@ -5,6 +5,8 @@ namespace QUARATOR.Business.BankTopology
 	/// </summary>
 	public enum EnumTopologyType
 	{
+		Undefined = -1,
+
 		/// <summary>
 		/// Сеть участников
 		/// </summary>

@@ -52,11 +52,11 @@ namespace QUARATOR.ExternalSystem.DALDAVEL.Applications.ViewModels
 
                         if (String.IsNullOrEmpty(processNextService.Errors))
                         {
-                            string directory = ReceivingFile.FileType.GetWorkingDirectory(ReceivingFile.SenderID.Value, RExchangeFileDirectionTypes.ReceiveForward, RExchangeFileDirectoryTypes.InInvalid, this.MemberPathSetting);
+                            string directory = ReceivingFile.FileType.GetWorkingDirectory(ReceivingFile.SenderID.Value, RExchangeFileDirectionTypes.Receive, RExchangeFileDirectoryTypes.InCorrect, this.MemberPathSetting);
                             string outFileName = directory + ReceivingFile.ShortFileName; ;
                             if (!System.IO.File.Exists(outFileName))
                             {
-                                directory = ReceivingFile.FileType.GetWorkingDirectory(ReceivingFile.SenderID.Value, RExchangeFileDirectionTypes.ReceiveForward, RExchangeFileDirectoryTypes.InProcessing, this.MemberPathSetting);
+                                directory = ReceivingFile.FileType.GetWorkingDirectory(ReceivingFile.SenderID.Value, RExchangeFileDirectionTypes.Receive, RExchangeFileDirectoryTypes.In, this.MemberPathSetting);
                                 outFileName = directory + ReceivingFile.ShortFileName;
                                 if (!System.IO.File.Exists(outFileName))
                                 {

@@ -67,7 +67,7 @@ namespace QUARATOR.ExternalSystem.DALDAVEL.Applications.ViewModels
 					{
 						saveProvider.BeginTransaction(ScriptState);
 
-						string outDirectory = SendingFile.FileType.GetWorkingDirectory(SendingFile.ReceiverID.Value, RExchangeFileDirectionTypes.SendForward, RExchangeFileDirectoryTypes.Out, this.MemberPathSetting);
+						string outDirectory = SendingFile.FileType.GetWorkingDirectory(SendingFile.ReceiverID.Value, RExchangeFileDirectionTypes.Send, RExchangeFileDirectoryTypes.Out, this.MemberPathSetting);
 						RClientSendFilesProcessNextService processNextService = new RClientSendFilesProcessNextService((decimal)nextFileID, outDirectory);
 						processNextService.Execute(saveProvider);
 
@@ -93,7 +93,7 @@ namespace QUARATOR.ExternalSystem.DALDAVEL.Applications.ViewModels
 									clobId = Decimal.Parse(clob.GetValue().ToString());
 								}
 								RExchangeFileTypeSetting fileType = sendingfile.FileType;
-								string directory = fileType.GetWorkingDirectory(sendingfile.ReceiverID.Value, RExchangeFileDirectionTypes.SendForward, RExchangeFileDirectoryTypes.Out, this.MemberPathSetting);
+								string directory = fileType.GetWorkingDirectory(sendingfile.ReceiverID.Value, RExchangeFileDirectionTypes.Send, RExchangeFileDirectoryTypes.Out, this.MemberPathSetting);
 								string fileName = string.Empty;
 								if (!string.IsNullOrEmpty(sendingfile.Name))
 								{

@@ -79,7 +79,7 @@ namespace QUARATOR.ExternalSystem.DALDAVEL.Applications.ViewModels
                         {
                             // Each send gets the receiver's outgoing processing directory as its
                             // working path.
-                            string workingPath = file.FileTypeSetting.GetWorkingDirectory(file.Receiver.ID, RExchangeFileDirectionTypes.Outgoing, RExchangeFileDirectoryTypes.ProcessFile , MemberPathSetting);
+                            string workingPath = file.FileTypeSetting.GetWorkingDirectory(file.Receiver.ID, RExchangeFileDirectionTypes.Send, RExchangeFileDirectoryTypes.Out , MemberPathSetting);
                             file.FileTypeSetting.CreateSendFileService(provider, ScriptState, file.Sender, file.Receiver, workingPath);
                         }
                         provider.Commit();

@@ -239,7 +239,7 @@ namespace QUARATOR.ExternalSystem.DALDAVEL.Applications.ViewModels
         private Dictionary<string, FileInfo> GetDirectoryFiles(RExchangeFileTypeSetting fs, decimal mbid, RExchangeFileDirectoryTypes directoryType)
         {
             Dictionary<string, FileInfo> directoryFiles = new Dictionary<string, FileInfo>();
-            string workingDir = fs.GetWorkingDirectory(mbid, RExchangeFileDirectionTypes.Pull, directoryType, MemberPathSetting);
+            string workingDir = fs.GetWorkingDirectory(mbid, RExchangeFileDirectionTypes.Receive, directoryType, MemberPathSetting);
 
             DirectoryInfo dirInfo = new DirectoryInfo(workingDir);
             if (dirInfo.Exists)

@@ -53,12 +53,12 @@ namespace QUARATOR.ExternalSystem.DALDAVEL.Applications.ViewModels
 
         protected override RExchangeFileDirectoryTypes GetSourceDirectoryType()
         {
-            return RExchangeFileDirectoryTypes.SOURCE;
+            return RExchangeFileDirectoryTypes.Source;
         }
 
         protected override RExchangeFileDirectionTypes GetDirectionType()
         {
-            return RExchangeFileDirectionTypes.Pull;
+            return RExchangeFileDirectionTypes.Receive;
         }
 
         protected override RExchangeFileConverter GetFileTypeConverter(RExchangeFileTypeSetting fs)

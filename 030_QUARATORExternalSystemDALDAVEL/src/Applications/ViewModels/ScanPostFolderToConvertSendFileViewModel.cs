@@ -43,7 +43,7 @@ namespace QUARATOR.ExternalSystem.DALDAVEL.Applications.ViewModels
 
         protected override RExchangeFileDirectionTypes GetDirectionType()
         {
-            return RExchangeFileDirectionTypes.Push;
+            return RExchangeFileDirectionTypes.Send;
         }
 
         protected override bool NeedGetDiff

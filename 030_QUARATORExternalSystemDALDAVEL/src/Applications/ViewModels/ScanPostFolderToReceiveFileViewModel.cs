@@ -51,7 +51,7 @@ namespace QUARATOR.ExternalSystem.DALDAVEL.Applications.ViewModels
             if (fs != null)
             {
                 // mbid.Value assumes a non-null member; the base row handler only calls with one.
-                string workingPath = fs.GetWorkingDirectory(mbid.Value, RExchangeFileDirectionTypes.Incoming, RExchangeFileDirectoryTypes.ExchangArchive, MemberPathSetting); 
+                string workingPath = fs.GetWorkingDirectory(mbid.Value, RExchangeFileDirectionTypes.Receive, RExchangeFileDirectoryTypes.ExchangArchive, MemberPathSetting); 
                 // Skips a directory just found missing or empty. Only the latest such path is
                 // remembered, so alternating empty paths are rescanned.
                 if (!string.IsNullOrEmpty(workingPath) && !workingPath.Equals(lastEmptyScanDir))

@@ -91,7 +91,7 @@ namespace QUARATOR.Legal.Applications.ViewModels
                     _objCurrentLegal.Department = REnvironment.Current.Department; // По умолчанию 
                     _objCurrentLegal.Country = RCountry.ResidentCountry; // По умолчанию 
                     Title = "Регистрация нового Юридического лица";
-                    _objCurrentLegal.ApplicationState = RLegalPersonStates.Projection;
+                    _objCurrentLegal.ApplicationState = RLegalPersonStates.Created;
                     _objCurrentLegal.Creator = REnvironment.Current.User;
                     _objCurrentLegal.CreateDate = REnvironment.Current.OperDate;
                     // Takes the first item of the access-tag collection, so that collection must
@@ -200,63 +200,63 @@ namespace QUARATOR.Legal.Applications.ViewModels
 
         public string CashServicesName
         {
-            get { return this.JuridicalPersonActivityWayName(JuridicalPersonActivityWay.CashServices); }
+            get { return this.JuridicalPersonActivityWayName(JuridicalPersonActivityWay.CASH_SERVICES); }
         }
         public string ClientOrganizationName
         {
-            get { return this.JuridicalPersonActivityWayName(JuridicalPersonActivityWay.ClientOrganization); }
+            get { return this.JuridicalPersonActivityWayName(JuridicalPersonActivityWay.CLIENT_ORGANIZATION); }
         }
         public string RecipientUtilityBillsName
         {
-            get { return this.JuridicalPersonActivityWayName(JuridicalPersonActivityWay.RecipientUtilityBills); }
+            get { return this.JuridicalPersonActivityWayName(JuridicalPersonActivityWay.RECIPIENT_UTILITY_BILLS); }
         }
         public string PurchaseOrSaleLoansName
         {
-            get { return this.JuridicalPersonActivityWayName(JuridicalPersonActivityWay.PurchaseOrSaleLoans); }
+            get { return this.JuridicalPersonActivityWayName(JuridicalPersonActivityWay.PURCHASE_OR_SALE_LOANS); }
         }
         public string InsuranceCompanyName
         {
-            get { return this.JuridicalPersonActivityWayName(JuridicalPersonActivityWay.InsuranceCompany); }
+            get { return this.JuridicalPersonActivityWayName(JuridicalPersonActivityWay.INSURANCE_COMPANY); }
         }
         public string CalculationAgentName
         {
-            get { return this.JuridicalPersonActivityWayName(JuridicalPersonActivityWay.CalculationAgent); }
+            get { return this.JuridicalPersonActivityWayName(JuridicalPersonActivityWay.CALCULATION_AGENT); }
         }
         public string MoneyTransferSystemName
         {
-            get { return this.JuridicalPersonActivityWayName(JuridicalPersonActivityWay.MoneyTransferSystem); }
+            get { return this.JuridicalPersonActivityWayName(JuridicalPersonActivityWay.MONEY_TRANSFER_SYSTEM); }
         }
         public string PaymentSystemMemberName
         {
-            get { return this.JuridicalPersonActivityWayName(JuridicalPersonActivityWay.PaymentSystemMember); }
+            get { return this.JuridicalPersonActivityWayName(JuridicalPersonActivityWay.PAYMENT_SYSTEM_MEMBER); }
         }
         public string ВankCounterpartyName
         {
-            get { return this.JuridicalPersonActivityWayName(JuridicalPersonActivityWay.ВankCounterparty); }
+            get { return this.JuridicalPersonActivityWayName(JuridicalPersonActivityWay.ВANK_COUNTERPARTY); }
         }
         public string CorrespondentBankName
         {
-            get { return this.JuridicalPersonActivityWayName(JuridicalPersonActivityWay.CorrespondentBank); }
+            get { return this.JuridicalPersonActivityWayName(JuridicalPersonActivityWay.CORRESPONDENT_BANK); }
         }
         public string MerchantInPaymentSystemName
         {
-            get { return this.JuridicalPersonActivityWayName(JuridicalPersonActivityWay.MerchantInPaymentSystem); }
+            get { return this.JuridicalPersonActivityWayName(JuridicalPersonActivityWay.MERCHANT_IN_PAYMENT_SYSTEM); }
         }
         public string ProcessorName
         {
-            get { return this.JuridicalPersonActivityWayName(JuridicalPersonActivityWay.Processor); }
+            get { return this.JuridicalPersonActivityWayName(JuridicalPersonActivityWay.PROCESSOR); }
         }
         public string MemberName
         {
-            get { return this.JuridicalPersonActivityWayName(JuridicalPersonActivityWay.Member); }
+            get { return this.JuridicalPersonActivityWayName(JuridicalPersonActivityWay.MEMBER); }
         }
         public string ContractorName
         {
-            get { return this.JuridicalPersonActivityWayName(JuridicalPersonActivityWay.Contractor); }
+            get { return this.JuridicalPersonActivityWayName(JuridicalPersonActivityWay.CONTRACTOR); }
         }
         public string IndName
         {
-            get { return this.JuridicalPersonActivityWayName(JuridicalPersonActivityWay.Ind); }
+            get { return this.JuridicalPersonActivityWayName(JuridicalPersonActivityWay.INDIVIDUAL_ENTREPRENEUR); }
         }
 
         #region Коды

@@ -228,7 +228,7 @@ namespace QUARATOR.CardFile.DALDAVEL.Applications.ViewModels
             {
                 // Setting false here selects the range mode, but only this property raises a
                 // change notification; IsNotExactlyAcceptSumm does not.
-                m_SummMode = value ? RDocumentsSumForAcceptInAdvanceGivenOut.ExactlySumm : RDocumentsSumForAcceptInAdvanceGivenOut.RateSumm;
+                m_SummMode = value ? RDocumentsSumForAcceptInAdvanceGivenOut.ExactlySumm : RDocumentsSumForAcceptInAdvanceGivenOut.Range;
                 RaisePropertyChanged(() => IsExactlyAcceptSumm);
             }
         }
@@ -239,7 +239,7 @@ namespace QUARATOR.CardFile.DALDAVEL.Applications.ViewModels
             get { return !IsExactlyAcceptSumm; }
             set
             {
-                m_SummMode = value ? RDocumentsSumForAcceptInAdvanceGivenOut.RateSumm : RDocumentsSumForAcceptInAdvanceGivenOut.ExactlySumm;
+                m_SummMode = value ? RDocumentsSumForAcceptInAdvanceGivenOut.Range : RDocumentsSumForAcceptInAdvanceGivenOut.ExactlySumm;
                 RaisePropertyChanged(() => IsNotExactlyAcceptSumm);
             }
         }
