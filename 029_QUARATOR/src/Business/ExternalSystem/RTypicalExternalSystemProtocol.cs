@@ -1,0 +1,35 @@
+using System.Data;
+using System.Linq;
+
+using QUARATOR.Common;
+
+namespace QUARATOR.Business.ExternalSystem
+{
+    /// <summary>
+    /// A typical protocol of exchange with external systems.
+    /// </summary>
+    [RLoadProcedure("EXTERNAL_SYSTEM.TypicalProtocol_GetCRS", AutoAddErrorParam = false)]
+    [RSavedClassProperty("p_nPRID", "p_nPRID", "ID", LoadOraType = DbParameterType.Number, LoadDirection = ParameterDirection.Input)]
+    public class RTypicalExternalSystemProtocol : RObject
+    {
+        public RTypicalExternalSystemProtocol() :
+            base(/* not read-only */ false)
+        {
+        }
+    }
+
+    /// <summary>
+    /// The typical exchange protocols.
+    /// </summary>
+    [RReadCollection("EXTERNAL_SYSTEM.TypicalProtocolList_GetCRS", AutoAddErrorParam = false, Method = RReadMethod.Mapping)]
+    public class RTypicalExternalSystemProtocolList : RBaseObjectCollection<RTypicalExternalSystemProtocol>
+    {
+        /// <summary>
+        /// Finds a protocol by its ID; null when there is none.
+        /// </summary>
+        public RTypicalExternalSystemProtocol FindById(decimal p_nID)
+        {
+            return this.FirstOrDefault(p => p.ID == p_nID);
+        }
+    }
+}
