@@ -340,17 +340,8 @@ namespace QUARATOR.Core.OperationEngine
         /// </summary>
         public void GetErrors(out string errors, out string errorParams)
         {
-            RErrorCollection collection = m_ErrorCollection as RErrorCollection;
-            if (collection == null)
-            {
-                collection = new RErrorCollection();
-                if (m_ErrorCollection != null)
-                {
-                    collection.AddRange(m_ErrorCollection);
-                }
-            }
-            errors = collection.Errors;
-            errorParams = collection.ErrorParams;
+            errors = m_ErrorCollection != null ? m_ErrorCollection.Errors : string.Empty;
+            errorParams = m_ErrorCollection != null ? m_ErrorCollection.ErrorParams : string.Empty;
         }
 
         public IOperationDocument CreateOperationDocument(IDraftOperationDocument document)
