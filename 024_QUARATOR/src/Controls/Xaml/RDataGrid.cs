@@ -155,7 +155,8 @@ namespace QUARATOR.Controls.Xaml
 
         void RDataGrid_ContextMenuOpening(object sender, ContextMenuEventArgs e)
         {
-            if (ContextMenu != null && DynamicContextMenuSource != null)
+            // A menu with items of its own from the markup keeps them.
+            if (ContextMenu != null && DynamicContextMenuSource != null && (ContextMenu.ItemsSource != null || ContextMenu.Items.Count == 0))
                 ContextMenu.ItemsSource = DynamicContextMenuSource;
         }
 
