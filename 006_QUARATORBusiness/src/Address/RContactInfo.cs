@@ -3,6 +3,7 @@ using System.Data;
 using QUARATOR.Business.Core;
 using QUARATOR.Common;
 using QUARATOR.Core;
+using QUARATOR.Core.Metadata.Reflection;
 
 namespace QUARATOR.Business.Address
 {

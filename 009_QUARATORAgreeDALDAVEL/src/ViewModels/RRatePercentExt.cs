@@ -143,7 +143,7 @@ namespace QUARATOR.Agree.DALDAVEL.ViewModels
         /// </summary>
         /// <param name="rate">Исходная ставка</param>
         /// <param name="isNew">Признак новой ставки</param>
-        public RRatePercentExt(Business.IRatePercent rate, bool isNew)
+        public RRatePercentExt(QUARATOR.Business.Agree.IRatePercent rate, bool isNew)
             : base(isNew)
         {
             base.AccountType = rate.AccountType;
@@ -192,7 +192,7 @@ namespace QUARATOR.Agree.DALDAVEL.ViewModels
         /// Создать экземпляр существующей ставки на основании интерфейса.
         /// </summary>
         /// <param name="rate">Исходная ставка</param>
-        public RRatePercentExt(Business.IRatePercent rate)
+        public RRatePercentExt(QUARATOR.Business.Agree.IRatePercent rate)
             : this(rate, false)
         {
         }
@@ -202,7 +202,7 @@ namespace QUARATOR.Agree.DALDAVEL.ViewModels
         /// <param name="rate">Исходная ставка</param>
         /// <param name="isNew">Признак новой ставки</param>
         /// <param name="isCanChange">Разрешено ли изменение ставки</param>
-        public RRatePercentExt(Business.IRatePercent rate, bool isNew, bool isCanChange)
+        public RRatePercentExt(QUARATOR.Business.Agree.IRatePercent rate, bool isNew, bool isCanChange)
             : this(rate, isNew)
         {
             // A rate with operations stays read-only whatever the caller passes, so isCanChange

@@ -1,3 +1,4 @@
+using QUARATOR.Common;
 using QUARATOR.Core.Metadata.Reflection;
 namespace QUARATOR.Agree.Agree
 {

@@ -3,6 +3,7 @@ using System.Data;
 using System.Linq;
 using QUARATOR.Business.Agree.Core;
 using QUARATOR.Collection;
+using QUARATOR.Common;
 using QUARATOR.Core;
 using QUARATOR.Localization;
 

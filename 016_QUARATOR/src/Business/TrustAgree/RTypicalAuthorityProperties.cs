@@ -7,7 +7,6 @@ using System.ComponentModel;
 using System.Collections.Generic;
 
 using Core = QUARATOR.Core;
-using CommonInterfaces = QUARATOR.Core.Interfaces;
 using Common = QUARATOR.Common;
 using Collection = QUARATOR.Collection;
 using Interfaces = QUARATOR.Interfaces;
@@ -35,7 +34,7 @@ namespace QUARATOR.Business.TrustAgree
     ///     </ExtParams> 
     /// </Prop>
     /// </summary>
-    public class RTypicalAuthorityProperties : Core.ObservableObject
+    public class RTypicalAuthorityProperties : QUARATOR.Core.ObservableObject
     {
         #region Имена узлов/атрибутов
 
@@ -717,7 +716,7 @@ namespace QUARATOR.Business.TrustAgree
             if (tmpNode == null)
             {
                 if (createNode)
-                    tmpNode = parentNode.AppendChild(Core.XMLHelper.CreateXmlNode(parentNode, name));
+                    tmpNode = parentNode.AppendChild(QUARATOR.Core.XMLHelper.CreateXmlNode(parentNode, name));
                 else
                     _throwException(string.Format(@"Невозможно найти узел с именем '{0}'", name));
             }
@@ -778,7 +777,7 @@ namespace QUARATOR.Business.TrustAgree
     }
 
     /// <summary>Класс описывает ограничение объекта в типовом полномочии.</summary>
-    public class RRestrictionObject : Core.ObservableObject
+    public class RRestrictionObject : QUARATOR.Core.ObservableObject
     {
         #region Fields
 
@@ -866,7 +865,7 @@ namespace QUARATOR.Business.TrustAgree
     }
 
     /// <summary>Класс представляет запись о параметре</summary>
-    public class ParamItem : Core.ObservableObject
+    public class ParamItem : QUARATOR.Core.ObservableObject
     {
         private string _name = string.Empty;
         private string _caption = string.Empty;
@@ -940,7 +939,7 @@ namespace QUARATOR.Business.TrustAgree
     }
 
     /// <summary>Класс описывает О С Н О В Н У Ю совместимость двух типовых полномочий.</summary>
-    public class RTypicalAuthorityCompatibility : Core.ObservableObject
+    public class RTypicalAuthorityCompatibility : QUARATOR.Core.ObservableObject
     {
         /// <summary>
         /// This is the starting value of both the current flags and the saved baseline, with no

@@ -3,6 +3,7 @@ namespace QUARATOR.Address.DALDAVEL.Presentation
   using System;
   using QUARATOR.Activity.Core;
   using QUARATOR.Collection.Data;
+  using QUARATOR.Core;
   using QUARATOR.Core.Data;
   using QUARATOR.Core.OperationEngine;
   using QUARATOR.ViewModel.Core;
