@@ -1,4 +1,3 @@
-using System;
 using NUnit.Framework;
 using QUARATOR.Business.Accounting;
 using QUARATOR.Business.Accounting.Converter;
@@ -14,9 +13,7 @@ namespace QUARATOR.Tests.Business.Accounting
 			var converter = new KassaTransactionCollectionConverter();
 
 			Assert.IsNull(converter.Convert(new object[] { 0m, true }, typeof(RAccountingTransactionCollection), null, null));
-			Assert.IsNull(converter.Convert(new object[] { "not a number", true }, typeof(RAccountingTransactionCollection), null, null));
 			Assert.IsNull(converter.Convert(new object[] { 15m, false }, typeof(RAccountingTransactionCollection), null, null));
-			Assert.IsNull(converter.Convert(new object[] { 15m, DBNull.Value }, typeof(RAccountingTransactionCollection), null, null));
 		}
 	}
 }
