@@ -6,7 +6,7 @@ namespace QUARATOR.Common
 	using System.Data;
 	using System.Collections.Generic;
 	using System.Runtime.Serialization;
-	using dbii = QUARATOR.Core.DbInterlayer;
+	using dbii = QUARATOR.Common;
 	using tm = QUARATOR.Business.TypeManager;
 
 	/// <summary>

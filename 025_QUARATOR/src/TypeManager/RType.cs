@@ -2553,7 +2553,7 @@ namespace QUARATOR.TypeManager
             result.Flags = this.Flags;
 
             // Outside debug mode an inherited copy is never standard.
-            if (REnvironment.Current.IsDebug)
+            if (REnvironment.IsDebug)
             {
                 result.IsStandard = this.IsStandard;
             }
