@@ -123,7 +123,7 @@ namespace QUARATOR.ReportGeneration
             X.DataGridViewModel.ShowMetaDataMenu = showMenuFlags;
             // The menu flags are set before Initialize so that Initialize can already take them
             // into account.
-            X.DataGridViewModel.Initialize();
+            ((IViewModel)X.DataGridViewModel).Initialize();
 
 
             #region Выбор формы для вывода данных

@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Input;
 
 using QUARATOR.Activity.Core;
+using QUARATOR.Business.Core;
 using QUARATOR.Common;
 using QUARATOR.Core;
 using QUARATOR.Core.Event;
@@ -19,9 +21,10 @@ namespace QUARATOR.ViewModel.Core
 	/// </summary>
 	public abstract class RBaseViewModel : RValidateableObject, IViewModel
 	{
-		private readonly IActivity m_Activity;
+		private IActivity m_Activity;
 		private IActivityResult m_Result;
 		private RDelegateCommand m_CloseCommand;
+		private RDelegateCommand m_ExecuteTransitionCommand;
 		private List<KeyBinding> m_InputCommandBindings;
 		private Visibility m_Visibility = Visibility.Visible;
 		private string m_Title;
@@ -45,6 +48,7 @@ namespace QUARATOR.ViewModel.Core
 		public IActivity Activity
 		{
 			get { return m_Activity; }
+			protected set { m_Activity = value; }
 		}
 
 		public string Title
@@ -165,10 +169,15 @@ namespace QUARATOR.ViewModel.Core
 
 		#region Жизненный цикл
 
+		void IViewModel.Initialize()
+		{
+			Initialize();
+		}
+
 		/// <summary>
 		/// Вызывается деятельностью при запуске: подписывает модель на события сервера и инициализирует её
 		/// </summary>
-		public void Initialize()
+		protected virtual void Initialize()
 		{
 			SubscribeEvents();
 			OnInitialize();
@@ -289,7 +298,157 @@ namespace QUARATOR.ViewModel.Core
 
 		internal void SetChildActivityResult(IActivity activity)
 		{
+			OnChildActivityTerminate(activity);
 			ValidateCommands();
+		}
+
+		/// <summary>
+		/// Завершилась немодальная дочерняя деятельность
+		/// </summary>
+		protected virtual void OnChildActivityTerminate(IActivity activity)
+		{
+		}
+
+		#endregion
+
+		#region Меню и панель инструментов
+
+		/// <summary>
+		/// Элементы панели инструментов
+		/// </summary>
+		protected ObservableCollection<object> GetToolBarItems()
+		{
+			return VirtGetToolBarItems();
+		}
+
+		protected virtual ObservableCollection<object> VirtGetToolBarItems()
+		{
+			return new ObservableCollection<object>();
+		}
+
+		/// <summary>
+		/// Элементы контекстного меню
+		/// </summary>
+		protected ObservableCollection<object> GetContextMenuItems()
+		{
+			return VirtGetContextMenuItems();
+		}
+
+		protected virtual ObservableCollection<object> VirtGetContextMenuItems()
+		{
+			ObservableCollection<object> items = new ObservableCollection<object>();
+			foreach (IViewModelMenuItem item in GetBusinessObjectTransitionsContextMenuItems())
+			{
+				items.Add(item);
+			}
+
+			return items;
+		}
+
+		/// <summary>
+		/// Объекты, для которых строится контекстное меню переходов
+		/// </summary>
+		protected virtual IList<IBDObjectReference> GetContextMenuObjectList()
+		{
+			return new List<IBDObjectReference>();
+		}
+
+		/// <summary>
+		/// Пункты меню переходов бизнес-объектов из GetContextMenuObjectList; пункты выполняются
+		/// командой ExecuteTransitionCommand
+		/// </summary>
+		protected virtual ObservableCollection<IViewModelMenuItem> GetBusinessObjectTransitionsContextMenuItems()
+		{
+			ObservableCollection<IViewModelMenuItem> items = new ObservableCollection<IViewModelMenuItem>();
+			IList<IBDObjectReference> objects = GetContextMenuObjectList();
+			if (objects != null && objects.Count > 0)
+			{
+				QUARATOR.TypeManager.RContextMenuBuilder builder =
+					new QUARATOR.TypeManager.RContextMenuBuilder(objects[0].TypeID, 0, null, null, ExecuteTransitionCommand);
+				builder.BuildDynamicPartMenu(objects);
+				if (builder.DynamicPartContextMenu != null)
+				{
+					foreach (IViewModelMenuItem item in builder.DynamicPartContextMenu)
+					{
+						items.Add(item);
+					}
+				}
+			}
+
+			return items;
+		}
+
+		/// <summary>
+		/// Команда выполнения перехода над объектами контекстного меню
+		/// </summary>
+		public ICommand ExecuteTransitionCommand
+		{
+			get
+			{
+				if (m_ExecuteTransitionCommand == null)
+				{
+					lock (SyncObject)
+					{
+						if (m_ExecuteTransitionCommand == null)
+						{
+							m_ExecuteTransitionCommand = new RDelegateCommand(VirtOnExecuteTransitionCommand, VirtOnCanExecuteTransitionCommand);
+						}
+					}
+				}
+
+				return m_ExecuteTransitionCommand;
+			}
+		}
+
+		/// <summary>
+		/// Переход задаётся RExecuteTransitionParameter (по имени, либо по системному имени, если имени нет)
+		/// или своим названием
+		/// </summary>
+		protected virtual bool VirtOnCanExecuteTransitionCommand(object param)
+		{
+			if (param == null)
+			{
+				return false;
+			}
+
+			RExecuteTransitionParameter transition = param as RExecuteTransitionParameter;
+			if (transition != null && transition.TransitionName == null)
+			{
+				return OperationEngineHelper.CanExecuteTransitionBySystemName(GetContextMenuObjectList(), transition.TransitionSystemNameID);
+			}
+
+			return true;
+		}
+
+		protected virtual void VirtOnExecuteTransitionCommand(object param)
+		{
+			if (param == null)
+			{
+				return;
+			}
+
+			IList<IBDObjectReference> objects = GetContextMenuObjectList();
+			RExecuteTransitionParameter transition = param as RExecuteTransitionParameter;
+			if (transition != null && transition.TransitionName == null)
+			{
+				OperationEngineHelper.ExecuteTransitionBySystemName(transition.TransitionSystemNameID, objects);
+			}
+			else
+			{
+				OperationEngineHelper.ExecuteTransition(transition != null ? transition.TransitionName : param.ToString(), objects);
+			}
+		}
+
+		/// <summary>
+		/// Выполнить пункт контекстного меню переходов, назначенный горячей клавише
+		/// </summary>
+		public virtual void TryRunCommandByHotKey(string hotKey)
+		{
+			IViewModelMenuItem item = CommonExt.FindByHotKey(GetBusinessObjectTransitionsContextMenuItems(), hotKey);
+			if (item != null && item.ItemCommand != null)
+			{
+				item.ItemCommand.Execute(item.ItemCommandParameter);
+			}
 		}
 
 		#endregion

@@ -20,7 +20,7 @@ namespace QUARATOR.PresentationCore.Selectors
             {
                 // The dictionary is loaded only when the item is a tree item.
                 Uri contextMenuResourcesUri = new Uri("QUARATOR.CoreActivities;component/RViewResources/ContextMenuResources.xaml", UriKind.Relative);
-                ResourceDictionary contextMenuResDict = Application.LoadComponent(contextMenuResourcesUri) as ResourceDictionary;
+                ResourceDictionary contextMenuResDict = System.Windows.Application.LoadComponent(contextMenuResourcesUri) as ResourceDictionary;
                 if (viewModelTree.Separator)
                     style = contextMenuResDict["menuMainSeparatorItemStyle"] as Style;
                 else

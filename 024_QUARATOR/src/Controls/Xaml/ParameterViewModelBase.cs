@@ -1,0 +1,113 @@
+using System;
+using QUARATOR.Activity.Core;
+using QUARATOR.Collection;
+using QUARATOR.Collection.Builder;
+using QUARATOR.Core.OperationEngine;
+using QUARATOR.ViewModel.Core;
+
+namespace QUARATOR.Controls.Xaml
+{
+    /// <summary>
+    /// Модель представления параметров отчёта (фильтра): создаётся без деятельности, деятельность
+    /// и коллекция назначаются после создания. Ok и закрытие передаются владельцу событиями
+    /// NextEvent и CloseEvent.
+    /// </summary>
+    public class ParameterViewModelBase : RBaseEditableViewModel
+    {
+        private CYDALIXCollection m_SqlCollection;
+        private CydaLixParameterCollection m_ParameterCollection;
+        private CydaLixParameter m_Parameter;
+
+        public ParameterViewModelBase()
+            : base(null)
+        {
+        }
+
+        /// <summary>
+        /// Пользователь подтвердил параметры
+        /// </summary>
+        public event EventHandler NextEvent;
+
+        /// <summary>
+        /// Пользователь закрыл форму параметров
+        /// </summary>
+        public event EventHandler CloseEvent;
+
+        public new IActivity Activity
+        {
+            get { return base.Activity; }
+            set { base.Activity = value; }
+        }
+
+        /// <summary>
+        /// Состояние сценария деятельности этапа, которой передана модель
+        /// </summary>
+        public IScriptState ScriptState
+        {
+            get { return GetScriptState(); }
+        }
+
+        public CYDALIXCollection SqlCollection
+        {
+            get { return m_SqlCollection; }
+            set
+            {
+                m_SqlCollection = value;
+                RaisePropertyChanged("SqlCollection");
+                RaisePropertyChanged("ParameterCollection");
+            }
+        }
+
+        /// <summary>
+        /// Параметры, заданные явно, иначе параметры SqlCollection
+        /// </summary>
+        public CydaLixParameterCollection ParameterCollection
+        {
+            get
+            {
+                if (m_ParameterCollection == null && m_SqlCollection != null)
+                {
+                    return m_SqlCollection.Parameters;
+                }
+
+                return m_ParameterCollection;
+            }
+            set
+            {
+                m_ParameterCollection = value;
+                RaisePropertyChanged("ParameterCollection");
+            }
+        }
+
+        /// <summary>
+        /// Параметр-владелец, если модель описывает вложенные параметры
+        /// </summary>
+        public CydaLixParameter Parameter
+        {
+            get { return m_Parameter; }
+            set
+            {
+                m_Parameter = value;
+                RaisePropertyChanged("Parameter");
+            }
+        }
+
+        protected override void OnOkCommand()
+        {
+            EventHandler handler = NextEvent;
+            if (handler != null)
+            {
+                handler(this, EventArgs.Empty);
+            }
+        }
+
+        protected override void OnCloseCommand()
+        {
+            EventHandler handler = CloseEvent;
+            if (handler != null)
+            {
+                handler(this, EventArgs.Empty);
+            }
+        }
+    }
+}
