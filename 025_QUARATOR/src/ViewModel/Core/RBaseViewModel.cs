@@ -113,6 +113,18 @@ namespace QUARATOR.ViewModel.Core
 		}
 
 		/// <summary>
+		/// Объект можно изменять: создание, редактирование или создание копией
+		/// </summary>
+		public bool IsCanEditObject
+		{
+			get
+			{
+				return EditMode == ViewModelEditMode.NewObject || EditMode == ViewModelEditMode.EditObject
+					|| EditMode == ViewModelEditMode.CreateNewAsCopy;
+			}
+		}
+
+		/// <summary>
 		/// Деятельность ждёт завершения модальной дочерней деятельности
 		/// </summary>
 		public bool IsWaiting
