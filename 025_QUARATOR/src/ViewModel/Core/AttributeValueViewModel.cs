@@ -75,9 +75,14 @@ namespace QUARATOR.ViewModel.Core
 			get { return m_AttributeValue.Deleted; }
 		}
 
+		public bool IsVisible
+		{
+			get { return m_AttributeValue.IsVisible; }
+		}
+
 		public Visibility Visibility
 		{
-			get { return m_AttributeValue.IsVisible ? Visibility.Visible : Visibility.Collapsed; }
+			get { return IsVisible ? Visibility.Visible : Visibility.Collapsed; }
 		}
 
 		public bool IsReadOnly
@@ -247,6 +252,7 @@ namespace QUARATOR.ViewModel.Core
 			}
 			else if (e.PropertyName == "IsVisible")
 			{
+				RaisePropertyChanged("IsVisible");
 				RaisePropertyChanged("Visibility");
 			}
 			else if (e.PropertyName == "IsReadOnly")

@@ -221,7 +221,7 @@ namespace QUARATOR.View.Core
 
             foreach (UIElement element in list)
             {
-                if (Validation.GetHasError(element))
+                if (System.Windows.Controls.Validation.GetHasError(element))
                     collection.Add(element);
             }
 
@@ -231,7 +231,7 @@ namespace QUARATOR.View.Core
         private static bool IsUIElementHasError(UIElement element, string errorText)
         {
             bool errorFound = false;
-            ReadOnlyObservableCollection<ValidationError> elementErrors = Validation.GetErrors(element);
+            ReadOnlyObservableCollection<ValidationError> elementErrors = System.Windows.Controls.Validation.GetErrors(element);
             if (elementErrors != null)
             {
                 string elementErrorText;
@@ -380,7 +380,7 @@ namespace QUARATOR.View.Core
 
                 foreach (var control in controls)
                 {
-                    ReadOnlyObservableCollection<ValidationError> collecion = Validation.GetErrors(control);
+                    ReadOnlyObservableCollection<ValidationError> collecion = System.Windows.Controls.Validation.GetErrors(control);
                     if (collecion != null)
                     {
                         foreach (var valError in collecion)
