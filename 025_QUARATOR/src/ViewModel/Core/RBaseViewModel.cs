@@ -188,8 +188,9 @@ namespace QUARATOR.ViewModel.Core
 
 		/// <summary>
 		/// Вызывается деятельностью при запуске: подписывает модель на события сервера и инициализирует её
+		/// (не путать с ObservableObject.Initialize, который вызывается из конструктора)
 		/// </summary>
-		protected virtual void Initialize()
+		protected new virtual void Initialize()
 		{
 			SubscribeEvents();
 			OnInitialize();
