@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using QUARATOR.Activity.Core;
 using QUARATOR.Collection;
 using QUARATOR.Collection.Builder;
@@ -90,6 +91,14 @@ namespace QUARATOR.Controls.Xaml
                 m_Parameter = value;
                 RaisePropertyChanged("Parameter");
             }
+        }
+
+        /// <summary>
+        /// Текст ошибок параметров (пусто, если ошибок нет)
+        /// </summary>
+        public string Error
+        {
+            get { return ((IDataErrorInfo)this).Error; }
         }
 
         protected override void OnOkCommand()

@@ -10,6 +10,7 @@ using QUARATOR.Common;
 using QUARATOR.Core;
 using QUARATOR.Core.Event;
 using QUARATOR.Core.OperationEngine;
+using QUARATOR.Unity.Core;
 using QUARATOR.View.Core;
 
 namespace QUARATOR.ViewModel.Core
@@ -486,6 +487,50 @@ namespace QUARATOR.ViewModel.Core
 			}
 
 			return ShowErrors(generalException.ErrorCollection);
+		}
+
+		#endregion
+
+		#region Сообщения пользователю
+
+		public MessageBoxServiceResult ShowMessageWindow(string messageBoxText)
+		{
+			return GetMessageBoxService().Show(messageBoxText);
+		}
+
+		public MessageBoxServiceResult ShowMessageWindow(string messageBoxText, string caption)
+		{
+			return GetMessageBoxService().Show(messageBoxText, caption);
+		}
+
+		public MessageBoxServiceResult ShowMessageWindow(string messageBoxText, string caption, MessageBoxServiceButton button, MessageBoxServiceImage icon)
+		{
+			return GetMessageBoxService().Show(messageBoxText, caption, button, icon);
+		}
+
+		public MessageBoxServiceResult ShowMessageWindow(string messageBoxText, string caption, MessageBoxServiceButton button, MessageBoxServiceImage icon, MessageBoxServiceResult defaultResult)
+		{
+			return GetMessageBoxService().Show(messageBoxText, caption, button, icon, defaultResult);
+		}
+
+		/// <summary>
+		/// Записать исключение в протокол и показать его текст
+		/// </summary>
+		public MessageBoxServiceResult ShowMessageWindow(Exception exception)
+		{
+			return ShowMessageWindow(exception, null);
+		}
+
+		public MessageBoxServiceResult ShowMessageWindow(Exception exception, string message)
+		{
+			REnvironment.Current.Protocol.PutExceptionMessage(exception);
+			string text = string.IsNullOrEmpty(message) ? exception.Message : message + Environment.NewLine + exception.Message;
+			return ShowMessageWindow(text, "Ошибка", MessageBoxServiceButton.OK, MessageBoxServiceImage.Error);
+		}
+
+		private static IMessageBoxService GetMessageBoxService()
+		{
+			return ServiceLocator.Instance.Resolve<IMessageBoxService>();
 		}
 
 		#endregion
