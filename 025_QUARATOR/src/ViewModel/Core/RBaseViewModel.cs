@@ -108,9 +108,24 @@ namespace QUARATOR.ViewModel.Core
 			get { return EditMode == ViewModelEditMode.ViewObject; }
 		}
 
+		public bool IsNewObject
+		{
+			get { return EditMode == ViewModelEditMode.NewObject; }
+		}
+
+		public bool IsEditObject
+		{
+			get { return EditMode == ViewModelEditMode.EditObject; }
+		}
+
 		public bool IsDeleteObject
 		{
 			get { return EditMode == ViewModelEditMode.DeleteObject; }
+		}
+
+		protected void SetEditMode(ViewModelEditMode mode)
+		{
+			EditMode = mode;
 		}
 
 		/// <summary>
@@ -373,23 +388,13 @@ namespace QUARATOR.ViewModel.Core
 		/// </summary>
 		protected virtual ObservableCollection<IViewModelMenuItem> GetBusinessObjectTransitionsContextMenuItems()
 		{
-			ObservableCollection<IViewModelMenuItem> items = new ObservableCollection<IViewModelMenuItem>();
 			IList<IBDObjectReference> objects = GetContextMenuObjectList();
-			if (objects != null && objects.Count > 0)
+			if (objects == null || objects.Count == 0)
 			{
-				QUARATOR.TypeManager.RContextMenuBuilder builder =
-					new QUARATOR.TypeManager.RContextMenuBuilder(objects[0].TypeID, 0, null, null, ExecuteTransitionCommand);
-				builder.BuildDynamicPartMenu(objects);
-				if (builder.DynamicPartContextMenu != null)
-				{
-					foreach (IViewModelMenuItem item in builder.DynamicPartContextMenu)
-					{
-						items.Add(item);
-					}
-				}
+				return new ObservableCollection<IViewModelMenuItem>();
 			}
 
-			return items;
+			return new QUARATOR.TypeManager.RDynamicMenuBuilder().GetTransitionMenu(objects).GetViewModelCollection(ExecuteTransitionCommand);
 		}
 
 		/// <summary>
