@@ -1,13 +1,16 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Input;
 
 using QUARATOR.Activity.Core;
+using QUARATOR.Business.Core;
 using QUARATOR.Common;
 using QUARATOR.Core;
 using QUARATOR.Core.Event;
 using QUARATOR.Core.OperationEngine;
+using QUARATOR.Unity.Core;
 using QUARATOR.View.Core;
 
 namespace QUARATOR.ViewModel.Core
@@ -19,9 +22,10 @@ namespace QUARATOR.ViewModel.Core
 	/// </summary>
 	public abstract class RBaseViewModel : RValidateableObject, IViewModel
 	{
-		private readonly IActivity m_Activity;
+		private IActivity m_Activity;
 		private IActivityResult m_Result;
 		private RDelegateCommand m_CloseCommand;
+		private RDelegateCommand m_ExecuteTransitionCommand;
 		private List<KeyBinding> m_InputCommandBindings;
 		private Visibility m_Visibility = Visibility.Visible;
 		private string m_Title;
@@ -45,6 +49,7 @@ namespace QUARATOR.ViewModel.Core
 		public IActivity Activity
 		{
 			get { return m_Activity; }
+			protected set { m_Activity = value; }
 		}
 
 		public string Title
@@ -103,9 +108,36 @@ namespace QUARATOR.ViewModel.Core
 			get { return EditMode == ViewModelEditMode.ViewObject; }
 		}
 
+		public bool IsNewObject
+		{
+			get { return EditMode == ViewModelEditMode.NewObject; }
+		}
+
+		public bool IsEditObject
+		{
+			get { return EditMode == ViewModelEditMode.EditObject; }
+		}
+
 		public bool IsDeleteObject
 		{
 			get { return EditMode == ViewModelEditMode.DeleteObject; }
+		}
+
+		protected void SetEditMode(ViewModelEditMode mode)
+		{
+			EditMode = mode;
+		}
+
+		/// <summary>
+		/// Объект можно изменять: создание, редактирование или создание копией
+		/// </summary>
+		public bool IsCanEditObject
+		{
+			get
+			{
+				return EditMode == ViewModelEditMode.NewObject || EditMode == ViewModelEditMode.EditObject
+					|| EditMode == ViewModelEditMode.CreateNewAsCopy;
+			}
 		}
 
 		/// <summary>
@@ -165,10 +197,16 @@ namespace QUARATOR.ViewModel.Core
 
 		#region Жизненный цикл
 
+		void IViewModel.Initialize()
+		{
+			Initialize();
+		}
+
 		/// <summary>
 		/// Вызывается деятельностью при запуске: подписывает модель на события сервера и инициализирует её
+		/// (не путать с ObservableObject.Initialize, который вызывается из конструктора)
 		/// </summary>
-		public void Initialize()
+		protected new virtual void Initialize()
 		{
 			SubscribeEvents();
 			OnInitialize();
@@ -289,7 +327,147 @@ namespace QUARATOR.ViewModel.Core
 
 		internal void SetChildActivityResult(IActivity activity)
 		{
+			OnChildActivityTerminate(activity);
 			ValidateCommands();
+		}
+
+		/// <summary>
+		/// Завершилась немодальная дочерняя деятельность
+		/// </summary>
+		protected virtual void OnChildActivityTerminate(IActivity activity)
+		{
+		}
+
+		#endregion
+
+		#region Меню и панель инструментов
+
+		/// <summary>
+		/// Элементы панели инструментов
+		/// </summary>
+		protected ObservableCollection<object> GetToolBarItems()
+		{
+			return VirtGetToolBarItems();
+		}
+
+		protected virtual ObservableCollection<object> VirtGetToolBarItems()
+		{
+			return new ObservableCollection<object>();
+		}
+
+		/// <summary>
+		/// Элементы контекстного меню
+		/// </summary>
+		protected ObservableCollection<object> GetContextMenuItems()
+		{
+			return VirtGetContextMenuItems();
+		}
+
+		protected virtual ObservableCollection<object> VirtGetContextMenuItems()
+		{
+			ObservableCollection<object> items = new ObservableCollection<object>();
+			foreach (IViewModelMenuItem item in GetBusinessObjectTransitionsContextMenuItems())
+			{
+				items.Add(item);
+			}
+
+			return items;
+		}
+
+		/// <summary>
+		/// Объекты, для которых строится контекстное меню переходов
+		/// </summary>
+		protected virtual IList<IBDObjectReference> GetContextMenuObjectList()
+		{
+			return new List<IBDObjectReference>();
+		}
+
+		/// <summary>
+		/// Пункты меню переходов бизнес-объектов из GetContextMenuObjectList; пункты выполняются
+		/// командой ExecuteTransitionCommand
+		/// </summary>
+		protected virtual ObservableCollection<IViewModelMenuItem> GetBusinessObjectTransitionsContextMenuItems()
+		{
+			IList<IBDObjectReference> objects = GetContextMenuObjectList();
+			if (objects == null || objects.Count == 0)
+			{
+				return new ObservableCollection<IViewModelMenuItem>();
+			}
+
+			return new QUARATOR.TypeManager.RDynamicMenuBuilder().GetTransitionMenu(objects).GetViewModelCollection(ExecuteTransitionCommand);
+		}
+
+		/// <summary>
+		/// Команда выполнения перехода над объектами контекстного меню
+		/// </summary>
+		public ICommand ExecuteTransitionCommand
+		{
+			get
+			{
+				if (m_ExecuteTransitionCommand == null)
+				{
+					lock (SyncObject)
+					{
+						if (m_ExecuteTransitionCommand == null)
+						{
+							m_ExecuteTransitionCommand = new RDelegateCommand(VirtOnExecuteTransitionCommand, VirtOnCanExecuteTransitionCommand);
+						}
+					}
+				}
+
+				return m_ExecuteTransitionCommand;
+			}
+		}
+
+		/// <summary>
+		/// Переход задаётся RExecuteTransitionParameter (по имени, либо по системному имени, если имени нет)
+		/// или своим названием
+		/// </summary>
+		protected virtual bool VirtOnCanExecuteTransitionCommand(object param)
+		{
+			if (param == null)
+			{
+				return false;
+			}
+
+			RExecuteTransitionParameter transition = param as RExecuteTransitionParameter;
+			if (transition != null && transition.TransitionName == null)
+			{
+				return OperationEngineHelper.CanExecuteTransitionBySystemName(GetContextMenuObjectList(), transition.TransitionSystemNameID);
+			}
+
+			return true;
+		}
+
+		protected virtual void VirtOnExecuteTransitionCommand(object param)
+		{
+			if (param == null)
+			{
+				return;
+			}
+
+			IList<IBDObjectReference> objects = GetContextMenuObjectList();
+			RExecuteTransitionParameter transition = param as RExecuteTransitionParameter;
+			if (transition != null && transition.TransitionName == null)
+			{
+				OperationEngineHelper.ExecuteTransitionBySystemName(transition.TransitionSystemNameID, objects);
+			}
+			else
+			{
+				OperationEngineHelper.ExecuteTransition(transition != null ? transition.TransitionName : param.ToString(), objects);
+			}
+		}
+
+		/// <summary>
+		/// Выполнить пункт контекстного меню переходов, назначенный горячей клавише
+		/// </summary>
+		public virtual void TryRunCommandByHotKey(string hotKey)
+		{
+			IViewModelMenuItem item = CommonExt.FindByHotKey(GetBusinessObjectTransitionsContextMenuItems(), hotKey);
+			if (item != null && item.ItemCommand != null)
+			{
+				item.ItemCommand.Execute(item.ItemCommandParameter);
+			}
 		}
 
 		#endregion
@@ -314,6 +492,50 @@ namespace QUARATOR.ViewModel.Core
 			}
 
 			return ShowErrors(generalException.ErrorCollection);
+		}
+
+		#endregion
+
+		#region Сообщения пользователю
+
+		public MessageBoxServiceResult ShowMessageWindow(string messageBoxText)
+		{
+			return GetMessageBoxService().Show(messageBoxText);
+		}
+
+		public MessageBoxServiceResult ShowMessageWindow(string messageBoxText, string caption)
+		{
+			return GetMessageBoxService().Show(messageBoxText, caption);
+		}
+
+		public MessageBoxServiceResult ShowMessageWindow(string messageBoxText, string caption, MessageBoxServiceButton button, MessageBoxServiceImage icon)
+		{
+			return GetMessageBoxService().Show(messageBoxText, caption, button, icon);
+		}
+
+		public MessageBoxServiceResult ShowMessageWindow(string messageBoxText, string caption, MessageBoxServiceButton button, MessageBoxServiceImage icon, MessageBoxServiceResult defaultResult)
+		{
+			return GetMessageBoxService().Show(messageBoxText, caption, button, icon, defaultResult);
+		}
+
+		/// <summary>
+		/// Записать исключение в протокол и показать его текст
+		/// </summary>
+		public MessageBoxServiceResult ShowMessageWindow(Exception exception)
+		{
+			return ShowMessageWindow(exception, null);
+		}
+
+		public MessageBoxServiceResult ShowMessageWindow(Exception exception, string message)
+		{
+			REnvironment.Current.Protocol.PutExceptionMessage(exception);
+			string text = string.IsNullOrEmpty(message) ? exception.Message : message + Environment.NewLine + exception.Message;
+			return ShowMessageWindow(text, "Ошибка", MessageBoxServiceButton.OK, MessageBoxServiceImage.Error);
+		}
+
+		private static IMessageBoxService GetMessageBoxService()
+		{
+			return ServiceLocator.Instance.Resolve<IMessageBoxService>();
 		}
 
 		#endregion
