@@ -51,7 +51,7 @@ namespace QUARATOR.Common
         /// the result starts with a digit. For example, "1 a.b" becomes "1ab" and then "_1ab". An
         /// empty result stays empty.
         /// </summary>
-        public static string GetValidName(string parName)
+        public static string GetValidName(this string parName)
         {
             parName = ParamNameReplace.Replace(parName, string.Empty);
             if (ParamBeginNumberReplace.IsMatch(parName))

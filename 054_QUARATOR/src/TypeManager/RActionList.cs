@@ -224,7 +224,7 @@ namespace QUARATOR.TypeManager
                         CutObject ItemObject = new CutObject();
                         // Every entry is tagged with the action type, as CutObject sets no type of
                         // its own here.
-                        ItemObject.TypeID = (long)RObjectStandardTypes.ActionType;
+                        ItemObject.TypeID = (long)RObjectStandardTypes.TypicalBankPromoAction;
                         object oValue;
                         oValue = reader["t50rdid"];
                         if (oValue != DBNull.Value)
@@ -264,7 +264,7 @@ namespace QUARATOR.TypeManager
         private static void OnEventHandler(IEvent e)
         {
             // Only action events mark this list stale; it reloads on the next access.
-            if (e.ObjectType == RObjectStandardTypes.ActionType)
+            if (e.ObjectType == RObjectStandardTypes.TypicalBankPromoAction)
             {
                 isObjectChanded = true;
             }

@@ -378,7 +378,7 @@ namespace QUARATOR.TypeManager
         private static void OnEventHandler(IEvent e)
         {
             // Only operation events mark this list stale; it reloads on the next access.
-            if (e.ObjectType == RObjectStandardTypes.OperationType)
+            if (e.ObjectType == RObjectStandardTypes.TypicalOperation)
             {
                 isOperationsChanded = true;
             }

@@ -273,7 +273,7 @@ namespace QUARATOR.TypeManager
         private static void OnEventHandler(IEvent e)
         {
             // Only stage-type events make the phase list stale.
-            if (e.ObjectType == RObjectStandardTypes.StageType)
+            if (e.ObjectType == RObjectStandardTypes.TypicalPhase)
             {
                 isOperationsChanded = true;
             }

@@ -11,7 +11,7 @@ namespace QUARATOR.TypeManager
 
         public cutPhase()
         {
-            TypeID = (long)QUARATOR.Core.RObjectStandardTypes.StageType;
+            TypeID = (long)QUARATOR.Core.RObjectStandardTypes.TypicalPhase;
         }
     }
 
@@ -24,7 +24,7 @@ namespace QUARATOR.TypeManager
         /// </summary>
         public cutOperation()
         {
-            TypeID = (long)QUARATOR.Core.RObjectStandardTypes.OperationType;
+            TypeID = (long)QUARATOR.Core.RObjectStandardTypes.TypicalOperation;
         }
 
     }

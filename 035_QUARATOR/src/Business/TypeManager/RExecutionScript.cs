@@ -1,3 +1,4 @@
+using System.Xml.Serialization;
 using QUARATOR.Common;
 
 namespace QUARATOR.Business.TypeManager
@@ -84,6 +85,7 @@ namespace QUARATOR.Business.TypeManager
             }
         }
 
+        [XmlIgnore]
         public string OriginalScript
         {
             get { return m_OriginalScript; }

@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using System.Xml;
+using System.Xml.Serialization;
 using QUARATOR.Business.TypeManager.Service;
 using QUARATOR.Common;
 
@@ -23,6 +24,7 @@ namespace QUARATOR.Business.TypeManager
             m_TypicalPhase = typicalPhase;
         }
 
+        [XmlIgnore]
         public ITypicalPhase TypicalPhase
         {
             get { return m_TypicalPhase; }
@@ -42,6 +44,7 @@ namespace QUARATOR.Business.TypeManager
         /// Marks the body the phase runs in its direction (the one of the highest language
         /// priority); it is kept in the phase record itself.
         /// </summary>
+        [XmlIgnore]
         public bool IsDefault
         {
             get { return m_IsDefault; }
@@ -56,6 +59,7 @@ namespace QUARATOR.Business.TypeManager
         /// The script as stored: the XML of its language, direction and parts, which LoadFromXML
         /// reads back.
         /// </summary>
+        [XmlIgnore]
         public string CompatibleScript
         {
             get { return GetXml().OuterXml; }

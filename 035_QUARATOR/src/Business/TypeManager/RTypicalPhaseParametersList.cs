@@ -8,7 +8,7 @@ namespace QUARATOR.Business.TypeManager
 {
     /// <summary>
     /// The parameters of a typical phase. They are stored as one text: for each parameter its name,
-    /// kind of value and direction bits (1 input, 2 output), all joined by the char 24 separator
+    /// kind of value (its number) and direction bits (1 input, 2 output), all joined by the char 24 separator
     /// that the phase parameter texts use.
     /// </summary>
     public class RTypicalPhaseParametersList : ObservableCollection<ITypicalPhaseParameter>
@@ -27,7 +27,7 @@ namespace QUARATOR.Business.TypeManager
                 if (rParameter != null && rParameter.Deleted)
                     continue;
                 tokens.Add(parameter.Name);
-                tokens.Add(parameter.Type.ToString());
+                tokens.Add(((int)parameter.Type).ToString());
                 tokens.Add(((parameter.IsInput ? 1 : 0) | (parameter.IsOutput ? 2 : 0)).ToString());
             }
             return string.Join(Separator.ToString(), tokens.ToArray());
@@ -46,7 +46,7 @@ namespace QUARATOR.Business.TypeManager
             {
                 RTypicalPhaseParameter parameter = new RTypicalPhaseParameter();
                 parameter.Name = tokens[i];
-                parameter.Type = (TypeOfParameter)Enum.Parse(typeof(TypeOfParameter), tokens[i + 1]);
+                parameter.Type = (TypeOfParameter)Convert.ToInt32(tokens[i + 1]);
                 int direction = Convert.ToInt32(tokens[i + 2]);
                 parameter.IsInput = (direction & 1) != 0;
                 parameter.IsOutput = (direction & 2) != 0;

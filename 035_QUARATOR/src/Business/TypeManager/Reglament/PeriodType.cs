@@ -36,6 +36,9 @@ namespace QUARATOR.Business.TypeManager.Reglament
         /// <summary>
         /// Год.
         /// </summary>
-        YEAR = 8
+        YEAR = 8,
+
+        // The same periods under the names the older timetables use
+        Hour = HOUR, Day = DAY, Week = WEEK, Dekad = DECADE, Month = MONTH, Quarter = QUARTER, HalfYear = HALFYEAR, Year = YEAR
     }
 }
