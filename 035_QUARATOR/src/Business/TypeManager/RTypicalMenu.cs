@@ -28,7 +28,6 @@ namespace QUARATOR.Business.TypeManager
         public RTypicalMenu()
             : base()
         {
-            SetTypeID(RObjectStandardTypes.TypicalMenu);
         }
 
         public RTypicalMenu(decimal id, long typeID)

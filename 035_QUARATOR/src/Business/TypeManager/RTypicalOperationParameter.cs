@@ -205,6 +205,17 @@ namespace QUARATOR.Business.TypeManager
             Flags = (int)(value ? flags | direction : flags & ~direction);
         }
 
+        /// <summary>
+        /// In edit mode the loaded values are kept, so that Changed tells which parameters to
+        /// write back.
+        /// </summary>
+        protected override void OnLoaded(System.Data.IDataRecord rec)
+        {
+            base.OnLoaded(rec);
+            if (IsEditMode)
+                SavedPropColl.SetDinProp(this);
+        }
+
         protected override void VirtDelete(IRSaveProvider provider)
         {
             // A parameter that was never saved has no row to delete.

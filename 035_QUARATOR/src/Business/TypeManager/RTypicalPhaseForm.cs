@@ -130,8 +130,8 @@ namespace QUARATOR.Business.TypeManager
         public RTypicalPhaseFormDefault(ITypicalPhase typicalPhase)
             : base(typicalPhase, false)
         {
-            Name = "<Default>";
             _IsLoad = true;
+            Name = "<Default>";
         }
 
         public override bool IsDefault

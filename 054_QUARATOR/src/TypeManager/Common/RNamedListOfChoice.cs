@@ -20,8 +20,7 @@ namespace QUARATOR.TypeManager.Common
         RLoadProcedure("TREE.GetNamedListOfChoice", ThisOnly = true),
         RSavedProcedure("TREE.SaveNamedListOfChoice", ThisOnly = true),
         RDeleteProcedure("TREE.DeleteNamedListOfChoice", ThisOnly = true),
-        RSavedClassProperty("T81CSTK", "p_nCSTK", "Name"),
-        XmlRoot("RNamedListOfChoice")
+        RSavedClassProperty("T81CSTK", "p_nCSTK", "Name")
     ]
     public class RNamedListOfChoice : RHierarchicalObject
     {
@@ -56,7 +55,6 @@ namespace QUARATOR.TypeManager.Common
         /// The typical named list of choice the tree is built on.
         /// </summary>
         [RSavedProperty("T81CNMK", "p_nCNMK")]
-        [XmlElement("IdTypicalNamedListOfChoice", Order = 9)]
         public decimal IdTypicalNamedListOfChoice
         {
             get { CheckLoad(); return m_IdTypicalNamedListOfChoice; }
@@ -89,7 +87,6 @@ namespace QUARATOR.TypeManager.Common
         /// results of the list are offered.
         /// </summary>
         [RSavedProperty("T81REPR", "p_nREPR")]
-        [XmlElement("ShortNameOfReportWithResultsSet", Order = 10)]
         public string ShortNameOfReportWithResultsSet
         {
             get { CheckLoad(); return m_ShortNameOfReportWithResultsSet; }
@@ -100,7 +97,6 @@ namespace QUARATOR.TypeManager.Common
         /// Short name of the report whose columns are the analytical signs the tree branches on.
         /// </summary>
         [RSavedProperty("T81REPS", "p_nREPS")]
-        [XmlElement("ShortNameOfReportWithAnaliticalSignsSet", Order = 11)]
         public string ShortNameOfReportWithAnaliticalSignsSet
         {
             get { CheckLoad(); return m_ShortNameOfReportWithAnaliticalSignsSet; }
@@ -113,7 +109,6 @@ namespace QUARATOR.TypeManager.Common
         }
 
         [RSavedProperty("T81SNAM", "p_nSNAM")]
-        [XmlElement("SystemName", Order = 12)]
         public string SystemName
         {
             get { CheckLoad(); return m_SystemName; }
