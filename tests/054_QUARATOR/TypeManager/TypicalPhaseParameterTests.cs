@@ -36,6 +36,7 @@ namespace QUARATOR.Tests.TypeManager
         public void RealizationSurvivesItsStoredScript()
         {
             RTypicalPhaseBody body = new RTypicalPhaseBody(null, true);
+            body.New = true;
             body.Language = LanguagesOfScript.CSharp;
             body.IsRollback = true;
             body.AssemblyName = "QUARATOR.Core.dll";

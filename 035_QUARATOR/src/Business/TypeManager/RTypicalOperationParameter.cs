@@ -159,36 +159,40 @@ namespace QUARATOR.Business.TypeManager
         }
 
         /// <summary>
-        /// The kind of value, read from and written to the domain: the boolean, date and number
-        /// domains give their kinds, any other domain is a string.
+        /// The kind of value, read from and written to the domain: the well-known boolean, date
+        /// and number domains give their kinds, any other domain is a string.
         /// </summary>
         public TypeOfParameter Type
         {
             get
             {
-                if (DomainID == RDomainPull.BooleanDomain.ID)
-                    return TypeOfParameter.Boolean;
-                if (DomainID == RDomainPull.DateDomain.ID)
-                    return TypeOfParameter.DateTime;
-                if (DomainID == RDomainPull.NumberDomain.ID)
-                    return TypeOfParameter.Number;
-                return TypeOfParameter.String;
+                switch ((long)DomainID)
+                {
+                    case (long)RWellKnownDomains.Boolean:
+                        return TypeOfParameter.Boolean;
+                    case (long)RWellKnownDomains.Date:
+                        return TypeOfParameter.DateTime;
+                    case (long)RWellKnownDomains.Number:
+                        return TypeOfParameter.Number;
+                    default:
+                        return TypeOfParameter.String;
+                }
             }
             set
             {
                 switch (value)
                 {
                     case TypeOfParameter.Boolean:
-                        DomainID = RDomainPull.BooleanDomain.ID;
+                        DomainID = (long)RWellKnownDomains.Boolean;
                         break;
                     case TypeOfParameter.DateTime:
-                        DomainID = RDomainPull.DateDomain.ID;
+                        DomainID = (long)RWellKnownDomains.Date;
                         break;
                     case TypeOfParameter.Number:
-                        DomainID = RDomainPull.NumberDomain.ID;
+                        DomainID = (long)RWellKnownDomains.Number;
                         break;
                     default:
-                        DomainID = RDomainPull.StringDomain.ID;
+                        DomainID = (long)RWellKnownDomains.String;
                         break;
                 }
             }
