@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.Xml.Serialization;
 using QUARATOR.Common;
 
 namespace QUARATOR.Business.TypeManager
@@ -86,6 +87,7 @@ namespace QUARATOR.Business.TypeManager
             }
         }
 
+        [XmlIgnore]
         public string OriginalScript
         {
             get { return m_OriginalScript; }
