@@ -20,7 +20,7 @@ namespace QUARATOR.Business.Agree
         /// </summary>
         /// <param name="baseAgree">Тип доп. соглашения</param>
         /// <param name="product">ТВП</param>
-        public ROverdraftAgree(RBaseAgree baseAgree, Product.RProductBase product): base(baseAgree, product)
+        public ROverdraftAgree(RBaseAgree baseAgree, QUARATOR.BankProduct.Product.RProductBase product): base(baseAgree, product)
         {
         }
 

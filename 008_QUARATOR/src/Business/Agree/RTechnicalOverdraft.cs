@@ -28,7 +28,7 @@ namespace QUARATOR.Business.Agree
         /// </summary>
         /// <param name="baseAgree">Тип доп. соглашения</param>
         /// <param name="product">ТВП</param>
-        public RTechnicalOverdraft(RBaseAgree baseAgree, Product.RProductBase product)
+        public RTechnicalOverdraft(RBaseAgree baseAgree, QUARATOR.BankProduct.Product.RProductBase product)
             : base(baseAgree, product)
         {
         }

@@ -21,7 +21,6 @@ using QUARATOR.Accounting;
 using QUARATOR.Agree;
 using QUARATOR.BankProduct;
 using QUARATOR.Controls.DisplayFilters;
-using AccountServicesTaskAdapter = QUARATOR.Account.AccountServicesTaskAdapter;
 using QUARATOR.Client.DALDAVEL.Manager;
 using QUARATOR.Business.SecurityManager;
 

@@ -18,7 +18,6 @@ using QUARATOR.SignProvider;
 using QUARATOR.Agree.Agree.AgreeParams;
 using QUARATOR.Agree.Agree.Stream;
 using QUARATOR.Start;
-using COR = QUARATOR.Agree.DALDAVEL.Application.COR;
 using QUARATOR.ViewModel.Core;
 using QUARATOR.ViewModel.EditableList;
 

@@ -6,7 +6,6 @@ using QUARATOR.ViewModel.Core;
 using QUARATOR.TypeManager.Extended;
 using QUARATOR.CoreActivities.DataGrid;
 using QUARATOR.Core.StringFilter;
-using RProductServices = QUARATOR.CoreActivities.BankProduct.RProductServices;
 using QUARATOR.Organizations;
 using QUARATOR.BankProductServices.ProductOptions;
 using QUARATOR.Core.TypeManager;

@@ -14,11 +14,12 @@ using QUARATOR.Common;
 using QUARATOR.Core;
 using QUARATOR.Core.Metadata.Reflection;
 using QUARATOR.TypeManager;
-using Money = System.Decimal;
 using QUARATOR.BusinessFactory;
 
 namespace QUARATOR.Business.TrustAgree
 {
+    using Money = System.Decimal;
+
     /// <summary>
     /// A typical authority is loaded, saved and deleted through these procedures. Its ID goes
     /// through p_nOBID in both directions, so a save can return a new ID.

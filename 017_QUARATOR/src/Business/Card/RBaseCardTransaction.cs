@@ -733,12 +733,12 @@ namespace QUARATOR.Business.Card {
             }
         }
 
-        /// <summary>
-        /// Write-only: the value is stored and saved, but this class gives no way to read it back.
-        /// The same applies to ACON.
-        /// </summary>
         [RSavedProperty("s01icon", "p_nICON", "ID")]
         public ICountry ICON {
+            get {
+                CheckLoad();
+                return objICON;
+            }
             set {
                 objICON = value;
                 NotifyPropertyChanged(() => ICON);
@@ -747,6 +747,10 @@ namespace QUARATOR.Business.Card {
 
         [RSavedProperty("s01acon", "p_nACON", "ID")]
         public ICountry ACON {
+            get {
+                CheckLoad();
+                return objACON;
+            }
             set {
                 objACON = value;
                 NotifyPropertyChanged(() => ACON);

@@ -18,7 +18,7 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels.LegalAgree
         /// </summary>
         decimal _pledgeTypicalLinkID = RTypicalLinkCollectionPull.TypicalLinkCollection.FindByID(StandardTypicalLink.Provision_Pledge).ID;
 
-        public RLegalProvisionAgreeViewModel(Activity.Core.IActivity activity , RLegalProvisionAgree agree):base(activity,agree)
+        public RLegalProvisionAgreeViewModel(QUARATOR.Activity.Core.IActivity activity , RLegalProvisionAgree agree):base(activity,agree)
         {
         }
 

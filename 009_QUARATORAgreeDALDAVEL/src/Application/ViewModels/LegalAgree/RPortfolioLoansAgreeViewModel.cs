@@ -68,7 +68,7 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels.LegalAgree
         /// </summary>
         /// <param name="activity">Процесс</param>
         /// <param name="agree">Договор</param>
-        public RPortfolioLoansAgreeViewModel(Activity.Core.IActivity activity, RPortfolioLoansAgree agree)
+        public RPortfolioLoansAgreeViewModel(QUARATOR.Activity.Core.IActivity activity, RPortfolioLoansAgree agree)
             : base(activity, agree)
         {
             SetMaxMinRezProcent();
