@@ -113,4 +113,35 @@ namespace QUARATOR.Business.Accounting.Service
         [RServiceProperty("PERRPARAMS", Direction = ParameterDirection.Output, OutDbType = DbParameterType.String, Size = 4000)]
         public string ErrorParameters { get; set; }
     }
+
+    /// <summary>
+    /// Проверяет, есть ли у проводки сторнирующие проводки.
+    /// </summary>
+    [RServiceName("FF.IsHasReverseUchDoc")]
+    public class IsHasReverseTransactionsAdapter : RExecServiceAdapter
+    {
+        public IsHasReverseTransactionsAdapter(decimal transactionID, decimal typicalDocumentID)
+        {
+            TransactionID = transactionID;
+            TypicalDocumentID = typicalDocumentID;
+        }
+
+        [RServiceProperty("PFDID")]
+        public decimal TransactionID { get; private set; }
+
+        [RServiceProperty("PFHTP")]
+        public decimal TypicalDocumentID { get; private set; }
+
+        [RServiceProperty("PRESULT", Direction = ParameterDirection.Output, OutDbType = DbParameterType.Decimal)]
+        public decimal? Result { get; set; }
+
+        /// <summary>
+        /// Any non-zero answer means a reversal exists.
+        /// </summary>
+        [RNonServiceProperty]
+        public bool IsHasReverseTransactions
+        {
+            get { return Result.GetValueOrDefault() != 0; }
+        }
+    }
 }
