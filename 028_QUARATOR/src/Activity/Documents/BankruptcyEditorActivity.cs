@@ -5,6 +5,8 @@ using QUARATOR.ViewModel.Documents;
 using QUARATOR.Activity.Core;
 using QUARATOR.Documents.Services;
 using QUARATOR.View.Documents;
+using QUARATOR.View.Core;
+using QUARATOR.Core;
 
 namespace QUARATOR.Activity.Documents
 {

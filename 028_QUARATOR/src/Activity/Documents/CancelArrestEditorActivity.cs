@@ -8,6 +8,8 @@ using QUARATOR.ViewModel.Core;
 using QUARATOR.Activity.Core;
 using QUARATOR.ViewModel.Documents;
 using QUARATOR.View.Documents;
+using QUARATOR.View.Core;
+using QUARATOR.Core;
 
 namespace QUARATOR.Activity.Documents
 {

@@ -11,6 +11,7 @@ using QUARATOR.ViewModel.Core;
 using QUARATOR.Activity.Core;
 using QUARATOR.ViewModel.Documents;
 using QUARATOR.View.Documents;
+using QUARATOR.View.Core;
 
 namespace QUARATOR.Activity.Documents
 {

@@ -1,5 +1,6 @@
 using QUARATOR.Core;
 using QUARATOR.Interfaces;
+using QUARATOR.Common;
 
 namespace QUARATOR.Business.ExternalSystem
 {

@@ -12,6 +12,7 @@ using QUARATOR.View.Core;
 using QUARATOR.ViewModel.Core;
 using QUARATOR.ExternalSystem.DALDAVEL.Applications.ViewModels;
 using QUARATOR.ExternalSystem.DALDAVEL.Presentation;
+using QUARATOR.Core.OperationEngine;
 
 namespace QUARATOR.ExternalSystem.DALDAVEL.Applications.Activities
 {

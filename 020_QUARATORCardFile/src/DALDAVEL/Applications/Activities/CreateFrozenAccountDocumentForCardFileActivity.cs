@@ -13,6 +13,7 @@ using QUARATOR.Common;
 using QUARATOR.Core;
 using QUARATOR.DataExport.DALDAVEL.Applications.ViewModels;
 using QUARATOR.Business.Core;
+using QUARATOR.Core.OperationEngine;
 
 namespace QUARATOR.CardFile.DALDAVEL.Applications.Activities 
 {

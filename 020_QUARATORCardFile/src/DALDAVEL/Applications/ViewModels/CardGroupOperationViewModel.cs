@@ -17,6 +17,7 @@ namespace QUARATOR.CardFile.DALDAVEL.Applications.ViewModels
     using QUARATOR.Collection;
     using QUARATOR.Common;
     using QUARATOR.Core;
+    using QUARATOR.CardFile.DALDAVEL.CurrencyCardIssueOrder.ViewModels;
 
     #endregion
 

@@ -15,6 +15,7 @@ using QUARATOR.Card.Model.Implementation;
 using QUARATOR.Common;
 using QUARATOR.Core;
 using QUARATOR.ViewModel.Core;
+using QUARATOR.CardFile.DALDAVEL.CurrencyCardIssueOrder.ViewModels;
 
 namespace QUARATOR.CardFile.DALDAVEL.Applications.ViewModels
 {

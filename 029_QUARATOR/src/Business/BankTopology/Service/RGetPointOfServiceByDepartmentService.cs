@@ -12,7 +12,7 @@ namespace QUARATOR.Business.BankTopology.Service
     internal class RGetPointOfServiceByDepartmentService : RExecServiceAdapter
     {
         private IDepartment objDepartment;
-        private External_System.RAnyService objService;
+        private QUARATOR.External_System.RAnyService objService;
         private decimal? nPointId;
 
         /// <summary>
@@ -20,7 +20,7 @@ namespace QUARATOR.Business.BankTopology.Service
         /// </summary>
         /// <param name="p_objDepartment">Объект отделения</param>
         /// <param name="p_objProviderService">Услуга провайдера</param>
-        public RGetPointOfServiceByDepartmentService(IDepartment p_objDepartment, External_System.RAnyService p_objProviderService)
+        public RGetPointOfServiceByDepartmentService(IDepartment p_objDepartment, QUARATOR.External_System.RAnyService p_objProviderService)
         {
             objDepartment = p_objDepartment;
             objService = p_objProviderService;

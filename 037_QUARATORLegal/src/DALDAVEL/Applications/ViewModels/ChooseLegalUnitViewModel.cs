@@ -34,6 +34,7 @@ using QUARATOR.Collection.Builder;
 using QUARATOR.Address;
 using QUARATOR.Business.TypeManager.Report;
 using QUARATOR.Collection.Builder.Sql.Expressions;
+using QUARATOR.Activity.Core;
 
 namespace QUARATOR.Legal.DALDAVEL.Applications.ViewModels
 {

@@ -19,7 +19,7 @@ namespace QUARATOR.Documents.DALDAVEL.TrustAgree.ViewModels
         /// <summary> 
         /// Возвращает или задает значение CalcBinding.FalseToVisibility
         /// </summary>
-        public CalcBinding.FalseToVisibility FalseToVisibility
+        public QUARATOR.View.Core.CalcBinding.FalseToVisibility FalseToVisibility
         {
             // Not read by Convert; it can only be set, for example from XAML.
             get;
