@@ -761,11 +761,11 @@ namespace QUARATOR.Business.BankTopology
         {
             get
             {
-                return IntDepositoryStatus == null ? RDepositoryStatus.NumberUndefined : (RDepositoryStatus)IntDepositoryStatus.Value;
+                return IntDepositoryStatus == null ? RDepositoryStatus.NotADepository : (RDepositoryStatus)IntDepositoryStatus.Value;
             }
             set
             {
-                IntDepositoryStatus = value != RDepositoryStatus.NumberUndefined ? (decimal)value : (decimal?)null;
+                IntDepositoryStatus = value != RDepositoryStatus.NotADepository ? (decimal)value : (decimal?)null;
             }
         }
 
@@ -1038,7 +1038,7 @@ namespace QUARATOR.Business.BankTopology
         {
             IUser user = QUARATOR.Common.REnvironment.Current.User;
             bool isVisible = false;
-            if (user.UserType == RUserType.AdminUser)
+            if (user.UserType == RUserType.Administrator)
             {
                 isVisible = true;
             }
@@ -1226,11 +1226,11 @@ namespace QUARATOR.Business.BankTopology
         {
             get
             {
-                return KMOD.HasValue ? (RCashierWorkingRegimes)KMOD.Value : RCashierWorkingRegimes.Unknown;
+                return KMOD.HasValue ? (RCashierWorkingRegimes)KMOD.Value : RCashierWorkingRegimes.None;
             }
             set
             {
-                if (value == RCashierWorkingRegimes.Unknown)
+                if (value == RCashierWorkingRegimes.None)
                     KMOD = null;
                 else
                     KMOD = ((int)value);
@@ -1312,15 +1312,15 @@ namespace QUARATOR.Business.BankTopology
             get
             {
                 IDepartment DepositoryFor = null;
-                if (DepositoryStatus != RDepositoryStatus.NumberUndefined)
+                if (DepositoryStatus != RDepositoryStatus.NotADepository)
                 {
                     DepositoryFor = this;
                 }
-                if (DepositoryFor == null && ParentOwner2 != null && ParentOwner2.DepositoryStatus != RDepositoryStatus.NumberUndefined)
+                if (DepositoryFor == null && ParentOwner2 != null && ParentOwner2.DepositoryStatus != RDepositoryStatus.NotADepository)
                 {
                     DepositoryFor = ParentOwner2;
                 }
-                if (DepositoryFor == null && ParentOwner1 != null && ParentOwner1.DepositoryStatus != RDepositoryStatus.NumberUndefined)
+                if (DepositoryFor == null && ParentOwner1 != null && ParentOwner1.DepositoryStatus != RDepositoryStatus.NotADepository)
                 {
                     DepositoryFor = ParentOwner1;
                 }
@@ -1675,7 +1675,7 @@ namespace QUARATOR.Business.BankTopology
 
             // Only accounts with New == false are considered, so an account that exists only in
             // memory never blocks deletion.
-            bool isAccountOpen = Accounts.Any(acc => acc.New == false && acc.ApplicationState == AccountState.Open);
+            bool isAccountOpen = Accounts.Any(acc => acc.New == false && acc.ApplicationState == AccountState.Opened);
 
             if (isAccountOpen)
                 throw new RGeneralException(

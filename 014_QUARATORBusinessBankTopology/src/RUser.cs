@@ -960,7 +960,7 @@ namespace QUARATOR.Business.BankTopology
 		{
 			get
 			{
-				return BitUtility.BitGet(SessionFlags, UserOracleSessionFlags.IsBindPeeking);
+				return BitUtility.BitGet(SessionFlags, UserOracleSessionFlags.BindPeeking);
 			}
 			set
 			{
@@ -968,11 +968,11 @@ namespace QUARATOR.Business.BankTopology
 				// they are.
 				if (value)
 				{
-					SessionFlags = BitUtility.BitSet(SessionFlags, UserOracleSessionFlags.IsBindPeeking);
+					SessionFlags = BitUtility.BitSet(SessionFlags, UserOracleSessionFlags.BindPeeking);
 				}
 				else
 				{
-					SessionFlags = BitUtility.BitClear(SessionFlags, UserOracleSessionFlags.IsBindPeeking);
+					SessionFlags = BitUtility.BitClear(SessionFlags, UserOracleSessionFlags.BindPeeking);
 				}
 				RaisePropertyChanged(() => IsBindPeeking);
 			}
@@ -991,7 +991,7 @@ namespace QUARATOR.Business.BankTopology
 					// Only opened accounts are loaded, so every check on Accounts sees just those.
 					m_AccountsInner = ServiceLocator.Instance.Resolve<IAccountCollection>();
 					m_AccountsInner.Owner = this;
-					m_AccountsInner.AccountStatus = AccountState.AccountOpened;
+					m_AccountsInner.AccountStatus = AccountState.Opened;
 					m_AccountsInner.Load();
 				}
 				return m_AccountsInner;

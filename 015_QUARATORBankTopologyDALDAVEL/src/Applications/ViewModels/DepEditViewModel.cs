@@ -164,16 +164,16 @@ namespace QUARATOR.BankTopology.DALDAVEL.Applications.ViewModels
 
                 switch (status)
                 {
-                    case RDepartmentStatus.CREDIT_ORGANIZATION:
+                    case RDepartmentStatus.Bank:
                         sb.Append("Кредитной организации ");
                         break;
-                    case RDepartmentStatus.FULL_BRANCH:
+                    case RDepartmentStatus.Branch:
                         sb.Append("Филиала ");
                         break;
-                    case RDepartmentStatus.OFFICE_BRANCH:
+                    case RDepartmentStatus.Department:
                         sb.Append("Отделения ");
                         break;
-                    case RDepartmentStatus.DEPARTMENT:
+                    case RDepartmentStatus.Division:
                         sb.Append("Отдела ");
                         break;
                     default:
@@ -280,8 +280,8 @@ namespace QUARATOR.BankTopology.DALDAVEL.Applications.ViewModels
             {
                 if (WorkMode == WorkModes.Edited || (WorkMode == WorkModes.Created))
                 {
-                    if ((Department.Status == RDepartmentStatus.CREDIT_ORGANIZATION) ||
-                        (Department.Status == RDepartmentStatus.FULL_BRANCH))
+                    if ((Department.Status == RDepartmentStatus.Bank) ||
+                        (Department.Status == RDepartmentStatus.Branch))
                     {
                         if (Department.LegalPerson == null)
                         {
@@ -384,9 +384,9 @@ namespace QUARATOR.BankTopology.DALDAVEL.Applications.ViewModels
             // CreateDepartmentStatusCode must be set before this runs, because it decides the
             // status and whether a parent is needed.
             department.IntDepartmentStatus = CreateDepartmentStatusCode;
-            department.State = RDepartmentState.Action;
+            department.State = RDepartmentState.Active;
 
-            if (department.Status == RDepartmentStatus.CREDIT_ORGANIZATION)
+            if (department.Status == RDepartmentStatus.Bank)
             {
                 // A credit organization is the top of the tree and has no parent. Every other unit
                 // takes its operation-date setting and time zone from its parent.
@@ -464,7 +464,7 @@ namespace QUARATOR.BankTopology.DALDAVEL.Applications.ViewModels
                 {
                     // Blocking is refused while any child is still active. Children that are
                     // already blocked or deleted do not count.
-                    int count = department.Departments.Count(itm => { return itm.State == RDepartmentState.Action; });
+                    int count = department.Departments.Count(itm => { return itm.State == RDepartmentState.Active; });
                     if (count > 0)
                     {
                         ShowMessageWindow("Ошибка блокировки подразделения.\nНельзя заблокировать подразделение, если имеются действующие дочерние подразделения.", "Блокировка подразделения", MessageBoxServiceButton.OK, MessageBoxServiceImage.Error);
@@ -490,7 +490,7 @@ namespace QUARATOR.BankTopology.DALDAVEL.Applications.ViewModels
             {
                 // Unblocking is refused while the parent is not active. A unit with no parent can
                 // always be unblocked.
-                if (department.Parent != null && department.Parent.State != RDepartmentState.Action)
+                if (department.Parent != null && department.Parent.State != RDepartmentState.Active)
                 {
                     ShowMessageWindow("Ошибка разблокировки подразделения.\nНельзя разблокировать подразделение, если вышестоящее подразделение не действующее.", "Разблокировка подразделения", MessageBoxServiceButton.OK, MessageBoxServiceImage.Error);
                     isValid = false;

@@ -143,13 +143,13 @@ namespace QUARATOR.BankTopology.DALDAVEL.Applications.ViewModels
                     {
                         if (!_isShowDeleted)
                         {
-                            r = (dep.State != RDepartmentState.DELETE);
+                            r = (dep.State != RDepartmentState.Deleted);
                         }
                         if (r)
                         {
                             if (!_isShowBlocked)
                             {
-                                r = (dep.State != RDepartmentState.BLOCK);
+                                r = (dep.State != RDepartmentState.Blocked);
                             }
                         }
                     }

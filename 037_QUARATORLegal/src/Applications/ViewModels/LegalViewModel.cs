@@ -639,7 +639,7 @@ namespace QUARATOR.Legal.Applications.ViewModels
                         RaisePropertyChanged(() => CurrentDepartment);
                     }
 
-                    return CurrentLegal.BankDepartment.Status == RDepartmentStatus.CreditOrganization;
+                    return CurrentLegal.BankDepartment.Status == RDepartmentStatus.Bank;
                 }
                 return false;
             }
@@ -658,7 +658,7 @@ namespace QUARATOR.Legal.Applications.ViewModels
                                                                                 "Предупреждение",
                                                                                 MessageBoxServiceButton.YesNo,
                                                                                 MessageBoxServiceImage.Warning);
-                            CurrentLegal.BankDepartment.Status = mesResult == MessageBoxServiceResult.Yes ? RDepartmentStatus.CreditOrganization : RDepartmentStatus.Branch;
+                            CurrentLegal.BankDepartment.Status = mesResult == MessageBoxServiceResult.Yes ? RDepartmentStatus.Bank : RDepartmentStatus.Branch;
                         }
                     }
                     else
@@ -677,7 +677,7 @@ namespace QUARATOR.Legal.Applications.ViewModels
             {
                 // Filtered again on every enumeration, so Count() and First() in IsCreditOrg each
                 // walk the whole department collection.
-                return RDepartmentCollection.DepartmentsCollection.Where(p => p.Status == RDepartmentStatus.CreditOrganization);
+                return RDepartmentCollection.DepartmentsCollection.Where(p => p.Status == RDepartmentStatus.Bank);
             }
         }
 
