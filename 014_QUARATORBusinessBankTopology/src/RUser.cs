@@ -96,7 +96,7 @@ namespace QUARATOR.Business.BankTopology
 		protected override void Initialize()
 		{
 			base.Initialize();
-			SetTypeID(RObjectStandardTypes.User);
+			SetTypeID(RObjectStandardTypes.Employee);
 			// Set after base.Initialize, so every new object starts with ApplicationStateID 1.
 			ApplicationStateID = 1;
 		}

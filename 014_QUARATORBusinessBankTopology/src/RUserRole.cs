@@ -254,7 +254,7 @@ namespace QUARATOR.Business.BankTopology
 		{
 			base.Initialize();
             // Every role starts unaccepted and with the Role type.
-            SetTypeID((long)RObjectStandardTypes.Role);
+            SetTypeID((long)RObjectStandardTypes.EmployeeRole);
 			ApplicationStateID = (int)RObjectAcceptState.NotAccepted;
 		}
 
@@ -295,8 +295,8 @@ namespace QUARATOR.Business.BankTopology
 					// type are switched to the User type before they are saved.
 					if (New == true)
 						objAccessRight.New = true;
-					if (objAccessRight.OwnerTypeID == (long)RObjectStandardTypes.Role)
-						objAccessRight.OwnerTypeID = (long)RObjectStandardTypes.User;
+					if (objAccessRight.OwnerTypeID == (long)RObjectStandardTypes.EmployeeRole)
+						objAccessRight.OwnerTypeID = (long)RObjectStandardTypes.Employee;
 				}
 
                 // A Rights list that is not a List<RObjectAccessRight> reaches the adapter as
@@ -404,7 +404,7 @@ namespace QUARATOR.Business.BankTopology
 					}
 					if (role.Deleted == true)
 					{
-						RObjectAccessRight objAR = new RObjectAccessRight(ID, TypeID, role.ID, (long)RObjectStandardTypes.User);
+						RObjectAccessRight objAR = new RObjectAccessRight(ID, TypeID, role.ID, (long)RObjectStandardTypes.Employee);
 						objAR.Deleted = true;
 						Rights.Add(objAR);
 					}
@@ -426,7 +426,7 @@ namespace QUARATOR.Business.BankTopology
 					if (bFind == true)
 					{
 						objRole.New = true;
-						RObjectAccessRight objNewAR = new RObjectAccessRight(ID, TypeID, objRole.ID, (long)RObjectStandardTypes.User);
+						RObjectAccessRight objNewAR = new RObjectAccessRight(ID, TypeID, objRole.ID, (long)RObjectStandardTypes.Employee);
 						objNewAR.New = true;
 						Rights.Add(objNewAR);
 						Roles.Add(objRole);
@@ -609,9 +609,9 @@ namespace QUARATOR.Business.BankTopology
 				// is created only when none links to the role's ID with the User type, so repeated
 				// saves never add a second record.
 				if (RoleRolesInner.Where(objAccessRight => objAccessRight.LinkedObjectID == role.ID &&
-					objAccessRight.LinkedObjectTypeID == (long)RObjectStandardTypes.User).Count() == 0)
+					objAccessRight.LinkedObjectTypeID == (long)RObjectStandardTypes.Employee).Count() == 0)
 				{
-					RObjectAccessRight newRoleRight = new RObjectAccessRight(ID, (long)RObjectStandardTypes.User, role.ID, (long)RObjectStandardTypes.User);
+					RObjectAccessRight newRoleRight = new RObjectAccessRight(ID, (long)RObjectStandardTypes.Employee, role.ID, (long)RObjectStandardTypes.Employee);
 					newRoleRight.New = true;
 					RoleRolesInner.Add(newRoleRight);
 				}
@@ -623,16 +623,16 @@ namespace QUARATOR.Business.BankTopology
 			foreach (RObjectAccessRight objAccessRight in RoleRolesInner.Where(obj => !obj.New))
 			{
 				if (Roles.Where(role => role.ID == objAccessRight.LinkedObjectID &&
-					(long)objAccessRight.LinkedObjectTypeID == (long)RObjectStandardTypes.User).Count() == 0)
+					(long)objAccessRight.LinkedObjectTypeID == (long)RObjectStandardTypes.Employee).Count() == 0)
 					objAccessRight.Deleted = true;
 			}
 
 			foreach (IUser User in Users)
 			{
 				if (RoleOwnersInner.Where(objAccessRight => objAccessRight.LinkedObjectID == User.ID &&
-					objAccessRight.LinkedObjectTypeID == (long)RObjectStandardTypes.User).Count() == 0)
+					objAccessRight.LinkedObjectTypeID == (long)RObjectStandardTypes.Employee).Count() == 0)
 				{
-					RObjectAccessRight newOwnerRight = new RObjectAccessRight(User.ID, (long)RObjectStandardTypes.User, ID, (long)RObjectStandardTypes.User);
+					RObjectAccessRight newOwnerRight = new RObjectAccessRight(User.ID, (long)RObjectStandardTypes.Employee, ID, (long)RObjectStandardTypes.Employee);
 					newOwnerRight.New = true;
 					RoleOwnersInner.Add(newOwnerRight);
 				}
@@ -641,7 +641,7 @@ namespace QUARATOR.Business.BankTopology
 			foreach (RObjectAccessRight objAccessRight in RoleOwnersInner.Where(obj => !obj.New))
 			{
 				if (Users.Where(user => user.ID == objAccessRight.LinkedObjectID &&
-					objAccessRight.LinkedObjectTypeID == (long)RObjectStandardTypes.User).Count() == 0)
+					objAccessRight.LinkedObjectTypeID == (long)RObjectStandardTypes.Employee).Count() == 0)
 					objAccessRight.Deleted = true;
 			}
 		}

@@ -25,9 +25,9 @@ namespace QUARATOR.BankTopology.DALDAVEL.Applications.Activities
 			// Roles get RoleViewModel and Users get UserViewModel; any other object type throws.
 			switch (this.ObjectType)
 			{
-				case RObjectStandardTypes.Roles:
+				case RObjectStandardTypes.EmployeeRole:
 					return new RoleViewModel(this);
-				case RObjectStandardTypes.Users:
+				case RObjectStandardTypes.Employee:
 					return new UserViewModel(this);
 				default:
 					throw new RGeneralException("Неверный тип объекта");
@@ -60,10 +60,10 @@ namespace QUARATOR.BankTopology.DALDAVEL.Applications.Activities
 			{
 				switch (this.ObjectType)
 				{
-					case RObjectStandardTypes.Roles:
+					case RObjectStandardTypes.EmployeeRole:
 						res = new QUARATOR.BankTopology.DALDAVEL.Presentation.RoleView();
 						break;
-					case RObjectStandardTypes.Users:
+					case RObjectStandardTypes.Employee:
 						res = new QUARATOR.BankTopology.DALDAVEL.Presentation.UserView();
 						break;
 					default:
@@ -95,7 +95,7 @@ namespace QUARATOR.BankTopology.DALDAVEL.Applications.Activities
 					// a parameter.
 					if (this.ObjectId == null)
 					{
-						throw new RGeneralException(string.Format("ИД {0} не задан!", ObjectType == RObjectStandardTypes.Users ? "пользователя" : "роли"));
+						throw new RGeneralException(string.Format("ИД {0} не задан!", ObjectType == RObjectStandardTypes.Employee ? "пользователя" : "роли"));
 					}
 				}
 				// In every mode, more than one operation document records OPERDOC004.

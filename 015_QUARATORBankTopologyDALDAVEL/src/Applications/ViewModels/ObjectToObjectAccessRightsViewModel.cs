@@ -44,9 +44,9 @@ namespace QUARATOR.BankTopology.DALDAVEL.Applications.ViewModels
 
             // A role object is handled as the RUser type, because role and employee rows both
             // carry the RUser owner type id.
-            if (m_ObjectTypeID == (long)RObjectStandardTypes.RUserRole)
+            if (m_ObjectTypeID == (long)RObjectStandardTypes.EmployeeRole)
             {
-                m_ObjectTypeID = (long)RObjectStandardTypes.RUser;
+                m_ObjectTypeID = (long)RObjectStandardTypes.Employee;
             }
 
             // For a contract document, access rights are attached to the product's owner type. The
@@ -94,8 +94,8 @@ namespace QUARATOR.BankTopology.DALDAVEL.Applications.ViewModels
                     // types". The two RUser entries differ only by name, and the filters compare
                     // on that name.
                     m_AccessRightsTypes.Insert(0, new RUserAccessRightType(0, "Все типы"));
-                    m_AccessRightsTypes.Insert(1, new RUserAccessRightType((long)RObjectStandardTypes.RUser, "Роль (набор прав доступа)"));
-                    m_AccessRightsTypes.Insert(2, new RUserAccessRightType((long)RObjectStandardTypes.RUser, "Сотрудник"));
+                    m_AccessRightsTypes.Insert(1, new RUserAccessRightType((long)RObjectStandardTypes.Employee, "Роль (набор прав доступа)"));
+                    m_AccessRightsTypes.Insert(2, new RUserAccessRightType((long)RObjectStandardTypes.Employee, "Сотрудник"));
                 }
 
                 return m_AccessRightsTypes;
@@ -140,7 +140,7 @@ namespace QUARATOR.BankTopology.DALDAVEL.Applications.ViewModels
                     m_AllAccessRights = new RVisualObjectAccessRightsCollection(m_ObjectID, m_ObjectTypeID, CheckUncheckCommand, m_RolesAccessRightsChangesDictionary, m_UserStatusID, m_RolesOwnersDictionary, CheckUncheckDirectAccessRightCommand);
                     // The edited object's own row is taken out, so an object is never offered
                     // access to itself. This includes a role that was remapped to RUser.
-                    var vpar = m_AllAccessRights.ObservableCollection.FirstOrDefault(cur => cur.AccessRight.MainOwnerID == m_ObjectID && (cur.AccessRight.MainOwnerTypeID == m_ObjectTypeID || ((long)cur.AccessRight.MainOwnerTypeID == (long)RObjectStandardTypes.RUser && m_ObjectTypeID == (long)RObjectStandardTypes.RUserRole)));
+                    var vpar = m_AllAccessRights.ObservableCollection.FirstOrDefault(cur => cur.AccessRight.MainOwnerID == m_ObjectID && (cur.AccessRight.MainOwnerTypeID == m_ObjectTypeID || ((long)cur.AccessRight.MainOwnerTypeID == (long)RObjectStandardTypes.Employee && m_ObjectTypeID == (long)RObjectStandardTypes.EmployeeRole)));
                     if (vpar != null)
                     {
                         m_AllAccessRights.ObservableCollection.Remove(vpar);
@@ -252,7 +252,7 @@ namespace QUARATOR.BankTopology.DALDAVEL.Applications.ViewModels
             {
                 // This is true only for a role row whose selected row lists the owner among its
                 // own owner roles. That is the cycle that removeCycleRolesDependency breaks.
-                bool val = SelectedVisualRight != null && SelectedVisualRight.AccessRight.MainOwnerTypeName == "Роль (набор прав доступа)" && (SelectedVisualRight.TypeID == (long)RObjectStandardTypes.RUserRole || SelectedVisualRight.TypeID == (long)RObjectStandardTypes.RUser) && SelectedVisualRight.OwnerRoles.FirstOrDefault(cur => cur.ID == SelectedVisualRight.AccessRight.MainOwnerID) != null;
+                bool val = SelectedVisualRight != null && SelectedVisualRight.AccessRight.MainOwnerTypeName == "Роль (набор прав доступа)" && (SelectedVisualRight.TypeID == (long)RObjectStandardTypes.EmployeeRole || SelectedVisualRight.TypeID == (long)RObjectStandardTypes.Employee) && SelectedVisualRight.OwnerRoles.FirstOrDefault(cur => cur.ID == SelectedVisualRight.AccessRight.MainOwnerID) != null;
                 return val;
             }
         }
@@ -467,7 +467,7 @@ namespace QUARATOR.BankTopology.DALDAVEL.Applications.ViewModels
             {
                 // The "Роль (набор прав доступа)" and "Сотрудник" entries share the RUser type id,
                 // so the type name is what tells them apart for the lookup.
-                potentialObjectAccessRights = new RPotentialObjectAccessRightsCollectionWithRolesIDs(m_ObjectID, m_ObjectTypeID, CurrentType.Name == "Роль (набор прав доступа)" ? new decimal((long)RObjectStandardTypes.RUserRole) : new decimal((long)RObjectStandardTypes.RUser), m_UserStatusID);
+                potentialObjectAccessRights = new RPotentialObjectAccessRightsCollectionWithRolesIDs(m_ObjectID, m_ObjectTypeID, CurrentType.Name == "Роль (набор прав доступа)" ? new decimal((long)RObjectStandardTypes.EmployeeRole) : new decimal((long)RObjectStandardTypes.Employee), m_UserStatusID);
                 potentialObjectAccessRights.Load();
 
                 foreach (RVisualPotentialAccessRight vpar in AllAccessRights.ObservableCollection)
@@ -595,7 +595,7 @@ namespace QUARATOR.BankTopology.DALDAVEL.Applications.ViewModels
                 SelectedVisualRight.IsChanged = !SelectedVisualRight.IsChanged;
                 if (SelectedVisualRight.AccessRight.MainOwnerTypeName == "Роль (набор прав доступа)")
                 {
-                    RUserRole role = RBusinessObjectFactory.Current.GetObject(SelectedVisualRight.AccessRight.MainOwnerID, (long)RObjectStandardTypes.RUserRole) as RUserRole;
+                    RUserRole role = RBusinessObjectFactory.Current.GetObject(SelectedVisualRight.AccessRight.MainOwnerID, (long)RObjectStandardTypes.EmployeeRole) as RUserRole;
                     {
                         // Role rows that contain the edited object as their own owner are not
                         // recorded. This stops a role from being saved as a change to itself.
@@ -651,7 +651,7 @@ namespace QUARATOR.BankTopology.DALDAVEL.Applications.ViewModels
             // returnDirectAccessRightToObjects gives their direct right back afterwards.
             IEnumerable<RVisualPotentialAccessRight> collForDirectAccessRightsInARWithOwnersRoles = saveDirectAccessRightsCollection(VisualRightsCollection);
 
-            IEnumerable<RVisualPotentialAccessRight> roles = VisualRightsCollection.Where(cur => cur.AccessRight.MainOwnerTypeID == (long)RObjectStandardTypes.RUser && !cur.IsAccessRightContainOwner && cur.AccessRight.MainOwnerTypeName == "Роль (набор прав доступа)");
+            IEnumerable<RVisualPotentialAccessRight> roles = VisualRightsCollection.Where(cur => cur.AccessRight.MainOwnerTypeID == (long)RObjectStandardTypes.Employee && !cur.IsAccessRightContainOwner && cur.AccessRight.MainOwnerTypeName == "Роль (набор прав доступа)");
 
             IEnumerable<RVisualPotentialAccessRight> query = roles;
             decimal numQuery = 0;
@@ -780,12 +780,12 @@ namespace QUARATOR.BankTopology.DALDAVEL.Applications.ViewModels
                 {
                     IObject owner = new RUserRole(true);
                     owner.ID = vpar.AccessRight.MainOwnerID;
-                    owner.TypeID = (long)vpar.AccessRight.MainOwnerTypeID == (long)RObjectStandardTypes.RUser && vpar.AccessRight.MainOwnerTypeName == "Роль (набор прав доступа)" ? (long)RObjectStandardTypes.RUserRole : vpar.AccessRight.MainOwnerTypeID;
+                    owner.TypeID = (long)vpar.AccessRight.MainOwnerTypeID == (long)RObjectStandardTypes.Employee && vpar.AccessRight.MainOwnerTypeName == "Роль (набор прав доступа)" ? (long)RObjectStandardTypes.EmployeeRole : vpar.AccessRight.MainOwnerTypeID;
 
                     QUARATOR.Business.BankTopology.RObjectAccessRight right = new QUARATOR.Business.BankTopology.RObjectAccessRight(vpar.AccessRight.MainOwnerID, vpar.AccessRight.MainOwnerTypeID, m_ObjectID, m_ObjectTypeID);
                     // Only rows the user actually toggled are saved. Roles are matched by ID and
                     // TypeID in the change dictionary, and other rows by the row itself.
-                    if ((owner.TypeID == (long)RObjectStandardTypes.RUserRole
+                    if ((owner.TypeID == (long)RObjectStandardTypes.EmployeeRole
                             && m_RolesAccessRightsChangesDictionary.Keys.FirstOrDefault(cur => cur.ID == owner.ID && cur.TypeID == owner.TypeID) != null)
                         || m_NotRolesAccessRightsForSaveDictionary.ContainsKey(vpar)
                         )
@@ -817,7 +817,7 @@ namespace QUARATOR.BankTopology.DALDAVEL.Applications.ViewModels
                 RObjectAccessRight right = new QUARATOR.Business.BankTopology.RObjectAccessRight(vpar.AccessRight.MainOwnerID, vpar.AccessRight.MainOwnerTypeID, m_ObjectID, m_ObjectTypeID);
                 IObject owner = new RUserRole(true);
                 owner.ID = vpar.AccessRight.MainOwnerID;
-                owner.TypeID = (long)vpar.AccessRight.MainOwnerTypeID == (long)RObjectStandardTypes.RUser && vpar.AccessRight.MainOwnerTypeName == "Роль (набор прав доступа)" ? (long)RObjectStandardTypes.RUserRole : vpar.AccessRight.MainOwnerTypeID;
+                owner.TypeID = (long)vpar.AccessRight.MainOwnerTypeID == (long)RObjectStandardTypes.Employee && vpar.AccessRight.MainOwnerTypeName == "Роль (набор прав доступа)" ? (long)RObjectStandardTypes.EmployeeRole : vpar.AccessRight.MainOwnerTypeID;
 
                 if (vpar.IsDirectAccessRigthChanged)//только измененные
                 {
@@ -951,7 +951,7 @@ namespace QUARATOR.BankTopology.DALDAVEL.Applications.ViewModels
 
             // Only RUser-typed owners, which means roles and employees, are audited and saved.
             // Everything else is only queued for reload.
-            if ((long)accessRight.AccessRight.MainOwnerTypeID == (long)RObjectStandardTypes.RUser)
+            if ((long)accessRight.AccessRight.MainOwnerTypeID == (long)RObjectStandardTypes.Employee)
             {
                 auditAccessRights(accessRight, right);
 
@@ -1139,7 +1139,7 @@ namespace QUARATOR.BankTopology.DALDAVEL.Applications.ViewModels
 
                 RUserRole roleInAccessRight = new RUserRole();
                 roleInAccessRight.ID = currentVpar.AccessRight.MainOwnerID;
-                roleInAccessRight.TypeID = (long)RObjectStandardTypes.RUserRole;
+                roleInAccessRight.TypeID = (long)RObjectStandardTypes.EmployeeRole;
                 objInBankFactory.Add(roleInAccessRight);
 
                 reloadNewAccessRights(roleInAccessRight);

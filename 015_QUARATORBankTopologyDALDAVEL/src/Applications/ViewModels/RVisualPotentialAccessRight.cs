@@ -362,7 +362,7 @@ namespace QUARATOR.BankTopology.DALDAVEL.Applications.ViewModels
                 if (AccessRight.MainOwnerTypeID == 110 && AccessRight.MainOwnerTypeName == "Роль (набор прав доступа)" 
                     && wasRoleAccess != IsRoleAccesRight)
                 {
-                    RUserRole role = RBusinessObjectFactory.Current.GetObject(AccessRight.MainOwnerID, RObjectStandardTypes.RUserRole) as RUserRole;
+                    RUserRole role = RBusinessObjectFactory.Current.GetObject(AccessRight.MainOwnerID, RObjectStandardTypes.EmployeeRole) as RUserRole;
                     // Remove first, then Add, because Add throws on a key that is already there.
                     m_RolesAccessRightsChangesDictionary.Remove(role);
                     m_RolesAccessRightsChangesDictionary.Add(role, IsRoleAccesRight);
@@ -501,7 +501,7 @@ namespace QUARATOR.BankTopology.DALDAVEL.Applications.ViewModels
                 {
                     foreach (string id in roles)
                     {
-                        RUserRole tempRole = RBusinessObjectFactory.Current.GetObject(decimal.Parse(id), RObjectStandardTypes.RUserRole) as RUserRole;
+                        RUserRole tempRole = RBusinessObjectFactory.Current.GetObject(decimal.Parse(id), RObjectStandardTypes.EmployeeRole) as RUserRole;
                         
                         // Roles already unchecked in the dictionary are skipped; a missing match
                         // gives a default pair with a null key.

@@ -539,7 +539,7 @@ namespace QUARATOR.BankTopology.DALDAVEL.Applications.ViewModels
             // this role first, so only the latest toggle is kept.
             if (right.TypeID == 220 || right.TypeID == 110)
             {
-                RUserRole role = RBusinessObjectFactory.Current.GetObject(right.ID, RObjectStandardTypes.RUserRole) as RUserRole;
+                RUserRole role = RBusinessObjectFactory.Current.GetObject(right.ID, RObjectStandardTypes.EmployeeRole) as RUserRole;
 
                 m_RolesAccessRightsChangesDictionary.Remove(role);
                 m_RolesAccessRightsForSaveDictionary.Remove(role);
@@ -569,7 +569,7 @@ namespace QUARATOR.BankTopology.DALDAVEL.Applications.ViewModels
 
         private void checkUncheckOneRoleAccessRight(RVisualPotentialAccessRight accRight)
         {
-            RUserRole role = RBusinessObjectFactory.Current.GetObject(accRight.ID, RObjectStandardTypes.RUserRole) as RUserRole;
+            RUserRole role = RBusinessObjectFactory.Current.GetObject(accRight.ID, RObjectStandardTypes.EmployeeRole) as RUserRole;
 
             foreach (RUserRole chRole in role.Roles)
             {

@@ -81,7 +81,7 @@ namespace QUARATOR.Legal.Applications.ViewModels
             // with that ID is loaded.
             if (_objActivity.LegalId == null)
             {
-                _objCurrentLegal = RBusinessObjectFactory.Current.CreateObject(RObjectStandardTypes.Legal) as RLegal;
+                _objCurrentLegal = RBusinessObjectFactory.Current.CreateObject(RObjectStandardTypes.LegalClient) as RLegal;
                 if (_objCurrentLegal != null)
                 {
                     // New, department, country, state, creator, create date and access tag are the
@@ -103,7 +103,7 @@ namespace QUARATOR.Legal.Applications.ViewModels
             {
                 // If the factory returns something that is not an RLegal, the as-cast gives null,
                 // no title is set, and later members that dereference CurrentLegal will throw.
-                _objCurrentLegal = RBusinessObjectFactory.Current.CreateObject(_objActivity.LegalId.Value, (long)RObjectStandardTypes.Legal) as RLegal;
+                _objCurrentLegal = RBusinessObjectFactory.Current.CreateObject(_objActivity.LegalId.Value, (long)RObjectStandardTypes.LegalClient) as RLegal;
                 if (_objCurrentLegal != null)
                 {
                     _objCurrentLegal.Load();
@@ -127,7 +127,7 @@ namespace QUARATOR.Legal.Applications.ViewModels
             // Link type 199 is the same one the capital collections filter on; its members become
             // the entries of the "Добавить" submenu on the capital tab.
             _capitalMemberTypeLink = new RTypicalLink((decimal)199);
-            _groupMember = tp.MemberCollection.FindLinkMember((long)RObjectStandardTypes.Legal, (long)RObjectStandardTypes.Group);
+            _groupMember = tp.MemberCollection.FindLinkMember((long)RObjectStandardTypes.LegalClient, (long)RObjectStandardTypes.Group);
 
             // Clears any errors raised while the defaults were assigned, so the form opens without
             // messages.

@@ -549,7 +549,7 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.ViewModels
                         // other type it is loaded as a general client.
                         if (cType == 1)
                         {
-                            Client = RBusinessObjectFactory.Current.GetObject(cID, RObjectStandardTypes.Legal) as RLegal;
+                            Client = RBusinessObjectFactory.Current.GetObject(cID, RObjectStandardTypes.LegalClient) as RLegal;
                         }
                         else
                         {

@@ -356,7 +356,7 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.ViewModels
             {
                 return TypeManager.RTypePull.BusinessTypeRoot.AllChildrenTypes.Where(
                     type => type.ID == (decimal)RObjectStandardTypes.Natural ||
-                            type.ID == (decimal)RObjectStandardTypes.Legal
+                            type.ID == (decimal)RObjectStandardTypes.LegalClient
                 ).ToDictionary(
                     type => (RObjectStandardTypes)type.ID,
                     type => type.Name
@@ -438,7 +438,7 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.ViewModels
                 }
                 else
                 {
-                    owner = RBusinessObjectFactory.Current.GetObject(SelectedObjectID, RObjectStandardTypes.Legal) as IClient;
+                    owner = RBusinessObjectFactory.Current.GetObject(SelectedObjectID, RObjectStandardTypes.LegalClient) as IClient;
                 }
 
                 _addDocumentOwnerHandler(owner);
@@ -614,7 +614,7 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.ViewModels
             {
                 // For a natural-person owner the agreement lookup uses operation 1615. Operation
                 // 1194 is loaded in the constructor but is not returned here.
-                if (OwnerType == RObjectStandardTypes.Legal)
+                if (OwnerType == RObjectStandardTypes.LegalClient)
                 {
                     return m_SetLegalAgreementTypicalOperation;
                 }
@@ -634,7 +634,7 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.ViewModels
             // Every owner type other than Legal falls through to the 1615 parameter set. Both sets
             // read DocumentOwner.ID, so an owner must be chosen before the agreement lookup is
             // started.
-            if (OwnerType == RObjectStandardTypes.Legal)
+            if (OwnerType == RObjectStandardTypes.LegalClient)
             {
 				return _getOperation1641Parameters();
 			}
@@ -756,7 +756,7 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.ViewModels
 		{
 			get
 			{
-				if (OwnerType == RObjectStandardTypes.Legal)
+				if (OwnerType == RObjectStandardTypes.LegalClient)
 				{
 					return m_SetLegalOwnerTypicalOperation;
 				}
@@ -775,7 +775,7 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.ViewModels
 		{
 			get
 			{
-                if (OwnerType == RObjectStandardTypes.Legal)
+                if (OwnerType == RObjectStandardTypes.LegalClient)
                 {
 					// The legal-client lookup receives only the object-selection flag. The
 					// natural-client lookup is instead restricted by client type and started
