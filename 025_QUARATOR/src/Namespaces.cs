@@ -1098,7 +1098,6 @@ namespace QUARATOR.Core.Basic.Converter { }
 namespace QUARATOR.Core.Basic.DataType { }
 namespace QUARATOR.Core.Basic.PageTag { }
 namespace QUARATOR.Core.Business { }
-namespace QUARATOR.Core.Business.TypeManager { }
 namespace QUARATOR.Core.BusinessLogic { }
 namespace QUARATOR.Core.BusinessObject { }
 namespace QUARATOR.Core.BusinessProcess { }
@@ -1955,7 +1954,6 @@ namespace QUARATOR.Print { }
 namespace QUARATOR.Print.Files.XPS { }
 namespace QUARATOR.Printing.Interface { }
 namespace QUARATOR.Privilege { }
-namespace QUARATOR.Process.Core { }
 namespace QUARATOR.Processing { }
 namespace QUARATOR.ProductGroup.Product { }
 namespace QUARATOR.Property.RWS { }
@@ -2091,7 +2089,6 @@ namespace QUARATOR.TypeManager.Applications.Views { }
 namespace QUARATOR.TypeManager.BankOperations.ObjectTypes { }
 namespace QUARATOR.TypeManager.Business.Core { }
 namespace QUARATOR.TypeManager.Business.Impl { }
-namespace QUARATOR.TypeManager.Business.TypeManager { }
 namespace QUARATOR.TypeManager.Business.Variables { }
 namespace QUARATOR.TypeManager.Cache { }
 namespace QUARATOR.TypeManager.Category.DIV { }

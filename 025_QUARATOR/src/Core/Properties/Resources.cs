@@ -36,6 +36,8 @@ namespace QUARATOR.Core.Properties
 						"<component interfaceName=\"QUARATOR.View.Core.IMessageBoxService\" realizationType=\"QUARATOR.View.Core.Services.MessageBoxService\" isSingleton=\"true\"/>" +
 						"<component interfaceName=\"QUARATOR.View.Core.IImages\" realizationType=\"QUARATOR.Controls.RImages\" isSingleton=\"true\"/>" +
 						"<component interfaceName=\"QUARATOR.View.Core.IResourceDictionary\" realizationType=\"QUARATOR.PresentationCore.ResourceDictionaryServ\" isSingleton=\"true\"/>" +
+						"<component interfaceName=\"QUARATOR.Business.BankTopology.IRoleBinder\" realizationType=\"QUARATOR.Business.BankTopology.RRoleBinder\" isSingleton=\"true\"/>" +
+						"<component interfaceName=\"QUARATOR.ABS.Interfaces.IAccountingPlanAccountHelper\" realizationType=\"QUARATOR.AccountPlan.Models.RAccountingPlanAccountHelper\" isSingleton=\"true\"/>" +
 						"<component interfaceName=\"QUARATOR.Serialization.IObjectSerializer\" realizationType=\"QUARATOR.Serialization.ObjectSerializer\" isSingleton=\"true\"/>" +
 						"<component interfaceName=\"QUARATOR.Serialization.IXmlSaveMediator\" realizationType=\"QUARATOR.Serialization.RXmlSaveMediator\" isSingleton=\"false\"/>" +
 						"<component interfaceName=\"QUARATOR.Business.Core.IGuidService\" realizationType=\"QUARATOR.TypeManager.GuidService\" isSingleton=\"true\"/>" +

@@ -13,7 +13,6 @@ namespace QUARATOR.ExternalSystem.DALDAVEL.Applications.ViewModels
     using QUARATOR.Collection;
     using QUARATOR.Common;
     using QUARATOR.Core;
-    using QUARATOR.Process.Core;
     using QUARATOR.ViewModel.Core;
     using QUARATOR.ExternalSystem.DALDAVEL.Applications.Activities;
     using QUARATOR.External_System;
