@@ -17,7 +17,7 @@ namespace QUARATOR.Collection
         {
             // Parameters and Report both come from this SQL collection, so parameters must be set
             // here before Fill builds the query.
-            m_SQLCollection = new CYDALIXCollection(report);
+            m_SQLCollection = new CYDALIXCollection((CydaLixReport)report);
             m_SourceCollection = sourceCollection;
         }
 

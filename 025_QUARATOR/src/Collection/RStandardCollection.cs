@@ -985,7 +985,7 @@ namespace QUARATOR.Collection
 
         public static IUserCollection GetAccessTagCollection(RAccessTagType accessTagType, bool checkRights = true)
         {
-            IUserCollection collection = GetUserCollection(accessTagType, false, string.Empty, checkRights);
+            IUserCollection collection = GetUserCollection((RUserCollectionTypes)accessTagType, false, string.Empty, checkRights);
             return collection;
         }
 

@@ -89,7 +89,7 @@ namespace QUARATOR.Common
 
 		public IRSaveProviderPool SaveProviderPool
 		{
-			get { return SaveProviderPoolManager.Current; }
+			get { return QUARATOR.SaveProvider.Core.SaveProviderPoolManager.Current; }
 		}
 
 		public IProtocol Protocol
@@ -335,9 +335,29 @@ namespace QUARATOR.Common
 			get { return Assembly.GetExecutingAssembly().GetName().Version.ToString(); }
 		}
 
+		private string m_OracleDecimalSeparator;
+
+		/// <summary>
+		/// Decimal separator of the Oracle session. It is set from the session's numeric characters
+		/// (decimal separator first, then the group separator); until then the current culture's.
+		/// </summary>
 		public string OracleDecimalSeparator
 		{
-			get { return System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator; }
+			get { return m_OracleDecimalSeparator ?? System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator; }
+			set { m_OracleDecimalSeparator = string.IsNullOrEmpty(value) ? null : value.Substring(0, 1); }
+		}
+
+		/// <summary>
+		/// Waits the given number of milliseconds; on the dispatcher thread pending work is
+		/// processed first, so an activity waited for on that thread can finish.
+		/// </summary>
+		public void Sleep(int milliseconds)
+		{
+			var app = System.Windows.Application.Current;
+			if (app != null && Equals(System.Threading.Thread.CurrentThread, app.Dispatcher.Thread))
+				QUARATOR.Core.Extensions.DispatcherObjectExtensions.DoEvents(app.Dispatcher);
+
+			System.Threading.Thread.Sleep(milliseconds);
 		}
 
 		#endregion

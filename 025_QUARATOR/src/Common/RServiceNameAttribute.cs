@@ -20,7 +20,7 @@ namespace QUARATOR.Common
 
     }
 
-    [AttributeUsage(AttributeTargets.Property, AllowMultiple = false)]
+    [AttributeUsage(AttributeTargets.Property | AttributeTargets.Class, AllowMultiple = true)]
     public class RServicePropertyAttribute : Attribute
     {
         private ROraParamDefinition _Param=new ROraParamDefinition();
@@ -44,6 +44,23 @@ namespace QUARATOR.Common
         {
             this.Name = name;
         }
+
+        public RServicePropertyAttribute(string name, DbParameterType outDbType)
+            : this(name)
+        {
+            this.OutDbType = outDbType;
+        }
+
+        /// <summary>
+        /// Class-level form: a named value describing the service (see RGenerateServiceAttribute).
+        /// </summary>
+        public RServicePropertyAttribute(string name, string value)
+            : this(name)
+        {
+            this.Value = value;
+        }
+
+        public string Value { get; private set; }
      
         public DbParameterType OutDbType
         {
@@ -73,6 +90,12 @@ namespace QUARATOR.Common
         {
             get { return this._Param.Direct; }
             set { this._Param.Direct = value; }
+        }
+
+        public System.Data.ParameterDirection LoadDirection
+        {
+            get { return this.Direction; }
+            set { this.Direction = value; }
         }
     }
 }

@@ -545,7 +545,7 @@ namespace System
       /// <param name="find"></param>
       /// <param name="replace"></param>
       /// <returns></returns>
-      public static string ReplaceNotCommented(string input, string find, string replace)
+      public static string ReplaceNotCommented(this string input, string find, string replace)
       {
          Regex rIsSymbolInIdentifire = new Regex(@"\w"); // Входит ли указанный символ в идентификатор
 

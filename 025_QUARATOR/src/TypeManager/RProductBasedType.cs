@@ -1,5 +1,5 @@
 using QUARATOR.Business.TypeManager;
-
+using QUARATOR.Common;
 
 using System.Xml.Serialization;
 

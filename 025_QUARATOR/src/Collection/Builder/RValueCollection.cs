@@ -41,6 +41,51 @@ namespace QUARATOR.Collection.Builder
 		public RPrimitiveTypes ParameterType { get; private set; }
 
 		/// <summary>
+		/// Имя ведущего параметра, от которого заданы значения
+		/// </summary>
+		public string _parName;
+
+		/// <summary>
+		/// Ошибки значений: значения, не приводимые к типу параметра; пустая строка, если ошибок нет
+		/// </summary>
+		public string Error
+		{
+			get
+			{
+				var errors = new System.Text.StringBuilder();
+				foreach (object value in this)
+				{
+					if (value == null || value is string && ParameterType == RPrimitiveTypes.String)
+						continue;
+					bool valid = true;
+					switch (ParameterType)
+					{
+						case RPrimitiveTypes.Number:
+							decimal d;
+							valid = !(value is string) ? value is IConvertible && !(value is DateTime) && !(value is bool)
+								: decimal.TryParse((string)value, out d);
+							break;
+						case RPrimitiveTypes.Date:
+							DateTime dt;
+							valid = value is DateTime || value is string && DateTime.TryParse((string)value, out dt);
+							break;
+					}
+					if (!valid)
+						errors.AppendFormat("Значение '{0}' не соответствует типу {1}\n", value, ParameterType);
+				}
+				return errors.ToString();
+			}
+		}
+
+		/// <summary>
+		/// Значения массивом, для передачи параметром-массивом
+		/// </summary>
+		public object[] GetAsArray()
+		{
+			return this.ToArray();
+		}
+
+		/// <summary>
 		/// Строка значений - одно значение, запятые не разделяют
 		/// </summary>
 		public bool OnlyOneValue { get; set; }

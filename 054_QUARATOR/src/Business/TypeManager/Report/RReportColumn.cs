@@ -20,7 +20,7 @@ namespace QUARATOR.Business.TypeManager.Report
     /// One column of an SQL report. Edits to flags, name and format re-run validation and raise
     /// change notifications; loading from a data row fills most fields directly.
     /// </summary>
-    public class RReportColumn : RReportChildObject, IReportColumn
+    public class RReportColumn : RReportChildObject, IReportColumn, IOrderedObject
     {
         private string m_sCaption;
         private CydaLixType m_Type;

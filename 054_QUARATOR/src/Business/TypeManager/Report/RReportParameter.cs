@@ -25,7 +25,7 @@ using QUARATOR.ViewModel.Core;
 namespace QUARATOR.Business.TypeManager.Report
 {
     [System.Diagnostics.DebuggerDisplay("RReportParameter «{Name}»")]
-    public class RReportParameter : RReportChildObject, IReportParameter, IParameterMetaData, IHavePossibleValues
+    public class RReportParameter : RReportChildObject, IReportParameter, IParameterMetaData, IHavePossibleValues, IOrderedObject
     {
         private RReportParameter _signParameter;
 
