@@ -369,6 +369,11 @@ namespace QUARATOR.Common
 			ShowExceptionMessage(ex == null ? string.Empty : ex.Message, ex);
 		}
 
+		public void ShowExceptionMessage(string message)
+		{
+			ShowExceptionMessage(message, null);
+		}
+
 		/// <summary>
 		/// Записывает ошибку в протокол и показывает её пользователю
 		/// </summary>

@@ -294,7 +294,7 @@ namespace System
          return sb.ToString();
       }
 
-      public static string RemoveSqlComment(string sql)
+      public static string RemoveSqlComment(this string sql)
       {
          // The regexes are built once under a lock. The null check is on the field assigned last,
          // so the other two are already set when it is seen.

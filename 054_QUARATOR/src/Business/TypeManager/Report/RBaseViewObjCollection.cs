@@ -72,6 +72,15 @@ namespace QUARATOR.Business.TypeManager.Report
         }
 
         /// <summary>
+        /// Помечает удаленными все объекты коллекции (вместе с владельцем).
+        /// </summary>
+        public void MarkDeleted()
+        {
+            foreach (T item in this)
+                item.Deleted = true;
+        }
+
+        /// <summary>
         /// Изменена сама коллекция или требует сохранения хотя бы один объект.
         /// </summary>
         public virtual bool Changed

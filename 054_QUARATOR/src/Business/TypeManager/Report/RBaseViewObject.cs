@@ -33,6 +33,14 @@ namespace QUARATOR.Business.TypeManager.Report
         {
         }
 
+        /// <summary>
+        /// Тот же самый экземпляр: в отличие от Equals, объекты с одинаковым ID не совпадают
+        /// </summary>
+        public bool TrueEquals(object obj)
+        {
+            return ReferenceEquals(this, obj);
+        }
+
         #region Режим редактирования
 
         private bool _forEdit;

@@ -561,6 +561,11 @@ namespace QUARATOR.Business.TypeManager.Report
             set;
         }
 
+        /// <summary>
+        /// Уникальность флагов-маркеров уже подтверждена: колонка не проверяется повторно
+        /// </summary>
+        public bool UniqTestSucsess { get; set; }
+
         [RSavedProperty("OrderNumber")]
         public int OrderNumber
         {
