@@ -140,7 +140,7 @@ namespace QUARATOR.Core
         /// </summary>
         /// <remarks>Для каждого типа в .NET имеется свое значение NULL, для значений нессылочного типа NULL эквивалентен 0. Однако, в отличии от значений нессылочных типов, число DBNull эквивалентно NULL для любого типа данных.
         /// В связи с тем, что некоторые методы (например, ExecuteScale, CommandScaleReport) для заполнения параметра DataParameter используют тип System.Object, данный метод позволяет преобразовать его в соответствующий тип</remarks>
-        public static object nvl(object ob, System.Type obtype) {
+        public static object nvl(this object ob, System.Type obtype) {
             // Any generic type is treated as Nullable<T>; its first type argument is used as the
             // target type.
             Boolean isNullable = obtype.IsGenericType;

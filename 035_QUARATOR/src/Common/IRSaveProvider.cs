@@ -32,6 +32,11 @@ namespace QUARATOR.Common
         void Savepoint(string savepointName);
 
         /// <summary>
+        /// Старт транзакции без скрипт-стейта
+        /// </summary>
+        IRTransaction BeginTransaction();
+
+        /// <summary>
         /// Старт транзакции
         /// </summary>
         IRTransaction BeginTransaction(IScriptState scriptState);

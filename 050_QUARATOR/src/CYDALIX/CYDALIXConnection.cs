@@ -224,6 +224,11 @@ namespace QUARATOR.CYDALIX
             SQLTrace = SQLTrace;
         }
 
+        public IRTransaction BeginTransaction()
+        {
+            return BeginTransaction((IScriptState)null);
+        }
+
         public IRTransaction BeginTransaction(IScriptState scriptState)
         {
             IRTransaction tResult = BeginTransaction(scriptState, false);
