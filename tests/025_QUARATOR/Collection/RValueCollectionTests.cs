@@ -44,5 +44,22 @@ namespace QUARATOR.Tests.Framework.Collection
 			Assert.AreEqual(2, notifications);
 			Assert.AreEqual(new object[] { 3m }, values);
 		}
+
+		[Test]
+		public void ValuesNotOfTheParameterTypeAreReportedAsErrors()
+		{
+			var numbers = new RValueCollection("1,NULL", RPrimitiveTypes.Number);
+			var dates = new RValueCollection(RPrimitiveTypes.Date);
+			dates.Add(new DateTime(2024, 1, 31));
+
+			Assert.AreEqual(string.Empty, numbers.Error);
+			Assert.AreEqual(string.Empty, dates.Error);
+
+			numbers.Add("abc");
+			dates.Add(5m);
+
+			StringAssert.Contains("'abc'", numbers.Error);
+			StringAssert.Contains("'5'", dates.Error);
+		}
 	}
 }
