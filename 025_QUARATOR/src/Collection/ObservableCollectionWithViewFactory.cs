@@ -51,8 +51,12 @@ namespace QUARATOR.Collection
 		/// </summary>
 		public virtual void Load(IRSaveProvider provider)
 		{
-			RBaseCollectionServiceAdapter adapter = CreateAdapter();
-			SetParamBeforeExecute(adapter, provider);
+			RBaseCollectionServiceAdapter adapter = Adapter;
+			if (adapter == null)
+			{
+				adapter = CreateAdapter();
+				SetParamBeforeExecute(adapter, provider);
+			}
 			using (IDataReader reader = adapter.GetDataReader(provider))
 			{
 				Load(reader);
@@ -67,6 +71,12 @@ namespace QUARATOR.Collection
 				Add(CreateObject(reader));
 			}
 		}
+
+		/// <summary>
+		/// Адаптер чтения, заданный извне: читает вместо процедуры атрибута RReadCollection,
+		/// параметры берёт из своих свойств
+		/// </summary>
+		public RBaseCollectionServiceAdapter Adapter { get; set; }
 
 		/// <summary>
 		/// Адаптер процедуры чтения из атрибута RReadCollection класса
