@@ -36,6 +36,14 @@ namespace QUARATOR.Collection
 
 		#endregion
 
+		public void AddRange(System.Collections.Generic.IEnumerable<T> items)
+		{
+			foreach (T item in items)
+			{
+				Add(item);
+			}
+		}
+
 		#region Load
 
 		public virtual void Load()

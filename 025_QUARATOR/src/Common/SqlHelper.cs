@@ -184,7 +184,7 @@ namespace QUARATOR.Common
                   // A collection value is spread into several values, which fits a list-type
                   // binding. Note that a string is not an ICollection.
                   if ( namedValue.Value is ICollection )
-                     parameter.Values.AddRange((ICollection)namedValue.Value);
+                     parameter.Values.AddRange(System.Linq.Enumerable.Cast<object>((ICollection)namedValue.Value));
                   else
                      parameter.Values.Add(namedValue.Value);
                }
