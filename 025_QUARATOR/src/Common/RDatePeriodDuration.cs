@@ -22,7 +22,7 @@ namespace QUARATOR.Common
 		public RDatePeriodDuration()
 		{
 			// The default value starts with the empty period type and no count or extra days.
-			PeriodType = AllPeriodTypes.FindByID((int)(RPeriodCode.Empty));
+			PeriodType = AllPeriodTypes.FindByID((int)(RPeriodCode.None));
 			NumberOfPeriods = null;
 			AdditionDays = null;
 		}
@@ -64,7 +64,7 @@ namespace QUARATOR.Common
 				{
 					// A null type is never handed out; it falls back to the empty period type on
 					// read.
-					periodType = AllPeriodTypes.FindByID((int)RPeriodCode.Empty);
+					periodType = AllPeriodTypes.FindByID((int)RPeriodCode.None);
 				}
 				return periodType;
 			}
@@ -89,9 +89,9 @@ namespace QUARATOR.Common
 			{
 				RPeriodCode curCode = value;
 				IStandardCollectionItem setPeriodType = null;
-				if (curCode == RPeriodCode.Empty)
+				if (curCode == RPeriodCode.None)
 				{
-					setPeriodType = AllPeriodTypes.FindByID((int)RPeriodCode.Empty);
+					setPeriodType = AllPeriodTypes.FindByID((int)RPeriodCode.None);
 				}
 				else
 				{
@@ -100,7 +100,7 @@ namespace QUARATOR.Common
 					setPeriodType = AllPeriodTypes.FindByID(RUnitToDays.Number2Symbol(curCode));
 					if (setPeriodType == null)
 					{
-						setPeriodType = AllPeriodTypes.FindByID((int)RPeriodCode.Empty);
+						setPeriodType = AllPeriodTypes.FindByID((int)RPeriodCode.None);
 					}
 				}
 				PeriodType = setPeriodType;
@@ -172,7 +172,7 @@ namespace QUARATOR.Common
 			// A null count lifts through both remainders to null and takes the plural form.
 			if (lastNumber == null || lastNumber == 0 || lastNumber >= 5 || lastTwoNumber >= 11 && lastTwoNumber <= 19)
 			{
-				if (PeriodTypeCode == RPeriodCode.Calendar)
+				if (PeriodTypeCode == RPeriodCode.Day)
 				{
 					retVal = "дней";
 				}
@@ -180,11 +180,11 @@ namespace QUARATOR.Common
 				{
 					retVal = "недель";
 				}
-				else if (PeriodTypeCode == RPeriodCode.Decada)
+				else if (PeriodTypeCode == RPeriodCode.Decade)
 				{
 					retVal = "декад";
 				}
-				else if (PeriodTypeCode == RPeriodCode.HalfMonth)
+				else if (PeriodTypeCode == RPeriodCode.Halfmonth)
 				{
 					// Any period code not listed in these branches yields an empty string.
 					retVal = "полмесяцев";
@@ -193,7 +193,7 @@ namespace QUARATOR.Common
 				{
 					retVal = "месяцев";
 				}
-				else if (PeriodTypeCode == RPeriodCode.Quartal)
+				else if (PeriodTypeCode == RPeriodCode.Quarter)
 				{
 					retVal = "кварталов";
 				}
@@ -204,7 +204,7 @@ namespace QUARATOR.Common
 			}
 			else if (lastNumber == 1)
 			{
-				if (PeriodTypeCode == RPeriodCode.Calendar)
+				if (PeriodTypeCode == RPeriodCode.Day)
 				{
 					retVal = "день";
 				}
@@ -212,11 +212,11 @@ namespace QUARATOR.Common
 				{
 					retVal = "неделя";
 				}
-				else if (PeriodTypeCode == RPeriodCode.Decada)
+				else if (PeriodTypeCode == RPeriodCode.Decade)
 				{
 					retVal = "декада";
 				}
-				else if (PeriodTypeCode == RPeriodCode.HalfMonth)
+				else if (PeriodTypeCode == RPeriodCode.Halfmonth)
 				{
 					retVal = "полмесяц";
 				}
@@ -224,7 +224,7 @@ namespace QUARATOR.Common
 				{
 					retVal = "месяц";
 				}
-				else if (PeriodTypeCode == RPeriodCode.Quartal)
+				else if (PeriodTypeCode == RPeriodCode.Quarter)
 				{
 					retVal = "квартал";
 				}
@@ -235,7 +235,7 @@ namespace QUARATOR.Common
 			}
 			else
 			{
-				if (PeriodTypeCode == RPeriodCode.Calendar)
+				if (PeriodTypeCode == RPeriodCode.Day)
 				{
 					retVal = "дня";
 				}
@@ -243,11 +243,11 @@ namespace QUARATOR.Common
 				{
 					retVal = "недели";
 				}
-				else if (PeriodTypeCode == RPeriodCode.Decada)
+				else if (PeriodTypeCode == RPeriodCode.Decade)
 				{
 					retVal = "декады";
 				}
-				else if (PeriodTypeCode == RPeriodCode.HalfMonth)
+				else if (PeriodTypeCode == RPeriodCode.Halfmonth)
 				{
 					retVal = "полмесяца";
 				}
@@ -255,7 +255,7 @@ namespace QUARATOR.Common
 				{
 					retVal = "месяца";
 				}
-				else if (PeriodTypeCode == RPeriodCode.Quartal)
+				else if (PeriodTypeCode == RPeriodCode.Quarter)
 				{
 					retVal = "квартала";
 				}
@@ -277,7 +277,7 @@ namespace QUARATOR.Common
 			// The unit name in the prepositional plural, such as "днях"; an unlisted code gives an
 			// empty string.
 			string retVal = string.Empty;
-			if (PeriodTypeCode == RPeriodCode.Calendar)
+			if (PeriodTypeCode == RPeriodCode.Day)
 			{
 				retVal = "днях";
 			}
@@ -285,11 +285,11 @@ namespace QUARATOR.Common
 			{
 				retVal = "неделях";
 			}
-			else if (PeriodTypeCode == RPeriodCode.Decada)
+			else if (PeriodTypeCode == RPeriodCode.Decade)
 			{
 				retVal = "декадах";
 			}
-			else if (PeriodTypeCode == RPeriodCode.HalfMonth)
+			else if (PeriodTypeCode == RPeriodCode.Halfmonth)
 			{
 				retVal = "полмесяцах";
 			}
@@ -297,7 +297,7 @@ namespace QUARATOR.Common
 			{
 				retVal = "месяцах";
 			}
-			else if (PeriodTypeCode == RPeriodCode.Quartal)
+			else if (PeriodTypeCode == RPeriodCode.Quarter)
 			{
 				retVal = "кварталах";
 			}

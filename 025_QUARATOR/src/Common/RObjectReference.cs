@@ -1258,7 +1258,7 @@ namespace QUARATOR.Common
 		/// <param name="obj">Ссылка на объект с атрибутами</param>
 		public void Assign(QUARATOR.Business.Core.IObjectReference obj)
 		{
-			this.Assign(obj, QUARATOR.Business.Core.AssignOptions.CopyFromBaseAttributes | QUARATOR.Business.Core.AssignOptions.CopyFromDopInfoAttributes | QUARATOR.Business.Core.AssignOptions.CopyFromClrProperties);
+			this.Assign(obj, QUARATOR.Business.Core.AssignOptions.UserAttributesTableField | QUARATOR.Business.Core.AssignOptions.UserAttributesB88Record | QUARATOR.Business.Core.AssignOptions.ClassProperties);
 		}
 
 		/// <summary>
@@ -1287,7 +1287,7 @@ namespace QUARATOR.Common
 
 			// Metadata-based copying runs only when both objects have metadata and at least one of
 			// the two attribute-copy flags is set.
-			if ((curType != (tm.IType)null) & (assignObjType != (tm.IType)null) && ((options & (QUARATOR.Business.Core.AssignOptions.CopyFromDopInfoAttributes | QUARATOR.Business.Core.AssignOptions.CopyFromBaseAttributes)) > 0))
+			if ((curType != (tm.IType)null) & (assignObjType != (tm.IType)null) && ((options & (QUARATOR.Business.Core.AssignOptions.UserAttributesB88Record | QUARATOR.Business.Core.AssignOptions.UserAttributesTableField)) > 0))
 			{
 				tm.IAttributeCollection curTypeAttrs = (curType).AllAttributes;
 
@@ -1300,13 +1300,13 @@ namespace QUARATOR.Common
 						// A read-only attribute is never copied. The additional-attribute flag is
 						// checked first; the table-field flag applies only when the first branch
 						// did not allow the copy.
-						if (((options & QUARATOR.Business.Core.AssignOptions.CopyFromDopInfoAttributes) > 0) && (curAttr.DopInfoRealization != (tm.IDopInfoRealization)null))
+						if (((options & QUARATOR.Business.Core.AssignOptions.UserAttributesB88Record) > 0) && (curAttr.DopInfoRealization != (tm.IDopInfoRealization)null))
 						{
 							allowAttributeCopying = true;
 						}
 						else
 						{
-							if (((options & QUARATOR.Business.Core.AssignOptions.CopyFromBaseAttributes) > 0) && curAttr.TableFieldRealization != (tm.ITableFieldRealization)null)
+							if (((options & QUARATOR.Business.Core.AssignOptions.UserAttributesTableField) > 0) && curAttr.TableFieldRealization != (tm.ITableFieldRealization)null)
 							{
 								allowAttributeCopying = true;
 							}
@@ -1336,7 +1336,7 @@ namespace QUARATOR.Common
 				}
 			}
 
-			if ((options & QUARATOR.Business.Core.AssignOptions.CopyFromClrProperties) > 0)
+			if ((options & QUARATOR.Business.Core.AssignOptions.ClassProperties) > 0)
 			{
 				//Теперь, если поддержка интерфейсов есть, обрабатываем для предустановленной реализации объекта и для наследников
 				Type interfaceCanWriteType = this.GetType();

@@ -225,7 +225,7 @@ namespace QUARATOR.TypeManager
 				switch (this.OracleDataType)
 				{
 					case OracleDataType.Blob:
-					case OracleDataType.Long_Raw:
+					case OracleDataType.LongRaw:
 						isBinary = true;
 						break;
 					default:

@@ -67,12 +67,12 @@ namespace QUARATOR.TypeManager
 				sbld.Append(string.Format("\t{0}\t\t{1}", column.Name.ToUpper(), column.OracleDataType.ToString()));
 				switch (column.OracleDataType)
 				{
-					case OracleDataType.VARCHAR2:
-					case OracleDataType.NUMBER:
+					case OracleDataType.Varchar2:
+					case OracleDataType.Number:
 						// Only VARCHAR2 and NUMBER get a size; NUMBER adds the scale when one is
 						// set, for example NUMBER(10,2).
 						sbld.Append(string.Format("({0}", column.MaxLength));
-						if (column.OracleDataType == OracleDataType.NUMBER)
+						if (column.OracleDataType == OracleDataType.Number)
 						{
 							if (column.Scale != null)
 							{

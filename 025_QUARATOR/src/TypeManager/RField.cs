@@ -4708,22 +4708,22 @@ namespace QUARATOR.TypeManager
 		{
 			get
 			{
-				AttributeRole result = AttributeRole.None;
+				AttributeRole result = AttributeRole.NoRole;
 				if (IsIdentifierRole)
 				{
-					result = AttributeRole.Identifier;
+					result = AttributeRole.ObjectIdentifier;
 				}
 				else if (IsTypeRole)
 				{
-					result = AttributeRole.Type;
+					result = AttributeRole.ObjectType;
 				}
 				else if (IsStateRole)
 				{
-					result = AttributeRole.State;
+					result = AttributeRole.ObjectState;
 				}
 				else if (IsNameRole)
 				{
-					result = AttributeRole.Name;
+					result = AttributeRole.ObjectName;
 				}
 				return result;
 			}
@@ -4735,16 +4735,16 @@ namespace QUARATOR.TypeManager
 				IsNoRole = true;
 				switch (value)
 				{
-					case AttributeRole.Identifier:
+					case AttributeRole.ObjectIdentifier:
 						IsIdentifierRole = true;
 						break;
-					case AttributeRole.Type:
+					case AttributeRole.ObjectType:
 						IsTypeRole = true;
 						break;
-					case AttributeRole.State:
+					case AttributeRole.ObjectState:
 						this.IsStateRole = true;
 						break;
-					case AttributeRole.Name:
+					case AttributeRole.ObjectName:
 						this.IsNameRole = true;
 						break;
 				}

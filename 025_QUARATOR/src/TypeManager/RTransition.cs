@@ -318,7 +318,7 @@ namespace QUARATOR.TypeManager
             base.Initialize();
             m_nFlags = RTransitionFlags.NoBits;
             SetTypeID(RObjectStandardTypes.StateTransition);
-            m_nState = TransitionState.Normal;
+            m_nState = TransitionState.Enabled;
             // Both states start as the empty state so an unsaved transition resolves to
             // RState.Empty.
             m_FinishStateID = RState.Empty.ApplicationStateID;
@@ -443,16 +443,16 @@ namespace QUARATOR.TypeManager
         public bool IsEnabled
         {
             // Any state other than Normal counts as disabled; setting false always picks Blocked.
-            get { return State == TransitionState.Normal; }
+            get { return State == TransitionState.Enabled; }
             set
             {
                 if (value)
                 {
-                    State = TransitionState.Normal;
+                    State = TransitionState.Enabled;
                 }
                 else
                 {
-                    State = TransitionState.Blocked;
+                    State = TransitionState.Disabled;
                 }
             }
         }

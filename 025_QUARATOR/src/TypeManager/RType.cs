@@ -1938,15 +1938,15 @@ namespace QUARATOR.TypeManager
                                 // first switch gains a type this one lacks.
                                 switch (lDataType)
                                 {
-                                    case "NUMBER": aRealization.OracleDataType = OracleDataType.NUMBER; break;
-                                    case "FLOAT": aRealization.OracleDataType = OracleDataType.NUMBER; break;
-                                    case "BLOB": aRealization.OracleDataType = OracleDataType.BLOB; break;
-                                    case "CHAR": aRealization.OracleDataType = OracleDataType.VARCHAR2; break;
-                                    case "VARCHAR2": aRealization.OracleDataType = OracleDataType.VARCHAR2; break;
-                                    case "LONG": aRealization.OracleDataType = OracleDataType.VARCHAR2; break;
-                                    case "XMLTYPE": aRealization.OracleDataType = OracleDataType.XMLTYPE; break;
-                                    case "NVARCHAR2": aRealization.OracleDataType = OracleDataType.VARCHAR2; break;
-                                    case "DATE": aRealization.OracleDataType = OracleDataType.DATE; break;
+                                    case "NUMBER": aRealization.OracleDataType = OracleDataType.Number; break;
+                                    case "FLOAT": aRealization.OracleDataType = OracleDataType.Number; break;
+                                    case "BLOB": aRealization.OracleDataType = OracleDataType.Blob; break;
+                                    case "CHAR": aRealization.OracleDataType = OracleDataType.Varchar2; break;
+                                    case "VARCHAR2": aRealization.OracleDataType = OracleDataType.Varchar2; break;
+                                    case "LONG": aRealization.OracleDataType = OracleDataType.Varchar2; break;
+                                    case "XMLTYPE": aRealization.OracleDataType = OracleDataType.XmlType; break;
+                                    case "NVARCHAR2": aRealization.OracleDataType = OracleDataType.Varchar2; break;
+                                    case "DATE": aRealization.OracleDataType = OracleDataType.Date; break;
                                     default: throw new RGeneralException(string.Format("Тип данных '{0}' для поля '{1}' не поддерживается при автоматическом формировании атрибутов класса", lDataType, colName));
                                 }
 

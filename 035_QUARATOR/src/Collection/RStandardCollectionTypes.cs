@@ -187,6 +187,17 @@ namespace QUARATOR.Collection
         /// <summary>
         /// Last member; it needs no trailing comma.
         /// </summary>
-        CBRF_Restruct_TypeCodes = 284
+        CBRF_Restruct_TypeCodes = 284,
+
+		// Other names of the same collections, as the callers use them
+		ProtocolType = ProtocolTypes,
+		RepositorXMLType = RepositoryXMLDocumentTypes,
+		C217_RUL_EventType = BusinessEventTypes,
+		BusinessRoles = BusinessRole,
+		PeriodDuration = PeriodTypes,
+
+		// Agreement types and the roles of an object route; their database ids are not given in the code
+		AgreeTypes = -1,
+		ListRoles = -2
 	}
 }

@@ -411,5 +411,15 @@ namespace QUARATOR.Collection
         /// Lookup list code 526, the highest value in this enum.
         /// </summary>
         MAX_SELECTEDOBJECTSCOUNT_TOSTART_OPERATION = 526,
+
+        // Other names of the same collections, as the callers use them
+        ConvertOS = ConvertFamil,
+        EventsMulticastGroupName = UDP_MULTICAST_GROUP_NAME,
+        Rights = AccessTagToAttribute,
+        EditRights = EditTagToAttribute,
+        id311_Tags = ObjectLinkAccessTag,
+
+        // Users of the operating day, joined to the roles of an object route; its database id is not given in the code
+        UserByOperatingDay = -1,
     }
 }

@@ -1164,6 +1164,15 @@ namespace QUARATOR.Protocol.Core {
         Splash = 5,
         
         Trace = 6,
+
+        // Other names of the same levels, as the callers use them
+        mtError = Error,
+        TechError = Error,
+        TechWarning = Warning,
+        info = Information,
+        InformationMessage = Information,
+        TechInformation = Information,
+        General = Information,
     }
     
     /// <summary>

@@ -75,5 +75,11 @@ namespace QUARATOR.Business.Core
         /// </summary>
         AllProperties = 7,
 
+        // Other name of the same flags, as the collections use it
+        AssignAttributes = AllUserAttributes,
+        // Copying of multi-linked reference and subordinated attributes
+        AssignMultilinkedRefAttribute = 8,
+        AssignSubordinatedAttribute = 16,
+
     }
 }

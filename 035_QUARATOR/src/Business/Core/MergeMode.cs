@@ -26,5 +26,12 @@ namespace QUARATOR.Business.Core
         MergeStandard = KeepUsersMetadata,
         Standard = KeepUsersMetadata,
         RestrictedMerge = KeepUsersMetadata,
+        // A load of standard metadata restores the standard objects in full; any other load keeps the user's metadata.
+        Restore = Replace,
+        All = Replace,
+        Normal = KeepUsersMetadata,
+
+        // A reload that takes only the new values and keeps the properties marked PreserveValueOnReload
+        OnlyNewValue,
     }
 }

@@ -63,6 +63,10 @@ namespace QUARATOR.Business.TypeManager
         /// Тип для XML-поля
         /// </summary>
 		XmlType = 127,
+
+		// VARCHAR and NVARCHAR2 columns, told apart from Varchar2 by the column checks; no database code for them is given in the code
+		VarChar = 128,
+		NVarChar = 129,
         #endregion
 	}
 

@@ -70,6 +70,52 @@ namespace QUARATOR.Core.Event {
     TextMessage,
 
     // Metadata structure changed
-    SystemChange
+    SystemChange,
+
+    // Other names of the same kinds, as the event handlers use them
+    Save = ObjectModified,
+    Edit = ObjectModified,
+    Drop = ObjectDeleted,
+    Delete = ObjectDeleted,
+    UserMessage = TextMessage,
+    TriceOperationDateChanged = OperdateChanged,
+    TriceOperationRefreshRights = RefreshRights,
+    ObjectRightsReset = RefreshRights,
+    OperationRollbacked = RollbackOperation,
+
+    // Operation control and targeted requests
+    OperationOpened = SystemChange + 1,
+    OperationClosed,
+    CheckingAsked,
+    CheckingReceived,
+    TriceOperationInitialisation,
+
+    // Object queries
+    BeforeQueryObject,
+    ObjectQueryFinished,
+    ObjectQueryCancelled,
+
+    // Editing of metadata objects
+    BeforeEditActionMD,
+    ActionEditedMD,
+    ActionEditCancelledMD,
+    BeforeEditEntryMD,
+    EntryEditedMD,
+    EntryEditCancelledMD,
+    BeforeEditEntryRights,
+    EntryRightsEdited,
+    EntryRightsEditCancelled,
+    BeforeEditEventClassMD,
+    EventClassEditedMD,
+    EventClassEditCancelledMD,
+    BeforeEditGroupClassMD,
+    GroupClassEditedMD,
+    GroupClassEditCancelledMD,
+    BeforeEditObjectTypeMD,
+    ObjectTypeEditedMD,
+    ObjectTypeEditCancelledMD,
+    BeforeEditWorkflowMD,
+    WorkflowEditedMD,
+    WorkflowEditCancelledMD
   }
 }
