@@ -45,7 +45,7 @@ namespace QUARATOR.Common
         {
             // Only type 616 events are handled. Every cached entry whose id matches a changed
             // object is dropped and reloaded on the next lookup.
-            if (e.ObjectType == 616)
+            if (e.ObjectType == RObjectStandardTypes.Report)
             {
                 lock (_reportCollection)
                 {

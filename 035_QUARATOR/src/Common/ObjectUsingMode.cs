@@ -6,5 +6,7 @@ namespace QUARATOR.Common
     public enum ObjectUsingMode { Edit = 0, View = 1,
         // Other names under which the callers use the same modes
         New = Edit, Edited = Edit, Editing = Edit, EditSave = Edit, ReadWrite = Edit, Save = Edit,
-        ReadOnly = View, Read = View, READ_ONLY = View, RoMode = View, DBReadOnly = View }
+        ReadOnly = View, Read = View, READ_ONLY = View, RoMode = View, DBReadOnly = View,
+        // An object bound to the object that owns it
+        Link = 2 }
 }

@@ -21,6 +21,9 @@ namespace QUARATOR.Core
         /// Предупреждение
         /// </summary>
         [DisplayString("Предупреждение")]
-        Warning
+        Warning,
+
+        // Other name of the same level, as the validation rules use it
+        InfoMessage = Info,
     };
 }

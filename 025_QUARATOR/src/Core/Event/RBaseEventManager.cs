@@ -726,7 +726,7 @@ namespace QUARATOR.Core.Event
 		public void SetEvent(IEvent ev)
 		{
 			// Debug logging leaves out events of object type 202.
-			if (RProtocolManager.Current.DebugMode && ev.ObjectType != 202)
+			if (RProtocolManager.Current.DebugMode && ev.ObjectType != RObjectStandardTypes.OperationPhase)
 			{
 				RProtocolManager.Current.PutMessage(RProtocolMessageTypes.Debug,
 				                                    String.Format("Event Manager: разослано сообщение - {0}", ev.ToString()));

@@ -73,6 +73,9 @@ namespace QUARATOR.Business.Core
         /// </summary>
         [QUARATOR.ViewModel.Core.DisplayString("Отменен")]
         Cancel,
+
+        // A route being worked on, the only state in which it may be edited
+        InWork,
     };
 
 

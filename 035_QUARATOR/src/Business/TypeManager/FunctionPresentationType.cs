@@ -7,6 +7,9 @@ namespace QUARATOR.Business.TypeManager
     {
         Common = 0,
         Logical = 1,
-        Operator = 2
+        Operator = 2,
+
+        // A function written before its arguments, as the common form is
+        PrefixStandard = Common,
     }
 }

@@ -17,6 +17,9 @@ namespace QUARATOR.Business.TypeManager
         [DisplayString("Используется для финансового этапа")]
         Financial = 8,
         [DisplayString("Используется для старого финансового этапа")]
-        FinancialOld = 0x10
+        FinancialOld = 0x10,
+
+        // Functions offered by the expression builder
+        ExpressionBuilder = 0x20,
     }
 }

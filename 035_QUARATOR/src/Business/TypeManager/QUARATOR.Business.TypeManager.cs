@@ -829,5 +829,9 @@ namespace QUARATOR.Business.TypeManager {
 
         [DisplayString("Сумма аннуитетного платежа по кредитному договору c учетом процентов за периоды отсроченного или обещанного платежа")]
         AMOUNT_OF_ANNUITY_PAYMENT_WITH_DEFERRED_INTEREST = 211,
+
+        // Other names of no system name, as the callers use them
+        Nothing = None,
+        Empty = None,
     }
 }

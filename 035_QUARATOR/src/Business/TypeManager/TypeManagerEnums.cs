@@ -122,6 +122,15 @@ namespace QUARATOR.Business.TypeManager
         Gupta = Centura,
         ssGuptaScript = Centura,
         All = Universal,
+
+        // SQL of an additional attribute and of a table field
+        SQL = PLSQL,
+        TSQL = PLSQL,
+
+        // Plain text, a formula, and the condition that makes a value mandatory; these have no code of their own above
+        Text = 5,
+        Formula = 6,
+        Mandatory = 7,
 	}
 
     /// <summary>
@@ -154,7 +163,13 @@ namespace QUARATOR.Business.TypeManager
         /// must not change. UserDefined (-1) is set apart from these.
         /// </summary>
         NotActive = 0,
-        Active = 1
+        Active = 1,
+
+        // Other names of the same states, as the link collections use them
+        stStateNull = NotActive,
+        stState_1 = Active,
+        ACTUAL = Active,
+        InWork = Active,
     }
 
     /// <summary>
@@ -459,7 +474,10 @@ namespace QUARATOR.Business.TypeManager
         /// <summary>
         /// A standard link code. Its value is a database key.
         /// </summary>
-        LIBERATION_FOR_RESTRICTIONS = 216
+        LIBERATION_FOR_RESTRICTIONS = 216,
+
+        // Other name of the same link, as the file collections use it
+        AttachedFiles = FILE_OBJECT,
     }
 
     /// <summary>

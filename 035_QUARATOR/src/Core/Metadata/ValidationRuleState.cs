@@ -16,5 +16,8 @@ namespace QUARATOR.Core.Metadata {
         /// </summary>
         [DisplayString("Действующий")]
         Enabled = 1,
+
+        // Other name of the same state, as the validation rules use it
+        Enable = Enabled,
     }
 }

@@ -12,6 +12,10 @@ namespace QUARATOR.Business.TypeManager.Report
         /// Marks the sign parameter returned by IReportHelper.GetSignReportParameter.
         /// </summary>
         IsSign = 3,
-        Group = 4
+        Group = 4,
+
+        // Roles of the foundation and of a function parameter; their database codes are not given in the code
+        Foundation = 5,
+        Function = 6,
     }
 }

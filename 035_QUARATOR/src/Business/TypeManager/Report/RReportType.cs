@@ -65,6 +65,9 @@ namespace QUARATOR.Business.TypeManager.Report
         /// Highest value in use; pick a new unused number for any new type.
         /// </summary>
         [DisplayString("Отчет профиля аудирования")]
-        AuditProfileReport = 22
+        AuditProfileReport = 22,
+
+        // Presentation of metadata; its database code is not given in the code
+        MetaDataPresentation = 23,
     }
 }
