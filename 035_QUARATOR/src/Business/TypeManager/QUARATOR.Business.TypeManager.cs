@@ -833,5 +833,7 @@ namespace QUARATOR.Business.TypeManager {
         // Other names of no system name, as the callers use them
         Nothing = None,
         Empty = None,
+        // A system name code that none of the names above stands for
+        UserDefined = -1,
     }
 }

@@ -14,6 +14,9 @@ namespace QUARATOR.Business.TypeManager.Report
         IsSign = 3,
         Group = 4,
 
+        // Other name of the same role, as the report parameters use it
+        ObjectType = TypeID,
+
         // Roles of the foundation and of a function parameter; their database codes are not given in the code
         Foundation = 5,
         Function = 6,
