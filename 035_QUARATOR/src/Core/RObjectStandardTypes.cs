@@ -505,6 +505,8 @@ namespace QUARATOR.Core
         DeploymentProduct = TypicalDeploymentProductComponent,
         ReportTemplate = TypicalReportTemplateFileComponent,
         ReportTemplateFile = TypicalReportTemplateFileComponent,
+        Report2ReportTransition = RReportTransitionOnReport,
+        Report2OperationTransition = RReportTransitionOnOperation,
 
         // Types with no code of their own above; their database ids are not given in the code.
         // Metadata types of the metadata editors

@@ -271,14 +271,14 @@ namespace QUARATOR.CYDALIX
 
                 // Polls every 10 ms until the wait activity reports Finished, so its result is
                 // read only after it completes.
-                while (activity.State != ActivityState.Finished)
+                while (activity.State != ActivityState.Terminated)
                 {
                     REnvironment.Current.Sleep(10);
                 }
 
                 ActivityResultStatus nStatus = activity.Result.Status;
 
-                if (nStatus != ActivityResultStatus.Success)
+                if (nStatus != ActivityResultStatus.Ok)
                 {
                     throw new RGeneralException(@"Отказ пользователя от выполнения действия");
                 }

@@ -24,6 +24,13 @@ namespace QUARATOR.Core.Security
         /// Both bits together (1 | 2 = 3), so testing a value with HasFlag for either single option
         /// is also true for HideAll.
         /// </summary>
-        HideAll = HideParameterValues | HideServiceName
+        HideAll = HideParameterValues | HideServiceName,
+
+        // Other names of the same options, as the commands use them
+        Default = None,
+        HideParameterValue = HideParameterValues,
+        HideSQLText = HideServiceName,
+        ValueMaskingAndSqlHiding = HideAll,
+        IgnoreAll = HideAll
     }
 }

@@ -26,7 +26,7 @@ namespace QUARATOR.View.Core.Services
         {
             // Logs the text instead of showing a dialog and always answers Ok.
             REnvironment.Current.Protocol.PutMessage(MessageType, messageBoxText);
-            return MessageBoxServiceResult.Ok;
+            return MessageBoxServiceResult.OK;
         }
 
         /// <summary>
@@ -40,7 +40,7 @@ namespace QUARATOR.View.Core.Services
             // holds.
             REnvironment.Current.Protocol.PutDebugMessage(messageBoxText);
             REnvironment.Current.Protocol.PutDebugMessage(messageBoxText);
-            return MessageBoxServiceResult.Ok;
+            return MessageBoxServiceResult.OK;
         }
 
         /// <summary>
@@ -53,14 +53,14 @@ namespace QUARATOR.View.Core.Services
                                             MessageBoxServiceButton button)
         {
             this.Show(messageBoxText, caption);
-            MessageBoxServiceResult result = MessageBoxServiceResult.Ok;
+            MessageBoxServiceResult result = MessageBoxServiceResult.OK;
             // With no user to ask, the affirmative answer is chosen: Ok for Ok buttons, Yes for
             // Yes/No sets.
             switch (button)
             {
-                case MessageBoxServiceButton.Ok:
-                case MessageBoxServiceButton.OkCancel:
-                    result = MessageBoxServiceResult.Ok;
+                case MessageBoxServiceButton.OK:
+                case MessageBoxServiceButton.OKCancel:
+                    result = MessageBoxServiceResult.OK;
                     break;
                 case MessageBoxServiceButton.YesNo:
                 case MessageBoxServiceButton.YesNoCancel:
