@@ -4,5 +4,7 @@ namespace QUARATOR.Collection
 	/// Lifecycle of IAsyncCollection; PartlyFilled means more portions can still be loaded with
 	/// FillNext.
 	/// </summary>
-	public enum RAsyncCollectionState {Created, Filling, Filled, PartlyFilled, Stopping, FilledWithException}
+	public enum RAsyncCollectionState {Created, Filling, Filled, PartlyFilled, Stopping, FilledWithException,
+		// Other names of the same states, as the filling process uses them
+		Closed = Created, InWork = Filling, InProcess = PartlyFilled, Answered = Filled}
 }

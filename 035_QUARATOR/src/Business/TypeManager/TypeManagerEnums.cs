@@ -201,7 +201,11 @@ namespace QUARATOR.Business.TypeManager
         /// <summary>
         /// Булев
         /// </summary>
-        Boolean = 5
+        Boolean = 5,
+
+        // Long text and integer parameters, told apart from String and Number by the parameter builders; no database code for them is given in the code
+        LONGVARCHARType = 6,
+        Int = 7
     }
 
     /// <summary>

@@ -16,9 +16,12 @@ namespace QUARATOR.Business.TypeManager.Report
 
         // Other name of the same role, as the report parameters use it
         ObjectType = TypeID,
+        Sign = IsSign,
 
         // Roles of the foundation and of a function parameter; their database codes are not given in the code
         Foundation = 5,
         Function = 6,
+        // A parameter that holds a condition operation; its database code is not given in the code
+        ConditionOperation = 7,
     }
 }
