@@ -833,6 +833,8 @@ namespace QUARATOR.Business.TypeManager {
         // Other names of no system name, as the callers use them
         Nothing = None,
         Empty = None,
+        // The header attribute of the external analytical indicators of 3CardF
+        ArbitraryAttributes3CardFHeader = EXTERNAL_AI_3CARDF,
         // A system name code that none of the names above stands for
         UserDefined = -1,
     }

@@ -14,7 +14,7 @@ namespace QUARATOR.Business.TypeManager.Report
         IsSign = 3,
         Group = 4,
 
-        // Other name of the same role, as the report parameters use it
+        // Other names of the same roles, as the report parameters use them
         ObjectType = TypeID,
         Sign = IsSign,
 
