@@ -12,6 +12,16 @@ namespace QUARATOR.Business.TypeManager.Report
         /// Marks the sign parameter returned by IReportHelper.GetSignReportParameter.
         /// </summary>
         IsSign = 3,
-        Group = 4
+        Group = 4,
+
+        // Other names of the same roles, as the report parameters use them
+        ObjectType = TypeID,
+        Sign = IsSign,
+
+        // Roles of the foundation and of a function parameter; their database codes are not given in the code
+        Foundation = 5,
+        Function = 6,
+        // A parameter that holds a condition operation; its database code is not given in the code
+        ConditionOperation = 7,
     }
 }
