@@ -22,7 +22,6 @@ namespace PelmeTec.QUARATOR.Base.Applications.Activities { }
 namespace PelmeTec.QUARATOR.Base.Applications.ViewModels { }
 namespace PelmeTec.QUARATOR.Base.Core { }
 namespace QUARATOR.AA.Organization { }
-namespace QUARATOR.ABS.Interfaces { }
 namespace QUARATOR.ACFramework { }
 namespace QUARATOR.AT.Data { }
 namespace QUARATOR.AbstractInterfaces { }
@@ -95,7 +94,6 @@ namespace QUARATOR.Agree.DALDAVEL.Applications.Activities { }
 namespace QUARATOR.Agree.DALDAVEL.Collections { }
 namespace QUARATOR.Agree.DALDAVEL.DataGrid.ViewModels.Filters { }
 namespace QUARATOR.Agree.DALDAVEL.Helper { }
-namespace QUARATOR.Agree.DALDAVEL.Properties { }
 namespace QUARATOR.Agree.DALDAVEL.Properties.Agree { }
 namespace QUARATOR.Agree.DALDAVEL.Report.View { }
 namespace QUARATOR.Agree.DALDAVEL.Service.Financial { }
@@ -410,7 +408,6 @@ namespace QUARATOR.Business.Core.AdditionalInfo.PresentationProviders { }
 namespace QUARATOR.Business.Core.AdditionalInfo.Security { }
 namespace QUARATOR.Business.Core.AdditionalInfo.StaticInfo { }
 namespace QUARATOR.Business.Core.AdditionalInfo.StaticInfo.ConcreteInfoType { }
-namespace QUARATOR.Business.Core.Attributes { }
 namespace QUARATOR.Business.Core.Attributes.ValidationAttributes { }
 namespace QUARATOR.Business.Core.BDEProvider { }
 namespace QUARATOR.Business.Core.Base { }
@@ -1039,7 +1036,6 @@ namespace QUARATOR.Controls.OpenFileExplorer { }
 namespace QUARATOR.Controls.OutputMode { }
 namespace QUARATOR.Controls.Presentation { }
 namespace QUARATOR.Controls.PrintWPFReport { }
-namespace QUARATOR.Controls.RControls.RWebCam { }
 namespace QUARATOR.Controls.Reference { }
 namespace QUARATOR.Controls.SQL { }
 namespace QUARATOR.Controls.SpecialControls.Management { }
@@ -1487,7 +1483,6 @@ namespace QUARATOR.CydalixAPI { }
 namespace QUARATOR.DB.Framework.LogicalDBManager { }
 namespace QUARATOR.DB.Metadata { }
 namespace QUARATOR.DB.SQL { }
-namespace QUARATOR.DBCommon { }
 namespace QUARATOR.DBMetadata.Core { }
 namespace QUARATOR.DCT.DocumentContainer { }
 namespace QUARATOR.DTCore { }
@@ -1621,7 +1616,6 @@ namespace QUARATOR.ExternalSystem.DALDAVEL.Directories { }
 namespace QUARATOR.ExternalSystem.DALDAVEL.Export { }
 namespace QUARATOR.ExternalSystem.DALDAVEL.Service { }
 namespace QUARATOR.ExternalSystem.DALDAVEL.ServiceAPI { }
-namespace QUARATOR.ExternalSystem.DALDAVEL.ServiceAPI.RExchangeFileService { }
 namespace QUARATOR.ExternalSystem.DataAccess { }
 namespace QUARATOR.ExternalSystem.ESWeb { }
 namespace QUARATOR.ExternalSystem.ESWeb.DataContracts { }
