@@ -95,7 +95,7 @@ namespace QUARATOR.Common
         /// </summary>
         public static RCompareResalt Compare(this QUARATOR.Business.Core.IComparableObject obj, QUARATOR.Business.Core.IComparableObject otherObj, IList<string> ignoreNames, bool forVisualizationComparation)
         {
-            var ret = new RCompareResalt(obj.GetType().Name, obj, otherObj);
+            var ret = new RCompareResalt(obj.GetType().Name, obj, otherObj, null);
             // With otherObj null and forVisualizationComparation false, the result has no
             // differences at all; in visualization mode every marked property is still listed
             // against null.
@@ -544,7 +544,7 @@ namespace QUARATOR.Common
                     }
                     if (_fileComparatorPath == null)
                     {
-                        object o = Registry.GetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\Thingamahoochie\WinMerge", "Executable", null);
+                        object o = Microsoft.Win32.Registry.GetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\Thingamahoochie\WinMerge", "Executable", null);
                         if (o != null && File.Exists(o.ToString()))
                         {
                             _fileComparatorPath = o.ToString();

@@ -487,7 +487,7 @@ namespace QUARATOR.Common
 			//добавляем динамические атрибуты
 			if (CustomTypeDescriptor != null)
 			{
-				props.AddRange(CustomTypeDescriptor.GetProperties(attributes));
+				foreach (System.ComponentModel.PropertyDescriptor p in CustomTypeDescriptor.GetProperties(attributes)) props.Add(p);
 			}
 			return props;
 		}

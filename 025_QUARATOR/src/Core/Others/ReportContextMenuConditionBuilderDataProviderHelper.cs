@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using QUARATOR.Business.Core;
+using QUARATOR.Common;
 using QUARATOR.Business.TypeManager;
 using QUARATOR.Business.TypeManager.Report;
 using QUARATOR.TypeManager;

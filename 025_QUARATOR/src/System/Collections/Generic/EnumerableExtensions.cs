@@ -217,7 +217,7 @@ namespace System.Collections.Generic
         /// <param name="otherCollection">коллекция откуда брать значения</param>
         /// <param name="mergeMode">режим мержа</param>
         /// <param name="changeList">какие свойства проверять на равенство</param>
-        public static void MergeCollection(IList baseCollection, System.Collections.IList otherCollection,
+        public static void MergeCollection(this IList baseCollection, System.Collections.IList otherCollection,
             QUARATOR.Business.Core.MergeMode mergeMode, List<string> changeList = null)
         {
             // When no list is given, only ID is compared during the merge.

@@ -23,5 +23,7 @@ namespace QUARATOR.Business.TypeManager.Report
         Function = 6,
         // A parameter that holds a condition operation; its database code is not given in the code
         ConditionOperation = 7,
+        // A sign of a multi-row parameter; its database code is not given in the code
+        IsMark = 8,
     }
 }
