@@ -401,7 +401,7 @@ namespace QUARATOR.Common
 				{
 					System.Collections.IList ValuesList = QUARATOR.TypeManager.RField.ConvertObjectToList(propValue);
 
-					errors.AddRange(curField.TryCheckValueBeforeSaving(this, (QUARATOR.Core.AdditionalInfo.IAttributeValue)null, ValuesList, null));
+					errors.AddRange(curField.TryCheckValueBeforeSaving(this, (QUARATOR.Business.Core.AdditionalInfo.IAttributeValue)null, ValuesList, null));
 				}
 			}
 			return errors;
