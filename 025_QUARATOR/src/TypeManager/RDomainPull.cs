@@ -200,7 +200,7 @@ namespace QUARATOR.TypeManager
 							{
 								RDomain domain = new RDomain();
 								domain.Load(reader);
-								m_DomainCache.Add(domain.ID, domain);
+								m_DomainCache.Add((long)domain.ID, domain);
 							}
 						}
 					}

@@ -7,6 +7,10 @@ using QUARATOR.Common;
 using QUARATOR.Core;
 using QUARATOR.Core.OperationEngine;
 using QUARATOR.Core.Metadata;
+using Audit = QUARATOR.Core.Metadata.Audit;
+using AccessRestriction = QUARATOR.Core.Metadata.AccessRestriction;
+using ValidationRule = QUARATOR.Core.Metadata.ValidationRule;
+using ValueRestriction = QUARATOR.Core.Metadata.ValueRestriction;
 
 namespace QUARATOR.TypeManager
 {

@@ -195,6 +195,14 @@ namespace QUARATOR.TypeManager
             get { return false; }
         }
 
+        /// <summary>
+        /// The type is a structure class.
+        /// </summary>
+        public bool IsStructureType
+        {
+            get { return TypeID == (long)RObjectStandardTypes.StructClass; }
+        }
+
         #endregion
 
         #region Иерархия

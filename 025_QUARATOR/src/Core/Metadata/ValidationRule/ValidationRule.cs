@@ -24,9 +24,9 @@ namespace QUARATOR.Core.Metadata.ValidationRule
 	[RSavedClassProperty("P02NAME", "Name")]
 	abstract internal class ValidationRule : RMetadataObject, IValidationRule
 	{
-		private long m_nTypeDeclarationID;
+		private decimal m_nTypeDeclarationID;
 
-		private long m_nAttributeID;
+		private decimal m_nAttributeID;
 
 		private RValidationRuleFlags m_nFlags;
 
@@ -92,14 +92,14 @@ namespace QUARATOR.Core.Metadata.ValidationRule
 		}
 
 		[RSavedProperty("P02TPID")]
-		private long TypeDeclarationID
+		private decimal TypeDeclarationID
 		{
 			// A live owner takes precedence over the stored ID, so the saved type ID follows the
 			// owner if it was reassigned.
 			get
 			{
 				CheckLoad();
-				long num = m_nTypeDeclarationID;
+				decimal num = m_nTypeDeclarationID;
 				if (OwnedObject is IAttribute)
 				{
 					IAttribute attribute = Attribute;
@@ -118,7 +118,7 @@ namespace QUARATOR.Core.Metadata.ValidationRule
 		}
 
 		[RSavedProperty("P02GRID")]
-		private long AttributeID
+		private decimal AttributeID
 		{
 			// Only an attribute owner supplies the attribute ID; a type owner keeps the stored
 			// value, normally 0.
@@ -171,7 +171,7 @@ namespace QUARATOR.Core.Metadata.ValidationRule
 					IType type = TypeDeclaration;
 					if (type != null)
 					{
-						attribute = type.AllAttributes.FindByID(AttributeID);
+						attribute = type.AllAttributes.FindByID((long)AttributeID);
 					}
 				}
 				return attribute;

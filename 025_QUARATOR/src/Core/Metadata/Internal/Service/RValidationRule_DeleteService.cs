@@ -18,6 +18,6 @@ namespace QUARATOR.Core.Metadata.Internal.Service
         /// to return the new ID.
         /// </summary>
         [RServiceProperty("p_nP02APID", Direction = ParameterDirection.InputOutput, OutDbType = DbParameterType.Numeric)]
-        public long ValidationRuleID { get; set; }
+        public decimal ValidationRuleID { get; set; }
     }
 }

@@ -23,10 +23,10 @@ namespace QUARATOR.Core.Metadata.Internal.Service
         public long ExternalObjectID { get; set; }
 
         [RServiceProperty("p_nP02GRID")]
-        public long AttributeID { get; set; }
+        public decimal AttributeID { get; set; }
 
         [RServiceProperty("p_nP02TPID")]
-        public long TypeDeclarationID { get; set; }
+        public decimal TypeDeclarationID { get; set; }
 
         [RServiceProperty("p_sP02INFO")]
         public string AdditionalInfo { get; set; }
