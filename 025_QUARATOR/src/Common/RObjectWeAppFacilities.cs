@@ -12,6 +12,10 @@ namespace QUARATOR.Common
 	[Serializable()]
     public class RStructureBaseObject : RObjectReference, IStructureBaseObject
 	{
+		public RStructureBaseObject(long typeID) : this(typeID, ObjectUsingMode.Edit)
+		{
+		}
+
 		public RStructureBaseObject(long typeID, ObjectUsingMode usingMode) : base(0, typeID, usingMode)
 		{
 		}

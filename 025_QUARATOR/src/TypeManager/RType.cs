@@ -1199,6 +1199,22 @@ namespace QUARATOR.TypeManager
             }
         }
 
+        /// <summary>
+        /// Every attribute of the type and of its ancestors, each followed by its child attributes.
+        /// With onlyLoaded set, children that were never loaded are not read.
+        /// </summary>
+        internal IAttributeCollection GetAllAttributes(bool onlyLoaded)
+        {
+            RFieldCollection result = new RFieldCollection();
+            foreach (IAttribute attribute in AllAttributes)
+            {
+                RField field = attribute as RField;
+                if (field != null) { field.GetAllAttributes(onlyLoaded, result); }
+                else { result.Add(attribute); }
+            }
+            return result;
+        }
+
         internal void OnAuditRuleAdded(IEvent e)
         {
             foreach (IEventObject item in e.Objects)

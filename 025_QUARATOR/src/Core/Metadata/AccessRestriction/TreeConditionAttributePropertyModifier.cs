@@ -499,7 +499,7 @@ namespace QUARATOR.Core.Metadata.AccessRestriction
             }
 
             ITreeProvider newTreeProvider = ServiceLocator.Instance.Resolve<ITreeProvider>();
-            newTreeProvider.Init(string.Empty, id, this.AvailableVariables, this.AvailableObjects, this.AvailableFunctions, RDomainPull.ObjectDomain);
+            newTreeProvider.Init(string.Empty, id, this.AvailableVariables, this.AvailableObjects, this.AvailableFunctions, RDomainPull.ObjectDomain, false);
 
             result = newTreeProvider as IConditionBuilderDataProvider;
 
