@@ -4,6 +4,7 @@ using System.Linq;
 using System.Xml;
 using System.Xml.Serialization;
 using QUARATOR.Business.Core;
+using QUARATOR.Business.Core.AdditionalInfo;
 using QUARATOR.Business.TypeManager;
 using QUARATOR.Common;
 using QUARATOR.Core;
