@@ -260,7 +260,7 @@ namespace QUARATOR.TypeManager
                         IAttributeRealizationTableField tableReal = iterRealization as IAttributeRealizationTableField;
                         if (tableReal != null)
                         {
-                            tables.Add(tableReal.TypeRealization);
+                            tables.Add((ITypeTableRealization)tableReal.TypeRealization);
                             depAttrReal = iterRealization;
                             break;
                         }

@@ -2193,7 +2193,7 @@ namespace QUARATOR.TypeManager
 					expression = "replace(" + expression + ",chr(24),'CHR24')";
 				}
 				sSelectQuery.Append(expression);
-				tableCollection.Add(tableRealization.TypeRealization);
+				tableCollection.Add((ITypeTableRealization)tableRealization.TypeRealization);
 			}
 			else
 			{
