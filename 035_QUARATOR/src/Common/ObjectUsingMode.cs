@@ -8,5 +8,6 @@ namespace QUARATOR.Common
         New = Edit, Edited = Edit, Editing = Edit, EditSave = Edit, ReadWrite = Edit, Save = Edit,
         ReadOnly = View, Read = View, READ_ONLY = View, RoMode = View, DBReadOnly = View,
         // An object bound to the object that owns it
-        Link = 2 }
+        Link = 2,
+        None = Edit, ByRefOnly = Link }
 }

@@ -17,7 +17,8 @@ namespace QUARATOR.Common
         /// <summary>
         /// Не выполнять валидации
         /// </summary>
-        NoValidate = 2+1
+        NoValidate = 2+1,
+        Default = None
 
     }
 }

@@ -30,6 +30,14 @@ namespace QUARATOR.Business.Core
         Restore = Replace,
         All = Replace,
         Normal = KeepUsersMetadata,
+        // A copy or an overload takes the sent object in full
+        Clone = Replace,
+        Overload = Replace,
+        // A low-level merge copies every field; a reload keeps the user's annotations
+        LowLevel = Replace,
+        SaveAnnotation = KeepUsersMetadata,
+        // An update merges only the standard changes
+        ForUpdate = KeepUsersMetadata,
 
         // A reload that takes only the new values and keeps the properties marked PreserveValueOnReload
         OnlyNewValue,

@@ -11,5 +11,9 @@ namespace QUARATOR.Business.TypeManager
 
         // A function written before its arguments, as the common form is
         PrefixStandard = Common,
+        // A comparison is written as an operator
+        Comparable = Operator,
+        // A function of none of these kinds; its database id is not in the code
+        Other = 3,
     }
 }

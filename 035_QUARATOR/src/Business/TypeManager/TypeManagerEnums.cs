@@ -131,6 +131,13 @@ namespace QUARATOR.Business.TypeManager
         Text = 5,
         Formula = 6,
         Mandatory = 7,
+        Oracle = PLSQL,
+        // Other script languages and XPath; their database codes are not in the code
+        JavaScript = 8,
+        JScript = JavaScript,
+        WinScript = 9,
+        PhpScript = 10,
+        XPath = 11,
 	}
 
     /// <summary>
@@ -205,7 +212,14 @@ namespace QUARATOR.Business.TypeManager
 
         // Long text and integer parameters, told apart from String and Number by the parameter builders; no database code for them is given in the code
         LONGVARCHARType = 6,
-        Int = 7
+        Int = 7,
+        // Other names of the same types
+        Bool = Boolean,
+        DateTime = Date,
+        Integer = Int,
+        Decimal = Number,
+        Double = Number,
+        Undefined = None
     }
 
     /// <summary>
@@ -249,6 +263,13 @@ namespace QUARATOR.Business.TypeManager
         /// </summary>
         [DisplayString("Освобождение денежных средств по счету")]
         LiberationAccount = 6,
+
+        // Other names of the same purposes
+        Liberation = LiberationAccount,
+        NotUsed = None,
+        // The two parts of a split restriction; their database ids are not in the code
+        FirstPart = 101,
+        SecondPart = 102,
     }
 
     /// <summary>
@@ -479,6 +500,7 @@ namespace QUARATOR.Business.TypeManager
         /// A standard link code. Its value is a database key.
         /// </summary>
         LIBERATION_FOR_RESTRICTIONS = 216,
+        TypicalLink_RestrictionForOperations2 = LIBERATION_FOR_RESTRICTIONS,
 
         // Other name of the same link, as the file collections use it
         AttachedFiles = FILE_OBJECT,
@@ -505,6 +527,11 @@ namespace QUARATOR.Business.TypeManager
         /// Исходный документ в операционном документе
         /// </summary>
         [DisplayString("Исходный документ в операционном документе")]
-        SourceObject = 3
+        SourceObject = 3,
+        // No source set
+        None = 0,
+        // A document named by a property, and one returned by the execution; their database ids are not in the code
+        DocumentProperty = 101,
+        ExecutionResult = 102
     }
 }

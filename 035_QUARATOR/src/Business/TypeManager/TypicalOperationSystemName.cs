@@ -612,7 +612,11 @@ namespace QUARATOR.Business.TypeManager
         /// an existing member changes what any integer already saved or sent under the old number
         /// maps to.
         /// </summary>
-        SHOW_MENU_ITEMS_LIST_WITH_HOT_KEY = 625
+        SHOW_MENU_ITEMS_LIST_WITH_HOT_KEY = 625,
+
+        Empty = None,
+        // Sets the schedule of a reglament diagram node; its database id is not in the code
+        SetScheduleOnDiagNode = 626
 
     }
 }

@@ -17,6 +17,7 @@ namespace QUARATOR.Business.TypeManager
         /// <summary>
         /// Отменённый этап.
         /// </summary>
-        Disabled = 0
+        Disabled = 0,
+        Valid = Enabled
     }
 }

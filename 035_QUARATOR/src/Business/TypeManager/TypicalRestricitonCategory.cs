@@ -81,6 +81,16 @@ namespace QUARATOR.Business.TypeManager
         /// Ограничения по договору Гражданина
         /// </summary>
         [DisplayString("Ограничения по договору Гражданина")]
-        TypicalRestrictionForCitizenryAgree = 14
+        TypicalRestrictionForCitizenryAgree = 14,
+
+        // Severity categories that set a restriction's priority band; their database ids are not in the code
+        Mustnot = 101,
+        Locked = 102,
+        Monitoring = 103,
+        Warning = 104,
+        Stop = 105,
+        StopAndHold = 106,
+        StopAndSign = 107,
+        SpecialApproval = 108
     }
 }

@@ -26,6 +26,7 @@ namespace QUARATOR.Business.TypeManager
         /// Закрытое.
         /// </summary>
         [DisplayString("Закрыт")]
-        Closed = 3
+        Closed = 3,
+        Active = Enabled
     }
 }

@@ -77,5 +77,15 @@ namespace QUARATOR.ViewModel.Diagram
         Merge,
         Group,
         Object,
+        // Nodes of a reglament diagram; no database id is given for them in the code
+        Schedule,
+        Task,
+        // Other names of the same roles
+        Start = Entry,
+        START = Entry,
+        End = Exit,
+        ForkJoin = ForkOrJoin,
+        GROUP = Group,
+        OBJECT = Object,
     }
 }

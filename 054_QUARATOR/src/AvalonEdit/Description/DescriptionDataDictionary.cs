@@ -226,11 +226,11 @@ namespace QUARATOR.AvalonEdit.Description
             // The path is built from the process current directory, not the executable folder, so
             // the result depends on the working directory at startup. A missing file leaves the
             // dictionary empty without raising an error.
-            if (File.Exists(Directory.GetCurrentDirectory() + "/" + fieldsDescriptionFile))
+            if (File.Exists(System.IO.Directory.GetCurrentDirectory() + "/" + fieldsDescriptionFile))
             {
                 // The file is read as Windows-1251 so that the Cyrillic type names match the case
                 // labels in RCompletionData.
-                string[] strings = File.ReadAllLines(Directory.GetCurrentDirectory() + "/" + fieldsDescriptionFile, System.Text.Encoding.GetEncoding(1251));
+                string[] strings = File.ReadAllLines(System.IO.Directory.GetCurrentDirectory() + "/" + fieldsDescriptionFile, System.Text.Encoding.GetEncoding(1251));
                 foreach (var row in strings)
                 {
                     // Each row is split on ';' with no quoting, so a description containing ';' is

@@ -1148,7 +1148,7 @@ namespace QUARATOR.Business.TypeManager
                             // Loading by both ID and HistoryID means a cached history object from
                             // GetOperation(operationID, historyID) reads that version's phases,
                             // not the current ones.
-                            RTypicalPhasesInOperationLoadService service = new RTypicalPhasesInOperationLoadService(ID, HistoryID);
+                            RTypicalPhasesInOperationLoadService service = new RTypicalPhasesInOperationLoadService((long)ID, (long)HistoryID);
                             using (IRDataReader reader = service.GetDataReader(provider))
                             {
 
@@ -1203,7 +1203,7 @@ namespace QUARATOR.Business.TypeManager
                             using (IRSaveProvider provider = REnvironment.Current.SaveProviderPool.GetProvider())
                             {
 
-                                RGetTypicalOperationParametersService service = new RGetTypicalOperationParametersService(ID, HistoryID);
+                                RGetTypicalOperationParametersService service = new RGetTypicalOperationParametersService((long)ID, (long)HistoryID);
                                 using (IRDataReader reader = service.GetDataReader(provider))
                                 {
 
@@ -1546,7 +1546,7 @@ namespace QUARATOR.Business.TypeManager
 
         protected override void VirtLoad(IRSaveProvider provider)
         {
-            RTypicalOperationLoadService service = new RTypicalOperationLoadService(ID, HistoryID);
+            RTypicalOperationLoadService service = new RTypicalOperationLoadService((long)ID, (long)HistoryID);
             using (IRDataReader reader = service.GetDataReader(provider))
             {
                 // No row for this ID and history version throws RTypicalOperationNotFoundException

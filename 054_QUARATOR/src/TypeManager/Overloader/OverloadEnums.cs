@@ -12,7 +12,9 @@ namespace QUARATOR.TypeManager.Overloader
         Edit,
         View,
         Load,
-        NotInterfaseLoad
+        NotInterfaseLoad,
+        // A new overloader being created
+        New
     }
 
     /// <summary>

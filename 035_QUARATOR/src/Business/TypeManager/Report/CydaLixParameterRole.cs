@@ -17,6 +17,8 @@ namespace QUARATOR.Business.TypeManager.Report
         // Other names of the same roles, as the report parameters use them
         ObjectType = TypeID,
         Sign = IsSign,
+        SignParameter = IsSign,
+        NormalParameter = None,
 
         // Roles of the foundation and of a function parameter; their database codes are not given in the code
         Foundation = 5,

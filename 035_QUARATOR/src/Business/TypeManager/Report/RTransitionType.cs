@@ -7,6 +7,8 @@ namespace QUARATOR.Business.TypeManager.Report
     public enum RTransitionType
     {
         ToOperation = 7,
-        ToReport = 5
+        ToReport = 5,
+        Report2Operation = ToOperation,
+        Report2Report = ToReport
     }
 }

@@ -15,6 +15,10 @@ namespace QUARATOR.Business.TypeManager.Report
         [DisplayString("Параметр")]
         Param = 1,
         [DisplayString("Колонка")]
-        Column = 2
+        Column = 2,
+        Parameter = Param,
+        // No source: the mapping takes no value from the report
+        None = -1,
+        Empty = None
     }
 }

@@ -17,5 +17,6 @@ namespace QUARATOR.Business.TypeManager.Report
         String = 2,
 		[DisplayString( "Логический" )]
         Bool = 3,
+        Double = Number,
     }
 }
