@@ -34,5 +34,19 @@ namespace QUARATOR.Business.TypeManager
             }
             return null;
         }
+
+        /// <summary>
+        /// Number for a new phase: one more than the greatest number in the operation.
+        /// </summary>
+        public int GetNextPhaseNumber()
+        {
+            int result = 0;
+            foreach (ITypicalPhaseInOperation phase in this)
+            {
+                if (phase.IdInOperation > result)
+                    result = phase.IdInOperation;
+            }
+            return result + 1;
+        }
     }
 }

@@ -323,7 +323,9 @@ namespace QUARATOR.Business.TypeManager
         /// Завершает пользователь
         /// </summary>
         [DisplayString("Завершает пользователь")]
-        DoNotClose = 2
+        DoNotClose = 2,
+        // Closing by itself sets the procedure to done
+        AutoSetToDone = Close
     }
 
     /// <summary>

@@ -36,6 +36,8 @@ namespace QUARATOR.Core.OperationEngine
         /// Опция актуальна, если:
         /// <see cref="ConveyorOperationDocumentsProcessing"/> - ErrorHandler.
         /// </summary>
-        ErrorHandler = 0x00000004
+        ErrorHandler = 0x00000004,
+        // Start the operation without asking for its parameters
+        ExecuteWithoutParams = 0x00000008
     }
 }

@@ -31,6 +31,9 @@ namespace QUARATOR.View.Core
         /// Окно сообщения отображает кнопки "Retry" и "Cancel".
         /// </summary>
         RetryCancel = 0x5,
+        // Other names of the same buttons
+        Ok = OK,
+        OkCancel = OKCancel,
     }
 
     /// <summary>
@@ -113,6 +116,7 @@ namespace QUARATOR.View.Core
         /// Возвращается, если пользователь нажимает кнопку "No".
         /// </summary>
         No = 0x7,
+        Ok = OK,
 
     }
 

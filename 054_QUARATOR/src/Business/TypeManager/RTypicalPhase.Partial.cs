@@ -1580,7 +1580,7 @@ namespace QUARATOR.Business.TypeManager
                 if (value == null || value.IsEmpty || value.Deleted)
                     return m_nConditionTreeID;
                 else
-                    return value.ID;
+                    return (long)value.ID;
             }
             private set
             {

@@ -13,6 +13,7 @@ using QUARATOR.Protocol.Core;
 using QUARATOR.Core.Log;
 using System.IO;
 using System.IO.Compression;
+using ZipFile = Ionic.Zip.ZipFile;
 
 namespace QUARATOR.TypeManager.Overloader
 {
