@@ -282,9 +282,9 @@ namespace QUARATOR.TypeManager
 			if (!String.IsNullOrWhiteSpace(dirPath))
 				try
 				{
-					if (!Directory.Exists(dirPath))
+					if (!System.IO.Directory.Exists(dirPath))
 					{
-						if (createDirectory) Directory.CreateDirectory(dirPath);
+						if (createDirectory) System.IO.Directory.CreateDirectory(dirPath);
 						else res = String.Format("Не существует директория '{0}' ", dirPath);
 					}
 				}

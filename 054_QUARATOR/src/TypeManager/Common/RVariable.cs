@@ -290,13 +290,13 @@ namespace QUARATOR.TypeManager.Common
                     // Grouping touches a WPF collection view, so it runs on the dispatcher thread.
                     // Invoke is synchronous, so the grouping is in place before the list is
                     // returned. Without an Application it runs inline.
-                    if (Application.Current == null || Application.Current.Dispatcher.CheckAccess())
+                    if (System.Windows.Application.Current == null || System.Windows.Application.Current.Dispatcher.CheckAccess())
                     {
                         addGroup();
                     }
                     else
                     {
-                        Application.Current.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, ts = () =>
+                        System.Windows.Application.Current.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, ts = () =>
                         {
                             addGroup();
                         });

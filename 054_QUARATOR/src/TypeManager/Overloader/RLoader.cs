@@ -352,7 +352,7 @@ namespace QUARATOR.TypeManager.Overloader
             {
                 return;
             }
-            if (!Directory.Exists(_dirName))
+            if (!System.IO.Directory.Exists(_dirName))
             {
                 // DirName may also name a single file, which is then loaded without FilterString
                 // applied.

@@ -18,13 +18,13 @@ namespace QUARATOR.TypeManager.Report
         public static void SetThemeFromConfigFile()
         {
             string themeName = REnvironment.Current.ThemeName;
-            if (string.IsNullOrWhiteSpace(themeName) || Application.Current == null || REnvironment.Current.ConfigFile == null)
+            if (string.IsNullOrWhiteSpace(themeName) || System.Windows.Application.Current == null || REnvironment.Current.ConfigFile == null)
                 return;
             string path = Path.Combine(REnvironment.Current.ConfigFile.DirectoryName, themeName + ".xaml");
             if (!File.Exists(path))
                 return;
             ResourceDictionary dictionary = (ResourceDictionary)XamlReader.Parse(File.ReadAllText(path));
-            Application.Current.Resources.MergedDictionaries.Add(dictionary);
+            System.Windows.Application.Current.Resources.MergedDictionaries.Add(dictionary);
         }
     }
 }

@@ -31,7 +31,7 @@ namespace QUARATOR.TypeManager.Test
                 // Validate may run off the UI thread, so change notification is posted to the
                 // dispatcher; BeginInvoke does not wait, so the UI may read a later value than the
                 // one set here.
-                Application.Current.Dispatcher.BeginInvoke(new System.Threading.ThreadStart(() =>
+                System.Windows.Application.Current.Dispatcher.BeginInvoke(new System.Threading.ThreadStart(() =>
                 {
                     RaisePropertyChanged(() => Count);
                 }));
@@ -44,7 +44,7 @@ namespace QUARATOR.TypeManager.Test
             private set
             {
                 _current = value;
-                Application.Current.Dispatcher.BeginInvoke(new System.Threading.ThreadStart(() =>
+                System.Windows.Application.Current.Dispatcher.BeginInvoke(new System.Threading.ThreadStart(() =>
                 {
                     RaisePropertyChanged(() => Current);
                 }));
@@ -57,7 +57,7 @@ namespace QUARATOR.TypeManager.Test
             private set
             {
                 _validatedObjectName = value;
-                Application.Current.Dispatcher.BeginInvoke(new System.Threading.ThreadStart(() =>
+                System.Windows.Application.Current.Dispatcher.BeginInvoke(new System.Threading.ThreadStart(() =>
                 {
                     RaisePropertyChanged(() => ValidatedObjectName);
                 }));

@@ -432,10 +432,10 @@ namespace QUARATOR.Business.TypeManager.Reglament
 				service.TypicalOperationID = (decimal)TypicalOperationID;
 				service.Flags = (int)Flags;
 				service.Name = Name;
-				service.RepeatPeriod = (decimal)RepeatPeriod;
+				service.RepeatPeriod = (int)RepeatPeriod;
                 service.ReglamentType = 1;
 				service.SerializedParameters = SerializedParameters;
-				service.ApplicationStateID = (decimal)ApplicationStateID;
+				service.ApplicationStateID = (int)ApplicationStateID;
 				// Condition is trimmed before saving, and a null Condition would throw here.
 				service.Condition = Condition.Trim();
 
