@@ -6,5 +6,7 @@ namespace QUARATOR.Collection
 	/// </summary>
 	public enum RAsyncCollectionState {Created, Filling, Filled, PartlyFilled, Stopping, FilledWithException,
 		// Other names of the same states, as the filling process uses them
-		Closed = Created, InWork = Filling, InProcess = PartlyFilled, Answered = Filled}
+		Closed = Created, InWork = Filling, InProcess = PartlyFilled, Answered = Filled,
+        // A cache that no fill has started yet
+        None = Created}
 }
