@@ -106,7 +106,7 @@ namespace QUARATOR.ViewModel.TypeManager
 
             m_AuditRule.New = true;
             m_AuditRule.IsStandard = false;
-            m_AuditRule.State = AuditRuleState.Developing;
+            m_AuditRule.State = AuditRuleState.Disabled;
 
             EditMode = ViewModelEditMode.CreateObject;
             this.Title = "Настройка правила аудирования для типа " + ((IName)AuditRule.TypeDeclaration).Name;

@@ -419,7 +419,8 @@ namespace QUARATOR.Core.Metadata.Audit
         protected override void OnRefresh()
         {
             base.OnRefresh();
-            // The next read fetches the tree again through the provider.
+            // The next read fetches the tree again through a provider built for the stored id.
+            m_TreeProvider = null;
             m_ConditionTree = null;
             m_AvailableVariables = null;
         }
@@ -443,7 +444,6 @@ namespace QUARATOR.Core.Metadata.Audit
             auditRule.Name = Name;
             auditRule.Flags = Flags;
             auditRule.State = State;
-            auditRule.ExternalObjectID = ExternalObjectID;
             auditRule.m_TreeProvider = null;
             auditRule.m_ConditionTree = null;
             auditRule.m_AvailableVariables = null;

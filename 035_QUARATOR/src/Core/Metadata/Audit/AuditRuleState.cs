@@ -21,8 +21,5 @@ namespace QUARATOR.Core.Metadata.Audit {
         
         [DisplayString("Действующий")]
         Enabled = 1,
-
-        // Name the rule editor gives a new rule that is not in force yet
-        Developing = Disabled,
     }
 }
