@@ -21,5 +21,10 @@ namespace QUARATOR.Business.TypeManager
 
         // Functions offered by the expression builder
         ExpressionBuilder = 0x20,
+
+        // Comparison functions offered by condition trees; its database id is not given in the code
+        Comparison = 0x40,
+        // Logical functions offered by condition trees; its database id is not given in the code
+        Logical = 0x80,
     }
 }

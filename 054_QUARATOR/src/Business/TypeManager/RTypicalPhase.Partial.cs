@@ -1555,7 +1555,7 @@ namespace QUARATOR.Business.TypeManager
             GetForms();
             IConditionTree td = this.ConditionTree;
             if (td != null)
-                ((td as RBaseObject).CheckLoad());//грузим дерево
+                (td as RBaseObject).CheckLoad();//грузим дерево
         }
 
         protected override void VirtCreateNewAsCopy()
@@ -2015,7 +2015,7 @@ namespace QUARATOR.Business.TypeManager
                         RCompareResalt temp = ConditionTree.Compare(fObj.ConditionTree) as RCompareResalt;
                         if (!temp.AreEqual)
                         {
-                            RCompareResalt cr = new RCompareResalt("ConditionTree", temp, false);
+                            RCompareResalt cr = new RCompareResalt("ConditionTree", thisct, objct, null) { DifList = { temp } };
                             compareResult.DifList.Add(cr);
                         }
                     }

@@ -353,6 +353,15 @@ namespace QUARATOR.TypeManager.ConditionTree
         public bool IsElseNodeColection { get; internal set; }
 
         /// <summary>
+        /// The nodes are in place: read from XML or saved with the tree
+        /// </summary>
+        public bool IsLoaded
+        {
+            get { return IsLoad; }
+            set { IsLoad = value; }
+        }
+
+        /// <summary>
         /// The view sorts by Order and is kept so ReorderNоdes can refresh it. Before the view is
         /// created, reordering does not refresh anything.
         /// </summary>
@@ -749,7 +758,7 @@ namespace QUARATOR.TypeManager.ConditionTree
                 // Replaces only argument 0. The root's own description and its variables and
                 // functions are kept.
                 RootFunction.Arguments[0] = RFunction.CreateFunction(node, RootFunction);
-                Condition = RootFunction.Arguments[0].GetExpression(null, LanguagesOfScript.All);
+                Condition = RootFunction.Arguments[0].GetExpression(null, LanguagesOfScript.All, false);
             }
             catch (Exception exc)
             {
@@ -768,7 +777,7 @@ namespace QUARATOR.TypeManager.ConditionTree
             {
                 try
                 {
-                    _condition = RootFunction.Arguments[0].GetExpression(null, LanguagesOfScript.All);
+                    _condition = RootFunction.Arguments[0].GetExpression(null, LanguagesOfScript.All, false);
                 }
                 catch (Exception exc)
                 {
