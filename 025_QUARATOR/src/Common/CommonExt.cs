@@ -95,7 +95,7 @@ namespace QUARATOR.Common
         /// Gives a readable name for a type id. It never throws: any failure, including from the
         /// object factory, yields "TypeId=&lt;typ&gt;".
         /// </summary>
-        public static string GetTypeName(long typ, bool fromRObjectStandardTypes = true)
+        public static string GetTypeName(this long typ, bool fromRObjectStandardTypes = true)
         {
             try
             {

@@ -2,12 +2,15 @@ using System;
 using System.Collections;
 using System.Globalization;
 using System.IO;
+using System.Linq.Expressions;
 using System.Reflection;
 using System.Security;
 using System.Text;
 using System.Xml;
 using QUARATOR.Business.Core;
 using QUARATOR.Common;
+using QUARATOR.Core.Extensions;
+using QUARATOR.Protocol.Core;
 
 namespace QUARATOR.Core
 {
@@ -130,7 +133,7 @@ namespace QUARATOR.Core
             return element;
         }
 
-        public static string XmlEscape(string text)
+        public static string XmlEscape(this string text)
         {
             return text == null ? null : SecurityElement.Escape(text);
         }
@@ -233,6 +236,73 @@ namespace QUARATOR.Core
                 if (item != null)
                     collection.Add(item);
             }
+        }
+
+        /// <summary>
+        /// Выгрузить коллекцию, заданную свойством: () =&gt; Collection пишется в элемент с именем свойства
+        /// </summary>
+        public static void AppendCollection<T>(this XmlNode parent, Expression<Func<T>> collectionProperty)
+        {
+            AppendCollection(parent, collectionProperty.PropertyName(), collectionProperty.Compile()());
+        }
+
+        /// <summary>
+        /// Загрузить коллекцию, заданную свойством, из элемента с именем свойства. Without an item type
+        /// the collection's own item type is built; the constructor parameters are handed to each item.
+        /// </summary>
+        public static void LoadCollection<T>(this XmlNode node, Expression<Func<T>> collectionProperty, Type itemType = null, params object[] constructorParameters)
+        {
+            IList collection = collectionProperty.Compile()() as IList;
+            if (itemType == null)
+                itemType = GetGenericType(collection);
+            if (constructorParameters != null && constructorParameters.Length == 0)
+                constructorParameters = null;
+            LoadCollection(node, null, itemType, null, collection, collectionProperty.PropertyName(), constructorParameters);
+        }
+
+        /// <summary>
+        /// Выгрузить объект для перегрузки в обертку XmlWrapper: Object с Guid, TypeID и ID объекта
+        /// и его собственным XML, затем UsedObjects со ссылками ObjectRef на используемые объекты
+        /// (a reference tag, such as an object link, is written inside its ObjectRef). Returns the wrapper.
+        /// </summary>
+        public static XmlNode AppendXmlWrapper(this IOverloadedObject obj, XmlNode parent, IProtocol protocol = null)
+        {
+            XmlNode wrapper = CreateXmlNode(parent, "XmlWrapper");
+            XmlNode objectNode = CreateXmlNode(wrapper, "Object");
+            SetOrCreateAttr(objectNode, "Guid", obj.Guid ?? string.Empty);
+            SetOrCreateAttr(objectNode, "TypeID", obj.TypeID.ToString(CultureInfo.InvariantCulture));
+            SetOrCreateAttr(objectNode, "ID", obj.ID.ToString(CultureInfo.InvariantCulture));
+            obj.AppendToXML(objectNode);
+
+            XmlNode usedNode = CreateXmlNode(wrapper, "UsedObjects");
+            foreach (IBDObjectReference reference in obj.GetReferencesOnUsedObjects())
+            {
+                XmlNode refNode = CreateXmlNode(usedNode, "ObjectRef");
+                SetOrCreateAttr(refNode, "TypeID", reference.TypeID.ToString(CultureInfo.InvariantCulture));
+                SetOrCreateAttr(refNode, "ID", reference.ID.ToString(CultureInfo.InvariantCulture));
+                CutObject cut = reference as CutObject;
+                try
+                {
+                    string guid = cut != null && !string.IsNullOrEmpty(cut.Guid)
+                        ? cut.Guid
+                        : ObjectHelper.GuidServ.GetGuid(reference.ID, reference.TypeID);
+                    SetOrCreateAttr(refNode, "Guid", guid ?? string.Empty);
+                }
+                catch (Exception ex)
+                {
+                    // The loader reports a reference written with an error and does not restore it.
+                    SetText(refNode, "GuidError", ex.Message);
+                    if (protocol != null)
+                        protocol.PutMessage(RProtocolMessageTypes.Error, string.Format("Guid объекта ID={0} TypeID={1}: {2}", reference.ID, reference.TypeID, ex.Message));
+                    continue;
+                }
+                IXmlSerialaze tag = cut == null ? null : cut.TagObject as IXmlSerialaze;
+                if (tag != null)
+                    tag.AppendToXML(refNode);
+            }
+            if (protocol != null)
+                protocol.PutDebugMessage(string.Format("Выгружен объект ID={0} TypeID={1}", obj.ID, obj.TypeID));
+            return wrapper;
         }
     }
 }

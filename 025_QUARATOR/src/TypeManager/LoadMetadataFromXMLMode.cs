@@ -7,5 +7,7 @@ namespace QUARATOR.TypeManager
     {
         LoadStandardMetadata,
         LoadUserMetadata,
+        // A type loaded by the overloader from its file is taken as user metadata
+        FromXMLLoader = LoadUserMetadata,
     }
 }

@@ -49,7 +49,7 @@ namespace QUARATOR.TypeManager
 		public string Name { get; private set; }
 
 
-		public GetObjectAsString( object id, string sql, Regex nameRegex)
+		public GetObjectAsString( object id, string sql, Regex nameRegex = null)
 		{
 			string objId = id.ToString();
 

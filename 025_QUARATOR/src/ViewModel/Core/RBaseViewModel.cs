@@ -483,7 +483,7 @@ namespace QUARATOR.ViewModel.Core
 			return RValidateResultForm.ShowErrors(errors);
 		}
 
-		protected bool ShowErrors(Exception exception)
+		public bool ShowErrors(Exception exception)
 		{
 			RGeneralException generalException = exception as RGeneralException;
 			if (generalException == null)

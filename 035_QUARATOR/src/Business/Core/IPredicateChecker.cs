@@ -48,7 +48,7 @@ namespace QUARATOR.Business.Core
         /// <param name="parametersDescription">Ограничения на параметры</param>
         /// <param name="сondition">Условие</param>
         /// <param name="language">Язык выражения</param>
-        void Init(IList<INamedValueDescription> parametersDescription, string сondition, LanguagesOfScript language);
+        void Init(IList<INamedValueDescription> parametersDescription, string сondition, LanguagesOfScript language = LanguagesOfScript.CSharp);
 
         /// <summary>
         /// Declared here directly, since the interface does not inherit INotifyPropertyChanged.

@@ -8,5 +8,10 @@ namespace QUARATOR.Business.Core
         public IBDObjectReference PrevObjectRef { get; set; }
 
         public IBDObjectReference NewObjectRef { get; set; }
+
+        /// <summary>
+        /// Why the reference could not be restored; empty when it can be
+        /// </summary>
+        public string Error { get; set; }
     }
 }

@@ -493,7 +493,7 @@ namespace QUARATOR.TypeManager.Overloader
 
             // The tree is loaded before marking, so that stored nodes which were never read are
             // marked as deleted too.
-            if (!TreeCollection.IsLoaded) TreeCollection.Load();
+            if (!TreeCollection.IsLoad) TreeCollection.Load();
             foreach (ROverloaderTreeNode node in TreeCollection)
                 node.Deleted = true;
              TreeCollection.Save(pConnection);

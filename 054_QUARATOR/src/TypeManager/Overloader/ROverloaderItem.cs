@@ -1256,7 +1256,7 @@ namespace QUARATOR.TypeManager.Overloader
                     switch ( GuidConflictResolve )
                     {
                         case GuidConflictResolveMethods.Change:
-                            SameGuidObject.Merge( ItemObject );
+                            SameGuidObject.Merge( ItemObject, MergeMode.Replace );
                             ItemObject = SameGuidObject;
                             // After a merge, ItemObject is the database object. The list is
                             // searched again so the later stages see the conflicts as they stand
@@ -1302,7 +1302,7 @@ namespace QUARATOR.TypeManager.Overloader
                         switch ( IdentifierConflictResolve )
                         {
                             case IdentifierConflictResolveMethods.Change:
-                                SameIdentObject.Merge( ItemObject );
+                                SameIdentObject.Merge( ItemObject, MergeMode.Replace );
                                 ItemObject = SameIdentObject;
                                 needFindAgain = _merge = true;
                                 sb.AppendLine( "Oбъект заменил  базовый" );
@@ -1346,7 +1346,7 @@ namespace QUARATOR.TypeManager.Overloader
                             switch ( NameConflictResolve )
                             {
                                 case NameResolveConflictMethods.Change:
-                                    SameNameObject.Merge( ItemObject );
+                                    SameNameObject.Merge( ItemObject, MergeMode.Replace );
                                     ItemObject = SameNameObject;
                                     needFindAgain = _merge = true;
                                     sb.AppendLine( "Oбъект заменил одноименный объект в базе" );
@@ -1428,6 +1428,29 @@ namespace QUARATOR.TypeManager.Overloader
             RaisePropertyChanged( () => ExistsSystemNameConflict );
             return sb.ToString();
 
+        }
+
+        /// <summary>
+        /// Sets the system name from the file: the database object that holds the same system name
+        /// takes the loaded object's data, as the Change resolutions do for the other conflicts.
+        /// false when there is no such object or it is of another type.
+        /// </summary>
+        private bool SetSystemName()
+        {
+            foreach ( RConflictMember conflictMember in ConflictList )
+            {
+                if ( conflictMember.SameGuid || conflictMember.SameId || !conflictMember.SameConstantName )
+                    continue;
+                RObject sameSystemNameObject = conflictMember.ConflictObject;
+                if ( sameSystemNameObject == null || ItemObject == null ||
+                     sameSystemNameObject.GetType() != ItemObject.GetType() )
+                    return false;
+                sameSystemNameObject.Merge( ItemObject, MergeMode.Replace );
+                ItemObject = sameSystemNameObject;
+                _merge = true;
+                return true;
+            }
+            return false;
         }
 
         /// <summary>

@@ -225,13 +225,13 @@ namespace QUARATOR.Business.TypeManager.Report
         /// <summary>
         /// Колонки результата запроса, видимые по инструкциям табличной формы, в порядке инструкций.
         /// </summary>
-        public static List<DataColumn> GetVisibleColumns(IEnumerable<RColumnXamlBildingInstruction> instructions, IEnumerable columns)
+        public static List<DataColumn> GetVisibleColumns(IEnumerable<RXamlBildingInstruction<RReportColumn>> instructions, IEnumerable columns)
         {
             List<DataColumn> result = new List<DataColumn>();
             if (instructions == null || columns == null)
                 return result;
             List<DataColumn> all = columns.OfType<DataColumn>().ToList();
-            foreach (RColumnXamlBildingInstruction instruction in instructions.Where(i => i.IsVisible && i.Using).OrderBy(i => i.Order))
+            foreach (RXamlBildingInstruction<RReportColumn> instruction in instructions.Where(i => i.IsVisible && i.Using).OrderBy(i => i.Order))
             {
                 DataColumn column = all.FirstOrDefault(c => string.Equals(c.ColumnName, instruction.Name, StringComparison.OrdinalIgnoreCase));
                 if (column != null)

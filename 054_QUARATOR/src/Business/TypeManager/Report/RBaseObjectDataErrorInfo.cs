@@ -125,7 +125,7 @@ namespace QUARATOR.Business.TypeManager.Report
         /// <summary>
         /// Сообщения свойства для проверки WPF; к одним предупреждениям добавляется "$W".
         /// </summary>
-        string IDataErrorInfo.this[string propertyName]
+        public new string this[string propertyName]
         {
             get
             {
