@@ -201,8 +201,17 @@ namespace QUARATOR.Core
             foreach (object item in items)
             {
                 IXmlSerialaze serializable = item as IXmlSerialaze;
-                if (serializable != null)
-                    serializable.AppendToXML(collNode);
+                if (serializable == null)
+                    continue;
+                // Each item gets an element named after its type. An item that writes itself into the
+                // node it is given fills that element; an item that makes its own element takes the
+                // element's place; a deleted item writes nothing and the element is dropped.
+                XmlNode itemNode = CreateXmlNode(collNode, item.GetType().Name);
+                XmlNode written = serializable.AppendToXML(itemNode);
+                if (written == null)
+                    collNode.RemoveChild(itemNode);
+                else if (written != itemNode && written.ParentNode == itemNode && itemNode.ChildNodes.Count == 1)
+                    collNode.ReplaceChild(written, itemNode);
             }
         }
 
@@ -228,7 +237,8 @@ namespace QUARATOR.Core
                 }
                 else
                 {
-                    item = constructorParameters != null ? itemType.GetInstance(constructorParameters) : itemType.GetInstance();
+                    Type type = ItemTypeByName(itemType, itemNode.Name);
+                    item = constructorParameters != null ? type.GetInstance(constructorParameters) : type.GetInstance();
                     IXmlSerialaze serializable = item as IXmlSerialaze;
                     if (serializable != null)
                         serializable.LoadFromXML(itemNode);
@@ -236,6 +246,22 @@ namespace QUARATOR.Core
                 if (item != null)
                     collection.Add(item);
             }
+        }
+
+        /// <summary>
+        /// An abstract item type stands for the item types derived from it: the element name, which
+        /// AppendCollection writes as the item's type name, picks the one to build.
+        /// </summary>
+        private static Type ItemTypeByName(Type itemType, string elementName)
+        {
+            if (itemType == null || !itemType.IsAbstract || itemType.Name == elementName)
+                return itemType;
+            foreach (Type type in itemType.Assembly.GetTypes())
+            {
+                if (type.Name == elementName && !type.IsAbstract && itemType.IsAssignableFrom(type))
+                    return type;
+            }
+            return itemType;
         }
 
         /// <summary>
