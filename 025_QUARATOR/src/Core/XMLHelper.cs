@@ -201,18 +201,31 @@ namespace QUARATOR.Core
             foreach (object item in items)
             {
                 IXmlSerialaze serializable = item as IXmlSerialaze;
-                if (serializable == null)
-                    continue;
-                // Each item gets an element named after its type. An item that writes itself into the
-                // node it is given fills that element; an item that makes its own element takes the
-                // element's place; a deleted item writes nothing and the element is dropped.
-                XmlNode itemNode = CreateXmlNode(collNode, item.GetType().Name);
-                XmlNode written = serializable.AppendToXML(itemNode);
-                if (written == null)
-                    collNode.RemoveChild(itemNode);
-                else if (written != itemNode && written.ParentNode == itemNode && itemNode.ChildNodes.Count == 1)
-                    collNode.ReplaceChild(written, itemNode);
+                if (serializable != null)
+                    AppendItem(collNode, serializable);
             }
+        }
+
+        /// <summary>
+        /// Выгрузить объект в элемент с именем его типа. An object that writes itself into the node it
+        /// is given fills that element; an object that makes its own element takes the element's place;
+        /// a deleted object writes nothing and the element is dropped. Returns the object's element.
+        /// </summary>
+        private static XmlNode AppendItem(XmlNode parent, IXmlSerialaze item)
+        {
+            XmlNode itemNode = CreateXmlNode(parent, item.GetType().Name);
+            XmlNode written = item.AppendToXML(itemNode);
+            if (written == null)
+            {
+                itemNode.ParentNode.RemoveChild(itemNode);
+                return null;
+            }
+            if (written != itemNode && written.ParentNode == itemNode && itemNode.ChildNodes.Count == 1)
+            {
+                itemNode.ParentNode.ReplaceChild(written, itemNode);
+                return written;
+            }
+            return itemNode;
         }
 
         /// <summary>
@@ -297,15 +310,15 @@ namespace QUARATOR.Core
             XmlNode objectNode = CreateXmlNode(wrapper, "Object");
             SetOrCreateAttr(objectNode, "Guid", obj.Guid ?? string.Empty);
             SetOrCreateAttr(objectNode, "TypeID", obj.TypeID.ToString(CultureInfo.InvariantCulture));
-            SetOrCreateAttr(objectNode, "ID", obj.ID.ToString(CultureInfo.InvariantCulture));
-            obj.AppendToXML(objectNode);
+            SetOrCreateAttr(objectNode, "ID", Convert.ToInt64(obj.ID).ToString(CultureInfo.InvariantCulture));
+            AppendItem(objectNode, obj);
 
             XmlNode usedNode = CreateXmlNode(wrapper, "UsedObjects");
             foreach (IBDObjectReference reference in obj.GetReferencesOnUsedObjects())
             {
                 XmlNode refNode = CreateXmlNode(usedNode, "ObjectRef");
                 SetOrCreateAttr(refNode, "TypeID", reference.TypeID.ToString(CultureInfo.InvariantCulture));
-                SetOrCreateAttr(refNode, "ID", reference.ID.ToString(CultureInfo.InvariantCulture));
+                SetOrCreateAttr(refNode, "ID", Convert.ToInt64(reference.ID).ToString(CultureInfo.InvariantCulture));
                 CutObject cut = reference as CutObject;
                 try
                 {
@@ -324,7 +337,7 @@ namespace QUARATOR.Core
                 }
                 IXmlSerialaze tag = cut == null ? null : cut.TagObject as IXmlSerialaze;
                 if (tag != null)
-                    tag.AppendToXML(refNode);
+                    AppendItem(refNode, tag);
             }
             if (protocol != null)
                 protocol.PutDebugMessage(string.Format("Выгружен объект ID={0} TypeID={1}", obj.ID, obj.TypeID));
