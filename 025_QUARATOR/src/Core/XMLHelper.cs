@@ -207,7 +207,7 @@ namespace QUARATOR.Core
         }
 
         /// <summary>
-        /// Выгрузить объект в элемент с именем его типа. An object that writes itself into the node it
+        /// Writes the object into an element named after its type. An object that writes itself into the node it
         /// is given fills that element; an object that makes its own element takes the element's place;
         /// a deleted object writes nothing and the element is dropped. Returns the object's element.
         /// </summary>
@@ -278,7 +278,7 @@ namespace QUARATOR.Core
         }
 
         /// <summary>
-        /// Выгрузить коллекцию, заданную свойством: () =&gt; Collection пишется в элемент с именем свойства
+        /// Writes the collection given by a property, () =&gt; Collection, into an element named after the property
         /// </summary>
         public static void AppendCollection<T>(this XmlNode parent, Expression<Func<T>> collectionProperty)
         {
@@ -286,7 +286,7 @@ namespace QUARATOR.Core
         }
 
         /// <summary>
-        /// Загрузить коллекцию, заданную свойством, из элемента с именем свойства. Without an item type
+        /// Loads the collection given by a property from the element named after the property. Without an item type
         /// the collection's own item type is built; the constructor parameters are handed to each item.
         /// </summary>
         public static void LoadCollection<T>(this XmlNode node, Expression<Func<T>> collectionProperty, Type itemType = null, params object[] constructorParameters)
@@ -300,8 +300,8 @@ namespace QUARATOR.Core
         }
 
         /// <summary>
-        /// Выгрузить объект для перегрузки в обертку XmlWrapper: Object с Guid, TypeID и ID объекта
-        /// и его собственным XML, затем UsedObjects со ссылками ObjectRef на используемые объекты
+        /// Writes an object for the overloader into an XmlWrapper element: Object with the object's Guid,
+        /// TypeID and ID and its own XML, then UsedObjects with an ObjectRef for each used object
         /// (a reference tag, such as an object link, is written inside its ObjectRef). Returns the wrapper.
         /// </summary>
         public static XmlNode AppendXmlWrapper(this IOverloadedObject obj, XmlNode parent, IProtocol protocol = null)

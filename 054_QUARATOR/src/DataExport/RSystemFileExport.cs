@@ -11,25 +11,25 @@ using QUARATOR.Core.OperationEngine;
 namespace QUARATOR.DataExport
 {
     /// <summary>
-    /// Выгрузка результата отчета в текстовый файл с разделителями (CSV).
+    /// Export of a report's result into a delimited text file (CSV).
     /// The report's query is run again with the given parameter values, and the given columns are
     /// written: a line of column captions, then one line per row, values separated by ';'.
     /// </summary>
     public class RSystemFileExport
     {
         /// <summary>
-        /// Разделитель значений в строке файла
+        /// Separator of the values in a line of the file
         /// </summary>
         public const char Separator = ';';
 
-        /// <param name="report">Отчет, запрос которого выполняется</param>
-        /// <param name="columns">Выгружаемые колонки, в порядке вывода</param>
-        /// <param name="parameters">Значения параметров запроса</param>
-        /// <param name="firstRow">Номер первой выгружаемой строки результата, с 1</param>
-        /// <param name="encoding">Кодировка файла</param>
-        /// <param name="append">Дописать в конец имеющегося файла</param>
-        /// <param name="path">Путь файла</param>
-        /// <param name="scriptState">Состояние, в котором запущена выгрузка</param>
+        /// <param name="report">Report whose query is run</param>
+        /// <param name="columns">Columns to write, in output order</param>
+        /// <param name="parameters">Values of the query parameters</param>
+        /// <param name="firstRow">Number of the first result row written, from 1</param>
+        /// <param name="encoding">Encoding of the file</param>
+        /// <param name="append">Append to an existing file</param>
+        /// <param name="path">Path of the file</param>
+        /// <param name="scriptState">State the export runs in</param>
         public RSystemFileExport(CydaLixReport report, IList<DataColumn> columns, IList<ICheckedNamedValue> parameters,
             int firstRow, Encoding encoding, bool append, string path, IScriptState scriptState)
         {
@@ -48,12 +48,12 @@ namespace QUARATOR.DataExport
         }
 
         /// <summary>
-        /// Состояние, в котором запущена выгрузка
+        /// State the export runs in
         /// </summary>
         public IScriptState ScriptState { get; private set; }
 
         /// <summary>
-        /// Записать колонки таблицы: строку заголовков, затем строки, начиная с firstRow (с 1).
+        /// Writes the table's columns: a line of captions, then the rows from firstRow (from 1).
         /// A column missing from the table is written empty.
         /// </summary>
         public static void Write(TextWriter writer, DataTable table, IList<DataColumn> columns, int firstRow)
@@ -80,7 +80,7 @@ namespace QUARATOR.DataExport
         }
 
         /// <summary>
-        /// Значение в кавычках, если в нем есть разделитель, кавычка или перевод строки; кавычки удваиваются
+        /// The value in quotes when it holds the separator, a quote or a line break; quotes are doubled
         /// </summary>
         private static string Quote(string value)
         {
