@@ -2,12 +2,15 @@ using System;
 using System.Collections;
 using System.Globalization;
 using System.IO;
+using System.Linq.Expressions;
 using System.Reflection;
 using System.Security;
 using System.Text;
 using System.Xml;
 using QUARATOR.Business.Core;
 using QUARATOR.Common;
+using QUARATOR.Core.Extensions;
+using QUARATOR.Protocol.Core;
 
 namespace QUARATOR.Core
 {
@@ -130,7 +133,7 @@ namespace QUARATOR.Core
             return element;
         }
 
-        public static string XmlEscape(string text)
+        public static string XmlEscape(this string text)
         {
             return text == null ? null : SecurityElement.Escape(text);
         }
@@ -199,8 +202,30 @@ namespace QUARATOR.Core
             {
                 IXmlSerialaze serializable = item as IXmlSerialaze;
                 if (serializable != null)
-                    serializable.AppendToXML(collNode);
+                    AppendItem(collNode, serializable);
             }
+        }
+
+        /// <summary>
+        /// Writes the object into an element named after its type. An object that writes itself into the node it
+        /// is given fills that element; an object that makes its own element takes the element's place;
+        /// a deleted object writes nothing and the element is dropped. Returns the object's element.
+        /// </summary>
+        private static XmlNode AppendItem(XmlNode parent, IXmlSerialaze item)
+        {
+            XmlNode itemNode = CreateXmlNode(parent, item.GetType().Name);
+            XmlNode written = item.AppendToXML(itemNode);
+            if (written == null)
+            {
+                itemNode.ParentNode.RemoveChild(itemNode);
+                return null;
+            }
+            if (written != itemNode && written.ParentNode == itemNode && itemNode.ChildNodes.Count == 1)
+            {
+                itemNode.ParentNode.ReplaceChild(written, itemNode);
+                return written;
+            }
+            return itemNode;
         }
 
         /// <summary>
@@ -225,7 +250,8 @@ namespace QUARATOR.Core
                 }
                 else
                 {
-                    item = constructorParameters != null ? itemType.GetInstance(constructorParameters) : itemType.GetInstance();
+                    Type type = ItemTypeByName(itemType, itemNode.Name);
+                    item = constructorParameters != null ? type.GetInstance(constructorParameters) : type.GetInstance();
                     IXmlSerialaze serializable = item as IXmlSerialaze;
                     if (serializable != null)
                         serializable.LoadFromXML(itemNode);
@@ -233,6 +259,89 @@ namespace QUARATOR.Core
                 if (item != null)
                     collection.Add(item);
             }
+        }
+
+        /// <summary>
+        /// An abstract item type stands for the item types derived from it: the element name, which
+        /// AppendCollection writes as the item's type name, picks the one to build.
+        /// </summary>
+        private static Type ItemTypeByName(Type itemType, string elementName)
+        {
+            if (itemType == null || !itemType.IsAbstract || itemType.Name == elementName)
+                return itemType;
+            foreach (Type type in itemType.Assembly.GetTypes())
+            {
+                if (type.Name == elementName && !type.IsAbstract && itemType.IsAssignableFrom(type))
+                    return type;
+            }
+            return itemType;
+        }
+
+        /// <summary>
+        /// Writes the collection given by a property, () =&gt; Collection, into an element named after the property
+        /// </summary>
+        public static void AppendCollection<T>(this XmlNode parent, Expression<Func<T>> collectionProperty)
+        {
+            AppendCollection(parent, collectionProperty.PropertyName(), collectionProperty.Compile()());
+        }
+
+        /// <summary>
+        /// Loads the collection given by a property from the element named after the property. Without an item type
+        /// the collection's own item type is built; the constructor parameters are handed to each item.
+        /// </summary>
+        public static void LoadCollection<T>(this XmlNode node, Expression<Func<T>> collectionProperty, Type itemType = null, params object[] constructorParameters)
+        {
+            IList collection = collectionProperty.Compile()() as IList;
+            if (itemType == null)
+                itemType = GetGenericType(collection);
+            if (constructorParameters != null && constructorParameters.Length == 0)
+                constructorParameters = null;
+            LoadCollection(node, null, itemType, null, collection, collectionProperty.PropertyName(), constructorParameters);
+        }
+
+        /// <summary>
+        /// Writes an object for the overloader into an XmlWrapper element: Object with the object's Guid,
+        /// TypeID and ID and its own XML, then UsedObjects with an ObjectRef for each used object
+        /// (a reference tag, such as an object link, is written inside its ObjectRef). Returns the wrapper.
+        /// </summary>
+        public static XmlNode AppendXmlWrapper(this IOverloadedObject obj, XmlNode parent, IProtocol protocol = null)
+        {
+            XmlNode wrapper = CreateXmlNode(parent, "XmlWrapper");
+            XmlNode objectNode = CreateXmlNode(wrapper, "Object");
+            SetOrCreateAttr(objectNode, "Guid", obj.Guid ?? string.Empty);
+            SetOrCreateAttr(objectNode, "TypeID", obj.TypeID.ToString(CultureInfo.InvariantCulture));
+            SetOrCreateAttr(objectNode, "ID", Convert.ToInt64(obj.ID).ToString(CultureInfo.InvariantCulture));
+            AppendItem(objectNode, obj);
+
+            XmlNode usedNode = CreateXmlNode(wrapper, "UsedObjects");
+            foreach (IBDObjectReference reference in obj.GetReferencesOnUsedObjects())
+            {
+                XmlNode refNode = CreateXmlNode(usedNode, "ObjectRef");
+                SetOrCreateAttr(refNode, "TypeID", reference.TypeID.ToString(CultureInfo.InvariantCulture));
+                SetOrCreateAttr(refNode, "ID", Convert.ToInt64(reference.ID).ToString(CultureInfo.InvariantCulture));
+                CutObject cut = reference as CutObject;
+                try
+                {
+                    string guid = cut != null && !string.IsNullOrEmpty(cut.Guid)
+                        ? cut.Guid
+                        : ObjectHelper.GuidServ.GetGuid(reference.ID, reference.TypeID);
+                    SetOrCreateAttr(refNode, "Guid", guid ?? string.Empty);
+                }
+                catch (Exception ex)
+                {
+                    // The loader reports a reference written with an error and does not restore it.
+                    SetText(refNode, "GuidError", ex.Message);
+                    if (protocol != null)
+                        protocol.PutMessage(RProtocolMessageTypes.Error, string.Format("Guid объекта ID={0} TypeID={1}: {2}", reference.ID, reference.TypeID, ex.Message));
+                    continue;
+                }
+                IXmlSerialaze tag = cut == null ? null : cut.TagObject as IXmlSerialaze;
+                if (tag != null)
+                    AppendItem(refNode, tag);
+            }
+            if (protocol != null)
+                protocol.PutDebugMessage(string.Format("Выгружен объект ID={0} TypeID={1}", obj.ID, obj.TypeID));
+            return wrapper;
         }
     }
 }
