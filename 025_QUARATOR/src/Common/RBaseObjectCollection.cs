@@ -5,6 +5,7 @@ using System.ComponentModel;
 
 using QUARATOR.Business.TypeManager.Report;
 using QUARATOR.Collection;
+using QUARATOR.Collection.Builder;
 using QUARATOR.Core;
 
 namespace QUARATOR.Common
@@ -13,9 +14,10 @@ namespace QUARATOR.Common
 	/// Коллекция бизнес-объектов: читается процедурой атрибута RReadCollection, параметры которой
 	/// берутся из свойств коллекции, проверяется и сохраняется вместе со своими элементами
 	/// </summary>
-	public class RBaseObjectCollection<T> : ObservableCollectionWithViewFactory<T>, IBaseObjectCollection<T>
+	public class RBaseObjectCollection<T> : ObservableCollectionWithViewFactory<T>, IBaseObjectCollection<T>, IParameterizedCollection
 	{
 		private bool m_IsLoad;
+		private ParameterizedCollectionHelper m_ParametersHelper;
 
 		public RBaseObjectCollection() : base() { }
 
@@ -27,6 +29,11 @@ namespace QUARATOR.Common
 		public RBaseObjectCollection(IReport report) : base()
 		{
 			Report = report;
+			// A collection built on a report reads through the report's query and parameters.
+			if (report != null)
+			{
+				m_ParametersHelper = new ParameterizedCollectionHelper(report, this);
+			}
 		}
 
 		/// <summary>
@@ -41,6 +48,35 @@ namespace QUARATOR.Common
 		{
 			get { return m_IsLoad; }
 			protected set { m_IsLoad = value; }
+		}
+
+		/// <summary>
+		/// Parameters of the report the collection is built on; null without a report.
+		/// </summary>
+		public CydaLixParameterCollection Parameters
+		{
+			get { return m_ParametersHelper != null ? m_ParametersHelper.Parameters : null; }
+		}
+
+		bool IParameterizedCollection.IsParametersEnabled
+		{
+			get { return m_ParametersHelper != null; }
+		}
+
+		/// <summary>
+		/// With a report, the rows come from the report's query; otherwise from the read procedure.
+		/// </summary>
+		public override void Load()
+		{
+			if (m_ParametersHelper != null)
+			{
+				m_ParametersHelper.Fill();
+				m_IsLoad = true;
+			}
+			else
+			{
+				base.Load();
+			}
 		}
 
 		public override void Load(IRSaveProvider provider)

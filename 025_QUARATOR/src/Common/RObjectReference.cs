@@ -1300,13 +1300,13 @@ namespace QUARATOR.Common
 						// A read-only attribute is never copied. The additional-attribute flag is
 						// checked first; the table-field flag applies only when the first branch
 						// did not allow the copy.
-						if (((options & QUARATOR.Business.Core.AssignOptions.UserAttributesB88Record) > 0) && (curAttr.DopInfoRealization != (tm.IDopInfoRealization)null))
+						if (((options & QUARATOR.Business.Core.AssignOptions.UserAttributesB88Record) > 0) && (curAttr.DopInfoRealization != (tm.IAttributeRealizationDopInfo)null))
 						{
 							allowAttributeCopying = true;
 						}
 						else
 						{
-							if (((options & QUARATOR.Business.Core.AssignOptions.UserAttributesTableField) > 0) && curAttr.TableFieldRealization != (tm.ITableFieldRealization)null)
+							if (((options & QUARATOR.Business.Core.AssignOptions.UserAttributesTableField) > 0) && curAttr.TableFieldRealization != (tm.IAttributeRealizationTableField)null)
 							{
 								allowAttributeCopying = true;
 							}

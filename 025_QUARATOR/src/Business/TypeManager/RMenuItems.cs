@@ -57,7 +57,7 @@ namespace QUARATOR.Business.TypeManager
                 }
                 // Если это операция, то подчиненных операций быть не может, т.е. её не надо запоминать как родительскую
                 // Т.е. сохраняем как возможного родителя только группу меню и отчеты
-                if (menu.MenuType == (int)RMenuItemType.Operation)
+                if (menu.MenuType == (int)RMenuType.Operational)
                 {
                     // A plain operation without an operation ID that is not a separator is kept as
                     // a possible parent; a repeated ID within one level makes Add throw.

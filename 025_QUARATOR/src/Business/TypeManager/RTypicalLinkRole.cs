@@ -93,7 +93,7 @@ namespace QUARATOR.Business.TypeManager
         public RTypicalLinkRole() 
         {
             // The type is set in the constructor, before Initialize runs.
-            TypeID = (long)REFObjectTypes.rftTypicalLinkRole;
+            TypeID = (long)RObjectStandardTypes.TypicalLinkRole;
 
         }
         protected override void Initialize()
