@@ -391,6 +391,15 @@ namespace QUARATOR.Common
 			ShowMessage(message, "Ошибка", MessageBoxServiceButton.OK, MessageBoxServiceImage.Error);
 		}
 
+		/// <summary>
+		/// Shows errors to the user in the validation result form; a new provider each time, since
+		/// it keeps the error the user selected.
+		/// </summary>
+		public IShowErrorProvider ValidateResultForm
+		{
+			get { return ServiceLocator.Instance.Resolve<IShowErrorProvider>(); }
+		}
+
 		public MessageBoxServiceResult ShowMessage(string message)
 		{
 			return ShowMessage(message, string.Empty, MessageBoxServiceButton.OK, MessageBoxServiceImage.Information);

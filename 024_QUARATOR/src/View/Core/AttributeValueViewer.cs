@@ -661,7 +661,7 @@ namespace QUARATOR.View.Core
 
                         if (attribute != null)
                         {
-                            currentFilterAttributeIDs.Add(attribute.ID);
+                            currentFilterAttributeIDs.Add((long)attribute.ID);
                         }
                     }                   
                 }
@@ -893,7 +893,7 @@ namespace QUARATOR.View.Core
 
             // A null template leaves the editor empty. This is how an attribute outside the
             // category filter is hidden even though its row is still created.
-            if (!IsFilterContainsAttributeID(vm.AttributeValue.Attribute.ID))
+            if (!IsFilterContainsAttributeID((long)vm.AttributeValue.Attribute.ID))
             {
                 result = null;
             }
@@ -1464,7 +1464,7 @@ namespace QUARATOR.View.Core
             Object dataContext = expander.DataContext;
             if (dataContext != null && !expander.IsExpanded)
             {
-                RBinding b = new RBinding("IsHasAnyErrors");                
+                Binding b = new Binding("IsHasAnyErrors");                
                 expander.SetBinding(FrameworkElement.TagProperty, b);
             }
 

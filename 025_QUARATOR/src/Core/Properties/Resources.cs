@@ -34,6 +34,7 @@ namespace QUARATOR.Core.Properties
 						"<component interfaceName=\"QUARATOR.Core.Event.IEventManager\" realizationType=\"QUARATOR.Core.Event.RBaseEventManager\" isSingleton=\"true\"/>" +
 						"<component interfaceName=\"QUARATOR.Core.OperationEngine.IOperationEngineHelper\" realizationType=\"QUARATOR.Core.OperationEngine.ROperationEngineHelper\" isSingleton=\"true\"/>" +
 						"<component interfaceName=\"QUARATOR.View.Core.IMessageBoxService\" realizationType=\"QUARATOR.View.Core.Services.MessageBoxService\" isSingleton=\"true\"/>" +
+						"<component interfaceName=\"QUARATOR.Core.IShowErrorProvider\" realizationType=\"QUARATOR.View.Core.RShowErrorProvider\" isSingleton=\"false\"/>" +
 						"<component interfaceName=\"QUARATOR.View.Core.IImages\" realizationType=\"QUARATOR.Controls.RImages\" isSingleton=\"true\"/>" +
 						"<component interfaceName=\"QUARATOR.View.Core.IResourceDictionary\" realizationType=\"QUARATOR.PresentationCore.ResourceDictionaryServ\" isSingleton=\"true\"/>" +
 						"<component interfaceName=\"QUARATOR.Business.BankTopology.IRoleBinder\" realizationType=\"QUARATOR.Business.BankTopology.RRoleBinder\" isSingleton=\"true\"/>" +
