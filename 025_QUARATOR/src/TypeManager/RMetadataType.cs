@@ -4,13 +4,16 @@ using System.Data;
 using System.Linq;
 using System.Text;
 using QUARATOR.Business.Core;
+using QUARATOR.Business.Core.AdditionalInfo;
 using QUARATOR.Business.ExternalSystem;
 using QUARATOR.Business.TypeManager;
 using QUARATOR.BusinessFactory;
 using QUARATOR.Common;
 using QUARATOR.Core;
 using QUARATOR.Core.Event;
+using QUARATOR.Core.Metadata.AccessRestriction;
 using QUARATOR.Core.Metadata.Internal.Service;
+using QUARATOR.Protocol.Core;
 
 namespace QUARATOR.TypeManager
 {
@@ -19,7 +22,7 @@ namespace QUARATOR.TypeManager
     /// TYPE_MANAGER.LoadClass and written by TYPE_MANAGER.Class_Insert/Class_Update; attributes,
     /// realizations and child types are read on first use.
     /// </summary>
-    internal abstract class RMetadataType : RMetadataObject, IMetadataType
+    internal abstract class RMetadataType : RMetadataObject, IMetadataType, QUARATOR.Collection.IStandardCollectionItem
     {
         private RTypeFlags m_Flags;
         private long m_ParentTypeID;
@@ -53,6 +56,27 @@ namespace QUARATOR.TypeManager
             : base(parentObject, editMode)
         {
         }
+
+        #region IStandardCollectionItem
+
+        // A type stands as an item of a list of types (the member types of a typical link): its ID
+        // as the key, its name as both short and full name.
+        int QUARATOR.Collection.IStandardCollectionItem.ID
+        {
+            get { return (int)ID; }
+        }
+
+        string QUARATOR.Collection.IStandardCollectionItem.ShortName
+        {
+            get { return Name; }
+        }
+
+        string QUARATOR.Collection.IStandardCollectionItem.FullName
+        {
+            get { return Name; }
+        }
+
+        #endregion
 
         #region Загрузка и сохранение
 
@@ -684,6 +708,169 @@ namespace QUARATOR.TypeManager
         public INamedValueCollection GetPossibleValues(ICollection<INamedValue> parameters)
         {
             return new NamedValueCollection();
+        }
+
+        #endregion
+
+        #region Вычисляемые выражения
+
+        /// <summary>
+        /// Value of a calculated expression (the text after "CALCULATE:") for an object. The
+        /// expression is SQL: [ShortName] or [Name] of an attribute of this type (case ignored, the
+        /// short name tried first) stands for the object's value of that attribute, MBID_ for the
+        /// object's ID. The values are bound as parameters; the first column of the one row is the
+        /// result, null when the database gives none.
+        /// </summary>
+        public object EvaluateExpressionValueForObject(IObjectReference obj, string expression, IAttributeValue contextValue)
+        {
+            if (string.IsNullOrWhiteSpace(expression))
+            {
+                return expression;
+            }
+
+            string sql = expression.Replace("MBID_", "[ObjectID]");
+            RBaseCommand command = new RBaseCommand();
+            int parameterIndex = 0;
+            foreach (IAttribute attribute in AllAttributes)
+            {
+                string token = null;
+                if (!string.IsNullOrWhiteSpace(attribute.ShortName) && ContainsToken(sql, attribute.ShortName))
+                {
+                    token = attribute.ShortName;
+                }
+                else if (!string.IsNullOrWhiteSpace(attribute.Name) && ContainsToken(sql, attribute.Name))
+                {
+                    token = attribute.Name;
+                }
+
+                if (token != null)
+                {
+                    string parameterName = "pExpr" + parameterIndex++;
+                    sql = System.Text.RegularExpressions.Regex.Replace(sql, System.Text.RegularExpressions.Regex.Escape("[" + token + "]"),
+                        ":" + parameterName, System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+                    IAttributeValue value = RField.GetNearestAttributeValueFor(obj, contextValue, attribute);
+                    command.Parameters.Add(parameterName, value != null && value.Value != null ? value.Value : DBNull.Value);
+                }
+            }
+
+            command.SQL = "select " + sql + " from dual";
+            object result = null;
+            using (IRSaveProvider provider = REnvironment.Current.SaveProviderPool.GetProvider())
+            {
+                using (IDataReader reader = provider.ExecuteReader(command.SQL, command.Parameters))
+                {
+                    if (reader.Read() && reader[0] != DBNull.Value)
+                    {
+                        result = reader[0];
+                    }
+                }
+            }
+            return result;
+        }
+
+        private static bool ContainsToken(string sql, string name)
+        {
+            return sql.IndexOf("[" + name + "]", StringComparison.InvariantCultureIgnoreCase) >= 0;
+        }
+
+        #endregion
+
+        #region Ограничения по доп. сведениям
+
+        /// <summary>
+        /// Reads the legacy restrictions of the attributes this type declares (saved per type and
+        /// additional-info category, with the value's visible and mandatory flags as bits 1 and 2)
+        /// and hands each attribute its modifiers, one per restriction category; an attribute
+        /// without restrictions gets an empty list, so it is not read again.
+        /// </summary>
+        internal void LoadOldStyleRestrictions()
+        {
+            using (IRSaveProvider provider = REnvironment.Current.SaveProviderPool.GetProvider())
+            {
+                // Categories come as rows with CODE "=", their id in ATTR and their name in TEXT.
+                Dictionary<int, string> categoryNames = new Dictionary<int, string>();
+                SpecialRestrictionStartList categories = new SpecialRestrictionStartList(ID);
+                using (IDataReader reader = categories.GetDataReader(provider))
+                {
+                    while (reader.Read())
+                    {
+                        if (Convert.ToString(reader["CODE"]) == "=")
+                        {
+                            categoryNames[Convert.ToInt32(reader["ATTR"])] = Convert.ToString(reader["TEXT"]);
+                        }
+                    }
+                }
+
+                foreach (IAttribute attribute in Attributes)
+                {
+                    RField field = attribute as RField;
+                    if (field == null)
+                    {
+                        continue;
+                    }
+
+                    Dictionary<int, ROldStyleDopInfoRestrictionAttributePropertyModifier> modifiers = new Dictionary<int, ROldStyleDopInfoRestrictionAttributePropertyModifier>();
+                    if (attribute.DopInfoRealization != null)
+                    {
+                        // Rows: CODE the category, TEXT the value, ATTR the flags.
+                        LoadStartColl restrictions = new LoadStartColl(ID, attribute.DopInfoRealization.CategoryID);
+                        using (IDataReader reader = restrictions.GetDataReader(provider))
+                        {
+                            while (reader.Read())
+                            {
+                                int category = Convert.ToInt32(reader["CODE"]);
+                                long value = Convert.ToInt64(reader["TEXT"]);
+                                int flags = Convert.ToInt32(reader["ATTR"]);
+
+                                ROldStyleDopInfoRestrictionAttributePropertyModifier modifier;
+                                if (!modifiers.TryGetValue(category, out modifier))
+                                {
+                                    string categoryName;
+                                    categoryNames.TryGetValue(category, out categoryName);
+                                    modifier = CreateOldStyleModifier(categoryName, field);
+                                    if (modifier == null)
+                                    {
+                                        REnvironment.Current.Protocol.PutMessage(RProtocolMessageTypes.Error, string.Format(
+                                            "Метаданные: для ограничения '{0}' атрибута '{1}' типа '{2}' нет модификатора видимости",
+                                            categoryName ?? category.ToString(), field.Name, Name));
+                                    }
+                                    modifiers.Add(category, modifier);
+                                }
+
+                                if (modifier != null)
+                                {
+                                    modifier.Add(value, (flags & 1) != 0, (flags & 2) != 0);
+                                }
+                            }
+                        }
+                    }
+
+                    field.SetOldStyleRestrictions(modifiers.Values.Where(m => m != null).ToList());
+                }
+            }
+        }
+
+        /// <summary>
+        /// The modifier of a restriction category, by the key its modifier is written for; null for
+        /// a category no modifier handles.
+        /// </summary>
+        private static ROldStyleDopInfoRestrictionAttributePropertyModifier CreateOldStyleModifier(string categoryName, IAttribute attribute)
+        {
+            switch ((categoryName ?? string.Empty).Trim().ToUpperInvariant())
+            {
+                case "PRODUCTCATEGORY":
+                    return new ProductCategoryAttributePropertyModifier(attribute);
+                case "PRODUCTGROUP":
+                    return new ProductGroupAttributePropertyModifier(attribute);
+                case "STOPLIST":
+                    return new StopListAttributePropertyModifier(attribute);
+                case "TYPLINK":
+                    return new TypicalLinkAttributePropertyModifier(attribute);
+                case "TREASURE":
+                    return new TreasureAttributePropertyModifier(attribute);
+                default:
+                    return null;
+            }
         }
 
         #endregion

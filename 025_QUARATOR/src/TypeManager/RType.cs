@@ -774,7 +774,7 @@ namespace QUARATOR.TypeManager
                     // The resource dictionary is loaded once from the QUARATOR.Core assembly and reused
                     // for every template lookup.
                     Uri fileUri = new Uri("/QUARATOR.Core;component/Resources/DefaultLinkDataTemplate.xaml", UriKind.Relative);
-                    m_LinkDataTemplatesResources = (ResourceDictionary)Application.LoadComponent(fileUri);
+                    m_LinkDataTemplatesResources = (ResourceDictionary)System.Windows.Application.LoadComponent(fileUri);
                 }
                 result = (DataTemplate)m_LinkDataTemplatesResources[templateName];
                 m_LinkDataTemplates.Add(Convert.ToInt64(obj.TypeID), result);
@@ -2013,7 +2013,7 @@ namespace QUARATOR.TypeManager
                 }
             }
 
-            RFillAutoDopInfoAttributesLoadService service = new RFillAutoDopInfoAttributesLoadService(this.ID);
+            var service = new QUARATOR.ViewModel.TypeManager.Internal.Services.RFillAutoDopInfoAttributesLoadService(this.ID);
             using (System.Data.IDataReader reader = service.GetDataReader(pConnection))
             {
                 while (reader.Read() == true)

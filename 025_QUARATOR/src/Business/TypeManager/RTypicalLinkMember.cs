@@ -115,7 +115,7 @@ namespace QUARATOR.Business.TypeManager
 				if (PrimaryMemberTypeID != 0)
 				{
 					var objType = RTypePull.GetMetadataType(PrimaryMemberTypeID);
-					result = objType;
+					result = (IStandardCollectionItem)objType;
 				}
 				return result;
 			}
@@ -377,7 +377,7 @@ namespace QUARATOR.Business.TypeManager
 				if (SecondaryMemberTypeID != 0)
 				{
 					var objType = RTypePull.GetMetadataType(SecondaryMemberTypeID);
-					result = objType;
+					result = (IStandardCollectionItem)objType;
 				}
 				return result;
 			}
