@@ -7,6 +7,7 @@ using QUARATOR.Business.Core;
 using QUARATOR.Business.Core.AdditionalInfo;
 using QUARATOR.Business.ExternalSystem;
 using QUARATOR.Business.TypeManager;
+using QUARATOR.Business.TypeManager.Report;
 using QUARATOR.BusinessFactory;
 using QUARATOR.Common;
 using QUARATOR.Core;
@@ -22,7 +23,7 @@ namespace QUARATOR.TypeManager
     /// TYPE_MANAGER.LoadClass and written by TYPE_MANAGER.Class_Insert/Class_Update; attributes,
     /// realizations and child types are read on first use.
     /// </summary>
-    internal abstract class RMetadataType : RMetadataObject, IMetadataType, QUARATOR.Collection.IStandardCollectionItem
+    internal abstract class RMetadataType : RMetadataObject, IMetadataType, QUARATOR.Collection.IStandardCollectionItem, IReport
     {
         private RTypeFlags m_Flags;
         private long m_ParentTypeID;
@@ -708,6 +709,103 @@ namespace QUARATOR.TypeManager
         public INamedValueCollection GetPossibleValues(ICollection<INamedValue> parameters)
         {
             return new NamedValueCollection();
+        }
+
+        #endregion
+
+        #region IReport
+
+        // A type stands as a report whose parameters are its attributes (a parameter's values
+        // picked from a type's list). It has no query, form, transitions or columns of its own.
+
+        IList<IReportParameter> IReport.Parameters
+        {
+            get { return AllAttributes.OfType<IReportParameter>().ToList(); }
+        }
+
+        ICollection<IReportTransition> IReport.Transitions
+        {
+            get { return new List<IReportTransition>(); }
+        }
+
+        ICollection<IReportColumn> IReport.Columns
+        {
+            get { return new List<IReportColumn>(); }
+        }
+
+        string IReport.AnyFilterXAML
+        {
+            get { return string.Empty; }
+        }
+
+        string IReport.AnyFormXAML
+        {
+            get { return string.Empty; }
+        }
+
+        string IReport.AnyTableFormXAML
+        {
+            get { return string.Empty; }
+        }
+
+        string IReport.Author
+        {
+            get { return string.Empty; }
+        }
+
+        string IReport.GroupName
+        {
+            get { return string.Empty; }
+        }
+
+        string IReport.FileDivisionColumnName
+        {
+            get { return string.Empty; }
+        }
+
+        string IReport.Version
+        {
+            get { return string.Empty; }
+        }
+
+        RReportType IReport.ReportType
+        {
+            get { return RReportType.NoType; }
+        }
+
+        ICollection<IReportReportMapping> IReport.ReportParamMappingCollection
+        {
+            get { return new List<IReportReportMapping>(); }
+        }
+
+        int? IReport.FetchCount
+        {
+            get { return null; }
+        }
+
+        IObjectContextMenues IReport.ReportContextMenues
+        {
+            get { return null; }
+        }
+
+        Dictionary<string, string> IReport.PairsNamesColumnsCollection
+        {
+            get { return new Dictionary<string, string>(); }
+        }
+
+        string IReportReference.ShortName
+        {
+            get { return Name; }
+        }
+
+        bool QUARATOR.Core.Security.IRightSubject.HasRight
+        {
+            get { return QUARATOR.Core.Security.RightsHelper.HasRight(this); }
+        }
+
+        QUARATOR.Collection.Builder.ISqlQueryExpression QUARATOR.Collection.Builder.ISQLMetadataProvider.SqlExpression
+        {
+            get { return null; }
         }
 
         #endregion
