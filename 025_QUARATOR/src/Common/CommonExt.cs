@@ -67,7 +67,7 @@ namespace QUARATOR.Common
         /// Spaces and dots become two substitute characters so the name parses as one token.
         /// GetOriginalFunctionName must use the same two codes to reverse this.
         /// </summary>
-        public static string GetParsableFunctionName(string name)
+        public static string GetParsableFunctionName(this string name)
         {
             if (name == null)
             {
@@ -77,7 +77,7 @@ namespace QUARATOR.Common
             return name;
         }
 
-        public static string GetOriginalFunctionName(string name)
+        public static string GetOriginalFunctionName(this string name)
         {
             name = name.Replace(Convert.ToChar(177), ' ').Replace(Convert.ToChar(166), '.');
             return name;

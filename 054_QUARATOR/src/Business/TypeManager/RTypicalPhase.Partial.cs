@@ -1713,7 +1713,7 @@ namespace QUARATOR.Business.TypeManager
                 result.Add(VariableDescription_OFID);
                 result.Add(VariableDescription_OWID);
                 result.Add(VariableDescription_REALIZATION);
-                foreach (NamedValueDescription varDescr in result)
+                foreach (QUARATOR.Core.Metadata.Domain.NamedValueDescription varDescr in result)
                     varDescr.GroupName = "Выполнение этапа";
                 return result;
             }

@@ -42,6 +42,7 @@ namespace QUARATOR.TypeManager.Common
     public enum VariableType
     {
         Variable = 0,
+        CommonVariable = Variable,
         LogicalFunction,
         OperatorFunction,
         CommonFunction = 4,                

@@ -7,6 +7,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using QUARATOR.TypeManager.Common;
 using QUARATOR.Common;
+using QUARATOR.Core;
 
 namespace QUARATOR.TypeManager.Common
 {

@@ -88,6 +88,7 @@ namespace QUARATOR.TypeManager.Common
         public bool IsParams
         {
             get { return (_flags & RFunctionDescriptionFlags.IsParams) != 0; }
+            set { Flags = value ? _flags | RFunctionDescriptionFlags.IsParams : _flags & ~RFunctionDescriptionFlags.IsParams; }
         }
 
         private FunctionPresentationType _functionType;

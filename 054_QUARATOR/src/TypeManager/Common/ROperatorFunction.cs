@@ -5,6 +5,7 @@ using System.Text;
 using QUARATOR.Business.TypeManager;
 using QUARATOR.Business.Core;
 using QUARATOR.Common;
+using QUARATOR.Core;
 using System.Text.RegularExpressions;
 
 namespace QUARATOR.TypeManager.Common
