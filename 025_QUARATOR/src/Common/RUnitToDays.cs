@@ -14,7 +14,7 @@ namespace QUARATOR.Common
 		/// <summary>
 		/// Code of the period unit with the given symbol; None for an empty or unknown symbol.
 		/// </summary>
-		public static RPeriodCode Symbol2Number(string symbol)
+		public static RPeriodCode Symbol2Number(this string symbol)
 		{
 			if (String.IsNullOrEmpty(symbol))
 				return RPeriodCode.None;
@@ -25,7 +25,7 @@ namespace QUARATOR.Common
 		/// <summary>
 		/// Symbol of the period unit with the given code; null for an unknown code.
 		/// </summary>
-		public static string Number2Symbol(RPeriodCode code)
+		public static string Number2Symbol(this RPeriodCode code)
 		{
 			IStandardCollectionItem item = PeriodTypes.FindByID((int)code);
 			return item == null ? null : item.StringID;

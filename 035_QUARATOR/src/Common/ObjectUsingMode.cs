@@ -9,5 +9,6 @@ namespace QUARATOR.Common
         ReadOnly = View, Read = View, READ_ONLY = View, RoMode = View, DBReadOnly = View,
         // An object bound to the object that owns it
         Link = 2,
-        None = Edit, ByRefOnly = Link }
+        None = Edit, ByRefOnly = Link,
+        NotSet = None }
 }

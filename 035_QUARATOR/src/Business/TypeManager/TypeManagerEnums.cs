@@ -177,6 +177,7 @@ namespace QUARATOR.Business.TypeManager
         stState_1 = Active,
         ACTUAL = Active,
         InWork = Active,
+        Object = Active,
     }
 
     /// <summary>
@@ -506,6 +507,8 @@ namespace QUARATOR.Business.TypeManager
 
         // Other name of the same link, as the file collections use it
         AttachedFiles = FILE_OBJECT,
+        // Link between a typical activity and the typical operations generated from its state diagram
+        TypicalStateDiagram = AUTO_TYPICALOPERATION,
     }
 
     /// <summary>

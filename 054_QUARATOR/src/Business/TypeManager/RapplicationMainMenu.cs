@@ -447,7 +447,7 @@ namespace QUARATOR.Business.TypeManager
                 if (_transition == null)
                 {
                     _transition = ObjectTypeID == 0 || ObjectTypeID == -6 ?
-                        (IBaseTransition)new RTransition(ObjectID, null) :
+                        (IBaseTransition)new RTransition(ObjectID, null, false) :
                         RBusinessObjectFactory.Current.GetObject(ObjectID, ObjectTypeID) as IBaseTransition;
                     if (_transition != null)
                         _transition.New = false;

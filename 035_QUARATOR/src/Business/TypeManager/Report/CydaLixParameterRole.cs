@@ -27,5 +27,8 @@ namespace QUARATOR.Business.TypeManager.Report
         ConditionOperation = 7,
         // A sign of a multi-row parameter; its database code is not given in the code
         IsMark = 8,
+        // The hierarchy parameter that the parameter form shows above all others, as the form builders use it
+        HierarhyParameter = Group,
+        Created = HierarhyParameter,
     }
 }

@@ -9,6 +9,7 @@ namespace QUARATOR.Business.TypeManager.Report
         ToOperation = 7,
         ToReport = 5,
         Report2Operation = ToOperation,
-        Report2Report = ToReport
+        Report2Report = ToReport,
+        ValidateFromPortAddress = ToReport
     }
 }

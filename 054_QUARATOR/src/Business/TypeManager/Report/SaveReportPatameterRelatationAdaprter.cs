@@ -106,18 +106,18 @@ namespace QUARATOR.Business.TypeManager.Report
                 Deleted = reportTransitionMapping.Deleted;
                 // The relation type is chosen from two inputs: the transition kind picks report
                 // versus parameter transition, and the mapping source picks report value versus
-                // saved value.
+                // saved value (no source), as RReportTransitionMapping.SourceType sets MappingType.
                 if (reportTransitionMapping.Transition.TransitionType == RTransitionType.ValidateFromPortAddress)
                 {
 
-                if (reportTransitionMapping.SourceType != ReportMappingSourceType.SourceReport)
+                if (reportTransitionMapping.SourceType == ReportMappingSourceType.None)
                     this.ParameterRelatationType =(int) RelatationReportParameterType.ReportTransitionFromSavedValue;
                 else
                     this.ParameterRelatationType = (int)RelatationReportParameterType.ReportTransitionFromReportValue; 
                 }
                 else
                 {
-                    if (reportTransitionMapping.SourceType != ReportMappingSourceType.SourceReport)
+                    if (reportTransitionMapping.SourceType == ReportMappingSourceType.None)
                         this.ParameterRelatationType = (int)RelatationReportParameterType.ParameterTransitionFromSavedValue;
                     else
                         this.ParameterRelatationType = (int)RelatationReportParameterType.ParameterTransitionFromReportValue; 

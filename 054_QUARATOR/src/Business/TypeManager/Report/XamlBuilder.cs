@@ -1287,7 +1287,7 @@ namespace QUARATOR.Business.TypeManager.Report
       hasPossibleValuesEditableColumm = false;
       hasImage = false;
       hasBoolEditable = false;
-      foreach (var instruction in columnCollectionWithConstructionInstructin)
+      foreach (RColumnXamlBildingInstruction instruction in columnCollectionWithConstructionInstructin)
       {
         if (instruction.Using && !instruction.RefObject.Deleted)
         {

@@ -141,7 +141,7 @@ namespace QUARATOR.Business.TypeManager.TypicalActivity
                         oOperation.GroupDescription = "<Автогенерация>";
                         // The Guid suffix keeps names unique even when scopes repeat a name or the
                         // diagram is generated again.
-                        oOperation.Name = String.Format("{0}-{1}", scope.Name, Guid.NewGuid());
+                        oOperation.Name = String.Format("{0}-{1}", scope.Name, System.Guid.NewGuid());
                         oOperation.Comment = "Сгенерирована автоматически для типовой деятельности '" + this.Name + "'";
                         oOperation.IsStandard = false;
 
