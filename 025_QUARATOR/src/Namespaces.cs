@@ -235,7 +235,6 @@ namespace QUARATOR.Business.AccountPlan.Client { }
 namespace QUARATOR.Business.Accounting.Log { }
 namespace QUARATOR.Business.Accounting.RWS { }
 namespace QUARATOR.Business.Accounting.ScriptParameters { }
-namespace QUARATOR.Business.Accounting.Service { }
 namespace QUARATOR.Business.Accounting.TransactionType { }
 namespace QUARATOR.Business.Accounts { }
 namespace QUARATOR.Business.ActionManager { }
@@ -1240,7 +1239,6 @@ namespace QUARATOR.Core.Indicator { }
 namespace QUARATOR.Core.Interactivity { }
 namespace QUARATOR.Core.Interface { }
 namespace QUARATOR.Core.Internal { }
-namespace QUARATOR.Core.Internal.Service { }
 namespace QUARATOR.Core.IoC { }
 namespace QUARATOR.Core.Journal { }
 namespace QUARATOR.Core.Legal { }
@@ -2091,7 +2089,6 @@ namespace QUARATOR.TypeManager.Common.Applications { }
 namespace QUARATOR.TypeManager.Common.Applications.ViewModels { }
 namespace QUARATOR.TypeManager.Common.Applications.Views { }
 namespace QUARATOR.TypeManager.Compiler { }
-namespace QUARATOR.TypeManager.ConditionTree.Service { }
 namespace QUARATOR.TypeManager.ConditionTree.View { }
 namespace QUARATOR.TypeManager.Converter { }
 namespace QUARATOR.TypeManager.DALDAVEL.Applications.VisualElements { }
@@ -2370,5 +2367,4 @@ namespace QUARATOR.CardNET.DALDAVEL.Application.Presentation.CardControl { }
 namespace QUARATOR.BusinessLogic { }
 namespace QUARATOR.Core.OperationEngine.Internal.RBaseOperationEngine { }
 namespace QUARATOR.Activity.Core.ActivityBaseRuntimeImpl { }
-namespace QUARATOR.TypeManager.Internal.Service { }
 namespace QUARATOR.Core.DbInterlayer { }

@@ -105,6 +105,17 @@ namespace QUARATOR.Business.TypeManager
             return MemberwiseClone();
         }
 
+        /// <summary>
+        /// The script's parts are written as elements of the object's node, which LoadFromXML reads
+        /// back; they carry no saved-property attributes of their own.
+        /// </summary>
+        protected override System.Xml.XmlNode VirtAppendToXML(System.Xml.XmlNode parent)
+        {
+            System.Xml.XmlNode node = base.VirtAppendToXML(parent);
+            AppendToXMLVGKProperties(node, new[] { "Language", "IsRollback", "AssemblyName", "ClassName", "MethodName", "IsExpression" });
+            return node;
+        }
+
         #region ICustomTypeDescriptor
 
         public AttributeCollection GetAttributes()
