@@ -21,9 +21,6 @@ namespace QUARATOR.Core
         /// Предупреждение
         /// </summary>
         [DisplayString("Предупреждение")]
-        Warning,
-
-        // Other name of the same level, as the validation rules use it
-        InfoMessage = Info,
+        Warning
     };
 }

@@ -1247,7 +1247,6 @@ namespace QUARATOR.Reports {
         
         [QUARATOR.ViewModel.Core.DisplayString("Microcoft Excel 7")]
         Xlsx = 18,
-        Text = TxtWindows,
         // Formats of the template reports; their codes are not given in the code
         Docx = 19,
         XlsData = 20,

@@ -324,9 +324,7 @@ namespace QUARATOR.Business.TypeManager
         /// Завершает пользователь
         /// </summary>
         [DisplayString("Завершает пользователь")]
-        DoNotClose = 2,
-        // Closing by itself sets the procedure to done
-        AutoSetToDone = Close
+        DoNotClose = 2
     }
 
     /// <summary>

@@ -32,10 +32,6 @@ namespace QUARATOR.Business.TypeManager
         /// </summary>
         [DisplayString("У кого есть право на откат")]
         RollbackPermission = 6,
-        // Other names of the same levels: a client's level puts no limit on rollback
-        Client = Any,
-        Administator = Administrator,
-        Operator = RollbackPermission,
         // Rollback allowed to the system administrator; its database id is not in the code
         Systemministator = 101,
     }

@@ -17,7 +17,5 @@ namespace QUARATOR.Core.Metadata {
         [DisplayString("Действующий")]
         Enabled = 1,
 
-        // Other name of the same state, as the validation rules use it
-        Enable = Enabled,
     }
 }

@@ -1172,8 +1172,8 @@ namespace QUARATOR.Business.TypeManager
         {
             get
             {
-                //По умолчанию ограничений на откат нет - уровень Client
-                UserLevelForRollback result = UserLevelForRollback.Client;
+                //По умолчанию ограничений на откат нет - уровень Any
+                UserLevelForRollback result = UserLevelForRollback.Any;
                 // The checks run from the widest mask to the narrowest because the masks overlap.
                 // Flags of 28 also satisfy the checks for 12 and 4, so testing a narrower bit
                 // first would report the wrong level.
@@ -1183,7 +1183,7 @@ namespace QUARATOR.Business.TypeManager
                 }
                 else if (Flags.BitGet<TypicalPhaseInOperationFlags>(TypicalPhaseInOperationFlags.RollbackEnabledAdministrator))
                 {
-                    result = UserLevelForRollback.Administator;
+                    result = UserLevelForRollback.Administrator;
                 }
                 else if (Flags.BitGet<TypicalPhaseInOperationFlags>(TypicalPhaseInOperationFlags.RollbackEnabledSystemAdministrator))
                 {
@@ -1191,7 +1191,7 @@ namespace QUARATOR.Business.TypeManager
                 }
                 else if (Flags.BitGet<TypicalPhaseInOperationFlags>(TypicalPhaseInOperationFlags.RollbackPermission))
                 {
-                    result = UserLevelForRollback.Operator;
+                    result = UserLevelForRollback.RollbackPermission;
                 }
                 // When the typical phase forbids rollback, this always overrides whatever the
                 // flags of this stage say.
@@ -1213,13 +1213,13 @@ namespace QUARATOR.Business.TypeManager
                  Flags.SetFlag<TypicalPhaseInOperationFlags>(TypicalPhaseInOperationFlags.RollbackPermission, false);
                 switch (value)
                 {
-                    case UserLevelForRollback.Client:
+                    case UserLevelForRollback.Any:
                         Flags = Flags.SetFlag<TypicalPhaseInOperationFlags>
                         (
                             TypicalPhaseInOperationFlags.RollbackDeniedForAll, false
                         );
                         break;
-                    case UserLevelForRollback.Administator:
+                    case UserLevelForRollback.Administrator:
                         Flags = Flags.SetFlag<TypicalPhaseInOperationFlags>
                         (
                             TypicalPhaseInOperationFlags.RollbackEnabledAdministrator, true
@@ -1237,7 +1237,7 @@ namespace QUARATOR.Business.TypeManager
                             TypicalPhaseInOperationFlags.RollbackDeniedForAll, true
                         );
                         break;
-                    case UserLevelForRollback.Operator:
+                    case UserLevelForRollback.RollbackPermission:
                         Flags = Flags.SetFlag<TypicalPhaseInOperationFlags>
                         (
                             TypicalPhaseInOperationFlags.RollbackDeniedForAll, false
@@ -1258,7 +1258,7 @@ namespace QUARATOR.Business.TypeManager
         {
             get
             {
-                return RollbackUserLevel != UserLevelForRollback.Client;
+                return RollbackUserLevel != UserLevelForRollback.Any;
             }
         }
         /// <summary>
@@ -1350,7 +1350,7 @@ namespace QUARATOR.Business.TypeManager
                 // The closing mode counts only in long-procedure mode. Otherwise this always
                 // reports AutoSetToDone, whatever is stored.
                 if (!IsLongProcedureMode)
-                    return LongProcedureCloseMode.AutoSetToDone;
+                    return LongProcedureCloseMode.Close;
                 return m_LongProcedureClosingMode;
             }
             set

@@ -721,7 +721,7 @@ namespace QUARATOR.Core.Metadata.ValidationRule
                         case ErrorLevel.Warning:
                             errorCollection.Add(new RWarning(validationResult.ErrorCode, errorText));
                             break;
-                        case ErrorLevel.InfoMessage:
+                        case ErrorLevel.Info:
                             errorCollection.Add(new RInfoMessage(validationResult.ErrorCode, errorText));
                             break;
                     }

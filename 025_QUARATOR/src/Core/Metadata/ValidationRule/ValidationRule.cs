@@ -611,7 +611,7 @@ namespace QUARATOR.Core.Metadata.ValidationRule
 		}
 
 		[XmlIgnore]
-		public bool IsEnabled => State == ValidationRuleState.Enable;
+		public bool IsEnabled => State == ValidationRuleState.Enabled;
 
 		[XmlIgnore]
 		public override bool IsStandardEnabled

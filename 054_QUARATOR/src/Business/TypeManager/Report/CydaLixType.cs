@@ -17,6 +17,5 @@ namespace QUARATOR.Business.TypeManager.Report
         String = 2,
 		[DisplayString( "Логический" )]
         Bool = 3,
-        Double = Number,
     }
 }

@@ -37,7 +37,7 @@ namespace QUARATOR.Business.TypeManager.Report
                 {
                     List<RAvailableExportFormats> result = new List<RAvailableExportFormats>();
                     result.Add(RAvailableExportFormats.PackageCompleteEditable);
-                    result.Add(RAvailableExportFormats.Text);
+                    result.Add(RAvailableExportFormats.TxtWindows);
                     result.Add(RAvailableExportFormats.Pdf);
                     result.Add(RAvailableExportFormats.Xls);
                     result.Add(RAvailableExportFormats.XlsData);

@@ -53,7 +53,7 @@ namespace QUARATOR.Business.TypeManager.Report
                     result.Add(RAvailableExportFormats.Pdf);
                     result.Add(RAvailableExportFormats.Xml);
                     result.Add(RAvailableExportFormats.Html);
-                    result.Add(RAvailableExportFormats.Text);
+                    result.Add(RAvailableExportFormats.TxtWindows);
                     result.Add(RAvailableExportFormats.Doc);
                     result.Add(RAvailableExportFormats.Rtf);
                     result.Add(RAvailableExportFormats.PackageComplete);

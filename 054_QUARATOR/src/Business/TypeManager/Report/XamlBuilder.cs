@@ -1555,7 +1555,7 @@ namespace QUARATOR.Business.TypeManager.Report
                 {
                   columns.Append("<velletix:RTextBox   Text=\"{Binding Path=" + columnName + " ,Mode=TwoWay,UpdateSourceTrigger=PropertyChanged}\"   " + colAlignment + " />");
                 }
-                if (column.ColumnType == CydaLixType.Double)
+                if (column.ColumnType == CydaLixType.Number)
                 {
                   columns.Append("<velletix:RNumberTextBox  Value=\"{Binding Path=" + columnName + " ,Mode=TwoWay,UpdateSourceTrigger=PropertyChanged}\"  " + colAlignment + "  />");
                 }
