@@ -72,7 +72,7 @@ namespace QUARATOR.AnalyticalSign.Models
             m_Expression = string.Empty;
             m_ParametrType = TypeOfParameter.SHORTSTRING;
             // Tags every sign with the abstract analytical sign type identifier from ABSDataTypes.
-            TypeID = ABSDataTypes.m_AbstractAnaliticalSignConstTypeId;
+            TypeID = (long)ABSDataTypes.m_AbstractAnaliticalSignConstTypeId;
         }
 
         /// <summary>

@@ -31,7 +31,7 @@ namespace QUARATOR.AnalyticalSign.Models
         public RAnalyticalSignGroup() : base()
         {
             Initialize();
-            TypeID = ABSDataTypes.m_AnaliticalSignsGroupConstTypeId;
+            TypeID = (long)ABSDataTypes.m_AnaliticalSignsGroupConstTypeId;
         }
 
         /// <summary>
@@ -59,7 +59,7 @@ namespace QUARATOR.AnalyticalSign.Models
             base.Initialize();
             New = true;
             m_AccPlanId = 0;
-            m_StateId = (decimal)RAnalyticalSignGroupStatuses.Active;
+            m_StateId = (decimal)RAnalyticalSignGroupStatuses.Opened;
 
         }
 

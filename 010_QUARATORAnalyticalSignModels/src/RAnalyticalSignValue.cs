@@ -39,7 +39,7 @@ namespace QUARATOR.AnalyticalSign.Models
         public RAnalyticalSignValue()
         {
             Initialize();
-            TypeID = RTypeIndeficators.AnalyticalSignValue;
+            TypeID = (long)ABSDataTypes.m_AnaliticalSignValueConstTypeId;
         }
 
         /// <summary>
@@ -65,7 +65,7 @@ namespace QUARATOR.AnalyticalSign.Models
             New = true;
 
             m_DocId = 0;
-            m_StateId = (decimal)RAnalyticalSignValueStatuses.Active;
+            m_StateId = (decimal)RAnalyticalSignValueStatuses.Enable;
             m_Type = (decimal)RAnalyticalSignValueTypes.Non;
             m_Value = string.Empty;        
         }

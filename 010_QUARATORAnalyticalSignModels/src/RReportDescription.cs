@@ -31,7 +31,7 @@ namespace QUARATOR.AnalyticalSign.Models {
 
         public RReportDescription() {
             Initialize();
-            TypeID = RTypeIndeficators.ReportForm;
+            TypeID = (long)ABSDataTypes.m_ReportDescriptionTypeId;
         }
 
         #endregion Constructors

@@ -41,7 +41,7 @@ namespace QUARATOR.AnalyticalSign.Models
 		/// </summary>
 		protected override void Initialize()
 		{
-            TypeID = 10058M; //For loading at run time
+            TypeID = (long)10058M; //For loading at run time
 			base.Initialize();
 		}
 

@@ -89,7 +89,7 @@ namespace QUARATOR.BankProduct.Product
                 // Built once from the code and cached; a code of 0 gives null. Changing
                 // InterestMetodCode later does not rebuild a cached method.
                 if (_interestMethod == null && InterestMetodCode != 0)
-                    _interestMethod = new RInterestMethod(InterestMetodCode);
+                    _interestMethod = new RInterestMethod(InterestMetodCode, false);
                 return _interestMethod;
             }
             // A null value throws here when reading ID.

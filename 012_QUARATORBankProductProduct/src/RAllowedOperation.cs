@@ -20,10 +20,10 @@ namespace QUARATOR.BankProduct.Product
     [RSavedClassProperty("", "p_bNew",
         "New", SavedOraType = DbParameterType.TypeNumber,
         SavedDirection = System.Data.ParameterDirection.Input)]
-    [RContextParameter(RContextParameter.Operation, "p_nOPID", "p_nOPID")]
-    [RContextParameter(RContextParameter.Phase, "p_nPHID", "p_nPHID")]
-    [RContextParameter(RContextParameter.Employee, "p_nEMID", "p_nEMID")]
-    [RContextParameter(RContextParameter.BankDep, "p_nSEID", "p_nSEID")]
+    [RContextParameter(RContextParameter.OPID, "p_nOPID", "p_nOPID")]
+    [RContextParameter(RContextParameter.PHID, "p_nPHID", "p_nPHID")]
+    [RContextParameter(RContextParameter.EMID, "p_nEMID", "p_nEMID")]
+    [RContextParameter(RContextParameter.SEID, "p_nSEID", "p_nSEID")]
 
     public class RAllowedOperation : RBaseObject
     {

@@ -15,10 +15,10 @@ namespace QUARATOR.BankProduct.Product
     /// Класс, представляющий доступную схему начисления процентов по вкладу
     /// </summary>
     [RLoadProcedure("PRODUCT.DUMMY", AutoAddErrorParam = false)]
-    [RContextParameter(RContextParameter.OperDay, "p_nOPID", "p_nOPID")]
-    [RContextParameter(RContextParameter.EM, "p_nEMID", "p_nEMID")]
-    [RContextParameter(RContextParameter.Page, "p_nPHID", "p_nPHID")]
-    [RContextParameter(RContextParameter.SEansid, "p_nSEID", "p_nSEID")]
+    [RContextParameter(RContextParameter.OPID, "p_nOPID", "p_nOPID")]
+    [RContextParameter(RContextParameter.EMID, "p_nEMID", "p_nEMID")]
+    [RContextParameter(RContextParameter.PHID, "p_nPHID", "p_nPHID")]
+    [RContextParameter(RContextParameter.SEID, "p_nSEID", "p_nSEID")]
     [RSavedProcedure("PRODUCT.AvailableAcSchema_Save", AutoAddErrorParam = true)]
     [RSavedClassProperty("", "p_bNew", "New")]
     public class RAvailableInterestSchema : RBaseObject

@@ -13,10 +13,10 @@ namespace QUARATOR.BankProduct.Product
 	/// Объект класса, представляющий условия для предоставления одном из условий 
 	/// досрочного погашения кредита согласно кредитного договора.
 	/// </summary>
-	[RContextParameter(RContextParameter.OperationID, "p_nOPID", "p_nOPID")]
-	[RContextParameter(RContextParameter.PhaseID, "p_nPHID", "p_nPHID")]
-	[RContextParameter(RContextParameter.SessionID, "p_nSEID", "p_nSEID")]
-	[RContextParameter(RContextParameter.EventID, "p_nEMID", "p_nEMID")]	
+	[RContextParameter(RContextParameter.OPID, "p_nOPID", "p_nOPID")]
+	[RContextParameter(RContextParameter.PHID, "p_nPHID", "p_nPHID")]
+	[RContextParameter(RContextParameter.SEID, "p_nSEID", "p_nSEID")]
+	[RContextParameter(RContextParameter.EMID, "p_nEMID", "p_nEMID")]	
 	[RSavedProcedure("PRODUCT.CredDebtPrdRepayAmnt_Save", AutoAddErrorParam = true, ThisOnly = true)]
 	[RDeleteProcedure("PRODUCT.CredDebtPrdRepayAmnt_Delete", AutoAddErrorParam = true, ThisOnly = true)]
 	[RSavedClassProperty("p_bNew", "p_bNew", "New", SavedOraType = DbParameterType.Number, SavedDirection = ParameterDirection.Input)]

@@ -23,11 +23,11 @@ namespace QUARATOR.BankProduct.Product
 	/// update. The operator, employee, session and PH context values are added as extra parameters.
 	/// </summary>
 	[RLoadProcedure("PRODUCT.Credit_GetCRS", AutoAddErrorParam = false, ThisOnly = true)]
-	[RContextParameter(RContextParameter.OP, "p_nOPID", "p_nOPID")]
-	[RContextParameter(RContextParameter.PH, "p_nPHID", "p_nPHID")]
-	[RContextParameter(RContextParameter.EM, "p_nEMID", "p_nEMID")]
+	[RContextParameter(RContextParameter.OPID, "p_nOPID", "p_nOPID")]
+	[RContextParameter(RContextParameter.PHID, "p_nPHID", "p_nPHID")]
+	[RContextParameter(RContextParameter.EMID, "p_nEMID", "p_nEMID")]
 	[RSavedClassProperty("p_nAGRC", "p_nAGRC", "ID", LoadOraType = DbParameterType.Decimal, LoadDirection = ParameterDirection.Input, SavedOraType = DbParameterType.Decimal, SavedDirection = ParameterDirection.Input)]
-	[RContextParameter(RContextParameter.SE, "p_nSEID", "p_nSEID")]
+	[RContextParameter(RContextParameter.SEID, "p_nSEID", "p_nSEID")]
 	[RSavedClassProperty("", "p_bNew", "New", SavedOraType = DbParameterType.Decimal, SavedDirection = ParameterDirection.Input)]
 	[RSavedProcedure("PRODUCT.Credit_Save", AutoAddErrorParam = true, ThisOnly = true)]
 	[RDeleteProcedure("PRODUCT.Credit_Delete", AutoAddErrorParam = true, ThisOnly = true)]

@@ -11,15 +11,15 @@ namespace QUARATOR.BankProduct.Product
     /// Context parameters and the Ensuring_* procedures bind this part to the database. The ID is
     /// passed as p_nAGRC, and New is sent as p_bNew on save.
     /// </summary>
-    [RContextParameter(RContextParameter.Filial, "p_nPHID", "p_nPHID")]
-    [RContextParameter(RContextParameter.Employee, "p_nEMID", "p_nEMID")]
+    [RContextParameter(RContextParameter.PHID, "p_nPHID", "p_nPHID")]
+    [RContextParameter(RContextParameter.EMID, "p_nEMID", "p_nEMID")]
     [RLoadProcedure("PRODUCT.Ensuring_GetCRS", AutoAddErrorParam = false, ThisOnly = true)]
     [RSavedProcedure("PRODUCT.Ensuring_Save", AutoAddErrorParam = true, ThisOnly = true)]
     [RDeleteProcedure("PRODUCT.Ensuring_Delete", AutoAddErrorParam = true, ThisOnly = true)]
     [RSavedClassProperty("p_nAGRC", "p_nAGRC", "ID", LoadOraType = DbParameterType.Decimal, LoadDirection = System.Data.ParameterDirection.Input, SavedOraType = DbParameterType.Decimal, SavedDirection = System.Data.ParameterDirection.Input)]
     [RSavedClassProperty("", "p_bNew", "New", SavedOraType = DbParameterType.Decimal, SavedDirection = System.Data.ParameterDirection.Input)]
-    [RContextParameter(RContextParameter.Operator, "p_nOPID", "p_nOPID")]
-    [RContextParameter(RContextParameter.Session, "p_nSEID", "p_nSEID")]
+    [RContextParameter(RContextParameter.OPID, "p_nOPID", "p_nOPID")]
+    [RContextParameter(RContextParameter.SEID, "p_nSEID", "p_nSEID")]
     public class REnsuringProductPart : RObject
     {
         #region Поля

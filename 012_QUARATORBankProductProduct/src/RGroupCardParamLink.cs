@@ -13,10 +13,10 @@ namespace QUARATOR.BankProduct.Product
     /// Класс, представляющий связь с группой типовых параметров карт для продукта
     /// </summary>
     [RLoadProcedure("PRODUCT.DUMMY", AutoAddErrorParam = false)]
-    [RContextParameter(RContextParameter.OperDay, "p_nOPID", "p_nOPID")]
-    [RContextParameter(RContextParameter.EM, "p_nEMID", "p_nEMID")]
-    [RContextParameter(RContextParameter.Page, "p_nPHID", "p_nPHID")]
-    [RContextParameter(RContextParameter.SEansid, "p_nSEID", "p_nSEID")]
+    [RContextParameter(RContextParameter.OPID, "p_nOPID", "p_nOPID")]
+    [RContextParameter(RContextParameter.EMID, "p_nEMID", "p_nEMID")]
+    [RContextParameter(RContextParameter.PHID, "p_nPHID", "p_nPHID")]
+    [RContextParameter(RContextParameter.SEID, "p_nSEID", "p_nSEID")]
     [RSavedProcedure("PRODUCT.GroupCardParamLink_Save", AutoAddErrorParam = true)]
     [RDeleteProcedure("PRODUCT.GroupCardParamLink_Delete", AutoAddErrorParam = true)]
     [RSavedClassProperty("", "p_bNew", "New")]

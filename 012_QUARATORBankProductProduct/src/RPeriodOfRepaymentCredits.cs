@@ -18,13 +18,13 @@ namespace QUARATOR.BankProduct.Product
 {
 	/// <summary>Период погашения основного долга</summary>
 	[RSavedClassProperty("", "p_bNew", "New", SavedOraType = DbParameterType.Number, SavedDirection = System.Data.ParameterDirection.Input)]
-	[RContextParameter(RContextParameter.OperationID, "p_nOPID", "p_nOPID")]
+	[RContextParameter(RContextParameter.OPID, "p_nOPID", "p_nOPID")]
 	[RLoadProcedure("PRODUCT.DUMMY", AutoAddErrorParam = false)]
-	[RContextParameter(RContextParameter.EmployeeID, "p_nEMID", "p_nEMID")]
+	[RContextParameter(RContextParameter.EMID, "p_nEMID", "p_nEMID")]
 	[RDeleteProcedure("PRODUCT.CredDebtRepayPeriod_Delete", ThisOnly = true, AutoAddErrorParam = true)]
 	[RSavedProcedure("PRODUCT.CredDebtRepayPeriod_Save", ThisOnly = true, AutoAddErrorParam = true)]
-	[RContextParameter(RContextParameter.ObjectID, "p_nSEID", "p_nSEID")]
-	[RContextParameter(RContextParameter.OwnerID, "p_nPHID", "p_nPHID")]
+	[RContextParameter(RContextParameter.SEID, "p_nSEID", "p_nSEID")]
+	[RContextParameter(RContextParameter.PHID, "p_nPHID", "p_nPHID")]
     public class RPeriodOfRepaymentCredits : RBaseObject
     {
 

@@ -102,10 +102,10 @@ namespace QUARATOR.BankProduct.Product
 	/// AvailableInterestSchemaCollection - (NSAcc; ACTag; ABADr; IBADr; IBand; IBACCr)()() !!!
 	/// </remarks>
 	[RLoadProcedure("PRODUCT.DUMMY", AutoAddErrorParam=false)]
-	[RContextParameter(RContextParameter.DatePosition, "p_nOPID", "p_nOPID")]
-	[RContextParameter(RContextParameter.Product, "p_nPHID", "p_nPHID")]
-	[RContextParameter(RContextParameter.Employee, "p_nEMID", "p_nEMID")]
-	[RContextParameter(RContextParameter.Service, "p_nSEID", "p_nSEID")]
+	[RContextParameter(RContextParameter.OPID, "p_nOPID", "p_nOPID")]
+	[RContextParameter(RContextParameter.PHID, "p_nPHID", "p_nPHID")]
+	[RContextParameter(RContextParameter.EMID, "p_nEMID", "p_nEMID")]
+	[RContextParameter(RContextParameter.SEID, "p_nSEID", "p_nSEID")]
 	[RSavedProcedure("PRODUCT.Account_Save", AutoAddErrorParam=true, ThisOnly=true)]
 	[RSavedClassProperty("", "p_bNew", "New")]
 	[RSavedClassProperty("p_nOBID", "p_nOBID", "ID", LoadOraType=DbParameterType.Number, SavedOraType=DbParameterType.Number, LoadDirection=ParameterDirection.Input, SavedDirection=ParameterDirection.InputOutput)]

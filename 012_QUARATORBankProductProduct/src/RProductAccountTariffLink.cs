@@ -26,12 +26,12 @@ namespace QUARATOR.BankProduct.Product
 	/// <summary>
 	/// Привязка тарифов к счетам банковского продукта
 	/// </summary>
-	[RContextParameterAttribute(RContextParameter.FilialID, "p_nPHID", "p_nPHID")]
-	[RContextParameterAttribute(RContextParameter.OperationDayID, "p_nOPID", "p_nOPID")]
-	[RContextParameterAttribute(RContextParameter.EmployerID, "p_nEMID", "p_nEMID")]
+	[RContextParameterAttribute(RContextParameter.PHID, "p_nPHID", "p_nPHID")]
+	[RContextParameterAttribute(RContextParameter.OPID, "p_nOPID", "p_nOPID")]
+	[RContextParameterAttribute(RContextParameter.EMID, "p_nEMID", "p_nEMID")]
 	[RSavedProcedure("PRODUCT.AccountTariff_Save", ThisOnly = true, AutoAddErrorParam = true)]
 	[RDeleteProcedure("PRODUCT.AccountTariff_Delete", ThisOnly = true, AutoAddErrorParam = true)]
-	[RContextParameter(RContextParameter.CustomString, "p_nSEID", "p_nSEID")]
+	[RContextParameter(RContextParameter.SEID, "p_nSEID", "p_nSEID")]
 	[RSavedClassProperty("", "p_bNew", "New")]
 	[RLoadProcedure("PRODUCT.DUMMY", AutoAddErrorParam = false)]
 	public class RProductAccountTariffLink : RBaseObject

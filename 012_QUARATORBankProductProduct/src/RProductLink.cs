@@ -12,10 +12,10 @@ namespace QUARATOR.BankProduct.Product
     /// Класс, представляющий связь банковских продуктов
     /// </summary>
     [RLoadProcedure("PRODUCT.DUMMY", AutoAddErrorParam = false)]
-    [RContextParameter(RContextParameter.OperDay, "p_nOPID", "p_nOPID")]
-    [RContextParameter(RContextParameter.EM, "p_nEMID", "p_nEMID")]
-    [RContextParameter(RContextParameter.Page, "p_nPHID", "p_nPHID")]
-    [RContextParameter(RContextParameter.SEansid, "p_nSEID", "p_nSEID")]
+    [RContextParameter(RContextParameter.OPID, "p_nOPID", "p_nOPID")]
+    [RContextParameter(RContextParameter.EMID, "p_nEMID", "p_nEMID")]
+    [RContextParameter(RContextParameter.PHID, "p_nPHID", "p_nPHID")]
+    [RContextParameter(RContextParameter.SEID, "p_nSEID", "p_nSEID")]
     [RSavedProcedure("PRODUCT.ProductLink_Save", AutoAddErrorParam = true)]
     [RDeleteProcedure("PRODUCT.ProductLink_Delete", AutoAddErrorParam = true)]
     [RSavedClassProperty("", "p_bNew", "New")]
@@ -229,7 +229,7 @@ namespace QUARATOR.BankProduct.Product
         /// <summary>
         /// Флаги
         /// </summary>
-        private RProductLinkFlags enumFlags = RProductLinkFlags.None;
+        private RProductLinkFlags enumFlags = RProductLinkFlags.NoBits;
 
         /// <summary>
         /// Признак "По умолчанию продукт или категория"

@@ -23,10 +23,10 @@ namespace QUARATOR.BankProduct.Product
 	/// Используется для хранения списка печатных форм, которые могут быть сформированы для определенного 
 	/// банковского продукта.
 	/// </summary>
-	[RContextParameter(RContextParameter.OperationID, "p_nOPID", "p_nOPID")]
-	[RContextParameter(RContextParameter.EventID, "p_nEMID", "p_nEMID")]
-	[RContextParameter(RContextParameter.PhaseID, "p_nPHID", "p_nPHID")]
-	[RContextParameter(RContextParameter.SessionID, "p_nSEID", "p_nSEID")]
+	[RContextParameter(RContextParameter.OPID, "p_nOPID", "p_nOPID")]
+	[RContextParameter(RContextParameter.EMID, "p_nEMID", "p_nEMID")]
+	[RContextParameter(RContextParameter.PHID, "p_nPHID", "p_nPHID")]
+	[RContextParameter(RContextParameter.SEID, "p_nSEID", "p_nSEID")]
 	[RLoadProcedure("PRODUCT.DUMMY", AutoAddErrorParam = false)]
 	[RSavedProcedure("PRODUCT.ProductReports_Save", AutoAddErrorParam = true)]
 	[RDeleteProcedure("PRODUCT.ProductReports_Delete", AutoAddErrorParam = true)]

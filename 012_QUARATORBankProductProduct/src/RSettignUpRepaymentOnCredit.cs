@@ -16,15 +16,15 @@ namespace QUARATOR.BankProduct.Product
 {
     /// <summary>
     /// Saved through the repayment-order save procedure and deleted through the delete procedure;
-    /// the four context parameters are passed in the listed order 0 to 3.
+    /// the operation, phase, employee and session context values go along as parameters.
     /// </summary>
     [RSavedProcedure("PRODUCT.RepaymentOrder_Save", AutoAddErrorParam = true, ThisOnly = true)]
     [RDeleteProcedure("PRODUCT.RepaymentOrder_Delete", AutoAddErrorParam = true, ThisOnly = true)]
     [RSavedClassProperty("", "p_bNew", "New")]
-    [RContextParameter(0, "p_nOPID", "p_nOPID")]
-    [RContextParameter(1, "p_nPHID", "p_nPHID")]
-    [RContextParameter(2, "p_nEMID", "p_nEMID")]
-    [RContextParameter(3, "p_nSEID", "p_nSEID")]
+    [RContextParameter(RContextParameter.OPID, "p_nOPID", "p_nOPID")]
+    [RContextParameter(RContextParameter.PHID, "p_nPHID", "p_nPHID")]
+    [RContextParameter(RContextParameter.EMID, "p_nEMID", "p_nEMID")]
+    [RContextParameter(RContextParameter.SEID, "p_nSEID", "p_nSEID")]
     public class RSettignUpRepaymentOnCredit : RBaseObject
     {
         private decimal nProductID;

@@ -83,7 +83,7 @@ namespace QUARATOR.BankProduct.Product
                 // through this property.
                 if (objPeriodUnitType == null && !String.IsNullOrEmpty(this.PeriodUnitTypeID))
                 {
-                    objPeriodUnitType = RBankProductCollectionPull.AvailableDurationUnitTypeList[PeriodUnitTypeID];
+                    objPeriodUnitType = RBankProductCollectionPull.AvailableDurationUnitTypeList.FindByID(PeriodUnitTypeID);
                 }
 
                 return objPeriodUnitType;

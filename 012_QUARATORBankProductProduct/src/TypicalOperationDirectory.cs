@@ -73,7 +73,7 @@ namespace QUARATOR.BankProduct.Product
             {
                 // Bit test on ClassificationOperation cast to ClassificationOpFlags; an operation
                 // may be marked for individuals, legal entities or both.
-                return BitUtility.BitGet((ClassificationOpFlags)ClassificationOperation, ClassificationOpFlags.IsIndividualsContracts);
+                return BitUtility.BitGet((ClassificationOpFlags)ClassificationOperation, ClassificationOpFlags.WorkingWithPhysicalPersonsContracts);
             }
         }
 
@@ -81,7 +81,7 @@ namespace QUARATOR.BankProduct.Product
         {
             get
             {
-                return BitUtility.BitGet((ClassificationOpFlags)ClassificationOperation, ClassificationOpFlags.IsLegalContracts);
+                return BitUtility.BitGet((ClassificationOpFlags)ClassificationOperation, ClassificationOpFlags.WorkingWithJuridicalPersonsContracts);
             }
         }
     }

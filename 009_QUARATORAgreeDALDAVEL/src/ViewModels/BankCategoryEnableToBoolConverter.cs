@@ -16,14 +16,14 @@ namespace QUARATOR.Agree.DALDAVEL.ViewModels
         public object Convert(object[] values, Type targetType, object parameter, CultureInfo culture)
         {
             bool result = true;
-            RCategoryBankProduct productScheme = RCategoryBankProduct.None;
+            RCategoryBankProduct productScheme = default(RCategoryBankProduct);
             CheckedNamedValue value = null;
             if (values.Length > 0)
                 value = values[0] as CheckedNamedValue;
             if (values.Length > 1 && values[1] is RCategoryBankProduct)
                 productScheme = (RCategoryBankProduct)values[1];
 
-            RCategoryBankProduct schemeValue = RCategoryBankProduct.None;
+            RCategoryBankProduct schemeValue = default(RCategoryBankProduct);
             bool isBitSet = false;
             
             if (value != null && value.Value != null)

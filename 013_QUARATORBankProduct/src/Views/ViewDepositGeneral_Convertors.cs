@@ -91,9 +91,9 @@ namespace QUARATOR.BankProduct.Views
             if (value != null)
             {
                 // Direct unboxing: a non-null value that is not a boxed RWithdrawalTypes throws
-                // instead of yielding true. Only None disables the control.
+                // instead of yielding true. Only Prohibited disables the control.
                 RWithdrawalTypes wt = (RWithdrawalTypes)value;
-                if (wt == RWithdrawalTypes.None)
+                if (wt == RWithdrawalTypes.Prohibited)
                     result = false;
             }
 

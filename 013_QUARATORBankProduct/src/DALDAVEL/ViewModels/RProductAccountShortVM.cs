@@ -7,6 +7,7 @@ using QUARATOR.Core;
 using QUARATOR.Core.Metadata.Reflection;
 using QUARATOR.Interfaces;
 using QUARATOR.Money;
+using QUARATOR.Business.Money;
 
 namespace QUARATOR.BankProduct.DALDAVEL.ViewModels
 {

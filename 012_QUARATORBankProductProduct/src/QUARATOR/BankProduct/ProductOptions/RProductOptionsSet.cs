@@ -161,7 +161,7 @@ namespace QUARATOR.BankProduct.ProductOptions
 
             // A fresh local structure for the product metadata. It is flagged new, and its
             // attribute list children become the options.
-            RStructureBaseObject _workStructureBase = new RStructureBaseObject(agreementCode, ObjectUsingMode.Local);
+            RStructureBaseObject _workStructureBase = new RStructureBaseObject(agreementCode, ObjectUsingMode.New);
             _workStructureBase.New = true;
 
             IAttributeValue _attrValue;
