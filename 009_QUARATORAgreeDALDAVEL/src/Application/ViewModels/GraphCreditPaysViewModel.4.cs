@@ -25,41 +25,9 @@ using QUARATOR.Interfaces.Agree.BusinessObjects;
 
 namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels
 {
-  internal class GraphCreditPaysViewModel : RBaseEditablePhaseViewModel
+  internal partial class GraphCreditPaysViewModel : RBaseEditablePhaseViewModel
   {
-    #region Объявления переменныx
-
-    private Decimal? _idSchemaPercent = null;
-    private Decimal? _idSchemaCommission = null;
-
-    #endregion
-
     #region Объявления свойств
-
-    /// <summary>
-    /// Кредитный договор
-    /// </summary>
-    public RCreditAgreeBase CreditAgree { get { return ((RViewContext<SprV2AgreeOpenCreditGraphRSpec>)Context).ObjectSpecification.Agree; } }
-
-
-    /// <summary>
-    /// Коэффициент расчета количества дней в периоде
-    /// </summary>
-    public decimal CRCF { get { return ((RSCalendar)CreditAgree.Calendar).ActualRepayDateSource().CountRepayMode.CountRepayCoefficient; } }
-
-
-    /// <summary>
-    /// Сумма периодичного платежа
-    /// </summary>
-    public decimal? SumPeriodPaying { get; set; }
-
-
-
-    /// <summary>
-    /// Действие на форме представления для вывода схемы начисления процентов
-    /// </summary>
-    public SchemaAccrualsPercentActivity SchemaPercentActivity { get; set; }
-
 
     /// <summary>
     /// Действие на форме представления для вывода схемы начисления комиссии
