@@ -60,7 +60,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
 		/// </summary>
 		protected override void OnOkCommand()
 		{
-			base.SetResult(new RActivityResult(ActivityResultStatus.OK, this.IsClient));
+			base.SetResult(new RActivityResult(ActivityResultStatus.Ok, this.IsClient));
 			base.OnOkCommand();
 		}
 

@@ -67,7 +67,7 @@ namespace QUARATOR.Activity.ReportGeneration
             {
             	// Loads the CLOB outside the transaction, after the commit has made it visible.
             	clob = RBusinessObjectFactory.Current.GetObject(nClobID, typeof(QUARATOR.Common.RLargeStringObject)) as QUARATOR.Common.RLargeStringObject;                
-                SetResult(new RActivityResult(ActivityResultStatus.Complete, clob));
+                SetResult(new RActivityResult(ActivityResultStatus.Ok, clob));
             }
         }
     }

@@ -133,7 +133,7 @@ namespace QUARATOR.Activity.ReportGeneration
             m_bCanTerminate = true;
             if (filter != null)
             {
-                if (filter.Result.Status == ActivityResultStatus.Complete)
+                if (filter.Result.Status == ActivityResultStatus.Ok)
                 {
                     m_bCanTerminate = false;
                     this.StartReport2XMLActivity();
@@ -143,7 +143,7 @@ namespace QUARATOR.Activity.ReportGeneration
                     ScriptState.ErrorCollection.Add(RError.USER_CANCEL);
                 }
             }
-            else if (activity.Result.Status == ActivityResultStatus.Complete)
+            else if (activity.Result.Status == ActivityResultStatus.Ok)
             {
                 QUARATOR.Common.RLargeStringObject clob = activity.Result.ResultObject as QUARATOR.Common.RLargeStringObject;
                 if (clob != null)
