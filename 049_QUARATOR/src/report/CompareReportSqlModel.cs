@@ -17,8 +17,8 @@ namespace QUARATOR.report
         FileSystemWatcher watcher1;
         public CompareReportSqlModel(Object ident1, Object ident2)
         {
-            _sqlReport1 = CydaLixReport.LoadReport(ident1);
-            _sqlReport2 = CydaLixReport.LoadReport(ident2);
+            _sqlReport1 = CydaLixReport.LoadReport((string)ident1);
+            _sqlReport2 = CydaLixReport.LoadReport((string)ident2);
             Filename1 = SaveSelectIntoTmpFile(_sqlReport1);
             Filename2 = SaveSelectIntoTmpFile(_sqlReport2);
             
