@@ -55,7 +55,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
 		}
 
 		/// <summary>
-		/// The OK result carries IsClient as its value, and Close carries null, so callers must
+		/// The OK result carries IsClient as its value, and Cancel carries null, so callers must
 		/// check the status before reading the value as a bool.
 		/// </summary>
 		protected override void OnOkCommand()
@@ -66,7 +66,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
 
 		protected override void OnCloseCommand()
 		{
-			base.SetResult(new RActivityResult(ActivityResultStatus.Close, null));
+			base.SetResult(new RActivityResult(ActivityResultStatus.Cancel, null));
 			base.OnCloseCommand();
 		}
 	}

@@ -270,7 +270,7 @@ namespace QUARATOR.ProviderService.DALDAVEL.Applications.ViewModels
                     }
                     catch(Exception e)
                     {
-                        REnvironment.Current.Protocol.PutMessage(RProtocolMessageTypes.ErrorMessage, e.Message);
+                        REnvironment.Current.Protocol.PutMessage(RProtocolMessageTypes.Error, e.Message);
                         throw;
                     }
 
@@ -281,7 +281,7 @@ namespace QUARATOR.ProviderService.DALDAVEL.Applications.ViewModels
                     }
                     catch (Exception e)
                     {
-                        REnvironment.Current.Protocol.PutMessage(RProtocolMessageTypes.ErrorMessage, e.Message);
+                        REnvironment.Current.Protocol.PutMessage(RProtocolMessageTypes.Error, e.Message);
                         throw;
                     }
 
