@@ -55,18 +55,18 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
 		}
 
 		/// <summary>
-		/// The OK result carries IsClient as its value, and Close carries null, so callers must
+		/// The OK result carries IsClient as its value, and Cancel carries null, so callers must
 		/// check the status before reading the value as a bool.
 		/// </summary>
 		protected override void OnOkCommand()
 		{
-			base.SetResult(new RActivityResult(ActivityResultStatus.OK, this.IsClient));
+			base.SetResult(new RActivityResult(ActivityResultStatus.Ok, this.IsClient));
 			base.OnOkCommand();
 		}
 
 		protected override void OnCloseCommand()
 		{
-			base.SetResult(new RActivityResult(ActivityResultStatus.Close, null));
+			base.SetResult(new RActivityResult(ActivityResultStatus.Cancel, null));
 			base.OnCloseCommand();
 		}
 	}

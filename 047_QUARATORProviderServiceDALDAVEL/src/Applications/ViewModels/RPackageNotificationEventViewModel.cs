@@ -170,7 +170,7 @@ namespace QUARATOR.ProviderService.DALDAVEL.Applications.ViewModels
 				{
 					this.objNotifyEventProperties = new List<CheckedItem>();
 					// стандартно поставляемое (сохранять при добавлении новой записи могут разработчики-бд)
-					this.objNotifyEventProperties.Add(new CheckedItem("Стандартно-поставляемое", this.IsCreateNew && REnvironment.Current.IsDebug && REnvironment.Current.IsDeveloper, this.NotifyEventPackage.IsStandart));
+					this.objNotifyEventProperties.Add(new CheckedItem("Стандартно-поставляемое", this.IsCreateNew && REnvironment.IsDebug && REnvironment.Current.IsDeveloper, this.NotifyEventPackage.IsStandart));
 				}
 
 				return this.objNotifyEventProperties;
@@ -270,7 +270,7 @@ namespace QUARATOR.ProviderService.DALDAVEL.Applications.ViewModels
                     }
                     catch(Exception e)
                     {
-                        REnvironment.Current.Protocol.PutMessage(RProtocolMessageTypes.ErrorMessage, e.Message);
+                        REnvironment.Current.Protocol.PutMessage(RProtocolMessageTypes.Error, e.Message);
                         throw;
                     }
 
@@ -281,7 +281,7 @@ namespace QUARATOR.ProviderService.DALDAVEL.Applications.ViewModels
                     }
                     catch (Exception e)
                     {
-                        REnvironment.Current.Protocol.PutMessage(RProtocolMessageTypes.ErrorMessage, e.Message);
+                        REnvironment.Current.Protocol.PutMessage(RProtocolMessageTypes.Error, e.Message);
                         throw;
                     }
 
