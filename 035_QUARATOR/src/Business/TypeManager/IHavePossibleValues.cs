@@ -14,6 +14,6 @@ namespace QUARATOR.Business.TypeManager
         /// Computes possible values from given parameters, while PossibleValues takes no
         /// parameters.
         /// </summary>
-        INamedValueCollection GetPossibleValues(ICollection<INamedValue> parameters);
+        INamedValueCollection GetPossibleValues(ICollection<INamedValue> parameters = null);
     }
 }
