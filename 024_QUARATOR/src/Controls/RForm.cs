@@ -21,6 +21,11 @@ namespace QUARATOR.Controls
         /// </summary>
         public event EventHandler ValidateFailed;
 
+        /// <summary>
+        /// Raised when the form closes, so that the settings of the elements it hosts are saved.
+        /// </summary>
+        public event EventHandler SaveSettingEvent;
+
         /// <summary>Режим редактирования</summary>
         public RFormEditingMode EditingMode { get; set; }
 
@@ -59,6 +64,14 @@ namespace QUARATOR.Controls
         public void ShowForm()
         {
             Show();
+        }
+
+        protected override void OnFormClosing(FormClosingEventArgs e)
+        {
+            base.OnFormClosing(e);
+            EventHandler handler = SaveSettingEvent;
+            if (!e.Cancel && handler != null)
+                handler(this, EventArgs.Empty);
         }
 
         protected void RaiseValidateFailed()

@@ -8,6 +8,7 @@ using System.Xml.Serialization;
 
 namespace QUARATOR.OperationEngine
 {
+    using Form = System.Windows.Forms.Form;
     /// <summary>
     /// Base class for a visual operation phase; it wraps the phase window in a form and reports
     /// when the form opens and closes.

@@ -43,7 +43,7 @@ namespace QUARATOR.PresentationCore
         /// </summary>
         static RResourceDictionary()
         {
-            app = Application.Current;
+            app = System.Windows.Application.Current;
             if (app == null)
             {
                 return;
@@ -62,7 +62,7 @@ namespace QUARATOR.PresentationCore
         }
         /// <summary>
         /// The static constructor runs before this body, so the initial merge always targets
-        /// Application.Current. Only later lookups use appl.
+        /// System.Windows.Application.Current. Only later lookups use appl.
         /// </summary>
         public static void Init(Application appl)
         {
@@ -78,7 +78,7 @@ namespace QUARATOR.PresentationCore
                    UriKind.Relative);
                 // If the XAML root is not a ResourceDictionary, "as" yields null. Load failures
                 // are rethrown with the original as inner exception.
-                ThemesDictionary = Application.LoadComponent(resourcelocater) as ResourceDictionary;
+                ThemesDictionary = System.Windows.Application.LoadComponent(resourcelocater) as ResourceDictionary;
             }
             catch (Exception ex)
             {
@@ -361,7 +361,7 @@ namespace QUARATOR.PresentationCore
                         try
                         {
                             // то в глобальную область добавляем ресурс с указанным ключом Key
-                            Application.Current.Resources.Add(Key, source);
+                            System.Windows.Application.Current.Resources.Add(Key, source);
                         }
                         catch (Exception)
                         {
@@ -374,7 +374,7 @@ namespace QUARATOR.PresentationCore
             if ((app != null) && app.Resources.Contains(Key))
             {
                 // выполняем поиск ресурса с указанным ключом Key и приводим его к типу ImageSource
-                img = Application.Current.Resources[Key] as ImageSource;
+                img = System.Windows.Application.Current.Resources[Key] as ImageSource;
             }
             else
             {
@@ -424,7 +424,7 @@ namespace QUARATOR.PresentationCore
 
     /// <summary>
     /// The static constructor, run on first access, merges the filter styles into
-    /// Application.Current's resources. It needs an Application then; an exception there surfaces
+    /// System.Windows.Application.Current's resources. It needs an Application then; an exception there surfaces
     /// as TypeInitializationException.
     /// </summary>
     public static class RFilterDictionary
@@ -438,7 +438,7 @@ namespace QUARATOR.PresentationCore
         // если этого не происходит, тогда и конструктор не будет вызван
         static RFilterDictionary()
         {
-            app = Application.Current;
+            app = System.Windows.Application.Current;
             Dictionary = new ResourceDictionary();
             InitializeFilterThemes();
         }
@@ -462,7 +462,7 @@ namespace QUARATOR.PresentationCore
                 Uri resourcelocater = new Uri("QUARATOR.XamlControls;component/Themes/FilterStyles.xaml",
 
                    UriKind.Relative);
-                Dictionary = Application.LoadComponent(resourcelocater) as ResourceDictionary;
+                Dictionary = System.Windows.Application.LoadComponent(resourcelocater) as ResourceDictionary;
             }
             catch (Exception ex)
             {

@@ -110,7 +110,7 @@ namespace QUARATOR.Controls.Utils
                 WebCamActivity.Terminated -= new TerminateEventHandler(WebCamActivity_Terminated);
                 var activity = sender as RWebCamActivity;
                 var result = activity.Result;
-                if (result.Status == ActivityResultStatus.Success)
+                if (result.Status == ActivityResultStatus.Ok)
                 {
                     if (SetWebCamByteDelegate != null)
                     {
@@ -136,13 +136,13 @@ namespace QUARATOR.Controls.Utils
         /// </summary>
         static void SetWebCamResult(byte[] result)
         {
-            if (Application.Current.CheckAccess())
+            if (System.Windows.Application.Current.CheckAccess())
             {
                 SetWebCamByteDelegate(result);
             }
             else
             {
-                var disp = Application.Current.Dispatcher;
+                var disp = System.Windows.Application.Current.Dispatcher;
                 disp.Invoke(new Action(() => {
                     SetWebCamByteDelegate(result);
                 }));
@@ -217,13 +217,13 @@ namespace QUARATOR.Controls.Utils
         {
             if (bitmap != null)
             {
-                if (Application.Current.CheckAccess())
+                if (System.Windows.Application.Current.CheckAccess())
                 {
                     FrameImage = bitmap.ToBitmapSource();
                 }
                 else
                 {
-                    var disp = Application.Current.Dispatcher;
+                    var disp = System.Windows.Application.Current.Dispatcher;
                     disp.Invoke(new Action(() => {
                         FrameImage = bitmap.ToBitmapSource();
                     }));

@@ -11,6 +11,7 @@ using QUARATOR.Business.TypeManager.Report;
 using QUARATOR.Collection;
 using QUARATOR.Core;
 using QUARATOR.TypeManager;
+using QUARATOR.TypeManager.Report;
 using WpfBinding = System.Windows.Data.Binding;
 using WpfDataGridBoundColumn = System.Windows.Controls.DataGridBoundColumn;
 using WpfDataGridColumn = System.Windows.Controls.DataGridColumn;

@@ -38,7 +38,7 @@ namespace QUARATOR.Controls.Xaml
         {
             base.OnApplyTemplate();
             DateBox = this.GetTemplateChild("PART_Box") as RDatePicker;
-            DataType = QUARATOR.Business.TypeManager.RPrimitiveTypes.RDateTime;
+            DataType = QUARATOR.Business.TypeManager.RPrimitiveTypes.Date;
             if (DateBox == null)
             {
                 System.Windows.MessageBox.Show("В шаблоне не найден RDatePicker PART_Box.\nBозможна не корректная работа");

@@ -136,7 +136,7 @@ namespace QUARATOR.Controls.Xaml
                 CYDALIXCollection sql = ItemsSource as CYDALIXCollection;
                 // While an CYDALIXCollection is still loading, showing the filter waits for
                 // CollectionFilled.
-                if (sql != null && sql.State != RAsyncCollectionState.LoadSuccess)
+                if (sql != null && sql.State != RAsyncCollectionState.Filled)
                 {
                     //показать фильтр, по факту завершения загрузки данных
                     sql.CollectionFilled += sql_CollectionFilled;
@@ -147,7 +147,7 @@ namespace QUARATOR.Controls.Xaml
                     // Background priority, after pending dispatcher work. Other sources show it at
                     // once.
                     if (sql != null)
-                        Application.Current.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background,
+                        System.Windows.Application.Current.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background,
                             new System.Threading.ThreadStart(ShowFilter));
                     else
                         ShowFilter();

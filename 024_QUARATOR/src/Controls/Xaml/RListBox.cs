@@ -363,14 +363,14 @@ namespace QUARATOR.Controls.Xaml {
             {
                 // Changes raised off the UI thread are marshalled synchronously before
                 // reselecting.
-                if (Application.Current.Dispatcher.CheckAccess())
+                if (System.Windows.Application.Current.Dispatcher.CheckAccess())
                 {
                     SetSelectedItems();
                 }
 
                 else
                 {
-                    Application.Current.Dispatcher.Invoke(new Action(() => SetSelectedItems()));
+                    System.Windows.Application.Current.Dispatcher.Invoke(new Action(() => SetSelectedItems()));
                 }
             }
         }

@@ -194,7 +194,7 @@ namespace QUARATOR.View.Core
         {
             // Queued on the application dispatcher, so the collection and dependency properties
             // are changed on the UI thread whichever thread raises Terminated.
-            Application.Current.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal,
+            System.Windows.Application.Current.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal,
                 new ThreadStart(delegate
                 {
                     try

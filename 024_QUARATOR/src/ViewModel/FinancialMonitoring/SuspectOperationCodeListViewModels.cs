@@ -39,7 +39,7 @@ namespace QUARATOR.ViewModel.FinancialMonitoring
             private set
             {
                 m_RefCode = value;
-                RaisePropertyChanged();
+                RaisePropertyChanged(() => RefCode);
             }
         }
 

@@ -1,7 +1,10 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
+using System.Windows.Controls;
+using QUARATOR.Wpf.DragDrop.Utilities;
 
 namespace QUARATOR.Wpf.DragDrop
 {
@@ -79,6 +82,41 @@ namespace QUARATOR.Wpf.DragDrop
             if (enumerable is System.ComponentModel.ICollectionView)
                 return ((System.ComponentModel.ICollectionView)enumerable).SourceCollection as IList;
             return enumerable as IList;
+        }
+
+        /// <summary>
+        /// The data fits the target when the common base class of the dragged items is an element
+        /// type of an IEnumerable&lt;T&gt; the target implements; a target with no such interface
+        /// takes anything if it is a list.
+        /// </summary>
+        protected static bool TestCompatibleTypes(IEnumerable target, object data)
+        {
+            IEnumerable<Type> elementTypes = target.GetType()
+                .FindInterfaces((t, o) => t.IsGenericType && t.GetGenericTypeDefinition() == typeof(IEnumerable<>), null)
+                .Select(t => t.GetGenericArguments().Single())
+                .ToArray();
+            if (elementTypes.Any())
+            {
+                Type dataType = TypeUtilities.GetCommonBaseClass(ExtractData(data));
+                return elementTypes.Any(t => t.IsAssignableFrom(dataType));
+            }
+            return target is IList;
+        }
+
+        /// <summary>
+        /// Whether the target item lies inside the source item: one of the items controls that
+        /// contain it, going up the tree, is the source.
+        /// </summary>
+        protected static bool IsChildOf(UIElement targetItem, UIElement sourceItem)
+        {
+            for (ItemsControl itemsControl = ItemsControl.ItemsControlFromItemContainer(targetItem);
+                itemsControl != null;
+                itemsControl = ItemsControl.ItemsControlFromItemContainer(itemsControl))
+            {
+                if (itemsControl == sourceItem)
+                    return true;
+            }
+            return false;
         }
 
         private static bool IsMove(DropInfo dropInfo)

@@ -35,7 +35,7 @@ namespace QUARATOR.Activity.TypeManager
         {
             IViewModel res = null;
             // The model shows file dialogs in its constructor, so it is built on the UI thread.
-            Application.Current.Dispatcher.Invoke((Action)(() =>
+            System.Windows.Application.Current.Dispatcher.Invoke((Action)(() =>
             {
                 res = new LoadConditionTreeFromXmlModel(this);
             }));

@@ -57,7 +57,7 @@ namespace QUARATOR.Activity.TypeManager
             }
             if (!string.IsNullOrEmpty(_directory))
             {
-                if (!Directory.Exists(_directory))
+                if (!System.IO.Directory.Exists(_directory))
                 {
                     REnvironment.Current.ShowExceptionMessage(new Exception("В конфигурационном файле в параметре  DirOPERATIONS определена не существующая директория " + _directory));
                     _directory = string.Empty;
@@ -122,7 +122,7 @@ namespace QUARATOR.Activity.TypeManager
             int i = 0;
 
             // Runs on the UI thread because each tree may show the modal conflict dialog.
-            Application.Current.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new System.Threading.ThreadStart(delegate()
+            System.Windows.Application.Current.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new System.Threading.ThreadStart(delegate()
             {
                 try
                 {

@@ -19,5 +19,13 @@ namespace QUARATOR.SpecialControls.ConditionBuilder
         public RFunction RootFunction { get; private set; }
 
         public ICollection<IVariableDescription> AvailableVariables { get; private set; }
+
+        /// <summary>
+        /// Text of the condition the function makes, in the form a function node stores it
+        /// </summary>
+        public string ResultText
+        {
+            get { return RootFunction.Arguments[0].GetExpression(null, LanguagesOfScript.All, false); }
+        }
     }
 }

@@ -58,7 +58,7 @@ namespace QUARATOR.SpecialControls.ObjectLoader
 
             // The model creates WPF dialogs, so it is built on the UI dispatcher. This thread
             // polls every 100 ms until the model is ready.
-            Application.Current.Dispatcher.BeginInvoke(new Action(()=> {
+            System.Windows.Application.Current.Dispatcher.BeginInvoke(new Action(()=> {
                 string fileName = null;
                 if (this.FileName != null)
                 {

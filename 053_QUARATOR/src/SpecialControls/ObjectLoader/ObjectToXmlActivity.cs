@@ -56,7 +56,7 @@ namespace QUARATOR.SpecialControls.ObjectLoader
 			// The model is created on the UI thread while this thread polls for it; the same
 			// deadlock applies if this runs on the UI thread, and an exception in the delegate
 			// leaves task null, so the wait never ends.
-			Application.Current.Dispatcher.BeginInvoke(new Action(() =>
+			System.Windows.Application.Current.Dispatcher.BeginInvoke(new Action(() =>
 			{
 				string fname = null;
 				// A null file name is passed through when the parameter is unset.

@@ -99,10 +99,10 @@ namespace QUARATOR.SpecialControls.Overloader
             // Unsubscribes at once so the load from file runs only on the first DataContext
             // assignment.
             view.DataContextChanged -= view_DataContextChanged;
-            if ((OverloaderMode == OverloaderMode.Load)&&(Application.Current != null))
+            if ((OverloaderMode == OverloaderMode.Load)&&(System.Windows.Application.Current != null))
             {
                 // Posted with BeginInvoke so loading starts after the view has finished binding.
-                Application.Current.Dispatcher.BeginInvoke(new ThreadStart(() =>
+                System.Windows.Application.Current.Dispatcher.BeginInvoke(new ThreadStart(() =>
                                                                            {
                                                                                _model.LoadFromFile();
                                                                            }));

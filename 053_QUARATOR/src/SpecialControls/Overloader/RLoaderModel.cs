@@ -256,7 +256,7 @@ namespace QUARATOR.SpecialControls.Overloader
 			// Dialogs must run on the UI thread; the caller then polls until the delegate
 			// finishes. If called on the UI thread itself, the loop waits forever because the
 			// delegate never runs.
-			Application.Current.Dispatcher.BeginInvoke(new ThreadStart(delegate
+			System.Windows.Application.Current.Dispatcher.BeginInvoke(new ThreadStart(delegate
 			{
 				if (folderMode == null)
 				{

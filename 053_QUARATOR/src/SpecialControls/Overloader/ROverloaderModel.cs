@@ -73,12 +73,12 @@ namespace QUARATOR.SpecialControls.Overloader
             {
                 var result = new List<NamedValue>();
                 NamedValue item;
-                // Overwrite and Merge are excluded from the choices offered; every other enum
+                // Change and Reload are excluded from the choices offered; every other enum
                 // value is listed with the converter's display text.
                 foreach (IdentifierConflictResolveMethods aValue in Enum.GetValues(typeof(IdentifierConflictResolveMethods)))
                 {
                     item = new NamedValue((int)aValue, _ac.Convert(aValue).ToString());
-                    if (aValue != IdentifierConflictResolveMethods.Overwrite && aValue != IdentifierConflictResolveMethods.Merge)
+                    if (aValue != IdentifierConflictResolveMethods.Change && aValue != IdentifierConflictResolveMethods.Reload)
                             result.Add(item);
                 }
                 return result;    
@@ -166,7 +166,7 @@ namespace QUARATOR.SpecialControls.Overloader
             {
                 // Without a WPF application (unattended runs) no filtered view is created, so
                 // _view stays null in that case.
-                var uiDispatcher = Application.Current != null ? Application.Current.Dispatcher : null;
+                var uiDispatcher = System.Windows.Application.Current != null ? System.Windows.Application.Current.Dispatcher : null;
                 if (uiDispatcher != null)
                 {
                     // The default view is built on the UI dispatcher, asynchronously, so _view is
@@ -404,7 +404,7 @@ namespace QUARATOR.SpecialControls.Overloader
             string directoryName = null;
             // The preset DirectoryName is used only without a WPF application; with one, or when
             // it is blank, the folder dialog is shown.
-            if (Application.Current == null)
+            if (System.Windows.Application.Current == null)
                 directoryName = DirectoryName;
             if (String.IsNullOrWhiteSpace(directoryName))
             {
@@ -500,7 +500,7 @@ namespace QUARATOR.SpecialControls.Overloader
             // In Auto mode the preset FileName is used even when a WPF application is running;
             // otherwise it is used only without one, and an empty name falls back to the open
             // dialog.
-            if (Application.Current == null || this.Overloader.Mode == OverloaderMode.Auto)
+            if (System.Windows.Application.Current == null || this.Overloader.Mode == OverloaderMode.Auto)
                 fileName = FileName;
 
             if (string.IsNullOrWhiteSpace(fileName))
@@ -578,7 +578,7 @@ namespace QUARATOR.SpecialControls.Overloader
             string fileName = null;
             // The preset FileName is used only without a WPF application; otherwise the save
             // dialog asks for a name.
-            if (Application.Current == null)
+            if (System.Windows.Application.Current == null)
                 fileName = FileName;
             if (String.IsNullOrWhiteSpace(fileName))
             {

@@ -60,7 +60,7 @@ namespace QUARATOR.TypeManager.ConditionTree
             }
             IViewModel res = null;
             // Dialogs are shown in the model constructor, so it must be built on the UI thread.
-            Application.Current.Dispatcher.Invoke((Action)(() =>
+            System.Windows.Application.Current.Dispatcher.Invoke((Action)(() =>
             {
                 res = new ConditionTreeToXmlModel(this, Selection);
             }));

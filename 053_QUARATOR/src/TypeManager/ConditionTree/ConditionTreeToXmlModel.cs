@@ -122,12 +122,12 @@ namespace QUARATOR.TypeManager.ConditionTree
                         {
                             // An existing file prompts a save dialog on the UI thread; cancelling
                             // clears the buffer so that tree is skipped.
-                            Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, new ThreadStart(delegate()
+                            System.Windows.Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, new ThreadStart(delegate()
                             {
                                 try
                                 {
                                     this.saveFileDialog.FileName = operFileName;
-                                    if (this.saveFileDialog.ShowDialog(Application.Current.MainWindow) != false)
+                                    if (this.saveFileDialog.ShowDialog(System.Windows.Application.Current.MainWindow) != false)
                                     {
                                         operFileName = this.saveFileDialog.FileName;
                                     }

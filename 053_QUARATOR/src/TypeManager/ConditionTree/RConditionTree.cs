@@ -684,7 +684,14 @@ namespace QUARATOR.TypeManager.ConditionTree
 
         protected override void VirtLoad(IRSaveProvider pConnection)
         {
-            base.VirtLoad(pConnection);
+            try
+            {
+                base.VirtLoad(pConnection);
+            }
+            catch (RDBNotFoundException ex)
+            {
+                throw new RConditionTreeNotFoundException(ID, ex);
+            }
             SavedPropColl.SetDinProp(this);
         }
 

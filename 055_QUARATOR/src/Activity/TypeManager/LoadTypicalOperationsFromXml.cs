@@ -404,7 +404,7 @@ namespace QUARATOR.Activity.TypeManager
 
 		protected override ViewModel.Core.IViewModel OnGetViewModel()
 		{
-			Application.Current.Dispatcher.Invoke(new Action(
+			System.Windows.Application.Current.Dispatcher.Invoke(new Action(
 			                                      	delegate
 			                                      	{
 			                                      		_model = new LoadTypicalOperationFromXmlModel(this);
@@ -442,7 +442,7 @@ namespace QUARATOR.Activity.TypeManager
 
 		public override void onStarting()
 		{
-			Application.Current.Dispatcher.Invoke(
+			System.Windows.Application.Current.Dispatcher.Invoke(
 										          DispatcherPriority.Normal, 
 										          new System.Threading.ThreadStart(
 										          	delegate
@@ -499,7 +499,7 @@ namespace QUARATOR.Activity.TypeManager
 			XmlNodeList operList = xout.DocumentElement.SelectNodes("//TypicalOperation");
 			MaxValue = operList.Count;
 			int i = 0;
-			Application.Current.Dispatcher.Invoke(
+			System.Windows.Application.Current.Dispatcher.Invoke(
 										DispatcherPriority.Normal, 
 										new System.Threading.ThreadStart(
 										delegate

@@ -163,7 +163,7 @@ namespace QUARATOR.Activity.TypeManager
                         // cancelling drops this stage's content instead of overwriting.
                         if (File.Exists(operFileName))
                         {
-                            Application.Current.Dispatcher.Invoke(
+                            System.Windows.Application.Current.Dispatcher.Invoke(
                                 DispatcherPriority.Background,
                                 dispatcher = new System.Threading.ThreadStart(
                                     () =>
@@ -172,7 +172,7 @@ namespace QUARATOR.Activity.TypeManager
                                         {
                                             saveFileDialog.FileName = operFileName;
                                             bool? saveFileDialogResult =
-                                                saveFileDialog.ShowDialog(Application.Current.MainWindow);
+                                                saveFileDialog.ShowDialog(System.Windows.Application.Current.MainWindow);
 
                                             if (saveFileDialogResult == true)
                                             {

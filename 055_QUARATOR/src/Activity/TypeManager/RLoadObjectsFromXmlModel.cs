@@ -60,7 +60,7 @@ namespace QUARATOR.Activity.TypeManager
 		/// </summary>
 		public override void onStarting()
 		{
-			Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal,
+			System.Windows.Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal,
 			                                      new ThreadStart(
 			                                      	delegate
 			                                      	{
@@ -78,7 +78,7 @@ namespace QUARATOR.Activity.TypeManager
 			// root, so all files are checked for conflicts as a single list.
 			XmlDocument xdoc = MakeDocument("//QUARATOR", Dlg.FileNames);
 			
-			Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal,
+			System.Windows.Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal,
 			                                      new ThreadStart(
 			                                      	delegate
 			                                      	{

@@ -52,7 +52,7 @@ namespace QUARATOR.Activity.TypeManager
             if ((TypicalPhaseID != null) && (TypicalPhaseID.IsNull == false))
                 typicalPhaseID = TypicalPhaseID.Value.Value;
 
-            ViewModelEditMode editMode = ViewModelEditMode.NewItem;
+            ViewModelEditMode editMode = ViewModelEditMode.NewObject;
 
             if ((EditMode != null) && (EditMode.IsNull == false))
                 editMode = (ViewModelEditMode)Convert.ToInt32(EditMode.Value.Value);

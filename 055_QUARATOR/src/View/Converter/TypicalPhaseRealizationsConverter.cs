@@ -87,9 +87,7 @@ namespace QUARATOR.View.Converter
 
                             switch (language)
                             {
-                                // The Oracle member is shown as "Gupta". Keep this mapping as it
-                                // is unless the label is meant to change.
-                                case LanguagesOfScript.Oracle:
+                                case LanguagesOfScript.Gupta:
                                     languageString = "Gupta";
                                     break;
                                 case LanguagesOfScript.CSharp:

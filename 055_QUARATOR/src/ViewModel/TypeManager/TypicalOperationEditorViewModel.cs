@@ -52,7 +52,7 @@ namespace QUARATOR.ViewModel.TypeManager
 
             // Outside debug mode, a standard operation opened for edit or delete is downgraded to
             // view-only. This happens before EditMode is set, so the commands see the final mode.
-            if (!REnvironment.Current.IsDebug)
+            if (!REnvironment.IsDebug)
             {
                 if (mode == ViewModelEditMode.EditObject ||
                     mode == ViewModelEditMode.DeleteObject)
@@ -80,7 +80,7 @@ namespace QUARATOR.ViewModel.TypeManager
                 {
                     this.TypicalOperation.ID = 0;
                     this.TypicalOperation.Name = this.TypicalOperation.Name + "_1";
-                    this.TypicalOperation.SystemName = TypicalOperationSystemName.System0;
+                    this.TypicalOperation.SystemName = TypicalOperationSystemName.None;
                 }
                 else
                 {
@@ -109,7 +109,7 @@ namespace QUARATOR.ViewModel.TypeManager
             
             TypicalOperation = typicalOperation;
 
-            if (!REnvironment.Current.IsDebug)
+            if (!REnvironment.IsDebug)
             {
                 // This is the same rule as in the id-based constructor: outside debug mode,
                 // standard operations cannot be edited or deleted.
@@ -718,7 +718,7 @@ namespace QUARATOR.ViewModel.TypeManager
 
             // Only a successful picker result with a positive id adds a phase. Cancel, a null
             // value or zero is ignored.
-            if (activity.Result.Status == ActivityResultStatus.Success)
+            if (activity.Result.Status == ActivityResultStatus.Ok)
             {
                 IBankOperationResult result = (IBankOperationResult)activity.Result.ResultObject;
                 if (result.Value != null)
@@ -942,7 +942,7 @@ namespace QUARATOR.ViewModel.TypeManager
                 // A new operation is saved as non-standard unless, in debug mode, the user chooses
                 // otherwise.
                 TypicalOperation.IsStandard = false;
-                if (REnvironment.Current.IsDebug)
+                if (REnvironment.IsDebug)
                 {
                     MessageBoxResult msgResult = MessageBox.Show(
                         "Сохранить типовую операцию как стандартно-поставляемую?",
@@ -957,7 +957,7 @@ namespace QUARATOR.ViewModel.TypeManager
 
             if (IsEditObject || IsNewObject)
             {
-                if (REnvironment.Current.IsDebug)
+                if (REnvironment.IsDebug)
                 {
                     if (TypicalOperation.IsWorkingWithJuridicalPersonsContracts)
                     {
@@ -1250,9 +1250,9 @@ namespace QUARATOR.ViewModel.TypeManager
         {
             get
             {
-                // System0 is shown as an empty string. An empty or null input maps back to
-                // System0.
-                if (TypicalOperation.SystemName != TypicalOperationSystemName.System0)
+                // None is shown as an empty string. An empty or null input maps back to
+                // None.
+                if (TypicalOperation.SystemName != TypicalOperationSystemName.None)
                     return TypicalOperation.SystemName.ToString();
 
                 return String.Empty;
@@ -1261,7 +1261,7 @@ namespace QUARATOR.ViewModel.TypeManager
             {
 
                 if (String.IsNullOrEmpty(value))
-                    TypicalOperation.SystemName = TypicalOperationSystemName.System0;
+                    TypicalOperation.SystemName = TypicalOperationSystemName.None;
                 else
                     TypicalOperation.SystemName = (TypicalOperationSystemName)
                                                   Enum.Parse(typeof(TypicalOperationSystemName),

@@ -199,7 +199,7 @@ namespace QUARATOR.Card.DALDAVEL
                 string pan = DoRead();
                 if (!String.IsNullOrEmpty(pan))
                 {
-                    IActivityResult result = new RActivityResult(ActivityResultStatus.Success, pan);
+                    IActivityResult result = new RActivityResult(ActivityResultStatus.Ok, pan);
 
                     SetResult(result);
                     OnOkCommand();

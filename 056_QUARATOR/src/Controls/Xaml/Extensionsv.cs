@@ -143,6 +143,34 @@ namespace QUARATOR.Controls.Xaml
         }
 
         /// <summary>
+        /// The values of a row: the text of its cell in each described column (the given column
+        /// when column is not -1); a cell the grid has not made gives the item's property instead.
+        /// </summary>
+        private static List<RCellValue> GetRowValues(DataGrid grid, DataGridRow row, int column, object item, List<RCellValue> colDesct)
+        {
+            List<RCellValue> values = new List<RCellValue>();
+            foreach (RCellValue coll in colDesct)
+            {
+                DataGridColumn gridColumn = column == -1
+                    ? grid.Columns.FirstOrDefault(c => c.SortMemberPath == coll.Name)
+                    : grid.Columns[column];
+                FrameworkElement content = gridColumn == null ? null : gridColumn.GetCellContent(row);
+                DataGridCell cell = content == null ? null : content.Parent as DataGridCell;
+                if (cell != null)
+                {
+                    Type type;
+                    string text = GetCellText(cell, out type);
+                    values.Add(new RCellValue(coll.Name, text, type));
+                }
+                else
+                {
+                    values.AddRange(GetDataValues(item, new List<RCellValue> { coll }));
+                }
+            }
+            return values;
+        }
+
+        /// <summary>
         /// Метод получает значения свойств объекта согласно DataGridColumn
         /// </summary>
         public static List<RCellValue> GetDataValues(object data, List<RCellValue> colDesct)

@@ -228,7 +228,7 @@ namespace QUARATOR.Controls.Xaml
 			activity.Terminated -= FindNTOCActivity_Terminated;
 			try
 			{
-				if (sender.Result.Status == ActivityResultStatus.Success)
+				if (sender.Result.Status == ActivityResultStatus.Ok)
 				{
 					var res = (IBankOperationResult)sender.Result.ResultObject;
 					String ntoc = Convert.ToString(res.Value);

@@ -113,7 +113,7 @@ namespace QUARATOR.Controls.Xaml
 			{
 				// Only a successful result replaces CardNumber; any other status keeps the
 				// previous number.
-				if (sender.Result.Status == ActivityResultStatus.Success)
+				if (sender.Result.Status == ActivityResultStatus.Ok)
 				{
 					String val = sender.Result.ResultObject.ToString();
 					SetCardNumber(val);

@@ -497,7 +497,7 @@ namespace QUARATOR.Controls.Xaml
             }
             else
             {
-                Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal,
+                System.Windows.Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal,
                     (Action)(() =>
                     {
                         IsParentFormDisable = false;
@@ -599,7 +599,7 @@ namespace QUARATOR.Controls.Xaml
             createTemplateActivity.Terminated -= createTemplateActivity_Terminated;
 
             // Only an OK result changes data. Any other status just re-enables the form.
-            if (sender.Result.Status == ActivityResultStatus.OK)
+            if (sender.Result.Status == ActivityResultStatus.Ok)
             {
                 // The operation result holds the new template's ID. The template is loaded by that
                 // ID and added to the cached Templates, so the list shows it without reloading.

@@ -10,9 +10,9 @@ namespace QUARATOR.Controls.Xaml
     public class RTextBoxFilter : OneParametrField
     {
         /// <summary>
-        /// Defaults to keySweep.DoNotSweep.
+        /// Defaults to keySweep.None.
         /// </summary>
-        public static readonly DependencyProperty KeySweepProperty = DependencyProperty.Register("KeySweep", typeof(keySweep), typeof(RTextBoxFilter), new UIPropertyMetadata(keySweep.DoNotSweep));
+        public static readonly DependencyProperty KeySweepProperty = DependencyProperty.Register("KeySweep", typeof(keySweep), typeof(RTextBoxFilter), new UIPropertyMetadata(keySweep.None));
         public keySweep KeySweep
         {
             get
@@ -196,7 +196,7 @@ namespace QUARATOR.Controls.Xaml
                             Values.Add(currVal);
 
                         }
-                        if (ParameterMetaData.ParameterType == RPrimitiveTypes.Float)
+                        if (ParameterMetaData.ParameterType == RPrimitiveTypes.Number)
                         {
                             double tempD;
                             // TryParse uses the current culture, so the decimal separator depends

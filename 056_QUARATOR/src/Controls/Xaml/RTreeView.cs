@@ -349,8 +349,8 @@ namespace QUARATOR.Controls.Xaml
                     REnvironment.Current.Protocol.PutDebugMessage(fe.GetType().Name + "  " + ex);
                 }
             }
-            if (Application.Current != null)
-                FindDataTemplatesResources(Application.Current.Resources);
+            if (System.Windows.Application.Current != null)
+                FindDataTemplatesResources(System.Windows.Application.Current.Resources);
         }
 
         private void FindDataTemplatesResources(ResourceDictionary rsource)
@@ -853,7 +853,7 @@ namespace QUARATOR.Controls.Xaml
                 // Results are published on the UI thread, because the dependency properties and
                 // the tree containers belong to it. With exactly one hit it is selected at once.
                 // With several hits the list is shown only when the find box is visible.
-                Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, new ThreadStart(() =>
+                System.Windows.Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, new ThreadStart(() =>
                 {
                     // A fresh list is assigned, so bindings on FindCollection see a new reference
                     // instead of an in-place change.
@@ -957,7 +957,7 @@ namespace QUARATOR.Controls.Xaml
                     // Progress is posted asynchronously so the search thread does not wait on the
                     // UI for each root item.
                     if (deep == 0)
-                        Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new System.Threading.ThreadStart(() =>
+                        System.Windows.Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new System.Threading.ThreadStart(() =>
                         {
                             this.Progress++;
                         }));

@@ -47,7 +47,7 @@ namespace QUARATOR.Controls.Xaml
         {
             switch (type)
             {
-                case CydaLixType.Boolean:
+                case CydaLixType.Bool:
                     return typeof(DateTime);
                 case CydaLixType.Number:
                     return typeof(decimal);

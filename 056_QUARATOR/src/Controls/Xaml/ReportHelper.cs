@@ -318,7 +318,7 @@ namespace QUARATOR.Controls.Xaml
 
             // XAML must be parsed on the UI thread, so calls from other threads are sent to it
             // synchronously.
-            if (Application.Current.Dispatcher.CheckAccess())
+            if (System.Windows.Application.Current.Dispatcher.CheckAccess())
             {
                 try
                 {
@@ -341,7 +341,7 @@ namespace QUARATOR.Controls.Xaml
             }
             else
             {
-                Application.Current.Dispatcher.Invoke(new Action(() => { result = ReadXaml(xaml, error); }));
+                System.Windows.Application.Current.Dispatcher.Invoke(new Action(() => { result = ReadXaml(xaml, error); }));
             }
             return result;
         }

@@ -177,7 +177,7 @@ namespace QUARATOR.XamlControls.SpecialControls
         	    AddRestrictionDelegate restrictDelegate = new AddRestrictionDelegate(AddRestriction);
         	    // Restrictions is a dependency property readable only on the UI thread, so the add
         	    // goes through the application dispatcher; Invoke waits until it has finished.
-        	    Application.Current.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, restrictDelegate, restrictionEditActivity.Restriction);
+        	    System.Windows.Application.Current.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, restrictDelegate, restrictionEditActivity.Restriction);
         	}
         }
 

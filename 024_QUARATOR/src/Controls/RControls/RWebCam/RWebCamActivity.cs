@@ -26,7 +26,7 @@ namespace QUARATOR.Controls.RControls.RWebCam
         internal void Capture(byte[] imageBytes)
         {
             m_Captured = true;
-            SetResult(new RActivityResult(ActivityResultStatus.Success, imageBytes));
+            SetResult(new RActivityResult(ActivityResultStatus.Ok, imageBytes));
             Terminate();
         }
 

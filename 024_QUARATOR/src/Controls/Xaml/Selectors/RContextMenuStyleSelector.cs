@@ -48,7 +48,7 @@ namespace QUARATOR.Controls.Xaml.Selectors
                         {
                             // FindResource throws when the key is missing; each failure shows a
                             // message and the selector returns null or falls back.
-                            return Application.Current.FindResource("СomboBoxMenuItemStyle") as Style;
+                            return System.Windows.Application.Current.FindResource("СomboBoxMenuItemStyle") as Style;
                         }
                         catch
                         {
@@ -58,7 +58,7 @@ namespace QUARATOR.Controls.Xaml.Selectors
 
                     try
                     {
-                        return Application.Current.FindResource("MenuItemStyle") as Style;
+                        return System.Windows.Application.Current.FindResource("MenuItemStyle") as Style;
                     }
                     catch
                     {
@@ -72,7 +72,7 @@ namespace QUARATOR.Controls.Xaml.Selectors
                 {
                     try
                     {
-                        return Application.Current.FindResource("SeparatorItemStyle") as Style;
+                        return System.Windows.Application.Current.FindResource("SeparatorItemStyle") as Style;
                     }
                     catch
                     {

@@ -105,7 +105,7 @@ namespace QUARATOR.Card.DALDAVEL.Presentation
 			get { return EnumUtility.GetDictionary<ActivityLimitValidateType>(false); }
 		}
 		public ActivityLimitValidateType SelectedActivityControlWay {
-			get { return currentActivity == null?ActivityLimitValidateType.NoControl:currentActivity.ActivityLimitValidateType; }
+			get { return currentActivity == null?ActivityLimitValidateType.DoNotValidate:currentActivity.ActivityLimitValidateType; }
 			set {
 				currentActivity.ActivityLimitValidateType = value;
 				RaisePropertyChanged(() => SelectedActivityControlWay);
@@ -116,7 +116,7 @@ namespace QUARATOR.Card.DALDAVEL.Presentation
 			get { return EnumUtility.GetDictionary<LimitActivationMethodType>(false); }
 		}
 		public LimitActivationMethodType SelectedActivisationWay {
-			get { return currentActivity == null?LimitActivationMethodType.None:currentActivity.LimitActivationMethodType; }
+			get { return currentActivity == null?LimitActivationMethodType.DoNotValidate:currentActivity.LimitActivationMethodType; }
 			set {
 				currentActivity.LimitActivationMethodType = value;
 				RaisePropertyChanged(() => SelectedActivisationWay);
@@ -136,7 +136,7 @@ namespace QUARATOR.Card.DALDAVEL.Presentation
 			}
 		}
 		public LimitTimeUnitType SelectedUnit {
-			get { return currentActivity == null?LimitTimeUnitType.None:currentActivity.LimitTimeUnitType; }
+			get { return currentActivity == null?LimitTimeUnitType.DoNotValidate:currentActivity.LimitTimeUnitType; }
 			set {
 				currentActivity.LimitTimeUnitType = value;
 				RaisePropertyChanged(() => SelectedUnit);

@@ -381,7 +381,7 @@ namespace QUARATOR.TypeManager.Applications.ViewModels
         /// </summary>
         private void FindReportActivity_Terminated(IActivity sender)
         {
-            if (sender.Result.Status == ActivityResultStatus.Done)
+            if (sender.Result.Status == ActivityResultStatus.Ok)
             {
 
                 decimal impArticleID = decimal.Parse(Convert.ToString((sender.Result.ResultObject as IBankOperationResult).Value));
@@ -430,7 +430,7 @@ namespace QUARATOR.TypeManager.Applications.ViewModels
             {
                 // The update is marshalled to the dispatcher thread because the bound properties
                 // are set from the child operation's callback.
-                Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(() =>
+                System.Windows.Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(() =>
                     {
                         cutReport curReport = RReportsList.Reports.FirstOrDefault(cur => cur.ShortName == rep.ShortName);
                         CurrentReport = curReport;

@@ -1334,7 +1334,7 @@ namespace QUARATOR.TypeManager.Applications.ViewModels
         /// <param name="sender">Активность выбора типового действия</param>
         private void FindObjectActivity_Terminated(IActivity sender)
         {
-            if (sender.Result.Status == ActivityResultStatus.OK)
+            if (sender.Result.Status == ActivityResultStatus.Ok)
             {
                 decimal curOperationID = Convert.ToDecimal((sender.Result.ResultObject as IBankOperationResult).Value);
 
@@ -1442,7 +1442,7 @@ namespace QUARATOR.TypeManager.Applications.ViewModels
         /// <param name="sender">Активность выбора отчета</param>
         private void FindReportActivity_Terminated(IActivity sender)
         {
-            if (sender.Result.Status == ActivityResultStatus.OK)
+            if (sender.Result.Status == ActivityResultStatus.Ok)
             {
                 // Unlike the operation handler, the result is parsed from its text, so a value
                 // that is not a number throws here.

@@ -924,9 +924,9 @@ namespace QUARATOR.TypeManager.Applications.ViewModels
         /// </summary>
         private void readTypicalMenuListAgain(IActivity sender)
         {
-            if (sender.Result.Status == ActivityResultStatus.OK)
+            if (sender.Result.Status == ActivityResultStatus.Ok)
             {
-                Application.Current.Dispatcher.Invoke(
+                System.Windows.Application.Current.Dispatcher.Invoke(
                         System.Windows.Threading.DispatcherPriority.Normal,
                         (Action)(() => { loadTypicalMenuesList(); formListOfTypicalMenu(); }));
             }
@@ -965,7 +965,7 @@ namespace QUARATOR.TypeManager.Applications.ViewModels
             {
                 foreach (IEventObject item in e.Objects)
                 {
-                    Application.Current.Dispatcher.Invoke(
+                    System.Windows.Application.Current.Dispatcher.Invoke(
                         DispatcherPriority.Normal,
                         (Action)(() =>
                         {
@@ -987,7 +987,7 @@ namespace QUARATOR.TypeManager.Applications.ViewModels
                         // An attribute change reloads each attached menu's items and rebuilds the
                         // view wrappers, then restores the selection by menu ID, or leaves none
                         // selected if that menu is gone.
-                        Application.Current.Dispatcher.Invoke(
+                        System.Windows.Application.Current.Dispatcher.Invoke(
                             DispatcherPriority.Normal,
                             (Action)(() =>
                             {

@@ -93,7 +93,7 @@ namespace QUARATOR.TypeManager.OperationInXML.Save
                     _rootLoadedObjects = new ObservableCollectionAdv<SimpleLoadedObject>();
                     foreach (SimpleLoadedObject so in AllLoadedObjects)
                     {
-                        if (so.RefType == RefObjectType.RootObject)
+                        if (so.RefType == RefObjectType.Root)
                             _rootLoadedObjects.Add(so);
                     }
                 }

@@ -149,7 +149,7 @@ namespace QUARATOR.Controls.Xaml.EditParameter
                 }
                 // The control must sit inside a Grid. Without one, the lookup below throws, and
                 // the catch block handles it.
-                var grid = QUARATOR.View.Core.Helper.FindVisualParent<Grid>(c) as Grid;
+                var grid = QUARATOR.View.Core.Helper.FindVisualParent<System.Windows.Controls.Grid>(c) as System.Windows.Controls.Grid;
 
                 CheckBox check = null;
                 // The "use this filter" check box is found by name: first "<name>_check", then

@@ -10,7 +10,7 @@ namespace QUARATOR.Card.DALDAVEL.Applications.ViewModels
     /// the context supplies the operation id as p_nOPID.
     /// </summary>
     [RServiceName("mux_online.GetRealBalance")]
-    [RContextParameter(RContextParameter.nOPID, "p_nOPID")]
+    [RContextParameter(RContextParameter.OPID, "p_nOPID")]
     internal class RealCardLimitsAdapter : RExecServiceAdapter
     {
         /// <summary>

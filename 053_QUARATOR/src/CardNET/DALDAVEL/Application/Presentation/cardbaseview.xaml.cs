@@ -153,7 +153,7 @@ namespace QUARATOR.CardNET.DALDAVEL.Application.Presentation
             // value leaves _viewModel null, so the next Loaded event tries again.
             switch (RCard.ActType)
             {
-                case cardActionType.cardAdd:
+                case cardActionType.Create:
                     {
                         // Each branch sets _baseView and AgreeSaveContext before assigning
                         // DataContext, so the tab bindings see a fully set-up model.
@@ -164,7 +164,7 @@ namespace QUARATOR.CardNET.DALDAVEL.Application.Presentation
                         _viewModel = addViewModel;
                         break;
                     }
-                case cardActionType.cardPresent:
+                case cardActionType.Present:
                     {
                         RCardPresentViewModel presentViewModel = new RCardPresentViewModel(RCard, DistributionDepartmentReportName, DistributionDepartmentReportParameters);
                         presentViewModel._baseView = this;
@@ -173,7 +173,7 @@ namespace QUARATOR.CardNET.DALDAVEL.Application.Presentation
                         _viewModel = presentViewModel;
                         break;
                     }
-                case cardActionType.cardEdit:
+                case cardActionType.Edit:
                     {
                         RCardEdiTViewModel editViewModel = new RCardEdiTViewModel(RCard, DistributionDepartmentReportName, DistributionDepartmentReportParameters);
                         editViewModel._baseView = this;
@@ -182,7 +182,7 @@ namespace QUARATOR.CardNET.DALDAVEL.Application.Presentation
                         _viewModel = editViewModel;
                         break;
                     }
-                case cardActionType.cardEditInAgree:
+                case cardActionType.EditInAgree:
                     {
                         RCardEditInAgreeViewModel agreeViewModel = new RCardEditInAgreeViewModel(RCard, DistributionDepartmentReportName, DistributionDepartmentReportParameters);
                         agreeViewModel._baseView = this;

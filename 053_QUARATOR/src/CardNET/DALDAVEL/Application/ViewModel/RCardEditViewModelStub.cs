@@ -40,7 +40,7 @@ namespace QUARATOR.CardNET.DALDAVEL.Application.ViewModel
                     if (workMode == WorkMode.Edit)
                         Card.ActType = cardActionType.Edit;
                     else
-                        Card.ActType = cardActionType.View;
+                        Card.ActType = cardActionType.Present;
                     RaisePropertyChanged(() => Card);
                 }
                 catch (Exception ex)

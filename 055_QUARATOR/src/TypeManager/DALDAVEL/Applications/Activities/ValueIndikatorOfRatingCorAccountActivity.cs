@@ -12,8 +12,8 @@ namespace QUARATOR.TypeManager.DALDAVEL.Applications.Activities
     using QUARATOR.Core;
 
     // QUARATOR UI using
-    using ViewModel.Core;
-    using View.Core;
+    using QUARATOR.ViewModel.Core;
+    using QUARATOR.View.Core;
     using QUARATOR.BankOperation.Core.ViewModels;
     using QUARATOR.Core.OperationEngine;
     using QUARATOR.TypeManager.DALDAVEL.Applications.ViewModels;

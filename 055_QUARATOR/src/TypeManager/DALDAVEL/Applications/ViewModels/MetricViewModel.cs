@@ -451,7 +451,7 @@ namespace QUARATOR.TypeManager.DALDAVEL.Applications.ViewModels
         {
             // This runs when the tree picker finishes. Find is re-enabled on every outcome,
             // because it was disabled when the picker was started.
-            if (sender.Result.Status == ActivityResultStatus.Success)
+            if (sender.Result.Status == ActivityResultStatus.Ok)
             {
                 Decimal keyTree = Convert.ToDecimal(((IBankOperationResult)sender.Result.ResultObject).Value);
                 // A key of 0 means nothing was chosen, so nothing changes.
@@ -478,7 +478,7 @@ namespace QUARATOR.TypeManager.DALDAVEL.Applications.ViewModels
                         }
                         // Reassigning CurrentItem raises PropertyChanged on the UI dispatcher so
                         // that bindings reread the new ChoiceTree.
-                        Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(delegate()
+                        System.Windows.Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(delegate()
                                                                 {
                                                                     CurrentItem = CurrentItem;
                                                                 }));

@@ -132,7 +132,7 @@ namespace QUARATOR.SpecialControls.ObjectLoader.QUARATOR.Activity.TypeManager
                 }
                 // The name is passed through GetCorrectFileName before the extension is added, so
                 // the suggested file name is valid.
-                _saveFileDialog.FileName = name.GetCorrectFileName() + "." + _defaultExt;
+                _saveFileDialog.FileName = QUARATOR.Common.FileHelper.GetCorrectFileName(name) + "." + _defaultExt;
 
                 // A file name from the activity parameter skips the dialog entirely.
                 if (string.IsNullOrEmpty(fileName))

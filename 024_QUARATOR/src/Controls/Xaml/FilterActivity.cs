@@ -1,0 +1,84 @@
+using System;
+using QUARATOR.Activity.Core;
+using QUARATOR.Business.TypeManager.Report;
+using QUARATOR.Collection;
+
+namespace QUARATOR.Controls.Xaml
+{
+    /// <summary>
+    /// Activity of a report's filter form. It holds the report and its collection; the parameter
+    /// view model it is given works on that collection, and Ok or closing the form ends the activity.
+    /// </summary>
+    public class FilterActivity : RBaseEditableVisualActivity
+    {
+        private ParameterViewModelBase m_ParameterViewModel;
+
+        public FilterActivity(CydaLixReport report, string filterForm, CYDALIXCollection sqlCollection, string reportParameters)
+        {
+            Report = report;
+            FilterForm = filterForm;
+            SqlCollection = sqlCollection;
+            ReportParameters = reportParameters;
+        }
+
+        /// <summary>
+        /// Report whose parameters the form edits.
+        /// </summary>
+        public CydaLixReport Report { get; private set; }
+
+        /// <summary>
+        /// XAML of the filter form, if the report's own form is replaced.
+        /// </summary>
+        public string FilterForm { get; private set; }
+
+        /// <summary>
+        /// Report parameters as a string, in the form the grid activity takes them.
+        /// </summary>
+        public string ReportParameters { get; private set; }
+
+        /// <summary>
+        /// Collection whose parameters the form edits.
+        /// </summary>
+        public CYDALIXCollection SqlCollection { get; set; }
+
+        /// <summary>
+        /// View model of the form's parameters. It gets this activity and, if it has none, the
+        /// activity's collection.
+        /// </summary>
+        public ParameterViewModelBase ParameterViewModel
+        {
+            get { return m_ParameterViewModel; }
+            set
+            {
+                if (m_ParameterViewModel != null)
+                {
+                    m_ParameterViewModel.NextEvent -= ParameterViewModel_NextEvent;
+                    m_ParameterViewModel.CloseEvent -= ParameterViewModel_CloseEvent;
+                }
+                m_ParameterViewModel = value;
+                if (m_ParameterViewModel != null)
+                {
+                    m_ParameterViewModel.Activity = this;
+                    if (m_ParameterViewModel.SqlCollection == null)
+                    {
+                        m_ParameterViewModel.SqlCollection = SqlCollection;
+                    }
+                    m_ParameterViewModel.NextEvent += ParameterViewModel_NextEvent;
+                    m_ParameterViewModel.CloseEvent += ParameterViewModel_CloseEvent;
+                }
+            }
+        }
+
+        private void ParameterViewModel_NextEvent(object sender, EventArgs e)
+        {
+            SetResult(new RActivityResult(ActivityResultStatus.Ok));
+            Terminate();
+        }
+
+        private void ParameterViewModel_CloseEvent(object sender, EventArgs e)
+        {
+            SetResult(new RActivityResult(ActivityResultStatus.Cancel));
+            Terminate();
+        }
+    }
+}
