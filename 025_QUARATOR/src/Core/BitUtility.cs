@@ -55,7 +55,7 @@ namespace QUARATOR.Core
         /// <summary>
         /// Устанавливает в переменной бит mask в 1
         /// </summary>
-        public static T BitSet<T>(T val, T mask) where T : IConvertible
+        public static T BitSet<T>(this T val, T mask) where T : IConvertible
         {
             UInt64 value = val.ToUInt64(null);
             UInt64 m = mask.ToUInt64(null);
@@ -72,7 +72,7 @@ namespace QUARATOR.Core
         /// <summary>
         /// Устанавливает в переменной бит mask в 0
         /// </summary>
-        public static T BitClear<T>(T val, T mask) where T : IConvertible
+        public static T BitClear<T>(this T val, T mask) where T : IConvertible
         {
             UInt64 value = val.ToUInt64(null);
             UInt64 m = mask.ToUInt64(null);

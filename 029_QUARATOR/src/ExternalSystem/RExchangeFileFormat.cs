@@ -37,7 +37,7 @@ namespace QUARATOR.ExternalSystem
         {
             // The ID is narrowed to int to look up the format in the ExchangeFileTypeFormat
             // collection.
-            var type = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.ExchangeFileTypeFormat).FindByID((int) ID);
+            var type = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.FileExchangeFormatTypes).FindByID((int) ID);
             // If no format matches, Name and Application keep their previous values.
             if (type != null)
             {

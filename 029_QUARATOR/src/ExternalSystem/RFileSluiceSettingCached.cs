@@ -1,3 +1,4 @@
+using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Data;
@@ -500,8 +501,8 @@ namespace QUARATOR.ExternalSystem
 
                 // Writes into the backing field directly, without going through Flag or CheckLoad,
                 // so flag must already hold at least two characters when this runs.
-                flag.ByteSet(0, countStr.Substring(0, 1));
-                flag.ByteSet(1, countStr.Substring(1, 1));
+                flag = flag.ByteSet(1, countStr.Substring(0, 1));
+                flag = flag.ByteSet(2, countStr.Substring(1, 1));
 
                 RaisePropertyChanged(() => OutPerInRowCount);
             }

@@ -21,8 +21,8 @@ namespace QUARATOR.Legal
     [RSavedClassProperty("New", "New", SavedOraType = DbParameterType.Decimal)]
     [RSavedClassProperty("Stat", "ApplicationStateID", "B61STAT", "B61STAT")]
     [RLoadProcedure("LEGAL.GetLegalUnitCRS")]
-    [RSavedClassProperty(MappingName = "ID", PropertyName = "ID", LoadSpName = "ID", SaveSpName = "ID", LoadOraType = DbParameterType.Decimal, SavedOraType = DbParameterType.Decimal)]
-    [RSavedClassProperty(MappingName = "B61CMPN", PropertyName = "Name", LoadSpName = "Name", SaveSpName = "Name")]
+    [RSavedClassProperty("ID", "ID", "ID", LoadOraType = DbParameterType.Decimal, SavedOraType = DbParameterType.Decimal)]
+    [RSavedClassProperty("B61CMPN", "Name", "Name")]
     public class RLegalUnit : RBusinessObject, ILegalUnit
     {
             #region Поля
@@ -138,7 +138,7 @@ namespace QUARATOR.Legal
                 }
             }
 
-            [RSavedProperty("B61OPRI", "OperatorID", "ID", "ID")]
+            [RSavedProperty("B61OPRI", "OperatorID", "ID")]
             public IUser Creator 
             {
                 get {

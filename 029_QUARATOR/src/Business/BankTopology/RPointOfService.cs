@@ -9,12 +9,12 @@ namespace QUARATOR.Business.BankTopology
     /// <summary>
     /// Объект бизнес-логики - Точка обслуживания.
     /// </summary>
-    [RLoadProcedure(ProcedureName = "PROVIDER_SERVICES.Topology_GetPoint", AutoAddErrorParam = false)]
-    [RSavedClassProperty(VarName = "p_nOBID", ClassPropertyName = "ID",
+    [RLoadProcedure("PROVIDER_SERVICES.Topology_GetPoint", AutoAddErrorParam = false)]
+    [RSavedClassProperty("p_nOBID", null, "ID",
         LoadDirection = System.Data.ParameterDirection.Input, LoadOraType = DbParameterType.ntfLongInt)]
-    [RSavedClassProperty(VarName = "p_nOBTP", ClassPropertyName = "TypeID",
+    [RSavedClassProperty("p_nOBTP", null, "TypeID",
         LoadDirection = System.Data.ParameterDirection.Input, LoadOraType = DbParameterType.ntfLongInt)]
-    [RSavedClassProperty(VarName = "j07name", ClassPropertyName = "Name")]
+    [RSavedClassProperty("j07name", null, "Name")]
     public class RPointOfService : RObject
     {
         /// <summary>
@@ -230,7 +230,7 @@ namespace QUARATOR.Business.BankTopology
         /// <summary>
         /// Состояние точки обслуживания.
         /// </summary>
-        [RSavedProperty(PropertyName = "STAT", VarName = "j07stat")]
+        [RSavedProperty("j07stat", "STAT")]
         private int STAT
         {
             get
@@ -266,7 +266,7 @@ namespace QUARATOR.Business.BankTopology
         /// <summary>
         /// Порядковый номер.
         /// </summary>
-        [RSavedProperty(PropertyName = "SBID", VarName = "j07sbid")]
+        [RSavedProperty("j07sbid", "SBID")]
         private decimal SequenceNumber
         {
             get
@@ -284,7 +284,7 @@ namespace QUARATOR.Business.BankTopology
         /// <summary>
         /// Маска типа точки обслуживания.
         /// </summary>
-        [RSavedProperty(VarName = "j07flag", PropertyName = "FLAG")]
+        [RSavedProperty("j07flag", "FLAG")]
         private string MASK
         {
             get
@@ -365,7 +365,7 @@ namespace QUARATOR.Business.BankTopology
         /// <summary>
         /// Код/идентификатор точки обслуживания.
         /// </summary>
-        [RSavedProperty(VarName = "j07code", PropertyName = "CODE")]
+        [RSavedProperty("j07code", "CODE")]
         public string Code
         {
             get
@@ -384,7 +384,7 @@ namespace QUARATOR.Business.BankTopology
         /// <summary>
         /// Идентификатор владельца точки обслуживания.
         /// </summary>
-        [RSavedProperty(VarName = "j07mbid", PropertyName = "MBID")]
+        [RSavedProperty("j07mbid", "MBID")]
         private decimal? MBID
         {
             get
@@ -403,7 +403,7 @@ namespace QUARATOR.Business.BankTopology
         /// <summary>
         /// Тип владельца точки обслуживания.
         /// </summary>
-        [RSavedProperty(VarName = "j07mbst", PropertyName = "MBST")]
+        [RSavedProperty("j07mbst", "MBST")]
         private long? MBST
         {
             get
@@ -448,7 +448,7 @@ namespace QUARATOR.Business.BankTopology
         /// <summary>
         /// Идентификатор корня топологии.
         /// </summary>
-        [RSavedProperty(VarName = "j07root", PropertyName = "ROOT")]
+        [RSavedProperty("j07root", "ROOT")]
         public decimal TopologyRootID
         {
             get

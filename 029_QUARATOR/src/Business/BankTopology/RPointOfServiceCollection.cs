@@ -8,7 +8,7 @@ namespace QUARATOR.Business.BankTopology
     /// <summary>
     /// Коллекция объектов типа RPointOfService.
     /// </summary>
-    [RReadCollection(ProcedureName = "PROVIDER_SERVICES.Topology_GetTopology", ColID = "J07OBID", AutoAddErrorParam = false, Method = RReadMethod.Execute)]
+    [RReadCollection("PROVIDER_SERVICES.Topology_GetTopology", ColID = "J07OBID", AutoAddErrorParam = false, Method = RReadMethod.Execute)]
     public class RPointOfServiceCollection : RObjectCollection<RPointOfService>
     {
         /// <summary>
@@ -45,7 +45,7 @@ namespace QUARATOR.Business.BankTopology
         /// <summary>
         /// Имя внешней системы.
         /// </summary>
-        [RServiceProperty(PropertyName = "p_sSYSN")]
+        [RServiceProperty("p_sSYSN")]
         public string SystemName
         {
             get
@@ -62,7 +62,7 @@ namespace QUARATOR.Business.BankTopology
         /// <summary>
         /// Тип топологии.
         /// </summary>
-        [RServiceProperty(PropertyName = "p_nTopologyType")]
+        [RServiceProperty("p_nTopologyType")]
         private int TopologyType
         {
             get
@@ -109,7 +109,7 @@ namespace QUARATOR.Business.BankTopology
             }
         }
 
-        [RServiceProperty(PropertyName = "p_nServiceID")]
+        [RServiceProperty("p_nServiceID")]
         private decimal ServiceID
         {
             get
@@ -124,7 +124,7 @@ namespace QUARATOR.Business.BankTopology
             }
         }
 
-        [RServiceProperty(PropertyName = "p_nCNTR")]
+        [RServiceProperty("p_nCNTR")]
         private decimal CNTR
         {
             get
@@ -143,7 +143,7 @@ namespace QUARATOR.Business.BankTopology
         [RNonServiceProperty]
         public RProviderAnaliticalIndicationValue Country { get; set; }
 
-        [RServiceProperty(PropertyName = "p_sRGNM")]
+        [RServiceProperty("p_sRGNM")]
         private string RGNM
         {
             get
@@ -160,7 +160,7 @@ namespace QUARATOR.Business.BankTopology
         [RNonServiceProperty]
         public RPopulationAggregate Region { get; set; }
 
-        [RServiceProperty(PropertyName = "p_sAREA")]
+        [RServiceProperty("p_sAREA")]
         private string AREA
         {
             get
@@ -177,7 +177,7 @@ namespace QUARATOR.Business.BankTopology
         [RNonServiceProperty]
         public RPopulationAggregate Area { get; set; }
 
-        [RServiceProperty(PropertyName = "p_sSITY")]
+        [RServiceProperty("p_sSITY")]
         private string CITY
         {
             get
@@ -194,7 +194,7 @@ namespace QUARATOR.Business.BankTopology
         [RNonServiceProperty]
         public RPopulationAggregate City { get; set; }
 
-        [RServiceProperty(PropertyName = "p_sPNNM")]
+        [RServiceProperty("p_sPNNM")]
         private string PNNM
         {
             get
@@ -211,7 +211,7 @@ namespace QUARATOR.Business.BankTopology
         [RNonServiceProperty]
         public RPopulationAggregate PopulationAggregate { get; set; }
 
-        [RServiceProperty(PropertyName = "p_ServiceIndicatorName")]
+        [RServiceProperty("p_ServiceIndicatorName")]
         private string ServiceIndicatorName
         {
             get
@@ -227,7 +227,7 @@ namespace QUARATOR.Business.BankTopology
             }
         }
 
-        [RServiceProperty(PropertyName = "p_ServiceIndicatorValue")]
+        [RServiceProperty("p_ServiceIndicatorValue")]
         private string ServiceIndicatorValue
         {
             get

@@ -48,7 +48,7 @@ namespace QUARATOR.Business.ExternalSystem
         {
             get
             {
-                return RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.EventHandlers);
+                return RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.TypicalEventHandlers);
             }
         }
 

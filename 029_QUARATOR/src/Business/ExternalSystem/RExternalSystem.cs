@@ -114,7 +114,7 @@ namespace QUARATOR.Business.ExternalSystem
             {
                 if (objSubscribeObjectsAll == null)
                 {
-                    objSubscribeObjectsAll = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.BusinessObjectType);
+                    objSubscribeObjectsAll = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.SubscribeObjectTypes);
                 }
                 return objSubscribeObjectsAll;
             }

@@ -113,11 +113,11 @@ namespace QUARATOR.Business.ExternalSystem
 			get
 			{
 				CheckLoad();
-				// Resolved once from the ExtSystemGateLogLevel collection using the one-character
+				// Resolved once from the LogLevels collection using the one-character
 				// level code.
 				if (objLogLevel == null && !string.IsNullOrEmpty(LogLevelID))
 				{
-					objLogLevel = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.ExtSystemGateLogLevel).FindByID(LogLevelID);
+					objLogLevel = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.LogLevels).FindByID(LogLevelID);
 				}
 				return objLogLevel;
 			}

@@ -5,7 +5,7 @@ namespace QUARATOR.Business.ExternalSystem
     /// <summary>
     /// Коллекция шлюзов внешней системы.
     /// </summary>
-    [RReadCollection(ProcedureName = "EXTERNAL_SYSTEM.ExternalSystemGateways_GetCRS", ColID = "i31gtid", AutoAddErrorParam = false)]
+    [RReadCollection("EXTERNAL_SYSTEM.ExternalSystemGateways_GetCRS", ColID = "i31gtid", AutoAddErrorParam = false)]
     public class RExternalSystemGatewayList : RObjectCollection<RExternalSystemGateway>
     {
         /// <summary>

@@ -147,7 +147,7 @@ namespace QUARATOR.Business.ExternalSystem
           
           // The class-level save attribute maps Name to p_sRQTP, so this collection item is the
           // request type stored in i24rqtp.
-          objRequestType = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.ExternalSystemRequestType).FindByID(Name);
+          objRequestType = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.ExternalSystemMessages).FindByID(Name);
         }
 
         return objRequestType;

@@ -153,7 +153,7 @@ namespace QUARATOR.Business.ExternalSystem
             }
         }
 
-        protected override void CorrectAfterCommit()
+        protected void CorrectAfterCommit()
         {
         }
 

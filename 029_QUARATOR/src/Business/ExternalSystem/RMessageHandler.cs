@@ -795,9 +795,9 @@ namespace QUARATOR.Business.ExternalSystem
 			{
 				if (PlHandlerExecuteFormatID != null)
 				{
-					// The format comes from the ExtMsgFormats collection, looked up by the stored
+					// The format comes from the PlHandlerExecuteFormats collection, looked up by the stored
 					// ID converted to an integer.
-					return RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.ExtMsgFormats)
+					return RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.PlHandlerExecuteFormats)
 						.FindByID(Convert.ToInt32(PlHandlerExecuteFormatID.Value));
 				}
 

@@ -8,20 +8,17 @@ namespace QUARATOR.Business.ExternalSystem
     /// <summary>
     /// Объект бизнес-логики "Сетевой адрес".
     /// </summary>
-    [RSavedClassProperty(PropertyName = "p_nSCDE", VarName = "j12scde",
-        ClassPropertyName = "ApplicationStateID")]
-    [RLoadProcedure(ProcedureName = "PROVIDER_CERTIFICATE.NetworkAddress_GetCRS", AutoAddErrorParam = false)]
-    [RSavedClassProperty(PropertyName = "p_bNew", ClassPropertyName = "New",
+    [RSavedClassProperty("j12scde", "p_nSCDE", "ApplicationStateID")]
+    [RLoadProcedure("PROVIDER_CERTIFICATE.NetworkAddress_GetCRS", AutoAddErrorParam = false)]
+    [RSavedClassProperty(null, "p_bNew", "New",
         SavedDirection = System.Data.ParameterDirection.Input, SavedOraType = DbParameterType.ntfLongInt)]
-    [RSavedClassProperty(PropertyName = "p_nOBTP", VarName = "p_nOBTP",
+    [RSavedClassProperty("p_nOBTP", "p_nOBTP", "TypeID",
+        LoadDirection = System.Data.ParameterDirection.Input, LoadOraType = DbParameterType.ntfLongInt)]
+    [RSavedClassProperty("p_nOBID", "p_nOBID", "ID",
         LoadDirection = System.Data.ParameterDirection.Input, LoadOraType = DbParameterType.ntfLongInt,
-        ClassPropertyName = "TypeID")]
-    [RSavedClassProperty(PropertyName = "p_nOBID", VarName = "p_nOBID",
-        LoadDirection = System.Data.ParameterDirection.Input, LoadOraType = DbParameterType.ntfLongInt,
-        SavedDirection = System.Data.ParameterDirection.InputOutput, SavedOraType = DbParameterType.ntfLongInt,
-        ClassPropertyName = "ID")]
-    [RDeleteProcedure(ProcedureName = "PROVIDER_CERTIFICATE.NetworkAddress_Delete", AutoAddErrorParam = false)]
-    [RSavedProcedure(ProcedureName = "PROVIDER_CERTIFICATE.NetworkAddress_Save", CallLoad = false)]
+        SavedDirection = System.Data.ParameterDirection.InputOutput, SavedOraType = DbParameterType.ntfLongInt)]
+    [RDeleteProcedure("PROVIDER_CERTIFICATE.NetworkAddress_Delete", AutoAddErrorParam = false)]
+    [RSavedProcedure("PROVIDER_CERTIFICATE.NetworkAddress_Save", CallLoad = false)]
     public class RNetworkAddress : RBusinessObject
     {
         /// <summary>
@@ -70,7 +67,7 @@ namespace QUARATOR.Business.ExternalSystem
         /// <summary>
         /// Код классификатора "Сетевой адрес".
         /// </summary>
-        [RSavedProperty(VarName = "j12clas", PropertyName = "p_nCLAS")]
+        [RSavedProperty("j12clas", "p_nCLAS")]
         private decimal ClassID
         {
             get 
@@ -100,7 +97,7 @@ namespace QUARATOR.Business.ExternalSystem
             {
                 // Looks the item up in the Address standard collection by the integer form of
                 // ClassID; an ID that isn't in that collection yields null.
-                return RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.Address).FindByID(
+                return RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.NetworkAddressClassifier).FindByID(
                     Convert.ToInt32(this.ClassID));
             }
 
@@ -128,7 +125,7 @@ namespace QUARATOR.Business.ExternalSystem
         /// <summary>
         /// Сетевой адрес.
         /// </summary>
-        [RSavedProperty(VarName = "j12addr", PropertyName = "p_sADDR")]
+        [RSavedProperty("j12addr", "p_sADDR")]
         public string NetworkAddress
         {
             get 
@@ -154,7 +151,7 @@ namespace QUARATOR.Business.ExternalSystem
         /// <summary>
         /// Идентификатор сущности (напр. МБ, устр-ва), к которой относится сетевой адрес.
         /// </summary>
-        [RSavedProperty(VarName = "j12mbid", PropertyName = "p_nMBID")]
+        [RSavedProperty("j12mbid", "p_nMBID")]
         private decimal OwnerID
         {
             get
@@ -179,7 +176,7 @@ namespace QUARATOR.Business.ExternalSystem
         /// <summary>
         /// Код типа сущности (напр. МБ, устр-ва), к которой относится сетевой адрес.
         /// </summary>
-        [RSavedProperty(VarName = "j12mbst", PropertyName = "p_nMBST")]
+        [RSavedProperty("j12mbst", "p_nMBST")]
         private long OwnerTypeID
         {
             get

@@ -134,7 +134,7 @@ namespace QUARATOR.ExternalSystem.DALDAVEL.Applications.ViewModels
                 if(this.documentTypes == null)
                 {
                     this.documentTypes = RStandardCollectionPull
-                        .GetStandardCollection(RStandardCollectionTypes.XMLDocumentType)
+                        .GetStandardCollection(RStandardCollectionTypes.RepositoryXMLDocumentTypes)
                         .OrderBy(o => o.Name)
                         .ToList();
                 }

@@ -23,9 +23,9 @@ namespace QUARATOR.Business.Legal
     [RSavedClassProperty("", "p_nTPID", "TypeID", DeleteName = "", SavedOraType = DbParameterType.NUMBER, SavedDirection = System.Data.ParameterDirection.Input)]
     [RSavedClassProperty("t84jpnm", "p_sJPNM", "Name")]
     [RSavedClassProperty("t84stat", "p_nSTAT", "ApplicationStateID")]
-    [RContextParameter(REnvironment.ContextParameters.Operation, "p_nOPID")]
-    [RContextParameter(REnvironment.ContextParameters.Session, "p_nSEID")]
-    [RContextParameter(REnvironment.ContextParameters.Package, "p_nPHID")]
+    [RContextParameter(RContextParameter.OPID, "p_nOPID")]
+    [RContextParameter(RContextParameter.SEID, "p_nSEID")]
+    [RContextParameter(RContextParameter.PHID, "p_nPHID")]
     [RSavedClassProperty("p_nJPID", "ID", LoadOraType = DbParameterType.NUMBER, LoadDirection = System.Data.ParameterDirection.Input, SavedOraType = DbParameterType.NUMBER, SavedDirection = System.Data.ParameterDirection.InputOutput)]
 
     #endregion

@@ -55,7 +55,7 @@ namespace QUARATOR.Business.Legal
         /// <summary>
         /// Raw post identifier kept for saving; callers read and write it through Post instead.
         /// </summary>
-        [RSavedProperty("T95POID", Legacy = "p_nPOID")]
+        [RSavedProperty("T95POID", "p_nPOID")]
         decimal? Poid
         {
             get { CheckLoad(); return _poid; }
@@ -89,7 +89,7 @@ namespace QUARATOR.Business.Legal
         }
 
         [RValidateProperty]
-        [RSavedProperty("T95CLID", Legacy = "p_nCLID", LoadName = nameof(ID))]
+        [RSavedProperty("T95CLID", "p_nCLID", nameof(ID))]
         public RClient Client
         {
             get
@@ -108,7 +108,7 @@ namespace QUARATOR.Business.Legal
             }
         }
 
-        [RSavedProperty("T95JPID", Legacy = "p_nJPID", LoadName = nameof(ID))]
+        [RSavedProperty("T95JPID", "p_nJPID", nameof(ID))]
         public ILegal Owner
         {
             get
@@ -144,7 +144,7 @@ namespace QUARATOR.Business.Legal
         #endregion STAT
 
         #region Levl
-        [RSavedProperty("T95LEVL", Legacy = "p_nLEVL")]
+        [RSavedProperty("T95LEVL", "p_nLEVL")]
         decimal? Levl
         {
             get { CheckLoad(); return _levl; }
@@ -185,7 +185,7 @@ namespace QUARATOR.Business.Legal
         /// The flag is a string of positions, and only its first character is read and written
         /// here.
         /// </summary>
-        [RSavedProperty("T95FLAG", Legacy = "p_sFLAG")]
+        [RSavedProperty("T95FLAG", "p_sFLAG")]
         string Flag
         {
             get
@@ -224,7 +224,7 @@ namespace QUARATOR.Business.Legal
 
         #region DateBegin
 
-        [RSavedProperty("T95DBEG", Legacy = "P_dDBEG")]
+        [RSavedProperty("T95DBEG", "P_dDBEG")]
         public DateTime? DateBegin
         {
             get
@@ -242,7 +242,7 @@ namespace QUARATOR.Business.Legal
         #endregion DateBegin
         #region DateEnd
 
-        [RSavedProperty("T95DEND", Legacy = "P_dDEND" )]
+        [RSavedProperty("T95DEND", "P_dDEND")]
         public DateTime? DateEnd
         {
             get

@@ -6,7 +6,7 @@ namespace QUARATOR.Business.BankTopology.Service
     /// <summary>
     /// Получает точку обслуживания по коду и имени системы
     /// </summary>
-    [RServiceName(ServiceName = "PROVIDER_SERVICES.Topology_GetPointByCode", AutoAddErrorParam = false)]
+    [RServiceName("PROVIDER_SERVICES.Topology_GetPointByCode", AutoAddErrorParam = false)]
     internal class RGetPointOfServiceByCodeAndSystemNameService : RExecServiceAdapter
     {
         /// <summary>
@@ -57,7 +57,7 @@ namespace QUARATOR.Business.BankTopology.Service
         /// <summary>
         /// Код точки обслуживания
         /// </summary>
-        [RServiceProperty(PropertyName = "p_sCODE")]
+        [RServiceProperty("p_sCODE")]
         public string PointCode
         {
             get
@@ -74,7 +74,7 @@ namespace QUARATOR.Business.BankTopology.Service
         /// <summary>
         /// Идентификатор системы, из которой приходит отделение
         /// </summary>
-        [RServiceProperty(PropertyName = "p_sSYSN")]
+        [RServiceProperty("p_sSYSN")]
         private string SYSN
         {
             get 
@@ -87,7 +87,7 @@ namespace QUARATOR.Business.BankTopology.Service
         /// <summary>
         /// Идентификатор точки обслуживания
         /// </summary>
-        [RServiceProperty(PropertyName = "p_nOBID", Direction = System.Data.ParameterDirection.Output, OutDbType = DbParameterType.ntfLongInt)]
+        [RServiceProperty("p_nOBID", Direction = System.Data.ParameterDirection.Output, OutDbType = DbParameterType.ntfLongInt)]
         private decimal? PointId
         {
             get

@@ -8,7 +8,7 @@ namespace QUARATOR.Business.BankTopology.Service
     /// <summary>
     /// Сервис получения точки обслуживания по отделению
     /// </summary>
-    [RServiceName(ServiceName = "PROVIDER_SERVICES.Topology_GetPoint")]
+    [RServiceName("PROVIDER_SERVICES.Topology_GetPoint")]
     internal class RGetPointOfServiceByDepartmentService : RExecServiceAdapter
     {
         private IDepartment objDepartment;
@@ -29,7 +29,7 @@ namespace QUARATOR.Business.BankTopology.Service
         /// <summary>
         /// Идентификатор отделения
         /// </summary>
-        [RServiceProperty(PropertyName = "p_nOWID")]
+        [RServiceProperty("p_nOWID")]
         private decimal OWID
         {
             // Throws if the department passed in was null; the constructor does not check it.
@@ -39,19 +39,19 @@ namespace QUARATOR.Business.BankTopology.Service
         /// <summary>
         /// Тип отделения
         /// </summary>
-        [RServiceProperty(PropertyName = "p_nOWST")]
+        [RServiceProperty("p_nOWST")]
         private decimal OWST
         {
             get { return (decimal)objDepartment.Status; }
         }
 
-        [RServiceProperty(PropertyName = "p_nServiceId")]
+        [RServiceProperty("p_nServiceId")]
         private decimal ProviderServiceId
         {
             get { return objService.ID; }
         }
 
-        [RServiceProperty(PropertyName = "p_nPointId", Direction = System.Data.ParameterDirection.Output, OutDbType = DbParameterType.ntfLongInt)]
+        [RServiceProperty("p_nPointId", Direction = System.Data.ParameterDirection.Output, OutDbType = DbParameterType.ntfLongInt)]
         private decimal? PointId
         {
             get { return this.nPointId; }

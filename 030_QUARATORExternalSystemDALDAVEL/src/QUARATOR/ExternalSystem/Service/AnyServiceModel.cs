@@ -103,7 +103,7 @@ namespace QUARATOR.ExternalSystem.Service
                 // Loaded on first access and cached for the lifetime of the model.
                 if (typicalServices == null)
                 {
-                    typicalServices = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.ModuleType);
+                    typicalServices = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.TypicalServices);
                 }
                 return typicalServices;
             }
