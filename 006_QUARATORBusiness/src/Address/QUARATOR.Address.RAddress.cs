@@ -15,11 +15,11 @@ namespace QUARATOR.Business.Address
     /// an insert from an update.
     /// </summary>
     [RSavedClassProperty("n40npad", "p_sNPAD", "Name")]
-    [RContextParameter(RContextParameter.ObjectHolderOID, "p_nSEID", "p_nSEID")]
-    [RContextParameter(RContextParameter.PersonHolderID, "p_nPHID", "p_nPHID")]
+    [RContextParameter(RContextParameter.SEID, "p_nSEID", "p_nSEID")]
+    [RContextParameter(RContextParameter.PHID, "p_nPHID", "p_nPHID")]
     [RSavedProcedure("ADRESS.saveAddress", ThisOnly = true, CallLoad = false)]
     [RDeleteProcedure("ADRESS.deleteAddress", AutoAddErrorParam = false)]
-    [RContextParameter(RContextParameter.OperConsultationID, "p_nOPID", "p_nOPID")]
+    [RContextParameter(RContextParameter.OPID, "p_nOPID", "p_nOPID")]
     [RSavedClassProperty("p_nOBID", "p_nOBID", "ID", LoadOraType = DbParameterType.ora_Integer, LoadDirection = ParameterDirection.Input, SavedOraType = DbParameterType.ora_Integer, SavedDirection = ParameterDirection.InputOutput, DeleteName = "")]
     [RSavedClassProperty("", "p_bNew", "New", SavedOraType = DbParameterType.ora_Integer, SavedDirection = ParameterDirection.Input)]
     [RLoadProcedure("ADRESS.GetAddress", AutoAddErrorParam = false)]
@@ -56,7 +56,7 @@ namespace QUARATOR.Business.Address
         /// loaded or copied, so two RAddress objects loaded with the same ID are not equal, and
         /// neither is a copy made by CopyFromAddress.
         /// </summary>
-        private Guid guid = Guid.NewGuid();
+        private Guid guid = System.Guid.NewGuid();
 
         private RObject objOwner;
         /// <summary>
@@ -942,7 +942,7 @@ namespace QUARATOR.Business.Address
         /// kept, and the country is reset to the resident country. Calling this twice with true
         /// replaces the first snapshot with the already cleared state.
         /// </summary>
-        public void ClearAddress(bool changeResidency)
+        public void ClearAddress(bool changeResidency = false)
         {
             if (changeResidency)
             {

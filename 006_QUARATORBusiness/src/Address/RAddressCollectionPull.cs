@@ -60,7 +60,7 @@ namespace QUARATOR.Business.Address
     {
       if (objAddressTypeCollection == null)
       {
-        objAddressTypeCollection = new RAddressTypeCollection(null);
+        objAddressTypeCollection = new RAddressTypeCollection((decimal?)null);
         ((QUARATOR.Collection.ObservableCollectionWithViewFactory<RAddressType>)objAddressTypeCollection).Load();
       }
 

@@ -115,7 +115,7 @@ namespace QUARATOR.Business.Schedule
                 // collection are not picked up.
                 if (systemNameCollection == null)
                 {
-                    var col = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.Schedule_SysName);
+                    var col = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.ScheduleTypeSystemNames);
                     // The placeholder is inserted before sorting; because its StringID is empty,
                     // ordering by StringID keeps it first.
                     col.Insert(0, EmptySystemName);

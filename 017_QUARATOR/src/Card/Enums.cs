@@ -251,6 +251,11 @@ namespace QUARATOR.Card.Model.Implementation
     public enum RFinAuthorisationFlags : uint
     {
         /// <summary>
+        /// No field is returned
+        /// </summary>
+        None = 0,
+
+        /// <summary>
         /// Тип операции [Операция] (P003)
         /// </summary>
         [DisplayString("Тип операции (P003)")]

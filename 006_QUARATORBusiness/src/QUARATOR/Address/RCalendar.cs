@@ -52,7 +52,7 @@ namespace QUARATOR.Address
         {
             base.Initialize();
 
-            SetTypeID(RObjectStandardTypes.RCalendar);
+            SetTypeID(RObjectStandardTypes.Calendar);
             m_Description = string.Empty;
             m_LowPeriodBorder = new DateTime(DateTime.Now.Year, DateTime.Now.Month, 1);
             // Going to the first of next month and stepping back one day gives the last day of

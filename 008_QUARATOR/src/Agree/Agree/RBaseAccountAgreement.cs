@@ -31,13 +31,13 @@ namespace QUARATOR.Agree.Agree
         {
             // Every account agreement gets the standard AccountAgreement type, whichever
             // constructor creates it.
-            SetTypeID(RObjectStandardTypes.AccountAgreement);
+            SetTypeID(RObjectStandardTypes.RAccountAgreement);
         }
 
         public RBaseAccountAgreement(decimal id)
             : base(id)
         {
-            SetTypeID(RObjectStandardTypes.AccountAgreement);
+            SetTypeID(RObjectStandardTypes.RAccountAgreement);
             // Sets the ID again after the base constructor, together with the type set just above.
             SetID(id);
         }

@@ -106,7 +106,7 @@ namespace QUARATOR.Agree.Agree
                 {
                     //Загрузка объекта
                     _currency =
-                        RBusinessObjectFactory.Current.GetObject(InterestShemaCurrCode, RObjectStandardTypes.CURRENCY) as
+                        RBusinessObjectFactory.Current.GetObject(InterestShemaCurrCode, RObjectStandardTypes.Currency) as
                         QUARATOR.Business.Money.ICurrency;
                 }
                 return _currency;

@@ -19,7 +19,7 @@ namespace QUARATOR.Agree.Services
         /// ID is input/output: it stays null for a new agreement, so the procedure can assign an ID
         /// and return it here.
         /// </summary>
-        [RServiceProperty("ID", ParameterDirection.InputOutput, OutDbType = DbParameterType.Decimal)]
+        [RServiceProperty("ID", Direction = ParameterDirection.InputOutput, OutDbType = DbParameterType.Decimal)]
         public decimal? ID { get; protected set; }
 
         [RServiceProperty("Name")]
@@ -110,10 +110,10 @@ namespace QUARATOR.Agree.Services
         /// <summary>
         /// Output flag of one character returned by the procedure.
         /// </summary>
-        [RServiceProperty("CREACARD", ParameterDirection.Output, OutDbType= DbParameterType.NVarChar, Size=1)]
+        [RServiceProperty("CREACARD", Direction = ParameterDirection.Output, OutDbType= DbParameterType.NVarChar, Size=1)]
         public string CreateCard { get; protected set; }
 
-        [RServiceProperty("XMLOptionString", ParameterDirection.Input, Size = 32000)]
+        [RServiceProperty("XMLOptionString", Direction = ParameterDirection.Input, Size = 32000)]
         public string XMLOptionString { get; set; }
 
         [RServiceProperty("BaseProcent")]
@@ -192,9 +192,9 @@ namespace QUARATOR.Agree.Services
         [RServiceProperty("MinRequirementPerc")]
         public decimal? MinRequirementPercentage { get; private set; }
 
-        [RServiceProperty("P_ERROR", ParameterDirection.Output, OutDbType = DbParameterType.NVarChar, Size = 32000)]
+        [RServiceProperty("P_ERROR", Direction = ParameterDirection.Output, OutDbType = DbParameterType.NVarChar, Size = 32000)]
         public string P_ERROR { get; set; }
-        [RServiceProperty("P_ERROR_PARAM", ParameterDirection.Output, OutDbType = DbParameterType.NVarChar, Size = 32000)]
+        [RServiceProperty("P_ERROR_PARAM", Direction = ParameterDirection.Output, OutDbType = DbParameterType.NVarChar, Size = 32000)]
         public string P_ERROR_PARAM { get; set; }
 
         public CreateDepositAgreeAdapter(RBaseAgree agree, IRSaveProvider pConnection)

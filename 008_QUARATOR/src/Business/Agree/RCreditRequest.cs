@@ -20,13 +20,13 @@ namespace QUARATOR.Business.Agree
 	/// </summary>
 	[RLoadProcedure("CREDITREQ.GETCREREQ_CRS", AutoAddErrorParam = false)]
 	[RSavedClassProperty("N78STAT", "STAT", "ApplicationStateID", SavedOraType = DbParameterType.Number)]
-	[RContextParameter(RContextParameter.UserContext, "p_nEMID")]
+	[RContextParameter(RContextParameter.EMID, "p_nEMID")]
 	[RSavedProcedure("CREDITREQ.SAVECREREQ")]
 	[RSavedClassProperty("OBID", "OBID", "ID", LoadOraType = DbParameterType.Integer, LoadDirection = System.Data.ParameterDirection.Input, SavedOraType = DbParameterType.Integer, SavedDirection = System.Data.ParameterDirection.InputOutput)]
 	[RSavedClassProperty("N78RQID", "RQID", "ExternalSystemNumber", SavedOraType = DbParameterType.VarChar2, SavedSize = 60, SavedDirection = System.Data.ParameterDirection.InputOutput)]
-	[RContextParameter(RContextParameter.OperationContext, "p_nOPID")]
-	[RContextParameter(RContextParameter.PhysicalContext, "p_nPHID")]
-	[RContextParameter(RContextParameter.SecurityContext, "p_nSEID")]
+	[RContextParameter(RContextParameter.OPID, "p_nOPID")]
+	[RContextParameter(RContextParameter.PHID, "p_nPHID")]
+	[RContextParameter(RContextParameter.SEID, "p_nSEID")]
 	public class RCreditRequest : RBusinessObject
 	{
 		

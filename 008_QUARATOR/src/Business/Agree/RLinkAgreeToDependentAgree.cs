@@ -9,9 +9,9 @@ namespace QUARATOR.Business.Agree
     [RSavedProcedure("Agreend.SaveLinkAgreeToDependentAgree", ThisOnly = true)]
     [RLoadProcedure("Agreend.GetLinkAgreeToDependentAgree", ThisOnly = true)]
     [RDeleteProcedure("Agreend.SaveLinkAgreeToDependentAgree", ThisOnly = true)]
-    [RSavedClassProperty(oraName: "TGID", propName: "TGID", idName: "ID", SavedOraType = DbParameterType.Number, SavedDirection = System.Data.ParameterDirection.InputOutput, LoadOraType = DbParameterType.Number, LoadDirection = System.Data.ParameterDirection.Input)]
-    [RSavedClassProperty(oraName: "", propName: "IsNew", idName: "IsNew", SavedOraType = DbParameterType.Number, SavedDirection = System.Data.ParameterDirection.Input)]
-    [RSavedClassProperty(oraName: "", propName: "IsDeleted", idName: "IsDeleted", SavedOraType = DbParameterType.Number, SavedDirection = System.Data.ParameterDirection.Input)]
+    [RSavedClassProperty("TGID", "TGID", "ID", SavedOraType = DbParameterType.Number, SavedDirection = System.Data.ParameterDirection.InputOutput, LoadOraType = DbParameterType.Number, LoadDirection = System.Data.ParameterDirection.Input)]
+    [RSavedClassProperty("", "IsNew", "IsNew", SavedOraType = DbParameterType.Number, SavedDirection = System.Data.ParameterDirection.Input)]
+    [RSavedClassProperty("", "IsDeleted", "IsDeleted", SavedOraType = DbParameterType.Number, SavedDirection = System.Data.ParameterDirection.Input)]
     public class RLinkAgreeToDependentAgree : RObject
     {
         /// Конструктор
@@ -53,7 +53,7 @@ namespace QUARATOR.Business.Agree
         decimal? d_operationDocumentID;
         DateTime? dt_DateEffective;
         /// Идентификатор основного соглашения
-        [RSavedProperty(oraName: "N58AGID", propName: "BaseAgreeID")]
+        [RSavedProperty("N58AGID", "BaseAgreeID")]
         public decimal BaseAgreeID
         {
             get
@@ -132,7 +132,7 @@ namespace QUARATOR.Business.Agree
             }
         }
         /// Внутренний код подвида банковского обслуживания из схемы
-        [RSavedProperty(oraName: "N58BACP", propName: "BankingAccomodationType")]
+        [RSavedProperty("N58BACP", "BankingAccomodationType")]
         public decimal BankingAccomodationType
         {
             get
@@ -149,7 +149,7 @@ namespace QUARATOR.Business.Agree
             }
         }
         /// Код продукта
-        [RSavedProperty(oraName: "N58AGTP", propName: "ProductCode")]
+        [RSavedProperty("N58AGTP", "ProductCode")]
         public decimal ProductCode
         {
             get
@@ -253,7 +253,7 @@ namespace QUARATOR.Business.Agree
         }
         #region Misc
         /// 1 если новый
-        [RSavedProperty(oraName: "", propName: "IsNew")]
+        [RSavedProperty("", "IsNew")]
         public decimal IsNew
         {
             get
@@ -264,7 +264,7 @@ namespace QUARATOR.Business.Agree
             }
         }
         /// 1 если ставим на удаление
-        [RSavedProperty(oraName: "", propName: "Deleted")]
+        [RSavedProperty("", "Deleted")]
         public decimal IsDeleted
         {
             get

@@ -18,9 +18,9 @@ namespace QUARATOR.Business.Agree
 	[RDeleteProcedure("SOURCEDOC.Document_Delete", AutoAddErrorParam = true)]
 	[RSavedClassProperty("DocumentID", "p_nID", "ID", DeleteName = "p_nDocumentID", SavedOraType = DbParameterType.Number, SavedDirection = ParameterDirection.InputOutput, LoadOraType = DbParameterType.Number, LoadDirection = ParameterDirection.InputOutput)]
 	[RSavedClassProperty("", "New", "New")]
-	[RContextParameter(RContextParameter.OperationID, "p_nOPID")]
-	[RContextParameter(RContextParameter.PreliminaryOperationID, "p_nPHID")]
-	[RContextParameter(RContextParameter.SequenceID, "p_nSEID")]
+	[RContextParameter(RContextParameter.OPID, "p_nOPID")]
+	[RContextParameter(RContextParameter.PHID, "p_nPHID")]
+	[RContextParameter(RContextParameter.SEID, "p_nSEID")]
 
 	[RSavedClassProperty("N42DOCN", "p_sName", "Name")]
 	[RSavedClassProperty("N42OBTP", "p_nTypeID", "TypeID", DeleteName = "")]

@@ -80,11 +80,11 @@ namespace QUARATOR.Business.Agree
             get; private set;
         }
      
-        [RServiceProperty("P_ERROR", System.Data.ParameterDirection.Output, 
+        [RServiceProperty("P_ERROR", Direction = System.Data.ParameterDirection.Output, 
             OutDbType = DbParameterType.NVarChar, Size = 32000)]
         public string P_ERROR { get; set; }
 
-        [RServiceProperty("P_ERROR_PARAM", System.Data.ParameterDirection.Output, 
+        [RServiceProperty("P_ERROR_PARAM", Direction = System.Data.ParameterDirection.Output, 
             OutDbType = DbParameterType.NVarChar, Size = 32000)]
         public string P_ERROR_PARAM { get; set; }
         

@@ -23,16 +23,16 @@ namespace QUARATOR.Business.Document
 {
     [RLoadProcedureAttribute("SOURCEDOC.DocumentGet", ThisOnly = true)]
     [RSavedProcedureAttribute("SOURCEDOC.Havings_Save", ThisOnly = true)]
-    [RSavedClassProperty(Property = "New", Name = "", PropertyName = "New")]
-    [RSavedClassProperty(Property = "p_sName", Name = "N42DOCN", PropertyName = "Name")]
-    [RContextParameter(RContextParameter.OperatorId, "p_nOPID", "p_nOPID")]
-    [RSavedClassProperty(Property = "p_nState", Name = "N42SCDE", PropertyName = "ApplicationStateID")]
-    [RSavedClassProperty(Property = "p_nID", Name = "DocumentID", PropertyName = "ID", SavedDirection = System.Data.ParameterDirection.InputOutput, LoadDirection =
+    [RSavedClassProperty("", "New", "New")]
+    [RSavedClassProperty("N42DOCN", "p_sName", "Name")]
+    [RContextParameter(RContextParameter.OPID, "p_nOPID", "p_nOPID")]
+    [RSavedClassProperty("N42SCDE", "p_nState", "ApplicationStateID")]
+    [RSavedClassProperty("DocumentID", "p_nID", "ID", SavedDirection = System.Data.ParameterDirection.InputOutput, LoadDirection =
         System.Data.ParameterDirection.InputOutput, DeleteName = "DocumentID", SavedOraType = DbParameterType.Number, LoadOraType = DbParameterType.Number)
         ]
-    [RSavedClassProperty(Property = "p_nTypeID", Name = "N42OBTP", PropertyName = "TypeID", DeleteName = "")]
-    [RContextParameter(RContextParameter.SessionId, "p_nSEID", "p_nSEID")]
-    [RContextParameter(RContextParameter.PhaseId, "p_nPHID", "p_nPHID")]
+    [RSavedClassProperty("N42OBTP", "p_nTypeID", "TypeID", DeleteName = "")]
+    [RContextParameter(RContextParameter.SEID, "p_nSEID", "p_nSEID")]
+    [RContextParameter(RContextParameter.PHID, "p_nPHID", "p_nPHID")]
     public class RHavings : RBusinessObject<HavingsState>, IHavings
     {
         DateTime? _DateReg;
@@ -115,7 +115,7 @@ namespace QUARATOR.Business.Document
 
         #region IHavings Members
 
-        [RSavedProperty(Name = "N42DTST", Property = "p_dDateReg", SavedOraType = DbParameterType.Date)]
+        [RSavedProperty("N42DTST", "p_dDateReg", SavedOraType = DbParameterType.Date)]
         [RValidateProperty]
         [DataMember]
         public DateTime? DateReg
@@ -124,7 +124,7 @@ namespace QUARATOR.Business.Document
             set { _DateReg = value; NotifyPropertyChanged(() => DateReg); }
         }
 
-        [RSavedProperty(Name = "N42DTEX", Property = "p_dDateSale", SavedOraType = DbParameterType.Date)]
+        [RSavedProperty("N42DTEX", "p_dDateSale", SavedOraType = DbParameterType.Date)]
         [RValidateProperty]
         [DataMember]
         public DateTime? DateSale
@@ -133,7 +133,7 @@ namespace QUARATOR.Business.Document
             set { _DateSale = value; NotifyPropertyChanged(() => DateSale); }
         }
 
-        [RSavedProperty(Name = "N42COMM", Property = "p_sDescription", SavedOraType = DbParameterType.Varchar, SavedSize = 4000)]
+        [RSavedProperty("N42COMM", "p_sDescription", SavedOraType = DbParameterType.Varchar, SavedSize = 4000)]
         [RValidateProperty]
         [DataMember]
         public string Description
@@ -142,14 +142,14 @@ namespace QUARATOR.Business.Document
             set { _Description = value; NotifyPropertyChanged(() => Description); }
         }
 
-        [RSavedProperty(Name = "N42OIDS", Property = "p_nOperId")]
+        [RSavedProperty("N42OIDS", "p_nOperId")]
         public virtual decimal? OperId
         {
             get { CheckLoad(); return _OperId; }
             set { _OperId = value; NotifyPropertyChanged(() => OperId); }
         }
 
-        [RSavedProperty(Name = "N42OIDB", Property = "p_nOperIdSale")]
+        [RSavedProperty("N42OIDB", "p_nOperIdSale")]
         public virtual decimal? OperIdSale
         {
             get { CheckLoad(); return _OperIdSale; }
@@ -168,7 +168,7 @@ namespace QUARATOR.Business.Document
         /// <summary>
         /// Поле сохранения свойств имущества
         /// </summary>
-        [RSavedProperty(Name = "N42FLAG", Property = "p_sFlags")]
+        [RSavedProperty("N42FLAG", "p_sFlags")]
         protected string Flags
         {
             // A null value is turned into an empty string so the category code can read Flags
@@ -266,7 +266,7 @@ namespace QUARATOR.Business.Document
         /// <summary>
         /// Поле сохранения качества имущества
         /// </summary>
-        [RSavedProperty(Name = "N42DPTR", Property = "p_nDPTR")]
+        [RSavedProperty("N42DPTR", "p_nDPTR")]
         public int QualityID
         {
             get
@@ -290,7 +290,7 @@ namespace QUARATOR.Business.Document
         /// Код типа имущества
         /// </summary>
         [RValidateProperty]
-        [RSavedProperty(Name = "N42DOBR", Property = "p_nDobr")]
+        [RSavedProperty("N42DOBR", "p_nDobr")]
         public decimal? CodeType
         {
             get
@@ -322,7 +322,7 @@ namespace QUARATOR.Business.Document
         /// <summary>
         /// XML описание имущества
         /// </summary>
-        [RSavedProperty(Name = "N42XINF", Property = "XmlInfo")]
+        [RSavedProperty("N42XINF", "XmlInfo")]
         public string XMLInfo
         {
             get
@@ -338,7 +338,7 @@ namespace QUARATOR.Business.Document
         /// <summary>
         /// Идентификатор МИВПобщего типа связанного с данным имуществом объекта
         /// </summary>
-        [RSavedProperty(Name = "N42FRID", Property = "p_nFRID")]
+        [RSavedProperty("N42FRID", "p_nFRID")]
         public decimal? SourceID
         {
             get { CheckLoad(); return _SourceID; }
@@ -348,7 +348,7 @@ namespace QUARATOR.Business.Document
         /// <summary>
         /// Код классификации типа имущества общий
         /// </summary>
-        [RSavedProperty(Name = "N42SOID", Property = "p_nSOID")]
+        [RSavedProperty("N42SOID", "p_nSOID")]
         public decimal? SourceTypeID
         {
             get { CheckLoad(); return nSourceTypeID; }
@@ -358,7 +358,7 @@ namespace QUARATOR.Business.Document
         /// <summary>
         /// Идентификатор Владельца (МИВП)
         /// </summary>
-        [RSavedProperty(Name = "N42CLID", Property = "p_nCLID", SavedOraType = DbParameterType.Number)]
+        [RSavedProperty("N42CLID", "p_nCLID", SavedOraType = DbParameterType.Number)]
         [DataMember(Name = "ClientID")]
         public decimal? CLID
         {
@@ -369,7 +369,7 @@ namespace QUARATOR.Business.Document
         /// <summary>
         /// Общий код типа Владельца (МИВП)
         /// </summary>
-        [RSavedProperty(Name = "N42CLTP", Property = "p_nCLTP", SavedOraType = DbParameterType.Long)]
+        [RSavedProperty("N42CLTP", "p_nCLTP", SavedOraType = DbParameterType.Long)]
         public long? CLTP
         {
             get { CheckLoad(); return _CLTP; }
@@ -425,7 +425,7 @@ namespace QUARATOR.Business.Document
         /// <summary>
         /// Свойства имущества
         /// </summary>
-        [RSavedProperty(Name = "N42DOFL", Property = "p_nDOFL", SavedOraType = DbParameterType.Long)]
+        [RSavedProperty("N42DOFL", "p_nDOFL", SavedOraType = DbParameterType.Long)]
         protected int? Properties
         {
             get

@@ -18,10 +18,10 @@ using QUARATOR.Common;
 
 namespace QUARATOR.Business.TrustAgree
 {
-    [RContextParameter(RContextParameter.PERSON, "p_nPHID", "p_nPHID")]
-    [RContextParameter(RContextParameter.OPERATION, "p_nOPID", "p_nOPID")]
-    [RContextParameter(RContextParameter.SERVICE, "p_nSEID", "p_nSEID")]
-    [RContextParameter(RContextParameter.ESR, "p_nEMID", "p_nEMID")]
+    [RContextParameter(RContextParameter.PHID, "p_nPHID", "p_nPHID")]
+    [RContextParameter(RContextParameter.OPID, "p_nOPID", "p_nOPID")]
+    [RContextParameter(RContextParameter.SEID, "p_nSEID", "p_nSEID")]
+    [RContextParameter(RContextParameter.EMID, "p_nEMID", "p_nEMID")]
     [RSavedClassProperty("", "New", "New")]
     [RSavedClassProperty("DocumentID", "DocumentID", "ID", SavedOraType = DbParameterType.Long, SavedDirection = System.Data.ParameterDirection.InputOutput, LoadOraType = DbParameterType.Long, LoadDirection = System.Data.ParameterDirection.InputOutput)]
     [RSavedClassProperty("N42DOCN", "DocNumber", "Name")]

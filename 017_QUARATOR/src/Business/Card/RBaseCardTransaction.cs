@@ -243,8 +243,8 @@ namespace QUARATOR.Business.Card {
         /// Two columns feed one ISum: s01p049 maps to Currency.ID and s01p004 to
         /// AmountInMinimalUnit. On save, each goes out as its own parameter.
         /// </summary>
-        [RSavedProperty("s01p049", "p_sP049", new string[] { "Currency.ID" })]
-        [RSavedProperty("s01p004", "p_sP004", new string[] { "AmountInMinimalUnit" })]
+        [RSavedProperty("s01p049", "p_sP049", "Currency.ID")]
+        [RSavedProperty("s01p004", "p_sP004", "AmountInMinimalUnit")]
         public ISum TransactionSum {
             get {
                 CheckLoad();
@@ -258,8 +258,8 @@ namespace QUARATOR.Business.Card {
             }
         }
 
-        [RSavedProperty("s01p050", "p_sP050", new string[] { "Currency.ID" })]
-        [RSavedProperty("s01p005", "p_sP005", new string[] { "AmountInMinimalUnit" })]
+        [RSavedProperty("s01p050", "p_sP050", "Currency.ID")]
+        [RSavedProperty("s01p005", "p_sP005", "AmountInMinimalUnit")]
         public ISum SubmissionTransactionSum {
             get {
                 CheckLoad();

@@ -74,7 +74,7 @@ namespace QUARATOR.Card.Model.Implementation
         protected override void Initialize()
         {
             // The type ID must be set before base initialisation, which may depend on it.
-            this.SetTypeID(RObjectStandardTypes.Card_Design);
+            this.SetTypeID(RObjectStandardTypes.CardDesign);
             base.Initialize();
         }
 

@@ -33,7 +33,7 @@ namespace QUARATOR.Card.Model.Implementation
         , SavedDirection = ParameterDirection.InputOutput)]
     [QUARATOR.Common.RSavedClassProperty("", "IsNew", "New", SavedOraType = DbParameterType.Decimal, SavedDirection = ParameterDirection.Input)]
     [QUARATOR.Common.RSavedClassProperty("B62IBRD", "IssBINRangeDescript", "Name")]
-    public class RCardRange : ROverloadedOnServerObject, ICardRange, AdditionalInfo.IDynamicTypeDescriptor
+    public class RCardRange : ROverloadedOnServerObject, ICardRange, IDynamicTypeDescriptor
     {
         private decimal kindOfCardID; // b62KNoC
         /// <summary>

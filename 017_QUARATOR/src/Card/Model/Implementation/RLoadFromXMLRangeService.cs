@@ -9,9 +9,9 @@ namespace QUARATOR.Card.Model.Implementation
     /// import runs under the current user's operation.
     /// </summary>
     [RServiceName("RCARD_NET.CardRange_SaveFromClobXML", AutoAddErrorParam = false)]
-    [RContextParameter(RContextParameter.Employee, "p_nEMID", "p_nEMID")]
-    [RContextParameter(RContextParameter.Operation, "p_nPHID", "p_nPHID")]
-    [RContextParameter(RContextParameter.OperationDay, "p_nOPID", "p_nOPID")]
+    [RContextParameter(RContextParameter.EMID, "p_nEMID", "p_nEMID")]
+    [RContextParameter(RContextParameter.PHID, "p_nPHID", "p_nPHID")]
+    [RContextParameter(RContextParameter.OPID, "p_nOPID", "p_nOPID")]
     internal class RLoadFromXMLRangeService : RExecServiceAdapter
     {
         public RLoadFromXMLRangeService(string clobContent) : base()

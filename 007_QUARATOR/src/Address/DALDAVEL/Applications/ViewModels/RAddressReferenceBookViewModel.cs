@@ -173,7 +173,7 @@ namespace QUARATOR.Address.DALDAVEL.Applications.ViewModels
                 {
                     // Levels must lie strictly deeper than the parent's level, so with a parent at
                     // level ID 3 only IDs 4 and up stay.
-                    objLevels = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.AdressReferenceBookLevel);
+                    objLevels = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.AddressReferenceBookLevels);
                     // Reading AddressReferenceBookElement here can create or load the entry, so
                     // the create or edit mode must already be set.
                     if (this.AddressReferenceBookElement.ParentElement != null)
