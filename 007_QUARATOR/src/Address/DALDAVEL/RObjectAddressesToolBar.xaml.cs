@@ -16,6 +16,11 @@ namespace QUARATOR.Address.DALDAVEL
 			InitializeComponent();
 		}
 
+		private ContextMenu PossibleAddressMenu
+		{
+			get { return (ContextMenu)AddAddressButton.Resources["PossibleAddressMenu"]; }
+		}
+
 		#region Private Method
 		private void AddAddressButtonOpen(object sender, RoutedEventArgs e)
 		{

@@ -201,7 +201,7 @@ namespace QUARATOR.Business.Errand
         {
             base.Initialize();
             if (TypeID == 0)
-                TypeID = (int)RErrandType.TypicalErrand;
+                TypeID = (int)QUARATOR.Core.RObjectStandardTypes.TypicalErrand;
         }
 
         /// <summary>

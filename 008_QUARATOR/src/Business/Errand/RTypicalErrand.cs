@@ -34,7 +34,7 @@ namespace QUARATOR.Business.Errand
         {
             base.Initialize();
             if (TypeID == 0)
-                TypeID = (int)RErrandType.TypicalErrand;
+                TypeID = (int)QUARATOR.Core.RObjectStandardTypes.TypicalErrand;
         }
 
         #region Overrides
