@@ -8,5 +8,7 @@ namespace QUARATOR.Collection
 		// Other names of the same states, as the filling process uses them
 		Closed = Created, InWork = Filling, InProcess = PartlyFilled, Answered = Filled, Load = Filling,
         // A cache that no fill has started yet
-        None = Created}
+        None = Created,
+		// Names that the report viewers use
+		Finished = Filled, ErrorInFill = FilledWithException}
 }

@@ -10,5 +10,7 @@ namespace QUARATOR.Common
         // An object bound to the object that owns it
         Link = 2,
         None = Edit, ByRefOnly = Link,
-        NotSet = None }
+        NotSet = None,
+        // Loaded for business rules only, not for editing
+        BusinessRules = View }
 }

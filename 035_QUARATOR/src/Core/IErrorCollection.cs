@@ -17,6 +17,10 @@ namespace QUARATOR.Core
         /// </summary>
         string ErrorParams { get; }
         /// <summary>
+        /// The text of the errors, as shown to the user
+        /// </summary>
+        string Text { get; }
+        /// <summary>
         /// Содержит ли коллекция только предупреждения
         /// </summary>
         bool ContainsOnlyWarnings { get; }

@@ -1173,6 +1173,18 @@ namespace QUARATOR.Protocol.Core {
         InformationMessage = Information,
         TechInformation = Information,
         General = Information,
+        DEBUG = Debug,
+        ERROR = Error,
+        ErrorMessage = Error,
+        Errors = Error,
+        FATAL = Fatal,
+        WARNING = Warning,
+        WARN = Warning,
+        INFORMATION = Information,
+        INFO = Information,
+        Info = Information,
+        TypeWarning = Warning,
+        VerboseSystemOnly = Trace,
     }
     
     /// <summary>

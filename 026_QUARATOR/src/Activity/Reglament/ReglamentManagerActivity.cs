@@ -262,7 +262,7 @@ namespace QUARATOR.Activity.Reglament
         {
             // The timer can fire after termination has started, so only a running activity
             // processes tasks.
-            if (this.State == ActivityState.Running)
+            if (this.State == ActivityState.Started)
             {
                 RProtocolManager.Current.PutMessage(RProtocolMessageTypes.VerboseSystemOnly, "Исполнение регламентных операций: Сработал таймер проверки регламентных заданий");
                 ProcessReglamentsAsync();

@@ -1021,7 +1021,7 @@ namespace QUARATOR.CoreActivities.DataGrid
         {
             if (this.SqlCollection == null)
                 return;
-            if (SqlCollection.Parameters.IsValid && State == ActivityState.Running)
+            if (SqlCollection.Parameters.IsValid && State == ActivityState.Started)
             {
                 if (SqlCollection.State == RAsyncCollectionState.InitContext ||
                     SqlCollection.State == RAsyncCollectionState.Loaded ||

@@ -41,7 +41,7 @@ namespace QUARATOR.ViewModel.Core
     {
         // OK is allowed only while the activity runs (or has no activity), no wait is active and
         // the step is not in delete mode.
-        if (base.Activity == null || base.Activity.State == QUARATOR.Activity.Core.ActivityState.Running) {
+        if (base.Activity == null || base.Activity.State == QUARATOR.Activity.Core.ActivityState.Started) {
                 if (!base.IsWaiting) {
                     return !this.IsDeleteObject;
                 }

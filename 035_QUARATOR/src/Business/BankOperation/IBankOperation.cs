@@ -34,7 +34,19 @@ namespace QUARATOR.Business.BankOperation
         /// <summary>
         /// завершён
         /// </summary>
-        Finished = 3
+        Finished = 3,
+
+        // The created state under the name the child-operation screens use
+        CreatedWaitingForStart = Created,
+
+        // A locked operation; its id is not given in the code
+        Lock = 4,
+
+        // An operation being rolled back, as for a phase
+        InRollback = -1,
+
+        // A paused operation; its id is not given in the code
+        Paused = 5
     }
     
     /// <summary>
@@ -597,7 +609,12 @@ namespace QUARATOR.Business.BankOperation
         /// <summary>
         /// Запрос на останов
         /// </summary>
-        Break = 5
+        Break = 5,
+
+        // Other names of the same states, as the operation engine uses them
+        Ready = ReadyForExecute,
+        Processing = Executes,
+        NotExecuted = ReadyForExecute
     }
 
     /// <summary>

@@ -116,6 +116,12 @@ namespace QUARATOR.Core.Event {
     ObjectTypeEditCancelledMD,
     BeforeEditWorkflowMD,
     WorkflowEditedMD,
-    WorkflowEditCancelledMD
+    WorkflowEditCancelledMD,
+
+    // End of the generation of an operation or an operation document; its id is not given in the code
+    EndGeneration,
+
+    // An inserted object, under the name the reglament manager uses
+    Insert = ObjectAdded
   }
 }

@@ -27,7 +27,22 @@ namespace QUARATOR.Core.OperationEngine
         /// <summary>
         /// После полного отката учетного документа, удалить документ.
         /// </summary>
-        RollbackAndDelete = (1 << 3) | Rollback
+        RollbackAndDelete = (1 << 3) | Rollback,
+
+        // The callers' other name of the same option
+        Roll = Rollback,
+
+        // Options that the operation engine's callers name; their bits are not given in the code
+        ExecServices = 1 << 4,
+        Delta = 1 << 5,
+        RollbackOnly = 1 << 6,
+        RollbackClose = 1 << 7,
+        RollbackCloseWithoutOperAccess = 1 << 8,
+        ReturnTheme = 1 << 9,
+        ChangePhasePosition = 1 << 10,
+        NewOperationDocument = 1 << 11,
+        InModeRollbackTo = 1 << 12,
+        CreateRollbackOperation = 1 << 13
 
     }
 }

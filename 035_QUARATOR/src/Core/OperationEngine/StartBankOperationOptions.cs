@@ -38,6 +38,9 @@ namespace QUARATOR.Core.OperationEngine
         /// </summary>
         ErrorHandler = 0x00000004,
         // Start the operation without asking for its parameters
-        ExecuteWithoutParams = 0x00000008
+        ExecuteWithoutParams = 0x00000008,
+
+        // No options, under the name the callers use
+        Default = None
     }
 }

@@ -172,7 +172,7 @@ namespace QUARATOR.Activity.OperationEngine
             {
                 // Without a UI nobody can close the window, so it always closes as soon as the run
                 // ends.
-                result = LongProcedureCloseMode.CloseImmediatly;
+                result = LongProcedureCloseMode.Close;
             }
             return result;
         }

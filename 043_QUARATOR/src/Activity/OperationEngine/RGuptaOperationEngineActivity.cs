@@ -135,7 +135,7 @@ namespace QUARATOR.Activity.OperationEngine
                 this.OperationID, this.IsRollback ? "yes" : "no", this.IsExecuteBySingleOperationDocument ? "yes" : "no", (int)m_RollbackOptions));
             string strRq = strBuilder.ToString();
 
-            Message m = new Message();
+            System.Windows.Forms.Message m = new System.Windows.Forms.Message();
             m.Msg = WM_OPERATION_RQ;
             m.HWnd = GuptaInteropHelper.GuptaMDI;
             // The unmanaged copy must outlive SendMessage, which is synchronous; the finally frees
@@ -153,7 +153,7 @@ namespace QUARATOR.Activity.OperationEngine
                     RProtocolManager.Current.PutMessage(RProtocolMessageTypes.Debug, strMessage);
                 }
 
-                NativeMethods2.SendMessage(ref m);
+                NativeMethods.SendMessage(ref m);
 
                 if (bDebugMode)
                 {
@@ -352,7 +352,7 @@ namespace QUARATOR.Activity.OperationEngine
 								// error code gives Error.
 								if (resultErrors != null && resultErrors.Count > 0)
 								{
-									resultStatus = ActivityResultStatus.Faulted;
+									resultStatus = ActivityResultStatus.Error;
 									foreach (IError err in resultErrors)
 									{
 										if (err.Code != QUARATOR.Common.RError.USER_CANCEL.Code)

@@ -74,7 +74,7 @@ namespace QUARATOR.Activity.OperationEngine
             {
                 // SendMessage is synchronous, so the unmanaged string can be freed right after it
                 // returns.
-                NativeMethods2.SendMessage(ref m);
+                NativeMethods.SendMessage(ref m);
                 if (RProtocolManager.Current.DebugMode)
                 {
                     string logMessage = this.ToString() + ": Посылка XML-сообщения главному окну RWS.EXE\n" + xmlMessage + "\n";

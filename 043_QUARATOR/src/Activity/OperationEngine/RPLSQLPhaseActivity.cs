@@ -329,7 +329,7 @@ namespace QUARATOR.Activity.OperationEngine
 
             // A fault from the query is saved as SQL_ERROR, and the output binds are not read in
             // that case.
-            if (childActivity.Result.Status == ActivityResultStatus.Fault)
+            if (childActivity.Result.Status == ActivityResultStatus.Error)
             {
                 ScriptState.AddError(
                     "SQL_ERROR",

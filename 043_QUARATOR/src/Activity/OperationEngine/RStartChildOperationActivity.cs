@@ -197,7 +197,7 @@ namespace QUARATOR.Activity.OperationEngine
 
       //Режим копирования ОперДокументов
 			RChildOperationDocumentCopyingMode operationDocumentCopyingMode =
-				RChildOperationDocumentCopyingMode.NoOperation;
+				RChildOperationDocumentCopyingMode.NOTHING;
 			// A null or empty value means NoOperation; any number outside the enum is rejected
 			// below rather than passed on.
 			if (OperationDocumentCopyingMode != null && !OperationDocumentCopyingMode.IsNull)
@@ -210,7 +210,7 @@ namespace QUARATOR.Activity.OperationEngine
 			RChildIDTPSettingMode idtpSettingMode;
 			long idtpID;
 			if (IDTPSettingMode == null || IDTPSettingMode.IsNull)
-				idtpSettingMode = RChildIDTPSettingMode.UseParentOperationIDTP;
+				idtpSettingMode = RChildIDTPSettingMode.OPERATION;
 			else
 				idtpSettingMode = (RChildIDTPSettingMode)Convert.ToInt32(IDTPSettingMode.Value.Value);
 
@@ -333,7 +333,7 @@ namespace QUARATOR.Activity.OperationEngine
                                              WaitOperationFinish);
 
 			// The result carries the collection of started child operations.
-			RActivityResult result = new RActivityResult(ActivityResultStatus.Completed, retVal);
+			RActivityResult result = new RActivityResult(ActivityResultStatus.Ok, retVal);
 
 			#endregion
 

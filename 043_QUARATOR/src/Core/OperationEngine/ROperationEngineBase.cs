@@ -330,7 +330,7 @@ namespace QUARATOR.Core.OperationEngine
                 m.LParam = Marshal.StringToHGlobalAnsi(xml);
                 try
                 {
-                    NativeMethods2.SendMessage(ref m);
+                    NativeMethods.SendMessage(ref m);
                 }
                 finally
                 {

@@ -171,7 +171,7 @@ namespace QUARATOR.ViewModel.OperationEngine
                 IBankOperationCollection childOperations = null;
                 bool terminateActivity = false;
 
-                if (activityResult.Status == ActivityResultStatus.Completed)
+                if (activityResult.Status == ActivityResultStatus.Ok)
                 {
                     // A completed start must return the collection of children. Any other result
                     // object adds USER_BREAK and leaves the step open with refreshing on.

@@ -25,5 +25,11 @@ namespace QUARATOR.Business.TypeManager.Reglament
 		Pause		= 5,
 		Running		= 1,
 		Finished	= 3,
+
+		// The running state under the name the state-setting activity uses
+		Execute		= Running,
+
+		// A new task, ready to run; the state-setting activity sets it to resume a paused task
+		NewTask		= Ready,
 	}
 }
