@@ -91,7 +91,7 @@ namespace CrystalDecisions.Shared
 
     public class TextFormatOptions
     {
-        public int LinesPerPage { get; set; }
+        public long LinesPerPage { get; set; }
         public float CharactersPerInch { get; set; }
     }
 

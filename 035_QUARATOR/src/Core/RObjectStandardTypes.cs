@@ -483,6 +483,7 @@ namespace QUARATOR.Core
         ObjectLink = Link,
         tpOverloader = Overoader,
         TYPTREG = TypicalReglament,
+        RTypicalReglament = TypicalReglament,
         TypeReglamentTaskGroup = ReglamentTaskGroup,
         TOPIC_TYPCL_OP_DIAG = DiagramNode,
         EXECUTE_PROFILE = ExecuteProfile,

@@ -1185,6 +1185,8 @@ namespace QUARATOR.Protocol.Core {
         Info = Information,
         TypeWarning = Warning,
         VerboseSystemOnly = Trace,
+        SQL = Debug,
+        Prompt = Information,
     }
     
     /// <summary>

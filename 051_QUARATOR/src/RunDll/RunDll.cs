@@ -375,9 +375,9 @@ namespace RunDll
                 fileInfo = new FileInfo(@"C:\ps&t_debug.set");
                 if (fileInfo.Exists)
                 {
-                    REnvironment.IsDebug = true;
+                    env.IsDebug = true;
                 }
-                if (REnvironment.IsDebug == true)
+                if (env.IsDebug == true)
                 {
                     AppDomain.CurrentDomain.AssemblyLoad += new AssemblyLoadEventHandler(CurrentDomain_AssemblyLoaded);
                 }
@@ -397,7 +397,7 @@ namespace RunDll
                 // the handler more than once.
                 m_Application.Dispatcher.Hooks.OperationPosted += Hooks_OperationPosted;
 
-                if (REnvironment.IsDebug == true)
+                if (env.IsDebug == true)
                 {
                     GraphicRenderCapability capability = REnvironment.Current.RenderCapability;
                     IDictionary<GraphicRenderCapability, string> dictionary = EnumUtility.GetDictionary<GraphicRenderCapability>();                    

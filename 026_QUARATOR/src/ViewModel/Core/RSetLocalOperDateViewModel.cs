@@ -69,7 +69,7 @@ namespace QUARATOR.ViewModel.Core
 			if (GuptaInteropHelper.WorkInGupta)
 			{
 				StringBuilder sb = new StringBuilder(200);
-				bool runInDebugMode = REnvironment.Current.IsDebug; 
+				bool runInDebugMode = REnvironment.IsDebug; 
 				sb.AppendLine(@"<?xml version=""1.0"" encoding=""windows-1251""?>");
 				sb.Append(string.Format(@"<SetLocalOperDateRq date=""{0}""/>", this.OperDate.ToString("dd.MM.yyyy")));
 

@@ -46,7 +46,13 @@ namespace QUARATOR.Business.BankOperation
         InRollback = -1,
 
         // A paused operation; its id is not given in the code
-        Paused = 5
+        Paused = 5,
+
+        // A finished operation, under the name the child-operation screens use
+        Completed = Finished,
+
+        // An operation that waits for an outside commit; its id is not given in the code
+        ExternalNeedCommit = 6
     }
     
     /// <summary>
@@ -614,7 +620,10 @@ namespace QUARATOR.Business.BankOperation
         // Other names of the same states, as the operation engine uses them
         Ready = ReadyForExecute,
         Processing = Executes,
-        NotExecuted = ReadyForExecute
+        NotExecuted = ReadyForExecute,
+
+        // A phase whose error was fixed; its id is not given in the code
+        ErrorFixed = 6
     }
 
     /// <summary>

@@ -138,6 +138,7 @@ namespace QUARATOR.Business.TypeManager
         WinScript = 9,
         PhpScript = 10,
         XPath = 11,
+        FoxPro = 12,
 	}
 
     /// <summary>

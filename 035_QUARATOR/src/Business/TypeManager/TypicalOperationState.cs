@@ -30,6 +30,9 @@ namespace QUARATOR.Business.TypeManager
         /// <summary>
         /// Отменённая ТО.
         /// </summary>
-        Disabled = 0
+        Disabled = 0,
+
+        // A closed typical operation, which can no longer be started
+        Closed = Disabled
     }
 }

@@ -122,6 +122,7 @@ namespace QUARATOR.Core.Event {
     EndGeneration,
 
     // An inserted object, under the name the reglament manager uses
-    Insert = ObjectAdded
+    Insert = ObjectAdded,
+    Update = ObjectModified
   }
 }

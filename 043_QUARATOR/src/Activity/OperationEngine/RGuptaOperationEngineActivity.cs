@@ -223,7 +223,7 @@ namespace QUARATOR.Activity.OperationEngine
 					result = true;
 					foreach (IActivity child in childs)
 					{
-						if(child.State != ActivityState.Killed)
+						if(child.State != ActivityState.Terminated)
 						{
 							result = false;
 							break;

@@ -220,7 +220,7 @@ namespace QUARATOR.Activity.OperationEngine
 			if (!Enum.IsDefined(typeof(RChildIDTPSettingMode), idtpSettingMode))
 			{
 				idtpID = (Int32)idtpSettingMode;
-				idtpSettingMode = RChildIDTPSettingMode.DefinedIDTP;
+				idtpSettingMode = RChildIDTPSettingMode.REALIDTP;
 			}
 			else
 				idtpID = 0;
