@@ -34,7 +34,25 @@ namespace QUARATOR.Business.BankOperation
         /// <summary>
         /// завершён
         /// </summary>
-        Finished = 3
+        Finished = 3,
+
+        // The created state under the name the child-operation screens use
+        CreatedWaitingForStart = Created,
+
+        // A locked operation; its id is not given in the code
+        Lock = 4,
+
+        // An operation being rolled back, as for a phase
+        InRollback = -1,
+
+        // A paused operation; its id is not given in the code
+        Paused = 5,
+
+        // A finished operation, under the name the child-operation screens use
+        Completed = Finished,
+
+        // An operation that waits for an outside commit; its id is not given in the code
+        ExternalNeedCommit = 6
     }
     
     /// <summary>
@@ -597,7 +615,15 @@ namespace QUARATOR.Business.BankOperation
         /// <summary>
         /// Запрос на останов
         /// </summary>
-        Break = 5
+        Break = 5,
+
+        // Other names of the same states, as the operation engine uses them
+        Ready = ReadyForExecute,
+        Processing = Executes,
+        NotExecuted = ReadyForExecute,
+
+        // A phase whose error was fixed; its id is not given in the code
+        ErrorFixed = 6
     }
 
     /// <summary>
