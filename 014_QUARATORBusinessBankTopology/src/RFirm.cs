@@ -21,16 +21,16 @@ namespace QUARATOR.Business.BankTopology {
     LoadOraType = DbParameterType.Number, LoadDirection = ParameterDirection.InputOutput,
     SavedOraType = DbParameterType.Number, SavedDirection = ParameterDirection.InputOutput
     )]
-  [RContextParameter(RContextParameter.Office, "p_nSEID", "p_nSEID")]
-  [RContextParameter(RContextParameter.ObjectStub, "p_nPHID", "p_nPHID")]
+  [RContextParameter(RContextParameter.SEID, "p_nSEID", "p_nSEID")]
+  [RContextParameter(RContextParameter.PHID, "p_nPHID", "p_nPHID")]
   [RSavedClassProperty("", "p_bNew", "New",
     SavedOraType = DbParameterType.Number, SavedDirection = ParameterDirection.Input
     )]
   [RLoadProcedure("DIVISION.GetFirm", ThisOnly = true)]
   [RSavedProcedure("DIVISION.SaveFirm", ThisOnly = true)]
-  [RContextParameter(RContextParameter.Operation, "p_nOPID", "p_nOPID")]
+  [RContextParameter(RContextParameter.OPID, "p_nOPID", "p_nOPID")]
   [RSavedClassProperty("B55CDNM", "p_sCDNM", "Name")]
-  [RContextParameter(RContextParameter.Employee, "p_nEMID", "p_nEMID")]
+  [RContextParameter(RContextParameter.EMID, "p_nEMID", "p_nEMID")]
   public class RFirm : RBusinessObject<FirmState>, IFirm {
 
     #region fields

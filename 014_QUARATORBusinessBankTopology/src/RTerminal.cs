@@ -27,10 +27,10 @@ using QUARATOR.Common.Xml;
 namespace QUARATOR.Business.BankTopology
 {
     [RSavedProcedure("DIVISION.SaveTerminal", ThisOnly = true)]
-    [RContextParameter(RContextParameter.PersonID, "p_nOPID", "p_nOPID")]
-    [RContextParameter(RContextParameter.PersonOfficeID, "p_nPHID", "p_nPHID")]
-    [RContextParameter(RContextParameter.EmployeeID, "p_nEMID", "p_nEMID")]
-    [RContextParameter(RContextParameter.ApplicationID, "p_nSEID", "p_nSEID")]
+    [RContextParameter(RContextParameter.OPID, "p_nOPID", "p_nOPID")]
+    [RContextParameter(RContextParameter.PHID, "p_nPHID", "p_nPHID")]
+    [RContextParameter(RContextParameter.EMID, "p_nEMID", "p_nEMID")]
+    [RContextParameter(RContextParameter.SEID, "p_nSEID", "p_nSEID")]
     [RSavedClassProperty("", "p_bNew", "New", SavedOraType = DbParameterType.cChar, SavedDirection = ParameterDirection.Input)]
     [RLoadProcedure("DIVISION.GetTerminal", ThisOnly = true)]
     [RSavedClassProperty("p_nOBID", "p_nOBID", "ID", LoadOraType = DbParameterType.cChar, LoadDirection = ParameterDirection.InputOutput, SavedOraType = DbParameterType.cChar, SavedDirection = ParameterDirection.InputOutput)]

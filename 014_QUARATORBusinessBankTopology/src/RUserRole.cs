@@ -387,7 +387,7 @@ namespace QUARATOR.Business.BankTopology
 			Name = obj.Name;
 
 			//Если сливается обычная роль, то вливаем её роли.
-			if (mode == MergeMode.User && obj != null)
+			if (mode == MergeMode.KeepUsersMetadata && obj != null)
 			{
 				// First every current role is marked Deleted, then restored if the source holds a
 				// role with the same ID and TypeID. A role that stays Deleted gets a Deleted

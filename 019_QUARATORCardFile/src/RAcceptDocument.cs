@@ -19,10 +19,10 @@ namespace QUARATOR.CardFile
 	[RSavedClassProperty("N79COMM", "p_N79COMM", "Name")]
 	[RSavedClassProperty("", "p_New", "New")]
 	[RSavedClassProperty("N79OBTP", "p_N79OBTP", "TypeID", DeleteName = "")]
-	[RContextParameter(RContextParameter.Branch, "p_N79COPI")]
-	[RContextParameter(RContextParameter.Branch, "p_N79OPID")]
-	[RContextParameter(RContextParameter.Department, "p_N79PHID")]
-	[RContextParameter(RContextParameter.Employee, "p_N79EMID")]
+	[RContextParameter(RContextParameter.OPID, "p_N79COPI")]
+	[RContextParameter(RContextParameter.OPID, "p_N79OPID")]
+	[RContextParameter(RContextParameter.PHID, "p_N79PHID")]
+	[RContextParameter(RContextParameter.EMID, "p_N79EMID")]
 	public class RAcceptDocument : RObject
 	{
 		public RAcceptDocument() : base()

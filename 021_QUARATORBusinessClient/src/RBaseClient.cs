@@ -35,9 +35,9 @@ namespace QUARATOR.Business.Client
         NNFN =3,
     }
     [RSavedProcedure("PERSON.saveClient", CallLoad=false)]
-    [RContextParameter(RContextParameter.nSEID, "p_nSEID")]
-    [RContextParameter(RContextParameter.nPHID, "p_nPHID")]
-    [RContextParameter(RContextParameter.nOPID, "p_nOPID")]
+    [RContextParameter(RContextParameter.SEID, "p_nSEID")]
+    [RContextParameter(RContextParameter.PHID, "p_nPHID")]
+    [RContextParameter(RContextParameter.OPID, "p_nOPID")]
     [RLoadProcedure("PERSON.getPersonCRS")]
     [RSavedClassProperty("p_nType", "p_nType", "TypeID", LoadDirection=System.Data.ParameterDirection.Input, LoadOraType = DbParameterType.Int64)]
     [RSavedClassProperty("p_nCLID", "ID", LoadDirection = System.Data.ParameterDirection.Input, LoadOraType = DbParameterType.Int64, SavedDirection = System.Data.ParameterDirection.InputOutput, SavedOraType = DbParameterType.Int64)]

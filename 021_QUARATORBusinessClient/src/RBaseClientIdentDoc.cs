@@ -20,7 +20,7 @@ namespace QUARATOR.Business.Client
 		SavedDirection = System.Data.ParameterDirection.InputOutput, SavedOraType = DbParameterType.RefCursor)]
 	[RSavedClassProperty("TypeID", "TypeID", LoadDirection = System.Data.ParameterDirection.Input, LoadOraType = DbParameterType.RefCursor,
 		SavedDirection = System.Data.ParameterDirection.Input, SavedOraType = DbParameterType.RefCursor)]
-	[RSavedClassProperty(string.Empty,
+	[RSavedClassProperty("",
 		"p_bNew", "New",
 		SavedDirection = System.Data.ParameterDirection.Input, SavedOraType = DbParameterType.RefCursor)]
 	public class RBaseClientIdentDoc : RObject, INaturalIdentDoc

@@ -32,9 +32,9 @@ namespace QUARATOR.Business.Client
     /// input/output on save, so a new client gets its ID back from the procedure. Operation,
     /// session and printing house are passed from the context.
     /// </summary>
-    [RContextParameter(RContextParameter.OperationID, "", "p_nOPID")]
-    [RContextParameter(RContextParameter.SessionID, "", "p_nSEID")]
-    [RContextParameter(RContextParameter.PrintingHouseID, "", "p_nPHID")]
+    [RContextParameter(RContextParameter.OPID, "", "p_nOPID")]
+    [RContextParameter(RContextParameter.SEID, "", "p_nSEID")]
+    [RContextParameter(RContextParameter.PHID, "", "p_nPHID")]
     [RDeleteProcedure("PERSON.Delete_Person_", AutoAddErrorParam = false, ThisOnly = true)]
     [RSavedClassProperty("p_nCLID", "ID", LoadOraType = DbParameterType.BigInt, LoadDirection = ParameterDirection.Input,
         SavedOraType = DbParameterType.BigInt, SavedDirection = ParameterDirection.InputOutput, DeleteName = "p_nCLID")]

@@ -14,7 +14,7 @@ namespace QUARATOR.Business.Client
 	/// </summary>
 	[RSavedClassProperty("p_nOBID", "ID", LoadDirection = System.Data.ParameterDirection.Input, LoadOraType = DbParameterType.RefCursor,
 		SavedDirection = System.Data.ParameterDirection.InputOutput, SavedOraType = DbParameterType.RefCursor, DeleteName="p_nOBID")]
-	[RSavedClassProperty(string.Empty,
+	[RSavedClassProperty("",
 		"p_bNew", "New",
 		SavedDirection = System.Data.ParameterDirection.Input, SavedOraType = DbParameterType.RefCursor)]
 	[RContextParameter(RContextParameter.OPID, "p_nOPID", "p_nOPID")]

@@ -154,7 +154,7 @@ namespace QUARATOR.Business.Client {
     /// </summary>
     private void Initialization() {
       //Идентификатор типа
-      SetTypeID(RObjectStandardTypes.IdentDocumentType);
+      SetTypeID(RObjectStandardTypes.ClientIdentDocType);
     }
 
     /// <summary>

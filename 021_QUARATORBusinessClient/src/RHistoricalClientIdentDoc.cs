@@ -16,7 +16,7 @@ namespace QUARATOR.Business.Client
 	/// </summary>
 	[RSavedProcedure("H_IDENTDOC.saveDocument", CallLoad = false, ThisOnly = true)]
 	[RDeleteProcedure("H_IDENTDOC.RemoveDocument", ThisOnly = true)]
-	[RSavedClassProperty(string.Empty,
+	[RSavedClassProperty("",
 		"p_bNew", "New", 
 		SavedDirection = System.Data.ParameterDirection.Input, SavedOraType = DbParameterType.RefCursor)]
 	[RLoadProcedure("H_IDENTDOC.getDocumentCRS", ThisOnly = true)]

@@ -8,7 +8,7 @@ namespace QUARATOR.Collection
 	/// <summary>
 	/// Оповещающая коллекция, в которую набор элементов добавляется с одним оповещением об изменении
 	/// </summary>
-	public class ObservableCollectionAdv<T> : ObservableCollection<T>
+	public class ObservableCollectionAdv<T> : ObservableCollectionWithViewFactory<T>
 	{
 		public ObservableCollectionAdv() : base() { }
 
@@ -17,7 +17,7 @@ namespace QUARATOR.Collection
 		/// <summary>
 		/// Добавить элементы; подписчики получают одно оповещение Reset после добавления всех
 		/// </summary>
-		public void AddRange(IEnumerable<T> items)
+		public new void AddRange(IEnumerable<T> items)
 		{
 			if (items == null)
 			{

@@ -65,7 +65,7 @@ namespace QUARATOR.BankTopology.DALDAVEL.Applications.ViewModels
 
         public Boolean IsDebugMode
         {
-            get { return REnvironment.Current.IsDebug; }
+            get { return REnvironment.IsDebug; }
         }
 
         private Decimal _CreateDepartmentStatusCode;

@@ -248,7 +248,7 @@ namespace QUARATOR.BankTopology.DALDAVEL.Applications.ViewModels
         /// </summary>
         public bool IsDebugMode
         {
-            get { return REnvironment.Current.IsDebug; }
+            get { return REnvironment.IsDebug; }
         }
 
         #endregion

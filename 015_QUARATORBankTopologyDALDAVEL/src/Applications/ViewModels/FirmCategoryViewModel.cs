@@ -51,7 +51,7 @@ namespace QUARATOR.BankTopology.DALDAVEL.Applications.ViewModels
 
         public bool IsDebugMode
         {
-            get { return REnvironment.Current.IsDebug; }
+            get { return REnvironment.IsDebug; }
         }
 
         WorkModesFirmCategory _workMode = WorkModesFirmCategory.Readed;
@@ -221,7 +221,7 @@ namespace QUARATOR.BankTopology.DALDAVEL.Applications.ViewModels
         {
             // Only Changed events for object type 1163 that name this category's ID trigger a
             // reload. The base handler always runs.
-            if (e.EventType == REventType.Changed && e.ObjectTypeID == 1163)
+            if (e.EventType == REventType.ObjectModified && e.ObjectTypeID == 1163)
             {
                 foreach (IEventObject eo in e.Objects)
                 {

@@ -45,7 +45,7 @@ namespace QUARATOR.BankTopology.DALDAVEL.Applications.ViewModels
 		//--------------------------------------------------------------------------
 		public bool IsDebugMode
 		{
-			get { return REnvironment.Current.IsDebug; }
+			get { return REnvironment.IsDebug; }
 		}
 		//--------------------------------------------------------------------------
 		public enum WorkModesFirm

@@ -93,7 +93,7 @@ namespace QUARATOR.BankTopology.DALDAVEL.Applications.ViewModels
                             role.Load();
                         }
                         else if (EditMode ==
-                            ViewModelEditMode.Open)
+                            ViewModelEditMode.ViewObject)
                         {
                             role =
                                 RBusinessObjectFactory.Current
@@ -116,7 +116,7 @@ namespace QUARATOR.BankTopology.DALDAVEL.Applications.ViewModels
                         role.Load();
                     }
                     else if (EditMode ==
-                        ViewModelEditMode.Open)
+                        ViewModelEditMode.ViewObject)
                     {
                         role =
                             RBusinessObjectFactory.Current

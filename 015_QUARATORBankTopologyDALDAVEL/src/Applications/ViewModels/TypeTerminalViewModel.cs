@@ -33,7 +33,7 @@ namespace QUARATOR.BankTopology.DALDAVEL.Applications.ViewModels
         #region                                                 Working modes
 
         /// <summary>Возврат режима работы</summary>
-        public Boolean IsDebugMode { get { return REnvironment.Current.IsDebug; } }
+        public Boolean IsDebugMode { get { return REnvironment.IsDebug; } }
 
         /// <summary>Виды режимов работы с терминалом</summary>
         public enum WorkModesTypeTerminal
@@ -390,7 +390,7 @@ namespace QUARATOR.BankTopology.DALDAVEL.Applications.ViewModels
                 if (attr == null)
                     return null;
 
-                var vals = attr.GetPossibleValues();
+                var vals = attr.PossibleValues;
                 return vals;
             }
         }
@@ -411,7 +411,7 @@ namespace QUARATOR.BankTopology.DALDAVEL.Applications.ViewModels
                 if (attr == null)
                     return null;
 
-                var vals = attr.GetPossibleValues();
+                var vals = attr.PossibleValues;
                 return vals;
             }
         }

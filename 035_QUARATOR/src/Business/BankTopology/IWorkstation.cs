@@ -31,7 +31,13 @@ namespace QUARATOR.Business.BankTopology
     Role = 2,
     SystemAdministrator = 3,
     BaseCreator = 4,
-    ResponsibleUser = 5
+    ResponsibleUser = 5,
+    // Users of other systems, who may have no login of their own
+    External = 6,
+    // Database accounts
+    Oracle = 7,
+    // Operators (tellers) of an office
+    Operator = 8
   }
 
   /// <summary>
