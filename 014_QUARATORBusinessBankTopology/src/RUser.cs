@@ -713,7 +713,7 @@ namespace QUARATOR.Business.BankTopology
 				{
 					// Only jobs that are in the shared t81 collection and have a link record
 					// appear here. A link whose JobID is not in t81 is left out.
-					var serviceJobs = RUserCollectionPull.GetUserCollection(RUserCollectionTypes.t81);
+					var serviceJobs = RUserCollectionPull.GetUserCollection(RUserCollectionTypes.UserJobTypes);
 					var joinedItems = serviceJobs.Join(
 						UserJobsInner,
 						t81item => t81item.ID,
