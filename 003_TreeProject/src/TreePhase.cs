@@ -10,7 +10,7 @@ namespace TreeProject
 	{
 		public System.Windows.Forms.Form OpenWindow(IScriptState SS)
 		{
-			SetPhaseWindow(new Form1(QUARATOR.Common.REnvironment.IsDebug));
+			SetPhaseWindow(new Form1(QUARATOR.Common.REnvironment.Current.IsDebug));
 			((Form)VisualComponent).CreateControl();
 			return (Form)VisualComponent;
 		}

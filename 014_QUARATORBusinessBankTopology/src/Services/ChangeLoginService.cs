@@ -64,7 +64,7 @@ namespace QUARATOR.Business.BankTopology.Services
             
             oServiceExecutor = new RPLSQLAnonumousBlockAdapter(_ServiceExecuteString, false, oParamsList);
             // Password encryption is turned off only when the environment runs in debug mode.
-            oServiceExecutor.Execute(this.Connection, REnvironment.IsDebug?QUARATOR.Core.Security.SQLSecurityOptions.None:QUARATOR.Core.Security.SQLSecurityOptions.HideParameterValues);
+            oServiceExecutor.Execute(this.Connection, REnvironment.Current.IsDebug?QUARATOR.Core.Security.SQLSecurityOptions.None:QUARATOR.Core.Security.SQLSecurityOptions.HideParameterValues);
             
             // A null error code would make this int cast throw.
             this.nPLSQLerror = (int)oParamError.Value;

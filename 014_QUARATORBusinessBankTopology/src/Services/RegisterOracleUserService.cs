@@ -78,7 +78,7 @@ namespace QUARATOR.Business.BankTopology.Services
             
             oServiceExecutor = new RPLSQLAnonumousBlockAdapter(_ServiceExecuteString, false, oParamsList);
             // Password encryption is turned off only when the environment runs in debug mode.
-            oServiceExecutor.Execute(this.Connection, REnvironment.IsDebug?QUARATOR.Core.Security.SQLSecurityOptions.None:QUARATOR.Core.Security.SQLSecurityOptions.HideParameterValues);
+            oServiceExecutor.Execute(this.Connection, REnvironment.Current.IsDebug?QUARATOR.Core.Security.SQLSecurityOptions.None:QUARATOR.Core.Security.SQLSecurityOptions.HideParameterValues);
             
             // Both outputs are read only after Execute returns, because the values are filled by
             // the call.

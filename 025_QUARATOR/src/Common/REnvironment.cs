@@ -66,19 +66,13 @@ namespace QUARATOR.Common
 		}
 
 		/// <summary>
-		/// Сборка собрана в отладочной конфигурации
+		/// Debug mode: on in a debug build, and switched on by the start when the debug marker file
+		/// is present.
 		/// </summary>
-		public static bool IsDebug
-		{
-			get
-			{
+		public bool IsDebug { get; set; }
 #if DEBUG
-				return true;
-#else
-				return false;
+			= true;
 #endif
-			}
-		}
 
 		protected REnvironment()
 		{

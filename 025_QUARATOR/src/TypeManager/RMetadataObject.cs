@@ -450,7 +450,7 @@ namespace QUARATOR.TypeManager
         public virtual bool IsStandardEnabled
         {
             // Editable only on new objects, in debug mode, and when the owners are standard.
-            get { return New && REnvironment.IsDebug && IsStandardOwners; }
+            get { return New && REnvironment.Current.IsDebug && IsStandardOwners; }
         }
 
         protected override void OnOwnedObject_PropertyChanged(object sender, PropertyChangedEventArgs e)

@@ -2569,7 +2569,7 @@ namespace QUARATOR.TypeManager
             result.Flags = this.Flags;
 
             // Outside debug mode an inherited copy is never standard.
-            if (REnvironment.IsDebug)
+            if (REnvironment.Current.IsDebug)
             {
                 result.IsStandard = this.IsStandard;
             }

@@ -519,7 +519,7 @@ namespace QUARATOR.TypeManager
             sql = sqlCondition.ToString();
 
             // The generated text is logged only in debug mode.
-            if (QUARATOR.Common.REnvironment.IsDebug == true)
+            if (QUARATOR.Common.REnvironment.Current.IsDebug == true)
             {
                 QUARATOR.Common.REnvironment.Current.Protocol.PutDebugMessage(String.Format(
                     "Метаданные: Автоматически создан SQL-запрос на удаление объекта типа '{0}'\n{1}",

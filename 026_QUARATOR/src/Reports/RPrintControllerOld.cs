@@ -65,7 +65,7 @@ namespace QUARATOR.Reports
             {
                 // The message box is shown only for user ID 0 or in debug mode; everyone else gets
                 // just the log entry below.
-                if (REnvironment.Current.User.ID == 0 || REnvironment.IsDebug)
+                if (REnvironment.Current.User.ID == 0 || REnvironment.Current.IsDebug)
                 {
                     REnvironment.Current.ShowExceptionMessage("2-Ошибка печати будет вызвана печать  по умолчанию. Под пользователем  эта ошибка игнорируется! Подробности в логе.");
                 }
@@ -196,7 +196,7 @@ namespace QUARATOR.Reports
             }
             catch (Exception ex)
             {
-                if (REnvironment.Current.User.ID == 0 || REnvironment.IsDebug)
+                if (REnvironment.Current.User.ID == 0 || REnvironment.Current.IsDebug)
                 {
                     REnvironment.Current.ShowExceptionMessage("--------------Ошибка печати будет вызвана печать  по умолчанию. Под пользователем  эта ошибка игнорируется! Подробности в логе.");
                 }

@@ -39,6 +39,10 @@ namespace QUARATOR.Core
         STR = String, STRING = String, Str = String,
         NUM = Number, NUMBER = Number, Num = Number, Numeric = Number,
         DATE = DateTime, DATETIME = DateTime, Date = DateTime, Datetime = DateTime,
-        BOOL = Boolean, Bool = Boolean, Logical = Boolean
+        BOOL = Boolean, Bool = Boolean, Logical = Boolean,
+        SHORTSTRING = String, DOUBLE = Number,
+
+        // A long (memo) string, told apart from a short one by the analytical signs; its code is not given in the code
+        LONGSTRING = Object + 1
     }
 }

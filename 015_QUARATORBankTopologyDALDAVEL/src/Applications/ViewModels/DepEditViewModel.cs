@@ -65,7 +65,7 @@ namespace QUARATOR.BankTopology.DALDAVEL.Applications.ViewModels
 
         public Boolean IsDebugMode
         {
-            get { return REnvironment.IsDebug; }
+            get { return REnvironment.Current.IsDebug; }
         }
 
         private Decimal _CreateDepartmentStatusCode;

@@ -248,7 +248,7 @@ namespace QUARATOR.BankTopology.DALDAVEL.Applications.ViewModels
         /// </summary>
         public bool IsDebugMode
         {
-            get { return REnvironment.IsDebug; }
+            get { return REnvironment.Current.IsDebug; }
         }
 
         #endregion

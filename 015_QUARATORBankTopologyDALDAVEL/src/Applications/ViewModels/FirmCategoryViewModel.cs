@@ -51,7 +51,7 @@ namespace QUARATOR.BankTopology.DALDAVEL.Applications.ViewModels
 
         public bool IsDebugMode
         {
-            get { return REnvironment.IsDebug; }
+            get { return REnvironment.Current.IsDebug; }
         }
 
         WorkModesFirmCategory _workMode = WorkModesFirmCategory.Readed;

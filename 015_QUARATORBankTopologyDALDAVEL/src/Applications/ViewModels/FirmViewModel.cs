@@ -45,7 +45,7 @@ namespace QUARATOR.BankTopology.DALDAVEL.Applications.ViewModels
 		//--------------------------------------------------------------------------
 		public bool IsDebugMode
 		{
-			get { return REnvironment.IsDebug; }
+			get { return REnvironment.Current.IsDebug; }
 		}
 		//--------------------------------------------------------------------------
 		public enum WorkModesFirm

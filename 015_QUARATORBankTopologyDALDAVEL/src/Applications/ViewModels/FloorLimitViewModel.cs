@@ -29,7 +29,7 @@ namespace QUARATOR.BankTopology.DALDAVEL.Applications.ViewModels
 			QuestionTitleOnOk = @"Сохранить изменения в Группах FloorLimit?";
 		}
 
-		public bool IsDebugMode { get { return REnvironment.IsDebug; } }
+		public bool IsDebugMode { get { return REnvironment.Current.IsDebug; } }
 
 		public enum WorkModesFLoorLimit
 		{

@@ -33,7 +33,7 @@ namespace QUARATOR.BankTopology.DALDAVEL.Applications.ViewModels
         #region                                                 Working modes
 
         /// <summary>Возврат режима работы</summary>
-        public Boolean IsDebugMode { get { return REnvironment.IsDebug; } }
+        public Boolean IsDebugMode { get { return REnvironment.Current.IsDebug; } }
 
         /// <summary>Виды режимов работы с терминалом</summary>
         public enum WorkModesTypeTerminal

@@ -48,7 +48,7 @@ namespace QUARATOR.View.Converter
                                 //如果自己不是标准的
                                 result = false;
                             }
-                            else if ((REnvironment.IsDebug) == false)
+                            else if ((REnvironment.Current.IsDebug) == false)
                             {
                                 //不是调试模式
                                 result = false;

@@ -69,7 +69,7 @@ namespace QUARATOR.ViewModel.Core
 			if (GuptaInteropHelper.WorkInGupta)
 			{
 				StringBuilder sb = new StringBuilder(200);
-				bool runInDebugMode = REnvironment.IsDebug; 
+				bool runInDebugMode = REnvironment.Current.IsDebug; 
 				sb.AppendLine(@"<?xml version=""1.0"" encoding=""windows-1251""?>");
 				sb.Append(string.Format(@"<SetLocalOperDateRq date=""{0}""/>", this.OperDate.ToString("dd.MM.yyyy")));
 

@@ -170,7 +170,7 @@ namespace QUARATOR.ProviderService.DALDAVEL.Applications.ViewModels
 				{
 					this.objNotifyEventProperties = new List<CheckedItem>();
 					// стандартно поставляемое (сохранять при добавлении новой записи могут разработчики-бд)
-					this.objNotifyEventProperties.Add(new CheckedItem("Стандартно-поставляемое", this.IsCreateNew && REnvironment.IsDebug && REnvironment.Current.IsDeveloper, this.NotifyEventPackage.IsStandart));
+					this.objNotifyEventProperties.Add(new CheckedItem("Стандартно-поставляемое", this.IsCreateNew && REnvironment.Current.IsDebug && REnvironment.Current.IsDeveloper, this.NotifyEventPackage.IsStandart));
 				}
 
 				return this.objNotifyEventProperties;

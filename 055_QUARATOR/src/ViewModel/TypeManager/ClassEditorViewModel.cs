@@ -62,7 +62,7 @@ namespace QUARATOR.ViewModel.TypeManager
                 }
                 // Saved standard types are read-only outside debug mode. This also overrides Edit
                 // and Delete, so Deleted is then never set.
-                if (!m_TypeDecl.New && m_TypeDecl.IsStandard && !REnvironment.IsDebug)
+                if (!m_TypeDecl.New && m_TypeDecl.IsStandard && !REnvironment.Current.IsDebug)
                 {
                     EditMode = ViewModelEditMode.View;
                 }
@@ -162,7 +162,7 @@ namespace QUARATOR.ViewModel.TypeManager
                     {
                         res = false;
                     }
-                    else if (REnvironment.IsDebug == false)
+                    else if (REnvironment.Current.IsDebug == false)
                     {
                         res = false;
                     }

@@ -66,7 +66,7 @@ namespace QUARATOR.ViewModel.TypeManager
                 this.m_ValidationRule.CreateNewAsCopy();
             }
             // Outside debug, new rules (including copies) are never marked standard.
-            if (this.m_ValidationRule.New && !REnvironment.IsDebug)
+            if (this.m_ValidationRule.New && !REnvironment.Current.IsDebug)
             {
                 this.m_ValidationRule.IsStandard = false;
             }

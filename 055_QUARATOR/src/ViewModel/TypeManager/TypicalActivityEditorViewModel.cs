@@ -288,7 +288,7 @@ namespace QUARATOR.ViewModel.TypeManager
             if (!IsViewObject && TypicalOperation.New)
             {
                 TypicalOperation.IsStandard = false;
-                if (REnvironment.IsDebug)
+                if (REnvironment.Current.IsDebug)
                 {
                     System.Windows.MessageBoxResult result
                         = System.Windows.MessageBox.Show("Сохранить типовую деятельность как стандартно-поставляемую?", "Вопрос", System.Windows.MessageBoxButton.YesNo, System.Windows.MessageBoxImage.Question);

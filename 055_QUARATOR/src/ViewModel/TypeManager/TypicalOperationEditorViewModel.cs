@@ -52,7 +52,7 @@ namespace QUARATOR.ViewModel.TypeManager
 
             // Outside debug mode, a standard operation opened for edit or delete is downgraded to
             // view-only. This happens before EditMode is set, so the commands see the final mode.
-            if (!REnvironment.IsDebug)
+            if (!REnvironment.Current.IsDebug)
             {
                 if (mode == ViewModelEditMode.EditObject ||
                     mode == ViewModelEditMode.DeleteObject)
@@ -109,7 +109,7 @@ namespace QUARATOR.ViewModel.TypeManager
             
             TypicalOperation = typicalOperation;
 
-            if (!REnvironment.IsDebug)
+            if (!REnvironment.Current.IsDebug)
             {
                 // This is the same rule as in the id-based constructor: outside debug mode,
                 // standard operations cannot be edited or deleted.
@@ -942,7 +942,7 @@ namespace QUARATOR.ViewModel.TypeManager
                 // A new operation is saved as non-standard unless, in debug mode, the user chooses
                 // otherwise.
                 TypicalOperation.IsStandard = false;
-                if (REnvironment.IsDebug)
+                if (REnvironment.Current.IsDebug)
                 {
                     MessageBoxResult msgResult = MessageBox.Show(
                         "Сохранить типовую операцию как стандартно-поставляемую?",
@@ -957,7 +957,7 @@ namespace QUARATOR.ViewModel.TypeManager
 
             if (IsEditObject || IsNewObject)
             {
-                if (REnvironment.IsDebug)
+                if (REnvironment.Current.IsDebug)
                 {
                     if (TypicalOperation.IsWorkingWithJuridicalPersonsContracts)
                     {

@@ -80,7 +80,7 @@ namespace QUARATOR.ViewModel.TypeManager
 
             // Затем разбираемся с настройкой доступа
             // Для стандартно-поставляемых этапов смотрим - может ли данный пользователь их изменять
-            if (!REnvironment.IsDebug)
+            if (!REnvironment.Current.IsDebug)
             {
                 if (mode == ViewModelEditMode.Delete || mode == ViewModelEditMode.Edit)
                 {
@@ -645,7 +645,7 @@ namespace QUARATOR.ViewModel.TypeManager
                     this.TypicalPhase.IsStandard = false;
 
                     // Если мы на отладке - спросим - стандартно-поставляемый - или нет
-                    if (REnvironment.IsDebug)
+                    if (REnvironment.Current.IsDebug)
                     {
                         // This calls the WPF MessageBox directly, not IMessageBoxService, so the
                         // prompt is shown even where the service is replaced.
