@@ -1113,7 +1113,7 @@ namespace QUARATOR.AccountPlan.Models
             {
                 // This static cache is filled on first access and then shared by all instances.
                 if (_elementLevels == null)
-                    _elementLevels = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.AccountPlanLevel);
+                    _elementLevels = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.ElemAccPlanLevel);
                 return _elementLevels;
             }
         }

@@ -23,11 +23,11 @@ namespace QUARATOR.AccountPlan.Models
     }
 
     /// <summary>
-    /// Unit of a period length, day or year. There is no zero member, so a default value of 0
-    /// matches no named unit.
+    /// Unit of a period length, day or year; Unknwon when no unit is set.
     /// </summary>
     public enum RPeriodMeasure
     {
+        Unknwon = 0,
         [DisplayString("дни")]
         Day = 1,
         [DisplayString("года")]

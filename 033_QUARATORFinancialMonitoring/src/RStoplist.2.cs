@@ -634,15 +634,14 @@ namespace QUARATOR.FinancialMonitoring
         docTypesCollection = ((RStoplist)stoplist).StoplistIdentDocTypes;
 
       // Document types of the stoplist are used only when there is at least one. An empty set
-      // falls back to the standard collection. With loadIfNotExist false, that collection is not
-      // loaded here if it is missing.
+      // falls back to the standard collection.
       if (docTypesCollection != null && docTypesCollection.Any())
       {
         list.AddRange(docTypesCollection.Select(item => { return new RStoplistEntryIdentDocType(item); }));
       }
       else
       {
-        list.AddRange(RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.StoplistIdentDocTypes, loadIfNotExist: false).Select(item => { return new RStoplistEntryIdentDocType(item); }));
+        list.AddRange(RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.StoplistIdentDocTypes).Select(item => { return new RStoplistEntryIdentDocType(item); }));
       }
       // The static field is overwritten on each call, so it holds whichever stoplist was asked for
       // last. Callers should use the returned list rather than this field.
@@ -674,7 +673,7 @@ namespace QUARATOR.FinancialMonitoring
           var list = new List<RStoplistEntryAddressType>();
 
           list.Add(RStoplistEntryAddressType.TypeNotSet as RStoplistEntryAddressType);
-          list.AddRange(RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.StoplistAddressTypes, loadIfNotExist: false).Select(
+          list.AddRange(RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.StoplistAddressTypes).Select(
             item => { return new RStoplistEntryAddressType(item); }));
           m_StoplistEntryAddressTypeCollection = list;
         }

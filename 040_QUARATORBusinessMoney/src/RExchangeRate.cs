@@ -401,14 +401,14 @@ namespace QUARATOR.Business.Money
         }
 
         /// <summary>
-        /// Only NewKeepInitial with an RExchangeRate source merges; any other mode or type leaves
+        /// Only Replace with an RExchangeRate source merges; any other mode or type leaves
         /// this object unchanged. Departments match on IdDepartment, pairs on base plus second
         /// currency.
         /// </summary>
         protected override void VirtMerge(IBaseObject source, QUARATOR.Business.Core.MergeMode mode)
         {
             RExchangeRate other = source as RExchangeRate;
-            if (mode == QUARATOR.Business.Core.MergeMode.NewKeepInitial && other != null)
+            if (mode == QUARATOR.Business.Core.MergeMode.Replace && other != null)
             {
                 SetTypeID(other.TypeID);
                 Name = other.Name;
@@ -418,7 +418,7 @@ namespace QUARATOR.Business.Money
 
            
 
-            if (mode == QUARATOR.Business.Core.MergeMode.NewKeepInitial && other != null)
+            if (mode == QUARATOR.Business.Core.MergeMode.Replace && other != null)
             {
                 foreach (var dep in Departments)
                 {
@@ -451,7 +451,7 @@ namespace QUARATOR.Business.Money
             }
 
 
-            if (mode == QUARATOR.Business.Core.MergeMode.NewKeepInitial && other != null)
+            if (mode == QUARATOR.Business.Core.MergeMode.Replace && other != null)
             {
                 foreach (var pair in CurrencyPairsCollection)
                 {

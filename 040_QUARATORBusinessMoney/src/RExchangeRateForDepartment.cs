@@ -140,7 +140,7 @@ namespace QUARATOR.Business.Money
         protected override void VirtMerge(IBaseObject source, QUARATOR.Business.Core.MergeMode mode)
         {
             RExchangeRateForDepartment other = source as RExchangeRateForDepartment;
-            if (mode == QUARATOR.Business.Core.MergeMode.NewKeepInitial && other != null)
+            if (mode == QUARATOR.Business.Core.MergeMode.Replace && other != null)
             {
                 this.IdExchangeRate = other.IdExchangeRate;
                 this.IdDepartment = other.IdDepartment;

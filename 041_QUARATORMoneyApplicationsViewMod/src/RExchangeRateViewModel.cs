@@ -833,7 +833,7 @@ namespace QUARATOR.Money.Applications.ViewModels
 				m_pair.SecondCurrency = value.SecondCurrency;
 				m_pair.BaseCurrency = value.BaseCurrency;
 				// A pair with factor None is stored with factor One.
-				m_pair.FactorCountOfIdSecondCurrency = value.FactorCountOfIdSecondCurrency == CurrencyFactor.None ? CurrencyFactor.One : value.FactorCountOfIdSecondCurrency;
+				m_pair.FactorCountOfIdSecondCurrency = value.FactorCountOfIdSecondCurrency == 0 ? CurrencyFactor.One : value.FactorCountOfIdSecondCurrency;
 				this.RaisePropertyChanged(() => CurrencyPair);
 				this.RaisePropertyChanged(() => BaseCurrencyShortName);
 				this.RaisePropertyChanged(() => SecondCurrencyShortName);

@@ -33,7 +33,7 @@ namespace QUARATOR.Financial.DALDAVEL.Presentation
 			if (ACNC.HasValue)
 			{
 				IStandardCollectionItem listItem =
-					RUserCollectionPull.GetUserCollection(RUserCollectionTypes.RACCOUNTACCESSTAGS).FindByID(ACNC.Value);
+					RUserCollectionPull.GetUserCollection(RUserCollectionTypes.AccessTagToAccount).FindByID(ACNC.Value);
 				// An id missing from the access tag collection also gives an empty string.
 				if (listItem != null)
 				{

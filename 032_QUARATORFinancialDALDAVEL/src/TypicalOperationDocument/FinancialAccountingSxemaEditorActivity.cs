@@ -46,7 +46,7 @@ namespace QUARATOR.Financial.DALDAVEL.TypicalOperationDocument
             {
                 typicalDocumentID = TypicalDocumentID.Value.Value;
             }
-            ViewModelEditMode editMode = ViewModelEditMode.AddMode;
+            ViewModelEditMode editMode = ViewModelEditMode.NewObject;
             if (EditMode != null && !EditMode.IsNull)
             {
                 editMode = (ViewModelEditMode)Convert.ToInt32(EditMode.Value.Value);

@@ -675,6 +675,9 @@ namespace QUARATOR.FinancialMonitoring.Oes {
     /// The numeric values are fixed codes, not a sequence; do not renumber them.
     /// </summary>
     public enum SuspectOperationCodeType {
+        // No type chosen: codes of every type are shown.
+        All = 0,
+
         
         SuspectCode = 131,
         

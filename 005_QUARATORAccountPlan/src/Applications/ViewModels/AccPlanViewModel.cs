@@ -204,7 +204,7 @@ namespace QUARATOR.AccountPlan.Applications.ViewModels
                     acgn = REnvironment.Current.BusinessObjectFactory.CreateObject<RAccountType>();
                     acgn.New = true;
                     acgn.Name = "<Новое групповое имя>";
-                    acgn.Sost = RAccountTypeState.Divulged;
+                    acgn.Sost = RAccountTypeState.Active;
                     // The parent standard object is carried over through MemberType. This is the
                     // only link between the new group name and its place in the tree.
                     acgn.MemberType = Convert.ToInt64(sacgn.MemberType);
@@ -432,7 +432,7 @@ namespace QUARATOR.AccountPlan.Applications.ViewModels
             if (simpleAcgn != null)
             {
                 // действующие - простая проверка на состояние
-                ok = ((int)RAccountTypeState.Divulged == simpleAcgn.SostId);
+                ok = ((int)RAccountTypeState.Active == simpleAcgn.SostId);
             }
             return ok;
         }
@@ -646,14 +646,14 @@ namespace QUARATOR.AccountPlan.Applications.ViewModels
         /// <returns></returns>
         private bool EditAcgnCanExecute(object obj)
         {
-            // Only an active (Divulged) group name can be edited. Standard object nodes never
+            // Only an active group name can be edited. Standard object nodes never
             // enable this command.
             bool ok = (obj is RAccountType);
 
             if (ok)
             {
                 RAccountType acgn = obj as RAccountType;
-                ok = (acgn.Sost == RAccountTypeState.Divulged);
+                ok = (acgn.Sost == RAccountTypeState.Active);
             }
             return ok;
         }
@@ -842,7 +842,7 @@ namespace QUARATOR.AccountPlan.Applications.ViewModels
             if (ok)
             {
                 RAccountType acgn = obj as RAccountType;
-                ok = (acgn.Sost == RAccountTypeState.Divulged);
+                ok = (acgn.Sost == RAccountTypeState.Active);
             }
 
             return ok;
@@ -2247,7 +2247,7 @@ namespace QUARATOR.AccountPlan.Applications.ViewModels
         /// </summary>
         public bool IsDebug
         {
-            get { return REnvironment.Current.IsDebug; }
+            get { return REnvironment.IsDebug; }
         }
 
         /// <summary>

@@ -138,7 +138,7 @@ namespace QUARATOR.AccountPlan.Applications.ViewModels
         {
             RAccountType result = new RAccountType();
             result.New = true;
-            result.Sost = RAccountTypeState.Open;
+            result.Sost = RAccountTypeState.Active;
             // The member type is preset only when Mbst holds a number; otherwise the new record
             // keeps its default.
             if (!_activity.Mbst.IsNull && _activity.Mbst.IsNumber)
@@ -215,7 +215,7 @@ namespace QUARATOR.AccountPlan.Applications.ViewModels
             }
         }
         
-        public bool IsDebug { get{ return REnvironment.Current.IsDebug; } }
+        public bool IsDebug { get{ return REnvironment.IsDebug; } }
 
         public string OkButtonCaption
         {

@@ -139,10 +139,10 @@ namespace QUARATOR.AccountPlan.Applications.ViewModels
                     RezidentStatus = RRezidentStatusCoaAccount.None;
                     break;
                 case "1":
-                    RezidentStatus = RRezidentStatusCoaAccount.Резидент;
+                    RezidentStatus = RRezidentStatusCoaAccount.RezidentOnly;
                     break;
                 case "2":
-                    RezidentStatus = RRezidentStatusCoaAccount.Нерезидент;
+                    RezidentStatus = RRezidentStatusCoaAccount.NotRezidentOnly;
                     break;
             }
             

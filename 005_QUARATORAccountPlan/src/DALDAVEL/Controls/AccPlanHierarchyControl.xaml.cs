@@ -246,14 +246,14 @@ namespace QUARATOR.AccountPlan.DALDAVEL.Controls
                 }
                 catch(Exception)
                 {
-                    status = RRezidentStatusCoaAccount.NotSpecified;
+                    status = RRezidentStatusCoaAccount.None;
                 }
                 switch (status)
                 {
-                    case RRezidentStatusCoaAccount.Residentes:
+                    case RRezidentStatusCoaAccount.RezidentOnly:
                         ret = "Для резидентов";
                         break;
-                    case RRezidentStatusCoaAccount.NonResidentes:
+                    case RRezidentStatusCoaAccount.NotRezidentOnly:
                         ret = "Для неризидентов";
                         break;
                 }

@@ -546,7 +546,7 @@ namespace QUARATOR.AccountPlan.DALDAVEL.Controls
 		public static RStandardCollection CathegoryCollection
 		{
 			// Fetched from the pool on every access.
-			get { return RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.CathegoryType); }
+			get { return RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.AccountCategory); }
 		}
 
 		/// <summary>

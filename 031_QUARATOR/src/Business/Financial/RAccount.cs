@@ -150,7 +150,7 @@ namespace QUARATOR.Business.Financial
         /// </summary>
         static RAccount()
         {
-            IStandardCollectionItem lengthItem = RUserCollectionPull.GetUserCollection(RUserCollectionTypes.AccountGenMaxLength).FirstOrDefault();
+            IStandardCollectionItem lengthItem = RUserCollectionPull.GetUserCollection(RUserCollectionTypes.AccLength).FirstOrDefault();
             if (lengthItem != null && lengthItem.Name != null)
             {
                 // The length setting is stored as text in the item's Name. A non-numeric value
@@ -207,7 +207,7 @@ namespace QUARATOR.Business.Financial
         protected override void Initialize()
         {
             base.Initialize();
-            SetTypeID(RObjectStandardTypes.Account);
+            SetTypeID(RObjectStandardTypes.AnalyticalAccount);
         }
 
         /// <summary>
@@ -2541,7 +2541,7 @@ namespace QUARATOR.Business.Financial
             {
                 if (!initResidentAccountNumberLength)
                 {
-                    IStandardCollectionItem item = RUserCollectionPull.GetUserCollection(RUserCollectionTypes.AccountGenMaxLength).FirstOrDefault();
+                    IStandardCollectionItem item = RUserCollectionPull.GetUserCollection(RUserCollectionTypes.AccLength).FirstOrDefault();
                     if (item != null)
                     {
                         residentAccountNumberLength = int.Parse(item.Name);

@@ -240,7 +240,7 @@ namespace QUARATOR.Business.Financial
     {
         System.Collections.Generic.List<RAccount> res = new System.Collections.Generic.List<RAccount>();
         foreach (RAccount acc in this)
-            if (acc.ACGN == acgn && acc.ApplicationState != AccountState.Deleted)
+            if (acc.ACGN == acgn && acc.ApplicationState != AccountState.ToDelete)
                 res.Add(acc);
         return res;
     }

@@ -225,7 +225,7 @@ namespace QUARATOR.Business.Financial
         string result = String.Empty;
         try
         {
-          result = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.SC_ACCOUNT_COLLECTIONS).FindByID(Convert.ToInt32(IdCathegory)).ShortName;
+          result = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.AccountCategory).FindByID(Convert.ToInt32(IdCathegory)).ShortName;
         }
         catch (Exception)
         { }
@@ -458,8 +458,8 @@ namespace QUARATOR.Business.Financial
 
     public bool OpenAlways
     {
-      get { return OpenMode == ROpenAccountMode.Alway; }
-      set { if (value) { OpenMode = ROpenAccountMode.Alway; } }
+      get { return OpenMode == ROpenAccountMode.Always; }
+      set { if (value) { OpenMode = ROpenAccountMode.Always; } }
     }
 
     public bool OpenAuto

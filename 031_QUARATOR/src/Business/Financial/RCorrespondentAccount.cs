@@ -26,13 +26,13 @@ namespace QUARATOR.Business.Financial
         public RCorrespondentAccount(decimal id)
             : base(id)
         {
-            SetTypeID(RObjectStandardTypes.CorrAccount);
+            SetTypeID(RObjectStandardTypes.CorrespondentAcount);
         }
 
         //конструктор для сохранения 
         public RCorrespondentAccount()
         {
-            SetTypeID(RObjectStandardTypes.CorrAccount);
+            SetTypeID(RObjectStandardTypes.CorrespondentAcount);
         }
 
 

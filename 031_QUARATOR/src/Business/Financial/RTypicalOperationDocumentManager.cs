@@ -31,8 +31,8 @@ namespace QUARATOR.Business.Financial
             {
                 switch (e.EventType)
                 {
-                    case REventType.DeleteObject:
-                    case REventType.UpdateObject:
+                    case REventType.ObjectDeleted:
+                    case REventType.ObjectModified:
                         {
                             RTypicalOperationDocumentCollection.Reset();
                             break;

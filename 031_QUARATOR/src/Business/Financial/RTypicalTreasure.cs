@@ -147,7 +147,7 @@ namespace QUARATOR.Business.Financial
 				// int range throw.
 				if (TreasureCategoryID > 0)
 				{
-					return RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.TreasureCategory)
+					return RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.TreasureCategories)
 						.FindByID(Convert.ToInt32(TreasureCategoryID));
 				}
 				else
@@ -300,7 +300,7 @@ namespace QUARATOR.Business.Financial
 				// Null or non-positive ID means no unit.
 				if (TreasureUnitID != null && TreasureUnitID > 0)
 				{
-					return RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.TreasureUnit)
+					return RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.TreasureUnits)
 						.FindByID(Convert.ToInt32(TreasureUnitID.Value));
 				}
 				else
@@ -759,7 +759,7 @@ namespace QUARATOR.Business.Financial
 			{
 				if (TreasureCategoryID > 0)
 				{
-					return RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.TreasureCategory)
+					return RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.TreasureCategories)
 						.FindByID(Convert.ToInt32(TreasureCategoryID));
 				}
 				else

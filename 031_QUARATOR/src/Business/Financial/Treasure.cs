@@ -570,9 +570,9 @@ namespace QUARATOR.Business.Financial
                 if (objCurrentRegisterTreasureList == null)
                 {
                     RRegisterTreasureList lstRegisterTreasure;
-                    // Debit and None both take the stock on hand from the debit turnover's storing
+                    // Debit and Equivalent both take the stock on hand from the debit turnover's storing
                     // place; only the remaining direction uses the credit side.
-                    if (DebitCredit == TreasureDebitCreditFlag.Debit || DebitCredit == TreasureDebitCreditFlag.None)
+                    if (DebitCredit == TreasureDebitCreditFlag.Debit || DebitCredit == TreasureDebitCreditFlag.Equivalent)
                         lstRegisterTreasure = new RRegisterTreasureList(ComplexTurnover.DebitTreasureTurnover.TreasureStoringPlace.ID, ComplexTurnover.DebitTreasureTurnover.TreasureStoringPlace.TypeID);
                     else
                         lstRegisterTreasure = new RRegisterTreasureList(ComplexTurnover.CreditTreasureTurnover.TreasureStoringPlace.ID, ComplexTurnover.CreditTreasureTurnover.TreasureStoringPlace.TypeID);
@@ -607,7 +607,7 @@ namespace QUARATOR.Business.Financial
                 if (objCurrentRegisterTreasureList == null)
                 {
                     RRegisterTreasureList lstRegisterTreasure;
-                    if (DebitCredit == TreasureDebitCreditFlag.Debit || DebitCredit == TreasureDebitCreditFlag.None)
+                    if (DebitCredit == TreasureDebitCreditFlag.Debit || DebitCredit == TreasureDebitCreditFlag.Equivalent)
                         lstRegisterTreasure = new RRegisterTreasureList(ComplexTurnover.DebitTreasureTurnover.TreasureStoringPlace.ID, ComplexTurnover.DebitTreasureTurnover.TreasureStoringPlace.TypeID);
                     else
                         lstRegisterTreasure = new RRegisterTreasureList(ComplexTurnover.CreditTreasureTurnover.TreasureStoringPlace.ID, ComplexTurnover.CreditTreasureTurnover.TreasureStoringPlace.TypeID);
@@ -616,10 +616,10 @@ namespace QUARATOR.Business.Financial
                     objCurrentRegisterTreasureList = lstRegisterTreasure.Where(i => i.TypicalTreasure.ID == TypicalTreasure.ID && i.TypicalState.StateID == State.TreasureCategoryStateID).ToList();
                 }
 
-                // For Debit and None only nominals present in the stock on hand are offered;
+                // For Debit and Equivalent only nominals present in the stock on hand are offered;
                 // otherwise every nominal of the typical treasure is offered. Both lists are
                 // ordered from the largest unit count down.
-                if (DebitCredit == TreasureDebitCreditFlag.Debit || DebitCredit == TreasureDebitCreditFlag.None)
+                if (DebitCredit == TreasureDebitCreditFlag.Debit || DebitCredit == TreasureDebitCreditFlag.Equivalent)
                 {
                     if (objCurrentRegisterTreasureList != null)
                     {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using QUARATOR.Business.Core;
 using QUARATOR.Business.Financial;
+using QUARATOR.Business.TypeManager.Report;
 using QUARATOR.Collection;
 using QUARATOR.Common;
 using QUARATOR.Core;

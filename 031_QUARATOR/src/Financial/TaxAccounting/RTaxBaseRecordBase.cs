@@ -133,7 +133,7 @@ namespace QUARATOR.Financial.TaxAccounting
             {
                 if ((this._client == null) && this.Clid.HasValue)
                 {
-                    this._client = QUARATOR.BusinessFactory.RBusinessObjectFactory.Current.GetObject(this.Clid.Value, RObjectStandardTypes.Natural) as INatural;
+                    this._client = QUARATOR.BusinessFactory.RBusinessObjectFactory.Current.GetObject(this.Clid.Value, RObjectStandardTypes.NaturalClient) as INatural;
                 }
                 return this._client;
             }

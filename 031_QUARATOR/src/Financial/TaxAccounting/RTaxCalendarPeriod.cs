@@ -54,7 +54,7 @@ namespace QUARATOR.Financial.TaxAccounting
             get
             {
                 if (_client == null)
-                    _client = RBusinessObjectFactory.Current.GetObject(_clid, RObjectStandardTypes.Person) as INatural;
+                    _client = RBusinessObjectFactory.Current.GetObject(_clid, RObjectStandardTypes.NaturalClient) as INatural;
 
                 return _client;
             }

@@ -158,7 +158,7 @@ namespace QUARATOR.Financial.TaxAccounting
         protected override void Initialize()
         {
             base.Initialize();
-            base.SetTypeID(RObjectStandardTypes.TaxDeductionRecord);
+            base.SetTypeID(RObjectStandardTypes.TaxDeduction);
         }
     }
 }

@@ -68,7 +68,7 @@ namespace QUARATOR.Financial.TaxAccounting
         protected override void Initialize()
         {
             base.Initialize();
-            SetTypeID(RObjectStandardTypes.TaxPaymentRecord);
+            SetTypeID(RObjectStandardTypes.TaxPayment);
         }
     }
 }

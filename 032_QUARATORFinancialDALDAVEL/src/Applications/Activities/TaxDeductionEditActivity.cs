@@ -16,7 +16,7 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.Activities
     /// </summary>
     public class TaxDeductionEditActivity : TaxBaseEditActivity
     {
-        public TaxDeductionEditActivity(IScriptState scriptState) : base(scriptState, RObjectStandardTypes.TaxDeductionRecord)
+        public TaxDeductionEditActivity(IScriptState scriptState) : base(scriptState, RObjectStandardTypes.TaxDeduction)
         {
         }
 

@@ -19,7 +19,7 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.Activities
         /// Конструктор активности
         /// </summary>
         public TaxPaymentEditActivity(IScriptState scriptState)
-            : base(scriptState, RObjectStandardTypes.TaxPaymentRecord)
+            : base(scriptState, RObjectStandardTypes.TaxPayment)
         {
         }
 

@@ -12,7 +12,7 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.Activities
 	public class TaxProfitEditActivity : TaxBaseEditActivity
 	{
 		public TaxProfitEditActivity(IScriptState scriptState)
-			: base(scriptState, RObjectStandardTypes.TaxproviderProfit)
+			: base(scriptState, RObjectStandardTypes.TaxProfit)
 		{
 		}
 

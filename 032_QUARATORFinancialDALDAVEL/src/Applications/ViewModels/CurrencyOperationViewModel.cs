@@ -824,7 +824,7 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.ViewModels
         private void GetClientActivity_Terminated(IActivity sender)
         {
             getClientActivity.Terminated -= GetClientActivity_Terminated;
-            if (sender.Result.Status == ActivityResultStatus.OK)
+            if (sender.Result.Status == ActivityResultStatus.Ok)
             {
                 decimal nClientID = Convert.ToDecimal(((IBankOperationResult)sender.Result.ResultObject).Value);
                 // A returned ID of 0 leaves the current client unchanged.

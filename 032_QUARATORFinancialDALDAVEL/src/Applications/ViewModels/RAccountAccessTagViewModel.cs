@@ -141,7 +141,7 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.ViewModels
 		{
 			get
 			{
-				return RUserCollectionPull.GetUserCollection(RUserCollectionTypes.AccountAccessTags);
+				return RUserCollectionPull.GetUserCollection(RUserCollectionTypes.AccessTagToAccount);
 			}
 		}
 

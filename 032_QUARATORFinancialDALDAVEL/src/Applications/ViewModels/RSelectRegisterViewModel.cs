@@ -405,7 +405,7 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.ViewModels
             List<Object> resList = new List<Object>();
             resList.Add(TreasureStoringPlace);
             resList.Add(IsNumberedEnumeration);
-            IActivityResult res = new RActivityResult(ActivityResultStatus.OK, resList);
+            IActivityResult res = new RActivityResult(ActivityResultStatus.Ok, resList);
             SetResult(res);
             base.OnOkCommand();
         }

@@ -84,7 +84,7 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.ViewModels
         {
             get
             {
-                return REnvironment.Current.IsDebug;
+                return REnvironment.IsDebug;
             }
         }
 

@@ -62,7 +62,7 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.ViewModels
         protected override void OnOkCommand()
         {
             // The payload is the chosen RExchangeRate itself, with no list wrapper.
-            IActivityResult res = new RActivityResult(ActivityResultStatus.OK, this.ExchangeRate);
+            IActivityResult res = new RActivityResult(ActivityResultStatus.Ok, this.ExchangeRate);
             this.SetResult(res);
             base.OnOkCommand();
         }

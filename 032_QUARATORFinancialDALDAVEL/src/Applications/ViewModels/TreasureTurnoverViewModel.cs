@@ -228,7 +228,7 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.ViewModels
         {
             get
             {
-                return REnvironment.Current.IsDebug;
+                return REnvironment.IsDebug;
             }
         }
 

@@ -180,7 +180,7 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.Activities
         protected override IView OnGetView()
         {
             // проверяем 
-            if (this.ClientType == RObjectStandardTypes.Natural)
+            if (this.ClientType == RObjectStandardTypes.NaturalClient)
                 return new QUARATOR.FinancialMonitoring.DALDAVEL.Presentation.StoplistSearchFisInterpretView();
 
             else

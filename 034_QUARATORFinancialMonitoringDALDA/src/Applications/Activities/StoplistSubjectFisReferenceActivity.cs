@@ -20,7 +20,7 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.Activities
             :base (scriptState)
         {
             // Fixes the record type to Natural persons for this reference.
-            StoplistSubjectType = RObjectStandardTypes.Natural;
+            StoplistSubjectType = RObjectStandardTypes.NaturalClient;
 
             // Report name that chooses the grid data source; it must match an existing report.
             ReportName = new StringWrapper();

@@ -71,7 +71,7 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.ViewModels {
             EditMode = ((OesFreezeAssetsEditActivity) activity).WorkingMode;
             try {
                 //Если добавление, то создаем объект
-                if(PhaseActivity.WorkingMode == ViewModelEditMode.InsertingObject) {
+                if(PhaseActivity.WorkingMode == ViewModelEditMode.NewObject) {
                     // In insert mode the new object is assigned here, so the Oes getter never
                     // loads anything. The client is then taken from the agreement owner if an
                     // agreement was passed, otherwise from the passed client.
@@ -233,13 +233,13 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.ViewModels {
         /// </summary>
         protected virtual void CheckProperty() {
             // Основание замораживания
-            if(SelectedFreezeReason == FreezeAssetsReason.UndefinedValue) {
+            if(SelectedFreezeReason == FreezeAssetsReason.NotSet) {
                 AddError("SelectedFreezeReason", new RError("TEXT", "Основание замораживания должно быть задано"));
             }
             else {
                 RemoveError("SelectedFreezeReason");
             }
-            if(SelectedFreezeReason != FreezeAssetsReason.UndefinedValue) {
+            if(SelectedFreezeReason != FreezeAssetsReason.NotSet) {
 
                 // The combined code that holds date, number and entry number may be at most 24
                 // characters. Over-length is reported on both number fields, because either one

@@ -44,7 +44,7 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.ViewModels
         {
             // Drives the lookup and creation of the report in Edit and Copy modes without a single
             // operation document.
-            return QUARATOR.Core.RObjectStandardTypes.OBJECT_ROES_REJECT_MAKE_AGREEMENT;
+            return QUARATOR.Core.RObjectStandardTypes.OesRejectMakeAgreement;
         }
 
         /// <summary>
@@ -55,9 +55,9 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.ViewModels
         {
             base.CheckProperty();
 
-            // UnknownValue means no reason has been chosen yet, and it blocks saving through the
+            // NotSet means no reason has been chosen yet, and it blocks saving through the
             // temporary error.
-            if (SelectedRejectReason == QUARATOR.FinancialMonitoring.Oes.RejectMakeAgreementReason.UnknownValue)
+            if (SelectedRejectReason == QUARATOR.FinancialMonitoring.Oes.RejectMakeAgreementReason.NotSet)
             {
                 AddError("SelectedRejectReason", new QUARATOR.Common.RError("TEXT", "Причина отказа должна быть задана"));
             }

@@ -105,14 +105,14 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.ViewModels
 
 		protected override RObjectStandardTypes OnGetOesType()
 		{
-			return RObjectStandardTypes.OesRejectPerformOperationObject;
+			return RObjectStandardTypes.OesRejectPerformOperation;
 		}
 
 		protected override void CheckProperty()
 		{
 			base.CheckProperty();
 
-			if (SelectedRejectReason == RejectPerformOperationReason.Reserved)
+			if (SelectedRejectReason == RejectPerformOperationReason.NotSet)
 				AddError("SelectedRejectReason", new RError("TEXT", "Причина отказа должна быть задана"));
 			else RemoveError("SelectedRejectReason");
 
@@ -473,7 +473,7 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.ViewModels
 			var hasSevealExisted = false;
 			var hasUnknownException = false;
 
-			var oesIdService = new OesIDGetter(sOperationalDocumentID, RObjectStandardTypes.OesRejectPerformOperationObject);
+			var oesIdService = new OesIDGetter(sOperationalDocumentID, RObjectStandardTypes.OesRejectPerformOperation);
 			try
 			{
 				oesIdService.Execute();

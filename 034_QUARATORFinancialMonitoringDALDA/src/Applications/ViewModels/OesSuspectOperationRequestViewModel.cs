@@ -146,7 +146,7 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.ViewModels
                         // factory for the object by ID and type instead.
                         if (EditMode == ViewModelEditMode.Edit || EditMode == ViewModelEditMode.View)
                         {
-                            m_Oes = RBusinessObjectFactory.Current.CreateObject(RObjectStandardTypes.OesSuspectOperationItem) as ROesSuspectOperation;
+                            m_Oes = RBusinessObjectFactory.Current.CreateObject(RObjectStandardTypes.OesSuspectOperation) as ROesSuspectOperation;
                             m_Oes.ID = iOperationDocumentId;
                             m_Oes.Load();
                         }
@@ -159,7 +159,7 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.ViewModels
                     }
                     else if(EditMode == ViewModelEditMode.Edit)
                     {
-                        m_Oes = RBusinessObjectFactory.Current.CreateObject(RObjectStandardTypes.OesSuspectOperationItem) as ROesSuspectOperation;
+                        m_Oes = RBusinessObjectFactory.Current.CreateObject(RObjectStandardTypes.OesSuspectOperation) as ROesSuspectOperation;
                         // Needs OesId to have a value here; otherwise Value throws.
                         m_Oes.ID = (Activity as QUARATOR.FinancialMonitoring.DALDAVEL.Applications.Activities.OesSuspectOperationEditActivity).OesId.Value;
                         m_Oes.Load();
@@ -168,7 +168,7 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.ViewModels
                     {
                         // In New mode without exactly one document, the ID comes from the activity
                         // cast as OesRejectEventEditActivity.
-                        m_Oes = RBusinessObjectFactory.Current.GetObject((Activity as QUARATOR.FinancialMonitoring.DALDAVEL.Applications.Activities.OesRejectEventEditActivity).OesId.Value, RObjectStandardTypes.OesSuspectOperationItem) as ROesSuspectOperation;
+                        m_Oes = RBusinessObjectFactory.Current.GetObject((Activity as QUARATOR.FinancialMonitoring.DALDAVEL.Applications.Activities.OesRejectEventEditActivity).OesId.Value, RObjectStandardTypes.OesSuspectOperation) as ROesSuspectOperation;
                     }
                 }
                 return m_Oes;
@@ -216,7 +216,7 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.ViewModels
         {
             get
             {
-                return Oes.Members.Where(member => member.OperationSide == OesOperationMemberSide.Recipient).FirstOrDefault() as ROesMemberBase;
+                return Oes.Members.Where(member => member.OperationSide == OesOperationMemberSide.Receiver).FirstOrDefault() as ROesMemberBase;
             }
         }
         /// <summary>
@@ -507,7 +507,7 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.ViewModels
             bool bTooManyRows = false;
             bool bOtherError = false;
             // сначала ищем ОЭС
-            var helper = new OesIDGetter(Oes.SuspectOperationInfo.OperationID, RObjectStandardTypes.OesSuspectOperationItem);
+            var helper = new OesIDGetter(Oes.SuspectOperationInfo.OperationID, RObjectStandardTypes.OesSuspectOperation);
             try
             {
                 helper.Execute();

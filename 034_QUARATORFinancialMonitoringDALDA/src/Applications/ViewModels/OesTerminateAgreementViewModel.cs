@@ -45,16 +45,16 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.ViewModels
 
 		protected override RObjectStandardTypes OnGetOesType()
 		{
-			return RObjectStandardTypes.OesTerminateAgreementObject;
+			return RObjectStandardTypes.OesTerminateAgreement;
 		}
 
 		protected override void CheckProperty()
 		{
 			base.CheckProperty();
 
-			// Reserved is the unset value of the reason, so leaving it selected is reported as a
+			// NotSet is the unset value of the reason, so leaving it selected is reported as a
 			// missing reason.
-			if (SelectedRejectReason == TerminateAgreementReason.Reserved)
+			if (SelectedRejectReason == TerminateAgreementReason.NotSet)
 				AddError("SelectedRejectReason", new RError("TEXT", "Причина отказа должна быть задана"));
 			else RemoveError("SelectedRejectReason");
 		}

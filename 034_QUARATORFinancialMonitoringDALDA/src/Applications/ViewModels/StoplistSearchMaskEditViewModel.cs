@@ -166,7 +166,7 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.ViewModels
         
         protected override void OnOkCommand()
         {
-            var result = new RActivityResult(ActivityResultStatus.Normal, null);
+            var result = new RActivityResult(ActivityResultStatus.Ok, null);
             SetResult(result);
 
             // Choosing the default sets the coefficient to 0 before CopyMaskParameters runs.

@@ -25,7 +25,7 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.ViewModels
 			{
 				// Reuses the cached activity only while it is in the Runnig state; otherwise a
 				// fresh one is requested from the subclass.
-				if (m_StoplistSearchMaskEditActivity == null || m_StoplistSearchMaskEditActivity.State != QUARATOR.Activity.Core.ActivityState.Runnig)
+				if (m_StoplistSearchMaskEditActivity == null || m_StoplistSearchMaskEditActivity.State != QUARATOR.Activity.Core.ActivityState.Started)
 				{
 					m_StoplistSearchMaskEditActivity = this.OnGetEditActivity();
 					// A subclass returning null from OnGetEditActivity makes opening the editor

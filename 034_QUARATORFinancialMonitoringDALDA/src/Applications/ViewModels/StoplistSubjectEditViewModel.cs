@@ -128,7 +128,7 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.ViewModels
 						// the factory; the 'as' cast yields null if the factory returns another
 						// type.
 						this.StoplistEntry =
-							QUARATOR.BusinessFactory.RBusinessObjectFactory.Current.CreateObject(QUARATOR.Core.RObjectStandardTypes.STOP_LIST) as QUARATOR.FinancialMonitoring.RStoplistEntry;
+							QUARATOR.BusinessFactory.RBusinessObjectFactory.Current.CreateObject(QUARATOR.Core.RObjectStandardTypes.StoplistEntry) as QUARATOR.FinancialMonitoring.RStoplistEntry;
 					}
 
 					// Both create paths can leave the entry null, and this throw turns that into a
@@ -247,10 +247,10 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.ViewModels
 				// Диапазоны
 				foreach (QUARATOR.FinancialMonitoring.IStoplistEntryIdentDocRange identDocRange in StoplistEntry.IdentDocRanges)
 				{
-					// Series is required only for the Sample range type, matching
-					// IsSelectedIdentDocRangeSeriesReadOnly, which locks the series for the Range
+					// Series is required only for the SeriesRange type, matching
+					// IsSelectedIdentDocRangeSeriesReadOnly, which locks the series for the NumberRange
 					// type.
-					if (identDocRange.RangeType == QUARATOR.FinancialMonitoring.StoplistEntryIdentDocRangeType.Sample && string.IsNullOrWhiteSpace(identDocRange.Series))
+					if (identDocRange.RangeType == QUARATOR.FinancialMonitoring.StoplistEntryIdentDocRangeType.SeriesRange && string.IsNullOrWhiteSpace(identDocRange.Series))
 					{
 						errorCollection.Add(new QUARATOR.Common.RError("TEXT", "Не задана серия диапазона"));
 					}
@@ -1948,9 +1948,9 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.ViewModels
 		/// </summary>
 		public bool IsSelectedIdentDocRangeSeriesReadOnly
 		{
-			// The series is editable only for range types other than Range, matching the save
-			// check that requires a series for Sample.
-			get { return this.SelectedIdentDocRange == null || this.IsReadOnly || this.SelectedIdentDocRange.RangeType == QUARATOR.FinancialMonitoring.StoplistEntryIdentDocRangeType.Range; }
+			// The series is editable only for range types other than NumberRange, matching the save
+			// check that requires a series for SeriesRange.
+			get { return this.SelectedIdentDocRange == null || this.IsReadOnly || this.SelectedIdentDocRange.RangeType == QUARATOR.FinancialMonitoring.StoplistEntryIdentDocRangeType.NumberRange; }
 		}
 		/// <summary>
 		/// Левая граница диапазона текущего выбранного диапазона

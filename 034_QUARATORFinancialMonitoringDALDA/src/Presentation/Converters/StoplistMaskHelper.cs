@@ -17,12 +17,12 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Presentation.Converters
             if (bitMask > 0)
             {   
                 // если маска для физ.лиц
-                if (maskForObjectType == RObjectStandardTypes.Person)
+                if (maskForObjectType == RObjectStandardTypes.NaturalClient)
                 {
                     // The flags are checked in a fixed order, so the label order follows this list
                     // and not the bit values.
                     StoplistSearchMaskForRegisteredCientFlags paramListMask = (StoplistSearchMaskForRegisteredCientFlags)(int)bitMask;
-                    if ((paramListMask & StoplistSearchMaskForRegisteredCientFlags.FamilyName) != 0) maskStrRepresentation += "| Ф ";
+                    if ((paramListMask & StoplistSearchMaskForRegisteredCientFlags.Surname) != 0) maskStrRepresentation += "| Ф ";
                     if ((paramListMask & StoplistSearchMaskForRegisteredCientFlags.FirstName) != 0) maskStrRepresentation += "| И ";
                     if ((paramListMask & StoplistSearchMaskForRegisteredCientFlags.Patronymic) != 0) maskStrRepresentation += "| О ";
                     if ((paramListMask & StoplistSearchMaskForRegisteredCientFlags.DocSeries) != 0) maskStrRepresentation += "| СерДок ";

@@ -1031,7 +1031,7 @@ namespace QUARATOR.Business.Financial.TypicalOperationDocument.Centura2CSharp
             {
                 if (par_Mode == RAccountSearchMethod.ByAccountName)
                 {
-                    if (par_MBST == RObjectStandardTypes.Person)
+                    if (par_MBST == RObjectStandardTypes.NaturalClient)
                     {
                         return true;
                     }
