@@ -51,7 +51,7 @@ namespace QUARATOR.Business.Financial
             base.Initialize();
             // 99 is the same non-default value that IsDefault writes when cleared.
             Priority = 99;
-            TextType = TemplateType.Stornoassignment; // текстовый шаблон для заполнения назначения сторнируемых платежей
+            TextType = TemplateType.StornoAssignmentTemplate; // текстовый шаблон для заполнения назначения сторнируемых платежей
         }
         #endregion
 

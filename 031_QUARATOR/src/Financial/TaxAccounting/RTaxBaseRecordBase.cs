@@ -81,9 +81,9 @@ namespace QUARATOR.Financial.TaxAccounting
             {
                 this._jpid = new decimal?(Jpid);
             }
-            // New records built here are always marked as coming from the main table; the
+            // New records built here are always marked as entered by the operator; the
             // parameterless constructor leaves Soid at zero.
-            this.RecordSource = RDatabaseRecordSource.MainTable;
+            this.RecordSource = RDatabaseRecordSource.Operator;
         }
 
         /// <summary>

@@ -100,11 +100,11 @@ namespace QUARATOR.Financial.Trees
         private ILegal settlementLegalPerson;
 
         /// <summary>
-        /// Write-only: only the legal person's ID goes to BJID, which is what gets saved; a null
-        /// person clears it.
+        /// Only the legal person's ID goes to BJID, which is what gets saved; a null person clears it.
         /// </summary>
         public ILegal SettlementLegalPerson
         {
+            get { return settlementLegalPerson; }
             set
             {
                 settlementLegalPerson = value;
