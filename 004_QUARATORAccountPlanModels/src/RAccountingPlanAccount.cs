@@ -1125,7 +1125,7 @@ namespace QUARATOR.AccountPlan.Models
                 
                 // This static cache is filled on first access and then shared by all instances.
                 if (_elementGroupsAll == null)
-                    _elementGroupsAll = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.AccountElementGroup, true);
+                    _elementGroupsAll = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.SubGroupElementAccountPlan, true);
                 
                 return _elementGroupsAll;
             }
@@ -1137,7 +1137,7 @@ namespace QUARATOR.AccountPlan.Models
             {
                 // A new collection is built on each read. The Name change handler raises this
                 // property so that bindings read it again.
-                RStandardCollection ret = new RStandardCollection(useDefaultValue: true);
+                RStandardCollection ret = new RStandardCollection(true);
                 // A Name shorter than three characters gets only the default entry. Otherwise,
                 // groups whose StringID starts with the same first three characters are kept, so
                 // Name "40817" keeps groups beginning with "408".
