@@ -81,9 +81,9 @@ namespace QUARATOR.Financial.TaxAccounting
             {
                 this._jpid = new decimal?(Jpid);
             }
-            // New records built here are always marked as coming from the main table; the
+            // New records built here are always marked as entered by the operator; the
             // parameterless constructor leaves Soid at zero.
-            this.RecordSource = RDatabaseRecordSource.MainTable;
+            this.RecordSource = RDatabaseRecordSource.Operator;
         }
 
         /// <summary>
@@ -133,7 +133,7 @@ namespace QUARATOR.Financial.TaxAccounting
             {
                 if ((this._client == null) && this.Clid.HasValue)
                 {
-                    this._client = QUARATOR.BusinessFactory.RBusinessObjectFactory.Current.GetObject(this.Clid.Value, RObjectStandardTypes.Natural) as INatural;
+                    this._client = QUARATOR.BusinessFactory.RBusinessObjectFactory.Current.GetObject(this.Clid.Value, RObjectStandardTypes.NaturalClient) as INatural;
                 }
                 return this._client;
             }
