@@ -53,7 +53,7 @@ namespace QUARATOR.Financial.DALDAVEL.TypicalOperationDocument
             }
 
             // дефолтное открытие на просмотр, в разработке разрешим редактирование
-            if (!REnvironment.IsDebug)
+            if (!REnvironment.Current.IsDebug)
             {
                 if (mode == ViewModelEditMode.EditObject || mode == ViewModelEditMode.NewObject)
                 {

@@ -67,7 +67,7 @@ namespace QUARATOR.Financial.DALDAVEL.TypicalOperationDocument
             }
 
             //это стандарт. отказываем в редактировании для нестандартных версий релиза
-            if (!REnvironment.IsDebug)
+            if (!REnvironment.Current.IsDebug)
             {
                 // Outside debug builds a standard document cannot be modified or deleted: those
                 // modes fall back to view only.
@@ -415,7 +415,7 @@ namespace QUARATOR.Financial.DALDAVEL.TypicalOperationDocument
                 // parent is confirmed as standard below.
                 TypicalOperationDocument.IsStandard = false;
 
-                if (REnvironment.IsDebug &&
+                if (REnvironment.Current.IsDebug &&
                    TypicalOperationDocument.ParentTypicalOperationDocument == null)
                 {
                     MessageBoxServiceResult result = ShowMessageWindow("Сохранить типовой операционный документ как стандартно-поставляемый?", "Вопрос", MessageBoxServiceButton.YesNo, MessageBoxServiceImage.Question);

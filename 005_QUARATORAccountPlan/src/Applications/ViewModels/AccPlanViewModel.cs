@@ -2247,7 +2247,7 @@ namespace QUARATOR.AccountPlan.Applications.ViewModels
         /// </summary>
         public bool IsDebug
         {
-            get { return REnvironment.IsDebug; }
+            get { return REnvironment.Current.IsDebug; }
         }
 
         /// <summary>

@@ -205,7 +205,7 @@ namespace QUARATOR.AccountPlan.Applications.ViewModels
             }
         }
         
-        public bool IsDebug { get{ return REnvironment.IsDebug; } }
+        public bool IsDebug { get{ return REnvironment.Current.IsDebug; } }
 
         #region Buttons
 

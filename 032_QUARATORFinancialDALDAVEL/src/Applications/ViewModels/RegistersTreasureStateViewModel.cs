@@ -84,7 +84,7 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.ViewModels
         {
             get
             {
-                return REnvironment.IsDebug;
+                return REnvironment.Current.IsDebug;
             }
         }
 

@@ -713,7 +713,7 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.ViewModels
 
         protected override bool OnCanOkCommand()
         {
-            return base.OnCanOkCommand() && REnvironment.IsDebug;
+            return base.OnCanOkCommand() && REnvironment.Current.IsDebug;
         }
 
         /// <summary>

@@ -47,7 +47,7 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.ViewModels
         public bool IsEnabled { get { return !IsReadOnly; } }
 
         ///<summary>Признак режима отладки</summary>
-        public bool IsDebugMode { get { return QUARATOR.Common.REnvironment.IsDebug; } }
+        public bool IsDebugMode { get { return QUARATOR.Common.REnvironment.Current.IsDebug; } }
 
         ///<summary>Текст для кнопки Закрыть</summary>
         public string CancelButtonText { get { return IsReadOnly ? "Закрыть" : "Отменить"; } }
