@@ -1975,7 +1975,6 @@ namespace QUARATOR.Reference { }
 namespace QUARATOR.Reference.Management.Banks.Banking { }
 namespace QUARATOR.Reference.Management.Banks.Economics { }
 namespace QUARATOR.ReferenceBase { }
-namespace QUARATOR.Registration.Service { }
 namespace QUARATOR.Registry { }
 namespace QUARATOR.RelationshipManagement.Social.Person { }
 namespace QUARATOR.ReportGeneration.Engine.Export { }
