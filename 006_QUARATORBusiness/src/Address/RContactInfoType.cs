@@ -126,7 +126,7 @@ namespace QUARATOR.Business.Address
                 // make convertItem null here.
                 if (this.sTTYP != null && value != null)
                 {
-                    var convertItem = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.ContactInfoType).FindByID(value);
+                    var convertItem = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.ContactInfoSystemNames).FindByID(value);
                     Name = convertItem.Name;
                 }
                 // Stored after the Name lookup, so Name and TTYP change together for a new code.
@@ -141,7 +141,7 @@ namespace QUARATOR.Business.Address
             { 
                 // Looked up on every read from the current TTYP, so it always follows TTYP and is
                 // not cached.
-                return RStandardCollectionPull.GetStandardCollection (RStandardCollectionTypes.ContactInfoType).FindByID(TTYP); 
+                return RStandardCollectionPull.GetStandardCollection (RStandardCollectionTypes.ContactInfoSystemNames).FindByID(TTYP); 
             }
             set  
             {

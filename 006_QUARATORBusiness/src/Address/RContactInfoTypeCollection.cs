@@ -71,9 +71,9 @@ namespace QUARATOR.Business.Address
     {
       var result = new List<RStandardCollectionItem>();
 
-      // The ShortName of a channel entry is a comma-separated list of channel IDs, for example
-      // "1,3" fits channels 1 and 3.
-      var coll = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.CollectionNotificationChannels);
+      // The contact system names list in their ShortName the channel IDs they serve, comma-separated;
+      // for example "1,3" fits channels 1 and 3.
+      var coll = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.ContactInfoSystemNames);
       foreach (RStandardCollectionItem item in coll)
       {
         if (!string.IsNullOrEmpty(item.ShortName))
