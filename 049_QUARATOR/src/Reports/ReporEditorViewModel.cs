@@ -249,7 +249,7 @@ namespace QUARATOR.Reports
           _allImageNames = new List<CutObject>();
           foreach (IImageDescription im in RImageFactory.GetImageList())
           {
-            if (im.Size == ImageSizes.Size16X16)
+            if (im.Size == ImageSizes.Size16x16)
             {
               if (im.ID != "ErrorImage")
                 _allImageNames.Add(new CutObject() { Name = im.ID, Tag = im.Group });

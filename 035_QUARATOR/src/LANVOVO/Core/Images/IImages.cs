@@ -15,11 +15,11 @@ namespace LANVOVO.Core.Images
         /// <summary>
         /// Размер 16*16
         /// </summary>
-        x16 = 16,
+        Size16x16 = 16,
         /// <summary>
         /// Размер 32*32
         /// </summary>
-        x32 = 32,
+        Size32x32 = 32,
     }
 
     /// <summary>
