@@ -40,7 +40,7 @@ namespace QUARATOR.Core
         NUM = Number, NUMBER = Number, Num = Number, Numeric = Number,
         DATE = DateTime, DATETIME = DateTime, Date = DateTime, Datetime = DateTime,
         BOOL = Boolean, Bool = Boolean, Logical = Boolean,
-        SHORTSTRING = String, DOUBLE = Number,
+        SHORTSTRING = String, DOUBLE = Number, Float = Number,
 
         // A long (memo) string, told apart from a short one by the analytical signs; its code is not given in the code
         LONGSTRING = Object + 1

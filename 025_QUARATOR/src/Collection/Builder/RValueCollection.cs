@@ -124,6 +124,33 @@ namespace QUARATOR.Collection.Builder
 			EndInit(true);
 		}
 
+		/// <summary>
+		/// Заменить значения данными, с одним оповещением
+		/// </summary>
+		public void ClearAndAddRange(IEnumerable<object> values)
+		{
+			BeginInit();
+			Clear();
+			foreach (object value in values)
+			{
+				Add(value);
+			}
+			EndInit(true);
+		}
+
+		/// <summary>
+		/// Копия значений с тем же типом параметра
+		/// </summary>
+		public object Clone()
+		{
+			RValueCollection clone = new RValueCollection(ParameterType) { OnlyOneValue = OnlyOneValue };
+			foreach (object value in this)
+			{
+				clone.Add(value);
+			}
+			return clone;
+		}
+
 		public void BeginInit()
 		{
 			m_InitCount++;

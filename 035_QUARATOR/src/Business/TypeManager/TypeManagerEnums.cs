@@ -221,6 +221,7 @@ namespace QUARATOR.Business.TypeManager
         Integer = Int,
         Decimal = Number,
         Double = Number,
+        Float = Number,
         Undefined = None
     }
 

@@ -63,5 +63,21 @@ namespace QUARATOR.TypeManager.Common
             }
             return null;
         }
+
+        /// <summary>
+        /// The variables, other than the given one, whose values can be compared with it.
+        /// </summary>
+        public static List<IVariableDescription> GetComparable(this ICollection<IVariableDescription> variables, IVariableDescription variable)
+        {
+            List<IVariableDescription> comparable = new List<IVariableDescription>();
+            foreach (IVariableDescription other in variables)
+            {
+                if (other != null && other != variable && other.IsComparableWith(variable))
+                {
+                    comparable.Add(other);
+                }
+            }
+            return comparable;
+        }
     }
 }

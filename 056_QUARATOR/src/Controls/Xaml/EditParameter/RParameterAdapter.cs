@@ -700,6 +700,27 @@ namespace QUARATOR.Controls.Xaml.EditParameter
      
 
         /// <summary>
+        /// Writes the value of the control into the parameter by the kind of control: the text of a
+        /// text box, the selected items of a list or grid, the selected value of a combo box, the
+        /// date of a date picker, the flags of a flag view.
+        /// </summary>
+        public static void SetValueCollection(DependencyObject control, QUARATOR.Collection.Builder.CydaLixParameter par, bool IsChecked)
+        {
+            if (control is TextBox)
+                SetValueCollecionFromText((control as TextBox).Text, par, IsChecked);
+            else if (control is ListBox)
+                SetValueCollecionFromIList((control as ListBox).SelectedItems, par, IsChecked);
+            else if (control is DataGrid)
+                SetValueCollecionFromIList((control as DataGrid).SelectedItems, par, IsChecked);
+            else if (control is ComboBox)
+                SetValueCollectionFromObject((control as ComboBox).SelectedValue, par, IsChecked);
+            else if (control is DatePicker)
+                SetValueCollectionFromObject((control as DatePicker).SelectedDate, par, IsChecked);
+            else if (control is QUARATOR.View.Core.REnumFlagView)
+                SetValueCollecionFromNumber(Convert.ToDecimal((control as QUARATOR.View.Core.REnumFlagView).Value), par, IsChecked);
+        }
+
+        /// <summary>
         /// Replaces the values with the text when checked and clears them otherwise. String
         /// parameters keep the text whole, while other types are built by RValueCollection from the
         /// text and the parameter type.
