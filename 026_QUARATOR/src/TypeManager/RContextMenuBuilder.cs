@@ -489,7 +489,7 @@ namespace QUARATOR.TypeManager
                                     currentState = selectedObject.MetadataObject.
                                         States.FindByApplicationStateID((int)checker.StateID);
                                     IStateTransitions stateTransitions = currentState.Transitions;
-                                    IRObjectContextMenues objectContextMenues = currentState.StateContextMenues;
+                                    IObjectContextMenues objectContextMenues = currentState.StateContextMenues;
                                     if (objectContextMenues.Count > 0)
                                     {
                                         itemsObjectContextMenu =

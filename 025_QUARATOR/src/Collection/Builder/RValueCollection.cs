@@ -86,6 +86,21 @@ namespace QUARATOR.Collection.Builder
 		}
 
 		/// <summary>
+		/// Copy of the values with the same type, date format and leading parameter
+		/// </summary>
+		public object Clone()
+		{
+			RValueCollection copy = new RValueCollection(null, ParameterType, m_Format);
+			copy.OnlyOneValue = OnlyOneValue;
+			copy._parName = _parName;
+			foreach (object value in this)
+			{
+				copy.Add(value);
+			}
+			return copy;
+		}
+
+		/// <summary>
 		/// Строка значений - одно значение, запятые не разделяют
 		/// </summary>
 		public bool OnlyOneValue { get; set; }

@@ -44,6 +44,8 @@ namespace QUARATOR.Core.Properties
 						"<component interfaceName=\"QUARATOR.Business.Core.IGuidService\" realizationType=\"QUARATOR.TypeManager.GuidService\" isSingleton=\"true\"/>" +
 						"<component interfaceName=\"QUARATOR.Business.Core.IPredicateChecker\" realizationType=\"QUARATOR.Business.TypeManager.RTransionChecker\" isSingleton=\"true\"/>" +
 						"<component interfaceName=\"QUARATOR.Business.Core.ITreeProvider\" realizationType=\"QUARATOR.TypeManager.ConditionTree.RTreeProvider\" isSingleton=\"true\"/>" +
+						"<component interfaceName=\"QUARATOR.Business.TypeManager.IObjectContextMenues\" realizationType=\"QUARATOR.Business.TypeManager.RObjectContextMenues\" isSingleton=\"false\"/>" +
+						"<component interfaceName=\"QUARATOR.Business.TypeManager.IRObjectContextMenu\" realizationType=\"QUARATOR.Business.TypeManager.RObjectContextMenu\" isSingleton=\"false\"/>" +
 						"<component interfaceName=\"QUARATOR.Business.TypeManager.Report.IReportHelper\" realizationType=\"QUARATOR.Business.TypeManager.Report.RReportHelper\" isSingleton=\"true\"/>" +
 						"<component interfaceName=\"QUARATOR.Business.TypeManager.Report.IXAMLParsingService\" realizationType=\"QUARATOR.Business.TypeManager.Report.RXAMLParsingService\" isSingleton=\"true\"/>" +
 						"<component interfaceName=\"QUARATOR.Business.TypeManager.Report.IUserSettingAdapter\" realizationType=\"QUARATOR.Controls.Xaml.RUserSettingAdapter\" isSingleton=\"true\"/>" +

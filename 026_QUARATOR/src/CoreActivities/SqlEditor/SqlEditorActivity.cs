@@ -108,10 +108,10 @@ namespace QUARATOR.CoreActivities.SqlEditor
             Dictionary<string, Description.RCompletionData> fieldsDict = new Dictionary<string, Description.RCompletionData>();
             // The description file is looked up in the current working directory, so it depends on
             // where the process was started; a missing file yields an empty dictionary.
-            if (System.IO.File.Exists(Directory.GetCurrentDirectory() + "/" + fieldsDescriptionFile))
+            if (System.IO.File.Exists(System.IO.Directory.GetCurrentDirectory() + "/" + fieldsDescriptionFile))
             {
                 // The file is read in code page 1251.
-                string[] allDescription = System.IO.File.ReadAllLines(Directory.GetCurrentDirectory() + "/" + fieldsDescriptionFile, Encoding.GetEncoding(Encoding.GetEncoding(1251).CodePage));
+                string[] allDescription = System.IO.File.ReadAllLines(System.IO.Directory.GetCurrentDirectory() + "/" + fieldsDescriptionFile, Encoding.GetEncoding(Encoding.GetEncoding(1251).CodePage));
                 foreach (string s in allDescription)
                 {
                     string[] arrFields = s.Split(';');

@@ -20,6 +20,12 @@ namespace LANVOVO.Core.Images
         /// Размер 32*32
         /// </summary>
         x32 = 32,
+        /// <summary>
+        /// Names of the same sizes that the callers use
+        /// </summary>
+        Size16x16 = x16,
+        Size16X16 = x16,
+        Size32x32 = x32,
     }
 
     /// <summary>
