@@ -176,7 +176,7 @@ namespace QUARATOR.AnalyticalSign.Models
             set
             {
                 objAccountPlan = value;
-                if (value != null) { AccountPlanId = value.ID; }
+                if (value != null) { AccountPlanId = ((IBDObjectReference)value).ID; }
                 NotifyPropertyChanged("AccountPlan");
             }
         }
@@ -359,7 +359,7 @@ namespace QUARATOR.AnalyticalSign.Models
         /// </summary>
         static void OnEventHandler(QUARATOR.Core.Event.IEvent e)
         {
-            if (e.ObjectType == ABSDataTypes.m_AnaliticalSignsGroupConstTypeId)
+            if ((decimal)e.ObjectType == ABSDataTypes.m_AnaliticalSignsGroupConstTypeId)
             {
                 isGroupsChanded = true;
             }

@@ -8,6 +8,10 @@ namespace QUARATOR.AnalyticalSign.Models {
     /// </summary>
     public enum RAnalyticalSignValueTypes : int {
         /// <summary>
+        /// No value type yet: a new value
+        /// </summary>
+        Non = 0,
+        /// <summary>
         /// Учетный документ
         /// </summary>
         [DisplayString("Учетный документ")]

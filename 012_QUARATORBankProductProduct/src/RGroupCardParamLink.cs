@@ -195,7 +195,7 @@ namespace QUARATOR.BankProduct.Product
                 // A group ID of 0 means no group is linked, and the getter then returns null.
                 if (objGroupTypicalCardParam == null && GroupTypicalCardParamID > 0)
                 {
-                    objGroupTypicalCardParam = RBusinessObjectFactory.Current.GetObject<ICardGroup>(GroupTypicalCardParamID);
+                    objGroupTypicalCardParam = (ICardGroup)RBusinessObjectFactory.Current.GetObject(GroupTypicalCardParamID, typeof(ICardGroup));
                 }
 
                 return objGroupTypicalCardParam;

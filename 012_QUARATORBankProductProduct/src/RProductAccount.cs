@@ -456,7 +456,7 @@ namespace QUARATOR.BankProduct.Product
 					{
 						XmlNode xmlNode_Temp;
 						NamedValue objTempItem;
-						foreach (IStandardCollectionItem objItem in RStandardCollectionPull.GetStandardCollection(156))
+						foreach (IStandardCollectionItem objItem in RStandardCollectionPull.GetStandardCollection((RStandardCollectionTypes)156))
 						{
 							xmlNode_Temp = xmlRoot.SelectSingleNode("/root/" + objValuesNode.StringID + "/" + objItem.StringID);
 							if (xmlNode_Temp != null && xmlNode_Temp.InnerText == "true")
@@ -524,7 +524,7 @@ namespace QUARATOR.BankProduct.Product
 					{
 						XmlNode xmlNode_Temp;
 						NamedValue objTempItem;
-						foreach (IStandardCollectionItem objItem in RStandardCollectionPull.GetStandardCollection(153))
+						foreach (IStandardCollectionItem objItem in RStandardCollectionPull.GetStandardCollection((RStandardCollectionTypes)153))
 						{
 							xmlNode_Temp = xmlRoot.SelectSingleNode("/root/" + objValuesNode.StringID + "/" + objItem.StringID);
 							if (xmlNode_Temp != null && xmlNode_Temp.InnerText == "true")
@@ -584,7 +584,7 @@ namespace QUARATOR.BankProduct.Product
 					{
 						XmlNode xmlNode_Temp;
 						NamedValue objTempItem;
-						foreach (IStandardCollectionItem objItem in RStandardCollectionPull.GetStandardCollection(123))
+						foreach (IStandardCollectionItem objItem in RStandardCollectionPull.GetStandardCollection((RStandardCollectionTypes)123))
 						{
 							xmlNode_Temp = xmlRoot.SelectSingleNode("/root/" + objValuesNode.StringID + "/" + objItem.StringID);
 							if (xmlNode_Temp != null && xmlNode_Temp.InnerText == "true")
@@ -760,7 +760,7 @@ namespace QUARATOR.BankProduct.Product
 				bool? bool_NamedValue = objChangedItem.Value as bool?;
 				if (objValuesNode != null && xmlRoot != null)
 				{
-					List<IStandardCollectionItem> objTempList = RStandardCollectionPull.GetStandardCollection(153).Where(entry => entry.Name == objChangedItem.Name).ToList();
+					List<IStandardCollectionItem> objTempList = RStandardCollectionPull.GetStandardCollection((RStandardCollectionTypes)153).Where(entry => entry.Name == objChangedItem.Name).ToList();
 					foreach (IStandardCollectionItem objItem in objTempList)
 					{
 						string xPath = "/root/" + objValuesNode.StringID + "/" + objItem.StringID;
@@ -787,7 +787,7 @@ namespace QUARATOR.BankProduct.Product
 					// does not cascade further.
 					if (bool_NamedValue == true)
 					{
-						objTempList = RStandardCollectionPull.GetStandardCollection(156).Where(entry => entry.ShortName == "Cancel").ToList();
+						objTempList = RStandardCollectionPull.GetStandardCollection((RStandardCollectionTypes)156).Where(entry => entry.ShortName == "Cancel").ToList();
 						foreach (IStandardCollectionItem objItem in objTempList)
 						{
 							List<NamedValue> objTempList_1 = SelectedPeriodicityStatementsList.Where(entry => entry.Name == objItem.Name && (bool?)entry.Value == true).ToList();
@@ -814,7 +814,7 @@ namespace QUARATOR.BankProduct.Product
 				bool? bool_NamedValue = objChangedItem.Value as bool?;
 				if (objValuesNode != null && xmlRoot != null)
 				{
-					List<IStandardCollectionItem> objTempList = RStandardCollectionPull.GetStandardCollection(123).Where(entry => entry.Name == objChangedItem.Name).ToList();
+					List<IStandardCollectionItem> objTempList = RStandardCollectionPull.GetStandardCollection((RStandardCollectionTypes)123).Where(entry => entry.Name == objChangedItem.Name).ToList();
 					foreach (IStandardCollectionItem objItem in objTempList)
 					{
 						string xPath = "/root/" + objValuesNode.StringID + "/" + objItem.StringID;
@@ -836,7 +836,7 @@ namespace QUARATOR.BankProduct.Product
 					NotifyPropertyChanged(() => ExtendPropertiesXML);
 					if (bool_NamedValue == true)
 					{
-						objTempList = RStandardCollectionPull.GetStandardCollection(156).Where(entry => entry.ShortName == "Cancel").ToList();
+						objTempList = RStandardCollectionPull.GetStandardCollection((RStandardCollectionTypes)156).Where(entry => entry.ShortName == "Cancel").ToList();
 						foreach (IStandardCollectionItem objItem in objTempList)
 						{
 							List<NamedValue> objTempList_1 = SelectedPeriodicityStatementsList.Where(entry => entry.Name == objItem.Name && (bool?)entry.Value == true).ToList();
@@ -862,7 +862,7 @@ namespace QUARATOR.BankProduct.Product
 				bool? bool_NamedValue = objChangedItem.Value as bool?;
 				if (objValuesNode != null && xmlRoot != null)
 				{
-					List<IStandardCollectionItem> objTempList = RStandardCollectionPull.GetStandardCollection(156).Where(entry => entry.Name == objChangedItem.Name).ToList();
+					List<IStandardCollectionItem> objTempList = RStandardCollectionPull.GetStandardCollection((RStandardCollectionTypes)156).Where(entry => entry.Name == objChangedItem.Name).ToList();
 					// A change to a "Cancel" item is detected through the collection items that
 					// share the changed entry's Name. An item counts as cancel when its ShortName
 					// is "Cancel".
@@ -926,7 +926,7 @@ namespace QUARATOR.BankProduct.Product
 						// periodicity, so cancel and a real period are never both stored as true.
 						if (bool_NamedValue == true)
 						{
-							objTempList = RStandardCollectionPull.GetStandardCollection(156).Where(entry => entry.ShortName == "Cancel").ToList();
+							objTempList = RStandardCollectionPull.GetStandardCollection((RStandardCollectionTypes)156).Where(entry => entry.ShortName == "Cancel").ToList();
 							foreach (IStandardCollectionItem objItem in objTempList)
 							{
 								List<NamedValue> objTempList_1 = SelectedPeriodicityStatementsList.Where(entry => entry.Name == objItem.Name && (bool?)entry.Value == true).ToList();
@@ -3185,7 +3185,7 @@ namespace QUARATOR.BankProduct.Product
 				if (objValuesNode != null)
 				{
 					txtClientProperties.Append("<" + objValuesNode.StringID + ">");
-					foreach (IStandardCollectionItem objItem in RStandardCollectionPull.GetStandardCollection(objValuesNode.ID))
+					foreach (IStandardCollectionItem objItem in RStandardCollectionPull.GetStandardCollection((RStandardCollectionTypes)objValuesNode.ID))
 					{
 						txtClientProperties.Append("<" + objItem.StringID + ">");
 						// 21 - CAccountTypeCBK.Main
@@ -3307,7 +3307,7 @@ namespace QUARATOR.BankProduct.Product
 			}
 			if (objAccountType != null)
 			{
-				List<IStandardCollectionItem> objCancelKeyTempList = RStandardCollectionPull.GetStandardCollection(156).Where(entry => entry.ShortName == "Cancel").ToList();
+				List<IStandardCollectionItem> objCancelKeyTempList = RStandardCollectionPull.GetStandardCollection((RStandardCollectionTypes)156).Where(entry => entry.ShortName == "Cancel").ToList();
 
 				// Only lists that were built, shown or edited in this session are checked. Lists
 				// never read are skipped even when the stored XML has nothing selected.
@@ -3613,7 +3613,7 @@ namespace QUARATOR.BankProduct.Product
 					{
 						if (ReducedInterestSchemaSelectTree != null)
 							if (p_bIsUseTreeIfPossible == true
-								&& p_objSchemaType == RAvailableInterestSchemaTypes.Derivative)
+								&& p_objSchemaType == RAvailableInterestSchemaTypes.Reduced)
 							{
 								nTreeID = ReducedInterestSchemaSelectTree.ID;
 							}
@@ -3624,7 +3624,7 @@ namespace QUARATOR.BankProduct.Product
 						new RInterestSchema_GetAvailListService(Product.ID, 
 															   AccountType == null ? 0 : AccountType.ID,
 															   Currency == null ? -1 : Currency.ID,
-															   this.Product.TypicalAgreeCategory == null ? 0 : this.Product.TypicalAgreeCategory.Value,
+															   this.Product.TypicalAgreeCategory == null ? 0 : (decimal)this.Product.TypicalAgreeCategory.Value,
 															   (decimal)p_objSchemaType, nTreeID);
 
 					// The adapter must be set before Load, because Load runs this service on the

@@ -421,5 +421,18 @@ namespace QUARATOR.Collection
 
         // Users of the operating day, joined to the roles of an object route; its database id is not given in the code
         UserByOperatingDay = -1,
+
+        // Bank products' and agreements' user collections whose database ids are not given in the code
+        AmountParticularization = -1201,
+        BHVPLED = -1202,
+        BranchGrattedCreditIssuanceAccountGroupType = -1203,
+        CR_ProductRepaymentOrder_TariffType = -1204,
+        REPEATED_PERIOD_START_METHODS = -1205,
+        ReportTemplateGroups = -1206,
+        Tarifftype = -1207,
+        AvailableNeedsFromEnsuring = -1301,
+        CreditDebtTypesG6 = -1302,
+        ProductReportGroups = ReportTemplateGroups,
+        Tariff = Tarifftype,
     }
 }

@@ -508,6 +508,7 @@ namespace QUARATOR.Business.TypeManager
         AttachedFiles = FILE_OBJECT,
         // Link between a typical activity and the typical operations generated from its state diagram
         TypicalStateDiagram = AUTO_TYPICALOPERATION,
+        TypicalPaymentDocumentBeneficiary = NOMINAL_ACCOUNT_BENEFICIARY,
     }
 
     /// <summary>

@@ -165,7 +165,7 @@ namespace QUARATOR.BankProduct.ProductOptions
             _workStructureBase.New = true;
 
             IAttributeValue _attrValue;
-            if (_workStructureBase.TryGetValue(ExtSystemAttribute.AttributeSystemNames.ExtBankProductMetaDataAttributeList, out _attrValue))
+            if (_workStructureBase.TryGetValue(AttributeSystemName.BANKPRODUCT_OPTIONS, out _attrValue))
             {
                 foreach (IAttribute _tempAttribute in _attrValue.Attribute.ChildrenAttributes)
                 {
@@ -376,7 +376,7 @@ namespace QUARATOR.BankProduct.ProductOptions
         {
 
             // Every instance is typed as a normal corrections set, whether new or loaded.
-            SetTypeID((RObjectStandardTypes)RObjectStandardTypes.TypeOfNormalCorrectionsSet);
+            SetTypeID((RObjectStandardTypes)RObjectStandardTypes.ProductOptionsSet);
 
             // A given ID means an existing row to load; null means a new set to insert.
             if (id != null)
