@@ -7,7 +7,7 @@ using QUARATOR.BankProduct.Product;
 namespace QUARATOR.BankProduct.Views
 {
     /// <summary>
-    /// Defaults to true, so null enables. Any non-null type other than Type4 or Type5 disables.
+    /// Defaults to true, so null enables. Any non-null type other than TariffDebtAccount or TariffDebtAccountAndInterestAccountbalance disables.
     /// </summary>
     [ValueConversion(typeof(ROutstandingSumCalcTypes), typeof(Boolean))]
     internal class RIsTariffTypeEnabledConvertor : IValueConverter
@@ -20,7 +20,7 @@ namespace QUARATOR.BankProduct.Views
             {
                 // The value must be a boxed ROutstandingSumCalcTypes, or the unboxing throws.
                 ROutstandingSumCalcTypes type = (ROutstandingSumCalcTypes)value;
-                if (type != ROutstandingSumCalcTypes.Type4 && type != ROutstandingSumCalcTypes.Type5)
+                if (type != ROutstandingSumCalcTypes.TariffDebtAccount && type != ROutstandingSumCalcTypes.TariffDebtAccountAndInterestAccountbalance)
                 {
                     retValue = false;
                 }
@@ -36,7 +36,7 @@ namespace QUARATOR.BankProduct.Views
     }
 
     /// <summary>
-    /// Enabled for Type2, Type3 and Type5. Type5 is the only type that enables both this field and
+    /// Enabled for the interest debt types and TariffDebtAccountAndInterestAccountbalance, which is the only type that enables both this field and
     /// the tariff type.
     /// </summary>
     [ValueConversion(typeof(ROutstandingSumCalcTypes), typeof(Boolean))]
@@ -49,7 +49,7 @@ namespace QUARATOR.BankProduct.Views
             if (value != null)
             {
                 ROutstandingSumCalcTypes type = (ROutstandingSumCalcTypes)value;
-                if (type == ROutstandingSumCalcTypes.Type2 || type == ROutstandingSumCalcTypes.Type3 || type == ROutstandingSumCalcTypes.Type5)
+                if (type == ROutstandingSumCalcTypes.InterestDebtAccount || type == ROutstandingSumCalcTypes.InterestDebtAccountAndBalanceInterestAccountBalance || type == ROutstandingSumCalcTypes.TariffDebtAccountAndInterestAccountbalance)
                 {
                     retValue = true;
                 }
