@@ -58,7 +58,7 @@ namespace QUARATOR.BankProduct.Views
                 {
                     retValue = "Срок действия овердрафта:";
                 }
-                else if (it == RMethodOfCreditTypes.LoanInTranchesAndMultipleWithdrawalsCredit)
+                else if (it == RMethodOfCreditTypes.CreditLine)
                 {
                     retValue = "Срок выдачи первого транша:";
                 }
@@ -104,7 +104,7 @@ namespace QUARATOR.BankProduct.Views
     }
 
     /// <summary>
-    /// True for BalanceFromAccount or FromAccount. BalanceFromAccount also enables the debt limit
+    /// True for DebtAndIssuingLimit or IssuingCreditLimit. DebtAndIssuingLimit also enables the debt limit
     /// converter below, so that choice turns on both fields at once.
     /// </summary>
     [ValueConversion(typeof(RCreditRestrictionsTypes), typeof(Boolean))]
@@ -118,8 +118,8 @@ namespace QUARATOR.BankProduct.Views
             {
                 RCreditRestrictionsTypes it = (RCreditRestrictionsTypes)value;
 
-                if (it == RCreditRestrictionsTypes.BalanceFromAccount ||
-                    it == RCreditRestrictionsTypes.FromAccount)
+                if (it == RCreditRestrictionsTypes.DebtAndIssuingLimit ||
+                    it == RCreditRestrictionsTypes.IssuingCreditLimit)
                 {
                     retValue = true;
                 }
@@ -135,8 +135,8 @@ namespace QUARATOR.BankProduct.Views
     }
 
     /// <summary>
-    /// True for BalanceFromAccount or AmountFromAccount. FromAccount enables only the sum
-    /// restriction, and AmountFromAccount enables only the debt limit.
+    /// True for DebtAndIssuingLimit or DebtLimit. IssuingCreditLimit enables only the sum
+    /// restriction, and DebtLimit enables only the debt limit.
     /// </summary>
     [ValueConversion(typeof(RCreditRestrictionsTypes), typeof(Boolean))]
     internal class RIsGoodCreditSumRestrictionTypeForDebtLimitConverter : IValueConverter
@@ -149,7 +149,7 @@ namespace QUARATOR.BankProduct.Views
             {
                 RCreditRestrictionsTypes it = (RCreditRestrictionsTypes)value;
 
-                if (it == RCreditRestrictionsTypes.BalanceFromAccount || it == RCreditRestrictionsTypes.AmountFromAccount)
+                if (it == RCreditRestrictionsTypes.DebtAndIssuingLimit || it == RCreditRestrictionsTypes.DebtLimit)
                 {
                     retValue = true;
                 }
@@ -208,7 +208,7 @@ namespace QUARATOR.BankProduct.Views
             {
                 RMethodOfCreditTypes it = (RMethodOfCreditTypes)value;
 
-                if (it == RMethodOfCreditTypes.LoanInTranchesAndMultipleWithdrawalsCredit ||
+                if (it == RMethodOfCreditTypes.CreditLine ||
                     it == RMethodOfCreditTypes.Classional)
                 {
                     retValue = false;
@@ -270,7 +270,7 @@ namespace QUARATOR.BankProduct.Views
             {
                 RMethodOfCreditTypes it = (RMethodOfCreditTypes)value;
 
-                if (it == RMethodOfCreditTypes.LoanInTranchesAndMultipleWithdrawalsCredit)
+                if (it == RMethodOfCreditTypes.CreditLine)
                 {
                     retValue = "Максимальное количество траншей:";
                 }

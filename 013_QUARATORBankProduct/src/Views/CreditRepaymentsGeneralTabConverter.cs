@@ -143,10 +143,10 @@ namespace QUARATOR.BankProduct.Views
             {
                 // The value is unboxed as RScheduleSumRoundingTypes; a boxed value of any other
                 // type throws InvalidCastException. The result is true unless the value is
-                // NotToRounding.
+                // None.
                 RScheduleSumRoundingTypes it = (RScheduleSumRoundingTypes)value;
 
-                if (it != RScheduleSumRoundingTypes.NotToRounding)
+                if (it != RScheduleSumRoundingTypes.None)
                 {
                     retValue = true;
                 }

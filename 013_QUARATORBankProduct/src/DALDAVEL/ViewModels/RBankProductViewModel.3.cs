@@ -139,7 +139,7 @@ namespace QUARATOR.BankProduct.DALDAVEL.ViewModels
             get
             {
                 return this.CreditProductPart != null &&
-                   this.CreditProductPart.CreditSumForNewlyAgree == RCreditSumForNewlyAgreePeriod.AlwaysMinCreditSum;
+                   this.CreditProductPart.CreditSumForNewlyAgree == RCreditSumForNewlyAgreePeriod.MinCreditSum;
             }
             set
             {
@@ -147,7 +147,7 @@ namespace QUARATOR.BankProduct.DALDAVEL.ViewModels
                 {
                     // Min and max defaults share one enum field, so setting one replaces the
                     // other.
-                    this.CreditProductPart.CreditSumForNewlyAgree = RCreditSumForNewlyAgreePeriod.AlwaysMinCreditSum;
+                    this.CreditProductPart.CreditSumForNewlyAgree = RCreditSumForNewlyAgreePeriod.MinCreditSum;
                 }
                 else
                 {
@@ -156,7 +156,7 @@ namespace QUARATOR.BankProduct.DALDAVEL.ViewModels
                     // max choice.
                     if (!IsUseMaxIssuingSumAsDefaultForNewlyAgree)
                     {
-                        this.CreditProductPart.CreditSumForNewlyAgree = RCreditSumForNewlyAgreePeriod.AlwaysUserCreditSum;
+                        this.CreditProductPart.CreditSumForNewlyAgree = RCreditSumForNewlyAgreePeriod.NotAssign;
                     }
                 }
                 RaisePropertyChanged(() => IsUseMinIssuingSumAsDefaultForNewlyAgree);
@@ -168,13 +168,13 @@ namespace QUARATOR.BankProduct.DALDAVEL.ViewModels
             get
             {
                 return this.CreditProductPart != null &&
-                   this.CreditProductPart.CreditSumForNewlyAgree == RCreditSumForNewlyAgreePeriod.AlwaysMaxCreditSum;
+                   this.CreditProductPart.CreditSumForNewlyAgree == RCreditSumForNewlyAgreePeriod.MaxCreditSum;
             }
             set
             {
                 if (value)
                 {
-                    this.CreditProductPart.CreditSumForNewlyAgree = RCreditSumForNewlyAgreePeriod.AlwaysMaxCreditSum;
+                    this.CreditProductPart.CreditSumForNewlyAgree = RCreditSumForNewlyAgreePeriod.MaxCreditSum;
                 }
                 else
                 {
@@ -182,7 +182,7 @@ namespace QUARATOR.BankProduct.DALDAVEL.ViewModels
                     // active choice.
                     if (!IsUseMinIssuingSumAsDefaultForNewlyAgree)
                     {
-                        this.CreditProductPart.CreditSumForNewlyAgree = RCreditSumForNewlyAgreePeriod.AlwaysUserCreditSum;
+                        this.CreditProductPart.CreditSumForNewlyAgree = RCreditSumForNewlyAgreePeriod.NotAssign;
                     }
                 }
                 RaisePropertyChanged(() => IsUseMaxIssuingSumAsDefaultForNewlyAgree);
@@ -629,9 +629,9 @@ namespace QUARATOR.BankProduct.DALDAVEL.ViewModels
                 if (objScheduleLoanDateCorrectionMethodList == null)
                 {
                     objScheduleLoanDateCorrectionMethodList = EnumUtility.GetDictionary<RDateCorrectionMethodsExtended>();
-                    // DontCareAbout is removed so users cannot choose it as a date correction
+                    // None is removed so users cannot choose it as a date correction
                     // method.
-                    objScheduleLoanDateCorrectionMethodList.Remove(RDateCorrectionMethodsExtended.DontCareAbout);
+                    objScheduleLoanDateCorrectionMethodList.Remove(RDateCorrectionMethodsExtended.None);
                 }
                 return objScheduleLoanDateCorrectionMethodList;
             }

@@ -52,9 +52,9 @@ namespace QUARATOR.BankProduct.DALDAVEL.ViewModels
                 if (objAdvancedRepaymentOrderTypeList == null)
                 {
                     objAdvancedRepaymentOrderTypeList = EnumUtility.GetDictionary<RAdvancedRepaymentOrderTypes>();
-                    // NotDefined is removed so it cannot be chosen in the list. The same pattern
+                    // None is removed so it cannot be chosen in the list. The same pattern
                     // is used for the other enum lists below.
-                    objAdvancedRepaymentOrderTypeList.Remove(RAdvancedRepaymentOrderTypes.NotDefined);
+                    objAdvancedRepaymentOrderTypeList.Remove(RAdvancedRepaymentOrderTypes.None);
                 }
 
                 return objAdvancedRepaymentOrderTypeList;
@@ -170,7 +170,7 @@ namespace QUARATOR.BankProduct.DALDAVEL.ViewModels
                 if (objPeriodStartTypeList == null)
                 {
                     objPeriodStartTypeList = EnumUtility.GetDictionary<RAccrualAccountInterestPeriodStartType>();
-                    objPeriodStartTypeList.Remove(RAccrualAccountInterestPeriodStartType.NotDefined);
+                    objPeriodStartTypeList.Remove(RAccrualAccountInterestPeriodStartType.None);
                 }
                 return objPeriodStartTypeList;
             }
@@ -187,7 +187,7 @@ namespace QUARATOR.BankProduct.DALDAVEL.ViewModels
                 if (objPeriodCountStartTypeList == null)
                 {
                     objPeriodCountStartTypeList = EnumUtility.GetDictionary<RAccrualStartTypes>();
-                    objPeriodCountStartTypeList.Remove(RAccrualStartTypes.NotDefined);
+                    objPeriodCountStartTypeList.Remove(RAccrualStartTypes.None);
                 }
                 return objPeriodCountStartTypeList;
             }
@@ -250,7 +250,7 @@ namespace QUARATOR.BankProduct.DALDAVEL.ViewModels
                 if (objLoanRepayPeriodStartTypeList == null)
                 {
                     objLoanRepayPeriodStartTypeList = EnumUtility.GetDictionary<RRepayStartTypes>();
-                    objLoanRepayPeriodStartTypeList.Remove(RRepayStartTypes.NotDefined);
+                    objLoanRepayPeriodStartTypeList.Remove(RRepayStartTypes.None);
                 }
                 return objLoanRepayPeriodStartTypeList;
             }

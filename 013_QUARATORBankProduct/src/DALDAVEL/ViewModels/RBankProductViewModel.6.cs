@@ -109,21 +109,21 @@ namespace QUARATOR.BankProduct.DALDAVEL.ViewModels
         /// </summary>
         public bool IsChangeAgreeEffectiveDateWithRenew
         {
-            // Any value other than EffectiveDate, including values outside the two written by the
+            // Any value other than Change, including values outside the two written by the
             // setter, reads as false.
-            get => (Product.ProlongationAgreeEffectiveDate == RProlongationAgreeEffectiveDate.EffectiveDate);
+            get => (Product.ProlongationAgreeEffectiveDate == RProlongationAgreeEffectiveDate.Change);
 
             set
             {
                 if (value)
                 {
-                    Product.ProlongationAgreeEffectiveDate = RProlongationAgreeEffectiveDate.EffectiveDate;
+                    Product.ProlongationAgreeEffectiveDate = RProlongationAgreeEffectiveDate.Change;
                 }
                 else
                 {
                     // Clearing the flag keeps the signing date tied to the expiry of the previous
                     // agreement.
-                    Product.ProlongationAgreeEffectiveDate = RProlongationAgreeEffectiveDate.ExpirationOldAgreeEffectiveDate;
+                    Product.ProlongationAgreeEffectiveDate = RProlongationAgreeEffectiveDate.DoNotChange;
                 }
                 NotifyPropertyChanged(() => IsChangeAgreeEffectiveDateWithRenew);
             }
@@ -134,18 +134,18 @@ namespace QUARATOR.BankProduct.DALDAVEL.ViewModels
         /// </summary>
         public bool IsSaveOldAgreeNumberWithRenew
         {
-            get => (Product.RenewalAgreeSaveOldNumber == RRenewalAgreeSaveOldNumber.SaveOldNumber);
+            get => (Product.RenewalAgreeSaveOldNumber == RRenewalAgreeSaveOldNumber.Yes);
 
             set
             {
                 if (value)
                 {
-                    Product.RenewalAgreeSaveOldNumber = RRenewalAgreeSaveOldNumber.SaveOldNumber;
+                    Product.RenewalAgreeSaveOldNumber = RRenewalAgreeSaveOldNumber.Yes;
                 }
                 else
                 {
                     // Clearing the flag gives the renewed agreement a new number.
-                    Product.RenewalAgreeSaveOldNumber = RRenewalAgreeSaveOldNumber.NewNumber;
+                    Product.RenewalAgreeSaveOldNumber = RRenewalAgreeSaveOldNumber.No;
                 }
                 NotifyPropertyChanged(() => IsSaveOldAgreeNumberWithRenew);
             }
@@ -156,18 +156,18 @@ namespace QUARATOR.BankProduct.DALDAVEL.ViewModels
         /// </summary>
         public bool IsSaveOldMainAgreeNumberWithRenew
         {
-            get => (Product.RenewalAgreeSaveOldAccount == RRenewalAgreeSaveOldAccount.SaveOldNumber);
+            get => (Product.RenewalAgreeSaveOldAccount == RRenewalAgreeSaveOldAccount.Yes);
 
             set
             {
                 if (value)
                 {
-                    Product.RenewalAgreeSaveOldAccount = RRenewalAgreeSaveOldAccount.SaveOldNumber;
+                    Product.RenewalAgreeSaveOldAccount = RRenewalAgreeSaveOldAccount.Yes;
                 }
                 else
                 {
                     // Clearing the flag gives the main product a new number on renewal.
-                    Product.RenewalAgreeSaveOldAccount = RRenewalAgreeSaveOldAccount.NewNumber;
+                    Product.RenewalAgreeSaveOldAccount = RRenewalAgreeSaveOldAccount.No;
                 }
                 NotifyPropertyChanged(() => IsSaveOldMainAgreeNumberWithRenew);
             }

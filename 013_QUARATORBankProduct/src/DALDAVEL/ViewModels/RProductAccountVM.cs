@@ -1255,7 +1255,7 @@ namespace QUARATOR.BankProduct.DALDAVEL.ViewModels
                     objSchema.Name = "<Начисление процентов по счёту не производится>";
                     objItem.InterestSchema = objSchema;
 
-                    RInterestSchemaCollection arrCollection = ProductAccount.GetAvailableSchemas(RAvailableInterestSchemaTypes.OnlyT40, false);
+                    RInterestSchemaCollection arrCollection = ProductAccount.GetAvailableSchemas(RAvailableInterestSchemaTypes.Main, false);
                     objAvailableByT40InterestSchemaList = new List<RAvailableInterestSchema>(arrCollection.OrderBy(entry => entry.InterestSchema.Name));
                     objAvailableByT40InterestSchemaList.Insert(0, objItem);
 
@@ -1330,7 +1330,7 @@ namespace QUARATOR.BankProduct.DALDAVEL.ViewModels
                 {
                     // Only reduced-rate schemes are requested, with the second argument set to
                     // true, unlike the T40 list, which passes false.
-                    RInterestSchemaCollection arrCollection = ProductAccount.GetAvailableSchemas(RAvailableInterestSchemaTypes.OnlyReducedRate, true);
+                    RInterestSchemaCollection arrCollection = ProductAccount.GetAvailableSchemas(RAvailableInterestSchemaTypes.Reduced, true);
                     objAvailableReducedInterestSchemaList = new List<RAvailableInterestSchema>(arrCollection.OrderBy(entry => entry.InterestSchema.Name));
                 }
                 return objAvailableReducedInterestSchemaList;
@@ -1687,10 +1687,10 @@ namespace QUARATOR.BankProduct.DALDAVEL.ViewModels
             else if (String.Compare(propName, "SelectedDefaultAccountReducedInterestSchema", true) == 0)
             {
                 // A reduced scheme is required whenever either post-end-date method, with or
-                // without prolongation, is ReducedRateMethod1.
+                // without prolongation, is ReducedInterestSchema.
                 if (ProductAccount.ReducedAccountInterestSchema == null
-                    && (ProductAccount.AccountInterestMethodAfterContractEndDate == RAccountInterestMethodsBeyondPeriod.ReducedRateMethod1
-                        || ProductAccount.AccountInterestMethodAfterContractEndDateBeforeProlong == RAccountInterestMethodsBeyondPeriod.ReducedRateMethod1))
+                    && (ProductAccount.AccountInterestMethodAfterContractEndDate == RAccountInterestMethodsBeyondPeriod.ReducedInterestSchema
+                        || ProductAccount.AccountInterestMethodAfterContractEndDateBeforeProlong == RAccountInterestMethodsBeyondPeriod.ReducedInterestSchema))
                 {
                     objError.Add(new RError("TEXT", "Не выбрана пониженная схема. В то же время в параметрах расчета указан расчет по пониженной схеме после даты окончания договора"));
                 }
