@@ -41,5 +41,23 @@ namespace QUARATOR.Tests.AnalyticalSign.Models
 			Assert.AreEqual(string.Empty, value.Value);
 			Assert.AreEqual(0m, value.DocId);
 		}
+
+		/// <summary>
+		/// The signs of a journal record are told apart by the part they describe: the debit's
+		/// values come out without the credit's, in their order, as the same objects.
+		/// </summary>
+		[Test]
+		public void RecordValuesAreSplitByTheirPart()
+		{
+			var debit1 = new RAnalyticalSignValue { Type = RAnalyticalSignValueTypes.Debet, Value = "D1" };
+			var credit = new RAnalyticalSignValue { Type = RAnalyticalSignValueTypes.Credit, Value = "C1" };
+			var debit2 = new RAnalyticalSignValue { Type = RAnalyticalSignValueTypes.Debet, Value = "D2" };
+			var values = new RAnalyticalSignValueFullCollection { debit1, credit, debit2 };
+
+			var debit = values.getValuesByPart(RAnalyticalSignValueTypes.Debet);
+
+			CollectionAssert.AreEqual(new[] { debit1, debit2 }, debit);
+			Assert.AreEqual(0, values.getValuesByPart(RAnalyticalSignValueTypes.Correspondence).Count);
+		}
 	}
 }
