@@ -27,7 +27,7 @@ namespace QUARATOR.DataExport.DALDAVEL.Applications.ViewModels
             // Result follows the standard collection's order, not the input order, and IDs not in
             // the collection are silently skipped; matching compares ID.ToString() text exactly,
             // so "01" never matches ID 1.
-            IEnumerable<IStandardCollectionItem> list = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.SWIFTErrorsCode).Where(cur => mas.IndexOf(cur.ID.ToString()) >= 0);
+            IEnumerable<IStandardCollectionItem> list = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.SWIFTErrorCodes).Where(cur => mas.IndexOf(cur.ID.ToString()) >= 0);
             ObservableCollection<IStandardCollectionItem> newList = new ObservableCollection<IStandardCollectionItem>();
             foreach (IStandardCollectionItem cur in list)
             {

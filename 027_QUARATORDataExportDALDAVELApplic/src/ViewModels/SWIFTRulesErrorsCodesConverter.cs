@@ -25,7 +25,7 @@ namespace QUARATOR.DataExport.DALDAVEL.Applications.ViewModels
             string[] mas = value.ToString().Split(new char[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
             // Output order follows the standard collection, unknown IDs are skipped, and each item
             // appears at most once even if its ID repeats.
-            IEnumerable<IStandardCollectionItem> list = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.SWIFTErrorsCode).Where(cur => mas.IndexOf(cur.ID.ToString()) >= 0);
+            IEnumerable<IStandardCollectionItem> list = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.SWIFTErrorCodes).Where(cur => mas.IndexOf(cur.ID.ToString()) >= 0);
             ObservableCollection<IStandardCollectionItem> newList = new ObservableCollection<IStandardCollectionItem>();
             foreach (IStandardCollectionItem cur in list)
             {

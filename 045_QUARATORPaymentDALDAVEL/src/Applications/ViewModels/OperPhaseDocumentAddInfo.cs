@@ -46,7 +46,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
             // operation codes; the configured level decides whether its absence is an error, a
             // warning or nothing.
             IErrorCollection result;
-            const AttributeSystemName codeAttributeSystemName = AttributeSystemName.SuspectOperationCodes; //Коды признаков подозрительной операции ДИ
+            const AttributeSystemName codeAttributeSystemName = AttributeSystemName.SUSPECT_OPERATION_CODES; //Коды признаков подозрительной операции ДИ
             const AttributeSystemName additionInfo1AttributeSystemName = AttributeSystemName.AdditionalInfo1; //Дополнительная информация (1)
             const AttributeSystemName additionInfo2AttributeSystemName = AttributeSystemName.AdditionalInfo2; //Дополнительная информация (2)
             result = base.VirtValidateBeforeSaving(provider);
