@@ -723,6 +723,19 @@ namespace System
 
       }
 
+      /// <summary>
+      /// Joins the string and the value with one space between them; an empty value leaves the
+      /// string as it is.
+      /// </summary>
+      public static string ConcatSpace(this string s, string value)
+      {
+         if (String.IsNullOrEmpty(value))
+            return s;
+         if (String.IsNullOrEmpty(s))
+            return value;
+         return s.TrimEnd(' ') + " " + value.TrimStart(' ');
+      }
+
 
    }
 }
