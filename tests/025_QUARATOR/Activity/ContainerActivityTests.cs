@@ -13,42 +13,45 @@ namespace QUARATOR.Tests.Framework.Activity
 	[TestFixture]
 	public class ContainerActivityTests
 	{
-		private static readonly List<string> s_Log = new List<string>();
+		// A fresh log for each test: a step left running by one test writes to that test's log.
+		private List<string> m_Log;
 
 		private class Step : RLongActionActivity
 		{
 			public ActivityResultStatus Outcome = ActivityResultStatus.Ok;
 			public int Delay;
+			public List<string> Log;
 
 			protected override void Process(IActivityParameters parameters)
 			{
 				Thread.Sleep(Delay);
-				lock (s_Log) s_Log.Add(Name);
+				lock (Log) Log.Add(Name);
 				SetResult(new RActivityResult(Outcome));
 			}
 		}
 
-		private static Step AddStep(IActivity container, string name, ActivityResultStatus outcome = ActivityResultStatus.Ok, int delay = 0)
+		private Step AddStep(IActivity container, string name, ActivityResultStatus outcome = ActivityResultStatus.Ok, int delay = 0)
 		{
 			Step step = (Step)RActivityFactory.Current.CreateChildActivity(typeof(Step), container);
 			step.Name = name;
 			step.Outcome = outcome;
 			step.Delay = delay;
+			step.Log = m_Log;
 			return step;
 		}
 
-		private static void RunToEnd(IActivity container)
+		private void RunToEnd(IActivity container)
 		{
 			ManualResetEvent done = new ManualResetEvent(false);
 			container.Terminated += sender => done.Set();
 			container.Start();
-			Assert.IsTrue(done.WaitOne(10000), "the container did not terminate: " + string.Join(",", s_Log) + " " + container.State);
+			Assert.IsTrue(done.WaitOne(10000), "the container did not terminate: " + string.Join(",", m_Log) + " " + container.State);
 		}
 
 		[SetUp]
 		public void ClearLog()
 		{
-			lock (s_Log) s_Log.Clear();
+			m_Log = new List<string>();
 			// The factory takes the application activity first, as the start creates it.
 			if (RActivityFactory.Current.RootActivity == null)
 				RActivityFactory.Current.CreateActivity<QUARATOR.Activity.Application.RApplicationActivity>();
@@ -59,11 +62,11 @@ namespace QUARATOR.Tests.Framework.Activity
 		{
 			RAndRuleContainerActivity container = RActivityFactory.Current.CreateActivity<RAndRuleContainerActivity>();
 			AddStep(container, "quick");
-			Step slow = AddStep(container, "slow", delay: 3000);
+			Step slow = AddStep(container, "slow", delay: 8000);
 
 			RunToEnd(container);
 
-			CollectionAssert.AreEqual(new[] { "quick" }, s_Log);
+			CollectionAssert.AreEqual(new[] { "quick" }, m_Log);
 			Assert.AreNotEqual(ActivityState.Started, slow.State);
 		}
 
@@ -76,7 +79,7 @@ namespace QUARATOR.Tests.Framework.Activity
 
 			RunToEnd(container);
 
-			CollectionAssert.AreEquivalent(new[] { "quick", "slow" }, s_Log);
+			CollectionAssert.AreEquivalent(new[] { "quick", "slow" }, m_Log);
 		}
 	}
 }
