@@ -541,7 +541,7 @@ namespace QUARATOR.BankOperation
 		/// <returns></returns>
 		protected override void VirtLoad(IRSaveProvider provider)
 		{
-			long operationID = this.BankOperation.ID;
+			long operationID = (long)this.BankOperation.ID;
 			// The row is looked up by operation ID, this phase's order number and the operation's
 			// current state, so both the owning operation and the order number must be set before
 			// loading.

@@ -324,6 +324,14 @@ namespace QUARATOR.Common
 			get { return System.Windows.Forms.SystemInformation.TerminalServerSession; }
 		}
 
+		/// <summary>
+		/// Графические возможности системы: уровень отрисовки WPF на этой машине
+		/// </summary>
+		public GraphicRenderCapability RenderCapability
+		{
+			get { return (GraphicRenderCapability)(System.Windows.Media.RenderCapability.Tier >> 16); }
+		}
+
 		public string Version
 		{
 			get { return Assembly.GetExecutingAssembly().GetName().Version.ToString(); }

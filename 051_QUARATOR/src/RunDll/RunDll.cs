@@ -652,7 +652,7 @@ namespace RunDll
         {
             // Enquiry requests are not forwarded. Every other event that has an XML form is passed
             // on to the Gupta main window.
-            if (e.ObjectType != (long)EnumObjectTypes.REnquiryRequest)
+            if (e.ObjectTypeID != (long)EnumObjectTypes.REnquiryRequest)
             {
                 IXMLPresentation xmlPresentation = e as IXMLPresentation;
                 if (xmlPresentation != null)

@@ -273,22 +273,22 @@ namespace QUARATOR.Business.Financial
         {
             get
             {
-                return BitUtility.BitGet(_cashFlags, RCashFlags.CanIssued); 
+                return BitUtility.BitGet(_cashFlags, RCashFlags.CanWithdraw); 
             }
             set
             {
-                CashFlags = BitUtility.SetFlag(_cashFlags, RCashFlags.CanIssued, value);
+                CashFlags = BitUtility.SetFlag(_cashFlags, RCashFlags.CanWithdraw, value);
             }
         }
         public bool CanReceive
         {
             get
             {
-                return BitUtility.BitGet(_cashFlags, RCashFlags.CanReceive);
+                return BitUtility.BitGet(_cashFlags, RCashFlags.CanIncome);
             }
             set
             {
-                CashFlags = BitUtility.SetFlag(_cashFlags, RCashFlags.CanReceive, value);
+                CashFlags = BitUtility.SetFlag(_cashFlags, RCashFlags.CanIncome, value);
             }
         }
 

@@ -180,6 +180,15 @@ namespace QUARATOR.TypeManager.ConditionTree
             }
         }
 
+        /// <summary>
+        /// Identifier and object type of the object the tree belongs to, saved with the tree
+        /// </summary>
+        [RSavedProperty("", "SourceID")]
+        public decimal SourceID { get; set; }
+
+        [RSavedProperty("", "SourceType")]
+        public decimal SourceType { get; set; }
+
         [RSavedProperty("", "IsStandard")]
         public bool IsStandard
         {

@@ -408,11 +408,11 @@ namespace QUARATOR.Business.Financial.TypicalOperationDocument.Centura2CSharp
         {
             get
             {
-                return CashFlags.BitGet(RCashFlags.isCash);
+                return CashFlags.BitGet(RCashFlags.IsCash);
             }
             set
             {
-                CashFlags = CashFlags.SetFlag(RCashFlags.isCash, value);
+                CashFlags = CashFlags.SetFlag(RCashFlags.IsCash, value);
                 RaisePropertyChanged(() => this.IsCash);
                 // DefaultCashSymbol depends on IsCash, so its binding is refreshed as well.
                 RaisePropertyChanged(() => this.DefaultCashSymbol);
@@ -425,11 +425,11 @@ namespace QUARATOR.Business.Financial.TypicalOperationDocument.Centura2CSharp
             {
                 // The withdraw and income bits count only while the cash bit is set; clearing
                 // IsCash hides them without erasing them.
-                return IsCash && CashFlags.BitGet(RCashFlags.canWithdraw);
+                return IsCash && CashFlags.BitGet(RCashFlags.CanWithdraw);
             }
             set
             {
-                CashFlags = CashFlags.SetFlag(RCashFlags.canWithdraw, value);
+                CashFlags = CashFlags.SetFlag(RCashFlags.CanWithdraw, value);
                 RaisePropertyChanged(() => CanWithdraw);
             }
         }
@@ -438,12 +438,12 @@ namespace QUARATOR.Business.Financial.TypicalOperationDocument.Centura2CSharp
         {
             get
             {
-                return IsCash && CashFlags.BitGet(RCashFlags.canIncome);
+                return IsCash && CashFlags.BitGet(RCashFlags.CanIncome);
 
             }
             set
             {
-                CashFlags = CashFlags.SetFlag(RCashFlags.canIncome, value);
+                CashFlags = CashFlags.SetFlag(RCashFlags.CanIncome, value);
                 RaisePropertyChanged(() => CanIncome);
             }
         }
@@ -590,12 +590,12 @@ namespace QUARATOR.Business.Financial.TypicalOperationDocument.Centura2CSharp
                 flag = flag.ByteSet(1, IsNaturalAgreeSupported ? "1" : "0");
                 flag = flag.ByteSet(2, IsLegalAgreeSupported ? "1" : "0");
                 serviceAdapter.Flags = flag;
-                var cashFlag = RCashFlags.None;
-                cashFlag = cashFlag.SetFlag(RCashFlags.isCash, IsCash);
+                var cashFlag = RCashFlags.NoBits;
+                cashFlag = cashFlag.SetFlag(RCashFlags.IsCash, IsCash);
                 // The getters already mask withdraw and income by IsCash, so a non-cash document
                 // saves only cleared bits.
-                cashFlag = cashFlag.SetFlag(RCashFlags.canWithdraw, CanWithdraw);
-                cashFlag = cashFlag.SetFlag(RCashFlags.canIncome, CanIncome);
+                cashFlag = cashFlag.SetFlag(RCashFlags.CanWithdraw, CanWithdraw);
+                cashFlag = cashFlag.SetFlag(RCashFlags.CanIncome, CanIncome);
                 serviceAdapter.CashFlags = (int)cashFlag;
                 serviceAdapter.Execute(provider);
             }

@@ -1,0 +1,181 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using QUARATOR.Business.Core;
+using QUARATOR.Business.Financial;
+using QUARATOR.Business.TypeManager;
+using QUARATOR.Business.TypeManager.Report;
+using QUARATOR.Common;
+using QUARATOR.Core;
+using QUARATOR.TypeManager;
+using QUARATOR.TypeManager.Common;
+using QUARATOR.TypeManager.ConditionTree;
+
+namespace QUARATOR.Financial.OperationDocuments
+{
+    /// <summary>
+    /// Сумма схемы разложения ТОД: переменная, значение которой вычисляется деревом формулы,
+    /// а валюта - деревом валюты. Строки читаются процедурой FINANCIALSHEMA.GetTypicalSummas.
+    /// </summary>
+    [RLoadProcedure("Dummy")]
+    [RSavedProcedure("Dummy")]
+    public class RFinSumm : RBaseViewObject, IVariableDescription
+    {
+        internal RTypicalOperationDocument _baseDocument;
+
+        public RFinSumm(RTypicalOperationDocument baseDocument)
+        {
+            _baseDocument = baseDocument;
+            if (_baseDocument != null)
+            {
+                ForEdit = _baseDocument.ForEdit;
+            }
+        }
+
+        [RSavedProperty("", "Name")]
+        public new string Name
+        {
+            get
+            {
+                CheckLoad();
+                return base.Name;
+            }
+            set
+            {
+                base.Name = value;
+                NotifyPropertyChanged("Name");
+                NotifyPropertyChanged("Changed");
+            }
+        }
+
+        private string _comment;
+        [RSavedProperty("", "Comment")]
+        public string Comment
+        {
+            get { return _comment; }
+            set { _comment = value; NotifyPropertyChanged("Comment"); NotifyPropertyChanged("Changed"); }
+        }
+
+        private decimal _formulTreeID;
+        [RSavedProperty("", "FormulTreeID")]
+        public decimal FormulTreeID
+        {
+            get { return _formulTreeID; }
+            set { _formulTreeID = value; NotifyPropertyChanged("FormulTreeID"); NotifyPropertyChanged("Changed"); }
+        }
+
+        private decimal _currencyTreeID;
+        [RSavedProperty("", "CurrencyTreeID")]
+        public decimal CurrencyTreeID
+        {
+            get { return _currencyTreeID; }
+            set { _currencyTreeID = value; NotifyPropertyChanged("CurrencyTreeID"); NotifyPropertyChanged("Changed"); }
+        }
+
+        private RTreeProvider _formulTree;
+        /// <summary>
+        /// Дерево вычисления суммы
+        /// </summary>
+        public RTreeProvider FormulTree
+        {
+            get
+            {
+                if (_formulTree == null)
+                {
+                    _formulTree = new RTreeProvider("Формула суммы " + Name, FormulTreeID,
+                        _baseDocument == null ? null : _baseDocument.AvailableVariables, null,
+                        RBaseFunction.AllFunctionList, RDomainPull.SummaDomain, false);
+                }
+                return _formulTree;
+            }
+        }
+
+        private RTreeProvider _currencyTree;
+        /// <summary>
+        /// Дерево выбора валюты суммы
+        /// </summary>
+        public RTreeProvider CurrencyTree
+        {
+            get
+            {
+                if (_currencyTree == null)
+                {
+                    _currencyTree = new RTreeProvider("Валюта суммы " + Name, CurrencyTreeID,
+                        _baseDocument == null ? null : _baseDocument.AvailableVariables, null,
+                        RBaseFunction.AllFunctionList, RDomainPull.CurrencyDomain, true);
+                }
+                return _currencyTree;
+            }
+        }
+
+        protected override void VirtLoad(IDataRecord row)
+        {
+            ID = Convert.ToDecimal(row["T60ASID"]);
+            base.Name = Convert.ToString(row["T60SMNM"]);
+            object value = row["T60SMAS"];
+            if (value != DBNull.Value)
+                _comment = value.ToString();
+            value = row["T60TRID"];
+            if (value != DBNull.Value)
+                _formulTreeID = Convert.ToDecimal(value);
+            value = row["T60CTID"];
+            if (value != DBNull.Value)
+                _currencyTreeID = Convert.ToDecimal(value);
+            if (ForEdit)
+            {
+                SavedPropColl.SetDinProp(this);
+            }
+        }
+
+        #region IVariableDescription
+
+        public string GroupName { get { return "Суммы схемы разложения"; } }
+
+        public ICollection<IVariableDescription> StructureElements
+        {
+            get { return null; }
+        }
+
+        public string Description
+        {
+            get { return Comment; }
+        }
+
+        /// <summary>
+        /// Домен сумм схемы разложения (24)
+        /// </summary>
+        public IDomain Domain
+        {
+            get { return RDomainPull.GetDomain(24L); }
+        }
+
+        public ICollection<IExecutingExpression> Expressions
+        {
+            get { return null; }
+        }
+
+        public bool IsComparableWith(INamedValueDescription namedValueDescription)
+        {
+            if (namedValueDescription.Name == this.Name || namedValueDescription.Domain == RDomainPull.ObjectDomain)
+                return false;
+            return namedValueDescription.Domain.IsComparableWith(this.Domain);
+        }
+
+        public INamedValueCollection GetPossibleValues(ICollection<INamedValue> parameters)
+        {
+            return null;
+        }
+
+        public bool HasPossibleValues
+        {
+            get { return false; }
+        }
+
+        public INamedValueCollection PossibleValues
+        {
+            get { return null; }
+        }
+
+        #endregion
+    }
+}
