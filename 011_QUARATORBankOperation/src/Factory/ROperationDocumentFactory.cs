@@ -36,7 +36,7 @@ namespace QUARATOR.BankOperation.Factory
         /// </summary>
         public IOperationDocument GetOperationDocument(IBankOperation bankOperation)
         {
-            IOperationDocument document = new ROperationDocument(bankOperation);
+            ROperationDocument document = new ROperationDocument(bankOperation);
             AddObject(document);
             return document;
         }

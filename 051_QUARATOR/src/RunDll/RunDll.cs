@@ -968,7 +968,7 @@ namespace RunDll
                 }
             }
 
-            ISaveProviderPool pool = REnvironment.Current.SaveProviderPool;
+            IRSaveProviderPool pool = REnvironment.Current.SaveProviderPool;
             System.Windows.Application.Current.DispatcherUnhandledException -= Current_DispatcherUnhandledException;
             REnvironment.Current.Dispose();
             IDisposable disposableProtocol = REnvironment.Current.Protocol as IDisposable;
@@ -1701,7 +1701,7 @@ namespace RunDll
             BankOperationState state = (BankOperationState)operationState;
             // A finished or stopped operation marks memory for collection; the next timer tick
             // does the collection.
-            if (state == BankOperationState.ExecutionCompleted || stopped == true)
+            if (state == BankOperationState.Finished || stopped == true)
             {
                 g_NeedGarbageCollect = true;
             }

@@ -22,7 +22,7 @@ namespace QUARATOR.AccountingDocument.Models
                 // Initialize runs before TypeID is set, so any defaults set in the base are
                 // overwritten by the values here.
                 Initialize();
-                this.TypeID = (long)RObjectStandardTypes.TypicalPrimaryDocument;      
+                this.TypeID = (long)RObjectStandardTypes.TypicalAccountingDocument;      
             }
 
             /// <summary>

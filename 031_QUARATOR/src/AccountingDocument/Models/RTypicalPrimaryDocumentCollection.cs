@@ -79,7 +79,7 @@ namespace QUARATOR.AccountingDocument.Models
                                 decimal docId = Convert.ToDecimal(dr2["T06DTID"]);
                                 // The factory caches these objects, so documents that are already
                                 // loaded are reused rather than read from this row again.
-                                RTypicalPrimaryDocument currDoc = RBusinessObjectFactory.Current.GetObject(docId, RObjectStandardTypes.TypicalPrimaryDocument) as RTypicalPrimaryDocument;
+                                RTypicalPrimaryDocument currDoc = RBusinessObjectFactory.Current.GetObject(docId, RObjectStandardTypes.TypicalAccountingDocument) as RTypicalPrimaryDocument;
                                 if (currDoc != null)
                                     if (!currDoc.IsLoaded)
                                         currDoc.Load(dr2);

@@ -737,7 +737,7 @@ namespace QUARATOR.Business.Financial
     {
       get
       {
-        string strResult = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.SC_ACCOUNT_TYPES).FindByID(Convert.ToInt32(this.MemberType)).Name;
+        string strResult = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.StandardObjectTypesHaveAccount).FindByID(Convert.ToInt32(this.MemberType)).Name;
         return strResult;
       }
     }
@@ -748,7 +748,7 @@ namespace QUARATOR.Business.Financial
       {
         if (string.IsNullOrEmpty(_fullTypeDesc))
         {
-          _fullTypeDesc = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.SC_ACCOUNT_TYPES).FindByID(Convert.ToInt32(this.MemberType)).Name;
+          _fullTypeDesc = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.StandardObjectTypesHaveAccount).FindByID(Convert.ToInt32(this.MemberType)).Name;
         }
         return _fullTypeDesc;
       }
@@ -771,7 +771,7 @@ namespace QUARATOR.Business.Financial
       {
         if (_standartObjectCollection == null)
         {
-          _standartObjectCollection = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.SC_ACCOUNT_TYPES);
+          _standartObjectCollection = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.StandardObjectTypesHaveAccount);
         }
         return _standartObjectCollection;
       }

@@ -324,7 +324,7 @@ namespace QUARATOR.Business.Financial
                 {
                     // Currency cash symbols come from a standard classifier rather than from this
                     // document.
-                    RStandardCollection cs = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.ClssCodeCashSymbol, true);
+                    RStandardCollection cs = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.ValutCashSymbol, true);
                     _valutCashSymbolCollection = new Collection<IBDObjectReference>();
                     foreach (IStandardCollectionItem i in (List<IStandardCollectionItem>)cs)
                     {
@@ -442,7 +442,7 @@ namespace QUARATOR.Business.Financial
             if (value != DBNull.Value)
             {
                 TypicalPrimaryDocument = RBusinessObjectFactory.Current.GetObject(decimal.Parse(value.ToString()),
-                    RObjectStandardTypes.ТиповойПервичныйДокумент) as RTypicalPrimaryDocument;
+                    RObjectStandardTypes.TypicalAccountingDocument) as RTypicalPrimaryDocument;
             }
             // Reset before reading, so a row with a null T61PDOC loads as having no parent.
             ParentTypicalOperationDocumentID = 0M;

@@ -38,7 +38,7 @@ namespace QUARATOR.Business.Financial
             get
             {
                 CheckLoad();
-                return m_SummNumberTemplate.IsNotNullAndNotEmpty() ? m_SummNumberTemplate : string.Empty;
+                return !string.IsNullOrEmpty(m_SummNumberTemplate) ? m_SummNumberTemplate : string.Empty;
             }
             set
             {
@@ -56,7 +56,7 @@ namespace QUARATOR.Business.Financial
             get
             {
                 CheckLoad();
-                return m_FinStornoNumberTemplate.IsNotNullAndNotEmpty() ? m_FinStornoNumberTemplate : string.Empty;
+                return !string.IsNullOrEmpty(m_FinStornoNumberTemplate) ? m_FinStornoNumberTemplate : string.Empty;
             }
             set
             {
@@ -75,7 +75,7 @@ namespace QUARATOR.Business.Financial
             get
             {
                 CheckLoad();
-                return m_FinNumberTemplate.IsNotNullAndNotEmpty() ? m_FinNumberTemplate : string.Empty;
+                return !string.IsNullOrEmpty(m_FinNumberTemplate) ? m_FinNumberTemplate : string.Empty;
             }
             set
             {
@@ -167,7 +167,7 @@ namespace QUARATOR.Business.Financial
               {
                 // Items created while editing are built for saving, otherwise only for use, so the
                 // mode matches the mode of the owning document.
-                RAssignmentTemplate newAT = new RAssignmentTemplate(this, IsEditMode ? ObjectUsingMode.Save : ObjectUsingMode.Use);
+                RAssignmentTemplate newAT = new RAssignmentTemplate(this, IsEditMode ? ObjectUsingMode.Save : ObjectUsingMode.View);
                 newAT.Load(reader);
 
                 _AssignmentTemplateCollection.Add(newAT);
@@ -208,7 +208,7 @@ namespace QUARATOR.Business.Financial
         /// </summary>
         internal RAssignmentTemplate AssignmentTemplateConstructor(XmlNode node)
         {
-          return new RAssignmentTemplate(this, IsEditMode? ObjectUsingMode.Save : ObjectUsingMode.Use);
+          return new RAssignmentTemplate(this, IsEditMode? ObjectUsingMode.Save : ObjectUsingMode.View);
         }
         #endregion
 
@@ -231,7 +231,7 @@ namespace QUARATOR.Business.Financial
                   {
                     while (reader.Read())
                     {
-                      RAssignmentTemplate newAT = new RAssignmentTemplate(this, IsEditMode ? ObjectUsingMode.Save : ObjectUsingMode.Use);
+                      RAssignmentTemplate newAT = new RAssignmentTemplate(this, IsEditMode ? ObjectUsingMode.Save : ObjectUsingMode.View);
                       newAT.Load(reader);
 
                       _EconomicContentTemplateCollection.Add(newAT);
@@ -273,7 +273,7 @@ namespace QUARATOR.Business.Financial
         get
         {
           CheckLoad();
-          return m_DocCode.IsNotNullAndNotEmpty()? m_DocCode : string.Empty;
+          return !string.IsNullOrEmpty(m_DocCode)? m_DocCode : string.Empty;
         }
         
         set
@@ -292,7 +292,7 @@ namespace QUARATOR.Business.Financial
             get
             {
                 CheckLoad();
-                return m_DocumentFormCode.IsNotNullAndNotEmpty() ? m_DocumentFormCode : string.Empty;
+                return !string.IsNullOrEmpty(m_DocumentFormCode) ? m_DocumentFormCode : string.Empty;
             }
             set
             {
@@ -362,19 +362,19 @@ namespace QUARATOR.Business.Financial
         {
             // Constructors that create a document without loading it mark it as an accounting
             // document list type; the ID-only constructor leaves the type to the base class.
-            base.TypeID = (decimal)RObjectStandardTypes.AccountingDoctList;
+            base.TypeID = (long)RObjectStandardTypes.TypicalAccountingTransactionDocument;
         }
 
         public RTypicalAccountingTransactionDocument()
             : base()
         {
-            base.TypeID = (decimal)RObjectStandardTypes.AccountingDoctList;
+            base.TypeID = (long)RObjectStandardTypes.TypicalAccountingTransactionDocument;
         }
 
         public RTypicalAccountingTransactionDocument(bool isLoad)
             : base()
         {
-            base.TypeID = (decimal)RObjectStandardTypes.AccountingDoctList;
+            base.TypeID = (long)RObjectStandardTypes.TypicalAccountingTransactionDocument;
             // Passing true marks the object as already loaded, so CheckLoad does not query the
             // database for it.
             this._IsLoad = isLoad;
@@ -447,7 +447,7 @@ namespace QUARATOR.Business.Financial
             {
                 // The rows are fetched into a table first, so the database reader is done before
                 // the row is parsed.
-                DataTable dt = reader.FetchInDataTable();
+                DataTable dt = reader.FetchInDataTable(int.MaxValue);
                 using (DataTableReader dtReader = new DataTableReader(dt))
                 {
                     if (dtReader.Read())
@@ -468,7 +468,7 @@ namespace QUARATOR.Business.Financial
             command.Parameters.Add("nIDTP", nIDTP);
             using (IRDataReader reader = pConnection.ExecuteReader(command.SQL, command.Parameters))
             {
-              DataTable dt = reader.FetchInDataTable();
+              DataTable dt = reader.FetchInDataTable(int.MaxValue);
               using (DataTableReader dtReader = new DataTableReader(dt))
               {
                   // Each T62 row adds one group looked up by its T62FHTG code; rows with a null
@@ -476,7 +476,7 @@ namespace QUARATOR.Business.Financial
                   while (dtReader.Read())
                   {
                       // The group list is fetched on every row; it only supplies the lookup table.
-                      IStandardCollection _groups = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.T62GRPSI);
+                      IStandardCollection _groups = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.TypicalAccountingTransactionDocumentGroups);
                       object gr = dtReader["T62FHTG"];
                       if (gr != DBNull.Value)
                       {
@@ -635,7 +635,7 @@ namespace QUARATOR.Business.Financial
         {
             // For example ID 12 with name "Cash" gives "AccountingDocument 12 Cash".
             string strRes = "AccountingDocument " + ID.ToString() + " ";
-            if (Name.IsNotNullAndNotEmpty()) strRes += Name;
+            if (!string.IsNullOrEmpty(Name)) strRes += Name;
             return strRes;
         }
 
@@ -669,7 +669,7 @@ namespace QUARATOR.Business.Financial
           var groupsNode = node.SelectSingleNode("Groups");
           if (groupsNode != null)
           {
-            IStandardCollection _Groups = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.T62GRPSI);
+            IStandardCollection _Groups = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.TypicalAccountingTransactionDocumentGroups);
 
             foreach (XmlNode itemNode in groupsNode.ChildNodes)
               (this.Groups as IStandardCollection).Add(_Groups.FindByID(Convert.ToInt16(itemNode.InnerText)));

@@ -57,7 +57,7 @@ namespace QUARATOR.Business.Financial
             RBaseCommand command = new RBaseCommand(strCommandSql);
             using (IRDataReader commandReader = pConnection.ExecuteReader(command.SQL, command.Parameters))
             {
-                DataTable dt = commandReader.FetchInDataTable();
+                DataTable dt = commandReader.FetchInDataTable(int.MaxValue);
                 using (DataTableReader reader = new DataTableReader(dt))
                 {
                     while (reader.Read())
@@ -65,7 +65,7 @@ namespace QUARATOR.Business.Financial
                         decimal id = Convert.ToDecimal(reader["T61FHTP"]);
                         // Objects come from the business factory cache, so an instance already
                         // loaded is reused and not read from this row again.
-                        RTypicalAccountingTransactionDocument doc = RBusinessObjectFactory.Current.GetObject(id, RObjectStandardTypes.AccountingDoctList) as RTypicalAccountingTransactionDocument;
+                        RTypicalAccountingTransactionDocument doc = RBusinessObjectFactory.Current.GetObject(id, RObjectStandardTypes.TypicalAccountingTransactionDocument) as RTypicalAccountingTransactionDocument;
                         if (doc != null && (!doc.IsLoaded))
                         {
                             doc.Load(reader);
@@ -88,7 +88,7 @@ namespace QUARATOR.Business.Financial
                 while (reader.Read())
                 {
 					decimal id = Convert.ToDecimal(reader["T61FHTP"]);
-                    RTypicalAccountingTransactionDocument doc = RBusinessObjectFactory.Current.GetObject(id, RObjectStandardTypes.AccountingDoctList) as RTypicalAccountingTransactionDocument;
+                    RTypicalAccountingTransactionDocument doc = RBusinessObjectFactory.Current.GetObject(id, RObjectStandardTypes.TypicalAccountingTransactionDocument) as RTypicalAccountingTransactionDocument;
 					if (doc != null && (!doc.IsLoaded))
 					{
 						doc.Load(reader);

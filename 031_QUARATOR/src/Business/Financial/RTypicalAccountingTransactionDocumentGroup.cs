@@ -77,7 +77,7 @@ namespace QUARATOR.Business.Financial
                     // Cached after the first lookup, but if no item matches, name stays null and
                     // the lookup runs again on the next read. Convert.ToInt32 rounds a fractional
                     // Code and throws on values outside the Int32 range.
-                    name = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.AccountingDocumentType)
+                    name = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.TypicalAccountingTransactionDocumentGroups)
                         .FindByID(Convert.ToInt32(this.Code));
                 }
                 return name;

@@ -528,7 +528,7 @@ namespace QUARATOR.Business.Financial
                 // one with ID 0, so the next save writes a fresh tree.
                 if (_conditionTree == null)
                 {
-                    _conditionTree = new QUARATOR.Financial.OperationDocuments.RFinItemTree(this, null, TreeId, TreeId == 0, AvailableVariables);
+                    _conditionTree = new QUARATOR.Financial.OperationDocuments.RFinItemTree(this, null, TreeId, TreeId == 0, AvailableVariables, MaxObjectCount, MinObjectCount);
                     _conditionTree.AvailableObjects = AvailableObjects;
                     _conditionTree.ForEdit = true;
                     if (!_conditionTree.New)

@@ -180,7 +180,7 @@ namespace QUARATOR.Financial.OperationDocuments
                 string error = ((RConditionTree)ConditionTree).Error;
                 if (!string.IsNullOrEmpty(error))
                 {
-                    AddError("TreeID", "ConditionTree", error);
+                    AddError("TreeID", "ConditionTree", true, error);
                 }
                 else
                 {

@@ -272,7 +272,7 @@ $Procedurs;";
                 object model,
                 decimal id, bool isNew, ICollection<IVariableDescription> availableVariables,
                 int? maxObjectCount, int minObjectCount)
-                : base(model, id, isNew, availableVariables, maxObjectCount, minObjectCount, FunctionTags.ValueProduser)
+                : base(model, id, isNew, availableVariables, maxObjectCount, minObjectCount, FunctionTags.Financial)
         {
             _operDoc = operDoc;
         }
@@ -879,7 +879,7 @@ public class RDopTree : RConditionTree
         public RDopTree(XmlNode node, bool isNEw) : base(node, isNEw) { }
 
         public RDopTree(Object model, decimal id, bool isNew, ICollection<IVariableDescription> availableVariables, int? maxObjectCount, int minObjectCount)
-            : base(model, id, isNew, availableVariables, maxObjectCount, minObjectCount, FunctionTags.ValueProduser) { }
+            : base(model, id, isNew, availableVariables, maxObjectCount, minObjectCount, FunctionTags.Financial) { }
         public override String MadePlTree()
         {
             // The base block is generated first; bind placeholders are then rewritten into FFF

@@ -120,7 +120,7 @@ namespace QUARATOR.Financial.OperationDocuments
                 // cache, but the text trees that were already built keep the state they had.
                 if (_accountingTransactionDocument == null && AcciuntngDocumentID > 0)
                 {
-                    _accountingTransactionDocument = RBusinessObjectFactory.Current.GetObject(AcciuntngDocumentID, RObjectStandardTypes.TYPICAL_TRANZACTION_DOC_NBU) as RTypicalAccountingTransactionDocument;
+                    _accountingTransactionDocument = RBusinessObjectFactory.Current.GetObject(AcciuntngDocumentID, RObjectStandardTypes.TypicalAccountingTransactionDocument) as RTypicalAccountingTransactionDocument;
                     // A load failure is only written to the debug protocol. The object is still
                     // cached and returned, even though it was not loaded.
                     if (!_accountingTransactionDocument.IsLoaded)

@@ -47,7 +47,7 @@ namespace QUARATOR.Business.Financial.TypicalOperationDocument.Centura2CSharp
 
         private ObjectUsingMode MethodUsingMode
         {
-            get { return IsEditMode ? ObjectUsingMode.Save : ObjectUsingMode.Use; }
+            get { return IsEditMode ? ObjectUsingMode.Save : ObjectUsingMode.View; }
         }
 
         /// <summary>
