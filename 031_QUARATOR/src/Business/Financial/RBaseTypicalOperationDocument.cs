@@ -129,7 +129,7 @@ namespace QUARATOR.Business.Financial
                 {
                     if (!string.IsNullOrWhiteSpace(NumberTemplateStr))
                     {
-                        _objTemplate = new RTemplate();
+                        _objTemplate = new RTemplate(NumberTemplateStr);
                     }
                 }
                 return _objTemplate;
