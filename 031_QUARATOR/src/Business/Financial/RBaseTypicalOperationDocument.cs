@@ -129,7 +129,7 @@ namespace QUARATOR.Business.Financial
                 {
                     if (!string.IsNullOrWhiteSpace(NumberTemplateStr))
                     {
-                        _objTemplate = new RTemplate();
+                        _objTemplate = new RTemplate(NumberTemplateStr);
                     }
                 }
                 return _objTemplate;
@@ -273,22 +273,22 @@ namespace QUARATOR.Business.Financial
         {
             get
             {
-                return BitUtility.BitGet(_cashFlags, RCashFlags.CanIssued); 
+                return BitUtility.BitGet(_cashFlags, RCashFlags.CanWithdraw); 
             }
             set
             {
-                CashFlags = BitUtility.SetFlag(_cashFlags, RCashFlags.CanIssued, value);
+                CashFlags = BitUtility.SetFlag(_cashFlags, RCashFlags.CanWithdraw, value);
             }
         }
         public bool CanReceive
         {
             get
             {
-                return BitUtility.BitGet(_cashFlags, RCashFlags.CanReceive);
+                return BitUtility.BitGet(_cashFlags, RCashFlags.CanIncome);
             }
             set
             {
-                CashFlags = BitUtility.SetFlag(_cashFlags, RCashFlags.CanReceive, value);
+                CashFlags = BitUtility.SetFlag(_cashFlags, RCashFlags.CanIncome, value);
             }
         }
 
@@ -324,7 +324,7 @@ namespace QUARATOR.Business.Financial
                 {
                     // Currency cash symbols come from a standard classifier rather than from this
                     // document.
-                    RStandardCollection cs = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.ClssCodeCashSymbol, true);
+                    RStandardCollection cs = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.ValutCashSymbol, true);
                     _valutCashSymbolCollection = new Collection<IBDObjectReference>();
                     foreach (IStandardCollectionItem i in (List<IStandardCollectionItem>)cs)
                     {
@@ -442,7 +442,7 @@ namespace QUARATOR.Business.Financial
             if (value != DBNull.Value)
             {
                 TypicalPrimaryDocument = RBusinessObjectFactory.Current.GetObject(decimal.Parse(value.ToString()),
-                    RObjectStandardTypes.ТиповойПервичныйДокумент) as RTypicalPrimaryDocument;
+                    RObjectStandardTypes.TypicalAccountingDocument) as RTypicalPrimaryDocument;
             }
             // Reset before reading, so a row with a null T61PDOC loads as having no parent.
             ParentTypicalOperationDocumentID = 0M;
