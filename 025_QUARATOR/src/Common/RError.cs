@@ -228,5 +228,15 @@ namespace QUARATOR.Common
         /// Usefull when to add an TEXT error that belong to another assembly
         /// </summary>
         public static string TEXT { get { return "TEXT"; } }
+
+        /// <summary>
+        /// Код ошибки в параметрах деятельности
+        /// </summary>
+        public static string ERROR_PARAMS { get { return "ERROR_PARAMS"; } }
+
+        /// <summary>
+        /// Код системной ошибки
+        /// </summary>
+        public static string SYS_ERROR { get { return "SYS_ERROR"; } }
     }
 }

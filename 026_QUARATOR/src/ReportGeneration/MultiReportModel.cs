@@ -78,7 +78,7 @@ namespace QUARATOR.ReportGeneration
             context.IsInit = true;
             // Queued at Background priority, so the tab switch renders before the fill blocks the
             // UI thread.
-            Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Background, new ThreadStart(() =>
+            System.Windows.Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Background, new ThreadStart(() =>
                                                                                                        {
                                                                                                            // An empty result from FillCollection means success.
                                                                                                            // Any other text is shown in the tab and treated as
@@ -124,7 +124,7 @@ namespace QUARATOR.ReportGeneration
                     var currentItem = tabItem;
                     // Synchronous Invoke, so each tab's content is disposed on the UI thread
                     // before the loop moves on.
-                    Application.Current.Dispatcher.Invoke(DispatcherPriority.Background, (ThreadStart)delegate
+                    System.Windows.Application.Current.Dispatcher.Invoke(DispatcherPriority.Background, (ThreadStart)delegate
                             {
                                 var disposable = currentItem.Content as IDisposable;
                                 if (disposable != null)

@@ -10,5 +10,5 @@ namespace QUARATOR.Collection
         // A cache that no fill has started yet
         None = Created,
 		// Names that the report viewers use
-		Finished = Filled, ErrorInFill = FilledWithException}
+		Finished = Filled, ErrorInFill = FilledWithException, Error = FilledWithException}
 }

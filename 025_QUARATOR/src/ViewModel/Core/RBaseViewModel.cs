@@ -223,8 +223,14 @@ namespace QUARATOR.ViewModel.Core
 		public void Close()
 		{
 			UnsubscribeEvents();
+			IsClosed = true;
 			OnClose();
 		}
+
+		/// <summary>
+		/// Деятельность модели завершена, модель закрыта
+		/// </summary>
+		public bool IsClosed { get; private set; }
 
 		protected virtual void OnClose()
 		{

@@ -93,12 +93,12 @@ public class RAttributeValueViewerActivity : QUARATOR.Activity.Core.RBasePhaseAc
         }
     }
     /// <summary>
-    /// Categories is the default; only an explicit true in FlatView switches to Flat, so a null
-    /// wrapper or a null value both give Categories.
+    /// Hierarchy is the default; only an explicit true in FlatView switches to Flat, so a null
+    /// wrapper or a null value both give Hierarchy.
     /// </summary>
     private QUARATOR.View.Core.AttributeValueViewMode ViewMode {
         get {
-            QUARATOR.View.Core.AttributeValueViewMode result = QUARATOR.View.Core.AttributeValueViewMode.Categories;
+            QUARATOR.View.Core.AttributeValueViewMode result = QUARATOR.View.Core.AttributeValueViewMode.Hierarchy;
             if (this.FlatView != null && !this.FlatView.IsNull) {
                 if (this.FlatView.Value.Value) {
                     result = QUARATOR.View.Core.AttributeValueViewMode.Flat;

@@ -237,7 +237,7 @@ namespace QUARATOR.Activity.Reglament
         {
             // The message box must be shown on the UI thread. From any other thread the method
             // calls itself back through the dispatcher.
-            if (Application.Current.CheckAccess())
+            if (System.Windows.Application.Current.CheckAccess())
             {
                 StringBuilder sb = new StringBuilder();
                 sb.AppendLine("Запустить регламентное задание?");
@@ -254,7 +254,7 @@ namespace QUARATOR.Activity.Reglament
             else
             {
                 ConfirmMessageBoxDelegate cmbd = new ConfirmMessageBoxDelegate(ConfirmMessageWindow);
-                return (bool)Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, cmbd, reglTask);
+                return (bool)System.Windows.Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, cmbd, reglTask);
             }
         }
 

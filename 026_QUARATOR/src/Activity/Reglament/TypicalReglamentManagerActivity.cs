@@ -170,7 +170,7 @@ namespace QUARATOR.Activity.Reglament
                         reglTask.ID = (decimal)eventObj.ObjectID;
                         // When a group of tasks is completed, the schedules get the chance to
                         // create the next group.
-                        if (reglTask.State == ReglamentTaskState.Completed)
+                        if (reglTask.State == ReglamentTaskState.Finished)
                         {
                             // Проверяем типовые регламенты
                             RProtocolManager.Current.PutMessage(RProtocolMessageTypes.VerboseSystemOnly, String.Format("Исполнение регламентных операций: Завершена обработка группы регламентных заданий: ID = {0}", eventObj.ObjectID));

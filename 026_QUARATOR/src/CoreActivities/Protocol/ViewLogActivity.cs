@@ -497,7 +497,7 @@ namespace QUARATOR.CoreActivities.Protocol
                         MessageType = RProtocolMessageTypes.FATAL;
                         break;
                     case "T":
-                        MessageType = RProtocolMessageTypes.TEMP;
+                        MessageType = RProtocolMessageTypes.Trace;
                         break;
                     default:
                         break;
@@ -517,9 +517,9 @@ namespace QUARATOR.CoreActivities.Protocol
             }
             else
             {
-                // Unparsed lines are stamped with the arrival time and classed as TEMP.
+                // Unparsed lines are stamped with the arrival time and classed as Trace.
                 Time = DateTime.Now;
-                MessageType = RProtocolMessageTypes.TEMP;
+                MessageType = RProtocolMessageTypes.Trace;
                 Message = FullMessage;
             }
             this.Id = id;

@@ -489,7 +489,7 @@ namespace QUARATOR.PresentationCore.ViewModels
                         {
                             // The result is handled on the UI thread, because the callback may
                             // arrive on another thread.
-                            Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal,
+                            System.Windows.Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal,
                                                                   (Action)(() => 
                                                                       WorkWithTransitionResult(((IBankOperationResult)sender.Result.ResultObject).Value)));
                         }
@@ -513,7 +513,7 @@ namespace QUARATOR.PresentationCore.ViewModels
             /// </summary>
             protected override void OnEvent(IEvent e)
             {
-                Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal,
+                System.Windows.Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal,
                     (Action)(() =>
                     {
                         ContextMenuOnEvent(e);
