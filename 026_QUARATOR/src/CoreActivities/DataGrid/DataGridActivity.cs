@@ -481,7 +481,7 @@ namespace QUARATOR.CoreActivities.DataGrid
             }
 
             // «ададим лимит на количество отборанных данных из коллекции
-            int? limit = QUARATOR.Common.REnvironment.Current.SystemPreferences.GetGridActivityRowsLimit();
+            long? limit = QUARATOR.Common.REnvironment.Current.SystemPreferences.GetGridActivityRowsLimit();
             // The system-wide row cap is applied after the fetch size, so it bounds the total
             // rows, not the rows per batch.
             if (limit.HasValue)

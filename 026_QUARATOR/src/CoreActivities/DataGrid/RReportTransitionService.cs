@@ -483,7 +483,7 @@ namespace QUARATOR.CoreActivities.DataGrid
                             {
                                 string parameterName = mapping.DestinationParameterName;
                                 object res = null;
-                                if (mapping.SourceType == ReportMappingSourceType.ReportParameter)
+                                if (mapping.SourceType == ReportMappingSourceType.Param)
                                 {
                                     // This assumes CollectionParameters is set whenever a mapping
                                     // reads a report parameter.
@@ -653,7 +653,7 @@ namespace QUARATOR.CoreActivities.DataGrid
         /// <param name="operation">Операция переход</param>
         /// <param name="operationDocument">Наборы данных</param>
         /// <param name="paramList">Дополнительные параметры.</param>
-        /// <param name="selectedItem">Выделенный объект возьмется из этого параметра в случае, если параметр в маппинге SourceType = ReportMappingSourceType.RowObject</param>
+        /// <param name="selectedItem">Выделенный объект возьмется из этого параметра в случае, если параметр в маппинге SourceType = ReportMappingSourceType.Column</param>
         /// <param name="parametersMapping">маппинг параметров по которому будет происходить выгузка параметров.</param>
         /// <param name="separator">Разделать 2-х параметров.</param>
         /// <returns></returns>
@@ -675,12 +675,12 @@ namespace QUARATOR.CoreActivities.DataGrid
                 {
                     object value = null;
 
-                    if (mapping.SourceType == ReportMappingSourceType.RowObject)
+                    if (mapping.SourceType == ReportMappingSourceType.Column)
                     {
                         //если ячейка строки отчета
                         value = selectedItem.GetSubItem(mapping.Source.Trim());
                     }
-                    else if (mapping.SourceType == ReportMappingSourceType.ReportParameter)
+                    else if (mapping.SourceType == ReportMappingSourceType.Param)
                     {
                         //если значение одного из параметров отчета
                         if (mapping.Source != null)
@@ -837,7 +837,7 @@ namespace QUARATOR.CoreActivities.DataGrid
                             else
                             {
                                 //что если в один параметр нужно положить несколько значений и работает как с кнопкой "обзор".
-                                if (mapping.SourceType == ReportMappingSourceType.RowObject)
+                                if (mapping.SourceType == ReportMappingSourceType.Column)
                                 {
                                     var currentParam = paramList.Find(v => v.Name == parameterName) as RNamedNullableValue;
                                     var valueInList = currentParam.Value;
@@ -1327,7 +1327,7 @@ namespace QUARATOR.CoreActivities.DataGrid
             {
                 var parameterMapping = parametersMapping[i];
                 StringBuilder par = new StringBuilder(100);
-                if (parameterMapping.SourceType == ReportMappingSourceType.RowObject)
+                if (parameterMapping.SourceType == ReportMappingSourceType.Column)
                 {
                     foreach (var selectedObject in selectedObjects)
                     {
@@ -1337,7 +1337,7 @@ namespace QUARATOR.CoreActivities.DataGrid
                         par.Append(res);
                     }
                 }
-                else if (parameterMapping.SourceType == ReportMappingSourceType.ReportParameter)
+                else if (parameterMapping.SourceType == ReportMappingSourceType.Param)
                 {
                     //если значение одного из параметров отчета
                     if (coll == null)

@@ -267,7 +267,7 @@ namespace QUARATOR.CoreActivities.SqlEditor
         bool CanInterput()
         {
             // Interruption is offered only while the fill is executing.
-            if (SqlCollection != null && SqlCollection.State == RAsyncCollectionState.Exec)
+            if (SqlCollection != null && SqlCollection.State == RAsyncCollectionState.Filling)
             {
                 return true;
             }
@@ -287,7 +287,7 @@ namespace QUARATOR.CoreActivities.SqlEditor
         protected override bool OnCanOkCommand()
         {
             // Blocks a second run while one is executing.
-            if (SqlCollection != null && SqlCollection.State == RAsyncCollectionState.Exec)
+            if (SqlCollection != null && SqlCollection.State == RAsyncCollectionState.Filling)
             {
                 return false;
             }

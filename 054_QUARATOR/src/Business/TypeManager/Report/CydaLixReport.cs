@@ -881,6 +881,38 @@ namespace QUARATOR.Business.TypeManager.Report
         }
 
         /// <summary>
+        /// Действующий фильтр отчета: по умолчанию, иначе первый; null, если фильтров нет.
+        /// </summary>
+        public RReportXamlForm GetDefaultFilterForm()
+        {
+            return AllForms.ByType(RReportFormFlags.XamlFilter).FirstOrDefault() as RReportXamlForm;
+        }
+
+        /// <summary>
+        /// Фильтр с именем name; null, если его нет.
+        /// </summary>
+        public RReportXamlForm GetFilterForm(string name)
+        {
+            return AllForms.FindByNameAndType(name, RReportFormFlags.XamlFilter) as RReportXamlForm;
+        }
+
+        /// <summary>
+        /// Действующая форма ввода параметров: по умолчанию, иначе первая; null, если форм нет.
+        /// </summary>
+        public RReportXamlForm GetDefaultInputForm()
+        {
+            return AllForms.ByType(RReportFormFlags.XamlForm).FirstOrDefault() as RReportXamlForm;
+        }
+
+        /// <summary>
+        /// Форма ввода параметров с именем name; null, если ее нет.
+        /// </summary>
+        public RReportXamlForm GetInputForm(string name)
+        {
+            return AllForms.FindByNameAndType(name, RReportFormFlags.XamlForm) as RReportXamlForm;
+        }
+
+        /// <summary>
         /// XAML фильтра, построенный по параметрам отчета
         /// </summary>
         public string GetDefaultFilterXAML()
