@@ -117,10 +117,10 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Presentation
             {
                 view.StoplistEntryNamesCollectionInner = new RListCollectionView<IStoplistEntryName>(view.StoplistEntryNamesCollection);
                 // The filter reads ShowMainName when it runs, not when it is created. With
-                // ShowMainName false, only names of type Natural pass; with it true, all names
-                // pass. For example, a main name and two Natural names show three rows when true
+                // ShowMainName false, only alternative names pass; with it true, all names
+                // pass. For example, a main name and two alternative names show three rows when true
                 // and two when false.
-                view.StoplistEntryNamesCollectionInner.GenericFilter = obj => view.ShowMainName || obj.NameType == StoplistEntryNameType.Natural;
+                view.StoplistEntryNamesCollectionInner.GenericFilter = obj => view.ShowMainName || obj.NameType == StoplistEntryNameType.Alternative;
             }
             else
             {
@@ -141,7 +141,7 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Presentation
             if (view.StoplistEntryNamesCollection != null && view.StoplistEntryNamesCollection.Count > 0)
             {
                 view.StoplistEntryNamesCollectionInner = new RListCollectionView<IStoplistEntryName>(view.StoplistEntryNamesCollection);
-                view.StoplistEntryNamesCollectionInner.GenericFilter = obj => view.ShowMainName || obj.NameType == StoplistEntryNameType.Natural;
+                view.StoplistEntryNamesCollectionInner.GenericFilter = obj => view.ShowMainName || obj.NameType == StoplistEntryNameType.Alternative;
             }
         }
         #endregion

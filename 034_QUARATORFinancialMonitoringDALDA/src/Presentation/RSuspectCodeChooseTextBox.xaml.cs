@@ -289,7 +289,7 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Presentation
             get
             {
                 // если Activity еще не определена или уже завершилась, создаем новую
-                if (m_SuspectCodeChooseActivity == null || m_SuspectCodeChooseActivity.State != ActivityState.Idle)
+                if (m_SuspectCodeChooseActivity == null || m_SuspectCodeChooseActivity.State != ActivityState.Created)
                 {
                     m_SuspectCodeChooseActivity = new SuspectCodeChooseActivity();
 

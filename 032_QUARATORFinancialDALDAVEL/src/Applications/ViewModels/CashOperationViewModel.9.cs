@@ -16,7 +16,6 @@ using QUARATOR.Common;
 using QUARATOR.Unity.Core;
 using ClientActivity = QUARATOR.Activity.OperationEngine.IOperationEngineActivity;
 using ClientBusiness = QUARATOR.Business.Client;
-using ClientCore = QUARATOR.Client.Core.ApplicationService;
 using QUARATOR.Financial.DALDAVEL.Applications.Activities;
 using QUARATOR.Core;
 using QUARATOR.Financial.DALDAVEL.Applications.Services;

@@ -4,6 +4,7 @@ using System.Linq.Expressions;
 using QUARATOR.Activity.Core;
 using QUARATOR.Business.Client;
 using QUARATOR.Business.Core;
+using QUARATOR.Business.Legal;
 using QUARATOR.BusinessFactory;
 using QUARATOR.Common;
 using QUARATOR.Core;

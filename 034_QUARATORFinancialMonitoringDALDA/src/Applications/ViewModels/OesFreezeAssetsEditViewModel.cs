@@ -257,7 +257,7 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.ViewModels {
             // A sanctions-list reason needs the list date, the list number and the entry number. A
             // decision reason needs only a date and a number. The errors of the other reason are
             // cleared because both reasons share the same code tokens.
-            if(SelectedFreezeReason == FreezeAssetsReason.StoplistSubject) {
+            if(SelectedFreezeReason == FreezeAssetsReason.Reason1) {
                 if(StoplistDate == null) {
                     AddError("StoplistDate", new RError("TEXT", "Дата перечня должна быть задана"));
                 }
@@ -279,7 +279,7 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.ViewModels {
                 RemoveError("DecisionDate");
                 RemoveError("DecisionNumber");
             }
-            else if(SelectedFreezeReason == FreezeAssetsReason.Decision) {
+            else if(SelectedFreezeReason == FreezeAssetsReason.Reason2) {
                 if(DecisionDate == null) {
                     AddError("DecisionDate", new RError("TEXT", "Дата решения должна быть задана"));
                 }
@@ -600,12 +600,12 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.ViewModels {
         #region Основание замораживания
         public bool IsGridPart1Visible {
             get {
-                return SelectedFreezeReason == FreezeAssetsReason.StoplistSubject;
+                return SelectedFreezeReason == FreezeAssetsReason.Reason1;
             }
         }
         public bool IsGridPart2Visible {
             get {
-                return SelectedFreezeReason == FreezeAssetsReason.Decision;
+                return SelectedFreezeReason == FreezeAssetsReason.Reason2;
             }
         }
         #endregion

@@ -132,7 +132,7 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.ViewModels
 
 			// Suspicion codes are required only when the reason is a suspicious client operation.
 			// For any other reason an existing error is removed even if the list is empty.
-			if (SelectedRejectReason == RejectPerformOperationReason.ClientSuspiciousOperation && SuspectCodes.Count() == 0)
+			if (SelectedRejectReason == RejectPerformOperationReason.Reason2 && SuspectCodes.Count() == 0)
 				AddError("SuspectCodes", new RError("TEXT", "Код подозрительности не задан"));
 			else RemoveError("SuspectCodes");
 		}

@@ -545,7 +545,7 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.ViewModels
                 oes.ID = helper.Result;
                 oes.Load();
                 // Only a report still in the Creation state may be taken over for editing.
-                if(oes.ApplicationState!=OesState.Creation)
+                if(oes.ApplicationState!=OesState.OnCheck)
                 {
                     MessageBox.Show("Сообщение по указанному операционному документу создано и редактированию не подлежит", "Предупреждение", MessageBoxServiceButton.OK, MessageBoxServiceImage.Information);
                     return;

@@ -136,7 +136,7 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.ViewModels
                         throw new RGeneralException("В операции должен присутствовать один операционный документ");
                     }
                 } // if (m_phaseActivity.ClientDefinitionMode ==...
-                else if (m_phaseActivity.ClientDefinitionMode == ClientDefinitionModes.ClientId)
+                else if (m_phaseActivity.ClientDefinitionMode == ClientDefinitionModes.ClientInPhaseParameter)
                 {
                     if (!m_phaseActivity.ClientId.HasValue)
                     {

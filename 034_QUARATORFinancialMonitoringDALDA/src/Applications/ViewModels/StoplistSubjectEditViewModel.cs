@@ -1135,7 +1135,7 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.ViewModels
 		{
 			// New rows are created with the true flag and added to the entry's collection, then
 			// selected so that their fields become editable at once.
-			RStoplistEntryName alternativeName = new RStoplistEntryName(true, QUARATOR.FinancialMonitoring.StoplistEntryNameType.AlternativeName);
+			RStoplistEntryName alternativeName = new RStoplistEntryName(true, QUARATOR.FinancialMonitoring.StoplistEntryNameType.Alternative);
 
 			this.StoplistEntry.Names.Add(alternativeName);
 			this.SelectedAlternativeName = alternativeName;
@@ -1354,7 +1354,7 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.ViewModels
 					m_AddressTypes = new QUARATOR.Collection.RListCollectionView<RStoplistEntryAddressType>(QUARATOR.FinancialMonitoring.RStoplistEntryAddressTypeCollection.StoplistEntryAddressTypes);
 					// The filter keeps the TypeNotSet entry for all subjects and otherwise only
 					// the types whose member type matches the current subject, physical or legal.
-					m_AddressTypes.GenericFilter = type => type == RStoplistEntryAddressType.TypeNotSet || type.MemberType == (this.IsNaturalSubject ? QUARATOR.FinancialMonitoring.StoplistEntryAddressMemberType.PhysicalPerson : QUARATOR.FinancialMonitoring.StoplistEntryAddressMemberType.LegalPerson);
+					m_AddressTypes.GenericFilter = type => type == RStoplistEntryAddressType.TypeNotSet || type.MemberType == (this.IsNaturalSubject ? QUARATOR.FinancialMonitoring.StoplistEntryAddressMemberType.PhysicalPerson : QUARATOR.FinancialMonitoring.StoplistEntryAddressMemberType.JuridicalPerson);
 				}
 				return m_AddressTypes;
 			}
@@ -1577,7 +1577,7 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.ViewModels
 			// The address is created with the member type of the current subject, matching the
 			// filter used for the address types.
 			RStoplistEntryAddress address = new RStoplistEntryAddress(true, this.IsNaturalSubject ?
-				QUARATOR.FinancialMonitoring.StoplistEntryAddressMemberType.PhysicalPerson : QUARATOR.FinancialMonitoring.StoplistEntryAddressMemberType.LegalPerson);
+				QUARATOR.FinancialMonitoring.StoplistEntryAddressMemberType.PhysicalPerson : QUARATOR.FinancialMonitoring.StoplistEntryAddressMemberType.JuridicalPerson);
 
 			this.StoplistEntry.Addresses.Add(address);
 			this.SelectedAddress = address;

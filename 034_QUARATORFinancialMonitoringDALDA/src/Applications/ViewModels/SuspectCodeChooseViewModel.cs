@@ -122,7 +122,7 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.ViewModels
                         // All three reference lists are merged; the CodeTypeToShow filter in
                         // FilterAndSort decides which of them are visible.
                         IEnumerable<ISuspectOperationRefCodeBase> lstAllCode =
-                            lstSuspectOperationCode.Concat(lstUnusualOperationCode).Concat(lstOperationBankCriterias);
+                            lstSuspectOperationCode.Concat<ISuspectOperationRefCodeBase>(lstUnusualOperationCode).Concat(lstOperationBankCriterias);
 
                         lstCode = lstAllCode
                                     .Select<ISuspectOperationRefCodeBase, SuspectCodeBaseViewModel>

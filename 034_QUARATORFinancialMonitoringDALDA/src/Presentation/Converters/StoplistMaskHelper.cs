@@ -23,19 +23,19 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Presentation.Converters
                     // and not the bit values.
                     StoplistSearchMaskForRegisteredCientFlags paramListMask = (StoplistSearchMaskForRegisteredCientFlags)(int)bitMask;
                     if ((paramListMask & StoplistSearchMaskForRegisteredCientFlags.Surname) != 0) maskStrRepresentation += "| Ф ";
-                    if ((paramListMask & StoplistSearchMaskForRegisteredCientFlags.FirstName) != 0) maskStrRepresentation += "| И ";
-                    if ((paramListMask & StoplistSearchMaskForRegisteredCientFlags.Patronymic) != 0) maskStrRepresentation += "| О ";
-                    if ((paramListMask & StoplistSearchMaskForRegisteredCientFlags.DocSeries) != 0) maskStrRepresentation += "| СерДок ";
-                    if ((paramListMask & StoplistSearchMaskForRegisteredCientFlags.DocNumber) != 0) maskStrRepresentation += "| НомДок ";
+                    if ((paramListMask & StoplistSearchMaskForRegisteredCientFlags.Name) != 0) maskStrRepresentation += "| И ";
+                    if ((paramListMask & StoplistSearchMaskForRegisteredCientFlags.MiddleName) != 0) maskStrRepresentation += "| О ";
+                    if ((paramListMask & StoplistSearchMaskForRegisteredCientFlags.DocumentSeries) != 0) maskStrRepresentation += "| СерДок ";
+                    if ((paramListMask & StoplistSearchMaskForRegisteredCientFlags.DocumentNumber) != 0) maskStrRepresentation += "| НомДок ";
                     if ((paramListMask & StoplistSearchMaskForRegisteredCientFlags.BirthDate) != 0) maskStrRepresentation += "| Д/Р ";
                     if ((paramListMask & StoplistSearchMaskForRegisteredCientFlags.INN) != 0) maskStrRepresentation += "| ИНН ";
-                    if ((paramListMask & StoplistSearchMaskForRegisteredCientFlags.DocType) != 0) maskStrRepresentation += "| ТипДок ";
-                    if ((paramListMask & StoplistSearchMaskForRegisteredCientFlags.DocValidityDate) != 0) maskStrRepresentation += "| ДействДок ";
-                    if ((paramListMask & StoplistSearchMaskForRegisteredCientFlags.IsTransactSearchMode) != 0) maskStrRepresentation += "| Тран ";
-                    if ((paramListMask & StoplistSearchMaskForRegisteredCientFlags.IsFuzzySearchMode) != 0) maskStrRepresentation += "| НечПоиск ";
-                    if ((paramListMask & StoplistSearchMaskForRegisteredCientFlags.IsPqiSearchMode) != 0) maskStrRepresentation += "| АвтоАкт ";
-                    if ((paramListMask & StoplistSearchMaskForRegisteredCientFlags.IsCoincidentalSearchMode) != 0) maskStrRepresentation += "| НС ";
-                    if ((paramListMask & StoplistSearchMaskForRegisteredCientFlags.ConsiderDateOfBirth) != 0) maskStrRepresentation += "| Конкат ";
+                    if ((paramListMask & StoplistSearchMaskForRegisteredCientFlags.DocumentType) != 0) maskStrRepresentation += "| ТипДок ";
+                    if ((paramListMask & StoplistSearchMaskForRegisteredCientFlags.ActualDocument) != 0) maskStrRepresentation += "| ДействДок ";
+                    if ((paramListMask & StoplistSearchMaskForRegisteredCientFlags.Transliteration) != 0) maskStrRepresentation += "| Тран ";
+                    if ((paramListMask & StoplistSearchMaskForRegisteredCientFlags.FuzzyMatch) != 0) maskStrRepresentation += "| НечПоиск ";
+                    if ((paramListMask & StoplistSearchMaskForRegisteredCientFlags.AutoActualization) != 0) maskStrRepresentation += "| АвтоАкт ";
+                    if ((paramListMask & StoplistSearchMaskForRegisteredCientFlags.IncompleteAccordance) != 0) maskStrRepresentation += "| НС ";
+                    if ((paramListMask & StoplistSearchMaskForRegisteredCientFlags.ConcatSeriesNumber) != 0) maskStrRepresentation += "| Конкат ";
                 }
                 // или если маска для юр. лиц
                 else if (maskForObjectType == RObjectStandardTypes.Organization)
@@ -43,8 +43,8 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Presentation.Converters
                     StoplistSearchMaskForLegalCientFlags paramListMask = (StoplistSearchMaskForLegalCientFlags)(int)bitMask;
                     if ((paramListMask & StoplistSearchMaskForLegalCientFlags.Name) != 0) maskStrRepresentation += "| Наим ";
                     if ((paramListMask & StoplistSearchMaskForLegalCientFlags.INN) != 0) maskStrRepresentation += "| ИНН ";
-                    if ((paramListMask & StoplistSearchMaskForLegalCientFlags.IsTransactSearchMode) != 0) maskStrRepresentation += "| Тран ";
-                    if ((paramListMask & StoplistSearchMaskForLegalCientFlags.IsFuzzySearchMode) != 0) maskStrRepresentation += "| НечПоиск ";
+                    if ((paramListMask & StoplistSearchMaskForLegalCientFlags.Transliteration) != 0) maskStrRepresentation += "| Тран ";
+                    if ((paramListMask & StoplistSearchMaskForLegalCientFlags.FuzzyMatch) != 0) maskStrRepresentation += "| НечПоиск ";
                 }
 
                 // удалить первые 2 символа, потому что они разделительные

@@ -38,7 +38,7 @@ namespace QUARATOR.Activity.TypeManager
           REnvironment.Current.ShowExceptionMessage(new Exception("В конфигурационном файле не определен праметр DirOPERATIONS"));
         }
       }
-      if (!string.IsNullOrEmpty(directoryName) && !Directory.Exists(directoryName))
+      if (!string.IsNullOrEmpty(directoryName) && !System.IO.Directory.Exists(directoryName))
       {
         REnvironment.Current.ShowExceptionMessage(new Exception("В конфигурационном файле в параметре  DirOPERATIONS определена не существующая директория " + directoryName));
         directoryName = string.Empty;
