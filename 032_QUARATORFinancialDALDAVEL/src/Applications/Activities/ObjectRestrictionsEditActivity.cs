@@ -77,7 +77,7 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.Activities
             //по значению RestrictionUsedForID
             //Для этого - сначала проверяем, действительно ли код нам передали
             bool resultFlag = false;
-            // Stays 0 when no code is passed, but resultFlag is then false, so Default is used
+            // Stays 0 when no code is passed, but resultFlag is then false, so None is used
             // instead.
             int restrictUsedForIDnum = 0;
             if (!RestrictionUsedForID.IsNull)
@@ -86,7 +86,7 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.Activities
                 restrictUsedForIDnum = (int)RestrictionUsedForID.Value.Value;
                 Type enumType = typeof(RRestrictUsedFor);
                 // Only values declared in RRestrictUsedFor pass this check; any other number falls
-                // back to Default below.
+                // back to None below.
                 resultFlag = Enum.IsDefined(enumType, restrictUsedForIDnum);
             }
 
@@ -98,7 +98,7 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.Activities
             }
             else
             {
-                RestrictionUsedFor = RRestrictUsedFor.Default;
+                RestrictionUsedFor = RRestrictUsedFor.None;
             }
             base.OnStarting(activityParameters);
         }

@@ -302,7 +302,7 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.ViewModels
             // проверяем статус данной связи клиента с записью
             StoplistSearchResultsGetter Getter = new StoplistSearchResultsGetter() { StoplistID = this.Stoplist.ID,
                                                                                      StoplistEntryID = this.StoplistEntry.ID,
-                                                                                     StoplistMatchState = StoplistMatchStatus.Deleted,
+                                                                                     StoplistMatchState = StoplistMatchStatus.Excluded,
                                                                                      MemberID = this.Client.ID,
                                                                                      MemberTypeID = (decimal)this.Client.TypeID };
             Getter.Execute();
@@ -320,8 +320,8 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.ViewModels
                                                                                   StoplistSubjectNumber = this.StoplistEntry.Number,
                                                                                   MemberID = this.Client.ID,
                                                                                   MemberTypeID = (decimal)this.Client.TypeID,
-                                                                                  MatchStatus = StoplistMatchStatus.Deleted };
-                    // The Deleted match is removed so the new Active match and its link can be
+                                                                                  MatchStatus = StoplistMatchStatus.Excluded };
+                    // The Excluded match is removed so the new Approved match and its link can be
                     // created without a conflict.
                     DelResend.Execute(provider);
                 }
@@ -341,14 +341,14 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.ViewModels
                                                                                      StoplistSubjectNumber = 0,
                                                                                      MemberID = this.Client.ID,
                                                                                      MemberTypeID = (decimal)this.Client.TypeID,
-                                                                                     MatchStatus = StoplistMatchStatus.Active,
+                                                                                     MatchStatus = StoplistMatchStatus.Approved,
                                                                                      Mask = ((RStoplist)Stoplist).StoplistSearchMasks.Where(mask => (long)mask.DestinationObjectType == Client.TypeID && mask.Priority == 1).FirstOrDefault().BitMask
                 };
                 StoplistMatchdel.Execute(provider);
 
                 // создаем запись созапоставлении проверяемого клиента стоп-листу стоп-листа
                 RStoplistMatch NewStoplistMatch = RStoplistMatch.LoadByParameters(this.StoplistEntry.ID, this.Stoplist.ID, this.StoplistEntry.Number, this.Client.ID,
-                    (RObjectStandardTypes?)this.Client.TypeID, StoplistMatchStatus.Active, ((RStoplist)Stoplist).StoplistSearchMasks.Where(mask => (long)mask.DestinationObjectType == Client.TypeID && mask.Priority == 1).FirstOrDefault().BitMask);
+                    (RObjectStandardTypes?)this.Client.TypeID, StoplistMatchStatus.Approved, ((RStoplist)Stoplist).StoplistSearchMasks.Where(mask => (long)mask.DestinationObjectType == Client.TypeID && mask.Priority == 1).FirstOrDefault().BitMask);
 
                 #region Комментарий
 
