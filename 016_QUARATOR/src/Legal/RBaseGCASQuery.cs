@@ -135,7 +135,7 @@ namespace QUARATOR.Legal
             // Built once and then cached until XMLShema is set again.
             if (u_xmlStructureObject == null)
             {
-               string xp = this["XMLShemaType"] as string;
+               string xp = this["XMLShemaType"]?.Value as string;
                long? tID = d_shemaIdFromMetadata;
                if (tID != null)
                {

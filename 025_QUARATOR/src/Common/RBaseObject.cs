@@ -631,6 +631,22 @@ namespace QUARATOR.Common
 			return rezult;
 		}
 
+		/// <summary>
+		/// Стандартный геттер свойства, заполняющий поле, переданное по ссылке
+		/// </summary>
+		protected void StdGet<T>(ref T prop, string propname)
+		{
+			prop = (T)StdGet((object)prop, propname);
+		}
+
+		/// <summary>
+		/// Стандартный геттер свойства, вызываемый из самого свойства: имя свойства берется из места вызова
+		/// </summary>
+		protected T StdGet<T>(object prop, [System.Runtime.CompilerServices.CallerMemberName] string propname = null)
+		{
+			return (T)StdGet(prop, propname);
+		}
+
 
 
 		internal decimal GetTypeID(PropertyInfo prop, String path)

@@ -58,6 +58,10 @@ namespace QUARATOR.Core
         AnalyticalAccount = 105,
         ConsolidatedAccount = 106,
         JuridicalAgreement = 109,
+        // Agreements under the names their classes use; a client credit agreement is stored as 770
+        Agree = ClientAgreement,
+        LegalAgree = JuridicalAgreement,
+        ClientCreditAgree = 770,
         TypicalOperation = 102,
         TypicalPhase = 103,
         TypicalActivity = 116,
@@ -367,6 +371,9 @@ namespace QUARATOR.Core
         CardTransaction = 60,
         ScheduleType = 154,
         ScheduleTemplate = 155,
+        // A range of a schedule's content; the schedule types run 154 (type), 155 (template),
+        // 156 (type link), 157 (range), 158 (object schedule)
+        ScheduleRange = 157,
         CollectArrestedDocument = 1175,
 
         CollectCancelDocument = 1216,

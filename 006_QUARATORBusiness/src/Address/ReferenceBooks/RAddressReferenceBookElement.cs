@@ -384,7 +384,7 @@ namespace QUARATOR.Business.Address.ReferenceBooks
                 // StringID, or an empty string for null.
                 if (!string.IsNullOrEmpty(sExternalSystemName))
                 {
-                    return RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.StandardImportSystem).FindByID(sExternalSystemName);
+                    return RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.ExternalSystemNames).FindByID(sExternalSystemName);
                 }
                 return null;
             }
@@ -475,7 +475,7 @@ namespace QUARATOR.Business.Address.ReferenceBooks
                 {
                     // Convert.ToInt32 rounds a fractional ID to the nearest integer, ties to even
                     // (2.5 gives 2), and throws OverflowException outside the Int32 range.
-                    return RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.AddressLocationLevel).FindByID(Convert.ToInt32(LevelID));
+                    return RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.AddressReferenceBookLevels).FindByID(Convert.ToInt32(LevelID));
                 }
                 return null;
             }

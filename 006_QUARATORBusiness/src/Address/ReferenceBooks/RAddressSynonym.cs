@@ -165,7 +165,7 @@ namespace QUARATOR.Business.Address.ReferenceBooks
                 // StringID, or an empty string for null.
                 if (!string.IsNullOrEmpty(this.sExternalSystemName))
                 {
-                    return RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.StandardImportSystem).FindByID(this.sExternalSystemName);
+                    return RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.ExternalSystemNames).FindByID(this.sExternalSystemName);
                 }
                 return null;
             }

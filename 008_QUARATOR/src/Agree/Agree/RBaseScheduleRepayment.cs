@@ -23,17 +23,17 @@ namespace QUARATOR.Agree.Agree
         /// </summary>
         public RBaseScheduleRepayment() : base()
         {
-            this.SetTypeID(RObjectStandardTypes.N46);
+            this.SetTypeID(RObjectStandardTypes.RepaymentSchedule);
         }
 
         public RBaseScheduleRepayment(bool isNew) : base(isNew) 
         {
-            this.SetTypeID(RObjectStandardTypes.N46);
+            this.SetTypeID(RObjectStandardTypes.RepaymentSchedule);
         }
 
         public RBaseScheduleRepayment(decimal agid) : base(agid) 
         {
-            this.SetTypeID(RObjectStandardTypes.N46);
+            this.SetTypeID(RObjectStandardTypes.RepaymentSchedule);
         }
 
         public RBaseScheduleRepayment(decimal agid, bool isNew) : this(agid) { New = isNew; }

@@ -26,14 +26,14 @@ namespace QUARATOR.Agree.Agree
         /// </summary>
         public RLPKSchema(bool bNew) : base(bNew)
         {
-            SetTypeID(RObjectStandardTypes.LPK_SCHEMA);
+            SetTypeID(RObjectStandardTypes.SchemaPreferentialPeriodCredit);
         }
 
         public RLPKSchema() : this(false) { }
 
         public RLPKSchema(decimal id) : base(id)
         {
-            SetTypeID(RObjectStandardTypes.LPK_SCHEMA);
+            SetTypeID(RObjectStandardTypes.SchemaPreferentialPeriodCredit);
         }
 
         /// <summary>

@@ -313,14 +313,14 @@ namespace QUARATOR.Agree.Agree
         {
             get
             {
-                return BitUtility.BitGet(BTDMFlags, SchemaPropertiesFlag.IsMinPeriodBalanceAcc);
+                return BitUtility.BitGet(BTDMFlags, SchemaPropertiesFlag.MinPeriodBalanceAcc);
             }
             set
             {
                 // Each flag setter rewrites the whole stored value through BTDMFlags, which raises
                 // the notifications for all flags.
                 BTDMFlags = BitUtility.SetFlag(
-                    BTDMFlags, SchemaPropertiesFlag.IsMinPeriodBalanceAcc, value);
+                    BTDMFlags, SchemaPropertiesFlag.MinPeriodBalanceAcc, value);
                 NotifyPropertyChanged(() => MinPeriodBalanceAcc);
             }
         }
@@ -332,12 +332,12 @@ namespace QUARATOR.Agree.Agree
         {
             get
             {
-                return BitUtility.BitGet(BTDMFlags, SchemaPropertiesFlag.IsCurrentPeriodAgreeProlong);
+                return BitUtility.BitGet(BTDMFlags, SchemaPropertiesFlag.CurrentPeriodAgreeProlong);
             }
             set
             {
                 BTDMFlags = BitUtility.SetFlag(
-                    BTDMFlags, SchemaPropertiesFlag.IsCurrentPeriodAgreeProlong, value);
+                    BTDMFlags, SchemaPropertiesFlag.CurrentPeriodAgreeProlong, value);
                 NotifyPropertyChanged("CurrentPeriodAgreeProlong");
             }
         }
@@ -349,12 +349,12 @@ namespace QUARATOR.Agree.Agree
         {
             get
             {
-                return BitUtility.BitGet(BTDMFlags, SchemaPropertiesFlag.IsCondMinPeriodBalanceAcc);
+                return BitUtility.BitGet(BTDMFlags, SchemaPropertiesFlag.CondMinPeriodBalanceAcc);
             }
             set
             {
                 BTDMFlags = BitUtility.SetFlag(
-                    BTDMFlags, SchemaPropertiesFlag.IsCondMinPeriodBalanceAcc, value);
+                    BTDMFlags, SchemaPropertiesFlag.CondMinPeriodBalanceAcc, value);
                 NotifyPropertyChanged(() => CondMinPeriodBalanceAcc);
             }
         }
@@ -366,12 +366,12 @@ namespace QUARATOR.Agree.Agree
         {
             get
             {
-                return BitUtility.BitGet(BTDMFlags, SchemaPropertiesFlag.IsAdditionalRates);
+                return BitUtility.BitGet(BTDMFlags, SchemaPropertiesFlag.AdditionalRates);
             }
             set
             {
                 BTDMFlags = BitUtility.SetFlag(
-                    BTDMFlags, SchemaPropertiesFlag.IsAdditionalRates, value);
+                    BTDMFlags, SchemaPropertiesFlag.AdditionalRates, value);
                 NotifyPropertyChanged(() => AdditionalRates);
             }
         }
@@ -400,12 +400,12 @@ namespace QUARATOR.Agree.Agree
         {
             get
             {
-                return BitUtility.BitGet(BTDMFlags, SchemaPropertiesFlag.IsOneTimeCalcUserFunction);
+                return BitUtility.BitGet(BTDMFlags, SchemaPropertiesFlag.OneTimeCalcUserFunction);
             }
             set
             {
                 BTDMFlags = BitUtility.SetFlag(
-                    BTDMFlags, SchemaPropertiesFlag.IsOneTimeCalcUserFunction, value);
+                    BTDMFlags, SchemaPropertiesFlag.OneTimeCalcUserFunction, value);
                 NotifyPropertyChanged(() => OneTimeCalcUserFunction);
             }
         }
@@ -417,12 +417,12 @@ namespace QUARATOR.Agree.Agree
         {
             get
             {
-                return BitUtility.BitGet(BTDMFlags, SchemaPropertiesFlag.IsPurposeUserFunction);
+                return BitUtility.BitGet(BTDMFlags, SchemaPropertiesFlag.PurposeUserFunction);
             }
             set
             {
                 BTDMFlags = BitUtility.SetFlag(
-                    BTDMFlags, SchemaPropertiesFlag.IsPurposeUserFunction, value);
+                    BTDMFlags, SchemaPropertiesFlag.PurposeUserFunction, value);
                 NotifyPropertyChanged(() => PurposeUserFunction);
             }
         }

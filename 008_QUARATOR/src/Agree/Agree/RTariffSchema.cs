@@ -81,10 +81,10 @@ namespace QUARATOR.Agree.Agree
                     // named from the user list.
                     if (TariffShemaPurposeCode <= 10)
                     {
-                        _tariffName = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.T52TSPC).FindByID((int)TariffShemaPurposeCode).Name;
+                        _tariffName = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.AgreeAccountTariffType).FindByID((int)TariffShemaPurposeCode).Name;
 
                     }
-                    else { _tariffName = (RUserCollectionPull.GetUserCollection(RUserCollectionTypes.T52TSPC).FindByID((int)TariffShemaPurposeCode)).Name; }
+                    else { _tariffName = (RUserCollectionPull.GetUserCollection(RUserCollectionTypes.AgreeAccountTariffType).FindByID((int)TariffShemaPurposeCode)).Name; }
                 }
                 return _tariffName;
             }

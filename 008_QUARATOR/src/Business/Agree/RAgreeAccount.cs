@@ -563,7 +563,7 @@ namespace QUARATOR.Business.Agree
         {
             get
             {
-                if (AccountType.OpenMode == ROpenAccountMode.AutomaticOpen)
+                if (AccountType.OpenMode == ROpenAccountMode.Auto)
                 {
                     return "<счет открывается автоматически>";
                 }
@@ -815,7 +815,7 @@ namespace QUARATOR.Business.Agree
                         isEditableNameAccount = false;
                     }
                     //Счёт открывается не автоматически или наименование уже задано -- разрешено
-                    else if (AccountType.OpenMode != ROpenAccountMode.AutomaticOpen || !string.IsNullOrEmpty(Account.Name))
+                    else if (AccountType.OpenMode != ROpenAccountMode.Auto || !string.IsNullOrEmpty(Account.Name))
                     {
                         isEditableNameAccount = true;
                     }

@@ -873,12 +873,12 @@ namespace QUARATOR.Business.Agree
 					}
 					else
 					{
-						accessGroup = RUserCollectionPull.GetUserCollection(RUserCollectionTypes.AgreeRightsCollection).FindByID(ObjectTag.Value);
+						accessGroup = RUserCollectionPull.GetUserCollection(RUserCollectionTypes.AgreeAccessGroup).FindByID(ObjectTag.Value);
 					}
 				}
 				else if (accessGroup.ID != (ObjectTag ?? 0))
 				{
-					accessGroup = RUserCollectionPull.GetUserCollection(RUserCollectionTypes.AgreeRightsCollection).FindByID(ObjectTag.Value);
+					accessGroup = RUserCollectionPull.GetUserCollection(RUserCollectionTypes.AgreeAccessGroup).FindByID(ObjectTag.Value);
 				}
 
 				return accessGroup;
@@ -900,7 +900,7 @@ namespace QUARATOR.Business.Agree
 				// Agreements in state 0 are always writable; otherwise write access depends on the
 				// access-group tag.
 				if (StateID == 0) return true;
-				else return RightsHelper.IsHasRightOnTag(RUserCollectionTypes.AgreeRightsCollection, ObjectTag);
+				else return RightsHelper.IsHasRightOnTag(RUserCollectionTypes.AgreeAccessGroup, ObjectTag);
 			}
 		}
 

@@ -502,7 +502,7 @@ namespace QUARATOR.Business.Agree
                 if (_bankProdict.CreditProductPart.IsCredit)
                 {
                     // Any option other than Min or Max resets the credit amount to 0.
-                    if (_bankProdict.CreditProductPart.CreditSumForNewlyAgree == RCreditSumForNewlyAgreePeriod.Min)
+                    if (_bankProdict.CreditProductPart.CreditSumForNewlyAgree == RCreditSumForNewlyAgreePeriod.MinCreditSum)
                     {
                         Summ.Amount = _bankProdict.CreditProductPart.CreditMinSum;
                     }
@@ -518,7 +518,7 @@ namespace QUARATOR.Business.Agree
                 {
                     if (_bankProdict.CreditProductPart.IsCreditLine || _bankProdict.CreditProductPart.IsOverdraft)
                     {
-                        if (_bankProdict.CreditProductPart.CreditSumForNewlyAgree == RCreditSumForNewlyAgreePeriod.Min)
+                        if (_bankProdict.CreditProductPart.CreditSumForNewlyAgree == RCreditSumForNewlyAgreePeriod.MinCreditSum)
                         {
                             // For a credit line or overdraft, the product sum is divided by CRCF
                             // and rounded to a whole number, for example 250000 / 100 = 2500, and

@@ -360,7 +360,7 @@ namespace QUARATOR.Business.Agree
 					// The SOID decimal is converted to Int32 for the lookup. Fractions are
 					// rounded, and a value outside the Int32 range makes Convert.ToInt32 throw
 					// OverflowException.
-					return RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.RequestSource).FindByID(Convert.ToInt32(SOID.Value));
+					return RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.SourceIdTypes).FindByID(Convert.ToInt32(SOID.Value));
 				}
 				return null;
 			}
@@ -681,7 +681,7 @@ namespace QUARATOR.Business.Agree
 				{
 					// This works like SourceTypeItem: CPOM is rounded to Int32 for the lookup, and
 					// a null CPOM yields null.
-					return RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.AgreePayOutMethod).FindByID(Convert.ToInt32(CPOM.Value));
+					return RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.PayOutMethod).FindByID(Convert.ToInt32(CPOM.Value));
 				}
 				return null;
 			}

@@ -239,7 +239,7 @@ namespace QUARATOR.Business.Agree
                 if (creditAgree != null)
                 {
                     decimal transhSumm = 0;
-                    if (BankProduct.CreditProductPart.CreditSumForNewlyAgree == RCreditSumForNewlyAgreePeriod.Minimum)
+                    if (BankProduct.CreditProductPart.CreditSumForNewlyAgree == RCreditSumForNewlyAgreePeriod.MinCreditSum)
                     { transhSumm = BankProduct.CreditProductPart.CreditMinSum ?? 0; }
                     else if (BankProduct.CreditProductPart.CreditSumForNewlyAgree == RCreditSumForNewlyAgreePeriod.Maximum)
                     { transhSumm = BankProduct.CreditProductPart.CreditMaxSum ?? 0; }

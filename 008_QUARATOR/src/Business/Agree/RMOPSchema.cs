@@ -31,7 +31,7 @@ namespace QUARATOR.Business.Agree
         public RMOPSchema(bool bNew): base(bNew)
         {
             // The type ID is set so the object is recognised as an MOP schema.
-            SetTypeID(RObjectStandardTypes.TYPE_RMOPSCHEMA);
+            SetTypeID(RObjectStandardTypes.SchemaMOP);
         }
 
         /// <summary>
@@ -51,7 +51,7 @@ namespace QUARATOR.Business.Agree
         {
             // An existing scheme is created by ID; its fields are loaded on first property access
             // through CheckLoad.
-            SetTypeID(RObjectStandardTypes.TYPE_RMOPSCHEMA);
+            SetTypeID(RObjectStandardTypes.SchemaMOP);
         }
         
         #endregion

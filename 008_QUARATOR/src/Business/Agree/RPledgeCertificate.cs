@@ -34,7 +34,7 @@ namespace QUARATOR.Business.Agree
 			// Defaults for a new certificate: registration date is the operating day and FRID is
 			// the current user.
 			this.New = true;
-			this.SetTypeID(RObjectStandardTypes.PledgeTypeDocument);
+			this.SetTypeID(RObjectStandardTypes.PledgeCertificate);
 			this.ApplicationState = PledgeCertificateState.New;
 			this.DateReg = REnvironment.Current.OperDate;
 

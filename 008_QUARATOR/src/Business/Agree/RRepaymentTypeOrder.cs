@@ -87,7 +87,7 @@ namespace QUARATOR.Business.Agree
                 {
 
                     // The ID is cast to int for FindByID, so it has to fit the int range.
-                    objRepaymentType = RUserCollectionPull.GetUserCollection(RUserCollectionTypes.uctRepaymentTypes).FindByID((int)RepaymentTypeID);
+                    objRepaymentType = RUserCollectionPull.GetUserCollection(RUserCollectionTypes.TypesOfPayment).FindByID((int)RepaymentTypeID);
                     if (objRepaymentType == null)
                         objRepaymentType = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.sctBCDL).FindByID((int)RepaymentTypeID);
                 }
@@ -125,7 +125,7 @@ namespace QUARATOR.Business.Agree
             {
                 if (repaymentAllTypeList == null)
                 {
-                    var userTypesOfPayment = (RUserCollectionPull.GetUserCollection(RUserCollectionTypes.uctRepaymentTypes));
+                    var userTypesOfPayment = (RUserCollectionPull.GetUserCollection(RUserCollectionTypes.TypesOfPayment));
                     repaymentAllTypeList = new RStandardCollection(userTypesOfPayment);
                     // Standard types are added only when no user type has the same ID, so a user
                     // type wins on a duplicate ID.

@@ -37,7 +37,7 @@ namespace QUARATOR.Business.Agree
         /// </summary>
         private void GetName()
         {
-            IUserCollection users = RUserCollectionPull.GetUserCollection(RUserCollectionTypes.N38);
+            IUserCollection users = RUserCollectionPull.GetUserCollection(RUserCollectionTypes.UserFeeTypes);
             foreach (IStandardCollectionItem usr in users)
             {
                 if ((decimal)usr.ID == ID)

@@ -79,7 +79,7 @@ namespace QUARATOR.Business.Agree
 						// same value, leaves EndDate unchanged.
 						if (DurationPeriod.NumberOfPeriods > 0 &&
 							DurationPeriod.NumberOfPeriods != null &&
-							DurationPeriod.PeriodTypeCode != RPeriodCode.Undefined)
+							DurationPeriod.PeriodTypeCode != RPeriodCode.None)
 						{
 							this.EndDate = DurationPeriod.GetFinishPeriodDate(value.Value);
 						}
@@ -199,18 +199,18 @@ namespace QUARATOR.Business.Agree
 			{
 				case "NumberOfPeriods":
 					this.d_PeriodsNumberOfActionDaterange = this.DurationPeriod.NumberOfPeriods;
-					if (DateEffective != null && DurationPeriod.NumberOfPeriods > 0 && DurationPeriod.NumberOfPeriods != null && DurationPeriod.PeriodTypeCode != RPeriodCode.Undefined)
+					if (DateEffective != null && DurationPeriod.NumberOfPeriods > 0 && DurationPeriod.NumberOfPeriods != null && DurationPeriod.PeriodTypeCode != RPeriodCode.None)
 						EndDate = DurationPeriod.GetFinishPeriodDate(DateEffective.Value);
 
 					RaisePropertyChanged(() => DurationPeriod); break;
 				case "AdditionDays":
 					this.d_additionalDaysCount = this.DurationPeriod.AdditionDays;
-					if (DateEffective != null && DurationPeriod.NumberOfPeriods > 0 && DurationPeriod.NumberOfPeriods != null && DurationPeriod.PeriodTypeCode != RPeriodCode.Undefined)
+					if (DateEffective != null && DurationPeriod.NumberOfPeriods > 0 && DurationPeriod.NumberOfPeriods != null && DurationPeriod.PeriodTypeCode != RPeriodCode.None)
 						EndDate = DurationPeriod.GetFinishPeriodDate(DateEffective.Value);
 					RaisePropertyChanged(() => DurationPeriod); break;
 				case "PeriodTypeCode":
 					this.s_PeriodsTypeOfActionDaterange = RUnitToDays.Number2Symbol(this.DurationPeriod.PeriodTypeCode);
-					if (DateEffective != null && DurationPeriod.NumberOfPeriods > 0 && DurationPeriod.NumberOfPeriods != null && DurationPeriod.PeriodTypeCode != RPeriodCode.Undefined)
+					if (DateEffective != null && DurationPeriod.NumberOfPeriods > 0 && DurationPeriod.NumberOfPeriods != null && DurationPeriod.PeriodTypeCode != RPeriodCode.None)
 						EndDate = DurationPeriod.GetFinishPeriodDate(DateEffective.Value);
 					RaisePropertyChanged(() => DurationPeriod); break;
 			}
@@ -227,7 +227,7 @@ namespace QUARATOR.Business.Agree
 				// through the setter, the DateEffective setter or a duration edit.
 				if (!endDate.HasValue)
 				{
-					if (DateEffective != null && DurationPeriod.NumberOfPeriods > 0 && DurationPeriod.NumberOfPeriods != null && DurationPeriod.PeriodTypeCode != RPeriodCode.Undefined)
+					if (DateEffective != null && DurationPeriod.NumberOfPeriods > 0 && DurationPeriod.NumberOfPeriods != null && DurationPeriod.PeriodTypeCode != RPeriodCode.None)
 						endDate = DurationPeriod.GetFinishPeriodDate(DateEffective.Value);
 				}
 				return endDate;
@@ -490,7 +490,7 @@ namespace QUARATOR.Business.Agree
 							errors.Add(new RError("TEXT", $"Дата выдачи первого транша должна попадать в период с {this.BaseAgree.OverdraftDateEffective} по {this.BaseAgree.OverdraftDateExpiration}"));
 						// Reading EndDate below may compute it from DateEffective and the duration
 						// on first access.
-						if (DurationPeriod.PeriodTypeCode != RPeriodCode.Undefined &&
+						if (DurationPeriod.PeriodTypeCode != RPeriodCode.None &&
 							DurationPeriod.NumberOfPeriods > 0 && DurationPeriod.NumberOfPeriods != null)
 						{
 							if (EndDate >= this.BaseAgree.AgreeDeActivateDate)

@@ -72,7 +72,7 @@ namespace QUARATOR.Business.Errand
             get { CheckLoad(); return (RTypicalErrandCategories)IDTP; }
             set
             {
-                IDTP = value != RTypicalErrandCategories.None ? (decimal)value : null as decimal?;
+                IDTP = value != RTypicalErrandCategories.UnKnown ? (decimal)value : null as decimal?;
                 RaisePropertyChanged(() => Category);
             }
         }

@@ -38,9 +38,9 @@ namespace QUARATOR.Business.Document
 		public RAccountRestrictionDocument(bool isNew)
 		{
 			New = isNew;
-			// New documents start in the Exempt state. Loaded documents keep their stored state.
+			// New documents start in the New state. Loaded documents keep their stored state.
 			if (New)
-				ApplicationState = AccountRestrictionDocumentState.Exempt;
+				ApplicationState = AccountRestrictionDocumentState.New;
 		}
 
 		/// <summary>

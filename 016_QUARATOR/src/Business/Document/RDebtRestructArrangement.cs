@@ -531,7 +531,7 @@ namespace QUARATOR.Business.Document
             get
             {
                 if (objCBRFRestructTypeCodes == null)
-                    objCBRFRestructTypeCodes = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.DebtRestrCBRFTypeCodes);
+                    objCBRFRestructTypeCodes = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.CBRF_Restruct_TypeCodes);
 
                 return objCBRFRestructTypeCodes;
             }

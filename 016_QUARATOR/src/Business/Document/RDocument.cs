@@ -619,7 +619,7 @@ namespace QUARATOR.Business.Document
                 // collection again.
                 if (objSourceType == null && SourceTypeID != null)
                 {
-                    return RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.DocPrCrObjectType).FindByID(Convert.ToInt32(SourceTypeID.Value));
+                    return RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.SourceIdTypes).FindByID(Convert.ToInt32(SourceTypeID.Value));
                 }
                 else
                 {

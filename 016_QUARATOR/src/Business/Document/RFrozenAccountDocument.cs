@@ -26,7 +26,7 @@ namespace QUARATOR.Business.Document
         public RFrozenAccountDocument()
             : base()
         {
-            ApplicationState = FrozenAccountDocumentState.Created;
+            ApplicationState = FrozenAccountDocumentState.New;
         }
 
         public RFrozenAccountDocument(bool bNew)
@@ -49,7 +49,7 @@ namespace QUARATOR.Business.Document
             // The member type of the pair depends on the owner type: 101 when the owner's type is
             // 8, otherwise 109.
             if (Owner != null)
-                return GetTypicalLinkMemberID(StandardTypicalLink.ctlAggreementDocumentLegalCorrespondent, TypeID,
+                return GetTypicalLinkMemberID(StandardTypicalLink.FROZEN_AGREEMENT, TypeID,
                      ((IBDObjectReference)Owner).TypeID == 8 ? 101 : 109);
             else
                 throw new RGeneralException("TEXT", "Для определения ИД типовой пары участников Документ - Договор должен быть задан клиент - владелец документа/договора");
@@ -57,7 +57,7 @@ namespace QUARATOR.Business.Document
 
         public override decimal GetDocumentFilePairId()
         {
-            return GetTypicalLinkMemberID(StandardTypicalLink.ctlDocumentFile, TypeID);
+            return GetTypicalLinkMemberID(StandardTypicalLink.FILE_OBJECT, TypeID);
         }
 
         protected override void VirtSave(IRSaveProvider pConnection)

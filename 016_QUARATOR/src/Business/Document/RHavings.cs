@@ -64,7 +64,7 @@ namespace QUARATOR.Business.Document
         {
             // A new object starts in the drafting state, registered on the current operation date,
             // with the current user as the operator and source and a source type of 0.
-            SetTypeID(RObjectStandardTypes.Имущество);
+            SetTypeID(RObjectStandardTypes.Havings);
             ApplicationState = HavingsState.Составление;
             DateReg = REnvironment.Current.OperDate;
             OperId = ((IBDObjectReference)REnvironment.Current.User).ID;

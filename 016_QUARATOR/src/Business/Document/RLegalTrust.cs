@@ -33,24 +33,24 @@ namespace QUARATOR.Business.Document
 
         public override decimal GetDocumentAgreePairId()
         {
-            return GetTypicalLinkMemberID(StandardTypicalLink.ctlAggreementDocumentTrustedCorrespondent, TypeID);
+            return GetTypicalLinkMemberID(StandardTypicalLink.WARRANT_AGREES, TypeID);
         }
 
         public override List<decimal> GetDocumentThirdPartyPairIDs()
         {
-            return GetTypicalLinkMemberIDs(StandardTypicalLink.ctlPartyDocumentTrustPartyAgreement, TypeID);
+            return GetTypicalLinkMemberIDs(StandardTypicalLink.WARRANT_PERSONS, TypeID);
         }
 
         public override decimal GetDocumentFilePairId()
         {
-            return GetTypicalLinkMemberID(StandardTypicalLink.ctlDocumentFile, TypeID);
+            return GetTypicalLinkMemberID(StandardTypicalLink.FILE_OBJECT, TypeID);
         }
 
         public override decimal GetDocumentThirdPartyPairID(INatural thirdParty)
         {
             // The pair is chosen by the third party's own type, so different party types can map
             // to different pairs.
-            return GetTypicalLinkMemberID(StandardTypicalLink.ctlPartyDocumentTrustPartyAgreement, TypeID, thirdParty.TypeID);
+            return GetTypicalLinkMemberID(StandardTypicalLink.WARRANT_PERSONS, TypeID, thirdParty.TypeID);
         }
         #endregion
 

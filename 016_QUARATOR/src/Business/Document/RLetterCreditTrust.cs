@@ -262,7 +262,7 @@ namespace QUARATOR.Business.Document
                 expirationDate: null,
                 user: REnvironment.Current.User,
                 comment: "",
-                state: RTypicalLinkMemberState.Действующий
+                state: RTypicalLinkMemberState.Active
                 );
             // Adding it to the collection makes later reads of TrustPerson find this same link
             // instead of creating another.

@@ -33,7 +33,7 @@ namespace QUARATOR.Business.Document
             New = true;
             Agreement = agree; 
             SetTypeID(typeID);
-            ApplicationState = NominalAccountDocumentState.Entered;
+            ApplicationState = NominalAccountDocumentState.New;
         }
         public RNominalAccountDocument(decimal iD): base(iD) { }
 

@@ -132,7 +132,7 @@ namespace QUARATOR.Business.Document
         {
             // Looks the pair up from the testament-to-natural link using both type ids, so the
             // result depends on the heir's TypeID; thirdParty must not be null.
-            return GetTypicalLinkMemberID(StandardTypicalLink.RTestament_Has_Natural, TypeID, thirdParty.TypeID);
+            return GetTypicalLinkMemberID(StandardTypicalLink.SUCCESSORS, TypeID, thirdParty.TypeID);
         }
         #endregion
 

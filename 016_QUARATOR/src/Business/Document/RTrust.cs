@@ -34,7 +34,7 @@ namespace QUARATOR.Business.Document
             : base()
         {
             //Инициализация значений, пусть и фиктивными
-            ApplicationState = TrustState.Created;
+            ApplicationState = TrustState.New;
             // The default term ends the day before the same date next year, for example today's
             // date 10.03 gives 09.03 of the following year.
             FinishDate = DateTime.Today.AddYears(1).AddDays(-1);
@@ -59,22 +59,22 @@ namespace QUARATOR.Business.Document
 
         public override decimal GetDocumentAgreePairId()
         {
-            return GetTypicalLinkMemberID(StandardTypicalLink.ctlAggreementDocumentTrustedCorrespondent, TypeID);
+            return GetTypicalLinkMemberID(StandardTypicalLink.WARRANT_AGREES, TypeID);
         }
 
         public override List<decimal> GetDocumentThirdPartyPairIDs()
         {
-            return GetTypicalLinkMemberIDs(StandardTypicalLink.ctlPartyDocumentTrustPartyAgreement, TypeID);
+            return GetTypicalLinkMemberIDs(StandardTypicalLink.WARRANT_PERSONS, TypeID);
         }
 
         public override decimal GetDocumentFilePairId()
         {
-            return GetTypicalLinkMemberID(StandardTypicalLink.ctlDocumentFile, TypeID);
+            return GetTypicalLinkMemberID(StandardTypicalLink.FILE_OBJECT, TypeID);
         }
 
         public override decimal GetDocumentThirdPartyPairID(INatural thirdParty)
         {
-            return GetTypicalLinkMemberID(StandardTypicalLink.ctlPartyDocumentTrustPartyAgreement, TypeID, thirdParty.TypeID);
+            return GetTypicalLinkMemberID(StandardTypicalLink.WARRANT_PERSONS, TypeID, thirdParty.TypeID);
         }
         #endregion
 

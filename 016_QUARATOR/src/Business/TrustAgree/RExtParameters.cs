@@ -91,7 +91,7 @@ namespace QUARATOR.Business.TrustAgree
                 {
                     // Only partner types 1, 2 and 4 are kept, after a leading 0 "any" entry, and
                     // the result is cached for all instances.
-                    RStandardCollection r = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.PartnerTypes);
+                    RStandardCollection r = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.PaymentTemplateRecipientTypes);
                     _rcTpColl = new RStandardCollection();
                     _rcTpColl.Add(new RStandardCollectionItem(0, "All", "", "Любой"));
                     foreach (IStandardCollectionItem item in r)

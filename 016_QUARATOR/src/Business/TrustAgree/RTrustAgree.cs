@@ -239,7 +239,7 @@ namespace QUARATOR.Business.TrustAgree
                         var err = new RError("TEXT", string.Format(mess, "Дату окончания"));
                         retCol.Add(err);
                     }
-                    else if ((ApplicationState != TrustAgreeState.Closed &&
+                    else if ((ApplicationState != TrustAgreeState.Close &&
                               ApplicationState != TrustAgreeState.Termination) && FinishDate != null &&
                              StartDate != null && FinishDate <= StartDate)
                     {
@@ -252,7 +252,7 @@ namespace QUARATOR.Business.TrustAgree
                         var err = new RError("TEXT", string.Format(mess, "Дату регистрации"));
                         retCol.Add(err);
                     }
-                    else if ((ApplicationState != TrustAgreeState.Closed &&
+                    else if ((ApplicationState != TrustAgreeState.Close &&
                               ApplicationState != TrustAgreeState.Termination) && FinishDate != null &&
                              StartDate != null && FinishDate <= StartDate)
                     {

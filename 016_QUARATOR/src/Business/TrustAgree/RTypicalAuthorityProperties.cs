@@ -380,13 +380,13 @@ namespace QUARATOR.Business.TrustAgree
             }
 
             // RecipId
-            if (ExtParams.RecipType == (int)ERecipType.Client && ExtParams.Client != null)
+            if (ExtParams.RecipType == (int)PaymentTemplate.RPaymentTemplateRecipientTypes.Person && ExtParams.Client != null)
             {
                 XmlAttribute recipIdAttr = xmlDoc.CreateAttribute(cExtParamRecipIdAttrName);
                 recipIdAttr.Value = ExtParams.Client.ID.ToString();
                 extParamNode.Attributes.Append(recipIdAttr);
             }
-            else if (ExtParams.RecipType == (int)ERecipType.Legal && ExtParams.Legal != null)
+            else if (ExtParams.RecipType == (int)PaymentTemplate.RPaymentTemplateRecipientTypes.Legal && ExtParams.Legal != null)
             {
                 XmlAttribute recipIdAttr = xmlDoc.CreateAttribute(cExtParamRecipIdAttrName);
                 recipIdAttr.Value = ExtParams.Legal.ID.ToString();
@@ -509,11 +509,11 @@ namespace QUARATOR.Business.TrustAgree
             {
                 try
                 {
-                    if (ExtParams.RecipType == (int)ERecipType.Client)
+                    if (ExtParams.RecipType == (int)PaymentTemplate.RPaymentTemplateRecipientTypes.Person)
                     {
                         ExtParams.Client = BusinessFactory.RBusinessObjectFactory.Current.GetObject<Business.Client.RClient>(id);
                     }
-                    else if (ExtParams.RecipType == (int)ERecipType.Legal)
+                    else if (ExtParams.RecipType == (int)PaymentTemplate.RPaymentTemplateRecipientTypes.Legal)
                     {
                         ExtParams.Legal = BusinessFactory.RBusinessObjectFactory.Current.GetObject<Business.Legal.RLegal>(id);
                     }

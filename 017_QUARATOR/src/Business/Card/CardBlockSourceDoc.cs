@@ -204,7 +204,7 @@ namespace QUARATOR.Business.Card
                 {
                     // Zero, negative or null IDs leave the reason unresolved.
                     if (InsertionReasonID > 0 && InsertionReasonID != null)
-                        insertionReason = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.CrdStatusCodeInsertReason).FindByID((int)InsertionReasonID.Value);
+                        insertionReason = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.CardBlockInsertionReasons).FindByID((int)InsertionReasonID.Value);
                 }
                 return insertionReason;
             }
@@ -236,7 +236,7 @@ namespace QUARATOR.Business.Card
                 // Unknown is ignored, so it cannot be used to clear the reason.
                 if (code != RCardStatusCodeInsertionReasons.Unknown)
                 {
-                    InsertionReason = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.CrdStatusCodeInsertReason).FindByID((int)code);
+                    InsertionReason = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.CardBlockInsertionReasons).FindByID((int)code);
                     RaisePropertyChanged(() => InsertionReasonCode);
                 }
             }

@@ -293,7 +293,7 @@ namespace QUARATOR.Business.Card
                 // int for FindByID, so values outside the int range do not survive the cast.
                 if (objClassifier == null && ClassifierId > 0)
                     objClassifier = RStandardCollectionPull.GetStandardCollection(
-                        RStandardCollectionTypes.CardSourceDocOperationTypes).FindByID((int)ClassifierId);
+                        RStandardCollectionTypes.CardSourceDocClassifier).FindByID((int)ClassifierId);
 
                 return objClassifier;
 
@@ -813,7 +813,7 @@ namespace QUARATOR.Business.Card
             get
             {
                 if (objClassifierList == null)
-                    objClassifierList = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.CardSourceDocOperationTypes);
+                    objClassifierList = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.CardSourceDocClassifier);
 
                 return objClassifierList;
             }

@@ -212,7 +212,7 @@ namespace QUARATOR.Business.Card
                 {
                     // Zero, negative or null IDs leave the reason unresolved.
                     if (FeeAgreeID > 0 && FeeAgreeID != null)
-                        cancellationReason = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.CrdStatusCodeInsertReason).FindByID((int)FeeAgreeID.Value);
+                        cancellationReason = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.CardBlockInsertionReasons).FindByID((int)FeeAgreeID.Value);
                 }
                 return cancellationReason;
             }
@@ -246,7 +246,7 @@ namespace QUARATOR.Business.Card
                 // CancellationReason to null instead.
                 if (code != RCardStatusCodeInsertionReasons.Unknown)
                 {
-                    CancellationReason = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.CrdStatusCodeInsertReason).FindByID((int)code);
+                    CancellationReason = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.CardBlockInsertionReasons).FindByID((int)code);
                     RaisePropertyChanged(() => CancellationReasonCode);
                     RaisePropertyChanged(() => Changed);
                 }

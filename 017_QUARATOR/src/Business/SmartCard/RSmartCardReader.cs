@@ -181,7 +181,7 @@ namespace QUARATOR.Business.SmartCard
             var results = new List<IReadedSmartcardParams>();
 
             // Returns an empty list unless a card is present and the context is open.
-            if (State == ReaderSmartcardState.Presented && HasContext)
+            if (State == ReaderSmartcardState.Inserted && HasContext)
             {
                 List<RReaderCommand> commands = GetReaderCommands();
 
@@ -287,7 +287,7 @@ namespace QUARATOR.Business.SmartCard
                                 && (ReadersState[i].CurrentState & CardState.Present) != CardState.Present)
                             {
                                 // Если присутсвует карта в считывающем устройстве - то состояние устройства - Карта присутствует.
-                                currentState = ReaderSmartcardState.Presented;
+                                currentState = ReaderSmartcardState.Inserted;
                             }
                             else if ((ReadersState[i].EventState & CardState.Empty) == CardState.Empty
                                 && (ReadersState[i].CurrentState & CardState.Empty) != CardState.Empty)
@@ -314,7 +314,7 @@ namespace QUARATOR.Business.SmartCard
                                 // is bound yet, when they come from the bound reader, or when they
                                 // are an insertion in any reader, which rebinds. Removals from
                                 // other readers are ignored.
-                                if (string.IsNullOrEmpty(ReaderState.Reader) || ReaderState.Reader == ReadersState[i].Reader || currentState == ReaderSmartcardState.Presented)
+                                if (string.IsNullOrEmpty(ReaderState.Reader) || ReaderState.Reader == ReadersState[i].Reader || currentState == ReaderSmartcardState.Inserted)
                                 {
                                     // 15:38 17.01.2011 SP3 Сообщение от поставщика оборудования: Одновременно к ПК подключается несколько считывающих устройств. 
                                     // Первоначально карта распознается, но после извлечения карты спустя 15 сек. карта снова становится «подключенной». 
@@ -324,7 +324,7 @@ namespace QUARATOR.Business.SmartCard
                                     switch (currentState)
                                     {
                                         // В случае если картоприемник карту выпустил - отсылаем информацию в Protocol и устанавливаем переменную состояния в - Карта выпущена.
-                                        case ReaderSmartcardState.Presented:
+                                        case ReaderSmartcardState.Inserted:
                                             REnvironment.Current.Protocol.PutMessage(RProtocolMessageTypes.Information, "Inserted. OldReader=" + ReaderState.Reader + ", NewReqder=" + ReadersState[i].Reader);
                                             // The reader is bound before State changes, so a
                                             // listener that reacts to Presented by calling

@@ -8,7 +8,7 @@ namespace QUARATOR.Business.Card
   /// <summary>
   /// Card group: online parameters, design, BIN range and expiry month shared by its cards.
   /// </summary>
-  public interface ICardGroup : IBDObjectReference, IName
+  public interface ICardGroup : IBDObjectReference, IName, IObject
   {
     ICardOnlineParameters OnlineParameters { get; }
     int DesignCode { get; set; }

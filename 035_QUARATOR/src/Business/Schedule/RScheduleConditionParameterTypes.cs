@@ -8,8 +8,9 @@ namespace QUARATOR.Business.Schedule
     public enum RScheduleConditionParameterTypes : int
     {
         /// <summary>
-        /// Values start at 1, so a zero value matches no named type.
+        /// A parameter that takes one of the values listed for it.
         /// </summary>
+        ValueList = 0,
         Number = 1,
         Date = 2,
         String = 3

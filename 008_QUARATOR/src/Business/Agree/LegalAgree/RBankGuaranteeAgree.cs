@@ -38,7 +38,7 @@ namespace QUARATOR.Business.Agree.LegalAgree
             if (_bankProdict != null && _bankProdict.BankGuaranteesProductPart != null && New)
             {
                 Summ.Amount = 0;
-                if (_bankProdict.BankGuaranteesProductPart.BankGuaranteesAmountDefaultType == RBankGuaranteesAmountDefaultTypes.MinBankGuaranteesAmount)
+                if (_bankProdict.BankGuaranteesProductPart.BankGuaranteesAmountDefaultType == RBankGuaranteesAmountDefaultTypes.Minimum)
                 {
                     // The product amount is divided by the currency CRCF and rounded to a whole
                     // number; for example, 150000 with a CRCF of 100 gives 1500.

@@ -34,7 +34,7 @@ namespace QUARATOR.Business.Agree.LegalAgree
         {
             // Only the parameterless and isNew constructors set the type; the ID-based ones leave
             // it to the base class, so loaded agreements keep their stored type.
-            SetTypeID((RObjectStandardTypes)RContractStandartTypes.LegalAccOpen);
+            SetTypeID(RObjectStandardTypes.JuridicalAgreementRKO);
         }
 
         /// <summary>
@@ -44,7 +44,7 @@ namespace QUARATOR.Business.Agree.LegalAgree
         public RLegalAgreeBase(bool isNew)
             : base (isNew)
         {
-            SetTypeID((RObjectStandardTypes)RContractStandartTypes.LegalAccOpen);
+            SetTypeID(RObjectStandardTypes.JuridicalAgreementRKO);
         }
 
         /// <summary>

@@ -876,7 +876,7 @@ namespace QUARATOR.Card.Model.Implementation
                     // clears the cached item so it is found again.
                     if (InsertionReason > 0)
                     {
-                        objStatusInsertionReason = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.QUARATORCardStatus).FindByID((int)InsertionReason.Value);
+                        objStatusInsertionReason = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.CardBlockInsertionReasons).FindByID((int)InsertionReason.Value);
                     }
                 }
                 return objStatusInsertionReason;

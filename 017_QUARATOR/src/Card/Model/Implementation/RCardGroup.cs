@@ -72,7 +72,7 @@ namespace QUARATOR.Card.Model.Implementation
             base.Initialize();
             if (this.TypeID == 0)
             {
-                SetTypeID(RObjectStandardTypes.CardGroup);
+                SetTypeID(RObjectStandardTypes.CargGroup);
             }
         }
 

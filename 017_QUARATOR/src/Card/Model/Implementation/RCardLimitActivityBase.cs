@@ -49,7 +49,7 @@ namespace QUARATOR.Card.Model.Implementation
                 // 1".
                 String limitNameText = "Лимит активности " + (((Int32)this.ActivityVariant) + 1).ToString();
                 validationErrors = new RCardValidationErrorCollection();
-                if (this.ActivityLimitValidateType != ActivityLimitValidateType.NotValidated)
+                if (this.ActivityLimitValidateType != ActivityLimitValidateType.DoNotValidate)
                 {
                     //Отсутствует период действия лимита
                     if (this.ActivityLengthPeriod <= 0)
@@ -428,7 +428,7 @@ namespace QUARATOR.Card.Model.Implementation
                     emptyLimitActivity.New = true;
                     // These settings define what counts as empty. Any change here changes which
                     // stored sets are treated as empty.
-                    emptyLimitActivity.ActivityLimitValidateType = ActivityLimitValidateType.NotValidated;
+                    emptyLimitActivity.ActivityLimitValidateType = ActivityLimitValidateType.DoNotValidate;
                     emptyLimitActivity.ActivityControlPeriodReset = false;
                     emptyLimitActivity.LimitActivationMethodType = LimitActivationMethodType.AfterPeriodEnd;
                     emptyLimitActivity.LimitTimeUnitType = LimitTimeUnitType.LimitPeriodWeek;

@@ -456,14 +456,14 @@ namespace QUARATOR.Card.Model.Implementation
             get
             {
                 this.CheckLoad();
-                return BitUtility.BitGet<RSpecialCardWorkConditionsFlags>(rSpecialCardWorkConditions, RSpecialCardWorkConditionsFlags.CardWillNotActualized);
+                return BitUtility.BitGet<RSpecialCardWorkConditionsFlags>(rSpecialCardWorkConditions, RSpecialCardWorkConditionsFlags.ActualisationIsPossible);
             }
             set
             {
                 if (value)
-                    cardSettlementFlag = (decimal)BitUtility.BitSet<RSpecialCardWorkConditionsFlags>(rSpecialCardWorkConditions, RSpecialCardWorkConditionsFlags.CardWillNotActualized);
+                    cardSettlementFlag = (decimal)BitUtility.BitSet<RSpecialCardWorkConditionsFlags>(rSpecialCardWorkConditions, RSpecialCardWorkConditionsFlags.ActualisationIsPossible);
                 else
-                    cardSettlementFlag = (decimal)BitUtility.BitClear<RSpecialCardWorkConditionsFlags>(rSpecialCardWorkConditions, RSpecialCardWorkConditionsFlags.CardWillNotActualized);
+                    cardSettlementFlag = (decimal)BitUtility.BitClear<RSpecialCardWorkConditionsFlags>(rSpecialCardWorkConditions, RSpecialCardWorkConditionsFlags.ActualisationIsPossible);
                 // Rebuild the enum from the new number, since BitSet/BitClear returned a modified
                 // copy rather than editing the field.
                 rSpecialCardWorkConditions = (RSpecialCardWorkConditionsFlags)cardSettlementFlag;
@@ -479,14 +479,14 @@ namespace QUARATOR.Card.Model.Implementation
             get
             {
                 this.CheckLoad();
-                return BitUtility.BitGet<RSpecialCardWorkConditionsFlags>(rSpecialCardWorkConditions, RSpecialCardWorkConditionsFlags.RegisterFast);
+                return BitUtility.BitGet<RSpecialCardWorkConditionsFlags>(rSpecialCardWorkConditions, RSpecialCardWorkConditionsFlags.FastRegistation);
             }
             set
             {
                 if (value)
-                    cardSettlementFlag = (decimal)BitUtility.BitSet<RSpecialCardWorkConditionsFlags>(rSpecialCardWorkConditions, RSpecialCardWorkConditionsFlags.RegisterFast);
+                    cardSettlementFlag = (decimal)BitUtility.BitSet<RSpecialCardWorkConditionsFlags>(rSpecialCardWorkConditions, RSpecialCardWorkConditionsFlags.FastRegistation);
                 else
-                    cardSettlementFlag = (decimal)BitUtility.BitClear<RSpecialCardWorkConditionsFlags>(rSpecialCardWorkConditions, RSpecialCardWorkConditionsFlags.RegisterFast);
+                    cardSettlementFlag = (decimal)BitUtility.BitClear<RSpecialCardWorkConditionsFlags>(rSpecialCardWorkConditions, RSpecialCardWorkConditionsFlags.FastRegistation);
                 rSpecialCardWorkConditions = (RSpecialCardWorkConditionsFlags)cardSettlementFlag;
                 
                 this.NotifyPropertyChanged("IsFastRegistation");
@@ -500,14 +500,14 @@ namespace QUARATOR.Card.Model.Implementation
             get
             {
                 this.CheckLoad();
-                return BitUtility.BitGet<RSpecialCardWorkConditionsFlags>(rSpecialCardWorkConditions, RSpecialCardWorkConditionsFlags.EmergencyReissuedCard);
+                return BitUtility.BitGet<RSpecialCardWorkConditionsFlags>(rSpecialCardWorkConditions, RSpecialCardWorkConditionsFlags.EmergencyCardIssue);
             }
             set
             {
                 if (value)
-                    cardSettlementFlag = (decimal)BitUtility.BitSet<RSpecialCardWorkConditionsFlags>(rSpecialCardWorkConditions, RSpecialCardWorkConditionsFlags.EmergencyReissuedCard);
+                    cardSettlementFlag = (decimal)BitUtility.BitSet<RSpecialCardWorkConditionsFlags>(rSpecialCardWorkConditions, RSpecialCardWorkConditionsFlags.EmergencyCardIssue);
                 else
-                    cardSettlementFlag = (decimal)BitUtility.BitClear<RSpecialCardWorkConditionsFlags>(rSpecialCardWorkConditions, RSpecialCardWorkConditionsFlags.EmergencyReissuedCard);
+                    cardSettlementFlag = (decimal)BitUtility.BitClear<RSpecialCardWorkConditionsFlags>(rSpecialCardWorkConditions, RSpecialCardWorkConditionsFlags.EmergencyCardIssue);
                 rSpecialCardWorkConditions = (RSpecialCardWorkConditionsFlags)cardSettlementFlag;
 
                 this.NotifyPropertyChanged<bool>(() => this.IsForEmergencyCard);
@@ -521,14 +521,14 @@ namespace QUARATOR.Card.Model.Implementation
             get
             {
                 this.CheckLoad();
-                return BitUtility.BitGet<RSpecialCardWorkConditionsFlags>(rSpecialCardWorkConditions, RSpecialCardWorkConditionsFlags.PrepaidCard);
+                return BitUtility.BitGet<RSpecialCardWorkConditionsFlags>(rSpecialCardWorkConditions, RSpecialCardWorkConditionsFlags.PrepaidCardIssue);
             }
             set
             {
                 if (value)
-                    cardSettlementFlag = (decimal)BitUtility.BitSet<RSpecialCardWorkConditionsFlags>(rSpecialCardWorkConditions, RSpecialCardWorkConditionsFlags.PrepaidCard);
+                    cardSettlementFlag = (decimal)BitUtility.BitSet<RSpecialCardWorkConditionsFlags>(rSpecialCardWorkConditions, RSpecialCardWorkConditionsFlags.PrepaidCardIssue);
                 else
-                    cardSettlementFlag = (decimal)BitUtility.BitClear<RSpecialCardWorkConditionsFlags>(rSpecialCardWorkConditions, RSpecialCardWorkConditionsFlags.PrepaidCard);
+                    cardSettlementFlag = (decimal)BitUtility.BitClear<RSpecialCardWorkConditionsFlags>(rSpecialCardWorkConditions, RSpecialCardWorkConditionsFlags.PrepaidCardIssue);
                 rSpecialCardWorkConditions = (RSpecialCardWorkConditionsFlags)cardSettlementFlag;
 
                 this.NotifyPropertyChanged<bool>(() => this.IsForPrepaidCard);

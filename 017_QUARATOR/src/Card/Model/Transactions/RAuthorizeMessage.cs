@@ -36,7 +36,7 @@ namespace QUARATOR.Card.Model.Transactions
 			: base()
 		{
             this.New = true;
-            SetTypeID(RObjectStandardTypes.AuthorizeMessage);
+            SetTypeID(RObjectStandardTypes.AuthorisationMessage);
         }
 
         /// <summary>
@@ -45,7 +45,7 @@ namespace QUARATOR.Card.Model.Transactions
         public RAuthorizeMessage(System.Boolean isNew)
 			: base(isNew)
 		{
-            SetTypeID(RObjectStandardTypes.AuthorizeMessage);
+            SetTypeID(RObjectStandardTypes.AuthorisationMessage);
         }
 
         /// <summary>
@@ -57,7 +57,7 @@ namespace QUARATOR.Card.Model.Transactions
 			: base(id)
         {
             this.New = true;
-            SetTypeID(RObjectStandardTypes.AuthorizeMessage);
+            SetTypeID(RObjectStandardTypes.AuthorisationMessage);
         }
 
         /// <summary>
@@ -67,7 +67,7 @@ namespace QUARATOR.Card.Model.Transactions
             : base(id)
         {
             this.New = bNew;
-            SetTypeID(RObjectStandardTypes.AuthorizeMessage);
+            SetTypeID(RObjectStandardTypes.AuthorisationMessage);
         }
 
         #endregion

@@ -82,21 +82,20 @@ namespace QUARATOR.Card.Model.Transactions
         }
 
         /// <summary>
-        /// A null stored code reads as Research, and setting Research writes null, so Research is
-        /// never stored as a number. Any other code is cast straight to RFirmStatus, so a code of 3
-        /// reads as (RFirmStatus)3 even with no named member for it.
+        /// A null stored code reads as None, and setting None writes null, so None is
+        /// never stored as a number. Any other code is cast straight to RFirmStatus.
         /// </summary>
         public RFirmStatus Status
         {
             get
             {
                 if (MerchantStatusCode == null)
-                    return RFirmStatus.Research;
+                    return RFirmStatus.None;
                 return (RFirmStatus)MerchantStatusCode.Value;
             }
             set
             {
-                if (value == RFirmStatus.Research)
+                if (value == RFirmStatus.None)
                     MerchantStatusCode = null;
                 else
                     MerchantStatusCode = (int)value;

@@ -83,7 +83,7 @@ namespace QUARATOR.Address.DALDAVEL.Applications.ViewModels
                 // EditingLevel the lifted comparison is false, so the list is empty.
                 if (objAvailableLevels == null)
                 {
-                    objAvailableLevels = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.AddressLevelReference);
+                    objAvailableLevels = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.AddressReferenceBookLevels);
 
                     objAvailableLevels = new RStandardCollection(objAvailableLevels.Where(entry => (decimal)entry.ID < EditingLevel));
                 }

@@ -122,7 +122,7 @@ namespace QUARATOR.Address.DALDAVEL.Applications.ViewModels
         this.Owner.TypeID = phaseActivity.Owner.TypeID;
         // TypeID is cast to int for the lookup; FindByID returning null here would throw out of
         // OnInitialize.
-        this.TypeName = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.Objects).FindByID((int)phaseActivity.Owner.TypeID).Name;
+        this.TypeName = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.StandardObjectTypes).FindByID((int)phaseActivity.Owner.TypeID).Name;
       }
       // The schedules are created and loaded for whichever owner is present, either the loaded one
       // or the fallback.

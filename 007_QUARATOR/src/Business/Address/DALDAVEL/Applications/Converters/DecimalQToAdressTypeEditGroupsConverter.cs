@@ -14,7 +14,7 @@ namespace QUARATOR.Business.Address.DALDAVEL.Applications.Converters
             if (decimal_value != null && decimal_value.HasValue && decimal_value.Value!=0)
             {
                 IUserCollection userCollection = null;
-                userCollection = RUserCollectionPull.GetUserCollection(RUserCollectionTypes.AdressTypeEditGroups);
+                userCollection = RUserCollectionPull.GetUserCollection(RUserCollectionTypes.AdressTypeEditGroup);
                 // The ID is truncated to int for comparison; if no group has that ID, the indexing
                 // below throws.
                 var res = from entry in userCollection where entry.ID == (int)decimal_value.Value select entry;

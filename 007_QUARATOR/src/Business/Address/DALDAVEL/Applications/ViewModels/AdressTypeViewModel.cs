@@ -93,7 +93,7 @@ namespace QUARATOR.Business.Address.DALDAVEL.Applications.ViewModels
                 {
                     // The placeholder is inserted into the collection returned from the pool, so
                     // it is added once per view model only because the result is cached here.
-                    this._AdressTypeAccessGroups = RUserCollectionPull.GetUserCollection(RUserCollectionTypes.TOPOLOGY_BANK_ADDRESS_TYPE_ACCESS_GROUP);
+                    this._AdressTypeAccessGroups = RUserCollectionPull.GetUserCollection(RUserCollectionTypes.AdressTypeAccessGroup);
 
                     // пустую строку делаем первой
                     RStandardCollectionItem obj = new RStandardCollectionItem(0, "", "", "<Не задано>");
@@ -111,7 +111,7 @@ namespace QUARATOR.Business.Address.DALDAVEL.Applications.ViewModels
             {
                 if (this._AdressTypeEditGroups == null)
                 {
-                    this._AdressTypeEditGroups = RUserCollectionPull.GetUserCollection(RUserCollectionTypes.TOPOLOGY_BANK_ADDRESS_TYPE_EDIT_GROUP);
+                    this._AdressTypeEditGroups = RUserCollectionPull.GetUserCollection(RUserCollectionTypes.AdressTypeEditGroup);
                     // пустую строку делаем первой
                     RStandardCollectionItem obj = new RStandardCollectionItem(0, "", "", "<Не задано>");
                     this._AdressTypeEditGroups.Insert(0, obj);

@@ -127,7 +127,7 @@ namespace QUARATOR.Business.Address.DALDAVEL.Applications.ViewModels
     {
         public ContactInfoSystemNames()
         {
-            this.AddRange(RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.TOPOLOGY_CONTACT_TYPE_SYSTEM_NAME));
+            this.AddRange(RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.ContactInfoSystemNames));
         }
     }
     #endregion
@@ -139,7 +139,7 @@ namespace QUARATOR.Business.Address.DALDAVEL.Applications.ViewModels
     {
         public AdressTypeAccessGroups()
         {
-            IUserCollection SystemNames = RUserCollectionPull.GetUserCollection(RUserCollectionTypes.TOPOLOGY_BANK_ADDRESS_TYPE_ACCESS_GROUP);
+            IUserCollection SystemNames = RUserCollectionPull.GetUserCollection(RUserCollectionTypes.AdressTypeAccessGroup);
             // пустую строку делаем первой
             RStandardCollectionItem obj = new RStandardCollectionItem(0, "", "", "<Не задано>");
             // Insert runs on the collection returned from the pool before copying.
@@ -156,7 +156,7 @@ namespace QUARATOR.Business.Address.DALDAVEL.Applications.ViewModels
     {
         public AdressTypeEditGroups()
         {
-            IUserCollection SystemNames = RUserCollectionPull.GetUserCollection(RUserCollectionTypes.TOPOLOGY_BANK_ADDRESS_TYPE_EDIT_GROUP);
+            IUserCollection SystemNames = RUserCollectionPull.GetUserCollection(RUserCollectionTypes.AdressTypeEditGroup);
             // пустую строку делаем первой
             RStandardCollectionItem obj = new RStandardCollectionItem(0, "", "", "<Не задано>");
             SystemNames.Insert(0, obj);
