@@ -548,7 +548,7 @@ namespace QUARATOR.Business.BankTopology
         protected override void Initialize()
         {
             base.Initialize();
-            SetTypeID(RObjectStandardTypes.Correspondent);
+            SetTypeID(RObjectStandardTypes.BankCorrespondent);
         }
 
         #endregion // RObject Members

@@ -285,12 +285,12 @@ namespace QUARATOR.Business.BankTopology
                             iDep = ParentOwner;
                             break;
                         }
-                    case RDepartmentStatus.Division:
+                    case RDepartmentStatus.Department:
                         {
                             iDep = ParentOwner1;
                             break;
                         }
-                    case RDepartmentStatus.Cashier:
+                    case RDepartmentStatus.Division:
                         {
                             iDep = ParentOwner2;
                             break;
@@ -324,14 +324,14 @@ namespace QUARATOR.Business.BankTopology
 
                             // Divisions and cash desks also take the bank of the new parent.
                             // Branches keep their current bank.
-                            case RDepartmentStatus.Division:
+                            case RDepartmentStatus.Department:
                                 {
                                     _setParentForDepertment(value);
                                     Bank = value.Bank;
                                     break;
                                 }
 
-                            case RDepartmentStatus.Cashier:
+                            case RDepartmentStatus.Division:
                                 {
                                     _setParentForDivision(value);
                                     Bank = value.Bank;
@@ -425,7 +425,7 @@ namespace QUARATOR.Business.BankTopology
                         ParentOwner2Id = parent.ID;
                         break;
                     }
-                case RDepartmentStatus.Division:
+                case RDepartmentStatus.Department:
                     {
                         // When the division has no grandparent, PARO falls back to its parent;
                         // when it has no parent at all, PARO falls back to the division itself.
@@ -1014,7 +1014,7 @@ namespace QUARATOR.Business.BankTopology
 
         public bool IsVisibleToCurrentUser()
         {
-            return IsVisibleToCurrentUser(DepartmentVisibilityDirection.None);
+            return IsVisibleToCurrentUser(DepartmentVisibilityDirection.UpDown);
         }
 
         public bool IsVisibleToCurrentWorkPlace(DepartmentVisibilityDirection direction)
@@ -1025,13 +1025,13 @@ namespace QUARATOR.Business.BankTopology
 
         public bool IsVisibleToCurrentWorkPlace()
         {
-            return IsVisibleToCurrentWorkPlace(DepartmentVisibilityDirection.None);
+            return IsVisibleToCurrentWorkPlace(DepartmentVisibilityDirection.UpDown);
         }
 
         /// <summary>
         /// Admin users see every department. Otherwise the check is made against the given
         /// department: Up accepts it and its ancestors, Down accepts it and its descendants, and
-        /// None accepts both. Any other direction yields false. The department argument must not be
+        /// UpDown accepts both. Any other direction yields false. The department argument must not be
         /// null for non-admin users.
         /// </summary>
         public bool IsVisible(DepartmentVisibilityDirection direction, IDepartment department)
@@ -1051,7 +1051,7 @@ namespace QUARATOR.Business.BankTopology
                             isVisible = department.AllParentsAndSelf.Contains(this);
                             break;
                         }
-                    case DepartmentVisibilityDirection.None:
+                    case DepartmentVisibilityDirection.UpDown:
                         {
                             isVisible = department.AllParentsAndChildrenAndSelf.Contains(this);
                             break;

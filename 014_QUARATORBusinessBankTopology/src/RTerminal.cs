@@ -34,7 +34,7 @@ namespace QUARATOR.Business.BankTopology
     [RSavedClassProperty("", "p_bNew", "New", SavedOraType = DbParameterType.cChar, SavedDirection = ParameterDirection.Input)]
     [RLoadProcedure("DIVISION.GetTerminal", ThisOnly = true)]
     [RSavedClassProperty("p_nOBID", "p_nOBID", "ID", LoadOraType = DbParameterType.cChar, LoadDirection = ParameterDirection.InputOutput, SavedOraType = DbParameterType.cChar, SavedDirection = ParameterDirection.InputOutput)]
-    public class RTerminal : RObject, ITerminal
+    public class RTerminal : RObject
     {
         #region Constructor
         public RTerminal()
@@ -55,12 +55,12 @@ namespace QUARATOR.Business.BankTopology
 
         #region Initialization
         /// <summary>
-        /// Tags this object with the Device business type after base initialisation.
+        /// Tags this object with the Terminal object type after base initialisation.
         /// </summary>
         protected override void Initialize()
         {
             base.Initialize();
-            SetTypeID((long)RTypeBusinessObject.Device);
+            SetTypeID((long)RObjectStandardTypes.Terminal);
         }
         #endregion
 
@@ -438,7 +438,7 @@ namespace QUARATOR.Business.BankTopology
         {
             get
             {
-                return RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.JournalFormat);
+                return RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.JOURNAL_FORMAT);
             }
         }
 

@@ -461,11 +461,11 @@ namespace QUARATOR.Business.BankTopology
             {
                 if (_Accounts == null)
                 {
-                    // Only accounts in the General state are loaded, and the collection knows this
+                    // Only open accounts are loaded, and the collection knows this
                     // workstation as its owner.
                     _Accounts = ServiceLocator.Instance.Resolve<IAccountCollection>();
                     _Accounts.Owner = this;
-                    _Accounts.AccountStatus = AccountState.General;
+                    _Accounts.AccountStatus = AccountState.Opened;
                     _Accounts.Load();
                 }
                 return _Accounts;
@@ -637,7 +637,7 @@ namespace QUARATOR.Business.BankTopology
             // cached instances, including unsaved account changes, are discarded.
             _Accounts = ServiceLocator.Instance.Resolve<IAccountCollection>();
             _Accounts.Owner = this;
-            _Accounts.AccountStatus = AccountState.General;
+            _Accounts.AccountStatus = AccountState.Opened;
             _Accounts.Load();
             _innerAvailableDepartment = new RAvailableDepartments(this);
             _innerAvailableDepartment.Load();

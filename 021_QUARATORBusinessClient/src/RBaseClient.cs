@@ -533,7 +533,7 @@ namespace QUARATOR.Business.Client
 
                 // Returns null when no client access tag in the collection has the stored
                 // AccessTagInner value.
-                return Collection.RUserCollectionPull.GetAccessTagCollection(Collection.RAccessTagType.Client, true).Where(item => item.ID == AccessTagInner).FirstOrDefault();
+                return Collection.RUserCollectionPull.GetAccessTagCollection(Collection.RAccessTagType.NATURAL_CLIENT, true).Where(item => item.ID == AccessTagInner).FirstOrDefault();
 
             }
             set
@@ -633,7 +633,7 @@ namespace QUARATOR.Business.Client
             get
             {
                // This returns whatever the Resident collection holds for the code 0, 1 or 2.
-               return QUARATOR.Collection.RStandardCollectionPull.GetStandardCollection(QUARATOR.Collection.RStandardCollectionTypes.Resident).FindByID(this.Resident);
+               return QUARATOR.Collection.RStandardCollectionPull.GetStandardCollection(QUARATOR.Collection.RStandardCollectionTypes.ResidencyTypes).FindByID(this.Resident);
             }
             set
             {
@@ -939,7 +939,7 @@ namespace QUARATOR.Business.Client
                 if (maskForEnterINN == null)
                 {
                     maskForEnterINN = string.Empty;
-                   var mask = QUARATOR.Collection.RUserCollectionPull.GetUserCollection(QUARATOR.Collection.RUserCollectionTypes.AttributeMaskForEnterINN);
+                   var mask = QUARATOR.Collection.RUserCollectionPull.GetUserCollection(QUARATOR.Collection.RUserCollectionTypes.INNMaskForClient);
                    // Only the Name of the first item is used as the mask.
                    if (mask.Count > 0)
                        maskForEnterINN = mask[0].Name;

@@ -34,14 +34,14 @@ namespace QUARATOR.Business.Client
         /// record holds.
         /// </summary>
         public RHistoricalRegisteredClient(decimal p_nID)
-            : base(p_nID, QUARATOR.Core.RObjectStandardTypes.RRegisteredClient)
+            : base(p_nID, (long)QUARATOR.Core.RObjectStandardTypes.RegisteredClient)
         {
         }
 
         protected override void Initialization()
         {
             // Set before base.Initialization so base logic runs with the registered-client type.
-            base.TypeID = QUARATOR.Core.RObjectStandardTypes.RRegisteredClient;
+            base.TypeID = (long)QUARATOR.Core.RObjectStandardTypes.RegisteredClient;
             base.Initialization();
         }
 

@@ -40,16 +40,16 @@ namespace QUARATOR.Business.Client
             Owner = owner;
             //Грузим дилеров по типовой связи 15.04.2009 (в действительности используется связь только для действующих договоров)
             ITypicalLink objAttachedClientTypicalLink = RTypicalLinkCollectionPull.TypicalLinkCollection.
-                                                        FindByID(StandardTypicalLink.AttachedClient);
+                                                        FindByID(StandardTypicalLink.DEALER_OBJECT);
             // If the attached-client typical link is not registered, no dealers are loaded and the
             // collection stays empty.
             if (objAttachedClientTypicalLink != null)
             {
                 // With onlyActual false, every link of this kind passes whatever its state. With
-                // onlyActual true, only links in the Actuate state pass.
+                // onlyActual true, only links in the Active state pass.
                 var filtered = from entry in (IEnumerable<IObjectLink>)Owner.ObjectLinkCollection
                                where entry.TypicalLinkMember.TypicalLink.ID == objAttachedClientTypicalLink.ID && 
-                                     ((onlyActual && entry.ApplicationState == RTypicalLinkMemberState.Actuate) || !onlyActual)
+                                     ((onlyActual && entry.ApplicationState == RTypicalLinkMemberState.Active) || !onlyActual)
                                select entry;
 
                 RObjectLinkCollection linkColl = new RObjectLinkCollection(filtered);

@@ -17,7 +17,7 @@ namespace QUARATOR.Business.Client
 
 		public RPodFT()
 		{
-			SetTypeID(RObjectStandardTypes.РаспоряжениеПоФиксированнымТарифам);
+			SetTypeID(RObjectStandardTypes.PodFT);
 		}
 
 		public RPodFT(RClient client)

@@ -11,7 +11,7 @@ namespace QUARATOR.Business.Client
 		protected override void Initialization()
 		{
 			// The type is set before base initialization so the base sees it already in place.
-			SetTypeID(RObjectStandardTypes.RClient);
+			SetTypeID(RObjectStandardTypes.VirtualClient);
 			base.Initialization ();
 		}
 	}

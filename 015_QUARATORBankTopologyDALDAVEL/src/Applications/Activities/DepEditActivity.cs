@@ -44,7 +44,7 @@ namespace QUARATOR.BankTopology.DALDAVEL.Applications.Activities
 			}
 
 			// A missing mode defaults to Open, which makes the single-document check below apply.
-			if (Mode.IsNull) Mode.Value = (decimal)QUARATOR.BankTopology.DALDAVEL.Applications.ViewModels.WorkModes.Open;
+			if (Mode.IsNull) Mode.Value = (decimal)QUARATOR.BankTopology.DALDAVEL.Applications.ViewModels.WorkModes.Readed;
 
 			// Режим работы формы
 			depEditViewModel.WorkMode = (QUARATOR.BankTopology.DALDAVEL.Applications.ViewModels.WorkModes)Convert.ToInt32(Mode.Value);

@@ -43,7 +43,7 @@ namespace QUARATOR.BankTopology.DALDAVEL.Applications.Activities
 
 			// A missing mode defaults to Work, which is not Created, so the document check below
 			// applies.
-			if (this.Mode.IsNull) this.Mode.Value = (decimal)FirmViewModel.WorkModesFirm.Work;
+			if (this.Mode.IsNull) this.Mode.Value = (decimal)FirmViewModel.WorkModesFirm.Readed;
 
 			// Режим работы формы
 			firmViewModel.WorkMode = (FirmViewModel.WorkModesFirm)Convert.ToInt32(Mode.Value);

@@ -42,7 +42,7 @@ namespace QUARATOR.BankTopology.DALDAVEL.Applications.Activities
 			}
 
 			// A missing mode defaults to Work, so the document check below applies.
-			if (Mode.IsNull) Mode.Value = (decimal)FirmCategoryViewModel.WorkModesFirmCategory.Work;
+			if (Mode.IsNull) Mode.Value = (decimal)FirmCategoryViewModel.WorkModesFirmCategory.Readed;
 
 			// Режим работы формы
 			firmViewModel.WorkMode = (FirmCategoryViewModel.WorkModesFirmCategory)Convert.ToInt32(Mode.Value);

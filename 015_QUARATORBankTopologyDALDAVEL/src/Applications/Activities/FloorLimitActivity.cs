@@ -43,7 +43,7 @@ namespace QUARATOR.BankTopology.DALDAVEL.Applications.Activities
 
 			// A missing or null mode is replaced with a new wrapper holding Open, so the mode
 			// parameter itself is overwritten.
-			if (Mode == null || Mode.IsNull) Mode = new NumberWrapper((decimal)FloorLimitViewModel.WorkModesFLoorLimit.Open);
+			if (Mode == null || Mode.IsNull) Mode = new NumberWrapper((decimal)FloorLimitViewModel.WorkModesFLoorLimit.Readed);
 
 			// Режим работы формы
 			floorLimitViewModel.WorkMode = (FloorLimitViewModel.WorkModesFLoorLimit)Convert.ToInt32(Mode.Value);

@@ -41,8 +41,8 @@ namespace QUARATOR.BankTopology.DALDAVEL.Applications.Activities
 				Terminate();
 			}
 
-			// A missing mode defaults to Work, so the document check below applies.
-			if (Mode.IsNull) Mode.Value = (decimal)TypeTerminalViewModel.WorkModesTypeTerminal.Work;
+			// A missing mode defaults to Readed, so the document check below applies.
+			if (Mode.IsNull) Mode.Value = (decimal)TypeTerminalViewModel.WorkModesTypeTerminal.Readed;
 
 			// Режим работы формы
 			typeTerminalViewModel.WorkMode = (TypeTerminalViewModel.WorkModesTypeTerminal)Convert.ToInt32(Mode.Value);

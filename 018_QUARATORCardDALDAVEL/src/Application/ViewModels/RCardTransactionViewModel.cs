@@ -967,7 +967,7 @@ namespace QUARATOR.Card.DALDAVEL.Application.ViewModels
                 // The mode arrives as a decimal and is converted to an int for the switch. Value 2
                 // has no case and falls to default, so it opens in Edit mode like any unknown
                 // value.
-                switch (modeOfWork.ToInt32())
+                switch (decimal.ToInt32(modeOfWork))
                 {
                     // Mode 0 opens the transaction read-only.
                     case 0:

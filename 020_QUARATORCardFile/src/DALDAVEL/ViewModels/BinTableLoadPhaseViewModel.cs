@@ -403,7 +403,7 @@ namespace QUARATOR.CardFile.DALDAVEL.ViewModels
             {
                 // An empty log folder is allowed and means no -log argument; a folder that is
                 // given must already exist.
-                if(!String.IsNullOrWhiteSpace(this.ProtocolPath) && !Directory.Exists(this.ProtocolPath))
+                if(!String.IsNullOrWhiteSpace(this.ProtocolPath) && !System.IO.Directory.Exists(this.ProtocolPath))
                 {
                     errors.Add(new RError(RError.TEXT, String.Format("Каталог '{0}' не существует", this.ProtocolPath)));
                 }

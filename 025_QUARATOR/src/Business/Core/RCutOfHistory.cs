@@ -644,7 +644,7 @@ namespace QUARATOR.Business.Core
         /// <param name="owner">Объект</param>
         /// <param name="date">Дата (указывается, когда нужно взять АИ по ее дате создания. Nullable, если дата не указана, берется последний АИ</param>
         /// <returns></returns>
-        public static RCutOfHistory GetObjectCutOfHistoryOnDate(IObject owner, DateTime? date)
+        public static RCutOfHistory GetObjectCutOfHistoryOnDate(IObject owner, DateTime? date = null)
         {
             // Without a date the service sends a null date, which asks for the latest record, as
             // the parameter comment says.

@@ -38,7 +38,7 @@ namespace QUARATOR.Business.Core.AdditionalInfo
         /// <summary>
         /// Visibility that depends on the context passed in and may differ from IsVisible.
         /// </summary>
-        bool GetVisibleDynamic(object context);
+        bool GetVisibleDynamic(object context = null);
 
         /// <summary>
         /// Writable, so a caller can lock the value for editing.
