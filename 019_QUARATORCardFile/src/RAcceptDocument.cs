@@ -146,7 +146,7 @@ namespace QUARATOR.CardFile
 			// fraction to the nearest even number and throws OverflowException outside the int
 			// range.
 			get { return ((IStandardCollection)
-					RUserCollectionPull.GetUserCollection(RUserCollectionTypes.ApplicationParameters_Cartoteka_AcceptDecisionCode)).
+					RUserCollectionPull.GetUserCollection(RUserCollectionTypes.AcceptDecisionCode)).
 					FindByID(System.Convert.ToInt32(DecisionCode));
 				}
 			set
@@ -163,7 +163,7 @@ namespace QUARATOR.CardFile
 		public IStandardCollectionItem AcceptTypeItem		// Тип акцепта
 		{
 			get { return ((IStandardCollection)
-					RUserCollectionPull.GetUserCollection(RUserCollectionTypes.ApplicationParameters_Cartoteka_AcceptType)).
+					RUserCollectionPull.GetUserCollection(RUserCollectionTypes.AcceptType)).
 					FindByID(System.Convert.ToInt32(AcceptType));
 				}
 			set
@@ -179,7 +179,7 @@ namespace QUARATOR.CardFile
 		public IStandardCollectionItem RejectCodeItem		// Причина отказа от платежа
 		{
 			get { return ((IStandardCollection)
-					RUserCollectionPull.GetUserCollection(RUserCollectionTypes.ApplicationParameters_Cartoteka_AcceptRejectCode)).
+					RUserCollectionPull.GetUserCollection(RUserCollectionTypes.AcceptRejectCode)).
 					FindByID(System.Convert.ToInt32(RejectCode));
 				}
 			set

@@ -32,7 +32,7 @@ namespace QUARATOR.BankTopology.DALDAVEL.Applications.ViewModels
                 // so a key of 0 can match that item and return its name rather than the outer
                 // placeholder.
                 var std = Collection.RStandardCollectionPull.GetStandardCollection(
-                    Collection.RStandardCollectionTypes.RPinpadTypeCollection,
+                    Collection.RStandardCollectionTypes.PINPAD_TYPES,
                     new Collection.RStandardCollectionItem(0, "0", "<Не задан>", "<Не задан>"));
                 // The first entry with the matching ID wins; if none matches, the result stays
                 // "<Не задана>".

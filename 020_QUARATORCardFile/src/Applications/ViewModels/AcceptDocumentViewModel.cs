@@ -193,7 +193,7 @@ namespace QUARATOR.CardFile.Applications.ViewModels
                 // never be offered here.
                 if (m_DecisionCodes == null)
                 {
-                    m_DecisionCodes = RUserCollectionPull.GetUserCollection(RUserCollectionTypes.AcceptDecisionCodes);
+                    m_DecisionCodes = RUserCollectionPull.GetUserCollection(RUserCollectionTypes.AcceptDecisionCode);
                     m_DecisionCodes.Remove(m_DecisionCodes.FirstOrDefault<IStandardCollectionItem>(cur => cur.ID == RAcceptDocumentDecisionCode.RejectPayment));
                 }
                 return m_DecisionCodes;
@@ -255,7 +255,7 @@ namespace QUARATOR.CardFile.Applications.ViewModels
                 // back to Accept.
                 if (!IsCancelPaymentEnabled)
                 {
-                    CurrentDecisionCode = RUserCollectionPull.GetUserCollection(RUserCollectionTypes.AcceptDecisionCodes).FindByID<IStandardCollectionItem>(Convert.ToInt32(RAcceptDocumentDecisionCode.Accept));
+                    CurrentDecisionCode = RUserCollectionPull.GetUserCollection(RUserCollectionTypes.AcceptDecisionCode).FindByID<IStandardCollectionItem>(Convert.ToInt32(RAcceptDocumentDecisionCode.Accept));
                 }
                 RaisePropertyChanged(() => CurrentItemSumm);
                 RaisePropertyChanged(() => IsCancelPaymentEnabled);
