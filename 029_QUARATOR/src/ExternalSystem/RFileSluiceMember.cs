@@ -74,7 +74,7 @@ namespace QUARATOR.ExternalSystem
                     _Member = new RObject(true);
                     _Member.ID = Cmpc.Value;
                     // Without a gateway the participant type falls back to 0.
-                    _Member.TypeID = Sluice == null ? 0 : Sluice.StandardFile.ContragentTypeID;
+                    _Member.TypeID = Sluice == null ? 0 : (long)Sluice.StandardFile.ContragentTypeID;
                 }
 
                 return _Member;

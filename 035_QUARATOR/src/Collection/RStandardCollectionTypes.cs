@@ -193,6 +193,8 @@ namespace QUARATOR.Collection
 		ProtocolType = ProtocolTypes,
 		RepositorXMLType = RepositoryXMLDocumentTypes,
 		C217_RUL_EventType = BusinessEventTypes,
+		ApplicationServer = AppServers,
+		EventTypes = ObjectSubscribeEvents,
 		BusinessRoles = BusinessRole,
 		PeriodDuration = PeriodTypes,
 

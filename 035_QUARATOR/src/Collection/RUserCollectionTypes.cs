@@ -418,6 +418,7 @@ namespace QUARATOR.Collection
         Rights = AccessTagToAttribute,
         EditRights = EditTagToAttribute,
         id311_Tags = ObjectLinkAccessTag,
+        Directories = FileDirectories,
 
         // Users of the operating day, joined to the roles of an object route; its database id is not given in the code
         UserByOperatingDay = -1,

@@ -478,6 +478,8 @@ namespace QUARATOR.Core
         TreeConditionReportBasedValidationRuleStandardType = TreeConditionReportBasedValidationRule,
         MetaDataTypes_Audit = AuditRule,
         ClientType = RegisteredClient,
+        Certificate = ExternalSystemUserCertificate,
+        NPSMember = PaymentSystemMember,
         otOperation = TypicalOperation,
         otTypicalLink = TypicalLink,
         ObjectLink = Link,

@@ -1183,6 +1183,7 @@ namespace QUARATOR.Protocol.Core {
         FATAL = Fatal,
         WARNING = Warning,
         WARN = Warning,
+        DataProtocol = Information,
         INFORMATION = Information,
         INFO = Information,
         Info = Information,

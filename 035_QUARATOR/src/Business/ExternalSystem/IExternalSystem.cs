@@ -23,6 +23,19 @@ namespace QUARATOR.Business.ExternalSystem
         CardPersonalizationCenter = 16,
         ExternalSystem = 32,
         ProviderService = 64,
+
+        // Filters of the external systems list (RExternalSystemCollection.GetLoadingFlag)
+        AUTHORIZATION_AGENTS = 128,
+        CLEARING_AGENTS = 256,
+        SETTLEMENT_AGENTS = 512,
+        ISSUER_AUTH_AGENTS = 1024,
+        REG_AUTH_AGENTS = 2048,
+        EXTERNAL_SYSTEM = 4096,
+        TELLER_SYSTEM = 8192,
+        /// <summary>
+        /// Every system, whatever its roles: no filter position is set.
+        /// </summary>
+        Extended = 16384,
     }
 
     /// <summary>
