@@ -195,6 +195,9 @@ namespace QUARATOR.Collection
 		C217_RUL_EventType = BusinessEventTypes,
 		ApplicationServer = AppServers,
 		EventTypes = ObjectSubscribeEvents,
+		MemberTypes = SubscribeObjectTypes,
+		ExchangeFormatType = FileExchangeFormatTypes,
+		TFS137075_LogLevels = LogLevels,
 		BusinessRoles = BusinessRole,
 		PeriodDuration = PeriodTypes,
 

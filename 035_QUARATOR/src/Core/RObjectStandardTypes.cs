@@ -480,6 +480,8 @@ namespace QUARATOR.Core
         ClientType = RegisteredClient,
         Certificate = ExternalSystemUserCertificate,
         NPSMember = PaymentSystemMember,
+        LegalPerson = LegalClient,
+        TransferSystemPaymentMember = Organization,
         otOperation = TypicalOperation,
         otTypicalLink = TypicalLink,
         ObjectLink = Link,
