@@ -193,6 +193,11 @@ namespace QUARATOR.Collection
 		ProtocolType = ProtocolTypes,
 		RepositorXMLType = RepositoryXMLDocumentTypes,
 		C217_RUL_EventType = BusinessEventTypes,
+		ApplicationServer = AppServers,
+		EventTypes = ObjectSubscribeEvents,
+		MemberTypes = SubscribeObjectTypes,
+		ExchangeFormatType = FileExchangeFormatTypes,
+		TFS137075_LogLevels = LogLevels,
 		BusinessRoles = BusinessRole,
 		PeriodDuration = PeriodTypes,
 
