@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using QUARATOR.Business.Card;
+using QUARATOR.Business.Core;
 using QUARATOR.Business.Client;
 using QUARATOR.Common;
 using QUARATOR.Core.Collection;
