@@ -273,8 +273,8 @@ namespace QUARATOR.Business.BankTopology
             get
             {
                 IDepartment iDep = null;
-                // The parent link depends on the level: a branch uses ParentOwner (PARO), a
-                // division uses ParentOwner1 (PAR1), and a cash desk uses ParentOwner2 (PAR2). A
+                // The parent link depends on the level: a branch uses ParentOwner (PARO), an
+                // office (Department) uses ParentOwner1 (PAR1), and a division uses ParentOwner2 (PAR2). A
                 // bank, or any other status, has no parent. A link that points back to this
                 // department's own ID is treated as no parent, which stops AllParents from
                 // recursing forever on a self-reference.
@@ -322,7 +322,7 @@ namespace QUARATOR.Business.BankTopology
                                     break;
                                 }
 
-                            // Divisions and cash desks also take the bank of the new parent.
+                            // Offices and divisions also take the bank of the new parent.
                             // Branches keep their current bank.
                             case RDepartmentStatus.Department:
                                 {
@@ -361,7 +361,7 @@ namespace QUARATOR.Business.BankTopology
         }
 
         /// <summary>
-        /// For a division, the links are filled from the parent's level. With a bank parent, PARO
+        /// For an office (Department), the links are filled from the parent's level. With a bank parent, PARO
         /// and PAR1 are both the bank. With a branch parent, PARO is the branch's own parent (or
         /// the branch itself when it has none) and PAR1 is the branch. PAR2 is always -1. For any
         /// other parent status, PARO and PAR1 are left unchanged.
@@ -394,10 +394,10 @@ namespace QUARATOR.Business.BankTopology
         }
 
         /// <summary>
-        /// For a cash desk, the links are filled from the parent's level. With a bank parent, all
+        /// For a division, the links are filled from the parent's level. With a bank parent, all
         /// three links equal the bank's ID. With a branch parent, PAR1 and PAR2 are the branch.
-        /// With a division parent, the chain walks up two levels: for a bank 1 / branch 5 /
-        /// division 9 chain this gives PARO=1, PAR1=5, PAR2=9. Missing ancestors fall back to the
+        /// With an office parent, the chain walks up two levels: for a bank 1 / branch 5 /
+        /// office 9 chain this gives PARO=1, PAR1=5, PAR2=9. Missing ancestors fall back to the
         /// nearest one that exists. For any other parent status, all links are left unchanged.
         /// </summary>
         private void _setParentForDivision(IDepartment parent)
@@ -427,8 +427,8 @@ namespace QUARATOR.Business.BankTopology
                     }
                 case RDepartmentStatus.Department:
                     {
-                        // When the division has no grandparent, PARO falls back to its parent;
-                        // when it has no parent at all, PARO falls back to the division itself.
+                        // When the office has no grandparent, PARO falls back to its parent;
+                        // when it has no parent at all, PARO falls back to the office itself.
                         if (parent.Parent != null && parent.Parent.Parent != null)
                             ParentOwnerId = parent.Parent.Parent.ID;
                         else if (parent.Parent != null)
