@@ -510,6 +510,8 @@ namespace QUARATOR.Business.TypeManager
         // Link between a typical activity and the typical operations generated from its state diagram
         TypicalStateDiagram = AUTO_TYPICALOPERATION,
         TypicalPaymentDocumentBeneficiary = NOMINAL_ACCOUNT_BENEFICIARY,
+        // The link of the client identity document types: base documents and the slave ones that follow them
+        BaseDocumentsForSlaveLinks = BASE_CLIENT_IDENTDOC_TYPE,
     }
 
     /// <summary>
