@@ -93,7 +93,7 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.ViewModels
                     // Without metadata, the type name comes from the standard object base type
                     // list; it stays empty if that ID is not in the list.
                     var collectionItem = RStandardCollectionPull
-                        .GetStandardCollection(RStandardCollectionTypes.ObjectBaseType)
+                        .GetStandardCollection(RStandardCollectionTypes.StandardObjectTypes)
                         .FindByID((int)CutOfHistory.OwnerTypeID);
                     if (collectionItem != null)
                     {
