@@ -13,8 +13,8 @@ namespace QUARATOR.Activity.TypeManager
 {
   /// <summary>
   /// Dialog model shown when an imported typical document clashes with an existing one; Result
-  /// tells the importer whether to cancel, save under a new ID and name (Reload) or replace the
-  /// existing record (Delete).
+  /// tells the importer whether to cancel, save under a new ID and name (MadeNew) or replace the
+  /// existing record (ChangeExisting).
   /// </summary>
   public class ConflictOperDocDialogModel : RBaseEditableViewModel, IDataErrorInfo
   {
@@ -143,7 +143,7 @@ namespace QUARATOR.Activity.TypeManager
 
     private void ReloadExe()
     {
-      this.result = ConflictResult.Delete;
+      this.result = ConflictResult.ChangeExisting;
       this.parentWindow.Close();
     }
 
@@ -164,7 +164,7 @@ namespace QUARATOR.Activity.TypeManager
 
     protected override void OnOkCommand()
     {
-      this.result = ConflictResult.Reload;
+      this.result = ConflictResult.MadeNew;
       this.ParentWindow.Close();
     }
 

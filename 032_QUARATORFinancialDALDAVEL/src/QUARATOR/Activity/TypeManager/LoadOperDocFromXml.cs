@@ -81,7 +81,7 @@ namespace QUARATOR.Activity.TypeManager
             ConflictOperDocDialogModel docDialogModel = new ConflictOperDocDialogModel(window, name, this._loadedId);
             window.Topmost = true;
             window.ShowDialog();
-            if (docDialogModel.Result == ConflictResult.Reload)
+            if (docDialogModel.Result == ConflictResult.MadeNew)
             {
               if (docDialogModel.SetIDManual)
                 xml.Attributes["ID"].Value = docDialogModel.ID.ToString();
@@ -93,7 +93,7 @@ namespace QUARATOR.Activity.TypeManager
             }
             else
             {
-              // Any result other than Reload is handed back to the caller together with Repeat,
+              // Any result other than MadeNew is handed back to the caller together with Repeat,
               // and the switch below acts on it.
               this.Repeat = docDialogModel.Repeat;
               this.ConflictResult = docDialogModel.Result;
@@ -103,8 +103,8 @@ namespace QUARATOR.Activity.TypeManager
           {
             case ConflictResult.Cancel:
               return;
-            case ConflictResult.Delete:
-              // Delete replaces the existing record: it is loaded, removed, then recreated from
+            case ConflictResult.ChangeExisting:
+              // ChangeExisting replaces the existing record: it is loaded, removed, then recreated from
               // the XML.
               this.ReloadConditionTree(xml, this._loadedId);
               break;

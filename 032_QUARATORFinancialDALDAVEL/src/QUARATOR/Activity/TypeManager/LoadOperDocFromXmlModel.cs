@@ -103,7 +103,7 @@ namespace QUARATOR.Activity.TypeManager
         int I = 0;
         // The import runs on the UI thread because each document can open the modal conflict
         // dialog.
-        Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, (Delegate) new Action(() =>
+        System.Windows.Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, (Delegate) new Action(() =>
     {
           try
           {
