@@ -1,30 +1,38 @@
 using System;
-
 namespace TreeProject
 {
-    /// <summary>
-    /// An int that can be marked empty, for a record field read as NULL.
-    /// Assigning a value clears the mark; IsNull = true sets it.
-    /// </summary>
-    public class RNullableInt
-    {
-        private int val;
-        private bool isnull;
+	/// <summary>
+	/// An int with a separate null flag; setting value clears the flag, and IsNull must be set to
+	/// true directly.
+	/// </summary>
+	public class RNullableInt
+	{
+		private int val;
+		private bool isnull;
+		
+		public int value
+		{
+			get
+			{
+				return val;
+			}
+			set
+			{
+				val=value;
+				isnull=false;
+			}
+		}
+		public bool IsNull 
+		{
+			get 
+			{
+				return isnull;
+			} 
+			set
+			{
+				isnull=value;
+			}
+		}
 
-        public int value
-        {
-            get { return this.val; }
-            set
-            {
-                this.val = value;
-                this.isnull = false;
-            }
-        }
-
-        public bool IsNull
-        {
-            get { return this.isnull; }
-            set { this.isnull = value; }
-        }
-    }
+	}
 }

@@ -43,6 +43,14 @@ namespace QUARATOR.Common
     public class RObject : RObjectReference, IOverloadedObject, IName
     {
         /// <summary>
+        /// Names of the object's properties as its change notifications give them
+        /// </summary>
+        public static class PropertyName
+        {
+            public const string Deleted = "Deleted";
+        }
+
+        /// <summary>
         /// Each key object identifies one slot in the base class field store; reference identity is
         /// what distinguishes slots, so a key must never be shared between two fields.
         /// </summary>
