@@ -25,7 +25,7 @@ namespace QUARATOR.Tests.Business.Financial
         }
 
         [Test]
-        public void AssignmentTemplatesAreFoundByIdentifierAndAMissOnesGivesNull()
+        public void AssignmentTemplatesAreFoundByIdentifierAndAMissGivesNull()
         {
             var first = new RAssignmentTemplate { ID = 11, Template = "NUM" };
             var second = new RAssignmentTemplate { ID = 12, Template = "Оплата по NUM" };
