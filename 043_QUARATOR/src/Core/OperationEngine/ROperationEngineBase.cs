@@ -456,9 +456,9 @@ namespace QUARATOR.Core.OperationEngine
             service.Execute(provider);
             // The mask goes into the service and is read back, because the service may change it.
             this.BankOperation.BankOperationMask = service.BankOperationMask;
-            // The state is set to Proceed only after every service call has succeeded; the commit
+            // The state is set to Works only after every service call has succeeded; the commit
             // in the caller still follows.
-            this.BankOperation.State = BankOperationState.Proceed;
+            this.BankOperation.State = BankOperationState.Works;
         }
     }////class ROperationEngineBase
 }
