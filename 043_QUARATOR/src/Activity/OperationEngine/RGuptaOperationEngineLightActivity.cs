@@ -125,7 +125,7 @@ namespace QUARATOR.Activity.OperationEngine
         private void OnEvent(IEvent e)
         {
             bool stopped = this.m_Terminate;
-            if (e.ObjectType == RObjectStandardTypes.ssOperationDocument && !stopped)
+            if (e.ObjectType == RObjectStandardTypes.OperationDocument && !stopped)
             {
                 foreach (IEventObject obj in e.Objects)
                 {
