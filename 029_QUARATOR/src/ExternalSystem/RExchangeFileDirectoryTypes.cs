@@ -28,6 +28,14 @@ namespace QUARATOR.ExternalSystem
 		/// <summary>
 		/// Корректируемые входящие файлы.
 		/// </summary>
-		InCorrect = 0x04
+		InCorrect = 0x04,
+		/// <summary>
+		/// Directory types with no subdirectory of their own: the file is looked for in the
+		/// contragent's directory itself.
+		/// </summary>
+		Unknow = 0x05,
+		MAIL = 0x06,
+		STANDART = 0x07,
+		ExchangArchive = 0x08
 	}
 }

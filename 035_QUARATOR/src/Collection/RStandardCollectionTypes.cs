@@ -198,6 +198,9 @@ namespace QUARATOR.Collection
 		MemberTypes = SubscribeObjectTypes,
 		ExchangeFormatType = FileExchangeFormatTypes,
 		TFS137075_LogLevels = LogLevels,
+		ExternalSystemName = ExternalSystemNames,
+		ExternalSystems = ExternalSystemNames,
+		ObjectType = StandardObjectTypes,
 		BusinessRoles = BusinessRole,
 		PeriodDuration = PeriodTypes,
 

@@ -29,7 +29,7 @@ namespace QUARATOR.Business.Agree
     /// <summary>
     /// Интерфейс базового договора
     /// </summary>
-    public interface IBaseAgree : QUARATOR.Business.Core.IBaseObject, IDynamicTypeDescriptor
+    public interface IBaseAgree : QUARATOR.Business.Core.IObject, IDynamicTypeDescriptor
     {
         /// <summary>
         /// Тип документа договора
