@@ -34,5 +34,25 @@ namespace QUARATOR.Collection
 			OnPropertyChanged(new PropertyChangedEventArgs("Item[]"));
 			OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
 		}
+
+		/// <summary>
+		/// Заменить элементы данными; подписчики получают одно оповещение Reset
+		/// </summary>
+		public void ClearAndAddRange(IEnumerable<T> items)
+		{
+			CheckReentrancy();
+			Items.Clear();
+			if (items != null)
+			{
+				foreach (T item in items)
+				{
+					Items.Add(item);
+				}
+			}
+
+			OnPropertyChanged(new PropertyChangedEventArgs("Count"));
+			OnPropertyChanged(new PropertyChangedEventArgs("Item[]"));
+			OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
+		}
 	}
 }

@@ -188,7 +188,7 @@ namespace QUARATOR.ViewModel.Core
 			}
 		}
 
-		protected IOperationEngineHelper OperationEngineHelper
+		public IOperationEngineHelper OperationEngineHelper
 		{
 			get { return REnvironment.Current.OperationEngineHelper; }
 		}
