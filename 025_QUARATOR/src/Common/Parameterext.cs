@@ -1020,7 +1020,7 @@ namespace QUARATOR.Common
             }
         }
 
-        internal static Boolean IsParameterNeedN02(String paramName)
+        internal static Boolean IsParameterNeedN02(this String paramName)
         {
             return N02Parameters.Contains(paramName);
         }
