@@ -38,6 +38,21 @@ namespace QUARATOR.CoreActivities.DataGrid
     /// </summary>
     public abstract class DataGridViewModelBase : RBaseEditablePhaseViewModel
     {
+        private IReportTransitionService m_ReportTransitionService;
+
+        /// <summary>
+        /// Transitions of the report over the selected rows: a service bound to this model on first use
+        /// </summary>
+        public IReportTransitionService ReportTransitionService
+        {
+            get
+            {
+                if (m_ReportTransitionService == null)
+                    m_ReportTransitionService = QUARATOR.Unity.Core.ServiceLocator.Instance.Resolve<IReportHelper>().GetReportTransitionService(this);
+                return m_ReportTransitionService;
+            }
+        }
+
         public bool ForTest { get; set; }
 
 
