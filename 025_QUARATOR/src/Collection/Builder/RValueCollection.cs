@@ -139,20 +139,6 @@ namespace QUARATOR.Collection.Builder
 			EndInit(true);
 		}
 
-		/// <summary>
-		/// Заменить значения данными, с одним оповещением
-		/// </summary>
-		public void ClearAndAddRange(IEnumerable<object> values)
-		{
-			BeginInit();
-			Clear();
-			foreach (object value in values)
-			{
-				Add(value);
-			}
-			EndInit(true);
-		}
-
 		public void BeginInit()
 		{
 			m_InitCount++;
