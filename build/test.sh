@@ -1,13 +1,13 @@
 #!/usr/bin/env bash
 # Builds the product and the tests, runs the tests under Mono (Xvfb for Windows Forms) and ends with
 # "N passed, N failed". Arguments go to nunit3-console; with none, 002's TestMethod1 (failing by design)
-# is left out of the run.
+# and 042's object tests (they start the program, which needs WPF and the bank's database) are left out of the run.
 set -euo pipefail
 cd "$(dirname "$0")/.."
 dotnet build tests/QUARATOR.Tests.csproj -v q -nologo -clp:NoSummary
 packages=$(dotnet nuget locals global-packages -l | sed 's/^global-packages: //')
 console="$packages/nunit.consolerunner/3.16.3/tools/nunit3-console.exe"
-filter=(--where "test != UnitTestProject1.UnitTest1.TestMethod1")
+filter=(--where "test != UnitTestProject1.UnitTest1.TestMethod1 && namespace !~ '^QUARATOR[.](Object|Core)[.]Tests'")
 [ $# -gt 0 ] && filter=("$@")
 cd tests/bin/Debug/net48
 set +e

@@ -150,7 +150,6 @@ namespace QUARATOR.BankOperation.DALDAVEL.Collections { }
 namespace QUARATOR.BankOperation.DO { }
 namespace QUARATOR.BankOperation.Data { }
 namespace QUARATOR.BankOperation.Doc { }
-namespace QUARATOR.BankOperation.Errors { }
 namespace QUARATOR.BankOperation.Interface { }
 namespace QUARATOR.BankOperation.Loan.Operation { }
 namespace QUARATOR.BankOperation.Operation { }
@@ -1589,7 +1588,6 @@ namespace QUARATOR.Exec { }
 namespace QUARATOR.ExecService { }
 namespace QUARATOR.Expression { }
 namespace QUARATOR.Expression.CodeLevel { }
-namespace QUARATOR.Expression.CodeLevel.Dynamic { }
 namespace QUARATOR.Expression.Function { }
 namespace QUARATOR.ExpressionEnvirontment { }
 namespace QUARATOR.Extend { }
