@@ -264,6 +264,12 @@ namespace QUARATOR.Collection
 		SystemSheduleDocumentPaternRisk = -910,
 		TypesOfCollateralNDInventory = -911,
 		sctLoanAndDebitPlan = -912,
-		sctTimeInterval = -913
+		sctTimeInterval = -913,
+
+		// Financial registers' collections whose database ids are not given in the code
+		TypeOfSourceObjectOfRIDFilter = -1401,
+		AccountingPlanAccountType = -1402,
+		BusinessObjectExtendPropertyStructure = -1403,
+		RegionalTypes = -1404
 	}
 }

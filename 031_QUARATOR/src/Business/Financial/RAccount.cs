@@ -1575,7 +1575,7 @@ namespace QUARATOR.Business.Financial
             {
                 if (_rest == null)
                 {
-                    _rest = AccountRest(AccountRestTypes.Actually);
+                    _rest = AccountRest(AccountRestTypes.Real);
                 }
 
                 return _rest;
@@ -1673,15 +1673,15 @@ namespace QUARATOR.Business.Financial
             string sRestType;
             switch (accountRestType)
             {
-                case AccountRestTypes.Incomings:
+                case AccountRestTypes.Input:
                     sRestType = "I";
                     break;
 
-                case AccountRestTypes.Outgoings:
+                case AccountRestTypes.Output:
                     sRestType = "O";
                     break;
 
-                case AccountRestTypes.Actually:
+                case AccountRestTypes.Real:
                     sRestType = "R";
                     break;
 
@@ -1703,7 +1703,7 @@ namespace QUARATOR.Business.Financial
                     // depends on the passive flag. For example, with DSCT 100 and CSCT 50, a
                     // passive account gives 150 and an active one gives -150. Incomings with the
                     // same values give 100 or -100.
-                    if (accountRestType == AccountRestTypes.Incomings)
+                    if (accountRestType == AccountRestTypes.Input)
                     {
                         result = new RSum(Currency, (IsPassiv ? 1 : -1) * (decimal)(DSCT ?? 0));
                     }
@@ -1825,27 +1825,27 @@ namespace QUARATOR.Business.Financial
             string sTurnType;
             switch (accountTurnType)
             {
-                case AccountTurnTypes.Debet:
+                case AccountTurnTypes.Debit:
                     sTurnType = "D";
                     break;
 
-                case AccountTurnTypes.Credet:
+                case AccountTurnTypes.Credit:
                     sTurnType = "C";
                     break;
 
-                case AccountTurnTypes.ValutionDebet:
+                case AccountTurnTypes.DebitResidentCurrency:
                     sTurnType = "DR";
                     break;
 
-                case AccountTurnTypes.IntentionalCredetWihoutReturn:
+                case AccountTurnTypes.CreditResidentCurrency:
                     sTurnType = "DC";
                     break;
 
-                case AccountTurnTypes.IntentionalDebet:
+                case AccountTurnTypes.DebitTotal:
                     sTurnType = "DC";
                     break;
 
-                case AccountTurnTypes.IntentionalDebetWithReturn:
+                case AccountTurnTypes.DebitResidentCurrencyTotal:
                     sTurnType = "DCR";
                     break;
 
@@ -2014,7 +2014,7 @@ namespace QUARATOR.Business.Financial
 
                 // The key is recomputed for both new and existing numbers. Russian-format key
                 // rules apply.
-                result = GenerateAccountKey(result, SettlementBank.BIK, AccountLocationType.RF);
+                result = GenerateAccountKey(result, SettlementBank.BIK, AccountLocationType.OpenedInBank);
             }
             catch (RGeneralException ex)
             {
@@ -2152,7 +2152,7 @@ namespace QUARATOR.Business.Financial
                 return string.Empty;
             }
 
-            string result = GenerateAccountKey(Name, SettlementBank.BIK, AccountLocationType.RF);
+            string result = GenerateAccountKey(Name, SettlementBank.BIK, AccountLocationType.OpenedInBank);
 
             if (string.IsNullOrEmpty(result))
             {
@@ -2292,7 +2292,7 @@ namespace QUARATOR.Business.Financial
                     decimal _id = u.ID;
                     var links = from entry in ObjectLinkCollection
                                 where entry.TypicalLinkMember.TypicalLink.ID == (decimal)182 &&
-                                      entry.ApplicationState == RTypicalLinkMemberState.Actual &&
+                                      entry.ApplicationState == RTypicalLinkMemberState.Active &&
                                       entry.Member.ID == _id
                                 select entry;
 
@@ -2310,7 +2310,7 @@ namespace QUARATOR.Business.Financial
                         u.New = false;
 
                         RObjectLink ol = new RObjectLink();
-                        ol.Create(typicalLinkMember, this, new RTypicalLinkRole(), u, new RTypicalLinkRole(), null, null, provider.ScriptState.User, string.Empty, RTypicalLinkMemberState.Actual);
+                        ol.Create(typicalLinkMember, this, new RTypicalLinkRole(), u, new RTypicalLinkRole(), null, null, provider.ScriptState.User, string.Empty, RTypicalLinkMemberState.Active);
 
                         ObjectLinkCollection.Add(ol);
                     }
@@ -2327,7 +2327,7 @@ namespace QUARATOR.Business.Financial
         /// </summary>
         protected override void VirtDelete(IRSaveProvider provider)
         {
-            ApplicationState = AccountState.Deleted;
+            ApplicationState = AccountState.ToDelete;
             base.VirtDelete(provider);
             VirtSave(provider);
         }
@@ -2604,14 +2604,14 @@ namespace QUARATOR.Business.Financial
                 objLinks = new RObjectLinkCollection(
                         from entry in ObjectLinkCollection
                         where entry.TypicalLinkMember.TypicalLink.ID == objOfficerTypicalLink.ID &&
-                              entry.ApplicationState == RTypicalLinkMemberState.Actual &&
+                              entry.ApplicationState == RTypicalLinkMemberState.Active &&
                               entry.TypicalLinkMember.ID == 346
                         select entry);
 
                 foreach (RObjectLink bor in objLinks)
                 {
                     var item = bor.Member as RUser;
-                    if (item != null && item.UserType == RUserType.Employee)
+                    if (item != null && item.UserType == RUserType.User)
                     {
                         col_initialUsers.Add(item);
                         col_users.Add(item);
@@ -2803,7 +2803,7 @@ namespace QUARATOR.Business.Financial
                     RStandardCollectionItem statesItem = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.BusinessObjectExtendPropertyStructure).FindByID(156);
                     if (statesItem != null && root != null)
                     {
-                        foreach (RStandardCollectionItem periodicityStatementItem in RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.PeriodicityStatement))
+                        foreach (RStandardCollectionItem periodicityStatementItem in RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.PeriodicityStatements))
                         {
                             XmlNode statesNode = root.SelectSingleNode("/root/" + statesItem.StringID + "/" + periodicityStatementItem.StringID);
                             NamedValue state;
@@ -2867,7 +2867,7 @@ namespace QUARATOR.Business.Financial
                     RStandardCollectionItem statesItem = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.BusinessObjectExtendPropertyStructure).FindByID(153);
                     if (statesItem != null && root != null)
                     {
-                        foreach (RStandardCollectionItem whoProvideStatementItem in RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.WholIssueStatement))
+                        foreach (RStandardCollectionItem whoProvideStatementItem in RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.WhoProvidedStatements))
                         {
                             XmlNode statesNode = root.SelectSingleNode("/root/" + statesItem.StringID + "/" + whoProvideStatementItem.StringID);
                             NamedValue state;
@@ -2929,7 +2929,7 @@ namespace QUARATOR.Business.Financial
                     RStandardCollectionItem statesItem = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.BusinessObjectExtendPropertyStructure).FindByID(123);
                     if (statesItem != null && root != null)
                     {
-                        foreach (RStandardCollectionItem whoProvideStatementItem in RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.StatementProvidedByMeansProcedure))
+                        foreach (RStandardCollectionItem whoProvideStatementItem in RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.ProcedureIssuingStatements))
                         {
                             XmlNode statesNode = root.SelectSingleNode("/root/" + statesItem.StringID + "/" + whoProvideStatementItem.StringID);
                             NamedValue state;
@@ -3050,7 +3050,7 @@ namespace QUARATOR.Business.Financial
                 bool? checkedValue = objChangedItem.Value as bool?;
                 if (statesItem != null && root != null)
                 {
-                    List<IStandardCollectionItem> items = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.WholIssueStatement).Where(entry => entry.Name == objChangedItem.Name).ToList();
+                    List<IStandardCollectionItem> items = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.WhoProvidedStatements).Where(entry => entry.Name == objChangedItem.Name).ToList();
                     foreach (IStandardCollectionItem item in items)
                     {
                         string nodePath = "/root/" + statesItem.StringID + "/" + item.StringID;
@@ -3076,7 +3076,7 @@ namespace QUARATOR.Business.Financial
                     // are exclusive.
                     if (checkedValue.HasValue && checkedValue.Value)
                     {
-                        items = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.PeriodicityStatement).Where(entry => entry.ShortName == "Cancel").ToList();
+                        items = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.PeriodicityStatements).Where(entry => entry.ShortName == "Cancel").ToList();
                         foreach (IStandardCollectionItem objItem in items)
                         {
                             List<NamedValue> entries = SelectedPeriodicityStatementsList.Where(
@@ -3106,7 +3106,7 @@ namespace QUARATOR.Business.Financial
                 bool? checkedValue = objChangedItem.Value as bool?;
                 if (statesItem != null && root != null)
                 {
-                    List<IStandardCollectionItem> items = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.StatementProvidedByMeansProcedure).Where(entry => entry.Name == objChangedItem.Name).ToList();
+                    List<IStandardCollectionItem> items = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.ProcedureIssuingStatements).Where(entry => entry.Name == objChangedItem.Name).ToList();
                     foreach (IStandardCollectionItem item in items)
                     {
                         string nodePath = "/root/" + statesItem.StringID + "/" + item.StringID;
@@ -3130,7 +3130,7 @@ namespace QUARATOR.Business.Financial
 
                     if (checkedValue.HasValue && checkedValue.Value)
                     {
-                        items = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.PeriodicityStatement).Where(entry => entry.ShortName == "Cancel").ToList();
+                        items = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.PeriodicityStatements).Where(entry => entry.ShortName == "Cancel").ToList();
                         foreach (IStandardCollectionItem objItem in items)
                         {
                             List<NamedValue> entries = SelectedPeriodicityStatementsList.Where(
@@ -3159,7 +3159,7 @@ namespace QUARATOR.Business.Financial
                 bool? checkedValue = objChangedItem.Value as bool?;
                 if (statesItem != null && root != null)
                 {
-                    List<IStandardCollectionItem> items = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.PeriodicityStatement).Where(entry => entry.Name == objChangedItem.Name).ToList();
+                    List<IStandardCollectionItem> items = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.PeriodicityStatements).Where(entry => entry.Name == objChangedItem.Name).ToList();
                     bool IsAnyOtherWithCancel = false;
                     foreach (IStandardCollectionItem item in items)
                     {
@@ -3226,7 +3226,7 @@ namespace QUARATOR.Business.Financial
                         // When any other periodicity is checked, "Cancel" is unchecked.
                         if (checkedValue.GetValueOrDefault(false) && checkedValue.HasValue)
                         {
-                            items = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.PeriodicityStatement).Where(entry => entry.ShortName == "Cancel").ToList();
+                            items = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.PeriodicityStatements).Where(entry => entry.ShortName == "Cancel").ToList();
                             foreach (IStandardCollectionItem objItem in items)
                             {
                                 List<NamedValue> entries = SelectedPeriodicityStatementsList.Where(

@@ -372,7 +372,7 @@ namespace QUARATOR.Business.Financial
 				// Null or non-positive ID means no material.
 				if (TreasureMaterialID != null && TreasureMaterialID > 0)
 				{
-					return RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.TreasureMaterial)
+					return RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.TreasureMaterials)
 						.FindByID(Convert.ToInt32(TreasureMaterialID.Value));
 				}
 				else

@@ -512,6 +512,8 @@ namespace QUARATOR.Business.TypeManager
         TypicalPaymentDocumentBeneficiary = NOMINAL_ACCOUNT_BENEFICIARY,
         // The link of the client identity document types: base documents and the slave ones that follow them
         BaseDocumentsForSlaveLinks = BASE_CLIENT_IDENTDOC_TYPE,
+        // The link of an account with its responsible officers; its database key is not given in the code
+        Account_Officer = -1,
     }
 
     /// <summary>
