@@ -559,5 +559,9 @@ namespace QUARATOR.Core
         CollectionOfConstraints = 5026,
         Form = 5027,
         UserProfile_ = 5028,
+
+        // A bank operation, as the operation engine tells operations from other objects; its id
+        // is not given in the code
+        BANK_OPERATION = -1101,
     }
 }

@@ -623,7 +623,10 @@ namespace QUARATOR.Business.BankOperation
         NotExecuted = ReadyForExecute,
 
         // A phase whose error was fixed; its id is not given in the code
-        ErrorFixed = 6
+        ErrorFixed = 6,
+
+        // A phase that waits for its start; its id is not given in the code
+        Awaiting = -3
     }
 
     /// <summary>

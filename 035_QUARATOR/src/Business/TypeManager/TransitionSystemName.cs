@@ -141,5 +141,14 @@ namespace QUARATOR.Business.TypeManager
         READ = VIEW,
         Edit = EDIT,
         Delete = DELETE,
+
+        // Transitions of a bank operation that the operation engine handles by system name; their
+        // database keys are not given in the code
+        RollbackClose = -1,
+        RollbackCloseWithoutOperAccess = -2,
+        CreateProtocol = -3,
+        DeleteDocument = -4,
+        CheckDocBeforeSign = -5,
+        AddCorrected = -6,
     }
 }

@@ -122,6 +122,8 @@ namespace QUARATOR.Business.TypeManager
         Gupta = Centura,
         ssGuptaScript = Centura,
         All = Universal,
+        // Script that the operation engine runs as C#; its code is not given in the code
+        CxxScript = -1,
 
         // SQL of an additional attribute and of a table field
         SQL = PLSQL,

@@ -20,6 +20,9 @@ namespace QUARATOR.Core.OperationEngine
         /// Установка идентификатора документа регистрации в дочернем контексте выполнения в
         /// соответствии с реальным идентификатором документа регистрации.
         /// </summary>
-        REALIDTP = 0
+        REALIDTP = 0,
+        // A typical operation document was chosen: the service then takes that document's ID in
+        // place of the mode; the mode's own code is not given in the code
+        SettingIDTP = 1
     }
 }

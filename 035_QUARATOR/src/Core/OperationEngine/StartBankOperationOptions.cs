@@ -39,6 +39,11 @@ namespace QUARATOR.Core.OperationEngine
         ErrorHandler = 0x00000004,
         // Start the operation without asking for its parameters
         ExecuteWithoutParams = 0x00000008,
+        // Start the created operation at once; the creation service takes it as a 0 or 1 flag
+        AutoStart = 0x00000010,
+        // Process the operation documents without terminating on the first one; the creation
+        // service takes it as a 0 or 1 flag
+        ProcessOperationDocumentsWithoutTerminating = 0x00000020,
 
         // No options, under the name the callers use
         Default = None

@@ -407,7 +407,7 @@ namespace QUARATOR.Core.OperationEngine
       createBankOperationService.Execute(provider);
 
       // Set after creation because it needs the new operation ID.
-      if (options.HasFlag(StartBankOperationOptions.UsesTypicalOperationErrorHandler))
+      if (options.HasFlag(StartBankOperationOptions.ErrorHandler))
       {
         RSetOperationErrorHandlerFlagService setOperationErrorHandlerFlagService = new RSetOperationErrorHandlerFlagService();
         {
@@ -941,7 +941,7 @@ namespace QUARATOR.Core.OperationEngine
 
             bOperationFinished = false;
 
-            if (bankPhase.State == BankPhaseState.Processed)
+            if (bankPhase.State == BankPhaseState.Finished)
             {
               // Outputs are saved in the same transaction as the completion, so both commit or
               // neither does.

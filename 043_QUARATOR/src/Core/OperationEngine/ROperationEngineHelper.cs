@@ -241,7 +241,7 @@ namespace QUARATOR.Core.OperationEngine
                 // Execute.
                 switch (transitionSystemNameID)
                 {
-                    case TransitionSystemName.RollbackAccount:
+                    case TransitionSystemName.ROLLBACK:
                         operWorkflow.Rollback();
                         break;
                     
@@ -354,7 +354,7 @@ namespace QUARATOR.Core.OperationEngine
         /// </summary>
         public void ExecuteTransition(string transitionName, ICollection<IBDObjectReference> objects, INamedNullableValueList parameters, IUser user, IWorkstation workstation, IDepartment department, DateTime operDate, TerminateEventHandler terminateCallback)
         {
-            TransitionSystemName transitionSystemName = TransitionSystemName.ObjectNotSet;
+            TransitionSystemName transitionSystemName = TransitionSystemName.NoName;
             // ToUpper returns a new string and the result is discarded here, so transitionName
             // keeps its original case.
             transitionName.ToUpper();            
@@ -384,7 +384,7 @@ namespace QUARATOR.Core.OperationEngine
                 foreach (IState state in operationType.ApplicationStates)
                 {
                     ITransition transition = operationType.Transitions.FindByName(state.ApplicationStateID, transitionName);
-                    if (transition != null && transition.SystemName != TransitionSystemName.ObjectNotSet)
+                    if (transition != null && transition.SystemName != TransitionSystemName.NoName)
                     {
                         transitionSystemName = transition.SystemName;
                         break;
@@ -392,7 +392,7 @@ namespace QUARATOR.Core.OperationEngine
                 }
 
                 // переход без системного имени выполняем так же, как для бизнес-объектов
-                if (transitionSystemName == TransitionSystemName.ObjectNotSet)
+                if (transitionSystemName == TransitionSystemName.NoName)
                 {
                     // Operations whose transition has no system name join the business objects and
                     // go through the named-transition service.
@@ -936,15 +936,15 @@ namespace QUARATOR.Core.OperationEngine
             foreach (IBankOperation operation in operations)
             {
                 Boolean startActivity = false;
-                if ((operation.State == BankOperationState.In_processing) || (operation.State == BankOperationState.Planned))
+                if ((operation.State == BankOperationState.Works) || (operation.State == BankOperationState.Created))
                 {
-                    if (operation.State == BankOperationState.In_processing)
+                    if (operation.State == BankOperationState.Works)
                     {
                         startActivity = true;
                     }
-                    else if (operation.State == BankOperationState.Planned)
+                    else if (operation.State == BankOperationState.Created)
                     {
-                        if ((operation.CurrentPhase.State == BankPhaseState.Planned) || (operation.CurrentPhase.State == BankPhaseState.Awaiting))
+                        if ((operation.CurrentPhase.State == BankPhaseState.ReadyForExecute) || (operation.CurrentPhase.State == BankPhaseState.Awaiting))
                         {
                             startActivity = true;
                         }
@@ -1073,7 +1073,7 @@ namespace QUARATOR.Core.OperationEngine
         /// </summary>
         public void ExecuteTransitionBySystemName(IExecuteTransitionForObjectParameter tranParam)
         {
-            if (tranParam.TransitionSystemNameID != TransitionSystemName.ObjectNotSet)
+            if (tranParam.TransitionSystemNameID != TransitionSystemName.NoName)
             {
                 this.ExecuteTransitionBySystemName(tranParam.TransitionSystemNameID, tranParam.Objects);
             }
@@ -1245,10 +1245,10 @@ namespace QUARATOR.Core.OperationEngine
 
                     switch (transitionSystemNameID)
                     {
-                        case TransitionSystemName.CompleteWorkoff:
+                        case TransitionSystemName.EXECUTE:
                             workFlow.Execute();
                             break;
-                        case TransitionSystemName.RollbackAccount:
+                        case TransitionSystemName.ROLLBACK:
                             workFlow.Rollback();
                             break;
                         case TransitionSystemName.RollbackClose:
@@ -1373,7 +1373,7 @@ namespace QUARATOR.Core.OperationEngine
                 String tranName = tranParam.TransitionName;
                 // A system name, when set, replaces the plain name as the cache key, using the
                 // enum's text form. The two kinds of answer are stored under different inner keys.
-                if (tranParam.TransitionSystemNameID != QUARATOR.Business.TypeManager.TransitionSystemName.ObjectNotSet)
+                if (tranParam.TransitionSystemNameID != QUARATOR.Business.TypeManager.TransitionSystemName.NoName)
                 { //иначе - по имени системного перехода
                     tranName = tranParam.TransitionSystemNameID.ToString();
                 }
@@ -1430,7 +1430,7 @@ namespace QUARATOR.Core.OperationEngine
                         {
                             string sql = null;
                             RBaseCommand command = null;
-                            if (tranParam.TransitionSystemNameID != TransitionSystemName.ObjectNotSet)
+                            if (tranParam.TransitionSystemNameID != TransitionSystemName.NoName)
                             {
                                 sql = "select ID, Base_ID as TypeID, Levl as Enabled from table(STATE_MACHINE.IsSelectedObjectSysTransEnable(:nTranSysName))";
                                 command = new RBaseCommand(sql);

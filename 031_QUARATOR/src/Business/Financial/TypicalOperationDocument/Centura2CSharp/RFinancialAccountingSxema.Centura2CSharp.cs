@@ -149,12 +149,12 @@ namespace QUARATOR.Business.Financial.TypicalOperationDocument.Centura2CSharp
             // The type ID decides IsBalance, and through it the sign of BalanceBaseID. Changing it
             // later would redirect every load and save to different rows.
             if (isBalance)
-                SetTypeID(RObjectStandardTypes.OBJECT_TYPE_BALANCE_FIN_SXEMA);
+                SetTypeID(RObjectStandardTypes.FinancialAccountingSxema);
             else
-                SetTypeID(RObjectStandardTypes.OBJECT_TYPE_BUDGET_FIN_SXEMA);
+                SetTypeID(RObjectStandardTypes.FinancialAccountingSxemaNoBalanse);
         }
 
-        public bool IsBalance { get{return TypeID == (long)RObjectStandardTypes.OBJECT_TYPE_BALANCE_FIN_SXEMA;} }
+        public bool IsBalance { get{return TypeID == (long)RObjectStandardTypes.FinancialAccountingSxema;} }
 
         /// <summary>
         /// This is the key under which every child collection is loaded and validated. It is the
@@ -1066,7 +1066,7 @@ namespace QUARATOR.Business.Financial.TypicalOperationDocument.Centura2CSharp
                 {
                     res.Add(new CutObject(account,
                                            (long)
-                                           RObjectStandardTypes.OBJ_LOCK_TYPICAL_BALANCE_CHART_OF_ACCTS));
+                                           RObjectStandardTypes.RAccointingPlanAccount));
                 }
             }
 
@@ -1079,7 +1079,7 @@ namespace QUARATOR.Business.Financial.TypicalOperationDocument.Centura2CSharp
                 if (!addedDocIds.Exists(x => x.ID == wire.AccountngDocumentID))
                 {
                     var co = new CutObject(wire.AccountngDocumentID,
-                        (long)RObjectStandardTypes.OBJECT_TYPE_OPERATION_DOCUMENT);
+                        (long)RObjectStandardTypes.OperationDocument);
                     addedDocIds.Add(co);
                     res.Add(co);
                 }
@@ -1102,7 +1102,7 @@ namespace QUARATOR.Business.Financial.TypicalOperationDocument.Centura2CSharp
 
                 if (reference.PrevObjectRef.TypeID ==
                     (long)
-                    RObjectStandardTypes.OBJ_LOCK_FINANCIAL_ACCOUNTING_SCHEMA &&
+                    RObjectStandardTypes.FinancialAccountingSxema &&
                     reference.PrevObjectRef.ID == ID)
                 {
                     isNew = New;
@@ -1118,7 +1118,7 @@ namespace QUARATOR.Business.Financial.TypicalOperationDocument.Centura2CSharp
                 }
 
                 if (reference.PrevObjectRef.TypeID ==
-                    (long)RObjectStandardTypes.OBJ_LOCK_TYPICAL_BALANCE_CHART_OF_ACCTS)
+                    (long)RObjectStandardTypes.RAccointingPlanAccount)
                 {
 
                     // Both the default method and every extra method are rewritten, so that no
@@ -1143,7 +1143,7 @@ namespace QUARATOR.Business.Financial.TypicalOperationDocument.Centura2CSharp
                 }
 
                 if (reference.PrevObjectRef.TypeID ==
-                    (long)RObjectStandardTypes.OBJECT_TYPE_OPERATION_DOCUMENT)
+                    (long)RObjectStandardTypes.OperationDocument)
                 {
                     foreach (RTypicalWire wire in TypicalWireCollection)
                     {
