@@ -10,5 +10,7 @@ namespace QUARATOR.Collection
         // A cache that no fill has started yet
         None = Created,
 		// Names that the report viewers use
-		Finished = Filled, ErrorInFill = FilledWithException, Error = FilledWithException}
+		Finished = Filled, ErrorInFill = FilledWithException, Error = FilledWithException,
+		// Names that the data grid uses
+		InitContext = Created, RunAsync = Filling, Loaded = Filled, Sleep = PartlyFilled}
 }

@@ -774,7 +774,7 @@ namespace QUARATOR.CoreActivities.DataGrid
 				this.ErrorAndTerminate(ex.Message);
 			}
 
-            dataGrid = ReportHelper.FindFirstChildElement<DataGrid>(tableConteiner);
+            dataGrid = Helper.FindFirstChildElement<DataGrid>(tableConteiner);
 
             if (dataGrid == null)
                 dataGrid = Helper.FindFirstChildElement<DataGrid>(tableConteiner);

@@ -356,16 +356,16 @@ namespace QUARATOR.CoreActivities.DataGrid
 		public override void TryRunCommandByHotKey(String hotKey)
 		{
 			ObservableCollection<IViewModelMenuItem> items = GetConstructorContextMenuItems();
-			IViewModelMenuItem itemByHotKey = items.FindByHotKey(hotKey);
+			IViewModelMenuItem itemByHotKey = CommonExt.FindByHotKey(items, hotKey);
 			if (itemByHotKey == null)
 			{
 				items = GetBusinessObjectTransitionsContextMenuItems();
-				itemByHotKey = items.FindByHotKey(hotKey);
+				itemByHotKey = CommonExt.FindByHotKey(items, hotKey);
 			}
 			if (itemByHotKey == null)
 			{
 				items = GetReportTransitionsContextMenuItems(Report, SelectedItems, SqlCollection.Parameters);
-				itemByHotKey = items.FindByHotKey(hotKey);
+				itemByHotKey = CommonExt.FindByHotKey(items, hotKey);
 			}
 
 			if (itemByHotKey != null)
@@ -626,7 +626,7 @@ namespace QUARATOR.CoreActivities.DataGrid
 								}
 
                                 IBankOperation operation = ScriptState.BankOperation as IBankOperation;
-                                IBankOperationParameter p = operation.CreateOperationParameter(assignment, TypeOfParameter.Output, val.ToString());
+                                IBankOperationParameter p = operation.CreateOperationParameter(assignment, TypeOfParameter.String, val.ToString());
                                 p.Save(provider);
                             }
 							catch (Exception ex)

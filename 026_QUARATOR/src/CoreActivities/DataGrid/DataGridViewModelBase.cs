@@ -369,6 +369,37 @@ namespace QUARATOR.CoreActivities.DataGrid
             }
         }
 
+        /// <summary>
+        /// The grid's context menu, rebuilt after ReSetContextMenu.
+        /// </summary>
+        public ObservableCollection<object> ContextMenu
+        {
+            get { return GetContextMenuItems(); }
+        }
+
+        /// <summary>
+        /// Transitions of the given report over the given rows; null parameters keep the collection's own.
+        /// </summary>
+        protected ObservableCollection<IViewModelMenuItem> GetReportTransitionsContextMenuItems(IReport report, IList selectedItems, IEnumerable<ICheckedNamedValue> collectionParameters)
+        {
+            IReportTransitionService service = ReportTransitionService;
+            if (service.Report != report)
+                service.Report = report;
+            service.SelectedItems = selectedItems;
+            if (collectionParameters != null)
+                service.CollectionParameters = collectionParameters;
+            return service.GetReportTransitionsContextMenuItems();
+        }
+
+        /// <summary>
+        /// Toolbar operations of a base type. The database gives no toolbar menu in the code, so the
+        /// base grid adds none; a derived model that has its own returns them here.
+        /// </summary>
+        protected virtual RMenuItems GetToolbarMenuItems(long baseTypeID)
+        {
+            return null;
+        }
+
         protected ObservableCollection<object> m_ContextMenuItems;
         protected bool m_bRebuildMenu = false;
 
@@ -437,7 +468,7 @@ namespace QUARATOR.CoreActivities.DataGrid
 
             if (menuItems != null && menuItems.Count > 0)
             {
-                ObservableCollection<IViewModelMenuItem> viewModelMenuItems = menuItems.GetViewModelCollection(ToolbarBusinessObjectTransitionCommand);
+                ObservableCollection<IViewModelMenuItem> viewModelMenuItems = menuItems.GetViewModelCollection(ExecuteTransitionCommand);
                 if (viewModelMenuItems != null && viewModelMenuItems.Count > 0)
                 {
                     foreach (RViewModelMenuItem item in viewModelMenuItems)
@@ -715,7 +746,7 @@ namespace QUARATOR.CoreActivities.DataGrid
                             " TypeID="+idType.ToString() + ") по двойному клику мышкой  \n вызова построителя контекстного меню \n", e));
                     }
 
-                    REnvironment.Current.Protocol.PutMessage(RProtocolMessageTypes.Success,
+                    REnvironment.Current.Protocol.PutMessage(RProtocolMessageTypes.Information,
                         "Вызвали операцию по двойному клику мышкой построителя контекстного меню\n"
                         + "ID = " + idDoc.ToString() + ", TypeID=" + idType.ToString());
 

@@ -133,6 +133,12 @@ namespace QUARATOR.Business.TypeManager
         /// </summary>
         [DisplayString("Актуализация")]
         ACTIVATE = 24,
+        /// <summary>
+        /// Просмотр выполненного запроса. Its database code is not given in the code, so the value
+        /// matches no transition and the right is granted by no row.
+        /// </summary>
+        [DisplayString("Просмотр выполненного запроса")]
+        RAW_REQ = -1,
 
         // Other names of the same transitions, as the screens use them.
         Empty = NoName,
