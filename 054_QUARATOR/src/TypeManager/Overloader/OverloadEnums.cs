@@ -14,7 +14,13 @@ namespace QUARATOR.TypeManager.Overloader
         Load,
         NotInterfaseLoad,
         // A new overloader being created
-        New
+        New,
+        // A batch of objects kept in a file: items are added, removed and saved to files
+        ObjectFile,
+        // Conflicts of a loaded batch are being found and resolved
+        Setup,
+        // Runs with no dialogs, taking the preset file name
+        Auto
     }
 
     /// <summary>
@@ -44,7 +50,10 @@ namespace QUARATOR.TypeManager.Overloader
         LoadValidationBlocked, 
 
         [DisplayString("Ошибка загрузки")]
-        LoadError
+        LoadError,
+
+        [DisplayString("Новый объект")]
+        NewObject
     }
 
     /// <summary>
