@@ -571,7 +571,7 @@ namespace QUARATOR.Business.Agree
                 {
                     return "<Всегда>";
                 }
-                else if (AccountType.OpenMode == ROpenAccountMode.Operator)
+                else if (AccountType.OpenMode == ROpenAccountMode.Alter)
                 {
                     return "<может быть открыт оператором>";
                 }

@@ -232,7 +232,7 @@ namespace QUARATOR.Business.Agree
 					{
 						if (BankProduct.OwnerTypeID == (long)RObjectStandardTypes.Agree)
 						{
-							m_owner = REnvironment.Current.BusinessObjectFactory.GetObject(OwnerID, (long)RObjectStandardTypes.Client) as IClient;
+							m_owner = REnvironment.Current.BusinessObjectFactory.GetObject(OwnerID, (long)RObjectStandardTypes.RegisteredClient) as IClient;
 						}
 						else
 						{

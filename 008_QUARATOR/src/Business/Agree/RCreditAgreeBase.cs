@@ -506,7 +506,7 @@ namespace QUARATOR.Business.Agree
                     {
                         Summ.Amount = _bankProdict.CreditProductPart.CreditMinSum;
                     }
-                    else if (_bankProdict.CreditProductPart.CreditSumForNewlyAgree == RCreditSumForNewlyAgreePeriod.Max)
+                    else if (_bankProdict.CreditProductPart.CreditSumForNewlyAgree == RCreditSumForNewlyAgreePeriod.MaxCreditSum)
                     {
                         Summ.Amount = _bankProdict.CreditProductPart.CreditMaxSum;
                     }
@@ -525,7 +525,7 @@ namespace QUARATOR.Business.Agree
                             // the agreement amount itself is set to 0.
                             CreditLineSum = Math.Round((_bankProdict.CreditProductPart.CreditMinSum ?? 0) / _bankProdict.Currency.CRCF, 0);
                         }
-                        else if (_bankProdict.CreditProductPart.CreditSumForNewlyAgree == RCreditSumForNewlyAgreePeriod.Max)
+                        else if (_bankProdict.CreditProductPart.CreditSumForNewlyAgree == RCreditSumForNewlyAgreePeriod.MaxCreditSum)
                         {
                             CreditLineSum = Math.Round((_bankProdict.CreditProductPart.CreditMaxSum ?? 0) / _bankProdict.Currency.CRCF, 0);
                         }

@@ -241,7 +241,7 @@ namespace QUARATOR.Business.Agree
                     decimal transhSumm = 0;
                     if (BankProduct.CreditProductPart.CreditSumForNewlyAgree == RCreditSumForNewlyAgreePeriod.MinCreditSum)
                     { transhSumm = BankProduct.CreditProductPart.CreditMinSum ?? 0; }
-                    else if (BankProduct.CreditProductPart.CreditSumForNewlyAgree == RCreditSumForNewlyAgreePeriod.Maximum)
+                    else if (BankProduct.CreditProductPart.CreditSumForNewlyAgree == RCreditSumForNewlyAgreePeriod.MaxCreditSum)
                     { transhSumm = BankProduct.CreditProductPart.CreditMaxSum ?? 0; }
                     // The default is capped at the line's unused sum, which is never below zero.
                     // For example, a product minimum of 500, a line of 1000 and 700 given yields

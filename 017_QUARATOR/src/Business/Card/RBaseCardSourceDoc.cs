@@ -654,7 +654,7 @@ namespace QUARATOR.Business.Card
 
                 #region Дизайн карты
                 // Virtual cards skip the design check.
-                if (CreationCardType != CardTypes.CTypVirtual)
+                if (CreationCardType != CardTypes.VirtualCard)
                 {
                     ValidateDesign(errors);
                 }

@@ -512,6 +512,9 @@ namespace QUARATOR.Business.TypeManager
         TypicalPaymentDocumentBeneficiary = NOMINAL_ACCOUNT_BENEFICIARY,
         // The link of the client identity document types: base documents and the slave ones that follow them
         BaseDocumentsForSlaveLinks = BASE_CLIENT_IDENTDOC_TYPE,
+        // Link between a card range and its departments. Its database code is not given here:
+        // -1 matches no stored link, so a range lists no departments until the code is set.
+        QUARATORCardsRange = -1,
     }
 
     /// <summary>

@@ -616,7 +616,9 @@ namespace QUARATOR.Business.TypeManager
 
         Empty = None,
         // Sets the schedule of a reglament diagram node; its database id is not in the code
-        SetScheduleOnDiagNode = 626
+        SetScheduleOnDiagNode = 626,
+        // Right to see a card's full number; its database id is not in the code (looked up by name)
+        VIEW_FULL_CARD_NUMBER = 627
 
     }
 }

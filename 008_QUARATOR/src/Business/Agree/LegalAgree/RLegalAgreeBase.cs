@@ -122,7 +122,7 @@ namespace QUARATOR.Business.Agree.LegalAgree
             if (objOfficerTypicalLink != null)
             {
                 RObjectLinkCollection objOfficerLinksCollection = new RObjectLinkCollection(ObjectLinkCollection.Where(entry => entry.TypicalLinkMember.TypicalLink.ID == objOfficerTypicalLink.ID
-                     && entry.ApplicationState == RTypicalLinkMemberState.Actual &&
+                     && entry.ApplicationState == RTypicalLinkMemberState.Active &&
                      entry.TypicalLinkMember.ID == d_responseOfficerLinkID));
                 foreach(RObjectLink intEntry in objOfficerLinksCollection)
                 {
@@ -163,7 +163,7 @@ namespace QUARATOR.Business.Agree.LegalAgree
             {
                 RObjectLinkCollection objLegalSignDocsLinksCollection = new RObjectLinkCollection( 
                     ObjectLinkCollection.Where(entry => entry.TypicalLinkMember.TypicalLink.ID == objLegalSignDocumentTypicalLink.ID
-                        && entry.ApplicationState == RTypicalLinkMemberState.Actual &&
+                        && entry.ApplicationState == RTypicalLinkMemberState.Active &&
                         entry.TypicalLinkMember.ID == d_legalSignDocumentLinkID));
                 foreach (RObjectLink intEntry in objLegalSignDocsLinksCollection)
                 {
@@ -206,7 +206,7 @@ namespace QUARATOR.Business.Agree.LegalAgree
             {
                 RObjectLinkCollection objAccOperTrustLinksCollection = new RObjectLinkCollection(
                     ObjectLinkCollection.Where(entry => entry.TypicalLinkMember.TypicalLink.ID == objAccTrustTypicalLink.ID
-                        && entry.ApplicationState == RTypicalLinkMemberState.Actual &&
+                        && entry.ApplicationState == RTypicalLinkMemberState.Active &&
                         entry.TypicalLinkMember.ID == d_accountOperationsTrustLinkID));
                 foreach (RObjectLink intEntry in objAccOperTrustLinksCollection)
                 {
@@ -473,7 +473,7 @@ namespace QUARATOR.Business.Agree.LegalAgree
                     // Matches on typical link 192 and member ID only, so every current officer
                     // link to that user is marked deleted.
                     var links = ObjectLinkCollection.Where(entry => entry.TypicalLinkMember.TypicalLink.ID == 192 &&
-                                                                    entry.ApplicationState == RTypicalLinkMemberState.Actual  &&
+                                                                    entry.ApplicationState == RTypicalLinkMemberState.Active  &&
                                                                     entry.Member.ID == id);
 
                     foreach (var entry in links)
@@ -485,7 +485,7 @@ namespace QUARATOR.Business.Agree.LegalAgree
                 {
                     RObjectLink link = new RObjectLink();
                     link.Create(officerLink, this, new RTypicalLinkRole(), intEntry, new RTypicalLinkRole(), null, null, pConnection.ScriptState.User, String.Empty,
-                        RTypicalLinkMemberState.Actual);
+                        RTypicalLinkMemberState.Active);
                     ObjectLinkCollection.Add(link);
                 }
             }
@@ -520,7 +520,7 @@ namespace QUARATOR.Business.Agree.LegalAgree
                     intEntry.Deleted = false;
                     decimal id = intEntry.ID;
                     var links = ObjectLinkCollection.Where(entry => entry.TypicalLinkMember.TypicalLink.ID == 186 &&
-                                                                      entry.ApplicationState == RTypicalLinkMemberState.Actual && entry.Member.ID == id);
+                                                                      entry.ApplicationState == RTypicalLinkMemberState.Active && entry.Member.ID == id);
 
                     foreach (var entry in links)
                     {
@@ -531,7 +531,7 @@ namespace QUARATOR.Business.Agree.LegalAgree
                 {
                     RObjectLink link = new RObjectLink();
                     link.Create(mdSignDocTypicalLinkMember, this, new RTypicalLinkRole(), intEntry, new RTypicalLinkRole(), null, null, pConnection.ScriptState.User, String.Empty,
-                        RTypicalLinkMemberState.Actual);
+                        RTypicalLinkMemberState.Active);
                     ObjectLinkCollection.Add(link);
                 }
             }
@@ -561,7 +561,7 @@ namespace QUARATOR.Business.Agree.LegalAgree
                         intEntry.Deleted = false;
                         decimal id = intEntry.ID;
                         var links = ObjectLinkCollection.Where(entry => entry.TypicalLinkMember.TypicalLink.ID == 11 &&
-                                                                        entry.ApplicationState == RTypicalLinkMemberState.Actual && entry.Member.ID == id);
+                                                                        entry.ApplicationState == RTypicalLinkMemberState.Active && entry.Member.ID == id);
 
                         foreach (var entry in links)
                         {

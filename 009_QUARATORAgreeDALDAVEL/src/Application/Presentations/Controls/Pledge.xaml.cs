@@ -481,7 +481,7 @@ namespace QUARATOR.Agree.DALDAVEL.Application.Presentations.Controls
             link.Create(tLinkMember, Agree, tLinkMember.PrimaryMemberRole, null, 
                                           tLinkMember.SecondaryMemberRole,
                                           REnvironment.Current.OperDate, null, REnvironment.Current.User, "",
-                                          RTypicalLinkMemberState.Actual);
+                                          RTypicalLinkMemberState.Active);
             
             // The link is added to the agreement before the pledge wraps it, so it is part of the
             // agreement's links.

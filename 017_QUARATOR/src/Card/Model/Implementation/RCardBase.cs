@@ -1696,20 +1696,20 @@ namespace QUARATOR.Card.Model.Implementation
             #region purchase
             RCardLimitActivity objActivityLimitDomestic = new RCardLimitActivity();            
             objActivityLimitDomestic.New = true;
-            objActivityLimitDomestic.ActivityVariant = QUARATOR.Business.Card.LimitActivityVariants.Domestic; //Внутриресурбликанских операций
+            objActivityLimitDomestic.ActivityVariant = QUARATOR.Business.Card.LimitActivityVariants.First; //Внутриресурбликанских операций
             objActivityLimitDomestic.SetEmpty();            
 
             RCardLimitActivity objActivityLimitForeign = new RCardLimitActivity();
             objActivityLimitForeign.New = true;
             objActivityLimitForeign.SetEmpty();
-            objActivityLimitForeign.ActivityVariant = QUARATOR.Business.Card.LimitActivityVariants.International; //Вне республик е(International)
+            objActivityLimitForeign.ActivityVariant = QUARATOR.Business.Card.LimitActivityVariants.Second; //Вне республик е(International)
             #endregion purchase 
 
-            QUARATOR.Business.Card.ICardLimitActivityBase objActivitieLimitDomain = gGroup.OnlineParameters.LimitActivities.Where(v => v.ActivityVariant == QUARATOR.Business.Card.LimitActivityVariants.Domestic).FirstOrDefault();
+            QUARATOR.Business.Card.ICardLimitActivityBase objActivitieLimitDomain = gGroup.OnlineParameters.LimitActivities.Where(v => v.ActivityVariant == QUARATOR.Business.Card.LimitActivityVariants.First).FirstOrDefault();
             if (objActivitieLimitDomain != null && !objActivitieLimitDomain.IsEmpty)
                 objActivitieLimitDomain.CopyTo(objActivityLimitDomestic);
 
-            QUARATOR.Business.Card.ICardLimitActivityBase objActivityLimitForeignTemp = gGroup.OnlineParameters.LimitActivities.Where(v => v.ActivityVariant == QUARATOR.Business.Card.LimitActivityVariants.International).FirstOrDefault();
+            QUARATOR.Business.Card.ICardLimitActivityBase objActivityLimitForeignTemp = gGroup.OnlineParameters.LimitActivities.Where(v => v.ActivityVariant == QUARATOR.Business.Card.LimitActivityVariants.Second).FirstOrDefault();
             if (objActivityLimitForeignTemp != null && !objActivityLimitForeignTemp.IsEmpty)
                 objActivityLimitForeignTemp.CopyTo(objActivityLimitForeign);                
 
@@ -1726,7 +1726,7 @@ namespace QUARATOR.Card.Model.Implementation
             card.limitActivities = new RCardLimitActivityCollection(card.PAN);
             for (int i = 0; i < card.limitActivities.Count; i++)
             {
-                if (card.limitActivities[i].ActivityVariant == QUARATOR.Business.Card.LimitActivityVariants.Domestic)
+                if (card.limitActivities[i].ActivityVariant == QUARATOR.Business.Card.LimitActivityVariants.First)
                 {
                     card.limitActivities[i].New = false;                
                 }

@@ -42,7 +42,7 @@ namespace QUARATOR.Card.Model.Implementation
                             {
                                 New = true
                             };
-                    limitActivity.ActivityVariant = LimitActivityVariants.AllLimitsOnOneOperation;
+                    limitActivity.ActivityVariant = LimitActivityVariants.First;
                     // SetEmpty runs after the variant is assigned here but before it in the second
                     // entry; if SetEmpty resets the variant, the two entries would differ in
                     // outcome.
@@ -56,7 +56,7 @@ namespace QUARATOR.Card.Model.Implementation
                                 New = true
                             };
                     limitActivity2.SetEmpty();
-                    limitActivity2.ActivityVariant = LimitActivityVariants.LimitOnOperations;
+                    limitActivity2.ActivityVariant = LimitActivityVariants.Second;
                     ((ICollection<ICardLimitActivity>)emptyLimitActivitiesList).Add(limitActivity2);
                 }
 
