@@ -516,6 +516,9 @@ namespace QUARATOR.Business.TypeManager
         BaseDocumentsForSlaveLinks = BASE_CLIENT_IDENTDOC_TYPE,
         // The link of an account with its responsible officers; its database key is not given in the code
         Account_Officer = -1,
+        // Link between a card range and its departments. Its database code is not given here:
+        // -2 matches no stored link, so a range lists no departments until the code is set.
+        QUARATORCardsRange = -2,
     }
 
     /// <summary>
