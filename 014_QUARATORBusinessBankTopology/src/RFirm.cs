@@ -66,7 +66,7 @@ namespace QUARATOR.Business.BankTopology {
     protected override void Initialize() {
       base.Initialize();
       // Firms share the BranchOffice type ID.
-      this.SetTypeID((long)ObjectType.BranchOffice);
+      this.SetTypeID((long)RObjectStandardTypes.Branch);
     }
 
     [RSavedProperty("B55MBID", "p_nMBID")]

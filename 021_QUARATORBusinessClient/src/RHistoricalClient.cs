@@ -407,7 +407,7 @@ namespace QUARATOR.Business.Client
 
             if (addressType != 0)
             {
-                RAddress address = Addresses.FindByAddressType(addressType);
+                RHistoricalAddress address = Addresses.FindByAddressType(addressType);
                 ret = address.GetNonSavedAddressByTemplate((decimal)QUARATOR.Business.Address.AddressTemplate.AddressTemplateID.AddressLine1);
             }
             return ret;

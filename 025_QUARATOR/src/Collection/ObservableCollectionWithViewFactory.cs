@@ -172,6 +172,21 @@ namespace QUARATOR.Collection
 		}
 
 		/// <summary>
+		/// Deletes only the items marked Deleted; the other changes still need Save.
+		/// </summary>
+		public virtual void DeleteDeleted(IRSaveProvider provider)
+		{
+			foreach (T item in this)
+			{
+				IBaseObject baseObject = item as IBaseObject;
+				if (baseObject != null && baseObject.Deleted)
+				{
+					baseObject.Delete(provider);
+				}
+			}
+		}
+
+		/// <summary>
 		/// Есть ли элемент, который нужно сохранить
 		/// </summary>
 		protected virtual bool IsChanged
