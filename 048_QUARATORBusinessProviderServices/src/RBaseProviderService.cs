@@ -544,7 +544,7 @@ namespace QUARATOR.Business.ProviderServices
                 // The collection item is looked up once. After that the cached item is returned,
                 // and the code is converted to int for FindByID.
                 if (this.ReasonOfCancellationCode.HasValue && this.objReasonOfCancellation == null)
-                    this.objReasonOfCancellation = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.ProvCanReason).FindByID(Convert.ToInt32(ReasonOfCancellationCode));
+                    this.objReasonOfCancellation = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.ReasonsOfCancellation).FindByID(Convert.ToInt32(ReasonOfCancellationCode));
                 return this.objReasonOfCancellation;
             }
             set

@@ -219,7 +219,7 @@ namespace QUARATOR.Business.ProviderServices
                 CheckLoad();
                 // The saved code is resolved through the external-system list on every read, so
                 // the result follows the current list contents rather than a cached item.
-                return RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.ExternalSystemClsCode).FindByID(SYSN);
+                return RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.ExternalSystemNames).FindByID(SYSN);
             }
             set
             {
@@ -364,7 +364,7 @@ namespace QUARATOR.Business.ProviderServices
                 // external system, so it depends on SYSN being loaded first.
                 if (objRecipientPoint == null && sRecipientPointCode != string.Empty)
                 {
-                    objRecipientPoint = RPointOfService.GetPointOfService(sRecipientPointCode, RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.ExternalSystemClsCode).FindByID(sSYSN));
+                    objRecipientPoint = RPointOfService.GetPointOfService(sRecipientPointCode, RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.ExternalSystemNames).FindByID(sSYSN));
                 }
                 return objRecipientPoint;
             }
@@ -426,7 +426,7 @@ namespace QUARATOR.Business.ProviderServices
                 // as is.
                 if (objSenderPoint == null && sSenderPointCode != string.Empty)
                 {
-                    objSenderPoint = RPointOfService.GetPointOfService(sSenderPointCode, RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.ExternalSystemClsCode).FindByID(sSYSN));
+                    objSenderPoint = RPointOfService.GetPointOfService(sSenderPointCode, RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.ExternalSystemNames).FindByID(sSYSN));
                 }
                 return objSenderPoint;
             }

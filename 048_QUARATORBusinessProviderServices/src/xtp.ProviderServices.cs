@@ -513,7 +513,7 @@ namespace QUARATOR.Business.ProviderServices.Notification
             // StringID becomes ConstantName, and the channel counts as meant for clients when
             // ShortName contains the character 'C'. A null ShortName throws here and leaves the
             // cache unset.
-            IEnumerable<RNotificationChannel> lstChannels = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.NotificationChannels).Select(item => new RNotificationChannel(item.ID, item.Name, item.StringID, item.ShortName.Contains('C')));
+            IEnumerable<RNotificationChannel> lstChannels = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.NotificationSendingChannelTypes).Select(item => new RNotificationChannel(item.ID, item.Name, item.StringID, item.ShortName.Contains('C')));
             
             AddRange(lstChannels);
         }

@@ -264,6 +264,11 @@ namespace QUARATOR.Collection
 		SystemSheduleDocumentPaternRisk = -910,
 		TypesOfCollateralNDInventory = -911,
 		sctLoanAndDebitPlan = -912,
-		sctTimeInterval = -913
+		sctTimeInterval = -913,
+
+		// Provider services' collections whose database ids are not given in the code
+		TypicalProviderMessageConstantNames = -1401,
+		OutOfBankDirection = -1402,
+		ApplicationState = -1403
 	}
 }

@@ -337,7 +337,7 @@ namespace QUARATOR.ProviderService.DALDAVEL.Applications.ViewModels
             {
                 if (this.objStandardChannels == null)
                 {
-                    this.objStandardChannels = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.NotificationChannels);
+                    this.objStandardChannels = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.NotificationSendingChannelTypes);
                 }
 
                 return this.objStandardChannels;
