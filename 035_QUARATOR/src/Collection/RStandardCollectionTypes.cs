@@ -270,6 +270,10 @@ namespace QUARATOR.Collection
 		TypeOfSourceObjectOfRIDFilter = -1401,
 		AccountingPlanAccountType = -1402,
 		BusinessObjectExtendPropertyStructure = -1403,
-		RegionalTypes = -1404
+		RegionalTypes = -1404,
+		// Provider services' collections whose database ids are not given in the code
+		TypicalProviderMessageConstantNames = -1501,
+		OutOfBankDirection = -1502,
+		ApplicationState = -1503
 	}
 }
