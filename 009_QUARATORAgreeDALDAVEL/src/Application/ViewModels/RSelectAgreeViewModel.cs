@@ -135,7 +135,7 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels
             get
             {
                 if (u_ShowAgreeOperation == null)
-                    u_ShowAgreeOperation = REnvironment.Current.SystemPreferences.TypicalOperationManager.GetTypicalOperation(TypicalOperationSystemName.EditCommomAgree);
+                    u_ShowAgreeOperation = REnvironment.Current.SystemPreferences.TypicalOperationManager.GetTypicalOperation(TypicalOperationSystemName.AGREE_EDIT);
                 return u_ShowAgreeOperation;
             }
         }

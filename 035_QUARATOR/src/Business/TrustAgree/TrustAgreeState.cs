@@ -11,6 +11,8 @@ namespace QUARATOR.Business.TrustAgree
         Blocked = 2,
         Control = 3,
         Edit = 4,
-        Close = 5
+        Close = 5,
+        // Termination of a trust, apart from Close; its code is not given, so it matches no stored state
+        Termination = -2
     }
 }

@@ -837,5 +837,9 @@ namespace QUARATOR.Business.TypeManager {
         ArbitraryAttributes3CardFHeader = EXTERNAL_AI_3CARDF,
         // A system name code that none of the names above stands for
         UserDefined = -1,
+        // The document number and the report that computes a document's close date; their codes
+        // are not given, so these match no stored attribute
+        DocNumber = -2,
+        CloseDateCalcReport = -3,
     }
 }
