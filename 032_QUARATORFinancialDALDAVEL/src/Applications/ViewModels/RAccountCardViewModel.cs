@@ -5,6 +5,7 @@ using System.Windows.Input;
 using QUARATOR.Activity.Core;
 using QUARATOR.BankOperation;
 using QUARATOR.Business.BankOperation;
+using QUARATOR.Business.Financial;
 using QUARATOR.Business.Financial.Agree;
 using QUARATOR.Business.Payment;
 using QUARATOR.Business.TypeManager;
