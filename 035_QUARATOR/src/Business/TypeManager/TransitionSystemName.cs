@@ -138,7 +138,7 @@ namespace QUARATOR.Business.TypeManager
         /// matches no transition and the right is granted by no row.
         /// </summary>
         [DisplayString("Просмотр выполненного запроса")]
-        RAW_REQ = -1,
+        RAW_REQ = -7,
 
         // Other names of the same transitions, as the screens use them.
         Empty = NoName,
