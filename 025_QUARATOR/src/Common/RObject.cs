@@ -51,6 +51,11 @@ namespace QUARATOR.Common
         }
 
         /// <summary>
+        /// The ID of an object not yet written to the database
+        /// </summary>
+        public const decimal EmptyID = 0;
+
+        /// <summary>
         /// Each key object identifies one slot in the base class field store; reference identity is
         /// what distinguishes slots, so a key must never be shared between two fields.
         /// </summary>

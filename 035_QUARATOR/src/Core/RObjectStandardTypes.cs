@@ -559,5 +559,13 @@ namespace QUARATOR.Core
         CollectionOfConstraints = 5026,
         Form = 5027,
         UserProfile_ = 5028,
+        /// <summary>
+        /// Signatory of a legal entity. Its code is not given; this value matches no real type.
+        /// </summary>
+        rotLegalPost = -90001,
+        /// <summary>
+        /// Unit of a legal entity. Its code is not given; this value matches no real type.
+        /// </summary>
+        rotLegalUnit = -90002,
     }
 }

@@ -141,7 +141,7 @@ namespace QUARATOR.Business.Legal
         private IStandardCollectionItem objInnMask;
 
         /// <summary>
-        /// The mask is taken from the BP_MASKS list only when that list has exactly one entry.
+        /// The mask is taken from the legal INN mask list only when that list has exactly one entry.
         /// Otherwise an empty item is used. Either result is cached for this object's lifetime.
         /// </summary>
         public string InnMask
@@ -150,7 +150,7 @@ namespace QUARATOR.Business.Legal
             {
                 if (objInnMask == null)
                 {
-                    IUserCollection collReg = RUserCollectionPull.GetUserCollection(RUserCollectionTypes.BP_MASKS);
+                    IUserCollection collReg = RUserCollectionPull.GetUserCollection(RUserCollectionTypes.INNMaskForLegal);
                     if (collReg.Count() == 1)
                     {
                         objInnMask = collReg[0];
@@ -1393,7 +1393,7 @@ namespace QUARATOR.Business.Legal
 
         private static string _maskForEnterInn;
         /// <summary>
-        /// Shared across all instances. The first read caches the name of the first BP_MASKS entry,
+        /// Shared across all instances. The first read caches the name of the first legal INN mask entry,
         /// or an empty string if the list is empty, and that cached value is kept for the process
         /// lifetime.
         /// </summary>
@@ -1404,7 +1404,7 @@ namespace QUARATOR.Business.Legal
                 if (_maskForEnterInn == null)
                 {
                     _maskForEnterInn = string.Empty;
-                    IStandardCollection collReg = RUserCollectionPull.GetUserCollection(RUserCollectionTypes.BP_MASKS);
+                    IStandardCollection collReg = RUserCollectionPull.GetUserCollection(RUserCollectionTypes.INNMaskForLegal);
                     if (collReg.Count > 0)
                     {
                         _maskForEnterInn = collReg[0].Name;
