@@ -563,5 +563,13 @@ namespace QUARATOR.Core
         // A bank operation, as the operation engine tells operations from other objects; its id
         // is not given in the code
         BANK_OPERATION = -1101,
+        /// <summary>
+        /// Signatory of a legal entity. Its code is not given; this value matches no real type.
+        /// </summary>
+        rotLegalPost = -90001,
+        /// <summary>
+        /// Unit of a legal entity. Its code is not given; this value matches no real type.
+        /// </summary>
+        rotLegalUnit = -90002,
     }
 }
