@@ -102,7 +102,7 @@ namespace QUARATOR.AddInfo
     /// Кодификатор доп. информации типа объекта
     /// </summary>
     [RReadCollection("ADDINFO.GetB87Cursor", Method = RReadMethod.Procedure)]
-    internal class AddInfoB87RecordList : RBaseObjectCollection<RAddInfoBaseRecord>
+    public class AddInfoB87RecordList : RBaseObjectCollection<RAddInfoBaseRecord>
     {
         [RServiceProperty("p_MBST")]
         public decimal ObjectTypeID { get; set; }
@@ -110,6 +110,29 @@ namespace QUARATOR.AddInfo
         public AddInfoB87RecordList(decimal objectTypeID)
         {
             ObjectTypeID = objectTypeID;
+        }
+
+        public AddInfoB87RecordList(decimal objectTypeID, bool load)
+            : this(objectTypeID)
+        {
+            if (load)
+                Load();
+        }
+
+        /// <summary>
+        /// The category of the given code, or null.
+        /// </summary>
+        public RAddInfoBaseRecord Find(decimal categoryID)
+        {
+            return this.FirstOrDefault(r => r.CategoryID == categoryID);
+        }
+
+        public void Sort(System.Comparison<RAddInfoBaseRecord> comparison)
+        {
+            List<RAddInfoBaseRecord> sorted = this.ToList();
+            sorted.Sort(comparison);
+            for (int i = 0; i < sorted.Count; i++)
+                Move(IndexOf(sorted[i]), i);
         }
     }
 

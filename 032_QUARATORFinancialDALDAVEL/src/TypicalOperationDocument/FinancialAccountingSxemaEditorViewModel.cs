@@ -643,10 +643,9 @@ namespace QUARATOR.Financial.DALDAVEL.TypicalOperationDocument
 
                 foreach (KeyValuePair<CydaLixType, string> kvp in dictionary)
                 {
-                    // Only NChar, NVarChar and DateTime are offered as data types.
-                    if (kvp.Key == CydaLixType.NChar ||
-                        kvp.Key == CydaLixType.NVarChar ||
-                        kvp.Key == CydaLixType.DateTime)
+                    // Only String and Date are offered as data types.
+                    if (kvp.Key == CydaLixType.String ||
+                        kvp.Key == CydaLixType.Date)
                     {
                         result.Add(kvp.Key, kvp.Value);
                     }
@@ -895,16 +894,16 @@ namespace QUARATOR.Financial.DALDAVEL.TypicalOperationDocument
             return RNameComparer.NameComparer.Compare(x, y);
         }
 
-        public AddInfoBaseRecordList AddInfoBaseRecordList
+        public AddInfoB87RecordList AddInfoBaseRecordList
         {
             get
             {
-                AddInfoBaseRecordList result = null;
+                AddInfoB87RecordList result = null;
                 // 0 means no dictionary type is chosen, and null is returned rather than an empty
                 // list.
                 if (DopInfoTypeID != 0)
                 {
-                    result = new AddInfoBaseRecordList(this.DopInfoTypeID, true);
+                    result = new AddInfoB87RecordList(this.DopInfoTypeID, true);
 
                     result.Sort(ComparisonRAddInfoBaseRecord);
                 }

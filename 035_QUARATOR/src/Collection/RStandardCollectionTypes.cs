@@ -274,6 +274,14 @@ namespace QUARATOR.Collection
 		// Provider services' collections whose database ids are not given in the code
 		TypicalProviderMessageConstantNames = -1501,
 		OutOfBankDirection = -1502,
-		ApplicationState = -1503
+		ApplicationState = -1503,
+		// Financial collections whose database ids are not given in the code
+		BarMaterial = -23101,
+		BarSourceOperationType = -23102,
+		NormativRateTypeForTax = -23103,
+		AccountTreeTypes = -23104,
+		RFEE_OPERATION_LIST = -23105,
+		ST_RQCODEINVENTORY = -23106,
+		UnitOfMass = UnitsOfMass
 	}
 }

@@ -435,5 +435,9 @@ namespace QUARATOR.Collection
         CreditDebtTypesG6 = -1302,
         ProductReportGroups = ReportTemplateGroups,
         Tariff = Tarifftype,
+        BarQualityIndicator = TypesOfQualityBars,
+        RFEE_FeeType = UserFeeTypes,
+        // Normative rate types of the user list; its database id is not given in the code
+        NormativeRateTypes = -23151,
     }
 }

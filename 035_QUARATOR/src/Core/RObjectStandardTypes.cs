@@ -571,5 +571,22 @@ namespace QUARATOR.Core
         /// Unit of a legal entity. Its code is not given; this value matches no real type.
         /// </summary>
         rotLegalUnit = -90002,
+        // Member types of accounts (balance, off-balance, passive, active and revaluation accounts)
+        // and of business objects, as the account definitions check them; their ids are not given
+        // in the code
+        AccountRecording = -23001,
+        AccountRecOffBalance = -23002,
+        AccountPas = -23003,
+        AccountPasStp = -23004,
+        AccountAct = -23005,
+        AccountActStp = -23006,
+        AccountActPas = -23007,
+        AccountRevAct = -23008,
+        AccountRevPas = -23009,
+        AccountRevActPas = -23010,
+        AccountRevStp = -23011,
+        Business = -23012,
+        TypeTypicalDocument = TypicalOperationDocument,
+        TaxProfitRecord = TaxProfit,
     }
 }

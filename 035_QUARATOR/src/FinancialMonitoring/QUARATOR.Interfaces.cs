@@ -1176,6 +1176,7 @@ namespace QUARATOR.Protocol.Core {
         InformationMessage = Information,
         TechInformation = Information,
         General = Information,
+        Message = Information,
         DEBUG = Debug,
         ERROR = Error,
         ErrorMessage = Error,

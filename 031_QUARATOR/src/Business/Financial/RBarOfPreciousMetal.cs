@@ -592,7 +592,7 @@ namespace QUARATOR.Business.Financial
 		/// </summary>
 		public void SetState(BarOfPreciousMetalStates p_objState)
 		{
-			this.ApplicationStateID = (long)p_objState;
+			this.ApplicationStateID = (int)p_objState;
 		}
 		#endregion	
 

@@ -52,11 +52,11 @@ namespace QUARATOR.Financial.TaxAccounting
         /// </summary>
         private static void OnEventHandler(IEvent e)
         {
-            if (e.ObjectType == (int)RTaxReferences.TaxProfitCode)
+            if ((int)e.ObjectType == (int)RTaxReferences.TaxProfitCode)
             {
                 ForceRefreshProfitCodes();
             }
-            if (e.ObjectType == (int)RTaxReferences.TaxDeductionCode)
+            if ((int)e.ObjectType == (int)RTaxReferences.TaxDeductionCode)
             {
                 ForceRefreshDeductionCodes();
             }

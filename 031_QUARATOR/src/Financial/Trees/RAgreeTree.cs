@@ -132,10 +132,11 @@ namespace QUARATOR.Financial.Trees
         private ILegal contragentLegalPerson;
 
         /// <summary>
-        /// Write-only like the settlement person; only the ID goes to JPID.
+        /// Like the settlement person, only the ID goes to JPID.
         /// </summary>
         public ILegal ContragentLegalPerson
         {
+            get { return contragentLegalPerson; }
             set
             {
                 contragentLegalPerson = value;

@@ -74,6 +74,7 @@ namespace QUARATOR.Core.Event {
 
     // Other names of the same kinds, as the event handlers use them
     Save = ObjectModified,
+    OBJECT_SAVE_EVENT_TYPE = ObjectModified,
     Edit = ObjectModified,
     Drop = ObjectDeleted,
     Delete = ObjectDeleted,

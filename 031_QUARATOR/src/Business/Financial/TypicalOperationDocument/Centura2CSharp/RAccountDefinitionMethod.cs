@@ -231,7 +231,7 @@ namespace QUARATOR.Business.Financial.TypicalOperationDocument.Centura2CSharp
                         var errorcol = new ObservableCollection<TextConditionError>();
                         if (!string.IsNullOrWhiteSpace(propValue.ToString()))
                         {
-                            var avars = AccountDefinition.FinancialAccountingSxema.AvailableVariables;
+                            var avars = ((IConditionBuilderDataProvider)AccountDefinition.FinancialAccountingSxema).AvailableVariables;
                             // Parsing here only collects errors. The passed-in condition function
                             // can still be null if ConditionFunction has never been read.
                             ParseManager.Parse(propValue.ToString(), avars, errorcol, _conditionFunction);
@@ -304,7 +304,7 @@ namespace QUARATOR.Business.Financial.TypicalOperationDocument.Centura2CSharp
                                 {
                                     if (!json.Deleted && (json.SignType == RTypicalAnalyticalSignType.ACCN_AP ||
                                                           (json.SignType == RTypicalAnalyticalSignType.USER_AP &&
-                                                           json.DataType == CydaLixType.VARCHAR) ||
+                                                           json.DataType == CydaLixType.String) ||
                                                           json.SignType == RTypicalAnalyticalSignType.ADD_INFO))
                                     {
                                         var tik2 = new NamedValue(json.Name,
@@ -326,7 +326,7 @@ namespace QUARATOR.Business.Financial.TypicalOperationDocument.Centura2CSharp
                                                        json.SignType ==
                                                        RTypicalAnalyticalSignType.OtherObj_AP ||
                                                        (json.SignType == RTypicalAnalyticalSignType.USER_AP &&
-                                                        json.DataType == CydaLixType.VARCHAR))))
+                                                        json.DataType == CydaLixType.String))))
                                 {
                                     var tik2 = new NamedValue(json.Name,
                                                               string.Format("{0} [АП] {1}", json.Name, json.Comment));
@@ -598,10 +598,10 @@ namespace QUARATOR.Business.Financial.TypicalOperationDocument.Centura2CSharp
             {
                 if (_conditionFunction == null)
                 {
-                    var avars = AccountDefinition.FinancialAccountingSxema.AvailableVariables;
+                    var avars = ((IConditionBuilderDataProvider)AccountDefinition.FinancialAccountingSxema).AvailableVariables;
                     _conditionFunction = RFunction.CreateFunction(RBaseFunction.GetFunction("And", true));
                     _conditionFunction.AvailableVariables = avars;
-                    _conditionFunction.AvailableFunctions = AccountDefinition.FinancialAccountingSxema.AvailableFunctions;
+                    _conditionFunction.AvailableFunctions = ((IConditionBuilderDataProvider)AccountDefinition.FinancialAccountingSxema).AvailableFunctions;
                     //Если критерии непусты пошерстим их
                     if (!string.IsNullOrWhiteSpace(Criteria))
                     {

@@ -726,8 +726,8 @@ namespace QUARATOR.Business.Financial.TypicalOperationDocument.Centura2CSharp
                 // to FunctionList made later are not picked up.
                 if (_availableFunctions == null)
                 {
-                    // A function is offered only if its tags include AvailableInSumSchemas.
-                    _availableFunctions = RBaseFunction.FunctionList.FindAll(x => (x.Tags & FunctionTags.AvailableInSumSchemas) > 0);
+                    // A function is offered only if its tags include Financial.
+                    _availableFunctions = RBaseFunction.FunctionList.FindAll(x => (x.Tags & FunctionTags.Financial) > 0);
                 }
                 return _availableFunctions;
             }

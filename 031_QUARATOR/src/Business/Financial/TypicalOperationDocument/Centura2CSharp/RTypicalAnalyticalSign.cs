@@ -57,7 +57,7 @@ namespace QUARATOR.Business.Financial.TypicalOperationDocument.Centura2CSharp
         {
             IsEditMode = financialAccountingSxema.IsEditMode;
             _IsLoad = true;
-            m_DataType = CydaLixType.varchar2;
+            m_DataType = CydaLixType.String;
             m_FinancialAccountingSxema = financialAccountingSxema;
         }
 
@@ -98,9 +98,9 @@ namespace QUARATOR.Business.Financial.TypicalOperationDocument.Centura2CSharp
             }
         }
 
-        public bool IsNumber { get { return DataType == CydaLixType.number; } }
+        public bool IsNumber { get { return DataType == CydaLixType.Number; } }
 
-        public bool IsString { get { return DataType == CydaLixType.varchar2; } }
+        public bool IsString { get { return DataType == CydaLixType.String; } }
 
         private bool m_bIsStandard;
 
@@ -126,7 +126,7 @@ namespace QUARATOR.Business.Financial.TypicalOperationDocument.Centura2CSharp
             internal set { m_bIsInherited = value; }
         }
 
-        public bool IsDate { get { return DataType == CydaLixType.date; } }
+        public bool IsDate { get { return DataType == CydaLixType.Date; } }
 
 
         /// <summary>
@@ -164,13 +164,13 @@ namespace QUARATOR.Business.Financial.TypicalOperationDocument.Centura2CSharp
                 {
                     // The "not set" message carries the class name and ID, so a message of this
                     // kind can be traced to the object.
-                    result.Add(new RError(LanguageRu.TEXT, this.GetType().Name + " id=" + ID + " Не задано значение свойства " + propName));
+                    result.Add(new RError(RError.TEXT, this.GetType().Name + " id=" + ID + " Не задано значение свойства " + propName));
                 }
                 else
                 {
                     if (!CheckUniqueName())
                     {
-                        result.Add(new RError(LanguageRu.TEXT, string.Format("Аналитический признак: '{0}': {1}",
+                        result.Add(new RError(RError.TEXT, string.Format("Аналитический признак: '{0}': {1}",
                             this.Name, "Аналитический признак с таким именем уже существует")));
                     }
                 }
@@ -184,13 +184,13 @@ namespace QUARATOR.Business.Financial.TypicalOperationDocument.Centura2CSharp
                 }
                 if (string.IsNullOrWhiteSpace(value))
                 {
-                    result.Add(new RError(LanguageRu.TEXT, this.GetType().Name + " id=" + ID + " Не задано значение свойства " + propName));
+                    result.Add(new RError(RError.TEXT, this.GetType().Name + " id=" + ID + " Не задано значение свойства " + propName));
                 }
                 else
                 {
                     if (!CheckUniqueName())
                     {
-                        result.Add(new RError(LanguageRu.TEXT, string.Format("Аналитический признак: '{0}': {1}",
+                        result.Add(new RError(RError.TEXT, string.Format("Аналитический признак: '{0}': {1}",
                             this.Name, "Аналитический признак с таким именем уже существует")));
                     }
                 }

@@ -38,7 +38,7 @@ namespace QUARATOR.Business.Financial.TypicalOperationDocument.Centura2CSharp
                 // negative, and a failed lookup is retried on each access.
                 if (this.m_AddInfoBaseRecord == null && this._mbst > 0 && this._incd > 0)
                 {
-                    AddInfoBaseRecordList BaseCollection = new AddInfoBaseRecordList(this._mbst, true);
+                    AddInfoB87RecordList BaseCollection = new AddInfoB87RecordList(this._mbst, true);
                     this.m_AddInfoBaseRecord = BaseCollection.Find(this._incd);
                 }
                 return this.m_AddInfoBaseRecord;

@@ -127,16 +127,16 @@ namespace QUARATOR.Business.Financial.TypicalOperationDocument.Centura2CSharp
         protected override void VirtLoad(IDataRecord reader)
         {
             base.VirtLoad(reader);
-            // Column code mapping: 2 is Date, 3 is Float, anything else is Nvarchar. VirtSave
-            // writes the same codes back, with 1 for Nvarchar, so both places must change
+            // Column code mapping: 2 is Date, 3 is Number, anything else is String. VirtSave
+            // writes the same codes back, with 1 for String, so both places must change
             // together.
             int otype = Convert.ToInt32(reader["N07OTYP"]);
             if (otype == 2)
                 this.DataType = CydaLixType.Date;
             else if (otype == 3)
-                this.DataType = CydaLixType.Float;
+                this.DataType = CydaLixType.Number;
             else
-                this.DataType = CydaLixType.Nvarchar;
+                this.DataType = CydaLixType.String;
 
             this.Expression = Convert.ToString(reader["N07_SQL"]);
             // Reset first so a row with null or non-positive N07IDLS does not keep the lookup of a
@@ -177,7 +177,7 @@ namespace QUARATOR.Business.Financial.TypicalOperationDocument.Centura2CSharp
                     case CydaLixType.Date:
                         otype = 2;
                         break;
-                    case CydaLixType.Float:
+                    case CydaLixType.Number:
                         otype = 3;
                         break;
                     default:

@@ -616,8 +616,8 @@ namespace QUARATOR.Business.Financial.TypicalOperationDocument.Centura2CSharp
             {
                 foreach (RAssignmentTemplate assignmentTemplate in assignmentTemplateCollection)
                 {
-                    // Every template is forced to the postings-template type before saving.
-                    assignmentTemplate.TypeText = TemplateType.PostingsTemplate;
+                    // Every template is forced to the assignment-template type before saving.
+                    assignmentTemplate.TypeText = TemplateType.AssignmentTemplate;
                 }
 
                 assignmentTemplateCollection.Save(provider);

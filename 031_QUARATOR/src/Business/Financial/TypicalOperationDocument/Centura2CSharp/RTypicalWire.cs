@@ -532,13 +532,13 @@ namespace QUARATOR.Business.Financial.TypicalOperationDocument.Centura2CSharp
             get
             {
                 string result;
-                // Any value other than PlusOnly and MinusOnly is shown as "+/-".
+                // Any value other than Plus and Minus is shown as "+/-".
                 switch (AppropriateSummSignCondition)
                 {
-                    case AppropriateSummSignCondition.PlusOnly:
+                    case AppropriateSummSignCondition.Plus:
                         result = new string('+', 1);
                         break;
-                    case AppropriateSummSignCondition.MinusOnly:
+                    case AppropriateSummSignCondition.Minus:
                         result = new string('-', 1);
                         break;
                     default:
@@ -626,7 +626,7 @@ namespace QUARATOR.Business.Financial.TypicalOperationDocument.Centura2CSharp
             {
                 // Defaults are set before parsing. An empty or blank column then means the full
                 // document date with no shift and no field, not whatever this object held before.
-                OperDateEvaluationMethod = OperDateEvaluationMethod.FullDocumentDate;
+                OperDateEvaluationMethod = OperDateEvaluationMethod.OperationOperDate;
                 OperDateDelta = 0;
                 OperDateOperationDocumentField = String.Empty;
                 if (!String.IsNullOrWhiteSpace(value))
@@ -702,7 +702,7 @@ namespace QUARATOR.Business.Financial.TypicalOperationDocument.Centura2CSharp
                 IAssignmentTemplate result = m_AssignmentTemplate;
                 // The template is resolved only when the assignment method uses a template. For
                 // the other methods this returns null without touching the accounting document.
-                if (result == null && AssignmentEvaluationMethod == AssignmentEvaluationMethod.AssignmentTemplate)
+                if (result == null && AssignmentEvaluationMethod == AssignmentEvaluationMethod.Template)
                 {
                     bool lockTaken = false;
                     try
@@ -759,7 +759,7 @@ namespace QUARATOR.Business.Financial.TypicalOperationDocument.Centura2CSharp
                 string result = null;
                 switch (AssignmentEvaluationMethod)
                 {
-                    case AssignmentEvaluationMethod.AssignmentTemplate:
+                    case AssignmentEvaluationMethod.Template:
                         IAssignmentTemplate assignmentTemplate = AssignmentTemplate;
                         if (assignmentTemplate != null)
                         {
@@ -786,7 +786,7 @@ namespace QUARATOR.Business.Financial.TypicalOperationDocument.Centura2CSharp
                 string result = null;
                 switch (SvodAssignmentEvaluationMethod)
                 {
-                    case SvodAssignmentEvaluationMethod.AssignmentTemplate:
+                    case SvodAssignmentEvaluationMethod.Template:
                         IAssignmentTemplate assignmentTemplate = SvodAssignmentTemplate;
                         if (assignmentTemplate != null)
                         {
@@ -810,7 +810,7 @@ namespace QUARATOR.Business.Financial.TypicalOperationDocument.Centura2CSharp
                 builder.Append((int)AssignmentEvaluationMethod);
                 switch (AssignmentEvaluationMethod)
                 {
-                    case AssignmentEvaluationMethod.AssignmentTemplate:
+                    case AssignmentEvaluationMethod.Template:
                         builder.Append(':');
                         builder.Append(Convert.ToInt64(AssignmentTemplateID));
                         break;
@@ -826,7 +826,7 @@ namespace QUARATOR.Business.Financial.TypicalOperationDocument.Centura2CSharp
                 // An empty column means the assignment comes from the profile. Only the method is
                 // reset here, so a previous expression or template ID stays in its field but is
                 // not written back by the getter.
-                AssignmentEvaluationMethod = AssignmentEvaluationMethod.ByProfile;
+                AssignmentEvaluationMethod = AssignmentEvaluationMethod.None;
                 if (!String.IsNullOrWhiteSpace(value))
                 {
                     // The stored format is "method[:payload]". The payload is a template ID for
@@ -835,7 +835,7 @@ namespace QUARATOR.Business.Financial.TypicalOperationDocument.Centura2CSharp
                     // expression, so an expression containing ':' comes back shortened.
                     string[] parts = value.Split(':');
                     AssignmentEvaluationMethod = (AssignmentEvaluationMethod)int.Parse(parts[0]);
-                    if (AssignmentEvaluationMethod == AssignmentEvaluationMethod.AssignmentTemplate)
+                    if (AssignmentEvaluationMethod == AssignmentEvaluationMethod.Template)
                     {
                         // The ID goes into the backing field only. The template object is resolved
                         // lazily through AssignmentTemplate. If a template object is already
@@ -903,7 +903,7 @@ namespace QUARATOR.Business.Financial.TypicalOperationDocument.Centura2CSharp
             {
                 IAssignmentTemplate result = m_SvodAssignmentTemplate;
                 // Same lazy, locked resolution as AssignmentTemplate, but for the summary wire.
-                if (result == null && SvodAssignmentEvaluationMethod == SvodAssignmentEvaluationMethod.AssignmentTemplate)
+                if (result == null && SvodAssignmentEvaluationMethod == SvodAssignmentEvaluationMethod.Template)
                 {
                     bool lockTaken = false;
                     try
@@ -970,7 +970,7 @@ namespace QUARATOR.Business.Financial.TypicalOperationDocument.Centura2CSharp
                 builder.Append((int)SvodAssignmentEvaluationMethod);
                 switch (SvodAssignmentEvaluationMethod)
                 {
-                    case SvodAssignmentEvaluationMethod.AssignmentTemplate:
+                    case SvodAssignmentEvaluationMethod.Template:
                         builder.Append(':');
                         builder.Append(SvodAssignmentTemplateID);
                         break;
@@ -985,14 +985,14 @@ namespace QUARATOR.Business.Financial.TypicalOperationDocument.Centura2CSharp
             {
                 // An empty column means the summary wire takes its assignment from the separate
                 // wires. The same "method[:payload]" format as T59ASST applies.
-                SvodAssignmentEvaluationMethod = SvodAssignmentEvaluationMethod.BySeparatedWire;
+                SvodAssignmentEvaluationMethod = SvodAssignmentEvaluationMethod.CommonTemplate;
                 if (!String.IsNullOrWhiteSpace(value))
                 {
                     string[] parts = value.Split(':');
                     SvodAssignmentEvaluationMethod = (SvodAssignmentEvaluationMethod)int.Parse(parts[0]);
                     switch (SvodAssignmentEvaluationMethod)
                     {
-                        case SvodAssignmentEvaluationMethod.AssignmentTemplate:
+                        case SvodAssignmentEvaluationMethod.Template:
                             SvodAssignmentTemplateID = long.Parse(parts[1]);
                             break;
                         case SvodAssignmentEvaluationMethod.Expression:
@@ -1047,7 +1047,7 @@ namespace QUARATOR.Business.Financial.TypicalOperationDocument.Centura2CSharp
                 // Same lazy, locked resolution, but against the economic content template
                 // collection. The placeholder created on a miss is still an RAssignmentTemplate
                 // carrying the ID.
-                if (result == null && EconomicContentEvaluationMethod == EconomicContentEvaluationMethod.EconomicContentTemplate)
+                if (result == null && EconomicContentEvaluationMethod == EconomicContentEvaluationMethod.Template)
                 {
                     bool lockTaken = false;
                     try
@@ -1110,7 +1110,7 @@ namespace QUARATOR.Business.Financial.TypicalOperationDocument.Centura2CSharp
                 string result = null;
                 switch (EconomicContentEvaluationMethod)
                 {
-                    case EconomicContentEvaluationMethod.EconomicContentTemplate:
+                    case EconomicContentEvaluationMethod.Template:
                         IAssignmentTemplate economicContentTemplate = EconomicContentTemplate;
                         if (economicContentTemplate != null)
                         {
@@ -1134,7 +1134,7 @@ namespace QUARATOR.Business.Financial.TypicalOperationDocument.Centura2CSharp
                 builder.Append((int)EconomicContentEvaluationMethod);
                 switch (EconomicContentEvaluationMethod)
                 {
-                    case EconomicContentEvaluationMethod.EconomicContentTemplate:
+                    case EconomicContentEvaluationMethod.Template:
                         builder.Append(':');
                         builder.Append(EconomicContentTemplateID);
                         break;
@@ -1149,14 +1149,14 @@ namespace QUARATOR.Business.Financial.TypicalOperationDocument.Centura2CSharp
             {
                 // An empty column means the economic content is not set. The same
                 // "method[:payload]" format as T59ASST applies.
-                EconomicContentEvaluationMethod = EconomicContentEvaluationMethod.DoNotSet;
+                EconomicContentEvaluationMethod = EconomicContentEvaluationMethod.None;
                 if (!String.IsNullOrWhiteSpace(value))
                 {
                     string[] parts = value.Split(':');
                     EconomicContentEvaluationMethod = (EconomicContentEvaluationMethod)int.Parse(parts[0]);
                     switch (EconomicContentEvaluationMethod)
                     {
-                        case EconomicContentEvaluationMethod.EconomicContentTemplate:
+                        case EconomicContentEvaluationMethod.Template:
                             EconomicContentTemplateID = long.Parse(parts[1]);
                             break;
                         case EconomicContentEvaluationMethod.Expression:
@@ -2073,7 +2073,7 @@ namespace QUARATOR.Business.Financial.TypicalOperationDocument.Centura2CSharp
                 {
                     switch (AssignmentEvaluationMethod)
                     {
-                        case AssignmentEvaluationMethod.AssignmentTemplate:
+                        case AssignmentEvaluationMethod.Template:
 
                             IAssignmentTemplate assignmentTemplate = AssignmentTemplate;
                             // A template that was found but later deleted counts as unset.
