@@ -26,6 +26,9 @@ using QUARATOR.Unity.Core;
 using QUARATOR.AddInfo;
 using QUARATOR.ViewModel.Core;
 using QUARATOR.Financial.TaxAccounting;
+using QUARATOR.Financial.OperationDocuments;
+using QUARATOR.TypeManager.ConditionTree;
+using QUARATOR.TypeManager.Report;
 
 namespace QUARATOR.Financial.DALDAVEL.TypicalOperationDocument
 {

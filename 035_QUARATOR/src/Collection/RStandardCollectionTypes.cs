@@ -282,6 +282,8 @@ namespace QUARATOR.Collection
 		AccountTreeTypes = -23104,
 		RFEE_OPERATION_LIST = -23105,
 		ST_RQCODEINVENTORY = -23106,
-		UnitOfMass = UnitsOfMass
+		UnitOfMass = UnitsOfMass,
+		TreasureCategory = TreasureCategories,
+		USER_TreasureCategory = TreasureCategories
 	}
 }

@@ -439,5 +439,8 @@ namespace QUARATOR.Collection
         RFEE_FeeType = UserFeeTypes,
         // Normative rate types of the user list; its database id is not given in the code
         NormativeRateTypes = -23151,
+        // Financial monitoring lists whose database ids are not given in the code
+        SuspiciousOperationsGlobalVocabularyType = -23152,
+        SuspectOperation_MandatoryControl_Reserve = -23153,
     }
 }

@@ -47,7 +47,10 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.ViewModels
         /// <summary>
 		/// Не определен
 		/// </summary>
-		Undefined = -1
+		Undefined = -1,
+
+        // Clients whose check is put off; its code is not given in the code
+        PostponedClients = -23302
 	}
 	#endregion
 

@@ -19,7 +19,7 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.Activities
             : base (scriptState)
         {
             // Fixes the record type to legal entities for this reference.
-            StoplistSubjectType = RObjectStandardTypes.Jur;
+            StoplistSubjectType = RObjectStandardTypes.LegalClient;
 
             // Report name that chooses the grid data source for legal entities.
             ReportName = new StringWrapper();

@@ -37,7 +37,9 @@ namespace QUARATOR.Business.BankTopology
     // Database accounts
     Oracle = 7,
     // Operators (tellers) of an office
-    Operator = 8
+    Operator = 8,
+    // Supervisors of the financial monitoring; its code is not given in the code
+    Supervisor = -23301
   }
 
   /// <summary>

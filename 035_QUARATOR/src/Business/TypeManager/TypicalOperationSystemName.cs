@@ -618,7 +618,15 @@ namespace QUARATOR.Business.TypeManager
         // Sets the schedule of a reglament diagram node; its database id is not in the code
         SetScheduleOnDiagNode = 626,
         // Right to see a card's full number; its database id is not in the code (looked up by name)
-        VIEW_FULL_CARD_NUMBER = 627
+        VIEW_FULL_CARD_NUMBER = 627,
+
+        // Operations of the financial screens and of the financial monitoring; their database ids
+        // are not given in the code
+        secSelectClientBankAccount2 = -23201,
+        TO_GET_WITH_GRID_CLIENT_NATURAL_MULTI_CITIZENSHIP_IDENTITY_INFO_REGISTRATION = -23202,
+        ExchangeRateCource = -23203,
+        EditAccount = -23204,
+        SETTAXREFERENCECODE = -23205
 
     }
 }

@@ -75,6 +75,8 @@ namespace QUARATOR.Core.Event {
     // Other names of the same kinds, as the event handlers use them
     Save = ObjectModified,
     OBJECT_SAVE_EVENT_TYPE = ObjectModified,
+    Modified = ObjectModified,
+    OperationProcessed = ExecuteOperation,
     Edit = ObjectModified,
     Drop = ObjectDeleted,
     Delete = ObjectDeleted,
