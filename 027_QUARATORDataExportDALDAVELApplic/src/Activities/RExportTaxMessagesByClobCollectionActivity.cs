@@ -328,14 +328,14 @@ namespace QUARATOR.DataExport.DALDAVEL.Applications.Activities
 					      {       	
 				         	// The bank folder and its OUT subfolder are created under the chosen
 				         	// folder; the file itself goes to fileName taken from the envelope.
-				         	if(!Directory.Exists(m_path + "//" +  bankId))
+				         	if(!System.IO.Directory.Exists(m_path + "//" +  bankId))
 					         {
-					         	Directory.CreateDirectory(m_path + "//" +  bankId);
+					         	System.IO.Directory.CreateDirectory(m_path + "//" +  bankId);
 					         }
 					         
-					            	if(!Directory.Exists(m_path + "//" +  bankId + "//OUT"))
+					            	if(!System.IO.Directory.Exists(m_path + "//" +  bankId + "//OUT"))
 					         {
-					         	Directory.CreateDirectory(m_path + "//" +  bankId + "//OUT");
+					         	System.IO.Directory.CreateDirectory(m_path + "//" +  bankId + "//OUT");
 					         }
 
 					         // fileName must resolve inside one of the four configured folders.

@@ -87,7 +87,7 @@ namespace QUARATOR.DataExport.DALDAVEL.Applications.ViewModels
 								// collection of check reasons, matched by code.
 								if (rfnsReceiptError.Name == string.Empty)
 								{
-									RStandardCollection StandCollection = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.СheckReceiptsReasons);
+									RStandardCollection StandCollection = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.CheckReceiptsReasons);
 									IStandardCollectionItem item = StandCollection.FirstOrDefault(cur => cur.StringID == rfnsReceiptError.TypeName);
 									rfnsReceiptError.Name = item != null ? item.Name : string.Empty;
 								}

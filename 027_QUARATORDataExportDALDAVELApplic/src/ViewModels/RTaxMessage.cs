@@ -646,7 +646,7 @@ namespace QUARATOR.DataExport.DALDAVEL.Applications.ViewModels
                 Boolean retVal = true;
                 try
                 {
-                    RAccount account = RBusinessObjectFactory.Current.GetObject(AccountID, RObjectStandardTypes.Account) as RAccount;
+                    RAccount account = RBusinessObjectFactory.Current.GetObject(AccountID, RObjectStandardTypes.AnalyticalAccount) as RAccount;
                     if ((account == null) || (account.ID <= 0) || String.IsNullOrEmpty(account.Name))
                     {
                         retVal = false;

@@ -369,7 +369,7 @@ namespace QUARATOR.DataExport.DALDAVEL.Applications.ViewModels
         {
             get
             {
-                return RBusinessObjectFactory.Current.GetObject(EMID, RObjectStandardTypes.User) as RUser;
+                return RBusinessObjectFactory.Current.GetObject(EMID, RObjectStandardTypes.Employee) as RUser;
             }
         }
 

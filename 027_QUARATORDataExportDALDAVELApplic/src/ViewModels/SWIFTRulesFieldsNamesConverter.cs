@@ -25,7 +25,7 @@ namespace QUARATOR.DataExport.DALDAVEL.Applications.ViewModels
                 // Segments parse with Decimal.Parse under the current thread culture, so a
                 // non-numeric segment throws; an object that is not an ISWIFTMessageTypicalField
                 // is added as null.
-                fieldsList.Add(RBusinessObjectFactory.Current.GetObject(Decimal.Parse(lst[i]), RObjectStandardTypes.SWIFTMessageField) as ISWIFTMessageTypicalField);
+                fieldsList.Add(RBusinessObjectFactory.Current.GetObject(Decimal.Parse(lst[i]), RObjectStandardTypes.RSWIFTMessageTypicalField) as ISWIFTMessageTypicalField);
             }
             return fieldsList;
         }

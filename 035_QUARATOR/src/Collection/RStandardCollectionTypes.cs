@@ -274,6 +274,14 @@ namespace QUARATOR.Collection
 		// Provider services' collections whose database ids are not given in the code
 		TypicalProviderMessageConstantNames = -1501,
 		OutOfBankDirection = -1502,
-		ApplicationState = -1503
+		ApplicationState = -1503,
+		// Payment, provider service and data export screens' collections whose database ids are not given in the code
+		CheckReceiptsReasons = -22101,
+		FinancialPS = -22102,
+		TnQRCodeParameters = -22103,
+		ContactInfoKindsForNotification = -22104,
+		EmailAddresses = -22105,
+		NotificationSystemCollection = -22106,
+		SWIFTTYPICALMESSAGE = -22107
 	}
 }

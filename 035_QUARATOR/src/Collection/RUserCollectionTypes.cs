@@ -435,5 +435,8 @@ namespace QUARATOR.Collection
         CreditDebtTypesG6 = -1302,
         ProductReportGroups = ReportTemplateGroups,
         Tariff = Tarifftype,
+        // Payment screens' user collections whose database ids are not given in the code
+        NtocCollection = -22201,
+        UseToken = -22202,
     }
 }

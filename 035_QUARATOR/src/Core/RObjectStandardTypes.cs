@@ -571,5 +571,8 @@ namespace QUARATOR.Core
         /// Unit of a legal entity. Its code is not given; this value matches no real type.
         /// </summary>
         rotLegalUnit = -90002,
+        // Payment screens' object types whose codes are not given in the code
+        mt103Type = -22301,
+        PaymentRequestOut = -22302,
     }
 }

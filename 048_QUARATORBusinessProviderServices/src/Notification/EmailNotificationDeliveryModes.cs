@@ -17,6 +17,8 @@ namespace QUARATOR.Business.ProviderServices.Notification
         /// Unknown is set far from the implicit values 0 (AttachedFile) and 1 (MailBody), so new
         /// modes can be added before it without a clash.
         /// </summary>
-        Unknown = 999
+        Unknown = 999,
+        // Shown in the view and sent by the bank's system; its code is not given in the code
+        ViewAndSBS = -22402
     }
 }

@@ -618,7 +618,13 @@ namespace QUARATOR.Business.TypeManager
         // Sets the schedule of a reglament diagram node; its database id is not in the code
         SetScheduleOnDiagNode = 626,
         // Right to see a card's full number; its database id is not in the code (looked up by name)
-        VIEW_FULL_CARD_NUMBER = 627
+        VIEW_FULL_CARD_NUMBER = 627,
+        // Payment and data export screens' operations whose database ids are not in the code
+        ShowClob = -22001,
+        PO_GetClientOperation = -22002,
+        VIEW_DICTIONARY_ITEM_COMMUNAL_PAYMENT_PARAMETER = -22003,
+        GetListThirdPartyAgreeTrustForContract = -22004,
+        CurrencyTransactionDirectory_Sel = -22005
 
     }
 }

@@ -153,7 +153,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                 {
                     RSpecialPaymentTypes tempSpecialPaymentType = CheckIsSpecialPayment();
 
-                    IsBudgetPayment = tempSpecialPaymentType == RSpecialPaymentTypes.BudgetSpecialPayment;
+                    IsBudgetPayment = tempSpecialPaymentType == RSpecialPaymentTypes.BudgetPayment;
 
                     IsIdentPayment = tempSpecialPaymentType == RSpecialPaymentTypes.IdentSpecialPayment;
 
@@ -216,7 +216,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                     {
                         RSpecialPaymentTypes tempSpecialPaymentType = CheckIsSpecialPayment();
 
-                        IsBudgetPayment = tempSpecialPaymentType == RSpecialPaymentTypes.BudgetSpecialPayment;
+                        IsBudgetPayment = tempSpecialPaymentType == RSpecialPaymentTypes.BudgetPayment;
 
                         IsIdentPayment = tempSpecialPaymentType == RSpecialPaymentTypes.IdentSpecialPayment;
 
@@ -379,7 +379,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                 {
                     RSpecialPaymentTypes tempSpecialPaymentType = CheckIsSpecialPayment();
 
-                    IsBudgetPayment = tempSpecialPaymentType == RSpecialPaymentTypes.BudgetSpecialPayment;
+                    IsBudgetPayment = tempSpecialPaymentType == RSpecialPaymentTypes.BudgetPayment;
 
                     IsIdentPayment = tempSpecialPaymentType == RSpecialPaymentTypes.IdentSpecialPayment;
 

@@ -83,7 +83,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                 {
                     // The recipient is built once and cached; it assumes GKXPayment is already
                     // set, so reading it before OnInitialize has loaded the payment throws.
-                    if (this.GKXPayment.RefferenceType == RSpecialSourceDocPaymentTypes.BaseCommunalPayment)
+                    if (this.GKXPayment.RefferenceType == RSpecialSourceDocPaymentTypes.Communal)
                     {
                         // For a communal payment the recipient is the owner of the recipient
                         // agreement.
@@ -166,7 +166,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                 {
                     // The payer is resolved once and cached; like Recipient, it needs GKXPayment
                     // to be loaded first.
-                    if (this.GKXPayment.RefferenceType == RSpecialSourceDocPaymentTypes.BaseCommunalPayment)
+                    if (this.GKXPayment.RefferenceType == RSpecialSourceDocPaymentTypes.Communal)
                     {
                         try
                         {
@@ -252,7 +252,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                         {
                             refobj = RBusinessObjectFactory.Current.CreateObject(sourceDocId, typeof(RBaseRemittance)) as RBaseRemittance;
                         }
-                        else if (this.GKXPayment.RefferenceType == RSpecialSourceDocPaymentTypes.BaseCommunalPayment)
+                        else if (this.GKXPayment.RefferenceType == RSpecialSourceDocPaymentTypes.Communal)
                         {
                             refobj = RBusinessObjectFactory.Current.CreateObject(sourceDocId, typeof(RRetailCommunalPayment)) as RRetailCommunalPayment;
                         }

@@ -584,7 +584,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                 {
                     // Сформировать список разрешений
                     string sID = this.TypicalMessage.ID.ToString();
-                    IStandardCollection avaliableDecisions = RUserCollectionPull.GetUserCollection(RUserCollectionTypes.UserCollections);
+                    IStandardCollection avaliableDecisions = RUserCollectionPull.GetUserCollection(RUserCollectionTypes.DecisionsForIncomingProviderMessage);
                     IEnumerable<IStandardCollectionItem> items = from entry in avaliableDecisions where entry.StringID == sID select entry;
                     this.decisionCollection = new RStandardCollection(items);
                 }

@@ -155,7 +155,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                 if (this.decisionCollection == null)
                 {
                     string typicalMessageID = this.providerMessage.TypicalProviderMessage.ID.ToString();
-                    IStandardCollection allDecisions = RUserCollectionPull.GetUserCollection(RUserCollectionTypes.ProviderMessageDecision);
+                    IStandardCollection allDecisions = RUserCollectionPull.GetUserCollection(RUserCollectionTypes.DecisionsForIncomingProviderMessage);
                     var filteredDecisions = allDecisions.Where(delegate(IStandardCollectionItem entry)
                         {
                             return (entry.StringID == typicalMessageID);

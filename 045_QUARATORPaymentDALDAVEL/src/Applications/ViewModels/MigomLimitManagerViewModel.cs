@@ -377,7 +377,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                 // Errors are shown only while the activity is aborting; otherwise the run is only
                 // marked cancelled.
                 e.Cancel = true;
-                if (Activity.State == ActivityState.Aborting)
+                if (Activity.State == ActivityState.Terminating)
                 {
                     ScriptState.ErrorCollection.AddRange(ex.ErrorCollection);
                     REnvironment.Current.ValidateResultForm.ShowErrors(ScriptState.ErrorCollection as RErrorCollection);

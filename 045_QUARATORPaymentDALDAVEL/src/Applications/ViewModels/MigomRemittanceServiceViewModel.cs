@@ -259,7 +259,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                     Validate();
 
                     if (messageboxService.Show("Сохранить перевод?", "Внимание", MessageBoxServiceButton.YesNo,
-                        MessageBoxServiceImage.QuestionMark) == MessageBoxServiceResult.Yes)
+                        MessageBoxServiceImage.Question) == MessageBoxServiceResult.Yes)
                     {
                         using (IRSaveProvider saveProvider = REnvironment.Current.SaveProviderPool.GetProvider())
                         {
@@ -312,7 +312,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
             else
                 if (messageboxService.Show("В процессе редактирования параметры перевода не изменились, " +
                 "закрыть форму редактирования?", "Внимание",
-                MessageBoxServiceButton.YesNo, MessageBoxServiceImage.QuestionMark) == MessageBoxServiceResult.Yes)
+                MessageBoxServiceButton.YesNo, MessageBoxServiceImage.Question) == MessageBoxServiceResult.Yes)
                     closeWindow = true;
 
             // The base OK command, which closes the window, runs only after a successful commit or

@@ -188,7 +188,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                     // external system is looked up by the system name passed in through the
                     // activity.
                     typicalMessage.Direction = DirectionCollection[0];
-                    typicalMessage.ExternalSystemName = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.ExternalSystem).FindByID(systemName);
+                    typicalMessage.ExternalSystemName = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.ExternalSystemNames).FindByID(systemName);
                 }
                 else
                 {

@@ -31,7 +31,7 @@ namespace QUARATOR.ProviderService.DALDAVEL.Applications.ViewModels
 		{
 			// The edit mode must be set before LoadClientSubscriptions, because the load reads
 			// IsReadOnly and IsEnabled into each channel and form view model.
-			base.EditMode = PhaseActivity.IsReadOnly ? ViewModelEditMode.ReadOnly : ViewModelEditMode.FullEditable;
+			base.EditMode = PhaseActivity.IsReadOnly ? ViewModelEditMode.ReadOnly : ViewModelEditMode.EditObject;
 
 			LoadClientSubscriptions();
 

@@ -44,7 +44,7 @@ namespace QUARATOR.ProviderService.DALDAVEL.Applications.ViewModels
             TypicalNotificationForm = editedTypicalNotificationForm;
             // Read-only opens in mode None, which still loads the full event list and preselects
             // the edited event.
-            EditMode = isReadOnly ? ViewModelEditMode.None : ViewModelEditMode.Edit;
+            EditMode = isReadOnly ? ViewModelEditMode.ViewObject : ViewModelEditMode.Edit;
 
             // Runs last so that Subscriber is set before the view reads
             // TypicalNotificationFormList, which in create mode filters by the subscriber's type.

@@ -239,7 +239,7 @@ namespace QUARATOR.ProviderService.DALDAVEL.Applications.ViewModels
                                                               .Except(UsedTypicalNotificationForms)
                                                               .OrderBy(entry => entry.NotifyName));
                     }
-                    else if (EditMode == ViewModelEditMode.Edit || EditMode == ViewModelEditMode.None)
+                    else if (EditMode == ViewModelEditMode.Edit || EditMode == ViewModelEditMode.ViewObject)
                     {
                         m_TypicalNotificationFormList.AddRange(RNotificationCollectionPull.NotificationEvents.OrderBy(entry => entry.NotifyName));
                         // Selects the edited event after the list is filled so the combo box can
