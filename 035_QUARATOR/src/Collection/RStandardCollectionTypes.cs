@@ -284,6 +284,14 @@ namespace QUARATOR.Collection
 		ST_RQCODEINVENTORY = -23106,
 		UnitOfMass = UnitsOfMass,
 		TreasureCategory = TreasureCategories,
-		USER_TreasureCategory = TreasureCategories
+		USER_TreasureCategory = TreasureCategories,
+		// Payment, provider service and data export screens' collections whose database ids are not given in the code
+		CheckReceiptsReasons = -22101,
+		FinancialPS = -22102,
+		TnQRCodeParameters = -22103,
+		ContactInfoKindsForNotification = -22104,
+		EmailAddresses = -22105,
+		NotificationSystemCollection = -22106,
+		SWIFTTYPICALMESSAGE = -22107
 	}
 }

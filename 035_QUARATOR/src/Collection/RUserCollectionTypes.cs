@@ -442,5 +442,8 @@ namespace QUARATOR.Collection
         // Financial monitoring lists whose database ids are not given in the code
         SuspiciousOperationsGlobalVocabularyType = -23152,
         SuspectOperation_MandatoryControl_Reserve = -23153,
+        // Payment screens' user collections whose database ids are not given in the code
+        NtocCollection = -22201,
+        UseToken = -22202,
     }
 }

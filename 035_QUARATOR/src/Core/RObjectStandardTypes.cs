@@ -588,5 +588,8 @@ namespace QUARATOR.Core
         Business = -23012,
         TypeTypicalDocument = TypicalOperationDocument,
         TaxProfitRecord = TaxProfit,
+        // Payment screens' object types whose codes are not given in the code
+        mt103Type = -22301,
+        PaymentRequestOut = -22302,
     }
 }

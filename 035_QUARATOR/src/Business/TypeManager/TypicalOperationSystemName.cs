@@ -626,7 +626,13 @@ namespace QUARATOR.Business.TypeManager
         TO_GET_WITH_GRID_CLIENT_NATURAL_MULTI_CITIZENSHIP_IDENTITY_INFO_REGISTRATION = -23202,
         ExchangeRateCource = -23203,
         EditAccount = -23204,
-        SETTAXREFERENCECODE = -23205
+        SETTAXREFERENCECODE = -23205,
+        // Payment and data export screens' operations whose database ids are not in the code
+        ShowClob = -22001,
+        PO_GetClientOperation = -22002,
+        VIEW_DICTIONARY_ITEM_COMMUNAL_PAYMENT_PARAMETER = -22003,
+        GetListThirdPartyAgreeTrustForContract = -22004,
+        CurrencyTransactionDirectory_Sel = -22005
 
     }
 }
