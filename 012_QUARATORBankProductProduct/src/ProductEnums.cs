@@ -49,7 +49,13 @@ namespace QUARATOR.BankProduct.Product
 
 
         [DisplayString("Конкретная дата")]
-        Date = 5
+        Date = 5,
+
+        // Terms the agreement and product screens use; their keys are not in the code
+        Кратный = -21024,
+        WiithoutContract = -21025,
+        WithoutBalanceSheet = -21026,
+        OnlineContractSigning = -21027
     }
 
     // для справочника - модели и параметры схем погашения.
@@ -270,7 +276,10 @@ namespace QUARATOR.BankProduct.Product
         Reduced = 0,
 
         [DisplayString("Основная")]
-        Main = 1
+        Main = 1,
+
+        // Schemas of a prolonged account; its key is not in the code
+        ProlongAccount = -21023
     }
 
     /// <summary>

@@ -1243,7 +1243,7 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels
                 // one entry, the field stays 0 and the lookup runs again on every read.
                 if (this._maxPartOfProfit <= 0)
                 {
-                    IUserCollection propertiesCollection = RUserCollectionPull.GetUserCollection(RUserCollectionTypes.ucMaxPartOfProfit);
+                    IUserCollection propertiesCollection = RUserCollectionPull.GetUserCollection(RUserCollectionTypes.MaxPartOfProfit);
                     // One entry that parses sets the limit. For example, "60" allows a payment of
                     // up to 60% of income. One entry that does not parse falls back to 100.
                     if (propertiesCollection.Count == 1 && !decimal.TryParse(propertiesCollection[0].Name, out this._maxPartOfProfit))
@@ -1268,7 +1268,7 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels
             {
                 if (this._maxPartOfPrice <= 0)
                 {
-                    IUserCollection propertiesCollection = RUserCollectionPull.GetUserCollection(RUserCollectionTypes.ucMaxPartOfPrice);
+                    IUserCollection propertiesCollection = RUserCollectionPull.GetUserCollection(RUserCollectionTypes.MaxPartOfPrice);
                     // The same caching and fallback as MaxPartOfProfit, applied to the down
                     // payment share of the price.
                     if (propertiesCollection.Count == 1 && !decimal.TryParse(propertiesCollection[0].Name, out this._maxPartOfPrice))

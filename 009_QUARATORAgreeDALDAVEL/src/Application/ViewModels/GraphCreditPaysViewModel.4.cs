@@ -87,7 +87,7 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels
       {
         // Any exception while reading the attribute is swallowed, so a failed read behaves like an
         // absent value and the default annuity is still tried.
-        rAnnuityPayment = CreditAgree[AttributeSystemName.TA_ANNUITY];
+        rAnnuityPayment = CreditAgree[AttributeSystemName.AMOUNT_OF_ANNUITY_PAYMENT];
         if (rAnnuityPayment != null && !rAnnuityPayment.IsEmpty)
         {
           // The value is parsed from its string form with the current culture; an unparsable or
@@ -101,7 +101,7 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels
       IAttributeValue ратutPaymentDefInt;
       try
       {
-        ратutPaymentDefInt = CreditAgree[AttributeSystemName.TA_ANNUITY_DEF_INT];
+        ратutPaymentDefInt = CreditAgree[AttributeSystemName.AMOUNT_OF_ANNUITY_PAYMENT_WITH_DEFERRED_INTEREST];
         if (ратutPaymentDefInt != null && !ратutPaymentDefInt.IsEmpty)
         {
           // The same parse rules apply to the default annuity, which is read independently of

@@ -18,19 +18,15 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels
   using Business;
   using Interfaces.Events;
   using Helpers;
-  using EventArgs;
   using Dialogs;
   using Business.Agree;
   using Common.Attributes;
-  using Resources;
   using ViewModel.Core;
   using Utils;
-  using Object.ObjectAdapters;
   using EF.Enums;
   using Client.DALDAVEL;
   using ReportGeneration;
   using Business.BankOperation;
-  using Business.BankProduct;
   using Business.BankTopology;
   using Business.ClientIdentifier;
   using Business.ClientRole;
@@ -76,7 +72,7 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels
     {
       // The negative agreement ID addresses the temporary copy of the agreement, not the saved
       // one.
-      var obj = new Object.ObjectAdapters.DeleteSchedRepaymentsAdapter(-CreditAgree.ID, -1, null);
+      var obj = new DeleteSchedRepaymentsAdapter(-CreditAgree.ID, -1, null);
       obj.Execute(provider);
     }
 

@@ -228,7 +228,7 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels
                     SetEditMode(ViewModelEditMode.ReadOnly);
                     break;
                 default:
-                    SetEditMode(ViewModelEditMode.Editable);
+                    SetEditMode(ViewModelEditMode.EditObject);
                     break;
             }
 

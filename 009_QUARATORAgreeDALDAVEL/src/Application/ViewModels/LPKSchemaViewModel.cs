@@ -97,7 +97,7 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels
             {
                 if (this.periodTypes == null)
                 {
-                    this.periodTypes = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.PeriodType);
+                    this.periodTypes = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.PeriodTypes);
                 }
                 return this.periodTypes;
             }

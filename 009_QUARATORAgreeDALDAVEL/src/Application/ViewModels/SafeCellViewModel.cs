@@ -73,7 +73,7 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels
 
             get
             {
-                return RTypicalLinkCollectionPull.TypicalLinkCollection.FindByID(StandardTypicalLink.SafeCellKeys);
+                return RTypicalLinkCollectionPull.TypicalLinkCollection.FindByID(StandardTypicalLink.SAVECELLKEY);
             }
         }
         #region Режим формы
@@ -102,7 +102,7 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels
         {
             get
             {
-               return RUserCollectionPull.GetUserCollection(RUserCollectionTypes.SafeCellTags);
+               return RUserCollectionPull.GetUserCollection(RUserCollectionTypes.SafeCellTag);
             }
         }
         #endregion

@@ -33,6 +33,8 @@ namespace QUARATOR.Business.Document
         New = 0,
         InForce = 1,
         Closed = 2,
+        // Deleted document; its database state id is not in the code
+        DELETED = -21020,
     }
 
     /// <summary>

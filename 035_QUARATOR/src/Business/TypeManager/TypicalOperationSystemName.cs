@@ -618,7 +618,10 @@ namespace QUARATOR.Business.TypeManager
         // Sets the schedule of a reglament diagram node; its database id is not in the code
         SetScheduleOnDiagNode = 626,
         // Right to see a card's full number; its database id is not in the code (looked up by name)
-        VIEW_FULL_CARD_NUMBER = 627
+        VIEW_FULL_CARD_NUMBER = 627,
+        // Pledge object and notary operations of the agreement screens; their database ids are not in the code
+        PledgeObject = -21021,
+        NotaryOperation = -21022
 
     }
 }

@@ -915,7 +915,7 @@ namespace QUARATOR.Agree.DALDAVEL.Application.Presentations.Controls
 				if (_collateralQualityList == null)
 				{
 					_collateralQualityList = new ObservableCollection<CutObject>();
-					IEnumerable<IStandardCollectionItem> qualitySensivity = RUserCollectionPull.GetUserCollection(RUserCollectionTypes.COLLATERAL_QUALITY);
+					IEnumerable<IStandardCollectionItem> qualitySensivity = RUserCollectionPull.GetUserCollection(RUserCollectionTypes.CollateralQuality);
 					foreach (IStandardCollectionItem s in qualitySensivity)
 					{						
 						_collateralQualityList.Add(new CutObject() { ID = s.ID, Name = s.Name});

@@ -423,7 +423,7 @@ namespace QUARATOR.Agree.DALDAVEL.Application.Presentations.Controls
                 if (_debetServiceList == null)
                 {
                     _debetServiceList = new ObservableCollection<CutObject>();
-                    foreach (IStandardCollectionItem userListItem in RUserCollectionPull.GetUserCollection(RUserCollectionTypes.CA_DEBIT_SERVICE))
+                    foreach (IStandardCollectionItem userListItem in RUserCollectionPull.GetUserCollection(RUserCollectionTypes.DebitService))
                     {
                         _debetServiceList.Add(new CutObject { ID = userListItem.ID, Name = userListItem.Name });
                     }
@@ -473,7 +473,7 @@ namespace QUARATOR.Agree.DALDAVEL.Application.Presentations.Controls
                 if (_financialPosition == null)
                 {
                     _financialPosition = new ObservableCollection<CutObject>();
-                    foreach (IStandardCollectionItem userListItem in RUserCollectionPull.GetUserCollection(RUserCollectionTypes.CA_CERDIT_REITING))
+                    foreach (IStandardCollectionItem userListItem in RUserCollectionPull.GetUserCollection(RUserCollectionTypes.FinancingRating))
                     {
                         _financialPosition.Add(new CutObject { ID = userListItem.ID, Name = userListItem.Name });
                     }
