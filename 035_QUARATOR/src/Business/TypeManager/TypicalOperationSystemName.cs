@@ -632,7 +632,10 @@ namespace QUARATOR.Business.TypeManager
         PO_GetClientOperation = -22002,
         VIEW_DICTIONARY_ITEM_COMMUNAL_PAYMENT_PARAMETER = -22003,
         GetListThirdPartyAgreeTrustForContract = -22004,
-        CurrencyTransactionDirectory_Sel = -22005
+        CurrencyTransactionDirectory_Sel = -22005,
+        // Pledge object and notary operations of the agreement screens; their database ids are not in the code
+        PledgeObject = -21021,
+        NotaryOperation = -21022
 
     }
 }
