@@ -12,5 +12,6 @@ namespace QUARATOR.Collection
 		// Names that the report viewers use
 		Finished = Filled, ErrorInFill = FilledWithException, Error = FilledWithException,
 		// Names that the data grid uses
-		InitContext = Created, RunAsync = Filling, Loaded = Filled, Sleep = PartlyFilled}
+		InitContext = Created, RunAsync = Filling, Loaded = Filled, Sleep = PartlyFilled,
+		Loading = Filling}
 }

@@ -203,6 +203,7 @@ namespace QUARATOR.Collection
 		ObjectType = StandardObjectTypes,
 		BusinessRoles = BusinessRole,
 		PeriodDuration = PeriodTypes,
+		PeriodType = PeriodTypes,
 
 		// Agreement types and the roles of an object route; their database ids are not given in the code
 		AgreeTypes = -1,

@@ -12,5 +12,8 @@ namespace QUARATOR.Common
         None = Edit, ByRefOnly = Link,
         NotSet = None,
         // Loaded for business rules only, not for editing
-        BusinessRules = View }
+        BusinessRules = View,
+        // The type manager editors open the object they edit on the server side
+        ServerSide = Edit
+    }
 }

@@ -1191,6 +1191,7 @@ namespace QUARATOR.Protocol.Core {
         VerboseSystemOnly = Trace,
         SQL = Debug,
         Prompt = Information,
+        Message = Information,
     }
     
     /// <summary>

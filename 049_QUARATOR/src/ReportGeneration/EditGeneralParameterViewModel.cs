@@ -103,9 +103,9 @@ namespace QUARATOR.ReportGeneration
                 if (_avaiableTypes == null)
                 {
                     _avaiableTypes = new List<CYDALIXParameterType>();
-                    _avaiableTypes.Add(CYDALIXParameterType.StringType);
-                    _avaiableTypes.Add(CYDALIXParameterType.NumberType);
-                    _avaiableTypes.Add(CYDALIXParameterType.DateEtxType);
+                    _avaiableTypes.Add(CYDALIXParameterType.String);
+                    _avaiableTypes.Add(CYDALIXParameterType.Number);
+                    _avaiableTypes.Add(CYDALIXParameterType.Date);
                 }
                 return _avaiableTypes;
             }

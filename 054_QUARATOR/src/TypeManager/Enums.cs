@@ -11,7 +11,8 @@ namespace QUARATOR.TypeManager
         Report,
         Operation,
         Phase,
-        Action
+        Action,
+        Constant
     }
 
     /// <summary>
@@ -22,7 +23,11 @@ namespace QUARATOR.TypeManager
     {
         ChangeExisting,
         MadeNew,
-        Cancel    
+        Cancel,
+        // The choices of the operation, phase and condition tree load dialogs
+        Reload,
+        Ok,
+        definit
     }
 
     /// <summary>

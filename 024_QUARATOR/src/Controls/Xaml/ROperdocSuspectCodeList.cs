@@ -134,7 +134,7 @@ namespace QUARATOR.Controls.Xaml
                     IList<ISuspectOperationRefBankCriteria> bankCriterias = SuspectOperationCodesManager.SuspectOperationBankCriterias;
                     // These casts assume the document carries all three attributes as single
                     // values holding a List<string>; otherwise the lookups below throw.
-                    IAttributeSingleValue suspectCodesAttribute = control.OperationDocument[AttributeSystemName.SuspectsOperationCodes] as IAttributeSingleValue;
+                    IAttributeSingleValue suspectCodesAttribute = control.OperationDocument[AttributeSystemName.SUSPECT_OPERATION_CODES] as IAttributeSingleValue;
                     IAttributeSingleValue unusualCodesAttribute = control.OperationDocument[AttributeSystemName.UnusualOperationCodes] as IAttributeSingleValue;
                     IAttributeSingleValue bankCriteriasAttribute = control.OperationDocument[AttributeSystemName.SuspectsOperationBankCriterias] as IAttributeSingleValue;
                     // Clearing drops old items without unsubscribing them, so items from a
@@ -242,7 +242,7 @@ namespace QUARATOR.Controls.Xaml
                     // Any code type other than suspect or unusual is treated as a bank criterion.
                     if (model.CodeType == SuspectOperationCodeType.SuspectOperationCode)
                     {
-                        attributeName = AttributeSystemName.SuspectsOperationCodes;
+                        attributeName = AttributeSystemName.SUSPECT_OPERATION_CODES;
                     }
                     else if(model.CodeType == SuspectOperationCodeType.UnusualOperationCode)
                     {

@@ -81,7 +81,9 @@ namespace QUARATOR.Business.BankTopology
     [DisplayString("Отделение кредитной организации или филиала")]
     Department = 132,
     [DisplayString("Отдел кредитной организации, филиала или отделения")]
-    Division = 133
+    Division = 133,
+    // An ATM; its status id is not given in the code
+    ATM = -27002
   }
 
   public enum RDepartmentState : int

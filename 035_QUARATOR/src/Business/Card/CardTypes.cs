@@ -11,6 +11,8 @@ namespace QUARATOR.Business.Card
     BankCard = 160,
     VirtualCard = 619,
     PreparedCard = 620,
-    StandInCard = 959
+    StandInCard = 959,
+    // A card issued without embossing; its type id is not given in the code
+    Unembossed = -27001
   }
 }

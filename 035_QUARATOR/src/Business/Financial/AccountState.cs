@@ -4,6 +4,8 @@ namespace QUARATOR.Business.Financial
     {
         OpenedInClearingCentre = 1,
         OpenedInBank = 2,
+        // An account of a Russian bank, keyed by the bank's BIK
+        Russian = OpenedInBank,
     }
 
     /// <summary>

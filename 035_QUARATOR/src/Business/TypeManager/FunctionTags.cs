@@ -26,5 +26,7 @@ namespace QUARATOR.Business.TypeManager
         Comparison = 0x40,
         // Logical functions offered by condition trees; its database id is not given in the code
         Logical = 0x80,
+        // Functions of the filter condition trees
+        Filter = 0x100,
     }
 }

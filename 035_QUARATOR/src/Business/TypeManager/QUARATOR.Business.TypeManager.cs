@@ -521,6 +521,12 @@ namespace QUARATOR.Business.TypeManager {
         
         [DisplayString("Коды подозрительных операций в соответствии со 115-ФЗ")]
         SUSPECT_OPERATION_CODES = 102,
+        // The rating indicators of a correspondent account and of a bank, an account's external
+        // attributes and the account attribute that the rating indicators read; their codes are
+        // not given in the code
+        INDICATORS_BD = -27030,
+        ExternalAttributes = -27031,
+        Неав_атрибут = -27032,
         
         [DisplayString("Критерии отнесения операции к подозрительной")]
         SUSPECT_OPERATION_CRITERIA = 101,

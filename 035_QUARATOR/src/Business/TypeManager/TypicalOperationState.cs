@@ -33,6 +33,9 @@ namespace QUARATOR.Business.TypeManager
         Disabled = 0,
 
         // A closed typical operation, which can no longer be started
-        Closed = Disabled
+        Closed = Disabled,
+
+        // An edited typical operation, held in the user-defined state until it is put in force
+        draft = UserDefined
     }
 }

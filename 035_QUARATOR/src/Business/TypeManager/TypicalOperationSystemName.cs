@@ -517,6 +517,10 @@ namespace QUARATOR.Business.TypeManager
         CardSourceDocAcceptResolution = 533,
         LEGAL_PERSON_SHOW_INFORMATION = 1506,
         REPORTS_LIST_FOR_CHOOSE = 1152,
+        // The metric list of choice of the bank day card and the default list of the bank selector;
+        // their database ids are not given in the code
+        ClassListOfChoiceFromBankDayCard = -27010,
+        TO_GetDefaultBSelectorList = -27011,
         LEGAL_AGREES_LIST_NEW = 1641,
         FICTITIOUS_OP_CHANGE_COURSE_IN_CONV = 1674,
         TAX_EXPORT_READY_MESSAGES = 1679,

@@ -23,6 +23,7 @@ using QUARATOR.TypeManager.Overloader;
 using FolderBrowserDialog = System.Windows.Forms.FolderBrowserDialog;
 using DialogResult = System.Windows.Forms.DialogResult;
 using Enumerable = System.Linq.Enumerable;
+using Directory = System.IO.Directory;
 
 namespace QUARATOR.SpecialControls.Overloader
 {

@@ -85,7 +85,7 @@ namespace QUARATOR.ViewModel.TypeManager
             {
                 m_ValidationRule = new TreeConditionValidationRule(typeDecl, true);
             }
-            else if (ruleType == RObjectStandardTypes.TreeConditionValidationRuleWithReport)
+            else if (ruleType == RObjectStandardTypes.TreeConditionReportBasedValidationRule)
             {
                 m_ValidationRule = new TreeCondtionReportBasedValidationRule(typeDecl, true);
                 m_ValidationRule.New = true;

@@ -78,7 +78,7 @@ namespace QUARATOR.ViewModel.TypeManager
 
 			// Looked up once per editor; CanExecuteScheduleCommand reads HasRight from it, so it
 			// must be set before the command is queried.
-			m_SetScheduleOperation = RTypicalOperation.GetOperation(TypicalOperationSystemName.TypeManagerSetScheduleTypicalReglamentOperation);
+			m_SetScheduleOperation = RTypicalOperation.GetOperation(TypicalOperationSystemName.SetScheduleOnDiagNode);
 		}
 
 		/// <summary>Типовой регламент</summary>

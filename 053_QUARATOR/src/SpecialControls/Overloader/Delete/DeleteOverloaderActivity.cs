@@ -72,7 +72,7 @@ namespace QUARATOR.SpecialControls.Overloader.Delete
 
                 foreach (decimal id in selection)
                 {
-                    ROverloader overloader = RBusinessObjectFactory.Current.GetObject(id, RObjectStandardTypes.OverloaderTypeID) as ROverloader;
+                    ROverloader overloader = RBusinessObjectFactory.Current.GetObject(id, RObjectStandardTypes.Overoader) as ROverloader;
 
                     // Each package is deleted in its own transaction, so one failure rolls back
                     // only that package and the loop goes on.

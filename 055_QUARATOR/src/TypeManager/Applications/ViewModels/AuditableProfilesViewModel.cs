@@ -347,7 +347,7 @@ namespace QUARATOR.TypeManager.Applications.ViewModels
                     // Errors raised while starting the search are shown to the user rather than
                     // thrown, and any exception that is not an RGeneralException is wrapped in one
                     // first.
-                    this.StartChildOperation(TypicalOperationSystemName.FindReportOp, FindReportActivity_Terminated, curParams);
+                    this.StartChildOperation(TypicalOperationSystemName.REPORTS_LIST_FOR_CHOOSE, FindReportActivity_Terminated, curParams);
                 }
                 catch (RGeneralException exc)
                 {

@@ -169,7 +169,7 @@ namespace QUARATOR.TypeManager.Applications.ViewModels
     }
     public ITypicalOperation ReportSelector {
       get {
-        return RTypicalOperation.GetOperation(TypicalOperationSystemName.ReportSelector);
+        return RTypicalOperation.GetOperation(TypicalOperationSystemName.REPORTS_LIST_FOR_CHOOSE);
 
       }
     }

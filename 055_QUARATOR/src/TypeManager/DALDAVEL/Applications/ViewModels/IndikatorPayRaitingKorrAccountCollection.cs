@@ -25,7 +25,7 @@ namespace QUARATOR.TypeManager.DALDAVEL.Applications.ViewModels
         public void Load()
         {
             //Расчетный счет
-            RType dbType = (RType)RTypePull.CreateMetadataType(RObjectStandardTypes.Расчетный_счет);
+            RType dbType = (RType)RTypePull.CreateMetadataType(RObjectStandardTypes.AnalyticalAccount);
             // attrKorAccount and attrBank are set only here; Save uses them, so Load must run
             // before Save.
             attrKorAccount = dbType.Attributes.FindBySystemName(QUARATOR.Business.TypeManager.AttributeSystemName.Неав_атрибут);
