@@ -1192,6 +1192,7 @@ namespace QUARATOR.Protocol.Core {
         VerboseSystemOnly = Trace,
         SQL = Debug,
         Prompt = Information,
+        Message = Information,
     }
     
     /// <summary>
