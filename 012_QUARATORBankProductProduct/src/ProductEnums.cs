@@ -104,7 +104,10 @@ namespace QUARATOR.BankProduct.Product
         ReducedInterestSchema         = 1,
 
         [DisplayString("Другая")]
-        OtherInterestSchema           = 2
+        OtherInterestSchema           = 2,
+
+        // By the account type; its key is not in the code
+        AccountType = -21035
     }
 
     /// <summary>
@@ -149,7 +152,12 @@ namespace QUARATOR.BankProduct.Product
         TariffDebtAccountAndInterestAccountbalance           = 5,
 
         [DisplayString("Баланс счета 1 в разрезе периодов")]
-        DebtAccountBallanceSectionalPeriods       = 6
+        DebtAccountBallanceSectionalPeriods       = 6,
+
+        // Types the repayment settings check; their keys are not in the code
+        Tariff = -21032,
+        Registration = -21033,
+        Both = -21034
     }
 
     /// <summary>
@@ -236,8 +244,13 @@ namespace QUARATOR.BankProduct.Product
         /// the shared values 0 to 2 match across both enums.
         /// </summary>
         [DisplayString("< Не задано >")]
-        None   = 5
+        None   = 5,
 
+        // Methods the product screens name; their keys are not in the code
+        MinimalTime = -21028,
+        Budget300_306 = -21029,
+        MultipleMake_281 = -21030,
+        MultipleMake_350 = -21031
     }
 
     /// <summary>

@@ -338,7 +338,10 @@ namespace QUARATOR.Business.Financial
 
         Auto,
 
-        Alter
+        Alter,
+
+        // Opened by hand; its key is not in the code
+        Manual = -21036
     }
     #endregion
 }

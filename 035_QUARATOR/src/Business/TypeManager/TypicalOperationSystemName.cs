@@ -619,9 +619,11 @@ namespace QUARATOR.Business.TypeManager
         SetScheduleOnDiagNode = 626,
         // Right to see a card's full number; its database id is not in the code (looked up by name)
         VIEW_FULL_CARD_NUMBER = 627,
-        // Pledge object and notary operations of the agreement screens; their database ids are not in the code
+        // Operations the agreement screens start; their database ids are not in the code
         PledgeObject = -21021,
-        NotaryOperation = -21022
+        NotaryOperation = -21022,
+        ShowAgreeSetNatural = -21037,
+        AgreeSelectLegal = -21038
 
     }
 }
