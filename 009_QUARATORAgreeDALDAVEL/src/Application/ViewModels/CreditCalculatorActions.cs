@@ -173,8 +173,8 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels
             (decimal? opid, decimal? csid, decimal agrc, decimal csum,
                 decimal psum, decimal insc, decimal inrt, decimal incs,
                 DateTime dtef, DateTime? dtex, decimal? norp, decimal num,
-                decimal tinsc, decimal tinrt, decimal tincs, decimal sumperc,
-                decimal sumcomm, string protocol)
+                decimal tinsc = 0, decimal tinrt = 0, decimal tincs = 0, decimal sumperc = 0,
+                decimal sumcomm = 0, string protocol = null)
         {
             OPID = opid;
             CSID = csid;
