@@ -638,8 +638,11 @@ namespace QUARATOR.Business.TypeManager
         GetListThirdPartyAgreeTrustForContract = -22004,
         CurrencyTransactionDirectory_Sel = -22005,
         // Pledge object and notary operations of the agreement screens; their database ids are not in the code
+        // Operations the agreement screens start; their database ids are not in the code
         PledgeObject = -21021,
-        NotaryOperation = -21022
+        NotaryOperation = -21022,
+        ShowAgreeSetNatural = -21037,
+        AgreeSelectLegal = -21038
 
     }
 }
