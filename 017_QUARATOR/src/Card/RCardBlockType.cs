@@ -141,7 +141,7 @@ namespace QUARATOR.Card
             // Вид блокировки для управления статусами. Добавляем только разрешенные статусы для событий блокировки
             //
             var listCardStatuses = from all in RCardStatusCodeCollectionPull.AllStatusCodes
-                                   where all.StatusFlag == CardStatusFlags.EventBlock
+                                   where all.StatusFlag == CardStatusFlags.FrontOfficeStateManage
                                    orderby all.Description
                                    select all;
 

@@ -274,6 +274,9 @@ namespace QUARATOR.Collection
 		// Provider services' collections whose database ids are not given in the code
 		TypicalProviderMessageConstantNames = -1501,
 		OutOfBankDirection = -1502,
-		ApplicationState = -1503
+		ApplicationState = -1503,
+		// Card collections whose database ids are not given in the code
+		ClearDebitCashType = -24011,
+		DefaultCardAction = -24012
 	}
 }

@@ -1194,7 +1194,7 @@ namespace QUARATOR.Business.Card {
         /// card-transaction type id.
         /// </summary>
         protected void Initialization() {
-            SetTypeID(RObjectStandardTypes.CARD_TRANSACTION_TYPE_ID);
+            SetTypeID(RObjectStandardTypes.CardTransaction);
         }
 
         /// <summary>

@@ -67,7 +67,7 @@ namespace QUARATOR.Business.Card
 
         protected void Initialization()
         {
-            this.SetTypeID(RObjectStandardTypes.TypeID_CardTransaction);
+            this.SetTypeID(RObjectStandardTypes.CardTransaction);
         }
 
         /// <summary>
@@ -174,7 +174,7 @@ namespace QUARATOR.Business.Card
 
         private void Initialization()
         {
-            this.TypeID = (long)RObjectStandardTypes.TypeID_CardTransaction;
+            this.TypeID = (long)RObjectStandardTypes.CardTransaction;
         }
 
         /// <summary>

@@ -51,7 +51,7 @@ namespace QUARATOR.Business.Card
 
         protected void Initialization()
         {
-            SetTypeID(RObjectStandardTypes.RCommonCardTransaction);
+            SetTypeID(RObjectStandardTypes.CardTransaction);
         }
 
         #endregion

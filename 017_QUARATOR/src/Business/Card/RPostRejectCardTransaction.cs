@@ -6,7 +6,7 @@ using System.Collections;
 using QUARATOR.TypeManager;
 using QUARATOR.Core;
 using QUARATOR.Common;
-
+using QUARATOR.Business.Address;
 using QUARATOR.Card.Service;
 using QUARATOR.Core.Metadata.Reflection;
 using QUARATOR.Card.Model.Implementation;

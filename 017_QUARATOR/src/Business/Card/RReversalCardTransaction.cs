@@ -62,7 +62,7 @@ namespace QUARATOR.Business.Card
 
         protected void Initialization()
         {
-            this.SetTypeID(RObjectStandardTypes.TypeID_CardTransaction);
+            this.SetTypeID(RObjectStandardTypes.CardTransaction);
         }
 
         #region IReversalCardTransaction Members

@@ -193,7 +193,7 @@ namespace QUARATOR.Business.SmartCard
                 IntPtr ptrDWPREF = System.Runtime.InteropServices.Marshal.AllocHGlobal(System.Runtime.InteropServices.Marshal.SizeOf(pref));
 
                 // Протоколы T0 и T1
-                uint code = RSmartCardReaderNativeMethods.CardConnect(Context, ReaderState.Reader, RSmartCardReaderNativeMethods.SCARD_SHARE_SHARED, 3, ref sh, ptrDWPREF);
+                uint code = RSmartCardReaderNativeMethods.CardConnect(Context, ReaderState.Reader, (uint)SHARE.Shared, 3, ref sh, ptrDWPREF);
                 if (code != 0)
                 {
                     // Устанавливаем текст исключения
@@ -294,12 +294,12 @@ namespace QUARATOR.Business.SmartCard
                             {
 
                                 // Если отсутсвует карта в считывающем устройстве - то состояние устройства - Карта отсутствует.
-                                currentState = ReaderSmartcardState.Missing;
+                                currentState = ReaderSmartcardState.Ejected;
                             }
                             else
                             {
                                 // Иначе состояние считывающего устройства в покое.
-                                currentState = ReaderSmartcardState.Unknown;
+                                currentState = ReaderSmartcardState.None;
                             }
 
                             REnvironment.Current.Protocol.PutMessage(RProtocolMessageTypes.Information, "Before set. Reader=" + ReadersState[i].Reader + ", CardState=" + currentState);
@@ -308,7 +308,7 @@ namespace QUARATOR.Business.SmartCard
                             // first pass after the state array is built. That first report is only
                             // recorded below, so a card already in a reader at start-up does not
                             // raise Presented.
-                            if ((currentState != ReaderSmartcardState.Unknown) && ((int)(ReadersState[i].CurrentState) != 0))
+                            if ((currentState != ReaderSmartcardState.None) && ((int)(ReadersState[i].CurrentState) != 0))
                             {
                                 // Events are bound to one reader. They are accepted when no reader
                                 // is bound yet, when they come from the bound reader, or when they
@@ -333,7 +333,7 @@ namespace QUARATOR.Business.SmartCard
                                             State = currentState;
                                             break;
                                         // В случае если картоприемник карту забрал - отсылаем информацию в Protocol и устанавливаем переменную состояния в - Карта отсутствует.
-                                        case ReaderSmartcardState.Missing:
+                                        case ReaderSmartcardState.Ejected:
                                             REnvironment.Current.Protocol.PutMessage(RProtocolMessageTypes.Information, "Ejected. OldReader=" + ReaderState.Reader);
                                             State = currentState;
                                             // Unbinding lets the next insertion or removal from

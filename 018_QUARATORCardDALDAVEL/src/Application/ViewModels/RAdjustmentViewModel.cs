@@ -45,14 +45,14 @@ namespace QUARATOR.Card.DALDAVEL.Application.ViewModels
                 // below swallow it, leaving the screen without a title or mode.
                 switch (decimal.ToInt32(_activity.ModeOfWork.Value.Value))
                 {
-                    case (int)RModeOfWork.Edit:
+                    case (int)ModeOfWork.Edit:
                         // Only messages with SCDE below 2 can be edited; others open read-only.
                         // This reads AdjustmentMessage before any id is set, so with no id and no
                         // loaded transaction it is still null here.
                         SetEditMode(AdjustmentMessage.SCDE < 2 ? ViewModelEditMode.Edit : ViewModelEditMode.View);
                         Title = @"Редактирование сообщения урегулирования карточной транзакции";
                         break;
-                    case (int)RModeOfWork.Creation:
+                    case (int)ModeOfWork.Create:
                         SetEditMode(ViewModelEditMode.Create);
                         Title = @"Создание сообщения урегулирования карточной транзакции";
                         break;
@@ -812,11 +812,11 @@ namespace QUARATOR.Card.DALDAVEL.Application.ViewModels
 
                     // TRANSACTION_ID is set only after Save, since the ID of a new record may only
                     // be known then. F0 writes it as a whole number with no decimal part.
-                    ScriptState.SetN14(_savePro, @"TRANSACTION_ID", pNonOriginalTransaction.ID.ToString(@"F0"), TypeOfParameter.Integer);
+                    ScriptState.SetN14(_savePro, @"TRANSACTION_ID", pNonOriginalTransaction.ID.ToString(@"F0"), TypeOfParameter.Number);
 
                     if(pNonOriginalTransaction.ClearinngCycleRecordObject != null)
                     {
-                        ScriptState.SetN14(_savePro, @"CICLE_ID", pNonOriginalTransaction.ClearinngCycleRecordObject.GetCICLE_ID(), TypeOfParameter.IntCicle);
+                        ScriptState.SetN14(_savePro, @"CICLE_ID", pNonOriginalTransaction.ClearinngCycleRecordObject.GetCICLE_ID(), TypeOfParameter.String);
                     }
 
                     _savePro.Commit();
@@ -835,11 +835,11 @@ namespace QUARATOR.Card.DALDAVEL.Application.ViewModels
                         {
                             // The script parameters are written again here because the exception
                             // skipped the writes in the try block.
-                            ScriptState.SetN14(_savePro, @"TRANSACTION_ID", pNonOriginalTransaction.ID.ToString(@"F0"), TypeOfParameter.Integer);
+                            ScriptState.SetN14(_savePro, @"TRANSACTION_ID", pNonOriginalTransaction.ID.ToString(@"F0"), TypeOfParameter.Number);
 
                             if (pNonOriginalTransaction.ClearinngCycleRecordObject != null)
                             {
-                                ScriptState.SetN14(_savePro, @"CICLE_ID", pNonOriginalTransaction.ClearinngCycleRecordObject.GetCICLE_ID(), TypeOfParameter.IntCicle);
+                                ScriptState.SetN14(_savePro, @"CICLE_ID", pNonOriginalTransaction.ClearinngCycleRecordObject.GetCICLE_ID(), TypeOfParameter.String);
                             }
 
                             _savePro.Commit();

@@ -138,7 +138,7 @@ namespace QUARATOR.Card.DALDAVEL.Application.ViewModels
                 // An item is pulled forward if its id is edit, view or delete, or its header
                 // contains one of those words. The "Удалить" header test sits outside the
                 // parameter type check, so any non-separator item with that header matches.
-                IEnumerable<IViewModelMenuItem> query = new ObservableCollection<IViewModelMenuItem>(businessObjectTransitions.Where(p => !p.IsSeparator && p.ItemCommandParameter is RExecuteTransitionParameter && (((RExecuteTransitionParameter)p.ItemCommandParameter).TransitionSystemNameID == TransitionSystemName.ViewInEditingMode || p.Header.Contains("Редактирование") || ((RExecuteTransitionParameter)p.ItemCommandParameter).TransitionSystemNameID == TransitionSystemName.ViewForView || p.Header.Contains("Просмотр") || ((RExecuteTransitionParameter)p.ItemCommandParameter).TransitionSystemNameID == TransitionSystemName.Delete) || p.Header.Contains("Удалить")));
+                IEnumerable<IViewModelMenuItem> query = new ObservableCollection<IViewModelMenuItem>(businessObjectTransitions.Where(p => !p.IsSeparator && p.ItemCommandParameter is RExecuteTransitionParameter && (((RExecuteTransitionParameter)p.ItemCommandParameter).TransitionSystemNameID == TransitionSystemName.EDIT || p.Header.Contains("Редактирование") || ((RExecuteTransitionParameter)p.ItemCommandParameter).TransitionSystemNameID == TransitionSystemName.VIEW || p.Header.Contains("Просмотр") || ((RExecuteTransitionParameter)p.ItemCommandParameter).TransitionSystemNameID == TransitionSystemName.Delete) || p.Header.Contains("Удалить")));
 
                 if (query.Any())
                 {

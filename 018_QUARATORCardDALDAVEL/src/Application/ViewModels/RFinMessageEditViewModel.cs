@@ -687,7 +687,7 @@ namespace QUARATOR.Card.DALDAVEL.Application.ViewModels
       {
         // A finished search activity is replaced by a fresh one, so each search starts from a new
         // activity instead of reusing a finished one.
-        if ((_searchAuthActivity == null) || (_searchAuthActivity.State == ActivityState.Finished))
+        if ((_searchAuthActivity == null) || (_searchAuthActivity.State == ActivityState.Terminated))
         {
           _searchAuthActivity = new DataGridActivity();
         }

@@ -129,7 +129,7 @@ namespace QUARATOR.Card.DALDAVEL.Application.ViewModels
                 if (_editSlip == null)
                 {
                     _editSlip = REnvironment.Current.SystemPreferences.TypicalOperationManager
-                        .GetTypicalOperation(TypicalOperationSystemName.EditSlip);
+                        .GetTypicalOperation(TypicalOperationSystemName.EDIT_SLIP);
                 }
                 return _editSlip;
             }
@@ -144,7 +144,7 @@ namespace QUARATOR.Card.DALDAVEL.Application.ViewModels
                 if (_reportC14 == null)
                 {
                     _reportC14 = REnvironment.Current.SystemPreferences.TypicalOperationManager
-                        .GetTypicalOperation(TypicalOperationSystemName.C14ReportTable);
+                        .GetTypicalOperation(TypicalOperationSystemName.C14_LIST);
                 }
                 return _reportC14;
             }
@@ -159,7 +159,7 @@ namespace QUARATOR.Card.DALDAVEL.Application.ViewModels
                 if (_reportS07 == null)
                 {
                     _reportS07 = REnvironment.Current.SystemPreferences.TypicalOperationManager
-                        .GetTypicalOperation(TypicalOperationSystemName.S07ReportTable);
+                        .GetTypicalOperation(TypicalOperationSystemName.S07_LIST);
                 }
                 return _reportS07;
             }
@@ -174,7 +174,7 @@ namespace QUARATOR.Card.DALDAVEL.Application.ViewModels
                 if (_reportS43 == null)
                 {
                     _reportS43 = REnvironment.Current.SystemPreferences.TypicalOperationManager
-                        .GetTypicalOperation(TypicalOperationSystemName.S43);
+                        .GetTypicalOperation(TypicalOperationSystemName.S43_LIST);
                 }
                 return _reportS43;
             }
@@ -189,7 +189,7 @@ namespace QUARATOR.Card.DALDAVEL.Application.ViewModels
                 if (_decodingErrorCodesOperation == null)
                 {
                     _decodingErrorCodesOperation = REnvironment.Current.SystemPreferences.TypicalOperationManager
-                        .GetTypicalOperation(TypicalOperationSystemName.DecodingErrorCodes);
+                        .GetTypicalOperation(TypicalOperationSystemName.DECODING_ERROR_TRANS);
                 }
                 return _decodingErrorCodesOperation;
             }

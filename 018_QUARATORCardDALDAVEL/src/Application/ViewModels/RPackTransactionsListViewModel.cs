@@ -132,13 +132,13 @@ namespace QUARATOR.Card.DALDAVEL.Application.ViewModels
                 foreach (var p in menuitemstrans
                     .Where(p => !p.IsSeparator && p.ItemCommandParameter is RExecuteTransitionParameter
                     && (((RExecuteTransitionParameter)p.ItemCommandParameter).TransitionSystemNameID == 
-                    TransitionSystemName.StateMachineOpenEditForm
+                    TransitionSystemName.EDIT
                     || p.Header.Contains("Редактирование") 
                     || ((RExecuteTransitionParameter)p.ItemCommandParameter).TransitionSystemNameID == 
-                    TransitionSystemName.StateMachineOpenViewForm
+                    TransitionSystemName.VIEW
                     || p.Header.Contains("Просмотр")
                     || ((RExecuteTransitionParameter)p.ItemCommandParameter).TransitionSystemNameID == 
-                    TransitionSystemName.StateMachineDeleteObject)
+                    TransitionSystemName.DELETE)
                     || p.Header.Contains("Удалить")).ToList())
                     menuitemstrans.Remove(p);
             }

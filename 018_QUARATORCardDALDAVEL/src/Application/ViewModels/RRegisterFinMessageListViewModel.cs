@@ -130,7 +130,7 @@ namespace QUARATOR.Card.DALDAVEL.Application.ViewModels
                     !p.IsSeparator && p.ItemCommandParameter is RExecuteTransitionParameter && 
                     (((RExecuteTransitionParameter)p.ItemCommandParameter).TransitionSystemNameID == TransitionSystemName.Edit || p.Header.Contains("Редактирование") ||
                     ((RExecuteTransitionParameter)p.ItemCommandParameter).TransitionSystemNameID == TransitionSystemName.View || p.Header.Contains("Просмотр") ||
-                    ((RExecuteTransitionParameter)p.ItemCommandParameter).TransitionSystemNameID == TransitionSystemName.Copy)
+                    ((RExecuteTransitionParameter)p.ItemCommandParameter).TransitionSystemNameID == TransitionSystemName.CREATE_AS)
                     || p.Header.Contains("Удалить")));
                 if (trans.Any())
                     innerMenuItems.Add(RViewModelSeparator.Empty);

@@ -103,7 +103,7 @@ namespace QUARATOR.Card.DALDAVEL.Application.ViewModels
 				if (_reportS01 == null)
 				{
 					_reportS01 = REnvironment.Current.SystemPreferences.TypicalOperationManager
-							.GetTypicalOperation(TypicalOperationSystemName.TrxReportS01);
+							.GetTypicalOperation(TypicalOperationSystemName.S01_LIST);
 				}
 				return _reportS01;
 			}
@@ -153,11 +153,11 @@ namespace QUARATOR.Card.DALDAVEL.Application.ViewModels
 						p =>
 						!p.IsSeparator &&
 						p.ItemCommandParameter is RExecuteTransitionParameter &&
-						(((RExecuteTransitionParameter)p.ItemCommandParameter).TransitionSystemNameID == TransitionSystemName.BaseOperation_Edit_PrimaryObject ||
+						(((RExecuteTransitionParameter)p.ItemCommandParameter).TransitionSystemNameID == TransitionSystemName.EDIT ||
 						p.Header.Contains("Редактирование") ||
-						((RExecuteTransitionParameter)p.ItemCommandParameter).TransitionSystemNameID == TransitionSystemName.BaseOperation_View_PrimaryObject ||
+						((RExecuteTransitionParameter)p.ItemCommandParameter).TransitionSystemNameID == TransitionSystemName.VIEW ||
 						p.Header.Contains("Просмотр") ||
-						((RExecuteTransitionParameter)p.ItemCommandParameter).TransitionSystemNameID == TransitionSystemName.BaseOperation_Destroy) ||
+						((RExecuteTransitionParameter)p.ItemCommandParameter).TransitionSystemNameID == TransitionSystemName.DELETE) ||
 						p.Header.Contains ("Удалить")
 					)
 				);

@@ -23,6 +23,7 @@ namespace QUARATOR.Card.DALDAVEL.Application.ViewModels
 	using QUARATOR.Core.Security;
 	using QUARATOR.ExternalSystem.Card.Terminal;
 	using QUARATOR.MfoDialog.Model.Extensions;
+	using QUARATOR.ViewModel.Core;
 
 	public class RReversalViewModel : QUARATOR.ViewModel.Core.RBaseEditablePhaseViewModel
 	{
@@ -938,14 +939,14 @@ namespace QUARATOR.Card.DALDAVEL.Application.ViewModels
 					pNonOriginalTransaction.Save(saveProvider);
 
 					// Сохранение идентификатора карточной транзакции (так же в N14)
-					this.ScriptState.SetN14(saveProvider, "TRANSACTION_ID", pNonOriginalTransaction.ID.ToString("F0"), TypeOfParameter.ptNumeric);
+					this.ScriptState.SetN14(saveProvider, "TRANSACTION_ID", pNonOriginalTransaction.ID.ToString("F0"), TypeOfParameter.Number);
 
 					// Сохранение идентификатора  цикла (так же в N14).
 					if (pNonOriginalTransaction.ClearinngCycleRecordObject != null)
 					{
 						// The cycle identifier is written only when the transaction carries a
 						// clearing cycle record.
-						this.ScriptState.SetN14(saveProvider, "CICLE_ID", pNonOriginalTransaction.ClearinngCycleRecordObject.GetCICLE_ID(), TypeOfParameter.ptString);
+						this.ScriptState.SetN14(saveProvider, "CICLE_ID", pNonOriginalTransaction.ClearinngCycleRecordObject.GetCICLE_ID(), TypeOfParameter.String);
 					}
 
 					saveProvider.Commit();
@@ -960,10 +961,10 @@ namespace QUARATOR.Card.DALDAVEL.Application.ViewModels
 						// identifiers are still written to N14 and the transaction is committed.
 						if (error.ErrorCollection.ContainsOnlyWarnings)
 						{
-							this.ScriptState.SetN14(saveProvider, "TRANSACTION_ID", pNonOriginalTransaction.ID.ToString("F0"), TypeOfParameter.ptNumeric);
+							this.ScriptState.SetN14(saveProvider, "TRANSACTION_ID", pNonOriginalTransaction.ID.ToString("F0"), TypeOfParameter.Number);
 							if (pNonOriginalTransaction.ClearinngCycleRecordObject != null)
 							{
-								this.ScriptState.SetN14(saveProvider, "CICLE_ID", pNonOriginalTransaction.ClearinngCycleRecordObject.GetCICLE_ID(), TypeOfParameter.ptString);
+								this.ScriptState.SetN14(saveProvider, "CICLE_ID", pNonOriginalTransaction.ClearinngCycleRecordObject.GetCICLE_ID(), TypeOfParameter.String);
 							}
 							saveProvider.Commit();
 							result = true;

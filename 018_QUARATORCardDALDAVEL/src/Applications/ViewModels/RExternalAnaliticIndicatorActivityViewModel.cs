@@ -217,10 +217,10 @@ namespace QUARATOR.Card.DALDAVEL.Applications.ViewModels
                 // and must stay in step with it.
                 if (this.TypeID == 160 && this.ExternalSystem.ConstantName.StringID == "3CARDF")
                 {
-                    return AttributeSystemName.External_analytic_indicator;
+                    return AttributeSystemName.EXTERNAL_AI_3CARDF;
                 }
                 else
-                    return AttributeSystemName.Undefined;
+                    return AttributeSystemName.None;
             }
         }
 

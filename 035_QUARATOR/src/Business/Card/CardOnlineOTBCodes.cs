@@ -9,6 +9,10 @@ namespace QUARATOR.Business.Card
     [DisplayString("Суммарная")]
     Total = 1,
     [DisplayString("Максимальная")]
-    Maximum = 2
+    Maximum = 2,
+
+    // The open-to-buy check as the online parameters decode it (COTB 0: enabled, else disabled).
+    enable = -24016,
+    disable = -24017
   }
 }

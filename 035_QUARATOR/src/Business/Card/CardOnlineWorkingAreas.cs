@@ -29,7 +29,13 @@ namespace QUARATOR.Business.Card
     /// внутрибанковская
     /// </summary>
     [DisplayString("Внутрибанковская")]
-    Intrabank = 4
+    Intrabank = 4,
+
+    // The servicing areas as the online parameters decode them from the two area bits
+    // (both bits: world; the second only: national; the first only: international).
+    world = -24013,
+    national = -24014,
+    international = -24015
     
   }
 }

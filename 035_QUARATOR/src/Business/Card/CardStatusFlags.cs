@@ -27,6 +27,10 @@ namespace QUARATOR.Business.Card
     /// <summary>
     /// Управление состояниями на уровне вператора
     /// </summary>
-    FrontOfficeStateManage = 2
+    FrontOfficeStateManage = 2,
+    /// <summary>
+    /// Code available for authorisation only (placeholder: the stored flag value is not in the code)
+    /// </summary>
+    StatusCodeAvailableForAuthOnly = -24000
   }
 }

@@ -11,7 +11,7 @@ namespace QUARATOR.Business.Card
   /// Authorization message contract; most numeric fields are nullable so an absent value stays
   /// apart from 0.
   /// </summary>
-  public interface IAuthorizeMessage : IBDObjectReference, ICloneable, IName
+  public interface IAuthorizeMessage : IBDObjectReference, ICloneable, IName, IObject
   {
     /// <summary>
     /// Идентификатор файла. В роли которого выступает некий идентификатор .

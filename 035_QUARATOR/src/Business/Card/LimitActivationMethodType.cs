@@ -11,6 +11,11 @@ namespace QUARATOR.Business.Card
         [DisplayString("Первая транзакция")]
         DoNotValidate = 0,
         [DisplayString("Прием параметров в ЦА")]
-        ReceivingFile = 1
+        ReceivingFile = 1,
+        /// <summary>
+        /// After the end of the period (placeholder: the stored code is not in the code; not offered in lists)
+        /// </summary>
+        [NoDisplay]
+        AfterPeriodEnd = -24018
     }
 }

@@ -17,6 +17,10 @@ namespace QUARATOR.Business.Card
         [DisplayString("Месяц")]
         Month,
         [DisplayString("Год")]
-        Year
+        Year,
+        /// <summary>
+        /// Half a month (placeholder: the stored code is not in the code)
+        /// </summary>
+        LimitPeriodHalfMonth = -24001
     }
 }

@@ -618,7 +618,24 @@ namespace QUARATOR.Business.TypeManager
         // Sets the schedule of a reglament diagram node; its database id is not in the code
         SetScheduleOnDiagNode = 626,
         // Right to see a card's full number; its database id is not in the code (looked up by name)
-        VIEW_FULL_CARD_NUMBER = 627
+        VIEW_FULL_CARD_NUMBER = 627,
+        // Card operations below: their database ids are not in the code (looked up by name)
+        // List of financial messages generated from authorisations
+        TO_GENA_FINMESSAGE_LIST = -24002,
+        // Register of core (MES) messages of a transaction pack
+        RegCoreMess = -24003,
+        // Report on the register of financial messages
+        F59Create = -24004,
+        // Report on the messages of detailed positions
+        DetailedPositionsMessageList = -24005,
+        // Report on the operational documents of detailed positions
+        DetailedPositionsOperationalDocumentList = -24006,
+        // Commission calculation of an authorisation
+        TO_GAUT_Auth_Save = -24007,
+        // Department choice for a card group operation
+        SelectObject = -24008,
+        // Department choice from a report for a card group operation
+        SelectObjectFromReport = -24009
 
     }
 }

@@ -80,6 +80,11 @@ namespace QUARATOR.ViewModel.Core
         CreateCopy = CreateNewAsCopy,
         Copiing = CreateNewAsCopy,
         COPY = CreateNewAsCopy,
+
+        // Card transaction modes whose codes are not in the code: editing with the common fields
+        // locked, and the reversal of a transaction
+        EditButLockCommon = -24019,
+        Reversal = -24020,
     }
 
     /// <summary>

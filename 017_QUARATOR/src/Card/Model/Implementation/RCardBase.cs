@@ -1921,7 +1921,7 @@ namespace QUARATOR.Card.Model.Implementation
                 card.ExpiryDate = card.stardCardDate.Value.AddMonths(card.getCardDateRange()).AddDays(-1);
                 // Clones the group's additional info into the new card as the last step, after all
                 // fields are set.
-                card.Assign(((RCardGroup)gGroup).AdditionalInfo, AssignOptions.Clone);
+                card.Assign(((RCardGroup)gGroup).AdditionalInfo, AssignOptions.AllUserAttributes);
                 return card;
             }
             catch (Exception ex)

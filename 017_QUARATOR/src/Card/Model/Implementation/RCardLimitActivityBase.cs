@@ -60,7 +60,7 @@ namespace QUARATOR.Card.Model.Implementation
 
                     // Only the week, half-month and month units limit the start point. Any other
                     // unit accepts any value, including null.
-                    if (this.LimitTimeUnitType == LimitTimeUnitType.LimitPeriodWeek)
+                    if (this.LimitTimeUnitType == LimitTimeUnitType.Week)
                     {
                         // A week must start at point 1 exactly. A null point also fails here,
                         // because null != 1 is true.
@@ -80,7 +80,7 @@ namespace QUARATOR.Card.Model.Implementation
                             }
                         }
                         else
-                            if (this.LimitTimeUnitType == LimitTimeUnitType.LimitPeriodMonth)
+                            if (this.LimitTimeUnitType == LimitTimeUnitType.Month)
                             {
                                 // The month range is 0 to 31 inclusive.
                                 if (this.ActivityPeriodPoint < 0 || this.ActivityPeriodPoint > 31)
@@ -431,7 +431,7 @@ namespace QUARATOR.Card.Model.Implementation
                     emptyLimitActivity.ActivityLimitValidateType = ActivityLimitValidateType.DoNotValidate;
                     emptyLimitActivity.ActivityControlPeriodReset = false;
                     emptyLimitActivity.LimitActivationMethodType = LimitActivationMethodType.AfterPeriodEnd;
-                    emptyLimitActivity.LimitTimeUnitType = LimitTimeUnitType.LimitPeriodWeek;
+                    emptyLimitActivity.LimitTimeUnitType = LimitTimeUnitType.Week;
                     emptyLimitActivity.ActivityLengthPeriod = 1;
                     emptyLimitActivity.ActivityPeriodPoint = 1;
                     emptyLimitActivity.ActivityAmountAllPeriod = -1;

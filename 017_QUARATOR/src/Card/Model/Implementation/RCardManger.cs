@@ -246,7 +246,7 @@ namespace QUARATOR.Card.Model.Implementation
                     try
                     {
                         isCardIdentTextAccess = false;
-                        ITypicalOperation operation = RTypicalOperation.GetOperation(TypicalOperationSystemName.VIEW_CARD_IDENT_TEXT);
+                        ITypicalOperation operation = RTypicalOperation.GetOperation(TypicalOperationSystemName.CARD_IDENTTEXT_VIEW);
                         if (operation != null)
                             isCardIdentTextAccess = operation.HasRight;
                     }
@@ -279,7 +279,7 @@ namespace QUARATOR.Card.Model.Implementation
                     try
                     {
                         isCardIdentTextEdit = false;
-                        ITypicalOperation operation = RTypicalOperation.GetOperation(TypicalOperationSystemName.EDIT_CARDIDENTTEXT);
+                        ITypicalOperation operation = RTypicalOperation.GetOperation(TypicalOperationSystemName.CARD_IDENTTEXT_EDIT);
                         if (operation != null)
                             isCardIdentTextEdit = operation.HasRight;
                     }
@@ -309,7 +309,7 @@ namespace QUARATOR.Card.Model.Implementation
                 if (allCardPersonalizationCenters == null)
                 {
                     IExternalSystemManager exSysManager = REnvironment.Current.SystemPreferences.ExternalSystemManager;
-                    allCardPersonalizationCenters = exSysManager.getSystems(ExternalSystemObjectFlags.CardPersonizationCenter);
+                    allCardPersonalizationCenters = exSysManager.getSystems(ExternalSystemObjectFlags.CardPersonalizationCenter);
                 }
 
 

@@ -58,7 +58,7 @@ namespace QUARATOR.Card.Model.Implementation
                 if (FLAG_WA1 && FLAG_WA0) WorkingArea = CardOnlineWorkingAreas.world;
                 else if (FLAG_WA1 && !FLAG_WA0) WorkingArea = CardOnlineWorkingAreas.national;
                 else if (!FLAG_WA1 && FLAG_WA0) WorkingArea = CardOnlineWorkingAreas.international;
-                else if (!FLAG_WA1 && !FLAG_WA0) WorkingArea = CardOnlineWorkingAreas.none;
+                else if (!FLAG_WA1 && !FLAG_WA0) WorkingArea = CardOnlineWorkingAreas.None;
                 
                 // FLAG_MS0 reads the operational bit and FLAG_MS1 the non-operational bit. So
                 // nonofiline means only the non-operational bit is set, and ofiline means only the
@@ -66,26 +66,26 @@ namespace QUARATOR.Card.Model.Implementation
                 // then writes both bits, so a 0/0 pair comes back as 1/1.
                 Boolean FLAG_MS0 = BitUtility.BitGet(target, RCardUsabilityRestrictionFlags.AllowOperationalService);
                 Boolean FLAG_MS1 = BitUtility.BitGet(target, RCardUsabilityRestrictionFlags.AllowNonOperationalService);
-                if (FLAG_MS1 && !FLAG_MS0) MethodOfService = CardOnlineMethodOfServices.nonofiline;
-                else if (!FLAG_MS1 && FLAG_MS0) MethodOfService = CardOnlineMethodOfServices.ofiline;
-                else MethodOfService = CardOnlineMethodOfServices.all;
+                if (FLAG_MS1 && !FLAG_MS0) MethodOfService = CardOnlineMethodOfServices.Manual;
+                else if (!FLAG_MS1 && FLAG_MS0) MethodOfService = CardOnlineMethodOfServices.Electron;
+                else MethodOfService = CardOnlineMethodOfServices.Any;
 
                 // As with the method of service, a cleared pair decodes to "all" and is written
                 // back with both bits set.
                 Boolean FLAG_ST0 = BitUtility.BitGet(target, RCardUsabilityRestrictionFlags.AllowNonCashOperations);
                 Boolean FLAG_ST1 = BitUtility.BitGet(target, RCardUsabilityRestrictionFlags.AllowCashOperations);
-                if (FLAG_ST1 && !FLAG_ST0) OperationType = CardOnlineOperationTypes.cash;
-                else if (!FLAG_ST1 && FLAG_ST0) OperationType = CardOnlineOperationTypes.nonCash;
-                else OperationType = CardOnlineOperationTypes.all;
+                if (FLAG_ST1 && !FLAG_ST0) OperationType = CardOnlineOperationTypes.Cash;
+                else if (!FLAG_ST1 && FLAG_ST0) OperationType = CardOnlineOperationTypes.MerchandisePayment;
+                else OperationType = CardOnlineOperationTypes.Any;
 
                 // All four bit combinations map to their own value, so conversion survives a round
                 // trip unchanged.
                 Boolean FLAG_ST20 = BitUtility.BitGet(target, RCardUsabilityRestrictionFlags.AllowNonCashConversion);
                 Boolean FLAG_ST21 = BitUtility.BitGet(target, RCardUsabilityRestrictionFlags.AllowCashConversion);
-                if (FLAG_ST21 && FLAG_ST20) ConversionType = CardOnlineConversionTypes.default_;
-                else if (!FLAG_ST21 && !FLAG_ST20) ConversionType = CardOnlineConversionTypes.donot;
-                else if (FLAG_ST21 && !FLAG_ST20) ConversionType = CardOnlineConversionTypes.only_cash;
-                else if (!FLAG_ST21 && FLAG_ST20) ConversionType = CardOnlineConversionTypes.only_nonCash;
+                if (FLAG_ST21 && FLAG_ST20) ConversionType = CardOnlineConversionTypes.Any;
+                else if (!FLAG_ST21 && !FLAG_ST20) ConversionType = CardOnlineConversionTypes.Nothing;
+                else if (FLAG_ST21 && !FLAG_ST20) ConversionType = CardOnlineConversionTypes.Cash;
+                else if (!FLAG_ST21 && FLAG_ST20) ConversionType = CardOnlineConversionTypes.MerchandisePayment;
                 
                 // These three SRVF bits work in the opposite sense to the event flags. A clear bit
                 // means the overdraft limit is checked for that event. Example: if only CashOut is
@@ -96,9 +96,9 @@ namespace QUARATOR.Card.Model.Implementation
 
                 // Start from no events so that only the cleared bits below add to the result.
                 OverdraftLimitCheckEvent = (CardOnlineOverdraftLimitCheckEvents)0;
-                if (FLAG_OL0 == false) OverdraftLimitCheckEvent = BitUtility.BitSet(OverdraftLimitCheckEvent, CardOnlineOverdraftLimitCheckEvents.POSTerminalEvent);
-                if (FLAG_OL1 == false) OverdraftLimitCheckEvent = BitUtility.BitSet(OverdraftLimitCheckEvent, CardOnlineOverdraftLimitCheckEvents.ATMWithdrawalEvent);
-                if (FLAG_OL2 == false) OverdraftLimitCheckEvent = BitUtility.BitSet(OverdraftLimitCheckEvent, CardOnlineOverdraftLimitCheckEvents.StripWalletPreputingEvent);
+                if (FLAG_OL0 == false) OverdraftLimitCheckEvent = BitUtility.BitSet(OverdraftLimitCheckEvent, CardOnlineOverdraftLimitCheckEvents.MerchandisePayment);
+                if (FLAG_OL1 == false) OverdraftLimitCheckEvent = BitUtility.BitSet(OverdraftLimitCheckEvent, CardOnlineOverdraftLimitCheckEvents.CashOut);
+                if (FLAG_OL2 == false) OverdraftLimitCheckEvent = BitUtility.BitSet(OverdraftLimitCheckEvent, CardOnlineOverdraftLimitCheckEvents.StripeWalletTranslation);
                 
                 Boolean FLAG_PN = BitUtility.BitGet(target, RCardUsabilityRestrictionFlags.NotAllowOperationWithoutPIN);
                 this.BanForNonPINOperation = FLAG_PN;
@@ -273,22 +273,22 @@ namespace QUARATOR.Card.Model.Implementation
                 Boolean FLAG_ST21 = false;
                 // If ConversionType is none of the four known values, both conversion bits stay
                 // clear, which decodes as donot.
-                if (ConversionType == CardOnlineConversionTypes.default_)
+                if (ConversionType == CardOnlineConversionTypes.Any)
                 {
                     FLAG_ST20 = true;
                     FLAG_ST21 = true;
                 }
-                else if (ConversionType == CardOnlineConversionTypes.donot)
+                else if (ConversionType == CardOnlineConversionTypes.Nothing)
                 {
                     FLAG_ST20 = false;
                     FLAG_ST21 = false;
                 }
-                else if (ConversionType == CardOnlineConversionTypes.only_cash)
+                else if (ConversionType == CardOnlineConversionTypes.Cash)
                 {
                     FLAG_ST20 = false;
                     FLAG_ST21 = true;
                 }
-                else if (ConversionType == CardOnlineConversionTypes.only_nonCash)
+                else if (ConversionType == CardOnlineConversionTypes.MerchandisePayment)
                 {
                     FLAG_ST20 = true;
                     FLAG_ST21 = false;
@@ -304,17 +304,17 @@ namespace QUARATOR.Card.Model.Implementation
                 Boolean FLAG_BN = false;
                 // If OperationType is not one of the three known values, neither bit is set.
                 // Decoding that gives "all", so the value still reads back as "all".
-                if (OperationType == CardOnlineOperationTypes.all)
+                if (OperationType == CardOnlineOperationTypes.Any)
                 {
                     FLAG_BO = true;
                     FLAG_BN = true;
                 }
-                else if (OperationType == CardOnlineOperationTypes.cash)
+                else if (OperationType == CardOnlineOperationTypes.Cash)
                 {
                     FLAG_BO = true;
                     FLAG_BN = false;
                 }
-                else if (OperationType == CardOnlineOperationTypes.nonCash)
+                else if (OperationType == CardOnlineOperationTypes.MerchandisePayment)
                 {
                     FLAG_BO = false;
                     FLAG_BN = true;
@@ -331,17 +331,17 @@ namespace QUARATOR.Card.Model.Implementation
                 // nonofiline sets FLAG_MS0, which here maps to the non-operational bit. The flag
                 // names are swapped relative to the constructor, but the bits produced match the
                 // decoding.
-                if (MethodOfService == CardOnlineMethodOfServices.all)
+                if (MethodOfService == CardOnlineMethodOfServices.Any)
                 {
                     FLAG_MS0 = true;
                     FLAG_MS1 = true;
                 }
-                else if (MethodOfService == CardOnlineMethodOfServices.nonofiline)
+                else if (MethodOfService == CardOnlineMethodOfServices.Manual)
                 {
                     FLAG_MS0 = true;
                     FLAG_MS1 = false;
                 }
-                else if (MethodOfService == CardOnlineMethodOfServices.ofiline)
+                else if (MethodOfService == CardOnlineMethodOfServices.Electron)
                 {
                     FLAG_MS0 = false;
                     FLAG_MS1 = true;
@@ -368,7 +368,7 @@ namespace QUARATOR.Card.Model.Implementation
                     FLAG_WA1 = false;
                     FLAG_WA0 = true;
                 }
-                else if (WorkingArea == CardOnlineWorkingAreas.none)
+                else if (WorkingArea == CardOnlineWorkingAreas.None)
                 {
                     FLAG_WA1 = false;
                     FLAG_WA0 = false;
@@ -380,9 +380,9 @@ namespace QUARATOR.Card.Model.Implementation
 
                 // Inverse of the decoding: an event that is absent from OverdraftLimitCheckEvent
                 // sets its SRVF bit. With no events selected, all three bits are set.
-                Boolean FLAG_OL0 = BitUtility.BitGet(OverdraftLimitCheckEvent, CardOnlineOverdraftLimitCheckEvents.POSTerminalEvent);
-                Boolean FLAG_OL1 = BitUtility.BitGet(OverdraftLimitCheckEvent, CardOnlineOverdraftLimitCheckEvents.ATMWithdrawalEvent);
-                Boolean FLAG_OL2 = BitUtility.BitGet(OverdraftLimitCheckEvent, CardOnlineOverdraftLimitCheckEvents.StripWalletPreputingEvent);
+                Boolean FLAG_OL0 = BitUtility.BitGet(OverdraftLimitCheckEvent, CardOnlineOverdraftLimitCheckEvents.MerchandisePayment);
+                Boolean FLAG_OL1 = BitUtility.BitGet(OverdraftLimitCheckEvent, CardOnlineOverdraftLimitCheckEvents.CashOut);
+                Boolean FLAG_OL2 = BitUtility.BitGet(OverdraftLimitCheckEvent, CardOnlineOverdraftLimitCheckEvents.StripeWalletTranslation);
                 if (FLAG_OL2 == false)
                     target = BitUtility.BitSet(target, RCardUsabilityRestrictionFlags.StripeWalletTranslation);
                 if (FLAG_OL1 == false)

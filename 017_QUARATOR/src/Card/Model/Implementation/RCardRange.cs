@@ -1766,7 +1766,7 @@ namespace QUARATOR.Card.Model.Implementation
         protected override void Initialize()
         {
             base.Initialize();
-            this.SetTypeID(RObjectStandardTypes.QUARATORCardRange);
+            this.SetTypeID(RObjectStandardTypes.CardRange);
         }
 
         /// <summary>

@@ -99,7 +99,7 @@ namespace QUARATOR.Card.Model.Implementation
                 // A code without a flag is treated as usable by issuers.
                 if (ExceptionFlag == null)
                 {
-                    return CardStatusFlags.StatusCodeAvailable;
+                    return CardStatusFlags.IssuerStatus;
                 }
                 // The stored number is cast straight to the enum, so a value with no named member
                 // still passes through.

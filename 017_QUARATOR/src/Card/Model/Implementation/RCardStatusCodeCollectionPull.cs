@@ -34,7 +34,7 @@ namespace QUARATOR.Card.Model.Implementation
             get
             {
                 return new RCardStatusCodeCollection(
-                    AllStatusCodes.Where(v => v.StatusFlag == CardStatusFlags.StatusCodeAvailable).OrderBy(v => v.ExceptionIndicator));
+                    AllStatusCodes.Where(v => v.StatusFlag == CardStatusFlags.IssuerStatus).OrderBy(v => v.ExceptionIndicator));
             }
         }
 
@@ -46,7 +46,7 @@ namespace QUARATOR.Card.Model.Implementation
             get
             {
                 return new RCardStatusCodeCollection(
-                    AllStatusCodes.Where(v => v.StatusFlag == CardStatusFlags.StatusCodeAvailable || v.StatusFlag == CardStatusFlags.StatusCodeAvailableForAuthOnly).OrderBy(v => v.ExceptionIndicator));
+                    AllStatusCodes.Where(v => v.StatusFlag == CardStatusFlags.IssuerStatus || v.StatusFlag == CardStatusFlags.StatusCodeAvailableForAuthOnly).OrderBy(v => v.ExceptionIndicator));
             }
         }
     }

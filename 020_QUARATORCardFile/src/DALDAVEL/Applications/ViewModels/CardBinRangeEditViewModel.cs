@@ -88,7 +88,7 @@ namespace QUARATOR.CardFile.DALDAVEL.Applications.ViewModels
                 {
                     // Loaded once on first access and ordered by ID. Later changes to the external
                     // systems are not seen while the screen is open.
-                    var list = new RExternalSystemCollection(ExternalSystemObjectFlags.IsCA);
+                    var list = new RExternalSystemCollection(ExternalSystemObjectFlags.ISSUER_AUTH_AGENTS);
 
                     list.Load();
 
@@ -126,7 +126,7 @@ namespace QUARATOR.CardFile.DALDAVEL.Applications.ViewModels
             {
                 if (cPList == null)
                 {
-                    var list = new RExternalSystemCollection(ExternalSystemObjectFlags.IsCP);
+                    var list = new RExternalSystemCollection(ExternalSystemObjectFlags.CardPersonalizationCenter);
 
                     list.Load();
 

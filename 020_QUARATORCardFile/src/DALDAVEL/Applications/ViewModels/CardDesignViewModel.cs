@@ -147,7 +147,7 @@ namespace QUARATOR.CardFile.DALDAVEL.Applications.ViewModels
                     DesignID = null;
                     Treasure = EmptyTypicalTreasure;
                     // A new design always starts in the Working state.
-                    Design.ApplicationState = CardDesingStates.Working;
+                    Design.ApplicationState = CardDesingStates.Actual;
                 }
                 else
                 {

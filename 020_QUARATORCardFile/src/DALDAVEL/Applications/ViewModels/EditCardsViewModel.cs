@@ -12,7 +12,6 @@ using QUARATOR.Card.Model.Implementation;
 using QUARATOR.CardFile.DALDAVEL.Applications.Activities;
 using QUARATOR.Common;
 using QUARATOR.Core;
-using EmbossingClientNameCard = QUARATOR.Business.Card.Embossing.ClientNameCard;
 using QUARATOR.Business.Card.Embossing;
 using QUARATOR.Card.Model.Implementation.Embossing;
 using System.Windows.Threading;

@@ -328,7 +328,7 @@ namespace QUARATOR.CardFile.DALDAVEL.Applications.ViewModels
         {
             get
             {
-                return RTypicalOperation.GetOperation(QUARATOR.Business.TypeManager.TypicalOperationSystemName.RClientBrowse);
+                return RTypicalOperation.GetOperation(QUARATOR.Business.TypeManager.TypicalOperationSystemName.CLIENT_LIST);
             }
         }
 

@@ -503,7 +503,7 @@ namespace QUARATOR.CardFile.DALDAVEL.Applications.ViewModels
     {
       get
       {
-        return RTypicalOperation.GetOperation(TypicalOperationSystemName.DepartmentList);
+        return RTypicalOperation.GetOperation(TypicalOperationSystemName.DEPARTMENT_LIST);
       }
     }
 

@@ -61,7 +61,7 @@ namespace QUARATOR.CardFile.DALDAVEL.Applications.ViewModels
                     // Only reasons with IDs 1 and 2 are offered, in ID order. The list is built on
                     // first access and cached for the life of the view model.
                     cardStatusInsertionReasons = new RStandardCollection(
-                        RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.CardStatusInsertionReason)
+                        RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.CardBlockInsertionReasons)
                         .Where(v => v.ID == 1 || v.ID == 2)
                         .OrderBy(o => o.ID));
                 }
