@@ -293,6 +293,9 @@ namespace QUARATOR.Collection
 		ContactInfoKindsForNotification = -22104,
 		EmailAddresses = -22105,
 		NotificationSystemCollection = -22106,
-		SWIFTTYPICALMESSAGE = -22107
+		SWIFTTYPICALMESSAGE = -22107,
+		// Card collections whose database ids are not given in the code
+		ClearDebitCashType = -24011,
+		DefaultCardAction = -24012
 	}
 }
