@@ -206,7 +206,7 @@ namespace QUARATOR.ClientServicing.LinkUsersOfAccounts {
                             // same user and account pair never creates a second link.
                             if (!IsExistsLink(accountit.ObjectLinkCollection, userit.User.ID, 182)) { 
                                 RObjectLink link = new RObjectLink();
-                                link.Create(innmember, accountit, null, userit.User, null, DateTime.Now, userit.ExpirationDate, REnvironment.Current.User, string.Empty, RTypicalLinkMemberState.Opened);
+                                link.Create(innmember, accountit, null, userit.User, null, DateTime.Now, userit.ExpirationDate, REnvironment.Current.User, string.Empty, RTypicalLinkMemberState.Active);
                                 link.Save(provider);
                                 linkcoll.Add(link);
                                 accountit.ObjectLinkCollection.Add(link);
@@ -678,7 +678,7 @@ namespace QUARATOR.ClientServicing.LinkUsersOfAccounts {
                     if (value != null ) {
                         // The account is fetched again from the factory so that links saved in
                         // this session are included in the list.
-                        RAccount acc = RBusinessObjectFactory.Current.GetObject(SelectedAccount.AccountID, RObjectStandardTypes.Account) as RAccount; 
+                        RAccount acc = RBusinessObjectFactory.Current.GetObject(SelectedAccount.AccountID, RObjectStandardTypes.AnalyticalAccount) as RAccount; 
                         objlinkcoll = acc.ObjectLinkCollection;
                         if (objlinkcoll != null && objlinkcoll.Count > 0) {
                             foreach (RObjectLink lnkit in objlinkcoll) {

@@ -8,6 +8,7 @@ using System.ComponentModel;
 using System.Linq;
 using QUARATOR.Business.BankTopology;
 using QUARATOR.Business.Core;
+using QUARATOR.Common;
 
 #endregion
 

@@ -66,7 +66,7 @@ namespace QUARATOR.ClientServicing.LinkUsersOfAccounts {
             Description = string.Join(" ", Enumerable.Range(0, rec.FieldCount)
                 .Where(i => rec.GetName(i) != "N67ACNC" && !rec.IsDBNull(i))
                 .Select(i => Convert.ToString(rec.GetValue(i))));
-            SetTypeID(RObjectStandardTypes.Account);
+            SetTypeID(RObjectStandardTypes.AnalyticalAccount);
             New = false;
         }
     }

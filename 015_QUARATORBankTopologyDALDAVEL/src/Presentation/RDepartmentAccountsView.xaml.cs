@@ -76,7 +76,7 @@ namespace QUARATOR.BankTopology.DALDAVEL.Presentation
             {
                 if (_ObjectTypeCollection == null)
                 {
-                    _ObjectTypeCollection = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.RAttachedObjectTypes);
+                    _ObjectTypeCollection = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.ObjectType);
                 }
                 return _ObjectTypeCollection;
             }

@@ -59,7 +59,7 @@ namespace QUARATOR.BankTopology.DALDAVEL.Presentation
 				return;
 			SetID(acc.ID);														// Id счёта
 			Name = acc.Name;													// Номер счёта
-			SetTypeID(RObjectStandardTypes.ACC);								// Тип обьекта
+			SetTypeID(RObjectStandardTypes.AnalyticalAccount);								// Тип обьекта
 			Comment = acc.Comment;												// Нименование(комментарий) счёта
 			_setACGN(acc.AccountType);											// Групповое имя
 			_setCurrency(acc.Currency);											// Валюта
@@ -78,7 +78,7 @@ namespace QUARATOR.BankTopology.DALDAVEL.Presentation
 
 		protected override void Initialize()
 		{
-			SetTypeID(RObjectStandardTypes.ACC);
+			SetTypeID(RObjectStandardTypes.AnalyticalAccount);
 			base.Initialize();
 		}
 
@@ -501,7 +501,7 @@ namespace QUARATOR.BankTopology.DALDAVEL.Presentation
 			// Every column named below must exist in the row. A missing name makes the IDataRecord
 			// indexer throw.
 			SetID(_getDecimal(rec["N67ACNC"]));											// ID счёта
-			SetTypeID(RObjectStandardTypes.ACC);										// Тип обьекта
+			SetTypeID(RObjectStandardTypes.AnalyticalAccount);										// Тип обьекта
 			Name = rec["N67ACCN"].ToString();											// Номер счёта
 			Comment = rec["N67COAC"].ToString();										// Нименование(комментарий) счёта
 			ACGN = _getDecimal(rec["N67ACGN"]);											// ID группового имени счета

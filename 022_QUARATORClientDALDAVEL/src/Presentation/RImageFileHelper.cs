@@ -223,7 +223,7 @@ namespace QUARATOR.Client.DALDAVEL.Presentation
                                 // The existing link is closed at the database system date, not the
                                 // local clock, so its end date matches the server's time. The file
                                 // becomes Replaced so that a new link is created for it.
-                                rlol.ApplicationState=RTypicalLinkMemberState.Deleted;
+                                rlol.ApplicationState=RTypicalLinkMemberState.NotActive;
                                 rlol.EndDate=QUARATOR.Common.REnvironment.Current.SystemPreferences.DBSysdate;
                                 // With an external system present, Updated files keep their state
                                 // here and are left to that system.
@@ -257,7 +257,7 @@ namespace QUARATOR.Client.DALDAVEL.Presentation
                                 //для этого контрагента/документа/... и для такого-то файла уже есть обязательная связь с таким-то типом
                                 //Значит меняем файл в ЭТОЙ связи таким-то типом и делаем его новым. Чтоб при следующем сохранении сделалась новая связь
                                 RObjectLink rlol=(RObjectLink)fo.Link;
-                                rlol.ApplicationState=RTypicalLinkMemberState.Deleted;
+                                rlol.ApplicationState=RTypicalLinkMemberState.NotActive;
                                 rlol.EndDate=QUARATOR.Common.REnvironment.Current.SystemPreferences.DBSysdate;
                                 fo.ApplicationState=RFileObjectStates.Replaced;
                             }

@@ -319,7 +319,7 @@ namespace QUARATOR.Client.DALDAVEL.Presentation
                 {
                     // Loaded once per view and kept across client changes.
                     residentFlagCollection =
-                         RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.Резидентство);
+                         RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.ResidencyTypes);
                 }
                 return residentFlagCollection;
             }

@@ -35,6 +35,11 @@ namespace QUARATOR.ExternalSystem
 		/// Конвертируемое приложение.
 		/// </summary>
 		[DisplayString( "Конвертируемый" )]
-		Converter = 0x04
+		Converter = 0x04,
+		/// <summary>
+		/// Transit and reverse-receiver applications; their codes are not in the code.
+		/// </summary>
+		Transit = -25001,
+		ReverseReceiver = -25002
 	}
 }

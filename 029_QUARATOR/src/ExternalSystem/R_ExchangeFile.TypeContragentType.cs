@@ -34,6 +34,11 @@ namespace QUARATOR.ExternalSystem
 		/// <summary>
 		/// Расчетный банк данного участника ПС и направления
 		/// </summary>
-		SettlementBank
+		SettlementBank,
+		/// <summary>
+		/// Corporate bank and file system counterparties; their codes are not in the code.
+		/// </summary>
+		CorporateBank = -25003,
+		FileSystem = -25004
 	}
 }

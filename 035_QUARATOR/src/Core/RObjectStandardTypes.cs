@@ -571,5 +571,9 @@ namespace QUARATOR.Core
         /// Unit of a legal entity. Its code is not given; this value matches no real type.
         /// </summary>
         rotLegalUnit = -90002,
+        /// <summary>
+        /// Contract document of a bank product. Its code is not given; this value matches no real type.
+        /// </summary>
+        RProductContractDocument = -25009,
     }
 }

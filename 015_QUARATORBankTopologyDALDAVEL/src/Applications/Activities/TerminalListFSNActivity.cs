@@ -41,22 +41,22 @@ namespace QUARATOR.BankTopology.DALDAVEL.Applications.Activities
 			}
 
 			//Признак подпись. 0- заграничный; 1- российский.
-			terminalListFNSViewModel.SignerFlag = (int?)SignerFlag.Value;
+			terminalListFNSViewModel.IsRepresentative = SignerFlag.Value == 2;
 
 			// Должность подписанта.
-			terminalListFNSViewModel.SignerJob = this.SignerJob.Value;
+			terminalListFNSViewModel.Job = this.SignerJob.Value;
 
 			// Фамилия подписанта.
-			terminalListFNSViewModel.SignerFamil = this.SignerFamil.Value;
+			terminalListFNSViewModel.Famil = this.SignerFamil.Value;
 
 			// Имя подписанта
-			terminalListFNSViewModel.SignerName = this.SignerName.Value;
+			terminalListFNSViewModel.Name = this.SignerName.Value;
 
 			// Отчество подписанта
-			terminalListFNSViewModel.SignerOtch = this.SignerOtch.Value;
+			terminalListFNSViewModel.Otch = this.SignerOtch.Value;
 
 			// Документ подтверждающий полномочия представителя
-			terminalListFNSViewModel.SignerDoc = this.SignerDoc.Value;
+			terminalListFNSViewModel.Doc = this.SignerDoc.Value;
 
 			// All signer fields are copied before the base start, so the view model has them when
 			// the screen opens.

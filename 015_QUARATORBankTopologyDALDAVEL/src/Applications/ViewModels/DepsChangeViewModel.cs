@@ -130,7 +130,7 @@ namespace QUARATOR.BankTopology.DALDAVEL.Applications.ViewModels
                         // never hear of a department that was not saved. Its arguments are null
                         // and zeros, so it carries no department ID.
                         IEvent evt = REnvironment.Current.EventManager.CreateEvent(
-                                          null, REventType.EventAddDepartment, 0, 0, 0);
+                                          null, REventType.ObjectAdded, 0, 0, 0);
                         REnvironment.Current.EventManager.BeginSetEvent(evt, null, null);
                     }
                     catch (Exception)
@@ -375,7 +375,7 @@ namespace QUARATOR.BankTopology.DALDAVEL.Applications.ViewModels
                     reportData.Parameters["ID"].Value = SelectedDepartment.ID;
                     reportData.Fill();
 
-                    ObservableCollection<IViewModelMenuItem> reportTransitions = GetReportTransitionsContextMenuItems(report, reportData, reportData.Parameters);
+                    ObservableCollection<IViewModelMenuItem> reportTransitions = GetReportTransitionsContextMenuItems(report as CydaLixReport, reportData, reportData.Parameters);
                     // The separator is added only when transitions exist, so an empty report adds
                     // nothing to the menu.
                     if (reportTransitions != null && reportTransitions.Count > 0)

@@ -500,7 +500,7 @@ namespace QUARATOR.BankTopology.DALDAVEL.Applications.ViewModels
 			get
 			{
 				// The typical operation is looked up on every read, not cached.
-				_getLegalTypicalOperation = RTypicalOperation.GetOperation((TypicalOperationSystemName)TypicalSystemType.TypicalOperationSystemName.LegalView); // 215
+				_getLegalTypicalOperation = RTypicalOperation.GetOperation(TypicalOperationSystemName.SERV_T84); // 215
 				return _getLegalTypicalOperation;
 			}
 		}
@@ -528,7 +528,7 @@ namespace QUARATOR.BankTopology.DALDAVEL.Applications.ViewModels
 		{
 			get
 			{
-				_getAcquirerTypicalOperation = RTypicalOperation.GetOperation((TypicalOperationSystemName)TypicalSystemType.TypicalOperationSystemName.Acquirer); // 604
+				_getAcquirerTypicalOperation = RTypicalOperation.GetOperation(TypicalOperationSystemName.SERV_MEMBER); // 604
                 return _getAcquirerTypicalOperation;
 			}
 		}

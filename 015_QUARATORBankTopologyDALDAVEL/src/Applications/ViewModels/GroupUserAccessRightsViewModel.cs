@@ -230,7 +230,7 @@ namespace QUARATOR.BankTopology.DALDAVEL.Applications.ViewModels
             {
                 // Each get returns a new command instance, so bindings that read it twice get
                 // different objects.
-                return new RDelegateCommand( delegate
+                return new RDelegateCommand( delegate ()
                 {
                     this.reformAccRightsCollection();
                 } );
@@ -241,7 +241,7 @@ namespace QUARATOR.BankTopology.DALDAVEL.Applications.ViewModels
         {
             get
             {
-                return new RDelegateCommand( delegate
+                return new RDelegateCommand( delegate ()
                 {
                     this.chooseAll();
                 } );
@@ -252,7 +252,7 @@ namespace QUARATOR.BankTopology.DALDAVEL.Applications.ViewModels
         {
             get
             {
-                return new RDelegateCommand( delegate
+                return new RDelegateCommand( delegate ()
                 {
                     this.OnOkCommand();
                 } );
@@ -263,7 +263,7 @@ namespace QUARATOR.BankTopology.DALDAVEL.Applications.ViewModels
         {
             get
             {
-                return new RDelegateCommand( delegate
+                return new RDelegateCommand( delegate ()
                 {
                     this.checkUncheck();
                 } );

@@ -36,7 +36,7 @@ namespace QUARATOR.Client.DALDAVEL.Applications.ViewModels
 
         public ClientCutOfHistoryViewModel(IActivity activity) : base(activity, CardChangeDocumentStrategy.External, false, false)
         {
-            EditMode = ViewModelEditMode.EditExist;
+            EditMode = ViewModelEditMode.EditObject;
         }
 
         protected override RBaseClient PhysicalPerson

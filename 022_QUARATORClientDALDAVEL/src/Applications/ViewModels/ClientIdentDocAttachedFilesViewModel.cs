@@ -150,7 +150,7 @@ namespace QUARATOR.Client.DALDAVEL.Applications.ViewModels
                 // the helper gets null.
                 string path = !asActivity.LoadDirectory.IsNull ? asActivity.LoadDirectory.Value : string.Empty;
                 dir = null;
-                if (!string.IsNullOrEmpty(path) && Directory.Exists(path))
+                if (!string.IsNullOrEmpty(path) && System.IO.Directory.Exists(path))
                 {
                     dir = new DirectoryInfo(path);
                 }

@@ -104,7 +104,7 @@ namespace QUARATOR.Client.DALDAVEL.Applications.ViewModels
                     // one is set. The result is cached after the first read.
                     if (!useI21)
                     {
-                        QUARATOR.Collection.RStandardCollectionItem typeChannel = QUARATOR.Collection.RStandardCollectionPull.GetStandardCollection(QUARATOR.Collection.RStandardCollectionTypes.CommunicationChannelKindItems, true).FindByID(2);
+                        QUARATOR.Collection.RStandardCollectionItem typeChannel = QUARATOR.Collection.RStandardCollectionPull.GetStandardCollection(QUARATOR.Collection.RStandardCollectionTypes.NotificationSendingChannelTypes, true).FindByID(2);
                         List<RContactInfoType> listContactInfoType = this.Client.ContactInfoTypes.GetContactInfoTypesForNotificationChannel(typeChannel);
 
                         foreach (RContactInfo item in Client.ContactInfoCollection)

@@ -497,7 +497,7 @@ namespace QUARATOR.Client.DALDAVEL.Applications.ViewModels
                     }
                     else
                     {
-                        m_AgreementListOperation = REnvironment.Current.SystemPreferences.TypicalOperationManager.GetTypicalOperation(TypicalOperationSystemName.AgreementList);
+                        m_AgreementListOperation = REnvironment.Current.SystemPreferences.TypicalOperationManager.GetTypicalOperation(TypicalOperationSystemName.AGREE_LIST);
                     }
                 }
                 return m_AgreementListOperation;
@@ -680,7 +680,7 @@ namespace QUARATOR.Client.DALDAVEL.Applications.ViewModels
             {
                 if (m_DuplicatesVerificationOperation == null)
                 {
-                    m_DuplicatesVerificationOperation = REnvironment.Current.SystemPreferences.TypicalOperationManager.GetTypicalOperation(TypicalOperationSystemName.DuplicatesVerification);
+                    m_DuplicatesVerificationOperation = REnvironment.Current.SystemPreferences.TypicalOperationManager.GetTypicalOperation(TypicalOperationSystemName.VERIFY_REPITED_CLIENT);
                 }
                 return m_DuplicatesVerificationOperation;
             }

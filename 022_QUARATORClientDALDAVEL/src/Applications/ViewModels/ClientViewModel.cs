@@ -258,7 +258,7 @@ namespace QUARATOR.Client.DALDAVEL.Applications.ViewModels
                 // The name is read-only either by the constructor flag or when the whole card is
                 // read-only.
                 return m_bIsFioReadOnly ||
-                    IsReadOnly;
+                    IsViewObject;
             }
             private set
             {
@@ -274,7 +274,7 @@ namespace QUARATOR.Client.DALDAVEL.Applications.ViewModels
             get
             {
                 // The SNILS can be edited only while its document is new, that is, not yet stored.
-                return IsReadOnly || !Client.SnilsDocument.New;
+                return IsViewObject || !Client.SnilsDocument.New;
             }
         }
 

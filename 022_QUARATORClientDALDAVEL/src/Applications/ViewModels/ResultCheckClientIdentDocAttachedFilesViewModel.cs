@@ -106,7 +106,7 @@ namespace QUARATOR.Client.DALDAVEL.Applications.ViewModels
             {
                 if (failureReasons == null)
                 {
-                    failureReasons = RUserCollectionPull.GetUserCollection(RUserCollectionTypes.ResultCheckClientIdentDocFailureReason);
+                    failureReasons = RUserCollectionPull.GetUserCollection(RUserCollectionTypes.IdenDocCheckFailureReason);
                 }
                 return failureReasons;
             }

@@ -16,6 +16,12 @@ namespace QUARATOR.Business.ExternalSystem
             base(/* not read-only */ false)
         {
         }
+
+        /// <summary>
+        /// true - the protocol settings are saved as the standard supplied ones.
+        /// </summary>
+        [RSavedProperty("", "p_bStandardRange")]
+        public bool StandardRange { get; set; }
     }
 
     /// <summary>

@@ -306,7 +306,7 @@ namespace QUARATOR.ExternalSystem.DALDAVEL.Applications.Activities
 
         protected override IViewModel OnGetViewModel()
         {
-            return new RWriteSendFilesToBDViewModel(this);
+            return new RWriteSluiceFilesFromBDViewModel(this);
         }
     }
 
@@ -342,9 +342,9 @@ namespace QUARATOR.ExternalSystem.DALDAVEL.Applications.Activities
         public static void MoveFile(string fileName, string newFileName)
         {
             FileInfo fi = new System.IO.FileInfo(newFileName);
-            if (!Directory.Exists(fi.DirectoryName))
+            if (!System.IO.Directory.Exists(fi.DirectoryName))
             {
-                Directory.CreateDirectory(fi.DirectoryName);
+                System.IO.Directory.CreateDirectory(fi.DirectoryName);
             }
             File.Move(fileName, newFileName);
         }

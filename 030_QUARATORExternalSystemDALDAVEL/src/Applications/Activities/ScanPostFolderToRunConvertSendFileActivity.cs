@@ -194,7 +194,7 @@ namespace QUARATOR.ExternalSystem.DALDAVEL.Applications.Activities
                 // These parts are joined with ';', for example "name;short;params".
                 parameters = reportName + ";" + shortName + ";" + reportParams;
 
-                var typicalOperation = RTypicalOperation.GetOperation(TypicalOperationSystemName.SendFile);
+                var typicalOperation = RTypicalOperation.GetOperation(TypicalOperationSystemName.FILE_CSEND);
 
                 // Without the SendFile typical operation nothing can be created, so the operation
                 // stops with an error.

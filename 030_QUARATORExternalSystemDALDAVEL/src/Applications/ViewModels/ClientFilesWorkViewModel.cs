@@ -346,7 +346,7 @@ namespace QUARATOR.ExternalSystem.DALDAVEL.Applications.ViewModels
                 return;
             }
             // Polls once a second until the activity is running, before continuing the phase.
-            while (Activity.State != ActivityState.Running)
+            while (Activity.State != ActivityState.Started)
             {
                 Thread.Sleep(1000);
             }

@@ -128,9 +128,9 @@ namespace QUARATOR.ExternalSystem.DALDAVEL.Applications.ViewModels
 										else
 										{
 											FileInfo fi = new FileInfo(fileName);
-											if (!Directory.Exists(fi.DirectoryName))
+											if (!System.IO.Directory.Exists(fi.DirectoryName))
 											{
-												Directory.CreateDirectory(fi.DirectoryName);
+												System.IO.Directory.CreateDirectory(fi.DirectoryName);
 											}
 
 											// Without a CLOB, an empty file is created and nothing

@@ -217,7 +217,7 @@ namespace QUARATOR.ExternalSystem.DALDAVEL.Applications.ViewModels
 
             // Проверяем тип события
             // если есть новые извещения
-            if (objEvent.EventType == REventType.RDBMessagesReady)
+            if (objEvent.EventType == REventType.ProcessExternalSystemMessage)
             {
                 // Each event object carries the ID of one message. The try/catch is per object, so
                 // a bad ID does not stop the rest.

@@ -308,8 +308,8 @@ namespace QUARATOR.ExternalSystem.DALDAVEL.Applications.ViewModels
                 {
                     objExternalSystemSubscribeObject = new RExternalSystemSubscribeObject();
                     // New subscriptions always get the action type with ID 98 from
-                    // NBSUB_ACTION_TYPES.
-                    objExternalSystemSubscribeObject.Create(this.ExternalSystem, item.ID, RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.NBSUB_ACTION_TYPES).FindByID(98));
+                    // the object type collection.
+                    objExternalSystemSubscribeObject.Create(this.ExternalSystem, item.ID, RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.ObjectType).FindByID(98));
 
                     this.ExternalSystem.SubscribeObjectsSelected.Add(objExternalSystemSubscribeObject);
                 }

@@ -22,7 +22,7 @@ namespace QUARATOR.ExternalSystem.DALDAVEL.Applications.ViewModels
         {
             this.activity = activity as InputFileSluiceDialogVariableActivity;
             // The shared gateway settings cache is emptied so each dialog reads current settings.
-            SluiceSetting.RFileSluiceSettingCollectionPull.Clear();
+            RFileSluiceSettingCollectionPull.Clear();
         }
 
         bool groupBySluice;

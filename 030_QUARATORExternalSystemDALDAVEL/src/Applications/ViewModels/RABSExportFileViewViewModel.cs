@@ -60,7 +60,7 @@ namespace QUARATOR.ExternalSystem.DALDAVEL.Applications.ViewModels
             {
                 // With no file name, the open dialog is raised through the application dispatcher
                 // rather than directly from the constructor.
-                Application.Current.Dispatcher.Invoke(new Action(() =>
+                System.Windows.Application.Current.Dispatcher.Invoke(new Action(() =>
                 {
                     OpenFile();
                 }));
@@ -241,7 +241,7 @@ namespace QUARATOR.ExternalSystem.DALDAVEL.Applications.ViewModels
 
         private void OpenFile()
         {
-            string currentDir = Directory.GetCurrentDirectory();
+            string currentDir = System.IO.Directory.GetCurrentDirectory();
             OpenFileDialog openFileDialog = new OpenFileDialog();
             openFileDialog.Filter = "Файл экспорта (*.e01)|*.e01|Все файлы(*.*)|*.*";
             openFileDialog.Multiselect = false;
@@ -275,7 +275,7 @@ namespace QUARATOR.ExternalSystem.DALDAVEL.Applications.ViewModels
                 {
                     // The working directory is restored even if loading fails, because the file
                     // dialog can change it.
-                    Directory.SetCurrentDirectory(currentDir);
+                    System.IO.Directory.SetCurrentDirectory(currentDir);
                 }
             }
         }

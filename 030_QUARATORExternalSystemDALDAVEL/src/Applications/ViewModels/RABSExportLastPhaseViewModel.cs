@@ -52,7 +52,7 @@ namespace QUARATOR.ExternalSystem.DALDAVEL.Applications.ViewModels
                 // block, so it is reported and the activity terminated.
                 string reportShortName = Report.ShortName;
 
-                Application.Current.Dispatcher.Invoke(new Action(() =>
+                System.Windows.Application.Current.Dispatcher.Invoke(new Action(() =>
                 {
                     FillResult();
                 }));

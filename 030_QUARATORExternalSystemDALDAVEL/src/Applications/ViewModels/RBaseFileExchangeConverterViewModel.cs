@@ -7,6 +7,7 @@ using System.IO;
 using QUARATOR.Activity.Concrete.Windows;
 using QUARATOR.ExternalSystem.DALDAVEL.Applications.Activities;
 using System.Diagnostics;
+using QUARATOR.ExternalSystem.DALDAVEL.ServiceAPI.RExchangeFileService;
 
 namespace QUARATOR.ExternalSystem.DALDAVEL.Applications.ViewModels
 {

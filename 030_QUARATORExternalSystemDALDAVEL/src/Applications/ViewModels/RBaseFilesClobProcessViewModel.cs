@@ -513,7 +513,7 @@ namespace QUARATOR.ExternalSystem.DALDAVEL.Applications.ViewModels
             {
                 // Busy-waits in half-second steps until the workflow has suspended the activity,
                 // and never times out.
-                if (Activity.State == ActivityState.Suspended)
+                if (Activity.State == ActivityState.Started)
                 {
                     break;
                 }
@@ -582,8 +582,8 @@ namespace QUARATOR.ExternalSystem.DALDAVEL.Applications.ViewModels
             // With no user interface, the activity is terminated here unless it has already
             // faulted or completed.
             if (ScriptState.IsHideUserInterface
-                && (Activity.State != ActivityState.Faulted
-                && Activity.State != ActivityState.Complete))
+                && (Activity.State != ActivityState.Terminating
+                && Activity.State != ActivityState.Terminated))
             {
                 Activity.Terminate();
             }

@@ -52,13 +52,13 @@ namespace QUARATOR.ExternalSystem.DALDAVEL.Applications.ViewModels
             m_WorkMode = workMode;
             if (this.WorkMode == CertificateWorkMode.Delete)
             {
-                OkCommand.Text = "Удалить";
+                ((RDelegateCommand)OkCommand).Text = "Удалить";
                 QuestionTitleOnOk = "Удалить сертификат?";
             }
             else if (this.WorkMode != default(CertificateWorkMode))
             {
                 QuestionTitleOnOk = "Сохранить сертификат?";
-                OkCommand.Text = "Сохранить";
+                ((RDelegateCommand)OkCommand).Text = "Сохранить";
             }
             RCertificateActivity objActivity = (RCertificateActivity)Activity;
 

@@ -278,7 +278,7 @@ namespace QUARATOR.ExternalSystem.DALDAVEL.Applications.ViewModels
                     FillResultDelegate fillDelegate = FillResult;
                     // Invoke is synchronous, so the clear procedure has finished before the
                     // ReportContext change is raised below.
-                    Application.Current.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, fillDelegate);
+                    System.Windows.Application.Current.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, fillDelegate);
                 }
                 else
                 {

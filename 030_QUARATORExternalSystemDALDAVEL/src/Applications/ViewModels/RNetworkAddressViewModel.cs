@@ -10,6 +10,7 @@ using QUARATOR.XamlControls;
 using QUARATOR.Core.Reporting;
 using QUARATOR.ExternalSystem.DALDAVEL.Applications.Resources;
 using QUARATOR.Business.ExternalSystem;
+using WorkModeType = QUARATOR.ExternalSystem.DALDAVEL.Applications.Activities.WorkModeType;
 
 namespace QUARATOR.ExternalSystem.DALDAVEL.Applications.ViewModels
 {
@@ -93,7 +94,7 @@ namespace QUARATOR.ExternalSystem.DALDAVEL.Applications.ViewModels
         {
             get
             {
-                return RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.NetworkAddressType);
+                return RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.NetworkAddressClassifier);
             }
         }
 

@@ -29,7 +29,7 @@ namespace QUARATOR.ExternalSystem.DALDAVEL.Applications.ViewModels
             {
                 if (!bEnable.HasValue)
                 {
-                    RObjectSubscriptionActivity objActivity = GetActivity<RObjectSubscriptionActivity>();
+                    RObjectSubscriptionActivity objActivity = Activity as RObjectSubscriptionActivity;
                     // Controls are disabled in New mode and enabled in any other work mode. The
                     // result is cached after the first read.
                     if (objActivity.WorkMode == WorkModeType.New)

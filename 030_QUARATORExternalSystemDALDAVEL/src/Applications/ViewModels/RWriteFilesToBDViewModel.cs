@@ -122,9 +122,9 @@ namespace QUARATOR.ExternalSystem.DALDAVEL.Applications.ViewModels
                 {
                     try
                     {
-                        if (!Directory.Exists(dirInfo))
+                        if (!System.IO.Directory.Exists(dirInfo))
                         {
-                            Directory.CreateDirectory(dirInfo);
+                            System.IO.Directory.CreateDirectory(dirInfo);
                         }
                         // The file keeps its name in the target directory; an existing file with
                         // that name makes the move fail.

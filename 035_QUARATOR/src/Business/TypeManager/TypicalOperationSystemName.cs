@@ -618,7 +618,18 @@ namespace QUARATOR.Business.TypeManager
         // Sets the schedule of a reglament diagram node; its database id is not in the code
         SetScheduleOnDiagNode = 626,
         // Right to see a card's full number; its database id is not in the code (looked up by name)
-        VIEW_FULL_CARD_NUMBER = 627
+        VIEW_FULL_CARD_NUMBER = 627,
+        // Creating a client by INN from a payment card, selecting an employee or a branch; their ids are not in the code
+        CreateClient_INNPaymentCard = -25005,
+        SelectEmployeeWithMenu = -25006,
+        arm_user_task_AnyEmployeeSelect = -25007,
+        TypicalBranchSelect = -25008,
+        // Lists that the client list opens for a client; their ids are not in the code
+        CompanyAgreements = -25012,
+        AccountList = -25013,
+        Documents = -25014,
+        ErrandList = -25015,
+        CreditApplicationsList = -25016
 
     }
 }

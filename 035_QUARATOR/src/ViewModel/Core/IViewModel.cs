@@ -37,6 +37,8 @@ namespace QUARATOR.ViewModel.Core
         /// Make copy of existance object
         /// </summary>
         CreateNewAsCopy = 4,
+        // No working mode given: nothing is created, edited or deleted
+        None = -1,
 
         // Other names under which the callers use the same modes
         View = ViewObject,

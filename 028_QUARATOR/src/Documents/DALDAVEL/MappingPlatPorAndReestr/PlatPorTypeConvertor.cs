@@ -33,7 +33,7 @@ namespace QUARATOR.Documents.DALDAVEL.MappingPlatPorAndReestr
             {
                 // Throws if the value cannot be converted to a decimal.
                 decimal platTypeId = System.Convert.ToDecimal(value);
-                var platType = (IMetadataType)RTypePull.GetMetadataType(RObjectStandardTypes.RD_STP_DOC__PLAT_POR);
+                var platType = (IMetadataType)RTypePull.GetMetadataType(RObjectStandardTypes.PaymentOrder);
                 // Ordinary types are checked first, so an id under both parents gets the ordinary
                 // label.
                 foreach (var type in platType.AllChildrenTypes)

@@ -286,7 +286,7 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.ViewModels
             item.New = true;
             item.CreateDate = OPDT;
             item.Creator = _activity.ScriptState.User;
-            item.ApplicationState = RObjectGroupState.Opened;
+            item.ApplicationState = RObjectGroupState.Activ;
 
             _OGCollection.Add(item);
 
@@ -331,7 +331,7 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.ViewModels
                 _OGCollection.Remove(objectGroup);
             else if (objectGroup.Deleted)
                 objectGroup.Deleted = false;
-            else if (objectGroup.ApplicationState == RObjectGroupState.Opened)
+            else if (objectGroup.ApplicationState == RObjectGroupState.Activ)
             {
                 var result = MessageBox.Show("Группа не закрыта! Удалять ?",
                                                  "Предупреждение",
@@ -381,7 +381,7 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.ViewModels
         {
             RObjectGroup objectGroup = _SelectedObjectGroup;
 
-            objectGroup.ApplicationState = RObjectGroupState.Closed;
+            objectGroup.ApplicationState = RObjectGroupState.Close;
             objectGroup.EndDate = OPDT;
             objectGroup.EndEmid = _activity.ScriptState.User.ID;
 
@@ -400,7 +400,7 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.ViewModels
             // neither.
             return !IsReadOnly && _SelectedObjectGroup != null
                 && !_SelectedObjectGroup.Deleted &&
-                   _SelectedObjectGroup.ApplicationState == RObjectGroupState.Opened;
+                   _SelectedObjectGroup.ApplicationState == RObjectGroupState.Activ;
         }
 
 
@@ -425,7 +425,7 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.ViewModels
         {
             RObjectGroup objectGroup = _SelectedObjectGroup;
 
-            objectGroup.ApplicationState = RObjectGroupState.Opened;
+            objectGroup.ApplicationState = RObjectGroupState.Activ;
             objectGroup.EndDate = null;
             objectGroup.EndEmid = null;
 
@@ -440,7 +440,7 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.ViewModels
         {
             return !IsReadOnly && _SelectedObjectGroup != null
                 && !_SelectedObjectGroup.Deleted &&
-                    _SelectedObjectGroup.ApplicationState == RObjectGroupState.Closed;
+                    _SelectedObjectGroup.ApplicationState == RObjectGroupState.Close;
         }
 
         /// <summary>

@@ -253,11 +253,11 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.ViewModels
                 // The typical operation may finish off the UI thread, and the handler sets a bound
                 // property and can show message boxes, so the work is sent to the dispatcher when
                 // the current thread has no access.
-                if (Application.Current.Dispatcher.CheckAccess())
+                if (System.Windows.Application.Current.Dispatcher.CheckAccess())
                     _addPayOffAgreementHandler(agree);
                 else
                 {
-                    Application.Current.Dispatcher.BeginInvoke(new Action(() =>
+                    System.Windows.Application.Current.Dispatcher.BeginInvoke(new Action(() =>
                         {
                             _addPayOffAgreementHandler(agree);
                         }));

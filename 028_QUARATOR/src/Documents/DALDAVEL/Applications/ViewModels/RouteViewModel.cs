@@ -80,7 +80,7 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.ViewModels
 		{
 			get
 			{
-				if ((!IsReadOnly) && (SelectedRoute != null) && (SelectedRoute.ApplicationState == RRouteState.Editing ))
+				if ((!IsReadOnly) && (SelectedRoute != null) && (SelectedRoute.ApplicationState == RRouteState.InWork ))
 				{
 					return true;
 				}
@@ -143,10 +143,10 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.ViewModels
 					switch(_activity.SelectMode)
 					{
 						case SelectedModes.NoCancel : 
-						    result = result.Where(o => o.ApplicationState != RRouteState.Deleted).ToList();
+						    result = result.Where(o => o.ApplicationState != RRouteState.Cancel).ToList();
 						    break;
 						case SelectedModes.ExecuteOnly : 
-							result = result.Where(o => o.ApplicationState == RRouteState.Executed).ToList();
+							result = result.Where(o => o.ApplicationState == RRouteState.Ok).ToList();
 						    break;
 						default :
 						    break;
