@@ -600,5 +600,9 @@ namespace QUARATOR.Core
         /// Post-reject card transaction. Its code is not given; this value matches no real type.
         /// </summary>
         PostRejectCardTransaction = -24010,
+        /// <summary>
+        /// Contract document of a bank product. Its code is not given; this value matches no real type.
+        /// </summary>
+        RProductContractDocument = -25009,
     }
 }

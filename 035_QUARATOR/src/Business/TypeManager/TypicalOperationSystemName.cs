@@ -659,7 +659,18 @@ namespace QUARATOR.Business.TypeManager
         // Department choice for a card group operation
         SelectObject = -24008,
         // Department choice from a report for a card group operation
-        SelectObjectFromReport = -24009
+        SelectObjectFromReport = -24009,
+        // Creating a client by INN from a payment card, selecting an employee or a branch; their ids are not in the code
+        CreateClient_INNPaymentCard = -25005,
+        SelectEmployeeWithMenu = -25006,
+        arm_user_task_AnyEmployeeSelect = -25007,
+        TypicalBranchSelect = -25008,
+        // Lists that the client list opens for a client; their ids are not in the code
+        CompanyAgreements = -25012,
+        AccountList = -25013,
+        Documents = -25014,
+        ErrandList = -25015,
+        CreditApplicationsList = -25016
 
     }
 }
