@@ -7,5 +7,6 @@ namespace QUARATOR.BankProduct.Product
     /// </summary>
     public interface IProductBase : IBusinessObject
     {
+        long MetaDataID { get; }
     }
 }

@@ -1170,7 +1170,7 @@ namespace QUARATOR.Common
 		/// Сохранение объекта в формате XML
 		/// </summary>
 		/// <returns>Узел XML</returns>
-		public XmlNode AppendToXML(XmlNode parent)
+		public XmlNode AppendToXML(XmlNode parent = null)
 		{
             XmlNode ownerNode = null;
             XmlDocument doc = null;

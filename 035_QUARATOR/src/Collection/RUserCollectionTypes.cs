@@ -431,6 +431,8 @@ namespace QUARATOR.Collection
         REPEATED_PERIOD_START_METHODS = -1205,
         ReportTemplateGroups = -1206,
         Tarifftype = -1207,
+        KindOfDirectory = -26003,
+        ВидыИмущества = -26016,
         AvailableNeedsFromEnsuring = -1301,
         CreditDebtTypesG6 = -1302,
         ProductReportGroups = ReportTemplateGroups,

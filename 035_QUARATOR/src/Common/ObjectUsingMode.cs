@@ -12,5 +12,5 @@ namespace QUARATOR.Common
         None = Edit, ByRefOnly = Link,
         NotSet = None,
         // Loaded for business rules only, not for editing
-        BusinessRules = View }
+        BusinessRules = View, License = Edit }
 }

@@ -444,6 +444,9 @@ namespace QUARATOR.Core
         TrustAgreeAuthority = 1239,
 
         TrustAgree = 1236,
+        // Keys the code does not give
+        AgreeCloseDoc = -26001,
+        TypicalTrustedpowerInterface = -26002,
 
         /// <summary>
         /// Code 10080, the highest value in the 100xx range.

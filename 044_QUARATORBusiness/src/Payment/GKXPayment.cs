@@ -113,7 +113,7 @@ namespace QUARATOR.Business.Payment
             Dictionary<decimal, RTypicalLegalPaymentTemplate> list =
                 new Dictionary<decimal, RTypicalLegalPaymentTemplate>();
             List<RTypicalLegalPaymentTemplate> result = new List<RTypicalLegalPaymentTemplate>();
-            IStandardCollection tempulatesKinds = RUserCollectionPull.GetUserCollection(RUserCollectionTypes.T517);
+            IStandardCollection tempulatesKinds = RUserCollectionPull.GetUserCollection(RUserCollectionTypes.GKXTemplates);
 
             foreach (IStandardCollectionItem i in (IEnumerable<IStandardCollectionItem>)tempulatesKinds)
             {

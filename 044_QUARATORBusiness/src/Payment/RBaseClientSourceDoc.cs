@@ -25,7 +25,7 @@ namespace QUARATOR.Business.Payment
     [RSavedClassProperty("p_nTPID", "p_nTPID", "TypeID", LoadOraType = DbParameterType.rtInt64, LoadDirection = ParameterDirection.Input)]
     [RSavedClassProperty("", "bNew", "New", SavedOraType = DbParameterType.rtInt64, SavedDirection = ParameterDirection.Input)]
     [RDeleteProcedure("SourceDoc.RemoveSourceDoc")]
-    public class RBaseClientSourceDoc : RObject
+    public class RBaseClientSourceDoc : RObject, IObject
     {
         #region Constructors
         public RBaseClientSourceDoc(Decimal id, String name)
@@ -624,11 +624,12 @@ namespace QUARATOR.Business.Payment
 
         private IDocument _EscortDocument;
         /// <summary>
-        /// Write-only. Setting a document copies its ID into DocumentID. Setting null leaves
-        /// DocumentID unchanged.
+        /// Setting a document copies its ID into DocumentID. Setting null leaves DocumentID
+        /// unchanged.
         /// </summary>
         public IDocument EscortDocument
         {
+            get { return _EscortDocument; }
             set
             {
                 _EscortDocument = value;

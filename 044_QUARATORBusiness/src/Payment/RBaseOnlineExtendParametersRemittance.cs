@@ -28,7 +28,7 @@ namespace QUARATOR.Business.Payment
                 {
                     // The parameters are created lazily from LegalPaymentID by the factory; while
                     // the id is null the property stays null.
-                    extendParameters = BusinessFactory.RBusinessObjectFactory.Current.CreateObject((decimal)this.LegalPaymentID) as RBaseProviderLegalPayment;
+                    extendParameters = BusinessFactory.RBusinessObjectFactory.Current.CreateObject((decimal)this.LegalPaymentID, typeof(RBaseProviderLegalPayment)) as RBaseProviderLegalPayment;
                     // This throws if the factory object is not an RBaseProviderLegalPayment, since
                     // the "as" cast then yields null.
                     extendParameters.DeleteEmptyParametres = true;

@@ -1808,5 +1808,25 @@ namespace QUARATOR.Business.Payment
                 m_LinkedRemittance = value == null ? null : RBusinessObjectFactory.Current.GetObject(value.Value, typeof(RBaseRemittance)) as RBaseRemittance;
             }
         }
+
+        /// <summary>
+        /// Column N52TREC of the remittance record: the recipient's source document of a retail
+        /// remittance, the dual-currency mark (1) of an online one.
+        /// </summary>
+        [RSavedProperty("N52TREC", "p_nTREC")]
+        protected decimal? TREC { get; set; }
+
+        /// <summary>
+        /// The remittance number from the typical document's number template, interpreted on the
+        /// remittance date; empty when the document has no template.
+        /// </summary>
+        protected string GenerateNumber(ITypicalOperationDocument p_objTypicalOperDoc)
+        {
+            if (p_objTypicalOperDoc == null || p_objTypicalOperDoc.NumberTemplate == null)
+            {
+                return string.Empty;
+            }
+            return p_objTypicalOperDoc.NumberTemplate.Interpret(Date, new System.Collections.Generic.Dictionary<string, string>()).Value;
+        }
     }
 }

@@ -82,7 +82,7 @@ namespace QUARATOR.Business.Payment
             {
                 if (objAccount == null)
                 {
-                    decimal? id = RAccount.GetAccountIDByName(Account, AccountState.OPEN);
+                    decimal? id = RAccount.GetAccountIDByName(Account, AccountState.Opened);
                     if (id != null && id > 0)
                     {
                         objAccount = RBusinessObjectFactory.Current.GetObject(id, typeof(RAccount)) as RAccount;

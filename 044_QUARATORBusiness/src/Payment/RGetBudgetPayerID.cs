@@ -32,7 +32,7 @@ namespace QUARATOR.Business.Payment
         {
             this.metod = metod;
             this.client = client;
-            this.payerType = RObjectStandardTypes.RClient;
+            this.payerType = RObjectStandardTypes.NaturalClient;
         }
 
         /// <summary>
@@ -42,7 +42,7 @@ namespace QUARATOR.Business.Payment
         {
             this.metod = metod;
             this.legal = legal;
-            this.payerType = RObjectStandardTypes.RClassLegal;
+            this.payerType = RObjectStandardTypes.LegalClient;
         }
         #endregion
 
@@ -58,7 +58,7 @@ namespace QUARATOR.Business.Payment
             get 
             {
                 // Reads only the field that the chosen constructor set; the other one stays null.
-                if (this.payerType == RObjectStandardTypes.RClient)
+                if (this.payerType == RObjectStandardTypes.NaturalClient)
                 {
                     return client.ID;
                 }

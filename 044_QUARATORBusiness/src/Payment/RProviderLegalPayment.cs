@@ -56,7 +56,7 @@ namespace QUARATOR.Business.Payment
                 // The agent is loaded lazily from the base ID; an ID of 0 or less means there is
                 // no agent.
                 if (objRecipientAgent == null && base.RecipientAgentID > 0)
-                    objRecipientAgent = RBusinessObjectFactory.Current.GetObject(base.RecipientAgentID, EntityType.PointOfService) as RPointOfService;
+                    objRecipientAgent = RBusinessObjectFactory.Current.GetObject(base.RecipientAgentID, typeof(RPointOfService)) as RPointOfService;
                 return objRecipientAgent;
             }
             set
@@ -87,7 +87,7 @@ namespace QUARATOR.Business.Payment
             {
                 CheckLoad();
                 if (objRecipientPoint == null && base.RecipientPointID > 0)
-                    objRecipientPoint = RBusinessObjectFactory.Current.GetObject(base.RecipientPointID, EntityType.PointOfService) as RPointOfService;
+                    objRecipientPoint = RBusinessObjectFactory.Current.GetObject(base.RecipientPointID, typeof(RPointOfService)) as RPointOfService;
                 return objRecipientPoint;
             }
             set
@@ -121,7 +121,7 @@ namespace QUARATOR.Business.Payment
                 // Built directly from the ID as a historical individual instead of going through
                 // the factory.
                 if (objPayer == null && base.HistoricalPayerID != null)
-                    objPayer = new RHistoricalClient(base.HistoricalPayerID.Value, EntityType.HistoricalIndividual);
+                    objPayer = new RHistoricalClient(base.HistoricalPayerID.Value, (long)QUARATOR.Core.RObjectStandardTypes.ClientByOperation);
                 return objPayer;
             }
             set

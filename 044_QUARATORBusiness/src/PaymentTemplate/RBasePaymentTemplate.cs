@@ -240,7 +240,7 @@ namespace QUARATOR.Business.PaymentTemplate
             base.Initialize();
             // Every template of this hierarchy is tagged with the bank payment template type,
             // whichever constructor was used.
-            SetTypeID(RObjectStandardTypes.BankPaymentTemplate);
+            SetTypeID(RObjectStandardTypes.PaymentTemplate);
         }
 
         /// <summary>

@@ -39,7 +39,7 @@ namespace QUARATOR.Business.Document
         {
             base.Initialize();
             // Fixes the type ID so this record is always saved and loaded as a cancel document.
-            this.SetTypeID(RObjectStandardTypes.RCancelDocument);
+            this.SetTypeID(RObjectStandardTypes.ArrestCancelDocument);
         }
         #endregion
         #region Flags

@@ -875,7 +875,7 @@ namespace QUARATOR.Business.Document
                 // arrangement falls back to the general document number template.
                 var standartType = (RObjectStandardTypes) TypeID;
                 string sNumberTemplate;
-                if (standartType == RObjectStandardTypes.LoanRestructuringArrangement)
+                if (standartType == RObjectStandardTypes.DebtRestructuringArrangement)
                 {
                     sNumberTemplate = REnvironment.Current.BankConfigReader.GetStringValue((decimal) RConfigSection.Debt,
                                                                                 "DEBT_RESTRUCT_ARRANGE_NUM");

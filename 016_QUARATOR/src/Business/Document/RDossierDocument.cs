@@ -86,7 +86,7 @@ namespace QUARATOR.Business.Document
                 // Owner must be non-null here. Otherwise the exception is caught and Name stays
                 // empty.
                 dicParams.Add("OBJ_ID", Owner.ID.ToString());
-                Name = EvaluateDefaultValue(AttributeSystemName.DOCA, p_dtOperDate, dicParams);
+                Name = EvaluateDefaultValue(AttributeSystemName.DocNumber, p_dtOperDate, dicParams);
             }
             catch (Exception)
             {

@@ -88,7 +88,7 @@ namespace QUARATOR.Business.Document
                     return (FreezeAssetsReason)int.Parse(Flags.ByteGet(1));
                 }
                 else
-                    return FreezeAssetsReason.None;
+                    return FreezeAssetsReason.NotSet;
             }
             set
             {

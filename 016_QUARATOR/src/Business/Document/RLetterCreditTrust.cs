@@ -253,16 +253,16 @@ namespace QUARATOR.Business.Document
             // The secondary side is a new empty historical client; the link starts active from the
             // current operating date with no expiry.
             objectLink.Create(
-                trustedLink: typicalLinkPair,
-                primaryObject: this,
-                primaryMemberRoleID: typicalLinkPair.PrimaryMemberRole,
-                secondaryObject: new RHistoricalClient(true),
-                secondaryMemberRoleID: typicalLinkPair.SecondaryMemberRole,
-                effectiveDate: REnvironment.Current.OperDate,
-                expirationDate: null,
-                user: REnvironment.Current.User,
-                comment: "",
-                state: RTypicalLinkMemberState.Active
+                typicalLinkPair,
+                this,
+                typicalLinkPair.PrimaryMemberRole,
+                new RHistoricalClient(true),
+                typicalLinkPair.SecondaryMemberRole,
+                REnvironment.Current.OperDate,
+                null,
+                REnvironment.Current.User,
+                "",
+                RTypicalLinkMemberState.Active
                 );
             // Adding it to the collection makes later reads of TrustPerson find this same link
             // instead of creating another.

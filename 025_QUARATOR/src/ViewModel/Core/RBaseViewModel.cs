@@ -34,6 +34,7 @@ namespace QUARATOR.ViewModel.Core
 		private ViewModelEditMode m_EditMode;
 		private OnEventHandler m_EventHandler;
 		private IEventManager m_EventManager;
+		private bool m_OperationEvents;
 
 		protected RBaseViewModel(IActivity activity)
 		{
@@ -489,6 +490,14 @@ namespace QUARATOR.ViewModel.Core
 			return RValidateResultForm.ShowErrors(errors);
 		}
 
+		/// <summary>
+		/// Показать ошибки пользователю в окне с заголовком
+		/// </summary>
+		protected bool ShowErrors(IErrorCollection errors, string caption)
+		{
+			return REnvironment.Current.ValidateResultForm.ShowErrors(errors, caption);
+		}
+
 		public bool ShowErrors(Exception exception)
 		{
 			RGeneralException generalException = exception as RGeneralException;
@@ -582,10 +591,28 @@ namespace QUARATOR.ViewModel.Core
 			}
 		}
 
+		/// <summary>
+		/// Subscribes the model to the bank operations' events too: the event manager then registers
+		/// the operations and hands their events, with all others, to OnEvent once.
+		/// </summary>
+		protected void RegisterOperationEventHandler()
+		{
+			SubscribeEvents();
+			if (!m_OperationEvents)
+			{
+				m_EventManager.OnEvent -= m_EventHandler;
+				m_EventManager.OnOperationEvent += m_EventHandler;
+				m_OperationEvents = true;
+			}
+		}
+
 		private void UnsubscribeEvents()
 		{
 			if (m_EventHandler != null)
 			{
+				if (m_OperationEvents)
+					m_EventManager.OnOperationEvent -= m_EventHandler;
+				m_OperationEvents = false;
 				m_EventManager.OnEvent -= m_EventHandler;
 				m_EventHandler = null;
 				m_EventManager = null;

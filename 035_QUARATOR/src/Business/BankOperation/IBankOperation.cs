@@ -52,7 +52,13 @@ namespace QUARATOR.Business.BankOperation
         Completed = Finished,
 
         // An operation that waits for an outside commit; its id is not given in the code
-        ExternalNeedCommit = 6
+        ExternalNeedCommit = 6,
+
+        // Other names of a working operation, as the monitors read them
+        Process = Works, Started = Works,
+
+        // An operation whose state could not be read; its id is not given in the code
+        Unknown = -26014
     }
     
     /// <summary>
@@ -626,7 +632,14 @@ namespace QUARATOR.Business.BankOperation
         ErrorFixed = 6,
 
         // A phase that waits for its start; its id is not given in the code
-        Awaiting = -3
+        Awaiting = -3,
+
+        // An error not yet fixed, under the name the operation monitor uses
+        ErrorNotFixed = Error,
+
+        // A locked phase and a phase that failed in rollback; their ids are not given in the code
+        Locked = -26012, Blocked = Locked,
+        ErrorInRollback = -26013
     }
 
     /// <summary>

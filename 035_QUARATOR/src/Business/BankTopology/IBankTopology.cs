@@ -33,6 +33,11 @@ namespace QUARATOR.Business.BankTopology
     public interface IBank : IObject, IName
     {
         /// <summary>
+        /// Наименование банка (the templates fill it in)
+        /// </summary>
+        new String Name { get; set; }
+
+        /// <summary>
         /// БИК(NREN) банка
         /// </summary>
         String BIK

@@ -15,6 +15,7 @@ namespace QUARATOR.Business.Document
         UserDefined = -1,
         AvailableForPledge = 1,
         Sold = 2,
+        Составление = -26007,
     }
 
     /// <summary>

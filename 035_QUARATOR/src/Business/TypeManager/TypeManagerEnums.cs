@@ -416,6 +416,7 @@ namespace QUARATOR.Business.TypeManager
         /// Имеющийся у клиента документ, указанный в связи по данному типу связи
         /// </summary>
         BASE_CLIENT_IDENTDOC_TYPE = 169,
+        NominalAccountDocument = -26006,
         /// <summary>
         /// Наследодатель с Завещанием
         /// </summary>

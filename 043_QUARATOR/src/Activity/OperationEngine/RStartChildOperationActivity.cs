@@ -230,7 +230,7 @@ namespace QUARATOR.Activity.OperationEngine
 			// A null value takes the operating day from the parent operation; an undefined number
 			// throws.
 			if (OperDateSettingMode == null || OperDateSettingMode.IsNull)
-				operDateSettingMode = RChildOperDateSettingMode.FromParentOperation;
+				operDateSettingMode = RChildOperDateSettingMode.ParentOperationOperDate;
 			else
 				operDateSettingMode = (RChildOperDateSettingMode)Convert.ToInt32(OperDateSettingMode.Value.Value);
 			if (!Enum.IsDefined(typeof(RChildOperDateSettingMode), operDateSettingMode))
@@ -241,7 +241,7 @@ namespace QUARATOR.Activity.OperationEngine
 			// A null value means parameters are not copied. Numbers are cast without an enum
 			// check, so an undefined value reaches StartChildBankOperation as is.
 			if (CopyParameters == null || CopyParameters.IsNull)
-				copyParameters = ParametersCopyMode.DontCopy;
+				copyParameters = ParametersCopyMode.None;
 			else
 				copyParameters = (ParametersCopyMode)Convert.ToInt32(CopyParameters.Value.Value);
 
