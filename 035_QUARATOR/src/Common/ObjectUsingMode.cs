@@ -15,5 +15,6 @@ namespace QUARATOR.Common
         BusinessRules = View,
         // The type manager editors open the object they edit on the server side
         ServerSide = Edit
-    }
+    },
+        BusinessRules = View, License = Edit }
 }
