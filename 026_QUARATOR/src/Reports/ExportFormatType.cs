@@ -2,6 +2,7 @@ using System;
 using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
+using System.Text;
 
 namespace QUARATOR.Reports
 {
@@ -12,7 +13,8 @@ namespace QUARATOR.Reports
     /// </summary>
     public class ExportFormatType
     {
-        private readonly ObservableCollection<string> m_EncodingCollection;
+        private readonly string[] m_EncodingNames;
+        private ObservableCollection<Encoding> m_EncodingCollection;
 
         public ExportFormatType(int value, string name, string extension, params string[] encodings)
             : this(value, name, name, extension, encodings)
@@ -25,7 +27,7 @@ namespace QUARATOR.Reports
             Name = name;
             TreeCardRId = treeCardRId;
             Extension = extension;
-            m_EncodingCollection = new ObservableCollection<string>(encodings ?? new string[0]);
+            m_EncodingNames = encodings ?? new string[0];
         }
 
         public int Value { get; private set; }
@@ -42,9 +44,16 @@ namespace QUARATOR.Reports
         /// <summary>
         /// Кодировки, в которых может быть сохранен файл; первая - по умолчанию.
         /// </summary>
-        public ObservableCollection<string> EncodingCollection
+        public ObservableCollection<Encoding> EncodingCollection
         {
-            get { return m_EncodingCollection; }
+            get
+            {
+                if (m_EncodingCollection == null)
+                {
+                    m_EncodingCollection = new ObservableCollection<Encoding>(m_EncodingNames.Select(Encoding.GetEncoding));
+                }
+                return m_EncodingCollection;
+            }
         }
 
         /// <summary>

@@ -204,6 +204,8 @@ namespace QUARATOR.Collection
 		BusinessRoles = BusinessRole,
 		PeriodDuration = PeriodTypes,
 		PeriodType = PeriodTypes,
+		// The order of the legal payment sorts; its collection id is not given in the code
+		PP_PAYMENT_SORTS_SPECIFY_ORDER = -27040,
 
 		// Agreement types and the roles of an object route; their database ids are not given in the code
 		AgreeTypes = -1,

@@ -433,6 +433,10 @@ namespace QUARATOR.Collection
         Tarifftype = -1207,
         AvailableNeedsFromEnsuring = -1301,
         CreditDebtTypesG6 = -1302,
+        // The staff codes of the NTOC selector; its collection id is not given in the code
+        StaffCodeInfo = -27041,
+        // The business process areas of the typical operations; its collection id is not given in the code
+        BusinessProcessesAreaCollection = -27042,
         ProductReportGroups = ReportTemplateGroups,
         Tariff = Tarifftype,
     }

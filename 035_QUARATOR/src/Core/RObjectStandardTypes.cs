@@ -218,11 +218,13 @@ namespace QUARATOR.Core
         /// </summary>
         TypicalMenu = 210,
         MainMenu = 213,
-        // The additional main menu, the separated menu and the type catalog; their type ids are
-        // not given in the code
+        // The additional main menu, the separated menu, the type and operation catalogs and the
+        // numbered operation menu; their type ids are not given in the code
         AdditionalMainMenu = -27020,
         SeparatedMenu = -27021,
         TypeCatalog = -27022,
+        OperationCatalog = -27023,
+        NumOperationMenu = -27024,
         ReportMenu = 212,
         /// <summary>
         /// Has the same value (1195) as AutostartMenu, so the two names are interchangeable and

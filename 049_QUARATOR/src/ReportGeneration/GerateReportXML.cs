@@ -42,7 +42,7 @@ namespace QUARATOR.ReportGeneration
             // All dialogs run through the UI dispatcher whichever thread builds this object.
             // Invoke is synchronous, so FileName, directory and terminated are set before the
             // constructor returns.
-            Application.Current.Dispatcher.Invoke(new Action(
+            System.Windows.Application.Current.Dispatcher.Invoke(new Action(
                 () =>
                 {
                     this.selectedItems = selectedItems;
@@ -204,9 +204,9 @@ namespace QUARATOR.ReportGeneration
                         if (File.Exists(repFileName))
                         {
                             _saveFileDialog.FileName = repFileName;
-                            Application.Current.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new ThreadStart(delegate
+                            System.Windows.Application.Current.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new ThreadStart(delegate
                             {
-                                if (_saveFileDialog.ShowDialog(Application.Current.MainWindow) != false)
+                                if (_saveFileDialog.ShowDialog(System.Windows.Application.Current.MainWindow) != false)
                                 {
                                     repFileName = _saveFileDialog.FileName;
                                     return;

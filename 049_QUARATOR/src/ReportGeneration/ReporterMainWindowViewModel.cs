@@ -565,7 +565,7 @@ namespace QUARATOR.ReportGeneration
                 {
                     // The right is evaluated once and cached for the life of the view model. A
                     // rights change during the session is not picked up.
-                    _hasRightToTable = hasRightToOper(TypicalOperationSystemName.RUN_REPORT_OPERATION);
+                    _hasRightToTable = hasRightToOper(TypicalOperationSystemName.GENERATE_TABLE_REPORT);
                 }
                 return _hasRightToTable != null && _hasRightToTable.Value;
             }
@@ -578,7 +578,7 @@ namespace QUARATOR.ReportGeneration
             {
                 if (!_hasRightToMaster.HasValue)
                 {
-                    _hasRightToMaster = hasRightToOper(TypicalOperationSystemName.RUN_REPORT_WIZZARD); ;
+                    _hasRightToMaster = hasRightToOper(TypicalOperationSystemName.REPORTWIZARD); ;
                 }
                 return _hasRightToMaster != null && _hasRightToMaster.Value;
             }

@@ -135,8 +135,8 @@ namespace QUARATOR.Controls.Xaml
                     // These casts assume the document carries all three attributes as single
                     // values holding a List<string>; otherwise the lookups below throw.
                     IAttributeSingleValue suspectCodesAttribute = control.OperationDocument[AttributeSystemName.SUSPECT_OPERATION_CODES] as IAttributeSingleValue;
-                    IAttributeSingleValue unusualCodesAttribute = control.OperationDocument[AttributeSystemName.UnusualOperationCodes] as IAttributeSingleValue;
-                    IAttributeSingleValue bankCriteriasAttribute = control.OperationDocument[AttributeSystemName.SuspectsOperationBankCriterias] as IAttributeSingleValue;
+                    IAttributeSingleValue unusualCodesAttribute = control.OperationDocument[AttributeSystemName.UNUSUAL_OPERATION_CODES] as IAttributeSingleValue;
+                    IAttributeSingleValue bankCriteriasAttribute = control.OperationDocument[AttributeSystemName.SUSPECT_OPERATION_CRITERIA] as IAttributeSingleValue;
                     // Clearing drops old items without unsubscribing them, so items from a
                     // previous document keep their handler until they are collected.
                     control.SuspectOperationCodes.Clear();
@@ -240,17 +240,17 @@ namespace QUARATOR.Controls.Xaml
                 {
                     AttributeSystemName attributeName;
                     // Any code type other than suspect or unusual is treated as a bank criterion.
-                    if (model.CodeType == SuspectOperationCodeType.SuspectOperationCode)
+                    if (model.CodeType == SuspectOperationCodeType.SuspectCode)
                     {
                         attributeName = AttributeSystemName.SUSPECT_OPERATION_CODES;
                     }
-                    else if(model.CodeType == SuspectOperationCodeType.UnusualOperationCode)
+                    else if(model.CodeType == SuspectOperationCodeType.UnusualCode)
                     {
-                        attributeName = AttributeSystemName.UnusualOperationCodes;
+                        attributeName = AttributeSystemName.UNUSUAL_OPERATION_CODES;
                     }
                     else
                     {
-                        attributeName = AttributeSystemName.SuspectsOperationBankCriterias;
+                        attributeName = AttributeSystemName.SUSPECT_OPERATION_CRITERIA;
                     }
 
                     IAttributeSingleValue codesAttribute = OperationDocument[attributeName] as IAttributeSingleValue;

@@ -82,8 +82,10 @@ namespace QUARATOR.Business.BankTopology
     Department = 132,
     [DisplayString("Отдел кредитной организации, филиала или отделения")]
     Division = 133,
-    // An ATM; its status id is not given in the code
-    ATM = -27002
+    // An ATM, an information terminal and an information kiosk; their status ids are not given in the code
+    ATM = -27002,
+    InfoTerminal = -27003,
+    Information = -27004
   }
 
   public enum RDepartmentState : int

@@ -521,6 +521,14 @@ namespace QUARATOR.Business.TypeManager
         // their database ids are not given in the code
         ClassListOfChoiceFromBankDayCard = -27010,
         TO_GetDefaultBSelectorList = -27011,
+        // The operator, workplace and NTOC selectors; their database ids are not given in the code
+        OperatorSelector = -27012,
+        WorkplaceSelector = -27013,
+        NTOCSelector = -27014,
+        // The typical menu's selection of a typical operation and its search of all the items
+        // with a special command; their database ids are not given in the code
+        TypicalMenuSelectTypicalOperation = -27015,
+        TypicalMenuFindAllWithSpecialCommand = -27016,
         LEGAL_AGREES_LIST_NEW = 1641,
         FICTITIOUS_OP_CHANGE_COURSE_IN_CONV = 1674,
         TAX_EXPORT_READY_MESSAGES = 1679,

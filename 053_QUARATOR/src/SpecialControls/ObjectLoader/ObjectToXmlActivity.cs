@@ -48,7 +48,7 @@ namespace QUARATOR.SpecialControls.ObjectLoader
 			{
 				foreach (var item in this.ScriptState.OperationDocuments)
 				{
-					Selection.Add(new CutObject(item.PrimaryObjectID, item.PrimaryObjectTypeID));
+					Selection.Add(new CutObject((long)item.PrimaryObjectID, (long)item.PrimaryObjectTypeID));
 				}
 			}
 

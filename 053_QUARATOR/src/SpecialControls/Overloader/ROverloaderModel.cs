@@ -23,7 +23,6 @@ using QUARATOR.TypeManager.Overloader;
 using FolderBrowserDialog = System.Windows.Forms.FolderBrowserDialog;
 using DialogResult = System.Windows.Forms.DialogResult;
 using Enumerable = System.Linq.Enumerable;
-using Directory = System.IO.Directory;
 
 namespace QUARATOR.SpecialControls.Overloader
 {
@@ -423,8 +422,8 @@ namespace QUARATOR.SpecialControls.Overloader
             }
             if (!String.IsNullOrWhiteSpace(directoryName))
             {
-                if (!Directory.Exists(directoryName))
-                    Directory.CreateDirectory(directoryName);
+                if (!System.IO.Directory.Exists(directoryName))
+                    System.IO.Directory.CreateDirectory(directoryName);
                 // Each enabled item goes into a subfolder named after its type code, e.g.
                 // root\<code>\<name>.<code>XML, so items of one type share a folder.
                 foreach (ROverloaderItem item in Overloader.ItemCollection)
@@ -442,8 +441,8 @@ namespace QUARATOR.SpecialControls.Overloader
                         fileName = FileHelper.GetCorrectFileName(fileName);
                         string objectTypeFolder = String.Concat(directoryName, Path.DirectorySeparatorChar,
                             objectTypeCode);
-                        if (!Directory.Exists(objectTypeFolder))
-                            Directory.CreateDirectory(objectTypeFolder);
+                        if (!System.IO.Directory.Exists(objectTypeFolder))
+                            System.IO.Directory.CreateDirectory(objectTypeFolder);
                         string filePath = String.Concat(
                             objectTypeFolder,
                             Path.DirectorySeparatorChar,

@@ -94,7 +94,7 @@ namespace QUARATOR.ViewModel.TypeManager
             m_ValidationRule.New = true;
             // A new rule is standard exactly when its type is standard.
             m_ValidationRule.IsStandard = typeDecl.IsStandard;
-            m_ValidationRule.State = ValidationRuleState.Active;
+            m_ValidationRule.State = ValidationRuleState.Enabled;
             this.EditMode = ViewModelEditMode.Add;
         }
 
@@ -230,7 +230,7 @@ namespace QUARATOR.ViewModel.TypeManager
             {
                 RElseNode nd = param as RElseNode;
                 ValidationRuleResult vrr = m_ValidationRule.CreateValidationRuleResult();
-                vrr.ErrorLevel = ErrorLevel.Information;
+                vrr.ErrorLevel = ErrorLevel.Info;
                 vrr.ErrorCode = "TEXT";
                 vrr.Parameters[0].Value = "Сообщение";
                 this.AddNewItem(vrr, nd);

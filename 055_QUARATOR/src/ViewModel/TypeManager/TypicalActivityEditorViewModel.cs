@@ -114,7 +114,7 @@ namespace QUARATOR.ViewModel.TypeManager
                 RTypicalOperationParameter parameter = new RTypicalOperationParameter(TypicalOperation, true);
                 parameter.New = true;
                 parameter.Name = "<noname>";
-                parameter.Type = TypeOfParameter.sBase;
+                parameter.Type = TypeOfParameter.String;
                 parameter.IsOutput = false;
                 parameter.IsResult = false;
 
@@ -636,11 +636,11 @@ namespace QUARATOR.ViewModel.TypeManager
                 // false.
                 switch (idPhaseExec)
                 {
-                    case TypicalPhaseInOperationExecutionPlaces.AnyOperUnderDepartment:
-                    case TypicalPhaseInOperationExecutionPlaces.AnyOperUnderBank:
-                    case TypicalPhaseInOperationExecutionPlaces.AnyOperUnderFilial:
-                    case TypicalPhaseInOperationExecutionPlaces.AnyOperUndebBranch:
-                    case TypicalPhaseInOperationExecutionPlaces.AnyOperator:
+                    case TypicalPhaseInOperationExecutionPlaces.AnyDepartmentUser:
+                    case TypicalPhaseInOperationExecutionPlaces.AnyBankUser:
+                    case TypicalPhaseInOperationExecutionPlaces.AnyBranchUser:
+                    case TypicalPhaseInOperationExecutionPlaces.AnyDivisionUser:
+                    case TypicalPhaseInOperationExecutionPlaces.AnyUser:
                         // Only earlier, non-deleted steps are listed, and each is checked if its
                         // IdInOperation is already in the step's exclusion set.
                         foreach (var typicalPhaseInOperation in TypicalOperation.TypicalPhasesInOperation)

@@ -242,11 +242,11 @@ namespace QUARATOR.ViewModel.TypeManager
                 // place the list stays empty, so IsExcludeExecutionPlacesNotEmpty becomes false.
                 switch ((TypicalPhaseInOperationExecutionPlaces)m_SelectedTypicalPhaseInOperation.IdPhaseExecutionPlace)
                 {
-                    case TypicalPhaseInOperationExecutionPlaces.AnyOperatorDepartmentLevel:
-                    case TypicalPhaseInOperationExecutionPlaces.AnyOperatorDepartmentLevel2:
-                    case TypicalPhaseInOperationExecutionPlaces.AnyOperatorDepartmentLevel1:
-                    case TypicalPhaseInOperationExecutionPlaces.AnyOperatorDepartmentLevel0:
-                    case TypicalPhaseInOperationExecutionPlaces.Anybody:
+                    case TypicalPhaseInOperationExecutionPlaces.AnyBankUser:
+                    case TypicalPhaseInOperationExecutionPlaces.AnyBranchUser:
+                    case TypicalPhaseInOperationExecutionPlaces.AnyDepartmentUser:
+                    case TypicalPhaseInOperationExecutionPlaces.AnyDivisionUser:
+                    case TypicalPhaseInOperationExecutionPlaces.AnyUser:
                         {
                             // Only live phases that come before the selected one can be excluded.
                             // The loop stops at the selected phase, so it never offers itself or
@@ -454,7 +454,7 @@ namespace QUARATOR.ViewModel.TypeManager
                     new RTypicalOperationParameter(this.TypicalOperation, true);
                 newParameter.New = true;
                 newParameter.Name = "<noname>";
-                newParameter.Type = TypeOfParameter.TypeString;
+                newParameter.Type = TypeOfParameter.String;
                 newParameter.IsOutput = false;
                 newParameter.IsResult = false;
                 TypicalOperation.Parameters.Add(newParameter);
@@ -1016,20 +1016,20 @@ namespace QUARATOR.ViewModel.TypeManager
                     {
                         if (m_bIsWorkingWithJuridicalPersonsContract && !TypicalOperation.IsWorkingWithJuridicalPersonsContracts)
                         {
-                            RemoveFromProduct(RObjectStandardTypes.JuridicalPersonsContract, provider);
+                            RemoveFromProduct(RObjectStandardTypes.JuridicalAgreement, provider);
                         }
                         if (m_bIsWorkingWithPhysicalPersonsContracts && !TypicalOperation.IsWorkingWithPhysicalPersonsContracts)
                         {
-                            RemoveFromProduct(RObjectStandardTypes.PhysicalPersonsContracts, provider);
+                            RemoveFromProduct(RObjectStandardTypes.ClientAgreement, provider);
                         }
                     }
 
                     // Links are added after any removal. In practice these flags are set only in
                     // debug mode, through the questions in OnOkCommand.
                     if (m_bAddToJuridicalProducts)
-                        AddToProduct(RObjectStandardTypes.JuridicalPersonsContract, provider);
+                        AddToProduct(RObjectStandardTypes.JuridicalAgreement, provider);
                     if (m_bAddToPhysicalProducts)
-                        AddToProduct(RObjectStandardTypes.PhysicalPersonsContracts, provider);
+                        AddToProduct(RObjectStandardTypes.ClientAgreement, provider);
                 }
             }
 

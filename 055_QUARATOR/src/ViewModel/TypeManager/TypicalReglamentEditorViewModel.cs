@@ -243,7 +243,7 @@ namespace QUARATOR.ViewModel.TypeManager
 				// filtered to tasks with the filter panel hidden.
 				RNamedNullableValueList rnvl = new RNamedNullableValueList();
 				rnvl.Add(new RNamedNullableValue("FLAGS",
-					new NumberWrapper(Convert.ToDecimal(ClassificationOpFlags.Task))));
+					new NumberWrapper(Convert.ToDecimal(ClassificationOpFlags.Timetable))));
 				rnvl.Add(new RNamedNullableValue("ПоказыватьФильтр", new NumberWrapper(Convert.ToDecimal(false))));
 				return rnvl;
 			}

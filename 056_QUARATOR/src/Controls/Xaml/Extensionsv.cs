@@ -259,7 +259,7 @@ namespace QUARATOR.Controls.Xaml
 
                     // Text from every matching element is joined with spaces; leading spaces are
                     // removed by the final Trim.
-                    txt = txt + " " + fElement.GetPlainText();
+                    txt = txt + " " + QUARATOR.View.Core.Helper.GetPlainText(fElement);
 
                     BindingExpression bindingExpr_TextBlock =
                         BindingOperations.GetBindingExpression(fElement, TextBlock.TextProperty);

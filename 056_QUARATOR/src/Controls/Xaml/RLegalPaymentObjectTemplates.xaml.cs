@@ -264,7 +264,7 @@ namespace QUARATOR.Controls.Xaml
                 if (objShowTemplateListTypicalOperation == null)
                 {
                     objShowTemplateListTypicalOperation =
-                        RTypicalOperation.GetOperation(TypicalOperationSystemName.ShowTemplates);
+                        RTypicalOperation.GetOperation(TypicalOperationSystemName.PAY_TEMPLATE_LIST);
                 }
 
                 return objShowTemplateListTypicalOperation;
@@ -278,7 +278,7 @@ namespace QUARATOR.Controls.Xaml
                 if (objCreateTemplateTypicalOperation == null)
                 {
                     objCreateTemplateTypicalOperation =
-                        RTypicalOperation.GetOperation(TypicalOperationSystemName.CreateTemplates);
+                        RTypicalOperation.GetOperation(TypicalOperationSystemName.PAY_TEMPLATE_NEW);
                 }
 
                 return objCreateTemplateTypicalOperation;

@@ -204,11 +204,11 @@ namespace QUARATOR.XamlControls.SpecialControls
             RemoveError("SelectedPeriodTypeDuration");
             if (PeriodDuration != null)
             {
-                if (PeriodDuration.PeriodTypeCode != RPeriodCode.Empty && !NumberOfPeriods.HasValue)
+                if (PeriodDuration.PeriodTypeCode != RPeriodCode.None && !NumberOfPeriods.HasValue)
                 {
                     AddError("NumberOfPeriods", "Не указано число периодов");
                 }
-                if (PeriodDuration.PeriodTypeCode == RPeriodCode.Empty && string.IsNullOrEmpty(EmptyPeriodTypeText))
+                if (PeriodDuration.PeriodTypeCode == RPeriodCode.None && string.IsNullOrEmpty(EmptyPeriodTypeText))
                 {
                     AddError("SelectedPeriodTypeDuration", "Не указан тип периода");
                 }

@@ -196,7 +196,7 @@ namespace QUARATOR.TypeManager.Applications.ViewModels
 
     public ITypicalOperation DepartmentSelector {
       get {
-        return RTypicalOperation.GetOperation(TypicalOperationSystemName.DepartmentSelector);
+        return RTypicalOperation.GetOperation(TypicalOperationSystemName.DEPARTMENT_LIST);
 
       }
     }

@@ -1381,7 +1381,7 @@ namespace QUARATOR.TypeManager.Applications.ViewModels
             // the user typed is kept.
             if (this.CurrentMenuItem.Header == "<<--Новый элемент-->>")
             {//Если вставляется типовое действие и в заголовке стоит "Новый элемент" то он заменяется на имя вставляемого типового действия
-                RTypicalOperation newOper = (RBusinessObjectFactory.Current.GetObject(ItemID, RObjectStandardTypes.OperationMenu) as RTypicalOperation);
+                RTypicalOperation newOper = (RBusinessObjectFactory.Current.GetObject(ItemID, RObjectStandardTypes.TypicalOperation) as RTypicalOperation);
                 this.CurrentMenuItem.Header = newOper.Name;
             }
 			
@@ -1413,7 +1413,7 @@ namespace QUARATOR.TypeManager.Applications.ViewModels
 
                     collection.Add(sqlParametrs);
 
-                    this.StartChildOperation(Business.TypeManager.TypicalOperationSystemName.SelectAllReportForTypicalMenu, FindReportActivity_Terminated, collection);
+                    this.StartChildOperation(Business.TypeManager.TypicalOperationSystemName.REPORTS_LIST_FOR_CHOOSE, FindReportActivity_Terminated, collection);
                 }
                 catch (RGeneralException rGE)
                 {

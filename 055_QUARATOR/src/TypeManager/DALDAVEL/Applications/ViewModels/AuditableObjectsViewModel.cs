@@ -1,5 +1,6 @@
 using QUARATOR.TypeManager.Common;
 using QUARATOR.Core;
+using QUARATOR.Business.Core;
 using System;
 using System.Windows.Input;
 using QUARATOR.PresentationCore.ViewModels;
@@ -340,7 +341,7 @@ namespace QUARATOR.TypeManager.DALDAVEL.Applications.ViewModels
             {
                 m_CurrentAuditProfile = value;
                 IsPurelyMetadataFilterEnabled = (value == null || value.ID == 0);
-                CurrentReport = IsPurelyMetadataFilterEnabled ? null : RBusinessObjectFactory.Current.GetObject(CurrentAuditProfile.ReportID, RObjectStandardTypes.SQLReport) as CydaLixReport;
+                CurrentReport = IsPurelyMetadataFilterEnabled ? null : RBusinessObjectFactory.Current.GetObject(CurrentAuditProfile.ReportID, RObjectStandardTypes.Report) as CydaLixReport;
                 reloadObjecCollection();
 
                 if (m_CurrentAuditProfile != null && m_CurrentAuditProfile.ID != 0)
@@ -453,7 +454,7 @@ namespace QUARATOR.TypeManager.DALDAVEL.Applications.ViewModels
         {
             if (IsFilterEnabled)
             {
-                CurrentReport = RBusinessObjectFactory.Current.GetObject(CurrentAuditProfile.ReportID, RObjectStandardTypes.SQLReport) as CydaLixReport;
+                CurrentReport = RBusinessObjectFactory.Current.GetObject(CurrentAuditProfile.ReportID, RObjectStandardTypes.Report) as CydaLixReport;
                 ObjectsCollection = new RAuditableObjectsWithFlagCollection(m_CurrentTypeID, CurrentReport);
             }
             else

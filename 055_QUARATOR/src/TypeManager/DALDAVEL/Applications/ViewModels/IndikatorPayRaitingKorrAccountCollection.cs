@@ -31,7 +31,7 @@ namespace QUARATOR.TypeManager.DALDAVEL.Applications.ViewModels
             attrKorAccount = dbType.Attributes.FindBySystemName(QUARATOR.Business.TypeManager.AttributeSystemName.Неав_атрибут);
 
             //Банк
-            RType dbTypeBank = (RType)RTypePull.CreateMetadataType(RObjectStandardTypes.Банк);
+            RType dbTypeBank = (RType)RTypePull.CreateMetadataType(RObjectStandardTypes.Bank);
             attrBank = dbTypeBank.Attributes.FindBySystemName(QUARATOR.Business.TypeManager.AttributeSystemName.Неав_атрибут);
 
             //НЕ РЕЙТИНГ!!!

@@ -132,7 +132,7 @@ namespace QUARATOR.SpecialControls.ObjectLoader.QUARATOR.Activity.TypeManager
                 }
                 // The name is passed through GetCorrectFileName before the extension is added, so
                 // the suggested file name is valid.
-                _saveFileDialog.FileName = QUARATOR.Common.FileHelper.GetCorrectFileName(name) + "." + _defaultExt;
+                _saveFileDialog.FileName = global::QUARATOR.Common.FileHelper.GetCorrectFileName(name) + "." + _defaultExt;
 
                 // A file name from the activity parameter skips the dialog entirely.
                 if (string.IsNullOrEmpty(fileName))
@@ -297,7 +297,7 @@ namespace QUARATOR.SpecialControls.ObjectLoader.QUARATOR.Activity.TypeManager
                 // The full path is a file path, so the Exists check is normally false and the
                 // parent directory is created instead. ZipFile.Save writes over an existing file
                 // anyway.
-                if (Directory.Exists(path))
+                if (System.IO.Directory.Exists(path))
                 {
 
                     if (File.Exists(fileName))
@@ -307,7 +307,7 @@ namespace QUARATOR.SpecialControls.ObjectLoader.QUARATOR.Activity.TypeManager
                 }
                 else
                 {
-                    Directory.CreateDirectory(Path.GetDirectoryName(path));
+                    System.IO.Directory.CreateDirectory(Path.GetDirectoryName(path));
                 }
 
                 using (ZipFile WorkFile = new ZipFile())
