@@ -456,6 +456,10 @@ namespace QUARATOR.Collection
         TarifSchemePurpose = -21017,
         TypeTarifMovingMoney = -21018,
         UC_GROUPLIST = -21019,
+        // The staff codes of the NTOC selector; its collection id is not given in the code
+        StaffCodeInfo = -27041,
+        // The business process areas of the typical operations; its collection id is not given in the code
+        BusinessProcessesAreaCollection = -27042,
         ProductReportGroups = ReportTemplateGroups,
         Tariff = Tarifftype,
         BarQualityIndicator = TypesOfQualityBars,
