@@ -14,7 +14,8 @@ namespace QUARATOR.Common
         // Loaded for business rules only, not for editing
         BusinessRules = View,
         // The type manager editors open the object they edit on the server side
-        ServerSide = Edit
-    },
-        BusinessRules = View, License = Edit }
+        ServerSide = Edit,
+        // The mode a cancel document opens in
+        License = Edit
+    }
 }
