@@ -1192,7 +1192,6 @@ namespace QUARATOR.Protocol.Core {
         VerboseSystemOnly = Trace,
         SQL = Debug,
         Prompt = Information,
-        Message = Information,
     }
     
     /// <summary>
