@@ -420,7 +420,7 @@ namespace QUARATOR.BankProduct.DALDAVEL.ViewModels
         {
             // NewByClone counts as editable, together with editing an existing object and creating
             // a new one, so a cloned product can be changed before it is saved.
-            get { return this.IsEditObject || this.IsNewObject || EditMode == ViewModelEditMode.NewByClone; }
+            get { return this.IsEditObject || this.IsNewObject || EditMode == ViewModelEditMode.CreateNewAsCopy; }
         }
         private List<RProductGroup> objBankProductGroupList;
         public List<RProductGroup> BankProductGroupList

@@ -38,6 +38,9 @@ namespace QUARATOR.ViewModel.Core
         /// </summary>
         CreateNewAsCopy = 4,
 
+        // Editing a template again for the dates after the current one; the product group screen reads it
+        RepeatEditTemplateAfterCurrData = 5,
+
         // Other names under which the callers use the same modes
         View = ViewObject,
         ReadOnly = ViewObject,
