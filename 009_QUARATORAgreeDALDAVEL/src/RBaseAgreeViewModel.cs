@@ -44,6 +44,7 @@ using QUARATOR.Agree.DALDAVEL.Agree.AgreeEditView;
 using QUARATOR.SpecialControls.Legal;
 using QUARATOR.Business.BankTopology;
 using QUARATOR.View.Core;
+using AgreeSaveContext = QUARATOR.CardNET.DALDAVEL.Application.Presentation.CardBaseView.AgreeSaveContext;
 
 namespace QUARATOR.Agree.DALDAVEL
 {
