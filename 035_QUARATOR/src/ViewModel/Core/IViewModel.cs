@@ -40,6 +40,9 @@ namespace QUARATOR.ViewModel.Core
         // No working mode given: nothing is created, edited or deleted
         None = -1,
 
+        // Editing a template again for the dates after the current one; the product group screen reads it
+        RepeatEditTemplateAfterCurrData = 5,
+
         // Other names under which the callers use the same modes
         View = ViewObject,
         ReadOnly = ViewObject,
