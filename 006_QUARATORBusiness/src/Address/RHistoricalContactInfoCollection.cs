@@ -44,6 +44,16 @@ namespace QUARATOR.Business.Address
             private set { nCutOfHistory = value; }
         }
 
+        /// <summary>
+        /// Sets the history id on the collection and on every item already in it.
+        /// </summary>
+        public void SetCutOfHistory(decimal htid)
+        {
+            CutOfHistory = htid;
+            foreach (var item in this)
+                item.CutOfHistory = CutOfHistory;
+        }
+
         [RServiceProperty("p_bNeedEmptyRows")]
         private bool LoadVirtual
         {

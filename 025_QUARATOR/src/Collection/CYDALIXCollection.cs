@@ -554,6 +554,17 @@ namespace QUARATOR.Collection
 			return result;
 		}
 
+		/// <summary>
+		/// Копия с тем же запросом; withRows = false gives the same columns without rows
+		/// </summary>
+		public CYDALIXCollection Clone(bool withRows)
+		{
+			CYDALIXCollection result = Clone();
+			if (m_SourceTable != null)
+				result.m_SourceTable = withRows ? m_SourceTable.Copy() : m_SourceTable.Clone();
+			return result;
+		}
+
 		public void Dispose()
 		{
 			Stop();

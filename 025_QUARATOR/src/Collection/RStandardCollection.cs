@@ -59,6 +59,14 @@ namespace QUARATOR.Collection
         {
         }
 
+        /// <summary>
+        /// Element known by its id only.
+        /// </summary>
+        public RStandardCollectionItem(int id)
+        {
+            SetID(id);
+        }
+
         #endregion
 
         #region Свойства для работы с элементом

@@ -49,6 +49,15 @@ namespace QUARATOR.Core
 		/// </summary>
 		public ObservableObject()
 		{
+			ObservableObjectInitialize();
+		}
+
+		/// <summary>
+		/// Runs BeforeInitialize, Initialize and EndInitialize; the constructor calls it, and a
+		/// derived constructor may call it again once its own fields are set.
+		/// </summary>
+		protected void ObservableObjectInitialize()
+		{
 			// EndInitialize runs even if BeforeInitialize or Initialize throws, and these virtual
 			// methods run before derived constructors, so overrides must not rely on fields set
 			// there.

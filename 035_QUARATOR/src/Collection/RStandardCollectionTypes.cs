@@ -274,6 +274,20 @@ namespace QUARATOR.Collection
 		// Provider services' collections whose database ids are not given in the code
 		TypicalProviderMessageConstantNames = -1501,
 		OutOfBankDirection = -1502,
-		ApplicationState = -1503
+		ApplicationState = -1503,
+		// Legal entities' collections under the names their callers use
+		BP_CODES_PER_CLASSIFIER_OF_FORMS_OF_ORGANIZATIONAL = ClassifierOfOrganizationalForm,
+		BP_CODES_PER_CLASSIFIER_OF_FORMS_OF_OWNERSHIP = ClassifierPatternOfOwnership,
+		// Legal entities' collections whose database ids are not given in the code
+		CB_SECTOR_NUMBERS = -20001,
+		// Agreements' collections whose database ids are not given in the code
+		HC1849A0_OBJ_TYPE = -20016,
+		sctBCDL = -20017,
+		N38 = -20018,
+		// Provider services' collections under the names their callers use
+		MutualSettlementType = SettlementPositionTypes,
+		// Provider services' collections whose database ids are not given in the code
+		DeliveryMode = -20019,
+		OutOfBankSendMode = -20020
 	}
 }

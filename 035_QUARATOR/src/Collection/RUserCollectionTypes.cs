@@ -435,5 +435,15 @@ namespace QUARATOR.Collection
         CreditDebtTypesG6 = -1302,
         ProductReportGroups = ReportTemplateGroups,
         Tariff = Tarifftype,
+
+        // Legal entities' collections under the names their callers use
+        BP_ASSUSS_USER = LegalAccessTag,
+        BP_BASIS_ACTIVITY = OrganizationActivityBasis,
+        AccessTag = LegalUnitAccessTag,
+        CONST_CARD_AC_TAG_COLLECTION = CardRangeAccess,
+        // Legal entities' user collections whose database ids are not given in the code
+        LegalPost = -20002,
+        // Agreements' user collections whose database ids are not given in the code
+        Decisions2SetOnRequest = -20015,
     }
 }

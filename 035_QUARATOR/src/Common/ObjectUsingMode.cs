@@ -12,5 +12,9 @@ namespace QUARATOR.Common
         None = Edit, ByRefOnly = Link,
         NotSet = None,
         // Loaded for business rules only, not for editing
-        BusinessRules = View }
+        BusinessRules = View,
+        // Editable modes under the names their callers use
+        Default = Edit, Control = Edit, System = Edit,
+        // Read through the object manager, not edited
+        UsingObjectManager = View }
 }

@@ -571,5 +571,19 @@ namespace QUARATOR.Core
         /// Unit of a legal entity. Its code is not given; this value matches no real type.
         /// </summary>
         rotLegalUnit = -90002,
+        // Legal entities and their units under the names their callers use
+        JURIDICALPERSON = LegalClient,
+        LegalTypeID = LegalClient,
+        rotLegal = LegalClient,
+        LegalUnit = rotLegalUnit,
+        NaturalLegalUnit = rotLegalUnit,
+        // Agreements' objects under the names their callers use
+        BankClient = RegisteredClient,
+        Document = AbstractDocument,
+        NotarialTestamentDocuments = NotarialTestamentDocument,
+        // Agreements' objects whose codes are not given; these values match no real type
+        INTEREST_SCHEME = -20010,
+        Service = -20011,
+        RLegalCreditMBKTranshAgree = -20012,
     }
 }

@@ -1170,6 +1170,7 @@ namespace QUARATOR.Protocol.Core {
 
         // Other names of the same levels, as the callers use them
         mtError = Error,
+        Exception = Error,
         TechError = Error,
         TechWarning = Warning,
         info = Information,

@@ -60,7 +60,7 @@ namespace QUARATOR.Legal
             }
     
             public RLegalUnit(decimal p_nID) 
-                    : base(p_nID, (long)RObjectStandardTypes.rotLegalUnit)
+                    : base(p_nID, (long)RObjectStandardTypes.rotLegalUnit, string.Empty)
             {
             }
     

@@ -41,7 +41,7 @@ namespace QUARATOR.Legal
 		/// </summary>
 		/// <param name="Unit">Владелец часть для которой закрепляется диапазон</param>
 		/// <param name="Range">Диапазон карт</param>
-		public RLegalUnitCardRange(ILegalUnit Unit, ICardRange Range)
+		public RLegalUnitCardRange(ILegalUnit Unit, ICardRange Range = null)
 			: this()
 		{
 			_unitOwner = Unit;

@@ -13,7 +13,7 @@ namespace QUARATOR.Agree.Services
         /// Arguments map one to one onto the parameters of the same names; only the agreement id is
         /// required, the rest may be null.
         /// </summary>
-        public N58SaveVirtualService(decimal agid, decimal? tcnt, decimal? tgid, DateTime? dtef, decimal? summ, decimal? agtp, decimal? seid, decimal? bacp, decimal? ofdt, string dttp, decimal? ovdt)
+        public N58SaveVirtualService(decimal agid, decimal? tcnt, decimal? tgid, DateTime? dtef, decimal? summ, decimal? agtp, decimal? seid, decimal? bacp, decimal? ofdt = null, string dttp = null, decimal? ovdt = null)
         {
             AGID = agid;
             TCNT = tcnt;

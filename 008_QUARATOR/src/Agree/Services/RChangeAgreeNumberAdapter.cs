@@ -19,7 +19,7 @@ namespace QUARATOR.Agree.Services
 		/// Carries the inputs for building an agreement number from a template; the result comes
 		/// back in sOut.
 		/// </summary>
-		public RChangeAgreeNumberAdapter(DateTime? operDate, string varList, string template, string cacheSEQ)
+		public RChangeAgreeNumberAdapter(DateTime? operDate, string varList, string template, string cacheSEQ = null)
 		{
 			dOperDate = operDate;
 			sVarList = varList;

@@ -217,7 +217,7 @@ namespace QUARATOR.Agree.Services
                             decimal? pfdd,
                             decimal? obid,
                             string ntoc,
-                            decimal? clrc)
+                            decimal? clrc = null)
         {
             // Each argument is copied as given, so null arguments overwrite earlier values with
             // null.

@@ -41,7 +41,7 @@ namespace QUARATOR.Business.Agree
             }
 
             lBankProductOptions = null;
-            if (lObj.TryGetValue(AttributeSupport.BANK_PRODUCT_OPTIONS_ID, out lBankProductOptions))
+            if (lObj.TryGetValue(AttributeSystemName.BANKPRODUCT_OPTIONS, out lBankProductOptions))
             {
                 IAttributeValue xmlOptionsStringAV;
                 if (lObj.TryGetValue("XmlOptionsString", out xmlOptionsStringAV) && xDoc != null)
@@ -188,7 +188,7 @@ namespace QUARATOR.Business.Agree
             XmlDocument doc = xDoc.ToXmlDocument();
 
             IAttributeValue av;
-            if (lObj.TryGetValue(AttributeSupport.BANK_PRODUCT_OPTIONS_ID, out av))
+            if (lObj.TryGetValue(AttributeSystemName.BANKPRODUCT_OPTIONS, out av))
             {
                 // The options serialize under the root element; InnerXml drops the wrapper, giving
                 // the same wrapper-free form the constructor takes.

@@ -47,7 +47,12 @@ namespace QUARATOR.Business.Agree
         /// <summary>
         /// Информация отменена из реестра залога. Информация неактуальная.
         /// </summary>
-        Cancelled = 4
+        Cancelled = 4,
+
+        /// <summary>
+        /// Information registered automatically and confirmed, under the name its callers use.
+        /// </summary>
+        Confirmed = Active
         }
     #endregion
     }

@@ -713,7 +713,7 @@ namespace QUARATOR.Business.Agree
                 {
                     // A new GUID is made once per instance, so it links this object to its account
                     // only while the instance lives.
-                    s_additionalHashCode = Guid.NewGuid().ToString();
+                    s_additionalHashCode = System.Guid.NewGuid().ToString();
                 }
                 return s_additionalHashCode;
             }
@@ -1848,7 +1848,7 @@ namespace QUARATOR.Business.Agree
                                      (decimal)(InterestShema == null ?  RTarrigFlag.NoBits : InterestShema.Flags)
                                          );
 
-                 ((IAccountService)objService).LoadAccountParams(connection, "SANM");
+                 objService.LoadAccountParams(connection, "SANM");
                  // The name is cleared before generation and passed as empty, so the generator
                  // does not reuse the old number.
                  Account.Name = string.Empty;

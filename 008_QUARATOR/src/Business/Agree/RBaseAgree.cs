@@ -1417,7 +1417,7 @@ namespace QUARATOR.Business.Agree
                     decimal id;
                     if(New) id = 0;
                     else id = ID;
-					var objSer = new QUARATOR.Common.RStructureBaseObject(BankProduct.MetaDataID, ObjectUsingMode.Default) { New = true } as RBaseObject;
+					var objSer = new QUARATOR.Common.RStructureBaseObject(BankProduct.MetaDataID, ObjectUsingMode.Default) { New = true };
 
 					IAttributeValue attr;
 					if(objSer.TryGetValue(QUARATOR.Business.TypeManager.AttributeSystemName.is_vip_client, out attr))

@@ -90,6 +90,15 @@ namespace QUARATOR.Business.Financial
     [RServiceProperty("p_dDATE")]
     public System.DateTime? ActualDate { get; set; }
 
+    /// <summary>
+    /// Loads the list now and returns it.
+    /// </summary>
+    public RAccountCollection NowLoad()
+    {
+      Load();
+      return this;
+    }
+
     [RServiceProperty("p_nACST")]
     private decimal? AccountStatusId { get; set; }
 
@@ -225,6 +234,15 @@ namespace QUARATOR.Business.Financial
     /// </summary>
     [RNonServiceProperty()]
     public System.DateTime? ActualDate { get; set; }
+
+    /// <summary>
+    /// Loads the list now and returns it.
+    /// </summary>
+    public RAllAccountsCollection NowLoad()
+    {
+      Load();
+      return this;
+    }
 
     [RNonServiceProperty()]
     public AccountState? AccountStatus { get; set; }

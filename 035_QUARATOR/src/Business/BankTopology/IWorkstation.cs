@@ -37,7 +37,9 @@ namespace QUARATOR.Business.BankTopology
     // Database accounts
     Oracle = 7,
     // Operators (tellers) of an office
-    Operator = 8
+    Operator = 8,
+    // Officers of legal entities' accounts; the code is not given, this value matches no real type
+    legalAccount = -20014
   }
 
   /// <summary>
@@ -81,7 +83,11 @@ namespace QUARATOR.Business.BankTopology
     [DisplayString("Отделение кредитной организации или филиала")]
     Department = 132,
     [DisplayString("Отдел кредитной организации, филиала или отделения")]
-    Division = 133
+    Division = 133,
+    /// <summary>
+    /// Department of a legal entity, approved on creation. Its code is not given; this value matches no real status.
+    /// </summary>
+    APPROVED = -20003
   }
 
   public enum RDepartmentState : int

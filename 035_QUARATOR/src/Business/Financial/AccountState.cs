@@ -26,6 +26,8 @@ namespace QUARATOR.Business.Financial
         Opened = 1,
         Blocked = 2,
         Closed = 3,
+        // A closed deposit account, under the name its callers use
+        DepositClosed = Closed,
         ToDelete = 9,
         /// <summary>
         /// Search filters by name: an open (working) account.

@@ -841,5 +841,10 @@ namespace QUARATOR.Business.TypeManager {
         // are not given, so these match no stored attribute
         DocNumber = -2,
         CloseDateCalcReport = -3,
+        // The optional parameters of a bank product, under the name its callers use
+        BankProductOptional = BANKPRODUCT_OPTIONS,
+        // The attribute whose presence in a product's structure marks an agreement made by the
+        // constructor; its code is not given, so this matches no stored attribute
+        is_vip_client = -20013,
     }
 }

@@ -80,6 +80,16 @@ namespace QUARATOR.ViewModel.Core
         CreateCopy = CreateNewAsCopy,
         Copiing = CreateNewAsCopy,
         COPY = CreateNewAsCopy,
+
+        /// <summary>
+        /// Opened directly, not from an operation document; editable. Its code is not given; this value matches no real mode.
+        /// </summary>
+        Direct = -20005,
+
+        /// <summary>
+        /// Opened to check the object; read only. Its code is not given; this value matches no real mode.
+        /// </summary>
+        Check = -20006,
     }
 
     /// <summary>

@@ -113,7 +113,7 @@ namespace QUARATOR.Business.Legal
                 CheckLoad();
                 // The live company is fetched only when LegalId is set; otherwise null is
                 // returned.
-                if ((_mLegal == null) && (LegalId != RReferenceObject.EmptyID))
+                if ((_mLegal == null) && (LegalId != RObject.EmptyID))
                     _mLegal = RBusinessObjectFactory.Current.GetObject(LegalId, RObjectStandardTypes.LegalTypeID)
                         as RLegal;
                 return _mLegal;

@@ -44,7 +44,7 @@ namespace QUARATOR.Business.Agree.LegalAgree
                     // number; for example, 150000 with a CRCF of 100 gives 1500.
                     CreditLineSum = Math.Round(_bankProdict.BankGuaranteesProductPart.MinBankGuaranteesAmount / _bankProdict.Currency.CRCF, 0);
                 }
-                else if (_bankProdict.BankGuaranteesProductPart.BankGuaranteesAmountDefaultType == RBankGuaranteesAmountDefaultTypes.MaxBankGuaranteesAmount)
+                else if (_bankProdict.BankGuaranteesProductPart.BankGuaranteesAmountDefaultType == RBankGuaranteesAmountDefaultTypes.Maximum)
                 {
                     CreditLineSum = Math.Round(_bankProdict.BankGuaranteesProductPart.MaxBankGuaranteesAmount / _bankProdict.Currency.CRCF, 0);
                 }

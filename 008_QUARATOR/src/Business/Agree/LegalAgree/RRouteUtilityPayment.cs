@@ -130,7 +130,7 @@ namespace QUARATOR.Business.Agree.LegalAgree
                         // Only null fails here; zero counts as a set identifier. Uniqueness across
                         // items is checked by the collection before saving.
                         if (!this.ExternalAgreeID.HasValue)
-                            errColl.Add(new RError("Не задан идентификатор в системе "  + "{ONLINE:Codes}" + "".ToLora()));
+                            errColl.Add(new RError("Не задан идентификатор в системе "  + "{ONLINE:Codes}" + "".ToLower()));
                         break;
                     }
                 // Other properties get only the base checks.
