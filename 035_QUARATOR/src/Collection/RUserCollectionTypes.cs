@@ -472,5 +472,15 @@ namespace QUARATOR.Collection
         // Payment screens' user collections whose database ids are not given in the code
         NtocCollection = -22201,
         UseToken = -22202,
+
+        // Legal entities' collections under the names their callers use
+        BP_ASSUSS_USER = LegalAccessTag,
+        BP_BASIS_ACTIVITY = OrganizationActivityBasis,
+        AccessTag = LegalUnitAccessTag,
+        CONST_CARD_AC_TAG_COLLECTION = CardRangeAccess,
+        // Legal entities' user collections whose database ids are not given in the code
+        LegalPost = -20002,
+        // Agreements' user collections whose database ids are not given in the code
+        Decisions2SetOnRequest = -20015,
     }
 }

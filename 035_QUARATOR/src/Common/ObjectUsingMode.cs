@@ -17,5 +17,9 @@ namespace QUARATOR.Common
         ServerSide = Edit,
         // The mode a cancel document opens in
         License = Edit
-    }
+    },
+        // Editable modes under the names their callers use
+        Default = Edit, Control = Edit, System = Edit,
+        // Read through the object manager, not edited
+        UsingObjectManager = View }
 }

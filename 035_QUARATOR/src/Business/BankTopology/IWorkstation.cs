@@ -39,7 +39,9 @@ namespace QUARATOR.Business.BankTopology
     // Operators (tellers) of an office
     Operator = 8,
     // Supervisors of the financial monitoring; its code is not given in the code
-    Supervisor = -23301
+    Supervisor = -23301,
+    // Officers of legal entities' accounts; the code is not given, this value matches no real type
+    legalAccount = -20014
   }
 
   /// <summary>
@@ -87,7 +89,11 @@ namespace QUARATOR.Business.BankTopology
     // An ATM, an information terminal and an information kiosk; their status ids are not given in the code
     ATM = -27002,
     InfoTerminal = -27003,
-    Information = -27004
+    Information = -27004,
+    /// <summary>
+    /// Department of a legal entity, approved on creation. Its code is not given; this value matches no real status.
+    /// </summary>
+    APPROVED = -20003
   }
 
   public enum RDepartmentState : int

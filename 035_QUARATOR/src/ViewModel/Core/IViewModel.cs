@@ -90,6 +90,15 @@ namespace QUARATOR.ViewModel.Core
         // locked, and the reversal of a transaction
         EditButLockCommon = -24019,
         Reversal = -24020,
+        /// <summary>
+        /// Opened directly, not from an operation document; editable. Its code is not given; this value matches no real mode.
+        /// </summary>
+        Direct = -20005,
+
+        /// <summary>
+        /// Opened to check the object; read only. Its code is not given; this value matches no real mode.
+        /// </summary>
+        Check = -20006,
     }
 
     /// <summary>
