@@ -884,7 +884,7 @@ namespace QUARATOR.DataExport.DALDAVEL.Applications.ViewModels
             {
                 if (m_CurrentMessage == null)
                 {
-                    m_CurrentMessage = QUARATOR.BusinessFactory.RBusinessObjectFactory.Current.GetObject(m_CurrentMessageID, RObjectStandardTypes.SWIFTMessageMT) as RSWIFTMessageMT;
+                    m_CurrentMessage = QUARATOR.BusinessFactory.RBusinessObjectFactory.Current.GetObject(m_CurrentMessageID, RObjectStandardTypes.RSWIFTMessage) as RSWIFTMessageMT;
                 }
                 return m_CurrentMessage;
             }
@@ -2366,7 +2366,7 @@ namespace QUARATOR.DataExport.DALDAVEL.Applications.ViewModels
             {
                 if (m_ClearingSystemsDictionaryField56 == null)
                 {
-                    m_ClearingSystemsDictionaryField56 = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.CodingSheet);
+                    m_ClearingSystemsDictionaryField56 = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.SWIFTClearingSystems);
                     m_ClearingSystemsDictionaryField56.Remove(m_ClearingSystemsDictionaryField56.FirstOrDefault(cur => cur.StringID == "PL"));
                     m_ClearingSystemsDictionaryField56.Remove(m_ClearingSystemsDictionaryField56.FirstOrDefault(cur => cur.StringID == "ZA"));
                 }
@@ -2622,7 +2622,7 @@ namespace QUARATOR.DataExport.DALDAVEL.Applications.ViewModels
             {
                 if (m_ClearingSystemsDictionaryField57 == null)
                 {
-                    m_ClearingSystemsDictionaryField57 = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.CodingSheet);
+                    m_ClearingSystemsDictionaryField57 = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.SWIFTClearingSystems);
                 }
                 return m_ClearingSystemsDictionaryField57;
             }

@@ -1603,7 +1603,7 @@ namespace QUARATOR.DataExport.DALDAVEL.Applications.ViewModels
             {
                 if (m_ClearingSystemsDictionaryFieldA56 == null)
                 {
-                    m_ClearingSystemsDictionaryFieldA56 = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.DALDAVELClearingSystem);
+                    m_ClearingSystemsDictionaryFieldA56 = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.SWIFTClearingSystems);
                     m_ClearingSystemsDictionaryFieldA56.Remove(m_ClearingSystemsDictionaryFieldA56.FirstOrDefault(cur => cur.StringID == "PL"));
                     m_ClearingSystemsDictionaryFieldA56.Remove(m_ClearingSystemsDictionaryFieldA56.FirstOrDefault(cur => cur.StringID == "ZA"));
                 }
@@ -1815,7 +1815,7 @@ namespace QUARATOR.DataExport.DALDAVEL.Applications.ViewModels
             {
                 if (m_ClearingSystemsDictionaryFieldA57 == null)
                 {
-                    m_ClearingSystemsDictionaryFieldA57 = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.DALDAVELClearingSystem);
+                    m_ClearingSystemsDictionaryFieldA57 = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.SWIFTClearingSystems);
                 }
                 return m_ClearingSystemsDictionaryFieldA57;
             }
@@ -2586,7 +2586,7 @@ namespace QUARATOR.DataExport.DALDAVEL.Applications.ViewModels
             {
                 if (m_ClearingSystemsDictionaryFieldB56 == null)
                 {
-                    m_ClearingSystemsDictionaryFieldB56 = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.DALDAVELClearingSystem);
+                    m_ClearingSystemsDictionaryFieldB56 = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.SWIFTClearingSystems);
                     m_ClearingSystemsDictionaryFieldB56.Remove(m_ClearingSystemsDictionaryFieldB56.FirstOrDefault(cur => cur.StringID == "PL"));
                     m_ClearingSystemsDictionaryFieldB56.Remove(m_ClearingSystemsDictionaryFieldB56.FirstOrDefault(cur => cur.StringID == "ZA"));
                 }
@@ -2797,7 +2797,7 @@ namespace QUARATOR.DataExport.DALDAVEL.Applications.ViewModels
             {
                 if (m_ClearingSystemsDictionaryFieldB57 == null)
                 {
-                    m_ClearingSystemsDictionaryFieldB57 = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.DALDAVELClearingSystem);
+                    m_ClearingSystemsDictionaryFieldB57 = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.SWIFTClearingSystems);
                 }
                 return m_ClearingSystemsDictionaryFieldB57;
             }

@@ -405,7 +405,7 @@ namespace QUARATOR.DataExport.DALDAVEL.Applications.ViewModels
         /// </summary>
         private void deletePhaseFromList()
         {
-            Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(() =>
+            System.Windows.Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(() =>
             {
                 // Removing a null or absent selection is a no-op for ObservableCollection.
                 CurrentRuleTypicalPhases.Remove(CurrentTypicalPhase);
@@ -447,12 +447,12 @@ namespace QUARATOR.DataExport.DALDAVEL.Applications.ViewModels
                 decimal phase_id = decimal.Parse(((sender.Result.ResultObject as QUARATOR.Business.BankOperation.IBankOperationResult)).Value.ToString());
                 if (phase_id > 0)
                 {
-                    RTypicalPhase phase = RBusinessObjectFactory.Current.GetObject(phase_id, RObjectStandardTypes.TYPICALPHASE) as RTypicalPhase;
+                    RTypicalPhase phase = RBusinessObjectFactory.Current.GetObject(phase_id, RObjectStandardTypes.TypicalPhase) as RTypicalPhase;
                     if (phase != null)
                     {
                         // Added through the dispatcher because the list is bound to the UI; the
                         // same phase can be added more than once.
-                        Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(() =>
+                        System.Windows.Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(() =>
                             {
                                 this.CurrentRuleTypicalPhases.Add(phase);
                                 // Re-assigning the same instance only raises PropertyChanged for
@@ -472,7 +472,7 @@ namespace QUARATOR.DataExport.DALDAVEL.Applications.ViewModels
         /// </summary>
         private void deleteFieldFromList()
         {
-            Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(() =>
+            System.Windows.Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(() =>
             {
                 CurrentRuleTypicalFields.Remove(CurrentField);
             }));
@@ -518,7 +518,7 @@ namespace QUARATOR.DataExport.DALDAVEL.Applications.ViewModels
                     RSWIFTMessageTypicalField field = new RSWIFTMessageTypicalField(field_id);
                     field.Load();
                     if (field != null)
-                        Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(() =>
+                        System.Windows.Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(() =>
                         {
                             this.CurrentRuleTypicalFields.Add(field);
                             this.CurrentRuleTypicalFields = this.CurrentRuleTypicalFields;
@@ -535,7 +535,7 @@ namespace QUARATOR.DataExport.DALDAVEL.Applications.ViewModels
         /// </summary>
         private void deleteSWIFTErrorToList()
         {
-            Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(() =>
+            System.Windows.Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(() =>
             {
                 CurrentRuleSWIFTErrorsCollection.Remove(CurrentRuleError);
             }));
@@ -576,8 +576,8 @@ namespace QUARATOR.DataExport.DALDAVEL.Applications.ViewModels
                 {
                     // The id is narrowed to int through its text form, so an id with a fractional
                     // part or above int range throws.
-                    RStandardCollectionItem err = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.SWIFTERROR).FindByID(int.Parse(error_id.ToString()));
-                    if (err != null) Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(() =>
+                    RStandardCollectionItem err = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.SWIFTErrorCodes).FindByID(int.Parse(error_id.ToString()));
+                    if (err != null) System.Windows.Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(() =>
                             {
                                 // The added error becomes the selection, but duplicates are not
                                 // filtered out.

@@ -282,6 +282,10 @@ namespace QUARATOR.Collection
 		ContactInfoKindsForNotification = -22104,
 		EmailAddresses = -22105,
 		NotificationSystemCollection = -22106,
-		SWIFTTYPICALMESSAGE = -22107
+		SWIFTTYPICALMESSAGE = -22107,
+		IntraBankOperationsCode = -22108,
+		U2020130Option = -22109,
+		SWIFT_MT202Fields = -22110,
+		SWIFTLegalPaymentAssignmentTypes = -22111
 	}
 }

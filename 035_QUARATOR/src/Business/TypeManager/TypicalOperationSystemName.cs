@@ -624,7 +624,8 @@ namespace QUARATOR.Business.TypeManager
         PO_GetClientOperation = -22002,
         VIEW_DICTIONARY_ITEM_COMMUNAL_PAYMENT_PARAMETER = -22003,
         GetListThirdPartyAgreeTrustForContract = -22004,
-        CurrencyTransactionDirectory_Sel = -22005
+        CurrencyTransactionDirectory_Sel = -22005,
+        MsgMT202 = -22006
 
     }
 }

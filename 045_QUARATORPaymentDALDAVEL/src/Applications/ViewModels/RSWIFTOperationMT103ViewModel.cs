@@ -661,7 +661,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
             {
                 if (m_ClearingSystemsDictionaryField57 == null)
                 {
-                    m_ClearingSystemsDictionaryField57 = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.FundsClearingSystemsDictionary);
+                    m_ClearingSystemsDictionaryField57 = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.SWIFTClearingSystems);
                 }
                 return m_ClearingSystemsDictionaryField57;
             }
@@ -676,7 +676,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
             {
                 if (m_ClearingSystemsDictionaryField56 == null)
                 {
-                    m_ClearingSystemsDictionaryField56 = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.FundsClearingSystemsDictionary);
+                    m_ClearingSystemsDictionaryField56 = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.SWIFTClearingSystems);
                     //поле 56 не может содержать коды 'PL' и 'ZA'
                     m_ClearingSystemsDictionaryField56.Remove(m_ClearingSystemsDictionaryField56.FirstOrDefault(cur => cur.StringID == "PL"));
                     m_ClearingSystemsDictionaryField56.Remove(m_ClearingSystemsDictionaryField56.FirstOrDefault(cur => cur.StringID == "ZA"));
