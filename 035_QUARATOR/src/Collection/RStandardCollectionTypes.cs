@@ -317,6 +317,10 @@ namespace QUARATOR.Collection
 		MutualSettlementType = SettlementPositionTypes,
 		// Provider services' collections whose database ids are not given in the code
 		DeliveryMode = -20019,
-		OutOfBankSendMode = -20020
+		OutOfBankSendMode = -20020,
+		IntraBankOperationsCode = -22108,
+		U2020130Option = -22109,
+		SWIFT_MT202Fields = -22110,
+		SWIFTLegalPaymentAssignmentTypes = -22111
 	}
 }

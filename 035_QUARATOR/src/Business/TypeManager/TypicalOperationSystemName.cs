@@ -678,7 +678,8 @@ namespace QUARATOR.Business.TypeManager
         AccountList = -25013,
         Documents = -25014,
         ErrandList = -25015,
-        CreditApplicationsList = -25016
+        CreditApplicationsList = -25016,
+        MsgMT202 = -22006
 
     }
 }
