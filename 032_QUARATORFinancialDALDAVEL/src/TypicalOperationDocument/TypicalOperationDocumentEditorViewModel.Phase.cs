@@ -58,7 +58,7 @@ namespace QUARATOR.Financial.DALDAVEL.TypicalOperationDocument
             // An ID above zero loads an existing document; zero or a negative ID starts a new one.
             if (typicalDocumentID > 0)
             {
-                typicalOperationDocument = new RTypicalOperationDocument(typicalDocumentID);
+                typicalOperationDocument = new RTypicalOperationDocument(typicalDocumentID, ObjectUsingMode.None);
             }
             else
             {

@@ -318,6 +318,11 @@ namespace QUARATOR.ViewModel.Core
 			childActivity.Start(parameters, m_Activity as IVisualActivity, waitText);
 		}
 
+		public void StartChildActivityWithWait(IActivity childActivity, string waitText)
+		{
+			StartChildActivityWithWait(childActivity, waitText, new ActivityParameters());
+		}
+
 		/// <summary>
 		/// Завершилась модальная дочерняя деятельность
 		/// </summary>

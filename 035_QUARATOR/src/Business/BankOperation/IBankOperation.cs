@@ -50,6 +50,8 @@ namespace QUARATOR.Business.BankOperation
 
         // A finished operation, under the name the child-operation screens use
         Completed = Finished,
+        Processed = Finished,
+        Canceled = Deleted,
 
         // An operation that waits for an outside commit; its id is not given in the code
         ExternalNeedCommit = 6
