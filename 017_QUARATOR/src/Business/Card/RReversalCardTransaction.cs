@@ -389,7 +389,7 @@ namespace QUARATOR.Business.Card
           
             // This always runs, even with a null original. It overwrites the IIDC value copied
             // from the original with D00Params.MBID.
-            this.IIDC = this.D00Params.MBID;
+            this.IIDC = D00Params.MBID;
         }
     }
 }
