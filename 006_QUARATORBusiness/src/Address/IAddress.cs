@@ -8,6 +8,11 @@ namespace QUARATOR.Business.Address
     public interface IAddress : IObject
     {
         /// <summary>
+        /// Адрес одной строкой (the payment templates fill it in)
+        /// </summary>
+        new string Name { get; set; }
+
+        /// <summary>
         /// Владелец адреса
         /// </summary>
         IObject Owner { get; }

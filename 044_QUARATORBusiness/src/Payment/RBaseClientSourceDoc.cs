@@ -902,7 +902,7 @@ namespace QUARATOR.Business.Payment
                 CheckLoad();
                 if (ACOD == null || ACOD.Trim() == string.Empty) return null;
 
-                return RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.rctOperation1481Code).FindByID(ACOD);
+                return RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.OperationCodes1481).FindByID(ACOD);
             }
             set
             {

@@ -435,7 +435,7 @@ namespace QUARATOR.Business.PaymentTemplate
             get
             {
                 CheckLoad();
-                return RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.CollectionOfRecipientType)
+                return RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.PaymentTemplateRecipientTypes)
                     .FindByID(Convert.ToInt32(nCTYP));
             }
             set

@@ -386,7 +386,7 @@ namespace QUARATOR.Business.Document
             {
                 // An owner object is resolved only for owners of the client type; any other owner
                 // type, or a missing ID, gives null even when CLID is set.
-                if ((CLID != null) && (CLTP != null) && (CLTP.Value == (long)RObjectStandardTypes.Клиент))
+                if ((CLID != null) && (CLTP != null) && (CLTP.Value == (long)RObjectStandardTypes.RegisteredClient))
                 {
                     // The client is fetched again only when the cached one is missing or has a
                     // different ID than CLID.
@@ -416,7 +416,7 @@ namespace QUARATOR.Business.Document
                     else
                     {
                         CLID = _ownerClient.ID;
-                        CLTP = (long)RObjectStandardTypes.Клиент;
+                        CLTP = (long)RObjectStandardTypes.RegisteredClient;
                     }
                 }
             }

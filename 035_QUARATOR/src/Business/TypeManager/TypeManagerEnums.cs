@@ -417,6 +417,7 @@ namespace QUARATOR.Business.TypeManager
         /// </summary>
         BASE_CLIENT_IDENTDOC_TYPE = 169,
         NominalAccountDocument = -26006,
+        RArrestReceiveDocumentOnTempOwnership = -26020,
         /// <summary>
         /// Наследодатель с Завещанием
         /// </summary>
