@@ -16,10 +16,10 @@ namespace QUARATOR.Common
         // The type manager editors open the object they edit on the server side
         ServerSide = Edit,
         // The mode a cancel document opens in
-        License = Edit
-    },
+        License = Edit,
         // Editable modes under the names their callers use
         Default = Edit, Control = Edit, System = Edit,
         // Read through the object manager, not edited
-        UsingObjectManager = View }
+        UsingObjectManager = View
+    }
 }
