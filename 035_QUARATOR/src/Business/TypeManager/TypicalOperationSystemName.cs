@@ -626,7 +626,10 @@ namespace QUARATOR.Business.TypeManager
         TO_GET_WITH_GRID_CLIENT_NATURAL_MULTI_CITIZENSHIP_IDENTITY_INFO_REGISTRATION = -23202,
         ExchangeRateCource = -23203,
         EditAccount = -23204,
-        SETTAXREFERENCECODE = -23205
+        SETTAXREFERENCECODE = -23205,
+        RAccountType_Save = -23206,
+        RAccountType_Load = -23207,
+        ViewMetric = -23208
 
     }
 }

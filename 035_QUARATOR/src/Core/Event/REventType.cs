@@ -76,6 +76,8 @@ namespace QUARATOR.Core.Event {
     Save = ObjectModified,
     OBJECT_SAVE_EVENT_TYPE = ObjectModified,
     Modified = ObjectModified,
+    Deleted = ObjectDeleted,
+    New = ObjectAdded,
     OperationProcessed = ExecuteOperation,
     Edit = ObjectModified,
     Drop = ObjectDeleted,
