@@ -48,7 +48,7 @@ namespace QUARATOR.Financial.DALDAVEL.TypicalOperationDocument
             RTypicalOperationDocument typicalOperationDocument = null;
             if (typicalDocumentID > 0)
             {
-                typicalOperationDocument = new RTypicalOperationDocument(typicalDocumentID);
+                typicalOperationDocument = new RTypicalOperationDocument(typicalDocumentID, ObjectUsingMode.None);
             }
             else
             {

@@ -71,7 +71,7 @@ namespace QUARATOR.Financial.DALDAVEL.TypicalOperationDocument
             {
                 // Outside debug builds a standard document cannot be modified or deleted: those
                 // modes fall back to view only.
-                if (mode == ViewModelEditMode.DeleteObject || mode == ViewModelEditMode.ModifyObject)
+                if (mode == ViewModelEditMode.DeleteObject || mode == ViewModelEditMode.EditObject)
                 {
                     if (typicalOperationDocument.IsStandard)
                         mode = ViewModelEditMode.ViewObject;
