@@ -679,7 +679,10 @@ namespace QUARATOR.Business.TypeManager
         Documents = -25014,
         ErrandList = -25015,
         CreditApplicationsList = -25016,
-        MsgMT202 = -22006
+        MsgMT202 = -22006,
+        RAccountType_Save = -23206,
+        RAccountType_Load = -23207,
+        ViewMetric = -23208
 
     }
 }
