@@ -286,6 +286,7 @@ namespace QUARATOR.Collection
 		IntraBankOperationsCode = -22108,
 		U2020130Option = -22109,
 		SWIFT_MT202Fields = -22110,
-		SWIFTLegalPaymentAssignmentTypes = -22111
+		SWIFTLegalPaymentAssignmentTypes = -22111,
+		QRCODE_FIELD_ID = -22112
 	}
 }

@@ -27,9 +27,9 @@ namespace QUARATOR.Payment.DALDAVEL.Presentation
 			// A direct cast: null or a value of another type throws instead of giving an empty
 			// string.
 			RAccountingSumOrFactorStandardTypes stdt = (RAccountingSumOrFactorStandardTypes)value;
-            if (stdt == RAccountingSumOrFactorStandardTypes.Null)
+            if (stdt == RAccountingSumOrFactorStandardTypes.None)
             {
-                // The Null member gets its own caption instead of a dictionary entry.
+                // The None member gets its own caption instead of a dictionary entry.
                 result = @"<Все незаполненные>";
             }
 			else

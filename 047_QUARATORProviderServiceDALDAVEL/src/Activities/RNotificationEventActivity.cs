@@ -1,3 +1,4 @@
+using System.Linq;
 using QUARATOR.Core;
 using QUARATOR.Core.OperationEngine;
 using QUARATOR.ProviderService.DALDAVEL.Applications.ViewModels;
@@ -58,7 +59,7 @@ namespace QUARATOR.ProviderService.DALDAVEL.Activities
               ((RNotificationEventViewModel)ViewModel).IsEditMode = true;
               // The document's object type must be one of the event types the view model lists.
               // Otherwise SM047 names the type id with the DCTP suffix.
-              IMetadataType type = ((RNotificationEventViewModel)ViewModel).NotifyEventTypeCollection.Find(TypeManager.RTypePull.GetTypeDeclaration(base.ScriptState.OperationDocuments[0].PrimaryObjectTypeID));
+              IMetadataType type = ((RNotificationEventViewModel)ViewModel).NotifyEventTypeCollection.FirstOrDefault(t => t == TypeManager.RTypePull.GetTypeDeclaration(base.ScriptState.OperationDocuments[0].PrimaryObjectTypeID));
               if (type == null)
               {
                 base.ScriptState.AddError("SM047", base.ScriptState.OperationDocuments[0].PrimaryObjectTypeID.ToString() + "^DCTP");
@@ -67,7 +68,7 @@ namespace QUARATOR.ProviderService.DALDAVEL.Activities
             }
             else if (WorkRegime.Value == 1)
             {
-              IMetadataType type = ((RNotificationEventViewModel)ViewModel).NotifyEventTypeCollection.Find(TypeManager.RTypePull.GetTypeDeclaration(base.ScriptState.OperationDocuments[0].PrimaryObjectTypeID));
+              IMetadataType type = ((RNotificationEventViewModel)ViewModel).NotifyEventTypeCollection.FirstOrDefault(t => t == TypeManager.RTypePull.GetTypeDeclaration(base.ScriptState.OperationDocuments[0].PrimaryObjectTypeID));
               if (type == null)
               {
                 base.ScriptState.AddError("SM047", base.ScriptState.OperationDocuments[0].PrimaryObjectTypeID.ToString() + "^DCTP");
@@ -87,7 +88,7 @@ namespace QUARATOR.ProviderService.DALDAVEL.Activities
               else
               {
                 // The same type check as for existing events, but against the requested type id.
-                IMetadataType type = ((RNotificationEventViewModel)ViewModel).NotifyEventTypeCollection.Find(TypeManager.RTypePull.GetTypeDeclaration(CreateTypeId.Value.Value));
+                IMetadataType type = ((RNotificationEventViewModel)ViewModel).NotifyEventTypeCollection.FirstOrDefault(t => t == TypeManager.RTypePull.GetTypeDeclaration(CreateTypeId.Value.Value));
                 if (type == null)
                 {
                   base.ScriptState.AddError("SM047", CreateTypeId.Value.Value.ToString() + "^ТипОбъекта");

@@ -841,5 +841,8 @@ namespace QUARATOR.Business.TypeManager {
         // are not given, so these match no stored attribute
         DocNumber = -2,
         CloseDateCalcReport = -3,
+        // Additional information (1) and (2) of an operation phase document; their codes are not given
+        AdditionalInfo1 = -22701,
+        AdditionalInfo2 = -22702,
     }
 }

@@ -84,7 +84,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                 if (notaryNumAttribute != null)
                 {
                     // A stored null is shown as an empty string rather than null.
-                    result = addinfo[AttributeSystemName.NotaryNum].Value != null ? addinfo[AttributeSystemName.NotaryNum].Value.ToString() : string.Empty;
+                    result = addinfo[AttributeSystemName.BeneficiaryTrustNotaryNum].Value != null ? addinfo[AttributeSystemName.BeneficiaryTrustNotaryNum].Value.ToString() : string.Empty;
                 }
 
                 return result;
@@ -94,7 +94,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
             {
                 if (notaryNumAttribute != null)
                 {
-                    addinfo[AttributeSystemName.NotaryNum].Value = value;
+                    addinfo[AttributeSystemName.BeneficiaryTrustNotaryNum].Value = value;
                     RaisePropertyChanged(() => NotaryNum);
                 }
             }
@@ -111,7 +111,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                 if (notaryDateAttribute != null)
                 {
                     // A value that is not a DateTime gives null rather than throwing.
-                    result = addinfo[AttributeSystemName.NotaryDate].Value as DateTime?;
+                    result = addinfo[AttributeSystemName.BeneficiaryTrustNotaryDate].Value as DateTime?;
                 }
 
                 return result;
@@ -121,7 +121,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
             {
                 if (notaryDateAttribute != null)
                 {
-                    addinfo[AttributeSystemName.NotaryDate].Value = value;
+                    addinfo[AttributeSystemName.BeneficiaryTrustNotaryDate].Value = value;
                     RaisePropertyChanged(() => NotaryDate);
                 }
             }
@@ -146,8 +146,8 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
             var ot = RTypePull.GetTypeDeclaration(addinfo.TypeID);
             // The attribute must have an additional info realization as well as the matching
             // system name, or it is treated as absent.
-            notaryNumAttribute = ot.AllAttributes.Where(p => p.IsHasDopInfoRealization && p.SystemName == AttributeSystemName.NotaryNum).FirstOrDefault();
-            notaryDateAttribute = ot.AllAttributes.Where(p => p.IsHasDopInfoRealization && p.SystemName == AttributeSystemName.NotaryDate).FirstOrDefault();
+            notaryNumAttribute = ot.AllAttributes.Where(p => p.IsHasDopInfoRealization && p.SystemName == AttributeSystemName.BeneficiaryTrustNotaryNum).FirstOrDefault();
+            notaryDateAttribute = ot.AllAttributes.Where(p => p.IsHasDopInfoRealization && p.SystemName == AttributeSystemName.BeneficiaryTrustNotaryDate).FirstOrDefault();
         }
     }
 }
