@@ -95,7 +95,7 @@ namespace QUARATOR.CoreActivities.SelectOperDoc
             //Выбор документов к обработке
             if (this.ReportName == null || ReportName.Value == null)
             {
-                REnvironment.Current.ShowExceptionMessage("Не задан отчет", null);
+                QUARATOR.Common.REnvironment.Current.ShowExceptionMessage("Не задан отчет", null);
                 Terminate();
             }
             // A null Invert counts as false. The model falls back to the "SelectOperDoc" report

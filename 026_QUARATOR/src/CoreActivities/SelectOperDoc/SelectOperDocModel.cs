@@ -9,6 +9,7 @@ using QUARATOR.ActionCommands;
 using QUARATOR.Activity.Core;
 using QUARATOR.Activity.OperationEngine;
 using QUARATOR.BankOperation;
+using QUARATOR.Business.BankOperation;
 using QUARATOR.Collection;
 using QUARATOR.Common;
 using QUARATOR.Core;
@@ -405,7 +406,7 @@ namespace QUARATOR.CoreActivities.SelectOperDoc
             if (this._outputPatamValues.Length > 0)
             {
                 RBankOperationParameter operationParameter = CreateRBankOperationParameter(
-                this._outPutParam, TypeOfParameter.Output, (long)this.ScriptState.OPID, _outputPatamValues.ToString());
+                this._outPutParam, TypeOfParameter.String, (long)this.ScriptState.OPID, _outputPatamValues.ToString());
                 operationParameter.Save(provider);
             }
         }
@@ -445,11 +446,11 @@ namespace QUARATOR.CoreActivities.SelectOperDoc
             if (opDocumenrt != null)
             {
 
-                paramMarking = opDocumenrt.CreateOperationParameter(TypeOfParameter.ForFilials, "!MARKING!", "1") as RBankOperationParameter;
+                paramMarking = opDocumenrt.CreateOperationParameter(TypeOfParameter.String, "!MARKING!", "1") as RBankOperationParameter;
 
             }else
             {
-                paramMarking = CreateRBankOperationParameter("!MARKING!", TypeOfParameter.ForFilials, seid, "1");
+                paramMarking = CreateRBankOperationParameter("!MARKING!", TypeOfParameter.String, seid, "1");
             }
 
             paramMarking.Save(provider);

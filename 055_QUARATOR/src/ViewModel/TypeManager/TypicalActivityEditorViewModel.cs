@@ -752,11 +752,11 @@ namespace QUARATOR.ViewModel.TypeManager
         {
             get
             {
-                return TypicalOperation.Flags;
+                return (MacroOperationFlags)TypicalOperation.Flags;
             }
             set
             {
-                TypicalOperation.Flags = value;
+                TypicalOperation.Flags = (ClassificationOpFlags)value;
             }
         }
         #endregion
