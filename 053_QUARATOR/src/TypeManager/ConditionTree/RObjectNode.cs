@@ -25,6 +25,17 @@ namespace QUARATOR.TypeManager.ConditionTree
         }
 
         /// <summary>
+        /// A new node of the given object, added to the branch that the else node stands for
+        /// </summary>
+        public RObjectNode(RElseNode branch, IBDObjectReference nodeObject)
+            : this(branch.ParentTree, branch.BaseNode, true)
+        {
+            IsIf = branch.IsIf;
+            NodeObject = nodeObject;
+            branch.ChildNodes.Add(this);
+        }
+
+        /// <summary>
         /// Reads the ID, Order, IsIf, ObjectID and ObjectType attributes of an ObjectNode element
         /// </summary>
         public RObjectNode(XmlNode xml, RConditionTree tree, RConditionNode parentNode)
