@@ -447,6 +447,8 @@ namespace QUARATOR.Core
         // Keys the code does not give
         AgreeCloseDoc = -26001,
         TypicalTrustedpowerInterface = -26002,
+        ROSPEntry = -26021,
+        RUnifiedOSPEntry = -26022,
 
         /// <summary>
         /// Code 10080, the highest value in the 100xx range.

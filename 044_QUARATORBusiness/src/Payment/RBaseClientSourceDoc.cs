@@ -946,7 +946,7 @@ namespace QUARATOR.Business.Payment
             get
             {
                 if (!string.IsNullOrWhiteSpace(NTOC))
-                    return RUserCollectionPull.GetUserCollection(RUserCollectionTypes.ucNonTradeOperation).FindByID(NTOC);
+                    return RUserCollectionPull.GetUserCollection(RUserCollectionTypes.NonTradeOperations).FindByID(NTOC);
 
                 return null;
             }

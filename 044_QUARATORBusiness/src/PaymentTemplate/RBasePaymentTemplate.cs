@@ -1090,7 +1090,7 @@ namespace QUARATOR.Business.PaymentTemplate
                 IStandardCollectionItem result = null;
                 // Null is returned when no destination type is set, rather than item 0.
                 if (nDTYP.HasValue)
-                    result = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.TypeOfPayementDestination).FindByID(Convert.ToInt32(nDTYP));
+                    result = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.PaymentTemplateDestinationTypes).FindByID(Convert.ToInt32(nDTYP));
 
                 return result;
             }

@@ -163,7 +163,7 @@ namespace QUARATOR.Business.PaymentTemplate
                         }
                     }
 
-                    intermediaryBank.Currency = Currency;
+                    intermediaryBank.Currency = Currency as RCurrency;
                     
                     intermediaryBank.Intermediary.Name = BankIntermediaryName;
                     intermediaryBank.Intermediary.EnglishName = BankIntermediaryName;   //Повторяет наименование при вводе

@@ -377,7 +377,7 @@ namespace QUARATOR.Business.PaymentTemplate
                         }
                     }
 
-                    intermediaryBank.Currency = Currency;
+                    intermediaryBank.Currency = Currency as RCurrency;
 
                     intermediaryBank.Intermediary.Name = BankIntermediaryName;
                     // The English name repeats the entered name; only one name is stored.
