@@ -377,7 +377,7 @@ namespace QUARATOR.Business.PaymentTemplate
                         }
                     }
 
-                    intermediaryBank.Currency = Currency as RCurrency;
+                    intermediaryBank.Currency = Currency as QUARATOR.Business.Money.RCurrency;
 
                     intermediaryBank.Intermediary.Name = BankIntermediaryName;
                     // The English name repeats the entered name; only one name is stored.
