@@ -370,12 +370,12 @@ namespace QUARATOR.BankTopology.DALDAVEL.Applications.ViewModels
                 try
                 {
                     // Report parameter "ID" is the selected department's ID.
-                    IReport report = CydaLixReport.GetReport("DepartmentTransitions");
+                    CydaLixReport report = CydaLixReport.GetReport("DepartmentTransitions") as CydaLixReport;
                     CYDALIXCollection reportData = new CYDALIXCollection(report);
                     reportData.Parameters["ID"].Value = SelectedDepartment.ID;
                     reportData.Fill();
 
-                    ObservableCollection<IViewModelMenuItem> reportTransitions = GetReportTransitionsContextMenuItems(report as CydaLixReport, reportData, reportData.Parameters);
+                    ObservableCollection<IViewModelMenuItem> reportTransitions = GetReportTransitionsContextMenuItems(report, reportData, reportData.Parameters);
                     // The separator is added only when transitions exist, so an empty report adds
                     // nothing to the menu.
                     if (reportTransitions != null && reportTransitions.Count > 0)

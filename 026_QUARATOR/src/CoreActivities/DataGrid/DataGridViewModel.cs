@@ -679,5 +679,14 @@ namespace QUARATOR.CoreActivities.DataGrid
 				return this.ContextMenu;
 			}
 		}
+
+		/// <summary>
+		/// Registers the selected objects for the state machine, so that its transition list read
+		/// next through the same provider is for this selection.
+		/// </summary>
+		protected void FillSelectedObjects(ICollection<QUARATOR.Business.Core.IBDObjectReference> selectedObjects, IRSaveProvider provider)
+		{
+			new QUARATOR.Core.OperationEngine.Internal.Service.RFillSelectedService(selectedObjects).Execute(provider);
+		}
 	}
 }

@@ -164,7 +164,7 @@ namespace QUARATOR.ExternalSystem.DALDAVEL.Applications.Activities
                                         // so a repeated run looks for the file there. Any failure
                                         // in the move or the save is swallowed, including the
                                         // database save.
-                                        IBankOperationParameter op = rod.CreateOperationParameter(TypeOfParameter.Input, inputFName, oName);
+                                        IBankOperationParameter op = rod.CreateOperationParameter(TypeOfParameter.String, inputFName, oName);
                                         op.Save(provider);
                                     }
                                     catch

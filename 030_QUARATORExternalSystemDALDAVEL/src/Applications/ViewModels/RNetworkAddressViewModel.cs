@@ -165,7 +165,7 @@ namespace QUARATOR.ExternalSystem.DALDAVEL.Applications.ViewModels
                     // Only owner types 33 and 100 are offered, sorted by name. The result is built
                     // once and cached for the life of the view model.
                     var orderedCollection =
-                    from entry in RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.TypicalContractType)
+                    from entry in RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.ObjectType)
                     where entry.ID == 33 || entry.ID == 100
                     orderby entry.Name
                     select entry;
