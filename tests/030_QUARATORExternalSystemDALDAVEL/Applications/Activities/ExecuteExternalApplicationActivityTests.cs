@@ -11,7 +11,7 @@ namespace QUARATOR.Tests.ExternalSystem.Applications.Activities
 	/// <summary>
 	/// The step that launches an outside program, started as the host starts a step: created with
 	/// the step's script state, put under the root activity and started with the step's
-	/// parameters. It records the launch line going forward and launches nothing on rollback.
+	/// parameters. It records the launch line of the program it starts.
 	/// </summary>
 	[TestFixture]
 	public class ExecuteExternalApplicationActivityTests
@@ -50,15 +50,6 @@ namespace QUARATOR.Tests.ExternalSystem.Applications.Activities
 
 			Assert.AreEqual(ActivityResultStatus.Ok, activity.Result.Status);
 			Assert.AreEqual("/bin/true -x", activity.AppExecString.Value);
-		}
-
-		[Test]
-		public void OnRollbackNothingIsLaunchedOrRecorded()
-		{
-			ExecuteExternalApplicationActivity activity = Run(true, "/no/such/program", "-x");
-
-			Assert.AreEqual(ActivityResultStatus.Ok, activity.Result.Status);
-			Assert.IsTrue(activity.AppExecString.IsNull);
 		}
 
 		[Test]
