@@ -24,7 +24,17 @@ namespace QUARATOR.BankProduct.Product
         Overdraft              = 0x1,
 
         [DisplayString("Кредитная линия")]
-        CreditLine             = 0x4                    
+        CreditLine             = 0x4,
+
+        // Schedule methods the product screens compare with; their bits are not in the code
+        [NoDisplay]
+        Annuity                = 0x8,
+
+        [NoDisplay]
+        LinearPayment          = 0x10,
+
+        [NoDisplay]
+        Classional             = 0x20
     }
 
     /// <summary>
@@ -216,7 +226,14 @@ namespace QUARATOR.BankProduct.Product
         /// "Not set" is 3, so a default of 0 means WithoutCorrection rather than None.
         /// </summary>
         [DisplayString("< Не задано >")]
-        None                          = 3
+        None                          = 3,
+
+        // Methods the product screens leave out of their lists; their keys are not in the code
+        [NoDisplay]
+        FormationOfPayments           = -21500,
+
+        [NoDisplay]
+        NextInNotIBDBDay              = -21501
     }
 
     /// <summary>
@@ -407,8 +424,10 @@ namespace QUARATOR.BankProduct.Product
 
         StepPeriodInSchema  = 0x8,
 
-        AccountTariff       = 0x10
+        AccountTariff       = 0x10,
 
+        // The period starts on a known date; its bit is not in the code
+        ByDate              = 0x20
     }
 
     /// <summary>

@@ -3102,5 +3102,13 @@ namespace QUARATOR.BankProduct.Product
       return err;
     }
     #endregion VirtCheckValue
+
+    /// <summary>
+    /// An additional attribute of the product by its short name, as T (null when it has none).
+    /// </summary>
+    public T GetSpecificAttribute<T>(string shortName) where T : class
+    {
+      return this[shortName] as T;
+    }
   }//RProductBase
 }//namespace

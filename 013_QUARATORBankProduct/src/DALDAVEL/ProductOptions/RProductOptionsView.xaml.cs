@@ -176,7 +176,7 @@ namespace QUARATOR.BankProduct.DALDAVEL.ProductOptions
             try
             {
                 Uri uri = new Uri("QUARATOR.BankProduct.DALDAVEL;component/ProductOptions/TemplateDictionary.xaml", UriKind.Relative);
-                Dictionary.MergedDictionaries.Add(Application.LoadComponent(uri) as ResourceDictionary);
+                Dictionary.MergedDictionaries.Add(System.Windows.Application.LoadComponent(uri) as ResourceDictionary);
             }
             catch (Exception e)
             {

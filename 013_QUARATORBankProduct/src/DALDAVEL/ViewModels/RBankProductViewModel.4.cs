@@ -149,10 +149,10 @@ namespace QUARATOR.BankProduct.DALDAVEL.ViewModels
                 if (objLoanFixPeriodStartMethodEventList == null)
                 {
                     // Each item's ShortName is parsed as an integer flag value of
-                    // RPeriodStartingEventType. Only items with the LoanUse bit set are kept.
+                    // RPeriodStartingEventType. Only items with the LoanFixing bit set are kept.
                     // int.Parse throws if a ShortName is not numeric.
                     objLoanFixPeriodStartMethodEventList = RBankProductCollectionPull.StartPeriodMethodList.
-                        Where(entry => ((RPeriodStartingEventType)int.Parse(entry.ShortName)).BitGet(RPeriodStartingEventType.LoanUse)).OrderBy(entry => entry.Name).ToList();
+                        Where(entry => ((RPeriodStartingEventType)int.Parse(entry.ShortName)).BitGet(RPeriodStartingEventType.LoanFixing)).OrderBy(entry => entry.Name).ToList();
                 }
 
                 return objLoanFixPeriodStartMethodEventList;

@@ -275,7 +275,7 @@ namespace QUARATOR.BankProduct.DALDAVEL.ViewModels
         {
           // An entry is kept only when the flags parsed from its short name include the interest
           // start period method; a short name that is not an integer makes int.Parse throw.
-          objInterestFixPeriodStartMethodList = RBankProductCollectionPull.StartPeriodMethodList.Where(entry => BitUtility.BitGet<RPeriodStartingEventType>((RPeriodStartingEventType)int.Parse(entry.ShortName), RPeriodStartingEventType.InterestSetStartPeriodMethod)).OrderBy(entry => entry.Name).ToList();
+          objInterestFixPeriodStartMethodList = RBankProductCollectionPull.StartPeriodMethodList.Where(entry => BitUtility.BitGet<RPeriodStartingEventType>((RPeriodStartingEventType)int.Parse(entry.ShortName), RPeriodStartingEventType.InterestFixing)).OrderBy(entry => entry.Name).ToList();
         }
         return objInterestFixPeriodStartMethodList;
       }
@@ -538,7 +538,7 @@ namespace QUARATOR.BankProduct.DALDAVEL.ViewModels
         }
         else
         {
-          DepositProductPart.MinExtraInpaymentsAmount = value;
+          DepositProductPart.MinExtraInpaymentsAmount = value.Value;
         }
         // Both bounds are notified, so validation that compares the minimum with the maximum runs
         // again on either field.
@@ -577,7 +577,7 @@ namespace QUARATOR.BankProduct.DALDAVEL.ViewModels
         }
         else
         {
-          DepositProductPart.MaxExtraInpaymentsAmount = value;
+          DepositProductPart.MaxExtraInpaymentsAmount = value.Value;
         }
         NotifyPropertyChanged(() => MinExtraInpaymentsAmount);
         NotifyPropertyChanged(() => MaxExtraInpaymentsAmount);

@@ -695,7 +695,7 @@ namespace QUARATOR.BankProduct.DALDAVEL.ViewModels
                 if (this.nAvailableInterestSchemaList_ProductID == this.Product.ID
                     && this.SelectedAccountType != null && this.nAvailableInterestSchemaList_AccountTypeID == this.SelectedAccountType.ID
                     && this.SelectedCurrency != null && this.nAvailableInterestSchemaList_CurrencyID == ((this.SelectedCurrency == null) ? 0 : this.SelectedCurrency.ID) //Нет валюты либо валюта совпадает
-                    && this.nAvailableInterestSchemaList_TypicalAgreeCategoryID == ((this.Product.TypicalAgreeCategory == null) ? 0 : this.Product.TypicalAgreeCategory.Value)
+                    && this.nAvailableInterestSchemaList_TypicalAgreeCategoryID == ((this.Product.TypicalAgreeCategory == null) ? 0 : Convert.ToDecimal(this.Product.TypicalAgreeCategory.Value))
                     && this.nAvailableInterestSchemaList_ListOfValuesID == nNamedValueListID
                     )
                 {
@@ -791,7 +791,7 @@ namespace QUARATOR.BankProduct.DALDAVEL.ViewModels
                         nAvailableInterestSchemaList_ProductID = this.Product.ID;
                         nAvailableInterestSchemaList_AccountTypeID = this.SelectedAccountType.ID;
                         nAvailableInterestSchemaList_CurrencyID = (this.SelectedCurrency == null) ? 0 : this.SelectedCurrency.ID;
-                        nAvailableInterestSchemaList_TypicalAgreeCategoryID = (this.Product.TypicalAgreeCategory == null) ? 0 : this.Product.TypicalAgreeCategory.Value;
+                        nAvailableInterestSchemaList_TypicalAgreeCategoryID = (this.Product.TypicalAgreeCategory == null) ? 0 : Convert.ToDecimal(this.Product.TypicalAgreeCategory.Value);
                         nAvailableInterestSchemaList_ListOfValuesID = nNamedValueListID;
                         // Type 1 is requested, and the result is narrowed to schemes whose
                         // currency equals the account's currency.
@@ -1128,10 +1128,10 @@ namespace QUARATOR.BankProduct.DALDAVEL.ViewModels
             {
                 if (objAccrualInterestPeriodEventTypeList == null)
                 {
-                    // Only start-period methods whose flags, parsed from ShortName, include OnDay
+                    // Only start-period methods whose flags, parsed from ShortName, include AccrualInterest
                     // are offered. ShortName must hold an integer value of
                     // RPeriodStartingEventType, or int.Parse throws.
-                    objAccrualInterestPeriodEventTypeList = RBankProductCollectionPull.StartPeriodMethodList.Where(entry => BitUtility.BitGet((RPeriodStartingEventType)int.Parse(entry.ShortName), RPeriodStartingEventType.OnDay)).OrderBy(entry => entry.Name).ToList();
+                    objAccrualInterestPeriodEventTypeList = RBankProductCollectionPull.StartPeriodMethodList.Where(entry => BitUtility.BitGet((RPeriodStartingEventType)int.Parse(entry.ShortName), RPeriodStartingEventType.AccrualInterest)).OrderBy(entry => entry.Name).ToList();
                 }
                 return objAccrualInterestPeriodEventTypeList;
             }

@@ -13,6 +13,7 @@ namespace QUARATOR.Business.Agree
     /// </summary>
     public interface IShema : IObject, IName
     {
+        new String Name { get; set; }
         Decimal InterestShemaCurrCode { get; set; }
         ICurrency Currency { get; set; }
         Decimal InterestMetodCode { get; set; }
