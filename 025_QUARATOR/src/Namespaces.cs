@@ -9,7 +9,6 @@ namespace Dialogs { }
 namespace DynamicExpresso { }
 namespace EF.Enums { }
 namespace Ensurify { }
-namespace Entity.QUARATORCommon { }
 namespace Helpers { }
 namespace IBANCheck { }
 namespace Information { }
@@ -1605,7 +1604,6 @@ namespace QUARATOR.ExternalSystem.Core { }
 namespace QUARATOR.ExternalSystem.Core.Implementation { }
 namespace QUARATOR.ExternalSystem.DALDAVEL.Applications.Private.Resources { }
 namespace QUARATOR.ExternalSystem.DALDAVEL.Applications.Resources { }
-namespace QUARATOR.ExternalSystem.DALDAVEL.BankOperation { }
 namespace QUARATOR.ExternalSystem.DALDAVEL.CSBatch { }
 namespace QUARATOR.ExternalSystem.DALDAVEL.Collection { }
 namespace QUARATOR.ExternalSystem.DALDAVEL.Directories { }

@@ -97,9 +97,10 @@ namespace QUARATOR.Activity.Core
 			}
 			finally
 			{
-				// When Process finishes by itself the activity terminates itself; when termination
-				// is already under way the state is no longer Started and nothing more happens.
-				if (State == ActivityState.Started)
+				// When Process finishes by itself the activity terminates itself, also while it is
+				// still starting (the request is then carried out once it has started); when
+				// termination is already under way nothing more happens.
+				if (State == ActivityState.Starting || State == ActivityState.Started)
 				{
 					Terminate();
 				}
