@@ -148,7 +148,7 @@ namespace QUARATOR.Agree.DALDAVEL
 							}
 						}
 					}
-					else if (Agree.BankProduct.ContractTerm == RContractTerms.Календарный)
+					else if (Agree.BankProduct.ContractTerm == RContractTerms.LimitedListValues)
 					{
 						lst_MultiplePeriod = new List<INamedValue>();
 						lst_MultiplePeriod = GetAgreeTermsList(Agree.BankProduct);
@@ -178,7 +178,7 @@ namespace QUARATOR.Agree.DALDAVEL
 
                 if (Agree.BankProduct != null)
                 {
-                    if (Agree.BankProduct.ContractTerm == RContractTerms.Календарный)
+                    if (Agree.BankProduct.ContractTerm == RContractTerms.LimitedListValues)
                     {
                         // A calendar term value is stored as "unitType^count", for example "M^12".
                         // Split gives the unit in index 0 and the count in index 1, and a value
@@ -320,7 +320,7 @@ namespace QUARATOR.Agree.DALDAVEL
 				// does not refresh it.
 				if (concreteTermDay == null)
 				{
-					if (Agree != null && Agree.BankProduct != null && Agree.BankProduct.ContractTerm == RContractTerms.ФиксированаДатаОкончания)
+					if (Agree != null && Agree.BankProduct != null && Agree.BankProduct.ContractTerm == RContractTerms.Date)
 					{
 						concreteTermDay = GetAgreeTerms(Agree.BankProduct);
 						NotifyPropertyChanged(()=> AgreeDeActivateDate);
@@ -419,15 +419,15 @@ namespace QUARATOR.Agree.DALDAVEL
                     {
                         switch (Agree.BankProduct.ContractTerm)
                         {
-                            case RContractTerms.БезСрока:
+                            case RContractTerms.NotLimited:
                                 if (newAgreeDeActivateDate != null)
                                     result.Add(new RError("TEXT", "Договор бессрочный, дата окончания действия договора не должна задаваться"));
                                 break;
-                            case RContractTerms.ФиксированаДатаОкончания:
+                            case RContractTerms.Date:
                                 if (ConcreteTermDay != newAgreeDeActivateDate)
                                     result.Add(new RError("TEXT", "Дата окончания действия договора не удовлетворяет календарной дате окончания (по банковскому продукту)"));
                                 break;
-                            case RContractTerms.ЗависимыйОтБазового:
+                            case RContractTerms.ByMain:
                                 IDependentAgree _this = Agree as IDependentAgree;
                                 if (_this != null && _this.BaseAgree != null)
                                 {
@@ -465,7 +465,7 @@ namespace QUARATOR.Agree.DALDAVEL
                                 }
 
                                 break;
-                            case RContractTerms.Календарный:
+                            case RContractTerms.LimitedListValues:
 
                                 bool isCorrectDate = false;
 
@@ -612,7 +612,7 @@ namespace QUARATOR.Agree.DALDAVEL
                     
 					switch (Agree.BankProduct.ContractTerm)
 					{
-						case RContractTerms.ЗависимыйОтБазового:
+						case RContractTerms.ByMain:
 							IDependentAgree _this = Agree as IDependentAgree;
 							if (_this != null && _this.BaseAgree != null)
 							{
@@ -699,7 +699,7 @@ namespace QUARATOR.Agree.DALDAVEL
 									EndPeriodInfo = "Допустимый срок окончания действия: c " + DateFrom_.Value.ToShortDateString() + " до " + DateTo_.Value.ToShortDateString();
 								break;
 							}
-						case RContractTerms.Календарный:
+						case RContractTerms.LimitedListValues:
 							if (MultiplePeriod.Count > 0)
 							{
 								AddSpecisVisibility = Visibility.Collapsed;
@@ -713,7 +713,7 @@ namespace QUARATOR.Agree.DALDAVEL
                                 }
                             }
                             break;
-						case RContractTerms.ФиксированаДатаОкончания:
+						case RContractTerms.Date:
 							{
 								IsEnabledAgreeDeActivateDate = false;
 								AddSpecisVisibility = Visibility.Collapsed;
@@ -728,12 +728,12 @@ namespace QUARATOR.Agree.DALDAVEL
                                 EndPeriodInfo = "Допустимая дата окончания действия: " + ConcreteTermDay.Value.ToShortDateString();
 								break;
 							}
-						case RContractTerms.БезСрока:
+						case RContractTerms.NotLimited:
 							IsEnabledAgreeDeActivateDate = false;
 							AddSpecisVisibility = Visibility.Collapsed;
 							EndPeriodInfo = "Договор является бессрочным";
 							break;
-						case RContractTerms.НеОпределен:
+						case RContractTerms.None:
 							break;
 					}
 

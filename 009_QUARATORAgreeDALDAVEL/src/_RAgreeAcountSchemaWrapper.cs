@@ -157,15 +157,15 @@ namespace QUARATOR.Agree.DALDAVEL {
             // Tariff 1 takes the fixed-rate and start-from-last-payment settings of the main
             // scheme, and tariff -1 takes those of the reduced scheme.
             if (Schema.TarifID == 1) {
-              calcFlags = BitUtility.SetFlag(calcFlags, RTarrigFlag.PriznakUchetaInRub1, this.ProductAccount.IsAccountInterestSchemaFixed);
-              calcFlags = BitUtility.SetFlag(calcFlags, RTarrigFlag.PriznakSchetaFull0, this.ProductAccount.IsAccountInterestSchemaStartFromLastPayment);
+              calcFlags = BitUtility.SetFlag(calcFlags, RTarrigFlag.Fix, this.ProductAccount.IsAccountInterestSchemaFixed);
+              calcFlags = BitUtility.SetFlag(calcFlags, RTarrigFlag.ProcentMode, this.ProductAccount.IsAccountInterestSchemaStartFromLastPayment);
             }
             else if (Schema.TarifID == -1) {
-              calcFlags = BitUtility.SetFlag(calcFlags, RTarrigFlag.PriznakUchetaInRub1, this.ProductAccount.IsAccountReducedInterestSchemaFixed);
-              calcFlags = BitUtility.SetFlag(calcFlags, RTarrigFlag.PriznakSchetaFull0, this.ProductAccount.IsReducedAccountInterestSchemaStartFromLastPayment);
+              calcFlags = BitUtility.SetFlag(calcFlags, RTarrigFlag.Fix, this.ProductAccount.IsAccountReducedInterestSchemaFixed);
+              calcFlags = BitUtility.SetFlag(calcFlags, RTarrigFlag.ProcentMode, this.ProductAccount.IsReducedAccountInterestSchemaStartFromLastPayment);
             }
             else {
-              calcFlags = BitUtility.SetFlag(calcFlags, RTarrigFlag.PriznakUchetaInRub1, 
+              calcFlags = BitUtility.SetFlag(calcFlags, RTarrigFlag.Fix, 
                 this.ProductAccount.TariffCollection.First(i => (decimal)i.TariffType.ID == Schema.TarifID).IsTariffRateFixed);
             }
             flags = (int)calcFlags;
@@ -191,12 +191,12 @@ namespace QUARATOR.Agree.DALDAVEL {
         if (this.Schema != null) {
           // Reading gives a value only while Schema is set; writing null leaves the flags
           // unchanged.
-          return BitUtility.BitGet(this.DFlags, RTarrigFlag.PriznakUchetaInRub1);
+          return BitUtility.BitGet(this.DFlags, RTarrigFlag.Fix);
         }
         return null;
       }
       set {
-        if (value.HasValue) this.DFlags = BitUtility.SetFlag(this.DFlags, RTarrigFlag.PriznakUchetaInRub1, value.Value);
+        if (value.HasValue) this.DFlags = BitUtility.SetFlag(this.DFlags, RTarrigFlag.Fix, value.Value);
       }
     }
 
@@ -206,12 +206,12 @@ namespace QUARATOR.Agree.DALDAVEL {
     public Boolean? ProcentMode {
       get {
         if (this.Schema != null) {
-          return BitUtility.BitGet(this.DFlags, RTarrigFlag.PriznakSchetaFull0);
+          return BitUtility.BitGet(this.DFlags, RTarrigFlag.ProcentMode);
         }
         return null;
       }
       set {
-        if (value.HasValue) this.DFlags = BitUtility.SetFlag(this.DFlags, RTarrigFlag.PriznakSchetaFull0, value.Value);
+        if (value.HasValue) this.DFlags = BitUtility.SetFlag(this.DFlags, RTarrigFlag.ProcentMode, value.Value);
       }
     }
     #endregion

@@ -201,6 +201,7 @@ namespace QUARATOR.Collection
 		ExternalSystemName = ExternalSystemNames,
 		ExternalSystems = ExternalSystemNames,
 		ObjectType = StandardObjectTypes,
+		MDB_OBJECT_TYPES = StandardObjectTypes,
 		BusinessRoles = BusinessRole,
 		PeriodDuration = PeriodTypes,
 		PeriodType = PeriodTypes,

@@ -852,5 +852,8 @@ namespace QUARATOR.Business.TypeManager {
         // The attribute whose presence in a product's structure marks an agreement made by the
         // constructor; its code is not given, so this matches no stored attribute
         is_vip_client = -20013,
+        // The list of agreement terms a bank product allows ("unit^count" values); its code is not
+        // given, so this matches no stored attribute
+        AgreeTerms = -21100,
     }
 }
