@@ -166,7 +166,7 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels
                     // Position 2 is compared with the enum's name, but VirtOnSave writes "0" or
                     // "1" there. Any other character, including the saved digits, is read as
                     // following.
-                    this.selectedDateStartPeriod = this.LPKSchema.AlgorithmDetermStartDay.Substring(2, 1) == RDateStartPeriod.current.ToString() ? RDateStartPeriod.current : RDateStartPeriod.following;
+                    this.selectedDateStartPeriod = this.LPKSchema.AlgorithmDetermStartDay.Substring(2, 1) == RDateStartPeriod.current.ToString() ? RDateStartPeriod.current : RDateStartPeriod.next;
                 }
                 return this.selectedDateStartPeriod;
             }

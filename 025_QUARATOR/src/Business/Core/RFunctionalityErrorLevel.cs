@@ -253,7 +253,7 @@ namespace QUARATOR.Business.Core
         /// </summary>
         /// <param name="parameters">Параметры ошибки</param>
         /// <returns></returns>
-        public string GetErrorMessage(string parameters)
+        public string GetErrorMessage(string parameters = null)
         {
             // Parameters are separated by '^' and fill placeholders "^1", "^2" and so on, in
             // order.
