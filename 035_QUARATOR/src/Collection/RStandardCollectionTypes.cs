@@ -264,6 +264,7 @@ namespace QUARATOR.Collection
 		ВидыИмущества = -26017,
 		rctTransTableID = -26018,
 		CollectionOfPayerType = -26019,
+		rctRejectReasonType = -26100,
 		MOPParameters = -905,
 		NotResidentPaymentDirections = -906,
 		PaymentDirectionFee = DirectionFeeList,

@@ -18,7 +18,7 @@ namespace QUARATOR.Common
         // The mode a cancel document opens in
         License = Edit,
         // Editable modes under the names their callers use
-        Default = Edit, Control = Edit, System = Edit,
+        Default = Edit, Control = Edit, System = Edit, Simple = Edit,
         // Read through the object manager, not edited
         UsingObjectManager = View
     }
