@@ -170,6 +170,8 @@ namespace QUARATOR.Card.Model.Implementation
     [Flags]
     public enum RCardRangeKindOFCards : uint
     {
+        None = 0,
+
         /// <summary>
         /// Магнитная
         /// </summary>

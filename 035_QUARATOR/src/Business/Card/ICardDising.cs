@@ -8,5 +8,6 @@ namespace QUARATOR.Business.Card
     public interface ICardDising : IObject
     {
         decimal TreasureId { get; set; }
+        CardDesingStates ApplicationState { get; set; }
     }
 }
