@@ -54,6 +54,20 @@ namespace Microsoft.Office.Interop.Excel
         internal readonly List<Workbook> Items = new List<Workbook>();
 
         public int Count { get { return Items.Count; } }
+
+        /// <summary>A file's contents can't be read without the office program: it opens as one empty sheet.</summary>
+        public Workbook Open(string filename)
+        {
+            return Add();
+        }
+
+        public Workbook Add()
+        {
+            var workbook = new Workbook();
+            workbook.Worksheets.Items.Add(new Worksheet());
+            Items.Add(workbook);
+            return workbook;
+        }
     }
 
     public class Workbook
@@ -65,6 +79,12 @@ namespace Microsoft.Office.Interop.Excel
 
         public void Close(object saveChanges, object filename, object routeWorkbook)
         {
+        }
+
+        /// <summary>Nothing is written: the file format belongs to the office program.</summary>
+        public void SaveAs(object filename, object fileFormat)
+        {
+            Saved = true;
         }
 
         public void PrintOut(object from, object to, object copies, object preview, object activePrinter,
@@ -90,11 +110,15 @@ namespace Microsoft.Office.Interop.Excel
         Range Range { get; }
 
         Range get_Range(object cell1, object cell2);
+
+        /// <summary>The block from A1 to the last cell that holds a value; its Value2 is a 1-based array.</summary>
+        Range UsedRange { get; }
     }
 
     public class Worksheet : _Worksheet
     {
         private readonly Range _range;
+        internal readonly Dictionary<string, object> Values = new Dictionary<string, object>();
 
         public Worksheet()
         {
@@ -107,6 +131,25 @@ namespace Microsoft.Office.Interop.Excel
         public Range get_Range(object cell1, object cell2)
         {
             return new Range(this, cell1, cell2);
+        }
+
+        public Range UsedRange
+        {
+            get
+            {
+                int rows = 0, columns = 0;
+                foreach (string address in Values.Keys)
+                {
+                    rows = System.Math.Max(rows, Range.RowOf(address));
+                    columns = System.Math.Max(columns, Range.ColumnOf(address));
+                }
+                var values = (object[,])System.Array.CreateInstance(typeof(object), new[] { rows, columns }, new[] { 1, 1 });
+                foreach (KeyValuePair<string, object> cell in Values)
+                {
+                    values[Range.RowOf(cell.Key), Range.ColumnOf(cell.Key)] = cell.Value;
+                }
+                return new Range(this, "A1", null) { RowsCount = -1, Value2 = values };
+            }
         }
     }
 
@@ -130,7 +173,52 @@ namespace Microsoft.Office.Interop.Excel
             get { return _sheet.get_Range(cell1, cell2); }
         }
 
-        public object Value2 { get; set; }
+        private object _value2;
+
+        /// <summary>A single cell's value is kept by its sheet, so another range of the same address reads it.</summary>
+        public object Value2
+        {
+            get
+            {
+                var sheet = _sheet as Worksheet;
+                object value;
+                return IsCell && sheet != null
+                    ? (sheet.Values.TryGetValue(((string)Cell1).ToUpperInvariant(), out value) ? value : null) : _value2;
+            }
+            set
+            {
+                var sheet = _sheet as Worksheet;
+                if (IsCell && sheet != null)
+                    sheet.Values[((string)Cell1).ToUpperInvariant()] = value;
+                else
+                    _value2 = value;
+            }
+        }
+
+        private bool IsCell
+        {
+            get { return Cell1 is string && (Cell2 == null || Cell2 is System.Reflection.Missing || Equals(Cell1, Cell2)) && RowsCount == 0; }
+        }
+
+        /// <summary>Set for a used range, whose Value2 is the whole block.</summary>
+        internal int RowsCount { get; set; }
+
+        internal static int RowOf(string address)
+        {
+            return int.Parse(address.TrimStart('A', 'B', 'C', 'D', 'E', 'F', 'G', 'H', 'I', 'J', 'K', 'L', 'M', 'N',
+                'O', 'P', 'Q', 'R', 'S', 'T', 'U', 'V', 'W', 'X', 'Y', 'Z'));
+        }
+
+        internal static int ColumnOf(string address)
+        {
+            int column = 0;
+            foreach (char c in address)
+            {
+                if (c < 'A' || c > 'Z') break;
+                column = column * 26 + (c - 'A' + 1);
+            }
+            return column;
+        }
         public object Formula { get; set; }
         public object HasFormula { get { return Formula is string && ((string)Formula).StartsWith("="); } }
         public Range Rows { get { return this; } }
