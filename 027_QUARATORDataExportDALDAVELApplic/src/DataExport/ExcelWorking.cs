@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using Microsoft.Office.Interop.Excel;
-using Application = Microsoft.Office.Interop.Excel.Application;
 using QUARATOR.Common;
 
 namespace QUARATOR.DataExport
@@ -14,9 +13,9 @@ namespace QUARATOR.DataExport
     public static class ExcelWorking
     {
         /// <summary>Starts Excel with the workbook at the given path open.</summary>
-        public static Application OpenExcel(string path)
+        public static Microsoft.Office.Interop.Excel.Application OpenExcel(string path)
         {
-            var application = new Application();
+            var application = new Microsoft.Office.Interop.Excel.Application();
             application.Workbooks.Open(path);
             return application;
         }
@@ -24,7 +23,7 @@ namespace QUARATOR.DataExport
         /// <summary>The values of the first sheet's used range, numbered from 1 in both dimensions.</summary>
         public static object[,] GetArray(string fileName)
         {
-            Application application = OpenExcel(fileName);
+            var application = OpenExcel(fileName);
             try
             {
                 return (object[,])getList(application.ActiveWorkbook, 1).UsedRange.Value2;
@@ -38,7 +37,7 @@ namespace QUARATOR.DataExport
         /// <summary>Shows the rows in a new workbook under a header row of the columns' texts.</summary>
         public static void Show_Data_In_Excel(List<List<RCellValue>> data, List<RCellValue> columns, string name)
         {
-            var application = new Application();
+            var application = new Microsoft.Office.Interop.Excel.Application();
             _Worksheet sheet = getList(application.Workbooks.Add(), 1);
             sheet.Name = name;
             for (int column = 0; column < columns.Count; column++)
