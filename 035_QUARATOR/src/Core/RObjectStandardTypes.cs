@@ -544,6 +544,8 @@ namespace QUARATOR.Core
         Workflow = -1008,
         EntryRights = -1009,
         ObjectRights = -1010,
+        // UBP C# class; its events drop the XAML template cache
+        UBPCSharpClass = -27100,
         // Roots of the type trees
         BusinessTypeRoot = 5001,
         DBTableTypeRoot = 5002,

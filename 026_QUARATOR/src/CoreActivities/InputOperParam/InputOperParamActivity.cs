@@ -7,6 +7,7 @@ using System.Windows.Controls;
 using System.Windows.Forms;
 using QUARATOR.Activity.Core;
 using QUARATOR.Business.BankOperation;
+using QUARATOR.Business.TypeManager;
 using QUARATOR.Business.TypeManager.Report;
 using QUARATOR.Collection;
 using QUARATOR.Collection.Builder;
@@ -415,7 +416,7 @@ namespace QUARATOR.CoreActivities.InputOperParam
 {
    switch (cydaLixParameter.ParameterType)
    {
-       case RPrimitiveTypes.DateTimeType:
+       case RPrimitiveTypes.Date:
            if (cydaLixParameter.Values.Count > 0)
            {
                 DateTime? dt = cydaLixParameter.Values[0] as System.Nullable<System.DateTime>;
@@ -427,7 +428,7 @@ namespace QUARATOR.CoreActivities.InputOperParam
                }
           }
            break;
-       case RPrimitiveTypes.NumberType:
+       case RPrimitiveTypes.Number:
            TypeOfParameter t = TypeOfParameter.Protocol;
            if (cydaLixParameter.Values.Count > 1)
            {

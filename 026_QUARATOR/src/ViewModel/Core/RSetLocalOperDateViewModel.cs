@@ -153,9 +153,9 @@ namespace QUARATOR.ViewModel.Core
 
 			if (string.Compare(propName, GetPropertyName(() => this.OperDate), true) == 0)
 			{
-				if (((RUserType)(ScriptState as RScriptState).User.UserType == RUserType.Filial)
-					|| ((RUserType)(ScriptState as RScriptState).User.UserType == RUserType.VspCc)
-					|| ((RUserType)(ScriptState as RScriptState).User.UserType == RUserType.Bank))
+				if (((RUserType)(ScriptState as QUARATOR.Core.OperationEngine.ScriptState).User.UserType == RUserType.Filial)
+					|| ((RUserType)(ScriptState as QUARATOR.Core.OperationEngine.ScriptState).User.UserType == RUserType.VspCc)
+					|| ((RUserType)(ScriptState as QUARATOR.Core.OperationEngine.ScriptState).User.UserType == RUserType.Bank))
 				{
 					if (this.OperDate > this.CurrentOperDate)
 					{

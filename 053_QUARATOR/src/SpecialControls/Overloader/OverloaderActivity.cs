@@ -4,6 +4,7 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Threading;
 using QUARATOR.Activity.Core;
+using QUARATOR.BankOperation;
 using QUARATOR.Business.BankOperation;
 using QUARATOR.Common;
 using QUARATOR.Core;

@@ -889,6 +889,22 @@ namespace QUARATOR.Business.TypeManager.Report
         }
 
         /// <summary>
+        /// The enabled filter form: the default one, else the first; null if there is none.
+        /// </summary>
+        public RReportForm GetDefaultOrFirstFilterForm(IScriptState scriptState, bool forTest)
+        {
+            return GetFormsEnabled(scriptState, forTest, RReportFormFlags.XamlFilter).FirstOrDefault();
+        }
+
+        /// <summary>
+        /// The enabled parameter input form: the default one, else the first; null if there is none.
+        /// </summary>
+        public RReportForm GetDefaultOrFirstInputForm(IScriptState scriptState, bool forTest, IEnumerable<INamedValue> parameters)
+        {
+            return GetFormsEnabled(scriptState, forTest, RReportFormFlags.XamlForm).FirstOrDefault();
+        }
+
+        /// <summary>
         /// Фильтр с именем name; null, если его нет.
         /// </summary>
         public RReportXamlForm GetFilterForm(string name)

@@ -36,7 +36,7 @@ namespace QUARATOR.Business.TypeManager.Report
         /// </summary>
         private void EventManager_OnEvent(QUARATOR.Core.Event.IEvent e)
         {
-            if (e.ObjectType == QUARATOR.Common.TObjectType.UBPCSharpClass)
+            if (e.ObjectType == QUARATOR.Core.RObjectStandardTypes.UBPCSharpClass)
             {
                 lock (SyncObject)
                     m_ParsedObjects = null;
