@@ -24,6 +24,7 @@ using QUARATOR.Business.BankTopology;
 using QUARATOR.Business.BankTopology.Service;
 using QUARATOR.Business.Payment.Service;
 using QUARATOR.BusinessFactory.Factories;
+using QUARATOR.BusinessFactory;
 using QUARATOR.Business.Payment.ComplexProperties.BlagFund;
 using QUARATOR.Business.PurposeOfPayment;
 using QUARATOR.Business.Money;

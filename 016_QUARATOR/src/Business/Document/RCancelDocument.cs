@@ -340,7 +340,7 @@ namespace QUARATOR.Business.Document
                         _Bailiff = m_Bailiff;
                         if (_Bailiff == null)
                         {
-                            _Bailiff = RBusinessObjectFactory.Current.GetObject<QUARATOR.Business.Client.INatural>(BailiffID, RObjectStandardTypes.RNatural);
+                            _Bailiff = (QUARATOR.Business.Client.INatural)RBusinessObjectFactory.Current.GetObject(BailiffID, RObjectStandardTypes.RNatural);
                             m_Bailiff = _Bailiff;
                         }
                     }

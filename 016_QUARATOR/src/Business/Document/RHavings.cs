@@ -6,6 +6,7 @@ using QUARATOR.Core.Reflection;
 using QUARATOR.Common;
 using QUARATOR.Business.Client;
 using QUARATOR.Collection;
+using QUARATOR.TypeManager;
 using System.Xml;
 using System.Xml.Serialization;
 
