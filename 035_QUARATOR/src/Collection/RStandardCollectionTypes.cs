@@ -324,6 +324,10 @@ namespace QUARATOR.Collection
 		U2020130Option = -22109,
 		SWIFT_MT202Fields = -22110,
 		SWIFTLegalPaymentAssignmentTypes = -22111,
-		QRCODE_FIELD_ID = -22112
+		QRCODE_FIELD_ID = -22112,
+		// The monetary control's reasons of denial (SWIFT operations); its collection id is not given in the code
+		rsctDeniedReasons = -26200,
+		// The remittances' transfer types; its collection id is not given in the code
+		RemittanceTransferTypes = -26208
 	}
 }

@@ -482,5 +482,8 @@ namespace QUARATOR.Collection
         LegalPost = -20002,
         // Agreements' user collections whose database ids are not given in the code
         Decisions2SetOnRequest = -20015,
+        // Remittances' and early repayments' user collections whose database ids are not given in the code
+        NullableAmountProvider = -26201,
+        DosrPogCancellationReasonList = -26202,
     }
 }

@@ -60,6 +60,7 @@ namespace QUARATOR.Core
         JuridicalAgreement = 109,
         // Agreements under the names their classes use; a client credit agreement is stored as 770
         Agree = ClientAgreement,
+        PhysicalAgree = ClientAgreement,
         LegalAgree = JuridicalAgreement,
         ClientCreditAgree = 770,
         TypicalOperation = 102,

@@ -142,6 +142,8 @@ namespace QUARATOR.Business.Payment
         private string m_BankIntermediarySWIFT;
         private string m_BankIntermediaryName;
         private string m_BankIntermediaryAddress;
+        private decimal? m_BankIntermediaryID;
+        private string m_BankRecipientLoroAccountInBankIntermediary;
         private RCountry m_BankPayerCountry;
         private RCountry m_BankRecipientCountry;
         private RCountry m_BankIntermediaryCountry;
@@ -1472,6 +1474,42 @@ namespace QUARATOR.Business.Payment
             {
                 m_BankIntermediaryAddress = value;
                 NotifyPropertyChanged("BankIntermediaryAddress");
+            }
+        }
+
+        /// <summary>
+        /// Bank of the intermediary (its id), stored beside the intermediary's SWIFT, name and address
+        /// </summary>
+        [RSavedProperty("N52PBID", "p_nPBID")]
+        protected virtual decimal? BankIntermediaryID
+        {
+            get
+            {
+                CheckLoad();
+                return m_BankIntermediaryID;
+            }
+            set
+            {
+                m_BankIntermediaryID = value;
+                NotifyPropertyChanged("BankIntermediaryID");
+            }
+        }
+
+        /// <summary>
+        /// Loro account of the recipient's bank in the intermediary bank
+        /// </summary>
+        [RSavedProperty("N52PACC", "p_sPACC")]
+        protected virtual string BankRecipientLoroAccountInBankIntermediary
+        {
+            get
+            {
+                CheckLoad();
+                return m_BankRecipientLoroAccountInBankIntermediary;
+            }
+            set
+            {
+                m_BankRecipientLoroAccountInBankIntermediary = value;
+                NotifyPropertyChanged("BankRecipientLoroAccountInBankIntermediary");
             }
         }
 

@@ -599,7 +599,7 @@ namespace QUARATOR.Business.Payment
                     // The first user collection item's Name must parse as an integer, or int.Parse
                     // throws. With no item, the default enum value is used. The result is cached
                     // in a static field.
-                    var item = RUserCollectionPull.GetUserCollection(RUserCollectionTypes.DefaultRemittanceTransferType).FirstOrDefault();
+                    var item = RUserCollectionPull.GetUserCollection(RUserCollectionTypes.DefaultRemittanceTransretType).FirstOrDefault();
                     objDefaultTranserType = item != null
                                                 ? (RemittanceTransferType) int.Parse(item.Name)
                                                 : default(RemittanceTransferType);
@@ -618,7 +618,7 @@ namespace QUARATOR.Business.Payment
                 CheckLoad();
                 // The stored Order decimal is cast to int to look up the collection item by ID.
                 if (paymentOrder == null && Order.HasValue)
-                    paymentOrder = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.PaymentOrders)
+                    paymentOrder = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.PaymentOrder)
                         .FindByID((int) Order.Value);
                 return paymentOrder;
             }
@@ -642,7 +642,7 @@ namespace QUARATOR.Business.Payment
                 if (paymentOrderList == null)
                 {
                     paymentOrderList = new List<IStandardCollectionItem>();
-                    var collection = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.PaymentOrders);
+                    var collection = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.PaymentOrder);
                     // Items with StringID "0" are left out unless that is the transfer's current
                     // order. The list is sorted by ID and cached per instance, so a later change
                     // to Order does not rebuild it.
@@ -666,7 +666,7 @@ namespace QUARATOR.Business.Payment
             {
                 if (objDefaultPaymentOrder == null)
                 {
-                    var collection = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.PaymentOrders);
+                    var collection = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.PaymentOrder);
                     // The item with StringID "2" is the default order. It stays null when no item
                     // has it, and a null result is looked up again on the next call.
                     objDefaultPaymentOrder = collection.Where(v => v.StringID == "2").FirstOrDefault();
@@ -1011,7 +1011,7 @@ namespace QUARATOR.Business.Payment
             {
                 // The direction is converted to a functionality type so the error levels for each
                 // direction are looked up separately.
-                RFunctionalityTypes functionality = Direction;
+                RFunctionalityTypes functionality = (RFunctionalityTypes)Direction;
                 if ((Direction == RemittanceDirection.NoDirection))
                     ec.Add(new RError("Не задано направление платежа"));
                 else if (

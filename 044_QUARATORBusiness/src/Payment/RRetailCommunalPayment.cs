@@ -601,7 +601,7 @@ namespace QUARATOR.Business.Payment
             // of the other beneficiary type remain.
             if (BeneficiaryType == BeneficiaryTypes.Client)
             {
-                RClient clientBeneficiary = BeneficiaryClient;
+                RHistoricalClient clientBeneficiary = BeneficiaryClient;
                 Legal.RHistoricalLegal.ClearVirtualTables(pConnection);
                 RHistoricalClient.ClearVirtualTables(pConnection);
                 if (!IsEmptyBeneficiaryClient()) nCCOD = BeneficiaryClient.SaveInVirtualTables(pConnection,
@@ -611,7 +611,7 @@ namespace QUARATOR.Business.Payment
             }
             else if (BeneficiaryType == BeneficiaryTypes.Legal)
             {
-                RLegal legalBeneficiary = BeneficiaryLegal;
+                Legal.RHistoricalLegal legalBeneficiary = BeneficiaryLegal;
                 RHistoricalClient.ClearVirtualTables(pConnection);
                 Legal.RHistoricalLegal.ClearVirtualTables(pConnection);
 
@@ -691,21 +691,21 @@ namespace QUARATOR.Business.Payment
             // legal entity.
             if (KindOfPayment.TemplateID == RTypicalLegalPaymentTemplate.BudgetTemplates.TemplateId)
             {
-                paymentTemplate.RecipientType = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.LegalPaymentType).FindByID((Int32)RRecipientTypes.Budgetary);
+                paymentTemplate.RecipientType = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.PaymentTemplateRecipientTypes).FindByID((Int32)RPaymentTemplateRecipientTypes.BudgetPayment);
             }
             else
             {
-                paymentTemplate.RecipientType = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.LegalPaymentType).FindByID((Int32)RRecipientTypes.Legal);
+                paymentTemplate.RecipientType = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.PaymentTemplateRecipientTypes).FindByID((Int32)RPaymentTemplateRecipientTypes.Legal);
             }
             // Same parent owner of the recipient's creating department and the given department
             // means an internal payment, otherwise external.
             if (RecipientAgree.CreateDepartment.ParentOwner == department.ParentOwner)
             {
-                paymentTemplate.Direction = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.LegalPaymentDirectionType).FindByID((Int32)RDirectionTypes.Internal);
+                paymentTemplate.Direction = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.PaymentTemplateDirections).FindByID((Int32)RPaymentTemplateDirectionTypes.IntraBank);
             }
             else
             {
-                paymentTemplate.Direction = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.LegalPaymentDirectionType).FindByID((Int32)RDirectionTypes.External);
+                paymentTemplate.Direction = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.PaymentTemplateDirections).FindByID((Int32)RPaymentTemplateDirectionTypes.BetweenDepartment);
             }
 
             paymentTemplate.RecipientName = RecipientAgree.Owner.Name;

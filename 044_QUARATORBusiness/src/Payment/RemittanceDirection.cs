@@ -8,6 +8,12 @@ namespace QUARATOR.Business.Payment
     /// </summary>
     public enum RemittanceDirection
     {
+        /// <summary>
+        /// Not set (the value of a transfer whose direction is not chosen yet); not listed.
+        /// </summary>
+        [NoDisplay]
+        NoDirection = 0,
+
         #region Для конькатенации не трогать
 
         /// <summary>

@@ -22,6 +22,15 @@ namespace QUARATOR.Business.Repayment
     /// </summary>
     public class REarlyRepaymentSourceDoc : RClientSourceDoc
     {
+        /// <summary>
+        /// Application states of the early repayment application that its rules test. The state's
+        /// id is not given in the code; this value matches no stored state.
+        /// </summary>
+        public enum States
+        {
+            Аннулирована = -26203
+        }
+
         #region РџРѕР»СЏ С‡Р»РµРЅС‹ РєР»Р°СЃСЃР°
         /// <summary>
         /// Cached only; StateDoc looks the state up again from the metadata on every read.

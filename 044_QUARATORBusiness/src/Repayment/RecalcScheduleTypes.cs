@@ -25,6 +25,12 @@ namespace QUARATOR.Business.Repayment
         /// Сокращение количества платежей
         /// </summary>
         [DisplayString("Сокращение количества платежей")]
-        NumberPayments = 2
+        NumberPayments = 2,
+
+        /// <summary>
+        /// A flag digit that is no member (the recalculation order read back from FLAGS); not listed.
+        /// </summary>
+        [NoDisplay]
+        Error = -2
     }
 }

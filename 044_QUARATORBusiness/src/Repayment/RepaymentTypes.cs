@@ -25,6 +25,12 @@ namespace QUARATOR.Business.Repayment
         /// Полное досрочное погашение
         /// </summary>
         [DisplayString("Полное досрочное погашение")]
-        Full = 1
+        Full = 1,
+
+        /// <summary>
+        /// A flag digit that is no member (the repayment type read back from FLAGS); not listed.
+        /// </summary>
+        [NoDisplay]
+        Error = -2
     }
 }
