@@ -12,5 +12,7 @@ namespace QUARATOR.Business.Money
         CB = 0,
         Purchase = 1,
         Selling = 2,
+        // A key the code does not give
+        DirectExchange = -26502,
     }
 }

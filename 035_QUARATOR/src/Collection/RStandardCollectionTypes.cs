@@ -266,6 +266,7 @@ namespace QUARATOR.Collection
 		rctTransTableID = -26018,
 		CollectionOfPayerType = -26019,
 		rctRejectReasonType = -26100,
+		SourceTypeStatementGARP = -26500,
 		MOPParameters = -905,
 		NotResidentPaymentDirections = -906,
 		PaymentDirectionFee = DirectionFeeList,

@@ -256,7 +256,7 @@ namespace QUARATOR.Business.Document
                             {
                                 case RObjectStandardTypes.ROSPEntry:
                                 case RObjectStandardTypes.RUnifiedOSPEntry:
-                                    _BailiffDepartment = RBusinessObjectFactory.Current.GetObject<QUARATOR.FinancialMonitoring.IOSPEntry>((decimal)(this.ApplicantID), (RObjectStandardTypes)this.ApplicantTypeID);
+                                    _BailiffDepartment = (QUARATOR.FinancialMonitoring.IOSPEntry)RBusinessObjectFactory.Current.GetObject((decimal)(this.ApplicantID), (RObjectStandardTypes)this.ApplicantTypeID);
                                     m_BailiffDepartment = _BailiffDepartment;
                                     break;
                             }
@@ -340,7 +340,7 @@ namespace QUARATOR.Business.Document
                         _Bailiff = m_Bailiff;
                         if (_Bailiff == null)
                         {
-                            _Bailiff = (QUARATOR.Business.Client.INatural)RBusinessObjectFactory.Current.GetObject(BailiffID, RObjectStandardTypes.RNatural);
+                            _Bailiff = (QUARATOR.Business.Client.INatural)RBusinessObjectFactory.Current.GetObject(BailiffID, RObjectStandardTypes.NaturalClient);
                             m_Bailiff = _Bailiff;
                         }
                     }
@@ -353,7 +353,7 @@ namespace QUARATOR.Business.Document
 
                 // Keeps BailiffID in step with the object so that it is saved even if Bailiff is
                 // never read.
-                BailiffID = m_Bailiff == null ? 0 : m_Bailiff.ID;
+                BailiffID = m_Bailiff == null ? 0 : (long)m_Bailiff.ID;
                 NotifyPropertyChanged(() => Bailiff);
             }
         }
@@ -396,7 +396,7 @@ namespace QUARATOR.Business.Document
             o = reader["N80BAID"];
             BailiffID = o == DBNull.Value ? 0 : Convert.ToInt64(o);
             BailiffDocumentNumber = Convert.ToString(reader["N80BNUM"]);
-            RCurrency ccy = QUARATOR.Business.Money.RCurrency.ResidentCurrency;
+            RCurrency ccy = (RCurrency)QUARATOR.Business.Money.RCurrency.ResidentCurrency;
 
             o = reader["N80BDAT"];
             if (o == DBNull.Value)

@@ -1,3 +1,4 @@
+using QUARATOR.Business.Core;
 using QUARATOR.Common;
 
 namespace QUARATOR.Business.Document
@@ -32,6 +33,21 @@ namespace QUARATOR.Business.Document
             ID = id;
             New = false;
             Load();
+        }
+
+        private IObject m_Owner;
+
+        /// <summary>
+        /// The client (legal unit) whose payment orders and registers the folder gathers.
+        /// </summary>
+        public IObject Owner
+        {
+            get { return m_Owner; }
+            set
+            {
+                m_Owner = value;
+                NotifyPropertyChanged(() => Owner);
+            }
         }
 
         public RClipStates RState

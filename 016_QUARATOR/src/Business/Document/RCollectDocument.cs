@@ -154,7 +154,7 @@ namespace QUARATOR.Business.Document
 		{
 			base.Initialize();
 
-			SetTypeID( RObjectStandardTypes.CollectDocument );
+			SetTypeID( RObjectStandardTypes.CollectArrestedDocument );
 
 			MinCollectingAmount = new RSum();
 
@@ -184,8 +184,8 @@ namespace QUARATOR.Business.Document
 			ITypicalRestriction result = null;
 			// В первую очередь ищем пользовательский тип
 			IEnumerable<ITypicalRestriction> typicalRestrictionEnumerable =
-				REnvironment.Current.SystemPreferences.TypicalRestrictionCollection.Where( restriction => restriction.LimitCategory == TypicalRestricitonCategory.CollectionDocument &&
-																																																				  restriction.State == TypicalRestrictionState.Approved );
+				REnvironment.Current.SystemPreferences.TypicalRestrictionCollection.Where( restriction => restriction.LimitCategory == TypicalRestricitonCategory.TypicalRestrictionForCollecting &&
+																																																				  restriction.State == TypicalRestrictionState.Active );
 
 			// The Where query is lazy, so each foreach below re-enumerates the system preference
 			// collection.
@@ -968,8 +968,8 @@ namespace QUARATOR.Business.Document
               {
                 switch ( (RObjectStandardTypes)ApplicantTypeID )
                 {
-                  case RObjectStandardTypes.OSP:
-                  case RObjectStandardTypes.NBRKDepartment:
+                  case RObjectStandardTypes.ROSPEntry:
+                  case RObjectStandardTypes.RUnifiedOSPEntry:
                     m_BailiffDepartment = (IOSPEntry)RBusinessObjectFactory.Current.GetObject( ApplicantID, ApplicantTypeID );
                     break;
                   
@@ -2073,7 +2073,7 @@ namespace QUARATOR.Business.Document
 			// Default.
 			if( DebtorID != 0 )
 			{
-				if( New || ( !New && Source == ObjectSource.Default ) )
+				if( New || ( !New && Source == ObjectSource.User ) )
 				{
 					m_bIsRestrictionsInvalid = true;
 				}

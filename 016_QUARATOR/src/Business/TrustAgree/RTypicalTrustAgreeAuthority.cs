@@ -392,6 +392,15 @@ namespace QUARATOR.Business.TrustAgree
         [RValidateProperty]
         public ITypicalOperationDocument TypicalOperDoc
         {
+            get
+            {
+                // A loaded authority holds only IDTP; its document is looked up on first read.
+                if (idTpBox.ID != IDTP && IDTP != 0)
+                {
+                    idTpBox = RTypicalOperationDocument.GetTypicalOperationDocument(IDTP);
+                }
+                return idTpBox;
+            }
             set
             {
                 if (value == null)

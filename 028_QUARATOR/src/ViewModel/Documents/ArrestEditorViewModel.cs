@@ -104,7 +104,7 @@ namespace QUARATOR.ViewModel.Documents
             UseStandardUserConfirmFramework = true;
             ConfirmQuestionOnOk = false;
 
-            RArrestDocument arrest = new RArrestDocument(arrestID, ObjectUsingMode.Normal, ScriptState.ODDT);
+            RArrestDocument arrest = new RArrestDocument(arrestID, ObjectUsingMode.Edit, ScriptState.ODDT);
 
             this.Arrest = arrest;
             this.EditMode = editMode;
@@ -151,11 +151,11 @@ namespace QUARATOR.ViewModel.Documents
         {
             this.m_LegalClientType = REnvironment
                 .Current.SystemPreferences
-                    .MetadataManager.GetBusinessMetadataType(RObjectStandardTypes.Topology_Client_Legal);
+                    .MetadataManager.GetBusinessMetadataType(RObjectStandardTypes.LegalClient);
 
             this.m_NaturalClientType = REnvironment
                 .Current.SystemPreferences
-                    .MetadataManager.GetBusinessMetadataType(RObjectStandardTypes.Topology_Client_Natural);
+                    .MetadataManager.GetBusinessMetadataType(RObjectStandardTypes.NaturalClient);
 
             // The form defaults to the natural-client layout. Only a debtor whose TypeID is 99
             // switches it to the legal layout.
@@ -219,7 +219,7 @@ namespace QUARATOR.ViewModel.Documents
             m_CreateLegalOperation = REnvironment.Current.SystemPreferences.TypicalOperationManager.GetTypicalOperation(TypicalOperationSystemName.LegalClientCard);
             m_bCreateLegalOperationHasRight = (m_CreateLegalOperation != null) ? m_CreateLegalOperation.HasRight : false;
 
-            m_SelectOSPOperation = REnvironment.Current.SystemPreferences.TypicalOperationManager.GetTypicalOperation(TypicalOperationSystemName.OSPCardForSelect);
+            m_SelectOSPOperation = REnvironment.Current.SystemPreferences.TypicalOperationManager.GetTypicalOperation(TypicalOperationSystemName.OSP_RECORD_LIST);
 
             base.OnInitialize();
         }
@@ -326,8 +326,8 @@ namespace QUARATOR.ViewModel.Documents
                 // already listed, and it may add a null entry when none is set.
                 return new HashSet<ITypicalRestriction>(
                             REnvironment.Current.SystemPreferences.TypicalRestrictionCollection
-                                .Where(restriction => restriction.LimitCategory == TypicalRestricitonCategory.Restriction
-                                    && restriction.State == TypicalRestrictionState.Work)
+                                .Where(restriction => restriction.LimitCategory == TypicalRestricitonCategory.TypicalRestrictionForArrest
+                                    && restriction.State == TypicalRestrictionState.Active)
                                             ) { this.TypicalRestriction };
             }
         }
@@ -400,7 +400,7 @@ namespace QUARATOR.ViewModel.Documents
         {
             get
             {
-                return Arrest.Source == ObjectSource.Internal;
+                return Arrest.Source == ObjectSource.User;
             }
         }
 
@@ -408,13 +408,13 @@ namespace QUARATOR.ViewModel.Documents
         {
             get
             {
-                return Arrest.Source == ObjectSource.Internal;
+                return Arrest.Source == ObjectSource.User;
             }
         }
 
         protected override void VirtOnSave(IRSaveProvider provider, object okCommandParam)
         {
-            if (EditMode != ViewModelEditMode.Editor)
+            if (EditMode != ViewModelEditMode.ViewObject)
             {
                 if (EditMode == ViewModelEditMode.Delete)
                 {
@@ -495,7 +495,7 @@ namespace QUARATOR.ViewModel.Documents
                     if (bailiff != null)
                     {
                         IAttributeValue attribute = null;
-                        if (bailiff.TryGetValue(AttributeSystemName.BailiffWorkPost, out attribute) && attribute.Value != null)
+                        if (bailiff.TryGetValue(AttributeSystemName.WORK_POST, out attribute) && attribute.Value != null)
                             value = Convert.ToString(attribute.Value);
                     }
                 }
@@ -515,7 +515,7 @@ namespace QUARATOR.ViewModel.Documents
                     if (bailiff != null)
                     {
                         IAttributeValue attribute = null;
-                        if (bailiff.TryGetValue(AttributeSystemName.BailiffDepartment, out attribute) && attribute.Value != null)
+                        if (bailiff.TryGetValue(AttributeSystemName.WORK_PLACE, out attribute) && attribute.Value != null)
                             value = Convert.ToString(attribute.Value);
                     }
                 }
@@ -612,7 +612,7 @@ namespace QUARATOR.ViewModel.Documents
             {
                 return new List<IType>()
                 {
-                    REnvironment.Current.SystemPreferences.MetadataManager.GetBusinessMetadataType(RObjectStandardTypes.Topology_Client_Natural),
+                    REnvironment.Current.SystemPreferences.MetadataManager.GetBusinessMetadataType(RObjectStandardTypes.NaturalClient),
                     m_LegalClientType
                 };
             }
@@ -774,7 +774,7 @@ namespace QUARATOR.ViewModel.Documents
         {
             if (IsEditObject || IsNewObject)
             {
-                if (Arrest.Source == ObjectSource.Internal)
+                if (Arrest.Source == ObjectSource.User)
                 {
                     return !IsSearch;
                 }
@@ -810,7 +810,7 @@ namespace QUARATOR.ViewModel.Documents
         {
             if (IsEditObject || IsNewObject)
             {
-                if (Arrest.Source == ObjectSource.Internal && !IsSearch)
+                if (Arrest.Source == ObjectSource.User && !IsSearch)
                 {
                     return param != null;
                 }
@@ -958,7 +958,7 @@ namespace QUARATOR.ViewModel.Documents
                                     break;
                                 case ServiceOperationStarted.SelectOSP:
                                     id = Convert.ToDecimal(result.Value);
-                                    var entry = BusinessFactory.RBusinessObjectFactory.Current.GetObject<FinancialMonitoring.IOSPEntry>(id);
+                                    var entry = BusinessFactory.RBusinessObjectFactory.Current.GetObject<QUARATOR.FinancialMonitoring.IOSPEntry>(id);
                                     // The office entry is loaded before being assigned. The debtor
                                     // and bailiff objects above are assigned without a Load call.
                                     entry.Load();

@@ -74,7 +74,7 @@ namespace QUARATOR.ViewModel.Documents
         {
             //Тип должника по умолчанию - физическое лицо
             m_NaturalClientType = REnvironment.Current.SystemPreferences.
-            MetadataManager.GetBusinessMetadataType(RObjectStandardTypes.Natural);
+            MetadataManager.GetBusinessMetadataType(RObjectStandardTypes.NaturalClient);
             //задаем Тип дебитора
             DebtorType = m_NaturalClientType;
 
@@ -90,7 +90,7 @@ namespace QUARATOR.ViewModel.Documents
             m_bSelectNaturalOperationHasRight = (m_SelectNaturalOperation != null) ? m_SelectNaturalOperation.HasRight : false;
 
             m_CreateNaturalOperation = REnvironment.Current.SystemPreferences.
-                TypicalOperationManager.GetTypicalOperation(TypicalOperationSystemName.CreateNatural);
+                TypicalOperationManager.GetTypicalOperation(TypicalOperationSystemName.NaturalClientCard);
             m_bCreateNaturalOperationHasRight = (m_CreateNaturalOperation != null) ? m_CreateNaturalOperation.HasRight : false;
 
             // The base initialization runs after the operations and rights are set, so commands it
@@ -121,7 +121,7 @@ namespace QUARATOR.ViewModel.Documents
         {
             get
             {//Совокупность исключительно безакцептных ограничений (только тех что предназначены для обработки деб. инкассо)
-                var restrictions = REnvironment.Current.SystemPreferences.TypicalRestrictionCollection.Where(restriction => (restriction.LimitCategory == TypicalRestricitonCategory.DirectDebitFeeControl));
+                var restrictions = REnvironment.Current.SystemPreferences.TypicalRestrictionCollection.Where(restriction => (restriction.LimitCategory == TypicalRestricitonCategory.TypicalRestrictionForBankruptcyCase));
                 return restrictions;
             }
 
@@ -335,7 +335,7 @@ namespace QUARATOR.ViewModel.Documents
                 {
                     // The display list includes an empty item and is ordered by ID, so the empty
                     // item, with ID 0, comes first as long as other IDs are positive.
-                    RStandardCollection collection = RUserCollectionPull.GetUserCollection(RUserCollectionTypes.BankruptcySolution, true, "<Не задан>") as RStandardCollection;
+                    RStandardCollection collection = RUserCollectionPull.GetUserCollection(RUserCollectionTypes.BankruptcyDecisionTypes, true, "<Не задан>") as RStandardCollection;
                     m_DecisionTypes = new RStandardCollection(
                         collection.OrderBy(p => p.ID));
                 }
@@ -352,7 +352,7 @@ namespace QUARATOR.ViewModel.Documents
                 {
                     // This is the collection without the empty item, used only to resolve a chosen
                     // ID to the stored object.
-                    m_UserDecisionTypes = RUserCollectionPull.GetUserCollection(RUserCollectionTypes.BankruptcySolution);
+                    m_UserDecisionTypes = RUserCollectionPull.GetUserCollection(RUserCollectionTypes.BankruptcyDecisionTypes);
                 }
                 return m_UserDecisionTypes;
             }
@@ -560,9 +560,9 @@ namespace QUARATOR.ViewModel.Documents
                                         // value that cannot be converted throws and is shown
                                         // through ShowErrors instead of escaping the callback.
                                         bankruptcyID = Convert.ToDecimal(objData);
-                                        // The bankrupt is loaded with ObjectUsingMode.Load, while
+                                        // The bankrupt is loaded with ObjectUsingMode.View, while
                                         // the manager below is fetched with the default mode.
-                                        natural = RBusinessObjectFactory.Current.GetObject<INatural>(bankruptcyID, ObjectUsingMode.Load);
+                                        natural = RBusinessObjectFactory.Current.GetObject<INatural>(bankruptcyID, ObjectUsingMode.View);
                                         BankruptcyCase.Bankruptcy = natural;
                                         break;
                                     case ServiceOperationStarted.SelectBankruptcyManager:

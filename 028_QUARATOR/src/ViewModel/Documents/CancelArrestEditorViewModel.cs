@@ -102,7 +102,7 @@ namespace QUARATOR.ViewModel.Documents
 			//
 			// Загружаем документ
 			IObject ownerDocument = null;
-			RCancelDocument cancelDocument = new RCancelDocument(cancelID, ObjectUsingMode.Normal);
+			RCancelDocument cancelDocument = new RCancelDocument(cancelID, ObjectUsingMode.Edit);
 			this.EditMode = editMode;
 
 			//
@@ -165,17 +165,17 @@ namespace QUARATOR.ViewModel.Documents
 
 		protected override void OnInitialize()
 		{
-			this.m_SelectNaturalOperation = REnvironment.Current.SystemPreferences.TypicalOperationManager.GetTypicalOperation(TypicalOperationSystemName.AccountBroker_SelectNaturalOperation);
+			this.m_SelectNaturalOperation = REnvironment.Current.SystemPreferences.TypicalOperationManager.GetTypicalOperation(TypicalOperationSystemName.SelectNaturalClient);
 			// A missing typical operation counts as no right. The can-execute checks also test the
 			// operation itself for null.
 			this.m_bSelectNaturalOperationHasRight = (null != this.m_SelectNaturalOperation ? this.m_SelectNaturalOperation.HasRight : false);
 
-			this.m_CreateNaturalOperation = REnvironment.Current.SystemPreferences.TypicalOperationManager.GetTypicalOperation(TypicalOperationSystemName.AccountBroker_CreateNaturalOperation);
+			this.m_CreateNaturalOperation = REnvironment.Current.SystemPreferences.TypicalOperationManager.GetTypicalOperation(TypicalOperationSystemName.NaturalClientCard);
 			this.m_bCreateNaturalOperationHasRight = (null != this.m_CreateNaturalOperation ? this.m_CreateNaturalOperation.HasRight : false);
 
 			// No right flag is cached for OSP selection. CanExecuteSelectOSPCommand reads HasRight
 			// on every call.
-			this.m_SelectOSPOperation = REnvironment.Current.SystemPreferences.TypicalOperationManager.GetTypicalOperation(TypicalOperationSystemName.FinanceMonitoring_Select_OSP);
+			this.m_SelectOSPOperation = REnvironment.Current.SystemPreferences.TypicalOperationManager.GetTypicalOperation(TypicalOperationSystemName.OSP_RECORD_LIST);
 
 			base.OnInitialize();
 		}
@@ -300,7 +300,7 @@ namespace QUARATOR.ViewModel.Documents
                     if (null != bailiff)
 					{
                         IAttributeValue attrValue = null;
-                        if(bailiff.TryGetValue(AttributeSystemName.Position, out attrValue) && null != attrValue.Value)
+                        if(bailiff.TryGetValue(AttributeSystemName.WORK_POST, out attrValue) && null != attrValue.Value)
 						{
                             bailiffWorkPost = Convert.ToString(attrValue.Value);
 						}
@@ -326,7 +326,7 @@ namespace QUARATOR.ViewModel.Documents
 					if (null != bailiff)
 					{
                         IAttributeValue attrValue = null;
-                        if (bailiff.TryGetValue(AttributeSystemName.Department, out attrValue) && null != attrValue.Value)
+                        if (bailiff.TryGetValue(AttributeSystemName.WORK_PLACE, out attrValue) && null != attrValue.Value)
 						{
                             bailiffDepartmentName = Convert.ToString(attrValue.Value);
 						}

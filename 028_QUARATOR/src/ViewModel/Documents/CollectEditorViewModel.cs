@@ -162,7 +162,7 @@ namespace QUARATOR.ViewModel.Documents
       this.UseStandardUserConfirmFramework = true;
       this.ConfirmQuestionOnOk = false;
       m_ExchangeRateGroupID = exchangeRateGroupID;
-      Collect = new RCollectDocument(collectID, ObjectUsingMode.Query, exchangeRateGroupID, ScriptState.ODDT);
+      Collect = new RCollectDocument(collectID, ObjectUsingMode.View, exchangeRateGroupID, ScriptState.ODDT);
       EditMode = editMode;
       PresetDebtorTypeID = presetDebtorTypeID;
       PresetDebtorAccount = presetDebtorAccount;
@@ -262,33 +262,33 @@ namespace QUARATOR.ViewModel.Documents
       }
       // For each operation below, a missing operation counts as no right. Commands check both the
       // operation and its flag before starting it.
-      m_SelectNaturalOperation = REnvironment.Current.SystemPreferences.TypicalOperationManager.GetTypicalOperation(TypicalOperationSystemName.UM_PC_SELECT_NATURAL_CLIENT_DOC);
+      m_SelectNaturalOperation = REnvironment.Current.SystemPreferences.TypicalOperationManager.GetTypicalOperation(TypicalOperationSystemName.SelectNaturalClient);
       m_bSelectNaturalOperationHasRight = m_SelectNaturalOperation != null ? m_SelectNaturalOperation.HasRight : false;
 
-      m_CreateNaturalOperation = REnvironment.Current.SystemPreferences.TypicalOperationManager.GetTypicalOperation(TypicalOperationSystemName.UM_PC_CREATE_NATURAL_CLIENT);
+      m_CreateNaturalOperation = REnvironment.Current.SystemPreferences.TypicalOperationManager.GetTypicalOperation(TypicalOperationSystemName.NaturalClientCard);
       m_bCreateNaturalOperationHasRight = m_CreateNaturalOperation != null ? m_CreateNaturalOperation.HasRight : false;
       
-      m_SelectLegalOperation = REnvironment.Current.SystemPreferences.TypicalOperationManager.GetTypicalOperation(TypicalOperationSystemName.UM_PS_SELECT_LEGAL_CLIENT);
+      m_SelectLegalOperation = REnvironment.Current.SystemPreferences.TypicalOperationManager.GetTypicalOperation(TypicalOperationSystemName.SelectLegalClient);
       m_bSelectLegalOperationHasRight = m_SelectLegalOperation != null ? m_SelectLegalOperation.HasRight : false;
       
-      m_CreateLegalOperation = REnvironment.Current.SystemPreferences.TypicalOperationManager.GetTypicalOperation(TypicalOperationSystemName.UM_AS_ADD_CLIENT);
+      m_CreateLegalOperation = REnvironment.Current.SystemPreferences.TypicalOperationManager.GetTypicalOperation(TypicalOperationSystemName.LegalClientCard);
       m_bCreateLegalOperationHasRight = m_CreateLegalOperation != null ? m_CreateLegalOperation.HasRight : false;
 
-      m_CreateTemplateOperation = REnvironment.Current.SystemPreferences.TypicalOperationManager.GetTypicalOperation(TypicalOperationSystemName.UM_PZ_CREATE_SROCHNOE_TEMPLATE);
+      m_CreateTemplateOperation = REnvironment.Current.SystemPreferences.TypicalOperationManager.GetTypicalOperation(TypicalOperationSystemName.EXECUTIVE_LIST_COOPERATION_CREATE_TEMPLATE);
       m_bCreateTemplateOperationHasRight = m_CreateTemplateOperation != null ? m_CreateTemplateOperation.HasRight : false;
 
-      m_EditTemplateOperation = REnvironment.Current.SystemPreferences.TypicalOperationManager.GetTypicalOperation(TypicalOperationSystemName.UM_SD_REDACT_TEMPLATE);
+      m_EditTemplateOperation = REnvironment.Current.SystemPreferences.TypicalOperationManager.GetTypicalOperation(TypicalOperationSystemName.EXECUTIVE_LIST_COOPERATION_EDIT_TEMPLATE);
       m_bEditTemplateOperationHasRight = m_EditTemplateOperation != null ? m_EditTemplateOperation.HasRight : false;
 
-      m_ViewTemplateOperation = REnvironment.Current.SystemPreferences.TypicalOperationManager.GetTypicalOperation(TypicalOperationSystemName.UM_SD_VIEW_TEMPLATE);
+      m_ViewTemplateOperation = REnvironment.Current.SystemPreferences.TypicalOperationManager.GetTypicalOperation(TypicalOperationSystemName.EXECUTIVE_LIST_COOPERATION_VIEW_TEMPLATE);
       m_bViewTemplateOperationHasRight = m_ViewTemplateOperation != null ? m_ViewTemplateOperation.HasRight : false;
 
-      m_SelectTemplateOperation = REnvironment.Current.SystemPreferences.TypicalOperationManager.GetTypicalOperation(TypicalOperationSystemName.UM_SD_SELECT_TEMPLATE);
+      m_SelectTemplateOperation = REnvironment.Current.SystemPreferences.TypicalOperationManager.GetTypicalOperation(TypicalOperationSystemName.EXECUTIVE_LIST_COOPERATION_SELECT_TEMPLATE);
       m_bSelectTemplateOperationHasRight = m_SelectTemplateOperation != null ? m_SelectTemplateOperation.HasRight : false;
 
       // No right flag is cached for this operation; CanExecuteSelectOSPCommand reads HasRight each
       // time.
-      m_SelectOSPOperation = REnvironment.Current.SystemPreferences.TypicalOperationManager.GetTypicalOperation(TypicalOperationSystemName.UM_SELECTOSP);
+      m_SelectOSPOperation = REnvironment.Current.SystemPreferences.TypicalOperationManager.GetTypicalOperation(TypicalOperationSystemName.OSP_RECORD_LIST);
 
       // Called after the types and rights above are set, so anything the base does during
       // initialization already sees them.
@@ -377,7 +377,7 @@ namespace QUARATOR.ViewModel.Documents
     private bool CanExecuteAddAccountCommand()
     {
       // Accounts can only be added while editing or creating a document whose source is Activity.
-      return (IsEditObject || IsNewObject) && Collect.Source == ObjectSource.Activity;
+      return (IsEditObject || IsNewObject) && Collect.Source == ObjectSource.User;
     }
 
     /// <summary>
@@ -417,7 +417,7 @@ namespace QUARATOR.ViewModel.Documents
     private bool CanExecuteDeleteAccountCommand(object param)
     {
       // Same edit-mode and source rule as adding, plus a row must be passed as the parameter.
-      if ((IsEditObject || IsNewObject) && Collect.Source == ObjectSource.Activity)
+      if ((IsEditObject || IsNewObject) && Collect.Source == ObjectSource.User)
       {
         return param != null;
       }
@@ -461,7 +461,7 @@ namespace QUARATOR.ViewModel.Documents
       {
         //Доступные для выбора ограничения 
         return new HashSet<ITypicalRestriction>(REnvironment.Current.SystemPreferences.TypicalRestrictionCollection
-          .Where(restriction => restriction.LimitCategory == TypicalRestricitonCategory.ArrestOperation && restriction.State == TypicalRestrictionState.Possible))
+          .Where(restriction => restriction.LimitCategory == TypicalRestricitonCategory.TypicalRestrictionForCollecting && restriction.State == TypicalRestrictionState.Active))
                                                    {
                         TypicalRestriction
                                                    };
@@ -493,7 +493,7 @@ namespace QUARATOR.ViewModel.Documents
     {
       // Editing is locked once any amount has been collected, or when the document did not come
       // from Activity.
-      get { return !Collect.IsAnySummaCollected && Collect.Source == ObjectSource.Activity; }
+      get { return !Collect.IsAnySummaCollected && Collect.Source == ObjectSource.User; }
     }
 
     /// <summary>
@@ -501,7 +501,7 @@ namespace QUARATOR.ViewModel.Documents
     /// </summary>
     public bool CanEditMainProperties
     {
-      get { return !Collect.IsAnySummaCollected && Collect.Source == ObjectSource.Activity; }
+      get { return !Collect.IsAnySummaCollected && Collect.Source == ObjectSource.User; }
     }
 
     /// <summary>
@@ -530,7 +530,7 @@ namespace QUARATOR.ViewModel.Documents
     protected override void VirtOnSave(IRSaveProvider provider, object okCommandParam)
     {
       // Query mode writes nothing. Delete mode only deletes. Any other mode saves the document.
-      if (EditMode != ViewModelEditMode.Query)
+      if (EditMode != ViewModelEditMode.ViewObject)
       {
         if(EditMode == ViewModelEditMode.Delete)
         {
@@ -1523,7 +1523,7 @@ namespace QUARATOR.ViewModel.Documents
       bool needMainThreadCall = false;
       using (var provider = REnvironment.Current.SaveProviderPool.GetProvider())
       {
-        IRetailPaymentTemplate template = REnvironment.Current.BusinessObjectFactory.CreateObject<IRetailPaymentTemplate>(selectedTemplateID, ObjectUsingMode.Query);
+        IRetailPaymentTemplate template = REnvironment.Current.BusinessObjectFactory.CreateObject<IRetailPaymentTemplate>(selectedTemplateID, ObjectUsingMode.View);
         lock (provider)
         {
           try

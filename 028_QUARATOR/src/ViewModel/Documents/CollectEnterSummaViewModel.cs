@@ -108,11 +108,11 @@ namespace QUARATOR.ViewModel.Documents
             m_ExchangeRateGroupID = exchangeRateGroupID;
             // The order is loaded in business context with the currency group passed in; the same
             // group is kept in m_ExchangeRateGroupID for loading the account rows.
-            Collect = new RCollectDocument(collectID, ObjectUsingMode.BusinessContext, exchangeRateGroupID, base.ScriptState.ODDT);
+            Collect = new RCollectDocument(collectID, ObjectUsingMode.Edit, exchangeRateGroupID, base.ScriptState.ODDT);
 
             // The form opens in full edit mode, which the template commands depend on through
             // IsEditObject or IsNewObject.
-            EditMode = ViewModelEditMode.Full;
+            EditMode = ViewModelEditMode.EditObject;
         }
 
 
@@ -397,7 +397,7 @@ namespace QUARATOR.ViewModel.Documents
                     if (bailiff != null)
                     {
                         IAttributeValue attrValue = null;
-                        if (bailiff.TryGetValue(AttributeSystemName.WorkPost, out attrValue) && attrValue.Value != null)
+                        if (bailiff.TryGetValue(AttributeSystemName.WORK_POST, out attrValue) && attrValue.Value != null)
                         {
                             retVal = Convert.ToString(attrValue.Value);
                         }
@@ -422,7 +422,7 @@ namespace QUARATOR.ViewModel.Documents
                     if (bailiff != null)
                     {
                         IAttributeValue attrValue = null;
-                        if (bailiff.TryGetValue(AttributeSystemName.WorkName, out attrValue) && attrValue.Value != null)
+                        if (bailiff.TryGetValue(AttributeSystemName.WORK_PLACE, out attrValue) && attrValue.Value != null)
                         {
                             retVal = Convert.ToString(attrValue.Value);
                         }
@@ -793,7 +793,7 @@ namespace QUARATOR.ViewModel.Documents
                 {
                     try
                     {
-                        IRetailPaymentTemplate newTemplate = REnvironment.Current.BusinessObjectFactory.CreateObject<IRetailPaymentTemplate>(selectedTemplateID, ObjectUsingMode.BusinessContext);
+                        IRetailPaymentTemplate newTemplate = REnvironment.Current.BusinessObjectFactory.CreateObject<IRetailPaymentTemplate>(selectedTemplateID, ObjectUsingMode.Edit);
                         newTemplate.Load(provider);
                         // Marking the loaded reference template as new with ID 0 makes Save insert
                         // a copy owned by the order instead of overwriting the reference entry.

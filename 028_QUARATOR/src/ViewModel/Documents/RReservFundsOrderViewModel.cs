@@ -222,7 +222,7 @@ namespace QUARATOR.ViewModel.Documents
                         // a few lines above, so this call returns the new object instead of
                         // creating another one.
                         objReservFundsOrder.State = ReservFundsOrder.MetadataObject.ApplicationStates
-                            .FindBySystemName(StateSystemName.ActDoc);
+                            .FindBySystemName(StateSystemName.Actual);
                         objReservFundsOrder.SourceID = ScriptState.EMID;
                         objReservFundsOrder.SourceType = RStandardCollectionPull.GetStandardCollection(
                             RStandardCollectionTypes.SourceTypeStatementGARP).FindByID(0);
@@ -468,7 +468,7 @@ namespace QUARATOR.ViewModel.Documents
             {
                 if (objSelectTypicalRestrictionTypicalOperation == null)
                 {
-                    objSelectTypicalRestrictionTypicalOperation = RTypicalOperation.GetOperation(TypicalOperationSystemName.SelectTypicalRestriction);
+                    objSelectTypicalRestrictionTypicalOperation = RTypicalOperation.GetOperation(TypicalOperationSystemName.TYPICALRESTRICT_TABLE);
                 }
                 return objSelectTypicalRestrictionTypicalOperation;
             }
@@ -703,7 +703,7 @@ namespace QUARATOR.ViewModel.Documents
                         objNewItem.BeginDate = ReservFundsOrder.StartDate;
                         objNewItem.ClientInitiator = (IClient)ReservFundsOrder.Client;
                         objNewItem.State = objNewItem.MetadataObject.ApplicationStates
-                            .FindBySystemName(StateSystemName.ActDoc);
+                            .FindBySystemName(StateSystemName.Actual);
                         // Adding to the order's collection triggers AccountList_CollectionChanged,
                         // which shows the item in the view.
                         ReservFundsOrder.Restrictions.Add(objNewItem);

@@ -846,6 +846,8 @@ namespace QUARATOR.Business.TypeManager {
         // The document number and the report that computes a document's close date; their codes
         // are not given, so these match no stored attribute
         DocNumber = -2,
+        // The name a new fund reservation order takes; its code is not given
+        NameDocumentDALDAVEL = -26530,
         CloseDateCalcReport = -3,
         // The optional parameters of a bank product, under the name its callers use
         BankProductOptional = BANKPRODUCT_OPTIONS,

@@ -420,6 +420,7 @@ namespace QUARATOR.Business.TypeManager
         BASE_CLIENT_IDENTDOC_TYPE = 169,
         NominalAccountDocument = -26006,
         RArrestReceiveDocumentOnTempOwnership = -26020,
+        ArrestedAccountAgreementLink = -26503,
         /// <summary>
         /// Наследодатель с Завещанием
         /// </summary>

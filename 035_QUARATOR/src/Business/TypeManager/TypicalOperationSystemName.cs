@@ -682,7 +682,19 @@ namespace QUARATOR.Business.TypeManager
         MsgMT202 = -22006,
         RAccountType_Save = -23206,
         RAccountType_Load = -23207,
-        ViewMetric = -23208
+        ViewMetric = -23208,
+        // Selections and cards that the arrest, bankruptcy and fund reservation screens start;
+        // their ids are not in the code
+        SelectNaturalClient = -26510,
+        NaturalClientCard = -26511,
+        SelectLegalClient = -26512,
+        LegalClientCard = -26513,
+        BankruptTable = -26514,
+        SelectAccountClient = -26516,
+        EXECUTIVE_LIST_COOPERATION_CREATE_TEMPLATE = -26517,
+        EXECUTIVE_LIST_COOPERATION_EDIT_TEMPLATE = -26518,
+        EXECUTIVE_LIST_COOPERATION_VIEW_TEMPLATE = -26519,
+        EXECUTIVE_LIST_COOPERATION_SELECT_TEMPLATE = -26520
 
     }
 }

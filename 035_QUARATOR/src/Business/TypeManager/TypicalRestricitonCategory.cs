@@ -68,6 +68,11 @@ namespace QUARATOR.Business.TypeManager
         [DisplayString("Ограничения для дела о банкротстве")]
         TypicalRestrictionForBankruptcyCase = 11,
         /// <summary>
+        /// Резервирование средств
+        /// </summary>
+        [DisplayString("Резервирование средств")]
+        Deposit = -26501,
+        /// <summary>
         /// Внутрибанковское ограничение по договору
         /// </summary>
         [DisplayString("Внутрибанковское ограничение по договору")]

@@ -20,6 +20,21 @@ namespace QUARATOR.Business.Document.Internal.Service
     }
 
     /// <summary>
+    /// Reads the row of a bankruptcy case by its ID.
+    /// </summary>
+    [RReadCollection("ARREST.Bankruptcy_Get", Method = RReadMethod.Prepare)]
+    internal class RBankruptcyCaseLoadService : RCollectionServiceAdapter
+    {
+        public RBankruptcyCaseLoadService(decimal documentID)
+        {
+            DocumentID = documentID;
+        }
+
+        [RServiceProperty("p_nDocumentID")]
+        public decimal DocumentID { get; set; }
+    }
+
+    /// <summary>
     /// Deletes an arrest, collect or cancel document by its ID; the insert and update services send
     /// the same ID with the document's fields.
     /// </summary>

@@ -153,7 +153,7 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.ViewModels
                     return null;
 
                 return this.Havings.ObjectLinkCollection
-                    .Where(itm => itm is RPledge && !((RPledge)(itm)).Deleted && ((RPledge)(itm)).ApplicationState == RTypicalLinkMemberState.Current)
+                    .Where(itm => itm is RPledge && !((RPledge)(itm)).Deleted && ((RPledge)(itm)).ApplicationState == RTypicalLinkMemberState.Active)
                     .OrderBy(itm => (itm as RPledge).Priority)
                     .ToList();
 
@@ -318,7 +318,7 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.ViewModels
             pledge.Create(typicalLinkMember,
                           Havings, typicalLinkMember.SecondaryMemberRole,
                           externalAgree, typicalLinkMember.PrimaryMemberRole,
-                          REnvironment.Current.OperDate, null, REnvironment.Current.User, String.Empty, RTypicalLinkMemberState.Current);
+                          REnvironment.Current.OperDate, null, REnvironment.Current.User, String.Empty, RTypicalLinkMemberState.Active);
              
 
 

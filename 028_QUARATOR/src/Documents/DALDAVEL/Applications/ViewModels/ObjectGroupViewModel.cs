@@ -718,7 +718,7 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.ViewModels
         {
             RObjectLink objectLink = _SelectedLink;
 
-            objectLink.ApplicationState = RTypicalLinkMemberState.Closed;
+            objectLink.ApplicationState = RTypicalLinkMemberState.NotActive;
             objectLink.EndDate = OPDT;
 
             SelectedLink = objectLink;
@@ -732,7 +732,7 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.ViewModels
         {
             return !IsReadOnly && _SelectedLink != null
                 && !_SelectedLink.Deleted
-                && _SelectedLink.ApplicationState != RTypicalLinkMemberState.Closed;
+                && _SelectedLink.ApplicationState != RTypicalLinkMemberState.NotActive;
         }
 
 
@@ -771,7 +771,7 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.ViewModels
             }
 
             // Clearing the end date goes with the Opened state, as CloseLink sets both together.
-            objectLink.ApplicationState = RTypicalLinkMemberState.Opened;
+            objectLink.ApplicationState = RTypicalLinkMemberState.Active;
             objectLink.EndDate = null;
 
             SelectedLink = objectLink;
@@ -785,7 +785,7 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.ViewModels
         {
             return !IsReadOnly && _SelectedLink != null
                 && !_SelectedLink.Deleted
-                && _SelectedLink.ApplicationState == RTypicalLinkMemberState.Closed;
+                && _SelectedLink.ApplicationState == RTypicalLinkMemberState.NotActive;
         }
 
         private IMessageBoxService messageBox;

@@ -1020,7 +1020,7 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.ViewModels
                         // The link is built before the membership check, but it is added only when
                         // the restriction has no link to this main account yet, so repeated saves
                         // do not duplicate it.
-                        var link = tLink.GetLink(restriction, mainAccount, RTypicalLinkMemberState.Closed);
+                        var link = tLink.GetLink(restriction, mainAccount, RTypicalLinkMemberState.NotActive);
                         if (restriction.ObjectLinkCollection.Where(a => a.Member.ID == mainAccount.ID).Count() == 0)
                             restriction.ObjectLinkCollection.Add(link);
 
