@@ -26,6 +26,10 @@ namespace QUARATOR.FinancialMonitoring
 		/// Да, с подтверждением перед выполнением операции
 		/// </summary>
 		YesDelayedConfirmation
+,
+		// The options of the check of a changed client that the stop-list phase reads; their codes are not given in the code
+		ForCurrentSearch = -23441,
+		ForCurrentSearchFirstElseForAllOthers = -23442
 	}
     /// <summary>
     /// Флаги проверки клиента в стоп-листе

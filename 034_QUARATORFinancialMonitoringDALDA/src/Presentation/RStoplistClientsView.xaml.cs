@@ -115,7 +115,7 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Presentation
         #region Private Fields
 
         private RAddressCollection m_SelectedClientAddressCollection = new RAddressCollection();
-        private RClientIdentDocCollection m_SelectedClientIdentDocCollection = new RClientIdentDocCollection();
+        private RClientIdentDocCollection m_SelectedClientIdentDocCollection = new RClientIdentDocCollection(null);
 
         #endregion
     }

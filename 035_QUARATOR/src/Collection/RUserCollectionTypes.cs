@@ -469,6 +469,17 @@ namespace QUARATOR.Collection
         // Financial monitoring lists whose database ids are not given in the code
         SuspiciousOperationsGlobalVocabularyType = -23152,
         SuspectOperation_MandatoryControl_Reserve = -23153,
+        SuspectOperation_MandatoryControl_Code4007 = -23451,
+        SuspectOperation_MandatoryControl_Code8001 = -23452,
+        SuspectOperation_MandatoryControl_Code9001 = -23453,
+        SuspiciousOperationOpinions = -23454,
+        // The stop-list option of how a changed client is checked; its database id is not given in the code
+        USERCOLL_STOPLIST_OPTIONS_FOR_SUBJECT_CHECK_FOR_CHANGE = -23455,
+        // Ligature templates of the bars of gold, silver, platinum and palladium; their database ids are not given in the code
+        AuLigatureTemplates = -23456,
+        AgLigatureTemplates = -23457,
+        PtLigatureTemplates = -23458,
+        PdLigatureTemplates = -23459,
         // Payment screens' user collections whose database ids are not given in the code
         NtocCollection = -22201,
         UseToken = -22202,

@@ -9,6 +9,7 @@ using QUARATOR.Activity.Core;
 using QUARATOR.CoreActivities.Applications.RoleDescriptors;
 using QUARATOR.ViewModel.Core;
 using QUARATOR.Financial.DALDAVEL.Applications.Activities;
+using WorkModeType = QUARATOR.Financial.DALDAVEL.Applications.Activities.WorkModeType;
 using QUARATOR.AddressService.RWS.Applications.ViewModels;
 using QUARATOR.CoreActivities.Applications.Services;
 using QUARATOR.Core;
@@ -75,7 +76,7 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.ViewModels
                 objBarOfPreciousMetal.New = true;
                 objBarOfPreciousMetal.Owner = RBusinessObjectFactory.Current.GetObject(objActivity.BarOfPreciousMetalOwnerID.Value, objActivity.BarOfPreciousMetalOwnerTypeID.Value) as RObject;
                 objBarOfPreciousMetal.SourceObjectID = this.ScriptState.EMID;
-                objBarOfPreciousMetal.SourceObjectType = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.BusinessObjectType).FindByID(0);
+                objBarOfPreciousMetal.SourceObjectType = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.BarSourceOperationType).FindByID(0);
                 objBarOfPreciousMetal.RegisterDate = DateTime.Now;
                 objBarOfPreciousMetal.YearOfProduction = DateTime.Now.Year;
                 objBarOfPreciousMetal.UnitOfMass = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.UnitOfMass).FindByID("г.");
@@ -86,7 +87,7 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.ViewModels
                 // lifetime of this view model.
                 if (objActivity.MaterialID != null && objActivity.MaterialID > 0)
                 {
-                    objBarOfPreciousMetal.Material = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.BarOfPreciousMetalMaterials).FindByID((int)objActivity.MaterialID.Value);
+                    objBarOfPreciousMetal.Material = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.BarMaterial).FindByID((int)objActivity.MaterialID.Value);
                     bIsMaterialComboEnabled = false;
                 }
 
@@ -234,7 +235,7 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.ViewModels
         {
             get
             {
-                return RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.BarOfPreciousMetalMaterials);
+                return RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.BarMaterial);
             }
         }
 
@@ -242,7 +243,7 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.ViewModels
         {
             get
             {
-                return RUserCollectionPull.GetUserCollection(RUserCollectionTypes.MelnofenMetalFactories);
+                return RUserCollectionPull.GetUserCollection(RUserCollectionTypes.FactoriesList);
             }
         }
 
@@ -302,7 +303,7 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.ViewModels
         {
             get
             {
-                return RUserCollectionPull.GetUserCollection(RUserCollectionTypes.MelnofenMetalQualityTypes);
+                return RUserCollectionPull.GetUserCollection(RUserCollectionTypes.BarQualityIndicator);
             }
         }
 

@@ -18,6 +18,7 @@ using QUARATOR.BusinessFactory;
 using QUARATOR.Common;
 using QUARATOR.Core;
 using QUARATOR.Financial.DALDAVEL.Applications.Activities;
+using WorkModeType = QUARATOR.Financial.DALDAVEL.Applications.Activities.WorkModeType;
 using QUARATOR.ViewModel.Core;
 
 namespace QUARATOR.Financial.DALDAVEL.Applications.ViewModels

@@ -297,14 +297,14 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.ViewModels {
                 RemoveError("StoplistSubjectNumber");
             }
             // Вид имущества
-            if(SelectedAssetsType == FrozenAssetsType.UndefinedValue) {
+            if(SelectedAssetsType == FrozenAssetsType.NotSet) {
                 AddError("SelectedAssetsType", new RError("TEXT", "Вид имущества должен быть задан"));
             }
             else {
                 RemoveError("SelectedAssetsType");
             }
             // Счет
-            if(SelectedAssetsType != FrozenAssetsType.StocksParams && SelectedAssetsType != FrozenAssetsType.SecurityPropertyValue) {
+            if(SelectedAssetsType != FrozenAssetsType.Stocks && SelectedAssetsType != FrozenAssetsType.SafeCell) {
                 if(string.IsNullOrWhiteSpace(AccountNumber)) {
                     AddError("AccountNumber", new RError("TEXT", "Счет должен быть задан"));
                 }
@@ -316,7 +316,7 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.ViewModels {
                 RemoveError("AccountNumber");
             }
             // Сумма
-            if(SelectedAssetsType == FrozenAssetsType.DepositSum || SelectedAssetsType == FrozenAssetsType.AccountRest || SelectedAssetsType == FrozenAssetsType.OtherCurrencyValue) {
+            if(SelectedAssetsType == FrozenAssetsType.Cashless || SelectedAssetsType == FrozenAssetsType.Cash || SelectedAssetsType == FrozenAssetsType.ElectronicAssets) {
                 // A zero amount counts as not set, the same as null. The Range attributes below
                 // also start at 1.
                 if(AssetsSumAmount == null || AssetsSumAmount == 0) {
@@ -339,7 +339,7 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.ViewModels {
             }
 
             //Параметры бумаг
-            if(SelectedAssetsType == FrozenAssetsType.StocksParams && SelectedStocksType == FrozenStocksType.UndefinedValue) {
+            if(SelectedAssetsType == FrozenAssetsType.Stocks && SelectedStocksType == FrozenStocksType.NotSet) {
                 AddError("SelectedStocksType", new RError("TEXT", "Тип ценных бумаг должен быть задан"));
             }
             else {
@@ -632,14 +632,14 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.ViewModels {
             // them.
             set {
                 Oes.FreezeAssetsInfo.AssetsType = value;
-                if(value == FrozenAssetsType.StocksParams || value == FrozenAssetsType.SecurityPropertyValue) {
+                if(value == FrozenAssetsType.Stocks || value == FrozenAssetsType.SafeCell) {
                     AccountNumber = string.Empty;
                 }
-                if(value == FrozenAssetsType.StocksParams || value == FrozenAssetsType.CommonDomainValue || value == FrozenAssetsType.getCheckValue || value == FrozenAssetsType.SecurityPropertyValue) {
+                if(value == FrozenAssetsType.Stocks || value == FrozenAssetsType.PreciousMetals || value == FrozenAssetsType.Other || value == FrozenAssetsType.SafeCell) {
                     Oes.FreezeAssetsInfo.AssetsSum = null;
                     Oes.FreezeAssetsInfo.AssetsSumInRubEquivalent = null;
                 }
-                if(value != FrozenAssetsType.StocksParams) {
+                if(value != FrozenAssetsType.Stocks) {
                     TotalMarketStockPriceAmount = null;
                     TotalNominalStockPriceAmount = null;
                 }
@@ -671,9 +671,9 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.ViewModels {
         /// </summary>
         public bool IsAccountNumberReadOnly {
             get {
-                return SelectedAssetsType == FrozenAssetsType.DepositSum ||
-                    SelectedAssetsType == FrozenAssetsType.CommonDomainValue ||
-                    SelectedAssetsType == FrozenAssetsType.getCheckValue;
+                return SelectedAssetsType == FrozenAssetsType.Cashless ||
+                    SelectedAssetsType == FrozenAssetsType.PreciousMetals ||
+                    SelectedAssetsType == FrozenAssetsType.Other;
             }
         }
         /// <summary>
@@ -681,13 +681,13 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.ViewModels {
         /// </summary>
         public bool IsAccountVisible {
             get {
-                return SelectedAssetsType != FrozenAssetsType.StocksParams && SelectedAssetsType != FrozenAssetsType.SecurityPropertyValue;
+                return SelectedAssetsType != FrozenAssetsType.Stocks && SelectedAssetsType != FrozenAssetsType.SafeCell;
             }
         }
 
         public bool IsClientVisible {
             get {
-                return SelectedAssetsType == FrozenAssetsType.DepositSum || SelectedAssetsType == FrozenAssetsType.CommonDomainValue;
+                return SelectedAssetsType == FrozenAssetsType.Cashless || SelectedAssetsType == FrozenAssetsType.PreciousMetals;
             }
         }
         /// <summary>
@@ -695,7 +695,7 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.ViewModels {
         /// </summary>
         public bool IsSumParamsVisible {
             get {
-                return SelectedAssetsType == FrozenAssetsType.DepositSum || SelectedAssetsType == FrozenAssetsType.AccountRest || SelectedAssetsType == FrozenAssetsType.OtherCurrencyValue;
+                return SelectedAssetsType == FrozenAssetsType.Cashless || SelectedAssetsType == FrozenAssetsType.Cash || SelectedAssetsType == FrozenAssetsType.ElectronicAssets;
             }
         }
         /// <summary>
@@ -703,7 +703,7 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.ViewModels {
         /// </summary>
         public bool IsStocksParamsVisible {
             get {
-                return SelectedAssetsType == FrozenAssetsType.StocksParams;
+                return SelectedAssetsType == FrozenAssetsType.Stocks;
             }
         }
         /// <summary>
@@ -1135,7 +1135,7 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.ViewModels {
 
         protected virtual bool SetAccountCommandCanExecute() {
             // Account selection is open only for the three kinds whose account field is read-only.
-            return (IsEditObject || IsNewObject) && (SelectedAssetsType == FrozenAssetsType.DepositSum || SelectedAssetsType == FrozenAssetsType.CommonDomainValue || SelectedAssetsType == FrozenAssetsType.getCheckValue);
+            return (IsEditObject || IsNewObject) && (SelectedAssetsType == FrozenAssetsType.Cashless || SelectedAssetsType == FrozenAssetsType.PreciousMetals || SelectedAssetsType == FrozenAssetsType.Other);
         }
         /// <summary>
         /// Типовая операция для выбора счета.
@@ -1266,7 +1266,7 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.ViewModels {
         protected virtual bool SetClientCommandCanExecute() {
             // Free client selection is allowed only while editing or creating, and only for asset
             // kinds where neither the account nor an undefined kind supplies the client.
-            return (IsEditObject || IsNewObject) && !(SelectedAssetsType == FrozenAssetsType.DepositSum || SelectedAssetsType == FrozenAssetsType.CommonDomainValue || SelectedAssetsType == FrozenAssetsType.getCheckValue || SelectedAssetsType == FrozenAssetsType.UndefinedValue);
+            return (IsEditObject || IsNewObject) && !(SelectedAssetsType == FrozenAssetsType.Cashless || SelectedAssetsType == FrozenAssetsType.PreciousMetals || SelectedAssetsType == FrozenAssetsType.Other || SelectedAssetsType == FrozenAssetsType.NotSet);
         }
 
         private void SetClientHandler(IActivity sender) {

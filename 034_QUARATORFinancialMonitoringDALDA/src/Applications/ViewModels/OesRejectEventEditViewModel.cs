@@ -62,7 +62,7 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.ViewModels
                     QUARATOR.Business.Client.IClient sampleClient = PhaseActivity.Client ?? PhaseActivity.Agree.Owner;
 
                     // Any client type other than CLIENT_NATURAL is treated as a legal entity.
-                    if (sampleClient.TypeID == QUARATOR.Core.RObjectStandardTypes.CLIENT_NATURAL)
+                    if (sampleClient.TypeID == (long)QUARATOR.Core.RObjectStandardTypes.NaturalClient)
                     {  
                         this.NaturalClient = HistoricalHelper.GetLastHistoricalClientState(sampleClient as QUARATOR.Business.Client.INatural);       
                         this.SelectedOesClientType = QUARATOR.FinancialMonitoring.Oes.OesMemberType.Natural;
@@ -279,7 +279,7 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.ViewModels
 
         protected virtual void CheckProperty()
         {
-            if(SelectedOesClientType == QUARATOR.FinancialMonitoring.Oes.OesMemberType.Unknown)
+            if(SelectedOesClientType == QUARATOR.FinancialMonitoring.Oes.OesMemberType.NotSet)
             {
                 AddError("SelectedOesClientType", new QUARATOR.Common.RError("TEXT", "Тип клиента должен быть задан"));
             }
@@ -310,7 +310,7 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.ViewModels
             {
                 // A stored natural member matches both the Natural and the SinglebusinessNatural
                 // selection.
-                isSame = ((SelectedOesClientType == QUARATOR.FinancialMonitoring.Oes.OesMemberType.Natural) || (SelectedOesClientType == QUARATOR.FinancialMonitoring.Oes.OesMemberType.SinglebusinessNatural));
+                isSame = ((SelectedOesClientType == QUARATOR.FinancialMonitoring.Oes.OesMemberType.Natural) || (SelectedOesClientType == QUARATOR.FinancialMonitoring.Oes.OesMemberType.NaturalEntrepreneur));
             }
             else if (m_OesRejectBase.ClientInfo.IsLegalMember)
             {
@@ -319,11 +319,11 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.ViewModels
             else if (m_OesRejectBase.ClientInfo is QUARATOR.FinancialMonitoring.Oes.ROesUnknownTypeMember)
             {
                 // A stored unknown-type member counts as unchanged only for the Error selection.
-                isSame = (SelectedOesClientType == QUARATOR.FinancialMonitoring.Oes.OesMemberType.Error); 
+                isSame = (SelectedOesClientType == QUARATOR.FinancialMonitoring.Oes.OesMemberType.UnknownTypeMember); 
             }
             else
             {
-                isSame = (SelectedOesClientType == QUARATOR.FinancialMonitoring.Oes.OesMemberType.Unknown);
+                isSame = (SelectedOesClientType == QUARATOR.FinancialMonitoring.Oes.OesMemberType.NotSet);
             }
 
             return !isSame;
@@ -341,7 +341,7 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.ViewModels
                 // When the type changes, the stored member is replaced with a new one, discarding
                 // any data the old member held.
                 if (SelectedOesClientType == QUARATOR.FinancialMonitoring.Oes.OesMemberType.Natural 
-                    || SelectedOesClientType == QUARATOR.FinancialMonitoring.Oes.OesMemberType.SinglebusinessNatural)
+                    || SelectedOesClientType == QUARATOR.FinancialMonitoring.Oes.OesMemberType.NaturalEntrepreneur)
                 {
                     var natural = new QUARATOR.FinancialMonitoring.Oes.ROesMemberBase(true);
                     natural.OesType = SelectedOesClientType;
@@ -387,14 +387,14 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.ViewModels
             // Errors are collected separately and appended once after the base validation.
             QUARATOR.Core.IErrorCollection errorCollection = new QUARATOR.Common.RErrorCollection();
 
-            if (SelectedOesClientType == QUARATOR.FinancialMonitoring.Oes.OesMemberType.Unknown)
+            if (SelectedOesClientType == QUARATOR.FinancialMonitoring.Oes.OesMemberType.NotSet)
             {
                 errorCollection.Add(new QUARATOR.Common.RError("TEXT", "Тип участника должен быть задан"));
             }
             // Every type other than Natural and SinglebusinessNatural, including Unknown and
             // Error, is checked against LegalClient.
             if (SelectedOesClientType == QUARATOR.FinancialMonitoring.Oes.OesMemberType.Natural 
-                || SelectedOesClientType == QUARATOR.FinancialMonitoring.Oes.OesMemberType.SinglebusinessNatural)
+                || SelectedOesClientType == QUARATOR.FinancialMonitoring.Oes.OesMemberType.NaturalEntrepreneur)
             {
                 if (NaturalClient == null)
                 {
@@ -576,7 +576,7 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.ViewModels
             get
             {
                 // Extra operation parameters are shown only for the account refusal report type.
-                return this.OesType == QUARATOR.Core.RObjectStandardTypes.OBJECT_ROES_REJECT_ACCOUNT;
+                return this.OesType == QUARATOR.Core.RObjectStandardTypes.OesRejectMakeAgreement;
             }
         }
 
@@ -683,7 +683,7 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.ViewModels
         {
             get
             {
-                return (SelectedOesClientType == QUARATOR.FinancialMonitoring.Oes.OesMemberType.Natural || SelectedOesClientType == QUARATOR.FinancialMonitoring.Oes.OesMemberType.SinglebusinessNatural);
+                return (SelectedOesClientType == QUARATOR.FinancialMonitoring.Oes.OesMemberType.Natural || SelectedOesClientType == QUARATOR.FinancialMonitoring.Oes.OesMemberType.NaturalEntrepreneur);
             }
         }
 
@@ -699,7 +699,7 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.ViewModels
         {
             get
             {
-                return (SelectedOesClientType == QUARATOR.FinancialMonitoring.Oes.OesMemberType.Error);
+                return (SelectedOesClientType == QUARATOR.FinancialMonitoring.Oes.OesMemberType.UnknownTypeMember);
             }
         }
 
@@ -713,7 +713,7 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.ViewModels
                 // Returns null for Unknown and Error, and RunOperation then does nothing.
                 if (SelectedOesClientType == QUARATOR.FinancialMonitoring.Oes.OesMemberType.Legal)
                     return m_SetLegalClientTypicalOperation;
-                else if (SelectedOesClientType == QUARATOR.FinancialMonitoring.Oes.OesMemberType.Natural || SelectedOesClientType == QUARATOR.FinancialMonitoring.Oes.OesMemberType.SinglebusinessNatural)
+                else if (SelectedOesClientType == QUARATOR.FinancialMonitoring.Oes.OesMemberType.Natural || SelectedOesClientType == QUARATOR.FinancialMonitoring.Oes.OesMemberType.NaturalEntrepreneur)
                 {
                     return m_SetNaturalClientTypicalOperation;
                 }
@@ -735,7 +735,7 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.ViewModels
                 {
                     objSetClientTypicalOperationParameterList.Add(new QUARATOR.Core.RNamedNullableValue("ВыбиратьОбъект", new QUARATOR.Core.NumberWrapper("1")));
                 }
-                else if (SelectedOesClientType == QUARATOR.FinancialMonitoring.Oes.OesMemberType.Natural || SelectedOesClientType == QUARATOR.FinancialMonitoring.Oes.OesMemberType.SinglebusinessNatural)
+                else if (SelectedOesClientType == QUARATOR.FinancialMonitoring.Oes.OesMemberType.Natural || SelectedOesClientType == QUARATOR.FinancialMonitoring.Oes.OesMemberType.NaturalEntrepreneur)
                 {
                     objSetClientTypicalOperationParameterList.Add(new QUARATOR.Core.RNamedNullableValue("ТипКлиента", new QUARATOR.Core.StringWrapper("8")));
                     objSetClientTypicalOperationParameterList.Add(new QUARATOR.Core.RNamedNullableValue("autosearch", new QUARATOR.Core.StringWrapper("N")));
@@ -802,7 +802,7 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.ViewModels
         protected virtual Boolean SetClientCommandCanExecute()
         {
             // Selection is offered only for a concrete natural or legal type.
-            return ((this.IsEditObject || this.IsNewObject) && (this.SelectedOesClientType != QUARATOR.FinancialMonitoring.Oes.OesMemberType.Unknown) && (this.SelectedOesClientType != QUARATOR.FinancialMonitoring.Oes.OesMemberType.Error));
+            return ((this.IsEditObject || this.IsNewObject) && (this.SelectedOesClientType != QUARATOR.FinancialMonitoring.Oes.OesMemberType.NotSet) && (this.SelectedOesClientType != QUARATOR.FinancialMonitoring.Oes.OesMemberType.UnknownTypeMember));
         }
 
 
@@ -818,10 +818,10 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.ViewModels
             if (SelectedObjectID != 0)
             {
                 this.IsInnerClient = true;
-                if (SelectedOesClientType == QUARATOR.FinancialMonitoring.Oes.OesMemberType.Natural || SelectedOesClientType == QUARATOR.FinancialMonitoring.Oes.OesMemberType.SinglebusinessNatural)
+                if (SelectedOesClientType == QUARATOR.FinancialMonitoring.Oes.OesMemberType.Natural || SelectedOesClientType == QUARATOR.FinancialMonitoring.Oes.OesMemberType.NaturalEntrepreneur)
                 {
                     // Забираем клиента из а БД
-                    QUARATOR.Business.Client.INatural objSelectedClient = QUARATOR.BusinessFactory.RBusinessObjectFactory.Current.GetObject(SelectedObjectID, QUARATOR.Core.RObjectStandardTypes.CLIENT_NATURAL) as QUARATOR.Business.Client.INatural;
+                    QUARATOR.Business.Client.INatural objSelectedClient = QUARATOR.BusinessFactory.RBusinessObjectFactory.Current.GetObject(SelectedObjectID, QUARATOR.Core.RObjectStandardTypes.NaturalClient) as QUARATOR.Business.Client.INatural;
                     // The form holds the latest historical state of the client, not the live
                     // object.
                     this.NaturalClient = HistoricalHelper.GetLastHistoricalClientState(objSelectedClient);
@@ -829,7 +829,7 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.ViewModels
                 else if (SelectedOesClientType == QUARATOR.FinancialMonitoring.Oes.OesMemberType.Legal)
                 {
                     // Забираем клиента из а БД
-                    QUARATOR.Business.Legal.ILegal objSelectedClient = QUARATOR.BusinessFactory.RBusinessObjectFactory.Current.GetObject(SelectedObjectID, QUARATOR.Core.RObjectStandardTypes.OBJECT_LEGAL) as QUARATOR.Business.Legal.ILegal;
+                    QUARATOR.Business.Legal.ILegal objSelectedClient = QUARATOR.BusinessFactory.RBusinessObjectFactory.Current.GetObject(SelectedObjectID, QUARATOR.Core.RObjectStandardTypes.LegalClient) as QUARATOR.Business.Legal.ILegal;
                     this.LegalClient = HistoricalHelper.GetLastHistoricalClientState(objSelectedClient);
                 }
             }
@@ -863,7 +863,7 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.ViewModels
         {
             // Offered only while a client picked from the bank's records is set, since that is the
             // only case that needs unlocking.
-            return ((this.IsEditObject || this.IsNewObject) && (this.SelectedOesClientType != QUARATOR.FinancialMonitoring.Oes.OesMemberType.Unknown)) && IsInnerClient;
+            return ((this.IsEditObject || this.IsNewObject) && (this.SelectedOesClientType != QUARATOR.FinancialMonitoring.Oes.OesMemberType.NotSet)) && IsInnerClient;
         }
 
         /// <summary>

@@ -202,7 +202,7 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.ViewModels
 						decimal primaryObjectId = ((IDraftOperationDocument)ScriptState.OperationDocuments[0]).PrimaryObjectID;
 						long primaryObjectTypeID = ScriptState.OperationDocuments[0].PrimaryObjectTypeID;
 
-						if (primaryObjectTypeID != (long)RObjectStandardTypes.OES_FinancialOperation)
+						if (primaryObjectTypeID != (long)RObjectStandardTypes.OesSuspectOperation)
 						{
 							throw new RGeneralException("Неверный тип объекта в основном элементе: " + primaryObjectTypeID);
 						}
@@ -211,7 +211,7 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.ViewModels
 						{
 							// Delete and modify create the object and load it by ID. View mode
 							// gets it through the factory instead.
-							m_Oes = RBusinessObjectFactory.Current.CreateObject(RObjectStandardTypes.OES_FinancialOperation) as ROesSuspectOperation;
+							m_Oes = RBusinessObjectFactory.Current.CreateObject(RObjectStandardTypes.OesSuspectOperation) as ROesSuspectOperation;
 							m_Oes.ID = primaryObjectId;
 							m_Oes.Load();
 						}
@@ -226,13 +226,13 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.ViewModels
 					{
 						if (EditMode == ViewModelEditMode.MODIFY)
 						{
-							m_Oes = RBusinessObjectFactory.Current.CreateObject(RObjectStandardTypes.OES_FinancialOperation) as ROesSuspectOperation;
+							m_Oes = RBusinessObjectFactory.Current.CreateObject(RObjectStandardTypes.OesSuspectOperation) as ROesSuspectOperation;
 							m_Oes.ID = ((OesSuspectOperationEditActivity)Activity).OesId.Value;
 							m_Oes.Load();
 						}
 						else if (EditMode == ViewModelEditMode.VIEW)
 						{
-							m_Oes = RBusinessObjectFactory.Current.GetObject(((OesRejectEventEditActivity)Activity).OesId.Value, RObjectStandardTypes.OES_FinancialOperation) as ROesSuspectOperation;
+							m_Oes = RBusinessObjectFactory.Current.GetObject(((OesRejectEventEditActivity)Activity).OesId.Value, RObjectStandardTypes.OesSuspectOperation) as ROesSuspectOperation;
 						}
 					}
 
@@ -808,11 +808,11 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.ViewModels
 		{
 			get
 			{
-				return Oes.SuspectOperationInfo.CashSign == SuspectOperationCashSign.CashAssets;
+				return Oes.SuspectOperationInfo.CashSign == SuspectOperationCashSign.CashOperation;
 			}
 			set
 			{
-				Oes.SuspectOperationInfo.CashSign = value ? SuspectOperationCashSign.CashAssets : SuspectOperationCashSign.NonCash;
+				Oes.SuspectOperationInfo.CashSign = value ? SuspectOperationCashSign.CashOperation : SuspectOperationCashSign.OtherOperation;
 			}
 		}
 
@@ -1192,7 +1192,7 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.ViewModels
 				bool isError = false;
 				// Exactly one existing report sets isExist. None found and several found are told
 				// apart by the exception type. Any other failure is reported as a load error.
-				OesIDGetter idGetter = new OesIDGetter(OperationID, RObjectStandardTypes.OES_FinancialOperation);
+				OesIDGetter idGetter = new OesIDGetter(OperationID, RObjectStandardTypes.OesSuspectOperation);
 				try
 				{
 					idGetter.Execute();

@@ -253,7 +253,7 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.ViewModels
             get
             {
                 // This throws if no working mode is selected.
-                return (SelectedWorkingModeItem.WorkingModeID != (int)WorkingModes.Current);
+                return (SelectedWorkingModeItem.WorkingModeID != (int)WorkingModes.ShowUnActualized);
             }
         }
 
@@ -306,7 +306,7 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.ViewModels
             {
                 IEnumerable<ClientInStopListViewModel> datasource;
 
-                if (ClientType != RObjectStandardTypes.PhysicalPerson)
+                if (ClientType != RObjectStandardTypes.NaturalClient)
                 {
                     // Юридические лица группировка по ИД клиента
                     datasource = MatchesList
@@ -437,7 +437,7 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.ViewModels
                     var searchResults = new InterpretViewWorkingMode()
                     {
                         WorkingModeName = "результаты последнего поиска",
-                        WorkingModeID = (int)WorkingModes.Current
+                        WorkingModeID = (int)WorkingModes.ShowUnActualized
                     };
 
                     var exclusions = new InterpretViewWorkingMode()
@@ -857,17 +857,17 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.ViewModels
                 resultsCleaner.StoplistID = PhaseStopListId;
             }
 
-            if (WorkingMode == WorkingModes.Current)
+            if (WorkingMode == WorkingModes.ShowUnActualized)
             {
-                resultsCleaner.MatchStatus = StoplistMatchStatus.Current;
+                resultsCleaner.MatchStatus = StoplistMatchStatus.UnApproved;
             }
             else if (WorkingMode == WorkingModes.ShowActualized)
             {
-                resultsCleaner.MatchStatus = StoplistMatchStatus.Required;
+                resultsCleaner.MatchStatus = StoplistMatchStatus.Approved;
             }
             else
             {
-                resultsCleaner.MatchStatus = StoplistMatchStatus.NotActualized;
+                resultsCleaner.MatchStatus = StoplistMatchStatus.Excluded;
             }
 
             resultsCleaner.MemberTypeID = (decimal)ClientType;
@@ -883,7 +883,7 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.ViewModels
             decimal saveProgress = 0;
             IEnumerable<StopListMatchViewModel> matchesModifiable = getCurrentStopListMatchesByClient(null);
 
-            if (WorkingMode == WorkingModes.Current)
+            if (WorkingMode == WorkingModes.ShowUnActualized)
             {
                 // --- Если неактуализированный режим работы, удаляем события с незначимыми масками
                 m_nNumberOfStopListMatchesToSave = matchesModifiable.Count() + getOldStoplistMatchesToSaveCount();
@@ -920,14 +920,14 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.ViewModels
                     foreach (var match in matchesModifiable.Except(matchesToRetain))
                     {
                         // Удаление существующего факта работы с клиентом (помечанием как постоянно рассматриваемый)
-                        if (match.MatchStatus == StoplistMatchStatus.Current)
+                        if (match.MatchStatus == StoplistMatchStatus.UnApproved)
                         {
                             StoplistMatchDeleter deleter = new StoplistMatchDeleter();
                             deleter.StoplistID = match.StoplistID;
                             deleter.StoplistSubjectNumber = match.StoplistSubjectNumber;
                             deleter.MemberID = match.MemberID;
                             deleter.MemberTypeID = (decimal)match.MemberStatus;
-                            deleter.MatchStatus = StoplistMatchStatus.Required;
+                            deleter.MatchStatus = StoplistMatchStatus.Approved;
                             deleter.Mask = match.Mask.BitMask;
                             deleter.Execute(provider);
 
@@ -936,7 +936,7 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.ViewModels
                             deleter.StoplistSubjectNumber = 0;
                             deleter.MemberID = match.MemberID;
                             deleter.MemberTypeID = (decimal)match.MemberStatus;
-                            deleter.MatchStatus = StoplistMatchStatus.Required;
+                            deleter.MatchStatus = StoplistMatchStatus.Approved;
                             deleter.Mask = match.Mask.BitMask;
                             deleter.Execute(provider);
                         }
@@ -1001,7 +1001,7 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.ViewModels
                 foreach (StopListMatchViewModel match in matchesToRetain)
                 {
                     // A retained match that was never actualised is removed instead of saved.
-                    if (match.MatchStatus == StoplistMatchStatus.NotActualized)
+                    if (match.MatchStatus == StoplistMatchStatus.Excluded)
                     {
                         match.Delete(provider);
                         processedClientIDs.Add(match.MemberID);
@@ -1045,7 +1045,7 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.ViewModels
 
         private void UpdateFlags()
         {
-            if (WorkingMode == WorkingModes.Current)
+            if (WorkingMode == WorkingModes.ShowUnActualized)
             {
                 StoplistSearchResultsGetter newResults = new StoplistSearchResultsGetter();
                 newResults.Execute();
@@ -1208,7 +1208,7 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.ViewModels
             {
                 IEnumerable<ClientInStopListViewModel> datasource;
 
-                if (ClientType != RObjectStandardTypes.PhysicalPerson)
+                if (ClientType != RObjectStandardTypes.NaturalClient)
                 {
                     // Юридические лица группировка по ИД клиента
                     datasource = OldStoplistsMatchesList
@@ -1758,7 +1758,7 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.ViewModels
                 deleter.StoplistSubjectNumber = 0;
                 deleter.MemberTypeID = (decimal)ClientType;
                 deleter.MemberID = oldMatch.MemberID;
-                deleter.MatchStatus = StoplistMatchStatus.Required;
+                deleter.MatchStatus = StoplistMatchStatus.Approved;
                 deleter.Execute(provider);
 
                 oldMatch.Save(false, provider);

@@ -527,6 +527,8 @@ namespace QUARATOR.Business.TypeManager {
         INDICATORS_BD = -27030,
         ExternalAttributes = -27031,
         Неав_атрибут = -27032,
+        // The user's vocabulary of key words for the search of suspicious operations; its code is not given in the code
+        Vocabulary_of_the_keywords_for_the_search_of_suspicious_operations = -23461,
         
         [DisplayString("Критерии отнесения операции к подозрительной")]
         SUSPECT_OPERATION_CRITERIA = 101,

@@ -42,6 +42,8 @@ namespace QUARATOR.ViewModel.Core
 
         // Editing a template again for the dates after the current one; the product group screen reads it
         RepeatEditTemplateAfterCurrData = 5,
+        // Opened as a step of a work flow, where the object is loaded by its id; its code is not given in the code
+        WorkFlow = -23400,
 
         // Other names under which the callers use the same modes
         View = ViewObject,
