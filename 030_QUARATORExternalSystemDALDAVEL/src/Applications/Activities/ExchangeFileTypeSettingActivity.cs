@@ -12,7 +12,6 @@ namespace QUARATOR.ExternalSystem.DALDAVEL.Applications.Activities
     using QUARATOR.View.Core;
     using QUARATOR.ViewModel.Core;
     using Presentation;
-    using VMGridView = QUARATOR.XamlControls.ViewModel.GridView.GridViewBaseViewModel;
 
     /// <summary>
     /// Активити для просмотра настроек типов файлов обмена
