@@ -324,6 +324,8 @@ namespace QUARATOR.Collection
 		U2020130Option = -22109,
 		SWIFT_MT202Fields = -22110,
 		SWIFTLegalPaymentAssignmentTypes = -22111,
-		QRCODE_FIELD_ID = -22112
+		QRCODE_FIELD_ID = -22112,
+		// Owners of the department accounts (MBST), whose collection id is not given in the code
+		MBST = -25106
 	}
 }

@@ -613,6 +613,10 @@ namespace QUARATOR.Core
         /// Contract document of a bank product. Its code is not given; this value matches no real type.
         /// </summary>
         RProductContractDocument = -25009,
+        /// <summary>
+        /// Full-text XML document of the file repository. Its code is not given; this value matches no real type.
+        /// </summary>
+        RepositoryXMLDocument = -25100,
         // Legal entities and their units under the names their callers use
         JURIDICALPERSON = LegalClient,
         LegalTypeID = LegalClient,

@@ -413,7 +413,7 @@ namespace QUARATOR.BankTopology.DALDAVEL.Applications.ViewModels
             }
             else
             {
-                MenuItem menuItem = new MenuItem();
+                System.Windows.Controls.MenuItem menuItem = new System.Windows.Controls.MenuItem();
 
                 menuItem.Header = itm.Header;
                 menuItem.IsEnabled = itm.Enabled;

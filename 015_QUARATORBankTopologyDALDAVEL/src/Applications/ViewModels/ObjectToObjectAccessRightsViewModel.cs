@@ -67,7 +67,7 @@ namespace QUARATOR.BankTopology.DALDAVEL.Applications.ViewModels
 
             // Type 0 or Undefined shows no object name. The title then uses an empty
             // ObjectAccessRightsName.
-            if (m_ObjectTypeID != 0 && m_ObjectTypeID != (long)RObjectStandardTypes.Undefined)
+            if (m_ObjectTypeID != 0 && m_ObjectTypeID != (long)RObjectStandardTypes.Unknown)
             {
                 RGetAccessRightObjectNameAdapter adapter = new RGetAccessRightObjectNameAdapter(m_ObjectID, m_ObjectTypeID);
                 adapter.Execute();
@@ -484,8 +484,8 @@ namespace QUARATOR.BankTopology.DALDAVEL.Applications.ViewModels
                     {
                         //если тип - роль, то надо провести проверку на то что выбранный тип ролей также "Роль"
                         //(потому что есть тип Роль (набор прав доступа) и Сотрудник (права доступа))
-                        if ((cur.AccessRight.MainOwnerTypeID == (long)QUARATOR.Core.RObjectStandardTypes.RUser && cur.AccessRight.MainOwnerTypeName == CurrentType.Name)
-                            || (cur.AccessRight.MainOwnerTypeID != (long)QUARATOR.Core.RObjectStandardTypes.RUser))
+                        if ((cur.AccessRight.MainOwnerTypeID == (long)QUARATOR.Core.RObjectStandardTypes.Employee && cur.AccessRight.MainOwnerTypeName == CurrentType.Name)
+                            || (cur.AccessRight.MainOwnerTypeID != (long)QUARATOR.Core.RObjectStandardTypes.Employee))
                         {
                             return cur.IsAccessEnabledDec == (decimal)EARightFlag || EARightFlag == EnableAccessRight.All;
                         }
@@ -543,8 +543,8 @@ namespace QUARATOR.BankTopology.DALDAVEL.Applications.ViewModels
                     {
                         //если тип - роль, то надо провести проверку на то что выбранный тип ролей также "Роль"
                         //(потому что есть тип Роль (набор прав доступа) и Сотрудник (права доступа))
-                        if ((cur.AccessRight.MainOwnerTypeID == (long)QUARATOR.Core.RObjectStandardTypes.RUser && cur.AccessRight.MainOwnerTypeName == CurrentType.Name)
-                            || (cur.AccessRight.MainOwnerTypeID != (long)QUARATOR.Core.RObjectStandardTypes.RUser))
+                        if ((cur.AccessRight.MainOwnerTypeID == (long)QUARATOR.Core.RObjectStandardTypes.Employee && cur.AccessRight.MainOwnerTypeName == CurrentType.Name)
+                            || (cur.AccessRight.MainOwnerTypeID != (long)QUARATOR.Core.RObjectStandardTypes.Employee))
                         {
                             return cur.IsAccessEnabledDec == (decimal)EARightFlag || EARightFlag == EnableAccessRight.All;
                         }
@@ -580,7 +580,7 @@ namespace QUARATOR.BankTopology.DALDAVEL.Applications.ViewModels
             // refreshes the role links before the real filter is rebuilt. CurrentType.ID is
             // restored afterwards, so the user's selection is kept.
             decimal type = CurrentType.ID;
-            CurrentType.ID = CurrentType.ID == 0 ? (long)QUARATOR.Core.RObjectStandardTypes.RUser : 0;
+            CurrentType.ID = CurrentType.ID == 0 ? (long)QUARATOR.Core.RObjectStandardTypes.Employee : 0;
             reformAccRightsCollection();
             CurrentType.ID = type;
             reformAccRightsCollection();
@@ -975,7 +975,7 @@ namespace QUARATOR.BankTopology.DALDAVEL.Applications.ViewModels
         private void auditAccessRights(RVisualPotentialAccessRight vpar, RObjectAccessRight saveRight)
         {
             // A role row is fetched as RUserRole, because its MainOwnerTypeID is RUser.
-            IObject owner = RBusinessObjectFactory.Current.GetObject(vpar.AccessRight.MainOwnerID, vpar.AccessRight.MainOwnerTypeName != "Роль (набор прав доступа)" ? vpar.AccessRight.MainOwnerTypeID : (long)QUARATOR.Core.RObjectStandardTypes.RUserRole);
+            IObject owner = RBusinessObjectFactory.Current.GetObject(vpar.AccessRight.MainOwnerID, vpar.AccessRight.MainOwnerTypeName != "Роль (набор прав доступа)" ? vpar.AccessRight.MainOwnerTypeID : (long)QUARATOR.Core.RObjectStandardTypes.EmployeeRole);
             RUser user = owner as RUser;
             RUserRole role = owner as RUserRole;
             //добавление сообщения в аудит

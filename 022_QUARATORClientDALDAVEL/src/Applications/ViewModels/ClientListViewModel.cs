@@ -956,7 +956,7 @@ namespace QUARATOR.Client.DALDAVEL.Applications.ViewModels
                             businessObjectTransitionsMenuItems.Add(new RViewModelMenuItem
                             {
                                 Header = Convert.ToString(reader["NAME"]),
-                                ItemCommand = ContextMenuBusinessObjectTransitionCommand,
+                                ItemCommand = ExecuteTransitionCommand,
                                 ItemCommandParameter = new QUARATOR.Core.OperationEngine.RExecuteTransitionParameter()
                                 {
                                     TransitionName = Convert.ToString(reader["NAME"]),

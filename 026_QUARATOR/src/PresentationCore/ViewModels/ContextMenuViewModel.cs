@@ -48,6 +48,20 @@ namespace QUARATOR.PresentationCore.ViewModels
                 : base(activity)
             { }
 
+            /// <summary>
+            /// Transitions of the given report over the given rows, as the report transition service
+            /// lists them; null parameters keep the service's own.
+            /// </summary>
+            protected ObservableCollection<IViewModelMenuItem> GetReportTransitionsContextMenuItems(QUARATOR.Business.TypeManager.Report.IReport report, IList selectedItems, IEnumerable<ICheckedNamedValue> collectionParameters)
+            {
+                QUARATOR.Business.TypeManager.Report.IReportTransitionService service = QUARATOR.Unity.Core.ServiceLocator.Instance.Resolve<QUARATOR.Business.TypeManager.Report.IReportHelper>().GetReportTransitionService(this);
+                service.Report = report;
+                service.SelectedItems = selectedItems;
+                if (collectionParameters != null)
+                    service.CollectionParameters = collectionParameters;
+                return service.GetReportTransitionsContextMenuItems();
+            }
+
             #region Properties
 
             public ObservableCollection<object> ObjectContextMenu

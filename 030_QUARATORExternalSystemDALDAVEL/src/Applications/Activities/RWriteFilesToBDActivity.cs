@@ -373,7 +373,7 @@ namespace QUARATOR.ExternalSystem.DALDAVEL.Applications.Activities
                                             }
                                             // The state is set to Error even when the move failed,
                                             // because move errors are swallowed.
-                                            rPRF.State = rPRF.State.TypeDeclaration.States.FindByApplicationStateID((long)BusinessObjectState.Error);
+                                            rPRF.State = rPRF.State.TypeDeclaration.States.FindByApplicationStateID((int)BusinessObjectState.Error);
                                             rPRF.Save(provider);
                                         }
                                     }

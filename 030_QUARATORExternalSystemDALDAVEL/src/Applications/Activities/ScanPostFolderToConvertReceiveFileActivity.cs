@@ -14,7 +14,7 @@ namespace QUARATOR.ExternalSystem.DALDAVEL.Applications.Activities
     using QUARATOR.Unity.Core;
     using QUARATOR.View.Core;
     using QUARATOR.ViewModel.Core;
-    using Presentation;
+    using QUARATOR.ExternalSystem.DALDAVEL.Presentation;
     using VMODocument = ViewModels.ScanPostFolderToConvertReceiveFileViewModel;
 
     /// <summary>

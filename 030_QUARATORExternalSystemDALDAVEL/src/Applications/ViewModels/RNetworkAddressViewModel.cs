@@ -184,7 +184,7 @@ namespace QUARATOR.ExternalSystem.DALDAVEL.Applications.ViewModels
                 // The owner type is taken from the loaded owner only while no type has been
                 // picked. After a user pick, the owner's type is no longer consulted.
                 if (objOwnerType == null && NetworkAddress.Owner != null)
-                    objOwnerType = OwnerCollection.FindByID(NetworkAddress.Owner.TypeID);
+                    objOwnerType = OwnerCollection.FindByID((int)NetworkAddress.Owner.TypeID);
 
                 return objOwnerType;
             }

@@ -270,7 +270,7 @@ namespace QUARATOR.ExternalSystem.DALDAVEL.Applications.ViewModels
                     // with the operation ID.
                     if(this.ScriptState.OperationDocuments.Count == 1)
                     {
-                        if(this.ScriptState.OperationDocuments[0].PrimaryObjectTypeID == RRepositoryXMLDocument.TypeID)
+                        if(this.ScriptState.OperationDocuments[0].PrimaryObjectTypeID == (long)RObjectStandardTypes.RepositoryXMLDocument)
                         {
                             this.Document = new RRepositoryXMLDocument(this.ScriptState.OperationDocuments[0].PrimaryObjectID);
                             // A copy is never locked, because the source itself is not being

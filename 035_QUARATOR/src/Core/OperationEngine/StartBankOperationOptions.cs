@@ -44,6 +44,8 @@ namespace QUARATOR.Core.OperationEngine
         // Process the operation documents without terminating on the first one; the creation
         // service takes it as a 0 or 1 flag
         ProcessOperationDocumentsWithoutTerminating = 0x00000020,
+        // The caller waits until the started operation ends
+        WaitForCompletion = 0x00000040,
 
         // No options, under the name the callers use
         Default = None

@@ -1,0 +1,42 @@
+using QUARATOR.Activity.Core;
+using QUARATOR.Client.DALDAVEL.Applications.Activities;
+using QUARATOR.ViewModel.Core;
+
+namespace QUARATOR.Client.DALDAVEL.Applications.ViewModels
+{
+    /// <summary>
+    /// Model of the numeric keypad step: the value typed in is the step's input result, and it is
+    /// hidden on the screen when the step is told to hide it.
+    /// </summary>
+    public class NumPadViewModel : RBasePhaseViewModel
+    {
+        private readonly NumPadActivity numPadActivity;
+
+        public NumPadViewModel(IActivity activity)
+            : base(activity)
+        {
+            numPadActivity = (NumPadActivity)activity;
+        }
+
+        /// <summary>
+        /// Value typed in; it is written to the step's "РезультатВвода" parameter.
+        /// </summary>
+        public string Value
+        {
+            get { return numPadActivity.ResultValue == null ? null : numPadActivity.ResultValue.Value; }
+            set
+            {
+                numPadActivity.ResultValue.Value = value;
+                RaisePropertyChanged("Value");
+            }
+        }
+
+        /// <summary>
+        /// The typed value is masked on the screen ("СкрыватьРезультатВвода").
+        /// </summary>
+        public bool IsValueHidden
+        {
+            get { return numPadActivity.HideValue != null && numPadActivity.HideValue.Value == true; }
+        }
+    }
+}
