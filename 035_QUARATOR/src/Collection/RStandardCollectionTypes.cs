@@ -329,6 +329,8 @@ namespace QUARATOR.Collection
 		// The monetary control's reasons of denial (SWIFT operations); its collection id is not given in the code
 		rsctDeniedReasons = -26200,
 		// The remittances' transfer types; its collection id is not given in the code
-		RemittanceTransferTypes = -26208
+		RemittanceTransferTypes = -26208,
+		// Owners of the department accounts (MBST), whose collection id is not given in the code
+		MBST = -25106
 	}
 }
