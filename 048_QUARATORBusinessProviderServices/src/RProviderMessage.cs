@@ -267,7 +267,7 @@ namespace QUARATOR.Business.ProviderServices
                 CheckLoad();
                 // DIRT is a decimal, while the list is searched by an int key; Convert.ToInt32
                 // rounds a fractional value and throws when it is beyond the int range.
-                return RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.OutOfBankSource).FindByID(Convert.ToInt32(DIRT));
+                return RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.OutOfBankDirection).FindByID(Convert.ToInt32(DIRT));
             }
             set
             {
@@ -687,7 +687,7 @@ namespace QUARATOR.Business.ProviderServices
                 {
                     // The decision list is a user-defined list, not a standard one; ANSW is
                     // converted to int for the search, so a fractional value is rounded.
-                    return RUserCollectionPull.GetUserCollection(RUserCollectionTypes.ProviderMessageDecisionType).FindByID(Convert.ToInt32(ANSW));
+                    return RUserCollectionPull.GetUserCollection(RUserCollectionTypes.DecisionsForIncomingProviderMessage).FindByID(Convert.ToInt32(ANSW));
                 }
                 else
                 {

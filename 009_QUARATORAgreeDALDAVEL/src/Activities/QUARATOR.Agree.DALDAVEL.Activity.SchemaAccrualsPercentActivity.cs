@@ -46,7 +46,7 @@ namespace QUARATOR.Agree.DALDAVEL.Activities
             // the ordinary accrual schema view model.
             if (ScriptState.OperationDocuments.Count > 0)
             {
-                if (ScriptState.OperationDocuments[0].PrimaryObjectBaseTypeID == (long)BaseType.Bonus)
+                if (ScriptState.OperationDocuments[0].PrimaryObjectBaseTypeID == (long)RObjectStandardTypes.TypicalBankPromoAction)
                 {
                     viewModel = new SchemaBonusProgrammViewModel(this);
                 }

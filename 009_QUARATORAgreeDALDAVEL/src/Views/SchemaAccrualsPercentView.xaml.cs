@@ -17,7 +17,7 @@ namespace QUARATOR.Agree.DALDAVEL.Views {
     /// Method.
     /// </summary>
     private void OnClickCheckBoxTypeTariff(object sender, RoutedEventArgs e) {
-      var vm = (SchemaAccrualsPercentViewModel)ViewModel;
+      var vm = (SchemaAccrualsPercentViewModel)DataContext;
       vm.RaisePropertyChanged(() => vm.ListTariffs);
       vm.RaisePropertyChanged(() => vm.Method);
     }

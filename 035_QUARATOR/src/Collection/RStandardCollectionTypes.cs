@@ -320,6 +320,7 @@ namespace QUARATOR.Collection
 		// Provider services' collections whose database ids are not given in the code
 		DeliveryMode = -20019,
 		OutOfBankSendMode = -20020,
+		WorkflowSendingPackageType = -21700,
 		IntraBankOperationsCode = -22108,
 		U2020130Option = -22109,
 		SWIFT_MT202Fields = -22110,

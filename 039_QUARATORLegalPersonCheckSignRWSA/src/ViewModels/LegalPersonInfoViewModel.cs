@@ -274,7 +274,7 @@ namespace QUARATOR.LegalPersonCheckSign.RWS.Applications.ViewModels
         // images reuse the existing record.
         file.TypeID = 128;
         file.Name = m_NameFile;
-        file.DataCoding = RFileObject.RFileDataCoding.B;
+        file.DataCoding = RFileObject.RFileDataCoding.Base64;
         Document.AttachedFiles.Add(file);
       }
     }

@@ -593,7 +593,7 @@ namespace QUARATOR.Business.ProviderServices.Notification
                 {
                     // The channel is looked up fresh on each read and is not cached. Zero or less
                     // gives null.
-                    return RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.NotificationChannel).FindByID(Convert.ToInt32(ChannelID));
+                    return RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.NotificationSendingChannelTypes).FindByID(Convert.ToInt32(ChannelID));
                 }
 
                 return null;

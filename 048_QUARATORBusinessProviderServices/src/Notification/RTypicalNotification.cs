@@ -121,7 +121,7 @@ namespace QUARATOR.Business.ProviderServices.Notification
 		/// </summary>
 		private void Initialization()
 		{
-			this.TypeID = (decimal)RBusinessObjects.TypicalNotification;
+			this.TypeID = (long)RBusinessObjects.TypicalNotification;
 		}    
 		#endregion
 
@@ -302,7 +302,7 @@ namespace QUARATOR.Business.ProviderServices.Notification
 				// The channel ID is narrowed to int for the lookup, so IDs outside the int range
 				// would overflow in Convert.ToInt32.
 				return RStandardCollectionPull.GetStandardCollection(
-					RStandardCollectionTypes.ntfdChannels, true).FindByID(Convert.ToInt32(ChannelID));
+					RStandardCollectionTypes.NotificationSendingChannelTypes, true).FindByID(Convert.ToInt32(ChannelID));
 			}
 			set
 			{
@@ -388,7 +388,7 @@ namespace QUARATOR.Business.ProviderServices.Notification
 				// A null stored format maps to None, and setting None stores null, so None and
 				// "not set" round-trip to the same saved value.
 				if ( this.ReportFormOutputFormatID == null)
-					return RAvailableExportFormats.None;
+					return RAvailableExportFormats.No;
 
 				return (RAvailableExportFormats)ReportFormOutputFormatID.Value;
 			}
@@ -397,7 +397,7 @@ namespace QUARATOR.Business.ProviderServices.Notification
 				// The enum's numeric value is stored first and then replaced by null for None, so
 				// None is never written to the database as a number.
 				ReportFormOutputFormatID = (decimal)value;
-				if (value == RAvailableExportFormats.None)
+				if (value == RAvailableExportFormats.No)
 				{
 					ReportFormOutputFormatID = null;}
 
@@ -464,7 +464,7 @@ namespace QUARATOR.Business.ProviderServices.Notification
 				else
 					mode = 2;
 
-				return RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.MessageStoreType).FindByID(Convert.ToInt32(mode));
+				return RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.NotificationKeepingMessages).FindByID(Convert.ToInt32(mode));
 			}
 			set
 			{

@@ -91,7 +91,13 @@ namespace QUARATOR.Agree.Agree
         /// lists.
         /// </summary>
         [NoDisplay]
-        all_bit = 1073741750
+        all_bit = 1073741750,
+        /// <summary>
+        /// Бонусная программа/промоакция. Its bit is not given in the code; this one lies outside
+        /// all_bit and is used by no other category.
+        /// </summary>
+        [NoDisplay]
+        BonusProgramm = 1073741824
         }
 
     #endregion

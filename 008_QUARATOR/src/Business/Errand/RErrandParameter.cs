@@ -67,6 +67,14 @@ namespace QUARATOR.Business.Errand
             get { return String.IsNullOrEmpty(Expression); }
         }
 
+        /// <summary>
+        /// Очистить значение параметра
+        /// </summary>
+        public void SetEmpty()
+        {
+            Expression = null;
+        }
+
         public decimal? ExpressionNumber
         {
             get

@@ -99,7 +99,7 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels
                     // Необходимо внести в параметры договора КУ схемы
                     if (this.MOPSchema.AgreementID > 0 && this.IsNewObject)
                     {
-                        this.MOPSchema.Agree.CompulsoryPaymentSchemeID = this.MOPSchema.ID;
+                        ((RCreditAgreeBase)this.MOPSchema.Agree).CompulsoryPaymentSchemeID = this.MOPSchema.ID;
                         this.MOPSchema.Agree.Save(provider);
 
                         // Внести в историю связывание схемы для коректировки сроков платежей по договору

@@ -126,7 +126,7 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels
                             // Only current links of typical link 5 are used. Each member is cast
                             // to RClient, so a member of any other type throws here.
                             List<IObjectLink> SafeAccessLinks = agree.ObjectLinkCollection.Where<IObjectLink>(
-                                                                o => o.State.ApplicationStateID == REntityState.Actual && o.TypicalLink.ID ==5 ).ToList<IObjectLink>();
+                                                                o => o.State.ApplicationStateID == (int)StateSystemName.Actual && o.TypicalLink.ID ==5 ).ToList<IObjectLink>();
 
                             foreach (IObjectLink objectlink in SafeAccessLinks)
                             {
@@ -161,8 +161,8 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels
                     
                     // Only current links of typical link 7 whose member is a key are used. The
                     // result is cached after the first read.
-                    _Keys = ((RBaseObject)SafeCell).ObjectLinkCollection.Where<IObjectLink>(
-                                                            o => o.State.ApplicationStateID == REntityState.Actual 
+                    _Keys = ((RObject)SafeCell).ObjectLinkCollection.Where<IObjectLink>(
+                                                            o => o.State.ApplicationStateID == (int)StateSystemName.Actual 
                                                               && o.Member is RKeySafeCell
                                                               && o.TypicalLink.ID == 7).ToList<IObjectLink>();
 
@@ -178,8 +178,8 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels
                     if (_agree == null)
                     {
                         IEnumerable<IObjectLink> ObjectLinks =
-                        ((RBaseObject)SafeCell).ObjectLinkCollection.Where<IObjectLink>(
-                                                            o => o.State.ApplicationStateID == REntityState.Actual && o.TypicalLink.ID == 6);
+                        ((RObject)SafeCell).ObjectLinkCollection.Where<IObjectLink>(
+                                                            o => o.State.ApplicationStateID == (int)StateSystemName.Actual && o.TypicalLink.ID == 6);
 
 
                         // If several current type 6 links exist, the first one is used as the

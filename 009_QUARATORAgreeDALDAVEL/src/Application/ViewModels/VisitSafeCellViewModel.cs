@@ -110,8 +110,8 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels
                 }
                 else
                 {
-                    List<IObjectLink> VisitLinks = ((RBaseObject)VisitSafeCell).ObjectLinkCollection.Where<IObjectLink>
-                                        (o => o.State.ApplicationStateID == REntityState.Actual &&
+                    List<IObjectLink> VisitLinks = ((RObject)VisitSafeCell).ObjectLinkCollection.Where<IObjectLink>
+                                        (o => o.State.ApplicationStateID == (int)StateSystemName.Actual &&
                                             o.TypicalLink.ID == 9 && o.Member is RSafeCell).ToList<IObjectLink>();
                     if (VisitLinks.Count > 0)
                     {
@@ -479,7 +479,7 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels
                 ITypicalLinkRole SecondaryMemberRole = TypicalLinkMember.SecondaryMemberRole;
                 RObjectLink newLink = new RObjectLink();
                 newLink.Create(TypicalLinkMember, VisitSafeCell, PrimaryMemberRole, this.SelectedSafeCell, SecondaryMemberRole,
-                                     null, null, provider.ScriptState.User, string.Empty, RTypicalLinkMemberState.SetCompletely);
+                                     null, null, provider.ScriptState.User, string.Empty, RTypicalLinkMemberState.Active);
                 VisitSafeCell.ObjectLinkCollection.Add(newLink);
 
                 VisitSafeCell.ObjectLinkCollection.Save(provider);

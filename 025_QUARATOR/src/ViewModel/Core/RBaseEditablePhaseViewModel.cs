@@ -130,6 +130,14 @@ namespace QUARATOR.ViewModel.Core
         }
 
         /// <summary>
+        /// The phase shows its object read-only: in view or delete mode nothing is edited.
+        /// </summary>
+        public bool IsReadOnlyMode
+        {
+            get { return !IsCanEditObject; }
+        }
+
+        /// <summary>
         /// Свойство. Название этапа
         /// </summary>
         public string PhaseName

@@ -127,7 +127,7 @@ namespace QUARATOR.Legal.Applications.ViewModels
             // Link type 199 is the same one the capital collections filter on; its members become
             // the entries of the "Добавить" submenu on the capital tab.
             _capitalMemberTypeLink = new RTypicalLink((decimal)199);
-            _groupMember = tp.MemberCollection.FindLinkMember((long)RObjectStandardTypes.LegalClient, (long)RObjectStandardTypes.Group);
+            _groupMember = tp.MemberCollection.FindLinkMember((long)RObjectStandardTypes.LegalClient, (long)RObjectStandardTypes.GroupObjectTypeID, null, null);
 
             // Clears any errors raised while the defaults were assigned, so the form opens without
             // messages.
@@ -270,7 +270,7 @@ namespace QUARATOR.Legal.Applications.ViewModels
             {
                 // A new sorted list is built from the shared pool on every read; binding to it
                 // repeatedly creates a new list each time.
-                return (from o in RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.OKOPF)
+                return (from o in RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.ClassifierOfOrganizationalForm)
                         orderby o.Name
                         select o).ToList();
             }
@@ -283,7 +283,7 @@ namespace QUARATOR.Legal.Applications.ViewModels
         {
             get
             {
-                return (from o in RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.OKFS)
+                return (from o in RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.ClassifierPatternOfOwnership)
                         orderby o.Name
                         select o).ToList();
             }
@@ -296,7 +296,7 @@ namespace QUARATOR.Legal.Applications.ViewModels
         {
             get
             {
-                return (from o in RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.FinancialEconomicActivity)
+                return (from o in RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.ClassificationOfFinancialEconomicActivity)
                         orderby o.Name
                         select o).ToList();
             }
@@ -360,12 +360,12 @@ namespace QUARATOR.Legal.Applications.ViewModels
 
         public static IStandardCollection AccessTags
         {
-            get { return RUserCollectionPull.GetUserCollection(RUserCollectionTypes.WorkItemAccessTag); }
+            get { return RUserCollectionPull.GetUserCollection(RUserCollectionTypes.LegalAccessTag); }
         }
 
         public static IStandardCollection ActivityBasises
         {
-            get { return RUserCollectionPull.GetUserCollection(RUserCollectionTypes.ActivityBasis); }
+            get { return RUserCollectionPull.GetUserCollection(RUserCollectionTypes.OrganizationActivityBasis); }
         }
 
         public static ICountryCollection CountryCollection
@@ -766,7 +766,7 @@ namespace QUARATOR.Legal.Applications.ViewModels
 
         public static IUserCollection SignPosts
         {
-            get { return RUserCollectionPull.GetUserCollection(RUserCollectionTypes.SignPostType); }
+            get { return RUserCollectionPull.GetUserCollection(RUserCollectionTypes.JuricalPostPersons); }
         }
 
         public static IStandardCollection SignLevels
@@ -1200,7 +1200,7 @@ namespace QUARATOR.Legal.Applications.ViewModels
                     var ID = Convert.ToDecimal(((IBankOperationResult)sender.Result.ResultObject).Value);
                     if (ID > 0)
                     {
-                        IObject link = RBusinessObjectFactory.Current.GetObject(ID, RObjectStandardTypes.Group);
+                        IObject link = RBusinessObjectFactory.Current.GetObject(ID, RObjectStandardTypes.GroupObjectTypeID);
                         // Blocks duplicates: a group that already has an active link is selected,
                         // not added again.
                         IObjectLink finded = CurrentLegal.ObjectLinkCollection.FindActiveLink(_groupMember.ID, link);

@@ -2541,7 +2541,7 @@ namespace QUARATOR.Agree.DALDAVEL.Application.Presentations.Controls
             try
             {
                 ITypicalOperation tOper = REnvironment.Current.SystemPreferences.TypicalOperationManager
-                                .GetTypicalOperation(TypicalOperationSystemName.VIEW_COMPULSORY_PAYMENT_SCHEME);
+                                .GetTypicalOperation(TypicalOperationSystemName.SERV_VMOP);
                 RNamedNullableValueListBase nParams = new ActivityParameters();
                 nParams.Add(new RNamedNullableValue("schemeId", new NumberWrapper(CreditAgree.CompulsoryPaymentSchemeID)));
 
@@ -2607,7 +2607,7 @@ namespace QUARATOR.Agree.DALDAVEL.Application.Presentations.Controls
             get
             {
                 u_LPKOperation = 
-                    REnvironment.Current.SystemPreferences.TypicalOperationManager.GetTypicalOperation(TypicalOperationSystemName.VIEW_LPK_SCHEME);
+                    REnvironment.Current.SystemPreferences.TypicalOperationManager.GetTypicalOperation(TypicalOperationSystemName.SERV_VLPK);
                 return u_LPKOperation;
             }
         }

@@ -325,7 +325,7 @@ namespace QUARATOR.Agree.DALDAVEL.Application.Presentations.Controls
             // no property change is raised.
             if (newAgree != null && newAgree.ObjectLinkCollection != null)
             {
-                var typLink = RTypicalLinkCollectionPull.TypicalLinkCollection.FindByID(StandardTypicalLink.Pledge);
+                var typLink = RTypicalLinkCollectionPull.TypicalLinkCollection.FindByID(StandardTypicalLink.PLEDGE);
                 if (typLink != null)
                 {
                     var tlID = ((IBDObjectReference) typLink).ID;
@@ -436,10 +436,10 @@ namespace QUARATOR.Agree.DALDAVEL.Application.Presentations.Controls
 
         private object CreatePledgeExecute(object param)
         {
-            RTypicalLink tLink = RBusinessObjectFactory.Current.GetObject<RTypicalLink>((int)StandardTypicalLink.Pledge);
+            RTypicalLink tLink = RBusinessObjectFactory.Current.GetObject<RTypicalLink>((int)StandardTypicalLink.PLEDGE);
             if (tLink == null)
             {
-                throw new RGeneralException(string.Format("Не найдена типовая связь (ИД={0})", (int)StandardTypicalLink.Pledge));
+                throw new RGeneralException(string.Format("Не найдена типовая связь (ИД={0})", (int)StandardTypicalLink.PLEDGE));
             }
             // Ищем пару участников
             RTypicalLinkMember tLinkMember = null;

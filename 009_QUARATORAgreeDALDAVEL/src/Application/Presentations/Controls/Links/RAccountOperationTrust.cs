@@ -85,7 +85,7 @@ namespace QUARATOR.Agree.DALDAVEL.Application.Presentations.Controls.Links {
 				// this view model referenced afterwards.
 				sender.Terminated -= lLegalTrustActiviti_Terminated;
 
-				ActivityResult.Status result = sender.Result.Status;
+				ActivityResultStatus result = sender.Result.Status;
 				ILegalTrustEditServiceActivity result_serviceActivity = sender as ILegalTrustEditServiceActivity;
 
 				ILegalTrust lTrust = result_serviceActivity.GetTrustReadyForSave();
@@ -118,7 +118,7 @@ namespace QUARATOR.Agree.DALDAVEL.Application.Presentations.Controls.Links {
 
 				sender.Terminated -= lLegalTrustEditActiviti_Terminated;
 
-				ActivityResult.Status result = sender.Result.Status;
+				ActivityResultStatus result = sender.Result.Status;
 				ILegalTrustEditServiceActivity result_serviceActivity = sender as ILegalTrustEditServiceActivity;
 
 				ILegalTrust lTrust = result_serviceActivity.GetTrustReadyForSave();

@@ -1,0 +1,39 @@
+using QUARATOR.Activity.Core;
+using QUARATOR.Address.DALDAVEL.Applications.ViewModels;
+using QUARATOR.Core;
+using QUARATOR.Core.OperationEngine;
+using QUARATOR.ViewModel.Core;
+
+namespace QUARATOR.Address.DALDAVEL.Applications.Activities
+{
+    /// <summary>
+    /// Редактирование адресов, контактов и графиков приёма объекта; the phase's view comes from the
+    /// script state.
+    /// </summary>
+    public class EditRObjectAddressesActivity : RBasePhaseActivity
+    {
+        public EditRObjectAddressesActivity(IScriptState scriptState)
+            : base(scriptState)
+        {
+            ObjectID = new NumberWrapper();
+            ObjectTypeID = new NumberWrapper();
+        }
+
+        /// <summary>
+        /// Идентификатор объекта
+        /// </summary>
+        [ActivityParameter(AlternativeName = "ИДОбъекта")]
+        public NumberWrapper ObjectID { get; set; }
+
+        /// <summary>
+        /// Идентификатор типа объекта
+        /// </summary>
+        [ActivityParameter(AlternativeName = "ИДТипаОбъекта")]
+        public NumberWrapper ObjectTypeID { get; set; }
+
+        protected override IViewModel OnGetViewModel()
+        {
+            return new EditRObjectAddressesViewModel(this);
+        }
+    }
+}
