@@ -514,7 +514,6 @@ namespace QUARATOR.Business.EffectPeriod { }
 namespace QUARATOR.Business.Employee { }
 namespace QUARATOR.Business.Entity { }
 namespace QUARATOR.Business.Enumerable { }
-namespace QUARATOR.Business.Errand.Services { }
 namespace QUARATOR.Business.Exceptions { }
 namespace QUARATOR.Business.Exchange { }
 namespace QUARATOR.Business.External { }

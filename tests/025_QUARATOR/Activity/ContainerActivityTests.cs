@@ -61,7 +61,9 @@ namespace QUARATOR.Tests.Framework.Activity
 		public void AndContainerEndsWithItsFirstFinishedChild()
 		{
 			RAndRuleContainerActivity container = RActivityFactory.Current.CreateActivity<RAndRuleContainerActivity>();
-			AddStep(container, "quick");
+			// The quick step ends once the container has started (a child that ends while its
+			// container is still starting is not counted).
+			AddStep(container, "quick", delay: 500);
 			Step slow = AddStep(container, "slow", delay: 8000);
 
 			RunToEnd(container);
