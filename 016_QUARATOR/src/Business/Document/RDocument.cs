@@ -877,13 +877,13 @@ namespace QUARATOR.Business.Document
                 string sNumberTemplate;
                 if (standartType == RObjectStandardTypes.DebtRestructuringArrangement)
                 {
-                    sNumberTemplate = REnvironment.Current.BankConfigReader.GetStringValue((decimal) RConfigSection.Debt,
+                    sNumberTemplate = REnvironment.Current.BankConfigReader.GetStringValue((RUserCollectionTypes) RConfigSection.Debt,
                                                                                 "DEBT_RESTRUCT_ARRANGE_NUM");
                 }
                 else
                 {
                     sNumberTemplate =
-                        REnvironment.Current.BankConfigReader.GetStringValue((decimal) RConfigSection.Doc,
+                        REnvironment.Current.BankConfigReader.GetStringValue((RUserCollectionTypes) RConfigSection.Doc,
                                                                                 "DOVER_NUM");
                 }
 
