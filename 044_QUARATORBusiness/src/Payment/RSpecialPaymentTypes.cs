@@ -32,6 +32,11 @@ namespace QUARATOR.Business.Payment
         /// <summary>
         /// Перевод с указанием ГИС ГМП.
         /// </summary>
-        GKXPayment = 4
+        GKXPayment = 4,
+
+        /// <summary>
+        /// The identified payment under the name the communal payment screen uses.
+        /// </summary>
+        IdentSpecialPayment = IdentPayment
     }
 }

@@ -18,6 +18,11 @@ namespace QUARATOR.Business.Payment
         /// Коммунальный платеж
         /// </summary>
         [DisplayString("Коммунальный платеж")]
-        Communal = 2
+        Communal = 2,
+
+        /// <summary>
+        /// The remittance under the name the housing payment screen uses.
+        /// </summary>
+        BaseRemittance = Remittance
     }
 }
