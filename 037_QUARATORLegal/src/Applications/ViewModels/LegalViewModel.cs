@@ -338,7 +338,7 @@ namespace QUARATOR.Legal.Applications.ViewModels
             // value.
             var val = new RNamedNullableValue("GridItems", new StringWrapper(CurrentLegal.OKVED));
             list.Add(val);
-            StartChildOperation(TypicalOperationSystemName.T_515_EconomicActivityDictionary, EconomicalActivityDictionary_Terminated, list);
+            StartChildOperation(TypicalOperationSystemName.ECONOMICAL_ACTIVITY_DICTIONARY, EconomicalActivityDictionary_Terminated, list);
         }
 
         private void EconomicalActivityDictionary_Terminated(IActivity sender)
@@ -459,6 +459,19 @@ namespace QUARATOR.Legal.Applications.ViewModels
             }
         }
 
+        /// <summary>
+        /// A new template belongs to the legal person and is selected for editing in the grid; it is
+        /// stored with the legal person.
+        /// </summary>
+        private void AddNewElement()
+        {
+            var template = new RRetailPaymentTemplate(true);
+            template.Owner = CurrentLegal;
+            CurrentLegal.PaymentTemplates.Add(template);
+            CurrentPaymentTemplate = template;
+            RaisePropertyChanged(() => PaymentTemplates);
+        }
+
         private bool AddElementCommandCanExecute()
         {
             return !ReadOnly;
@@ -549,7 +562,7 @@ namespace QUARATOR.Legal.Applications.ViewModels
         // Выбор банка (не СПОД)
         public ITypicalOperation BankSelector
         {
-            get { return _bankSelector ?? (_bankSelector = GetTypicalOperationByTypicalOperationSystemName(TypicalOperationSystemName.T_153_SpravkaBank)); }
+            get { return _bankSelector ?? (_bankSelector = GetTypicalOperationByTypicalOperationSystemName(TypicalOperationSystemName.SERV_BANK)); }
         }
 
         public INamedNullableValueList BankSelectorParam
@@ -577,7 +590,7 @@ namespace QUARATOR.Legal.Applications.ViewModels
         // Выбор клиента расчетного агента
         public ITypicalOperation ClientSelector
         {
-            get { return _clientSelector ?? (_clientSelector = GetTypicalOperationByTypicalOperationSystemName(TypicalOperationSystemName.T_303_SelectClientWindow)); }
+            get { return _clientSelector ?? (_clientSelector = GetTypicalOperationByTypicalOperationSystemName(TypicalOperationSystemName.SERV_GET_CLIENT)); }
         }
 
         public INamedNullableValueList ClientSelectorParam
@@ -1155,7 +1168,7 @@ namespace QUARATOR.Legal.Applications.ViewModels
 
         private bool OpenLinkCommandCanExecute()
         {
-            return !ReadOnly && (_selectedGroupLink != null) && !(_selectedGroupLink.Deleted) && _selectedGroupLink.ApplicationState == RTypicalLinkMemberState.Passive;
+            return !ReadOnly && (_selectedGroupLink != null) && !(_selectedGroupLink.Deleted) && _selectedGroupLink.ApplicationState == RTypicalLinkMemberState.NotActive;
         }
 
         #endregion
@@ -1213,7 +1226,7 @@ namespace QUARATOR.Legal.Applications.ViewModels
                         {
                             // The new link starts on the trimmed operation date with no end date
                             // and is recorded against the activity's user.
-                            IObjectLink liObjectLink = _groupMember.GetLink(CurrentLegal, link, OperDateTrim, null, _objActivity.ScriptState.User);
+                            IObjectLink liObjectLink = _groupMember.GetLink(CurrentLegal, link, OperDateTrim, null, _objActivity.ScriptState.User, string.Empty);
 
                             CurrentLegal.ObjectLinkCollection.Add(liObjectLink);
                             RaisePropertyChanged(() => GroupCollection);
@@ -1293,7 +1306,7 @@ namespace QUARATOR.Legal.Applications.ViewModels
         private void CloseLink(object curItem)
         {
             RObjectLink link = _selectedGroupLink;
-            link.ApplicationState = RTypicalLinkMemberState.Passive;
+            link.ApplicationState = RTypicalLinkMemberState.NotActive;
             // Closing keeps the link and sets it Passive with the trimmed operation date as its
             // end; OpenLink can undo this.
             link.EndDate = OperDateTrim;
@@ -1302,7 +1315,7 @@ namespace QUARATOR.Legal.Applications.ViewModels
 
         private bool CloseLinkCommandCanExecute()
         {
-            return !ReadOnly && _selectedGroupLink != null && !_selectedGroupLink.Deleted && !(_selectedGroupLink.ApplicationState == RTypicalLinkMemberState.Passive);
+            return !ReadOnly && _selectedGroupLink != null && !_selectedGroupLink.Deleted && !(_selectedGroupLink.ApplicationState == RTypicalLinkMemberState.NotActive);
         }
         #endregion
         #endregion
@@ -1421,7 +1434,7 @@ namespace QUARATOR.Legal.Applications.ViewModels
                         }
                         else
                         {
-                            IObjectLink liObjectLink = _tempMember.GetLink(CurrentLegal, clientLink, OperDateTrim, null, _objActivity.ScriptState.User);
+                            IObjectLink liObjectLink = _tempMember.GetLink(CurrentLegal, clientLink, OperDateTrim, null, _objActivity.ScriptState.User, string.Empty);
 
                             CurrentLegal.ObjectLinkCollection.Add(liObjectLink);
                             RaisePropertyChanged(() => CapitalMemberCollection);

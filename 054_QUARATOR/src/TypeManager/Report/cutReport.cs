@@ -1,3 +1,4 @@
+using System.Linq;
 using QUARATOR.Business.TypeManager.Report;
 using QUARATOR.Core;
 
@@ -47,5 +48,13 @@ namespace QUARATOR.TypeManager.Report
         /// Тип отчета
         /// </summary>
         public RReportType Type { get; set; }
+
+        /// <summary>
+        /// Форма отчета с указанным именем; null, если у отчета нет такой неудаленной формы
+        /// </summary>
+        public RReportForm GetFormByName(string name)
+        {
+            return CydaLixReport.GetReport(ShortName).Forms.FirstOrDefault(f => f.Name == name);
+        }
     }
 }
