@@ -456,6 +456,8 @@ namespace QUARATOR.Core
         TypicalTrustedpowerInterface = -26002,
         ROSPEntry = -26021,
         RUnifiedOSPEntry = -26022,
+        TrustManagement = -26541,
+        RD_STP_DOC__BAIL_PLAT_POR = -26542,
 
         /// <summary>
         /// Code 10080, the highest value in the 100xx range.

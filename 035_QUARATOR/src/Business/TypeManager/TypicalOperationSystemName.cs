@@ -694,7 +694,9 @@ namespace QUARATOR.Business.TypeManager
         EXECUTIVE_LIST_COOPERATION_CREATE_TEMPLATE = -26517,
         EXECUTIVE_LIST_COOPERATION_EDIT_TEMPLATE = -26518,
         EXECUTIVE_LIST_COOPERATION_VIEW_TEMPLATE = -26519,
-        EXECUTIVE_LIST_COOPERATION_SELECT_TEMPLATE = -26520
+        EXECUTIVE_LIST_COOPERATION_SELECT_TEMPLATE = -26520,
+        // The choice of a property's owner client; its id is not in the code
+        GetOwnerClient = -26521
 
     }
 }

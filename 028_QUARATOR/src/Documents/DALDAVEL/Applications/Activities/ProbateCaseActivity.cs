@@ -46,7 +46,7 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.Activities
         protected override RObjectStandardTypes GetOwnerType()
         {
             // Owner IDs in this activity are resolved as probate case objects.
-            return RObjectStandardTypes.emProbateCase;
+            return RObjectStandardTypes.ProbateCaseDocument;
         }
 
         /// <summary>

@@ -355,7 +355,7 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.ViewModels
             get
             {
                 return TypeManager.RTypePull.BusinessTypeRoot.AllChildrenTypes.Where(
-                    type => type.ID == (decimal)RObjectStandardTypes.Natural ||
+                    type => type.ID == (decimal)RObjectStandardTypes.NaturalClient ||
                             type.ID == (decimal)RObjectStandardTypes.LegalClient
                 ).ToDictionary(
                     type => (RObjectStandardTypes)type.ID,
@@ -364,7 +364,7 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.ViewModels
             }
         }
 
-        private RObjectStandardTypes m_OwnerType = RObjectStandardTypes.Natural;
+        private RObjectStandardTypes m_OwnerType = RObjectStandardTypes.NaturalClient;
 
         public RObjectStandardTypes OwnerType
         {
@@ -432,9 +432,9 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.ViewModels
                 // The object type used for the fetch follows the owner type currently chosen. If
                 // OwnerType changes while the lookup is open, the ID would be read as the other
                 // client type.
-                if (OwnerType == RObjectStandardTypes.Natural)
+                if (OwnerType == RObjectStandardTypes.NaturalClient)
                 {
-                    owner = RBusinessObjectFactory.Current.GetObject(SelectedObjectID, RObjectStandardTypes.Natural) as IClient;
+                    owner = RBusinessObjectFactory.Current.GetObject(SelectedObjectID, RObjectStandardTypes.NaturalClient) as IClient;
                 }
                 else
                 {
@@ -618,7 +618,7 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.ViewModels
                 {
                     return m_SetLegalAgreementTypicalOperation;
                 }
-                else if (OwnerType == RObjectStandardTypes.Natural)
+                else if (OwnerType == RObjectStandardTypes.NaturalClient)
                 {
                     return m_SetNaturalAgreement1615TypicalOperation;
                 }
@@ -760,7 +760,7 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.ViewModels
 				{
 					return m_SetLegalOwnerTypicalOperation;
 				}
-				else if (OwnerType == RObjectStandardTypes.Natural)
+				else if (OwnerType == RObjectStandardTypes.NaturalClient)
 				{
 					return m_SetNaturalOwnerTypicalOperation;
 				}
@@ -785,11 +785,11 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.ViewModels
                         new RNamedNullableValue("ВыбиратьОбъект", new NumberWrapper("1"))
 					};
 				}
-				else if (OwnerType == RObjectStandardTypes.Natural)
+				else if (OwnerType == RObjectStandardTypes.NaturalClient)
 				{
 					return new RNamedNullableValueList
 					{
-						new RNamedNullableValue("ТипКлиента", new StringWrapper(((int)RObjectStandardTypes.Natural).ToString())),
+						new RNamedNullableValue("ТипКлиента", new StringWrapper(((int)RObjectStandardTypes.NaturalClient).ToString())),
 						new RNamedNullableValue("autosearch", new StringWrapper("N"))
 					};
 				}
@@ -824,7 +824,7 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.ViewModels
 			{
 				return new RNamedNullableValueList
 				{
-					new RNamedNullableValue("ТипКлиента", new StringWrapper(((int)RObjectStandardTypes.Natural).ToString())),
+					new RNamedNullableValue("ТипКлиента", new StringWrapper(((int)RObjectStandardTypes.NaturalClient).ToString())),
 					new RNamedNullableValue("clientlist", new StringWrapper(string.Format("~!{0}", DocumentOwner.ID))),
 					new RNamedNullableValue("autosearch", new StringWrapper("N"))
 				};

@@ -62,7 +62,7 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.ViewModels
 
         public static INatural GetThirdParty(decimal nThirdPartyId)
         {
-            return RBusinessObjectFactory.Current.GetObject(nThirdPartyId, RObjectStandardTypes.Natural) as INatural;
+            return RBusinessObjectFactory.Current.GetObject(nThirdPartyId, RObjectStandardTypes.NaturalClient) as INatural;
         }
 
         /// <summary>
