@@ -292,6 +292,11 @@ namespace QUARATOR.Collection
 		AccountTreeTypes = -23104,
 		RFEE_OPERATION_LIST = -23105,
 		ST_RQCODEINVENTORY = -23106,
+		// The account plan's flags, the account categories and the object types hidden from the account card;
+		// their database ids are not given in the code
+		AccountPlan = -23483,
+		AccountCategories = -23484,
+		InvisibleObjectTypes = -23485,
 		UnitOfMass = UnitsOfMass,
 		TreasureCategory = TreasureCategories,
 		USER_TreasureCategory = TreasureCategories,

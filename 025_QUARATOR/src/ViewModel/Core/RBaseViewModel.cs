@@ -490,7 +490,7 @@ namespace QUARATOR.ViewModel.Core
 		/// Показать ошибки пользователю
 		/// </summary>
 		/// <returns>true - можно продолжать</returns>
-		protected bool ShowErrors(IErrorCollection errors)
+		public bool ShowErrors(IErrorCollection errors)
 		{
 			return RValidateResultForm.ShowErrors(errors);
 		}

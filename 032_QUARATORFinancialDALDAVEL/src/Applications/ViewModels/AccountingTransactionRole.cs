@@ -11,6 +11,10 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.ViewModels
 		AdjustmentTransaction = 0,
 
 		[DisplayString("Сторнирующая")]
-		ReverseTransaction =1
+		ReverseTransaction =1,
+
+		// The transaction that the adjusting and reversing ones refer to
+		[DisplayString("Первичная")]
+		PrimaryTransaction = 2
 	}
 }

@@ -551,7 +551,7 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.ViewModels
             get
             {
                 if (reportFormCollection == null)
-                    this.reportFormCollection = RReportsList.Reports.Where(x => x.Type == RReportType.PrimaryDocFrmReport).OrderBy(x => x.Name).ToList();
+                    this.reportFormCollection = RReportsList.Reports.Where(x => x.Type == RReportType.SourceDocument).OrderBy(x => x.Name).ToList();
 
                 return reportFormCollection;
             }

@@ -102,7 +102,7 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.ViewModels
                         // ApproveToProcess and DocBuhCopy are left out of this menu; all other
                         // object transitions pass through.
                         if (((RExecuteTransitionParameter) transitionViewModelMenuItem.ItemCommandParameter).
-                            TransitionSystemNameID != TransitionSystemName.Actualize &&
+                            TransitionSystemNameID != TransitionSystemName.ACTIVATE &&
                             ((RExecuteTransitionParameter) transitionViewModelMenuItem.ItemCommandParameter).
                                 TransitionSystemNameID != TransitionSystemName.Delete &&
                             ((RExecuteTransitionParameter) transitionViewModelMenuItem.ItemCommandParameter).

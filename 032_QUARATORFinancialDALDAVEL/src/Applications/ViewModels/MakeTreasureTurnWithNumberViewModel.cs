@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using QUARATOR.Activity.Core;
 using QUARATOR.Business.BankOperation;
+using QUARATOR.BankOperation;
 using QUARATOR.Common;
 using QUARATOR.Collection;
 using QUARATOR.Core;

@@ -225,13 +225,13 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.ViewModels
           case QUARATOR.Business.Financial.AccountState.Closed:
             strState = "Закрытый";
             break;
-          case QUARATOR.Business.Financial.AccountState.Created:
+          case QUARATOR.Business.Financial.AccountState.New:
             strState = "Заведенный";
             break;
           case QUARATOR.Business.Financial.AccountState.Opened:
             strState = "Открытый";
             break;
-          case QUARATOR.Business.Financial.AccountState.ForKill:
+          case QUARATOR.Business.Financial.AccountState.ToDelete:
             strState = "Подлежащий удалению";
             break;
         }

@@ -40,6 +40,8 @@ namespace QUARATOR.Business.BankTopology
     Operator = 8,
     // Supervisors of the financial monitoring; its code is not given in the code
     Supervisor = -23301,
+    // A user that is not set, heading the lists of choice; its code is not given in the code
+    Unassigned = -23481,
     // Officers of legal entities' accounts; the code is not given, this value matches no real type
     legalAccount = -20014
   }

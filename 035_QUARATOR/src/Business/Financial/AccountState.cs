@@ -16,6 +16,8 @@ namespace QUARATOR.Business.Financial
         Input = 0,
         Output = 1,
         Real = 2,
+        // The summary rest of an account; its code is not given in the code
+        Summary = -23482,
     }
 
     /// <summary>

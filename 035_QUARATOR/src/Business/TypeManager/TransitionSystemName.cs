@@ -156,5 +156,9 @@ namespace QUARATOR.Business.TypeManager
         DeleteDocument = -4,
         CheckDocBeforeSign = -5,
         AddCorrected = -6,
+        // The approval for processing and the accounting copy of a document, which the currency operations'
+        // report keeps out of its menu; their database keys are not given in the code
+        ApproveToProcess = -23470,
+        DocBuhCopy = -23471,
     }
 }
