@@ -602,6 +602,18 @@ namespace QUARATOR.Core
         Business = -23012,
         TypeTypicalDocument = TypicalOperationDocument,
         TaxProfitRecord = TaxProfit,
+        // Owners of a cut of history, under the names the object history screen uses
+        Client = RegisteredClient,
+        AccountType = RAccountType,
+        RestrictionType = TypicalRestriction,
+        RestrictionElement = Restriction,
+        // Owners of a cut of history whose codes are not given in the code
+        CutOfHistoryElement = -23491,
+        AccountGroup = -23492,
+        CreditInterestRateValue = -23493,
+        DepositInterestRateValue = -23494,
+        OperationProhibitionAttribute = -23495,
+        GeneratingEvent = -23496,
         // Payment screens' object types whose codes are not given in the code
         mt103Type = -22301,
         PaymentRequestOut = -22302,

@@ -190,7 +190,7 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.ViewModels
         {
             get
             {
-                return RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.UnitOfMeasure);
+                return RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.TreasureUnits);
             }
         }
 
@@ -198,7 +198,7 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.ViewModels
         {
             get
             {
-                return RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.MaterialOfManufacture);
+                return RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.TreasureMaterials);
             }
         }
 
