@@ -607,6 +607,8 @@ namespace QUARATOR.Core
         AccountType = RAccountType,
         RestrictionType = TypicalRestriction,
         RestrictionElement = Restriction,
+        // The client's registration data, which the tax screens edit when no operation document is given
+        ClientStandingData = RegisteredClient,
         // Owners of a cut of history whose codes are not given in the code
         CutOfHistoryElement = -23491,
         AccountGroup = -23492,

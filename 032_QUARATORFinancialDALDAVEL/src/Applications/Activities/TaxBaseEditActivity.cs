@@ -44,7 +44,7 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.Activities
                 if (ScriptState.OperationDocuments.Count > 1)
                     throw new RGeneralException("OPERDOC004", ScriptState.OPID.ToString());
 
-                var docType = nc == 0 ? (long)RStandardObjectTypes.ClientStandingData : ScriptState.OperationDocuments[0].PrimaryObjectTypeID;
+                var docType = nc == 0 ? (long)RObjectStandardTypes.ClientStandingData : ScriptState.OperationDocuments[0].PrimaryObjectTypeID;
                 var opkey = nc == 0 ? ParamClientId : ((QUARATOR.Business.BankOperation.IDraftOperationDocument)ScriptState.OperationDocuments[0]).PrimaryObjectID;
                 // Editing needs the document's type to match _typeid, and the document's primary
                 // object ID becomes RecordId.
@@ -57,7 +57,7 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.Activities
                 }
                 else  // новая запись
                 { 
-                    if (docType == (long)RStandardObjectTypes.ClientStandingData) // УК
+                    if (docType == (long)RObjectStandardTypes.ClientStandingData) // УК
                     {
                         ClientId =  opkey;
                         // Tax year 2023 gives 1 January 2023. A year of zero or no year falls back

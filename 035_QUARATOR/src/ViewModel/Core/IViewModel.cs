@@ -56,6 +56,7 @@ namespace QUARATOR.ViewModel.Core
         ReadObject = ViewObject,
         ViewingObject = ViewObject,
         ViewMode = ViewObject,
+        EditMode = EditObject,
         eView = ViewObject,
         eReadOnly = ViewObject,
         emForReadOnly = ViewObject,
