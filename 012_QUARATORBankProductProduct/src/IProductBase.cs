@@ -8,5 +8,6 @@ namespace QUARATOR.BankProduct.Product
     public interface IProductBase : IBusinessObject
     {
         long MetaDataID { get; }
+        RPosibleLinkingCard PosibleLinkingCard { get; }
     }
 }

@@ -482,5 +482,7 @@ namespace QUARATOR.Collection
         LegalPost = -20002,
         // Agreements' user collections whose database ids are not given in the code
         Decisions2SetOnRequest = -20015,
+        // Card screens' user collections whose database ids are not given in the code
+        SPDistricts = -24101,
     }
 }

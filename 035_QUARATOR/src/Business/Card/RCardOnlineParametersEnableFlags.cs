@@ -91,7 +91,19 @@ namespace QUARATOR.Business.Card
         /// 8192
         /// </summary>
         [DisplayString("Запрет моментального пополнения")]
-        IR = 8192
+        IR = 8192,
+
+        /// <summary>
+        /// 16384
+        /// </summary>
+        [DisplayString("Количество попыток ввода ПИН")]
+        PinTries = 16384,
+
+        /// <summary>
+        /// 32768
+        /// </summary>
+        [DisplayString("Статус смещения ПИН")]
+        PinOffsetStatus = 32768
 
     }
 }

@@ -176,9 +176,9 @@ namespace QUARATOR.Card.Model.Implementation
         /// <returns>Коллекция действующих дизайнов</returns>
         static public RCardDisingCollection GetActualDesigns(IEnumerable<ICardDising> coll)
         {
-            // Only designs whose ApplicationState is Active are kept; an empty input gives an
+            // Only designs whose ApplicationState is Actual are kept; an empty input gives an
             // empty collection.
-            return new RCardDisingCollection(coll.Where(p => p.ApplicationState == CardDesingStates.Active));
+            return new RCardDisingCollection(coll.Where(p => p.ApplicationState == CardDesingStates.Actual));
         }
     }
 }

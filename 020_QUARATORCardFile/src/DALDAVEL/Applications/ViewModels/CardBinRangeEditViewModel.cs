@@ -144,7 +144,7 @@ namespace QUARATOR.CardFile.DALDAVEL.Applications.ViewModels
             {
                 if (accessTags == null)
                 {
-                    accessTags = RUserCollectionPull.GetUserCollection(RUserCollectionTypes.GET_ACCESSTAGS_ON_CARDORGANIZATION);
+                    accessTags = RUserCollectionPull.GetUserCollection(RUserCollectionTypes.CardRangeAccess);
                 }
 
                 return accessTags;
@@ -172,7 +172,7 @@ namespace QUARATOR.CardFile.DALDAVEL.Applications.ViewModels
             {
                 if (products == null)
                 {
-                    products = RUserCollectionPull.GetUserCollection(RUserCollectionTypes.CARD_PRODUCT_FOR_CARDORGANIZATION);
+                    products = RUserCollectionPull.GetUserCollection(RUserCollectionTypes.CardProducts);
                 }
 
                 return products;

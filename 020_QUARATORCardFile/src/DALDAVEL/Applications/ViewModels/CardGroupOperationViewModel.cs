@@ -184,7 +184,7 @@ namespace QUARATOR.CardFile.DALDAVEL.Applications.ViewModels
                     // The period starts empty, with no count and no extra days; only month,
                     // quarter and year are offered as types.
                     datePeriod = new RDatePeriodDuration();
-                    datePeriod.PeriodTypeCode = RPeriodCode.EmptyValue;
+                    datePeriod.PeriodTypeCode = RPeriodCode.None;
                     datePeriod.NumberOfPeriods = null;
                     datePeriod.AdditionDays = null;
                 }

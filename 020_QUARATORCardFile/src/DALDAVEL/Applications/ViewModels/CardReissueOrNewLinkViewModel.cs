@@ -510,7 +510,7 @@ namespace QUARATOR.CardFile.DALDAVEL.Applications.ViewModels
 			banForFixChangeProperty = false;
 			// Validation and change fixing are marshalled to the UI thread, which suggests this
 			// method may be called from another thread. Invoke blocks until they finish.
-			Application.Current.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(() =>
+			System.Windows.Application.Current.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(() =>
 				{
 					doc.ValidateEx(CardDesigns);
 					FixChangeProperty(doc);					

@@ -242,46 +242,46 @@ namespace QUARATOR.CardFile.DALDAVEL.Applications.ViewModels
 			if (IsCheckedMultiDistributionDepartment)
 				doc.ExtendedCardSourceDoc.DistributionDepartment = MultiDistributionDepartment;
 
-			if ((MultiOnlineParametersFlag & RCardOnlineParametersEnableFlags.WorkingArea) == RCardOnlineParametersEnableFlags.WorkingArea)
+			if ((MultiOnlineParametersFlag & RCardOnlineParametersEnableFlags.OH) == RCardOnlineParametersEnableFlags.OH)
 				doc.ExtendedCardSourceDoc.OnlineParameters.WorkingArea = MultiOnlineParameters.WorkingArea;
 
-			if ((MultiOnlineParametersFlag & RCardOnlineParametersEnableFlags.OperationType) == RCardOnlineParametersEnableFlags.OperationType)
+			if ((MultiOnlineParametersFlag & RCardOnlineParametersEnableFlags.TO) == RCardOnlineParametersEnableFlags.TO)
 				doc.ExtendedCardSourceDoc.OnlineParameters.OperationType = MultiOnlineParameters.OperationType;
 
-			if ((MultiOnlineParametersFlag & RCardOnlineParametersEnableFlags.MethodOfService) == RCardOnlineParametersEnableFlags.MethodOfService)
+			if ((MultiOnlineParametersFlag & RCardOnlineParametersEnableFlags.SO) == RCardOnlineParametersEnableFlags.SO)
 				doc.ExtendedCardSourceDoc.OnlineParameters.MethodOfService = MultiOnlineParameters.MethodOfService;
 
-			if ((MultiOnlineParametersFlag & RCardOnlineParametersEnableFlags.ConversionType) == RCardOnlineParametersEnableFlags.ConversionType)
+			if ((MultiOnlineParametersFlag & RCardOnlineParametersEnableFlags.KO) == RCardOnlineParametersEnableFlags.KO)
 				doc.ExtendedCardSourceDoc.OnlineParameters.ConversionType = MultiOnlineParameters.ConversionType;
 
-			if ((MultiOnlineParametersFlag & RCardOnlineParametersEnableFlags.RegionRestrictionsCollection) == RCardOnlineParametersEnableFlags.RegionRestrictionsCollection)
+			if ((MultiOnlineParametersFlag & RCardOnlineParametersEnableFlags.RO) == RCardOnlineParametersEnableFlags.RO)
 				((RCardRegionRestrictionsCollection)MultiOnlineParameters.RegionRestrictionsCollection)
 					.CopyTo(doc.ExtendedCardSourceDoc.OnlineParameters.RegionRestrictionsCollection as RCardRegionRestrictionsCollection);
 
-			if ((MultiOnlineParametersFlag & RCardOnlineParametersEnableFlags.CardRestrictionCondition) == RCardOnlineParametersEnableFlags.CardRestrictionCondition)
+			if ((MultiOnlineParametersFlag & RCardOnlineParametersEnableFlags.UO) == RCardOnlineParametersEnableFlags.UO)
 				doc.ExtendedCardSourceDoc.OnlineParameters.CardRestrictionCondition = MultiOnlineParameters.CardRestrictionCondition;
 
-			if ((MultiOnlineParametersFlag & RCardOnlineParametersEnableFlags.BanForNonPINOperation) == RCardOnlineParametersEnableFlags.BanForNonPINOperation)
+			if ((MultiOnlineParametersFlag & RCardOnlineParametersEnableFlags.PIN) == RCardOnlineParametersEnableFlags.PIN)
 				doc.ExtendedCardSourceDoc.OnlineParameters.BanForNonPINOperation = MultiOnlineParameters.BanForNonPINOperation;
 
-			if ((MultiOnlineParametersFlag & RCardOnlineParametersEnableFlags.BanForInstantReplenishment) == RCardOnlineParametersEnableFlags.BanForInstantReplenishment)
+			if ((MultiOnlineParametersFlag & RCardOnlineParametersEnableFlags.IR) == RCardOnlineParametersEnableFlags.IR)
 				doc.ExtendedCardSourceDoc.OnlineParameters.BanForInstantReplenishment = MultiOnlineParameters.BanForInstantReplenishment;
 
-			if ((MultiOnlineParametersFlag & RCardOnlineParametersEnableFlags.OTBCode) == RCardOnlineParametersEnableFlags.OTBCode)
+			if ((MultiOnlineParametersFlag & RCardOnlineParametersEnableFlags.COTB) == RCardOnlineParametersEnableFlags.COTB)
 				doc.ExtendedCardSourceDoc.OnlineParameters.OTBCode = MultiOnlineParameters.OTBCode;
 
-			if ((MultiOnlineParametersFlag & RCardOnlineParametersEnableFlags.OverdraftLimit) == RCardOnlineParametersEnableFlags.OverdraftLimit)
+			if ((MultiOnlineParametersFlag & RCardOnlineParametersEnableFlags.OVDL) == RCardOnlineParametersEnableFlags.OVDL)
 				doc.ExtendedCardSourceDoc.OnlineParameters.OverdraftLimit.Amount = MultiOnlineParameters.OverdraftLimit.Amount;
 
-			if ((MultiOnlineParametersFlag & RCardOnlineParametersEnableFlags.ReserveBallance) == RCardOnlineParametersEnableFlags.ReserveBallance)
+			if ((MultiOnlineParametersFlag & RCardOnlineParametersEnableFlags.RSVB) == RCardOnlineParametersEnableFlags.RSVB)
 				doc.ExtendedCardSourceDoc.OnlineParameters.ReserveBallance = MultiOnlineParameters.ReserveBallance;
 
-			if ((MultiOnlineParametersFlag & RCardOnlineParametersEnableFlags.OverdraftLimitCheckEvent) == RCardOnlineParametersEnableFlags.OverdraftLimitCheckEvent)
+			if ((MultiOnlineParametersFlag & RCardOnlineParametersEnableFlags.OVDLCondition) == RCardOnlineParametersEnableFlags.OVDLCondition)
 				doc.ExtendedCardSourceDoc.OnlineParameters.OverdraftLimitCheckEvent = MultiOnlineParameters.OverdraftLimitCheckEvent;
 
 			// Limits are matched by ActivityVariant. A variant the document does not have is
 			// skipped rather than added.
-			if ((MultiOnlineParametersFlag & RCardOnlineParametersEnableFlags.LimitActivities) == RCardOnlineParametersEnableFlags.LimitActivities)
+			if ((MultiOnlineParametersFlag & RCardOnlineParametersEnableFlags.LA) == RCardOnlineParametersEnableFlags.LA)
 				foreach (RCardLimitActivityBase clab in MultiOnlineParameters.LimitActivities)
 				{
 					RCardLimitActivityBase souceclab = doc.ExtendedCardSourceDoc.OnlineParameters.LimitActivities
@@ -291,7 +291,7 @@ namespace QUARATOR.CardFile.DALDAVEL.Applications.ViewModels
 						clab.CopyTo(souceclab);
 				}
 
-			if ((MultiOnlineParametersFlag & RCardOnlineParametersEnableFlags.CardIdentText) == RCardOnlineParametersEnableFlags.CardIdentText)
+			if ((MultiOnlineParametersFlag & RCardOnlineParametersEnableFlags.IDENT) == RCardOnlineParametersEnableFlags.IDENT)
 			{
 				// This assumes the document's ident text is an RCardIdentText; any other type
 				// gives null and a NullReferenceException here.
@@ -305,7 +305,7 @@ namespace QUARATOR.CardFile.DALDAVEL.Applications.ViewModels
 			// Validation and change tracking run on the UI thread through the dispatcher, because
 			// this method may be called from elsewhere and the document raises bound
 			// notifications.
-			Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(delegate
+			System.Windows.Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(delegate
 			{
 				doc.Validate();
 				FixChangeProperty(doc);
@@ -362,7 +362,7 @@ namespace QUARATOR.CardFile.DALDAVEL.Applications.ViewModels
 					Documents.ExecuteOperation(
 						sp // IRSaveProvider sp
 						, ScriptState // RVariableCollection parameters
-						, RNeedValidCardForTreeModes.On // RNeedValidCardForTreeModes needValidCard
+						, RNeedValidCardForTreeModes.ValidateWithWarning // RNeedValidCardForTreeModes needValidCard
 					);
 
 					sp.Commit();
@@ -385,7 +385,7 @@ namespace QUARATOR.CardFile.DALDAVEL.Applications.ViewModels
 							Documents.Save(sp);
 							foreach (var i in Documents)
 								i.Card.SaveDynamicProperties(sp);
-							Documents.ExecuteOperation(sp, ScriptState, RNeedValidCardForTreeModes.Off);
+							Documents.ExecuteOperation(sp, ScriptState, RNeedValidCardForTreeModes.NoValidate);
 							sp.Commit();
 
 							result = true;

@@ -112,7 +112,7 @@ namespace QUARATOR.CardFile.DALDAVEL.Applications.ViewModels
                 doc.ExtendedCardSourceDoc.DateOfExpiry = MultiDateOfExpiry;
             }
             // Validation and change tracking touch bound state, so they are run on the UI thread.
-            Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(
+            System.Windows.Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(
             () =>
             {
                 doc.Validate();
@@ -145,7 +145,7 @@ namespace QUARATOR.CardFile.DALDAVEL.Applications.ViewModels
                     // failure in either writes nothing.
                     saveProvider.BeginTransaction(ScriptState);
                     Documents.Save(saveProvider);
-                    Documents.ExecuteOperation(saveProvider, ScriptState, RNeedValidCardForTreeModes.Validate);
+                    Documents.ExecuteOperation(saveProvider, ScriptState, RNeedValidCardForTreeModes.ValidateWithWarning);
                     saveProvider.Commit();
                     ret = true;
                 }

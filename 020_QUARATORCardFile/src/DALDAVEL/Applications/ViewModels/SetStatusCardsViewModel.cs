@@ -202,7 +202,7 @@ namespace QUARATOR.CardFile.DALDAVEL.Applications.ViewModels
             // Validation and change tracking are marshalled to the UI thread because this method
             // may run off it; Invoke blocks until both finish, so each card is fully validated
             // before the next one is processed.
-            Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)delegate
+            System.Windows.Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, (Action)delegate
             {
                 doc.Validate();
                 FixChangeProperty(doc);
@@ -235,7 +235,7 @@ namespace QUARATOR.CardFile.DALDAVEL.Applications.ViewModels
                     // transaction, so a failure in either rolls back every card in the group.
                     provider.BeginTransaction(this.ScriptState);
                     this.Documents.Save(provider);
-                    this.Documents.ExecuteOperation(provider, this.ScriptState, RNeedValidCardForTreeModes.NeedValidCard);
+                    this.Documents.ExecuteOperation(provider, this.ScriptState, RNeedValidCardForTreeModes.ValidateWithWarning);
                     provider.Commit();
                     isSuccess = true;
                 }

@@ -173,7 +173,7 @@ namespace QUARATOR.CardFile.DALDAVEL.Applications.ViewModels
 
         private bool CanSetDatePeriod()
         {
-            return this.DatePeriod.PeriodTypeCode != RPeriodCode.Empty
+            return this.DatePeriod.PeriodTypeCode != RPeriodCode.None
                 && this.DatePeriod.NumberOfPeriods > 0
                 && this.StartingDate != null;
         }
@@ -541,8 +541,8 @@ namespace QUARATOR.CardFile.DALDAVEL.Applications.ViewModels
                     designs = new List<ICardDising>();
                     if (this.SelectedBinRange != null)
                     {
-                        // Only designs in the Prepared state are offered.
-                        designs.AddRange(this.SelectedBinRange.AvailablePoolDesigns.Where(p => p.ApplicationState == CardDesingStates.Prepared).OrderBy(o => o.Name).ToList());
+                        // Only designs in the Actual state are offered.
+                        designs.AddRange(this.SelectedBinRange.AvailablePoolDesigns.Where(p => p.ApplicationState == CardDesingStates.Actual).OrderBy(o => o.Name).ToList());
                     }
                     designs.Insert(0, RCardDesignCollectionPull.EmptyCardDesign);
                 }
@@ -626,7 +626,7 @@ namespace QUARATOR.CardFile.DALDAVEL.Applications.ViewModels
                 if (this.datePeriod == null)
                 {
                     this.datePeriod = new RDatePeriodDuration();
-                    this.datePeriod.PeriodTypeCode = RPeriodCode.Empty;
+                    this.datePeriod.PeriodTypeCode = RPeriodCode.None;
                     this.datePeriod.NumberOfPeriods = null;
                     this.datePeriod.AdditionDays = null;
                 }

@@ -119,6 +119,7 @@ namespace QUARATOR.CardFile.DALDAVEL.Applications.ViewModels
         }
 
         private bool isCheckedMultiIsExpressPersonalization;
+        private bool isMultiIsExpressPersonalization;
 
         public bool IsMultiIsExpressPersonalization
         {
@@ -147,6 +148,7 @@ namespace QUARATOR.CardFile.DALDAVEL.Applications.ViewModels
         }
 
         private bool isCheckedMultiIsDoNotChangePIN;
+        private bool isMultiIsDoNotChangePIN;
 
         public bool IsMultiIsDoNotChangePIN
         {
@@ -187,6 +189,7 @@ namespace QUARATOR.CardFile.DALDAVEL.Applications.ViewModels
         }
 
         private bool isCheckedMultiIsDoNotUseEnvelopePIN;
+        private bool isMultiIsDoNotUseEnvelopePIN;
 
         /// <summary>
         /// Запрет на конверт с PIN-кодом для всех редактируемых карт.

@@ -847,7 +847,7 @@ namespace QUARATOR.CardNET.DALDAVEL.Application.ViewModel
                 // allows them only for group products and a group is already chosen. In all other
                 // cases only the base errors are returned.
                 if (agree.BankProduct.PosibleLinkingCard == RPosibleLinkingCard.Prohibited ||
-                    (agree.BankProduct.PosibleLinkingCard == RPosibleLinkingCard.OnlyForGroupProducts && SelectedGroup != null))
+                    (agree.BankProduct.PosibleLinkingCard == RPosibleLinkingCard.ProductMeta && SelectedGroup != null))
                 {
 
                     switch (propName)
