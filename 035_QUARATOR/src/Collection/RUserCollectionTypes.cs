@@ -496,5 +496,7 @@ namespace QUARATOR.Collection
         // Remittances' and early repayments' user collections whose database ids are not given in the code
         NullableAmountProvider = -26201,
         DosrPogCancellationReasonList = -26202,
+        // Card screens' user collections whose database ids are not given in the code
+        SPDistricts = -24101,
     }
 }
