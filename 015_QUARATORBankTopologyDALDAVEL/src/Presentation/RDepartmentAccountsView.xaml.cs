@@ -511,7 +511,7 @@ namespace QUARATOR.BankTopology.DALDAVEL.Presentation
                         IAttribute attr = accountType.AllAttributes.FindByShortName("IncomeExpensesSymbols");
                         if (attr != null)
                         {
-                            visible = attr.GetDynamicVisibility(SelectedDepartmentAccount);
+                            visible = attr.GetDynamicVisibility(SelectedDepartmentAccount, null);
                         }
                     }
                 }
@@ -545,7 +545,7 @@ namespace QUARATOR.BankTopology.DALDAVEL.Presentation
 
         public static RStandardCollection IncomeExpenseSymbolCollection
         {
-            get { return RStandardCollectionPull.GetStandardCollection(NamedLists.IncomeExpenseSymbols,/*bLoadItems*/true); }
+            get { return RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.IncomeExpensesSymbols,/*bLoadItems*/true); }
         }
 
         #region Видимость контролов

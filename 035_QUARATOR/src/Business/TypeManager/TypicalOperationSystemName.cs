@@ -679,6 +679,8 @@ namespace QUARATOR.Business.TypeManager
         Documents = -25014,
         ErrandList = -25015,
         CreditApplicationsList = -25016,
+        // Choice of the group name of a department account; its id is not in the code
+        Account_Level1 = -25120,
         MsgMT202 = -22006,
         RAccountType_Save = -23206,
         RAccountType_Load = -23207,
