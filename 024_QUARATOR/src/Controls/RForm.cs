@@ -33,6 +33,33 @@ namespace QUARATOR.Controls
         public object EditingObject { get; set; }
 
         /// <summary>
+        /// Whether the form becomes visible when it is first shown; a form that is not stays hidden
+        /// until its Visible is set.
+        /// </summary>
+        public bool InitialVisibility
+        {
+            get { return m_InitialVisibility; }
+            set { m_InitialVisibility = value; }
+        }
+        private bool m_InitialVisibility = true;
+        private bool m_FirstShown;
+
+        protected override void SetVisibleCore(bool value)
+        {
+            if (value && !m_FirstShown)
+            {
+                m_FirstShown = true;
+                if (!InitialVisibility)
+                {
+                    if (!IsHandleCreated)
+                        CreateHandle();
+                    value = false;
+                }
+            }
+            base.SetVisibleCore(value);
+        }
+
+        /// <summary>
         /// Checks the edited object before it is saved.
         /// </summary>
         protected virtual void OnFormValidating()

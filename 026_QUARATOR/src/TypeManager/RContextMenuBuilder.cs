@@ -488,7 +488,7 @@ namespace QUARATOR.TypeManager
                                 {
                                     currentState = selectedObject.MetadataObject.
                                         States.FindByApplicationStateID((int)checker.StateID);
-                                    IStateTransitions stateTransitions = currentState.Transitions;
+                                    ITransitionCollection stateTransitions = currentState.Transitions;
                                     IObjectContextMenues objectContextMenues = currentState.StateContextMenues;
                                     if (objectContextMenues.Count > 0)
                                     {
@@ -680,7 +680,7 @@ namespace QUARATOR.TypeManager
             RActionedTransitionMenuItem item = res.ContMenuElement as RActionedTransitionMenuItem;
             if (item.Transition != null)
             {
-                ITransition transition = item.Transition;
+                ITransition transition = (ITransition)item.Transition;
                 string transitionName = transition.Name;
 
                 try
@@ -763,7 +763,7 @@ namespace QUARATOR.TypeManager
             RActionedTransitionMenuItem item = res.ContMenuElement as RActionedTransitionMenuItem;
             if (item.Transition != null)
             {
-                ITransition transition = item.Transition;
+                ITransition transition = (ITransition)item.Transition;
                 string transitionName = transition.Name;
 
                 TransitionExecuter executer = new TransitionExecuter()
@@ -787,7 +787,7 @@ namespace QUARATOR.TypeManager
             RActionedTransitionMenuItem item = res.ContMenuElement as RActionedTransitionMenuItem;
             if (item.Transition != null)
             {
-                ITransition transition = item.Transition;
+                ITransition transition = (ITransition)item.Transition;
                 string transitionName = transition.Name;
 
                 try

@@ -324,6 +324,10 @@ namespace QUARATOR.Collection
 		U2020130Option = -22109,
 		SWIFT_MT202Fields = -22110,
 		SWIFTLegalPaymentAssignmentTypes = -22111,
-		QRCODE_FIELD_ID = -22112
+		QRCODE_FIELD_ID = -22112,
+		// The address and data cleaning service's user settings (token, secret) and connection (token, address); their
+		// database ids are not given in the code
+		TCDaDataUserSettings = -27206,
+		DaDataConnectParam = -27207
 	}
 }

@@ -84,6 +84,8 @@ namespace QUARATOR.Core
         Remittance = 200,
         OperationDocument = 115,
         OperationPhase = 202,
+        // The bank operation, as the events of an operation and the operation monitors name its object type
+        BankOperation = OperationPhase,
         TypicalRestriction = 610,
         BankProduct = 666,
 

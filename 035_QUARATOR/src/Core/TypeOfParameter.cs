@@ -45,6 +45,11 @@ namespace QUARATOR.Core
         Type_N01 = String, Type_N02 = Number, Type_N03 = DateTime,
 
         // A long (memo) string, told apart from a short one by the analytical signs; its code is not given in the code
-        LONGSTRING = Object + 1
+        LONGSTRING = Object + 1,
+
+        // The kinds that the operation parameter input gives a number: a single value (protocol) or a list of values
+        // (variable); their codes are not given in the code
+        Protocol = -27200,
+        Variable = -27201
     }
 }

@@ -103,7 +103,7 @@ namespace QUARATOR.ReportGeneration
                 "        AND N39DCFC = T34DCFC" +
                 ")";
 
-        RCommand comm = new RBaseCommand(sql);
+        RBaseCommand comm = new RBaseCommand(sql);
         comm.Parameters.Add("OPID", ScriptState.OPID);
         comm.Parameters.Add("PRINTGROUP", printGroup);
         if (ScriptState.SEID != null)
@@ -404,7 +404,7 @@ namespace QUARATOR.ReportGeneration
     /// <param name="pConnection"></param>
     private static void SetPrintHistory(int printGroup, printData pd, IRSaveProvider pConnection)
     {
-      RCommand insertCommand = new RBaseCommand(_printHistorySql);
+      RBaseCommand insertCommand = new RBaseCommand(_printHistorySql);
       insertCommand.Parameters.Add("SEID", pd.Seid);
       insertCommand.Parameters.Add("AGID", pd.Agid);
       insertCommand.Parameters.Add("ReportName", pd.ShortName);

@@ -550,7 +550,7 @@ namespace QUARATOR.ReportGeneration
                         CydaLixReport oldReport = CydaLixReport.GetReport(shortName);
                         List<Tuple<RMergingResultFlag, RReportTransition, decimal?, string>> resultList = new List<Tuple<RMergingResultFlag, RReportTransition, decimal?, string>>();
                         loadedReport.MergeTransitions(oldReport, resultList);
-                        QUARATOR.Common.REnvironment.Current.Protocol.PutMessage(RProtocolMessageTypes.Operation, "Протокол автоматического объединения переходов при загрузке отчета " + shortName + " " + resultList);
+                        QUARATOR.Common.REnvironment.Current.Protocol.PutMessage(RProtocolMessageTypes.Information, "Протокол автоматического объединения переходов при загрузке отчета " + shortName + " " + resultList);
                     }
                 }
             }
@@ -681,7 +681,7 @@ namespace QUARATOR.ReportGeneration
         private RenameReportDialogViewModel RenameReportDialog(CydaLixReport report, XmlNode xmlNode)
         {
             bool term = false;
-            Application.Current.Dispatcher.BeginInvoke(
+            System.Windows.Application.Current.Dispatcher.BeginInvoke(
                 System.Windows.Threading.DispatcherPriority.Normal,
                 new ThreadStart(delegate ()
                 {

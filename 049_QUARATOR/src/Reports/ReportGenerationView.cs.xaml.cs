@@ -208,27 +208,27 @@ namespace QUARATOR.Reports
             // branch picks the exporter.
             if (form is RReportXamlForm)
             {
-                ExportTool = new ReportExportTool(ReportExportTool.ExportToolType.XamlExporter);
+                ExportTool = new ReportExportTool(ReportExportTool.ExportToolType.ЗCardR);
             }
             else if (form is RReportCrystalTemplateForm)
             {
-                ExportTool = new ReportExportTool(ReportExportTool.ExportToolType.CrystalExporter);
+                ExportTool = new ReportExportTool(ReportExportTool.ExportToolType.Crystal);
             }
             else if (form is RReportWordTemplateForm)
             {
-                ExportTool = new ReportExportTool(ReportExportTool.ExportToolType.WordExporter);
+                ExportTool = new ReportExportTool(ReportExportTool.ExportToolType.Word);
             }
             else if (form is RReportExcelTemplateForm)
             {
-                ExportTool = new ReportExportTool(ReportExportTool.ExportToolType.EXCELExporter);
+                ExportTool = new ReportExportTool(ReportExportTool.ExportToolType.Excel);
             }
             else if (form is RReportGuptaTemplateForm)
             {
-                ExportTool = new ReportExportTool(ReportExportTool.ExportToolType.GuptaExporter);
+                ExportTool = new ReportExportTool(ReportExportTool.ExportToolType.Gypta);
             }
             else if (form is RReportOpenOfficeTemplateForm)
             {
-                ExportTool = new ReportExportTool(ReportExportTool.ExportToolType.OpenOfficeExporter);
+                ExportTool = new ReportExportTool(ReportExportTool.ExportToolType.OpenOffice);
             }
 
             // Each form type must map to an exporter. A new form type has to be added above, or

@@ -11,7 +11,15 @@ namespace QUARATOR.Reports
     /// </summary>
     public abstract class ReportViewModelBase : RBaseEditableViewModel
     {
-        private CydaLixReport m_Report;
+        /// <summary>
+        /// The report; a screen that overrides Report keeps it here too.
+        /// </summary>
+        protected CydaLixReport _report;
+
+        /// <summary>
+        /// A flag of the report screen; a newly set report clears it.
+        /// </summary>
+        protected bool _blokFlag;
 
         protected ReportViewModelBase(IActivity activity)
             : base(activity)
@@ -46,10 +54,10 @@ namespace QUARATOR.Reports
         /// </summary>
         public virtual CydaLixReport Report
         {
-            get { return m_Report; }
+            get { return _report; }
             set
             {
-                m_Report = value;
+                _report = value;
                 RaisePropertyChanged(() => Report);
             }
         }

@@ -27,7 +27,7 @@ namespace QUARATOR.View.Core
         protected override void Initialize()
         {
             // Заполняем коллекцию SQL запросов 
-            IReport m_Report;
+            CydaLixReport m_Report;
             m_Report = CydaLixReport.GetReport("TypicalOperation");
 
             m_SQLCollection = new CYDALIXCollection(m_Report);

@@ -57,7 +57,7 @@ namespace QUARATOR.Business.BankOperation
         ExternalNeedCommit = 6,
 
         // Other names of a working operation, as the monitors read them
-        Process = Works, Started = Works,
+        Process = Works, Started = Works, WorkInProgress = Works,
 
         // An operation whose state could not be read; its id is not given in the code
         Unknown = -26014
@@ -641,7 +641,15 @@ namespace QUARATOR.Business.BankOperation
 
         // A locked phase and a phase that failed in rollback; their ids are not given in the code
         Locked = -26012, Blocked = Locked,
-        ErrorInRollback = -26013
+        ErrorInRollback = -26013,
+
+        // The same states under the names the operation engine activity reads; a rolled back phase's id is not given in the code
+        WorkInProgress = Executes, RollbackInProgress = InRollback, NotStarted = ReadyForExecute, Complete = Finished,
+        Canceled = Deleted,
+        Rollbacked = -27211,
+
+        // A committed phase, which the operations monitor offers no commands for; its id is not given in the code
+        Commit = -27215
     }
 
     /// <summary>

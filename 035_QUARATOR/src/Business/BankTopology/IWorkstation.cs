@@ -41,7 +41,12 @@ namespace QUARATOR.Business.BankTopology
     // Supervisors of the financial monitoring; its code is not given in the code
     Supervisor = -23301,
     // Officers of legal entities' accounts; the code is not given, this value matches no real type
-    legalAccount = -20014
+    legalAccount = -20014,
+    // Users of a branch, of an additional office (VSP) and of the bank, whose local operational day is bounded;
+    // their codes are not given in the code
+    Filial = -27202,
+    VspCc = -27203,
+    Bank = -27204
   }
 
   /// <summary>

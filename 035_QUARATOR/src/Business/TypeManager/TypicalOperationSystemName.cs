@@ -682,7 +682,13 @@ namespace QUARATOR.Business.TypeManager
         MsgMT202 = -22006,
         RAccountType_Save = -23206,
         RAccountType_Load = -23207,
-        ViewMetric = -23208
+        ViewMetric = -23208,
+
+        // The operations monitor, whose screen adds the administrator's commands; its id is not given in the code
+        MPOperationsView = -27205,
+        // The operations monitor's unlinking of a child operation and setting of the operational day; their ids are not given in the code
+        MPUnlinkChild = -27210,
+        SetOpDate = -27212
 
     }
 }

@@ -44,6 +44,10 @@ namespace QUARATOR.Core.OperationEngine
         // Process the operation documents without terminating on the first one; the creation
         // service takes it as a 0 or 1 flag
         ProcessOperationDocumentsWithoutTerminating = 0x00000020,
+        // Start the operation as a virtual one (not released at its end), and as the handler of another
+        // operation's error
+        IsVirtual = 0x00000040,
+        IsError = 0x00000080,
 
         // No options, under the name the callers use
         Default = None

@@ -303,12 +303,13 @@ namespace QUARATOR.Activity.OperationEngine {
 					if (m_bSuccessfullStarted) {
 						// Virtual operations and those awaiting an external commit are not
 						// released; instead the operation result is passed as this activity's
-						// result, unless a result status is already set.
+						// result, unless the activity already holds another outcome than the
+						// Ok it starts with (a cancel or an error).
 						if (m_OperationEngine.BankOperation.IsVirtual || m_OperationEngine.BankOperation.State == BankOperationState.ExternalNeedCommit) { 
 							// если задан результирующий тип, нужно его установить
 							IActivityResult ar = this.GetResult();
-							if (ar.Status == ActivityResultStatus.None && m_OperationEngine.BankOperation.TypicalOperation.ResultParameter != null)
-								this.SetResult(new RActivityResult(ActivityResultStatus.None, m_OperationEngine.BankOperation.Result));
+							if (ar.Status == ActivityResultStatus.Ok && m_OperationEngine.BankOperation.TypicalOperation.ResultParameter != null)
+								this.SetResult(new RActivityResult(ActivityResultStatus.Ok, m_OperationEngine.BankOperation.Result));
 						} else if (m_OperationEngine.BankOperation.State == BankOperationState.WorkInProgress) {
 							RBankPhase currentPhase = m_OperationEngine.WorkingPhase;
 							if (currentPhase == null)

@@ -175,7 +175,7 @@ namespace QUARATOR.ViewModel.OperationEngine
 						{
 							refs = new List<IBDObjectReference>();
 							foreach (decimal l_id in m_ChangedOPIDs)
-								refs.Add(new RLightWeightObjectRefernce(l_id, (int)RBaseBusinessObjectTypes.MPOperations));
+								refs.Add(new RLightWeightObjectRefernce(l_id, (long)RObjectStandardTypes.BankOperation));
 
 							m_ChangedOPIDs.Clear();
 						}
@@ -225,7 +225,7 @@ namespace QUARATOR.ViewModel.OperationEngine
 		/// </summary>
 		protected override void OnEvent(IEvent e)
 		{
-			if (e.ObjectType == (int)RBaseBusinessObjectTypes.MPOperations)
+			if (e.ObjectType == RObjectStandardTypes.BankOperation)
 			{
 				// Any change to an operation invalidates the report transitions cache, not just
 				// changes to the selected rows.
@@ -1187,7 +1187,7 @@ namespace QUARATOR.ViewModel.OperationEngine
 				{
 					doc = new RDraftOperationDocument();
 					doc.PrimaryObjectID = op.ID;
-					doc.PrimaryObjectBaseTypeID = (long)RBaseBusinessObjectTypes.MPOperations;
+					doc.PrimaryObjectBaseTypeID = (long)RObjectStandardTypes.BankOperation;
 					docs.Add(doc);
 				}
 				OperationEngineHelper.StartServiceBankOperation(this, to, null, docs);
@@ -1249,7 +1249,7 @@ namespace QUARATOR.ViewModel.OperationEngine
 					RDraftOperationDocument doc = new RDraftOperationDocument();
 
 					doc.PrimaryObjectID = op.ID;
-					doc.PrimaryObjectBaseTypeID = (long)RBaseBusinessObjectTypes.MPOperations;
+					doc.PrimaryObjectBaseTypeID = (long)RObjectStandardTypes.BankOperation;
 					docs.Add(doc);
 
 					OperationEngineHelper.StartBankOperation(typop.ID, docs, null);

@@ -42,7 +42,7 @@ namespace QUARATOR.ViewModel.OperationEngine
         {
             base.OnEvent(e);
             // Events that come in after the screen is closed are ignored.
-            if (e.ObjectType == EventObjectType.BankOperation && !IsClosed)
+            if (e.ObjectType == QUARATOR.Core.RObjectStandardTypes.BankOperation && !IsClosed)
             {
                 foreach (QUARATOR.Core.Event.IEventObject eventObject in e.Objects)
                 {

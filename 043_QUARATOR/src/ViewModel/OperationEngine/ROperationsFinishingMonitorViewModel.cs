@@ -209,7 +209,7 @@ namespace QUARATOR.ViewModel.OperationEngine
     {
       // Both the object ID and its parent ID are checked, so an event on a grandchild operation
       // marks its monitored parent as changed.
-      if (e.ObjectType == (long)KnownObject.UObject_BankOperation)
+      if (e.ObjectType == RObjectStandardTypes.BankOperation)
       {
         long opID;
         // m_ChangedOPIDs is the lock shared with the refresher, which drains it each tick.
@@ -316,7 +316,7 @@ namespace QUARATOR.ViewModel.OperationEngine
                             REventType.Update,
                             opID,
                             0,
-                            (long)KnownObject.UObject_BankOperation);
+                            (long)RObjectStandardTypes.BankOperation);
           OnEvent(_event);
         }
       }
@@ -477,7 +477,7 @@ namespace QUARATOR.ViewModel.OperationEngine
       if (canBreak)
         if (CloseAfterOperationFinished || ScriptState.IsHideUserInterface)
           if (Activity.State == ActivityState.Started ||
-              Activity.State == ActivityState.Inited)
+              Activity.State == ActivityState.Created)
           {
             PutDebugMessage(monitoringInfo + @": Завершить работу этапа");
             Activity.Terminate();

@@ -195,7 +195,7 @@ namespace QUARATOR.ReportGeneration.ReportExec
       List<CutCard> _cardList1 = new List<CutCard>();
       using (var pConnection = REnvironment.Current.SaveProviderPool.GetProvider())
       {
-        RCommand agreeTypeNameComServer = new RBaseCommand(sql1);
+        RBaseCommand agreeTypeNameComServer = new RBaseCommand(sql1);
         agreeTypeNameComServer.Parameters.Add("AGID", ((IDraftOperationDocument)this.ScriptState.OperationDocuments[0]).PrimaryObjectID);
         // If several rows come back, the last one wins. If none come back, AgreeName and ClientFIO
         // keep their old values.
@@ -212,7 +212,7 @@ namespace QUARATOR.ReportGeneration.ReportExec
 
 
 
-        RCommand cardComServer = new RBaseCommand(sql2);
+        RBaseCommand cardComServer = new RBaseCommand(sql2);
         cardComServer.Parameters.Add("AGID", ((IDraftOperationDocument)this.ScriptState.OperationDocuments[0]).PrimaryObjectID);
         using (IDataReader reader = pConnection.ExecuteReader(cardComServer.SQL, cardComServer.Parameters))
           while (reader.Read())

@@ -312,7 +312,7 @@ namespace QUARATOR.Controls.Xaml
                     // subscribes to its ValueChanged through OnParameterCollectionChanged.
                     if (ParameterCollection == null)
                     {
-                        sql = new CYDALIXCollection(Report);
+                        sql = new CYDALIXCollection(Report as CydaLixReport);
                         ParameterCollection = sql.Parameters;
                         sql.ParseParametersString(ParameterString, false);
                     }

@@ -19,6 +19,9 @@ namespace QUARATOR.Business.TypeManager.Report
         Parameter = Param,
         // No source: the mapping takes no value from the report
         None = -1,
-        Empty = None
+        Empty = None,
+        // A value from the report that opened this one, and from the master report; their codes are not given in the code
+        ParentReport = -27213,
+        MasterReport = -27214
     }
 }

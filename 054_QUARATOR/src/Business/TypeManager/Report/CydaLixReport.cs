@@ -375,6 +375,14 @@ namespace QUARATOR.Business.TypeManager.Report
         }
 
         /// <summary>
+        /// Whether a column marks the file each row of the result goes to
+        /// </summary>
+        public bool FileDivisionEnabled
+        {
+            get { return !string.IsNullOrEmpty(FileDivisionColumnName); }
+        }
+
+        /// <summary>
         /// Пары [псевдоним, заглавие] колонок, заглавия которых повторяются
         /// </summary>
         public Dictionary<string, string> PairsNamesColumnsCollection
@@ -1153,6 +1161,23 @@ namespace QUARATOR.Business.TypeManager.Report
         }
 
         /// <summary>
+        /// Reads the transitions from their node of the report's XML, in place of those it holds.
+        /// </summary>
+        public void LoadTransitionsFromXml(XmlNode node)
+        {
+            Transitions.Clear();
+            foreach (XmlNode child in node.ChildNodes.OfType<XmlElement>())
+            {
+                RReportTransition transition = child.Name == "RReport2OperationTransition"
+                    ? (RReportTransition)new RReport2OperationTransition(this)
+                    : new RReport2ReportTransition(this);
+                transition.ForEdit = ForEdit;
+                transition.LoadFromXmlNode(child);
+                Transitions.Add(transition);
+            }
+        }
+
+        /// <summary>
         /// Загружает отчет из XML-строки выгрузки.
         /// </summary>
         public void GetFromXml(string xml)
@@ -1218,16 +1243,7 @@ namespace QUARATOR.Business.TypeManager.Report
                     }
                     break;
                 case "Transitions":
-                    Transitions.Clear();
-                    foreach (XmlNode child in node.ChildNodes.OfType<XmlElement>())
-                    {
-                        RReportTransition transition = child.Name == "RReport2OperationTransition"
-                            ? (RReportTransition)new RReport2OperationTransition(this)
-                            : new RReport2ReportTransition(this);
-                        transition.ForEdit = ForEdit;
-                        transition.LoadFromXmlNode(child);
-                        Transitions.Add(transition);
-                    }
+                    LoadTransitionsFromXml(node);
                     break;
                 case "Forms":
                     _forms.Clear();

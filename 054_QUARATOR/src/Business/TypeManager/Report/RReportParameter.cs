@@ -2838,6 +2838,16 @@ namespace QUARATOR.Business.TypeManager.Report
             ValidateFlag(true);
         }
 
+        /// <summary>
+        /// Loads the parameter from the XML string of its export.
+        /// </summary>
+        public void GetFromXml(string xml)
+        {
+            System.Xml.XmlDocument document = new System.Xml.XmlDocument();
+            document.LoadXml(xml);
+            LoadFromXmlNode(document.DocumentElement);
+        }
+
         public override void LoadFromXmlNode(System.Xml.XmlNode root)
         {
             base.LoadFromXmlNode(root);
