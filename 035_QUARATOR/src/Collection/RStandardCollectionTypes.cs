@@ -337,6 +337,10 @@ namespace QUARATOR.Collection
 		// The remittances' transfer types; its collection id is not given in the code
 		RemittanceTransferTypes = -26208,
 		// Owners of the department accounts (MBST), whose collection id is not given in the code
-		MBST = -25106
+		MBST = -25106,
+		// The address and data cleaning service's user settings (token, secret) and connection (token, address); their
+		// database ids are not given in the code
+		TCDaDataUserSettings = -27206,
+		DaDataConnectParam = -27207
 	}
 }

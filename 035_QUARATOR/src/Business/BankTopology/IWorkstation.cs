@@ -43,7 +43,12 @@ namespace QUARATOR.Business.BankTopology
     // A user that is not set, heading the lists of choice; its code is not given in the code
     Unassigned = -23481,
     // Officers of legal entities' accounts; the code is not given, this value matches no real type
-    legalAccount = -20014
+    legalAccount = -20014,
+    // Users of a branch, of an additional office (VSP) and of the bank, whose local operational day is bounded;
+    // their codes are not given in the code
+    Filial = -27202,
+    VspCc = -27203,
+    Bank = -27204
   }
 
   /// <summary>

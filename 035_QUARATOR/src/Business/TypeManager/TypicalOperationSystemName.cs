@@ -728,7 +728,13 @@ namespace QUARATOR.Business.TypeManager
         EXECUTIVE_LIST_COOPERATION_VIEW_TEMPLATE = -26519,
         EXECUTIVE_LIST_COOPERATION_SELECT_TEMPLATE = -26520,
         // The choice of a property's owner client; its id is not in the code
-        GetOwnerClient = -26521
+        GetOwnerClient = -26521,
+
+        // The operations monitor, whose screen adds the administrator's commands; its id is not given in the code
+        MPOperationsView = -27205,
+        // The operations monitor's unlinking of a child operation and setting of the operational day; their ids are not given in the code
+        MPUnlinkChild = -27210,
+        SetOpDate = -27212
 
     }
 }
