@@ -459,7 +459,7 @@ namespace QUARATOR.DataExport.DALDAVEL.Applications.ViewModels
         {
             try
             {
-                StartChildOperation(QUARATOR.Business.TypeManager.TypicalOperationSystemName.ExportESIDWithoutPocket, null, null);
+                StartChildOperation(QUARATOR.Business.TypeManager.TypicalOperationSystemName.EXPORT_One_UFEBM_ESID, null, null);
             }
             catch (QUARATOR.Common.RGeneralException ex)
             {
@@ -670,7 +670,7 @@ namespace QUARATOR.DataExport.DALDAVEL.Applications.ViewModels
         {
             try
             {
-                StartChildOperation(QUARATOR.Business.TypeManager.TypicalOperationSystemName.ImportObscureSumsQueries, null, null);
+                StartChildOperation(QUARATOR.Business.TypeManager.TypicalOperationSystemName.UFEBM_IMPORT_OBSCURE_ACC_QUERIES, null, null);
             }
             catch (QUARATOR.Common.RGeneralException ex)
             {

@@ -4018,7 +4018,7 @@ namespace QUARATOR.DataExport.DALDAVEL.Applications.ViewModels
 
                 // The status is set only after all checks pass. On preview it is rolled back
                 // together with everything else.
-                CurrentMessage.Status = MT202.AS110.ScriptAS110.AS110_MT202_CREATE_MT202;
+                CurrentMessage.Status = SWIFTMTStatuses.BodyReformed;
                 CurrentMessage.Save(provider);
 
                 // The preview runs the whole save path inside a transaction and then rolls it
@@ -4200,7 +4200,7 @@ namespace QUARATOR.DataExport.DALDAVEL.Applications.ViewModels
 
             foreach (var fieldOrd in orderedFields)
             {
-                if (fieldOrd.TypicalFieldType == (decimal)DALDAVELMessageTypicalFieldTypes.HeaderField)
+                if (fieldOrd.TypicalFieldType == (decimal)RObjectStandardTypes.RSWIFTMessageSystemTypicalField)
                     continue;
 
                 if (fieldOrd.TypicalField.IsRequired || !string.IsNullOrEmpty(fieldOrd.Value))

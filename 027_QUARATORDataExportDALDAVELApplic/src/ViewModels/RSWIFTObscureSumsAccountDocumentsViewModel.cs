@@ -405,7 +405,7 @@ namespace QUARATOR.DataExport.DALDAVEL.Applications.ViewModels
             RNamedNullableValue number = new RNamedNullableValue("ObscureSummAccountID", new NumberWrapper(m_AccountID));
             operationParametersList.Add(number);
 
-            this.StartChildrenOperation(TypicalOperationSystemName.ReturnPayDocumentFromObscure, operationParametersList);
+            this.StartChildrenOperation(TypicalOperationSystemName.RETURN_SWIFT_DOC_FROM_OBSCURE_SUMM_ACC, operationParametersList);
         }
 
         private void createBankOrder()

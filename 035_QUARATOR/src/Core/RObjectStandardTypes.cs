@@ -605,6 +605,8 @@ namespace QUARATOR.Core
         // Payment screens' object types whose codes are not given in the code
         mt103Type = -22301,
         PaymentRequestOut = -22302,
+        InternalPayDoc = -22808,
+        WorkContactInfo = -22810,
         /// <summary>
         /// Post-reject card transaction. Its code is not given; this value matches no real type.
         /// </summary>

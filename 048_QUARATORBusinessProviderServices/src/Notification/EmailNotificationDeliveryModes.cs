@@ -19,6 +19,8 @@ namespace QUARATOR.Business.ProviderServices.Notification
         /// </summary>
         Unknown = 999,
         // Shown in the view and sent by the bank's system; its code is not given in the code
-        ViewAndSBS = -22402
+        ViewAndSBS = -22402,
+        // Saved by the bank's system without being shown; its code is not given in the code
+        Save = -22809
     }
 }

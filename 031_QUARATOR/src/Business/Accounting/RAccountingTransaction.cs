@@ -444,6 +444,12 @@ namespace QUARATOR.Business.Accounting
             set { m_IsRequiredPrint = value; NotifyPropertyChanged(() => IsRequiredPrint); }
         }
 
+        /// <summary>
+        /// Флаги документа: строка из '0'/'1', по символу на флаг (выгрузка в БС, консолидация, печать)
+        /// </summary>
+        [RSavedProperty("Flags", "p_sFlags")]
+        public string Flags { get; set; }
+
         [RSavedProperty("IsMemorial", "p_nIsMemorial")]
         public bool IsMemorial
         {

@@ -682,7 +682,16 @@ namespace QUARATOR.Business.TypeManager
         MsgMT202 = -22006,
         RAccountType_Save = -23206,
         RAccountType_Load = -23207,
-        ViewMetric = -23208
+        ViewMetric = -23208,
+        // Payment and export screens' operations whose ids are not in the code
+        KindOfLegalPaymentSelect = -22800,
+        ProviderClientFinder = -22801,
+        ShowParsedClob = -22802,
+        SaveAndSendESID = -22803,
+        ClobMessageNoPackageExchange = -22804,
+        BankRemittanceMTRectification = -22805,
+        ExportRectifyingSWIFTMessageMTMessage = -22806,
+        ThreeDSum = -22807
 
     }
 }

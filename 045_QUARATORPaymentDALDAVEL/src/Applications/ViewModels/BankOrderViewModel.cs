@@ -294,7 +294,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                     {
                         // The account counts as correct only when it is registered. An unknown
                         // number always marks the side as incorrect.
-                        m_bIsCorrectDebit = objAccount.ApplicationState == AccountState.Registered;
+                        m_bIsCorrectDebit = objAccount.ApplicationState == AccountState.Opened;
                         DebitName = objAccount.Comment;
                         CurrentItem.PayerFeeSum.Currency = objAccount.Currency;
                         // Assigning the property to itself reruns the setter with the new account
@@ -349,7 +349,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                     CurrentItem.Credit = objAccount;
                     if (objAccount != null)
                     {
-                        m_bIsCorrectCredit = objAccount.ApplicationState == AccountState.Registered;
+                        m_bIsCorrectCredit = objAccount.ApplicationState == AccountState.Opened;
                         CreditName = objAccount.Comment;
                         CurrentItem.RecipientFeeSum.Currency = objAccount.Currency;
                         // Assigning the property to itself reruns the setter with the new credit

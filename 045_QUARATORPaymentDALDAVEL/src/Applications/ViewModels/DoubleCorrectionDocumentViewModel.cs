@@ -463,7 +463,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                     RAccount acc = GetAccountByNumber(value);
                     if (acc != null)
                     {
-                        if (acc.ApplicationState == AccountState.Open)
+                        if (acc.ApplicationState == AccountState.Opened)
                         {
                             this.m_bIsCorrectDebit = true;
                         }
@@ -517,7 +517,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                     RAccount acc = GetAccountByNumber(value);
                     if (acc != null)
                     {
-                        if (acc.ApplicationState == AccountState.Open)
+                        if (acc.ApplicationState == AccountState.Opened)
                         {
                             this.m_bIsCorrectCredit = true;
                         }
@@ -885,7 +885,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
         {
             // A null account, or any state other than Open, blocks the storno with an error tied
             // to the given label.
-            if (p_objAcc == null || (p_objAcc != null && p_objAcc.ApplicationState != AccountState.Open))
+            if (p_objAcc == null || (p_objAcc != null && p_objAcc.ApplicationState != AccountState.Opened))
             {
                 AddError(p_sLabel, "Счет " + p_sComment +
                     " должен быть зарегистрирован и открыт. Невозможно создать документ сторно");
@@ -1233,10 +1233,10 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
             // The account ID is looked up twice with identical arguments, once to test for null
             // and once to load.
             if (RAccount.GetAccountIDByName
-                (p_AccountNumber, (QUARATOR.Business.Financial.AccountState)AccountState.Open) != null)
+                (p_AccountNumber, (QUARATOR.Business.Financial.AccountState)AccountState.Opened) != null)
             {
                 accCorrectDebit = RBusinessObjectFactory.Current.GetObject(RAccount.GetAccountIDByName
-                    (p_AccountNumber, (QUARATOR.Business.Financial.AccountState)AccountState.Open), typeof(RAccount)) as RAccount;
+                    (p_AccountNumber, (QUARATOR.Business.Financial.AccountState)AccountState.Opened), typeof(RAccount)) as RAccount;
                 accCorrectDebit.Load();
             }
             return accCorrectDebit;
@@ -1330,7 +1330,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
 
                         // The selector may return a closed account, so its state is checked here,
                         // unlike in the number lookup.
-                        if (acc.ApplicationState == AccountState.Open)
+                        if (acc.ApplicationState == AccountState.Opened)
                         {
                             m_bIsCorrectDebit = true;
                         }
@@ -1403,7 +1403,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                         CreditAmount = CreditAmount;
                         CreditName = CreditName;
 
-                        if (acc.ApplicationState == AccountState.Open)
+                        if (acc.ApplicationState == AccountState.Opened)
                         {
                             m_bIsCorrectCredit = true;
                         }

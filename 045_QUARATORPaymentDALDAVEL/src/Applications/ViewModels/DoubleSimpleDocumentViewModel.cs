@@ -587,10 +587,10 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                     // The lookup asks for an open account, and the flag requires the loaded state
                     // to be Open. An empty value leaves the flag unchanged, and the check below
                     // then reports its previous result.
-                    RAccount account = GetAccountByNumber(value, AccountState.Open);
+                    RAccount account = GetAccountByNumber(value, AccountState.Opened);
                     if (account != null)
                     {
-                        m_bIsCorrectDebit = ((RBusinessObject<AccountState>)account).ApplicationState == AccountState.Open;
+                        m_bIsCorrectDebit = ((RBusinessObject<AccountState>)account).ApplicationState == AccountState.Opened;
                         DebitName = account.Comment;
                         FirstDocument.PayerFeeSum.Currency = account.Currency;
                         // Reassigning the amount recalculates the national amounts and the linked
@@ -719,10 +719,10 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                 {
                     // As with the debit account, the recipient account of the second document must
                     // be open.
-                    RAccount account = GetAccountByNumber(value, AccountState.Open);
+                    RAccount account = GetAccountByNumber(value, AccountState.Opened);
                     if (account != null)
                     {
-                        m_bIsCorrectCredit = ((RBusinessObject<AccountState>)account).ApplicationState == AccountState.Open;
+                        m_bIsCorrectCredit = ((RBusinessObject<AccountState>)account).ApplicationState == AccountState.Opened;
                         CreditName = account.Comment;
                         SecondDocument.RecipientFeeSum.Currency = account.Currency;
                         // This recalculates the second document and, through the shared middle

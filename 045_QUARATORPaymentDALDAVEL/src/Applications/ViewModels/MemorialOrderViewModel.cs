@@ -374,7 +374,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                     {
                         // An account that is found but not in the Registred state is still
                         // assigned; it is only flagged as invalid for saving.
-                        m_bIsCorrectDebit = acc.ApplicationState == AccountState.Registred;
+                        m_bIsCorrectDebit = acc.ApplicationState == AccountState.Opened;
                         this.CurrentItem.Debit = acc;
                         this.DebitName = acc.Comment;
                     }
@@ -412,7 +412,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                     RAccount acc = GetAccountByNumber(value);
                     if (acc != null)
                     {
-                        m_bIsCorrectCredit = acc.ApplicationState == AccountState.Registred;
+                        m_bIsCorrectCredit = acc.ApplicationState == AccountState.Opened;
                         this.CreditName = acc.Comment;
                         this.CurrentItem.Credit = acc;
                     }
@@ -880,9 +880,9 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
 
             // Only accounts in the Registred state are looked up, so a number of an account in any
             // other state returns null. The lookup runs twice, once to test and once to load.
-            if (RAccount.GetAccountIDByName(p_AccountNumber, AccountState.Registred) != null)
+            if (RAccount.GetAccountIDByName(p_AccountNumber, AccountState.Opened) != null)
             {
-                objAccount = (RAccount)RBusinessObjectFactory.Current.GetObject(RAccount.GetAccountIDByName(p_AccountNumber, AccountState.Registred), typeof(RAccount));
+                objAccount = (RAccount)RBusinessObjectFactory.Current.GetObject(RAccount.GetAccountIDByName(p_AccountNumber, AccountState.Opened), typeof(RAccount));
                 objAccount.Load();
             }
 
@@ -979,7 +979,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                         // Re-running the amount setter recalculates the national amount and the
                         // opposite sum for the new currency.
                         this.DebitAmount = DebitAmount;
-                        m_bIsCorrectDebit = objAccount.ApplicationState == AccountState.Registred;
+                        m_bIsCorrectDebit = objAccount.ApplicationState == AccountState.Opened;
 
                         checkDebitAccountNumber();
 
@@ -1018,7 +1018,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
 
                         this.CreditAmount = CreditAmount;
                         this.CreditName = CreditName;
-                        m_bIsCorrectCredit = objAccount.ApplicationState == AccountState.Registred;
+                        m_bIsCorrectCredit = objAccount.ApplicationState == AccountState.Opened;
 
                         checkCreditAccountNumber();
 

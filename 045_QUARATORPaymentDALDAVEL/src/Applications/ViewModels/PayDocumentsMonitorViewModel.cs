@@ -34,7 +34,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
         {
             // Update events for an object type other than InternalPayDoc go through the
             // filter-clearing path; every other event goes to the base handler as is.
-            if ((e.ObjectType != REventObjectType.InternalPayDoc) && (e.EventType == REventType.Update))
+            if ((e.ObjectType != RObjectStandardTypes.InternalPayDoc) && (e.EventType == REventType.Update))
             {
                 if ((this.SqlCollection != null) && (e.Objects.Count > 0))
                 {

@@ -401,7 +401,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                 {
                     if (this.Remittance.Recipient.PointOfService != null && !this.Remittance.Recipient.PointOfService.IsLoad)
                     {
-                        this.Remittance.Recipient.PointOfService = RPointOfService.GetPointOfService(this.Remittance.Recipient.PointOfService.Code, RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.ProviderSystems).FindByID(this.Service.ProviderSysName));
+                        this.Remittance.Recipient.PointOfService = RPointOfService.GetPointOfService(this.Remittance.Recipient.PointOfService.Code, RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.ExternalSystems).FindByID(this.Service.ProviderSysName));
                     }
                     recipientPoint = this.Remittance.Recipient.PointOfService;
                 }
@@ -1333,7 +1333,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                 {
                     if (RecipientPoint != null)
                     {
-                        RPointOfService recipientPointAgent = RPointOfService.GetAgentByPointCode(this.RecipientPoint.Code, RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.ProviderSystems).FindByID(Service.ProviderSysName));
+                        RPointOfService recipientPointAgent = RPointOfService.GetAgentByPointCode(this.RecipientPoint.Code, RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.ExternalSystems).FindByID(Service.ProviderSysName));
                         if (recipientPointAgent == null)
                         {
                             errors.Add(new RGeneralException("Для выбранной точки выплаты (" + this.RecipientPoint.Name + ") не удалось определить агента по регистрации топологии"));

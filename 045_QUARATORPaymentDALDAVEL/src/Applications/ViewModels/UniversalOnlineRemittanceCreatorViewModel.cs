@@ -791,7 +791,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
         {
             get
             {
-                return this.Service.Direction == EnumDirection.PayOut;
+                return this.Service.Direction == EnumDirection.Debit;
             }
         }
 
@@ -802,7 +802,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
         {
             get
             {
-                return this.Service.Direction == EnumDirection.PayIn;
+                return this.Service.Direction == EnumDirection.Credit;
             }
         }
 
@@ -1246,7 +1246,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                     new RDestinationPointSelectorInputData(Service.ProviderSysName, Service, Remittance.Payer.PointOfService, false);
 
                 // Для перевода на выплату проверяем на то, заполнена ли ожидаемая точка назначения
-                if (this.Service.Direction == EnumDirection.PayOut && 
+                if (this.Service.Direction == EnumDirection.Debit && 
                     nestedInputData.AddressedWorkingMode != RDestinationPointSelectorInputData.AddressedWorkingModeTypes.UnAddressed)
                 {
                     has = true; 

@@ -401,7 +401,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
 
             // The account ID is looked up directly, because the DebitAccountNumber setter may not
             // have run if there were no transactions. Only an open account gives an ID.
-            m_DebitAccountId = RAccount.GetAccountIDByName(CurrentItem.Payer.Acc, AccountState.Open);
+            m_DebitAccountId = RAccount.GetAccountIDByName(CurrentItem.Payer.Acc, AccountState.Opened);
 
             DebitName = REnvironment.Current.Bank.Name;
             m_CurrentItem.Payer.Denomination= REnvironment.Current.Bank.Name;
@@ -1574,7 +1574,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                 return;
             }
 
-            m_DebitAccountId = RAccount.GetAccountIDByName(this.CurrentItem.Payer.Acc, AccountState.Open);
+            m_DebitAccountId = RAccount.GetAccountIDByName(this.CurrentItem.Payer.Acc, AccountState.Opened);
             // Only an existing open account makes the debit correct. updatePayerByAccount can
             // still clear this flag.
             m_IsCorrectDebit = (m_DebitAccountId > 0);
@@ -1773,7 +1773,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
 
             // Mirrors CheckDebitAccount. The flag starts true only from a successful lookup, and
             // updateRecipientByAccount may clear it.
-            m_CreditAccountId = RAccount.GetAccountIDByName(this.CurrentItem.Recipient.Acc, AccountState.Open);
+            m_CreditAccountId = RAccount.GetAccountIDByName(this.CurrentItem.Recipient.Acc, AccountState.Opened);
             m_IsCorrectCredit = (m_CreditAccountId > 0);
 
             updateRecipientByAccount();

@@ -199,7 +199,7 @@ namespace QUARATOR.ProviderService.DALDAVEL.Applications.ViewModels
                 {
                     // Built once with the provider name and department current at first read;
                     // later changes to ProviderSystemName are not picked up.
-                    objServices = new RAnyServiceCollection(ProviderSystemName, Department, EnumDirection.Outcoming);                    
+                    objServices = new RAnyServiceCollection(ProviderSystemName, Department, EnumDirection.Debit);                    
                 }
                 return objServices;
             }

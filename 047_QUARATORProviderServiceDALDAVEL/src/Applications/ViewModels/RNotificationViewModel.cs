@@ -445,7 +445,7 @@ namespace QUARATOR.ProviderService.DALDAVEL.Applications.ViewModels
                     {
                         // Only links of that kind in the Valid state count, so deleted or pending
                         // links are not shown as attachments.
-                        IEnumerable<Business.Core.IObjectLink> attachedFilesLinks = from entry in this.Notification.ObjectLinkCollection where entry.TypicalLinkMember.TypicalLink.ID == objAttachedFilesTypicalLink.ID && entry.ApplicationState == Business.TypeManager.RTypicalLinkMemberState.Valid select entry;
+                        IEnumerable<Business.Core.IObjectLink> attachedFilesLinks = from entry in this.Notification.ObjectLinkCollection where entry.TypicalLinkMember.TypicalLink.ID == objAttachedFilesTypicalLink.ID && entry.ApplicationState == Business.TypeManager.RTypicalLinkMemberState.Active select entry;
                         Business.Core.RObjectLinkCollection objAttachedFilesLinks = new Business.Core.RObjectLinkCollection(attachedFilesLinks);
 
                         foreach (Business.Core.RObjectLink entry in objAttachedFilesLinks)
@@ -616,7 +616,7 @@ namespace QUARATOR.ProviderService.DALDAVEL.Applications.ViewModels
                             if (entry.New || this.Notification.ObjectLinkCollection.FindLink(248, entry) == null)
                             {
                                 Business.Core.RObjectLink objectLink = new Business.Core.RObjectLink();
-                                objectLink.Create(attachedFile, this.Notification, new Business.TypeManager.RTypicalLinkRole(), entry, new Business.TypeManager.RTypicalLinkRole(), null, null, this.ScriptState.User, string.Empty, Business.TypeManager.RTypicalLinkMemberState.Valid);
+                                objectLink.Create(attachedFile, this.Notification, new Business.TypeManager.RTypicalLinkRole(), entry, new Business.TypeManager.RTypicalLinkRole(), null, null, this.ScriptState.User, string.Empty, Business.TypeManager.RTypicalLinkMemberState.Active);
                                 this.Notification.ObjectLinkCollection.Add(objectLink);
                             }
                         }

@@ -251,11 +251,11 @@ namespace QUARATOR.ProviderService.DALDAVEL.Applications.ViewModels
                     {
                         if (this.IsDischarge)
                         {
-                            objPointOfService = RPointOfService.GetPointOfService((this.Remittance as RServerMigomRemittance).Recipient.PointOfService.Code, RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.ProviderServices).FindByID(objProviderService.ProviderSysName));
+                            objPointOfService = RPointOfService.GetPointOfService((this.Remittance as RServerMigomRemittance).Recipient.PointOfService.Code, RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.ExternalSystems).FindByID(objProviderService.ProviderSysName));
                         }
                         else
                         {
-                            objPointOfService = RPointOfService.GetPointOfService((this.Remittance as RServerMigomRemittance).Payer.PointOfService.Code, RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.ProviderServices).FindByID(objProviderService.ProviderSysName));
+                            objPointOfService = RPointOfService.GetPointOfService((this.Remittance as RServerMigomRemittance).Payer.PointOfService.Code, RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.ExternalSystems).FindByID(objProviderService.ProviderSysName));
                         }
 
                         if (objPointOfService != null)

@@ -199,7 +199,7 @@ namespace QUARATOR.ProviderService.DALDAVEL.Applications.ViewModels
             get
             {
                 CheckLoad();
-                m_KindOfLegalPayment = (RKindOfLegalPayment)StdGet(m_KindOfLegalPayment);
+                m_KindOfLegalPayment = StdGet<RKindOfLegalPayment>(m_KindOfLegalPayment);
                 return m_KindOfLegalPayment;
             }
             set

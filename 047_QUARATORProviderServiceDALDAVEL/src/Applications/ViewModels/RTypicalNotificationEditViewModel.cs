@@ -316,7 +316,7 @@ namespace QUARATOR.ProviderService.DALDAVEL.Applications.ViewModels
                 this.RaisePropertyChanged("SelectedChannel");
 
                 // Сбор почты
-                if (this.TypicalNotification.NotificationChannel != null && this.TypicalNotification.NotificationChannel.NotificationChannel == NotificationChannels.EmailReceiving && this.TypicalNotification.EmailDeliveryMode == EmailNotificationDeliveryModes.NotSpecified)
+                if (this.TypicalNotification.NotificationChannel != null && this.TypicalNotification.NotificationChannel.NotificationChannel == NotificationChannels.EmailReceiving && this.TypicalNotification.EmailDeliveryMode == EmailNotificationDeliveryModes.Unknown)
                 {
                     this.TypicalNotification.EmailDeliveryMode = EmailNotificationDeliveryModes.ViewAndSBS;
                 }
@@ -789,7 +789,7 @@ namespace QUARATOR.ProviderService.DALDAVEL.Applications.ViewModels
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            var result = EmailNotificationDeliveryModes.NotSpecified;
+            var result = EmailNotificationDeliveryModes.Unknown;
             string par = "0";
             if (parameter != null)
             {

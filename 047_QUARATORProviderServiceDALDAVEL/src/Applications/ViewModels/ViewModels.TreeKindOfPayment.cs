@@ -1542,7 +1542,7 @@ namespace QUARATOR.ProviderService.DALDAVEL.Applications.ViewModels
                 // The child operation reports its result off the UI thread, so the update runs on
                 // the dispatcher. The bound collections and the selection must only be changed
                 // there.
-                Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, new Action
+                System.Windows.Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, new Action
                 (
                 delegate
                 {
