@@ -734,7 +734,16 @@ namespace QUARATOR.Business.TypeManager
         MPOperationsView = -27205,
         // The operations monitor's unlinking of a child operation and setting of the operational day; their ids are not given in the code
         MPUnlinkChild = -27210,
-        SetOpDate = -27212
+        SetOpDate = -27212,
+        // Payment and export screens' operations whose ids are not in the code
+        KindOfLegalPaymentSelect = -22800,
+        ProviderClientFinder = -22801,
+        ShowParsedClob = -22802,
+        SaveAndSendESID = -22803,
+        ClobMessageNoPackageExchange = -22804,
+        BankRemittanceMTRectification = -22805,
+        ExportRectifyingSWIFTMessageMTMessage = -22806,
+        ThreeDSum = -22807
 
     }
 }
