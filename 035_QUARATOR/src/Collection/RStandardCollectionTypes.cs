@@ -262,6 +262,12 @@ namespace QUARATOR.Collection
 		KindMTarifShema = -904,
 		rctRefundTypes = -26004,
 		TypicalTrustedpowerInterfaceCategory = -26005,
+		// The typical trust authority screen's names for the same collections
+		TrustAgreeAuthorityСategory = Category_Authority_Trustagree,
+		RecipientTypes = PaymentTemplateRecipientTypes,
+		// The sources of a financial monitoring request and the kinds of a trust agreement's client; their database ids are not given in the code
+		MessageSourceTypes = -26613,
+		ClientType = -26615,
 		ВидыИмущества = -26017,
 		rctTransTableID = -26018,
 		CollectionOfPayerType = -26019,

@@ -496,5 +496,7 @@ namespace QUARATOR.Collection
         // Remittances' and early repayments' user collections whose database ids are not given in the code
         NullableAmountProvider = -26201,
         DosrPogCancellationReasonList = -26202,
+        // The conditions a trust on special terms may take; its database id is not given in the code
+        TrustAvailableConditions = -26600,
     }
 }

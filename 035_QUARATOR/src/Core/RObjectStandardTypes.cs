@@ -517,6 +517,7 @@ namespace QUARATOR.Core
         RORDER_RESTRICT = Restriction,
         RSTAND_TYPE_RESTRICTION = Restriction,
         RSTAND_TYPE_ACCOUNT = AnalyticalAccount,
+        Account = AnalyticalAccount,
         ObjectRoute = DocumentRoute,
         GroupObjectTypeID = BaseObjectGroup,
         SystemInstanceX = SystemInstance,

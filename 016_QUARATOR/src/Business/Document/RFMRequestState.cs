@@ -29,6 +29,10 @@ namespace QUARATOR.Business.Document
         /// <summary>
         /// Документы принесены обратно в банк.
         /// </summary>
-        Complete = 4
+        Complete = 4,
+
+        // The names under which the request screen uses the first two states
+        WaitForProcessing = Created,
+        Registered = InUse
     }
 }

@@ -16,6 +16,11 @@ namespace QUARATOR.Business.Document
         /// Нотариально-заверенная доверенность.
         /// </summary>
         [DisplayString("Нотариально-заверенная доверенность")]
-        NotarialTrust
+        NotarialTrust,
+        /// <summary>
+        /// Trust on special terms, whose conditions are chosen from a user collection.
+        /// </summary>
+        [DisplayString("Trust on special terms")]
+        SpecialTerm
     }
 }

@@ -6,6 +6,10 @@ namespace QUARATOR.Business.Document
         New = 0,
         Active = 1,
         Closed = 2,
+        // The names under which the frozen account document's screen uses the same states
+        INITIAL = New,
+        WORKING = Active,
+        CLOSED = Closed,
     }
 
     public enum LegalTrustState
@@ -30,6 +34,8 @@ namespace QUARATOR.Business.Document
         New = 0,
         InForce = 1,
         Closed = 2,
+        // The name under which the probate case screen sets a saved case in force
+        Executed = InForce,
     }
 
     /// <summary>
@@ -61,5 +67,8 @@ namespace QUARATOR.Business.Document
         New = 0,
         Active = 1,
         Blocked = 2,
+        // The names under which the trust screen uses the same states
+        Created = New,
+        Confirmed = Active,
     }
 }

@@ -18,6 +18,8 @@ namespace QUARATOR.Business.Financial
         Real = 2,
         // The summary rest of an account; its code is not given in the code
         Summary = -23482,
+        // The rest at the end of a date, under the name the third party's agreement uses
+        Balance = Output,
     }
 
     /// <summary>
@@ -48,6 +50,8 @@ namespace QUARATOR.Business.Financial
         CreditResidentCurrency = 3,
         DebitTotal = 4,
         DebitResidentCurrencyTotal = 5,
+        // The sum of an account's moves over a period; its code is not given in the code
+        SumMoves = -26612,
     }
 
     public enum ConsolidatedAccountSaldoFlagType

@@ -13,6 +13,9 @@ namespace QUARATOR.Business.TrustAgree
         /// <summary>
         /// Доверенность является недействительной.
         /// </summary>
-        Inactive
+        Inactive,
+
+        // The state a newly created typical authority takes
+        Create = Active
     } // enum RTypicalTrustAgreeAuthorityState
 } // namespace QUARATOR.Business.TrustAgree

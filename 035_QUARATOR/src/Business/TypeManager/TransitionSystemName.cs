@@ -160,5 +160,7 @@ namespace QUARATOR.Business.TypeManager
         // report keeps out of its menu; their database keys are not given in the code
         ApproveToProcess = -23470,
         DocBuhCopy = -23471,
+        // The transition that sends a frozen account document's information on; its database key is not given in the code
+        ACTIVITY_INFO = -26617,
     }
 }

@@ -181,6 +181,8 @@ namespace QUARATOR.Business.TypeManager
         ACTUAL = Active,
         InWork = Active,
         Object = Active,
+        Source = Active,
+        LINK_RIGHT_UNCONDITIONAL = Active,
         // A link changed in the screen and not yet saved; its code is not given in the code
         Modified = -22403,
     }

@@ -726,7 +726,23 @@ namespace QUARATOR.Business.TypeManager
         EXECUTIVE_LIST_COOPERATION_VIEW_TEMPLATE = -26519,
         EXECUTIVE_LIST_COOPERATION_SELECT_TEMPLATE = -26520,
         // The choice of a property's owner client; its id is not in the code
-        GetOwnerClient = -26521
+        GetOwnerClient = -26521,
+        // The typical trust authority screen's selections of operations and reports; their codes are not given in the code
+        RGetTypicalOperationARMAdmin = -26604,
+        RGetFLOperation = -26605,
+        RGetULOperation = -26606,
+        RBankSelectorARMOperationTAS = -26607,
+        RSelectAccountingReport = -26608,
+        RSelectMetadataReport = -26609,
+        // Setting a natural or legal client as the owner in a third party's rights document; their codes are not given in the code
+        SetNaturalClient = -26610,
+        SetLegalClient = -26611,
+        // Choosing a client from a report's grid, and showing any client's card; their codes are not given in the code
+        SelectObjectFromUserGrid_Client = -26614,
+        ПоказатьКарточкуКлиента = -26616,
+        // Setting a natural or legal stop-list subject on a frozen account document; their codes are not given in the code
+        ACTIVITY_STOPLIST_SUBJECT_SET_FIS = -26618,
+        ACTIVITY_STOPLIST_SUBJECT_SET_JUR = -26619
 
     }
 }

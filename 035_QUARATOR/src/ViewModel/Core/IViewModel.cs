@@ -44,6 +44,8 @@ namespace QUARATOR.ViewModel.Core
         RepeatEditTemplateAfterCurrData = 5,
         // Opened as a step of a work flow, where the object is loaded by its id; its code is not given in the code
         WorkFlow = -23400,
+        // Opened to print the object; its code is not given in the code
+        PRINT = -26601,
 
         // Other names under which the callers use the same modes
         View = ViewObject,

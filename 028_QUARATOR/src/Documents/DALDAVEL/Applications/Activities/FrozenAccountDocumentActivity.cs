@@ -107,7 +107,7 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.Activities
             {
                 // A freeze by the monitoring agency needs an owner object. Other reasons, or no
                 // reason at all, skip this check.
-                if (FreezeReason.Value == FreezeAssetsReason.ByMonitoringAgency && Owner == null)
+                if (FreezeReason.Value == FreezeAssetsReason.Reason1 && Owner == null)
                     throw new QUARATOR.Common.RGeneralException("При заданном параметре ПричинаЗамораживания должен быть задан параметр этапа ИдКлиента не задан");
             }
             base.OnStarting(activityParameters);

@@ -72,7 +72,7 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.ViewModels
             m_nDocumentOBTP = 922;
             IsFormEnabled = true;
 
-            DocumentTypicalRestrictionCategory = TypicalRestricitonCategory.DOC_ACCOUNT_FREEZE;
+            DocumentTypicalRestrictionCategory = TypicalRestricitonCategory.TypicalRestrictionForFrozenAccountDocument;
 
             try
             {
@@ -87,7 +87,7 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.ViewModels
                     // Without one, creation fails and the activity is terminated by the catch
                     // below.
                     if (PhaseActivity.FreezeReason != null &&
-                        PhaseActivity.FreezeReason.Value == FreezeAssetsReason.ACTIVITY_STOPLIST_REASON)
+                        PhaseActivity.FreezeReason.Value == FreezeAssetsReason.Reason1)
                     {
                         // The reason is set before StoplistEntry, because setting the reason
                         // reinitialises DocCondition and would wipe the entry number written by
@@ -194,7 +194,7 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.ViewModels
             // the coded string calls it, so the error set always matches DocCondition. Errors for
             // fields the selected reason does not show are removed, so a hidden field never blocks
             // saving.
-            if (SelectedFreezeReason == FreezeAssetsReason.ACTIVITY_BLANK_REASON)
+            if (SelectedFreezeReason == FreezeAssetsReason.NotSet)
             {
                 AddError("SelectedFreezeReason", new RError("TEXT", "Не задано основание замораживания"));
             }
@@ -203,7 +203,7 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.ViewModels
                 RemoveError("SelectedFreezeReason");
             }
 
-            if (SelectedFreezeReason == FreezeAssetsReason.ACTIVITY_STOPLIST_REASON)
+            if (SelectedFreezeReason == FreezeAssetsReason.Reason1)
             {
                 if (StoplistDate == null)
                 {
@@ -235,7 +235,7 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.ViewModels
                 RemoveError("DecisionDate");
                 RemoveError("DecisionNumber");
             }
-            else if (SelectedFreezeReason == FreezeAssetsReason.ACTIVITY_SENTENCE_REASON)
+            else if (SelectedFreezeReason == FreezeAssetsReason.Reason2)
             {
                 if (DecisionDate == null)
                 {
@@ -264,7 +264,7 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.ViewModels
 
             // With no reason chosen, no detail field is required, so every detail error is cleared
             // and the length check is skipped.
-            if (SelectedFreezeReason == FreezeAssetsReason.ACTIVITY_BLANK_REASON)
+            if (SelectedFreezeReason == FreezeAssetsReason.NotSet)
             {
                 RemoveError("StoplistNumber");
                 RemoveError("StoplistSubjectNumber");
@@ -355,8 +355,8 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.ViewModels
                 from r in Document.ObjectRestrictionCollection
                 from link in r.ObjectLinkCollection
                 where
-                (link.Member.TypeID == (Decimal) TypicalObject.TYPE_ACCOUNT ||
-                 link.Owner.TypeID == (Decimal) TypicalObject.TYPE_ACCOUNT)
+                (link.Member.TypeID == (Decimal) RObjectStandardTypes.RSTAND_TYPE_ACCOUNT ||
+                 link.Owner.TypeID == (Decimal) RObjectStandardTypes.RSTAND_TYPE_ACCOUNT)
                 select link;
 
             // Projects each account link onto its restriction and the agreement that owns the
@@ -372,7 +372,7 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.ViewModels
                     restriction = link.Owner as RObjectRestriction,
                     agree = (link.Member as IAccount).Owner
                 } into a
-                where a.agree.TypeID == (Decimal) TypicalObject.TYPE_AGREE
+                where a.agree.TypeID == (Decimal) RObjectStandardTypes.Agree
                 select a;
 
             foreach (ThirdPartyAgreementViewModel agreeVM in AgreementList)
@@ -631,12 +631,12 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.ViewModels
 
         public Boolean IsGridPart1Visible
         {
-            get { return (SelectedFreezeReason == FreezeAssetsReason.ACTIVITY_STOPLIST_REASON); }
+            get { return (SelectedFreezeReason == FreezeAssetsReason.Reason1); }
         }
 
         public Boolean IsGridPart2Visible
         {
-            get { return (SelectedFreezeReason == FreezeAssetsReason.ACTIVITY_SENTENCE_REASON); }
+            get { return (SelectedFreezeReason == FreezeAssetsReason.Reason2); }
         }
 
         public Boolean IsClientTypeEnabled
@@ -754,7 +754,7 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.ViewModels
         /// </summary>
         public Boolean IsFreezeReasonEnabled
         {
-            get { return (IsEnabled & ((PhaseActivity.FreezeReason == null) || (PhaseActivity.FreezeReason.Value != FreezeAssetsReason.ACTIVITY_STOPLIST_REASON))); }
+            get { return (IsEnabled & ((PhaseActivity.FreezeReason == null) || (PhaseActivity.FreezeReason.Value != FreezeAssetsReason.Reason1))); }
         }
 
         public DateTime? DecisionDate
@@ -901,7 +901,7 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.ViewModels
         {
             return (IsEditObject || IsNewObject) && (DocumentOwner != null) &&
                    ((PhaseActivity.FreezeReason == null) ||
-                    (PhaseActivity.FreezeReason.Value != FreezeAssetsReason.ACTIVITY_STOPLIST_REASON));
+                    (PhaseActivity.FreezeReason.Value != FreezeAssetsReason.Reason1));
         }
 
         private void SetStoplistSubjectHandler(IActivity sender)
@@ -917,7 +917,7 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.ViewModels
                 // List date and number are filled only for a stop-list reason with an IsKfm list,
                 // taken from the list version in force on the client's match date. Without a match
                 // or a version, the user enters them.
-                if (SelectedFreezeReason == FreezeAssetsReason.ACTIVITY_STOPLIST_REASON && sle.Stoplist.IsKfm)
+                if (SelectedFreezeReason == FreezeAssetsReason.Reason1 && sle.Stoplist.IsKfm)
                 {
                     var match = DocumentOwner.StoplistMatches.Where(m => m.StoplistEntryID == sle.ID).FirstOrDefault();
                     if (match != null)

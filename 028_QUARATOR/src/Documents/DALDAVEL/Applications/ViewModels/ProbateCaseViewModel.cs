@@ -59,7 +59,7 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.ViewModels
             m_sDocumentOwnerOsStyle = "AddTestatorOsStyle";
             m_sAgreementOsStyle = "AddAgreementOsStyle";
             IsFormEnabled = true;
-            DocumentTypicalRestrictionCategory = TypicalRestricitonCategory.PayOffRestriction;
+            DocumentTypicalRestrictionCategory = TypicalRestricitonCategory.TypicalRestrictionForProbateCase;
             try
             {
                 if (((ProbateCaseActivity)activity).WorkingMode == ViewModelEditMode.New)
@@ -281,7 +281,7 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.ViewModels
             {
                 if (!((RBaseAgree)agree).BankProduct.IsDeposit)
                 {
-                    QUARATOR.View.Core.MessageBox.Show(
+                    QUARATOR.Unity.Core.ServiceLocator.Instance.Resolve<IMessageBoxService>().Show(
                 "Договор выплаты должен быть депозитного характера!",
                 "Ошибка",
                 MessageBoxServiceButton.Ok,
@@ -290,7 +290,7 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.ViewModels
                 else
                 {
                     bCanSelectPayOffAgreement = false;
-                    QUARATOR.View.Core.MessageBox.Show(
+                    QUARATOR.Unity.Core.ServiceLocator.Instance.Resolve<IMessageBoxService>().Show(
 "Вы выбрали договор, указанный в наследстве!",
 "Ошибка",
 MessageBoxServiceButton.Ok,
@@ -331,7 +331,7 @@ MessageBoxServiceImage.Error);
             if (SelectedPayOffAgreement != null && SelectedPayOffAgreement.ID == agree.ID)
             {
                 b = false;
-                QUARATOR.View.Core.MessageBox.Show(
+                QUARATOR.Unity.Core.ServiceLocator.Instance.Resolve<IMessageBoxService>().Show(
        "Вы выбрали договор, использующийся для выплаты!",
        "Ошибка",
        MessageBoxServiceButton.Ok,
@@ -341,7 +341,7 @@ MessageBoxServiceImage.Error);
             {
                 if (!((RBaseAgree)agree).BankProduct.IsDeposit)
                 {
-                    QUARATOR.View.Core.MessageBox.Show(
+                    QUARATOR.Unity.Core.ServiceLocator.Instance.Resolve<IMessageBoxService>().Show(
                     "Договор должен быть депозитного характера!",
                     "Ошибка",
                     MessageBoxServiceButton.Ok,
@@ -381,7 +381,7 @@ MessageBoxServiceImage.Error);
             if (this.EditMode == ViewModelEditMode.Edit || this.EditMode == ViewModelEditMode.New)
             {
                 MessageBoxServiceResult result;
-                result = QUARATOR.View.Core.MessageBox.Show("Сохранить?", "Подтверждение операции", MessageBoxServiceButton.OkCancel, MessageBoxServiceImage.Question);
+                result = QUARATOR.Unity.Core.ServiceLocator.Instance.Resolve<IMessageBoxService>().Show("Сохранить?", "Подтверждение операции", MessageBoxServiceButton.OkCancel, MessageBoxServiceImage.Question);
                 if (result == MessageBoxServiceResult.Ok)
                 {
                     using (var provider = REnvironment.Current.SaveProviderPool.GetProvider())

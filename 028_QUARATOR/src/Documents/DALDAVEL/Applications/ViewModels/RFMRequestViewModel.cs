@@ -529,7 +529,7 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.ViewModels
                 // The same filter mode 3 is also passed by FindBank.
                 nvl = new RNamedNullableValue("ПоказыватьФильтр", new NumberWrapper(3));
                 pStart.Add(nvl);
-                StartChildOperation(RTypicalOperationSystemNames.SelectObjectFromUserGrid_Client, FindClient_Terminated, pStart);
+                StartChildOperation(TypicalOperationSystemName.SelectObjectFromUserGrid_Client, FindClient_Terminated, pStart);
             }
         }
 
@@ -609,7 +609,7 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.ViewModels
             pStart.Add(nvl);
             nvl = new RNamedNullableValue("ПоказыватьФильтр", new NumberWrapper(3));
             pStart.Add(nvl);
-            StartChildOperation(RTypicalOperationSystemNames.SelectObjectFromUserGrid_Client, FindBank_Terminated, pStart);
+            StartChildOperation(TypicalOperationSystemName.SelectObjectFromUserGrid_Client, FindBank_Terminated, pStart);
         }
 
         private void FindBank_Terminated(IActivity sender)

@@ -1119,7 +1119,7 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.ViewModels
             this.m_sThirdPartyOsStyle = "AddTrusteeOsStyle";
 
             this.IsFormEnabled = true;
-            this.DocumentTypicalRestrictionCategory = TypicalRestricitonCategory.ForThirdParty;
+            this.DocumentTypicalRestrictionCategory = TypicalRestricitonCategory.TypicalRestrictionForTrust;
             try
             {
                 if (this.PhaseActivity.WorkingMode == ViewModelEditMode.New)

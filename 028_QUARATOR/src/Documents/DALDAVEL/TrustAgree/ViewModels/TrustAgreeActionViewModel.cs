@@ -5,6 +5,7 @@ using System.Windows.Input;
 using System.Collections.ObjectModel;
 using QUARATOR.Business.TypeManager;
 using QUARATOR.Business.BankOperation;
+using QUARATOR.BankOperation;
 using QUARATOR.Core;
 using QUARATOR.Business.Client;
 using QUARATOR.Business.Payment;
