@@ -498,5 +498,7 @@ namespace QUARATOR.Collection
         DosrPogCancellationReasonList = -26202,
         // Card screens' user collections whose database ids are not given in the code
         SPDistricts = -24101,
+        // The conditions a trust on special terms may take; its database id is not given in the code
+        TrustAvailableConditions = -26600,
     }
 }
