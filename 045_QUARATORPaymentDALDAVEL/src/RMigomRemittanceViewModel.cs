@@ -78,13 +78,13 @@ namespace QUARATOR.Payment.DALDAVEL
                     if (Remittance.TypeID == SendMigomRemittanceTypeID)
                     {
                         ((RServerMigomRemittance)Remittance).Payer.Client = RHistoricalClient.GetHistoricalClient((decimal)ClientIdByOperation);
-                        ((RServerMigomRemittance)Remittance).ClientSourceDoc.Client = ((RServerMigomRemittance)Remittance).Payer.Client;
-                        ((RServerMigomRemittance)Remittance).ClientSourceDoc.PayerAddress = ((RServerMigomRemittance)Remittance).ClientSourceDoc.Client.GetRClientFullAddress();
+                        Remittance.ClientSourceDoc.Client = ((RServerMigomRemittance)Remittance).Payer.Client;
+                        Remittance.ClientSourceDoc.PayerAddress = Remittance.ClientSourceDoc.Client.GetRClientFullAddress();
                     }
                     else if (Remittance.TypeID == PayMigomRemittanceTypeID)
                     {
-                        ((RServerMigomRemittance)Remittance).ClientSourceDoc.Client = RHistoricalClient.GetHistoricalClient((decimal)ClientIdByOperation);
-                        ((RServerMigomRemittance)Remittance).ClientSourceDoc.PayerAddress = ((RServerMigomRemittance)Remittance).ClientSourceDoc.Client.GetRClientFullAddress();
+                        Remittance.ClientSourceDoc.Client = RHistoricalClient.GetHistoricalClient((decimal)ClientIdByOperation);
+                        Remittance.ClientSourceDoc.PayerAddress = Remittance.ClientSourceDoc.Client.GetRClientFullAddress();
                     }
                 }
                 else
@@ -260,9 +260,9 @@ namespace QUARATOR.Payment.DALDAVEL
                 // other type leaves it null.
                 if (objSelectedDocument == null && Remittance.ClientSourceDoc != null)
                     if (Remittance.TypeID == SendMigomRemittanceTypeID)
-                        objSelectedDocument = ((RServerMigomRemittance)Remittance).Payer.Client.IdentDocs.Find(((RServerMigomRemittance)Remittance).ClientSourceDoc.SelectedClientIdentDoc);
+                        objSelectedDocument = ((RServerMigomRemittance)Remittance).Payer.Client.IdentDocs.Find(Remittance.ClientSourceDoc.SelectedClientIdentDoc);
                     else if (Remittance.TypeID == PayMigomRemittanceTypeID)
-                        objSelectedDocument = ((RServerMigomRemittance)Remittance).ClientSourceDoc.Client.IdentDocs.Find(((RServerMigomRemittance)Remittance).ClientSourceDoc.SelectedClientIdentDoc);
+                        objSelectedDocument = Remittance.ClientSourceDoc.Client.IdentDocs.Find(Remittance.ClientSourceDoc.SelectedClientIdentDoc);
                 return objSelectedDocument;
             }
             set
@@ -390,7 +390,7 @@ namespace QUARATOR.Payment.DALDAVEL
                     // A symbol already stored on the source document wins over the typical
                     // operation's default.
                     if (Remittance.ClientSourceDoc.CashSymbol == null)
-                        objCashSymbol = TypicalOperationDocument.CashSymbolCollection.Find(TypicalOperationDocument.DefaultCashSymbol);
+                        objCashSymbol = TypicalOperationDocument.CashSymbolCollection.Find(TypicalOperationDocument.DefaultCashSymbol, null);
                     else
                         objCashSymbol = Remittance.ClientSourceDoc.CashSymbol;
                 }
@@ -646,9 +646,9 @@ namespace QUARATOR.Payment.DALDAVEL
             }
             else
             {
-                if (((RServerMigomRemittance)Remittance).ClientSourceDoc.Client.NAMF.Trim() == String.Empty)
+                if (Remittance.ClientSourceDoc.Client.NAMF.Trim() == String.Empty)
                     throw new RGeneralException("Не задана фамилия получателя");
-                if (((RServerMigomRemittance)Remittance).ClientSourceDoc.Client.NAMI.Trim() == String.Empty)
+                if (Remittance.ClientSourceDoc.Client.NAMI.Trim() == String.Empty)
                     throw new RGeneralException("Не задано имя получателя");
             }
         }

@@ -26,6 +26,7 @@ using QUARATOR.Business.BankTopology;
 using CPBankTopology = QUARATOR.Business.BankTopology;
 
 using QUARATOR.Collection;
+using QUARATOR.BusinessFactory;
 using QUARATOR.ViewModel.Core;
 
 using QUARATOR.BankOperation;

@@ -291,7 +291,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                         m_CurrentDocument = RBusinessObjectFactory.Current.CreateObject(888) as RLegalConversionOperation;
                         m_CurrentDocument.New = true;
                         m_CurrentDocument.CreateDate = REnvironment.Current.OperDate;
-                        m_CurrentDocument.Direction = RemittanceDirection.Our;
+                        m_CurrentDocument.Direction = RemittanceDirection.Inside;
                         m_CurrentDocument.TransferType = RemittanceTransferType.TransferSystem;
                         m_CurrentDocument.Order = 6;
                         m_CurrentDocument.Bank = RBusinessObjectFactory.Current.GetObject(REnvironment.Current.SettlementBank.ID, typeof(RBank)) as RBank;

@@ -295,7 +295,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                         // A missing cash symbol falls back to the default symbol of the typical
                         // operation document.
                         if (Remittance.ClientSourceDoc.CashSymbol == null)
-                            CashSymbol = TypicalOperationDocument.CashSymbolCollection.Find(TypicalOperationDocument.DefaultCashSymbol);
+                            CashSymbol = TypicalOperationDocument.CashSymbolCollection.Find(TypicalOperationDocument.DefaultCashSymbol, null);
                         else
                             CashSymbol = Remittance.ClientSourceDoc.CashSymbol;
                         #endregion

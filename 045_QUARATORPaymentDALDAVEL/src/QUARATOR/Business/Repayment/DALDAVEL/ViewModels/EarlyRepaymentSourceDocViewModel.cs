@@ -475,11 +475,11 @@ namespace QUARATOR.Business.Repayment.DALDAVEL.ViewModels
                         // document's primary object ID and type instead.
                         decimal documentId = ((IDraftOperationDocument)ScriptState.OperationDocuments[0]).ID;
                         _EarlyRepayment = RBusinessObjectFactory.Current.CreateObject(documentId, 194L) as REarlyRepaymentSourceDoc;
-                        // RecalScheduleTypeDefault maps 0 to SumInterval and 1 to HalfInterval;
+                        // RecalScheduleTypeDefault maps 0 to NumberPayments and 1 to MonthlyPayment;
                         // any other value, including 2 or a fraction, gives None.
                         EarlyRepayment.RecalScheduleType = RecalScheduleTypeDefault == 0
-                            ? RecalcScheduleTypes.SumInterval
-                            : (RecalScheduleTypeDefault == 1 ? RecalcScheduleTypes.HalfInterval : RecalcScheduleTypes.None);
+                            ? RecalcScheduleTypes.NumberPayments
+                            : (RecalScheduleTypeDefault == 1 ? RecalcScheduleTypes.MonthlyPayment : RecalcScheduleTypes.None);
                         // IDClient and IDClientIdentDoc must already be set when EarlyRepayment is
                         // first read in create mode; values set later are not applied here.
                         _SetClient(EarlyRepayment, IDClient);
@@ -523,7 +523,7 @@ namespace QUARATOR.Business.Repayment.DALDAVEL.ViewModels
                     // Заполнение реквизитов
                     _EarlyRepayment.New = true;
                     _EarlyRepayment.Name = _EarlyRepayment.GetNumber(ScriptState.ODDT);
-                    _EarlyRepayment.RepaymentType = RepaymentTypes.PartialRepayment;
+                    _EarlyRepayment.RepaymentType = RepaymentTypes.Partial;
                     _EarlyRepayment.RecipientType = 1; // "Физическое лицо"
                     _EarlyRepayment.Source = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.ClientSourceDocuments).FindByID(0);
                     _EarlyRepayment.NonTradeOperation = RUserCollectionPull.GetUserCollection(RUserCollectionTypes.BankOper).FindByID("811");
@@ -609,14 +609,14 @@ namespace QUARATOR.Business.Repayment.DALDAVEL.ViewModels
 
         public bool IsPartialRepayment
         {
-            get { return EarlyRepayment.RepaymentType == RepaymentTypes.PartialRepayment; }
+            get { return EarlyRepayment.RepaymentType == RepaymentTypes.Partial; }
             set
             {
                 // Setting false changes nothing; the paired radio button's true setter picks the
                 // type, and the notifications here refresh both.
                 if (value)
                 {
-                    EarlyRepayment.RepaymentType = RepaymentTypes.PartialRepayment;
+                    EarlyRepayment.RepaymentType = RepaymentTypes.Partial;
                 }
 
                 RaisePropertyChanged(() => IsPartialRepayment);
@@ -629,12 +629,12 @@ namespace QUARATOR.Business.Repayment.DALDAVEL.ViewModels
 
         public bool IsFullRepayment
         {
-            get { return EarlyRepayment.RepaymentType == RepaymentTypes.FullRepayment; }
+            get { return EarlyRepayment.RepaymentType == RepaymentTypes.Full; }
             set
             {
                 if (value)
                 {
-                    EarlyRepayment.RepaymentType = RepaymentTypes.FullRepayment;
+                    EarlyRepayment.RepaymentType = RepaymentTypes.Full;
                 }
 
                 RaisePropertyChanged(() => IsFullRepayment);
@@ -647,13 +647,13 @@ namespace QUARATOR.Business.Repayment.DALDAVEL.ViewModels
 
         public bool IsRecalcMontly
         {
-            get { return EarlyRepayment.RecalScheduleType == RecalcScheduleTypes.HalfInterval; }
+            get { return EarlyRepayment.RecalScheduleType == RecalcScheduleTypes.MonthlyPayment; }
             set
             {
                 // As with the repayment type, only true changes the recalculation type.
                 if (value)
                 {
-                    EarlyRepayment.RecalScheduleType = RecalcScheduleTypes.HalfInterval;
+                    EarlyRepayment.RecalScheduleType = RecalcScheduleTypes.MonthlyPayment;
                 }
 
                 RaisePropertyChanged(() => IsRecalcMontly);
@@ -663,12 +663,12 @@ namespace QUARATOR.Business.Repayment.DALDAVEL.ViewModels
 
         public bool IsRecalcNumber
         {
-            get { return EarlyRepayment.RecalScheduleType == RecalcScheduleTypes.SumInterval; }
+            get { return EarlyRepayment.RecalScheduleType == RecalcScheduleTypes.NumberPayments; }
             set
             {
                 if (value)
                 {
-                    EarlyRepayment.RecalScheduleType = RecalcScheduleTypes.SumInterval;
+                    EarlyRepayment.RecalScheduleType = RecalcScheduleTypes.NumberPayments;
                 }
 
                 RaisePropertyChanged(() => IsRecalcNumber);
