@@ -1048,7 +1048,7 @@ namespace QUARATOR.Card.DALDAVEL.Application.ViewModels
 
       // The message is written to the log as "WARNING[*text*]" or "ERROR[*text*]".
       string lt_Message = lt_Message_header + "[*" + Mess + "*]";
-      REnvironment.Current.Protocol.PutMessage(RProtocolMessageTypes.Log, lt_Message);
+      REnvironment.Current.Protocol.PutMessage(RProtocolMessageTypes.Information, lt_Message);
     }
 
     #endregion

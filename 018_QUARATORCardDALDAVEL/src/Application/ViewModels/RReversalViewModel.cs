@@ -571,7 +571,7 @@ namespace QUARATOR.Card.DALDAVEL.Application.ViewModels
 			get
 			{
 				// The single-digit character is mapped to the enum value; null or an undefined
-				// digit falls back to Preauthorization. The setter stores only the first digit, so
+				// digit falls back to None. The setter stores only the first digit, so
 				// the enum values are assumed to be 0-9.
 				Int32 intTemp = (ReversalMessage.NotOriginalExtension.DocIndicator != null) ? (Int32)Char.GetNumericValue(ReversalMessage.NotOriginalExtension.DocIndicator.Value) : -1;
 
@@ -580,7 +580,7 @@ namespace QUARATOR.Card.DALDAVEL.Application.ViewModels
 					return (DocIndicator)intTemp;
 				}
 				else
-					return DocIndicator.Preauthorization;
+					return DocIndicator.None;
 			}
 
 			set

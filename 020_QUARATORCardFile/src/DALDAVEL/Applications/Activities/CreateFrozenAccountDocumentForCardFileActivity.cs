@@ -88,7 +88,7 @@ public class CreateFrozenAccountDocumentForCardFileActivity: RNonInterfacePhaseA
         }
         // The restriction list is cached on first use, but the category filter runs again on every
         // read.
-        return m_TypicalRestrictionCollection.Where(r => r.LimitCategory == TypicalRestricitonCategory.DocumentLimit);
+        return m_TypicalRestrictionCollection.Where(r => r.LimitCategory == TypicalRestricitonCategory.TypicalRestrictionForFrozenAccountDocument);
       }
     }
 
@@ -342,11 +342,11 @@ public class CreateFrozenAccountDocumentForCardFileActivity: RNonInterfacePhaseA
           // This call is repeated with the same arguments if the first attempt throws. If the
           // second attempt also throws, the error goes to the outer handler and the restriction is
           // not added.
-          accountRestrictionLink = tAccountRestrictionLink.GetLink(frozenRestriction, frozenDoc.Agreement.MainAccounts.First(), RTypicalLinkMemberState.PointingTypBefore);
+          accountRestrictionLink = tAccountRestrictionLink.GetLink(frozenRestriction, frozenDoc.Agreement.MainAccounts.First(), RTypicalLinkMemberState.Active);
         }
         catch(Exception)
         {
-          accountRestrictionLink = tAccountRestrictionLink.GetLink(frozenRestriction, frozenDoc.Agreement.MainAccounts.First(), RTypicalLinkMemberState.PointingTypBefore);
+          accountRestrictionLink = tAccountRestrictionLink.GetLink(frozenRestriction, frozenDoc.Agreement.MainAccounts.First(), RTypicalLinkMemberState.Active);
         }
         
         // The link is added only if the restriction is not already linked to the agreement's first
@@ -380,7 +380,7 @@ public class CreateFrozenAccountDocumentForCardFileActivity: RNonInterfacePhaseA
         if(frozenDoc.ObjectLinkCollection.FindLink(frozenDoc.DocumentAgreePairId, frozenDoc.Agreement) == null)
         {
           ITypicalLink tDocAgreeLink = RTypicalLink.GetTypicalLink(190);
-          RObjectLink docAgreeLink = tDocAgreeLink.GetLink(frozenDoc, frozenDoc.Agreement, RTypicalLinkMemberState.PointingTypBefore) as RObjectLink;
+          RObjectLink docAgreeLink = tDocAgreeLink.GetLink(frozenDoc, frozenDoc.Agreement, RTypicalLinkMemberState.Active) as RObjectLink;
           docAgreeLink.StartDate = DateTime.Now;
           frozenDoc.ObjectLinkCollection.Add(docAgreeLink);
         }  

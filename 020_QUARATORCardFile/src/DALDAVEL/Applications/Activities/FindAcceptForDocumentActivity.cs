@@ -203,7 +203,7 @@ namespace QUARATOR.CardFile.DALDAVEL.Applications.Activities
 			link.New = true;
 			link.Owner = document;
             link.Comment = "{0}";
-			link.ApplicationState = Business.TypeManager.RTypicalLinkMemberState.New;
+			link.ApplicationState = Business.TypeManager.RTypicalLinkMemberState.Active;
 			// Typical link 196 is the payment-acceptance link;
 			// deleteLinkBetweenPayDocumentAndAccept looks it up by the same ID, so both must
 			// change together.
@@ -215,7 +215,7 @@ namespace QUARATOR.CardFile.DALDAVEL.Applications.Activities
 				acceptDocument, null, 
 				System.DateTime.Now, null, 
 				REnvironment.Current.User, "0", 
-				Business.TypeManager.RTypicalLinkMemberState.New);
+				Business.TypeManager.RTypicalLinkMemberState.Active);
 			using (IRSaveProvider provider = REnvironment.Current.SaveProviderPool.GetProvider())
 			{
 				try

@@ -36,7 +36,7 @@ namespace QUARATOR.CardFile.DALDAVEL.Applications.ViewModels
                     provider.BeginTransaction(ScriptState);
                     // The mode RNeedValidCardForTreeModes.First is passed to the collection
                     // operation together with the open transaction.
-                    Documents.ExecuteOperation(provider, ScriptState, RCardSourceDocOperationTypes.ActualNotPersCards, RNeedValidCardForTreeModes.First);
+                    Documents.ExecuteOperation(provider, ScriptState, RCardSourceDocOperationTypes.ActualNotPers, RNeedValidCardForTreeModes.First);
                     provider.Commit();
                     result = true;
                 }

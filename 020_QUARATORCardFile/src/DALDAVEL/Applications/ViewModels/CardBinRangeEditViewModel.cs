@@ -419,11 +419,11 @@ namespace QUARATOR.CardFile.DALDAVEL.Applications.ViewModels
             {
                 if (binaryClientCategories == null)
                 {
-                    var type = QUARATOR.TypeManager.RTypePull.GetMetadataType(RObjectStandardTypes.GRAPH_CLIENT);
+                    var type = QUARATOR.TypeManager.RTypePull.GetMetadataType(RObjectStandardTypes.RegisteredClient);
 
                     // Only binary attributes of the client metadata type become categories, sorted
                     // by name for display.
-                    var binaryDomains = ((IMetadataType)type).AllAttributes.Where(p => p.IsBinary).OrderBy(o => o.Name).ToList();
+                    var binaryDomains = ((QUARATOR.Business.TypeManager.IMetadataType)type).AllAttributes.Where(p => p.IsBinary).OrderBy(o => o.Name).ToList();
 
                     // The zero key is added first as the "not set" entry. Dictionary.Add throws on
                     // a duplicate key, so every CategoryID must be distinct and different from
@@ -476,7 +476,7 @@ namespace QUARATOR.CardFile.DALDAVEL.Applications.ViewModels
                 {
                     var type = QUARATOR.TypeManager.RTypePull.GetMetadataType(RObjectStandardTypes.GRAPH_CARD);
 
-                    var binaryDomains = ((IMetadataType)type).AllAttributes.Where(p => p.IsBinary).OrderBy(o => o.Name).ToList();
+                    var binaryDomains = ((QUARATOR.Business.TypeManager.IMetadataType)type).AllAttributes.Where(p => p.IsBinary).OrderBy(o => o.Name).ToList();
 
                     // Same construction as the client categories, built from the card metadata
                     // type.

@@ -642,9 +642,9 @@ namespace QUARATOR.CardFile.DALDAVEL.Applications.ViewModels
                 if (this.availablePeriodTypeDuration == null)
                 {
                     this.availablePeriodTypeDuration = new List<RPeriodCode>();
-                    this.availablePeriodTypeDuration.Add(RPeriodCode.Days);
-                    this.availablePeriodTypeDuration.Add(RPeriodCode.Months);
-                    this.availablePeriodTypeDuration.Add(RPeriodCode.Years);
+                    this.availablePeriodTypeDuration.Add(RPeriodCode.Day);
+                    this.availablePeriodTypeDuration.Add(RPeriodCode.Month);
+                    this.availablePeriodTypeDuration.Add(RPeriodCode.Year);
                 }
                 return this.availablePeriodTypeDuration;
             }
