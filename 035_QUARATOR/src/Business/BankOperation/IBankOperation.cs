@@ -649,7 +649,10 @@ namespace QUARATOR.Business.BankOperation
         Rollbacked = -27211,
 
         // A committed phase, which the operations monitor offers no commands for; its id is not given in the code
-        Commit = -27215
+        Commit = -27215,
+
+        // A dead phase, which the operations monitor sets on the selected phases; its id is not given in the code
+        Died = -27303
     }
 
     /// <summary>

@@ -48,7 +48,9 @@ namespace QUARATOR.Business.BankTopology
     // their codes are not given in the code
     Filial = -27202,
     VspCc = -27203,
-    Bank = -27204
+    Bank = -27204,
+    // Support staff, who may clear an operation's rollback ban; its code is not given in the code
+    Support = -27302
   }
 
   /// <summary>

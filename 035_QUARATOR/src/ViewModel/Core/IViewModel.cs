@@ -76,6 +76,7 @@ namespace QUARATOR.ViewModel.Core
         Remove = DeleteObject,
         DELETE = DeleteObject,
         Edit = EditObject,
+        ReadWrite = EditObject,
         Modify = EditObject,
         Update = EditObject,
         Edited = EditObject,

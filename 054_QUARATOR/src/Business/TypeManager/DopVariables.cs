@@ -14,5 +14,12 @@ namespace QUARATOR.Business.TypeManager
         CurrentTypicalPhaseNr = 3,
         TargetObjectId = 4,
         TargetObjectType = 5,
+        // The variables a report's query may name (the report editor lists them)
+        TypeSelectedObject = 6,
+        IdSelectedObject = 7,
+        FromDate = 8,
+        ToDate = 9,
+        FromDateTime = 10,
+        ToDateTime = 11,
     }
 }

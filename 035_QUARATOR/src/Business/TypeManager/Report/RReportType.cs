@@ -69,5 +69,9 @@ namespace QUARATOR.Business.TypeManager.Report
 
         // Presentation of metadata; its database code is not given in the code
         MetaDataPresentation = 23,
+
+        // Tabular report and XAML form with report parameters (the report editor's types); database codes not given in the code
+        Tabular = -27301,
+        XamlWithReportParameters = -27300,
     }
 }
