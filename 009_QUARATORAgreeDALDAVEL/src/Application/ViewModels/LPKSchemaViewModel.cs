@@ -184,9 +184,9 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels
                 if (this.objAccrualInterestStartTypeList == null)
                 {
                     this.objAccrualInterestStartTypeList = EnumUtility.GetDictionary<RAccrualStartTypes>();
-                    // The none entry is removed so the picker offers only real choices. none still
+                    // The None entry is removed so the picker offers only real choices. None still
                     // means an unset Datum and fails validation.
-                    this.objAccrualInterestStartTypeList.Remove(RAccrualStartTypes.none);
+                    this.objAccrualInterestStartTypeList.Remove(RAccrualStartTypes.None);
                 }
                 return this.objAccrualInterestStartTypeList;
             }
@@ -199,9 +199,9 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels
                 if (this.objInterestDateCorrectionMethodList == null)
                 {
                     this.objInterestDateCorrectionMethodList = EnumUtility.GetDictionary<RDateCorrectionMethods>();
-                    // no_change is not offered, because the setter would store it the same way as
-                    // cancel.
-                    this.objInterestDateCorrectionMethodList.Remove(RDateCorrectionMethods.no_change);
+                    // None is not offered, because the setter would store it the same way as
+                    // WithoutCorrection.
+                    this.objInterestDateCorrectionMethodList.Remove(RDateCorrectionMethods.None);
                 }
                 return this.objInterestDateCorrectionMethodList;
             }
@@ -212,27 +212,27 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels
         {
             get
             {
-                // Datum mapping: null is none, 0 is dayStartPeriod and any other value is
-                // nextDayStartPeriod. The setter writes only null, 0 or 1.
+                // Datum mapping: null is None, 0 is FirstDayOfPeriod and any other value is
+                // LastDayOfPeriod. The setter writes only null, 0 or 1.
                 if (!this.LPKSchema.Datum.HasValue)
-                    return RAccrualStartTypes.none;
+                    return RAccrualStartTypes.None;
 
                 if (this.LPKSchema.Datum == 0 && LPKSchema.Datum != null)
-                    return RAccrualStartTypes.dayStartPeriod;
+                    return RAccrualStartTypes.FirstDayOfPeriod;
 
-                return RAccrualStartTypes.nextDayStartPeriod;                
+                return RAccrualStartTypes.LastDayOfPeriod;                
             }
             set
             {
-                if (value == RAccrualStartTypes.none )
+                if (value == RAccrualStartTypes.None )
                 {                    
                     this.LPKSchema.Datum = null;                 
                 }
-                else if (value == RAccrualStartTypes.dayStartPeriod)
+                else if (value == RAccrualStartTypes.FirstDayOfPeriod)
                 {
                     this.LPKSchema.Datum = 0;
                 }
-                else if (value == RAccrualStartTypes.nextDayStartPeriod)
+                else if (value == RAccrualStartTypes.LastDayOfPeriod)
                 {
                     this.LPKSchema.Datum = 1;
                 }
@@ -249,31 +249,31 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels
         {
             get
             {
-                // MethodCorrectionDate codes: 0 is cancel, 1 is next, 2 is previous. Null or any
-                // other value reads as no_change.
+                // MethodCorrectionDate codes: 0 is WithoutCorrection, 1 is NextWorkDay, 2 is LastWorkDay. Null or any
+                // other value reads as None.
                 if (this.LPKSchema.MethodCorrectionDate == 0 && this.LPKSchema.MethodCorrectionDate != null)
-                    return RDateCorrectionMethods.cancel;
+                    return RDateCorrectionMethods.WithoutCorrection;
                 if (this.LPKSchema.MethodCorrectionDate == 1 && this.LPKSchema.MethodCorrectionDate != null)
-                    return RDateCorrectionMethods.next;
+                    return RDateCorrectionMethods.NextWorkDay;
                 if (this.LPKSchema.MethodCorrectionDate == 2 && this.LPKSchema.MethodCorrectionDate != null)
-                    return RDateCorrectionMethods.previous;
+                    return RDateCorrectionMethods.LastWorkDay;
 
-                return RDateCorrectionMethods.no_change;
+                return RDateCorrectionMethods.None;
             }
             set
             {
-                if (value == RDateCorrectionMethods.cancel)                
+                if (value == RDateCorrectionMethods.WithoutCorrection)                
                 {
                     // Cancel and the fallback branch both clear DurationLimit and store 0, so
-                    // no_change is saved as cancel.
+                    // None is saved as WithoutCorrection.
                     this.LPKSchema.DurationLimit = null;
                     this.LPKSchema.MethodCorrectionDate = 0;
                 }
-                else if (value == RDateCorrectionMethods.next)
+                else if (value == RDateCorrectionMethods.NextWorkDay)
                 {
                     this.LPKSchema.MethodCorrectionDate = 1;
                 }
-                else if (value == RDateCorrectionMethods.previous)
+                else if (value == RDateCorrectionMethods.LastWorkDay)
                 {
                     this.LPKSchema.MethodCorrectionDate = 2;
                 }
@@ -530,7 +530,7 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels
                         errorCollection.Add(new RError("TEXT", "Не указан интервал для корректировки!"));
                     break;
                 case "FixingPeriodStartType":
-                    if (FixingPeriodStartType == RAccrualStartTypes.none)
+                    if (FixingPeriodStartType == RAccrualStartTypes.None)
                         errorCollection.Add(new RError("TEXT", "Не указан день в периоде!"));
                     break;
                 case "UnitOfTimeMeasureVal":

@@ -174,6 +174,19 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels
             }
         }
 
+        private Boolean pr_canFilterCommand()
+        {
+            return SqlCollection != null;
+        }
+
+        /// <summary>
+        /// Reloads the grid with the filter's current parameter values.
+        /// </summary>
+        private void pr_FilterCommand()
+        {
+            SqlCollection.AsyncFill();
+        }
+
         #endregion
 
         #region Refresh
@@ -192,6 +205,16 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels
                         () => { return pr_canRefreshCommand(); });
                 return u_RefreshCommand;
             }
+        }
+
+        private Boolean pr_canRefreshCommand()
+        {
+            return CanExecuteRefresh(null);
+        }
+
+        private void pr_RefreshCommand()
+        {
+            Refresh(null);
         }
 
         #endregion
@@ -1258,6 +1281,29 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels
                         () => { return pr_canOperationDocsCommand(); });
                 return u_OperationDocsCommand;
             }
+        }
+
+        private Boolean pr_canOperationDocsCommand()
+        {
+            return SelectedRowsExist;
+        }
+
+        /// <summary>
+        /// Runs the report CydalixOperationDocsForAgreeList2 for the selected agreements.
+        /// </summary>
+        private void pr_OperationDocsCommand()
+        {
+            string agreeList = string.Empty;
+            foreach (CYDALIXDataRowWrapper row in SelectedRowsWrappers)
+            {
+                decimal agid;
+                if (pr_getselectedRowColumnValueEx("N30AGID", row, out agid))
+                    agreeList += (agreeList.Length == 0 ? "" : ",") + agid.ToString();
+            }
+            if (agreeList.Length == 0)
+                ShowErrors(new Exception("Список параметров пуст"));
+            else
+                RReportTransitionService.RunReportOperation("CydalixOperationDocsForAgreeList2", "agidlist=" + agreeList, false, "Операционные документы по договору");
         }
 
         #endregion
