@@ -1056,6 +1056,7 @@ namespace QUARATOR.Controls.Wrappers.Search { }
 namespace QUARATOR.Controls.Xaml.DataGridConverters { }
 namespace QUARATOR.Controls.Xaml.EnterValueControl { }
 namespace QUARATOR.Controls.Xaml.Interface { }
+namespace QUARATOR.Controls.Xaml.SpecialControls { }
 namespace QUARATOR.Controls.XamlEditor { }
 namespace QUARATOR.ControlsView.Core { }
 namespace QUARATOR.Core.ADONETProvider.Oracle { }
@@ -1330,6 +1331,7 @@ namespace QUARATOR.Core.RCharts { }
 namespace QUARATOR.Core.RInterface { }
 namespace QUARATOR.Core.RLogOnProvider { }
 namespace QUARATOR.Core.RLogOnProvider.RExecCommandInterface { }
+namespace QUARATOR.Core.RMesaTable { }
 namespace QUARATOR.Core.RObjectList { }
 namespace QUARATOR.Core.RPC { }
 namespace QUARATOR.Core.RPC.Server { }

@@ -28,9 +28,10 @@ namespace QUARATOR.Tests.Serialization
 
             StringAssert.Contains("<ID>1234567</ID>", xml);
             StringAssert.Contains("<TypeID>42</TypeID>", xml);
-            StringAssert.Contains("<PHID>7</PHID>", xml);
-            StringAssert.Contains("<SEID>55</SEID>", xml);
-            StringAssert.Contains("<Rollback>true</Rollback>", xml);
+            // The state's members are written in the operation engine's data contract namespace (a prefix).
+            StringAssert.Contains("PHID>7</", xml);
+            StringAssert.Contains("SEID>55</", xml);
+            StringAssert.Contains("Rollback>true</", xml);
             DataContractSerializer reader = new DataContractSerializer(typeof(DeleteEnvelope));
             DeleteEnvelope back = (DeleteEnvelope)reader.ReadObject(XmlReader.Create(new StringReader(xml)));
             Assert.AreEqual(xml, serializer.SerializeObject(back));

@@ -759,7 +759,9 @@ namespace QUARATOR.Business.TypeManager
         ПоказатьКарточкуКлиента = -26616,
         // Setting a natural or legal stop-list subject on a frozen account document; their codes are not given in the code
         ACTIVITY_STOPLIST_SUBJECT_SET_FIS = -26618,
-        ACTIVITY_STOPLIST_SUBJECT_SET_JUR = -26619
+        ACTIVITY_STOPLIST_SUBJECT_SET_JUR = -26619,
+        // The agreement list's operation that shows the clients of the chosen agreements; its code is not given in the code
+        AgreeClientsList = -21750
 
     }
 }
