@@ -70,7 +70,7 @@ namespace QUARATOR.Business.Payment
             Type = (p_objBankOperation.OperationDocuments.Count == 1) ? p_objBankOperation.OperationDocuments[0].TypicalOperationDocument : null;
             ApplicationStateID = 0;
             Direction = RemittanceDirection.International;
-            Date = new DateTime?(p_objBankOperation.OperDate);
+            Date = p_objBankOperation.OperDate;
             CreateDate = p_objBankOperation.CreateDate;
             AccountingTransactionDate = new DateTime?(p_objBankOperation.OperDate);
             PhaseID = new decimal?((decimal) p_objBankOperation.CurrentPhaseNumber);
