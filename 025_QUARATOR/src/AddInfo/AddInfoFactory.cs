@@ -83,6 +83,16 @@ namespace QUARATOR.AddInfo
         }
 
         /// <summary>
+        /// The values the object holds, in every category.
+        /// </summary>
+        public static AddInfoB88RecordList GetValuesList(RObject bo)
+        {
+            AddInfoB88RecordList values = new AddInfoB88RecordList(bo.TypeID, bo.ID);
+            values.Load();
+            return values;
+        }
+
+        /// <summary>
         /// Группы, в которые входят категории кодификатора типа
         /// </summary>
         public static AddInfoCategoryGroup GetGroups(decimal typeID)

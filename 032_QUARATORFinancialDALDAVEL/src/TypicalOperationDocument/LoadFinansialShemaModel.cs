@@ -14,6 +14,7 @@ using System.Xml;
 using QUARATOR.Business.Financial.TypicalOperationDocument.Centura2CSharp;
 using RTypicalOperationDocument = QUARATOR.Business.Financial.TypicalOperationDocument.Centura2CSharp.RTypicalOperationDocument;
 using QUARATOR.Business.Financial;
+using QUARATOR.Business.Core;
 
 namespace QUARATOR.Financial.DALDAVEL.TypicalOperationDocument
 {

@@ -272,6 +272,8 @@ namespace QUARATOR.Collection
 		rctTransTableID = -26018,
 		CollectionOfPayerType = -26019,
 		rctRejectReasonType = -26100,
+		// The codes of the currency operations; the name gives the collection's id
+		RCollection_0037 = 37,
 		SourceTypeStatementGARP = -26500,
 		MOPParameters = -905,
 		NotResidentPaymentDirections = -906,

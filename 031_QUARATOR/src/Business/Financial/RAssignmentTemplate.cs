@@ -89,6 +89,7 @@ namespace QUARATOR.Business.Financial
         public bool IsDefault
         {
             get { return _priority == 0; }
+            set { Priority = value ? 0 : 99; }
         }
 
         /// <summary>

@@ -18,5 +18,9 @@ namespace QUARATOR.Business.Financial
         /// Дебет и Кредит до определенной даты.
         /// </summary>
         Equivalent = 0,
+        /// <summary>
+        /// Neither debit nor credit: an item moved between registers or changing its state.
+        /// </summary>
+        None = Equivalent,
     }
 }

@@ -584,7 +584,7 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.ViewModels
         {
             get
             {
-                return RStandardCollectionPull.GetStandardCollection(RBOStandardCollections.RejectReason).Cast<RStandardCollectionItem>().Where(t => t.ShortName == "Kassa").ToList();
+                return RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.rctRejectReasonType).Cast<RStandardCollectionItem>().Where(t => t.ShortName == "Kassa").ToList();
             }
         }
 
@@ -1039,7 +1039,7 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.ViewModels
         protected override void OnCloseCommand()
         {
             ScriptState.ErrorCollection.Clear();
-            ScriptState.ErrorCollection.Add(RError.CreateError(RErrorStandardCode.USER_CANCEL));
+            ScriptState.ErrorCollection.Add(new RError("USER_CANCEL"));
 
             base.OnCloseCommand();
         }
@@ -1248,7 +1248,7 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.ViewModels
                     cta.MBID = emid.ID;
                     cta.MBST = emid.TypeID;
 
-                    _n08list = new RTreasureComplexTurnoverList(ScriptState.BankOperation);
+                    _n08list = new RTreasureComplexTurnoverList(ScriptState.BankOperation, null);
 
                     _n08list.Load(p);
 
@@ -1434,7 +1434,7 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.ViewModels
             {
                 ROperationDocument doc = _activity.ScriptState.OperationDocuments[0] as ROperationDocument;
                 cta.PSEID = doc.ID;
-                IType propertyTypeDeclaration = RTypePull.GetMetadataType(RObjectStandardTypes.RClientMetadata);
+                IType propertyTypeDeclaration = RTypePull.GetMetadataType(RObjectStandardTypes.ClientType);
                 IType type = RTypePull.GetTypeDeclaration(doc.PrimaryObjectTypeID);
                 cta.PAGID = type.IsInheritsFrom(propertyTypeDeclaration)
                     ? doc.PrimaryObjectID

@@ -35,6 +35,10 @@ namespace QUARATOR.Business.Financial
         // A closed deposit account, under the name its callers use
         DepositClosed = Closed,
         ToDelete = 9,
+        // The states in which a currency operation also finds an account by its number: a
+        // non-resident's and a subordinate account; their codes are not given in the code
+        NonResident = -23505,
+        Subordinary = -23506,
         /// <summary>
         /// Search filters by name: an open (working) account.
         /// </summary>

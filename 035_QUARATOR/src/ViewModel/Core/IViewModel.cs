@@ -46,6 +46,8 @@ namespace QUARATOR.ViewModel.Core
         WorkFlow = -23400,
         // Opened to print the object; its code is not given in the code
         PRINT = -26601,
+        // A typical document opened to be made the child of another; its code is not given in the code
+        ChildObject = -23502,
 
         // Other names under which the callers use the same modes
         View = ViewObject,
