@@ -37,8 +37,8 @@ namespace QUARATOR.Business.Financial
         ToDelete = 9,
         // The states in which a currency operation also finds an account by its number: a
         // non-resident's and a subordinate account; their codes are not given in the code
-        NonResident = -23505,
-        Subordinary = -23506,
+        NonResident = -23503,
+        Subordinary = -23504,
         /// <summary>
         /// Search filters by name: an open (working) account.
         /// </summary>
