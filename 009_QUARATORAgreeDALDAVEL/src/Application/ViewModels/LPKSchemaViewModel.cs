@@ -498,7 +498,7 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels
                     // Необходимо внести в параметры договора НГП схему корректирования
                     if (this.LPKSchema.AgreementID > 0 && this.IsNewObject)
                     {
-                        this.LPKSchema.Agreement.GracePeriodSchemeID = this.LPKSchema.ID;
+                        ((QUARATOR.Business.Agree.RCreditAgreeBase)this.LPKSchema.Agreement).GracePeriodSchemeID = this.LPKSchema.ID;
                         this.LPKSchema.Agreement.Save(provider);
 
                         // Внести в историю связывание схемы для коректировки сроков платежей по договору

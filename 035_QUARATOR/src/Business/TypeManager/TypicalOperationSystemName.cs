@@ -761,7 +761,26 @@ namespace QUARATOR.Business.TypeManager
         ACTIVITY_STOPLIST_SUBJECT_SET_FIS = -26618,
         ACTIVITY_STOPLIST_SUBJECT_SET_JUR = -26619,
         // The agreement list's operation that shows the clients of the chosen agreements; its code is not given in the code
-        AgreeClientsList = -21750
+        AgreeClientsList = -21750,
+        // The agreement list's other operations on the chosen agreements (their clients, accounts, trusts, tariffs,
+        // credits, cards, documents and interest); their codes are not given in the code
+        AgreeCorrClientList = -21760,
+        ShowAgreeAccounts = -21761,
+        RContractPowersOfAttorneyList = -21762,
+        RCorrContractPowersOfAttorneyList = -21763,
+        AgreesTarifs = -21764,
+        CorrAgreesTarifs = -21765,
+        LongTasksList = -21766,
+        CorAgrCreditPortfoliosList = -21767,
+        CreditPortfoliosList = -21768,
+        OpenCreditRequestsList = -21769,
+        CorAgrCreditsByCreditLine = -21770,
+        CreditsByCreditLine = -21771,
+        CardLastOperDays = -21772,
+        DoperoflistForServClient = -21773,
+        DocumentsList = -21774,
+        ShowPercentCalculations = -21775,
+        AgreeCTarfsRCGroupByAgree = -21776
 
     }
 }
