@@ -19,6 +19,9 @@ namespace CrystalDecisions.CrystalReports.Engine
 
         public bool IsLoaded { get; private set; }
 
+        /// <summary>The name of the loaded template (its file name without the extension).</summary>
+        public string Name { get; private set; }
+
         /// <summary>The data the report is filled with, as last set.</summary>
         public object DataSource { get; private set; }
 
@@ -32,6 +35,7 @@ namespace CrystalDecisions.CrystalReports.Engine
             if (!System.IO.File.Exists(filename))
                 throw new LoadSaveReportException("The report file " + filename + " was not found.");
             IsLoaded = true;
+            Name = System.IO.Path.GetFileNameWithoutExtension(filename);
         }
 
         public virtual void SetDataSource(DataTable dataTable)

@@ -84,6 +84,12 @@ namespace CrystalDecisions.Shared
         }
     }
 
+    /// <summary>What a report export is asked for: the format and its options.</summary>
+    public class ExportRequestContext
+    {
+        public ExportOptions ExportInfo { get; set; }
+    }
+
     public class DiskFileDestinationOptions
     {
         public string DiskFileName { get; set; }

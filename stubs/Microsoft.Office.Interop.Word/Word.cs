@@ -51,6 +51,12 @@ namespace Microsoft.Office.Interop.Word
         {
             _documents.Items.Clear();
         }
+
+        /// <summary>Quits with the arguments that COM lets a caller leave out.</summary>
+        public void Quit()
+        {
+            _documents.Items.Clear();
+        }
     }
 
     /// <summary>The open documents.</summary>

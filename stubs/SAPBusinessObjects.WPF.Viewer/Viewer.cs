@@ -5,6 +5,7 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
+using System.Windows.Input;
 using CrystalDecisions.CrystalReports.ViewerObjectModel;
 
 namespace SAPBusinessObjects.WPF.Viewer
@@ -28,7 +29,7 @@ namespace SAPBusinessObjects.WPF.Viewer
         }
     }
 
-    public class ViewerCore
+    public class ViewerCore : Control
     {
         // The viewer's album of open documents, which callers read by reflection under this name;
         // nothing is rendered, so it holds no main document.
@@ -105,11 +106,31 @@ namespace SAPBusinessObjects.WPF.Viewer
         /// <summary>A bit mask of the export formats that the report offers.</summary>
         public int ReportAvailableExportFormats { get { return 0; } }
         public ReportInfo ReportInfo { get; internal set; }
+
+        /// <summary>Whether the report can be exported as asked; the report offers no export format.</summary>
+        public bool GetRequestContext(CrystalDecisions.Shared.ExportRequestContext context)
+        {
+            return false;
+        }
+
+        /// <summary>Exports the report to the file; nothing is rendered, so nothing is written.</summary>
+        public void Export(CrystalDecisions.Shared.ExportRequestContext context, string fileName)
+        {
+        }
     }
 
     public class ReportInfo
     {
         public string ReportTitle { get; internal set; }
+    }
+
+    /// <summary>The viewer's commands: paging, and the busy state around long work.</summary>
+    public static class Commands
+    {
+        public static readonly RoutedCommand WorkingInProgress = new RoutedCommand("WorkingInProgress", typeof(Commands));
+        public static readonly RoutedCommand WorkingDone = new RoutedCommand("WorkingDone", typeof(Commands));
+        public static readonly RoutedCommand FirstPageCommand = new RoutedCommand("FirstPageCommand", typeof(Commands));
+        public static readonly RoutedCommand LastPageCommand = new RoutedCommand("LastPageCommand", typeof(Commands));
     }
 
     public static class Constants

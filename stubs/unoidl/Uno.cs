@@ -29,7 +29,7 @@ namespace unoidl.com.sun.star.container
     public interface XEnumeration
     {
         bool hasMoreElements();
-        uno.Any nextElement();
+        global::uno.Any nextElement();
     }
 
     public interface XEnumerationAccess

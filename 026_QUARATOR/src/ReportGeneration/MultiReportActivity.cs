@@ -193,7 +193,7 @@ namespace QUARATOR.ReportGeneration
             // higher-priority dispatcher work. By then every property above, including
             // MainConteiner, is already set.
             var viewLoadingStart = new ThreadStart(currentViewModel.Init);
-            Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Background, viewLoadingStart);
+            System.Windows.Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Background, viewLoadingStart);
         }
 
         protected override IView OnGetView()

@@ -49,6 +49,37 @@ namespace QUARATOR.ReportGeneration
         {
         }
 
+        /// <summary>
+        /// Builds a tab for each report named in ReportName (names separated by commas): an RReportControl
+        /// of the report with the report parameters and the table form given. A tab's report is filled
+        /// the first time the tab is selected.
+        /// </summary>
+        public void Init()
+        {
+            var content = Content;
+            if (content == null || string.IsNullOrWhiteSpace(ReportName))
+                return;
+
+            _tabComtrol = new Controls.TabControl { TabStripPlacement = TabStripPlacement };
+            foreach (string name in ReportName.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                var context = new RReportContext(name.Trim(), ReportParameters)
+                {
+                    Activity = Activity,
+                    ScriptState = ScriptState,
+                    ReportTemplateName = TableFormName
+                };
+                var repControl = new RReportControl { AutoInit = false };
+                repControl.ReportContext = context;
+                var tabItem = new Controls.TabItem { Header = name.Trim(), Content = repControl };
+                _tabItemIsSelectedPropertyDescriptor.AddValueChanged(tabItem, IsSelectedProperty);
+                _tabComtrol.Items.Add(tabItem);
+            }
+            content.Children.Add(_tabComtrol);
+            if (_tabComtrol.Items.Count > 0)
+                _tabComtrol.SelectedIndex = 0;
+        }
+
         //-------------------------------------------------------------------
         private readonly DependencyPropertyDescriptor _tabItemIsSelectedPropertyDescriptor =
             DependencyPropertyDescriptor.FromProperty(Controls.TabItem.IsSelectedProperty, typeof(FrameworkElement));

@@ -397,7 +397,7 @@ namespace QUARATOR.ReportGeneration
                             this.ReportContext.CrystalReportViewer.Init();
 
                         else if (this.ReportContext.DocumentViewer != null)
-                            this.ReportContext.DocumentViewer.Init();
+                            this.ReportContext.DocumentViewer.Init(false);
                     }
                     // Applied last because it needs the grid taken from the form, and it hands
                     // that grid to the context.
@@ -430,7 +430,7 @@ namespace QUARATOR.ReportGeneration
             {
                 // A faulted fill is both reported through the environment and shown in place; any
                 // other state clears the text.
-                if (this.ReportContext.SqlCollection!=null && this.ReportContext.SqlCollection.State == RAsyncCollectionState.Faulted)
+                if (this.ReportContext.SqlCollection!=null && this.ReportContext.SqlCollection.State == RAsyncCollectionState.ErrorInFill)
                 {
                     REnvironment.Current.ShowExceptionMessage(ReportContext.SqlCollection.FillException);
                     ErrorText.Text = ReportContext.SqlCollection.FillException.Message;

@@ -26,6 +26,8 @@ using _Excel = Microsoft.Office.Interop.Excel;
 
 namespace QUARATOR.Reports
 {
+    using Commands = SAPBusinessObjects.WPF.Viewer.Commands;
+
     /// <summary>
     /// Interaction logic for RCrystalReportViewer.xaml
     /// </summary>

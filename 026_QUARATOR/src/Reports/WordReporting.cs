@@ -168,7 +168,7 @@ namespace QUARATOR.Reports
                         // RecentFiles in Word is 1-based, so item 1 is the most recent file.
                         // Word's open folder is pointed there before Word is shown.
                         if(wordAppl.RecentFiles.Count > 0)
-                            if (Directory.Exists(wordAppl.RecentFiles[1].Path))
+                            if (System.IO.Directory.Exists(wordAppl.RecentFiles[1].Path))
                                 wordAppl.ChangeFileOpenDirectory(wordAppl.RecentFiles[1].Path);
                         progress.ProgressDescr = "Отчет выполнен";
                         wordAppl.Visible = true;

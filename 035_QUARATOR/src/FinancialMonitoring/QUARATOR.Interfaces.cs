@@ -1192,6 +1192,7 @@ namespace QUARATOR.Protocol.Core {
         TypeWarning = Warning,
         VerboseSystemOnly = Trace,
         SQL = Debug,
+        Service = Debug,
         Prompt = Information,
     }
     
@@ -1274,6 +1275,18 @@ namespace QUARATOR.Reports {
         PackageCompleteEditable = 22,
         DocPackageByTemplate = 23,
         DocxPackageByTemplate = 24,
+        // The export formats of a Crystal report, under the names the report's export dialog offers; their codes are not given in the code
+        PlainText = -27601,
+        TabSeparatedText = -27602,
+        CrystalReport = -27603,
+        PortableDocFormat = -27604,
+        CharSeparatedValues = -27605,
+        Excel = -27606,
+        ExcelRecord = -27607,
+        WordForWindows = -27608,
+        RichText = -27609,
+        XML = -27610,
+        HTML32 = -27611,
     }
 }
 

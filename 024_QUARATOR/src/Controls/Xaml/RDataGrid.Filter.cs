@@ -15,5 +15,14 @@ namespace QUARATOR.Controls.Xaml
         public ParameterViewModelBase FilterViewModel { get; set; }
 
         public FilterActivity FilterFormAcivity { get; set; }
+
+        /// <summary>
+        /// Refills the grid from the filter's current parameters, as Enter in the filter does
+        /// </summary>
+        public void FillGrid()
+        {
+            if (FilterViewModel != null && FilterViewModel.OkCommand.CanExecute(null))
+                FilterViewModel.OkCommand.Execute(null);
+        }
     }
 }

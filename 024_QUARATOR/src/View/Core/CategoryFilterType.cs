@@ -18,5 +18,9 @@ namespace QUARATOR.View.Core
         /// identifier.
         /// </summary>
         CategoryID = 2,
+        /// <summary>
+        /// The listed attributes only, not the rest of their categories: filters by attribute identifier
+        /// </summary>
+        ExceptAttributesInCategory = AttributeID,
     }
 }

@@ -652,7 +652,10 @@ namespace QUARATOR.Business.BankOperation
         Commit = -27215,
 
         // A dead phase, which the operations monitor sets on the selected phases; its id is not given in the code
-        Died = -27303
+        Died = -27303,
+
+        // A phase not started yet, and the prospective states of a phase that passed or failed, under the names the monitors use
+        None = ReadyForExecute, PsPassed = Finished, PsFailed = Error
     }
 
     /// <summary>

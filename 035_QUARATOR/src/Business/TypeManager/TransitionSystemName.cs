@@ -162,5 +162,8 @@ namespace QUARATOR.Business.TypeManager
         DocBuhCopy = -23471,
         // The transition that sends a frozen account document's information on; its database key is not given in the code
         ACTIVITY_INFO = -26617,
+        // The execution and rollback of an operation's documents from the documents monitor; their database keys are not given in the code
+        TN_EXECUTE_FOR_OBJECT = -26801,
+        TN_ROLLBACK_FOR_OBJECT = -26802,
     }
 }

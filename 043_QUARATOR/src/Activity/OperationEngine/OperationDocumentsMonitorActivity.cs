@@ -11,7 +11,7 @@ namespace QUARATOR.Activity.OperationEngine
     /// Мониторинг операционных документов
     /// </summary>
     internal class OperationDocumentsMonitorActivity :
-        QUARATOR.CoreActivities.DataGrid.DataGridActivity, IOperationDocumentsMonitorActivity
+        RMonitorActivity, IOperationDocumentsMonitorActivity
     {
         /// <summary>
         /// Конструктор класса активности

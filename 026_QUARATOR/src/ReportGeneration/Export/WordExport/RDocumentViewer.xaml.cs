@@ -177,7 +177,7 @@ namespace QUARATOR.ReportGeneration.Export.WordExport
                 _isInit = true;
                 // The viewer is updated through the application dispatcher because this method can
                 // run from the collection-filled callback.
-                Application.Current.Dispatcher.Invoke(DispatcherPriority.Background,
+                System.Windows.Application.Current.Dispatcher.Invoke(DispatcherPriority.Background,
                                                       new ThreadStart(delegate
                                                                           {
                                                                               DocumentViewer.Document = xpsDoc.GetFixedDocumentSequence();
