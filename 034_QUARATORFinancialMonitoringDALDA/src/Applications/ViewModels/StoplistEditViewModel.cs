@@ -49,7 +49,8 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.ViewModels
             else
             {
                 stoplist.Save(provider);
-                m_Activity.StoplistId = stoplist.ID;
+                if (m_Activity.StoplistIdProperty != null)
+                    m_Activity.StoplistId = stoplist.ID;
             }
         }
     }
