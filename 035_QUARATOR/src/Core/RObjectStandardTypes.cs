@@ -336,6 +336,7 @@ namespace QUARATOR.Core
         Legal_Representatives_Powers_Groups = 1066,
 
         BankCard = 160,
+        GRAPH_CARD = BankCard,
 
         RSWIFTMessage = 10066,
         ExternalAccount = 300,
@@ -631,6 +632,11 @@ namespace QUARATOR.Core
         /// Post-reject card transaction. Its code is not given; this value matches no real type.
         /// </summary>
         PostRejectCardTransaction = -24010,
+        /// <summary>
+        /// The end of a restarted operation's transaction, as the card file's events name it. Its
+        /// code is not given; this value matches no real type.
+        /// </summary>
+        Transaction_RestartedOperationEnd = -24114,
         /// <summary>
         /// Contract document of a bank product. Its code is not given; this value matches no real type.
         /// </summary>

@@ -96,6 +96,10 @@ namespace QUARATOR.Business.Card
         /// Изменение дополнительной информации
         /// </summary>
         ChangeAddInfo = 0x63,
+        /// <summary>
+        /// Card generation for a batch of created cards; its number is not given in the code
+        /// </summary>
+        GenerateCardForCreateCardBath = unchecked((uint)-24112),
     }
 
     /// <summary>

@@ -16,6 +16,10 @@ namespace QUARATOR.Business.Card
         /// <summary>
         /// Проверять корректность заведенных данных c выдачей сообщения
         /// </summary>
-        ValidateWithWarning = 2
+        ValidateWithWarning = 2,
+        /// <summary>
+        /// Personalization of a payment package; its number is not given in the code
+        /// </summary>
+        PersonalizationPaymentPackage = unchecked((uint)-24113)
     }
 }

@@ -385,6 +385,65 @@ namespace QUARATOR.Card.DALDAVEL.Application.ViewModels
 		}
 
 		/// <summary>
+		/// Opens the message list to pick the original message of the first selected reject that
+		/// has none (SCDE = 0); the pick is written in OnChildModalActivityTerminate.
+		/// </summary>
+		protected virtual void OnSearchOriginalTransactionForReject()
+		{
+			var row = SelectedRows.FirstOrDefault(r =>
+					!string.IsNullOrEmpty(r["SCDE"].ToString()) &&
+					Convert.ToDecimal(r["SCDE"].ToString()) == 0);
+			if (row == null)
+				return;
+
+			decimal strf = Convert.ToDecimal(row["ID"].ToString());
+			if (TblFinMessageActivity.ContainsKey(strf))
+				return;
+
+			var search = new RFinMessageListActivity(ScriptState)
+			{
+				SelectObject = new BoolWrapper(true),
+				SelectOnlyOneObject = true,
+				FilterBehavior = new NumberWrapper(0),
+				PhaseWindowHeader = new StringWrapper("Поиск оригинального сообщения для отказа")
+			};
+			TblFinMessageActivity.Add(strf, search);
+			search.Start(new ActivityParameters(), Activity as IVisualActivity, "Ожидание выбора оригинального сообщения");
+		}
+
+		/// <summary>
+		/// Sets the message picked in the list as the original of its reject and refreshes the list.
+		/// </summary>
+		protected override void OnChildModalActivityTerminate(IActivity activity)
+		{
+			var search = TblFinMessageActivity.FirstOrDefault(p => ReferenceEquals(p.Value, activity));
+			if (search.Value != null)
+			{
+				TblFinMessageActivity.Remove(search.Key);
+				NumberWrapper ostr = search.Value.IdSelectedObject;
+				if (ostr != null && ostr.Value.HasValue)
+				{
+					using (IRSaveProvider sp = REnvironment.Current.SaveProviderPool.GetProvider())
+					{
+						sp.BeginTransaction(ScriptState);
+						try
+						{
+							new AdapterSetOrigTranz(search.Key, ostr.Value.Value).Execute(sp);
+							sp.Commit();
+						}
+						catch
+						{
+							sp.Rollback();
+							throw;
+						}
+					}
+					SqlCollection.Fill();
+				}
+			}
+			base.OnChildModalActivityTerminate(activity);
+		}
+
+		/// <summary>
 		/// Назначить на процессинг
 		/// </summary>
 		public ICommand SetProcessing

@@ -22,6 +22,7 @@ using QUARATOR.Business.AgreeRequisite;
 using QUARATOR.Business.Reference;
 using QUARATOR.Business.Requisite;
 using QUARATOR.CardFile.Applications.Activities;
+using QUARATOR.BankOperation;
 
 namespace QUARATOR.CardFile.Applications.ViewModels
 {
@@ -95,12 +96,12 @@ namespace QUARATOR.CardFile.Applications.ViewModels
                 {
                     IBaseObject doc = RBusinessObjectFactory.Current.GetObject(Document.ID, Document.TypeID);
                     doc.Load();
-                    CurrentItem.Owner = doc;
+                    CurrentItem.Owner = (IObject)doc;
                 }
                 // Every new session starts with the decision set to Accept and the state set to
-                // Accept, dated now.
+                // Decided, dated now.
                 CurrentDecisionCode = new RStandardCollectionItem(RAcceptDocumentDecisionCode.Accept, "", "", "");
-                CurrentItem.Status = AcceptState.Accept;
+                CurrentItem.Status = AcceptState.Decided;
                 CurrentItem.Date = System.DateTime.Now;
                 // The editable amount is a separate sum built from the document's currency and its
                 // amount in minimal units, so edits never change Document.Sum.
@@ -255,7 +256,7 @@ namespace QUARATOR.CardFile.Applications.ViewModels
                 // back to Accept.
                 if (!IsCancelPaymentEnabled)
                 {
-                    CurrentDecisionCode = RUserCollectionPull.GetUserCollection(RUserCollectionTypes.AcceptDecisionCode).FindByID<IStandardCollectionItem>(Convert.ToInt32(RAcceptDocumentDecisionCode.Accept));
+                    CurrentDecisionCode = RUserCollectionPull.GetUserCollection(RUserCollectionTypes.AcceptDecisionCode).FindByID(Convert.ToInt32(RAcceptDocumentDecisionCode.Accept));
                 }
                 RaisePropertyChanged(() => CurrentItemSumm);
                 RaisePropertyChanged(() => IsCancelPaymentEnabled);
@@ -420,7 +421,7 @@ namespace QUARATOR.CardFile.Applications.ViewModels
             link.New = true;
             link.Owner = Document;
             link.Comment = "{0}";
-            link.ApplicationState = RTypicalLinkMemberState.New;
+            link.ApplicationState = RTypicalLinkMemberState.Active;
 
             // Typical link 196 ties payment documents to accepts;
             // deleteLinkBetweenPayDocumentAndAccept searches by the same ID. The member chosen
@@ -431,7 +432,7 @@ namespace QUARATOR.CardFile.Applications.ViewModels
 
             try
             {
-                link.Create(member, Document, null, CurrentItem, null, DateTime.Now, null, REnvironment.Current.User, "0");
+                link.Create(member, Document, null, CurrentItem, null, DateTime.Now, null, REnvironment.Current.User, "0", RTypicalLinkMemberState.Active);
                 provider.BeginTransaction(ScriptState);
                 link.Save(provider);
                 provider.Commit();

@@ -69,7 +69,7 @@ public class CardFileViewModel : ContextMenuViewModel
                 m_CardFile.Load();
             }
 
-            var docType = m_CardFile[0].Document.TypicalPrimaryDocument;
+            var docType = m_CardFile[0].Document.Type;
             return m_CardFile;
         }
         set { m_CardFile = value; }
@@ -130,7 +130,7 @@ public class CardFileViewModel : ContextMenuViewModel
     {
         get
         {
-            return Account.AccountRest(AccountRestTypes.StartOD, operDate).Amount;
+            return Account.AccountRest(AccountRestTypes.Input, operDate).Amount;
                 
         }
         // The incoming value is ignored. The setter only raises change notification, and the
@@ -404,7 +404,7 @@ public class CardFileViewModel : ContextMenuViewModel
 
     protected override void ContextMenuOnEvent(IEvent e)
     {
-        if (e.ObjectType == 790L)
+        if (e.ObjectType == RObjectStandardTypes.DocumentInCardFile)
         {
             // Each changed object is loaded as a card entry. Only entries whose payer account
             // matches this account change the list.
@@ -418,7 +418,7 @@ public class CardFileViewModel : ContextMenuViewModel
                     if (payment.Payer.Acc == Account.Name)
                     {
                         //Если добавили платежный документ, нужно его добавить в карточку (так как мы можем редактировать каждый документ независимо)
-                        if (e.EventType == REventType.Add)
+                        if (e.EventType == REventType.ObjectAdded)
                         {
                             // For an added payment the queue is loaded again, and the new entry is
                             // then selected.
@@ -426,7 +426,7 @@ public class CardFileViewModel : ContextMenuViewModel
                             refreshAll(card);
                         }
                         //Если удалили платежный документ, нужно заменить его документом основания (так как мы можем редактировать каждый документ независимо)
-                        else if (e.EventType == REventType.Remove)
+                        else if (e.EventType == REventType.ObjectDeleted)
                         {
                             var objectInCardFile = CardFile.FirstOrDefault(cur => cur.ID == card.ID);
                             if (objectInCardFile != null)

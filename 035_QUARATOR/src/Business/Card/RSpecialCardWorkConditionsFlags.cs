@@ -26,5 +26,8 @@ namespace QUARATOR.Business.Card
         AuthorizationCenterIsPersonalization = 16,
         [DisplayString("Выпуск карт без PIN конвертов")]
         NotUseEnvelopePIN = 32,
+        // Pre-injection, allowed on a prepared range only; its bit is not given in the code, so it
+        // takes one that no member uses
+        PreINJ = 0x40000000,
     }
 }

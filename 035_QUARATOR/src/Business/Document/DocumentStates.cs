@@ -6,6 +6,8 @@ namespace QUARATOR.Business.Document
         New = 0,
         Active = 1,
         Closed = 2,
+        // A revised (suspended) freeze; its state id is not given in the code
+        Revised = -24111,
         // The names under which the frozen account document's screen uses the same states
         INITIAL = New,
         WORKING = Active,

@@ -36,6 +36,9 @@ namespace QUARATOR.Business.ExternalSystem
         /// Every system, whatever its roles: no filter position is set.
         /// </summary>
         Extended = 16384,
+        // The systems of valuable papers; a bit no member uses, as the code gives no filter
+        // position for it
+        ValuablePapers = 32768,
     }
 
     /// <summary>

@@ -20,6 +20,8 @@ namespace QUARATOR.Business.Financial
         Summary = -23482,
         // The rest at the end of a date, under the name the third party's agreement uses
         Balance = Output,
+        // The rest that the card file's acceptance shows; its code is not given in the code
+        Second = -24110,
     }
 
     /// <summary>

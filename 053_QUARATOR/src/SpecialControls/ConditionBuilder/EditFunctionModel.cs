@@ -254,7 +254,7 @@ namespace QUARATOR.SpecialControls.ConditionBuilder
                     // Marks the function as being edited before its Name is reloaded and its
                     // expression is looked up.
                     _selectedFunction.ForEdit = true;
-                    _selectedFunction.ReSetDinProp();//перегружаем свойство Name. 
+                    _selectedFunction.SaveDinProp();//перегружаем свойство Name. 
                     // This goes through the setter. A null result is fine here, because the
                     // PlExpression getter then creates a PL expression and adds it to the function
                     // on its next read.

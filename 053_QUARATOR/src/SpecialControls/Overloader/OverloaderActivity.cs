@@ -186,7 +186,7 @@ namespace QUARATOR.SpecialControls.Overloader
 
                 _model.Overloader.Load();
                     var res = new StringBuilder();
-                    foreach (RDraftOperationDocument opDoc in this.ScriptState.OperationDocuments)
+                    foreach (ROperationDocument opDoc in this.ScriptState.OperationDocuments)
                     {
                         // AddObject reports problems in res; when res holds any text it is shown
                         // and the activity is left running.

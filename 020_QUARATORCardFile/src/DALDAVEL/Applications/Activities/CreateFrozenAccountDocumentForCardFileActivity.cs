@@ -135,7 +135,7 @@ public class CreateFrozenAccountDocumentForCardFileActivity: RNonInterfacePhaseA
         foreach (RAccount account in AccountsCollection)
         {
           // Type 197 links are the account's restrictions. Only restrictions whose owner is a
-          // freeze document that is not yet Completed get an operation document, so completed
+          // freeze document that is not yet Closed get an operation document, so completed
           // freezes are skipped.
           var links = account.ObjectLinkCollection.Where(cur => cur.Member.TypeID == 197);
           foreach (var link in links)
@@ -144,7 +144,7 @@ public class CreateFrozenAccountDocumentForCardFileActivity: RNonInterfacePhaseA
             if(restr != null)
             {
               var doc = restr.Owner as RFrozenAccountDocument;
-              if(doc != null && doc.ApplicationState != FrozenAccountDocumentState.Completed)
+              if(doc != null && doc.ApplicationState != FrozenAccountDocumentState.Closed)
               {
                 createOperationDocument(doc);
               }
@@ -216,7 +216,7 @@ public class CreateFrozenAccountDocumentForCardFileActivity: RNonInterfacePhaseA
         // The adapter returns the account id in ACNC, and it stays 0 if the service sets nothing.
         // An account that cannot be loaded or cast is added as null, and later loops would fail on
         // it.
-        RAccount restrictedAcc = RBusinessObjectFactory.Current.GetObject(adapter.ACNC, RObjectStandardTypes.AccountTypeID) as RAccount;
+        RAccount restrictedAcc = RBusinessObjectFactory.Current.GetObject(adapter.ACNC, RObjectStandardTypes.Account) as RAccount;
         AccountsCollection.Add(restrictedAcc);
       }
       catch(Exception ex)
@@ -300,7 +300,7 @@ public class CreateFrozenAccountDocumentForCardFileActivity: RNonInterfacePhaseA
 
         // An existing restriction for the same agreement is reused and refreshed instead of
         // creating a second one.
-        var pair = accAndAgree.Where(a => a.Agreement.ID == (frozenDoc.Agreement as IBaseObject).ID).FirstOrDefault();
+        var pair = accAndAgree.Where(a => a.Agreement.ID == (frozenDoc.Agreement as IObject).ID).FirstOrDefault();
 
         RObjectRestriction frozenRestriction;
         if (pair != null)
@@ -315,7 +315,7 @@ public class CreateFrozenAccountDocumentForCardFileActivity: RNonInterfacePhaseA
           frozenRestriction.Flag = DocumentTypicalRestriction.Flag;
           frozenRestriction.Owner = frozenDoc;
           // A new restriction takes its state from the document: Active gives Active, Revised
-          // gives Suppress, Completed gives Obsolete. Any other state leaves the factory default.
+          // gives Suppress, Closed gives Obsolete. Any other state leaves the factory default.
           if(frozenDoc.ApplicationState == FrozenAccountDocumentState.Active)
           {
             frozenRestriction.ApplicationState = RObjectRestrictionState.Active;
@@ -324,7 +324,7 @@ public class CreateFrozenAccountDocumentForCardFileActivity: RNonInterfacePhaseA
           {
             frozenRestriction.ApplicationState = RObjectRestrictionState.Suppress;
           }
-          else if(frozenDoc.ApplicationState == FrozenAccountDocumentState.Completed)
+          else if(frozenDoc.ApplicationState == FrozenAccountDocumentState.Closed)
           {
             frozenRestriction.ApplicationState = RObjectRestrictionState.Obsolete;
           }
