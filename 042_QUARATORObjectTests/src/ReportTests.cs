@@ -11,6 +11,7 @@ using QUARATOR.Common.Tests.Helpers;
 using QUARATOR.Core;
 using QUARATOR.Object.Tests.ObjectTestsForTransfer;
 using QUARATOR.Business.Core;
+using QUARATOR.Common;
 
 namespace QUARATOR.Object.Tests
 {

@@ -47,7 +47,8 @@ namespace QUARATOR.Reports
         /// </summary>
         public static bool IsOOoInstalled()
         {
-            return Type.GetTypeFromProgID(ServiceManagerProgID) != null;
+            using (Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.ClassesRoot.OpenSubKey(ServiceManagerProgID + @"\CLSID"))
+                return key != null;
         }
 
         /// <summary>

@@ -24,7 +24,8 @@ namespace QUARATOR.Reports
         /// </summary>
         public static bool ExistWord()
         {
-            return Type.GetTypeFromProgID(WordProgID) != null;
+            using (RegistryKey key = Microsoft.Win32.Registry.ClassesRoot.OpenSubKey(WordProgID + @"\CLSID"))
+                return key != null;
         }
 
         /// <summary>

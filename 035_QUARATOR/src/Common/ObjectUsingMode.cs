@@ -20,6 +20,8 @@ namespace QUARATOR.Common
         // Editable modes under the names their callers use
         Default = Edit, Control = Edit, System = Edit, Simple = Edit,
         // Read through the object manager, not edited
-        UsingObjectManager = View
+        UsingObjectManager = View,
+        // A type manager object taken into an overloader to be edited and saved
+        TypeDefinition = Edit
     }
 }

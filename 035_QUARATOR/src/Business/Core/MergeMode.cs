@@ -33,6 +33,7 @@ namespace QUARATOR.Business.Core
         // A copy or an overload takes the sent object in full
         Clone = Replace,
         Overload = Replace,
+        NewInstance = Replace,
         // A low-level merge copies every field; a reload keeps the user's annotations
         LowLevel = Replace,
         SaveAnnotation = KeepUsersMetadata,

@@ -131,6 +131,8 @@ namespace QUARATOR.Business.TypeManager
     /// </summary>
     public interface ITypicalLinkMemberCollection : ICollection<ITypicalLinkMember>, System.Collections.ICollection
     {
+        new int Count { get; }
+
         /// <summary>
         /// Looks a member up by its own ID.
         /// </summary>
@@ -191,6 +193,8 @@ namespace QUARATOR.Business.TypeManager
     /// </summary>
     public interface ITypicalLinkRoleCollection : ICollection<ITypicalLinkRole>, System.Collections.ICollection
     {
+        new int Count { get; }
+
         /// <summary>
         /// Looks a role up by its ID. The ID is decimal, like SecondaryMemberRoleID and
         /// PrimaryMemberRoleID.

@@ -20,7 +20,9 @@ namespace QUARATOR.TypeManager.Overloader
         // Conflicts of a loaded batch are being found and resolved
         Setup,
         // Runs with no dialogs, taking the preset file name
-        Auto
+        Auto,
+        // A whole overloader read back from its XML, under the name the overloader tests use
+        Full = Load
     }
 
     /// <summary>
