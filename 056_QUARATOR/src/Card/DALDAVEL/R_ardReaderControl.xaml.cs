@@ -127,6 +127,22 @@ namespace QUARATOR.Card.DALDAVEL
 		public delegate void Set_ReaderPropertyChanged_Handler(object sender, PropertyChangedEventArgs e);
 		#endregion
 
+		#region Methode StartListen()
+		/// <summary>
+		/// Подключение к считывателю: the reader's state changes are watched in the background
+		/// until StopListen.
+		/// </summary>
+		void StartListen()
+		{
+			INotifyPropertyChanged reader = this.SmartCardReader as INotifyPropertyChanged;
+			if (reader != null)
+				reader.PropertyChanged += Reader_PropertyChanged;
+			BackgroundProcess.WorkerSupportsCancellation = true;
+			BackgroundProcess.DoWork += this.SmartCardReader.WaitingChangeStatus;
+			BackgroundProcess.RunWorkerAsync();
+		}
+		#endregion
+
 		#region Methode StopListen()
 		/// <summary>
 		/// Закрытие соединения и освобождение устойства для последующих соединений
@@ -149,13 +165,13 @@ namespace QUARATOR.Card.DALDAVEL
 				// Changes to any other property are ignored.
 				if (e.PropertyName == "State")
 				{
-					if (this.SmartCardReader.State == ReaderSmartcardState.NotPresent
-						|| this.SmartCardReader.State == ReaderSmartcardState.DeviceNotConnected)
+					if (this.SmartCardReader.State == ReaderSmartcardState.Ejected
+						|| this.SmartCardReader.State == ReaderSmartcardState.None)
 					{
 						this.ReaderState = ("Ожидание карты");
 						this.ClearErrors();
 					}
-					else if (this.SmartCardReader.State == ReaderSmartcardState.CardPresent)
+					else if (this.SmartCardReader.State == ReaderSmartcardState.Inserted)
 					{
 						this.ReaderState = ("Карта присутствует");
 						//Получаем данные карты

@@ -79,13 +79,13 @@ namespace QUARATOR.TypeManager.DALDAVEL.Applications.ViewModels
                 }
                 else if (item.AddedItem == 2)
                 {
-                    QUARATOR.Common.RAttributeDopInfoRealization adinfo =
-                    new QUARATOR.Common.RAttributeDopInfoRealization(item.Attr, true);
+                    QUARATOR.TypeManager.RAttributeDopInfoRealization adinfo =
+                    new QUARATOR.TypeManager.RAttributeDopInfoRealization(item.Attr, true);
                     adinfo.New = true;
                     adinfo.IsStandard = item.Attr.IsStandard;
                     item.Attr.Realizations.Add(adinfo);
                     item.Attr.New = true;
-                    ind.Domain = QUARATOR.Common.RDomainPull.NumberDomain;
+                    ind.Domain = QUARATOR.TypeManager.RDomainPull.NumberDomain;
 
 
                     // Добавляем в коллекцию атрибутов каждого типа измененные данные (Расчетный счет(CTYP=767), Банк(CTYP=769)),
