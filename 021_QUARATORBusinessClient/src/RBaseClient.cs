@@ -33,6 +33,9 @@ namespace QUARATOR.Business.Client
         /// имя отчество фамилия.
         /// </summary>
         NNFN =3,
+        // The case rules of the client card's name fields, numbered as the other copy of this enum numbers them
+        UpperCaseClientNameConvertRule = 1,
+        TitleCaseClientNameConvertRule = 2,
     }
     [RSavedProcedure("PERSON.saveClient", CallLoad=false)]
     [RContextParameter(RContextParameter.SEID, "p_nSEID")]

@@ -8,6 +8,7 @@ using QUARATOR.Client.DALDAVEL.Applications.Activities;
 using QUARATOR.Core;
 using QUARATOR.Common;
 using QUARATOR.Business.Client;
+using QUARATOR.Business.BankOperation;
 using System.Windows;
 namespace QUARATOR.Client.DALDAVEL.Applications.ViewModels
 {

@@ -304,11 +304,11 @@ namespace QUARATOR.Client.DALDAVEL.Applications.ViewModels
                 // The setting is read on every access. The first element's Name is parsed as a
                 // number and cast to the enum, so "2" becomes option value 2. An empty collection
                 // means no check.
-                IStandardCollection needToCheckForStoplistChanges = RUserCollectionPull.GetUserCollection(RUserCollectionTypes.Confurement_StoplistCheckForChangedClientOption);
+                IStandardCollection needToCheckForStoplistChanges = RUserCollectionPull.GetUserCollection(RUserCollectionTypes.USERCOLL_STOPLIST_OPTIONS_FOR_SUBJECT_CHECK_FOR_CHANGE);
 
                 if (needToCheckForStoplistChanges.Count == 0)
                 {
-                    return StoplistCheckForChangedClientOptions.NoNeedToCheckForStoplistChanges;
+                    return StoplistCheckForChangedClientOptions.No;
                 }
                 else
                 {
@@ -617,7 +617,7 @@ namespace QUARATOR.Client.DALDAVEL.Applications.ViewModels
         {
 			// When the option says no check is needed, neither the stop-list info nor the check
 			// protocol is written.
-			if (NeedToCheckForStoplistChanges != StoplistCheckForChangedClientOptions.NoNeedToCheckForStoplistChanges)
+			if (NeedToCheckForStoplistChanges != StoplistCheckForChangedClientOptions.No)
 			{
 				// Нужно проверить, что вхождения клиента в стоп-листы не изменились, после проверки перейти ко второму шагу
 				m_bNeedToAddStoplistCheckProtocol = true;
@@ -634,7 +634,7 @@ namespace QUARATOR.Client.DALDAVEL.Applications.ViewModels
 
 					// AskUserForStoplistChanges opens a modal window. Saving then resumes from
 					// OnChildModalActivityTerminate, not from here.
-					if (NeedToCheckForStoplistChanges == StoplistCheckForChangedClientOptions.AskUserForStoplistChanges)
+					if (NeedToCheckForStoplistChanges == StoplistCheckForChangedClientOptions.YesInstantConfirmation)
 					{
 						IActivityParameters parameters = new ActivityParameters();
 						ClientStoplistChangesActivity.SetClientStoplistInfoManager(ClientStoplistInfoManager);
@@ -1204,7 +1204,7 @@ namespace QUARATOR.Client.DALDAVEL.Applications.ViewModels
             setOutParameters();
             // The client ID is also written as the CLID_FOR_OPID script parameter in the same
             // transaction.
-            ScriptState.SetN14(provider, "CLID_FOR_OPID", Client.ID.ToString(), TypeOfParameter.Value);
+            ScriptState.SetN14(provider, "CLID_FOR_OPID", Client.ID.ToString(), TypeOfParameter.Number);
         }
 
         /// <summary>
@@ -1580,7 +1580,7 @@ namespace QUARATOR.Client.DALDAVEL.Applications.ViewModels
             {
                 if (m_AccessTagList == null)
                 {
-                    m_AccessTagList = RUserCollectionPull.GetAccessTagCollection(RAccessTagType.binClientPhysical, true);
+                    m_AccessTagList = RUserCollectionPull.GetAccessTagCollection(RAccessTagType.NATURAL_CLIENT, true);
                 }
 
                 return m_AccessTagList;
@@ -1986,7 +1986,7 @@ namespace QUARATOR.Client.DALDAVEL.Applications.ViewModels
                             new NumberWrapper(Client.ID)));
             
             // 550P and MVK both open the same view-only entries operation for this client.
-            StartChildOperation(TypicalOperationSystemName.EnsembleListEntriesView, parameters: parameters, documents: documents);
+            StartChildOperation(TypicalOperationSystemName.EnsembleListEntriesView, null, parameters, documents);
         }
 
         /// <summary>
@@ -2062,7 +2062,7 @@ namespace QUARATOR.Client.DALDAVEL.Applications.ViewModels
             parameters.Add(new RNamedNullableValue("CLIENTID", new NumberWrapper(Client.ID)));
             parameters.Add(new RNamedNullableValue("CLIENTTYPE", new NumberWrapper(Client.TypeID)));
 
-            StartChildOperation(TypicalOperationSystemName.FATCA_WORK, parameters: parameters);
+            StartChildOperation(TypicalOperationSystemName.FATCA_WORK, null, parameters);
         }
 
         private Boolean m_Show340_FZOnNewClient = false;

@@ -761,7 +761,14 @@ namespace QUARATOR.Business.TypeManager
         ACTIVITY_STOPLIST_SUBJECT_SET_FIS = -26618,
         ACTIVITY_STOPLIST_SUBJECT_SET_JUR = -26619,
         // The agreement list's operation that shows the clients of the chosen agreements; its code is not given in the code
-        AgreeClientsList = -21750
+        AgreeClientsList = -21750,
+        // The search of a client in the integrated client base from the client get-or-create screen; its code is not given in the code
+        FindClientIntegrated = -25130,
+        // The client card's choice of a stop-list entry, its list of related persons (entries and view) and its FATCA form; their codes are not given in the code
+        SearchAssupersonsCards = -25131,
+        EnsembleListEntries = -25132,
+        EnsembleListEntriesView = -25133,
+        FATCA_WORK = -25134
 
     }
 }
