@@ -780,7 +780,14 @@ namespace QUARATOR.Business.TypeManager
         DoperoflistForServClient = -21773,
         DocumentsList = -21774,
         ShowPercentCalculations = -21775,
-        AgreeCTarfsRCGroupByAgree = -21776
+        AgreeCTarfsRCGroupByAgree = -21776,
+        // The search of a client in the integrated client base from the client get-or-create screen; its code is not given in the code
+        FindClientIntegrated = -25130,
+        // The client card's choice of a stop-list entry, its list of related persons (entries and view) and its FATCA form; their codes are not given in the code
+        SearchAssupersonsCards = -25131,
+        EnsembleListEntries = -25132,
+        EnsembleListEntriesView = -25133,
+        FATCA_WORK = -25134
 
     }
 }
