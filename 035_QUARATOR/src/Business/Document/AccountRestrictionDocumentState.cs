@@ -29,5 +29,7 @@ namespace QUARATOR.Business.Document
         New = 0,
         InForce = 1,
         Closed = 2,
+        // The opened document's state; its id is not in the code
+        Opened = -26630,
     }
 }

@@ -761,7 +761,12 @@ namespace QUARATOR.Business.TypeManager
         ACTIVITY_STOPLIST_SUBJECT_SET_FIS = -26618,
         ACTIVITY_STOPLIST_SUBJECT_SET_JUR = -26619,
         // The agreement list's operation that shows the clients of the chosen agreements; its code is not given in the code
-        AgreeClientsList = -21750
+        AgreeClientsList = -21750,
+        // The debt restructuring arrangement's agreement, client and tariff agreement choices, and the conversion deal's dealer authority; their codes are not given in the code
+        TLDC_CRDDTAG_PNDNG_STTNG_LS = -26620,
+        TLD_CLIENT_DTLS = -26621,
+        TLDC_BLLNG_ON_CLCTNG_TRFF_LS = -26622,
+        DEALERSEAUTHORITY = -26623
 
     }
 }

@@ -96,6 +96,15 @@ namespace QUARATOR.Business.TypeManager
         Stop = 105,
         StopAndHold = 106,
         StopAndSign = 107,
-        SpecialApproval = 108
+        SpecialApproval = 108,
+
+        // The account restriction document's categories (by time, by sum, by document type and time or sum, common) and the notarial
+        // testament's protected contract operations; their database ids are not in the code
+        Time = -26624,
+        Sum = -26625,
+        DocTypeTime = -26626,
+        DocTypeSum = -26627,
+        Common = -26628,
+        ProtectedContractOperations = -26629
     }
 }

@@ -18,19 +18,19 @@ namespace QUARATOR.Business.External_System.Service
         public IDualCurrencyRemittanceInputDataContext RemittanceContext { get; private set; }
 
         [RServiceProperty("p_nSourcePoint")]
-        private decimal? SourcePoint
+        protected decimal? SourcePoint
         {
             get { return RemittanceContext.SourcePoint == null ? (decimal?)null : RemittanceContext.SourcePoint.ID; }
         }
 
         [RServiceProperty("p_nDestinationPoint")]
-        private decimal? DestinationPoint
+        protected decimal? DestinationPoint
         {
             get { return RemittanceContext.DestinationPoint == null ? (decimal?)null : RemittanceContext.DestinationPoint.ID; }
         }
 
         [RServiceProperty("p_nDestinationCountryID")]
-        private decimal? DestinationCountryID
+        protected decimal? DestinationCountryID
         {
             get
             {
@@ -53,7 +53,7 @@ namespace QUARATOR.Business.External_System.Service
         }
 
         [RServiceProperty("p_nSendCurrency")]
-        private decimal? SendCurrency
+        protected decimal? SendCurrency
         {
             get { return RemittanceContext.SendCurrency == null ? (decimal?)null : RemittanceContext.SendCurrency.ID; }
         }

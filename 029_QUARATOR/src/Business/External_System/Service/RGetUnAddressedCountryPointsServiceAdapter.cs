@@ -38,19 +38,19 @@ namespace QUARATOR.Business.External_System.Service
         }
 
         [RServiceProperty("p_CNTR")]
-        private decimal CNTR
+        protected decimal CNTR
         {
             get { return this.Country.RefValue.Value; }
         }
 
         [RServiceProperty("p_RET_LEVEL")]
-        private decimal RetResultType
+        protected decimal RetResultType
         {
             get { return (decimal)this.ResultType; }
         }
 
         [RServiceProperty("p_SYSN")]
-        private string SYSN
+        protected string SYSN
         {
             get { return this.ProviderSystemName; }
         }

@@ -57,7 +57,7 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.ViewModels
                     this._LoadDeal();
                     // Confirm only changes the state in memory; nothing is stored until the save
                     // path runs.
-                    this.Deal.ApplicationState = StandartConversionDealState.Отправлено;
+                    this.Deal.ApplicationState = StandartConversionDealState.Confirmed;
                     // The operational date and the current user are stamped as the confirming date
                     // and user; ConfirmedUser reads OIDC back.
                     this.Deal.DateNotaryRegistration = REnvironment.Current.OperDate;
@@ -65,8 +65,8 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.ViewModels
                     break;
                 case DealViewModelEditMode.DeleteObject:
                     this._LoadDeal();
-                    // Cancel uses the same stamping as Confirm, with the Отменено state instead.
-                    this.Deal.ApplicationState = StandartConversionDealState.Отменено;
+                    // Cancel uses the same stamping as Confirm, with the Deleted state instead.
+                    this.Deal.ApplicationState = StandartConversionDealState.Deleted;
                     this.Deal.DateNotaryRegistration = REnvironment.Current.OperDate;
                     this.Deal.OIDC = REnvironment.Current.User.ID;
                     break;
@@ -165,7 +165,7 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.ViewModels
             {
                 // Also true for a deal already in the Отправлено state, whatever the mode; Deal
                 // must be non-null.
-                return this.workmode == DealViewModelEditMode.Confirm || this.Deal.ApplicationState == StandartConversionDealState.Отправлено;
+                return this.workmode == DealViewModelEditMode.Confirm || this.Deal.ApplicationState == StandartConversionDealState.Confirmed;
             }
         }
 
@@ -178,7 +178,7 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.ViewModels
             {
                 // Also true for a deal already in the Отменено state, whatever the mode; Deal must
                 // be non-null.
-                return this.workmode == DealViewModelEditMode.DeleteObject || this.Deal.ApplicationState == StandartConversionDealState.Отменено;
+                return this.workmode == DealViewModelEditMode.DeleteObject || this.Deal.ApplicationState == StandartConversionDealState.Deleted;
             }
         }
 
@@ -470,7 +470,7 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.ViewModels
                 // process.
                 if (_baseDealMeta == null)
                 {
-                    _baseDealMeta = RTypePull.GetMetadataType(RObjectStandardTypes.RDT_CONVERSION_DEAL);
+                    _baseDealMeta = RTypePull.GetMetadataType(RObjectStandardTypes.BaseConversionDeal);
                 }
                 return _baseDealMeta;
             }
@@ -636,7 +636,7 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.ViewModels
                     // excluded so only concrete kinds are offered.
                     foreach (IMetadataType itm in ConversionDealViewModel.BaseDealMeta.AllChildrenTypes.OrderBy(itm => itm.ID))
                     {
-                        if (itm.ID != (long)(int)RObjectStandardTypes.RDT_CONVERSION_DEAL)
+                        if (itm.ID != (long)(int)RObjectStandardTypes.BaseConversionDeal)
                         {
                             var item = new QUARATOR.Core.NamedValue(itm.ID, itm.Name);
                             res.Add(item);
@@ -822,7 +822,7 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.ViewModels
             this.Deal.Owner = this.Agree.Owner as QUARATOR.Business.Legal.RLegal;
             // DOBR starts at 0 rather than -1, so OperType looks for a 0 entry first.
             this.Deal.DOBR = 0;
-            this.Deal.ApplicationState = StandartConversionDealState.Подготовлен;
+            this.Deal.ApplicationState = StandartConversionDealState.New;
             this.Deal.OIDS = REnvironment.Current.User.ID;
         }
 

@@ -58,7 +58,7 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.ViewModels
                 DebtRestructArrangement.RegUserId = _activity.ScriptState.EMID;
                 // The number is generated from the current local time, after the creator is set.
                 DebtRestructArrangement.GenerateNumber(DateTime.Now);
-                DebtRestructArrangement.ApplicationState = DebtRestructArrangeState.ApplicationStateCreated;
+                DebtRestructArrangement.ApplicationState = DebtRestructArrangeState.Created;
             }
             else
             {
@@ -122,7 +122,7 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.ViewModels
         /// </summary>
         public bool IsCreated
         {
-            get { return DebtRestructArrangement.ApplicationState == DebtRestructArrangeState.ApplicationStateCreated; }
+            get { return DebtRestructArrangement.ApplicationState == DebtRestructArrangeState.Created; }
         }
 
         /// <summary>
@@ -130,7 +130,7 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.ViewModels
         /// </summary>
         public bool IsActive
         {
-            get { return DebtRestructArrangement.ApplicationState == DebtRestructArrangeState.ApplicationStateActive; }
+            get { return DebtRestructArrangement.ApplicationState == DebtRestructArrangeState.InUse; }
         }
 
         /// <summary>
@@ -142,7 +142,7 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.ViewModels
             {
                 // Closed and cancelled share the same state. A positive cancellation reason code
                 // marks a cancelled arrangement, so IsClosed and IsCanceled are never both true.
-                return (DebtRestructArrangement.ApplicationState == DebtRestructArrangeState.ApplicationStateClosed && 
+                return (DebtRestructArrangement.ApplicationState == DebtRestructArrangeState.Closed && 
                     !(DebtRestructArrangement.CancelationReasonCode > 0));
             }
         }
@@ -154,7 +154,7 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.ViewModels
         {
             get
             {
-                return (DebtRestructArrangement.ApplicationState == DebtRestructArrangeState.ApplicationStateClosed &&
+                return (DebtRestructArrangement.ApplicationState == DebtRestructArrangeState.Closed &&
                     (DebtRestructArrangement.CancelationReasonCode > 0));
             }
         }
@@ -169,7 +169,7 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.ViewModels
                 // An agreement can be picked for a new arrangement with no agreement passed in, or
                 // for an existing one still in the Created state.
                 return ((IsNewObject && !IsExternAgree) ||
-                     (IsEditObject && DebtRestructArrangement.ApplicationState == DebtRestructArrangeState.ApplicationStateCreated));
+                     (IsEditObject && DebtRestructArrangement.ApplicationState == DebtRestructArrangeState.Created));
             }
         }
 

@@ -104,7 +104,7 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.ViewModels
                             ScriptState.OperationDocuments[0].PrimaryObjectID > 0)
                         {
                             m_ProbateCaseDocument = QUARATOR.BusinessFactory.RBusinessObjectFactory.Current.GetObject(ScriptState.OperationDocuments[0].PrimaryObjectID,
-                                QUARATOR.Core.RObjectStandardTypes.ProbateCaseDocumentTypeID) as QUARATOR.Business.Document.RProbateCaseDocument;
+                                QUARATOR.Core.RObjectStandardTypes.ProbateCaseDocument) as QUARATOR.Business.Document.RProbateCaseDocument;
 
                             // Choosing the probate case also sets the testator to its owner.
                             DocumentOwner = m_ProbateCaseDocument.Owner as QUARATOR.Business.Client.INatural;
@@ -451,7 +451,7 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.ViewModels
                     // Typical link 11 is meant to produce links of the pair
                     // RTrust.m_nTestamentTrustedAgreementPairId; FindLink above checks that pair.
                     tl = QUARATOR.Business.TypeManager.RTypicalLink.GetTypicalLink(11);
-                    l = tl.GetLink(Document, avm.ThirdPartyAgreement, QUARATOR.Business.TypeManager.RTypicalLinkMemberState.spsOwnerDocument) as QUARATOR.Business.Core.RObjectLink;
+                    l = tl.GetLink(Document, avm.ThirdPartyAgreement, QUARATOR.Business.TypeManager.RTypicalLinkMemberState.Active) as QUARATOR.Business.Core.RObjectLink;
                     l.StartDate = DateTime.Now;
 
                     Document.ObjectLinkCollection.Add(l);
@@ -486,7 +486,7 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.ViewModels
             if (Document.ObjectLinkCollection.FindLink(LegacyPayOffPairId, ProbateCaseDocument) == null)
             {
                 QUARATOR.Business.TypeManager.ITypicalLink tl = QUARATOR.Business.TypeManager.RTypicalLink.GetTypicalLink(177);
-                QUARATOR.Business.Core.RObjectLink l = tl.GetLink(Document, ProbateCaseDocument, QUARATOR.Business.TypeManager.RTypicalLinkMemberState.spsOwnerDocument) as QUARATOR.Business.Core.RObjectLink;
+                QUARATOR.Business.Core.RObjectLink l = tl.GetLink(Document, ProbateCaseDocument, QUARATOR.Business.TypeManager.RTypicalLinkMemberState.Active) as QUARATOR.Business.Core.RObjectLink;
                 l.StartDate = DateTime.Now;
 
                 Document.ObjectLinkCollection.Add(l);
@@ -562,17 +562,17 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.ViewModels
 
                             // The new restriction takes the trust's state; any other state leaves
                             // its default.
-                            if (Trust.ApplicationState == QUARATOR.Business.Document.TrustState.Undefined)
+                            if (Trust.ApplicationState == QUARATOR.Business.Document.TrustState.UserDefined)
                             {
                                 r.ApplicationState = QUARATOR.Common.RObjectRestrictionState.Undefined;
                             }
 
-                            if (Trust.ApplicationState == QUARATOR.Business.Document.TrustState.Draft)
+                            if (Trust.ApplicationState == QUARATOR.Business.Document.TrustState.New)
                             {
                                 r.ApplicationState = QUARATOR.Common.RObjectRestrictionState.Draft;
                             }
 
-                            if (Trust.ApplicationState == QUARATOR.Business.Document.TrustState.Work)
+                            if (Trust.ApplicationState == QUARATOR.Business.Document.TrustState.Active)
                             {
                                 r.ApplicationState = QUARATOR.Common.RObjectRestrictionState.Work;
                             }
@@ -609,7 +609,7 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.ViewModels
                         }
 
                         QUARATOR.Business.TypeManager.ITypicalLink tl = QUARATOR.Business.TypeManager.RTypicalLink.GetTypicalLink(8);
-                        QUARATOR.Business.Core.IObjectLink rl = tl.GetLink(r, mainAccount, QUARATOR.Business.TypeManager.RTypicalLinkMemberState.spsOwnerDocument);
+                        QUARATOR.Business.Core.IObjectLink rl = tl.GetLink(r, mainAccount, QUARATOR.Business.TypeManager.RTypicalLinkMemberState.Active);
                         // The account link is added only once, so repeated saves do not duplicate
                         // it.
                         if (r.ObjectLinkCollection.Where(link => link.Member.ID == mainAccount.ID).Count() == 0)

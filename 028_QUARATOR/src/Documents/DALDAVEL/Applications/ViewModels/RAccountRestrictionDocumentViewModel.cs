@@ -732,7 +732,7 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.ViewModels
                                 }
 
                                 // Если документ "Документ введен в ОД"
-                                if (Document.ApplicationState == AccountRestrictionDocumentState.EnteredInOperDay)
+                                if (Document.ApplicationState == AccountRestrictionDocumentState.InForce)
                                 {
                                     // Ограничение "Введено в операционный день"
                                     Document.Restriction.ApplicationState = RObjectRestrictionState.EnteredInOperDay;

@@ -104,7 +104,7 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.ViewModels
 			m_sAgreementOsStyle = "AddAgreementOsStyle";
 			m_sThirdPartyOsStyle = "AddHeirClientOsStyle";
 			IsFormEnabled = true;
-			DocumentTypicalRestrictionCategory = TypicalRestricitonCategory.Testament;
+			DocumentTypicalRestrictionCategory = TypicalRestricitonCategory.TypicalRestrictionForTestament;
 			// Subscribed before the list is filled, so changes to any agreement's payout flag
 			// recompute restriction state.
 			m_LegacyAgreementList.PayOffStatusChanged += m_LegacyAgreementList_PayOffStatusChanged;
@@ -190,7 +190,7 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.ViewModels
 		{
 			get
 			{
-				return Testament.ApplicationState == TestamentState.StateCanceled;
+				return Testament.ApplicationState == TestamentState.Canceled;
 			}
 		}
 
@@ -644,12 +644,12 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.ViewModels
 					if (Testament.OIDS == 0 && Testament.OIDS != null)
 						Testament.OIDS = (decimal)REnvironment.Current.User.ID;
 					
-					Testament.ApplicationState = TestamentState.StateRegistered;
+					Testament.ApplicationState = TestamentState.Registered;
 					break;
 				case TestamentSaveModes.Delete:
 					// Only a testament in state NotRegistered can be deleted. In any other state a
 					// message is shown and the save goes on without deleting.
-					if (Testament.ApplicationState != TestamentState.StateNotRegistered)
+					if (Testament.ApplicationState != TestamentState.New)
 					{
 						MessageBox.Show("Удалить можно только завещание находящееся в состоянии 'Создано'", "Ошибка", MessageBoxServiceButton.YesNo, MessageBoxServiceImage.Question);
 					}
@@ -687,7 +687,7 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.ViewModels
 					if (Testament.ObjectLinkCollection.FindLink(TestamentAgreePayOffSourcePairId, agreeVM.ThirdPartyAgreement) == null)
 					{
 						ITypicalLink typicalLink = RTypicalLink.GetTypicalLink(TestamentPayOffSourceLinkId);
-						RObjectLink objectLink = (RObjectLink)typicalLink.GetLink(Testament, agreeVM.ThirdPartyAgreement, RTypicalLinkMemberState.Value);
+						RObjectLink objectLink = (RObjectLink)typicalLink.GetLink(Testament, agreeVM.ThirdPartyAgreement, RTypicalLinkMemberState.Active);
 						objectLink.StartDate = DateTime.Now;
 						Testament.ObjectLinkCollection.Add(objectLink);
 					}
@@ -714,7 +714,7 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.ViewModels
 				if (Testament.ObjectLinkCollection.FindLink(TestamentProductPayOffSourcePairId, SelectedProduct) == null)
 				{
 					ITypicalLink typicalLink = RTypicalLink.GetTypicalLink(TestamentPayOffSourceLinkId);
-					RObjectLink objectLink = (RObjectLink)typicalLink.GetLink(Testament, SelectedProduct, RTypicalLinkMemberState.Value);
+					RObjectLink objectLink = (RObjectLink)typicalLink.GetLink(Testament, SelectedProduct, RTypicalLinkMemberState.Active);
 					objectLink.StartDate = DateTime.Now;
 					Testament.ObjectLinkCollection.Add(objectLink);
 				}
@@ -772,23 +772,23 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.ViewModels
 							{
 								// A new restriction starts with zero temporary count and a zero
 								// temporary sum in the agreement's currency. Its state follows the
-								// testament state: NotRegistered, Transfer, and Canceled or
-								// NotTransfer.
+								// testament state: New, InForce, and Canceled or
+								// Executed.
 								restriction = QUARATOR.BusinessFactory.RBusinessObjectFactory.Current.CreateObject(typeof(RObjectRestriction)) as RObjectRestriction;
 								restriction.New = true;
 								restriction.Comment = "Ограничение, созданное по завещанию";
 								restriction.Flag = restrparams.TypicalRestriction.Flag;
 								restriction.Owner = Testament;
-								if (Testament.ApplicationState == QUARATOR.Business.Document.TestamentState.StateNotRegistered)
+								if (Testament.ApplicationState == QUARATOR.Business.Document.TestamentState.New)
 								{
 									restriction.ApplicationState = QUARATOR.Common.RObjectRestrictionState.StateNotRegistred;
 								}
-								if (Testament.ApplicationState == QUARATOR.Business.Document.TestamentState.StateTransfer)
+								if (Testament.ApplicationState == QUARATOR.Business.Document.TestamentState.InForce)
 								{
 									restriction.ApplicationState = QUARATOR.Common.RObjectRestrictionState.StateRegistered;
 								}
-								if (Testament.ApplicationState == QUARATOR.Business.Document.TestamentState.StateCanceled ||
-								    Testament.ApplicationState == QUARATOR.Business.Document.TestamentState.StateNotTransfer)
+								if (Testament.ApplicationState == QUARATOR.Business.Document.TestamentState.Canceled ||
+								    Testament.ApplicationState == QUARATOR.Business.Document.TestamentState.Executed)
 								{
 									restriction.ApplicationState = QUARATOR.Common.RObjectRestrictionState.StateCanceled;
 								}
@@ -815,7 +815,7 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.ViewModels
 							}
 
 							ITypicalLink typLink = RTypicalLink.GetTypicalLink(8);
-							IObjectLink link = typLink.GetLink(restriction, mainAccount, RTypicalLinkMemberState.Value);
+							IObjectLink link = typLink.GetLink(restriction, mainAccount, RTypicalLinkMemberState.Active);
 							// The account link is added only once per restriction, so saving an
 							// existing restriction again does not duplicate it.
 							if (restriction.ObjectLinkCollection.Where(link2 => link2.Member.ID == mainAccount.ID).Count() == 0)
@@ -889,7 +889,7 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.ViewModels
 				// With auto-confirm set, the new testament starts in state Registered.
 				if (((TestamentActivity)PhaseActivity).AutoConfirm != null)
 				{
-					Testament.ApplicationState = TestamentState.StateRegistered;
+					Testament.ApplicationState = TestamentState.Registered;
 					RaisePropertyChanged(() => this.DocumentStateName);
 				}
 			}
