@@ -347,6 +347,8 @@ namespace QUARATOR.Collection
 		// The address and data cleaning service's user settings (token, secret) and connection (token, address); their
 		// database ids are not given in the code
 		TCDaDataUserSettings = -27206,
-		DaDataConnectParam = -27207
+		DaDataConnectParam = -27207,
+		// The sources of a request to the financing structure (FBS); its collection id is not given in the code
+		FBS_QuerySourceType = -26636
 	}
 }

@@ -15,7 +15,10 @@ namespace QUARATOR.Business.Document
         [DisplayString("1 - юридическое лицо")]
         Legal,
         [DisplayString("2 - физическое лицо")]
-        Person
+        Person,
+        // The subject types of the request for the legal persons' system and for the Bank of Russia; their codes are not given in the code
+        Для_системы_ЮЛ = -26634,
+        Для_Банка_России = -26635
     }
 
     /// <summary>
@@ -33,5 +36,8 @@ namespace QUARATOR.Business.Document
         O_IP_REQ_BANK,
         [DisplayString("O_IP_REQ_ARCHIVAL_ACCOUNT - Запрос о оборотах по счетам")]
         O_IP_REQ_ARCHIVAL_ACCOUNT,
+        // The special request about a special broker or leasing company, and the request for a period; their codes are not given in the code
+        SpecialQuerySpecialBrokerOrLizingCompany = -26632,
+        Period = -26633,
     }
 }

@@ -154,7 +154,7 @@ namespace QUARATOR.ViewModel.Documents
         {
             get
             {
-                return REnvironment.Current.SystemPreferences.TypicalOperationManager.GetTypicalOperation(TypicalOperationSystemName.OSPSelector);
+                return REnvironment.Current.SystemPreferences.TypicalOperationManager.GetTypicalOperation(TypicalOperationSystemName.OSP_RECORD_LIST);
             }
         }
 
@@ -194,11 +194,11 @@ namespace QUARATOR.ViewModel.Documents
                     // Both edit modes load the saved request by the ID of the first operation
                     // document, so that document must exist. In any other mode objQueryFBS stays
                     // null, and this block runs again on each read.
-                    if (EditMode == ViewModelEditMode.Edit || EditMode == ViewModelEditMode.ModalReadOnlyOnEdit)
+                    if (EditMode == ViewModelEditMode.Edit || EditMode == ViewModelEditMode.ViewObject)
                     {
                         objQueryFBS = new RQueryFBS(ScriptState.OperationDocuments[0].PrimaryObjectID);
                     }
-                    else if (EditMode == ViewModelEditMode.ModalNew)
+                    else if (EditMode == ViewModelEditMode.NewObject)
                     {
                         // A new request starts with fixed defaults: the special broker or leasing
                         // company subtype, the current time, the current user and the legal entity
