@@ -98,7 +98,7 @@ namespace QUARATOR.Documents.DALDAVEL.TrustAgree.Activities
         /// <returns>Тип объекта доверительного управления</returns>
         protected override RObjectStandardTypes GetOwnerType()
         {
-            return RObjectStandardTypes.AgreeTrustAgreeProcessing;
+            return RObjectStandardTypes.TrustManagement;
         }
 
         /// <summary>
