@@ -787,7 +787,12 @@ namespace QUARATOR.Business.TypeManager
         SearchAssupersonsCards = -25131,
         EnsembleListEntries = -25132,
         EnsembleListEntriesView = -25133,
-        FATCA_WORK = -25134
+        FATCA_WORK = -25134,
+        // The debt restructuring arrangement's agreement, client and tariff agreement choices, and the conversion deal's dealer authority; their codes are not given in the code
+        TLDC_CRDDTAG_PNDNG_STTNG_LS = -26620,
+        TLD_CLIENT_DTLS = -26621,
+        TLDC_BLLNG_ON_CLCTNG_TRFF_LS = -26622,
+        DEALERSEAUTHORITY = -26623
 
     }
 }
