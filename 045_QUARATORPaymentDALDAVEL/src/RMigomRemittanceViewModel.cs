@@ -574,7 +574,7 @@ namespace QUARATOR.Payment.DALDAVEL
             if (IsBankCalculateClientFee)
             {
                 ((RBaseClientSourceDoc)Remittance.ClientSourceDoc).OperationFeeSum = null;
-                RAccountingSumOrFactor objFee = AccountingSumOrFactorCollection.GetStandardTypeSumOrFactor(RAccountingSumOrFactorStandardTypes.PayerFeeAmountRemittance);
+                RAccountingSumOrFactor objFee = AccountingSumOrFactorCollection.GetStandardTypeSumOrFactor(RAccountingSumOrFactorStandardTypes.PayerClientFeeSum);
                 if (objFee != null && objFee.IsForCalculation && objFee.IsSum)
                 {
                     PayerFeeAmount = objFee.Sum;

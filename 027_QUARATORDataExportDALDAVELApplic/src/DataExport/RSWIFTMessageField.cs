@@ -189,7 +189,7 @@ namespace QUARATOR.DataExport
         /// with this code in the given sequence, looked up in the database; the field is not saved.
         /// </summary>
         public static RSWIFTMessageField CreateNewSWIFTMessageField(string code, string option, string value, string messageTypeName,
-            decimal messageID, IScriptState scriptState, int sequence)
+            decimal messageID, IScriptState scriptState, int? sequence)
         {
             RGetSWIFTTypicalFieldAdapter adapter = new RGetSWIFTTypicalFieldAdapter();
             adapter.MessageTypeName = messageTypeName;

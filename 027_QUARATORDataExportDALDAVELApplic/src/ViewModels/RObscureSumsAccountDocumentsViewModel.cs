@@ -409,7 +409,7 @@ namespace QUARATOR.DataExport.DALDAVEL.Applications.ViewModels
             clob.CurrentOwner = ScriptState.BankOperation as QUARATOR.BankOperation.RBankOperation;
             clob.TypeID = 128;
             clob.Name = "Пусто";
-            clob.DataCoding = QUARATOR.Business.Core.RFileObject.RFileDataCoding.DataBaseLargeString;
+            clob.DataCoding = QUARATOR.Business.Core.RFileObject.RFileDataCoding.Plaine;
             QUARATOR.Common.IRSaveProvider provider = QUARATOR.Common.REnvironment.Current.SaveProviderPool.GetProvider();
             try
             {
@@ -591,7 +591,7 @@ namespace QUARATOR.DataExport.DALDAVEL.Applications.ViewModels
 
         protected override void ContextMenuOnEvent(IEvent e)
         {
-            if (e.EventType == QUARATOR.Core.Event.REventType.Changed)
+            if (e.EventType == QUARATOR.Core.Event.REventType.ObjectModified)
             {
                 // Type 10050 reloads only the ESIDs of the first output document; types 743 and
                 // 772 reload the whole list.
@@ -622,7 +622,7 @@ namespace QUARATOR.DataExport.DALDAVEL.Applications.ViewModels
 
 
             }
-            else if (e.EventType == QUARATOR.Core.Event.REventType.Added)
+            else if (e.EventType == QUARATOR.Core.Event.REventType.ObjectAdded)
             {
                 if (e.ObjectTypeID == 10054)
                 {

@@ -231,7 +231,7 @@ namespace QUARATOR.DataExport.DALDAVEL.Applications.ViewModels
         {
             get
             {
-                return new RDelegateCommand(delegate
+                return new RDelegateCommand(delegate()
                 {
                     closeFreeFormMessage();
                 });
@@ -242,7 +242,7 @@ namespace QUARATOR.DataExport.DALDAVEL.Applications.ViewModels
         {
             get
             {
-                return new RDelegateCommand(delegate
+                return new RDelegateCommand(delegate()
                 {
                     exportFreeMessage();
                 });
@@ -253,7 +253,7 @@ namespace QUARATOR.DataExport.DALDAVEL.Applications.ViewModels
         {
             get 
             {
-                return new RDelegateCommand(delegate
+                return new RDelegateCommand(delegate()
                 {
                     refreshCreditDocList();
                 });
@@ -264,7 +264,7 @@ namespace QUARATOR.DataExport.DALDAVEL.Applications.ViewModels
         {
             get
             {
-                return new RDelegateCommand(delegate
+                return new RDelegateCommand(delegate()
                 {
                     returnPayDocument();
                 });
@@ -275,7 +275,7 @@ namespace QUARATOR.DataExport.DALDAVEL.Applications.ViewModels
         {
             get
             {
-                return new RDelegateCommand(delegate
+                return new RDelegateCommand(delegate()
                 {
                     createBankOrder();
                 });
@@ -286,7 +286,7 @@ namespace QUARATOR.DataExport.DALDAVEL.Applications.ViewModels
         {
             get
             {
-                return new RDelegateCommand(delegate
+                return new RDelegateCommand(delegate()
                 {
                     showFreeFormMessage();
                 });
@@ -297,7 +297,7 @@ namespace QUARATOR.DataExport.DALDAVEL.Applications.ViewModels
         {
             get
             {
-                return new RDelegateCommand(delegate
+                return new RDelegateCommand(delegate()
                 {
                     showFreeMessagesList();
                 });

@@ -1532,7 +1532,7 @@ namespace QUARATOR.DataExport.DALDAVEL.Applications.ViewModels
             objFileType.CurrentOwner = this.ScriptState.BankOperation as RBankOperation;
             objFileType.TypeID = 128;
             objFileType.Name = m_FileName;
-            objFileType.DataCoding = RFileObject.RFileDataCoding.UTF8;
+            objFileType.DataCoding = RFileObject.RFileDataCoding.Plaine;
 
             IRSaveProvider SaveProvider = REnvironment.Current.SaveProviderPool.GetProvider();
             try
@@ -1584,7 +1584,7 @@ namespace QUARATOR.DataExport.DALDAVEL.Applications.ViewModels
         /// </summary>
         protected override void ContextMenuOnEvent(IEvent e)
         {
-            if (e.EventType == REventType.New || e.EventType == REventType.Delete || e.EventType == REventType.Change)
+            if (e.EventType == REventType.New || e.EventType == REventType.Delete || e.EventType == REventType.ObjectModified)
             {
                 if
                     ((decimal)e.ObjectTypeID == 10050 || (decimal)e.ObjectTypeID == 10052 ||

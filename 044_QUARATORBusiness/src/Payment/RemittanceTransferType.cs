@@ -9,6 +9,12 @@ namespace QUARATOR.Business.Payment
     public enum RemittanceTransferType
     {
         /// <summary>
+        /// Не задан: the kind of a remittance that has none yet.
+        /// </summary>
+        [NoDisplay]
+        None = 0,
+
+        /// <summary>
         /// Не используется.
         /// </summary>
         [DisplayString("Не используется")]

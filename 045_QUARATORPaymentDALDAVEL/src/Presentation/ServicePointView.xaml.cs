@@ -511,7 +511,7 @@ namespace QUARATOR.Payment.DALDAVEL.Presentation
             {
                 if (!string.IsNullOrEmpty(this.PointOfService.Code))
                 {
-                    fullPoint = RPointOfService.GetPointOfService(this.PointOfService.Code, RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.Autority).FindByID(this.ProviderSystemName));
+                    fullPoint = RPointOfService.GetPointOfService(this.PointOfService.Code, RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.ExternalSystems).FindByID(this.ProviderSystemName));
                     if (fullPoint == null)
                     {
                         // A code that is not found in the provider topology is reported as an

@@ -12,6 +12,10 @@ namespace QUARATOR.Business.BankTopology
 		/// <summary>
 		/// Регион
 		/// </summary>
-		Region = 4
+		Region = 4,
+		/// <summary>
+		/// A provider's point of unaddressed payout; its code is not given in the code
+		/// </summary>
+		Unaddressed = -22823
 	}
 }

@@ -53,6 +53,14 @@ namespace QUARATOR.Business.Accounting
         /// Сумма пени
         /// </summary>
         [DisplayString("Сумма пени")]
-        PenaltyFeeSum = 7
+        PenaltyFeeSum = 7,
+
+        // The provider's fees in cashless payments, which the communal payment screen accounts for;
+        // their codes are not given in the code
+        [DisplayString("Комиссия провайдера (безналичная)")]
+        ProviderCommissionSumCashless = -22820,
+
+        [DisplayString("Комиссия провайдера с задолженности (безналичная)")]
+        ProviderCommissionDebtSumCashless = -22821
     }
 }

@@ -40,6 +40,9 @@ namespace QUARATOR.Business.Financial
         /// </summary>
         Valid = Opened,
         Actual = Opened,
+        // The common balance state that the ledger documents of a simple document are made with
+        // by default; its code is not given in the code
+        COMMON = -22822,
     }
 
     public enum AccountTurnTypes

@@ -548,7 +548,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                     // Only parameters with a role feed the payment sums, so only they are watched.
                     // Each call adds a handler again without removing the old one, so a value
                     // change can run the handler more than once.
-                    if (tempparam.Role != RLegalPaymentTemplateParameterRoles.Empty)
+                    if (tempparam.Role != RLegalPaymentTemplateParameterRoles.NoRole)
                         val.PropertyChanged += ParameterValue_PropertyChanged;
                 }
         }
@@ -568,7 +568,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                 // This assumes every subscribed parameter has a template parameter;
                 // CheckRoleParameters only subscribes those that do.
                 RTypicalLegalPaymentTemplateParameter tempParam = changedparam.TypicalLegalPaymentTemplateParameter;
-                if (tempParam.Role != RLegalPaymentTemplateParameterRoles.Empty)
+                if (tempParam.Role != RLegalPaymentTemplateParameterRoles.NoRole)
                 {
                     decimal tempsum = 0;
                     decimal? tempdecimal = null;
@@ -704,7 +704,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
             foreach (var item in sums)
             {
                 // если расчетный параметр - сумма
-                if (item.StandardSumType == RAccountingSumOrFactorStandardTypes.TransferSum)
+                if (item.StandardSumType == RAccountingSumOrFactorStandardTypes.OperationSum)
                 {
                     if (forceMode || CommunalPayment.PaymentSumm.Amount == null)
                     {
@@ -726,7 +726,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                 }
 
                 // если расчетный параметр - комиссия получателя
-                if (item.StandardSumType == RAccountingSumOrFactorStandardTypes.RecipientFee)
+                if (item.StandardSumType == RAccountingSumOrFactorStandardTypes.RecipientClientFeeSum)
                 {
                     if (forceMode || CommunalPayment.RecipientFee.Amount == null)
                     {
@@ -742,7 +742,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                     }
                 }
 
-                if (item.StandardSumType == RAccountingSumOrFactorStandardTypes.PeniSumm)
+                if (item.StandardSumType == RAccountingSumOrFactorStandardTypes.PenaltyFeeSum)
                 {
                     if (forceMode || CommunalPayment.PeniSumm.Amount == null)
                     {
@@ -758,7 +758,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                 }
 
                 // если расчетный параметр - комссия плательщика
-                if (item.StandardSumType == RAccountingSumOrFactorStandardTypes.OperationFee)
+                if (item.StandardSumType == RAccountingSumOrFactorStandardTypes.PayerClientFeeSum)
                 {
                     if (forceMode || CommunalPayment.PayerFee.Amount == null)
                     {

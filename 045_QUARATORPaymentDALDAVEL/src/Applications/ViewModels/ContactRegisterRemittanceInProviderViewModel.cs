@@ -99,7 +99,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
             // Employees, administrators and CreatorQVC users get administration mode, which lets
             // OK proceed after a failed request and the control number be edited.
             var user = ScriptState.User as RUser; //Получаем объект текущего пользователя, под именем которого осуществляется сессия
-            if (user.UserType == RUserType.Employee || user.UserType == RUserType.Administrator || user.UserType == RUserType.CreatorQVC)
+            if (user.UserType == RUserType.User || user.UserType == RUserType.Administrator || user.UserType == RUserType.BaseCreator)
             {
                 IsAdministrationMode = true;//Режим Администратирования (здесь админ. доступ - значит работнику банка можно вводить данные в том числе и в редактируемое поле "КНП")
             }

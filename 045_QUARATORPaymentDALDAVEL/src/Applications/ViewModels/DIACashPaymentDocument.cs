@@ -229,8 +229,8 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
             get
             {
                 return new System.Collections.Generic.List<RAccountingSumOrFactorStandardTypes>() {
-                    RAccountingSumOrFactorStandardTypes.PaymentSumm, 
-                    RAccountingSumOrFactorStandardTypes.RecipientFee};
+                    RAccountingSumOrFactorStandardTypes.OperationSum, 
+                    RAccountingSumOrFactorStandardTypes.RecipientClientFeeSum};
             }
         }
 
@@ -298,7 +298,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
 
         public RSpecialPaymentTypes CheckIsSpecialPayment
         {
-            get { return RSpecialPaymentTypes.Undefined; }
+            get { return RSpecialPaymentTypes.None; }
         }
 
         public void OnCommit()

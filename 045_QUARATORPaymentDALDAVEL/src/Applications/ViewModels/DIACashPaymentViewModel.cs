@@ -175,7 +175,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
 				this.ForceCalculatedSumms.Clear();
 			foreach (RAccountingSumOrFactor sum in sums)
 			{
-				if (sum.StandardSumType == RAccountingSumOrFactorStandardTypes.PaymentSumm)
+				if (sum.StandardSumType == RAccountingSumOrFactorStandardTypes.OperationSum)
 				{
 					if (forceMode || !this.CashPayment.Sum.Amount.HasValue)
 					{
@@ -186,7 +186,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
 							this.ForceCalculatedSumms.Add("PaymentSumm", sum);
 					}
 				}
-				else if (sum.StandardSumType == RAccountingSumOrFactorStandardTypes.RecipientFee)
+				else if (sum.StandardSumType == RAccountingSumOrFactorStandardTypes.RecipientClientFeeSum)
 				{
 					if (forceMode || !this.CashPayment.OperationFeeSum.Amount.HasValue)
 					{

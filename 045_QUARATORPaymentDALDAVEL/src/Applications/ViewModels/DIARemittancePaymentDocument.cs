@@ -178,8 +178,8 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
 				// Only the transfer sum and recipient fee are calculated for this document type.
 				return new List<RAccountingSumOrFactorStandardTypes>()
 				{
-					RAccountingSumOrFactorStandardTypes.TransferSum,
-                    RAccountingSumOrFactorStandardTypes.RecipientFeeSum
+					RAccountingSumOrFactorStandardTypes.OperationSum,
+                    RAccountingSumOrFactorStandardTypes.RecipientClientFeeSum
                 };
 			}
 		}

@@ -366,7 +366,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
 			}
 			foreach (RAccountingSumOrFactor accountingSumOrFactor in sums)
 			{
-				if (accountingSumOrFactor.StandardSumType == RAccountingSumOrFactorStandardTypes.RecipientFeeSum)
+				if (accountingSumOrFactor.StandardSumType == RAccountingSumOrFactorStandardTypes.RecipientClientFeeSum)
 				{
 					// Outside force mode a fee already entered is kept; force mode overwrites it
 					// and records it as force-calculated.

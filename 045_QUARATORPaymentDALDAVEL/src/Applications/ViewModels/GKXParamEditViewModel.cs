@@ -244,7 +244,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
 
                         // A new payment starts in application state 1 and is marked as created.
                         this.GKXPayment.State = this.GKXPayment.MetadataObject.ApplicationStates.FindByApplicationStateID(1);
-                        this.GKXPayment.LastActionType = RSpecialPaymentLastAction.Create;
+                        this.GKXPayment.LastActionType = RSpecialPaymentLastAction.Registration;
 
                         RObject refobj = null;
 
@@ -392,7 +392,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                     BankOperation = this.ScriptState.BankOperation,
                     OperationDocument = null,
                     Name = "GKX_CreationID",
-                    Type = TypeOfParameter.Ident,
+                    Type = TypeOfParameter.Number,
                     New = true,
                     Value = this.GKXPayment.ID.ToString()
                 };

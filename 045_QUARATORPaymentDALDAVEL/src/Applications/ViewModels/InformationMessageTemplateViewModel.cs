@@ -302,7 +302,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
             get
             {
                 return new RDelegateCommand(
-                    delegate
+                    delegate()
                     {
                         DeleteTemplate();
                     });

@@ -577,7 +577,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
             get
             {
                 return new RDelegateCommand(
-                    delegate
+                    delegate()
                     {
                         MakeAnswer();
                     });
@@ -589,7 +589,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
             get
             {
                 return new RDelegateCommand(
-                    delegate
+                    delegate()
                     {
                         DeleteTemplate();
                     });

@@ -89,7 +89,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
             IRSaveProvider provider = REnvironment.Current.SaveProviderPool.GetProvider();
             Debug.Assert(ScriptState != null);
             Debug.Assert(ScriptState.SEID != null);
-            RUser user = ScriptState.User;
+            RUser user = (RUser)ScriptState.User;
             RPointOfService provider_item = null;
             RRemittanceFindInProviderByCNRService findService = null;
             // Reset to valid first so an earlier failure does not keep the field marked after the

@@ -764,7 +764,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels {
 								result.Add(new RError("TEXT", "Зарегистрировано два одинаковых имени параметра в двухмерном штрих-коде в одном шаблоне: " + qRCodeName));
 							}
 							//роль не является пустой(неизвестной), задана и равна
-							if (role != RLegalPaymentTemplateParameterRoles.UNKNOWN
+							if (role != RLegalPaymentTemplateParameterRoles.NoRole
 								&& Parameters[j].Role == role) {
 								string roleName = string.Empty;
 								// If the role has no name in the dictionary, roleName is null, and

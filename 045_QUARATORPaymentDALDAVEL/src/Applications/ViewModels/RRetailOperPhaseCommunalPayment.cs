@@ -272,8 +272,8 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels{
 				// A new list is built on each read, so callers may change it without affecting
 				// later reads. Only these four sum types can be accounted for this document.
 				return new System.Collections.Generic.List<QUARATOR.Business.Accounting.RAccountingSumOrFactorStandardTypes>(new QUARATOR.Business.Accounting.RAccountingSumOrFactorStandardTypes[] {
-                        QUARATOR.Business.Accounting.RAccountingSumOrFactorStandardTypes.Sum,
-                        QUARATOR.Business.Accounting.RAccountingSumOrFactorStandardTypes.CommissionSum,
+                        QUARATOR.Business.Accounting.RAccountingSumOrFactorStandardTypes.OperationSum,
+                        QUARATOR.Business.Accounting.RAccountingSumOrFactorStandardTypes.PayerClientFeeSum,
                         QUARATOR.Business.Accounting.RAccountingSumOrFactorStandardTypes.ProviderCommissionSumCashless,
                         QUARATOR.Business.Accounting.RAccountingSumOrFactorStandardTypes.ProviderCommissionDebtSumCashless});
 			}
@@ -387,9 +387,9 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels{
             get
             {
                 // Reading this property has a side effect: it recomputes the special-payment type
-                // as a retail balance payment and stores it before returning it. Reading it can
+                // as a communal payment and stores it before returning it. Reading it can
                 // therefore change what the SpecialPayment getter returns.
-                this.SpecialPayment.SpecialPaymentType = QUARATOR.Business.Payment.RSpecialPayment.CheckIsSpecialPayment(this, QUARATOR.Business.Payment.RSpecialSourceDocPaymentTypes.RetailBalancePayment);
+                this.SpecialPayment.SpecialPaymentType = QUARATOR.Business.Payment.RSpecialPayment.CheckIsSpecialPayment(this, QUARATOR.Business.Payment.RSpecialSourceDocPaymentTypes.Communal);
                 return this.SpecialPayment.SpecialPaymentType;
             }
         }

@@ -920,7 +920,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
             {
                 if (this.acodCollection == null)
                 {
-                    RStandardCollection collection = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.AcodCollection);
+                    RStandardCollection collection = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.OperationCodes1481);
                     collection.Add(this.EmptyOperationCode1481);
                     // Items with ID 0, the empty entry among them, are sorted first; the rest are
                     // sorted by name.

@@ -354,7 +354,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
         {
           // Recreates the recipient's point by its code against the provider's points, so the
           // cached value belongs to the remittance found last.
-          destinationPointOfService = RPointOfService.GetPointOfService(Remittance.Recipient.PointOfService.Code, RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.ProvidersPoints).FindByID(PayOutService.ProviderSysName));
+          destinationPointOfService = RPointOfService.GetPointOfService(Remittance.Recipient.PointOfService.Code, RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.ExternalSystems).FindByID(PayOutService.ProviderSysName));
         }
         return destinationPointOfService;
       }
@@ -375,7 +375,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
       {
         if (expectedDestinationPointOfServiceFullInfo == null && Remittance != null && Remittance.SupposedDischargePointOfService != null)
         {
-          expectedDestinationPointOfServiceFullInfo = RPointOfService.GetPointOfService(Remittance.SupposedDischargePointOfService.Code, RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.ProvidersPoints).FindByID(PayOutService.ProviderSysName));
+          expectedDestinationPointOfServiceFullInfo = RPointOfService.GetPointOfService(Remittance.SupposedDischargePointOfService.Code, RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.ExternalSystems).FindByID(PayOutService.ProviderSysName));
         }
         return expectedDestinationPointOfServiceFullInfo;
       }

@@ -948,10 +948,10 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                     }
                     else
                     {
-                        this.sourcePointOfServiceFullInfo = RPointOfService.GetPointOfService(this.Remittance.Payer.PointOfService.Code, RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.EXTERNALSYSTEM).FindByID(this.Service.ProviderSysName), EnumTopologyType.External);
+                        this.sourcePointOfServiceFullInfo = RPointOfService.GetPointOfService(this.Remittance.Payer.PointOfService.Code, RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.ExternalSystems).FindByID(this.Service.ProviderSysName), EnumTopologyType.External);
                         if (this.sourcePointOfServiceFullInfo == null)
                         {
-                            this.sourcePointOfServiceFullInfo = RPointOfService.GetPointOfService(this.Remittance.Payer.PointOfService.Code, RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.EXTERNALSYSTEM).FindByID(this.Service.ProviderSysName));
+                            this.sourcePointOfServiceFullInfo = RPointOfService.GetPointOfService(this.Remittance.Payer.PointOfService.Code, RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.ExternalSystems).FindByID(this.Service.ProviderSysName));
                         }
                     }
                     
@@ -978,7 +978,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                     }
                     else
                     {
-                        this.recipientPointOfServiceFullInfo = RPointOfService.GetPointOfService(this.Remittance.Recipient.PointOfService.Code, RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.EXTERNALSYSTEM).FindByID(this.Service.ProviderSysName));
+                        this.recipientPointOfServiceFullInfo = RPointOfService.GetPointOfService(this.Remittance.Recipient.PointOfService.Code, RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.ExternalSystems).FindByID(this.Service.ProviderSysName));
                     }
                 }
 
@@ -1206,7 +1206,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                     	this.destinationAgentPointOfServiceLoadInfo = RPointOfService.GetAgentByPointCode
                     		(
                                 this.DestinationPointOfServiceLoadInfo.Code,
-                                RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.EXTERNALSYSTEM).FindByID(Service.ProviderSysName) 
+                                RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.ExternalSystems).FindByID(Service.ProviderSysName) 
                         	);                
                 	}
                 }
@@ -1268,7 +1268,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                 if (this.expectedDestinationPointOfServiceFullInfo == null
                     && this.Remittance.SupposedDischargePointOfService != null)
                 {
-                    this.expectedDestinationPointOfServiceFullInfo = RPointOfService.GetPointOfService(Remittance.SupposedDischargePointOfService.Code, RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.EXTERNALSYSTEM).FindByID(Service.ProviderSysName));
+                    this.expectedDestinationPointOfServiceFullInfo = RPointOfService.GetPointOfService(Remittance.SupposedDischargePointOfService.Code, RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.ExternalSystems).FindByID(Service.ProviderSysName));
                 }
 
                 return this.expectedDestinationPointOfServiceFullInfo;
@@ -1320,7 +1320,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                 // The fee is cleared first, so when no usable client-fee sum is configured the
                 // saved remittance has no operation fee instead of keeping a stale one.
                 this.Remittance.ClientSourceDoc.OperationFeeSum = null;
-                RAccountingSumOrFactor sumOrFactor = AccountingSumOrFactorCollection.GetStandardTypeSumOrFactor(RAccountingSumOrFactorStandardTypes.ClientFeeSum);
+                RAccountingSumOrFactor sumOrFactor = AccountingSumOrFactorCollection.GetStandardTypeSumOrFactor(RAccountingSumOrFactorStandardTypes.PayerClientFeeSum);
                 // Only a sum-type entry marked for calculation is applied; a factor-type entry
                 // leaves the fee empty.
                 if (sumOrFactor != null && sumOrFactor.IsForCalculation && sumOrFactor.IsSum)

@@ -728,7 +728,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                 // Found once by the current point's code in the provider's point tree and then
                 // cached. Null while there is no current point.
                 if (currentPointOfServiceOnProviderTopology == null && CurrentPointOfService != null)
-                    currentPointOfServiceOnProviderTopology = RPointOfService.GetPointOfService(CurrentPointOfService.Code, RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.RPSProviderWithPointServiceTreeCollection).FindByID(Service.ProviderSysName));
+                    currentPointOfServiceOnProviderTopology = RPointOfService.GetPointOfService(CurrentPointOfService.Code, RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.ExternalSystems).FindByID(Service.ProviderSysName));
                 return currentPointOfServiceOnProviderTopology;
             }
         }
@@ -1108,7 +1108,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                 if (DestinationSelectorInputData.BanForChangeAgentOnEdit && !BanForChangingDestinationPointOfService
                     && DestinationPointOfService != null && DestinationPointOfServiceLoadInfo != null)
                 {
-                    RPointOfService selectedAgentPointOfService = RPointOfService.GetAgentByPointCode(DestinationPointOfService.Code, RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.RPSProviderWithPointServiceTreeCollection).FindByID(Service.ProviderSysName));
+                    RPointOfService selectedAgentPointOfService = RPointOfService.GetAgentByPointCode(DestinationPointOfService.Code, RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.ExternalSystems).FindByID(Service.ProviderSysName));
                     if (selectedAgentPointOfService == null)
                         t_ErrorCollection.Add(new RGeneralException("Для выбранной точки выплаты (" + DestinationPointOfService.Name + ") не удалось определить агента по регистрации топологии"));
                     else if (selectedAgentPointOfService != null && DestinationAgentPointOfServiceLoadInfo != null && DestinationAgentPointOfServiceLoadInfo.Code != selectedAgentPointOfService.Code)

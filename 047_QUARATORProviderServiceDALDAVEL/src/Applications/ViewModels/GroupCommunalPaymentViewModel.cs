@@ -777,7 +777,7 @@ namespace QUARATOR.ProviderService.DALDAVEL.Applications.ViewModels
                 BankOperation = ScriptState.BankOperation,
                 OperationDocument = null,
                 Name = PARTIAL_ROLLBACK_FLAG,
-                Type = TypeOfParameter.Integer,
+                Type = TypeOfParameter.Number,
                 New = true,
                 Value = "1"
             };

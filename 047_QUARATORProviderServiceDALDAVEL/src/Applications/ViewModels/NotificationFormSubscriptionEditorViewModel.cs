@@ -224,9 +224,9 @@ namespace QUARATOR.ProviderService.DALDAVEL.Applications.ViewModels
                 {
                     if (EditMode == ViewModelEditMode.Create)
                     {
-                        // Requires Subscriber.TypeID to have a value. Only entries whose state ID
+                        // Only entries whose state ID
                         // is 1 and whose form belongs to no package are offered.
-                        var typicalNotifications = RTypicalNotificationCollection.TypicalNotificationCollection.GetForObjectTypeId(Subscriber.TypeID.Value)
+                        var typicalNotifications = RTypicalNotificationCollection.TypicalNotificationCollection.GetForObjectTypeId(Subscriber.TypeID)
                                                                         .Where(entry => entry.State.ApplicationStateID == 1 && !entry.Form.PackageID.HasValue)
                                                                         .ToList();
                         // Further limited to client channels, minus events the subscriber already

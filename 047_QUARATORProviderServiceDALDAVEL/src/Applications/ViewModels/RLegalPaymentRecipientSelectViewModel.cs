@@ -269,6 +269,11 @@ namespace QUARATOR.ProviderService.DALDAVEL.Applications.ViewModels
         public RProviderAnaliticalIndicationValue Currency
         {
             get { return objCurrency; }
+            set
+            {
+                objCurrency = value;
+                RaisePropertyChanged("Currency");
+            }
         }
 
         protected override void OnValidate()

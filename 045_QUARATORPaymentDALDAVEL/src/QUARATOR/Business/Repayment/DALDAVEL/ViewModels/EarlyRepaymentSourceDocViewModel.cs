@@ -525,8 +525,8 @@ namespace QUARATOR.Business.Repayment.DALDAVEL.ViewModels
                     _EarlyRepayment.Name = _EarlyRepayment.GetNumber(ScriptState.ODDT);
                     _EarlyRepayment.RepaymentType = RepaymentTypes.Partial;
                     _EarlyRepayment.RecipientType = 1; // "Физическое лицо"
-                    _EarlyRepayment.Source = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.ClientSourceDocuments).FindByID(0);
-                    _EarlyRepayment.NonTradeOperation = RUserCollectionPull.GetUserCollection(RUserCollectionTypes.BankOper).FindByID("811");
+                    _EarlyRepayment.Source = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.rctTransTableID).FindByID(0);
+                    _EarlyRepayment.NonTradeOperation = RUserCollectionPull.GetUserCollection(RUserCollectionTypes.NonTradeOperations).FindByID("811");
                     _EarlyRepayment.SumType = 1;
                     _EarlyRepayment.TypicalOperationDocument = ((IDraftOperationDocument)ScriptState.OperationDocuments[0]).TypicalOperationDocument as RTypicalOperationDocument;
                     _EarlyRepayment.FRID = ScriptState.EMID;
