@@ -625,6 +625,7 @@ namespace QUARATOR.Core
         // Payment screens' object types whose codes are not given in the code
         mt103Type = -22301,
         PaymentRequestOut = -22302,
+        prioritypayorderType = -22877,
         InternalPayDoc = -22808,
         WorkContactInfo = -22810,
         /// <summary>

@@ -631,7 +631,7 @@ namespace QUARATOR.Payment.DALDAVEL.Presentation
             // Only points of these providers look the attribute up through the point's hierarchy;
             // for all others the point's own attribute is used. The comparison is on the
             // provider's constant name.
-            if (providerSystem != null && hierarhyFeatureSystemNames.Exist(providerSystem.ConstantName.StringID))
+            if (providerSystem != null && Array.IndexOf(hierarhyFeatureSystemNames, providerSystem.ConstantName.StringID) >= 0)
             {
                 result = true;
             }

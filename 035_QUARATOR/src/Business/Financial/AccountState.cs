@@ -20,6 +20,8 @@ namespace QUARATOR.Business.Financial
         Summary = -23482,
         // The rest at the end of a date, under the name the third party's agreement uses
         Balance = Output,
+        // The active (available) rest that the correspondent accounts show; its code is not given in the code
+        Active = -22878,
     }
 
     /// <summary>

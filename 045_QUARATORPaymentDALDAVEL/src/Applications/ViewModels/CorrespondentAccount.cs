@@ -188,9 +188,9 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                 // Types not listed here show an empty abbreviation.
                 switch ( (RObjectStandardTypes)TypeID )
                 {
-                    case RObjectStandardTypes.payorderType: return "ПП";
-                    case RObjectStandardTypes.payrequestType: return "ПТ";
-                    case RObjectStandardTypes.incobanktransferType: return "ИП";
+                    case RObjectStandardTypes.PaymentOrder: return "ПП";
+                    case RObjectStandardTypes.PayRequest: return "ПТ";
+                    case RObjectStandardTypes.IncassoPaymentOrder: return "ИП";
                     case RObjectStandardTypes.prioritypayorderType:return "ПО";
                     case RObjectStandardTypes.mt103Type: return "ЗПС";
                 }
