@@ -859,6 +859,8 @@ namespace QUARATOR.Business.TypeManager {
         // Additional information (1) and (2) of an operation phase document; their codes are not given
         AdditionalInfo1 = -22701,
         AdditionalInfo2 = -22702,
+        // The printed form of a memorial order; its code is not given in the code
+        MemorialOrderForm = -22879,
         // The list of agreement terms a bank product allows ("unit^count" values); its code is not
         // given, so this matches no stored attribute
         AgreeTerms = -21100,
