@@ -22,6 +22,8 @@ namespace QUARATOR.Business.Financial
         Balance = Output,
         // The rest that the card file's acceptance shows; its code is not given in the code
         Second = -24110,
+        // The active (available) rest that the correspondent accounts show; its code is not given in the code
+        Active = -22878,
     }
 
     /// <summary>
@@ -46,6 +48,9 @@ namespace QUARATOR.Business.Financial
         /// </summary>
         Valid = Opened,
         Actual = Opened,
+        // The common balance state that the ledger documents of a simple document are made with
+        // by default; its code is not given in the code
+        COMMON = -22822,
     }
 
     public enum AccountTurnTypes
