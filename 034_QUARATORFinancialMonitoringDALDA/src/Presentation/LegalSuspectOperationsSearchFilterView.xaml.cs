@@ -1,3 +1,5 @@
+using System.Linq;
+using System.Windows;
 using System.Windows.Controls;
 using QUARATOR.FinancialMonitoring.DALDAVEL.Applications.ViewModels;
 using QUARATOR.View.Core;
@@ -33,6 +35,36 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Presentation
             foreach (string keyword in e.AddedItems)
             {
                 viewModel.SelectedKeywords.Add(keyword);
+            }
+        }
+
+        /// <summary>
+        /// Adds the typed word to the vocabulary shown; the view model reports edits of the user's
+        /// own vocabulary when the form closes.
+        /// </summary>
+        private void AddKeyword_Click(object sender, RoutedEventArgs e)
+        {
+            var viewModel = DataContext as LegalSuspectOperationsSearchFilterViewModel;
+            string keyword = NewKeyword.Text.Trim();
+            if (viewModel != null && keyword.Length > 0 && !viewModel.KeywordsVocabulary.Contains(keyword))
+            {
+                viewModel.KeywordsVocabulary.Add(keyword);
+                NewKeyword.Clear();
+            }
+        }
+
+        /// <summary>
+        /// Removes the chosen words from the vocabulary shown.
+        /// </summary>
+        private void RemoveKeyword_Click(object sender, RoutedEventArgs e)
+        {
+            var viewModel = DataContext as LegalSuspectOperationsSearchFilterViewModel;
+            if (viewModel != null)
+            {
+                foreach (string keyword in KeywordsList.SelectedItems.Cast<string>().ToList())
+                {
+                    viewModel.KeywordsVocabulary.Remove(keyword);
+                }
             }
         }
     }
