@@ -4,11 +4,11 @@ using QUARATOR.BankOperation;
 namespace QUARATOR.Tests.BankOperation
 {
 	/// <summary>
-	/// An operation makes its operational document from a draft: the document copies the draft's
-	/// objects and parameters and records the phase it was created in.
+	/// Rules of a bank operation that hold before it is saved: the operational document it makes
+	/// from a draft, and its flag mask.
 	/// </summary>
 	[TestFixture]
-	public class RBankOperationCreateOperationDocumentTests
+	public class RBankOperationTests
 	{
 		[Test]
 		public void DocumentCopiesTheDraftAtTheCurrentPhase()
@@ -33,6 +33,24 @@ namespace QUARATOR.Tests.BankOperation
 			Assert.AreEqual("5", ((QUARATOR.Core.StringWrapper)document["Sum"]).Value);
 			// The operation's document list was never loaded, so the new document is not cached in it.
 			Assert.IsFalse(operation.IsOperationDocumentsLoaded);
+		}
+
+		[Test]
+		public void FlagPropertiesSetTheirOwnBitsOfTheMask()
+		{
+			RBankOperation operation = new RBankOperation();
+			operation.New = true;
+			operation.IsAutoStart = 1;
+			operation.IsProcessingQueriesExternalSystem = true;
+			operation.IsExecutedInExclusiveMode = true;
+			Assert.AreEqual(2 | 4 | 16, operation.BankOperationMask);
+			Assert.IsTrue(operation.IsExecutedWithoutOperator);
+
+			// Any auto-start value but 1 clears the bit, and the other flags stay.
+			operation.IsAutoStart = 2;
+			operation.IsExecutedInExclusiveMode = false;
+			Assert.AreEqual(16, operation.BankOperationMask);
+			Assert.AreEqual(0, operation.IsAutoStart);
 		}
 	}
 }
