@@ -340,6 +340,22 @@ namespace QUARATOR.TypeManager
 		}
 
 		/// <summary>
+		/// Business type by the name of its class (short or full); null when no type has it.
+		/// </summary>
+		public static IType GetTypeDeclaration(string className)
+		{
+			foreach (IType type in BusinessTypeRoot.AllChildrenTypes)
+			{
+				string name = type.ClassName;
+				if (!String.IsNullOrEmpty(name) && (name == className || name.EndsWith("." + className)))
+				{
+					return type;
+				}
+			}
+			return null;
+		}
+
+		/// <summary>
 		/// Декларация типов без загрузки правил проверки
 		/// </summary>
 		public static IMetadataType GetTypeDeclarationWithoutValidationRules(long typeID)

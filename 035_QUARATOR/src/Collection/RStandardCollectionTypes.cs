@@ -351,6 +351,8 @@ namespace QUARATOR.Collection
 		TCDaDataUserSettings = -27206,
 		DaDataConnectParam = -27207,
 		// The sources of a request to the financing structure (FBS); its collection id is not given in the code
-		FBS_QuerySourceType = -26636
+		FBS_QuerySourceType = -26636,
+		// The modes of keeping collected e-mail notification messages; its collection id is not given in the code
+		EmailNotificationKeepingMessageMode = -22887
 	}
 }

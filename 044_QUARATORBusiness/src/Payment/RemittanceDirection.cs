@@ -47,5 +47,33 @@ namespace QUARATOR.Business.Payment
         International = 5
 
         #endregion Для конькатенации не трогать
+        ,
+
+        // The directions below are set by the documents themselves and not listed; their keys are not
+        // given by the code: placeholders (README, "Keys the code does not give").
+
+        /// <summary>
+        /// Исходящий.
+        /// </summary>
+        [NoDisplay]
+        Output = -22883,
+
+        /// <summary>
+        /// Входящий.
+        /// </summary>
+        [NoDisplay]
+        Input = -22884,
+
+        /// <summary>
+        /// Дебетовый (списание со счета).
+        /// </summary>
+        [NoDisplay]
+        DEBIT = -22885,
+
+        /// <summary>
+        /// Исходящий банковский ордер.
+        /// </summary>
+        [NoDisplay]
+        PaymentOrderTypeOut = -22886
     }
 }

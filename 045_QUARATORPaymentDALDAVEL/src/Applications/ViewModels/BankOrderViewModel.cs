@@ -413,7 +413,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
             // nonzero OperationDocumentID. That ID is also the ID BasePayment loads.
             if (objActivity.OperationDocumentID == null || objActivity.OperationDocumentID == 0 || m_WorkMode == WorkModeType.New)
             {
-                objCurrentItem = RBusinessObjectFactory.Current.CreateObject(RObjectStandardTypes.PaymentOrderTypeOut) as RBankOrder;
+                objCurrentItem = RBusinessObjectFactory.Current.CreateObject(RObjectStandardTypes.BankPayOrder) as RBankOrder;
                 objCurrentItem.New = true;
                 RBank objBankDebit = RBusinessObjectFactory.Current.GetObject(REnvironment.Current.SettlementBank.ID, typeof(RBank)) as RBank;
                 objCurrentItem.Create(objActivity.ScriptState.BankOperation, objBankDebit, objBankDebit, objActivity.ScriptState.Department, objActivity.ScriptState.User);
@@ -464,7 +464,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
             else if(objActivity.WorkMode == WorkModeType.NewBankOrderFromObscureSummAccount)
             {
                 RDebitPayment objDebitPayment = BasePayment as RDebitPayment;
-                objCurrentItem = RBusinessObjectFactory.Current.CreateObject(RObjectStandardTypes.PaymentOrderTypeOut) as RBankOrder;
+                objCurrentItem = RBusinessObjectFactory.Current.CreateObject(RObjectStandardTypes.BankPayOrder) as RBankOrder;
                 objCurrentItem.New = true;
                 RBank objBankDebit = RBusinessObjectFactory.Current.GetObject(REnvironment.Current.SettlementBank.ID, typeof(RBank)) as RBank;
                 objCurrentItem.Create(objActivity.ScriptState.BankOperation, objBankDebit, objBankDebit, objActivity.ScriptState.Department, objActivity.ScriptState.User);

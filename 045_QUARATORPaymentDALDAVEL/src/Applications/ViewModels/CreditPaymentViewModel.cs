@@ -146,8 +146,8 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
             m_CurrentItem = RBusinessObjectFactory.Current.CreateObject((Int64)(m_Activity.TypicalSourceDocID.Value ?? 784)) as RCreditPayment;
             m_CurrentItem.New = true;
             m_CurrentItem.CreateDate = DateTime.Now;
-            m_CurrentItem.Direction = RemittanceDirection.Outgoing;
-            CurrentPayType = PaymentType.Urgently;
+            m_CurrentItem.Direction = RemittanceDirection.Output;
+            CurrentPayType = PaymentType.Quickly;
             m_CurrentItem.Order = 5;
             // The typical operation document comes from the activity first, then from the bank
             // operation, and finally from 127 when both are absent or zero.

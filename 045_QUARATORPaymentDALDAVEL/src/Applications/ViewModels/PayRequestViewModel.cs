@@ -115,7 +115,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                 type = (type == 0) ? 128 : type;
                 // Only an exact match with PaymentRequestOut creates the outgoing variant; every
                 // other type, including the fallback, creates a plain PaymentRequest.
-                if (type == Core.RObjectStandardTypes.PaymentRequestOut)
+                if (type == (decimal)Core.RObjectStandardTypes.PaymentRequestOut)
                 {
                     objCurrentItem = RBusinessObjectFactory.Current.CreateObject(RPayRequestOut.TypeIDConst) as RPayRequest;
                 }
@@ -128,7 +128,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                 objCurrentItem.New = true;//флаг новый
                 objCurrentItem.CreateDate = DateTime.Now;//Дата создания документа
                 objCurrentItem.Direction = RemittanceDirection.Input;//Направление для платежного требования
-                objCurrentItem.TransferType = PaymentType.Urgently;
+                objCurrentItem.TransferType = PaymentType.Quickly;
                 // Payment order is fixed at 5 for every new request; the form has no property that
                 // changes it.
                 objCurrentItem.Order = 5;

@@ -191,7 +191,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
             m_CurrentItem.Direction = RemittanceDirection.DEBIT;
             // Goes through the property so that PropertyChanged is raised. CurrentItem already
             // exists at this point, so the null guard in the setter passes.
-            CurrentPayType = PaymentType.Online;
+            CurrentPayType = PaymentType.Electronic;
             // Payment order priority 5 for an ordinary new debit payment. The return path uses 6.
             m_CurrentItem.Order = 5;
             // The type ID is taken from the activity, then from the bank operation's typical

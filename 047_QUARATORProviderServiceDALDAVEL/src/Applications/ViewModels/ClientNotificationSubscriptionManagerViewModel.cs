@@ -594,7 +594,7 @@ namespace QUARATOR.ProviderService.DALDAVEL.Applications.ViewModels
 				}
 				else
 				{
-					vm = new TypicalNotificationFormViewModel(form, clientExplicitRichSubscription.Channels, clientExplicitRichSubscription.IsEncryptionNeeded, IsEnabled, this.GloballyUnsubscribedChannels, form.SpecialAttributesStructID.HasValue ? new RStructureBaseObject((long)form.SpecialAttributesStructID, ObjectUsingMode.Load) : null);
+					vm = new TypicalNotificationFormViewModel(form, clientExplicitRichSubscription.Channels, clientExplicitRichSubscription.IsEncryptionNeeded, IsEnabled, this.GloballyUnsubscribedChannels, form.SpecialAttributesStructID.HasValue ? new RStructureBaseObject((long)form.SpecialAttributesStructID, ObjectUsingMode.Edited) : null);
 				}
 				list.Add(vm);
 			}
@@ -604,7 +604,7 @@ namespace QUARATOR.ProviderService.DALDAVEL.Applications.ViewModels
 			// subscriptions stay visible and editable.
 			foreach (IClientNotificationSubscription subscription in
 					 from subscription in ExplicitNotificationSubscriptionCollection
-					 where subscription.UnsubscribedChannel == NotificationChannels.None
+					 where subscription.UnsubscribedChannel == NotificationChannels.NotSet
 					 select subscription)
 			{
 				if (list.Where(existedSubscription => existedSubscription.Form == subscription.Form).Count() == 0)
@@ -624,7 +624,7 @@ namespace QUARATOR.ProviderService.DALDAVEL.Applications.ViewModels
 		{
 			// Сначала удаляем из списка не явных подписок записи, которых нет в списке явных подписок
 			foreach (RClientNotificationSubscription subscription
-				in ExplicitNotificationSubscriptionCollection.Where(subscription => subscription.UnsubscribedChannel == NotificationChannels.None))
+				in ExplicitNotificationSubscriptionCollection.Where(subscription => subscription.UnsubscribedChannel == NotificationChannels.NotSet))
 			{
 				if (TypicalNotificationFormList.Where(typicalNotificationForm => typicalNotificationForm.Form == subscription.Form).Count() == 0)
 				{
@@ -712,7 +712,7 @@ namespace QUARATOR.ProviderService.DALDAVEL.Applications.ViewModels
 
 			// Проверяем на удаление подписки от непоказательного участия в канале
 			foreach (RClientNotificationSubscription subscription
-				in ExplicitNotificationSubscriptionCollection.Where(subscription => subscription.UnsubscribedChannel != NotificationChannels.None))
+				in ExplicitNotificationSubscriptionCollection.Where(subscription => subscription.UnsubscribedChannel != NotificationChannels.NotSet))
 			{
 				if (GloballyUnsubscribedChannels.Where(channelVM => !channelVM.IsChannelUsed && channelVM.NotificationChannel.NotificationChannel == subscription.UnsubscribedChannel).Count() > 0)
 				{

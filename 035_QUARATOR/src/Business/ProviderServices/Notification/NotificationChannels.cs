@@ -12,6 +12,10 @@ namespace QUARATOR.Business.ProviderServices.Notification
         Email,
         SMS,
         Phone,
-        Post
+        Post,
+        /// <summary>
+        /// Сбор почты: an e-mail channel whose messages the client collects (ViewAndSBS by default).
+        /// </summary>
+        EmailReceiving
     }
 }

@@ -13,7 +13,7 @@ namespace QUARATOR.Payment.LetterOfCredit
     /// documents and the partial payment groups are kept in the XML of XINF, read through the
     /// structure that the type's "XmlShemaID" attribute names.
     /// </summary>
-    public class RLetterCredit : RBaseLetterCredit
+    public partial class RLetterCredit : RBaseLetterCredit
     {
         private RStructureBaseObject _structure;
         private LCDocList _docList;
@@ -177,6 +177,11 @@ namespace QUARATOR.Payment.LetterOfCredit
             _docList = null;
             _partialPaymentGroups = null;
             _summ = null;
+            _bankRemuneration = null;
+            _payerIndividual = _recipIndividual = null;
+            _payerLegal = _recipLegal = null;
+            _payerAgree = _recipAgree = null;
+            _payerAccount = _recipAccount = null;
         }
 
         protected override void VirtSave(IRSaveProvider pConnection)
@@ -184,6 +189,10 @@ namespace QUARATOR.Payment.LetterOfCredit
             if (_structure != null)
             {
                 XINF = _structure.AppendToXML(null).OwnerDocument.InnerXml;
+            }
+            if (_bankRemuneration != null)
+            {
+                BNRM = _bankRemuneration.AmountInMinimalUnit;
             }
             base.VirtSave(pConnection);
         }
