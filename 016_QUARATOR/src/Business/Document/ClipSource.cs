@@ -13,6 +13,8 @@ namespace QUARATOR.Business.Document
         [DisplayString("Папка создана по ВИРТУАЛЬНОМУ платежному поручению")]
         VirtualPp = 0,
         [DisplayString("Папка создана по РЕАЛЬНОМУ платежному поручению")]
-        RealPp = 1
+        RealPp = 1,
+        // A folder made by hand gathers its payment orders by hand: the one the screens call manual
+        Manual = VirtualPp
     }
 }

@@ -10,6 +10,16 @@ namespace QUARATOR.Business.Document
         ПодготовленКРасчетам = 2,
         Рассчитан = 3,
         НеСопоставлен = 4,
-        РучноеСопоставление = 5
+        РучноеСопоставление = 5,
+        // The names the matching screens use for the same states
+        None = Создан,
+        New = Создан,
+        Deleted = Удален,
+        Ready = ПодготовленКРасчетам,
+        Failure = НеСопоставлен,
+        ServiceFailure = НеСопоставлен,
+        InProcess = РучноеСопоставление,
+        Manual = РучноеСопоставление,
+        HandCipher = РучноеСопоставление
     }
 }

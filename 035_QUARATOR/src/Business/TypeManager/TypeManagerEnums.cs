@@ -423,6 +423,9 @@ namespace QUARATOR.Business.TypeManager
         NominalAccountDocument = -26006,
         RArrestReceiveDocumentOnTempOwnership = -26020,
         ArrestedAccountAgreementLink = -26503,
+        // A payment order and register matching folder with its registers and with its payment orders; their codes are not given in the code
+        ClipReestr = -26640,
+        ClipPlatPor = -26641,
         /// <summary>
         /// Наследодатель с Завещанием
         /// </summary>

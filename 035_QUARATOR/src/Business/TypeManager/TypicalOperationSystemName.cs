@@ -840,7 +840,12 @@ namespace QUARATOR.Business.TypeManager
         TLDC_CRDDTAG_PNDNG_STTNG_LS = -26620,
         TLD_CLIENT_DTLS = -26621,
         TLDC_BLLNG_ON_CLCTNG_TRFF_LS = -26622,
-        DEALERSEAUTHORITY = -26623
+        DEALERSEAUTHORITY = -26623,
+        // The payment order and register matching screens' runs of the folders, of the registers and of the work place assignment; their codes are not given in the code
+        ExecMapPlatPorAndReestrOperation = -26642,
+        AssignRegistryToCalculationWithCreatingDocument = -26643,
+        AssignUnitsToCalculationWithCreatingDocument = -26644,
+        RegAssignWorkPlaceOperation = -26645
 
     }
 }

@@ -831,7 +831,7 @@ namespace QUARATOR.Documents.DALDAVEL.MappingPlatPorAndReestr
                     case "AddPlatPor":
                         if (SelectedNotMappedPlatPor != null && SelectedNotMappedPlatPor.Count > 0)
                         {
-                            if (SelectedHandClip != null && SelectedHandClip.ClipSource == ClipSource.Hand)
+                            if (SelectedHandClip != null && SelectedHandClip.ClipSource == ClipSource.Manual)
                             {
                                 // Adding is allowed only to a hand-made folder, and only when none
                                 // of the selected rows already belongs to a folder.
@@ -1152,7 +1152,7 @@ namespace QUARATOR.Documents.DALDAVEL.MappingPlatPorAndReestr
                     // blocking operation or their current state.
                     RClip clip = new RClip(Convert.ToDecimal(item.Value));
 
-                    if (clip.RState == RClipStates.Redy && !clip.IsBlocked)
+                    if (clip.RState == RClipStates.Ready && !clip.IsBlocked)
                     {
                         clip.SetState(RClipStates.New);
                         provider.BeginTransaction(base.ScriptState); 
@@ -1537,7 +1537,7 @@ namespace QUARATOR.Documents.DALDAVEL.MappingPlatPorAndReestr
         }
         protected virtual void RejectReestr()
         {
-            RunOperation(SelectedNotMappedReestrs,TypicalOperationSystemName.RejectReestrOperation, 206, -1);
+            RunOperation(SelectedNotMappedReestrs,TypicalOperationSystemName.REJECT_REESTR, 206, -1);
         }
 
         protected virtual void AddReestr()
@@ -1800,7 +1800,7 @@ namespace QUARATOR.Documents.DALDAVEL.MappingPlatPorAndReestr
                 try
                 {
                     manager = new TypicalObjectsManager();
-                    operation = manager.GetTypicalOperation(QUARATOR.Business.TypeManager.TypicalOperationSystemName.SaveHistoryMappedPlatPorAndReestrOperation);
+                    operation = manager.GetTypicalOperation(QUARATOR.Business.TypeManager.TypicalOperationSystemName.SET_CLIP_HISTORY);
                 }
                 catch (RTypicalOperationNotFoundException ex)
                 {
@@ -2067,7 +2067,7 @@ namespace QUARATOR.Documents.DALDAVEL.MappingPlatPorAndReestr
                                     }
 
                                 }
-                                if (oldClip.RState == RClipStates.Redy)
+                                if (oldClip.RState == RClipStates.Ready)
                                 {
                                     if (!exsistRow)
                                     {

@@ -1684,7 +1684,7 @@ namespace QUARATOR.Documents.DALDAVEL.MappingPlatPorAndReestr.AdvMappingPlatPorA
 
             }
 
-            RunOperation(SelectedNotMappedReestrs, Business.TypeManager.TypicalOperationSystemName.RejectPayRoll, 206, -1);
+            RunOperation(SelectedNotMappedReestrs, Business.TypeManager.TypicalOperationSystemName.REJECT_REESTR, 206, -1);
         }
 
         private void AddReestr()
@@ -1977,7 +1977,7 @@ namespace QUARATOR.Documents.DALDAVEL.MappingPlatPorAndReestr.AdvMappingPlatPorA
 
                 try
                 {
-                    ITypicalOperation op = new TypicalObjectsManager().GetTypicalOperation(TypicalOperationSystemName.MarkedUpConnectionWorkingHistory);
+                    ITypicalOperation op = new TypicalObjectsManager().GetTypicalOperation(TypicalOperationSystemName.SET_CLIP_HISTORY);
                     base.OperationEngineHelper.StartBankOperation(op.ID, clips, par);
                 }
                 catch (RTypicalOperationNotFoundException ex)
@@ -2119,7 +2119,7 @@ namespace QUARATOR.Documents.DALDAVEL.MappingPlatPorAndReestr.AdvMappingPlatPorA
 
         protected override void OnEvent(IEvent e)
         {
-            if (e.ObjectType == 604)
+            if ((long)e.ObjectType == 604)
             {
                 // Events from another workstation are ignored here, so the later check on the
                 // source workstation inside the loop can never be true and the replace branch

@@ -493,7 +493,7 @@ namespace QUARATOR.Documents.DALDAVEL.MappingPlatPorAndReestr.MappingPlatPorAndR
 
             // The parameters are cleared and REID is nulled before the filter string is parsed.
             // This way a search by registers done earlier does not narrow down this search.
-            NotMappedPlatPorReportContext.SqlCollection.Parameters.Reset();
+            NotMappedPlatPorReportContext.SqlCollection.Parameters.Reset(false);
             NotMappedPlatPorReportContext.SqlCollection.Parameters["REID"].ValuesToNull();
             NotMappedPlatPorReportContext.SqlCollection.ParseParametersString(_platPorFilterReportParametrsString);       
             NotMappedPlatPorReportContext.SqlCollection.Fill();
@@ -957,7 +957,7 @@ namespace QUARATOR.Documents.DALDAVEL.MappingPlatPorAndReestr.MappingPlatPorAndR
                         // previous fill would carry over, and the report would return more than
                         // the single folder named by ClipID. Status is left empty so the folder is
                         // found whatever its state.
-                        RedyCydalixCollection.Parameters.Reset();
+                        RedyCydalixCollection.Parameters.Reset(false);
                         RedyCydalixCollection.ParseParametersString(InitialFindClipParametrsString + ";Status=;ClipID=" + eo.ObjectID);
                         RedyCydalixCollection.Fill();
 
@@ -984,7 +984,7 @@ namespace QUARATOR.Documents.DALDAVEL.MappingPlatPorAndReestr.MappingPlatPorAndR
                             }
 
 
-                            if (clfromCollection.RState == RClipStates.Reedy)//  в статусе Подготовленные к расчетам
+                            if (clfromCollection.RState == RClipStates.Ready)//  в статусе Подготовленные к расчетам
                             {
                                 if (!exis)
                                 {
