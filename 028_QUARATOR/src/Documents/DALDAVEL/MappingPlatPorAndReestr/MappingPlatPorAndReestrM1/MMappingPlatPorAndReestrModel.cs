@@ -817,7 +817,7 @@ namespace QUARATOR.Documents.DALDAVEL.MappingPlatPorAndReestr.MappingPlatPorAndR
             // Only events about objects of type 604 are handled here. The same type code is passed
             // to RunOperation and used as the secondary object type in AssignToCalculation, so the
             // folders updated here and the objects the operations act on share one type code.
-            if (e.ObjectType == 604)
+            if ((long)e.ObjectType == 604)
             {
                 // Events raised from another workstation are logged and dropped at this point.
                 // Every later step in this handler therefore runs only for changes made from this
