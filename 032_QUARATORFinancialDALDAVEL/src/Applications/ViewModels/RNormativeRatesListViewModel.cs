@@ -25,7 +25,7 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.ViewModels
             // Both sides are cast to long because they are different enum types. Only insert,
             // modify or delete events about objects other than normative rates start the refill.
             if ((long)e.ObjectType != (long)QUARATOR.Business.Financial.ObjectType.reNormativeRate &&
-              (e.EventType == REventType.ObjectInserted ||
+              (e.EventType == REventType.ObjectAdded ||
                e.EventType == REventType.ObjectModified ||
                e.EventType == REventType.ObjectDeleted))
             {
