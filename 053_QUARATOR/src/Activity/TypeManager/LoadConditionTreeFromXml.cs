@@ -141,9 +141,9 @@ namespace QUARATOR.Activity.TypeManager
 
                         dlg.ShowDialog();
 
-                        // AddNew saves right away; the switch below does nothing for it because
-                        // only Cancel and Overwrite have cases.
-                        if (model.Result == ConflictResult.AddNew)
+                        // MadeNew saves right away; the switch below does nothing for it because
+                        // only Cancel and ChangeExisting have cases.
+                        if (model.Result == ConflictResult.MadeNew)
                         {
 
                             if (model.SetIDManual)
@@ -188,7 +188,7 @@ namespace QUARATOR.Activity.TypeManager
                         }
                         else
                         {
-                            // Only non-AddNew answers are remembered for later trees, so AddNew is
+                            // Only non-MadeNew answers are remembered for later trees, so MadeNew is
                             // asked again each time.
                             this.repeat = model.Repeat;
                             this.ConflictResult = model.Result;
@@ -198,7 +198,7 @@ namespace QUARATOR.Activity.TypeManager
                     {
                         case ConflictResult.Cancel:
                             return;
-                        case ConflictResult.Overwrite:
+                        case ConflictResult.ChangeExisting:
                             this.ReloadConditionTree(xml, this._loadedId);
                             break;
                     }
@@ -249,7 +249,7 @@ namespace QUARATOR.Activity.TypeManager
                 }
                 else
                 {
-                    this.ConditionTree = new RFunctionDescription(xml, true);
+                    this.ConditionTree = new RFunctionDescription(xml.OuterXml, true);
                 }
                 this.saveConditionTree(xml);
             }
@@ -268,7 +268,7 @@ namespace QUARATOR.Activity.TypeManager
                     }
                     else
                     {
-                        this.ConditionTree = new RFunctionDescription(xml, true);
+                        this.ConditionTree = new RFunctionDescription(xml.OuterXml, true);
                     }
                     this.save(connection);
                 }
@@ -288,7 +288,7 @@ namespace QUARATOR.Activity.TypeManager
             }
             else
             {
-                this.ConditionTree = new RFunctionDescription(xml, true);
+                this.ConditionTree = new RFunctionDescription(xml.OuterXml, true);
             }
             // Marked new so Save inserts rather than updates, even if the XML carries an existing
             // ID.
@@ -384,7 +384,7 @@ namespace QUARATOR.Activity.TypeManager
             {
                 _name = name + "_" + i.ToString();
                 i++;
-            } while (RConditionTreeList.ExistName(_name));
+            } while (RConditionTreeList.ExistName(_name, -1));
 
             return _name;
         }

@@ -190,7 +190,7 @@ namespace QUARATOR.SpecialControls.Overloader
                     {
                         // AddObject reports problems in res; when res holds any text it is shown
                         // and the activity is left running.
-                        _model.Overloader.AddObject(opDoc.PrimaryObject as IOverloadedObject,res);
+                        _model.Overloader.AddObject(opDoc.PrimaryObject as QUARATOR.Business.Core.IOverloadedObject,res);
                     }
 
 

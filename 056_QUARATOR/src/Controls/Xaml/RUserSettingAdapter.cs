@@ -58,7 +58,7 @@ namespace QUARATOR.Controls.Xaml
         {
             string reportParam = string.Empty;
             var savePath = RConfigurationManager.GetConfigFileProperty("Dirs", "DirUSER_CFG");
-            if (!Directory.Exists(savePath))
+            if (!System.IO.Directory.Exists(savePath))
             {
                 return reportParam;
             }
@@ -396,7 +396,7 @@ namespace QUARATOR.Controls.Xaml
         /// <summary>
         /// Runs only while no control list exists yet. The search order is: the activity view's
         /// model, then its "FilterArea" element, then the main window. The view is searched only
-        /// when the activity is neither Running nor Idle.
+        /// when the activity is neither Starting nor just Created.
         /// </summary>
         private void testViewForSaveUserSettingControls()
         {
@@ -404,7 +404,7 @@ namespace QUARATOR.Controls.Xaml
             {
                 if (_activity != null)
                 {
-                    if (!(_activity.State == ActivityState.Running || _activity.State == ActivityState.Idle))
+                    if (!(_activity.State == ActivityState.Starting || _activity.State == ActivityState.Created))
                     {
                         var view = _activity.View as FrameworkElement;
                         if (view != null)
@@ -681,7 +681,7 @@ namespace QUARATOR.Controls.Xaml
                             // finds the same path and skips adding it a second time.
                             path = rDataGrid.Name;
                             value = rDataGrid.GetSetting().OuterXml;
-                            settingList.Add(new NamedValue(value, path));
+                            settingList.Add(new QUARATOR.Core.NamedValue(value, path));
                         }
 
                         // Controls without a binding path or name are skipped, except in no-name
@@ -706,7 +706,7 @@ namespace QUARATOR.Controls.Xaml
 
                                 if (!PathAlreadyExists)
                                 {
-                                    settingList.Add(new NamedValue(value, path));
+                                    settingList.Add(new QUARATOR.Core.NamedValue(value, path));
                                 }
                             }
                         }
@@ -718,7 +718,7 @@ namespace QUARATOR.Controls.Xaml
                 {
                     string path = _dataGridView.Name;
                     string value = _dataGridView.GetSetting().OuterXml;
-                    settingList.Add(new NamedValue(value, path));
+                    settingList.Add(new QUARATOR.Core.NamedValue(value, path));
                 }
             }
 
