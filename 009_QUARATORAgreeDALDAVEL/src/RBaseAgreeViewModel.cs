@@ -10,6 +10,7 @@ using System.Windows.Input;
 
 using QUARATOR.Activity;
 using QUARATOR.Activity.Core;
+using QUARATOR.Activity.OperationEngine;
 using QUARATOR.Common;
 using QUARATOR.Agree.DALDAVEL.Application.Presentations.Controls;
 using QUARATOR.Agree.Services;
@@ -436,7 +437,7 @@ namespace QUARATOR.Agree.DALDAVEL
                     if (this.AgreeVM as IDependentAgree != null)
                         idObectleg = ((IDependentAgree)this.AgreeVM).BaseAgree.ID;
 
-                    this.specialParamsContext = new SpecialParamsContextObject(AreeVM: this.AgreeVM, ModeOfWork: this.ModeOfWork, ourAct: this.Activity as RBaseAgreeActivity, idObectlegacy: idObectleg);
+                    this.specialParamsContext = new SpecialParamsContextObject(this.AgreeVM, this.ModeOfWork, this.Activity as RBaseAgreeActivity, idObectleg);
                 }
                 return this.specialParamsContext;
             }
@@ -1055,7 +1056,7 @@ namespace QUARATOR.Agree.DALDAVEL
                         ICard c = AgreeVM.MainCard;
                         if (c != null)
                         {
-                            c.ActType = cardActionType.ViewL;
+                            c.ActType = cardActionType.Present;
                             c.New = false;
                             _card = c;
                             // For an existing agreement the main card is opened for viewing only,

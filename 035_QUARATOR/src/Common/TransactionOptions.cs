@@ -18,6 +18,10 @@ namespace QUARATOR.Common
         /// Не выполнять валидации
         /// </summary>
         NoValidate = 2+1,
+        /// <summary>
+        /// Читать только зафиксированные данные (уровень изоляции транзакции по умолчанию)
+        /// </summary>
+        MakeReadCommitted = 8,
         Default = None
 
     }

@@ -37,7 +37,7 @@ namespace QUARATOR.Core
 
         // The same kinds under the other names that the callers use
         STR = String, STRING = String, Str = String,
-        NUM = Number, NUMBER = Number, Num = Number, Numeric = Number,
+        NUM = Number, NUMBER = Number, Num = Number, Numeric = Number, DECIMAL = Number,
         DATE = DateTime, DATETIME = DateTime, Date = DateTime, Datetime = DateTime,
         BOOL = Boolean, Bool = Boolean, Logical = Boolean,
         SHORTSTRING = String, DOUBLE = Number, Float = Number,

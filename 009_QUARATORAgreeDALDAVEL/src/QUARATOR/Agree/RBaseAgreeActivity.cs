@@ -834,7 +834,7 @@ namespace QUARATOR.Agree
                 {
                     // CreateAgree returns the agreement type number through a_num; that number,
                     // not the product, selects the view.
-                    Agree = RBaseAgree.CreateAgree(Product, out a_num);
+                    Agree = RBaseAgree.CreateAgree(Product, out a_num, null);
                 }
                 else
                 {

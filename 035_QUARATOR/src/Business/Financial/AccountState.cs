@@ -6,6 +6,8 @@ namespace QUARATOR.Business.Financial
         OpenedInBank = 2,
         // An account of a Russian bank, keyed by the bank's BIK
         Russian = OpenedInBank,
+        // An account opened in the bank, keyed by its settlement bank's BIK
+        UBD = OpenedInBank,
     }
 
     /// <summary>

@@ -845,7 +845,19 @@ namespace QUARATOR.Business.TypeManager
         ExecMapPlatPorAndReestrOperation = -26642,
         AssignRegistryToCalculationWithCreatingDocument = -26643,
         AssignUnitsToCalculationWithCreatingDocument = -26644,
-        RegAssignWorkPlaceOperation = -26645
+        RegAssignWorkPlaceOperation = -26645,
+        // The agreement screens' client lookups, client lists, reference account creation and legal
+        // entity search; their codes are not given in the code
+        ModuleLookUpPhysic = -21800,
+        ModuleLookUpJur = -21801,
+        CLIENTLIST = -21802,
+        CREATE_REFERENCE_JURIDIC_RELATION_ACCOUNT = -21803,
+        CREATE_REFERENCE_RELATION_ACCOUNT = -21804,
+        AgreementClientLookup = -21805,
+        LegalSearch = -21806,
+        LegalAdd = -21807,
+        Общий_список_субъектов = -21808,
+        IncaseOfPaymentContractClientDefined = -21809
 
     }
 }

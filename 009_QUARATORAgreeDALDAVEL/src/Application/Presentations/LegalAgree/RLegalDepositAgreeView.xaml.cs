@@ -1,0 +1,15 @@
+using QUARATOR.View.Core;
+
+namespace QUARATOR.Agree.DALDAVEL.Application.Presentations.LegalAgree
+{
+    /// <summary>
+    /// View of a legal entity's deposit agreement: the agreement's main fields and its accounts
+    /// </summary>
+    public partial class RLegalDepositAgreeView : RContentControl
+    {
+        public RLegalDepositAgreeView()
+        {
+            InitializeComponent();
+        }
+    }
+}
