@@ -202,6 +202,8 @@ namespace QUARATOR.Collection
 		ExternalSystems = ExternalSystemNames,
 		ObjectType = StandardObjectTypes,
 		MDB_OBJECT_TYPES = StandardObjectTypes,
+		// The object types a certificate's owner is chosen from (workstations, employees), by their type ids
+		AnyEmployee = StandardObjectTypes,
 		BusinessRoles = BusinessRole,
 		PeriodDuration = PeriodTypes,
 		PeriodType = PeriodTypes,

@@ -629,6 +629,12 @@ namespace QUARATOR.Core
         prioritypayorderType = -22877,
         InternalPayDoc = -22808,
         WorkContactInfo = -22810,
+        // The periodical notification forms, a client's subscriptions to them, and a client's refusal of a channel; their codes are not given in the code
+        PeriodicalTypicalEventNotificationForm = -22943,
+        PeriodicalTypicalEventNotificationScoreForm = -22944,
+        ClientPeriodicalEventSubscription = -22945,
+        ClientPeriodicalEventSubscriptionScore = -22946,
+        ClientNotificationUnsubscription = -22947,
         /// <summary>
         /// Post-reject card transaction. Its code is not given; this value matches no real type.
         /// </summary>

@@ -66,7 +66,7 @@ namespace QUARATOR.ExternalSystem.DALDAVEL.Applications.Activities
                 {
                     // Only stoplist drafts are accepted, and the cast to IDraftOperationDocument
                     // depends on that type check.
-                    if (ScriptState.OperationDocuments[0].PrimaryObjectTypeID == (long)REntityClassCode.RStoplistDraft)
+                    if (ScriptState.OperationDocuments[0].PrimaryObjectTypeID == (long)RObjectStandardTypes.Stoplist)
                         Stoplist = RBusinessObjectFactory.Current.GetObject<IStoplist>(((IDraftOperationDocument)ScriptState.OperationDocuments[0]).PrimaryObjectID);
                     else
                         throw new RGeneralException("Не поддерживаемый тип объекта");

@@ -27,7 +27,7 @@ namespace QUARATOR.ExternalSystem.DALDAVEL.Applications.Activities
         {
             // This is the same view type as the phase activity uses, so both activities must feed
             // it a compatible view model.
-            return new Presentation.RABSExportFileViewView();
+            return new RABSExportFileViewView();
         }
 
         /// <summary>

@@ -50,7 +50,10 @@ namespace QUARATOR.Business.BankTopology
     VspCc = -27203,
     Bank = -27204,
     // Support staff, who may clear an operation's rollback ban; its code is not given in the code
-    Support = -27302
+    Support = -27302,
+    // Managers and cashiers of an office, who register remittances with a provider in administration mode; their codes are not given in the code
+    Manager = -22941,
+    Cashier = -22942
   }
 
   /// <summary>

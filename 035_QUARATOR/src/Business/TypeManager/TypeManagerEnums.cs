@@ -183,6 +183,7 @@ namespace QUARATOR.Business.TypeManager
         Object = Active,
         Source = Active,
         LINK_RIGHT_UNCONDITIONAL = Active,
+        Current = Active,
         // A link changed in the screen and not yet saved; its code is not given in the code
         Modified = -22403,
     }

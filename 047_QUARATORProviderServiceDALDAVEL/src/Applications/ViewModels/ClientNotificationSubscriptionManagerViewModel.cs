@@ -609,7 +609,7 @@ namespace QUARATOR.ProviderService.DALDAVEL.Applications.ViewModels
 			{
 				if (list.Where(existedSubscription => existedSubscription.Form == subscription.Form).Count() == 0)
 				{
-					vm = new TypicalNotificationFormViewModel((RNotificationEvent)subscription.Form, subscription.Channels, subscription.IsEncryptionNeeded, IsEnabled, this.GloballyUnsubscribedChannels, subscription.SpecialAttributes);
+					vm = new TypicalNotificationFormViewModel((RNotificationEvent)subscription.Form, subscription.Channels, subscription.IsEncryptionNeeded, IsEnabled, this.GloballyUnsubscribedChannels, subscription.ISpecialAttributes as RStructureBaseObject);
 					list.Add(vm);
 				}
 			}
@@ -660,7 +660,7 @@ namespace QUARATOR.ProviderService.DALDAVEL.Applications.ViewModels
 						newSubscription.Channels = typicalNotificationFormVM.NotificationChannelsMask;
 						newSubscription.IsEncryptionNeeded = typicalNotificationFormVM.IsEncrtyptionNeeded;
 						// состояние устанавливаем - ввод начат
-						newSubscription.State = newSubscription.MetadataObject.States.FindByApplicationStateID((long)RStandardStateID.EnterStarted);
+						newSubscription.State = newSubscription.MetadataObject.States.FindByApplicationStateID((int)RStandardStateID.EnterStarted);
 						// дополнительные параметры
 						newSubscription.SpecialAttributes = typicalNotificationFormVM.SpecialAttributes;
 
@@ -702,7 +702,7 @@ namespace QUARATOR.ProviderService.DALDAVEL.Applications.ViewModels
 				unsubscribeSubscriptionForChannel.UnsubscribedChannel = channelVM.NotificationChannel.NotificationChannel;
 
 				// состояние устанавливаем - ввод начат
-				unsubscribeSubscriptionForChannel.State = unsubscribeSubscriptionForChannel.MetadataObject.States.FindByApplicationStateID((long)RStandardStateID.EnterStarted);
+				unsubscribeSubscriptionForChannel.State = unsubscribeSubscriptionForChannel.MetadataObject.States.FindByApplicationStateID((int)RStandardStateID.EnterStarted);
 				// если в коллекции еще не было подобного типа подписки, то добавляем в список на сохранение
 				if (ExplicitNotificationSubscriptionCollection.Count(entry => entry.TypeID == (long)RObjectStandardTypes.ClientNotificationUnsubscription && entry.Client.Equals(this.Client) && entry.Subscriber.Equals(Subscriber) && entry.UnsubscribedChannel == channelVM.NotificationChannel.NotificationChannel) == 0)
 				{

@@ -364,7 +364,7 @@ namespace QUARATOR.ProviderService.DALDAVEL.Applications.ViewModels
             {
                 if (this.TypicalNotification.Report != null)
                 {
-                    return this.TypicalNotification.Report.Forms;
+                    return CydaLixReport.GetReport(this.TypicalNotification.Report.ShortName).Forms;
                 }
 
                 return null;
@@ -417,9 +417,9 @@ namespace QUARATOR.ProviderService.DALDAVEL.Applications.ViewModels
                 this.RaisePropertyChanged("ReportFormOutputFormatCollection");
 
                 // Проверяем, поддерживает ли форма отчета выбранный формат
-                if (this.AvailableFormats.IndexOf(this.SelectedReportFormOutputFormat) < 0 && this.SelectedReportFormOutputFormat != RAvailableExportFormats.None)
+                if (this.AvailableFormats.IndexOf(this.SelectedReportFormOutputFormat) < 0 && this.SelectedReportFormOutputFormat != RAvailableExportFormats.No)
                 {
-                    this.SelectedReportFormOutputFormat = RAvailableExportFormats.None;
+                    this.SelectedReportFormOutputFormat = RAvailableExportFormats.No;
                 }
             }
         }
@@ -441,7 +441,7 @@ namespace QUARATOR.ProviderService.DALDAVEL.Applications.ViewModels
                     if (this.emptyAvailableFormats == null)
                     {
                         List<RAvailableExportFormats> localList = new List<RAvailableExportFormats>();
-                        localList.Add(RAvailableExportFormats.None);
+                        localList.Add(RAvailableExportFormats.No);
                         this.emptyAvailableFormats = new ReadOnlyCollection<RAvailableExportFormats>(localList);
                     }
 

@@ -73,5 +73,7 @@ namespace QUARATOR.Business.TypeManager.Report
         // Tabular report and XAML form with report parameters (the report editor's types); database codes not given in the code
         Tabular = -27301,
         XamlWithReportParameters = -27300,
+        // Report whose form a typical notification exports (the notification editor's type); database code not given in the code
+        ExportToReport = -22940,
     }
 }
