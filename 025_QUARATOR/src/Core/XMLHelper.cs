@@ -88,6 +88,17 @@ namespace QUARATOR.Core
         }
 
         /// <summary>
+        /// Writes the value to the child element of that name (inElement) or to the node's attribute
+        /// </summary>
+        public static void SetValueToWay(XmlNode node, string name, string value, bool inElement)
+        {
+            if (inElement)
+                SetText(node, name, value);
+            else
+                SetOrCreateAttr(node, name, value);
+        }
+
+        /// <summary>
         /// Записать значение в существующий атрибут узла
         /// </summary>
         public static void SetAttr(XmlNode node, string name, string value)

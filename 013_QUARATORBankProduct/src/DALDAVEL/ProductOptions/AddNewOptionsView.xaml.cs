@@ -60,6 +60,8 @@ namespace QUARATOR.BankProduct.DALDAVEL.ProductOptions
                 // Rows come from the options set's AvaiableOptions; sorting acts on the grid's
                 // view and does not reorder that list.
                 AvaiableOptionsDataGrid.ItemsSource = _model.OptionsSet.AvaiableOptions;
+                // The grid's selection is the list that OK hands to the activity.
+                _model.SelectedOptions = AvaiableOptionsDataGrid.SelectedItems;
                 // Sort by name, then currency ID, then option value, so equal names are grouped by
                 // currency and ordered by value.
                 AvaiableOptionsDataGrid.Items.SortDescriptions.Add(new SortDescription("Name", ListSortDirection.Ascending));

@@ -177,9 +177,9 @@ namespace QUARATOR.Activity.TypeManager
 					conflictOperationDialog.Topmost = true;
 					conflictOperationDialog.ShowDialog();
 					switch (conflictOperationDialogModel.Result) {
-						case QUARATOR.TypeManager.ConflictResult.Canceled:
+						case QUARATOR.TypeManager.ConflictResult.Cancel:
 							return;
-						case QUARATOR.TypeManager.ConflictResult.ForAll:
+						case QUARATOR.TypeManager.ConflictResult.Ok:
 						
 							// Saving as a separate copy: the identifier is either the one entered
 							// by hand or 0, and the name and system name come from the dialog.
@@ -191,7 +191,7 @@ namespace QUARATOR.Activity.TypeManager
 							changeConstantName(xml, conflictOperationDialogModel, newSt);
 							saveNewOperation(xml, false);
 							break;
-						case QUARATOR.TypeManager.ConflictResult.Override:
+						case QUARATOR.TypeManager.ConflictResult.Reload:
 							XMLHelper.SetValueToWay(xml, "Name", conflictOperationDialogModel.Name, newSt);
 							changeConstantName(xml, conflictOperationDialogModel, newSt);
 							// Overriding replaces the operation the user picked, which may not be
@@ -245,7 +245,7 @@ namespace QUARATOR.Activity.TypeManager
 		{
 			string log = "";
 			try{
-				operation = new Business.TypeManager.RTypicalOperation(Id, ObjectUsingMode.Extention);
+				operation = new Business.TypeManager.RTypicalOperation(Id, ObjectUsingMode.Edit);
 				
 				QUARATOR.TypeManager.BackUpHelper backUp = new QUARATOR.TypeManager.BackUpHelper();
 				if (backUp.NeedBackUp)
@@ -264,7 +264,7 @@ namespace QUARATOR.Activity.TypeManager
 			{
 				Business.TypeManager.RTypicalOperation operationIn = new Business.TypeManager.RTypicalOperation(xml, true);
 				// Fields absent from the file keep their current values.
-				operation.Merge(operationIn, Business.Core.MergeMode.IgnoreIfMissing);
+				operation.Merge(operationIn, Business.Core.MergeMode.KeepUsersMetadata);
 				lock (pConnection)
 				{
 	
@@ -506,7 +506,7 @@ namespace QUARATOR.Activity.TypeManager
 										{
 											try
 											{
-												QUARATOR.TypeManager.ConflictResult returnValue = QUARATOR.TypeManager.ConflictResult.Canceled;
+												QUARATOR.TypeManager.ConflictResult returnValue = QUARATOR.TypeManager.ConflictResult.Cancel;
 												Boolean repeat = false;
 												foreach (System.Xml.XmlNode node in operList)
 												{
@@ -514,7 +514,7 @@ namespace QUARATOR.Activity.TypeManager
 													// Canceling with the repeat flag set ends the whole
 													// batch; otherwise the last result and flag carry
 													// over to the next node.
-													if (load.ConflictResult == QUARATOR.TypeManager.ConflictResult.Canceled && load.Repeat == true)
+													if (load.ConflictResult == QUARATOR.TypeManager.ConflictResult.Cancel && load.Repeat == true)
 														break;
 													returnValue = load.ConflictResult;
 													repeat = load.Repeat;

@@ -157,7 +157,7 @@ namespace QUARATOR.Activity.TypeManager
                     {
                         case QUARATOR.TypeManager.ConflictResult.definit:
                             break;
-                        case QUARATOR.TypeManager.ConflictResult.Itscustom:
+                        case QUARATOR.TypeManager.ConflictResult.Ok:
                             if (model.SetIDManual)
                             {
                                 xml.SelectSingleNode("ID").InnerText = model.ID.ToString();
@@ -185,7 +185,7 @@ namespace QUARATOR.Activity.TypeManager
                             xml.SelectSingleNode("Name").InnerText = model.Name;
                             savePhase(xml);
                             break;
-                        case ConflictResult.ConvertItToCustom:
+                        case ConflictResult.Reload:
                             xml.SelectSingleNode("Name").InnerText = model.Name;
                             ReloadPhase(xml, loadedId);
                             break;
@@ -223,7 +223,7 @@ namespace QUARATOR.Activity.TypeManager
             {
                 lock (provider)
                 {
-                    phase = new RTypicalPhase(Id);
+                    phase = new RTypicalPhase(Id, ObjectUsingMode.Edit);
 
                     BackUpHelper _backUpHelper = new BackUpHelper();
                     if (_backUpHelper.NeedBackUp)
@@ -247,7 +247,7 @@ namespace QUARATOR.Activity.TypeManager
                     }
                     else
                     {
-                        phase.Merge(uploadPhase, MergeMode.Default);
+                        phase.Merge(uploadPhase, MergeMode.KeepUsersMetadata);
                     }
                     save(provider, string.Empty);
                 }

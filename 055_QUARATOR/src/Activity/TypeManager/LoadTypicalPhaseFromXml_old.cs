@@ -171,7 +171,7 @@ namespace QUARATOR.Activity.TypeManager
                     {
                         case QUARATOR.TypeManager.ConflictResult.definit:
                             break;
-                        case QUARATOR.TypeManager.ConflictResult.Itscustom:
+                        case QUARATOR.TypeManager.ConflictResult.Ok:
                             if (model.SetIDManual)
                             {
                                 SetValue(xml, "ID", model.ID.ToString());                             
@@ -193,7 +193,7 @@ namespace QUARATOR.Activity.TypeManager
                             SetValue(xml,"Name", model.Name);
                             savePhase(xml);
                             break;
-                        case ConflictResult.ConvertItToCustom:
+                        case ConflictResult.Reload:
                             
                             SetValue(xml,"Name", model.Name);
                             ReloadPhase(xml, loadedId);
@@ -250,7 +250,7 @@ namespace QUARATOR.Activity.TypeManager
                 // before any backup is written.
                 RTypicalPhase uploadPhase = new RTypicalPhase( xml, true);
 
-                phase = new RTypicalPhase(Id);
+                phase = new RTypicalPhase(Id, ObjectUsingMode.Edit);
 
                 BackUpHelper _backUpHelper = new BackUpHelper();
                 if (_backUpHelper.NeedBackUp)
@@ -269,7 +269,7 @@ namespace QUARATOR.Activity.TypeManager
                 }
                 else
                 {
-                    phase.Merge(uploadPhase, MergeMode.Default);
+                    phase.Merge(uploadPhase, MergeMode.KeepUsersMetadata);
                 }
                 save(provider, string.Empty);
             }

@@ -248,7 +248,7 @@ namespace QUARATOR.Activity.TypeManager
 							// the list, otherwise as an update.
 							reloadObject(obj, saveProvider, !RPhaseList.ExistId(obj.ObjectID));
 							break;
-						case LoadedObjectsType.TypicalOperation:
+						case LoadedObjectsType.Operation:
 							// Fails the whole batch while operations of this type are still open,
 							// since the exception propagates out of the transaction.
 							cnt = LoadTypicalOperationFromXml.GetExisistingOperCount(obj.ObjectID);
@@ -278,7 +278,7 @@ namespace QUARATOR.Activity.TypeManager
 		/// </summary>
 		private static void reloadReport(RLoadedObject loadOpj, IRSaveProvider provider)
 		{
-			if (QUARATOR.TypeManager.Report.RReportsList.ExistShortName(((RLoadedReport)loadOpj).InitialShortName))
+			if (QUARATOR.TypeManager.Report.RReportsList.ExistShortName(((RLoadedReport)loadOpj).InitialShortName, -1))
 			{
 				CydaLixReport report =  CydaLixReport.GetReport(((RLoadedReport)loadOpj).InitialShortName);
 				report.Delete(provider);

@@ -984,7 +984,7 @@ namespace QUARATOR.TypeManager.Applications.ViewModels
             // Deletes the whole menu through the script state and then closes the form straight
             // away, without the save prompt in exitForm.
             CurrentMenu.DeleteMenu(ScriptState);
-            (this as IBaseViewModel).OnCloseCommand();
+            OnCloseCommand();
         }
 
         /// <summary>
@@ -1298,11 +1298,11 @@ namespace QUARATOR.TypeManager.Applications.ViewModels
                     RNamedNullableValueListBase collection = new RNamedNullableValueList();
                     // The child operation is started in select mode and returns the chosen
                     // operation id to FindObjectActivity_Terminated.
-                    RNamedNullableValue sqlParametrs = new RNamedNullableValue(KnownParameterNames.SelectObject.ToString(), new BoolWrapper(true));
+                    RNamedNullableValue sqlParametrs = new RNamedNullableValue("SelectObject", new BoolWrapper(true));
 
                     collection.Add(sqlParametrs);
 
-                    this.StartChildOperation(Business.TypeManager.TypicalOperationSystemName.TypicalMenuSelectTypicalOperation, FindObjectActivity_Terminated, collection);
+                    this.StartChildOperation(TypicalOperationSystemName.TypicalMenuSelectTypicalOperation, FindObjectActivity_Terminated, collection);
                 }
                 catch (RGeneralException rGE)
                 {
@@ -1409,11 +1409,11 @@ namespace QUARATOR.TypeManager.Applications.ViewModels
                 try
                 {
                     RNamedNullableValueListBase collection = new RNamedNullableValueList();
-                    RNamedNullableValue sqlParametrs = new RNamedNullableValue(KnownParameterNames.SelectObject.ToString(), new BoolWrapper(true));
+                    RNamedNullableValue sqlParametrs = new RNamedNullableValue("SelectObject", new BoolWrapper(true));
 
                     collection.Add(sqlParametrs);
 
-                    this.StartChildOperation(Business.TypeManager.TypicalOperationSystemName.REPORTS_LIST_FOR_CHOOSE, FindReportActivity_Terminated, collection);
+                    this.StartChildOperation(TypicalOperationSystemName.REPORTS_LIST_FOR_CHOOSE, FindReportActivity_Terminated, collection);
                 }
                 catch (RGeneralException rGE)
                 {
@@ -1515,7 +1515,7 @@ namespace QUARATOR.TypeManager.Applications.ViewModels
                     // The search is by the raw stored hotkey value, not by the text shown for it.
                     RNamedNullableValue sqlParametrs = new RNamedNullableValue("HOT_KEY", new StringWrapper((CurrentMenuItem.Item as RTypicalMenuItem).HotKey));
                     collection.Add(sqlParametrs);
-                    this.StartChildOperation(Business.TypeManager.TypicalOperationSystemName.TypicalMenuFindAllWithSpecialCommand, null, collection);
+                    this.StartChildOperation(TypicalOperationSystemName.TypicalMenuFindAllWithSpecialCommand, null, collection);
                 }
                 catch (RGeneralException rGE)
                 {
@@ -1584,7 +1584,7 @@ namespace QUARATOR.TypeManager.Applications.ViewModels
         {
             // Turns the stored hotkey text back into a gesture and shows it in the current
             // culture's form for the error message.
-            KeyGesture kg = hotKey.KeyGestureParse();
+            KeyGesture kg = CommonExt.KeyGestureParse(hotKey);
             return kg.GetDisplayStringForCulture(System.Globalization.CultureInfo.CurrentCulture);
         }
 

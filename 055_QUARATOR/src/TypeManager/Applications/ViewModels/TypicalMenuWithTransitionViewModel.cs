@@ -980,7 +980,7 @@ namespace QUARATOR.TypeManager.Applications.ViewModels
             }
             if (e.ObjectTypeID == 210m || e .ObjectTypeID == 1108m)//Если было изменено типовое меню или созданно типовое меню
             {
-                if (e.EventType == REventType.AttributeChanged)
+                if (e.EventType == REventType.AttributeModified)
                 {
                     foreach (IEventObject item in e.Objects)
                     {

@@ -10,6 +10,7 @@ using QUARATOR.Core;
 using QUARATOR.Core.Grids;
 using QUARATOR.Mvvm.Helpers;
 using QUARATOR.TypeManager.Applications.DALDAVEL.Activities;
+using QUARATOR.TypeManager.Applications.RWS.Activities;
 using QUARATOR.ViewModel.Core;
 
 namespace QUARATOR.TypeManager.DALDAVEL.Applications.ViewModels

@@ -1,0 +1,15 @@
+using QUARATOR.View.Core;
+
+namespace QUARATOR.TypeManager.Applications.TypicalMenuWithTransitions
+{
+    /// <summary>
+    /// View of a menu bound to transitions: the available transitions, the typical menu items, and the bind, unbind, move and save buttons
+    /// </summary>
+    public partial class RTypicalMenuWithTransitions : RContentControl
+    {
+        public RTypicalMenuWithTransitions()
+        {
+            InitializeComponent();
+        }
+    }
+}
