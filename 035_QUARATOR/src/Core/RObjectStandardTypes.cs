@@ -462,6 +462,8 @@ namespace QUARATOR.Core
         RUnifiedOSPEntry = -26022,
         TrustManagement = -26541,
         RD_STP_DOC__BAIL_PLAT_POR = -26542,
+        // The owner of the trust over the servicing of an account: the current transaction
+        CurrentTransaction = -26850,
 
         /// <summary>
         /// Code 10080, the highest value in the 100xx range.

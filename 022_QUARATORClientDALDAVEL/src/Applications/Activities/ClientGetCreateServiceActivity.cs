@@ -17,6 +17,8 @@ namespace QUARATOR.Client.DALDAVEL.Applications.Activities
     /// </summary>
     public interface IClientGetCreateServiceActivity : IClientEditActivity
     {
+        bool ReadOnly { get; }
+        bool NeedValidateClient { get; }
     }
 
     /// <summary>

@@ -845,7 +845,11 @@ namespace QUARATOR.Business.TypeManager
         ExecMapPlatPorAndReestrOperation = -26642,
         AssignRegistryToCalculationWithCreatingDocument = -26643,
         AssignUnitsToCalculationWithCreatingDocument = -26644,
-        RegAssignWorkPlaceOperation = -26645
+        RegAssignWorkPlaceOperation = -26645,
+        // The client verification screen's view of the verified client in the integrated client base; its code is not given in the code
+        ClientIntegrated_Object_List_Show_View = -25350,
+        // The right to delete a saved identity document of a client; its code is not given in the code
+        WorkWithIdentDocument = -25351
 
     }
 }

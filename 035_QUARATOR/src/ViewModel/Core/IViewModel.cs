@@ -107,6 +107,11 @@ namespace QUARATOR.ViewModel.Core
         /// Opened to check the object; read only. Its code is not given; this value matches no real mode.
         /// </summary>
         Check = -20006,
+
+        // The property screen's mode that shows the record of the operation's document without saving it; its code is not given in the code
+        emWithoutSave = -26851,
+        // The payment order and register matching screen's view of its table ("0-просмотр")
+        Table = ViewObject,
     }
 
     /// <summary>

@@ -1,0 +1,15 @@
+using QUARATOR.View.Core;
+
+namespace QUARATOR.Client.DALDAVEL.Presentation
+{
+    /// <summary>
+    /// View of the natural person's card: the name, birth date, INN, sex and residence, the stop-lists the client is in, and the save and close buttons
+    /// </summary>
+    public partial class ClientView : RContentControl
+    {
+        public ClientView()
+        {
+            InitializeComponent();
+        }
+    }
+}
