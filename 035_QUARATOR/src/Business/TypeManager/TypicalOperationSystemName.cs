@@ -857,7 +857,11 @@ namespace QUARATOR.Business.TypeManager
         LegalSearch = -21806,
         LegalAdd = -21807,
         Общий_список_субъектов = -21808,
-        IncaseOfPaymentContractClientDefined = -21809
+        IncaseOfPaymentContractClientDefined = -21809,
+        // The client verification screen's view of the verified client in the integrated client base; its code is not given in the code
+        ClientIntegrated_Object_List_Show_View = -25350,
+        // The right to delete a saved identity document of a client; its code is not given in the code
+        WorkWithIdentDocument = -25351
 
     }
 }
