@@ -43,6 +43,8 @@ namespace QUARATOR.Core
         SHORTSTRING = String, DOUBLE = Number, Float = Number,
         // A parameter the operation reads as the arguments of a function, written as text
         Function = String,
+        // A data parameter of the operation, its value written as text
+        DataParameter = String,
         // The kinds by the tables of the operation parameters that hold their values: N01 text, N02 numbers, N03 dates
         Type_N01 = String, Type_N02 = Number, Type_N03 = DateTime,
 

@@ -20,6 +20,22 @@ namespace QUARATOR.Business.Card
         /// <summary>
         /// Personalization of a payment package; its number is not given in the code
         /// </summary>
-        PersonalizationPaymentPackage = unchecked((uint)-24113)
+        PersonalizationPaymentPackage = unchecked((uint)-24113),
+        /// <summary>
+        /// Bringing non-personal cards up to date; its number is not given in the code
+        /// </summary>
+        First = unchecked((uint)-24200),
+        /// <summary>
+        /// Проверять корректность заведенных данных; its number is not given in the code
+        /// </summary>
+        Validate = unchecked((uint)-24201),
+        /// <summary>
+        /// Отсекать некорректные карты; its number is not given in the code
+        /// </summary>
+        CutInvalid = unchecked((uint)-24202),
+        /// <summary>
+        /// The mode a repeated run takes after the invalid cards are removed; its number is not given in the code
+        /// </summary>
+        Default = unchecked((uint)-24203)
     }
 }

@@ -628,9 +628,9 @@ namespace QUARATOR.Card.DALDAVEL.Application.ViewModels
 					_objReversalTypes = QUARATOR.Core.EnumUtility.GetDictionary<ReversalType>();
 				}
 
-				// Reading the list resets ReversalType to Reversal every time, and raises a change
+				// Reading the list resets ReversalType to Full every time, and raises a change
 				// notification.
-				ReversalType = ReversalType.Reversal;
+				ReversalType = ReversalType.Full;
 				return _objReversalTypes;
 			}
 		}

@@ -53,7 +53,7 @@ namespace QUARATOR.CardFile.Applications.Activities
                 {
                     // The enum is cast to decimal because NumberWrapper holds a decimal, and the
                     // WorkMode property casts it back.
-                    objWorkMode = new NumberWrapper((decimal)WorkModeType.CreateAndSelect);
+                    objWorkMode = new NumberWrapper((decimal)QUARATOR.Core.WorkModeType.CreateAndSelect);
                 }
                 return objWorkMode;
             }
@@ -84,13 +84,13 @@ namespace QUARATOR.CardFile.Applications.Activities
         /// Рабочий режим
         /// от режима зависит действия с первичным документом карты
         /// </summary>
-        public WorkModeType WorkMode
+        public QUARATOR.Core.WorkModeType WorkMode
         {
             get
             {
                 // This is always safe to unwrap, because the WorkModeID getter never returns a
                 // null value.
-                return (WorkModeType)WorkModeID.Value.Value;
+                return (QUARATOR.Core.WorkModeType)WorkModeID.Value.Value;
             }
         }
 
@@ -148,8 +148,8 @@ namespace QUARATOR.CardFile.Applications.Activities
             }
             // Only CreateAndSelect and AutoCreateAndSelect are accepted. A missing mode counts as
             // CreateAndSelect because of the getter default, so it passes this check.
-            if (WorkModeID.Value != (int)WorkModeType.CreateAndSelect &&
-                WorkModeID.Value != (int)WorkModeType.AutoCreateAndSelect)
+            if (WorkModeID.Value != (int)QUARATOR.Core.WorkModeType.CreateAndSelect &&
+                WorkModeID.Value != (int)QUARATOR.Core.WorkModeType.AutoCreateAndSelect)
             {
                 // The error argument is the numeric mode followed by the parameter name, with ^ as
                 // the separator. For example, a mode of 5 gives "5^РежимРаботы^".

@@ -74,7 +74,7 @@ namespace QUARATOR.Address.DALDAVEL.Presentation
                 {
                     this.scheduleToEdit = new RObjectSchedule(true);
                     this.matchScheduleRecords = new Dictionary<RScheduleRange, RScheduleRange>();
-                    this.scheduleToEdit.CloneFrom(scheduleTemplate.Schedule, this.matchScheduleRecords);
+                    this.scheduleToEdit.CloneFrom(scheduleTemplate.Schedule, this.matchScheduleRecords, false);
                 }
                 return scheduleToEdit;
             }

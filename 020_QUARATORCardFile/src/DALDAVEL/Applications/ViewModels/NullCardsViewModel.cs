@@ -247,7 +247,7 @@ namespace QUARATOR.CardFile.DALDAVEL.Applications.ViewModels
             }
             // Validation and change tracking run on the UI thread because they update bound state;
             // this method may be called off that thread.
-            Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(
+            System.Windows.Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(
             () =>
             {
                 doc.Validate();

@@ -72,22 +72,22 @@ namespace QUARATOR.Address.DALDAVEL.Applications.Activities
             // Режим просмотра
 			if (WorkRegime.Value == 0m)
 			{
-                this.ViewModel.As<RAddressReferenceBookViewModel>().IsCreateNew = false;
-                this.ViewModel.As<RAddressReferenceBookViewModel>().IsEditable = false;
+                ((RAddressReferenceBookViewModel)this.ViewModel).IsCreateNew = false;
+                ((RAddressReferenceBookViewModel)this.ViewModel).IsEditable = false;
 			}
             // Режим редактирования
 			else if (WorkRegime.Value == 1m)
 			{
-                this.ViewModel.As<RAddressReferenceBookViewModel>().IsCreateNew = false;
-                this.ViewModel.As<RAddressReferenceBookViewModel>().IsEditable = true;
+                ((RAddressReferenceBookViewModel)this.ViewModel).IsCreateNew = false;
+                ((RAddressReferenceBookViewModel)this.ViewModel).IsEditable = true;
 			}
             // Режим создания нового
             else if (WorkRegime.Value == 2m)
             {
-                this.ViewModel.As<RAddressReferenceBookViewModel>().IsCreateNew = true;
-                this.ViewModel.As<RAddressReferenceBookViewModel>().IsEditable = true;
+                ((RAddressReferenceBookViewModel)this.ViewModel).IsCreateNew = true;
+                ((RAddressReferenceBookViewModel)this.ViewModel).IsEditable = true;
 
-                this.ViewModel.As<RAddressReferenceBookViewModel>().NewAddressReferenceBookElementType = this.NewObjectType.Value;
+                ((RAddressReferenceBookViewModel)this.ViewModel).NewAddressReferenceBookElementType = this.NewObjectType.Value;
             }
 
 			base.OnStarting(activityParameters);

@@ -60,7 +60,7 @@ namespace QUARATOR.Address.DALDAVEL.Applications.Activities
                     Terminate();
                 }
                 else
-                    this.ViewModel.As<RAddressReferenceBookChangeHierarhyViewModel>().AddressReferenceBookCollection.Add(RBusinessObjectFactory.Current.GetObject(doc.As<IDraftOperationDocument>().PrimaryObjectID, doc.PrimaryObjectTypeID) as RAddressReferenceBookElement);
+                    ((RAddressReferenceBookChangeHierarhyViewModel)this.ViewModel).AddressReferenceBookCollection.Add(RBusinessObjectFactory.Current.GetObject(((IDraftOperationDocument)doc).PrimaryObjectID, doc.PrimaryObjectTypeID) as RAddressReferenceBookElement);
             }
 
 			base.OnStarting(activityParameters);

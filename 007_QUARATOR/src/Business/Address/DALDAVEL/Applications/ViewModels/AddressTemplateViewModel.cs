@@ -43,7 +43,7 @@ namespace QUARATOR.Business.Address.DALDAVEL.Applications.ViewModels
             {
                 AddressTemplateActivity activity = this.Activity as AddressTemplateActivity;
                 AddressTemplateView view = activity.View as AddressTemplateView;
-                return view.FindFirstChildElement<DataGrid>();
+                return Helper.FindFirstChildElement<DataGrid>(view);
             }
         }
         private RAddressTemplate _AddressTemplate;

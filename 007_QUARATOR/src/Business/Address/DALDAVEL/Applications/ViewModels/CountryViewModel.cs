@@ -214,46 +214,46 @@ namespace QUARATOR.Business.Address.DALDAVEL.Applications.ViewModels
         }
 
         /// <summary>
-        /// Each BitN label maps to Setting(N+1), so Bit0 shows Setting1's name.
+        /// Each BitN label shows the name of the setting bit BitN.
         /// </summary>
         public string Bit0
         {
-            get { return RCountryExtSettingName(RCountry.RCountryExtSetting.Setting1); }
+            get { return RCountryExtSettingName(RCountry.RCountryExtSetting.Bit0); }
         }
 
         public string Bit1
         {
-            get { return RCountryExtSettingName(RCountry.RCountryExtSetting.Setting2); }
+            get { return RCountryExtSettingName(RCountry.RCountryExtSetting.Bit1); }
         }
 
         public string Bit2
         {
-            get { return RCountryExtSettingName(RCountry.RCountryExtSetting.Setting3); }
+            get { return RCountryExtSettingName(RCountry.RCountryExtSetting.Bit2); }
         }
 
         public string Bit3
         {
-            get { return RCountryExtSettingName(RCountry.RCountryExtSetting.Setting4); }
+            get { return RCountryExtSettingName(RCountry.RCountryExtSetting.Bit3); }
         }
 
         public string Bit4
         {
-            get { return RCountryExtSettingName(RCountry.RCountryExtSetting.Setting5); }
+            get { return RCountryExtSettingName(RCountry.RCountryExtSetting.Bit4); }
         }
 
         public string Bit5
         {
-            get { return RCountryExtSettingName(RCountry.RCountryExtSetting.Setting6); }
+            get { return RCountryExtSettingName(RCountry.RCountryExtSetting.Bit5); }
         }
 
         public string Bit6
         {
-            get { return RCountryExtSettingName(RCountry.RCountryExtSetting.Setting7); }
+            get { return RCountryExtSettingName(RCountry.RCountryExtSetting.Bit6); }
         }
 
         public string Bit7
         {
-            get { return RCountryExtSettingName(RCountry.RCountryExtSetting.Setting8); }
+            get { return RCountryExtSettingName(RCountry.RCountryExtSetting.Bit7); }
         }
         
         protected override void OnOkCommand()
