@@ -4,7 +4,7 @@ using ICSharpCode.AvalonEdit.Document;
 
 namespace ICSharpCode.AvalonEdit.Editing
 {
-    public class TextArea
+    public class TextArea : System.Windows.Controls.Control
     {
         public TextArea()
         {

@@ -13,5 +13,7 @@ namespace QUARATOR.Collection
 		Finished = Filled, ErrorInFill = FilledWithException, Error = FilledWithException,
 		// Names that the data grid uses
 		InitContext = Created, RunAsync = Filling, Loaded = Filled, Sleep = PartlyFilled,
-		Loading = Filling}
+		Loading = Filling,
+		// Names that the report editor uses
+		Primary = Created, Busy = Filling}
 }

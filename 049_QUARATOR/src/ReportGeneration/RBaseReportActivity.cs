@@ -526,7 +526,7 @@ namespace QUARATOR.ReportGeneration
             base.OnStarted();
 
             // The view model is bound to WPF, so it is initialised synchronously on the UI thread.
-            Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, new ThreadStart(() =>
+            System.Windows.Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, new ThreadStart(() =>
                 {
                     MyViewModel.OpenSavedFile = OpenSavedFileBase;
                     // Default settings are applied only when no saved parameter string was passed

@@ -77,7 +77,7 @@ namespace QUARATOR.ReportGeneration
             QUARATOR.Reports.ReporEditorViewModel viewModel=null;
             // The view model is created on the UI thread, because the caller may be on another
             // thread and it is bound to WPF elements.
-            Application.Current.Dispatcher.Invoke(new System.Action(() => 
+            System.Windows.Application.Current.Dispatcher.Invoke(new System.Action(() => 
             {
                 bool New = false;
                 // A missing wrapper counts as false, but ReportID has no such check and must be

@@ -428,9 +428,9 @@ namespace QUARATOR.ReportGeneration
                 }
                 else
                 {
-                    CydaLixReport rep1 = CydaLixReport.LoadReport(r04rtcd1);
+                    CydaLixReport rep1 = CydaLixReport.LoadReport((string)r04rtcd1);
                     string file1 = CompareReportSqlModel.SaveSelectIntoTmpFile(rep1);
-                    CydaLixReport rep2 = CydaLixReport.LoadReport(r04rtcd2);
+                    CydaLixReport rep2 = CydaLixReport.LoadReport((string)r04rtcd2);
                     string file2 = CompareReportSqlModel.SaveSelectIntoTmpFile(rep2);
                     CompareObjectExt.StartWinMerge(file1, file2);
                 }

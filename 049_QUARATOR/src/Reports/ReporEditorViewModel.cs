@@ -2096,6 +2096,23 @@ namespace QUARATOR.Reports
       return !string.IsNullOrEmpty(Report.Query);
     }
 
+    string _templatesPath;
+    /// <summary>
+    /// The reports' directory of the configuration, where the template files lie.
+    /// </summary>
+    string TemplatesPath
+    {
+      get
+      {
+        Helper.GetConfigFileDirectory(Helper.ConfigReportDirName, out _templatesPath);
+        return _templatesPath;
+      }
+    }
+    bool TemplatesPathValid
+    {
+      get { return System.IO.Directory.Exists(TemplatesPath); }
+    }
+
     ICommand selectTemplateFormCommand;
     public ICommand SelectTemplateFormCommand
     {
@@ -2187,6 +2204,22 @@ namespace QUARATOR.Reports
           autoGenerateColumnCommand = new RDelegateCommand(this.AutoGenerateColumn, this.CanAutoGenerateColumn);
         return autoGenerateColumnCommand;
       }
+    }
+
+    CYDALIXCollection _sqlCollection;
+    /// <summary>
+    /// The collection of the report's query; cleared, it is made afresh from the report on the
+    /// next read.
+    /// </summary>
+    CYDALIXCollection SqlCollection
+    {
+      get
+      {
+        if (_sqlCollection == null && Report != null)
+          _sqlCollection = new CYDALIXCollection(Report);
+        return _sqlCollection;
+      }
+      set { _sqlCollection = value; }
     }
 
     /// <summary>
@@ -2479,17 +2512,17 @@ namespace QUARATOR.Reports
               short30 = short30.Substring(0, 59);
             parameter.Caption = short30;
 
-            parameter.ParameterType = column.ColumnType;
+            parameter.ParameterType = (CYDALIXParameterType)column.ColumnType;
 
             if (column.IsObjectID)
             {
-              parameter.ParameterRole = CydaLixParameterRole.ObjectId;
+              parameter.ParameterRole = CydaLixParameterRole.ObjectID;
             }
             else
             {
               if (column.IsObjectType)
               {
-                parameter.ParameterRole = CydaLixParameterRole.ObjectTypeSelect;
+                parameter.ParameterRole = CydaLixParameterRole.ObjectType;
               }
             }
             SelectedParameter = parameter;
@@ -2569,7 +2602,7 @@ namespace QUARATOR.Reports
       if (resultcollection != null)
       {
         decimal Id = Convert.ToDecimal(resultcollection[0]);
-        Application.Current.Dispatcher.BeginInvoke(new Action(() =>
+        System.Windows.Application.Current.Dispatcher.BeginInvoke(new Action(() =>
         {
           RReportParameter added = Report.AddGeneralParameter(Id);
           added.New = true;
@@ -2631,7 +2664,7 @@ namespace QUARATOR.Reports
       if (collectionView == null)
         return;
       collectionView.CommitEdit();
-      Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new ThreadStart(collectionView.Refresh));
+      System.Windows.Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new ThreadStart(collectionView.Refresh));
     }
 
     bool CanDeleteParameter()
@@ -3060,7 +3093,7 @@ namespace QUARATOR.Reports
       switch (_startedCommand)
       {
         case "":
-          _oldSelectedParameter.ParamReport = RTypePull.GetMetadataType(RObjectStandardTypes.Reports) as IReport;
+          _oldSelectedParameter.ParamReport = RTypePull.GetMetadataType(RObjectStandardTypes.Report) as IReport;
           break;
         case "report":
         case "SelectValuesReport":
@@ -3103,7 +3136,7 @@ namespace QUARATOR.Reports
         {
           decimal selectedObjId = Convert.ToDecimal(act.IdSelectedObject.Value);
 
-          Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, new ThreadStart(
+          System.Windows.Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, new ThreadStart(
             () =>
             {
               if (_oldSelectedParameter != null)
@@ -3319,7 +3352,7 @@ namespace QUARATOR.Reports
           string transSourceName = RReportsList.GetShortName(act.IdSelectedObject.Value.Value);
           CydaLixReport rep = CydaLixReport.GetReport(transSourceName);
 
-          Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, new ThreadStart(
+          System.Windows.Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, new ThreadStart(
             () =>
             {
               if (rep.Transitions.Count == 0)
@@ -3422,7 +3455,7 @@ namespace QUARATOR.Reports
           newTransition.New = true;
           // The selection is cleared before the add and set after the refresh, so the detail
           // panels are rebuilt for the new transition.
-          Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, new ThreadStart(
+          System.Windows.Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, new ThreadStart(
             () =>
             {
               SelectedTransition = null;
@@ -3639,7 +3672,9 @@ namespace QUARATOR.Reports
           //проверка ошибок и или предупреждений.
           if (Report.AllErrorsAndWarnings.Count > 0)
           {
-            Boolean can = ShowErrors(Report.AllErrorsAndWarnings);
+            RErrorCollection allErrors = new RErrorCollection();
+            allErrors.AddRange(Report.AllErrorsAndWarnings);
+            Boolean can = ShowErrors(allErrors);
             if (!can)
               return;
           }
@@ -3950,7 +3985,7 @@ namespace QUARATOR.Reports
     /// </summary>
     protected override void OnClose()
     {
-      if (Application.Current.Dispatcher.CheckAccess())
+      if (System.Windows.Application.Current.Dispatcher.CheckAccess())
       {
         if (_forms != null)
         {
@@ -4011,7 +4046,7 @@ namespace QUARATOR.Reports
         base.OnClose();
         return;
       }
-      Application.Current.Dispatcher.BeginInvoke(new Action(() =>
+      System.Windows.Application.Current.Dispatcher.BeginInvoke(new Action(() =>
       {
         base.OnClose();
       }));
@@ -4092,7 +4127,7 @@ namespace QUARATOR.Reports
 
         // The file is written in code page 1251 to the current directory, not to the executable's
         // directory.
-        File.WriteAllText(Directory.GetCurrentDirectory() + "/" + fieldsDescriptionFile, str, Encoding.GetEncoding(1251));
+        File.WriteAllText(System.IO.Directory.GetCurrentDirectory() + "/" + fieldsDescriptionFile, str, Encoding.GetEncoding(1251));
       }
     }
     #endregion //общие процедуры

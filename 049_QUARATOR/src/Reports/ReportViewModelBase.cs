@@ -9,7 +9,7 @@ namespace QUARATOR.Reports
     /// Модель представления, работающая с одним отчетом. Opened by a report id or short name, it
     /// loads the report: for editing straight from the database, otherwise from the report cache.
     /// </summary>
-    public abstract class ReportViewModelBase : RBaseEditableViewModel
+    public abstract class ReportViewModelBase : RBaseEditablePhaseViewModel
     {
         /// <summary>
         /// The report; a screen that overrides Report keeps it here too.

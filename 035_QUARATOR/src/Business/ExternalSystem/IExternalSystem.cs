@@ -39,6 +39,9 @@ namespace QUARATOR.Business.ExternalSystem
         // The systems of valuable papers; a bit no member uses, as the code gives no filter
         // position for it
         ValuablePapers = 32768,
+        // The subscriber systems of the request form's list; a bit no member uses, as the code gives
+        // no filter position for it
+        IsAbonet = 65536,
     }
 
     /// <summary>

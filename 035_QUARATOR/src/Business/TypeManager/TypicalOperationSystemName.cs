@@ -845,7 +845,12 @@ namespace QUARATOR.Business.TypeManager
         ExecMapPlatPorAndReestrOperation = -26642,
         AssignRegistryToCalculationWithCreatingDocument = -26643,
         AssignUnitsToCalculationWithCreatingDocument = -26644,
-        RegAssignWorkPlaceOperation = -26645
+        RegAssignWorkPlaceOperation = -26645,
+        // The report editor's rights to run a report into a table and through the report master,
+        // and the request form's bank search in the registry of objects; their codes are not given in the code
+        ReportTable = -27800,
+        ReportMaster = -27801,
+        RFMReestrObject = -27802
 
     }
 }

@@ -186,12 +186,12 @@ namespace QUARATOR.ReportGeneration.Mapping
                 _selectedExternalSystem = value;
                 if (_selectedExternalSystem == null)
                 {
-                    AddError(() => SelectedExternalSystem, "не определено имя внешней системы");
+                    AddError("SelectedExternalSystem", "не определено имя внешней системы");
                 }
                 else 
                 {
                     if (Request != null) Request.OIDB = _selectedExternalSystem.ID;
-                    RemoveError(() => SelectedExternalSystem);
+                    RemoveError("SelectedExternalSystem");
                 }
                 RaisePropertyChanged(() => SelectedExternalSystem);
             }
