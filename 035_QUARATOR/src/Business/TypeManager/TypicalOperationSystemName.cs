@@ -861,7 +861,12 @@ namespace QUARATOR.Business.TypeManager
         // The client verification screen's view of the verified client in the integrated client base; its code is not given in the code
         ClientIntegrated_Object_List_Show_View = -25350,
         // The right to delete a saved identity document of a client; its code is not given in the code
-        WorkWithIdentDocument = -25351
+        WorkWithIdentDocument = -25351,
+        // The report editor's rights to run a report into a table and through the report master,
+        // and the request form's bank search in the registry of objects; their codes are not given in the code
+        ReportTable = -27800,
+        ReportMaster = -27801,
+        RFMReestrObject = -27802
 
     }
 }
