@@ -27,17 +27,18 @@ namespace QUARATOR.ReportGeneration.ReportEditor.TestReport
     }
 
     /// <summary>
-    /// Checks a report test can run; the flag is stored per RReportTest.
+    /// Checks of a report test; each takes a bit of its own, as the test settings set and clear them
+    /// one by one.
     /// </summary>
     public enum RRunReportTestFlag
     {
-        CheskMainSql,
-        CheskParamSql,
-        CheskAllForm,
-        CheskFormExist,
-        CheskXamlForm,
-        CheskCrystalForm,
-        CheskGuptaForm,
-        CheskTransitions
+        CheskMainSql = 1,
+        CheskParamSql = 2,
+        CheskAllForm = 4,
+        CheskFormExist = 8,
+        CheskXamlForm = 16,
+        CheskCrystalForm = 32,
+        CheskGuptaForm = 64,
+        CheskTransitions = 128
     }
 }
