@@ -54,6 +54,7 @@ namespace QUARATOR.Core.Properties
 						"<component interfaceName=\"QUARATOR.Activity.Core.IWaitTransactionActivity\" realizationType=\"QUARATOR.Activity.Core.RWaitTransactionActivity\" isSingleton=\"false\"/>" +
 						"<component interfaceName=\"QUARATOR.Activity.OperationEngine.IOperationEngineActivity\" realizationType=\"QUARATOR.Activity.OperationEngine.ROperationEngineActivity\" isSingleton=\"false\"/>" +
 						"<component interfaceName=\"QUARATOR.Business.TypeManager.Report.IDataGridActivity\" realizationType=\"QUARATOR.CoreActivities.DataGrid.DataGridActivity\" isSingleton=\"false\"/>" +
+						"<component interfaceName=\"QUARATOR.Activity.ReportGeneration.IFilterActivity\" realizationType=\"QUARATOR.Activity.ReportGeneration.RFilterActivity\" isSingleton=\"false\"/>" +
 						"<component interfaceName=\"QUARATOR.Documents.DALDAVEL.Applications.Activities.ILegalTrustEditServiceActivity\" realizationType=\"QUARATOR.Documents.DALDAVEL.Applications.Activities.LegalTrustServiceActivity\" isSingleton=\"false\"/>" +
 						"<component interfaceName=\"QUARATOR.Client.DALDAVEL.Applications.Activities.INaturalClientSimpleViewActivity\" realizationType=\"QUARATOR.Client.DALDAVEL.Applications.Activities.ClientDetailsActivity\" isSingleton=\"false\"/>" +
 						"<component interfaceName=\"QUARATOR.Interfaces.IMetricViewActivity\" realizationType=\"QUARATOR.TypeManager.DALDAVEL.Applications.Activities.MetricViewActivity\" isSingleton=\"false\"/>" +
