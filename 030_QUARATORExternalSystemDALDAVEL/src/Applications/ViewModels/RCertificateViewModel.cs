@@ -365,7 +365,7 @@ namespace QUARATOR.ExternalSystem.DALDAVEL.Applications.ViewModels
             {
                 if (objExternalSystemConstantNames == null)
                 {
-                    var standardCollection = from entry in RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.ExternalSystemConstantNames)
+                    var standardCollection = from entry in RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.ExternalSystems)
                                              orderby entry.Name ascending
                                              select entry;
                     objExternalSystemConstantNames = new RStandardCollection(standardCollection);

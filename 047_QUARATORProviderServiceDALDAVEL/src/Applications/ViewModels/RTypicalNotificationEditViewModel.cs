@@ -480,7 +480,7 @@ namespace QUARATOR.ProviderService.DALDAVEL.Applications.ViewModels
                 if (this.notificationEventTypes == null)
                 {
                     // "Извещение об исполненном событии"
-                    var notificationEventType = this.MetadataManager.GetBusinessMetadataType(953);
+                    var notificationEventType = REnvironment.Current.SystemPreferences.MetadataManager.GetBusinessMetadataType(953);
                     // The parent type itself is left out, so only its real child types can be
                     // chosen, ordered by name.
                     this.notificationEventTypes = notificationEventType.AllRealChildrenTypes.Where(t => t.ID != 953).OrderBy(t => t.Name).ToList();
