@@ -353,6 +353,8 @@ namespace QUARATOR.Collection
 		// The sources of a request to the financing structure (FBS); its collection id is not given in the code
 		FBS_QuerySourceType = -26636,
 		// The modes of keeping collected e-mail notification messages; its collection id is not given in the code
-		EmailNotificationKeepingMessageMode = -22887
+		EmailNotificationKeepingMessageMode = -22887,
+		// The bank's rate types that a normative rate takes; its collection id is not given in the code
+		BANK_RATE = -23804
 	}
 }

@@ -56,7 +56,7 @@ namespace QUARATOR.BankTopology.DALDAVEL.Applications.Activities
 			// Условия "При создании одного документа самого создаваемого подразделения".
 
 			// Проверка условий создания драфта.
-			if (depEditViewModel.WorkMode != QUARATOR.BankTopology.DALDAVEL.Applications.ViewModels.WorkModes.Create)
+			if (depEditViewModel.WorkMode != QUARATOR.BankTopology.DALDAVEL.Applications.ViewModels.WorkModes.Created)
 			{
 				// Открытие диалога допускается если документ был создан одни и только один
 				if (ScriptState.OperationDocuments.Count == 0 || ScriptState.OperationDocuments.Count > 1)
@@ -69,7 +69,7 @@ namespace QUARATOR.BankTopology.DALDAVEL.Applications.Activities
 			}
 
 			// Для подразделений с кодами типов с CreateDepartmentStatusCode > 130
-			if (depEditViewModel.WorkMode == QUARATOR.BankTopology.DALDAVEL.Applications.ViewModels.WorkModes.Create)
+			if (depEditViewModel.WorkMode == QUARATOR.BankTopology.DALDAVEL.Applications.ViewModels.WorkModes.Created)
 			{
 				// Create mode requires the type code of the new department; without it Z0211 is
 				// recorded.

@@ -23,12 +23,12 @@ namespace QUARATOR.BankTopology.DALDAVEL.Applications.Activities
 		{
 			// Opens the department list screen; this stage performs no mode or document checks
 			// before showing it.
-			return new DepsViewModel(this);
+			return new DepsChangeViewModel(this);
 		}
 
 		protected override QUARATOR.View.Core.IView OnGetView()
 		{
-			return new DepsView();
+			return new DepsChangeView();
 		}
 
 

@@ -213,7 +213,7 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.ViewModels
                 // re-wrapped sorted by name.
                 if (this.rateTypeCollection == null)
                 {
-                    var userCollection = RUserCollectionPull.GetUserCollection(RUserCollectionTypes.TYPE_FOUR_HUNDRED_AND_TWENTY);
+                    var userCollection = RUserCollectionPull.GetUserCollection(RUserCollectionTypes.NormiliseInterestRates);
                     this.rateTypeCollection = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.BANK_RATE);
 
                     // Items are added to the pooled standard collection before it is replaced with
