@@ -68,7 +68,7 @@ namespace QUARATOR.Business.Accounting
 
         }
         
-        public static RCalcSumCollection MakeAccountingSums(IRSaveProvider p_objConnection, IOperationDocument p_objOperDoc, bool p_bIgnoreWarnings, decimal? p_nDCID, decimal? p_nDCTP)
+        public static RCalcSumCollection MakeAccountingSums(IRSaveProvider p_objConnection, IOperationDocument p_objOperDoc, bool p_bIgnoreWarnings, decimal? p_nDCID = null, decimal? p_nDCTP = null)
         {
             RCalcSumCollection p_objRes = null;
 

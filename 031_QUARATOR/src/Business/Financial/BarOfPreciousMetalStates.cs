@@ -5,6 +5,8 @@ namespace QUARATOR.Business.Financial
         /// <summary>
         /// Only 1 is defined, so 0, the default of the enum, has no name.
         /// </summary>
-        Reserved = 1 // Зарезервированы
+        Reserved = 1, // Зарезервированы
+        // Picked for a deal; its database code is not given in the code
+        Pick = -23807
     }
 }

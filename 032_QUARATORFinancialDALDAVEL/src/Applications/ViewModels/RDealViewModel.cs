@@ -108,9 +108,9 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.ViewModels
 
                 //Действия для ФО
                 if (objDeal.TypeID != (long)DealType.FinGarbageAccept)
-                    objDeal.TreasureResidence = TreasureResidenceFlag.Treasure;
+                    objDeal.TreasureResidence = TreasureResidenceFlag.Yes;
                 else
-                    objDeal.TreasureResidence = TreasureResidenceFlag.NonTreasure;
+                    objDeal.TreasureResidence = TreasureResidenceFlag.No;
 
                 //Типовая ценность, по умолчанию выставляется первая найденная, чаще всего нужно выбрать другую
                 if (TreasureTypes.Count > 0)
