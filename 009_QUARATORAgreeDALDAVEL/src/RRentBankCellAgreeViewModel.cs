@@ -321,7 +321,7 @@ namespace QUARATOR.Agree.DALDAVEL
                 AgreeVM, tlmPrim.PrimaryMemberRole,
                 SafeCell, tlmPrim.SecondaryMemberRole,
                 REnvironment.Current.OperDate, default(DateTime?), REnvironment.Current.User, "",
-                RTypicalLinkMemberState.Open);
+                RTypicalLinkMemberState.Active);
             // добавим созданную связь в коллекцию связей
             AgreeVM.ObjectLinkCollection.Add(res);
 
@@ -357,7 +357,7 @@ namespace QUARATOR.Agree.DALDAVEL
                             RAccountTariffCollection tarifs = item.Tariffs;
                             foreach (RTarif tarif in tarifs)
                             {
-                                RTarifShemaCollection tss = tarif.Shemas;
+                                RAccountShemaCollection tss = tarif.Shemas;
                             }
                         }
                         // Загрузим тар. схемы счетов

@@ -5,6 +5,7 @@ using System.Windows;
 using QUARATOR.Activity.Core;
 using QUARATOR.Activity.OperationEngine;
 using QUARATOR.Agree.DALDAVEL;
+using QUARATOR.Agree.DALDAVEL.Application.ViewModels.LegalAgree;
 using QUARATOR.Agree.DALDAVEL.Application.Presentations.LegalAgree;
 using QUARATOR.Agree.DALDAVEL.Application.Presentations.PhysicAgree;
 using QUARATOR.Agree.Services;
@@ -765,6 +766,88 @@ namespace QUARATOR.Agree
                     // view.
                     return View;
             }
+        }
+        /// <summary>
+        /// Builds the agreement's view model by its type, as OnGetView picks the view, and hands it
+        /// the step's inputs: a legal entity's agreement through SetParamLegal, any other through
+        /// SetParamPhys. Unlisted types keep the base view model.
+        /// </summary>
+        protected override IViewModel OnGetViewModel()
+        {
+            RBaseAgreeViewModel viewModel;
+            switch (u_agreeType)
+            {
+                case AgreeType.CreditAgree:
+                    viewModel = new RCreditAgreeViewModel(this, (RCreditAgreeBase)Agree); break;
+                case AgreeType.CreditLineAgree:
+                    viewModel = new RCreditLineAgreeViewModel(this, (RCreditLineAgree)Agree); break;
+                case AgreeType.DepositAgree:
+                    viewModel = new RDepositAgreeViewModel(this, (RDepositAgreeBase)Agree); break;
+                case AgreeType.JurCreditAgree:
+                    viewModel = new RLegalCreditAgreeViewModel(this, (RLegalCreditAgree)Agree); break;
+                case AgreeType.LegalCreditLineAgree:
+                    viewModel = new RLegalCreditLineAgreeViewModel(this, (RCreditLineAgree)Agree); break;
+                case AgreeType.JurDepositAgree:
+                    viewModel = new RLegalDepositAgreeViewModel(this, (RDepositAgreeBase)Agree); break;
+                case AgreeType.DepositWithOverdraft:
+                    viewModel = new RDepositOverdraftViewModel(this, (RDepositOverdraftAgree)Agree); break;
+                case AgreeType.InshuaranceAgree:
+                    viewModel = new RInsuranceAgreeViewModel(this, (RInsuranceAgree)Agree); break;
+                case AgreeType.PurchaseAndSalePreciousIngotsAgree:
+                    viewModel = new RPurchaseAndSalePreciousIngotsAgreeViewModel(this, (RPurchaseAndSalePreciousIngotsAgree)Agree); break;
+                case AgreeType.RSafeCustodyPreciousIngotsAgree:
+                    viewModel = new RSafeCustodyPreciousIngotsAgreeViewModel(this, Agree); break;
+                case AgreeType.ProvisionAgree:
+                    viewModel = new RProvisionAgreeViewModel(this, (RProvisionAgree)Agree); break;
+                case AgreeType.LegalProvisionAgree:
+                    viewModel = new RLegalProvisionAgreeViewModel(this, (RLegalProvisionAgree)Agree); break;
+                case AgreeType.OverdraftAgree:
+                    viewModel = new ROverdraftAgreeViewModel(this, (ROverdraftAgree)Agree); break;
+                case AgreeType.TechnicalOverdraftAgree:
+                    viewModel = new RTechnicalOverdraftAgreeViewModel(this, (RTechnicalOverdraft)Agree); break;
+                case AgreeType.CreditTranshLineAgree:
+                    viewModel = new RCreditTranshLineAgreeBaseViewModel(this, (RCreditTranshLineAgreeBase)Agree); break;
+                case AgreeType.LegalCreditTranshLineAgree:
+                    viewModel = new RLegalCreditTranshLineAgreeViewModel(this, (RCreditTranshLineAgreeBase)Agree); break;
+                case AgreeType.RRentBankCellAgree:
+                    viewModel = new RRentBankCellAgreeViewModel(this, Agree); break;
+                case AgreeType.RRentBankCellLegalAgree:
+                    viewModel = new RRentBankCellLegalAgreeViewModel(this, Agree); break;
+                case AgreeType.RKOAgree:
+                    viewModel = new RKOLegalAgree_VM(this, (RLegalAgreeBase)Agree); break;
+                case AgreeType.CorAgree:
+                    viewModel = new RCorrespondentRelationshipAgree_VM(this, (RLegalAgreeBase)Agree); break;
+                case AgreeType.UtilityPaymentAgree:
+                    viewModel = new RUtilityPaymentAgreeViewModel(this, (RUtilityPaymentAgree)Agree); break;
+                case AgreeType.ChildSystem:
+                    viewModel = new RChildPaymentSystemAgreeViewModel(this, (RChildPaymentSystemAgree)Agree); break;
+                case AgreeType.PortfolioLoan:
+                    viewModel = new RPortfolioLoansAgreeViewModel(this, (RPortfolioLoansAgree)Agree); break;
+                case AgreeType.ServiceIndividualAgree:
+                case AgreeType.LegalInsuranceAgree:
+                    viewModel = new RServiceIndividualAgreeViewModel(this, (RServiceIndividualAgree)Agree); break;
+                case AgreeType.InvestmentMBK:
+                case AgreeType.AttractionMBK:
+                    viewModel = new RLegalCreditLineMBKAgreeViewModel(this, (RLegalCreditLineMBKAgree)Agree); break;
+                case AgreeType.DealInvestmentMBK:
+                case AgreeType.DealAttractionMBK:
+                    viewModel = new RLegalCreditMBKTranshAgreeViewModel(this, (RLegalCreditMBKTranshAgree)Agree); break;
+                case AgreeType.BankGuarantees:
+                    viewModel = new RBankGuaranteesViewModel(this, (RBankGuaranteeAgree)Agree); break;
+                case AgreeType.ParentSystem:
+                case AgreeType.MerchantPaymentAgree:
+                case AgreeType.MoneyTransferAgree:
+                case AgreeType.NonCashСonversionOperations:
+                case AgreeType.LegalPurchaseAndSalePreciousIngotsAgree:
+                    viewModel = new LegalAgree_VM(this, (RLegalAgreeBase)Agree); break;
+                default:
+                    return base.OnGetViewModel();
+            }
+            if (viewModel.IsJurAgree)
+                SetParamLegal(viewModel);
+            else
+                SetParamPhys(viewModel);
+            return viewModel;
         }
         /// <summary>
         /// переопределяем стандартную функцию для того, чтобы нормально прочитать входные параметры

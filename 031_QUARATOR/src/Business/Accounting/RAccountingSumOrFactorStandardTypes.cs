@@ -61,6 +61,10 @@ namespace QUARATOR.Business.Accounting
         ProviderCommissionSumCashless = -22820,
 
         [DisplayString("Комиссия провайдера с задолженности (безналичная)")]
-        ProviderCommissionDebtSumCashless = -22821
+        ProviderCommissionDebtSumCashless = -22821,
+
+        // The rent sum of a safe deposit cell's rent agreement; its code is not given in the code
+        [DisplayString("Сумма за аренду")]
+        спАрендуСумма = -21812
     }
 }

@@ -864,5 +864,8 @@ namespace QUARATOR.Business.TypeManager {
         // The list of agreement terms a bank product allows ("unit^count" values); its code is not
         // given, so this matches no stored attribute
         AgreeTerms = -21100,
+        // The attribute whose presence in a product's structure lets the agreement's options be set up by a
+        // template; its code is not given, so this matches no stored attribute
+        ИменованиеПоШаблону = -21810,
     }
 }

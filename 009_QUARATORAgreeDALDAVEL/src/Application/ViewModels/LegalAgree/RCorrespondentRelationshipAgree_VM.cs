@@ -95,7 +95,7 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels.LegalAgree
                 // Only SWIFT and UFABS are offered, so NONE can't be picked in the list.
                 // VirtCheckValue also rejects NONE.
                 return EnumUtility.GetDictionary<RCorrespondentRelationshipAgree.RCorLegalExtSetting>()
-                    .Where(i => i.Key == RCorrespondentRelationshipAgree.RCorLegalExtSetting.SWIFT || i.Key == RCorrespondentRelationshipAgree.RCorLegalExtSetting.UFABS)
+                    .Where(i => i.Key == RCorrespondentRelationshipAgree.RCorLegalExtSetting.UsedSWIFT || i.Key == RCorrespondentRelationshipAgree.RCorLegalExtSetting.UsedUFABS)
                     .ToDictionary(v => v.Key, v => v.Value);
             }
         }
@@ -111,16 +111,16 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels.LegalAgree
             {
                 // UFABS takes precedence when both flags are set on the agreement.
                 if (_CorLegalAgree.IsExternalSystemUFABS)
-                    return RCorrespondentRelationshipAgree.RCorLegalExtSetting.UFABS;
+                    return RCorrespondentRelationshipAgree.RCorLegalExtSetting.UsedUFABS;
                 if (_CorLegalAgree.IsExternalSystemSWIFT)
-                    return RCorrespondentRelationshipAgree.RCorLegalExtSetting.SWIFT;
-                return RCorrespondentRelationshipAgree.RCorLegalExtSetting.NONE;
+                    return RCorrespondentRelationshipAgree.RCorLegalExtSetting.UsedSWIFT;
+                return RCorrespondentRelationshipAgree.RCorLegalExtSetting.NoBits;
             }
             set
             {
-                if (value == RCorrespondentRelationshipAgree.RCorLegalExtSetting.UFABS)
+                if (value == RCorrespondentRelationshipAgree.RCorLegalExtSetting.UsedUFABS)
                     _CorLegalAgree.IsExternalSystemUFABS=true;
-                else if(value == RCorrespondentRelationshipAgree.RCorLegalExtSetting.SWIFT)
+                else if(value == RCorrespondentRelationshipAgree.RCorLegalExtSetting.UsedSWIFT)
                      _CorLegalAgree.IsExternalSystemSWIFT=true;
                 NotifyPropertyChanged(() => CorExternalSystem);
             }
@@ -134,7 +134,7 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels.LegalAgree
                 case "CorExternalSystem":
                     // A missing or NONE channel is a validation error, because a transfer channel
                     // is required for this agreement.
-                    if (propValue == null || (RCorrespondentRelationshipAgree.RCorLegalExtSetting)propValue == RCorrespondentRelationshipAgree.RCorLegalExtSetting.NONE)
+                    if (propValue == null || (RCorrespondentRelationshipAgree.RCorLegalExtSetting)propValue == RCorrespondentRelationshipAgree.RCorLegalExtSetting.NoBits)
                         result.Add(new QUARATOR.Common.RError("TEXT", "Не задан канал для экспорта/импорта финансовых документов"));
                     break;
             }

@@ -16,7 +16,7 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels.LegalAgree
         /// <summary>
         /// Pledge link type ID, looked up once per view model when it is created.
         /// </summary>
-        decimal _pledgeTypicalLinkID = RTypicalLinkCollectionPull.TypicalLinkCollection.FindByID(StandardTypicalLink.Provision_Pledge).ID;
+        decimal _pledgeTypicalLinkID = RTypicalLinkCollectionPull.TypicalLinkCollection.FindByID(StandardTypicalLink.PLEDGE).ID;
 
         public RLegalProvisionAgreeViewModel(QUARATOR.Activity.Core.IActivity activity , RLegalProvisionAgree agree):base(activity,agree)
         {

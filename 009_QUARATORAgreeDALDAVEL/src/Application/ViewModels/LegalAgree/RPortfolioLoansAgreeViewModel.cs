@@ -154,7 +154,7 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels.LegalAgree
                     // First entry with a null Tag lets the user clear the credit purpose; the list
                     // is built once and then reused.
                     _destinationCreditList.Add(new CutObject() { Tag = null, Name = "<Не задано>" });
-                    IStandardCollectionItemCollection collection = RUserCollectionPull.GetUserCollection(RUserCollectionTypes.PledgeList_CreditTargetList);
+                    IUserCollection collection = RUserCollectionPull.GetUserCollection(RUserCollectionTypes.PledgeList_CreditTargetList);
                     foreach (var item in collection)
                     {
                         _destinationCreditList.Add(new CutObject() { Tag = item.ID.ToString(), Name = item.Name });

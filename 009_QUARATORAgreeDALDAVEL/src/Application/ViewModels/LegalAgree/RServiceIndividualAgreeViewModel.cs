@@ -28,7 +28,7 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels.LegalAgree
         {
             public _LegalUnitWrapper(decimal legalUnit, bool eddedFromInterface, bool existInN44)
             {
-                LegalUnit = RBusinessObjectFactory.Current.GetObject(legalUnit, RObjectStandardTypes.RLegalUnit) as RLegalUnit;
+                LegalUnit = RBusinessObjectFactory.Current.GetObject(legalUnit, RObjectStandardTypes.LegalUnit) as RLegalUnit;
                 EddedFromInterface = eddedFromInterface;
                 ExistInN44 = existInN44;
                 ShouldExist = ExistInN44;
