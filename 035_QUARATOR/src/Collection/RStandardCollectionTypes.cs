@@ -353,6 +353,11 @@ namespace QUARATOR.Collection
 		// The sources of a request to the financing structure (FBS); its collection id is not given in the code
 		FBS_QuerySourceType = -26636,
 		// The modes of keeping collected e-mail notification messages; its collection id is not given in the code
-		EmailNotificationKeepingMessageMode = -22887
+		EmailNotificationKeepingMessageMode = -22887,
+		// The tax payment's reasons and types, and the purposes of trade transactions, that the credit payment
+		// order offers; their collection ids are not given in the code
+		TaxPaymentReasons = -22918,
+		TaxPaymentTypes = -22919,
+		PurposesOfTradeTransactions = -22920
 	}
 }

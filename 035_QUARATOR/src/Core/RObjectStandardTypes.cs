@@ -660,5 +660,11 @@ namespace QUARATOR.Core
         INTEREST_SCHEME = -20010,
         Service = -20011,
         RLegalCreditMBKTranshAgree = -20012,
+        // The common users' agreement whose payment templates the communal payment offers to every payer; its code is not given
+        CommonUserAgree = -22910,
+        // The cash window and the branch's section that own a bank's own accounts, as the payment request tells them
+        // apart; their codes are not given
+        Window = -22911,
+        BranchSection = -22912,
     }
 }

@@ -52,6 +52,10 @@ namespace QUARATOR.Core
         // The kinds that the operation parameter input gives a number: a single value (protocol) or a list of values
         // (variable); their codes are not given in the code
         Protocol = -27200,
-        Variable = -27201
+        Variable = -27201,
+
+        // A parameter of the operation document that a retail phase saves with the document (the exchange rate
+        // kind, the third party and the beneficiary); its code is not given in the code
+        ParOperationDocument = -22906
     }
 }

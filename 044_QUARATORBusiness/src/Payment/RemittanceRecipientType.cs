@@ -29,5 +29,10 @@ namespace QUARATOR.Business.Payment
         Budget = 3
 
         #endregion Для конькатенации не трогать
+        ,
+        // An individual entrepreneur, whom the remittance screens give the legal-entity INN mask; its key
+        // is not given in the code (README, "Keys the code does not give")
+        [NoDisplay]
+        LegalIndividual = -22900
     }
 }

@@ -60,6 +60,10 @@ namespace QUARATOR.Business.Payment
         /// Visa
         /// </summary>
         [DisplayString("Система Visa Money Transfer")]
-        Visa = 8
+        Visa = 8,
+        // The transfer through a transfer system that the legal person's currency conversion sets; its key
+        // is not given in the code (README, "Keys the code does not give")
+        [NoDisplay]
+        TransferSystem = -22902
     }
 }

@@ -33,6 +33,10 @@ namespace QUARATOR.Business.PaymentTemplate
         /// <summary>
         /// Обследование поставщика услуг.
         /// </summary>
-        ProviderService = 5
+        ProviderService = 5,
+
+        // A template whose recipient is the agreement of a recipient bank common to all payers; its key is not given
+        // in the code (README, "Keys the code does not give")
+        CommonRecipientBank = -22909
     }
 }

@@ -330,7 +330,7 @@ namespace QUARATOR.Payment.DALDAVEL.Presentation
         /// </summary>
         private void GetPayerIDByPhone_Click(object sender, System.Windows.RoutedEventArgs e)
         {
-            this.GetPayerID(RGetBudgetPayerIDMetods.ByPhone);
+            this.GetPayerID(RGetBudgetPayerIDMetods.ByMobilePhone);
         }
 
         /// <summary>

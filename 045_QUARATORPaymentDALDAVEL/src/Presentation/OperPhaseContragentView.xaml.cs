@@ -80,7 +80,7 @@ namespace QUARATOR.Payment.DALDAVEL.Presentation {
     /// notification.
     /// </summary>
     public RemittanceRecipientType ContractorType {
-      get { return Contractor != null ? Contractor.Type : RemittanceRecipientType.Individual; }
+      get { return Contractor != null ? Contractor.Type : RemittanceRecipientType.NaturalPerson; }
       set {
         if (Contractor != null) {
           Contractor.Type = value;
@@ -98,7 +98,7 @@ namespace QUARATOR.Payment.DALDAVEL.Presentation {
       get {
         string result = RBaseClient.MaskForEnterINN;
         if (Contractor != null) {
-          if (Contractor.Type == RemittanceRecipientType.Legal
+          if (Contractor.Type == RemittanceRecipientType.LegalPerson
             || Contractor.Type == RemittanceRecipientType.LegalIndividual) {
             result = RBaseLegal.MaskForEnterINN;
           }

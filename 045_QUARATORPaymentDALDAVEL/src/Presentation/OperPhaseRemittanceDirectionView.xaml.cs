@@ -201,7 +201,7 @@ namespace QUARATOR.Payment.DALDAVEL.Presentation {
     private void CheckProperty() {
       RemoveError("SelectedDirection");
       RemoveError("SelectedAgree");
-      if (Direction == RemittanceDirection.Undefined) {
+      if (Direction == RemittanceDirection.NoDirection) {
         AddError("SelectedDirection", "Не указано направление платежа");
       } else if (Direction == RemittanceDirection.Output
         || Direction == RemittanceDirection.Input) {

@@ -1747,7 +1747,7 @@ namespace QUARATOR.Payment.DALDAVEL.Presentation
             if (!IsUnAddressesMode)
             {
                 DestinationPointsOfService.SystemName = InputData.Service.ProviderSysName;
-                DestinationPointsOfService.NetworkType = EnumTopologyType.PublicNetwork;
+                DestinationPointsOfService.NetworkType = EnumTopologyType.ProviderNetwork;
                 DestinationPointsOfService.ProviderService = InputData.Service.LinkedService;
                 DestinationPointsOfService.Country = SelectedCountry;
                 DestinationPointsOfService.Currency = !IsDualCurrencyRemittance ? SelectedCurrency : PayCurrency;

@@ -20,6 +20,9 @@ namespace QUARATOR.Business.BankTopology
 		/// <summary>
 		/// Собственная сеть расчетного агента
 		/// </summary>
-		ProviderOwnNetwork = 3
+		ProviderOwnNetwork = 3,
+		// The topology of an external system in which a point of service is looked up first; its key is
+		// not given in the code (README, "Keys the code does not give")
+		External = -22901
 	}
 }

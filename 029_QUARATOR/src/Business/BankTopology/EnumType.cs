@@ -16,6 +16,9 @@ namespace QUARATOR.Business.BankTopology
 		/// <summary>
 		/// A provider's point of unaddressed payout; its code is not given in the code
 		/// </summary>
-		Unaddressed = -22823
+		Unaddressed = -22823,
+		// A pay-in point of service, to which a remittance is paid in; its key is not given in the code
+		// (README, "Keys the code does not give")
+		PayIn = -22908
 	}
 }

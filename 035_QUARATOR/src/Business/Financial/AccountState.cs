@@ -51,6 +51,8 @@ namespace QUARATOR.Business.Financial
         // The common balance state that the ledger documents of a simple document are made with
         // by default; its code is not given in the code
         COMMON = -22822,
+        // The search filter that finds an account opened, or closed with a balance left; its code is not given in the code
+        OpenedClosedBalanced = -22913,
     }
 
     public enum AccountTurnTypes

@@ -864,5 +864,7 @@ namespace QUARATOR.Business.TypeManager {
         // The list of agreement terms a bank product allows ("unit^count" values); its code is not
         // given, so this matches no stored attribute
         AgreeTerms = -21100,
+        // The printed form of a bank order; its code is not given in the code
+        ReportBankOrder = -22904,
     }
 }

@@ -165,5 +165,7 @@ namespace QUARATOR.Business.TypeManager
         // The execution and rollback of an operation's documents from the documents monitor; their database keys are not given in the code
         TN_EXECUTE_FOR_OBJECT = -26801,
         TN_ROLLBACK_FOR_OBJECT = -26802,
+        // The receipt of a signed communal payment for payment, which the financial operation's confirmation runs; its database key is not given in the code
+        ReceiptSignedDocForPayment = -22903,
     }
 }

@@ -845,7 +845,11 @@ namespace QUARATOR.Business.TypeManager
         ExecMapPlatPorAndReestrOperation = -26642,
         AssignRegistryToCalculationWithCreatingDocument = -26643,
         AssignUnitsToCalculationWithCreatingDocument = -26644,
-        RegAssignWorkPlaceOperation = -26645
+        RegAssignWorkPlaceOperation = -26645,
+        // The bank choice of the letter of credit's first screen; its code is not given in the code
+        AOT926801 = -22905,
+        // The client's credit agreement window that the early repayment's source document opens; its code is not given in the code
+        CreditAgree = -22907
 
     }
 }

@@ -599,32 +599,32 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                         }
                     }
 
-                    if (tempParam.Role == RLegalPaymentTemplateParameterRoles.PaymentSumm)
+                    if (tempParam.Role == RLegalPaymentTemplateParameterRoles.PaymentAmount)
                     {
-                        if (tempParam.TypicalLegalPaymentParameter.ParameterType == TypicalLegalPaymentTemplateParameterType.MoneySumm)
+                        if (tempParam.TypicalLegalPaymentParameter.ParameterType == TypicalLegalPaymentTemplateParameterType.Sum)
                             CommunalPayment.PaymentSumm.Amount = tempdecimal;
-                        else if (tempParam.TypicalLegalPaymentParameter.ParameterType == TypicalLegalPaymentTemplateParameterType.Integer)
+                        else if (tempParam.TypicalLegalPaymentParameter.ParameterType == TypicalLegalPaymentTemplateParameterType.Number)
                             CommunalPayment.PaymentSumm.Amount = tempdecimal;
                     }
                     else if (tempParam.Role == RLegalPaymentTemplateParameterRoles.PayerFee)
                     {
-                        if (tempParam.TypicalLegalPaymentParameter.ParameterType == TypicalLegalPaymentTemplateParameterType.MoneySumm)
+                        if (tempParam.TypicalLegalPaymentParameter.ParameterType == TypicalLegalPaymentTemplateParameterType.Sum)
                             CommunalPayment.PayerFee.Amount = tempdecimal;
-                        else if (tempParam.TypicalLegalPaymentParameter.ParameterType == TypicalLegalPaymentTemplateParameterType.Integer)
+                        else if (tempParam.TypicalLegalPaymentParameter.ParameterType == TypicalLegalPaymentTemplateParameterType.Number)
                             CommunalPayment.PayerFee.Amount = tempdecimal;
                     }
                     else if (tempParam.Role == RLegalPaymentTemplateParameterRoles.RecipientFee)
                     {
-                        if (tempParam.TypicalLegalPaymentParameter.ParameterType == TypicalLegalPaymentTemplateParameterType.MoneySumm)
+                        if (tempParam.TypicalLegalPaymentParameter.ParameterType == TypicalLegalPaymentTemplateParameterType.Sum)
                             CommunalPayment.RecipientFee.Amount = tempdecimal;
-                        else if (tempParam.TypicalLegalPaymentParameter.ParameterType == TypicalLegalPaymentTemplateParameterType.Integer)
+                        else if (tempParam.TypicalLegalPaymentParameter.ParameterType == TypicalLegalPaymentTemplateParameterType.Number)
                             CommunalPayment.RecipientFee.Amount = tempdecimal;
                     }
-                    else if (tempParam.Role == RLegalPaymentTemplateParameterRoles.PeniSumm)
+                    else if (tempParam.Role == RLegalPaymentTemplateParameterRoles.Peni)
                     {
-                        if (tempParam.TypicalLegalPaymentParameter.ParameterType == TypicalLegalPaymentTemplateParameterType.MoneySumm)
+                        if (tempParam.TypicalLegalPaymentParameter.ParameterType == TypicalLegalPaymentTemplateParameterType.Sum)
                             CommunalPayment.PeniSumm.Amount = tempdecimal;
-                        else if (tempParam.TypicalLegalPaymentParameter.ParameterType == TypicalLegalPaymentTemplateParameterType.Integer)
+                        else if (tempParam.TypicalLegalPaymentParameter.ParameterType == TypicalLegalPaymentTemplateParameterType.Number)
                             CommunalPayment.PeniSumm.Amount = tempdecimal;
                     }
                     else if (RGKXPayment.IsGKXTemplateParameterRole(tempParam.Role) && IsGKXPayment)
@@ -677,7 +677,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
         protected override void FillFromSelectedTemplate(RRetailPaymentTemplate template)
         {
             // Информацию о получателе и параметрах платежа заполняем только для "межорганизационных\межбанковских" шаблонов
-            if (template.RecipientID != null && template.RecipientID > 0 && (template.RecipientTypeValue == RPaymentTemplateRecipientTypes.CommunalAgree ||
+            if (template.RecipientID != null && template.RecipientID > 0 && (template.RecipientTypeValue == RPaymentTemplateRecipientTypes.CommunalPayment ||
                 template.RecipientTypeValue == RPaymentTemplateRecipientTypes.CommonRecipientBank))
             {
                 RecipientAgree = RBusinessObjectFactory.Current.GetObject(template.RecipientID, typeof(RLegalAgree)) as RLegalAgree;

@@ -401,7 +401,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                 if (this.objShowPrintN55TypicalOperation == null)
                 {
                     this.objShowPrintN55TypicalOperation = (QUARATOR.Business.TypeManager.RTypicalOperation.GetOperation(
-                        QUARATOR.Business.TypeManager.TypicalOperationSystemName.PrintN55));
+                        QUARATOR.Business.TypeManager.TypicalOperationSystemName.PRINT_N55));
                 }
                 return this.objShowPrintN55TypicalOperation;
             }
@@ -584,7 +584,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
         protected override void OnCloseCommand()
         {
             this.ScriptState.ErrorCollection.Clear();
-            this.ScriptState.AddError(QUARATOR.Core.ResourceStrings.Error.EnterUser.USER_CANCEL);
+            this.ScriptState.ErrorCollection.Add(RError.USER_CANCEL);
             base.OnCloseCommand();
         }
 

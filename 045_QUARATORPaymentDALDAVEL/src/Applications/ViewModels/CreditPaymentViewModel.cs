@@ -652,7 +652,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
             get { return CurrentItem.Date; }
             set
             {
-                CurrentItem.Date = value;
+                CurrentItem.Date = value.GetValueOrDefault();
                 checkDate();
                 RaisePropertyChanged(() => Date);
             }
@@ -1593,7 +1593,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                 AddError("CreditBankBIC", "Некорректная длина БИКа банка получателя");
             }
             else
-                if (CurrentItem.TypeID == 785 && CreditBankBIC != QUARATOR.Common.REnvironment.Current.Bank.Bank.BIK)
+                if (CurrentItem.TypeID == 785 && CreditBankBIC != QUARATOR.Common.REnvironment.Current.Bank.BIK)
                 {
                     AddError("CreditBankBIC", "Получатель должен быть клиентом нашего банка");
                 }
@@ -1791,7 +1791,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                     RObjectLink lko = new RObjectLink();
                     lko.New = true;
                     lko.Owner = CurrentItem;
-                    lko.ApplicationState = RTypicalLinkMemberState.Linked;
+                    lko.ApplicationState = RTypicalLinkMemberState.Active;
                     // The link uses typical link 179. The member chosen is the one whose secondary
                     // type matches this document type.
                     RTypicalLink link = RBusinessObjectFactory.Current.GetObject(179M, typeof(RTypicalLink)) as RTypicalLink;
@@ -1800,7 +1800,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                         link.MemberCollection.FirstOrDefault(p =>
                             p.SecondaryMemberTypeID == CurrentItem.TypeID),
                         m_CardFile, null, CurrentItem, null,
-                        DateTime.Now, null, REnvironment.Current.User, "", RTypicalLinkMemberState.Linked
+                        DateTime.Now, null, REnvironment.Current.User, "", RTypicalLinkMemberState.Active
                     );
                     lko.Save(m_provider);
 
@@ -1868,7 +1868,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
             {
                 RNamedNullableValueListBase operParams = new RNamedNullableValueList();
                 RNamedNullableValue param;
-                IAttribute attr = CurrentItem.MetadataObject.Attributes.FindBySystemName(AttributeSystemName.DocumentForm);
+                IAttribute attr = CurrentItem.MetadataObject.Attributes.FindBySystemName(AttributeSystemName.DOCUMENT_FORM);
                 if (attr != null)
                 {
                     param = new RNamedNullableValue("ReportName", new StringWrapper(attr.DefaultValueExpression));

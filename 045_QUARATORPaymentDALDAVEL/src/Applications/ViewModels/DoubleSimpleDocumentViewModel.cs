@@ -325,8 +325,8 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                 objFirstDoc.Load();
                 objSecondDoc = RBusinessObjectFactory.Current.GetObject(objActivity.SecondDocumentID, typeof(RBankOrder)) as RBankOrder;
                 objSecondDoc.Load();
-                getFirstCourseAdapter = new RGetNationalAmountAdapter(objFirstDoc.Date.Value);
-                getSecondCourseAdapter = new RGetNationalAmountAdapter(objSecondDoc.Date.Value);
+                getFirstCourseAdapter = new RGetNationalAmountAdapter(objFirstDoc.Date);
+                getSecondCourseAdapter = new RGetNationalAmountAdapter(objSecondDoc.Date);
 
                 //Проставляем валютам сумм значения по кодам валют из номеров счетов
                 objFirstDoc.PayerFeeSum.Currency = RCurrencyCollection.CurrencyCollection.FirstOrDefault(p => p.ID.ToString() == ((RBaseRemittanceContractor)objFirstDoc.Payer).Acc.Substring(5, 3));
@@ -402,7 +402,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
             {
                 // The date also becomes the accounting transaction date, which the number template
                 // reads at save.
-                FirstDocument.Date = value;
+                FirstDocument.Date = value.GetValueOrDefault();
                 FirstDocument.AccountingTransactionDate = value;
 
                 checkFirstDate();
@@ -431,7 +431,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
             get { return SecondDocument.Date; }
             set
             {
-                SecondDocument.Date = value;
+                SecondDocument.Date = value.GetValueOrDefault();
                 SecondDocument.AccountingTransactionDate = value;
 
                 checkSecondDate();

@@ -328,7 +328,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
 
             set
             {
-                m_CurrentDocument.Date = value;
+                m_CurrentDocument.Date = value.GetValueOrDefault();
                 RaisePropertyChanged(() => DocumentOperationDayDate);
             }
         }
@@ -477,7 +477,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                 {
                     if (CurrentDocument.DebitAccount.ID == 0)
                     {
-                        CurrentDocument.DebitAccount = RBusinessObjectFactory.Current.GetObject(m_DebitAccountID, RObjectStandardTypes.LegalAccount) as IAccount;
+                        CurrentDocument.DebitAccount = RBusinessObjectFactory.Current.GetObject(m_DebitAccountID, RObjectStandardTypes.Account) as IAccount;
                     }
                 }
 
@@ -1167,12 +1167,12 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                     // The client is assigned on the UI dispatcher because the callback can come
                     // from another thread. The legal entity is the owner of the selected
                     // agreement.
-                    Application.Current.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal,
+                    System.Windows.Application.Current.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal,
                         new Action(() =>
                         {
                             RLegalAgree client = new RLegalAgree(ID, 99);
                             JuridicalOrganization = RBusinessObjectFactory.Current.GetObject(client.Owner.ID,
-                                RObjectStandardTypes.Legal) as RLegal;
+                                RObjectStandardTypes.LegalClient) as RLegal;
                         }));
                 }
             }

@@ -1120,7 +1120,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                 // The type is taken from the agreement, not from the activity. An individual
                 // agreement passes 8, any other agreement passes 99. Both are cast straight to
                 // EClientType, and the type selector is hidden.
-                _setClientType(lc, ag.TypeID == RBaseIndividualAgree.TypeID ? 8 : 99, clientVid);
+                _setClientType(lc, ag.TypeID == (long)RObjectStandardTypes.PhysicalAgree ? 8 : 99, clientVid);
 
                 if (clientVid == EClietVid.Payer)
                 {
@@ -1207,7 +1207,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                 // set in the step before.
                 if (clientVid == EClietVid.Payer)
                 {
-                    lc.PayerType = ag.TypeID == RBaseIndividualAgree.TypeID
+                    lc.PayerType = ag.TypeID == (long)RObjectStandardTypes.PhysicalAgree
                         ? EClientType.IndividualPerson
                         : EClientType.LegalPerson;
 
@@ -1218,7 +1218,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                 }
                 else
                 {
-                    lc.RecipType = ag.TypeID == RBaseIndividualAgree.TypeID
+                    lc.RecipType = ag.TypeID == (long)RObjectStandardTypes.PhysicalAgree
                         ? EClientType.IndividualPerson
                         : EClientType.LegalPerson;
 
@@ -1499,12 +1499,12 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
             // for anything else.
             if (acc != null)
             {
-                if (acc.OwnerTypeID == RLegalAgree.TypeID ||
-                    acc.OwnerTypeID == RBaseIndividualAgree.TypeID)
+                if (acc.OwnerTypeID == (long)RObjectStandardTypes.LegalAgree ||
+                    acc.OwnerTypeID == (long)RObjectStandardTypes.PhysicalAgree)
                 {
                     if (LC.PayerType == EClientType.IndividualPerson)
                     {
-                        if (acc.OwnerTypeID == RBaseIndividualAgree.TypeID)
+                        if (acc.OwnerTypeID == (long)RObjectStandardTypes.PhysicalAgree)
                         {
                             RBaseAgree agFL = null;
 
@@ -1526,7 +1526,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                     }
                     else
                     {
-                        if (acc.OwnerTypeID == RLegalAgree.TypeID)
+                        if (acc.OwnerTypeID == (long)RObjectStandardTypes.LegalAgree)
                         {
                             RBaseAgree agFL = null;
 
@@ -1658,12 +1658,12 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
 
             if (acc != null)
             {
-                if (acc.OwnerTypeID == RLegalAgree.TypeID ||
-                    acc.OwnerTypeID == RBaseIndividualAgree.TypeID)
+                if (acc.OwnerTypeID == (long)RObjectStandardTypes.LegalAgree ||
+                    acc.OwnerTypeID == (long)RObjectStandardTypes.PhysicalAgree)
                 {
                     if (LC.RecipType == EClientType.IndividualPerson)
                     {
-                        if (acc.OwnerTypeID == RBaseIndividualAgree.TypeID)
+                        if (acc.OwnerTypeID == (long)RObjectStandardTypes.PhysicalAgree)
                         {
                             RBaseAgree agFL = null;
 
@@ -1685,7 +1685,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                     }
                     else
                     {
-                        if (acc.OwnerTypeID == RLegalAgree.TypeID)
+                        if (acc.OwnerTypeID == (long)RObjectStandardTypes.LegalAgree)
                         {
                             RBaseAgree agFL = null;
 
@@ -1759,7 +1759,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                         // units at a rate of 2 gives 30,000.
                         var sum = new RSum(
                             RCurrency.ResidentCurrency,
-                            LC.Summ.AmountInMinimalUnit.Value * (LC.ReservationRate / 100)
+                            LC.Summ.AmountInMinimalUnit.Value * (LC.ReservationRate.GetValueOrDefault() / 100)
                         );
 
                         return sum;
@@ -1917,7 +1917,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
         {
             get
             {
-                var type = RAccessTagType.AccessToLetters;
+                var type = RAccessTagType.LETTER_CREDIT;
                 var showHidden = true;
 
                 // Hidden access groups are included in the list.
@@ -2264,7 +2264,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
 
                 itm.StartDate = DateTime.Now;
                 itm.FinishDate = LC.TermDate;
-                itm.TrustPersonType = RLetterCreditTrust.LCTrustPersonType.RespondLC;
+                itm.TrustPersonType = RLetterCreditTrust.LCTrustPersonType.PayerTrust;
                 itm.OIDS = ScriptState.EMID;
 
                 if (LC.PayerType == EClientType.IndividualPerson)
@@ -2341,7 +2341,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
 
                 itm.StartDate = DateTime.Now;
                 itm.FinishDate = LC.TermDate;
-                itm.TrustPersonType = RLetterCreditTrust.LCTrustPersonType.BeneficiaryLC;
+                itm.TrustPersonType = RLetterCreditTrust.LCTrustPersonType.RecipTrust;
                 itm.OIDS = ScriptState.EMID;
 
                 if (LC.RecipType == EClientType.IndividualPerson)

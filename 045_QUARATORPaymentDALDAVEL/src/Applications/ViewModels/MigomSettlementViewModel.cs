@@ -494,7 +494,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                     RDepartmentCollection collection = RDepartmentCollection.DepartmentsCollection;
                     // Only departments with bank or proto-bank status can be settlement banks; the
                     // empty department is put first.
-                    IEnumerable<IDepartment> findResult = collection.Where(entry => entry.Status == QUARATOR.Business.BankTopology.Service.BankTopologyObjectStatus.ProtoOfBank || entry.Status == QUARATOR.Business.BankTopology.Service.BankTopologyObjectStatus.Bank);
+                    IEnumerable<IDepartment> findResult = collection.Where(entry => entry.Status == RDepartmentStatus.Branch || entry.Status == RDepartmentStatus.Bank);
                     settlementBanks = new RDepartmentCollection(findResult);
                     settlementBanks.Insert(0, RDepartment.Empty);
                 }
@@ -931,9 +931,9 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
 
                 WorkModeType mode = (WorkModeType)SelectedWorkMode.ID;
 
-                agentSettlements.ReadingMode = (mode == WorkModeType.Export) ? RSettlementPositionCollection.ReadingModeType.Export : RSettlementPositionCollection.ReadingModeType.Settlement;
+                agentSettlements.ReadingMode = (mode == WorkModeType.Export) ? RSettlementPositionCollection.ReadingModeType.ForExport : RSettlementPositionCollection.ReadingModeType.Normal;
 
-                agentSettlements.ExportFHTPList = (agentSettlements.ReadingMode == RSettlementPositionCollection.ReadingModeType.Export) ? exportFHTPList : string.Empty;
+                agentSettlements.ExportFHTPList = (agentSettlements.ReadingMode == RSettlementPositionCollection.ReadingModeType.ForExport) ? exportFHTPList : string.Empty;
 
                 agentSettlements.Load();
 

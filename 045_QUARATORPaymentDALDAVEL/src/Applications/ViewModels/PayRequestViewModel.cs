@@ -293,7 +293,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                     // The collection is loaded once and cached for the life of the view model, so
                     // later changes to the standard collection are not seen.
                     objPayConditions = RStandardCollectionPull.GetStandardCollection(
-                        RStandardCollectionTypes.PayConditionOfPayRequest);
+                        RStandardCollectionTypes.PayConditionForAccept);
                     //Удаление не рабочих условий
                     objPayConditions.Remove(objPayConditions.FirstOrDefault(cur => cur.ID == 1));
                 }
@@ -376,7 +376,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
             }
             set
             {
-                CurrentItem.Date = value;
+                CurrentItem.Date = value.GetValueOrDefault();
                 checkDate();
                 RaisePropertyChanged(() => Date);
             }
@@ -745,9 +745,9 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                     objNewOperationDocument.New = true;
                     // Owner and account links are filled only for an incoming PaymentRequest; an
                     // outgoing request gets an operation document with just the parent operation.
-                    if (this.CurrentItem.TypeID == RObjectStandardTypes.PaymentRequest)
+                    if (this.CurrentItem.TypeID == (long)RObjectStandardTypes.PaymentRequest)
                     { // вывод со счета
-                        objNewOperationDocument.PrimaryObjectBaseTypeID = RObjectStandardTypes.Account;
+                        objNewOperationDocument.PrimaryObjectBaseTypeID = (long)RObjectStandardTypes.Account;
                         // The account is looked up again by number rather than through
                         // m_DebitAccountId; if no account matches, the cast gives null and the
                         // next line throws, rolling back the transaction.
@@ -849,7 +849,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                     DebitBankBIC = account.SettlementBank.BIK;
 
                     // блок заполнения dPayerName, discPayerINN
-                    if (account.Owner.TypeID == RObjectStandardTypes.LegalAgree)
+                    if (account.Owner.TypeID == (long)RObjectStandardTypes.LegalAgree)
                     {
                         this.CurrentItem.Payer.AgreeID = account.Owner.ID;
                         RLegalAgree objLegalAgree = RBusinessObjectFactory.Current.GetObject(
@@ -874,7 +874,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                             this.RaisePropertyChanged(() => CurrentItem);
                         }
                     }
-                    else if (account.Owner.TypeID == RObjectStandardTypes.PhysicalAgree)
+                    else if (account.Owner.TypeID == (long)RObjectStandardTypes.PhysicalAgree)
                     {
                         this.CurrentItem.Payer.AgreeID = account.Owner.ID;
 
@@ -896,7 +896,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                             this.RaisePropertyChanged(() => CurrentItem);
                         }
                     }
-                    else if (account.Owner.TypeID == RObjectStandardTypes.Section || account.Owner.TypeID == RObjectStandardTypes.Window)
+                    else if (account.Owner.TypeID == (long)RObjectStandardTypes.Department || account.Owner.TypeID == (long)RObjectStandardTypes.Window)
                     { // Отделение
                         this.CurrentItem.Payer.AgreeID = account.Owner.ID;
 
@@ -913,7 +913,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                             this.RaisePropertyChanged(() => CurrentItem);
                         }
                     }
-                    else if (account.Owner.TypeID == RObjectStandardTypes.Branch || account.Owner.TypeID == RObjectStandardTypes.BranchSection)
+                    else if (account.Owner.TypeID == (long)RObjectStandardTypes.Branch || account.Owner.TypeID == (long)RObjectStandardTypes.BranchSection)
                     { // Филиал
                         this.CurrentItem.Payer.AgreeID = account.Owner.ID;
                         RDepartment objDepartment = account.Owner as RDepartment;
@@ -967,7 +967,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                     CreditBankBIC = account.SettlementBank.BIK;
 
                     // блок заполнения cmbCreditName, discCreditINN
-                    if (account.Owner.TypeID == RObjectStandardTypes.LegalAgree)
+                    if (account.Owner.TypeID == (long)RObjectStandardTypes.LegalAgree)
                     {
                         this.CurrentItem.Recipient.AgreeID = account.Owner.ID;
 
@@ -988,7 +988,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                         }
 
                     }
-                    else if (account.Owner.TypeID == RObjectStandardTypes.PhysicalAgree)
+                    else if (account.Owner.TypeID == (long)RObjectStandardTypes.PhysicalAgree)
                     {
                         this.CurrentItem.Recipient.AgreeID = account.Owner.ID;
 
@@ -1006,7 +1006,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                             this.RaisePropertyChanged(() => CurrentItem);
                         }
                     }
-                    else if (account.Owner.TypeID == RObjectStandardTypes.Section || account.Owner.TypeID == RObjectStandardTypes.Window)
+                    else if (account.Owner.TypeID == (long)RObjectStandardTypes.Department || account.Owner.TypeID == (long)RObjectStandardTypes.Window)
                     { // Отделение
                         this.CurrentItem.Recipient.AgreeID = account.Owner.ID;
 
@@ -1024,7 +1024,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
 
 
                     }
-                    else if (account.Owner.TypeID == RObjectStandardTypes.Branch || account.Owner.TypeID == RObjectStandardTypes.BranchSection)
+                    else if (account.Owner.TypeID == (long)RObjectStandardTypes.Branch || account.Owner.TypeID == (long)RObjectStandardTypes.BranchSection)
                     { // Филиал
                         this.CurrentItem.Recipient.AgreeID = account.Owner.ID;
                         RDepartment objDepartment = account.Owner as RDepartment;
@@ -1259,7 +1259,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
         {
             // For an incoming request the debit must be a recognised resident-currency account of
             // the bank. The credit is checked only by the currency code inside its number.
-            if (this.CurrentItem.TypeID == RObjectStandardTypes.PaymentRequest)
+            if (this.CurrentItem.TypeID == (long)RObjectStandardTypes.PaymentRequest)
             {
                 if (!m_IsCorrectDebit)
                 {
@@ -1340,7 +1340,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                 // The report name comes from the DocumentForm attribute's default expression on
                 // the document's metadata type; without that attribute nothing prints.
                 IAttribute attribute = ((IMetadataType)(CurrentItem.MetadataObject)).Attributes
-                    .FindBySystemName(AttributeSystemName.DocumentForm);
+                    .FindBySystemName(AttributeSystemName.DOCUMENT_FORM);
                 if (attribute != null)
                 {
                     parametr = new RNamedNullableValue("ReportName", new StringWrapper(attribute.DefaultValueExpression));

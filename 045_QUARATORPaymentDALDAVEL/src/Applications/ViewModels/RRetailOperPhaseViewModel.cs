@@ -1652,7 +1652,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                 {
                     this.useToken = false;
                     RStandardCollection cashSymbol =
-                        RUserCollectionPull.GetUserCollection(RUserCollectionTypes.CashSymbolCollection);
+                        (RStandardCollection)RUserCollectionPull.GetUserCollection(RUserCollectionTypes.UseToken);
                     IStandardCollectionItem token =
                         cashSymbol.FirstOrDefault();
 
@@ -2082,7 +2082,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
             this.PhaseDocumentProcessState = state;
 
             // Врапперы для финализации установки режима редактирования или просмотра и заполнения
-            IType agreeType = RTypePull.GetMetadataType(RObjectStandardTypes.PhysicAgree);
+            IType agreeType = RTypePull.GetMetadataType(RObjectStandardTypes.PhysicalAgree);
             IType agreeTypeLegal = RTypePull.GetMetadataType(RObjectStandardTypes.LegalAgree);
             if (this.phaseDocument.New)
             {
@@ -2671,7 +2671,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
             if (isOpen)
             {
                 this.IsOpenThirdPartyRecipientMenu = false;
-                this.ThirdPartyRecipientType = BeneficiaryTypes.Person;
+                this.ThirdPartyRecipientType = BeneficiaryTypes.Client;
                 
                 IActivityParameters actParams = new ActivityParameters();
 
@@ -2732,7 +2732,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
         {
             // Only the part matching the current type is reset. Trust and business-status data
             // belong to the person variant.
-            if (this.ThirdPartyRecipientType == BeneficiaryTypes.Person)
+            if (this.ThirdPartyRecipientType == BeneficiaryTypes.Client)
             {
                 this.ThirdPartyRecipientClient = new RHistoricalClient(true);
                 this.ThirdPartyRecipientClientTrust.ClearTrust();

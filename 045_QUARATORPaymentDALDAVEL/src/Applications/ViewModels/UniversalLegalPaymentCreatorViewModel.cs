@@ -946,7 +946,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                             connection.BeginTransaction(this.ScriptState);
 
                             this.IsCalculated = false;
-                            this.RemittanceValidateable.NeedUserValidate = false;
+                            this.Remittance.NeedUserValidate = false;
                             this.SaveRemittance(connection);
 
                             // Выполним предварительный расчет
@@ -969,7 +969,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                             {
                                 RegistrRemittanceInProvider(connection);
 
-                                this.RemittanceValidateable.NeedUserValidate = false;
+                                this.Remittance.NeedUserValidate = false;
                                 // Registration changes the payment, so the save flag is cleared
                                 // here to let the following SaveRemittance store the state
                                 // returned by the provider.
@@ -1011,7 +1011,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                                 {
                                     RegistrDischargeInProvider(connection, dischargeInterface);
 
-                                    this.RemittanceValidateable.NeedUserValidate = false;
+                                    this.Remittance.NeedUserValidate = false;
                                     this.Remittance.IsSaveAlreadyCalled = false;
                                     this.SaveRemittance(connection);
                                 }
@@ -1135,7 +1135,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
 
                             try
                             {
-                                this.RemittanceValidateable.NeedUserValidate = false;
+                                this.Remittance.NeedUserValidate = false;
                                 this.Remittance.Save(connection);
                                 this.BinaryData.Save(connection);
                             }

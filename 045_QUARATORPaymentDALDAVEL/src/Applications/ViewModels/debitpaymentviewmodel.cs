@@ -864,7 +864,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
             get { return this.CurrentItem.Date; }
             set
             {
-                this.CurrentItem.Date = value;
+                this.CurrentItem.Date = value.GetValueOrDefault();
 
                 checkDate();
 
@@ -1973,7 +1973,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                     // A recipient in this bank is linked through its own account. Otherwise the
                     // correspondent agreement is found from the payer's correspondent account and
                     // must have exactly one main account.
-                    if (CreditBankBIC == REnvironment.Current.Bank.Bank.BIK)
+                    if (CreditBankBIC == REnvironment.Current.Bank.BIK)
                     {
                         // m_CreditAccountId is null only if the credit check never ran. A failed
                         // lookup leaves a non-positive value that passes this test.
@@ -2055,7 +2055,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                     RObjectLink link = new RObjectLink();
                     link.New = true;
                     link.Owner = CurrentItem;
-                    link.ApplicationState = RTypicalLinkMemberState.Work;
+                    link.ApplicationState = RTypicalLinkMemberState.InWork;
 
                     var typicalLink = RBusinessObjectFactory.Current.GetObject((Int64)TypicalLinks.СONFORMITY_OF_DOCUMENTS_TO_CARDFILE_DOCUMENTS, typeof(RTypicalLink)) as RTypicalLink;
 
@@ -2065,7 +2065,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                      
                      link.Create(typicalLinkMember, m_CardFile, null, CurrentItem, null,
                                 DateTime.Now, null,
-                                REnvironment.Current.User, "", RTypicalLinkMemberState.Work);
+                                REnvironment.Current.User, "", RTypicalLinkMemberState.InWork);
                     link.Save(m_provider);
 
                     m_CardFile.Sum.Amount -= CurrentItem.Sum.Amount;
@@ -2151,7 +2151,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
             {
                 RNamedNullableValueListBase opParams = new RNamedNullableValueList();
                 // Получение имени отчета из атрибута
-                IAttribute rptName = CurrentItem.MetadataObject.Attributes.FindBySystemName(AttributeSystemName.DocForm);
+                IAttribute rptName = CurrentItem.MetadataObject.Attributes.FindBySystemName(AttributeSystemName.DOCUMENT_FORM);
 
                 if (rptName != null)
                 {

@@ -959,7 +959,7 @@ namespace QUARATOR.Business.Repayment.DALDAVEL.ViewModels
             {
                 if (_getCreditAgreeTypicalOperation == null)
                 {
-                    _getCreditAgreeTypicalOperation = RTypicalOperation.GetOperation(RTypicalOperation.Messages.C_ClientCreditAgreeWindow.CreditAgree);
+                    _getCreditAgreeTypicalOperation = RTypicalOperation.GetOperation(TypicalOperationSystemName.CreditAgree);
                 }
                 return _getCreditAgreeTypicalOperation;
             }
@@ -1003,7 +1003,7 @@ namespace QUARATOR.Business.Repayment.DALDAVEL.ViewModels
             {
                 if (_getDepositAgreeTypicalOperation == null)
                 {
-                    _getDepositAgreeTypicalOperation = RTypicalOperation.GetOperation(RTypicalOperation.Messages.C_ClientCreditAgreeWindow.CreditAgree);
+                    _getDepositAgreeTypicalOperation = RTypicalOperation.GetOperation(TypicalOperationSystemName.CreditAgree);
                 }
                 return _getDepositAgreeTypicalOperation;
             }
