@@ -354,10 +354,13 @@ namespace QUARATOR.Collection
 		FBS_QuerySourceType = -26636,
 		// The modes of keeping collected e-mail notification messages; its collection id is not given in the code
 		EmailNotificationKeepingMessageMode = -22887,
-		// The tax payment's reasons and types, and the purposes of trade transactions, that the credit payment
-		// order offers; their collection ids are not given in the code
+		// The tax payment's reasons and types, and the purposes of trade transactions, that the credit and debit payment
+		// orders offer; their collection ids are not given in the code
 		TaxPaymentReasons = -22918,
 		TaxPaymentTypes = -22919,
-		PurposesOfTradeTransactions = -22920
+		PurposesOfTradeTransactions = -22920,
+		// The payment conditions that the collection order (inkasso) of the debit payment offers; its collection
+		// id is not given in the code
+		PayConditionsForInkasso = -22921
 	}
 }

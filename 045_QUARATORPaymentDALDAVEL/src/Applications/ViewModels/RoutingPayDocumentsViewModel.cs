@@ -603,7 +603,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                                         SWPayment.SenderCorrespondentAccount = CorrAcc.ExternalAccountNumber;
                                         SWPayment.SenderCorrespondentSWIFTCode = ((((RAccount)CorrAcc).Owner as RBaseAgree).Owner as RLegal).Bank.SWIFT;
                                         SWPayment.SenderCorrespondentName = (SWIFTTransliteration.Convert(((((RAccount)CorrAcc).Owner as RBaseAgree).Owner as RLegal).Bank.Name));
-                                        SWPayment.SenderCorrespondentAddressString = SWIFTTransliteration.Convert(((((RAccount)CorrAcc).Owner as RBaseAgree).Owner as RLegal).Bank.BankJurAddress.ToString);
+                                        SWPayment.SenderCorrespondentAddressString = SWIFTTransliteration.Convert(((((RAccount)CorrAcc).Owner as RBaseAgree).Owner as RLegal).Bank.BankJurAddress.ToString());
                                         SWPayment.AppStateID = 8;
                                         SWPayment.Save(sp);
 
@@ -649,7 +649,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                                         // kept at exactly one: it is created when missing and
                                         // otherwise updated in place, so repeated routing never
                                         // adds a second copy.
-                                        if (message.FieldsCollection.FirstOrDefault(cur => cur.TypicalFieldType == (decimal)UFEBFieldTypes.System && (cur.TypicalField as RSWIFTMessageSystemTypicalField).StringID == "HEADER_RECIPIENT_BANK_SWIFT") == null)
+                                        if (message.FieldsCollection.FirstOrDefault(cur => cur.TypicalFieldType == (decimal)RObjectStandardTypes.RSWIFTMessageSystemTypicalField && (cur.TypicalField as RSWIFTMessageSystemTypicalField).StringID == "HEADER_RECIPIENT_BANK_SWIFT") == null)
                                         {
                                             RSWIFTMessageField field = RSWIFTMessageField.CreateNewSWIFTMessageSystemField(string.Empty, "HEADER_RECIPIENT_BANK_SWIFT",
                                                 ((((RAccount)CorrAcc).Owner as RBaseAgree).Owner as RLegal).Bank.SWIFT, "MT103", message.ID, ScriptState, (decimal)SWIFTSystemMessageFieldOLADirectionTypes.Header);
@@ -657,7 +657,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                                         }
                                         else
                                         {
-                                            RSWIFTMessageField field = message.FieldsCollection.FirstOrDefault(cur => cur.TypicalFieldType == (decimal)UFEBFieldTypes.System && (cur.TypicalField as RSWIFTMessageSystemTypicalField).StringID == "HEADER_RECIPIENT_BANK_SWIFT");
+                                            RSWIFTMessageField field = message.FieldsCollection.FirstOrDefault(cur => cur.TypicalFieldType == (decimal)RObjectStandardTypes.RSWIFTMessageSystemTypicalField && (cur.TypicalField as RSWIFTMessageSystemTypicalField).StringID == "HEADER_RECIPIENT_BANK_SWIFT");
                                             field.Value = ((((RAccount)CorrAcc).Owner as RBaseAgree).Owner as RLegal).Bank.SWIFT;
                                             field.Save(sp);
                                         }
@@ -667,7 +667,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                                         SWPayment.AppStateID = 8;
                                         SWPayment.Save(sp);
                                         RSWIFTMessageMT.checkSWIFTRules(message, sp, ScriptState);
-                                        if (message.FieldsCollection.FirstOrDefault(cur => cur.TypicalFieldType == (decimal)UFEBFieldTypes.System && (cur.TypicalField as RSWIFTMessageSystemTypicalField).StringID == "HEADER_RECIPIENT_BANK_SWIFT") == null)
+                                        if (message.FieldsCollection.FirstOrDefault(cur => cur.TypicalFieldType == (decimal)RObjectStandardTypes.RSWIFTMessageSystemTypicalField && (cur.TypicalField as RSWIFTMessageSystemTypicalField).StringID == "HEADER_RECIPIENT_BANK_SWIFT") == null)
                                         {
                                             RSWIFTMessageField field = RSWIFTMessageField.CreateNewSWIFTMessageSystemField(string.Empty, "HEADER_RECIPIENT_BANK_SWIFT",
                                                 SWPayment.Recipient.Bank.SWIFT, "MT103", message.ID, ScriptState, (decimal)SWIFTSystemMessageFieldOLADirectionTypes.Header);
@@ -675,7 +675,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                                         }
                                         else
                                         {
-                                            RSWIFTMessageField field = message.FieldsCollection.FirstOrDefault(cur => cur.TypicalFieldType == (decimal)UFEBFieldTypes.System && (cur.TypicalField as RSWIFTMessageSystemTypicalField).StringID == "HEADER_RECIPIENT_BANK_SWIFT");
+                                            RSWIFTMessageField field = message.FieldsCollection.FirstOrDefault(cur => cur.TypicalFieldType == (decimal)RObjectStandardTypes.RSWIFTMessageSystemTypicalField && (cur.TypicalField as RSWIFTMessageSystemTypicalField).StringID == "HEADER_RECIPIENT_BANK_SWIFT");
                                             field.Value = SWPayment.Recipient.Bank.SWIFT;
                                             field.Save(sp);
                                         }
@@ -739,7 +739,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                                     sp.BeginTransaction(ScriptState);
                                     ROperationDocument OpDoc = new ROperationDocument(ScriptState.BankOperation);
                                     OpDoc.New = true;
-                                    decimal? SenderID = RAccount.GetAccountIDByName(Doc.SenderAccount, AccountState.Active);
+                                    decimal? SenderID = RAccount.GetAccountIDByName(Doc.SenderAccount, AccountState.Actual);
                                     // The primary object fields are filled only when the sender
                                     // account is found among active accounts; otherwise the
                                     // operation document is saved without them.
@@ -791,11 +791,11 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                                     spTransacions.BeginTransaction(ScriptState);
                                     //Создание проводок
                                     RAccountingProcess.MakeAccountingTransactions(spTransacions, OpDoc, ScriptState.PHID, true);
-                                    RTypicalLink link = new RTypicalLink(203);
+                                    RTypicalLink typicalLink = new RTypicalLink(203);
                                     // The new debit payment is linked to the source with link type
                                     // 203; this is the link the cleanup loop above looks for on
                                     // the next routing.
-                                    RTypicalLinkMember linkMember = link.MemberCollection.FindLinkMember(Doc.TypeID, debitPayment.TypeID, 322, 323) as RTypicalLinkMember;
+                                    RTypicalLinkMember linkMember = typicalLink.MemberCollection.FindLinkMember(Doc.TypeID, debitPayment.TypeID, 322, 323) as RTypicalLinkMember;
                                     RObjectLink rLink = linkMember.GetLink(Doc, debitPayment) as RObjectLink;
                                     Doc.ObjectLinkCollection.Add(rLink);
                                     Doc.Save(spTransacions);
@@ -898,7 +898,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                 RGetDistributedDocumentsService serv = new RGetDistributedDocumentsService(cpw.ID);
                 cpw.PayDocuments.Adapter = serv;
                 cpw.PayDocuments.Load();
-                cpw.Rest = ((RAccount)cpw).AccountRest();
+                cpw.Rest = ((RAccount)cpw).AccountRest(AccountRestTypes.Active);
                 foreach (PayDocument pd in cpw.PayDocuments)
                 {
                     cpw.Rest.Amount = cpw.Rest.Amount - pd.Sum.Amount;

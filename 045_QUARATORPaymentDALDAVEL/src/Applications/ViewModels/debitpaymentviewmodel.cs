@@ -653,7 +653,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                     // A blank item with ID 0 and empty codes is added first, so the combo box can
                     // show "no value". Selecting it stores "" through the CurrentPayReason setter.
                     m_ColPayReasons.Add(new RStandardCollectionItem(0, "", "", ""));
-                    m_ColPayReasons.AddRange(RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.RaisingMoneyReasonsCode));
+                    m_ColPayReasons.AddRange(RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.TaxPaymentReasons));
                 }
                 return m_ColPayReasons;
             }
@@ -673,7 +673,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                 {
                     m_ColTaxPayTypes = new RStandardCollection();
                     m_ColTaxPayTypes.Add(new RStandardCollectionItem(0, "", "", ""));
-                    m_ColTaxPayTypes.AddRange(RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.TypesRubTaxPay));
+                    m_ColTaxPayTypes.AddRange(RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.TaxPaymentTypes));
                 }
                 return m_ColTaxPayTypes;
             }
@@ -2069,7 +2069,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                     link.Save(m_provider);
 
                     m_CardFile.Sum.Amount -= CurrentItem.Sum.Amount;
-                    m_CardFile.State = m_CardFile.Flag == "1" ? RCardDocumentState.SEALED : m_CardFile.State;
+                    m_CardFile.State = m_CardFile.Flag == "1" ? RCardDocumentState.Closed : m_CardFile.State;
                     m_CardFile.Save(m_provider);
                 }
 
