@@ -357,6 +357,14 @@ namespace QUARATOR.Collection
 		// The modes of keeping collected e-mail notification messages; its collection id is not given in the code
 		EmailNotificationKeepingMessageMode = -22887,
 		// The bank's rate types that a normative rate takes; its collection id is not given in the code
-		BANK_RATE = -23804
+		BANK_RATE = -23804,
+		// The tax payment's reasons and types, and the purposes of trade transactions, that the credit and debit payment
+		// orders offer; their collection ids are not given in the code
+		TaxPaymentReasons = -22918,
+		TaxPaymentTypes = -22919,
+		PurposesOfTradeTransactions = -22920,
+		// The payment conditions that the collection order (inkasso) of the debit payment offers; its collection
+		// id is not given in the code
+		PayConditionsForInkasso = -22921
 	}
 }

@@ -867,5 +867,7 @@ namespace QUARATOR.Business.TypeManager {
         // The attribute whose presence in a product's structure lets the agreement's options be set up by a
         // template; its code is not given, so this matches no stored attribute
         ИменованиеПоШаблону = -21810,
+        // The printed form of a bank order; its code is not given in the code
+        ReportBankOrder = -22904,
     }
 }

@@ -866,7 +866,11 @@ namespace QUARATOR.Business.TypeManager
         // and the request form's bank search in the registry of objects; their codes are not given in the code
         ReportTable = -27800,
         ReportMaster = -27801,
-        RFMReestrObject = -27802
+        RFMReestrObject = -27802,
+        // The bank choice of the letter of credit's first screen; its code is not given in the code
+        AOT926801 = -22905,
+        // The client's credit agreement window that the early repayment's source document opens; its code is not given in the code
+        CreditAgree = -22907
 
     }
 }
