@@ -60,7 +60,7 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.Activities
                         
                         // The single document must hold a havings object. A document of any other
                         // primary type is reported under its own error code.
-                        if (this.ScriptState.OperationDocuments[0].PrimaryObjectTypeID != (long)RObjectStandardTypes.emHavings)
+                        if (this.ScriptState.OperationDocuments[0].PrimaryObjectTypeID != (long)RObjectStandardTypes.Havings)
                         {
                             this.ScriptState.AddError("OPERDOC007", ScriptState.OPID.ToString()); 
                             this.Terminate();
