@@ -24,6 +24,7 @@ namespace QUARATOR.Business.TypeManager
         private RTypicalMenuItems m_Items;
         private decimal m_MNMD;
         private string m_SystemsCodes = string.Empty;
+        private bool m_IsStandart;
 
         public RTypicalMenu()
             : base()
@@ -61,6 +62,21 @@ namespace QUARATOR.Business.TypeManager
             {
                 m_SystemsCodes = value;
                 NotifyPropertyChanged(() => SystemsCodes);
+            }
+        }
+
+        /// <summary>
+        /// The menu is a standard one (shipped with the system, changed by developers only); the
+        /// column is named after the code's conventions.
+        /// </summary>
+        [RSavedProperty("N14STND", "p_nSTND")]
+        public bool IsStandart
+        {
+            get { CheckLoad(); return m_IsStandart; }
+            set
+            {
+                m_IsStandart = value;
+                NotifyPropertyChanged(() => IsStandart);
             }
         }
 

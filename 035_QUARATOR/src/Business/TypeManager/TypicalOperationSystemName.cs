@@ -529,6 +529,9 @@ namespace QUARATOR.Business.TypeManager
         // with a special command; their database ids are not given in the code
         TypicalMenuSelectTypicalOperation = -27015,
         TypicalMenuFindAllWithSpecialCommand = -27016,
+        // The list of typical menus opened from the menu bound to transitions; its database id is
+        // not given in the code
+        TypicalMenuContorl = -27700,
         LEGAL_AGREES_LIST_NEW = 1641,
         FICTITIOUS_OP_CHANGE_COURSE_IN_CONV = 1674,
         TAX_EXPORT_READY_MESSAGES = 1679,

@@ -906,7 +906,7 @@ namespace QUARATOR.TypeManager.Applications.ViewModels
         {
             try
             {
-                StartChildOperation(TypicalOperationSystemName.TypicalMenuContorl, new TerminateEventHandler(readTypicalMenuListAgain));
+                StartChildOperation(TypicalOperationSystemName.TypicalMenuContorl, new TerminateEventHandler(readTypicalMenuListAgain), null);
             }
             catch (RGeneralException error)
             {
