@@ -110,11 +110,11 @@ namespace QUARATOR.Object.Tests
 
         var resObj = new RecoveryObjectStruct()
                        {
-                         PrevObjectReference = linkObject,
-                         RealObject = checkObject
+                         PrevObjectRef = linkObject,
+                         NewObjectRef = checkObject
                        };
         // Maps the old reference, linkObject, to checkObject as the object now meant.
-        testObject.RecoveryUsedObjects(new List<RecoveryObjectStruct>{resObj});
+        testObject.RecoveryUsedObjects(new List<RecoveryObjectStruct>{resObj}, REnvironment.Current.SaveProviderPool.GetProvider());
         
         cutTest = testObject.GetReferencesOnUsedObjects().ToList();
         trueExist = false;

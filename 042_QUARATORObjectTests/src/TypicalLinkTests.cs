@@ -8,6 +8,7 @@ using QUARATOR.Business.TypeManager;
 using QUARATOR.BusinessFactory;
 using QUARATOR.Common;
 using QUARATOR.Common.Tests.Helpers;
+using QUARATOR.Core;
 using QUARATOR.Core.OperationEngine;
 using QUARATOR.Object.Tests.ObjectTestsForTransfer;
 using QUARATOR.TypeManager;

@@ -42,6 +42,7 @@ namespace QUARATOR.Core.Properties
 						"<component interfaceName=\"QUARATOR.Serialization.IObjectSerializer\" realizationType=\"QUARATOR.Serialization.ObjectSerializer\" isSingleton=\"true\"/>" +
 						"<component interfaceName=\"QUARATOR.Serialization.IXmlSaveMediator\" realizationType=\"QUARATOR.Serialization.RXmlSaveMediator\" isSingleton=\"false\"/>" +
 						"<component interfaceName=\"QUARATOR.Business.Core.IGuidService\" realizationType=\"QUARATOR.TypeManager.GuidService\" isSingleton=\"true\"/>" +
+						"<component interfaceName=\"QUARATOR.Business.Core.IMetaDataObjectService\" realizationType=\"QUARATOR.TypeManager.RCutObjectService\" isSingleton=\"true\"/>" +
 						"<component interfaceName=\"QUARATOR.Business.Core.IPredicateChecker\" realizationType=\"QUARATOR.Business.TypeManager.RTransionChecker\" isSingleton=\"true\"/>" +
 						"<component interfaceName=\"QUARATOR.Business.Core.ITreeProvider\" realizationType=\"QUARATOR.TypeManager.ConditionTree.RTreeProvider\" isSingleton=\"true\"/>" +
 						"<component interfaceName=\"QUARATOR.Business.TypeManager.IObjectContextMenues\" realizationType=\"QUARATOR.Business.TypeManager.RObjectContextMenues\" isSingleton=\"false\"/>" +

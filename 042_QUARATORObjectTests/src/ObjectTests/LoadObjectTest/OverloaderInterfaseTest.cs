@@ -118,7 +118,7 @@ namespace QUARATOR.Object.Tests.ObjectTests.LoadObjectTest
                     loadTest.LoadFromXML(xmlString);
                     // UpdateExists merges the reloaded copy into the existing instance; the save
                     // after it must keep the phase reference intact.
-                    test.Merge(loadTest, MergeMode.UpdateExists);
+                    test.Merge(loadTest, MergeMode.ForUpdate);
                     TestHelper.SaveObject(test);
                 }
 
@@ -137,9 +137,9 @@ namespace QUARATOR.Object.Tests.ObjectTests.LoadObjectTest
 
                 // The recovery swaps every reference to phase for phase1, which should leave the
                 // operation marked as needing a save.
-                RecoveryObjectStruct ros = new RecoveryObjectStruct { PrevObjectReference = phase, RealObject = phase1 };
+                RecoveryObjectStruct ros = new RecoveryObjectStruct { PrevObjectRef = phase, NewObjectRef = phase1 };
                 List<RecoveryObjectStruct> l = new List<RecoveryObjectStruct> { ros };
-                test.RecoveryUsedObjects(l);
+                test.RecoveryUsedObjects(l, REnvironment.Current.SaveProviderPool.GetProvider());
                 //Проверяем что выполнился рекавер
                 Assert.That(test.NeedToSave);
                 TestHelper.SaveObject(test);

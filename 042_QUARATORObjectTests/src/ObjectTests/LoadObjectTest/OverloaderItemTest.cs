@@ -33,10 +33,10 @@ namespace QUARATOR.Object.Tests.ObjectTests.LoadObjectTest
             TestHelper.DeleteTestObjects();
         }
 
-        [TestCase(IdentifierConflictResolveMethods.LoadAnyway)]
-            [TestCase(IdentifierConflictResolveMethods.MakeNew)]
-            [TestCase(IdentifierConflictResolveMethods.MakeNewId)]
-            [TestCase(IdentifierConflictResolveMethods.attemptToSelectManually)]
+        [TestCase(IdentifierConflictResolveMethods.Ignore)]
+            [TestCase(IdentifierConflictResolveMethods.Change)]
+            [TestCase(IdentifierConflictResolveMethods.MadeNew)]
+            [TestCase(IdentifierConflictResolveMethods.Hand)]
                
         public void IdentifierConflictTest(
         IdentifierConflictResolveMethods method)
@@ -54,7 +54,7 @@ namespace QUARATOR.Object.Tests.ObjectTests.LoadObjectTest
                 overloader.AddObject(testObject);
                 ROverloaderItem overloaderItem = overloader.ItemCollection[0];
                 overloaderItem.IdentifierConflictResolve = method;
-                overloaderItem.NameConflictResolve = NameResolveConflictMethods.attemptToSaveWithAnotherName;
+                overloaderItem.NameConflictResolve = NameResolveConflictMethods.AutoRename;
                 string xml = overloader.GetResultXML();
 
                 // The stored report is renamed after export. Only its ID still matches the XML, so
@@ -64,15 +64,15 @@ namespace QUARATOR.Object.Tests.ObjectTests.LoadObjectTest
                 TestHelper.SaveObject(testObject);
 
                 ROverloader overloader2 = new ROverloader();
-                overloader2.Mode = OverloaderMode.AutoResolveConflictFromXml;
+                overloader2.Mode = OverloaderMode.Auto;
                 ObjectHelper.LoadFromXML(overloader2, xml);
 
                 ROverloaderItem overloaderItem2 = overloader2.ItemCollection[0];
 
                 // The new-ID and new-object policies replace the identifier on load, so no
                 // conflict remains. The others keep it and report one conflict.
-                if (method != IdentifierConflictResolveMethods.MakeNewId
-                    && method != IdentifierConflictResolveMethods.MakeNew)
+                if (method != IdentifierConflictResolveMethods.MadeNew
+                    && method != IdentifierConflictResolveMethods.Change)
                 {
                     Assert.AreEqual(1, overloaderItem2.ConflictList.Count);
                     Assert.IsTrue(overloaderItem2.ConflictList[0].SameName);
@@ -89,8 +89,8 @@ namespace QUARATOR.Object.Tests.ObjectTests.LoadObjectTest
             }
         }
 
-        [TestCase(NameResolveConflictMethods.attemptToSaveWithAnotherName)]
-        [TestCase(NameResolveConflictMethods.attemptToSelectManually)]
+        [TestCase(NameResolveConflictMethods.AutoRename)]
+        [TestCase(NameResolveConflictMethods.Hand)]
         public void NameConflictTest(
             NameResolveConflictMethods method)
         {
@@ -116,14 +116,14 @@ namespace QUARATOR.Object.Tests.ObjectTests.LoadObjectTest
                 TestHelper.SaveObject(testObject);
 
                 ROverloader overloader2 = new ROverloader();
-                overloader2.Mode = OverloaderMode.AutoResolveConflictFromXml;
+                overloader2.Mode = OverloaderMode.Auto;
                 ObjectHelper.LoadFromXML(overloader2, xml);
 
                 ROverloaderItem overloaderItem2 = overloader2.ItemCollection[0];
 
                 // Saving under another name avoids the clash on load. Manual selection leaves it
                 // listed as one conflict that involves the name only.
-                if (method != NameResolveConflictMethods.attemptToSaveWithAnotherName)
+                if (method != NameResolveConflictMethods.AutoRename)
                 {
                     Assert.AreEqual(1, overloaderItem2.ConflictList.Count,
                         " должен быть один конфликт");
@@ -141,10 +141,10 @@ namespace QUARATOR.Object.Tests.ObjectTests.LoadObjectTest
             }
         }
 
-        [TestCase(IdentifierConflictResolveMethods.MakeNew, true, "Сохранен")]
-        [TestCase(IdentifierConflictResolveMethods.MakeNewId, true, "Сохранен ")]
-        [TestCase(IdentifierConflictResolveMethods.attemptToSelectManually, false, "не решен")]
-        [TestCase(IdentifierConflictResolveMethods.LoadAnyway, true, "отменена")]
+        [TestCase(IdentifierConflictResolveMethods.Change, true, "Сохранен")]
+        [TestCase(IdentifierConflictResolveMethods.MadeNew, true, "Сохранен ")]
+        [TestCase(IdentifierConflictResolveMethods.Hand, false, "не решен")]
+        [TestCase(IdentifierConflictResolveMethods.Ignore, true, "отменена")]
         public void SaveIdentifierConflictTest(
         IdentifierConflictResolveMethods method,
         bool resolved, string protokol)
@@ -160,16 +160,16 @@ namespace QUARATOR.Object.Tests.ObjectTests.LoadObjectTest
                 overloader.AddObject(testObject);
                 ROverloaderItem overloaderItem = overloader.ItemCollection[0];
                 overloaderItem.IdentifierConflictResolve = method;
-                overloaderItem.NameConflictResolve = NameResolveConflictMethods.attemptToSaveWithAnotherName;
+                overloaderItem.NameConflictResolve = NameResolveConflictMethods.AutoRename;
                 string xml = overloader.GetResultXML();
 
                 ROverloader overloader2 = new ROverloader();
-                overloader2.Mode = OverloaderMode.AutoResolveConflictFromXml;
+                overloader2.Mode = OverloaderMode.Auto;
                 ObjectHelper.LoadFromXML(overloader2, xml);
 
                 IRSaveProvider provider = REnvironment.Current.SaveProviderPool.GetProvider();
                 ROverloaderModel model = new ROverloaderModel(TestHelper.Activity);
-                model.Mode = OverloaderMode.AutoResolveConflictFromXml;
+                model.Mode = OverloaderMode.Auto;
                 overloader2.SaveObjects(provider, model);
                 // The test cases say whether each policy saves the report or stops it, and the
                 // protocol string gives the wording expected for that outcome.
@@ -181,7 +181,7 @@ namespace QUARATOR.Object.Tests.ObjectTests.LoadObjectTest
             }
         }
 
-            [TestCase(IdentifierConflictResolveMethods.MakeNewId, true, "Сохранен ")]
+            [TestCase(IdentifierConflictResolveMethods.MadeNew, true, "Сохранен ")]
         public void ReportSetReferenseTest(
         IdentifierConflictResolveMethods method,
         bool resolved, string protokol)
@@ -222,24 +222,24 @@ namespace QUARATOR.Object.Tests.ObjectTests.LoadObjectTest
 
                     if (item.ItemObject.Equals(testObject))
                     {
-                        item.IdentifierConflictResolve = IdentifierConflictResolveMethods.MakeNew;
+                        item.IdentifierConflictResolve = IdentifierConflictResolveMethods.Change;
                     }                   
                     if (item.ItemObject.Equals(testObject2))
                     {
                         item.IdentifierConflictResolve = method;
-                        item.NameConflictResolve = NameResolveConflictMethods.attemptToSaveWithAnotherName;
+                        item.NameConflictResolve = NameResolveConflictMethods.AutoRename;
                     }
                 }
 
                 string xml = overloader.GetResultXML();
 
                 ROverloader overloader2 = new ROverloader();
-                overloader2.Mode = OverloaderMode.AutoResolveConflictFromXml;
+                overloader2.Mode = OverloaderMode.Auto;
                 ObjectHelper.LoadFromXML(overloader2, xml);
 
                 IRSaveProvider provider = REnvironment.Current.SaveProviderPool.GetProvider();
                 ROverloaderModel model = new ROverloaderModel(TestHelper.Activity);
-                model.Mode = OverloaderMode.AutoResolveConflictFromXml;
+                model.Mode = OverloaderMode.Auto;
 
                 overloader2.SaveObjects(provider, model);
 
@@ -285,8 +285,8 @@ namespace QUARATOR.Object.Tests.ObjectTests.LoadObjectTest
             }
         }
 
-        [TestCase(NameResolveConflictMethods.attemptToSaveWithAnotherName, true, "сохранен с другим именем ")]
-        [TestCase(NameResolveConflictMethods.attemptToSelectManually, false, "загрузка запрещена")]
+        [TestCase(NameResolveConflictMethods.AutoRename, true, "сохранен с другим именем ")]
+        [TestCase(NameResolveConflictMethods.Hand, false, "загрузка запрещена")]
         public void SaveNameConflictTest(
         NameResolveConflictMethods method,
         bool resolved, string protokol)
@@ -309,13 +309,13 @@ namespace QUARATOR.Object.Tests.ObjectTests.LoadObjectTest
                 TestHelper.SaveObject(testObject);
 
                 ROverloader overloader2 = new ROverloader();
-                overloader2.Mode = OverloaderMode.AutoResolveConflictFromXml;
+                overloader2.Mode = OverloaderMode.Auto;
 
                 ObjectHelper.LoadFromXML(overloader2, xml);
 
                 IRSaveProvider provider = REnvironment.Current.SaveProviderPool.GetProvider();
                 ROverloaderModel model = new ROverloaderModel(TestHelper.Activity);
-                model.Mode = OverloaderMode.AutoResolveConflictFromXml;
+                model.Mode = OverloaderMode.Auto;
                 overloader2.SaveObjects(provider, model);
 
                 overloader2.LoadProtocol.Contains(protokol);
@@ -328,7 +328,7 @@ namespace QUARATOR.Object.Tests.ObjectTests.LoadObjectTest
         }
 
 
-        [TestCase(IdentifierConflictResolveMethods.MakeNewId)]
+        [TestCase(IdentifierConflictResolveMethods.MadeNew)]
         public void OperationSetReferenseTest(
 IdentifierConflictResolveMethods method
 )
@@ -361,22 +361,22 @@ IdentifierConflictResolveMethods method
 
                     if (item.ItemObject.Equals(testObjectTypicalOperation))
                     {
-                        item.IdentifierConflictResolve = IdentifierConflictResolveMethods.MakeNew;
+                        item.IdentifierConflictResolve = IdentifierConflictResolveMethods.Change;
                     }
                     if (item.ItemObject.Equals(testObjectTypicalPhase))
                     {
                         item.IdentifierConflictResolve = method;
-                        item.NameConflictResolve = NameResolveConflictMethods.attemptToSaveWithAnotherName;
+                        item.NameConflictResolve = NameResolveConflictMethods.AutoRename;
                     }
                 }
                 string xml = overloader.GetResultXML();
 
-                ROverloader overloader2 = new ROverloader { Mode = OverloaderMode.AutoResolveConflictFromXml };
+                ROverloader overloader2 = new ROverloader { Mode = OverloaderMode.Auto };
                 ObjectHelper.LoadFromXML(overloader2, xml);
 
                 IRSaveProvider provider = REnvironment.Current.SaveProviderPool.GetProvider();
                 ROverloaderModel model = new ROverloaderModel(TestHelper.Activity);
-                model.Mode = OverloaderMode.AutoResolveConflictFromXml;
+                model.Mode = OverloaderMode.Auto;
 
                 overloader2.SaveObjects(provider, model);
 
@@ -434,9 +434,9 @@ IdentifierConflictResolveMethods method
             testObject.New = true;
             try
             {
-                testOverloaderItemFull(GuidConflictResolveMethods.attemptToSaveOperationData,
-              IdentifierConflictResolveMethods.MakeNewAndSaveOperationData,
-              NameResolveConflictMethods.attemptToSaveWithAnotherName,
+                testOverloaderItemFull(GuidConflictResolveMethods.Reload,
+              IdentifierConflictResolveMethods.Reload,
+              NameResolveConflictMethods.AutoRename,
                   string.Empty,
                 testObject, conflictCount, sameId, sameName, sameGuid, true);
             }
@@ -452,12 +452,12 @@ IdentifierConflictResolveMethods method
 
 
 
-        [TestCase(GuidConflictResolveMethods.MakeNewObject, "Oбъект заменил  базовый")]
-        [TestCase(GuidConflictResolveMethods.attemptToSaveOperationData,
+        [TestCase(GuidConflictResolveMethods.Change, "Oбъект заменил  базовый")]
+        [TestCase(GuidConflictResolveMethods.Reload,
         "Oбъект заменил  базовый c сохранением пользовательских данных")]
-        [TestCase(GuidConflictResolveMethods.attemptToSelectManually, "Ручной выбор ")]
-        [TestCase(GuidConflictResolveMethods.MakeNewId, "Объект обнулил гуid ")]
-        [TestCase(GuidConflictResolveMethods.LoadAnyway, "Ничего делать не надо ")]
+        [TestCase(GuidConflictResolveMethods.Hand, "Ручной выбор ")]
+        [TestCase(GuidConflictResolveMethods.MadeNew, "Объект обнулил гуid ")]
+        [TestCase(GuidConflictResolveMethods.Ignore, "Ничего делать не надо ")]
         public void testGuidActions(GuidConflictResolveMethods guidConflictResolveMethod,
         string protokol)
         {
@@ -467,8 +467,8 @@ IdentifierConflictResolveMethods method
             try
             {
                 testOverloaderItemFull(guidConflictResolveMethod,
-              IdentifierConflictResolveMethods.MakeNewAndSaveOperationData,
-              NameResolveConflictMethods.attemptToSaveWithAnotherName,
+              IdentifierConflictResolveMethods.Reload,
+              NameResolveConflictMethods.AutoRename,
               protokol,
                 testObject, 1, false, false, true, true);
             }
@@ -483,12 +483,12 @@ IdentifierConflictResolveMethods method
             }
         }
 
-        [TestCase(GuidConflictResolveMethods.MakeNewObject, "Oбъект заменил  базовый")]
-        [TestCase(GuidConflictResolveMethods.attemptToSaveOperationData,
+        [TestCase(GuidConflictResolveMethods.Change, "Oбъект заменил  базовый")]
+        [TestCase(GuidConflictResolveMethods.Reload,
         "Oбъект заменил  базовый c сохранением пользовательских данных")]
-        [TestCase(GuidConflictResolveMethods.attemptToSelectManually, "Ручной выбор")]
-        [TestCase(GuidConflictResolveMethods.MakeNewId, "Объект изменил идентфиикатор")]
-        [TestCase(GuidConflictResolveMethods.LoadAnyway, "Ничего делать не надо")]
+        [TestCase(GuidConflictResolveMethods.Hand, "Ручной выбор")]
+        [TestCase(GuidConflictResolveMethods.MadeNew, "Объект изменил идентфиикатор")]
+        [TestCase(GuidConflictResolveMethods.Ignore, "Ничего делать не надо")]
         public void testIdActions(
             IdentifierConflictResolveMethods idConflictResolveMethod, string protokol)
         {
@@ -497,9 +497,9 @@ IdentifierConflictResolveMethods method
 
             try
             {
-                testOverloaderItemFull(GuidConflictResolveMethods.LoadAnyway,
+                testOverloaderItemFull(GuidConflictResolveMethods.Ignore,
               idConflictResolveMethod,
-              NameResolveConflictMethods.attemptToSaveWithAnotherName,
+              NameResolveConflictMethods.AutoRename,
               protokol,
                 testObject, 1, true, false, false, true);
             }
@@ -513,13 +513,13 @@ IdentifierConflictResolveMethods method
             }
         }
 
-        [TestCase(NameResolveConflictMethods.MakeNew,
+        [TestCase(NameResolveConflictMethods.Change,
         "Oбъект заменил одноименный объект в базе")]
-        [TestCase(NameResolveConflictMethods.MakeNewAndSaveOperationData,
+        [TestCase(NameResolveConflictMethods.Reload,
         "Oбъект заменил одноименный объект в базе c сохранением пользовательских данных")]
-        [TestCase(NameResolveConflictMethods.attemptToSaveWithAnotherName, "Новое имя")]
-        [TestCase(NameResolveConflictMethods.attemptToSelectManually, "Ручной выбор")]
-        [TestCase(NameResolveConflictMethods.LoadAnyway, "Ничего делать не надо")]
+        [TestCase(NameResolveConflictMethods.AutoRename, "Новое имя")]
+        [TestCase(NameResolveConflictMethods.Hand, "Ручной выбор")]
+        [TestCase(NameResolveConflictMethods.Ignore, "Ничего делать не надо")]
         public void testNameActions(
             NameResolveConflictMethods namеConflictResolveMethod,
             string protokol)
@@ -528,8 +528,8 @@ IdentifierConflictResolveMethods method
             testObject.New = true;
             try
             {
-                testOverloaderItemFull(GuidConflictResolveMethods.LoadAnyway,
-              IdentifierConflictResolveMethods.LoadAnyway,
+                testOverloaderItemFull(GuidConflictResolveMethods.Ignore,
+              IdentifierConflictResolveMethods.Ignore,
               namеConflictResolveMethod,
               protokol,
                 testObject,
@@ -620,7 +620,7 @@ IdentifierConflictResolveMethods method
 
 
             ROverloaderModel model = new ROverloaderModel(TestHelper.Activity);
-            model.Mode = OverloaderMode.AutoResolveConflictFromXml;
+            model.Mode = OverloaderMode.Auto;
             IRSaveProvider provider2 = REnvironment.Current.SaveProviderPool.GetProvider();
             overloader.SaveObjects(provider2, model);
             overloader.LoadProtocol.Contains(protokol);
@@ -668,7 +668,7 @@ IdentifierConflictResolveMethods method
             bool disableAutoResolveConflict, out ROverloaderItem newItem)
         {
             ROverloader overloader2 = new ROverloader();
-            overloader2.Mode = OverloaderMode.AutoResolveConflictFromXml;
+            overloader2.Mode = OverloaderMode.Auto;
 
             ObjectHelper.LoadFromXML(overloader2, xml);
 
@@ -689,33 +689,33 @@ IdentifierConflictResolveMethods method
         public void UniversalConflictTest(RObjectStandardTypes typ)
         {
             testOverloader(
-                IdentifierConflictResolveMethods.MakeNew,
-                NameResolveConflictMethods.attemptToSaveWithAnotherName, "Сохранен", typ);
+                IdentifierConflictResolveMethods.Change,
+                NameResolveConflictMethods.AutoRename, "Сохранен", typ);
             testOverloader(
-                IdentifierConflictResolveMethods.MakeNewAndSaveOperationData,
-                NameResolveConflictMethods.attemptToSaveWithAnotherName, "Сохранен", typ);
+                IdentifierConflictResolveMethods.Reload,
+                NameResolveConflictMethods.AutoRename, "Сохранен", typ);
 
             testOverloader(
-                IdentifierConflictResolveMethods.MakeNewId,
-                NameResolveConflictMethods.attemptToSaveWithAnotherName, "Сохранен", typ);
+                IdentifierConflictResolveMethods.MadeNew,
+                NameResolveConflictMethods.AutoRename, "Сохранен", typ);
             testOverloader(
-                IdentifierConflictResolveMethods.LoadAnyway,
-                NameResolveConflictMethods.attemptToSaveWithAnotherName, "отменена", typ);
+                IdentifierConflictResolveMethods.Ignore,
+                NameResolveConflictMethods.AutoRename, "отменена", typ);
 
-            testOverloader(IdentifierConflictResolveMethods.MakeNew,
-                NameResolveConflictMethods.attemptToSelectManually, "Сохранен", typ);
-
-            testOverloader(
-                IdentifierConflictResolveMethods.MakeNewAndSaveOperationData,
-                NameResolveConflictMethods.attemptToSelectManually, "Сохранен", typ);
+            testOverloader(IdentifierConflictResolveMethods.Change,
+                NameResolveConflictMethods.Hand, "Сохранен", typ);
 
             testOverloader(
-                IdentifierConflictResolveMethods.MakeNewId,
-                NameResolveConflictMethods.attemptToSelectManually, "Запрещена", typ);
+                IdentifierConflictResolveMethods.Reload,
+                NameResolveConflictMethods.Hand, "Сохранен", typ);
 
             testOverloader(
-                IdentifierConflictResolveMethods.LoadAnyway,
-                NameResolveConflictMethods.attemptToSelectManually, "отменена", typ);
+                IdentifierConflictResolveMethods.MadeNew,
+                NameResolveConflictMethods.Hand, "Запрещена", typ);
+
+            testOverloader(
+                IdentifierConflictResolveMethods.Ignore,
+                NameResolveConflictMethods.Hand, "отменена", typ);
         }
 
         /// <summary>
@@ -730,7 +730,7 @@ IdentifierConflictResolveMethods method
             RObject testObject = null;
             switch (typ)
             {
-                case RObjectStandardTypes.Phase:
+                case RObjectStandardTypes.TypicalPhase:
                     testObject = TestHelper.GeneratePhase();
                     break;
                 case RObjectStandardTypes.TypicalOperation:
@@ -739,7 +739,7 @@ IdentifierConflictResolveMethods method
                 case RObjectStandardTypes.Report:
                     testObject = TestHelper.GenerateReport();
                     break;
-                case RObjectStandardTypes.BankPromoAction:
+                case RObjectStandardTypes.TypicalBankPromoAction:
                     testObject=new RTypicalBankPromoAction(false);
                     break;
 
@@ -767,7 +767,7 @@ IdentifierConflictResolveMethods method
                 string xml = overloader2.GetResultXML();
 
                 ROverloader overloader1 = new ROverloader();
-                overloader1.Mode = OverloaderMode.AutoResolveConflictFromXml;
+                overloader1.Mode = OverloaderMode.Auto;
                 ObjectHelper.LoadFromXML(overloader1, xml);
 
                 ROverloaderItem newItem = overloader1.ItemCollection[0];
@@ -775,10 +775,10 @@ IdentifierConflictResolveMethods method
                 // Each case in this list resolves the identifier clash before conflicts are
                 // listed, so no conflict is expected. Any other combination leaves the single
                 // conflict from reloading an object that is still in the database.
-                if ((idMethod == IdentifierConflictResolveMethods.MakeNewId &&
-                    nameMethod == NameResolveConflictMethods.attemptToSaveWithAnotherName) ||
-                    idMethod == IdentifierConflictResolveMethods.MakeNew ||
-                    idMethod == IdentifierConflictResolveMethods.MakeNewAndSaveOperationData)
+                if ((idMethod == IdentifierConflictResolveMethods.MadeNew &&
+                    nameMethod == NameResolveConflictMethods.AutoRename) ||
+                    idMethod == IdentifierConflictResolveMethods.Change ||
+                    idMethod == IdentifierConflictResolveMethods.Reload)
                 {
                     Assert.AreEqual(0, newItem.ConflictList.Count);
                 }
@@ -791,7 +791,7 @@ IdentifierConflictResolveMethods method
 
                 IRSaveProvider provider1 = REnvironment.Current.SaveProviderPool.GetProvider();
                 ROverloaderModel model = new ROverloaderModel(TestHelper.Activity);
-                model.Mode = OverloaderMode.AutoResolveConflictFromXml;
+                model.Mode = OverloaderMode.Auto;
 
                 overloader1.SaveObjects(provider1, model);
 
@@ -800,10 +800,10 @@ IdentifierConflictResolveMethods method
                 // The ID is read after saving, so under the new-object and new-ID policies it
                 // points at the newly written copy rather than at the source.
                 decimal id = ((IBDObjectReference)newItem.ItemObject).ID;
-                if ((idMethod == IdentifierConflictResolveMethods.MakeNewId &&
-                    nameMethod == NameResolveConflictMethods.attemptToSaveWithAnotherName) ||
-                    idMethod == IdentifierConflictResolveMethods.MakeNew ||
-                    idMethod == IdentifierConflictResolveMethods.MakeNewAndSaveOperationData)
+                if ((idMethod == IdentifierConflictResolveMethods.MadeNew &&
+                    nameMethod == NameResolveConflictMethods.AutoRename) ||
+                    idMethod == IdentifierConflictResolveMethods.Change ||
+                    idMethod == IdentifierConflictResolveMethods.Reload)
                 {
                     IObject testObject3 = RBusinessObjectFactory.Current.GetObject(
                         id, typ);

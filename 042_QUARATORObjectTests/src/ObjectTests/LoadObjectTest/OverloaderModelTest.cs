@@ -45,7 +45,7 @@ namespace QUARATOR.Object.Tests.ObjectTests.LoadObjectTest
             ROverloaderModel om = createFile();
             // A fresh model in Dynamic mode reads the file written in Static mode; the item count
             // is the only thing compared. The temporary file is never deleted.
-            ROverloaderModel om1 = new ROverloaderModel(TestHelper.Activity) {Mode = OverloaderMode.Dynamic, FileName = om.FileName};
+            ROverloaderModel om1 = new ROverloaderModel(TestHelper.Activity) {Mode = OverloaderMode.Load, FileName = om.FileName};
             om1.ActionCommand.Execute("LoadFromFile");
             Assert.AreEqual(om.Overloader.ItemCollection.Count, om1.Overloader.ItemCollection.Count);
         }
@@ -53,9 +53,9 @@ namespace QUARATOR.Object.Tests.ObjectTests.LoadObjectTest
         [Test]
         public void SaveToseparateFileTest()
         {
-            var model = new ROverloaderModel(TestHelper.Activity) { Mode = OverloaderMode.Static };
+            var model = new ROverloaderModel(TestHelper.Activity) { Mode = OverloaderMode.ObjectFile };
             model.Overloader = OverloaderTests.GetTestOverloader();
-            model.Overloader.Mode = OverloaderMode.Static;
+            model.Overloader.Mode = OverloaderMode.ObjectFile;
             // Any folder left from an earlier run is removed first, so a stale file cannot make
             // the existence checks pass.
             string dirPath = Path.GetTempPath()+Path.DirectorySeparatorChar+"myTMP";
@@ -96,9 +96,9 @@ namespace QUARATOR.Object.Tests.ObjectTests.LoadObjectTest
         /// </summary>
         private static ROverloaderModel createFile(string commandParameter = "SaveToFile")
         {
-            ROverloaderModel om = new ROverloaderModel(TestHelper.Activity) {Mode = OverloaderMode.Static};
+            ROverloaderModel om = new ROverloaderModel(TestHelper.Activity) {Mode = OverloaderMode.ObjectFile};
             om.Overloader = OverloaderTests.GetTestOverloader();
-            om.Overloader.Mode = OverloaderMode.Static;
+            om.Overloader.Mode = OverloaderMode.ObjectFile;
             //Создаем файл
             om.FileName = Path.GetTempFileName();
             om.ActionCommand.Execute(commandParameter);

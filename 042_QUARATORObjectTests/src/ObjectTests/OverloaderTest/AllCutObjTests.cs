@@ -9,6 +9,7 @@ using QUARATOR.Collection;
 using QUARATOR.Common;
 using QUARATOR.Common.Tests.Helpers;
 using QUARATOR.Core;
+using QUARATOR.Core.Extensions;
 using QUARATOR.BusinessFactory;
 using QUARATOR.TypeManager;
 using QUARATOR.Business.Core;
@@ -192,7 +193,7 @@ namespace QUARATOR.Object.Tests.ObjectTests.OverloaderTest
         [TestCase(false, false, false, 0)]
         public void ConflictTest(bool sameName, bool sameId, bool sameGuid, int expConflictsCount)
         {
-            CydaLixReport report = LoadResources.LoadReportFromResource(Assembly.GetExecutingAssembly(), "test");
+            CydaLixReport report = CydaLixReport.LoadReportFromRSF(LoadResources.GetStringFromResource(Assembly.GetExecutingAssembly(), "test.ReportXML"));
             IRSaveProvider provider = REnvironment.Current.SaveProviderPool.GetProvider();
             try
             {
@@ -203,7 +204,7 @@ namespace QUARATOR.Object.Tests.ObjectTests.OverloaderTest
                 report.Save(provider);
                 RCutObjectService.SaveGuidStatic(report, provider);
 
-                string xmlString = LoadResources.GetStringFromFesource(Assembly.GetExecutingAssembly(), "test.ReportXML");
+                string xmlString = LoadResources.GetStringFromResource(Assembly.GetExecutingAssembly(), "test.ReportXML");
                 var doc = new XmlDocument();
                 doc.LoadXml(xmlString);
                 XmlNode node = doc.DocumentElement.FirstChild;
