@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
 using System.Linq;
 using System.Text.RegularExpressions;
 using QUARATOR.Business.Core;
@@ -49,17 +50,23 @@ namespace QUARATOR.TypeManager
         public static List<IBDObjectReference> GetAllObjects(long typeId, int maxCount = 0, string sqlWhere = null)
         {
             string sql = AllObjectsSql;
-            var parameters = new List<NamedValue> { new NamedValue(typeId, "OBTP") };
             if (!string.IsNullOrWhiteSpace(sqlWhere))
                 sql += " and (" + sqlWhere + ")";
             if (maxCount > 0)
-            {
                 sql += " and rownum <= :MAXCOUNT";
-                parameters.Add(new NamedValue(maxCount, "MAXCOUNT"));
-            }
+            RBaseCommand command = new RBaseCommand(sql);
+            command.Parameters.Add("OBTP", typeId);
+            if (maxCount > 0)
+                command.Parameters.Add("MAXCOUNT", maxCount);
             var result = new List<IBDObjectReference>();
-            foreach (var row in SqlHelper.ExecuteSelect(sql, parameters.ToArray()))
-                result.Add(CreateReference(Convert.ToString(row["O23OBID"]), typeId, Convert.ToString(row["O23GUID"])));
+            using (IRSaveProvider provider = REnvironment.Current.SaveProviderPool.GetProvider())
+            {
+                using (IDataReader rdr = provider.ExecuteReader(command.SQL, command.Parameters))
+                {
+                    while (rdr.Read())
+                        result.Add(CreateReference(Convert.ToString(rdr["O23OBID"]), typeId, Convert.ToString(rdr["O23GUID"])));
+                }
+            }
             return result;
         }
 
