@@ -355,6 +355,8 @@ namespace QUARATOR.Collection
 		// The sources of a request to the financing structure (FBS); its collection id is not given in the code
 		FBS_QuerySourceType = -26636,
 		// The modes of keeping collected e-mail notification messages; its collection id is not given in the code
-		EmailNotificationKeepingMessageMode = -22887
+		EmailNotificationKeepingMessageMode = -22887,
+		// The ISRS actions a card block type offers; the block type reads its stored ones back from DefaultCardAction
+		EmbossingRequestISRSTypes = DefaultCardAction
 	}
 }

@@ -38,7 +38,7 @@ namespace QUARATOR.CardFile.DALDAVEL.Applications.ViewModels
             // Only the EditAndView working mode allows editing. Every other mode falls back to
             // view only.
             EditMode = _activity.WorkingMode == QUARATOR.Core.RBusinessObjectWorkingMode.EditAndView
-                ? ViewModelEditMode.EditAndView : ViewModelEditMode.View;
+                ? ViewModelEditMode.EditObject : ViewModelEditMode.View;
 
             _isedit = false;
         }
@@ -121,7 +121,7 @@ namespace QUARATOR.CardFile.DALDAVEL.Applications.ViewModels
                     // The flag is set on the field directly to avoid the setter, which would
                     // overwrite the stored period. Reading TempMinBlockPeriod here also creates an
                     // Undefined period when it is null.
-                    this._TempUseMinBlockPeriod = (TempMinBlockPeriod.PeriodTypeCode != QUARATOR.Core.RPeriodCode.Undefined);
+                    this._TempUseMinBlockPeriod = (TempMinBlockPeriod.PeriodTypeCode != QUARATOR.Core.RPeriodCode.None);
                 }
                 else
                 {
@@ -378,7 +378,7 @@ namespace QUARATOR.CardFile.DALDAVEL.Applications.ViewModels
                 {
                     // Unchecking replaces the stored period with Undefined. This is the same state
                     // the selection setter reads back as "not used".
-                    TempMinBlockPeriod = new QUARATOR.Common.RDatePeriodDuration(QUARATOR.Core.RPeriodCode.Undefined, null, null);
+                    TempMinBlockPeriod = new QUARATOR.Common.RDatePeriodDuration(QUARATOR.Core.RPeriodCode.None, null, null);
                 }
                 this.RaisePropertyChanged(() => TempUseMinBlockPeriod);
             }
@@ -393,7 +393,7 @@ namespace QUARATOR.CardFile.DALDAVEL.Applications.ViewModels
                     {
                         // As with the ISRS values, reading the period fills in an Undefined
                         // default on the object.
-                        _CBTobj.MinBlockPeriod = new QUARATOR.Common.RDatePeriodDuration(QUARATOR.Core.RPeriodCode.Undefined, null, null);
+                        _CBTobj.MinBlockPeriod = new QUARATOR.Common.RDatePeriodDuration(QUARATOR.Core.RPeriodCode.None, null, null);
                     }
                     return _CBTobj.MinBlockPeriod;
                 }
