@@ -365,6 +365,8 @@ namespace QUARATOR.Collection
 		PurposesOfTradeTransactions = -22920,
 		// The payment conditions that the collection order (inkasso) of the debit payment offers; its collection
 		// id is not given in the code
-		PayConditionsForInkasso = -22921
+		PayConditionsForInkasso = -22921,
+		// The ISRS actions a card block type offers; the block type reads its stored ones back from DefaultCardAction
+		EmbossingRequestISRSTypes = DefaultCardAction
 	}
 }
