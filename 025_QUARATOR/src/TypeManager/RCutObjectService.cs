@@ -1,11 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
 using QUARATOR.Business.Core;
 using QUARATOR.Business.TypeManager.Report;
 using QUARATOR.BusinessFactory;
+using QUARATOR.Collection.Builder;
 using QUARATOR.Common;
 using QUARATOR.Core;
 
@@ -203,15 +205,21 @@ namespace QUARATOR.TypeManager
                 if (RTypePull.GetTypeDeclaration(typeId) == null)
                     throw new ArgumentException(string.Format("Тип {0} не найден", typeId));
             }
-            // Идентификаторы типов - числа из метаданных, проверенные выше.
-            string types = string.Join(",", typeIds);
-            var report = new CydaLixReport(true)
+            // Каждый тип - числовой параметр отчета :TP0, :TP1 ..., значение по умолчанию которого - идентификатор типа.
+            var report = new CydaLixReport(true) { Name = "Объекты типов " + string.Join(",", typeIds) };
+            var names = new List<string>();
+            for (int i = 0; i < typeIds.Count; i++)
             {
-                Name = "Объекты типов " + types,
-                Query = "Select O23OBID, O23OBTP, O23GUID from O23 where O23OBTP in (" + types + ")" +
-                        " and exists (Select 1 from O23 b where b.O23GUID = O23.O23GUID" +
-                        " and (b.O23OBTP <> O23.O23OBTP or b.O23OBID <> O23.O23OBID))"
-            };
+                RReportParameter parameter = report.AddParameter(i);
+                parameter.Name = "TP" + i;
+                parameter.ParameterType = CYDALIXParameterType.Number;
+                parameter.DefaultValueExpression = typeIds[i].ToString(CultureInfo.InvariantCulture);
+                names.Add(":" + parameter.Name);
+            }
+            report.ResetParameterMetadata();
+            report.Query = "Select O23OBID, O23OBTP, O23GUID from O23 where O23OBTP in (" + string.Join(",", names) + ")" +
+                           " and exists (Select 1 from O23 b where b.O23GUID = O23.O23GUID" +
+                           " and (b.O23OBTP <> O23.O23OBTP or b.O23OBID <> O23.O23OBID))";
             return report;
         }
     }
