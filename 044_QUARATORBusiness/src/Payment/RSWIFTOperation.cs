@@ -586,6 +586,24 @@ namespace QUARATOR.Business.Payment
         }
 
         /// <summary>
+        /// Who pays the charges (field 71A of the message).
+        /// </summary>
+        [RSavedProperty("U24CHRG", "CHRG")]
+        public RemittanceCharges Charges
+        {
+            get
+            {
+                CheckLoad();
+                return m_Charges;
+            }
+            set
+            {
+                m_Charges = value;
+            }
+        }
+        RemittanceCharges m_Charges;
+
+        /// <summary>
         /// ID операции
         /// </summary>
         [RSavedProperty("U24OPID", "OPID")]

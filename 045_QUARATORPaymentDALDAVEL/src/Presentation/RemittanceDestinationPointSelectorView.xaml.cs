@@ -1690,7 +1690,7 @@ namespace QUARATOR.Payment.DALDAVEL.Presentation
                     {
                         Currencies.Clear();
                         Currencies.Adapter = СurcListAdapter;
-                        СurcListAdapter.DestCountry = RCountryCollection.CountryCollection.Find(SelectedCountry.RefValue.Value);
+                        СurcListAdapter.DestCountry = (RCountry)RCountryCollection.CountryCollection.Find(SelectedCountry.RefValue.Value);
                         Currencies.Load();
                     }
                 }

@@ -413,7 +413,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                 // In correction and view modes, the saved order and its message are both loaded.
                 // Option choices come from the message fields, and the values come from the order.
                 CurrentDocument = RBusinessObjectFactory.Current.GetObject(m_CurrentDocumentID, 
-                                  (RObjectStandardTypes)ObjectStandardTypesEx.SWIFTOperation) as RSWIFTOperation;
+                                  RObjectStandardTypes.RSWIFTOperation) as RSWIFTOperation;
                 m_CurrentMessage = RSWIFTMessageMT.GetSWIFTMessageBySourceDocument(m_CurrentDocumentID);
                 SWIFTOperationNumber = CurrentDocument.Number;
                 SWIFTOperationPrimaryNumber = CurrentDocument.ExternalNumber;
@@ -574,11 +574,11 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                     }
                 }
                 // Any charge code other than "payer" or "recipient" is shown as shared charges.
-                if (CurrentDocument.Charges == RemittanceCharges.ALL_CHARGES_BY_PAYER)
+                if (CurrentDocument.Charges == RemittanceCharges.Payer)
                 {
                     IsSenderCosts = true;
                 }
-                else if (CurrentDocument.Charges == RemittanceCharges.ALL_CHARGES_BY_RECIPIENT)
+                else if (CurrentDocument.Charges == RemittanceCharges.Recipient)
                 {
                     IsBeneficierCosts = true;
                 }
@@ -3097,7 +3097,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                 parameters.Add(parameter);
 		    }
             ITypicalOperation selectAccountOperation = RTypicalOperation.GetOperation(TypicalOperationSystemName.SWIFTSelectAccountForm);
-            base.CreateBankOperation(selectAccountOperation, backupFunction, parameters);
+            base.CreateBankOperation(selectAccountOperation, backupFunction, parameters, null);
         }
         private void selectSenderAccount()
         {
@@ -3169,7 +3169,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                 // The transfer currency is always the sender account's currency; the form has no
                 // separate currency input.
                 CurrentDocument.Sum.Currency = SenderAccount.Currency;
-                CurrentDocument.Date = SWIFTOperationDate;
+                CurrentDocument.Date = SWIFTOperationDate.Value;
                 CurrentDocument.AccountingTransactionDate = SWIFTOperationValueDate;
                 if (IsField50OptionAVisible)
                 {
@@ -3301,16 +3301,16 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                 // it is.
                 if (IsSenderCosts)
                 {
-                    CurrentDocument.Charges = RemittanceCharges.ALL_CHARGES_BY_PAYER;
+                    CurrentDocument.Charges = RemittanceCharges.Payer;
                     CurrentDocument.CommissionPayAccount = CommissionAccountNumber;
                 }
                 else if (IsBeneficierCosts)
                 {
-                    CurrentDocument.Charges = RemittanceCharges.ALL_CHARGES_BY_RECIPIENT;
+                    CurrentDocument.Charges = RemittanceCharges.Recipient;
                 }
                 else
                 {
-                    CurrentDocument.Charges = RemittanceCharges.ALL_CHARGES_WITHOUT_PAYER;
+                    CurrentDocument.Charges = RemittanceCharges.Together;
                     CurrentDocument.CommissionPayAccount = CommissionAccountNumber;
                 }
                 CurrentDocument.AdditionalInfo = AdditionalInfoField72;
@@ -3345,7 +3345,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                 // This ties the bank operation to the saved message (the primary object) and to
                 // the order as its source document, using the message ID produced by
                 // formSWIFTMT103.
-                ROperationDocument opDoc = new ROperationDocument(ScriptState.BankOperation) { New = true, PrimaryObjectID = msg.ID, PrimaryObjectBaseTypeID = (Int64)ObjectStandardTypesEx.SWIFTMessageMT, SourceDocument = CurrentDocument as RBaseOperationDocument, SourceDocumentID = CurrentDocument.ID };
+                ROperationDocument opDoc = new ROperationDocument(ScriptState.BankOperation) { New = true, PrimaryObjectID = msg.ID, PrimaryObjectBaseTypeID = (Int64)RObjectStandardTypes.RSWIFTMessage, SourceDocument = CurrentDocument, SourceDocumentID = CurrentDocument.ID };
                 opDoc.Save(prov);
                 // Commit comes only after the order, the message, its fields, the refund link and
                 // the operation document have all been written; any exception before this point
@@ -3420,11 +3420,11 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                 fieldMessageAndOptionAdapter.CreateField("57", this.CurrentOptionField57.ToStr(), null, prov);
             }
             fieldMessageAndOptionAdapter.CreateField("59", this.CurrentOptionField59.ToStr(), null, prov);
-            fieldMessageAndOptionAdapter.CreateField("70", String.Empty, prov);
-            fieldMessageAndOptionAdapter.CreateField("71", "A", prov);
+            fieldMessageAndOptionAdapter.CreateField("70", String.Empty, null, prov);
+            fieldMessageAndOptionAdapter.CreateField("71", "A", null, prov);
             if (IsNeedToCreateField72)
             {
-                fieldMessageAndOptionAdapter.CreateField("72", String.Empty, prov);
+                fieldMessageAndOptionAdapter.CreateField("72", String.Empty, null, prov);
             }
             // Adds a system header field that holds the SWIFT code of the operator's department
             // bank as the sending bank.
