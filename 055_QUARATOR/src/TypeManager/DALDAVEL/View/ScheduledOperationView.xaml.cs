@@ -1,0 +1,15 @@
+using QUARATOR.View.Core;
+
+namespace QUARATOR.TypeManager.DALDAVEL.View
+{
+    /// <summary>
+    /// View of the mailing schedule form: its title, the OK and close buttons
+    /// </summary>
+    public partial class ScheduledOperationView : RContentControl
+    {
+        public ScheduledOperationView()
+        {
+            InitializeComponent();
+        }
+    }
+}
