@@ -12,6 +12,7 @@ using QUARATOR.View.Core;
 using QUARATOR.ViewModel.Core;
 using QUARATOR.Common;
 using QUARATOR.Agree.DALDAVEL.Agree.AgreeEditView;
+using QUARATOR.ReportGeneration.ReportExec;
 
 namespace QUARATOR.Agree.DALDAVEL
 {
@@ -52,7 +53,7 @@ namespace QUARATOR.Agree.DALDAVEL
 
         protected override IView OnGetView()
         {
-            return new AgreeAccountVypiskaView();            
+            return new PrintAgreeAccountVypiska();            
         }
 
         /// <summary>
