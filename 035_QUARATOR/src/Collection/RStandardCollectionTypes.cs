@@ -365,6 +365,8 @@ namespace QUARATOR.Collection
 		PurposesOfTradeTransactions = -22920,
 		// The payment conditions that the collection order (inkasso) of the debit payment offers; its collection
 		// id is not given in the code
-		PayConditionsForInkasso = -22921
+		PayConditionsForInkasso = -22921,
+		// The groups of typical accounting documents; its collection id is not given in the code
+		GroupTypicalAccTrDoc = -23901
 	}
 }

@@ -207,6 +207,14 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.ViewModels
         /// The handler is detached first because selectRegisterActivity is reused by all three
         /// pickers, and a stale handler would fire on the next dialog.
         /// </summary>
+        /// <summary>
+        /// The bank operation started in mode 0 has ended: the turnover is saved, so the screen closes as in the other modes
+        /// </summary>
+        private void activity_Terminated(IActivity sender)
+        {
+            this.OnOkCommand();
+        }
+
         void SelectRegisterActivity_Terminated(IActivity sender)
         {
             selectRegisterActivity.Terminated -= new TerminateEventHandler(SelectRegisterActivity_Terminated);
@@ -228,7 +236,7 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.ViewModels
                         registerTypeID = workstationID.TypeID;
                         // The displayed name is "ID / name", for example "42 / Cash desk".
                         registerName = creditRegisterID + " / " + workstationID.WorkPlaceName;
-                        departmentObject = workstationID.OwnerDepartment;
+                        departmentObject = (RObject)workstationID.OwnerDepartment;
                     }
                     if (obj[0].GetType() == typeof(RUser))
                     {
@@ -236,7 +244,7 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.ViewModels
                         creditRegisterID = user.ID;
                         registerTypeID = user.TypeID;
                         registerName = creditRegisterID + " / " + user.Name;
-                        departmentObject = user.RegistrationDepartment;
+                        departmentObject = (RObject)user.RegistrationDepartment;
                     }
                     if (obj[0].GetType() == typeof(RShortDepartment))
                     {
@@ -390,7 +398,7 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.ViewModels
                         creditRegisterID = workstationID.ID;
                         registerTypeID = workstationID.TypeID;
                         registerName = creditRegisterID + " / " + workstationID.WorkPlaceName;
-                        departmentObject = workstationID.OwnerDepartment;
+                        departmentObject = (RObject)workstationID.OwnerDepartment;
                     }
                     if (obj[0].GetType() == typeof(RUser))
                     {
@@ -398,7 +406,7 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.ViewModels
                         creditRegisterID = user.ID;
                         registerTypeID = user.TypeID;
                         registerName = creditRegisterID + " / " + user.Name;
-                        departmentObject = user.RegistrationDepartment;
+                        departmentObject = (RObject)user.RegistrationDepartment;
                     }
                     if (obj[0].GetType() == typeof(RShortDepartment))
                     {
@@ -508,7 +516,7 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.ViewModels
                         debitRegisterID = workstationID.ID;
                         registerTypeID = workstationID.TypeID;
                         registerName = debitRegisterID + " / " + workstationID.WorkPlaceName;
-                        departmentObject = workstationID.OwnerDepartment;
+                        departmentObject = (RObject)workstationID.OwnerDepartment;
                     }
                     if (obj[0].GetType() == typeof(RUser))
                     {
@@ -516,7 +524,7 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.ViewModels
                         debitRegisterID = user.ID;
                         registerTypeID = user.TypeID;
                         registerName = debitRegisterID + " / " + user.Name;
-                        departmentObject = user.RegistrationDepartment;
+                        departmentObject = (RObject)user.RegistrationDepartment;
                     }
                     if (obj[0].GetType() == typeof(RShortDepartment))
                     {
@@ -814,7 +822,7 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.ViewModels
                 if (currentRegister == null && Mode != 0)
                 {
                     if (CurrentRegisterTypeID == TypeId.T110userAccount)
-                        currentRegister = QUARATOR.Business.BankTopology.RUser.GetUser(ScriptState.EMID);
+                        currentRegister = (RObject)QUARATOR.Business.BankTopology.RUser.GetUser(ScriptState.EMID);
                     else if (CurrentRegisterTypeID == TypeId.T100treasurerWorkstation)
                         currentRegister = RWorkstation.GetWorkstation(ScriptState.OFID);
                     else if (CurrentRegisterTypeID == TypeId.T132department)
@@ -1548,13 +1556,13 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.ViewModels
                 {
                     RWorkstation workstationID = CreditRegister as RWorkstation;
                     registerName = workstationID.ID + " / " + workstationID.WorkPlaceName;
-                    departmentObject = workstationID.OwnerDepartment;
+                    departmentObject = (RObject)workstationID.OwnerDepartment;
                 }
                 if (CreditRegister.GetType() == typeof(RUser))
                 {
                     RUser user = CreditRegister as RUser;
                     registerName = user.ID + " / " + user.Name;
-                    departmentObject = user.RegistrationDepartment;
+                    departmentObject = (RObject)user.RegistrationDepartment;
                 }
                 if (CreditRegister.GetType() == typeof(RShortDepartment))
                 {

@@ -48,6 +48,8 @@ namespace QUARATOR.ViewModel.Core
         PRINT = -26601,
         // A typical document opened to be made the child of another; its code is not given in the code
         ChildObject = -23502,
+        // A new object opened with the add button hidden (the checkbook screens); its code is not given in the code
+        PlusButtonHide = -23902,
 
         // Other names under which the callers use the same modes
         View = ViewObject,

@@ -75,5 +75,7 @@ namespace QUARATOR.Business.TypeManager.Report
         XamlWithReportParameters = -27300,
         // Report whose form a typical notification exports (the notification editor's type); database code not given in the code
         ExportToReport = -22940,
+        // Printed form of a typical accounting document; database code not given in the code
+        FormReportForDocument = -23900,
     }
 }
