@@ -367,6 +367,8 @@ namespace QUARATOR.Collection
 		// id is not given in the code
 		PayConditionsForInkasso = -22921,
 		// The ISRS actions a card block type offers; the block type reads its stored ones back from DefaultCardAction
-		EmbossingRequestISRSTypes = DefaultCardAction
+		EmbossingRequestISRSTypes = DefaultCardAction,
+		// The groups of typical accounting documents; its collection id is not given in the code
+		GroupTypicalAccTrDoc = -23901
 	}
 }
