@@ -14,7 +14,10 @@ namespace QUARATOR.TypeManager.Common
         NotEqual,
 
         [DisplayString("F#")]
-        Expression
+        Expression,
+
+        [DisplayString("[..]")]
+        ClosedInterval
     }
 
     /// <summary>

@@ -20,7 +20,8 @@ namespace QUARATOR.TypeManager.Common
         RLoadProcedure("TREE.GetNamedListOfChoice", ThisOnly = true),
         RSavedProcedure("TREE.SaveNamedListOfChoice", ThisOnly = true),
         RDeleteProcedure("TREE.DeleteNamedListOfChoice", ThisOnly = true),
-        RSavedClassProperty("T81CSTK", "p_nCSTK", "Name")
+        RSavedClassProperty("T81CSTK", "p_nCSTK", "Name"),
+        RHierarchicalItemProperties("Items", "ID", "")
     ]
     public class RNamedListOfChoice : RHierarchicalObject
     {
@@ -32,6 +33,7 @@ namespace QUARATOR.TypeManager.Common
         private RNamedListOfChoiceCheckedResultAvailableValuesCollection m_SetOfCheckedResultsCollection;
         private RNamedListOfChoiceResultAvailableValuesCollection m_ReportWithResultsSetCollection;
         private RNamedListOfChoiceReportQueryColumnsCollection m_ReportWithAnaliticalSignsSetCollection;
+        private RNamedListOfChoiceItemsStructure m_Items;
 
         public RNamedListOfChoice()
         {
@@ -180,6 +182,28 @@ namespace QUARATOR.TypeManager.Common
                 return m_ReportWithAnaliticalSignsSetCollection;
             }
             set { m_ReportWithAnaliticalSignsSetCollection = value; }
+        }
+
+        /// <summary>
+        /// The top branches of the tree; each holds its own children. A new list starts empty, a
+        /// stored one reads its tree by its id.
+        /// </summary>
+        [XmlIgnore]
+        [RLinkCollectionProperty("IdNamedListOfChoice", "ID")]
+        public RNamedListOfChoiceItemsStructure Items
+        {
+            get
+            {
+                if (m_Items == null)
+                {
+                    if (New)
+                        m_Items = new RNamedListOfChoiceItemsStructure(ID);
+                    else
+                        m_Items = (RNamedListOfChoiceItemsStructure)StdGet(m_Items, "Items");
+                }
+                return m_Items;
+            }
+            set { m_Items = value; }
         }
 
         /// <summary>

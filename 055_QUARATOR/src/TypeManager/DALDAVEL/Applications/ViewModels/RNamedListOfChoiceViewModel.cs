@@ -640,7 +640,7 @@ namespace QUARATOR.TypeManager.DALDAVEL.Applications.ViewModels
             get
             {
                 ObservableCollection<cutReport> result = new ObservableCollection<cutReport>();
-                foreach (cutReport curReport in RReportsList.Reports.Where(param => (param.Type == RReportType.NamedListWithAnaliticalSigns)).OrderBy((param) => param.Name).ToList())
+                foreach (cutReport curReport in RReportsList.Reports.Where(param => (param.Type == RReportType.AnaliticalSignReport)).OrderBy((param) => param.Name).ToList())
                 {
                     result.Add(curReport);
                 }
@@ -656,7 +656,7 @@ namespace QUARATOR.TypeManager.DALDAVEL.Applications.ViewModels
             get
             {
                 ObservableCollection<cutReport> result = new ObservableCollection<cutReport>();
-                foreach (cutReport curReport in RReportsList.Reports.Where(param => (param.Type == RReportType.NamedListWithResults)).OrderBy((param) => param.Name).ToList())
+                foreach (cutReport curReport in RReportsList.Reports.Where(param => (param.Type == RReportType.ListsNamed)).OrderBy((param) => param.Name).ToList())
                 {
                     result.Add(curReport);
                 }
@@ -690,7 +690,7 @@ namespace QUARATOR.TypeManager.DALDAVEL.Applications.ViewModels
             {
                 if (m_NamedListOfChoiceSystemNames == null)
                 {
-                    RStandardCollection CSharpSystemNames = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.CSharpSystemName);
+                    RStandardCollection CSharpSystemNames = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.NamedListOfChoiceSystemNames);
                     m_NamedListOfChoiceSystemNames = new RStandardCollection(CSharpSystemNames);
                     // The "<Не задано>" entry with ID -1 is the fallback for a missing or unknown
                     // system name.
@@ -793,7 +793,7 @@ namespace QUARATOR.TypeManager.DALDAVEL.Applications.ViewModels
                     tnloc = CurrentActionedList.Menu.TypicalNamedListOfChoice;
                     // This read is there so that an RDBNotFoundException on this property is
                     // caught here. When it is caught, the type read before it is still returned.
-                    bool x = tnloc.QueryWithSetOfAnaliticalSigns;
+                    string x = tnloc.QueryWithSetOfAnaliticalSigns;
                 }
                 catch (RDBNotFoundException)
                 {
