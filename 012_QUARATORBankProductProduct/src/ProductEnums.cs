@@ -442,7 +442,11 @@ namespace QUARATOR.BankProduct.Product
         Direct = 1,
 
         [DisplayString("Начиная с последнего периода графика")]
-        Inverse = 2
+        Inverse = 2,
+
+        // Early repayment that goes to the debt first; its code is not given in the code
+        [DisplayString("Сначала погашение долга")]
+        DebtFirst = -21900
     }
 
     /// <summary>

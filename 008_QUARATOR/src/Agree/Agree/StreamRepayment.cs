@@ -329,6 +329,11 @@ namespace QUARATOR.Agree.Agree
             }
         }
 
+        /// <summary>
+        /// Whether the row belongs to the main distribution of the schedule; its column is not given in the code.
+        /// </summary>
+        public bool? IsMainDistr { get; set; }
+
         #endregion
 
         #region Constructors

@@ -31,7 +31,7 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels
             if (mode == 1 || mode == 0)
             {
                 var sc = new StrmRepaymentDebtColl(CreditAgree.ID,
-                    ScriptState.ODDT, mode);
+                    ScriptState.ODDT, mode, 1);
                 sc.Load();
                 ScheduleDebts = new List<StreamRepaymentDebt>(sc);
                 NotifyPropertyChanged(() => ScheduleDebts);

@@ -347,15 +347,15 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels
             // loan debt account. The severity comes from configuration, and the message argument
             // is the two sums joined by '^'.
             if (IsCreditRealize)
-                if (summRow != ((IBaseAccount)LoanDebtAccount).AccountRest(AccountRestTypes.RestActive).Amount)
+                if (summRow != ((IBaseAccount)LoanDebtAccount).AccountRest(AccountRestTypes.Active).Amount)
                 {
                     RFunctionalityErrorLevel CreditAgreeNotRepaySumLevel = RFunctionalityErrorLevelCollectionPull.Get(RFunctionalityTypes.ModeConcession, "GRAFSUM_NOTEQ_DEBTREST");
                     if (CreditAgreeNotRepaySumLevel != null)
                     {
                         if (CreditAgreeNotRepaySumLevel.ErrorLevel == RFunctionalityErrorLevels.Error)
-                            listErr.Add(new RError("Text", CreditAgreeNotRepaySumLevel.GetErrorMessage($"{summRow}^{((IBaseAccount)LoanDebtAccount).AccountRest(AccountRestTypes.RestActive).Amount}")));
+                            listErr.Add(new RError("Text", CreditAgreeNotRepaySumLevel.GetErrorMessage($"{summRow}^{((IBaseAccount)LoanDebtAccount).AccountRest(AccountRestTypes.Active).Amount}")));
                         else if (CreditAgreeNotRepaySumLevel.ErrorLevel == RFunctionalityErrorLevels.Warning)
-                            listErr.Add(new RWarning("Text", CreditAgreeNotRepaySumLevel.GetErrorMessage($"{summRow}^{((IBaseAccount)LoanDebtAccount).AccountRest(AccountRestTypes.RestActive).Amount}")));
+                            listErr.Add(new RWarning("Text", CreditAgreeNotRepaySumLevel.GetErrorMessage($"{summRow}^{((IBaseAccount)LoanDebtAccount).AccountRest(AccountRestTypes.Active).Amount}")));
                     }
                 }
             #endregion

@@ -441,12 +441,12 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels
                     {
                         // The same filter is counted twice and then searched again; a change to
                         // the rule must be made in all three places.
-                        if (CreditAgree.Accounts.Count(a => a.IsLoanDebtAccount && (a.ApplicationState == AccountState.Open || a.ApplicationState == AccountState.Initial)) == 1)
+                        if (CreditAgree.Accounts.Count(a => a.IsLoanDebtAccount && (a.ApplicationState == AccountState.Opened || a.ApplicationState == AccountState.New)) == 1)
                         {
                             _loanDebtAccount =
-                                CreditAgree.Accounts.First(a => a.IsLoanDebtAccount && (a.ApplicationState == AccountState.Open || a.ApplicationState == AccountState.Initial));
+                                CreditAgree.Accounts.First(a => a.IsLoanDebtAccount && (a.ApplicationState == AccountState.Opened || a.ApplicationState == AccountState.New));
                         }
-                        else if (CreditAgree.Accounts.Count(a => a.IsLoanDebtAccount && (a.ApplicationState == AccountState.Open || a.ApplicationState == AccountState.Initial)) > 1)
+                        else if (CreditAgree.Accounts.Count(a => a.IsLoanDebtAccount && (a.ApplicationState == AccountState.Opened || a.ApplicationState == AccountState.New)) > 1)
                         {
                             // More than one open or initial loan debt account is ambiguous and
                             // gives the same Z0106 error as having none.

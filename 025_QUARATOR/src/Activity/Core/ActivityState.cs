@@ -9,6 +9,8 @@ namespace QUARATOR.Activity.Core
 		Starting,
 		Started,
 		Terminating,
-		Terminated
+		Terminated,
+		// An activity that ended with an error
+		Error
 	}
 }

@@ -856,6 +856,10 @@ namespace QUARATOR.Business.TypeManager {
         // The attribute whose presence in a product's structure marks an agreement made by the
         // constructor; its code is not given, so this matches no stored attribute
         is_vip_client = -20013,
+        // The annuity payment and the annuity payment of deferred interest of a credit agreement;
+        // their codes are not given, so these match no stored attribute
+        AnnuityPayment = -21901,
+        AnnuityPaymentDefInt = -21902,
         // Additional information (1) and (2) of an operation phase document; their codes are not given
         AdditionalInfo1 = -22701,
         AdditionalInfo2 = -22702,
