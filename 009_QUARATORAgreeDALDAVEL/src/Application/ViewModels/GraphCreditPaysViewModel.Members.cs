@@ -73,7 +73,14 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels
         /// </summary>
         public HistoryPostponeActivity HistPostponeAcitivity
         {
-            get { return _histPostponeActivity ?? (_histPostponeActivity = new HistoryPostponeActivity()); }
+            get
+            {
+                return _histPostponeActivity ?? (_histPostponeActivity = new HistoryPostponeActivity
+                {
+                    AgreementId = new NumberWrapper(_idAgree),
+                    TypeAgreement = new NumberWrapper(_typeIdAgree)
+                });
+            }
         }
 
         #endregion
