@@ -35,6 +35,9 @@ namespace QUARATOR.Core
         /// </summary>
         Object,
 
+        // A parameter that holds an object's identifier
+        Guid = Object,
+
         // The same kinds under the other names that the callers use
         STR = String, STRING = String, Str = String,
         NUM = Number, NUMBER = Number, Num = Number, Numeric = Number, DECIMAL = Number,

@@ -203,7 +203,7 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.Activities
                     // -0.5, which becomes ID 0.
                     unknownResidency = ((int) nullable4.Value) * -1;
                 }
-                ((CashOperationViewModel) base.ViewModel).ClientDoc.Client.Residency = (IStandardCollectionItem) RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.СтатусРезидентаБанка).FindByID(unknownResidency);
+                ((CashOperationViewModel) base.ViewModel).ClientDoc.Client.Residency = (IStandardCollectionItem) RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.ResidencyTypes).FindByID(unknownResidency);
             }
             if (!string.IsNullOrEmpty(this.ListOperationsID.Value))
             {

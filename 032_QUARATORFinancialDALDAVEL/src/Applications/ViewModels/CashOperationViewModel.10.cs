@@ -77,7 +77,7 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.ViewModels
 		/// </summary>
 		private IEnumerable<TreasureTransaction> GetAccTransCredit()
 		{
-			return from i in ClientDoc.AccountingTransactionList
+			return from i in AccountingTransactionCollection
 				   where i.CreditAccount.IsCashAccount
 				   group i by new
 				   {
@@ -123,7 +123,7 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.ViewModels
 		/// </summary>
 		private IEnumerable<TreasureTransaction> GetAccTransDebit()
 		{
-			return from i in ClientDoc.AccountingTransactionList
+			return from i in AccountingTransactionCollection
 				   where IsOutTransaction(i)
 				   group i by new
 				   {

@@ -111,7 +111,7 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.ViewModels
         {
             get
             {
-                return new RUserCollection(from i in RUserCollectionPull.GetUserCollection(RUserCollectionTypes.FinancialOperationsWithoutCurrency, true)
+                return new RUserCollection(from i in RUserCollectionPull.GetUserCollection(RUserCollectionTypes.NonTradeOperations, true)
                                            orderby i.Name
                                            select i);
             }
