@@ -282,7 +282,7 @@ namespace QUARATOR.Financial.DALDAVEL.OperationDocument
                     _sourceReports.Add(new cutReport { Name = "<Нет>", ShortName = "", });
                     foreach (cutReport c in RReportsList.Reports)
                     {
-                        if (c.Type == RReportType.Источник)
+                        if (c.Type == RReportType.SourceDocument)
                         {
                             _sourceReports.Add(c);
                         }
@@ -309,7 +309,7 @@ namespace QUARATOR.Financial.DALDAVEL.OperationDocument
                     _anSignReports.Add(new cutReport { Name = "<Нет>", ShortName = "", });
                     foreach (cutReport c in RReportsList.Reports)
                     {
-                        if (c.Type == RReportType.АналитическийПризнак)
+                        if (c.Type == RReportType.AnaliticalSignReport)
                         {
                             _anSignReports.Add(c);
                         }

@@ -77,5 +77,7 @@ namespace QUARATOR.Business.TypeManager.Report
         ExportToReport = -22940,
         // Printed form of a typical accounting document; database code not given in the code
         FormReportForDocument = -23900,
+        // Report on an account (the operation document editor's account reports); database code not given in the code
+        Счет = -23979,
     }
 }
