@@ -81,6 +81,16 @@ namespace QUARATOR.Business.Financial.TypicalOperationDocument.Centura2CSharp
         }
 
         /// <summary>
+        /// Adds a new method by condition to AccountDefinitionMethodCollection and returns it.
+        /// </summary>
+        public RAccountDefinitionMethod AddMethod()
+        {
+            RAccountDefinitionMethod method = new RAccountDefinitionMethod(this, MethodUsingMode);
+            AccountDefinitionMethodCollection.Add(method);
+            return method;
+        }
+
+        /// <summary>
         /// The methods serialized in the stored form: the default one first, then the others that
         /// are not deleted.
         /// </summary>
