@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using QUARATOR.Business.Core;
 using QUARATOR.Business.Financial;
+using QUARATOR.Business.Financial.Internal.Service;
 using QUARATOR.Business.TypeManager;
 using QUARATOR.Business.TypeManager.Report;
 using QUARATOR.Common;
@@ -108,6 +109,41 @@ namespace QUARATOR.Financial.OperationDocuments
             }
         }
 
+        private string _summFormul;
+        /// <summary>
+        /// Формула суммы в виде текста
+        /// </summary>
+        public string SummFormul
+        {
+            get { return _summFormul; }
+        }
+
+        private bool _isСoefficient;
+        /// <summary>
+        /// Сумма-коэффициент: её валюта определяется способом "Коэффициент"
+        /// </summary>
+        public bool IsСoefficient
+        {
+            get { return _isСoefficient; }
+        }
+
+        /// <summary>
+        /// Проверяет формулу суммы процедурой FF.CHECKCRIT, как формулу способа "Формула";
+        /// ошибка проверки выбрасывается исключением.
+        /// </summary>
+        public void TestSummFormula()
+        {
+            if (string.IsNullOrWhiteSpace(SummFormul))
+                return;
+            RCheckCriteriaService service = new RCheckCriteriaService();
+            service.TypicalDocumentID = _baseDocument.ID;
+            service.ExpressionType = (int)RSummCalculationMethod.Formula + 1;
+            service.Expression = SummFormul;
+            service.Execute();
+            if (!string.IsNullOrWhiteSpace(service.Error))
+                throw new RGeneralException(service.Error, service.ErrorDescription);
+        }
+
         protected override void VirtLoad(IDataRecord row)
         {
             ID = Convert.ToDecimal(row["T60ASID"]);
@@ -121,6 +157,11 @@ namespace QUARATOR.Financial.OperationDocuments
             value = row["T60CTID"];
             if (value != DBNull.Value)
                 _currencyTreeID = Convert.ToDecimal(value);
+            value = row["T60SMFR"];
+            if (value != DBNull.Value)
+                _summFormul = value.ToString();
+            value = row["T60CRMT"];
+            _isСoefficient = value != DBNull.Value && Convert.ToInt32(value) == (int)RSummCurrencyCalculationMethod.Coefficient;
             if (ForEdit)
             {
                 SavedPropColl.SetDinProp(this);
