@@ -468,7 +468,9 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels
         /// </summary>
         private void GetRates(int mode)
         {
-            // The service that gives the rates is not named in the code.
+            // The reward rate is the agreement's own base rate.
+            if (mode == 2 && _creditAgree != null)
+                _epsRate = _creditAgree.BaseProcent;
         }
     }
 }
