@@ -267,7 +267,7 @@ namespace QUARATOR.Financial.DALDAVEL.TypicalOperationDocument
             {
                 if (this.FinancialAccountingSxema.NeedToSave)
                 {
-                    var ms = UnityServiceLocator.Instance.Resolve<IMessageBoxService>();
+                    var ms = ServiceLocator.Instance.Resolve<IMessageBoxService>();
 
                     res = ms.Show(@"Схема разложения изменилась. Сохранить изменения?", "Внимание",
                         MessageBoxServiceButton.YesNoCancel, MessageBoxServiceImage.Question);
@@ -1606,7 +1606,7 @@ namespace QUARATOR.Financial.DALDAVEL.TypicalOperationDocument
                 NamedValueCollection collection = new NamedValueCollection();
                 foreach (RTypicalAnalyticalSign item in this.FinancialAccountingSxema.AnalyticalSignCollection)
                 {
-                    if (!item.Deleted && item.SignType == RTypicalAnalyticalSignType.RTAS_String)
+                    if (!item.Deleted && item.SignType == RTypicalAnalyticalSignType.STR_AP)
                     {
                         collection.Add(new NamedValue(item.Name, item.Comment));
                     }
@@ -1639,7 +1639,7 @@ namespace QUARATOR.Financial.DALDAVEL.TypicalOperationDocument
             get
             {
                 IStandardCollection cdlCollection = RStandardCollectionPull.GetStandardCollection(
-                    RStandardCollectionTypes.CodesCommand);
+                    RStandardCollectionTypes.T68P003);
 
                 return cdlCollection;
             }
@@ -1656,7 +1656,7 @@ namespace QUARATOR.Financial.DALDAVEL.TypicalOperationDocument
                 var empty = new RStandardCollectionItem(-1, string.Empty, "<Не задан>", "<Не задан>");
 
                 IStandardCollection cdlCollection = RStandardCollectionPull.GetStandardCollection(
-                    RStandardCollectionTypes.CodesCommand, empty);
+                    RStandardCollectionTypes.T68P003, empty);
 
                 return cdlCollection;
             }
@@ -2738,7 +2738,7 @@ namespace QUARATOR.Financial.DALDAVEL.TypicalOperationDocument
         {
             RFinSummOld summaRow = param as RFinSummOld;
             bool canExecute = this.IsCanEditObject
-                && (summaRow != null) && !string.IsNullOrEmpty(summaRow.SummFormula);
+                && (summaRow != null) && !string.IsNullOrEmpty(summaRow.Formula);
 
             return canExecute;
 
@@ -2752,7 +2752,7 @@ namespace QUARATOR.Financial.DALDAVEL.TypicalOperationDocument
                 // The calculation method is shifted by one to give the expression type; for
                 // example a method whose value is 1 is checked as type 2, the same type as a
                 // block.
-                this.ExecuteTestBlock(summaRow.SummFormula, (int)summaRow.CalculationMethod + 1, RPrimitiveTypes.Integer);
+                this.ExecuteTestBlock(summaRow.Formula, (int)summaRow.CalculationMethod + 1, RPrimitiveTypes.Integer);
             }
         }
         #endregion

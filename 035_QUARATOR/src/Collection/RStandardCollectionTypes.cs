@@ -369,6 +369,9 @@ namespace QUARATOR.Collection
 		// The ISRS actions a card block type offers; the block type reads its stored ones back from DefaultCardAction
 		EmbossingRequestISRSTypes = DefaultCardAction,
 		// The groups of typical accounting documents; its collection id is not given in the code
-		GroupTypicalAccTrDoc = -23901
+		GroupTypicalAccTrDoc = -23901,
+		// The currency restriction codes that the currency register templates of a posting scheme offer; its
+		// collection id is not given in the code
+		DTS_CURR_RESTRICTION_CODES = -23871
 	}
 }

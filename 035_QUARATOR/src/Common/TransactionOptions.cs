@@ -22,6 +22,10 @@ namespace QUARATOR.Common
         /// Читать только зафиксированные данные (уровень изоляции транзакции по умолчанию)
         /// </summary>
         MakeReadCommitted = 8,
+        /// <summary>
+        /// Start a transaction of its own on the provider
+        /// </summary>
+        RequiresNew = 16,
         Default = None
 
     }

@@ -21,6 +21,11 @@ namespace QUARATOR.Core
         /// Предупреждение
         /// </summary>
         [DisplayString("Предупреждение")]
-        Warning
+        Warning,
+        /// <summary>
+        /// No level; its stored value is not given in the code.
+        /// </summary>
+        [NoDisplay]
+        None = -23872
     };
 }

@@ -23,7 +23,13 @@ namespace QUARATOR.Financial.OperationDocuments
         /// Дерево
         /// </summary>
         [DisplayString("Дерево")]
-        Tree = 2
+        Tree = 2,
+
+        /// <summary>
+        /// Procedure; its stored value is not given in the code.
+        /// </summary>
+        [DisplayString("Процедура")]
+        ProcCalculationMethod = -23873
 
     }
 }

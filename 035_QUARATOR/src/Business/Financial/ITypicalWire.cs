@@ -75,7 +75,13 @@ namespace QUARATOR.Business.Financial
         CurrentOperDate = 0x3,
 
         [DisplayString("Операционный день рабочего места")]
-        WorkstationOperDate = 0x4
+        WorkstationOperDate = 0x4,
+
+        /// <summary>
+        /// The day before; its stored value is not given in the code.
+        /// </summary>
+        [DisplayString("Предыдущий день")]
+        PreviousDay = -23870
     }
 
     /// <summary>

@@ -5,6 +5,7 @@ using QUARATOR.Business.Core;
 using QUARATOR.Business.TypeManager;
 using QUARATOR.Common;
 using QUARATOR.Core;
+using QUARATOR.Financial.OperationDocuments;
 using QUARATOR.TypeManager;
 using QUARATOR.TypeManager.Common;
 
@@ -72,6 +73,24 @@ namespace QUARATOR.Business.Financial.TypicalOperationDocument.Centura2CSharp
                 m_IsBase = value;
                 RaisePropertyChanged(() => IsBase);
             }
+        }
+
+        /// <summary>
+        /// How the sum is calculated
+        /// </summary>
+        public RSummCalculationMethod CalculationMethod { get; set; }
+
+        /// <summary>
+        /// How the currency of the sum is found
+        /// </summary>
+        public RSummCurrencyCalculationMethod CurrencyCalculationMethod { get; set; }
+
+        /// <summary>
+        /// The sum is a coefficient: its currency method is Coefficient
+        /// </summary>
+        public bool IsCurrencyCalculationMethodCoefficient
+        {
+            get { return CurrencyCalculationMethod == RSummCurrencyCalculationMethod.Coefficient; }
         }
 
         #endregion
