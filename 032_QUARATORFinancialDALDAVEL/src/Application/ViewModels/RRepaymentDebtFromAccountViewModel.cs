@@ -583,10 +583,10 @@ namespace QUARATOR.Financial.DALDAVEL.Application.ViewModels
                 this.ListSourceAccount.Add(SourceAccounts.ClAgrAcc.ToString(), "Со счета другого договора клиента");
 
 
-            // Only departments 130 to 133 that exist in the reference list are offered, in
+            // Only the department levels 130 to 133 that exist in the object types' list are offered, in
             // ascending id order; each one has its own number in the allowed-kinds parameter, from
             // 4 to 7.
-            IOrderedEnumerable<IStandardCollectionItem> aso = ((IEnumerable<IStandardCollectionItem>)RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.Departments)).Where((IStandardCollectionItem it) =>
+            IOrderedEnumerable<IStandardCollectionItem> aso = ((IEnumerable<IStandardCollectionItem>)RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.StandardObjectTypes)).Where((IStandardCollectionItem it) =>
             {
                 return it.ID == 130 || it.ID == 131 || it.ID == 132 || it.ID == 133;
             }
@@ -1065,7 +1065,7 @@ namespace QUARATOR.Financial.DALDAVEL.Application.ViewModels
                     }
                     // This parameter is saved inside the same transaction as the documents, so a
                     // rollback discards it too.
-                    IBankOperationParameter bop = ScriptState.BankOperation.CreateOperationParameter("HP_DEBTS", TypeOfParameter.NamedValue, pr);
+                    IBankOperationParameter bop = ScriptState.BankOperation.CreateOperationParameter("HP_DEBTS", TypeOfParameter.String, pr);
                     bop.Save(sp);
 
                     foreach (IOperationDocument opdoc in ScriptState.OperationDocuments.Where(op => op.PrimaryObjectBaseTypeID == this.dctp))
@@ -1204,7 +1204,7 @@ namespace QUARATOR.Financial.DALDAVEL.Application.ViewModels
                             if (acc != null)
                             {
                                 opdoc.SecondaryObjectID = acc.ID;
-                                opdoc.SecondaryObjectBaseTypeID = (Int64)ObjectTypesRef.Account;
+                                opdoc.SecondaryObjectBaseTypeID = (Int64)RObjectStandardTypes.Account;
                                 opdoc.SecondaryObjectDivisionID = 0;
                             }
                             else
@@ -1217,7 +1217,7 @@ namespace QUARATOR.Financial.DALDAVEL.Application.ViewModels
                             if (agree.JuridicalAgreement != null)
                             {
                                 opdoc.SecondaryObjectID = agree.JuridicalAgreement.ID;
-                                opdoc.SecondaryObjectBaseTypeID = (Int64)ObjectTypesRef.BaseLoadAgree;
+                                opdoc.SecondaryObjectBaseTypeID = (Int64)RObjectStandardTypes.JuridicalAgreement;
                                 opdoc.SecondaryObjectDivisionID = agree.JuridicalAgreement.CreateDepartment.ID;
                             }
                             else
@@ -1229,9 +1229,9 @@ namespace QUARATOR.Financial.DALDAVEL.Application.ViewModels
                         {
                             opdoc.SecondaryObjectID = 0;
                             if (this.dctp == 109)
-                                opdoc.SecondaryObjectBaseTypeID = (Int64)ObjectTypesRef.BaseLoadAgree;
+                                opdoc.SecondaryObjectBaseTypeID = (Int64)RObjectStandardTypes.JuridicalAgreement;
                             else
-                                opdoc.SecondaryObjectBaseTypeID = (Int64)ObjectTypesRef.BaseDOBSAgree;
+                                opdoc.SecondaryObjectBaseTypeID = (Int64)RObjectStandardTypes.ClientAgreement;
                             opdoc.SecondaryObjectDivisionID = 0;
 
                             opdoc.Parameters.Add("agreelist", agree.ID);
@@ -1240,37 +1240,37 @@ namespace QUARATOR.Financial.DALDAVEL.Application.ViewModels
                         else if (this.SourceAccount == SourceAccounts.OWID130.ToString())
                         {
                             opdoc.SecondaryObjectID = this.ScriptState.Department.ParentOwnerId;
-                            opdoc.SecondaryObjectBaseTypeID = (Int64)ObjectTypesRef.BaseBankSubdivision1;
+                            opdoc.SecondaryObjectBaseTypeID = (Int64)RObjectStandardTypes.Bank;
                             opdoc.SecondaryObjectDivisionID = this.ScriptState.Department.ParentOwnerId;
                         }
                         else if (this.SourceAccount == SourceAccounts.OWID131.ToString())
                         {
                             opdoc.SecondaryObjectID = this.ScriptState.Department.ParentOwner1Id;
-                            opdoc.SecondaryObjectBaseTypeID = (Int64)ObjectTypesRef.BaseBankSubdivision2;
+                            opdoc.SecondaryObjectBaseTypeID = (Int64)RObjectStandardTypes.Branch;
                             opdoc.SecondaryObjectDivisionID = this.ScriptState.Department.ParentOwner1Id;
                         }
                         else if (this.SourceAccount == SourceAccounts.OWID132.ToString())
                         {
                             opdoc.SecondaryObjectID = this.ScriptState.Department.ParentOwner2Id;
-                            opdoc.SecondaryObjectBaseTypeID = (Int64)ObjectTypesRef.BaseBankSubdivision3;
+                            opdoc.SecondaryObjectBaseTypeID = (Int64)RObjectStandardTypes.Department;
                             opdoc.SecondaryObjectDivisionID = this.ScriptState.Department.ParentOwner2Id;
                         }
                         else if (this.SourceAccount == SourceAccounts.OWID133.ToString())
                         {
                             opdoc.SecondaryObjectID = this.ScriptState.OWID;
-                            opdoc.SecondaryObjectBaseTypeID = (Int64)ObjectTypesRef.BaseBankSubdivision4;
+                            opdoc.SecondaryObjectBaseTypeID = (Int64)RObjectStandardTypes.Division;
                             opdoc.SecondaryObjectDivisionID = this.ScriptState.OWID;
                         }
                         else if (this.SourceAccount == SourceAccounts.OtherACNC.ToString())
                         {
                             opdoc.SecondaryObjectID = this.acnc != null ? (Decimal)this.acnc : 0;
-                            opdoc.SecondaryObjectBaseTypeID = (Int64)ObjectTypesRef.Account;
+                            opdoc.SecondaryObjectBaseTypeID = (Int64)RObjectStandardTypes.Account;
                             opdoc.SecondaryObjectDivisionID = 0;
                         }
                         else if (this.SourceAccount == SourceAccounts.ExternalACNC.ToString())
                         {
                             opdoc.SecondaryObjectID = this.ScriptState.Department.Bank.ID;
-                            opdoc.SecondaryObjectBaseTypeID = (Int64)ObjectTypesRef.Bank;
+                            opdoc.SecondaryObjectBaseTypeID = (Int64)RObjectStandardTypes.Bank;
                             opdoc.SecondaryObjectDivisionID = 0;
                         }
                         // Конец заполнения договора-источника счета

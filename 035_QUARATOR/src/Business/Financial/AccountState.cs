@@ -55,6 +55,8 @@ namespace QUARATOR.Business.Financial
         COMMON = -22822,
         // The search filter that finds an account opened, or closed with a balance left; its code is not given in the code
         OpenedClosedBalanced = -22913,
+        // The search filter that finds an account registered in the system; its code is not given in the code
+        Register = -23920,
     }
 
     public enum AccountTurnTypes
