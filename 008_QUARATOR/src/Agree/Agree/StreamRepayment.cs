@@ -330,9 +330,13 @@ namespace QUARATOR.Agree.Agree
         }
 
         /// <summary>
-        /// Whether the row belongs to the main distribution of the schedule; its column is not given in the code.
+        /// Whether the row belongs to the distribution of the main (principal) debt: a row of type 0, the type
+        /// that the schedule's debt rows take; percent and commission rows take 1 and 2.
         /// </summary>
-        public bool? IsMainDistr { get; set; }
+        public bool? IsMainDistr
+        {
+            get { return Type.HasValue ? Type.Value == 0 : (bool?)null; }
+        }
 
         #endregion
 
