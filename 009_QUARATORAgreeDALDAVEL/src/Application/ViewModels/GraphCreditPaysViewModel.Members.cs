@@ -464,13 +464,19 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels
         }
 
         /// <summary>
-        /// Rates of the agreement; mode 2 is the rate of the reward.
+        /// Reads the agreement's effective reward rate (EPS) through CREDIT.GET_EPS, for the agreement and its type
+        /// (MBST, as the account number change receives it); the mode is handed on as the function's EXCL.
         /// </summary>
         private void GetRates(int mode)
         {
-            // The reward rate is the agreement's own base rate.
-            if (mode == 2 && _creditAgree != null)
-                _epsRate = _creditAgree.BaseProcent;
+            if (_creditAgree == null)
+                return;
+            var eps = new GetEPSAdapter(_creditAgree.ID, _creditAgree.TypeID, mode);
+            using (IRSaveProvider provider = REnvironment.Current.SaveProviderPool.GetProvider())
+            {
+                eps.Execute(provider);
+            }
+            _epsRate = eps.ReturnValue;
         }
     }
 }
