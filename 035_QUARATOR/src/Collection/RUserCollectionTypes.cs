@@ -500,5 +500,7 @@ namespace QUARATOR.Collection
         SPDistricts = -24101,
         // The conditions a trust on special terms may take; its database id is not given in the code
         TrustAvailableConditions = -26600,
+        // The reasons an agreement is closed for; its database id is not given in the code
+        AGREECLOSEREASON = -26903,
     }
 }

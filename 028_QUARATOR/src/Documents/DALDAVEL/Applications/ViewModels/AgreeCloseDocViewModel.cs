@@ -311,11 +311,11 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.ViewModels
                     decimal? vReason = doc.DOBR;                    
                     if (!vReason.HasValue)
                     {
-                        _Reason = AgreeCloseReasons.FindByID((int)RUserCollectionIDs.REASONCLOSEPRODAGRS.CTRG);//R_ACLSDC_RECL. Код ЦТ для реквизита Закрытие договора по инициативе Кредитной организации
+                        _Reason = AgreeCloseReasons.FindByID((int)RUserCollectionIDs.REASONCLOSEPRODAGRS.CTRG) as IUserCollectionItem;//R_ACLSDC_RECL. Код ЦТ для реквизита Закрытие договора по инициативе Кредитной организации
                     }
                     else
                     {
-                        _Reason = AgreeCloseReasons.FindByID((int)doc.DOBR.Value);
+                        _Reason = AgreeCloseReasons.FindByID((int)doc.DOBR.Value) as IUserCollectionItem;
                     };
                 }
                 return _Reason; 
@@ -485,10 +485,10 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.ViewModels
                 _vda = new DebitPaymentActivity(ScriptState);
                 _vda.OperationDocumentID = CB_Remittance;
                 activityParameters = new ActivityParameters();
-                activityParameters.Add("WorkModeID", (decimal)EOperationModeTP.VIEW); //просмотр
+                activityParameters.Add("WorkModeID", (decimal)WorkModeType.View); //просмотр
             };
 
-            _vda.Start(activityParameters, Activity, "Просмотр платежного поручения");
+            _vda.Start(activityParameters, Activity as IVisualActivity, "Просмотр платежного поручения");
         }
         public bool ViewDocEnable
         {
