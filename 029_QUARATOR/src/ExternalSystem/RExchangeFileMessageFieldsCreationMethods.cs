@@ -28,6 +28,11 @@ namespace QUARATOR.ExternalSystem
 		Whole,
 
 		/// <summary>
+		/// Сообщение формируется пользовательской функцией
+		/// </summary>
+		CustomFunction,
+
+		/// <summary>
 		/// Kept far from the real methods so that adding members never collides with it.
 		/// </summary>
 		Unknow = 999

@@ -697,15 +697,16 @@ namespace QUARATOR.ExternalSystem
             get
             {
                 CheckLoad();
-                // Position 3 holds one digit, so only reset modes 0–9 fit. A non-digit character
-                // there makes int.Parse throw.
-                return (RExchangeFileNumberSequenceResetModes)int.Parse(Fprp.ByteGet(3, "0"));
+                // Position 3 holds one character, the mode's code as a hexadecimal digit, so the
+                // stored modes 0–9 read as before and a code of two decimal digits comes back
+                // whole (10 is kept as "A"). Any other character makes the parse throw.
+                return (RExchangeFileNumberSequenceResetModes)Convert.ToInt32(Fprp.ByteGet(3, "0"), 16);
             }
             set
             {
-                // A value whose numeric code has more than one digit is passed to ByteSet as a
-                // longer string at position 3.
-                this.SetFPRP(3, ((int)value).ToString());
+                // Written as one hexadecimal digit, so a code of more than one decimal digit keeps
+                // its single position and leaves the message type length at position 4 as it is.
+                this.SetFPRP(3, ((int)value).ToString("X"));
                 NotifyPropertyChanged(() => this.SequenceResetRule);
             }
         }

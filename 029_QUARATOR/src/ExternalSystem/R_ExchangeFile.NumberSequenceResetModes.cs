@@ -44,7 +44,37 @@ namespace QUARATOR.ExternalSystem
 		/// Циклический сброс нумератора файлов в пределах 999
 		/// </summary>
 		[DisplayString( "Циклический 1-999" )]
-		Cyclic1_999 = 0
+		Cyclic1_999 = 0,
+
+		/// <summary>
+		/// Нумератор файлов не сбрасывается
+		/// </summary>
+		[DisplayString( "Никогда" )]
+		Never = 5,
+
+		/// <summary>
+		/// Ежечасный сброс нумератора файлов
+		/// </summary>
+		[DisplayString( "Ежечасно" )]
+		Hourly = 6,
+
+		/// <summary>
+		/// Еженедельный сброс нумератора файлов
+		/// </summary>
+		[DisplayString( "Еженедельно" )]
+		Weekly = 7,
+
+		/// <summary>
+		/// Ежемесячный сброс нумератора файлов
+		/// </summary>
+		[DisplayString( "Ежемесячно" )]
+		Monthly = 8,
+
+		/// <summary>
+		/// Постоянный сброс нумератора файлов
+		/// </summary>
+		[DisplayString( "Постоянно" )]
+		Permanent = 10
 		
 		#endregion
 	}
