@@ -511,6 +511,20 @@ namespace QUARATOR.FinancialMonitoring.Oes {
         
         [QUARATOR.ViewModel.Core.DisplayString("Невозможно установить тип участника")]
         UnknownTypeMember = 4,
+        
+        // The sources of a member's data that the suspect operation's member editor sets when a
+        // client is chosen; their database keys are not given in the code, and no list offers them
+        [QUARATOR.ViewModel.Core.NoDisplay]
+        NaturalClientFromSchema = -23601,
+        
+        [QUARATOR.ViewModel.Core.NoDisplay]
+        LegalClientFromSchema = -23602,
+        
+        [QUARATOR.ViewModel.Core.NoDisplay]
+        LegalClientFromOss = -23603,
+        
+        [QUARATOR.ViewModel.Core.NoDisplay]
+        LegalClientFromClientIndividualPart = -23604,
     }
     
     /// <summary>
@@ -562,6 +576,12 @@ namespace QUARATOR.FinancialMonitoring.Oes {
         Receiver = 4,
         
         ChargePerson = 5,
+        
+        // The beneficiary's and the id's sides, which the suspect operation's member editor shows
+        // the card sign for; their database keys are not given in the code
+        Beneficiary = -23605,
+        
+        Id = -23606,
     }
     
     public enum OesProvisionIndependenceSign {
