@@ -351,6 +351,7 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.ViewModels
 
         private void ShowObject()
         {
+            OperationEngineHelper.StartBankOperation(ShowObjectTypicalOperation, ShowObjectTypicalOperationParameterList);
         }
 
         private bool CanShowObject()
