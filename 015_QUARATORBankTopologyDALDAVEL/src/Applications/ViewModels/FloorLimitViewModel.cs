@@ -148,7 +148,7 @@ namespace QUARATOR.BankTopology.DALDAVEL.Applications.ViewModels
 		{
 			get
 			{
-				var res = _groupCollection.CreateView();
+				var res = GroupCollection.CreateView();
 				_oldFilter = res.Filter;
 				res.Filter = CustomFilter;
 				return res;

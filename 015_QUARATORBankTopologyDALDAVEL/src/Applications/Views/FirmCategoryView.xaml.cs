@@ -1,7 +1,7 @@
 namespace QUARATOR.BankTopology.DALDAVEL.Applications.Views
 {
     /// <summary>
-    /// Plain view of the screen: it shows its view model.
+    /// View of a firm category: its payment system, codes, name and floor limit group.
     /// </summary>
     public partial class FirmCategoryView
     {

@@ -1,7 +1,7 @@
 namespace QUARATOR.BankTopology.DALDAVEL.Applications.Views
 {
     /// <summary>
-    /// Plain view of the screen: it shows its view model.
+    /// View of the floor limit groups of a payment system: their codes and limits.
     /// </summary>
     public partial class FloorLimitView
     {
