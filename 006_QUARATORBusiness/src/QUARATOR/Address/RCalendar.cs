@@ -192,6 +192,34 @@ namespace QUARATOR.Address
             }
         }
 
+        /// <summary>
+        /// The calendar's days off: its dates of kind 14, which IsWorkDay reads as non-working days.
+        /// </summary>
+        public List<DateTime> DaysOff
+        {
+            get
+            {
+                return CalendarDateCollection.Where(d => d.DateKind == 14 && !d.Deleted).Select(d => d.Date).ToList();
+            }
+        }
+
+        /// <summary>
+        /// Makes the given days the calendar's days off: a day not yet marked is added, and a marked
+        /// day not among them is deleted when the calendar is saved.
+        /// </summary>
+        public void SetDaysOff(IEnumerable<DateTime> days)
+        {
+            HashSet<DateTime> rest = new HashSet<DateTime>(days.Select(d => d.Date));
+            foreach (RCalendarDate calendarDate in CalendarDateCollection.Where(d => d.DateKind == 14).ToList())
+            {
+                calendarDate.Deleted = !rest.Remove(calendarDate.Date);
+            }
+            foreach (DateTime day in rest)
+            {
+                CalendarDateCollection.Add(new RCalendarDate(day, 14, this) { New = true });
+            }
+        }
+
         private RCalendarDate CalendarDateConstructor(XmlNode arg)
         {
             return new RCalendarDate(this);

@@ -11,6 +11,24 @@ namespace QUARATOR.Address.DALDAVEL.Presentation
     public RCalendarDateView()
     {
       InitializeComponent();
+      DataContextChanged += RCalendarDateView_DataContextChanged;
+    }
+
+    /// <summary>
+    /// Set while the calendar's days off are put into the control, so that they are not handed back.
+    /// </summary>
+    private bool showingDaysOff;
+
+    private void RCalendarDateView_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
+    {
+      RCalendarDateViewModel viewModel = DataContext as RCalendarDateViewModel;
+      if (viewModel == null)
+        return;
+      showingDaysOff = true;
+      calendar1.SelectedDates.Clear();
+      foreach (System.DateTime day in viewModel.Calendar.DaysOff)
+        calendar1.SelectedDates.Add(day);
+      showingDaysOff = false;
     }
 
     private void calendar1_SelectedDatesChanged(object sender, SelectionChangedEventArgs e)
@@ -19,6 +37,9 @@ namespace QUARATOR.Address.DALDAVEL.Presentation
       // elsewhere reaches its target.
       this.CaptureMouse();
       this.ReleaseMouseCapture();
+      RCalendarDateViewModel viewModel = DataContext as RCalendarDateViewModel;
+      if (viewModel != null && !showingDaysOff)
+        viewModel.Calendar.SetDaysOff(calendar1.SelectedDates);
     }
   }
 }

@@ -1,3 +1,5 @@
+using System.Windows.Input;
+using QUARATOR.Business.Schedule;
 using QUARATOR.View.Core;
 
 namespace QUARATOR.Address.DALDAVEL.Presentation
@@ -7,6 +9,17 @@ namespace QUARATOR.Address.DALDAVEL.Presentation
         public RScheduleTemplateView()
         {
             InitializeComponent();
+        }
+
+        /// <summary>
+        /// A double click on a condition parameter puts its short name into the condition at the caret.
+        /// </summary>
+        private void conditionParameters_MouseDoubleClick(object sender, MouseButtonEventArgs e)
+        {
+            RScheduleTemplateViewModel viewModel = DataContext as RScheduleTemplateViewModel;
+            RScheduleConditionParameter parameter = conditionParameters.SelectedItem as RScheduleConditionParameter;
+            if (viewModel != null && parameter != null)
+                viewModel.SetConditionFromConditionParameteres(conditionExpression, parameter);
         }
     }
 }
