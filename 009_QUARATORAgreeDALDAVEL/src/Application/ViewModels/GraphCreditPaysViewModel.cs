@@ -234,11 +234,12 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels
 
             UseStandardUserConfirmFramework = true;
             
-            // Mode 3 is the history view: only the history id is read and the agreement id stays
-            // 0. A missing CLID_param gives 0, so IsHistory stays false.
+            // Mode 3 is the history view: the history id names the saved schedule, and the
+            // agreement comes from the operation's document as in the other modes. A missing
+            // CLID_param gives 0, so IsHistory stays false.
             if (readOnly == 3)
                 _historyId = activityGrps.CLID_param.Value != null ? activityGrps.CLID_param.Value.Value : 0;
-            else if (activityGrps.ScriptState.OperationDocuments.Count > 0)
+            if (activityGrps.ScriptState.OperationDocuments.Count > 0)
             {
                 _idAgree = activityGrps.ScriptState.OperationDocuments[0].PrimaryObjectID;
                 _typeIdAgree = activityGrps.ScriptState.OperationDocuments[0].PrimaryObjectBaseTypeID;
