@@ -35,7 +35,7 @@ namespace QUARATOR.BankProduct.Product
         decimal nMaxExtraInpaymentsAmount = -1;
         decimal nInterestIssuanceDays;
         Nullable<decimal> nInterestCapitalizationPeriodUnitCount;
-        Nullable<int> nProlongMaxCount;
+        Nullable<decimal> nProlongMaxCount;
         Nullable<decimal> nRenewProductID;
         RProductBase objRenewProduct;
 
@@ -179,7 +179,7 @@ namespace QUARATOR.BankProduct.Product
         /// Максимальное количество пролонгаций; none or 0 leaves the agreement to the renew product
         /// </summary>
         [RSavedProperty("T34PRLC", "p_nPRLC")]
-        public Nullable<int> ProlongMaxCount
+        public Nullable<decimal> ProlongMaxCount
         {
             get { CheckLoad(); return nProlongMaxCount; }
             set { nProlongMaxCount = value; NotifyPropertyChanged(() => this.ProlongMaxCount); }
