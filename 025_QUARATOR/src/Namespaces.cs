@@ -1040,8 +1040,6 @@ namespace QUARATOR.Controls.ThreeStateUsage { }
 namespace QUARATOR.Controls.UCommands { }
 namespace QUARATOR.Controls.UI.Toolbar { }
 namespace QUARATOR.Controls.ValidationRules { }
-namespace QUARATOR.Controls.View { }
-namespace QUARATOR.Controls.View.Core { }
 namespace QUARATOR.Controls.ViewModel { }
 namespace QUARATOR.Controls.ViewModel.Core { }
 namespace QUARATOR.Controls.ViewModels { }

@@ -18,9 +18,9 @@ namespace QUARATOR.Controls
         /// describe the same icon by two routes: the key is for resource lookup in XAML, the bitmap
         /// is ready to assign in code.
         /// </summary>
-        public static ComponentResourceKey Attention32X32Key { get { return (new ImageDescription("Attention", QUARATOR.View.Core.ImageSize.Size32x32)).ResourceKey; } }
+        public static ComponentResourceKey Attention32X32Key { get { return (new ImageDescription("Attention", View.Core.ImageSize.Size32x32)).ResourceKey; } }
 
-        public static ComponentResourceKey Attention16X16Key { get { return (new ImageDescription("Attention", QUARATOR.View.Core.ImageSize.Size16x16)).ResourceKey; } }
+        public static ComponentResourceKey Attention16X16Key { get { return (new ImageDescription("Attention", View.Core.ImageSize.Size16x16)).ResourceKey; } }
 
         /// <summary>
         /// Attention bitmaps come from RImageFactory with its own ImageSizes enum, not from
@@ -34,9 +34,9 @@ namespace QUARATOR.Controls
 
 
 
-        public static ComponentResourceKey Copy32X32Key { get { return (new ImageDescription("Copy", QUARATOR.View.Core.ImageSize.Size32x32)).ResourceKey; } }
+        public static ComponentResourceKey Copy32X32Key { get { return (new ImageDescription("Copy", View.Core.ImageSize.Size32x32)).ResourceKey; } }
 
-        public static ComponentResourceKey Copy16X16Key { get { return (new ImageDescription("Copy", QUARATOR.View.Core.ImageSize.Size16x16)).ResourceKey; } }
+        public static ComponentResourceKey Copy16X16Key { get { return (new ImageDescription("Copy", View.Core.ImageSize.Size16x16)).ResourceKey; } }
 
         /// <summary>
         /// Copy bitmaps also go through RImageFactory, unlike Cut and most later icons, which go
@@ -49,64 +49,64 @@ namespace QUARATOR.Controls
 
 
 
-        public static ComponentResourceKey Cut32X32Key { get { return (new ImageDescription("Cut", QUARATOR.View.Core.ImageSize.Size32x32)).ResourceKey; } }
+        public static ComponentResourceKey Cut32X32Key { get { return (new ImageDescription("Cut", View.Core.ImageSize.Size32x32)).ResourceKey; } }
 
-        public static ComponentResourceKey Cut16X16Key { get { return (new ImageDescription("Cut", QUARATOR.View.Core.ImageSize.Size16x16)).ResourceKey; } }
+        public static ComponentResourceKey Cut16X16Key { get { return (new ImageDescription("Cut", View.Core.ImageSize.Size16x16)).ResourceKey; } }
 
-        public static BitmapImage Cut32X32BitmapImage { get { return (new ImageDescription("Cut", QUARATOR.View.Core.ImageSize.Size32x32)).BitmapImage; } }
+        public static BitmapImage Cut32X32BitmapImage { get { return (new ImageDescription("Cut", View.Core.ImageSize.Size32x32)).BitmapImage; } }
 
-        public static BitmapImage Cut16X16BitmapImage { get { return (new ImageDescription("Cut", QUARATOR.View.Core.ImageSize.Size16x16)).BitmapImage; } }
-
-
-
-
-        public static ComponentResourceKey Delete32X32Key { get { return (new ImageDescription("Delete", QUARATOR.View.Core.ImageSize.Size32x32)).ResourceKey; } }
-
-        public static ComponentResourceKey Delete16X16Key { get { return (new ImageDescription("Delete", QUARATOR.View.Core.ImageSize.Size16x16)).ResourceKey; } }
-
-        public static BitmapImage Delete32X32BitmapImage { get { return (new ImageDescription("Delete", QUARATOR.View.Core.ImageSize.Size32x32)).BitmapImage; } }
-
-        public static BitmapImage Delete16X16BitmapImage { get { return (new ImageDescription("Delete", QUARATOR.View.Core.ImageSize.Size16x16)).BitmapImage; } }
+        public static BitmapImage Cut16X16BitmapImage { get { return (new ImageDescription("Cut", View.Core.ImageSize.Size16x16)).BitmapImage; } }
 
 
 
 
-        public static ComponentResourceKey Down32X32Key { get { return (new ImageDescription("Down", QUARATOR.View.Core.ImageSize.Size32x32)).ResourceKey; } }
+        public static ComponentResourceKey Delete32X32Key { get { return (new ImageDescription("Delete", View.Core.ImageSize.Size32x32)).ResourceKey; } }
 
-        public static ComponentResourceKey Down16X16Key { get { return (new ImageDescription("Down", QUARATOR.View.Core.ImageSize.Size16x16)).ResourceKey; } }
+        public static ComponentResourceKey Delete16X16Key { get { return (new ImageDescription("Delete", View.Core.ImageSize.Size16x16)).ResourceKey; } }
 
-        public static BitmapImage Down32X32BitmapImage { get { return (new ImageDescription("Down", QUARATOR.View.Core.ImageSize.Size32x32)).BitmapImage; } }
+        public static BitmapImage Delete32X32BitmapImage { get { return (new ImageDescription("Delete", View.Core.ImageSize.Size32x32)).BitmapImage; } }
 
-        public static BitmapImage Down16X16BitmapImage { get { return (new ImageDescription("Down", QUARATOR.View.Core.ImageSize.Size16x16)).BitmapImage; } }
-
-
-
-
-        public static ComponentResourceKey Edit32X32Key { get { return (new ImageDescription("Edit", QUARATOR.View.Core.ImageSize.Size32x32)).ResourceKey; } }
-
-        public static ComponentResourceKey Edit16X16Key { get { return (new ImageDescription("Edit", QUARATOR.View.Core.ImageSize.Size16x16)).ResourceKey; } }
-
-        public static BitmapImage Edit32X32BitmapImage { get { return (new ImageDescription("Edit", QUARATOR.View.Core.ImageSize.Size32x32)).BitmapImage; } }
-
-        public static BitmapImage Edit16X16BitmapImage { get { return (new ImageDescription("Edit", QUARATOR.View.Core.ImageSize.Size16x16)).BitmapImage; } }
+        public static BitmapImage Delete16X16BitmapImage { get { return (new ImageDescription("Delete", View.Core.ImageSize.Size16x16)).BitmapImage; } }
 
 
 
 
-        public static ComponentResourceKey Exit32X32Key { get { return (new ImageDescription("Exit", QUARATOR.View.Core.ImageSize.Size32x32)).ResourceKey; } }
+        public static ComponentResourceKey Down32X32Key { get { return (new ImageDescription("Down", View.Core.ImageSize.Size32x32)).ResourceKey; } }
 
-        public static ComponentResourceKey Exit16X16Key { get { return (new ImageDescription("Exit", QUARATOR.View.Core.ImageSize.Size16x16)).ResourceKey; } }
+        public static ComponentResourceKey Down16X16Key { get { return (new ImageDescription("Down", View.Core.ImageSize.Size16x16)).ResourceKey; } }
 
-        public static BitmapImage Exit32X32BitmapImage { get { return (new ImageDescription("Exit", QUARATOR.View.Core.ImageSize.Size32x32)).BitmapImage; } }
+        public static BitmapImage Down32X32BitmapImage { get { return (new ImageDescription("Down", View.Core.ImageSize.Size32x32)).BitmapImage; } }
 
-        public static BitmapImage Exit16X16BitmapImage { get { return (new ImageDescription("Exit", QUARATOR.View.Core.ImageSize.Size16x16)).BitmapImage; } }
-
-
+        public static BitmapImage Down16X16BitmapImage { get { return (new ImageDescription("Down", View.Core.ImageSize.Size16x16)).BitmapImage; } }
 
 
-        public static ComponentResourceKey Failed32X32Key { get { return (new ImageDescription("Failed", QUARATOR.View.Core.ImageSize.Size32x32)).ResourceKey; } }
 
-        public static ComponentResourceKey Failed16X16Key { get { return (new ImageDescription("Failed", QUARATOR.View.Core.ImageSize.Size16x16)).ResourceKey; } }
+
+        public static ComponentResourceKey Edit32X32Key { get { return (new ImageDescription("Edit", View.Core.ImageSize.Size32x32)).ResourceKey; } }
+
+        public static ComponentResourceKey Edit16X16Key { get { return (new ImageDescription("Edit", View.Core.ImageSize.Size16x16)).ResourceKey; } }
+
+        public static BitmapImage Edit32X32BitmapImage { get { return (new ImageDescription("Edit", View.Core.ImageSize.Size32x32)).BitmapImage; } }
+
+        public static BitmapImage Edit16X16BitmapImage { get { return (new ImageDescription("Edit", View.Core.ImageSize.Size16x16)).BitmapImage; } }
+
+
+
+
+        public static ComponentResourceKey Exit32X32Key { get { return (new ImageDescription("Exit", View.Core.ImageSize.Size32x32)).ResourceKey; } }
+
+        public static ComponentResourceKey Exit16X16Key { get { return (new ImageDescription("Exit", View.Core.ImageSize.Size16x16)).ResourceKey; } }
+
+        public static BitmapImage Exit32X32BitmapImage { get { return (new ImageDescription("Exit", View.Core.ImageSize.Size32x32)).BitmapImage; } }
+
+        public static BitmapImage Exit16X16BitmapImage { get { return (new ImageDescription("Exit", View.Core.ImageSize.Size16x16)).BitmapImage; } }
+
+
+
+
+        public static ComponentResourceKey Failed32X32Key { get { return (new ImageDescription("Failed", View.Core.ImageSize.Size32x32)).ResourceKey; } }
+
+        public static ComponentResourceKey Failed16X16Key { get { return (new ImageDescription("Failed", View.Core.ImageSize.Size16x16)).ResourceKey; } }
 
         /// <summary>
         /// The bitmap is requested from the factory under the name "Error", while the resource keys
@@ -119,363 +119,363 @@ namespace QUARATOR.Controls
 
 
 
-        public static ComponentResourceKey Filter32X32Key { get { return (new ImageDescription("Filter", QUARATOR.View.Core.ImageSize.Size32x32)).ResourceKey; } }
+        public static ComponentResourceKey Filter32X32Key { get { return (new ImageDescription("Filter", View.Core.ImageSize.Size32x32)).ResourceKey; } }
 
-        public static ComponentResourceKey Filter16X16Key { get { return (new ImageDescription("Filter", QUARATOR.View.Core.ImageSize.Size16x16)).ResourceKey; } }
+        public static ComponentResourceKey Filter16X16Key { get { return (new ImageDescription("Filter", View.Core.ImageSize.Size16x16)).ResourceKey; } }
 
-        public static BitmapImage Filter32X32BitmapImage { get { return (new ImageDescription("Filter", QUARATOR.View.Core.ImageSize.Size32x32)).BitmapImage; } }
+        public static BitmapImage Filter32X32BitmapImage { get { return (new ImageDescription("Filter", View.Core.ImageSize.Size32x32)).BitmapImage; } }
 
-        public static BitmapImage Filter16X16BitmapImage { get { return (new ImageDescription("Filter", QUARATOR.View.Core.ImageSize.Size16x16)).BitmapImage; } }
+        public static BitmapImage Filter16X16BitmapImage { get { return (new ImageDescription("Filter", View.Core.ImageSize.Size16x16)).BitmapImage; } }
 
 
 
 
-        public static ComponentResourceKey Filter_No32X32Key { get { return (new ImageDescription("Filter_No", QUARATOR.View.Core.ImageSize.Size32x32)).ResourceKey; } }
+        public static ComponentResourceKey Filter_No32X32Key { get { return (new ImageDescription("Filter_No", View.Core.ImageSize.Size32x32)).ResourceKey; } }
 
-        public static ComponentResourceKey Filter_No16X16Key { get { return (new ImageDescription("Filter_No", QUARATOR.View.Core.ImageSize.Size16x16)).ResourceKey; } }
+        public static ComponentResourceKey Filter_No16X16Key { get { return (new ImageDescription("Filter_No", View.Core.ImageSize.Size16x16)).ResourceKey; } }
 
-        public static BitmapImage Filter_No32X32BitmapImage { get { return (new ImageDescription("Filter_No", QUARATOR.View.Core.ImageSize.Size32x32)).BitmapImage; } }
+        public static BitmapImage Filter_No32X32BitmapImage { get { return (new ImageDescription("Filter_No", View.Core.ImageSize.Size32x32)).BitmapImage; } }
 
-        public static BitmapImage Filter_No16X16BitmapImage { get { return (new ImageDescription("Filter_No", QUARATOR.View.Core.ImageSize.Size16x16)).BitmapImage; } }
+        public static BitmapImage Filter_No16X16BitmapImage { get { return (new ImageDescription("Filter_No", View.Core.ImageSize.Size16x16)).BitmapImage; } }
 
 
 
 
-        public static ComponentResourceKey Help32X32Key { get { return (new ImageDescription("Help", QUARATOR.View.Core.ImageSize.Size32x32)).ResourceKey; } }
+        public static ComponentResourceKey Help32X32Key { get { return (new ImageDescription("Help", View.Core.ImageSize.Size32x32)).ResourceKey; } }
 
-        public static ComponentResourceKey Help16X16Key { get { return (new ImageDescription("Help", QUARATOR.View.Core.ImageSize.Size16x16)).ResourceKey; } }
+        public static ComponentResourceKey Help16X16Key { get { return (new ImageDescription("Help", View.Core.ImageSize.Size16x16)).ResourceKey; } }
 
-        public static BitmapImage Help32X32BitmapImage { get { return (new ImageDescription("Help", QUARATOR.View.Core.ImageSize.Size32x32)).BitmapImage; } }
+        public static BitmapImage Help32X32BitmapImage { get { return (new ImageDescription("Help", View.Core.ImageSize.Size32x32)).BitmapImage; } }
 
-        public static BitmapImage Help16X16BitmapImage { get { return (new ImageDescription("Help", QUARATOR.View.Core.ImageSize.Size16x16)).BitmapImage; } }
+        public static BitmapImage Help16X16BitmapImage { get { return (new ImageDescription("Help", View.Core.ImageSize.Size16x16)).BitmapImage; } }
 
 
 
 
-        public static ComponentResourceKey Information32X32Key { get { return (new ImageDescription("Information", QUARATOR.View.Core.ImageSize.Size32x32)).ResourceKey; } }
+        public static ComponentResourceKey Information32X32Key { get { return (new ImageDescription("Information", View.Core.ImageSize.Size32x32)).ResourceKey; } }
 
-        public static ComponentResourceKey Information16X16Key { get { return (new ImageDescription("Information", QUARATOR.View.Core.ImageSize.Size16x16)).ResourceKey; } }
+        public static ComponentResourceKey Information16X16Key { get { return (new ImageDescription("Information", View.Core.ImageSize.Size16x16)).ResourceKey; } }
 
-        public static BitmapImage Information32X32BitmapImage { get { return (new ImageDescription("Information", QUARATOR.View.Core.ImageSize.Size32x32)).BitmapImage; } }
+        public static BitmapImage Information32X32BitmapImage { get { return (new ImageDescription("Information", View.Core.ImageSize.Size32x32)).BitmapImage; } }
 
-        public static BitmapImage Information16X16BitmapImage { get { return (new ImageDescription("Information", QUARATOR.View.Core.ImageSize.Size16x16)).BitmapImage; } }
+        public static BitmapImage Information16X16BitmapImage { get { return (new ImageDescription("Information", View.Core.ImageSize.Size16x16)).BitmapImage; } }
 
 
 
 
-        public static ComponentResourceKey Left32X32Key { get { return (new ImageDescription("Left", QUARATOR.View.Core.ImageSize.Size32x32)).ResourceKey; } }
+        public static ComponentResourceKey Left32X32Key { get { return (new ImageDescription("Left", View.Core.ImageSize.Size32x32)).ResourceKey; } }
 
-        public static ComponentResourceKey Left16X16Key { get { return (new ImageDescription("Left", QUARATOR.View.Core.ImageSize.Size16x16)).ResourceKey; } }
+        public static ComponentResourceKey Left16X16Key { get { return (new ImageDescription("Left", View.Core.ImageSize.Size16x16)).ResourceKey; } }
 
-        public static BitmapImage Left32X32BitmapImage { get { return (new ImageDescription("Left", QUARATOR.View.Core.ImageSize.Size32x32)).BitmapImage; } }
+        public static BitmapImage Left32X32BitmapImage { get { return (new ImageDescription("Left", View.Core.ImageSize.Size32x32)).BitmapImage; } }
 
-        public static BitmapImage Left16X16BitmapImage { get { return (new ImageDescription("Left", QUARATOR.View.Core.ImageSize.Size16x16)).BitmapImage; } }
+        public static BitmapImage Left16X16BitmapImage { get { return (new ImageDescription("Left", View.Core.ImageSize.Size16x16)).BitmapImage; } }
 
 
 
 
-        public static ComponentResourceKey Monitor32X32Key { get { return (new ImageDescription("Monitor", QUARATOR.View.Core.ImageSize.Size32x32)).ResourceKey; } }
+        public static ComponentResourceKey Monitor32X32Key { get { return (new ImageDescription("Monitor", View.Core.ImageSize.Size32x32)).ResourceKey; } }
 
-        public static ComponentResourceKey Monitor16X16Key { get { return (new ImageDescription("Monitor", QUARATOR.View.Core.ImageSize.Size16x16)).ResourceKey; } }
+        public static ComponentResourceKey Monitor16X16Key { get { return (new ImageDescription("Monitor", View.Core.ImageSize.Size16x16)).ResourceKey; } }
 
-        public static BitmapImage Monitor32X32BitmapImage { get { return (new ImageDescription("Monitor", QUARATOR.View.Core.ImageSize.Size32x32)).BitmapImage; } }
+        public static BitmapImage Monitor32X32BitmapImage { get { return (new ImageDescription("Monitor", View.Core.ImageSize.Size32x32)).BitmapImage; } }
 
-        public static BitmapImage Monitor16X16BitmapImage { get { return (new ImageDescription("Monitor", QUARATOR.View.Core.ImageSize.Size16x16)).BitmapImage; } }
+        public static BitmapImage Monitor16X16BitmapImage { get { return (new ImageDescription("Monitor", View.Core.ImageSize.Size16x16)).BitmapImage; } }
 
 
 
 
-        public static ComponentResourceKey Ok32X32Key { get { return (new ImageDescription("Ok", QUARATOR.View.Core.ImageSize.Size32x32)).ResourceKey; } }
+        public static ComponentResourceKey Ok32X32Key { get { return (new ImageDescription("Ok", View.Core.ImageSize.Size32x32)).ResourceKey; } }
 
-        public static ComponentResourceKey Ok16X16Key { get { return (new ImageDescription("Ok", QUARATOR.View.Core.ImageSize.Size16x16)).ResourceKey; } }
+        public static ComponentResourceKey Ok16X16Key { get { return (new ImageDescription("Ok", View.Core.ImageSize.Size16x16)).ResourceKey; } }
 
-        public static BitmapImage Ok32X32BitmapImage { get { return (new ImageDescription("Ok", QUARATOR.View.Core.ImageSize.Size32x32)).BitmapImage; } }
+        public static BitmapImage Ok32X32BitmapImage { get { return (new ImageDescription("Ok", View.Core.ImageSize.Size32x32)).BitmapImage; } }
 
-        public static BitmapImage Ok16X16BitmapImage { get { return (new ImageDescription("Ok", QUARATOR.View.Core.ImageSize.Size16x16)).BitmapImage; } }
+        public static BitmapImage Ok16X16BitmapImage { get { return (new ImageDescription("Ok", View.Core.ImageSize.Size16x16)).BitmapImage; } }
 
 
 
 
-        public static ComponentResourceKey OpenOffice32X32Key { get { return (new ImageDescription("OpenOffice", QUARATOR.View.Core.ImageSize.Size32x32)).ResourceKey; } }
+        public static ComponentResourceKey OpenOffice32X32Key { get { return (new ImageDescription("OpenOffice", View.Core.ImageSize.Size32x32)).ResourceKey; } }
 
-        public static ComponentResourceKey OpenOffice16X16Key { get { return (new ImageDescription("OpenOffice", QUARATOR.View.Core.ImageSize.Size16x16)).ResourceKey; } }
+        public static ComponentResourceKey OpenOffice16X16Key { get { return (new ImageDescription("OpenOffice", View.Core.ImageSize.Size16x16)).ResourceKey; } }
 
-        public static BitmapImage OpenOffice32X32BitmapImage { get { return (new ImageDescription("OpenOffice", QUARATOR.View.Core.ImageSize.Size32x32)).BitmapImage; } }
+        public static BitmapImage OpenOffice32X32BitmapImage { get { return (new ImageDescription("OpenOffice", View.Core.ImageSize.Size32x32)).BitmapImage; } }
 
-        public static BitmapImage OpenOffice16X16BitmapImage { get { return (new ImageDescription("OpenOffice", QUARATOR.View.Core.ImageSize.Size16x16)).BitmapImage; } }
+        public static BitmapImage OpenOffice16X16BitmapImage { get { return (new ImageDescription("OpenOffice", View.Core.ImageSize.Size16x16)).BitmapImage; } }
 
 
 
 
-        public static ComponentResourceKey Paste32X32Key { get { return (new ImageDescription("Paste", QUARATOR.View.Core.ImageSize.Size32x32)).ResourceKey; } }
+        public static ComponentResourceKey Paste32X32Key { get { return (new ImageDescription("Paste", View.Core.ImageSize.Size32x32)).ResourceKey; } }
 
-        public static ComponentResourceKey Paste16X16Key { get { return (new ImageDescription("Paste", QUARATOR.View.Core.ImageSize.Size16x16)).ResourceKey; } }
+        public static ComponentResourceKey Paste16X16Key { get { return (new ImageDescription("Paste", View.Core.ImageSize.Size16x16)).ResourceKey; } }
 
-        public static BitmapImage Paste32X32BitmapImage { get { return (new ImageDescription("Paste", QUARATOR.View.Core.ImageSize.Size32x32)).BitmapImage; } }
+        public static BitmapImage Paste32X32BitmapImage { get { return (new ImageDescription("Paste", View.Core.ImageSize.Size32x32)).BitmapImage; } }
 
-        public static BitmapImage Paste16X16BitmapImage { get { return (new ImageDescription("Paste", QUARATOR.View.Core.ImageSize.Size16x16)).BitmapImage; } }
+        public static BitmapImage Paste16X16BitmapImage { get { return (new ImageDescription("Paste", View.Core.ImageSize.Size16x16)).BitmapImage; } }
 
 
 
 
-        public static ComponentResourceKey Plus32X32Key { get { return (new ImageDescription("Plus", QUARATOR.View.Core.ImageSize.Size32x32)).ResourceKey; } }
+        public static ComponentResourceKey Plus32X32Key { get { return (new ImageDescription("Plus", View.Core.ImageSize.Size32x32)).ResourceKey; } }
 
-        public static ComponentResourceKey Plus16X16Key { get { return (new ImageDescription("Plus", QUARATOR.View.Core.ImageSize.Size16x16)).ResourceKey; } }
+        public static ComponentResourceKey Plus16X16Key { get { return (new ImageDescription("Plus", View.Core.ImageSize.Size16x16)).ResourceKey; } }
 
-        public static BitmapImage Plus32X32BitmapImage { get { return (new ImageDescription("Plus", QUARATOR.View.Core.ImageSize.Size32x32)).BitmapImage; } }
+        public static BitmapImage Plus32X32BitmapImage { get { return (new ImageDescription("Plus", View.Core.ImageSize.Size32x32)).BitmapImage; } }
 
-        public static BitmapImage Plus16X16BitmapImage { get { return (new ImageDescription("Plus", QUARATOR.View.Core.ImageSize.Size16x16)).BitmapImage; } }
+        public static BitmapImage Plus16X16BitmapImage { get { return (new ImageDescription("Plus", View.Core.ImageSize.Size16x16)).BitmapImage; } }
 
 
 
 
-        public static ComponentResourceKey PlusAll32X32Key { get { return (new ImageDescription("PlusAll", QUARATOR.View.Core.ImageSize.Size32x32)).ResourceKey; } }
+        public static ComponentResourceKey PlusAll32X32Key { get { return (new ImageDescription("PlusAll", View.Core.ImageSize.Size32x32)).ResourceKey; } }
 
-        public static ComponentResourceKey PlusAll16X16Key { get { return (new ImageDescription("PlusAll", QUARATOR.View.Core.ImageSize.Size16x16)).ResourceKey; } }
+        public static ComponentResourceKey PlusAll16X16Key { get { return (new ImageDescription("PlusAll", View.Core.ImageSize.Size16x16)).ResourceKey; } }
 
-        public static BitmapImage PlusAll32X32BitmapImage { get { return (new ImageDescription("PlusAll", QUARATOR.View.Core.ImageSize.Size32x32)).BitmapImage; } }
+        public static BitmapImage PlusAll32X32BitmapImage { get { return (new ImageDescription("PlusAll", View.Core.ImageSize.Size32x32)).BitmapImage; } }
 
-        public static BitmapImage PlusAll16X16BitmapImage { get { return (new ImageDescription("PlusAll", QUARATOR.View.Core.ImageSize.Size16x16)).BitmapImage; } }
+        public static BitmapImage PlusAll16X16BitmapImage { get { return (new ImageDescription("PlusAll", View.Core.ImageSize.Size16x16)).BitmapImage; } }
 
 
 
 
-        public static ComponentResourceKey Refresh32X32Key { get { return (new ImageDescription("Refresh", QUARATOR.View.Core.ImageSize.Size32x32)).ResourceKey; } }
+        public static ComponentResourceKey Refresh32X32Key { get { return (new ImageDescription("Refresh", View.Core.ImageSize.Size32x32)).ResourceKey; } }
 
-        public static ComponentResourceKey Refresh16X16Key { get { return (new ImageDescription("Refresh", QUARATOR.View.Core.ImageSize.Size16x16)).ResourceKey; } }
+        public static ComponentResourceKey Refresh16X16Key { get { return (new ImageDescription("Refresh", View.Core.ImageSize.Size16x16)).ResourceKey; } }
 
-        public static BitmapImage Refresh32X32BitmapImage { get { return (new ImageDescription("Refresh", QUARATOR.View.Core.ImageSize.Size32x32)).BitmapImage; } }
+        public static BitmapImage Refresh32X32BitmapImage { get { return (new ImageDescription("Refresh", View.Core.ImageSize.Size32x32)).BitmapImage; } }
 
-        public static BitmapImage Refresh16X16BitmapImage { get { return (new ImageDescription("Refresh", QUARATOR.View.Core.ImageSize.Size16x16)).BitmapImage; } }
+        public static BitmapImage Refresh16X16BitmapImage { get { return (new ImageDescription("Refresh", View.Core.ImageSize.Size16x16)).BitmapImage; } }
 
 
 
 
-        public static ComponentResourceKey Right32X32Key { get { return (new ImageDescription("Right", QUARATOR.View.Core.ImageSize.Size32x32)).ResourceKey; } }
+        public static ComponentResourceKey Right32X32Key { get { return (new ImageDescription("Right", View.Core.ImageSize.Size32x32)).ResourceKey; } }
 
-        public static ComponentResourceKey Right16X16Key { get { return (new ImageDescription("Right", QUARATOR.View.Core.ImageSize.Size16x16)).ResourceKey; } }
+        public static ComponentResourceKey Right16X16Key { get { return (new ImageDescription("Right", View.Core.ImageSize.Size16x16)).ResourceKey; } }
 
-        public static BitmapImage Right32X32BitmapImage { get { return (new ImageDescription("Right", QUARATOR.View.Core.ImageSize.Size32x32)).BitmapImage; } }
+        public static BitmapImage Right32X32BitmapImage { get { return (new ImageDescription("Right", View.Core.ImageSize.Size32x32)).BitmapImage; } }
 
-        public static BitmapImage Right16X16BitmapImage { get { return (new ImageDescription("Right", QUARATOR.View.Core.ImageSize.Size16x16)).BitmapImage; } }
+        public static BitmapImage Right16X16BitmapImage { get { return (new ImageDescription("Right", View.Core.ImageSize.Size16x16)).BitmapImage; } }
 
 
 
 
-        public static ComponentResourceKey Run32X32Key { get { return (new ImageDescription("Run", QUARATOR.View.Core.ImageSize.Size32x32)).ResourceKey; } }
+        public static ComponentResourceKey Run32X32Key { get { return (new ImageDescription("Run", View.Core.ImageSize.Size32x32)).ResourceKey; } }
 
-        public static ComponentResourceKey Run16X16Key { get { return (new ImageDescription("Run", QUARATOR.View.Core.ImageSize.Size16x16)).ResourceKey; } }
+        public static ComponentResourceKey Run16X16Key { get { return (new ImageDescription("Run", View.Core.ImageSize.Size16x16)).ResourceKey; } }
 
-        public static BitmapImage Run32X32BitmapImage { get { return (new ImageDescription("Run", QUARATOR.View.Core.ImageSize.Size32x32)).BitmapImage; } }
+        public static BitmapImage Run32X32BitmapImage { get { return (new ImageDescription("Run", View.Core.ImageSize.Size32x32)).BitmapImage; } }
 
-        public static BitmapImage Run16X16BitmapImage { get { return (new ImageDescription("Run", QUARATOR.View.Core.ImageSize.Size16x16)).BitmapImage; } }
+        public static BitmapImage Run16X16BitmapImage { get { return (new ImageDescription("Run", View.Core.ImageSize.Size16x16)).BitmapImage; } }
 
 
 
 
-        public static ComponentResourceKey Save32X32Key { get { return (new ImageDescription("Save", QUARATOR.View.Core.ImageSize.Size32x32)).ResourceKey; } }
+        public static ComponentResourceKey Save32X32Key { get { return (new ImageDescription("Save", View.Core.ImageSize.Size32x32)).ResourceKey; } }
 
-        public static ComponentResourceKey Save16X16Key { get { return (new ImageDescription("Save", QUARATOR.View.Core.ImageSize.Size16x16)).ResourceKey; } }
+        public static ComponentResourceKey Save16X16Key { get { return (new ImageDescription("Save", View.Core.ImageSize.Size16x16)).ResourceKey; } }
 
-        public static BitmapImage Save32X32BitmapImage { get { return (new ImageDescription("Save", QUARATOR.View.Core.ImageSize.Size32x32)).BitmapImage; } }
+        public static BitmapImage Save32X32BitmapImage { get { return (new ImageDescription("Save", View.Core.ImageSize.Size32x32)).BitmapImage; } }
 
-        public static BitmapImage Save16X16BitmapImage { get { return (new ImageDescription("Save", QUARATOR.View.Core.ImageSize.Size16x16)).BitmapImage; } }
+        public static BitmapImage Save16X16BitmapImage { get { return (new ImageDescription("Save", View.Core.ImageSize.Size16x16)).BitmapImage; } }
 
 
 
 
-        public static ComponentResourceKey Search32X32Key { get { return (new ImageDescription("Search", QUARATOR.View.Core.ImageSize.Size32x32)).ResourceKey; } }
+        public static ComponentResourceKey Search32X32Key { get { return (new ImageDescription("Search", View.Core.ImageSize.Size32x32)).ResourceKey; } }
 
-        public static ComponentResourceKey Search16X16Key { get { return (new ImageDescription("Search", QUARATOR.View.Core.ImageSize.Size16x16)).ResourceKey; } }
+        public static ComponentResourceKey Search16X16Key { get { return (new ImageDescription("Search", View.Core.ImageSize.Size16x16)).ResourceKey; } }
 
-        public static BitmapImage Search32X32BitmapImage { get { return (new ImageDescription("Search", QUARATOR.View.Core.ImageSize.Size32x32)).BitmapImage; } }
+        public static BitmapImage Search32X32BitmapImage { get { return (new ImageDescription("Search", View.Core.ImageSize.Size32x32)).BitmapImage; } }
 
-        public static BitmapImage Search16X16BitmapImage { get { return (new ImageDescription("Search", QUARATOR.View.Core.ImageSize.Size16x16)).BitmapImage; } }
+        public static BitmapImage Search16X16BitmapImage { get { return (new ImageDescription("Search", View.Core.ImageSize.Size16x16)).BitmapImage; } }
 
 
 
 
-        public static ComponentResourceKey SearchObject32X32Key { get { return (new ImageDescription("SearchObject", QUARATOR.View.Core.ImageSize.Size32x32)).ResourceKey; } }
+        public static ComponentResourceKey SearchObject32X32Key { get { return (new ImageDescription("SearchObject", View.Core.ImageSize.Size32x32)).ResourceKey; } }
 
-        public static ComponentResourceKey SearchObject16X16Key { get { return (new ImageDescription("SearchObject", QUARATOR.View.Core.ImageSize.Size16x16)).ResourceKey; } }
+        public static ComponentResourceKey SearchObject16X16Key { get { return (new ImageDescription("SearchObject", View.Core.ImageSize.Size16x16)).ResourceKey; } }
 
-        public static BitmapImage SearchObject32X32BitmapImage { get { return (new ImageDescription("SearchObject", QUARATOR.View.Core.ImageSize.Size32x32)).BitmapImage; } }
+        public static BitmapImage SearchObject32X32BitmapImage { get { return (new ImageDescription("SearchObject", View.Core.ImageSize.Size32x32)).BitmapImage; } }
 
-        public static BitmapImage SearchObject16X16BitmapImage { get { return (new ImageDescription("SearchObject", QUARATOR.View.Core.ImageSize.Size16x16)).BitmapImage; } }
+        public static BitmapImage SearchObject16X16BitmapImage { get { return (new ImageDescription("SearchObject", View.Core.ImageSize.Size16x16)).BitmapImage; } }
 
 
 
 
-        public static ComponentResourceKey SortDown32X32Key { get { return (new ImageDescription("SortDown", QUARATOR.View.Core.ImageSize.Size32x32)).ResourceKey; } }
+        public static ComponentResourceKey SortDown32X32Key { get { return (new ImageDescription("SortDown", View.Core.ImageSize.Size32x32)).ResourceKey; } }
 
-        public static ComponentResourceKey SortDown16X16Key { get { return (new ImageDescription("SortDown", QUARATOR.View.Core.ImageSize.Size16x16)).ResourceKey; } }
+        public static ComponentResourceKey SortDown16X16Key { get { return (new ImageDescription("SortDown", View.Core.ImageSize.Size16x16)).ResourceKey; } }
 
-        public static BitmapImage SortDown32X32BitmapImage { get { return (new ImageDescription("SortDown", QUARATOR.View.Core.ImageSize.Size32x32)).BitmapImage; } }
+        public static BitmapImage SortDown32X32BitmapImage { get { return (new ImageDescription("SortDown", View.Core.ImageSize.Size32x32)).BitmapImage; } }
 
-        public static BitmapImage SortDown16X16BitmapImage { get { return (new ImageDescription("SortDown", QUARATOR.View.Core.ImageSize.Size16x16)).BitmapImage; } }
+        public static BitmapImage SortDown16X16BitmapImage { get { return (new ImageDescription("SortDown", View.Core.ImageSize.Size16x16)).BitmapImage; } }
 
 
 
 
-        public static ComponentResourceKey SortUp32X32Key { get { return (new ImageDescription("SortUp", QUARATOR.View.Core.ImageSize.Size32x32)).ResourceKey; } }
+        public static ComponentResourceKey SortUp32X32Key { get { return (new ImageDescription("SortUp", View.Core.ImageSize.Size32x32)).ResourceKey; } }
 
-        public static ComponentResourceKey SortUp16X16Key { get { return (new ImageDescription("SortUp", QUARATOR.View.Core.ImageSize.Size16x16)).ResourceKey; } }
+        public static ComponentResourceKey SortUp16X16Key { get { return (new ImageDescription("SortUp", View.Core.ImageSize.Size16x16)).ResourceKey; } }
 
-        public static BitmapImage SortUp32X32BitmapImage { get { return (new ImageDescription("SortUp", QUARATOR.View.Core.ImageSize.Size32x32)).BitmapImage; } }
+        public static BitmapImage SortUp32X32BitmapImage { get { return (new ImageDescription("SortUp", View.Core.ImageSize.Size32x32)).BitmapImage; } }
 
-        public static BitmapImage SortUp16X16BitmapImage { get { return (new ImageDescription("SortUp", QUARATOR.View.Core.ImageSize.Size16x16)).BitmapImage; } }
+        public static BitmapImage SortUp16X16BitmapImage { get { return (new ImageDescription("SortUp", View.Core.ImageSize.Size16x16)).BitmapImage; } }
 
 
 
 
-        public static ComponentResourceKey Tools32X32Key { get { return (new ImageDescription("Tools", QUARATOR.View.Core.ImageSize.Size32x32)).ResourceKey; } }
+        public static ComponentResourceKey Tools32X32Key { get { return (new ImageDescription("Tools", View.Core.ImageSize.Size32x32)).ResourceKey; } }
 
-        public static ComponentResourceKey Tools16X16Key { get { return (new ImageDescription("Tools", QUARATOR.View.Core.ImageSize.Size16x16)).ResourceKey; } }
+        public static ComponentResourceKey Tools16X16Key { get { return (new ImageDescription("Tools", View.Core.ImageSize.Size16x16)).ResourceKey; } }
 
-        public static BitmapImage Tools32X32BitmapImage { get { return (new ImageDescription("Tools", QUARATOR.View.Core.ImageSize.Size32x32)).BitmapImage; } }
+        public static BitmapImage Tools32X32BitmapImage { get { return (new ImageDescription("Tools", View.Core.ImageSize.Size32x32)).BitmapImage; } }
 
-        public static BitmapImage Tools16X16BitmapImage { get { return (new ImageDescription("Tools", QUARATOR.View.Core.ImageSize.Size16x16)).BitmapImage; } }
+        public static BitmapImage Tools16X16BitmapImage { get { return (new ImageDescription("Tools", View.Core.ImageSize.Size16x16)).BitmapImage; } }
 
 
 
 
-        public static ComponentResourceKey Up32X32Key { get { return (new ImageDescription("Up", QUARATOR.View.Core.ImageSize.Size32x32)).ResourceKey; } }
+        public static ComponentResourceKey Up32X32Key { get { return (new ImageDescription("Up", View.Core.ImageSize.Size32x32)).ResourceKey; } }
 
-        public static ComponentResourceKey Up16X16Key { get { return (new ImageDescription("Up", QUARATOR.View.Core.ImageSize.Size16x16)).ResourceKey; } }
+        public static ComponentResourceKey Up16X16Key { get { return (new ImageDescription("Up", View.Core.ImageSize.Size16x16)).ResourceKey; } }
 
-        public static BitmapImage Up32X32BitmapImage { get { return (new ImageDescription("Up", QUARATOR.View.Core.ImageSize.Size32x32)).BitmapImage; } }
+        public static BitmapImage Up32X32BitmapImage { get { return (new ImageDescription("Up", View.Core.ImageSize.Size32x32)).BitmapImage; } }
 
-        public static BitmapImage Up16X16BitmapImage { get { return (new ImageDescription("Up", QUARATOR.View.Core.ImageSize.Size16x16)).BitmapImage; } }
+        public static BitmapImage Up16X16BitmapImage { get { return (new ImageDescription("Up", View.Core.ImageSize.Size16x16)).BitmapImage; } }
 
 
 
 
-        public static ComponentResourceKey View32X32Key { get { return (new ImageDescription("View", QUARATOR.View.Core.ImageSize.Size32x32)).ResourceKey; } }
+        public static ComponentResourceKey View32X32Key { get { return (new ImageDescription("View", View.Core.ImageSize.Size32x32)).ResourceKey; } }
 
-        public static ComponentResourceKey View16X16Key { get { return (new ImageDescription("View", QUARATOR.View.Core.ImageSize.Size16x16)).ResourceKey; } }
+        public static ComponentResourceKey View16X16Key { get { return (new ImageDescription("View", View.Core.ImageSize.Size16x16)).ResourceKey; } }
 
-        public static BitmapImage View32X32BitmapImage { get { return (new ImageDescription("View", QUARATOR.View.Core.ImageSize.Size32x32)).BitmapImage; } }
+        public static BitmapImage View32X32BitmapImage { get { return (new ImageDescription("View", View.Core.ImageSize.Size32x32)).BitmapImage; } }
 
-        public static BitmapImage View16X16BitmapImage { get { return (new ImageDescription("View", QUARATOR.View.Core.ImageSize.Size16x16)).BitmapImage; } }
+        public static BitmapImage View16X16BitmapImage { get { return (new ImageDescription("View", View.Core.ImageSize.Size16x16)).BitmapImage; } }
 
 
 
 
-        public static ComponentResourceKey Warning32X32Key { get { return (new ImageDescription("Warning", QUARATOR.View.Core.ImageSize.Size32x32)).ResourceKey; } }
+        public static ComponentResourceKey Warning32X32Key { get { return (new ImageDescription("Warning", View.Core.ImageSize.Size32x32)).ResourceKey; } }
 
-        public static ComponentResourceKey Warning16X16Key { get { return (new ImageDescription("Warning", QUARATOR.View.Core.ImageSize.Size16x16)).ResourceKey; } }
+        public static ComponentResourceKey Warning16X16Key { get { return (new ImageDescription("Warning", View.Core.ImageSize.Size16x16)).ResourceKey; } }
 
-        public static BitmapImage Warning32X32BitmapImage { get { return (new ImageDescription("Warning", QUARATOR.View.Core.ImageSize.Size32x32)).BitmapImage; } }
+        public static BitmapImage Warning32X32BitmapImage { get { return (new ImageDescription("Warning", View.Core.ImageSize.Size32x32)).BitmapImage; } }
 
-        public static BitmapImage Warning16X16BitmapImage { get { return (new ImageDescription("Warning", QUARATOR.View.Core.ImageSize.Size16x16)).BitmapImage; } }
+        public static BitmapImage Warning16X16BitmapImage { get { return (new ImageDescription("Warning", View.Core.ImageSize.Size16x16)).BitmapImage; } }
 
 
 
 
-        public static ComponentResourceKey Invisible32X32Key { get { return (new ImageDescription("Invisible", QUARATOR.View.Core.ImageSize.Size32x32)).ResourceKey; } }
+        public static ComponentResourceKey Invisible32X32Key { get { return (new ImageDescription("Invisible", View.Core.ImageSize.Size32x32)).ResourceKey; } }
 
-        public static ComponentResourceKey Invisible16X16Key { get { return (new ImageDescription("Invisible", QUARATOR.View.Core.ImageSize.Size16x16)).ResourceKey; } }
+        public static ComponentResourceKey Invisible16X16Key { get { return (new ImageDescription("Invisible", View.Core.ImageSize.Size16x16)).ResourceKey; } }
 
-        public static BitmapImage Invisible32X32BitmapImage { get { return (new ImageDescription("Invisible", QUARATOR.View.Core.ImageSize.Size32x32)).BitmapImage; } }
+        public static BitmapImage Invisible32X32BitmapImage { get { return (new ImageDescription("Invisible", View.Core.ImageSize.Size32x32)).BitmapImage; } }
 
-        public static BitmapImage Invisible16X16BitmapImage { get { return (new ImageDescription("Invisible", QUARATOR.View.Core.ImageSize.Size16x16)).BitmapImage; } }
+        public static BitmapImage Invisible16X16BitmapImage { get { return (new ImageDescription("Invisible", View.Core.ImageSize.Size16x16)).BitmapImage; } }
 
 
 
 
-        public static ComponentResourceKey Visible32X32Key { get { return (new ImageDescription("Visible", QUARATOR.View.Core.ImageSize.Size32x32)).ResourceKey; } }
+        public static ComponentResourceKey Visible32X32Key { get { return (new ImageDescription("Visible", View.Core.ImageSize.Size32x32)).ResourceKey; } }
 
-        public static ComponentResourceKey Visible16X16Key { get { return (new ImageDescription("Visible", QUARATOR.View.Core.ImageSize.Size16x16)).ResourceKey; } }
+        public static ComponentResourceKey Visible16X16Key { get { return (new ImageDescription("Visible", View.Core.ImageSize.Size16x16)).ResourceKey; } }
 
-        public static BitmapImage Visible32X32BitmapImage { get { return (new ImageDescription("Visible", QUARATOR.View.Core.ImageSize.Size32x32)).BitmapImage; } }
+        public static BitmapImage Visible32X32BitmapImage { get { return (new ImageDescription("Visible", View.Core.ImageSize.Size32x32)).BitmapImage; } }
 
-        public static BitmapImage Visible16X16BitmapImage { get { return (new ImageDescription("Visible", QUARATOR.View.Core.ImageSize.Size16x16)).BitmapImage; } }
+        public static BitmapImage Visible16X16BitmapImage { get { return (new ImageDescription("Visible", View.Core.ImageSize.Size16x16)).BitmapImage; } }
 
-        public static ComponentResourceKey Blocked32X32Key { get { return (new ImageDescription("Blocked", QUARATOR.View.Core.ImageSize.Size32x32)).ResourceKey; } }
+        public static ComponentResourceKey Blocked32X32Key { get { return (new ImageDescription("Blocked", View.Core.ImageSize.Size32x32)).ResourceKey; } }
 
-        public static ComponentResourceKey Blocked16X16Key { get { return (new ImageDescription("Blocked", QUARATOR.View.Core.ImageSize.Size16x16)).ResourceKey; } }
+        public static ComponentResourceKey Blocked16X16Key { get { return (new ImageDescription("Blocked", View.Core.ImageSize.Size16x16)).ResourceKey; } }
 
-        public static BitmapImage Blocked32X32BitmapImage { get { return (new ImageDescription("Blocked", QUARATOR.View.Core.ImageSize.Size32x32)).BitmapImage; } }
+        public static BitmapImage Blocked32X32BitmapImage { get { return (new ImageDescription("Blocked", View.Core.ImageSize.Size32x32)).BitmapImage; } }
 
-        public static BitmapImage Blocked16X16BitmapImage { get { return (new ImageDescription("Blocked", QUARATOR.View.Core.ImageSize.Size16x16)).BitmapImage; } }
+        public static BitmapImage Blocked16X16BitmapImage { get { return (new ImageDescription("Blocked", View.Core.ImageSize.Size16x16)).BitmapImage; } }
 
 
 
 
 
-        public static ComponentResourceKey InvertSelected32X32Key { get { return (new ImageDescription("InvertSelected", QUARATOR.View.Core.ImageSize.Size32x32)).ResourceKey; } }
+        public static ComponentResourceKey InvertSelected32X32Key { get { return (new ImageDescription("InvertSelected", View.Core.ImageSize.Size32x32)).ResourceKey; } }
 
-        public static ComponentResourceKey InvertSelected16X16Key { get { return (new ImageDescription("InvertSelected", QUARATOR.View.Core.ImageSize.Size16x16)).ResourceKey; } }
+        public static ComponentResourceKey InvertSelected16X16Key { get { return (new ImageDescription("InvertSelected", View.Core.ImageSize.Size16x16)).ResourceKey; } }
 
-        public static BitmapImage InvertSelected32X32BitmapImage { get { return (new ImageDescription("InvertSelected", QUARATOR.View.Core.ImageSize.Size32x32)).BitmapImage; } }
+        public static BitmapImage InvertSelected32X32BitmapImage { get { return (new ImageDescription("InvertSelected", View.Core.ImageSize.Size32x32)).BitmapImage; } }
 
-        public static BitmapImage InvertSelected16X16BitmapImage { get { return (new ImageDescription("InvertSelected", QUARATOR.View.Core.ImageSize.Size16x16)).BitmapImage; } }
+        public static BitmapImage InvertSelected16X16BitmapImage { get { return (new ImageDescription("InvertSelected", View.Core.ImageSize.Size16x16)).BitmapImage; } }
 
 
 
 
-        public static ComponentResourceKey ClearSelected32X32Key { get { return (new ImageDescription("ClearSelected", QUARATOR.View.Core.ImageSize.Size32x32)).ResourceKey; } }
+        public static ComponentResourceKey ClearSelected32X32Key { get { return (new ImageDescription("ClearSelected", View.Core.ImageSize.Size32x32)).ResourceKey; } }
 
-        public static ComponentResourceKey ClearSelected16X16Key { get { return (new ImageDescription("ClearSelected", QUARATOR.View.Core.ImageSize.Size16x16)).ResourceKey; } }
+        public static ComponentResourceKey ClearSelected16X16Key { get { return (new ImageDescription("ClearSelected", View.Core.ImageSize.Size16x16)).ResourceKey; } }
 
-        public static BitmapImage ClearSelected32X32BitmapImage { get { return (new ImageDescription("ClearSelected", QUARATOR.View.Core.ImageSize.Size32x32)).BitmapImage; } }
+        public static BitmapImage ClearSelected32X32BitmapImage { get { return (new ImageDescription("ClearSelected", View.Core.ImageSize.Size32x32)).BitmapImage; } }
 
-        public static BitmapImage ClearSelected16X16BitmapImage { get { return (new ImageDescription("ClearSelected", QUARATOR.View.Core.ImageSize.Size16x16)).BitmapImage; } }
+        public static BitmapImage ClearSelected16X16BitmapImage { get { return (new ImageDescription("ClearSelected", View.Core.ImageSize.Size16x16)).BitmapImage; } }
 
 
 
 
-        public static ComponentResourceKey SelectAll32X32Key { get { return (new ImageDescription("SelectAll", QUARATOR.View.Core.ImageSize.Size32x32)).ResourceKey; } }
+        public static ComponentResourceKey SelectAll32X32Key { get { return (new ImageDescription("SelectAll", View.Core.ImageSize.Size32x32)).ResourceKey; } }
 
-        public static ComponentResourceKey SelectAll16X16Key { get { return (new ImageDescription("SelectAll", QUARATOR.View.Core.ImageSize.Size16x16)).ResourceKey; } }
+        public static ComponentResourceKey SelectAll16X16Key { get { return (new ImageDescription("SelectAll", View.Core.ImageSize.Size16x16)).ResourceKey; } }
 
-        public static BitmapImage SelectAll32X32BitmapImage { get { return (new ImageDescription("SelectAll", QUARATOR.View.Core.ImageSize.Size32x32)).BitmapImage; } }
+        public static BitmapImage SelectAll32X32BitmapImage { get { return (new ImageDescription("SelectAll", View.Core.ImageSize.Size32x32)).BitmapImage; } }
 
-        public static BitmapImage SelectAll16X16BitmapImage { get { return (new ImageDescription("SelectAll", QUARATOR.View.Core.ImageSize.Size16x16)).BitmapImage; } }
+        public static BitmapImage SelectAll16X16BitmapImage { get { return (new ImageDescription("SelectAll", View.Core.ImageSize.Size16x16)).BitmapImage; } }
 
 
 
 
-        public static ComponentResourceKey Sum32X32Key { get { return (new ImageDescription("Sum", QUARATOR.View.Core.ImageSize.Size32x32)).ResourceKey; } }
+        public static ComponentResourceKey Sum32X32Key { get { return (new ImageDescription("Sum", View.Core.ImageSize.Size32x32)).ResourceKey; } }
 
-        public static ComponentResourceKey Sum16X16Key { get { return (new ImageDescription("Sum", QUARATOR.View.Core.ImageSize.Size16x16)).ResourceKey; } }
+        public static ComponentResourceKey Sum16X16Key { get { return (new ImageDescription("Sum", View.Core.ImageSize.Size16x16)).ResourceKey; } }
 
-        public static BitmapImage Sum32X32BitmapImage { get { return (new ImageDescription("Sum", QUARATOR.View.Core.ImageSize.Size32x32)).BitmapImage; } }
+        public static BitmapImage Sum32X32BitmapImage { get { return (new ImageDescription("Sum", View.Core.ImageSize.Size32x32)).BitmapImage; } }
 
-        public static BitmapImage Sum16X16BitmapImage { get { return (new ImageDescription("Sum", QUARATOR.View.Core.ImageSize.Size16x16)).BitmapImage; } }
+        public static BitmapImage Sum16X16BitmapImage { get { return (new ImageDescription("Sum", View.Core.ImageSize.Size16x16)).BitmapImage; } }
 
 
 
 
-        public static ComponentResourceKey Function32X32Key { get { return (new ImageDescription("Function", QUARATOR.View.Core.ImageSize.Size32x32)).ResourceKey; } }
+        public static ComponentResourceKey Function32X32Key { get { return (new ImageDescription("Function", View.Core.ImageSize.Size32x32)).ResourceKey; } }
 
-        public static ComponentResourceKey Function16X16Key { get { return (new ImageDescription("Function", QUARATOR.View.Core.ImageSize.Size16x16)).ResourceKey; } }
+        public static ComponentResourceKey Function16X16Key { get { return (new ImageDescription("Function", View.Core.ImageSize.Size16x16)).ResourceKey; } }
 
-        public static BitmapImage Function32X32BitmapImage { get { return (new ImageDescription("Function", QUARATOR.View.Core.ImageSize.Size32x32)).BitmapImage; } }
+        public static BitmapImage Function32X32BitmapImage { get { return (new ImageDescription("Function", View.Core.ImageSize.Size32x32)).BitmapImage; } }
 
-        public static BitmapImage Function16X16BitmapImage { get { return (new ImageDescription("Function", QUARATOR.View.Core.ImageSize.Size16x16)).BitmapImage; } }
+        public static BitmapImage Function16X16BitmapImage { get { return (new ImageDescription("Function", View.Core.ImageSize.Size16x16)).BitmapImage; } }
 
 
 
-        public static ComponentResourceKey Crystal32X32Key { get { return (new ImageDescription("Crystal", QUARATOR.View.Core.ImageSize.Size32x32)).ResourceKey; } }
+        public static ComponentResourceKey Crystal32X32Key { get { return (new ImageDescription("Crystal", View.Core.ImageSize.Size32x32)).ResourceKey; } }
 
-        public static ComponentResourceKey Crystal16X16Key { get { return (new ImageDescription("Crystal", QUARATOR.View.Core.ImageSize.Size16x16)).ResourceKey; } }
+        public static ComponentResourceKey Crystal16X16Key { get { return (new ImageDescription("Crystal", View.Core.ImageSize.Size16x16)).ResourceKey; } }
 
-        public static BitmapImage Crystal32X32BitmapImage { get { return (new ImageDescription("Crystal", QUARATOR.View.Core.ImageSize.Size32x32)).BitmapImage; } }
+        public static BitmapImage Crystal32X32BitmapImage { get { return (new ImageDescription("Crystal", View.Core.ImageSize.Size32x32)).BitmapImage; } }
 
-        public static BitmapImage Crystal16X16BitmapImage { get { return (new ImageDescription("Crystal", QUARATOR.View.Core.ImageSize.Size16x16)).BitmapImage; } }
+        public static BitmapImage Crystal16X16BitmapImage { get { return (new ImageDescription("Crystal", View.Core.ImageSize.Size16x16)).BitmapImage; } }
 
 
 
 
 
-        public static ComponentResourceKey Excel32X32Key { get { return (new ImageDescription("Excel", QUARATOR.View.Core.ImageSize.Size32x32)).ResourceKey; } }
+        public static ComponentResourceKey Excel32X32Key { get { return (new ImageDescription("Excel", View.Core.ImageSize.Size32x32)).ResourceKey; } }
 
-        public static ComponentResourceKey Excel16X16Key { get { return (new ImageDescription("Excel", QUARATOR.View.Core.ImageSize.Size16x16)).ResourceKey; } }
+        public static ComponentResourceKey Excel16X16Key { get { return (new ImageDescription("Excel", View.Core.ImageSize.Size16x16)).ResourceKey; } }
 
-        public static BitmapImage Excel32X32BitmapImage { get { return (new ImageDescription("Excel", QUARATOR.View.Core.ImageSize.Size32x32)).BitmapImage; } }
+        public static BitmapImage Excel32X32BitmapImage { get { return (new ImageDescription("Excel", View.Core.ImageSize.Size32x32)).BitmapImage; } }
 
-        public static BitmapImage Excel16X16BitmapImage { get { return (new ImageDescription("Excel", QUARATOR.View.Core.ImageSize.Size16x16)).BitmapImage; } }
+        public static BitmapImage Excel16X16BitmapImage { get { return (new ImageDescription("Excel", View.Core.ImageSize.Size16x16)).BitmapImage; } }
 
 
 
@@ -611,35 +611,35 @@ namespace QUARATOR.Controls
 
 
 
-        public static ComponentResourceKey Choose32X32Key { get { return (new ImageDescription("Choose", QUARATOR.View.Core.ImageSize.Size32x32)).ResourceKey; } }
+        public static ComponentResourceKey Choose32X32Key { get { return (new ImageDescription("Choose", View.Core.ImageSize.Size32x32)).ResourceKey; } }
 
-        public static ComponentResourceKey Choose16X16Key { get { return (new ImageDescription("Choose", QUARATOR.View.Core.ImageSize.Size16x16)).ResourceKey; } }
+        public static ComponentResourceKey Choose16X16Key { get { return (new ImageDescription("Choose", View.Core.ImageSize.Size16x16)).ResourceKey; } }
 
-        public static BitmapImage Choose32X32BitmapImage { get { return (new ImageDescription("Choose", QUARATOR.View.Core.ImageSize.Size32x32)).BitmapImage; } }
+        public static BitmapImage Choose32X32BitmapImage { get { return (new ImageDescription("Choose", View.Core.ImageSize.Size32x32)).BitmapImage; } }
 
-        public static BitmapImage Choose16X16BitmapImage { get { return (new ImageDescription("Choose", QUARATOR.View.Core.ImageSize.Size16x16)).BitmapImage; } }
-
-
-
-
-        public static ComponentResourceKey Create32X32Key { get { return (new ImageDescription("Create", QUARATOR.View.Core.ImageSize.Size32x32)).ResourceKey; } }
-
-        public static ComponentResourceKey Create16X16Key { get { return (new ImageDescription("Create", QUARATOR.View.Core.ImageSize.Size16x16)).ResourceKey; } }
-
-        public static BitmapImage Create32X32BitmapImage { get { return (new ImageDescription("Create", QUARATOR.View.Core.ImageSize.Size32x32)).BitmapImage; } }
-
-        public static BitmapImage Create16X16BitmapImage { get { return (new ImageDescription("Create", QUARATOR.View.Core.ImageSize.Size16x16)).BitmapImage; } }
+        public static BitmapImage Choose16X16BitmapImage { get { return (new ImageDescription("Choose", View.Core.ImageSize.Size16x16)).BitmapImage; } }
 
 
 
 
-        public static ComponentResourceKey CreateCopy32X32Key { get { return (new ImageDescription("CreateCopy", QUARATOR.View.Core.ImageSize.Size32x32)).ResourceKey; } }
+        public static ComponentResourceKey Create32X32Key { get { return (new ImageDescription("Create", View.Core.ImageSize.Size32x32)).ResourceKey; } }
 
-        public static ComponentResourceKey CreateCopy16X16Key { get { return (new ImageDescription("CreateCopy", QUARATOR.View.Core.ImageSize.Size16x16)).ResourceKey; } }
+        public static ComponentResourceKey Create16X16Key { get { return (new ImageDescription("Create", View.Core.ImageSize.Size16x16)).ResourceKey; } }
 
-        public static BitmapImage CreateCopy32X32BitmapImage { get { return (new ImageDescription("CreateCopy", QUARATOR.View.Core.ImageSize.Size32x32)).BitmapImage; } }
+        public static BitmapImage Create32X32BitmapImage { get { return (new ImageDescription("Create", View.Core.ImageSize.Size32x32)).BitmapImage; } }
 
-        public static BitmapImage CreateCopy16X16BitmapImage { get { return (new ImageDescription("CreateCopy", QUARATOR.View.Core.ImageSize.Size16x16)).BitmapImage; } }
+        public static BitmapImage Create16X16BitmapImage { get { return (new ImageDescription("Create", View.Core.ImageSize.Size16x16)).BitmapImage; } }
+
+
+
+
+        public static ComponentResourceKey CreateCopy32X32Key { get { return (new ImageDescription("CreateCopy", View.Core.ImageSize.Size32x32)).ResourceKey; } }
+
+        public static ComponentResourceKey CreateCopy16X16Key { get { return (new ImageDescription("CreateCopy", View.Core.ImageSize.Size16x16)).ResourceKey; } }
+
+        public static BitmapImage CreateCopy32X32BitmapImage { get { return (new ImageDescription("CreateCopy", View.Core.ImageSize.Size32x32)).BitmapImage; } }
+
+        public static BitmapImage CreateCopy16X16BitmapImage { get { return (new ImageDescription("CreateCopy", View.Core.ImageSize.Size16x16)).BitmapImage; } }
 
 
 
@@ -648,178 +648,178 @@ namespace QUARATOR.Controls
         /// The 16x16 key of this pair is named CollapseAll6X16Key, while its bitmap is
         /// CollapseAll16X16BitmapImage. Callers refer to these names as they stand.
         /// </summary>
-        public static ComponentResourceKey CollapseAll32X32Key { get { return (new ImageDescription("CollapseAll", QUARATOR.View.Core.ImageSize.Size32x32)).ResourceKey; } }
+        public static ComponentResourceKey CollapseAll32X32Key { get { return (new ImageDescription("CollapseAll", View.Core.ImageSize.Size32x32)).ResourceKey; } }
 
-        public static ComponentResourceKey CollapseAll6X16Key { get { return (new ImageDescription("CollapseAll", QUARATOR.View.Core.ImageSize.Size16x16)).ResourceKey; } }
+        public static ComponentResourceKey CollapseAll6X16Key { get { return (new ImageDescription("CollapseAll", View.Core.ImageSize.Size16x16)).ResourceKey; } }
 
-        public static BitmapImage CollapseAll32X32BitmapImage { get { return (new ImageDescription("CollapseAll", QUARATOR.View.Core.ImageSize.Size32x32)).BitmapImage; } }
+        public static BitmapImage CollapseAll32X32BitmapImage { get { return (new ImageDescription("CollapseAll", View.Core.ImageSize.Size32x32)).BitmapImage; } }
 
-        public static BitmapImage CollapseAll16X16BitmapImage { get { return (new ImageDescription("CollapseAll", QUARATOR.View.Core.ImageSize.Size16x16)).BitmapImage; } }
+        public static BitmapImage CollapseAll16X16BitmapImage { get { return (new ImageDescription("CollapseAll", View.Core.ImageSize.Size16x16)).BitmapImage; } }
 
 
 
 
-        public static ComponentResourceKey Undo32X32Key { get { return (new ImageDescription("Undo", QUARATOR.View.Core.ImageSize.Size32x32)).ResourceKey; } }
+        public static ComponentResourceKey Undo32X32Key { get { return (new ImageDescription("Undo", View.Core.ImageSize.Size32x32)).ResourceKey; } }
 
-        public static ComponentResourceKey Undo16X16Key { get { return (new ImageDescription("Undo", QUARATOR.View.Core.ImageSize.Size16x16)).ResourceKey; } }
+        public static ComponentResourceKey Undo16X16Key { get { return (new ImageDescription("Undo", View.Core.ImageSize.Size16x16)).ResourceKey; } }
 
-        public static BitmapImage Undo32X32BitmapImage { get { return (new ImageDescription("Undo", QUARATOR.View.Core.ImageSize.Size32x32)).BitmapImage; } }
+        public static BitmapImage Undo32X32BitmapImage { get { return (new ImageDescription("Undo", View.Core.ImageSize.Size32x32)).BitmapImage; } }
 
-        public static BitmapImage Undo16X16BitmapImage { get { return (new ImageDescription("Undo", QUARATOR.View.Core.ImageSize.Size16x16)).BitmapImage; } }
+        public static BitmapImage Undo16X16BitmapImage { get { return (new ImageDescription("Undo", View.Core.ImageSize.Size16x16)).BitmapImage; } }
 
 
 
 
-        public static ComponentResourceKey Redo32X32Key { get { return (new ImageDescription("Redo", QUARATOR.View.Core.ImageSize.Size32x32)).ResourceKey; } }
+        public static ComponentResourceKey Redo32X32Key { get { return (new ImageDescription("Redo", View.Core.ImageSize.Size32x32)).ResourceKey; } }
 
-        public static ComponentResourceKey Redo16X16Key { get { return (new ImageDescription("Redo", QUARATOR.View.Core.ImageSize.Size16x16)).ResourceKey; } }
+        public static ComponentResourceKey Redo16X16Key { get { return (new ImageDescription("Redo", View.Core.ImageSize.Size16x16)).ResourceKey; } }
 
-        public static BitmapImage Redo32X32BitmapImage { get { return (new ImageDescription("Redo", QUARATOR.View.Core.ImageSize.Size32x32)).BitmapImage; } }
+        public static BitmapImage Redo32X32BitmapImage { get { return (new ImageDescription("Redo", View.Core.ImageSize.Size32x32)).BitmapImage; } }
 
-        public static BitmapImage Redo16X16BitmapImage { get { return (new ImageDescription("Redo", QUARATOR.View.Core.ImageSize.Size16x16)).BitmapImage; } }
+        public static BitmapImage Redo16X16BitmapImage { get { return (new ImageDescription("Redo", View.Core.ImageSize.Size16x16)).BitmapImage; } }
 
 
 
 
-        public static ComponentResourceKey ReplaceSelected32X32Key { get { return (new ImageDescription("ReplaceSelected", QUARATOR.View.Core.ImageSize.Size32x32)).ResourceKey; } }
+        public static ComponentResourceKey ReplaceSelected32X32Key { get { return (new ImageDescription("ReplaceSelected", View.Core.ImageSize.Size32x32)).ResourceKey; } }
 
-        public static ComponentResourceKey ReplaceSelected16X16Key { get { return (new ImageDescription("ReplaceSelected", QUARATOR.View.Core.ImageSize.Size16x16)).ResourceKey; } }
+        public static ComponentResourceKey ReplaceSelected16X16Key { get { return (new ImageDescription("ReplaceSelected", View.Core.ImageSize.Size16x16)).ResourceKey; } }
 
-        public static BitmapImage ReplaceSelected32X32BitmapImage { get { return (new ImageDescription("ReplaceSelected", QUARATOR.View.Core.ImageSize.Size32x32)).BitmapImage; } }
+        public static BitmapImage ReplaceSelected32X32BitmapImage { get { return (new ImageDescription("ReplaceSelected", View.Core.ImageSize.Size32x32)).BitmapImage; } }
 
-        public static BitmapImage ReplaceSelected16X16BitmapImage { get { return (new ImageDescription("ReplaceSelected", QUARATOR.View.Core.ImageSize.Size16x16)).BitmapImage; } }
+        public static BitmapImage ReplaceSelected16X16BitmapImage { get { return (new ImageDescription("ReplaceSelected", View.Core.ImageSize.Size16x16)).BitmapImage; } }
 
 
 
 
-        public static ComponentResourceKey Unprintable32X32Key { get { return (new ImageDescription("Unprintable", QUARATOR.View.Core.ImageSize.Size32x32)).ResourceKey; } }
+        public static ComponentResourceKey Unprintable32X32Key { get { return (new ImageDescription("Unprintable", View.Core.ImageSize.Size32x32)).ResourceKey; } }
 
-        public static ComponentResourceKey Unprintable16X16Key { get { return (new ImageDescription("Unprintable", QUARATOR.View.Core.ImageSize.Size16x16)).ResourceKey; } }
+        public static ComponentResourceKey Unprintable16X16Key { get { return (new ImageDescription("Unprintable", View.Core.ImageSize.Size16x16)).ResourceKey; } }
 
-        public static BitmapImage Unprintable32X32BitmapImage { get { return (new ImageDescription("Unprintable", QUARATOR.View.Core.ImageSize.Size32x32)).BitmapImage; } }
+        public static BitmapImage Unprintable32X32BitmapImage { get { return (new ImageDescription("Unprintable", View.Core.ImageSize.Size32x32)).BitmapImage; } }
 
-        public static BitmapImage Unprintable16X16BitmapImage { get { return (new ImageDescription("Unprintable", QUARATOR.View.Core.ImageSize.Size16x16)).BitmapImage; } }
+        public static BitmapImage Unprintable16X16BitmapImage { get { return (new ImageDescription("Unprintable", View.Core.ImageSize.Size16x16)).BitmapImage; } }
 
 
 
 
-        public static ComponentResourceKey Numering32X32Key { get { return (new ImageDescription("Numering", QUARATOR.View.Core.ImageSize.Size32x32)).ResourceKey; } }
+        public static ComponentResourceKey Numering32X32Key { get { return (new ImageDescription("Numering", View.Core.ImageSize.Size32x32)).ResourceKey; } }
 
-        public static ComponentResourceKey Numering16X16Key { get { return (new ImageDescription("Numering", QUARATOR.View.Core.ImageSize.Size16x16)).ResourceKey; } }
+        public static ComponentResourceKey Numering16X16Key { get { return (new ImageDescription("Numering", View.Core.ImageSize.Size16x16)).ResourceKey; } }
 
-        public static BitmapImage Numering32X32BitmapImage { get { return (new ImageDescription("Numering", QUARATOR.View.Core.ImageSize.Size32x32)).BitmapImage; } }
+        public static BitmapImage Numering32X32BitmapImage { get { return (new ImageDescription("Numering", View.Core.ImageSize.Size32x32)).BitmapImage; } }
 
-        public static BitmapImage Numering16X16BitmapImage { get { return (new ImageDescription("Numering", QUARATOR.View.Core.ImageSize.Size16x16)).BitmapImage; } }
+        public static BitmapImage Numering16X16BitmapImage { get { return (new ImageDescription("Numering", View.Core.ImageSize.Size16x16)).BitmapImage; } }
 
 
 
 
-        public static ComponentResourceKey Wrap32X32Key { get { return (new ImageDescription("Wrap", QUARATOR.View.Core.ImageSize.Size32x32)).ResourceKey; } }
+        public static ComponentResourceKey Wrap32X32Key { get { return (new ImageDescription("Wrap", View.Core.ImageSize.Size32x32)).ResourceKey; } }
 
-        public static ComponentResourceKey Wrap16X16Key { get { return (new ImageDescription("Wrap", QUARATOR.View.Core.ImageSize.Size16x16)).ResourceKey; } }
+        public static ComponentResourceKey Wrap16X16Key { get { return (new ImageDescription("Wrap", View.Core.ImageSize.Size16x16)).ResourceKey; } }
 
-        public static BitmapImage Wrap32X32BitmapImage { get { return (new ImageDescription("Wrap", QUARATOR.View.Core.ImageSize.Size32x32)).BitmapImage; } }
+        public static BitmapImage Wrap32X32BitmapImage { get { return (new ImageDescription("Wrap", View.Core.ImageSize.Size32x32)).BitmapImage; } }
 
-        public static BitmapImage Wrap16X16BitmapImage { get { return (new ImageDescription("Wrap", QUARATOR.View.Core.ImageSize.Size16x16)).BitmapImage; } }
+        public static BitmapImage Wrap16X16BitmapImage { get { return (new ImageDescription("Wrap", View.Core.ImageSize.Size16x16)).BitmapImage; } }
 
 
 
 
-        public static ComponentResourceKey FileOpen32X32Key { get { return (new ImageDescription("FileOpen", QUARATOR.View.Core.ImageSize.Size32x32)).ResourceKey; } }
+        public static ComponentResourceKey FileOpen32X32Key { get { return (new ImageDescription("FileOpen", View.Core.ImageSize.Size32x32)).ResourceKey; } }
 
-        public static ComponentResourceKey FileOpen16X16Key { get { return (new ImageDescription("FileOpen", QUARATOR.View.Core.ImageSize.Size16x16)).ResourceKey; } }
+        public static ComponentResourceKey FileOpen16X16Key { get { return (new ImageDescription("FileOpen", View.Core.ImageSize.Size16x16)).ResourceKey; } }
 
-        public static BitmapImage FileOpen32X32BitmapImage { get { return (new ImageDescription("FileOpen", QUARATOR.View.Core.ImageSize.Size32x32)).BitmapImage; } }
+        public static BitmapImage FileOpen32X32BitmapImage { get { return (new ImageDescription("FileOpen", View.Core.ImageSize.Size32x32)).BitmapImage; } }
 
-        public static BitmapImage FileOpen16X16BitmapImage { get { return (new ImageDescription("FileOpen", QUARATOR.View.Core.ImageSize.Size16x16)).BitmapImage; } }
+        public static BitmapImage FileOpen16X16BitmapImage { get { return (new ImageDescription("FileOpen", View.Core.ImageSize.Size16x16)).BitmapImage; } }
 
 
 
 
-        public static ComponentResourceKey FileClose32X32Key { get { return (new ImageDescription("FileClose", QUARATOR.View.Core.ImageSize.Size32x32)).ResourceKey; } }
+        public static ComponentResourceKey FileClose32X32Key { get { return (new ImageDescription("FileClose", View.Core.ImageSize.Size32x32)).ResourceKey; } }
 
-        public static ComponentResourceKey FileClose16X16Key { get { return (new ImageDescription("FileClose", QUARATOR.View.Core.ImageSize.Size16x16)).ResourceKey; } }
+        public static ComponentResourceKey FileClose16X16Key { get { return (new ImageDescription("FileClose", View.Core.ImageSize.Size16x16)).ResourceKey; } }
 
-        public static BitmapImage FileClose32X32BitmapImage { get { return (new ImageDescription("FileClose", QUARATOR.View.Core.ImageSize.Size32x32)).BitmapImage; } }
+        public static BitmapImage FileClose32X32BitmapImage { get { return (new ImageDescription("FileClose", View.Core.ImageSize.Size32x32)).BitmapImage; } }
 
-        public static BitmapImage FileClose16X16BitmapImage { get { return (new ImageDescription("FileClose", QUARATOR.View.Core.ImageSize.Size16x16)).BitmapImage; } }
+        public static BitmapImage FileClose16X16BitmapImage { get { return (new ImageDescription("FileClose", View.Core.ImageSize.Size16x16)).BitmapImage; } }
 
 
 
 
-        public static ComponentResourceKey FileSave32X32Key { get { return (new ImageDescription("FileSave", QUARATOR.View.Core.ImageSize.Size32x32)).ResourceKey; } }
+        public static ComponentResourceKey FileSave32X32Key { get { return (new ImageDescription("FileSave", View.Core.ImageSize.Size32x32)).ResourceKey; } }
 
-        public static ComponentResourceKey FileSave16X16Key { get { return (new ImageDescription("FileSave", QUARATOR.View.Core.ImageSize.Size16x16)).ResourceKey; } }
+        public static ComponentResourceKey FileSave16X16Key { get { return (new ImageDescription("FileSave", View.Core.ImageSize.Size16x16)).ResourceKey; } }
 
-        public static BitmapImage FileSave32X32BitmapImage { get { return (new ImageDescription("FileSave", QUARATOR.View.Core.ImageSize.Size32x32)).BitmapImage; } }
+        public static BitmapImage FileSave32X32BitmapImage { get { return (new ImageDescription("FileSave", View.Core.ImageSize.Size32x32)).BitmapImage; } }
 
-        public static BitmapImage FileSave16X16BitmapImage { get { return (new ImageDescription("FileSave", QUARATOR.View.Core.ImageSize.Size16x16)).BitmapImage; } }
+        public static BitmapImage FileSave16X16BitmapImage { get { return (new ImageDescription("FileSave", View.Core.ImageSize.Size16x16)).BitmapImage; } }
 
 
 
 
-        public static ComponentResourceKey DocNew32X32Key { get { return (new ImageDescription("DocNew", QUARATOR.View.Core.ImageSize.Size32x32)).ResourceKey; } }
+        public static ComponentResourceKey DocNew32X32Key { get { return (new ImageDescription("DocNew", View.Core.ImageSize.Size32x32)).ResourceKey; } }
 
-        public static ComponentResourceKey DocNew16X16Key { get { return (new ImageDescription("DocNew", QUARATOR.View.Core.ImageSize.Size16x16)).ResourceKey; } }
+        public static ComponentResourceKey DocNew16X16Key { get { return (new ImageDescription("DocNew", View.Core.ImageSize.Size16x16)).ResourceKey; } }
 
-        public static BitmapImage DocNew32X32BitmapImage { get { return (new ImageDescription("DocNew", QUARATOR.View.Core.ImageSize.Size32x32)).BitmapImage; } }
+        public static BitmapImage DocNew32X32BitmapImage { get { return (new ImageDescription("DocNew", View.Core.ImageSize.Size32x32)).BitmapImage; } }
 
-        public static BitmapImage DocNew16X16BitmapImage { get { return (new ImageDescription("DocNew", QUARATOR.View.Core.ImageSize.Size16x16)).BitmapImage; } }
+        public static BitmapImage DocNew16X16BitmapImage { get { return (new ImageDescription("DocNew", View.Core.ImageSize.Size16x16)).BitmapImage; } }
 
 
 
 
-        public static ComponentResourceKey DocAccepted32X32Key { get { return (new ImageDescription("DocAccepted", QUARATOR.View.Core.ImageSize.Size32x32)).ResourceKey; } }
+        public static ComponentResourceKey DocAccepted32X32Key { get { return (new ImageDescription("DocAccepted", View.Core.ImageSize.Size32x32)).ResourceKey; } }
 
-        public static ComponentResourceKey DocAccepted16X16Key { get { return (new ImageDescription("DocAccepted", QUARATOR.View.Core.ImageSize.Size16x16)).ResourceKey; } }
+        public static ComponentResourceKey DocAccepted16X16Key { get { return (new ImageDescription("DocAccepted", View.Core.ImageSize.Size16x16)).ResourceKey; } }
 
-        public static BitmapImage DocAccepted32X32BitmapImage { get { return (new ImageDescription("DocAccepted", QUARATOR.View.Core.ImageSize.Size32x32)).BitmapImage; } }
+        public static BitmapImage DocAccepted32X32BitmapImage { get { return (new ImageDescription("DocAccepted", View.Core.ImageSize.Size32x32)).BitmapImage; } }
 
-        public static BitmapImage DocAccepted16X16BitmapImage { get { return (new ImageDescription("DocAccepted", QUARATOR.View.Core.ImageSize.Size16x16)).BitmapImage; } }
+        public static BitmapImage DocAccepted16X16BitmapImage { get { return (new ImageDescription("DocAccepted", View.Core.ImageSize.Size16x16)).BitmapImage; } }
 
 
 
 
-        public static ComponentResourceKey DocFailed32X32Key { get { return (new ImageDescription("DocFailed", QUARATOR.View.Core.ImageSize.Size32x32)).ResourceKey; } }
+        public static ComponentResourceKey DocFailed32X32Key { get { return (new ImageDescription("DocFailed", View.Core.ImageSize.Size32x32)).ResourceKey; } }
 
-        public static ComponentResourceKey DocFailed16X16Key { get { return (new ImageDescription("DocFailed", QUARATOR.View.Core.ImageSize.Size16x16)).ResourceKey; } }
+        public static ComponentResourceKey DocFailed16X16Key { get { return (new ImageDescription("DocFailed", View.Core.ImageSize.Size16x16)).ResourceKey; } }
 
-        public static BitmapImage DocFailed32X32BitmapImage { get { return (new ImageDescription("DocFailed", QUARATOR.View.Core.ImageSize.Size32x32)).BitmapImage; } }
+        public static BitmapImage DocFailed32X32BitmapImage { get { return (new ImageDescription("DocFailed", View.Core.ImageSize.Size32x32)).BitmapImage; } }
 
-        public static BitmapImage DocFailed16X16BitmapImage { get { return (new ImageDescription("DocFailed", QUARATOR.View.Core.ImageSize.Size16x16)).BitmapImage; } }
+        public static BitmapImage DocFailed16X16BitmapImage { get { return (new ImageDescription("DocFailed", View.Core.ImageSize.Size16x16)).BitmapImage; } }
 
 
 
 
-        public static ComponentResourceKey DocDeleted32X32Key { get { return (new ImageDescription("DocDeleted", QUARATOR.View.Core.ImageSize.Size32x32)).ResourceKey; } }
+        public static ComponentResourceKey DocDeleted32X32Key { get { return (new ImageDescription("DocDeleted", View.Core.ImageSize.Size32x32)).ResourceKey; } }
 
-        public static ComponentResourceKey DocDeleted16X16Key { get { return (new ImageDescription("DocDeleted", QUARATOR.View.Core.ImageSize.Size16x16)).ResourceKey; } }
+        public static ComponentResourceKey DocDeleted16X16Key { get { return (new ImageDescription("DocDeleted", View.Core.ImageSize.Size16x16)).ResourceKey; } }
 
-        public static BitmapImage DocDeleted32X32BitmapImage { get { return (new ImageDescription("DocDeleted", QUARATOR.View.Core.ImageSize.Size32x32)).BitmapImage; } }
+        public static BitmapImage DocDeleted32X32BitmapImage { get { return (new ImageDescription("DocDeleted", View.Core.ImageSize.Size32x32)).BitmapImage; } }
 
-        public static BitmapImage DocDeleted16X16BitmapImage { get { return (new ImageDescription("DocDeleted", QUARATOR.View.Core.ImageSize.Size16x16)).BitmapImage; } }
+        public static BitmapImage DocDeleted16X16BitmapImage { get { return (new ImageDescription("DocDeleted", View.Core.ImageSize.Size16x16)).BitmapImage; } }
 
 
 
 
-        public static ComponentResourceKey Comment32X32Key { get { return (new ImageDescription("Comment", QUARATOR.View.Core.ImageSize.Size32x32)).ResourceKey; } }
+        public static ComponentResourceKey Comment32X32Key { get { return (new ImageDescription("Comment", View.Core.ImageSize.Size32x32)).ResourceKey; } }
 
-        public static ComponentResourceKey Comment16X16Key { get { return (new ImageDescription("Comment", QUARATOR.View.Core.ImageSize.Size16x16)).ResourceKey; } }
+        public static ComponentResourceKey Comment16X16Key { get { return (new ImageDescription("Comment", View.Core.ImageSize.Size16x16)).ResourceKey; } }
 
-        public static BitmapImage Comment32X32BitmapImage { get { return (new ImageDescription("Comment", QUARATOR.View.Core.ImageSize.Size32x32)).BitmapImage; } }
+        public static BitmapImage Comment32X32BitmapImage { get { return (new ImageDescription("Comment", View.Core.ImageSize.Size32x32)).BitmapImage; } }
 
-        public static BitmapImage Comment16X16BitmapImage { get { return (new ImageDescription("Comment", QUARATOR.View.Core.ImageSize.Size16x16)).BitmapImage; } }
+        public static BitmapImage Comment16X16BitmapImage { get { return (new ImageDescription("Comment", View.Core.ImageSize.Size16x16)).BitmapImage; } }
 
 
 
 
-        public static ComponentResourceKey FormatterXML32X32Key { get { return (new ImageDescription("FormatterXML", QUARATOR.View.Core.ImageSize.Size32x32)).ResourceKey; } }
+        public static ComponentResourceKey FormatterXML32X32Key { get { return (new ImageDescription("FormatterXML", View.Core.ImageSize.Size32x32)).ResourceKey; } }
 
-        public static ComponentResourceKey FormatterXML16X16Key { get { return (new ImageDescription("FormatterXML", QUARATOR.View.Core.ImageSize.Size16x16)).ResourceKey; } }
+        public static ComponentResourceKey FormatterXML16X16Key { get { return (new ImageDescription("FormatterXML", View.Core.ImageSize.Size16x16)).ResourceKey; } }
 
-        public static BitmapImage FormatterXML32X32BitmapImage { get { return (new ImageDescription("FormatterXML", QUARATOR.View.Core.ImageSize.Size32x32)).BitmapImage; } }
+        public static BitmapImage FormatterXML32X32BitmapImage { get { return (new ImageDescription("FormatterXML", View.Core.ImageSize.Size32x32)).BitmapImage; } }
 
-        public static BitmapImage FormatterXML16X16BitmapImage { get { return (new ImageDescription("FormatterXML", QUARATOR.View.Core.ImageSize.Size16x16)).BitmapImage; } }
+        public static BitmapImage FormatterXML16X16BitmapImage { get { return (new ImageDescription("FormatterXML", View.Core.ImageSize.Size16x16)).BitmapImage; } }
 
 
 
@@ -842,433 +842,433 @@ namespace QUARATOR.Controls
 
 
 
-        public static ComponentResourceKey Office32X32Key { get { return (new ImageDescription("Office", QUARATOR.View.Core.ImageSize.Size32x32)).ResourceKey; } }
+        public static ComponentResourceKey Office32X32Key { get { return (new ImageDescription("Office", View.Core.ImageSize.Size32x32)).ResourceKey; } }
 
-        public static ComponentResourceKey Office16X16Key { get { return (new ImageDescription("Office", QUARATOR.View.Core.ImageSize.Size16x16)).ResourceKey; } }
+        public static ComponentResourceKey Office16X16Key { get { return (new ImageDescription("Office", View.Core.ImageSize.Size16x16)).ResourceKey; } }
 
-        public static BitmapImage Office32X32BitmapImage { get { return (new ImageDescription("Office", QUARATOR.View.Core.ImageSize.Size32x32)).BitmapImage; } }
+        public static BitmapImage Office32X32BitmapImage { get { return (new ImageDescription("Office", View.Core.ImageSize.Size32x32)).BitmapImage; } }
 
-        public static BitmapImage Office16X16BitmapImage { get { return (new ImageDescription("Office", QUARATOR.View.Core.ImageSize.Size16x16)).BitmapImage; } }
+        public static BitmapImage Office16X16BitmapImage { get { return (new ImageDescription("Office", View.Core.ImageSize.Size16x16)).BitmapImage; } }
 
 
 
 
-        public static ComponentResourceKey Depart32X32Key { get { return (new ImageDescription("Depart", QUARATOR.View.Core.ImageSize.Size32x32)).ResourceKey; } }
+        public static ComponentResourceKey Depart32X32Key { get { return (new ImageDescription("Depart", View.Core.ImageSize.Size32x32)).ResourceKey; } }
 
-        public static ComponentResourceKey Depart16X16Key { get { return (new ImageDescription("Depart", QUARATOR.View.Core.ImageSize.Size16x16)).ResourceKey; } }
+        public static ComponentResourceKey Depart16X16Key { get { return (new ImageDescription("Depart", View.Core.ImageSize.Size16x16)).ResourceKey; } }
 
-        public static BitmapImage Depart32X32BitmapImage { get { return (new ImageDescription("Depart", QUARATOR.View.Core.ImageSize.Size32x32)).BitmapImage; } }
+        public static BitmapImage Depart32X32BitmapImage { get { return (new ImageDescription("Depart", View.Core.ImageSize.Size32x32)).BitmapImage; } }
 
-        public static BitmapImage Depart16X16BitmapImage { get { return (new ImageDescription("Depart", QUARATOR.View.Core.ImageSize.Size16x16)).BitmapImage; } }
+        public static BitmapImage Depart16X16BitmapImage { get { return (new ImageDescription("Depart", View.Core.ImageSize.Size16x16)).BitmapImage; } }
 
 
 
 
-        public static ComponentResourceKey Block32X32Key { get { return (new ImageDescription("Block", QUARATOR.View.Core.ImageSize.Size32x32)).ResourceKey; } }
+        public static ComponentResourceKey Block32X32Key { get { return (new ImageDescription("Block", View.Core.ImageSize.Size32x32)).ResourceKey; } }
 
-        public static ComponentResourceKey Block16X16Key { get { return (new ImageDescription("Block", QUARATOR.View.Core.ImageSize.Size16x16)).ResourceKey; } }
+        public static ComponentResourceKey Block16X16Key { get { return (new ImageDescription("Block", View.Core.ImageSize.Size16x16)).ResourceKey; } }
 
-        public static BitmapImage Block32X32BitmapImage { get { return (new ImageDescription("Block", QUARATOR.View.Core.ImageSize.Size32x32)).BitmapImage; } }
+        public static BitmapImage Block32X32BitmapImage { get { return (new ImageDescription("Block", View.Core.ImageSize.Size32x32)).BitmapImage; } }
 
-        public static BitmapImage Block16X16BitmapImage { get { return (new ImageDescription("Block", QUARATOR.View.Core.ImageSize.Size16x16)).BitmapImage; } }
+        public static BitmapImage Block16X16BitmapImage { get { return (new ImageDescription("Block", View.Core.ImageSize.Size16x16)).BitmapImage; } }
 
 
 
 
-        public static ComponentResourceKey FetchAll32X32Key { get { return (new ImageDescription("FetchAll", QUARATOR.View.Core.ImageSize.Size32x32)).ResourceKey; } }
+        public static ComponentResourceKey FetchAll32X32Key { get { return (new ImageDescription("FetchAll", View.Core.ImageSize.Size32x32)).ResourceKey; } }
 
-        public static ComponentResourceKey FetchAll16X16Key { get { return (new ImageDescription("FetchAll", QUARATOR.View.Core.ImageSize.Size16x16)).ResourceKey; } }
+        public static ComponentResourceKey FetchAll16X16Key { get { return (new ImageDescription("FetchAll", View.Core.ImageSize.Size16x16)).ResourceKey; } }
 
-        public static BitmapImage FetchAll32X32BitmapImage { get { return (new ImageDescription("FetchAll", QUARATOR.View.Core.ImageSize.Size32x32)).BitmapImage; } }
+        public static BitmapImage FetchAll32X32BitmapImage { get { return (new ImageDescription("FetchAll", View.Core.ImageSize.Size32x32)).BitmapImage; } }
 
-        public static BitmapImage FetchAll16X16BitmapImage { get { return (new ImageDescription("FetchAll", QUARATOR.View.Core.ImageSize.Size16x16)).BitmapImage; } }
+        public static BitmapImage FetchAll16X16BitmapImage { get { return (new ImageDescription("FetchAll", View.Core.ImageSize.Size16x16)).BitmapImage; } }
 
 
 
 
-        public static ComponentResourceKey FetchNext32X32Key { get { return (new ImageDescription("FetchNext", QUARATOR.View.Core.ImageSize.Size32x32)).ResourceKey; } }
+        public static ComponentResourceKey FetchNext32X32Key { get { return (new ImageDescription("FetchNext", View.Core.ImageSize.Size32x32)).ResourceKey; } }
 
-        public static ComponentResourceKey FetchNext16X16Key { get { return (new ImageDescription("FetchNext", QUARATOR.View.Core.ImageSize.Size16x16)).ResourceKey; } }
+        public static ComponentResourceKey FetchNext16X16Key { get { return (new ImageDescription("FetchNext", View.Core.ImageSize.Size16x16)).ResourceKey; } }
 
-        public static BitmapImage FetchNext32X32BitmapImage { get { return (new ImageDescription("FetchNext", QUARATOR.View.Core.ImageSize.Size32x32)).BitmapImage; } }
+        public static BitmapImage FetchNext32X32BitmapImage { get { return (new ImageDescription("FetchNext", View.Core.ImageSize.Size32x32)).BitmapImage; } }
 
-        public static BitmapImage FetchNext16X16BitmapImage { get { return (new ImageDescription("FetchNext", QUARATOR.View.Core.ImageSize.Size16x16)).BitmapImage; } }
+        public static BitmapImage FetchNext16X16BitmapImage { get { return (new ImageDescription("FetchNext", View.Core.ImageSize.Size16x16)).BitmapImage; } }
 
 
 
 
-        public static ComponentResourceKey Data32X32Key { get { return (new ImageDescription("Data", QUARATOR.View.Core.ImageSize.Size32x32)).ResourceKey; } }
+        public static ComponentResourceKey Data32X32Key { get { return (new ImageDescription("Data", View.Core.ImageSize.Size32x32)).ResourceKey; } }
 
-        public static ComponentResourceKey Data16X16Key { get { return (new ImageDescription("Data", QUARATOR.View.Core.ImageSize.Size16x16)).ResourceKey; } }
+        public static ComponentResourceKey Data16X16Key { get { return (new ImageDescription("Data", View.Core.ImageSize.Size16x16)).ResourceKey; } }
 
-        public static BitmapImage Data32X32BitmapImage { get { return (new ImageDescription("Data", QUARATOR.View.Core.ImageSize.Size32x32)).BitmapImage; } }
+        public static BitmapImage Data32X32BitmapImage { get { return (new ImageDescription("Data", View.Core.ImageSize.Size32x32)).BitmapImage; } }
 
-        public static BitmapImage Data16X16BitmapImage { get { return (new ImageDescription("Data", QUARATOR.View.Core.ImageSize.Size16x16)).BitmapImage; } }
+        public static BitmapImage Data16X16BitmapImage { get { return (new ImageDescription("Data", View.Core.ImageSize.Size16x16)).BitmapImage; } }
 
 
 
 
-        public static ComponentResourceKey UserData32X32Key { get { return (new ImageDescription("UserData", QUARATOR.View.Core.ImageSize.Size32x32)).ResourceKey; } }
+        public static ComponentResourceKey UserData32X32Key { get { return (new ImageDescription("UserData", View.Core.ImageSize.Size32x32)).ResourceKey; } }
 
-        public static ComponentResourceKey UserData16X16Key { get { return (new ImageDescription("UserData", QUARATOR.View.Core.ImageSize.Size16x16)).ResourceKey; } }
+        public static ComponentResourceKey UserData16X16Key { get { return (new ImageDescription("UserData", View.Core.ImageSize.Size16x16)).ResourceKey; } }
 
-        public static BitmapImage UserData32X32BitmapImage { get { return (new ImageDescription("UserData", QUARATOR.View.Core.ImageSize.Size32x32)).BitmapImage; } }
+        public static BitmapImage UserData32X32BitmapImage { get { return (new ImageDescription("UserData", View.Core.ImageSize.Size32x32)).BitmapImage; } }
 
-        public static BitmapImage UserData16X16BitmapImage { get { return (new ImageDescription("UserData", QUARATOR.View.Core.ImageSize.Size16x16)).BitmapImage; } }
+        public static BitmapImage UserData16X16BitmapImage { get { return (new ImageDescription("UserData", View.Core.ImageSize.Size16x16)).BitmapImage; } }
 
 
 
 
-        public static ComponentResourceKey ZoomOut32X32Key { get { return (new ImageDescription("ZoomOut", QUARATOR.View.Core.ImageSize.Size32x32)).ResourceKey; } }
+        public static ComponentResourceKey ZoomOut32X32Key { get { return (new ImageDescription("ZoomOut", View.Core.ImageSize.Size32x32)).ResourceKey; } }
 
-        public static ComponentResourceKey ZoomOut16X16Key { get { return (new ImageDescription("ZoomOut", QUARATOR.View.Core.ImageSize.Size16x16)).ResourceKey; } }
+        public static ComponentResourceKey ZoomOut16X16Key { get { return (new ImageDescription("ZoomOut", View.Core.ImageSize.Size16x16)).ResourceKey; } }
 
-        public static BitmapImage ZoomOut32X32BitmapImage { get { return (new ImageDescription("ZoomOut", QUARATOR.View.Core.ImageSize.Size32x32)).BitmapImage; } }
+        public static BitmapImage ZoomOut32X32BitmapImage { get { return (new ImageDescription("ZoomOut", View.Core.ImageSize.Size32x32)).BitmapImage; } }
 
-        public static BitmapImage ZoomOut16X16BitmapImage { get { return (new ImageDescription("ZoomOut", QUARATOR.View.Core.ImageSize.Size16x16)).BitmapImage; } }
+        public static BitmapImage ZoomOut16X16BitmapImage { get { return (new ImageDescription("ZoomOut", View.Core.ImageSize.Size16x16)).BitmapImage; } }
 
 
-        public static ComponentResourceKey Zoom32X32Key { get { return (new ImageDescription("Zoom", QUARATOR.View.Core.ImageSize.Size32x32)).ResourceKey; } }
+        public static ComponentResourceKey Zoom32X32Key { get { return (new ImageDescription("Zoom", View.Core.ImageSize.Size32x32)).ResourceKey; } }
 
-        public static ComponentResourceKey Zoom16X16Key { get { return (new ImageDescription("Zoom", QUARATOR.View.Core.ImageSize.Size16x16)).ResourceKey; } }
+        public static ComponentResourceKey Zoom16X16Key { get { return (new ImageDescription("Zoom", View.Core.ImageSize.Size16x16)).ResourceKey; } }
 
-        public static BitmapImage Zoom32X32BitmapImage { get { return (new ImageDescription("Zoom", QUARATOR.View.Core.ImageSize.Size32x32)).BitmapImage; } }
+        public static BitmapImage Zoom32X32BitmapImage { get { return (new ImageDescription("Zoom", View.Core.ImageSize.Size32x32)).BitmapImage; } }
 
-        public static BitmapImage Zoom16X16BitmapImage { get { return (new ImageDescription("Zoom", QUARATOR.View.Core.ImageSize.Size16x16)).BitmapImage; } }
+        public static BitmapImage Zoom16X16BitmapImage { get { return (new ImageDescription("Zoom", View.Core.ImageSize.Size16x16)).BitmapImage; } }
 
 
 
 
-        public static ComponentResourceKey Stop32X32Key { get { return (new ImageDescription("Stop", QUARATOR.View.Core.ImageSize.Size32x32)).ResourceKey; } }
+        public static ComponentResourceKey Stop32X32Key { get { return (new ImageDescription("Stop", View.Core.ImageSize.Size32x32)).ResourceKey; } }
 
-        public static ComponentResourceKey Stop16X16Key { get { return (new ImageDescription("Stop", QUARATOR.View.Core.ImageSize.Size16x16)).ResourceKey; } }
+        public static ComponentResourceKey Stop16X16Key { get { return (new ImageDescription("Stop", View.Core.ImageSize.Size16x16)).ResourceKey; } }
 
-        public static BitmapImage Stop32X32BitmapImage { get { return (new ImageDescription("Stop", QUARATOR.View.Core.ImageSize.Size32x32)).BitmapImage; } }
+        public static BitmapImage Stop32X32BitmapImage { get { return (new ImageDescription("Stop", View.Core.ImageSize.Size32x32)).BitmapImage; } }
 
-        public static BitmapImage Stop16X16BitmapImage { get { return (new ImageDescription("Stop", QUARATOR.View.Core.ImageSize.Size16x16)).BitmapImage; } }
+        public static BitmapImage Stop16X16BitmapImage { get { return (new ImageDescription("Stop", View.Core.ImageSize.Size16x16)).BitmapImage; } }
 
 
 
 
-        public static ComponentResourceKey SearchUp32X32Key { get { return (new ImageDescription("SearchUp", QUARATOR.View.Core.ImageSize.Size32x32)).ResourceKey; } }
+        public static ComponentResourceKey SearchUp32X32Key { get { return (new ImageDescription("SearchUp", View.Core.ImageSize.Size32x32)).ResourceKey; } }
 
-        public static ComponentResourceKey SearchUp16X16Key { get { return (new ImageDescription("SearchUp", QUARATOR.View.Core.ImageSize.Size16x16)).ResourceKey; } }
+        public static ComponentResourceKey SearchUp16X16Key { get { return (new ImageDescription("SearchUp", View.Core.ImageSize.Size16x16)).ResourceKey; } }
 
-        public static BitmapImage SearchUp32X32BitmapImage { get { return (new ImageDescription("SearchUp", QUARATOR.View.Core.ImageSize.Size32x32)).BitmapImage; } }
+        public static BitmapImage SearchUp32X32BitmapImage { get { return (new ImageDescription("SearchUp", View.Core.ImageSize.Size32x32)).BitmapImage; } }
 
-        public static BitmapImage SearchUp16X16BitmapImage { get { return (new ImageDescription("SearchUp", QUARATOR.View.Core.ImageSize.Size16x16)).BitmapImage; } }
+        public static BitmapImage SearchUp16X16BitmapImage { get { return (new ImageDescription("SearchUp", View.Core.ImageSize.Size16x16)).BitmapImage; } }
 
 
 
 
-        public static ComponentResourceKey SearchDown32X32Key { get { return (new ImageDescription("SearchDown", QUARATOR.View.Core.ImageSize.Size32x32)).ResourceKey; } }
+        public static ComponentResourceKey SearchDown32X32Key { get { return (new ImageDescription("SearchDown", View.Core.ImageSize.Size32x32)).ResourceKey; } }
 
-        public static ComponentResourceKey SearchDown16X16Key { get { return (new ImageDescription("SearchDown", QUARATOR.View.Core.ImageSize.Size16x16)).ResourceKey; } }
+        public static ComponentResourceKey SearchDown16X16Key { get { return (new ImageDescription("SearchDown", View.Core.ImageSize.Size16x16)).ResourceKey; } }
 
-        public static BitmapImage SearchDown32X32BitmapImage { get { return (new ImageDescription("SearchDown", QUARATOR.View.Core.ImageSize.Size32x32)).BitmapImage; } }
+        public static BitmapImage SearchDown32X32BitmapImage { get { return (new ImageDescription("SearchDown", View.Core.ImageSize.Size32x32)).BitmapImage; } }
 
         /// <summary>
         /// The 16x16 bitmap of this pair is named SearchDown6X16BitmapImage. Its key uses the usual
         /// 16X16 suffix.
         /// </summary>
-        public static BitmapImage SearchDown6X16BitmapImage { get { return (new ImageDescription("SearchDown", QUARATOR.View.Core.ImageSize.Size16x16)).BitmapImage; } }
+        public static BitmapImage SearchDown6X16BitmapImage { get { return (new ImageDescription("SearchDown", View.Core.ImageSize.Size16x16)).BitmapImage; } }
 
 
 
 
-        public static ComponentResourceKey Lock32X32Key { get { return (new ImageDescription("Lock", QUARATOR.View.Core.ImageSize.Size32x32)).ResourceKey; } }
+        public static ComponentResourceKey Lock32X32Key { get { return (new ImageDescription("Lock", View.Core.ImageSize.Size32x32)).ResourceKey; } }
 
-        public static ComponentResourceKey Lock16X16Key { get { return (new ImageDescription("Lock", QUARATOR.View.Core.ImageSize.Size16x16)).ResourceKey; } }
+        public static ComponentResourceKey Lock16X16Key { get { return (new ImageDescription("Lock", View.Core.ImageSize.Size16x16)).ResourceKey; } }
 
-        public static BitmapImage Lock32X32BitmapImage { get { return (new ImageDescription("Lock", QUARATOR.View.Core.ImageSize.Size32x32)).BitmapImage; } }
+        public static BitmapImage Lock32X32BitmapImage { get { return (new ImageDescription("Lock", View.Core.ImageSize.Size32x32)).BitmapImage; } }
 
-        public static BitmapImage Lock16X16BitmapImage { get { return (new ImageDescription("Lock", QUARATOR.View.Core.ImageSize.Size16x16)).BitmapImage; } }
+        public static BitmapImage Lock16X16BitmapImage { get { return (new ImageDescription("Lock", View.Core.ImageSize.Size16x16)).BitmapImage; } }
 
 
 
 
-        public static ComponentResourceKey Unlock32X32Key { get { return (new ImageDescription("Unlock", QUARATOR.View.Core.ImageSize.Size32x32)).ResourceKey; } }
+        public static ComponentResourceKey Unlock32X32Key { get { return (new ImageDescription("Unlock", View.Core.ImageSize.Size32x32)).ResourceKey; } }
 
-        public static ComponentResourceKey Unlock16X16Key { get { return (new ImageDescription("Unlock", QUARATOR.View.Core.ImageSize.Size16x16)).ResourceKey; } }
+        public static ComponentResourceKey Unlock16X16Key { get { return (new ImageDescription("Unlock", View.Core.ImageSize.Size16x16)).ResourceKey; } }
 
-        public static BitmapImage Unlock32X32BitmapImage { get { return (new ImageDescription("Unlock", QUARATOR.View.Core.ImageSize.Size32x32)).BitmapImage; } }
+        public static BitmapImage Unlock32X32BitmapImage { get { return (new ImageDescription("Unlock", View.Core.ImageSize.Size32x32)).BitmapImage; } }
 
-        public static BitmapImage Unlock16X16BitmapImage { get { return (new ImageDescription("Unlock", QUARATOR.View.Core.ImageSize.Size16x16)).BitmapImage; } }
+        public static BitmapImage Unlock16X16BitmapImage { get { return (new ImageDescription("Unlock", View.Core.ImageSize.Size16x16)).BitmapImage; } }
 
 
 
 
-        public static ComponentResourceKey EraseSort32X32Key { get { return (new ImageDescription("EraseSort", QUARATOR.View.Core.ImageSize.Size32x32)).ResourceKey; } }
+        public static ComponentResourceKey EraseSort32X32Key { get { return (new ImageDescription("EraseSort", View.Core.ImageSize.Size32x32)).ResourceKey; } }
 
-        public static ComponentResourceKey EraseSort16X16Key { get { return (new ImageDescription("EraseSort", QUARATOR.View.Core.ImageSize.Size16x16)).ResourceKey; } }
+        public static ComponentResourceKey EraseSort16X16Key { get { return (new ImageDescription("EraseSort", View.Core.ImageSize.Size16x16)).ResourceKey; } }
 
-        public static BitmapImage EraseSort32X32BitmapImage { get { return (new ImageDescription("EraseSort", QUARATOR.View.Core.ImageSize.Size32x32)).BitmapImage; } }
+        public static BitmapImage EraseSort32X32BitmapImage { get { return (new ImageDescription("EraseSort", View.Core.ImageSize.Size32x32)).BitmapImage; } }
 
-        public static BitmapImage EraseSort16X16BitmapImage { get { return (new ImageDescription("EraseSort", QUARATOR.View.Core.ImageSize.Size16x16)).BitmapImage; } }
+        public static BitmapImage EraseSort16X16BitmapImage { get { return (new ImageDescription("EraseSort", View.Core.ImageSize.Size16x16)).BitmapImage; } }
 
 
 
 
-        public static ComponentResourceKey Clear32X32Key { get { return (new ImageDescription("Clear", QUARATOR.View.Core.ImageSize.Size32x32)).ResourceKey; } }
+        public static ComponentResourceKey Clear32X32Key { get { return (new ImageDescription("Clear", View.Core.ImageSize.Size32x32)).ResourceKey; } }
 
-        public static ComponentResourceKey Clear16X16Key { get { return (new ImageDescription("Clear", QUARATOR.View.Core.ImageSize.Size16x16)).ResourceKey; } }
+        public static ComponentResourceKey Clear16X16Key { get { return (new ImageDescription("Clear", View.Core.ImageSize.Size16x16)).ResourceKey; } }
 
-        public static BitmapImage Clear32X32BitmapImage { get { return (new ImageDescription("Clear", QUARATOR.View.Core.ImageSize.Size32x32)).BitmapImage; } }
+        public static BitmapImage Clear32X32BitmapImage { get { return (new ImageDescription("Clear", View.Core.ImageSize.Size32x32)).BitmapImage; } }
 
-        public static BitmapImage Clear16X16BitmapImage { get { return (new ImageDescription("Clear", QUARATOR.View.Core.ImageSize.Size16x16)).BitmapImage; } }
+        public static BitmapImage Clear16X16BitmapImage { get { return (new ImageDescription("Clear", View.Core.ImageSize.Size16x16)).BitmapImage; } }
 
 
 
 
-        public static ComponentResourceKey CommentAdd32X32Key { get { return (new ImageDescription("CommentAdd", QUARATOR.View.Core.ImageSize.Size32x32)).ResourceKey; } }
+        public static ComponentResourceKey CommentAdd32X32Key { get { return (new ImageDescription("CommentAdd", View.Core.ImageSize.Size32x32)).ResourceKey; } }
 
-        public static ComponentResourceKey CommentAdd16X16Key { get { return (new ImageDescription("CommentAdd", QUARATOR.View.Core.ImageSize.Size16x16)).ResourceKey; } }
+        public static ComponentResourceKey CommentAdd16X16Key { get { return (new ImageDescription("CommentAdd", View.Core.ImageSize.Size16x16)).ResourceKey; } }
 
-        public static BitmapImage CommentAdd32X32BitmapImage { get { return (new ImageDescription("CommentAdd", QUARATOR.View.Core.ImageSize.Size32x32)).BitmapImage; } }
+        public static BitmapImage CommentAdd32X32BitmapImage { get { return (new ImageDescription("CommentAdd", View.Core.ImageSize.Size32x32)).BitmapImage; } }
 
-        public static BitmapImage CommentAdd16X16BitmapImage { get { return (new ImageDescription("CommentAdd", QUARATOR.View.Core.ImageSize.Size16x16)).BitmapImage; } }
+        public static BitmapImage CommentAdd16X16BitmapImage { get { return (new ImageDescription("CommentAdd", View.Core.ImageSize.Size16x16)).BitmapImage; } }
 
 
 
 
-        public static ComponentResourceKey CommentDel32X32Key { get { return (new ImageDescription("CommentDel", QUARATOR.View.Core.ImageSize.Size32x32)).ResourceKey; } }
+        public static ComponentResourceKey CommentDel32X32Key { get { return (new ImageDescription("CommentDel", View.Core.ImageSize.Size32x32)).ResourceKey; } }
 
-        public static ComponentResourceKey CommentDel16X16Key { get { return (new ImageDescription("CommentDel", QUARATOR.View.Core.ImageSize.Size16x16)).ResourceKey; } }
+        public static ComponentResourceKey CommentDel16X16Key { get { return (new ImageDescription("CommentDel", View.Core.ImageSize.Size16x16)).ResourceKey; } }
 
-        public static BitmapImage CommentDel32X32BitmapImage { get { return (new ImageDescription("CommentDel", QUARATOR.View.Core.ImageSize.Size32x32)).BitmapImage; } }
+        public static BitmapImage CommentDel32X32BitmapImage { get { return (new ImageDescription("CommentDel", View.Core.ImageSize.Size32x32)).BitmapImage; } }
 
-        public static BitmapImage CommentDel16X16BitmapImage { get { return (new ImageDescription("CommentDel", QUARATOR.View.Core.ImageSize.Size16x16)).BitmapImage; } }
+        public static BitmapImage CommentDel16X16BitmapImage { get { return (new ImageDescription("CommentDel", View.Core.ImageSize.Size16x16)).BitmapImage; } }
 
 
 
 
-        public static ComponentResourceKey GroupByOk32X32Key { get { return (new ImageDescription("GroupByOk", QUARATOR.View.Core.ImageSize.Size32x32)).ResourceKey; } }
+        public static ComponentResourceKey GroupByOk32X32Key { get { return (new ImageDescription("GroupByOk", View.Core.ImageSize.Size32x32)).ResourceKey; } }
 
-        public static ComponentResourceKey GroupByOk16X16Key { get { return (new ImageDescription("GroupByOk", QUARATOR.View.Core.ImageSize.Size16x16)).ResourceKey; } }
+        public static ComponentResourceKey GroupByOk16X16Key { get { return (new ImageDescription("GroupByOk", View.Core.ImageSize.Size16x16)).ResourceKey; } }
 
-        public static BitmapImage GroupByOk32X32BitmapImage { get { return (new ImageDescription("GroupByOk", QUARATOR.View.Core.ImageSize.Size32x32)).BitmapImage; } }
+        public static BitmapImage GroupByOk32X32BitmapImage { get { return (new ImageDescription("GroupByOk", View.Core.ImageSize.Size32x32)).BitmapImage; } }
 
-        public static BitmapImage GroupByOk16X16BitmapImage { get { return (new ImageDescription("GroupByOk", QUARATOR.View.Core.ImageSize.Size16x16)).BitmapImage; } }
+        public static BitmapImage GroupByOk16X16BitmapImage { get { return (new ImageDescription("GroupByOk", View.Core.ImageSize.Size16x16)).BitmapImage; } }
 
 
 
 
-        public static ComponentResourceKey GroupByCancel32X32Key { get { return (new ImageDescription("GroupByCancel", QUARATOR.View.Core.ImageSize.Size32x32)).ResourceKey; } }
+        public static ComponentResourceKey GroupByCancel32X32Key { get { return (new ImageDescription("GroupByCancel", View.Core.ImageSize.Size32x32)).ResourceKey; } }
 
-        public static ComponentResourceKey GroupByCancel16X16Key { get { return (new ImageDescription("GroupByCancel", QUARATOR.View.Core.ImageSize.Size16x16)).ResourceKey; } }
+        public static ComponentResourceKey GroupByCancel16X16Key { get { return (new ImageDescription("GroupByCancel", View.Core.ImageSize.Size16x16)).ResourceKey; } }
 
-        public static BitmapImage GroupByCancel32X32BitmapImage { get { return (new ImageDescription("GroupByCancel", QUARATOR.View.Core.ImageSize.Size32x32)).BitmapImage; } }
+        public static BitmapImage GroupByCancel32X32BitmapImage { get { return (new ImageDescription("GroupByCancel", View.Core.ImageSize.Size32x32)).BitmapImage; } }
 
-        public static BitmapImage GroupByCancel16X16BitmapImage { get { return (new ImageDescription("GroupByCancel", QUARATOR.View.Core.ImageSize.Size16x16)).BitmapImage; } }
+        public static BitmapImage GroupByCancel16X16BitmapImage { get { return (new ImageDescription("GroupByCancel", View.Core.ImageSize.Size16x16)).BitmapImage; } }
 
 
 
 
-        public static ComponentResourceKey Expand32X32Key { get { return (new ImageDescription("Expand", QUARATOR.View.Core.ImageSize.Size32x32)).ResourceKey; } }
+        public static ComponentResourceKey Expand32X32Key { get { return (new ImageDescription("Expand", View.Core.ImageSize.Size32x32)).ResourceKey; } }
 
-        public static ComponentResourceKey Expand16X16Key { get { return (new ImageDescription("Expand", QUARATOR.View.Core.ImageSize.Size16x16)).ResourceKey; } }
+        public static ComponentResourceKey Expand16X16Key { get { return (new ImageDescription("Expand", View.Core.ImageSize.Size16x16)).ResourceKey; } }
 
-        public static BitmapImage Expand32X32BitmapImage { get { return (new ImageDescription("Expand", QUARATOR.View.Core.ImageSize.Size32x32)).BitmapImage; } }
+        public static BitmapImage Expand32X32BitmapImage { get { return (new ImageDescription("Expand", View.Core.ImageSize.Size32x32)).BitmapImage; } }
 
-        public static BitmapImage Expand16X16BitmapImage { get { return (new ImageDescription("Expand", QUARATOR.View.Core.ImageSize.Size16x16)).BitmapImage; } }
+        public static BitmapImage Expand16X16BitmapImage { get { return (new ImageDescription("Expand", View.Core.ImageSize.Size16x16)).BitmapImage; } }
 
 
 
 
-        public static ComponentResourceKey LockObject32X32Key { get { return (new ImageDescription("LockObject", QUARATOR.View.Core.ImageSize.Size32x32)).ResourceKey; } }
+        public static ComponentResourceKey LockObject32X32Key { get { return (new ImageDescription("LockObject", View.Core.ImageSize.Size32x32)).ResourceKey; } }
 
-        public static ComponentResourceKey LockObject16X16Key { get { return (new ImageDescription("LockObject", QUARATOR.View.Core.ImageSize.Size16x16)).ResourceKey; } }
+        public static ComponentResourceKey LockObject16X16Key { get { return (new ImageDescription("LockObject", View.Core.ImageSize.Size16x16)).ResourceKey; } }
 
-        public static BitmapImage LockObject32X32BitmapImage { get { return (new ImageDescription("LockObject", QUARATOR.View.Core.ImageSize.Size32x32)).BitmapImage; } }
+        public static BitmapImage LockObject32X32BitmapImage { get { return (new ImageDescription("LockObject", View.Core.ImageSize.Size32x32)).BitmapImage; } }
 
-        public static BitmapImage LockObject16X16BitmapImage { get { return (new ImageDescription("LockObject", QUARATOR.View.Core.ImageSize.Size16x16)).BitmapImage; } }
+        public static BitmapImage LockObject16X16BitmapImage { get { return (new ImageDescription("LockObject", View.Core.ImageSize.Size16x16)).BitmapImage; } }
 
 
 
 
-        public static ComponentResourceKey UnlockObject32X32Key { get { return (new ImageDescription("UnlockObject", QUARATOR.View.Core.ImageSize.Size32x32)).ResourceKey; } }
+        public static ComponentResourceKey UnlockObject32X32Key { get { return (new ImageDescription("UnlockObject", View.Core.ImageSize.Size32x32)).ResourceKey; } }
 
-        public static ComponentResourceKey UnlockObject16X16Key { get { return (new ImageDescription("UnlockObject", QUARATOR.View.Core.ImageSize.Size16x16)).ResourceKey; } }
+        public static ComponentResourceKey UnlockObject16X16Key { get { return (new ImageDescription("UnlockObject", View.Core.ImageSize.Size16x16)).ResourceKey; } }
 
-        public static BitmapImage UnlockObject32X32BitmapImage { get { return (new ImageDescription("UnlockObject", QUARATOR.View.Core.ImageSize.Size32x32)).BitmapImage; } }
+        public static BitmapImage UnlockObject32X32BitmapImage { get { return (new ImageDescription("UnlockObject", View.Core.ImageSize.Size32x32)).BitmapImage; } }
 
-        public static BitmapImage UnlockObject16X16BitmapImage { get { return (new ImageDescription("UnlockObject", QUARATOR.View.Core.ImageSize.Size16x16)).BitmapImage; } }
+        public static BitmapImage UnlockObject16X16BitmapImage { get { return (new ImageDescription("UnlockObject", View.Core.ImageSize.Size16x16)).BitmapImage; } }
 
 
 
 
-        public static ComponentResourceKey ValidValues32X32Key { get { return (new ImageDescription("ValidValues", QUARATOR.View.Core.ImageSize.Size32x32)).ResourceKey; } }
+        public static ComponentResourceKey ValidValues32X32Key { get { return (new ImageDescription("ValidValues", View.Core.ImageSize.Size32x32)).ResourceKey; } }
 
-        public static ComponentResourceKey ValidValues16X16Key { get { return (new ImageDescription("ValidValues", QUARATOR.View.Core.ImageSize.Size16x16)).ResourceKey; } }
+        public static ComponentResourceKey ValidValues16X16Key { get { return (new ImageDescription("ValidValues", View.Core.ImageSize.Size16x16)).ResourceKey; } }
 
-        public static BitmapImage ValidValues32X32BitmapImage { get { return (new ImageDescription("ValidValues", QUARATOR.View.Core.ImageSize.Size32x32)).BitmapImage; } }
+        public static BitmapImage ValidValues32X32BitmapImage { get { return (new ImageDescription("ValidValues", View.Core.ImageSize.Size32x32)).BitmapImage; } }
 
-        public static BitmapImage ValidValues16X16BitmapImage { get { return (new ImageDescription("ValidValues", QUARATOR.View.Core.ImageSize.Size16x16)).BitmapImage; } }
+        public static BitmapImage ValidValues16X16BitmapImage { get { return (new ImageDescription("ValidValues", View.Core.ImageSize.Size16x16)).BitmapImage; } }
 
 
 
 
-        public static ComponentResourceKey CommonProperty32X32Key { get { return (new ImageDescription("CommonProperty", QUARATOR.View.Core.ImageSize.Size32x32)).ResourceKey; } }
+        public static ComponentResourceKey CommonProperty32X32Key { get { return (new ImageDescription("CommonProperty", View.Core.ImageSize.Size32x32)).ResourceKey; } }
 
-        public static ComponentResourceKey CommonProperty16X16Key { get { return (new ImageDescription("CommonProperty", QUARATOR.View.Core.ImageSize.Size16x16)).ResourceKey; } }
+        public static ComponentResourceKey CommonProperty16X16Key { get { return (new ImageDescription("CommonProperty", View.Core.ImageSize.Size16x16)).ResourceKey; } }
 
-        public static BitmapImage CommonProperty32X32BitmapImage { get { return (new ImageDescription("CommonProperty", QUARATOR.View.Core.ImageSize.Size32x32)).BitmapImage; } }
+        public static BitmapImage CommonProperty32X32BitmapImage { get { return (new ImageDescription("CommonProperty", View.Core.ImageSize.Size32x32)).BitmapImage; } }
 
-        public static BitmapImage CommonProperty16X16BitmapImage { get { return (new ImageDescription("CommonProperty", QUARATOR.View.Core.ImageSize.Size16x16)).BitmapImage; } }
+        public static BitmapImage CommonProperty16X16BitmapImage { get { return (new ImageDescription("CommonProperty", View.Core.ImageSize.Size16x16)).BitmapImage; } }
 
 
 
 
-        public static ComponentResourceKey CompareReport32X32Key { get { return (new ImageDescription("CompareReport", QUARATOR.View.Core.ImageSize.Size32x32)).ResourceKey; } }
+        public static ComponentResourceKey CompareReport32X32Key { get { return (new ImageDescription("CompareReport", View.Core.ImageSize.Size32x32)).ResourceKey; } }
 
-        public static ComponentResourceKey CompareReport16X16Key { get { return (new ImageDescription("CompareReport", QUARATOR.View.Core.ImageSize.Size16x16)).ResourceKey; } }
+        public static ComponentResourceKey CompareReport16X16Key { get { return (new ImageDescription("CompareReport", View.Core.ImageSize.Size16x16)).ResourceKey; } }
 
-        public static BitmapImage CompareReport32X32BitmapImage { get { return (new ImageDescription("CompareReport", QUARATOR.View.Core.ImageSize.Size32x32)).BitmapImage; } }
+        public static BitmapImage CompareReport32X32BitmapImage { get { return (new ImageDescription("CompareReport", View.Core.ImageSize.Size32x32)).BitmapImage; } }
 
-        public static BitmapImage CompareReport16X16BitmapImage { get { return (new ImageDescription("CompareReport", QUARATOR.View.Core.ImageSize.Size16x16)).BitmapImage; } }
+        public static BitmapImage CompareReport16X16BitmapImage { get { return (new ImageDescription("CompareReport", View.Core.ImageSize.Size16x16)).BitmapImage; } }
 
 
 
 
-        public static ComponentResourceKey CompareReportEdit32X32Key { get { return (new ImageDescription("CompareReportEdit", QUARATOR.View.Core.ImageSize.Size32x32)).ResourceKey; } }
+        public static ComponentResourceKey CompareReportEdit32X32Key { get { return (new ImageDescription("CompareReportEdit", View.Core.ImageSize.Size32x32)).ResourceKey; } }
 
-        public static ComponentResourceKey CompareReportEdit16X16Key { get { return (new ImageDescription("CompareReportEdit", QUARATOR.View.Core.ImageSize.Size16x16)).ResourceKey; } }
+        public static ComponentResourceKey CompareReportEdit16X16Key { get { return (new ImageDescription("CompareReportEdit", View.Core.ImageSize.Size16x16)).ResourceKey; } }
 
-        public static BitmapImage CompareReportEdit32X32BitmapImage { get { return (new ImageDescription("CompareReportEdit", QUARATOR.View.Core.ImageSize.Size32x32)).BitmapImage; } }
+        public static BitmapImage CompareReportEdit32X32BitmapImage { get { return (new ImageDescription("CompareReportEdit", View.Core.ImageSize.Size32x32)).BitmapImage; } }
 
-        public static BitmapImage CompareReportEdit16X16BitmapImage { get { return (new ImageDescription("CompareReportEdit", QUARATOR.View.Core.ImageSize.Size16x16)).BitmapImage; } }
+        public static BitmapImage CompareReportEdit16X16BitmapImage { get { return (new ImageDescription("CompareReportEdit", View.Core.ImageSize.Size16x16)).BitmapImage; } }
 
 
 
 
-        public static ComponentResourceKey Compare32X32Key { get { return (new ImageDescription("Compare", QUARATOR.View.Core.ImageSize.Size32x32)).ResourceKey; } }
+        public static ComponentResourceKey Compare32X32Key { get { return (new ImageDescription("Compare", View.Core.ImageSize.Size32x32)).ResourceKey; } }
 
-        public static ComponentResourceKey Compare16X16Key { get { return (new ImageDescription("Compare", QUARATOR.View.Core.ImageSize.Size16x16)).ResourceKey; } }
+        public static ComponentResourceKey Compare16X16Key { get { return (new ImageDescription("Compare", View.Core.ImageSize.Size16x16)).ResourceKey; } }
 
-        public static BitmapImage Compare32X32BitmapImage { get { return (new ImageDescription("Compare", QUARATOR.View.Core.ImageSize.Size32x32)).BitmapImage; } }
+        public static BitmapImage Compare32X32BitmapImage { get { return (new ImageDescription("Compare", View.Core.ImageSize.Size32x32)).BitmapImage; } }
 
-        public static BitmapImage Compare16X16BitmapImage { get { return (new ImageDescription("Compare", QUARATOR.View.Core.ImageSize.Size16x16)).BitmapImage; } }
+        public static BitmapImage Compare16X16BitmapImage { get { return (new ImageDescription("Compare", View.Core.ImageSize.Size16x16)).BitmapImage; } }
 
 
 
 
-        public static ComponentResourceKey FontSize32X32Key { get { return (new ImageDescription("FontSize", QUARATOR.View.Core.ImageSize.Size32x32)).ResourceKey; } }
+        public static ComponentResourceKey FontSize32X32Key { get { return (new ImageDescription("FontSize", View.Core.ImageSize.Size32x32)).ResourceKey; } }
 
-        public static ComponentResourceKey FontSize16X16Key { get { return (new ImageDescription("FontSize", QUARATOR.View.Core.ImageSize.Size16x16)).ResourceKey; } }
+        public static ComponentResourceKey FontSize16X16Key { get { return (new ImageDescription("FontSize", View.Core.ImageSize.Size16x16)).ResourceKey; } }
 
-        public static BitmapImage FontSize32X32BitmapImage { get { return (new ImageDescription("FontSize", QUARATOR.View.Core.ImageSize.Size32x32)).BitmapImage; } }
+        public static BitmapImage FontSize32X32BitmapImage { get { return (new ImageDescription("FontSize", View.Core.ImageSize.Size32x32)).BitmapImage; } }
 
-        public static BitmapImage FontSize16X16BitmapImage { get { return (new ImageDescription("FontSize", QUARATOR.View.Core.ImageSize.Size16x16)).BitmapImage; } }
+        public static BitmapImage FontSize16X16BitmapImage { get { return (new ImageDescription("FontSize", View.Core.ImageSize.Size16x16)).BitmapImage; } }
 
 
 
 
-        public static ComponentResourceKey CSVSelect32X32Key { get { return (new ImageDescription("CSVSelect", QUARATOR.View.Core.ImageSize.Size32x32)).ResourceKey; } }
+        public static ComponentResourceKey CSVSelect32X32Key { get { return (new ImageDescription("CSVSelect", View.Core.ImageSize.Size32x32)).ResourceKey; } }
 
-        public static ComponentResourceKey CSVSelect16X16Key { get { return (new ImageDescription("CSVSelect", QUARATOR.View.Core.ImageSize.Size16x16)).ResourceKey; } }
+        public static ComponentResourceKey CSVSelect16X16Key { get { return (new ImageDescription("CSVSelect", View.Core.ImageSize.Size16x16)).ResourceKey; } }
 
-        public static BitmapImage CSVSelect32X32BitmapImage { get { return (new ImageDescription("CSVSelect", QUARATOR.View.Core.ImageSize.Size32x32)).BitmapImage; } }
+        public static BitmapImage CSVSelect32X32BitmapImage { get { return (new ImageDescription("CSVSelect", View.Core.ImageSize.Size32x32)).BitmapImage; } }
 
-        public static BitmapImage CSVSelect16X16BitmapImage { get { return (new ImageDescription("CSVSelect", QUARATOR.View.Core.ImageSize.Size16x16)).BitmapImage; } }
+        public static BitmapImage CSVSelect16X16BitmapImage { get { return (new ImageDescription("CSVSelect", View.Core.ImageSize.Size16x16)).BitmapImage; } }
 
 
 
 
-        public static ComponentResourceKey GenerateXAML32X32Key { get { return (new ImageDescription("GenerateXAML", QUARATOR.View.Core.ImageSize.Size32x32)).ResourceKey; } }
+        public static ComponentResourceKey GenerateXAML32X32Key { get { return (new ImageDescription("GenerateXAML", View.Core.ImageSize.Size32x32)).ResourceKey; } }
 
-        public static ComponentResourceKey GenerateXAML16X16Key { get { return (new ImageDescription("GenerateXAML", QUARATOR.View.Core.ImageSize.Size16x16)).ResourceKey; } }
+        public static ComponentResourceKey GenerateXAML16X16Key { get { return (new ImageDescription("GenerateXAML", View.Core.ImageSize.Size16x16)).ResourceKey; } }
 
-        public static BitmapImage GenerateXAML32X32BitmapImage { get { return (new ImageDescription("GenerateXAML", QUARATOR.View.Core.ImageSize.Size32x32)).BitmapImage; } }
+        public static BitmapImage GenerateXAML32X32BitmapImage { get { return (new ImageDescription("GenerateXAML", View.Core.ImageSize.Size32x32)).BitmapImage; } }
 
-        public static BitmapImage GenerateXAML16X16BitmapImage { get { return (new ImageDescription("GenerateXAML", QUARATOR.View.Core.ImageSize.Size16x16)).BitmapImage; } }
+        public static BitmapImage GenerateXAML16X16BitmapImage { get { return (new ImageDescription("GenerateXAML", View.Core.ImageSize.Size16x16)).BitmapImage; } }
 
 
 
 
-        public static ComponentResourceKey VisualStudio32X32Key { get { return (new ImageDescription("VisualStudio", QUARATOR.View.Core.ImageSize.Size32x32)).ResourceKey; } }
+        public static ComponentResourceKey VisualStudio32X32Key { get { return (new ImageDescription("VisualStudio", View.Core.ImageSize.Size32x32)).ResourceKey; } }
 
-        public static ComponentResourceKey VisualStudio16X16Key { get { return (new ImageDescription("VisualStudio", QUARATOR.View.Core.ImageSize.Size16x16)).ResourceKey; } }
+        public static ComponentResourceKey VisualStudio16X16Key { get { return (new ImageDescription("VisualStudio", View.Core.ImageSize.Size16x16)).ResourceKey; } }
 
-        public static BitmapImage VisualStudio32X32BitmapImage { get { return (new ImageDescription("VisualStudio", QUARATOR.View.Core.ImageSize.Size32x32)).BitmapImage; } }
+        public static BitmapImage VisualStudio32X32BitmapImage { get { return (new ImageDescription("VisualStudio", View.Core.ImageSize.Size32x32)).BitmapImage; } }
 
-        public static BitmapImage VisualStudio16X16BitmapImage { get { return (new ImageDescription("VisualStudio", QUARATOR.View.Core.ImageSize.Size16x16)).BitmapImage; } }
+        public static BitmapImage VisualStudio16X16BitmapImage { get { return (new ImageDescription("VisualStudio", View.Core.ImageSize.Size16x16)).BitmapImage; } }
 
 
 
 
-        public static ComponentResourceKey ReportWizard32X32Key { get { return (new ImageDescription("ReportWizard", QUARATOR.View.Core.ImageSize.Size32x32)).ResourceKey; } }
+        public static ComponentResourceKey ReportWizard32X32Key { get { return (new ImageDescription("ReportWizard", View.Core.ImageSize.Size32x32)).ResourceKey; } }
 
-        public static ComponentResourceKey ReportWizard16X16Key { get { return (new ImageDescription("ReportWizard", QUARATOR.View.Core.ImageSize.Size16x16)).ResourceKey; } }
+        public static ComponentResourceKey ReportWizard16X16Key { get { return (new ImageDescription("ReportWizard", View.Core.ImageSize.Size16x16)).ResourceKey; } }
 
-        public static BitmapImage ReportWizard32X32BitmapImage { get { return (new ImageDescription("ReportWizard", QUARATOR.View.Core.ImageSize.Size32x32)).BitmapImage; } }
+        public static BitmapImage ReportWizard32X32BitmapImage { get { return (new ImageDescription("ReportWizard", View.Core.ImageSize.Size32x32)).BitmapImage; } }
 
-        public static BitmapImage ReportWizard16X16BitmapImage { get { return (new ImageDescription("ReportWizard", QUARATOR.View.Core.ImageSize.Size16x16)).BitmapImage; } }
+        public static BitmapImage ReportWizard16X16BitmapImage { get { return (new ImageDescription("ReportWizard", View.Core.ImageSize.Size16x16)).BitmapImage; } }
 
 
 
 
-        public static ComponentResourceKey UserSetting32X32Key { get { return (new ImageDescription("UserSetting", QUARATOR.View.Core.ImageSize.Size32x32)).ResourceKey; } }
+        public static ComponentResourceKey UserSetting32X32Key { get { return (new ImageDescription("UserSetting", View.Core.ImageSize.Size32x32)).ResourceKey; } }
 
-        public static ComponentResourceKey UserSetting16X16Key { get { return (new ImageDescription("UserSetting", QUARATOR.View.Core.ImageSize.Size16x16)).ResourceKey; } }
+        public static ComponentResourceKey UserSetting16X16Key { get { return (new ImageDescription("UserSetting", View.Core.ImageSize.Size16x16)).ResourceKey; } }
 
-        public static BitmapImage UserSetting32X32BitmapImage { get { return (new ImageDescription("UserSetting", QUARATOR.View.Core.ImageSize.Size32x32)).BitmapImage; } }
+        public static BitmapImage UserSetting32X32BitmapImage { get { return (new ImageDescription("UserSetting", View.Core.ImageSize.Size32x32)).BitmapImage; } }
 
-        public static BitmapImage UserSetting16X16BitmapImage { get { return (new ImageDescription("UserSetting", QUARATOR.View.Core.ImageSize.Size16x16)).BitmapImage; } }
+        public static BitmapImage UserSetting16X16BitmapImage { get { return (new ImageDescription("UserSetting", View.Core.ImageSize.Size16x16)).BitmapImage; } }
 
 
 
 
-        public static ComponentResourceKey WebCam32X32Key { get { return (new ImageDescription("WebCam", QUARATOR.View.Core.ImageSize.Size32x32)).ResourceKey; } }
+        public static ComponentResourceKey WebCam32X32Key { get { return (new ImageDescription("WebCam", View.Core.ImageSize.Size32x32)).ResourceKey; } }
 
-        public static ComponentResourceKey WebCam16X16Key { get { return (new ImageDescription("WebCam", QUARATOR.View.Core.ImageSize.Size16x16)).ResourceKey; } }
+        public static ComponentResourceKey WebCam16X16Key { get { return (new ImageDescription("WebCam", View.Core.ImageSize.Size16x16)).ResourceKey; } }
 
-        public static BitmapImage WebCam32X32BitmapImage { get { return (new ImageDescription("WebCam", QUARATOR.View.Core.ImageSize.Size32x32)).BitmapImage; } }
+        public static BitmapImage WebCam32X32BitmapImage { get { return (new ImageDescription("WebCam", View.Core.ImageSize.Size32x32)).BitmapImage; } }
 
-        public static BitmapImage WebCam16X16BitmapImage { get { return (new ImageDescription("WebCam", QUARATOR.View.Core.ImageSize.Size16x16)).BitmapImage; } }
+        public static BitmapImage WebCam16X16BitmapImage { get { return (new ImageDescription("WebCam", View.Core.ImageSize.Size16x16)).BitmapImage; } }
 
 
 
 
-        public static ComponentResourceKey Camera32X32Key { get { return (new ImageDescription("Camera", QUARATOR.View.Core.ImageSize.Size32x32)).ResourceKey; } }
+        public static ComponentResourceKey Camera32X32Key { get { return (new ImageDescription("Camera", View.Core.ImageSize.Size32x32)).ResourceKey; } }
 
-        public static ComponentResourceKey Camera16X16Key { get { return (new ImageDescription("Camera", QUARATOR.View.Core.ImageSize.Size16x16)).ResourceKey; } }
+        public static ComponentResourceKey Camera16X16Key { get { return (new ImageDescription("Camera", View.Core.ImageSize.Size16x16)).ResourceKey; } }
 
-        public static BitmapImage Camera32X32BitmapImage { get { return (new ImageDescription("Camera", QUARATOR.View.Core.ImageSize.Size32x32)).BitmapImage; } }
+        public static BitmapImage Camera32X32BitmapImage { get { return (new ImageDescription("Camera", View.Core.ImageSize.Size32x32)).BitmapImage; } }
 
-        public static BitmapImage Camera16X16BitmapImage { get { return (new ImageDescription("Camera", QUARATOR.View.Core.ImageSize.Size16x16)).BitmapImage; } }
+        public static BitmapImage Camera16X16BitmapImage { get { return (new ImageDescription("Camera", View.Core.ImageSize.Size16x16)).BitmapImage; } }
 
 
 
 
-        public static ComponentResourceKey LinkBuilding32X32Key { get { return (new ImageDescription("LinkBuilding", QUARATOR.View.Core.ImageSize.Size32x32)).ResourceKey; } }
+        public static ComponentResourceKey LinkBuilding32X32Key { get { return (new ImageDescription("LinkBuilding", View.Core.ImageSize.Size32x32)).ResourceKey; } }
 
-        public static ComponentResourceKey LinkBuilding16X16Key { get { return (new ImageDescription("LinkBuilding", QUARATOR.View.Core.ImageSize.Size16x16)).ResourceKey; } }
+        public static ComponentResourceKey LinkBuilding16X16Key { get { return (new ImageDescription("LinkBuilding", View.Core.ImageSize.Size16x16)).ResourceKey; } }
 
-        public static BitmapImage LinkBuilding32X32BitmapImage { get { return (new ImageDescription("LinkBuilding", QUARATOR.View.Core.ImageSize.Size32x32)).BitmapImage; } }
+        public static BitmapImage LinkBuilding32X32BitmapImage { get { return (new ImageDescription("LinkBuilding", View.Core.ImageSize.Size32x32)).BitmapImage; } }
 
-        public static BitmapImage LinkBuilding16X16BitmapImage { get { return (new ImageDescription("LinkBuilding", QUARATOR.View.Core.ImageSize.Size16x16)).BitmapImage; } }
+        public static BitmapImage LinkBuilding16X16BitmapImage { get { return (new ImageDescription("LinkBuilding", View.Core.ImageSize.Size16x16)).BitmapImage; } }
 
 
 
 
-        public static ComponentResourceKey Key32X32Key { get { return (new ImageDescription("Key", QUARATOR.View.Core.ImageSize.Size32x32)).ResourceKey; } }
+        public static ComponentResourceKey Key32X32Key { get { return (new ImageDescription("Key", View.Core.ImageSize.Size32x32)).ResourceKey; } }
 
-        public static ComponentResourceKey Key16X16Key { get { return (new ImageDescription("Key", QUARATOR.View.Core.ImageSize.Size16x16)).ResourceKey; } }
+        public static ComponentResourceKey Key16X16Key { get { return (new ImageDescription("Key", View.Core.ImageSize.Size16x16)).ResourceKey; } }
 
-        public static BitmapImage Key32X32BitmapImage { get { return (new ImageDescription("Key", QUARATOR.View.Core.ImageSize.Size32x32)).BitmapImage; } }
+        public static BitmapImage Key32X32BitmapImage { get { return (new ImageDescription("Key", View.Core.ImageSize.Size32x32)).BitmapImage; } }
 
-        public static BitmapImage Key16X16BitmapImage { get { return (new ImageDescription("Key", QUARATOR.View.Core.ImageSize.Size16x16)).BitmapImage; } }
+        public static BitmapImage Key16X16BitmapImage { get { return (new ImageDescription("Key", View.Core.ImageSize.Size16x16)).BitmapImage; } }
 
 
 
 
-        public static ComponentResourceKey SettingAll32X32Key { get { return (new ImageDescription("SettingAll", QUARATOR.View.Core.ImageSize.Size32x32)).ResourceKey; } }
+        public static ComponentResourceKey SettingAll32X32Key { get { return (new ImageDescription("SettingAll", View.Core.ImageSize.Size32x32)).ResourceKey; } }
 
-        public static ComponentResourceKey SettingAll16X16Key { get { return (new ImageDescription("SettingAll", QUARATOR.View.Core.ImageSize.Size16x16)).ResourceKey; } }
+        public static ComponentResourceKey SettingAll16X16Key { get { return (new ImageDescription("SettingAll", View.Core.ImageSize.Size16x16)).ResourceKey; } }
 
-        public static BitmapImage SettingAll32X32BitmapImage { get { return (new ImageDescription("SettingAll", QUARATOR.View.Core.ImageSize.Size32x32)).BitmapImage; } }
+        public static BitmapImage SettingAll32X32BitmapImage { get { return (new ImageDescription("SettingAll", View.Core.ImageSize.Size32x32)).BitmapImage; } }
 
-        public static BitmapImage SettingAll16X16BitmapImage { get { return (new ImageDescription("SettingAll", QUARATOR.View.Core.ImageSize.Size16x16)).BitmapImage; } }
+        public static BitmapImage SettingAll16X16BitmapImage { get { return (new ImageDescription("SettingAll", View.Core.ImageSize.Size16x16)).BitmapImage; } }
 
 
 
@@ -1744,17 +1744,17 @@ namespace QUARATOR.Controls
         /// <summary>
         /// Scanner, Rotate90 and Rotate270 exist only in 16x16, with no key and no 32x32 bitmap.
         /// </summary>
-        public static BitmapImage Scanner16X16BitmapImage { get { return (new ImageDescription("Scanner", QUARATOR.View.Core.ImageSize.Size16x16)).BitmapImage; } }
+        public static BitmapImage Scanner16X16BitmapImage { get { return (new ImageDescription("Scanner", View.Core.ImageSize.Size16x16)).BitmapImage; } }
 
 
 
 
-        public static BitmapImage Rotate9016X16BitmapImage { get { return (new ImageDescription("Rotate90", QUARATOR.View.Core.ImageSize.Size16x16)).BitmapImage; } }
+        public static BitmapImage Rotate9016X16BitmapImage { get { return (new ImageDescription("Rotate90", View.Core.ImageSize.Size16x16)).BitmapImage; } }
 
 
 
 
-        public static BitmapImage Rotate27016X16BitmapImage { get { return (new ImageDescription("Rotate270", QUARATOR.View.Core.ImageSize.Size16x16)).BitmapImage; } }
+        public static BitmapImage Rotate27016X16BitmapImage { get { return (new ImageDescription("Rotate270", View.Core.ImageSize.Size16x16)).BitmapImage; } }
 
 
 
@@ -1937,7 +1937,7 @@ namespace QUARATOR.Controls
         /// Names resolved only through RImageFactory or the pack URIs above ("Error", "Bank",
         /// "Branch", "ExcelAll", "Gupta", "SQL", "Word", ...) are not the same path as this call.
         /// </summary>
-        public static BitmapImage GetBitmapImageByName(string name, QUARATOR.View.Core.ImageSize size = QUARATOR.View.Core.ImageSize.Size16x16)
+        public static BitmapImage GetBitmapImageByName(string name, View.Core.ImageSize size = View.Core.ImageSize.Size16x16)
         {
             return (new ImageDescription(name, size)).BitmapImage;
         }
@@ -1947,7 +1947,7 @@ namespace QUARATOR.Controls
         /// and size, for example GetResourceKeyByName("Copy", Size32x32) matches Copy32X32Key. The
         /// directly built keys such as "ExcelAll32x32" come from a different constructor.
         /// </summary>
-        public static ComponentResourceKey GetResourceKeyByName(string name, QUARATOR.View.Core.ImageSize size = QUARATOR.View.Core.ImageSize.Size16x16)
+        public static ComponentResourceKey GetResourceKeyByName(string name, View.Core.ImageSize size = View.Core.ImageSize.Size16x16)
         {
             return (new ImageDescription(name, size)).ResourceKey;
         }
@@ -1957,7 +1957,7 @@ namespace QUARATOR.Controls
         /// ImageSource. Same default size and the same new-object-per-call behaviour as the two
         /// methods above.
         /// </summary>
-        public static ImageSource GetImageSourceByName(string name, QUARATOR.View.Core.ImageSize size = QUARATOR.View.Core.ImageSize.Size16x16)
+        public static ImageSource GetImageSourceByName(string name, View.Core.ImageSize size = View.Core.ImageSize.Size16x16)
         {
             return (new ImageDescription(name, size)).ImageSource;
         }

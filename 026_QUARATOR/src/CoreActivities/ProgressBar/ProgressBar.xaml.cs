@@ -1,5 +1,4 @@
 using System.Windows.Markup;
-using QUARATOR.Controls.View;
 using QUARATOR.TypeManager;
 using QUARATOR.View.Core;
 

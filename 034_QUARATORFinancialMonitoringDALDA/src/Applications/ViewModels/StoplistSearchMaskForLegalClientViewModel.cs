@@ -1,5 +1,4 @@
 using QUARATOR.Activity.Core;
-using QUARATOR.Controls.View.Core;
 using QUARATOR.Core;
 
 using QUARATOR.FinancialMonitoring.DALDAVEL.Applications.Activities;
