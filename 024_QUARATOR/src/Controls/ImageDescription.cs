@@ -21,7 +21,7 @@ namespace QUARATOR.Controls
         /// The first placeholder is the normalized name, the second the size suffix, e.g. "save" at
         /// X16 gives .../Images/Save_16x16.png.
         /// </summary>
-        private const string URI_TEMPLATE = "pack://application:,,,/QUARATOR.Controls;component/Resources/Images/{0}_{1}.png";
+        private const string URI_TEMPLATE = "pack://application:,,,/QUARATOR.Core;component/Resources/Images/{0}_{1}.png";
         /// <summary>
         /// Resource key is name plus suffix with no separator, e.g. "Save16x16".
         /// </summary>

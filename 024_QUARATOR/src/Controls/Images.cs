@@ -507,9 +507,9 @@ namespace QUARATOR.Controls
         /// assembly. The file name carries an underscore ("ExcelAll_32x32.png") that the resource
         /// id above does not, so the two names are kept in step by hand.
         /// </summary>
-        public static BitmapImage ExcelAll32X32BitmapImage { get { return new BitmapImage(new Uri(@"pack://application:,,,/QUARATOR.Controls;component/Resources/Images/ExcelAll_32x32.png")); } }
+        public static BitmapImage ExcelAll32X32BitmapImage { get { return new BitmapImage(new Uri(@"pack://application:,,,/QUARATOR.Core;component/Resources/Images/ExcelAll_32x32.png")); } }
 
-        public static BitmapImage ExcelAll16X16BitmapImage { get { return new BitmapImage(new Uri(@"pack://application:,,,/QUARATOR.Controls;component/Resources/Images/ExcelAll_16x16.png")); } }
+        public static BitmapImage ExcelAll16X16BitmapImage { get { return new BitmapImage(new Uri(@"pack://application:,,,/QUARATOR.Core;component/Resources/Images/ExcelAll_16x16.png")); } }
 
         
 
@@ -530,9 +530,9 @@ namespace QUARATOR.Controls
             }
         }
 
-        public static BitmapImage ExcelSelected32X32BitmapImage { get { return new BitmapImage(new Uri(@"pack://application:,,,/QUARATOR.Controls;component/Resources/Images/ExcelSelected_32x32.png")); } }
+        public static BitmapImage ExcelSelected32X32BitmapImage { get { return new BitmapImage(new Uri(@"pack://application:,,,/QUARATOR.Core;component/Resources/Images/ExcelSelected_32x32.png")); } }
 
-        public static BitmapImage ExcelSelected16X16BitmapImage { get { return new BitmapImage(new Uri(@"pack://application:,,,/QUARATOR.Controls;component/Resources/Images/ExcelSelected_16x16.png")); } }
+        public static BitmapImage ExcelSelected16X16BitmapImage { get { return new BitmapImage(new Uri(@"pack://application:,,,/QUARATOR.Core;component/Resources/Images/ExcelSelected_16x16.png")); } }
 
 
 
@@ -557,9 +557,9 @@ namespace QUARATOR.Controls
             }
         }
 
-        public static BitmapImage Gupta32X32BitmapImage { get { return new BitmapImage(new Uri(@"pack://application:,,,/QUARATOR.Controls;component/Resources/Images/Gupta_32x32.png")); } }
+        public static BitmapImage Gupta32X32BitmapImage { get { return new BitmapImage(new Uri(@"pack://application:,,,/QUARATOR.Core;component/Resources/Images/Gupta_32x32.png")); } }
 
-        public static BitmapImage Gupta16X16BitmapImage { get { return new BitmapImage(new Uri(@"pack://application:,,,/QUARATOR.Controls;component/Resources/Images/Gupta_16x16.png")); } }
+        public static BitmapImage Gupta16X16BitmapImage { get { return new BitmapImage(new Uri(@"pack://application:,,,/QUARATOR.Core;component/Resources/Images/Gupta_16x16.png")); } }
 
 
 
@@ -579,9 +579,9 @@ namespace QUARATOR.Controls
             }
         }
 
-        public static BitmapImage SQL32X32BitmapImage { get { return new BitmapImage(new Uri(@"pack://application:,,,/QUARATOR.Controls;component/Resources/Images/SQL_32x32.png")); } }
+        public static BitmapImage SQL32X32BitmapImage { get { return new BitmapImage(new Uri(@"pack://application:,,,/QUARATOR.Core;component/Resources/Images/SQL_32x32.png")); } }
 
-        public static BitmapImage SQL16X16BitmapImage { get { return new BitmapImage(new Uri(@"pack://application:,,,/QUARATOR.Controls;component/Resources/Images/SQL_16x16.png")); } }
+        public static BitmapImage SQL16X16BitmapImage { get { return new BitmapImage(new Uri(@"pack://application:,,,/QUARATOR.Core;component/Resources/Images/SQL_16x16.png")); } }
 
 
 
@@ -602,9 +602,9 @@ namespace QUARATOR.Controls
             }
         }
 
-        public static BitmapImage Word32X32BitmapImage { get { return new BitmapImage(new Uri(@"pack://application:,,,/QUARATOR.Controls;component/Resources/Images/Word_32x32.png")); } }
+        public static BitmapImage Word32X32BitmapImage { get { return new BitmapImage(new Uri(@"pack://application:,,,/QUARATOR.Core;component/Resources/Images/Word_32x32.png")); } }
 
-        public static BitmapImage Word16X16BitmapImage { get { return new BitmapImage(new Uri(@"pack://application:,,,/QUARATOR.Controls;component/Resources/Images/Word_16x16.png")); } }
+        public static BitmapImage Word16X16BitmapImage { get { return new BitmapImage(new Uri(@"pack://application:,,,/QUARATOR.Core;component/Resources/Images/Word_16x16.png")); } }
 
 
 

@@ -252,7 +252,7 @@ namespace RunDll
                 FrameworkElement.LanguageProperty.OverrideMetadata(typeof(FrameworkElement), new FrameworkPropertyMetadata(lang));
 
                 // Установка общего стиля для всех элементов управления
-                Uri errorTemplateUri = new Uri("/QUARATOR.Controls;Component/Resources/ErrorTemplate.xaml", UriKind.Relative);
+                Uri errorTemplateUri = new Uri("/QUARATOR.Core;Component/Resources/ErrorTemplate.xaml", UriKind.Relative);
                 ResourceDictionary errorTemplateDictionary = (ResourceDictionary)System.Windows.Application.LoadComponent(errorTemplateUri);
                 System.Windows.Controls.ControlTemplate errorTemplate = (System.Windows.Controls.ControlTemplate)errorTemplateDictionary["DefaultErrorTemplate"];
                 if (errorTemplate != null)
@@ -362,7 +362,7 @@ namespace RunDll
 
                 if (string.Compare(REnvironment.Current.ThemeName, "AeroLite", true) == 0)
                 {
-                    Uri uri = new Uri("/QUARATOR.Controls;Component/Resources/AeroLiteResources.xaml", UriKind.Relative);
+                    Uri uri = new Uri("/QUARATOR.Core;Component/Resources/AeroLiteResources.xaml", UriKind.Relative);
                     ResourceDictionary dictionary = (ResourceDictionary)System.Windows.Application.LoadComponent(uri);
                     m_Application.Resources.MergedDictionaries.Add(dictionary);
                 }

@@ -73,7 +73,7 @@ namespace QUARATOR.PresentationCore
         {
             try
             {
-                Uri resourcelocater = new Uri("QUARATOR.Controls;component/Themes/DefaultTheme.xaml",
+                Uri resourcelocater = new Uri("QUARATOR.Core;component/Themes/DefaultTheme.xaml",
 
                    UriKind.Relative);
                 // If the XAML root is not a ResourceDictionary, "as" yields null. Load failures
@@ -405,7 +405,7 @@ namespace QUARATOR.PresentationCore
         static BitmapFrame GetBitmapFrame(string Key)
         {
             // идентификатор ресурса-картинки
-            Uri uri = new Uri("pack://application:,,,/QUARATOR.PresentationCore;component/Resources/Images/" + Key, UriKind.RelativeOrAbsolute);
+            Uri uri = new Uri("pack://application:,,,/QUARATOR.Core;component/Resources/Images/" + Key, UriKind.RelativeOrAbsolute);
             // пробуем загрузить картинки по указанному идентификатору
             try
             {
@@ -459,7 +459,7 @@ namespace QUARATOR.PresentationCore
         {
             try
             {
-                Uri resourcelocater = new Uri("QUARATOR.XamlControls;component/Themes/FilterStyles.xaml",
+                Uri resourcelocater = new Uri("QUARATOR.Core;component/Themes/FilterStyles.xaml",
 
                    UriKind.Relative);
                 Dictionary = System.Windows.Application.LoadComponent(resourcelocater) as ResourceDictionary;

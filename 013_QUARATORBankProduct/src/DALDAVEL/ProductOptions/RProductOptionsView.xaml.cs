@@ -175,7 +175,7 @@ namespace QUARATOR.BankProduct.DALDAVEL.ProductOptions
             Dictionary = new ResourceDictionary();
             try
             {
-                Uri uri = new Uri("QUARATOR.BankProduct.DALDAVEL;component/ProductOptions/TemplateDictionary.xaml", UriKind.Relative);
+                Uri uri = new Uri("QUARATOR.Core;component/ProductOptions/TemplateDictionary.xaml", UriKind.Relative);
                 Dictionary.MergedDictionaries.Add(System.Windows.Application.LoadComponent(uri) as ResourceDictionary);
             }
             catch (Exception e)

@@ -98,7 +98,7 @@ namespace QUARATOR.Controls.Xaml
             base.OnApplyTemplate();
             // The error template dictionary is merged on every template application, so applying
             // the template again adds another copy.
-            Uri uri = new Uri("/QUARATOR.Controls;component/Resources/ErrorTemplate.xaml", UriKind.Relative);
+            Uri uri = new Uri("/QUARATOR.Core;component/Resources/ErrorTemplate.xaml", UriKind.Relative);
             ResourceDictionary dictionary = new ResourceDictionary();
             dictionary.Source = uri;
             Resources.MergedDictionaries.Add(dictionary);

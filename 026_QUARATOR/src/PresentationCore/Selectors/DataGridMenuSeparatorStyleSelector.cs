@@ -19,7 +19,7 @@ namespace QUARATOR.PresentationCore.Selectors
             if (viewModelTree != null)
             {
                 // The dictionary is loaded only when the item is a tree item.
-                Uri contextMenuResourcesUri = new Uri("QUARATOR.CoreActivities;component/RViewResources/ContextMenuResources.xaml", UriKind.Relative);
+                Uri contextMenuResourcesUri = new Uri("QUARATOR.Core;component/RViewResources/ContextMenuResources.xaml", UriKind.Relative);
                 ResourceDictionary contextMenuResDict = System.Windows.Application.LoadComponent(contextMenuResourcesUri) as ResourceDictionary;
                 if (viewModelTree.Separator)
                     style = contextMenuResDict["menuMainSeparatorItemStyle"] as Style;

@@ -16,7 +16,7 @@ namespace QUARATOR.PresentationCore.Selectors
         {
             Style style = null;
             // The resource dictionary is loaded again on every call, so once for each item styled.
-            Uri contextMenuResourcesUri = new Uri("QUARATOR.CoreActivities;component/RViewResources/ContextMenuResources.xaml", UriKind.Relative);
+            Uri contextMenuResourcesUri = new Uri("QUARATOR.Core;component/RViewResources/ContextMenuResources.xaml", UriKind.Relative);
             ResourceDictionary contextMenuResDict = System.Windows.Application.LoadComponent(contextMenuResourcesUri) as ResourceDictionary;
 
             RViewModelMenuItem viewModelMenuItem = item as RViewModelMenuItem;

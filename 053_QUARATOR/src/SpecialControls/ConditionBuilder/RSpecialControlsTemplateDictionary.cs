@@ -21,7 +21,7 @@ namespace QUARATOR.SpecialControls.ConditionBuilder
             // The templates load once, on first use of the class.
             try
             {
-                Uri dictUri = new Uri("QUARATOR.SpecialControls;component/Themes/Templates.xaml", UriKind.Relative);
+                Uri dictUri = new Uri("QUARATOR.Core;component/Themes/Templates.xaml", UriKind.Relative);
                 Dictionary.MergedDictionaries.Add(System.Windows.Application.LoadComponent(dictUri) as ResourceDictionary);
             }
             catch (System.Exception e)

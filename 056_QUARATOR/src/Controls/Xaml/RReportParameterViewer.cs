@@ -130,7 +130,7 @@ namespace QUARATOR.Controls.Xaml
 				return;
 			}
 			this._contentLoaded = true;
-			System.Windows.Application.LoadComponent(this, new Uri("/QUARATOR.XamlControls;component/sqlparameters/rreportparametrviewer.xaml", UriKind.Relative));
+			System.Windows.Application.LoadComponent(this, new Uri("/QUARATOR.Core;component/sqlparameters/rreportparametrviewer.xaml", UriKind.Relative));
 		}
 
 		private void LoadContent(object sender, RoutedEventArgs e)
