@@ -392,12 +392,19 @@ namespace QUARATOR.CoreActivities.DataGrid
         }
 
         /// <summary>
-        /// Toolbar operations of a base type. The database gives no toolbar menu in the code, so the
-        /// base grid adds none; a derived model that has its own returns them here.
+        /// Toolbar operations of a base type: its constructor menu.
         /// </summary>
-        protected virtual RMenuItems GetToolbarMenuItems(long baseTypeID)
+        private RMenuItems GetToolbarMenuItems(long baseTypeID)
         {
-            return null;
+            using (var provider = REnvironment.Current.SaveProviderPool.GetProvider())
+            {
+                RBaseCommand command = new RBaseCommand(@"select N13ITID,N13ORDN,N13HKEY,N13PRID,N13OPTP,N13NAME,N13MNTP,N13PICT,N13TIPS,N13PARM,N13FLAG,N13MNMD,N13LEVL,N13NIMG,N13ENAB,N13PRFL from table (STATE_MACHINE.GetConstructorMenu(:baseType))");
+                command.Parameters.Add("baseType", baseTypeID);
+                using (var reader = provider.ExecuteReader(command.SQL, command.Parameters))
+                {
+                    return RMenuItems.Load(reader);
+                }
+            }
         }
 
         protected ObservableCollection<object> m_ContextMenuItems;
