@@ -1,4 +1,4 @@
-// Namespaces that the files import and from which they use no type that the build holds:
+// Namespaces that the files import and from which they use no type:
 // declared here, empty, so that their using directives resolve.
 namespace ACLib.Address { }
 namespace AdapterXAML { }

@@ -37,7 +37,7 @@ namespace QUARATOR.BankProduct.Views
 						contractTerm = (RContractTerms)item;
 				}
 
-				// Visible only for ListOfValues together with product TypeID 170. If no product
+				// Visible only for LimitedListValues together with product TypeID 170. If no product
 				// was found, the term keeps its None default, so this test fails before TypeID is
 				// read.
 				if (contractTerm == RContractTerms.LimitedListValues && product.TypeID == 170)
@@ -81,7 +81,7 @@ namespace QUARATOR.BankProduct.Views
 						contractTerm = (RContractTerms)item;
 				}
 
-				// Visible only for CalendDate together with product TypeID 170. Any other term or
+				// Visible only for Date together with product TypeID 170. Any other term or
 				// type collapses the field.
 				if (contractTerm == RContractTerms.Date && product.TypeID == 170)
 					result = Visibility.Visible;
@@ -112,7 +112,7 @@ namespace QUARATOR.BankProduct.Views
 			{
 				RContractTerms contractTerm = (RContractTerms)value;
 
-				// Only Period makes this visible. CalendDate, ListOfValues and None all collapse
+				// Only Limited makes this visible. Date, LimitedListValues and None all collapse
 				// it.
 				if (contractTerm == RContractTerms.Limited)
 					result = Visibility.Visible;
@@ -143,7 +143,7 @@ namespace QUARATOR.BankProduct.Views
 			{
 				RContractTerms contractTerm = (RContractTerms)value;
 
-				// Only CalendDate enables the date controls. Null enables nothing.
+				// Only Date enables the date controls. Null enables nothing.
 				if (contractTerm == RContractTerms.Date)
 					result = true;
 			}
@@ -173,7 +173,7 @@ namespace QUARATOR.BankProduct.Views
 			{
 				RContractTerms contractTerm = (RContractTerms)value;
 
-				// Only ListOfValues enables the list controls.
+				// Only LimitedListValues enables the list controls.
 				if (contractTerm == RContractTerms.LimitedListValues)
 					result = true;
 			}
@@ -203,7 +203,7 @@ namespace QUARATOR.BankProduct.Views
 			{
 				RContractTerms contractTerm = (RContractTerms)value;
 
-				// Both Period and ListOfValues enable the extra fields. CalendDate and None leave
+				// Both Limited and LimitedListValues enable the extra fields. Date and None leave
 				// them disabled.
 				if (contractTerm == RContractTerms.Limited || contractTerm == RContractTerms.LimitedListValues)
 					result = true;
@@ -234,7 +234,7 @@ namespace QUARATOR.BankProduct.Views
 			{
 				RContractTerms contractTerm = (RContractTerms)value;
 
-				// Only Period enables these controls. ListOfValues has its own converter.
+				// Only Limited enables these controls. LimitedListValues has its own converter.
 				if (contractTerm == RContractTerms.Limited)
 					result = true;
 			}
@@ -264,7 +264,7 @@ namespace QUARATOR.BankProduct.Views
 			// another type throws InvalidCastException.
 			RPosibleLinkingCard type = (RPosibleLinkingCard)value;
 
-			// Both Impossible and None disable the list. Every other member enables it.
+			// Both Prohibited and None disable the list. Every other member enables it.
 			if (type == RPosibleLinkingCard.Prohibited || type == RPosibleLinkingCard.None)
 				result = false;
 

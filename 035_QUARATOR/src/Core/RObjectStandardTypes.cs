@@ -455,7 +455,7 @@ namespace QUARATOR.Core
         TrustAgreeAuthority = 1239,
 
         TrustAgree = 1236,
-        // Keys the code does not give
+        // Placeholders for the database's keys
         AgreeCloseDoc = -26001,
         TypicalTrustedpowerInterface = -26002,
         ROSPEntry = -26021,

@@ -49,8 +49,8 @@ namespace QUARATOR.Business.Payment
         #endregion Для конькатенации не трогать
         ,
 
-        // The directions below are set by the documents themselves and not listed; their keys are not
-        // given by the code: placeholders (README, "Keys the code does not give").
+        // The directions below are set by the documents themselves and not listed; placeholders for the
+        // database's keys.
 
         /// <summary>
         /// Исходящий.

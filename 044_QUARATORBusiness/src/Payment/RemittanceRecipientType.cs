@@ -30,8 +30,8 @@ namespace QUARATOR.Business.Payment
 
         #endregion Для конькатенации не трогать
         ,
-        // An individual entrepreneur, whom the remittance screens give the legal-entity INN mask; its key
-        // is not given in the code (README, "Keys the code does not give")
+        // An individual entrepreneur, whom the remittance screens give the legal-entity INN mask; a
+        // placeholder for the database's key
         [NoDisplay]
         LegalIndividual = -22900
     }

@@ -61,8 +61,8 @@ namespace QUARATOR.Business.Payment
         /// </summary>
         [DisplayString("Система Visa Money Transfer")]
         Visa = 8,
-        // The transfer through a transfer system that the legal person's currency conversion sets; its key
-        // is not given in the code (README, "Keys the code does not give")
+        // The transfer through a transfer system that the legal person's currency conversion sets; a
+        // placeholder for the database's key
         [NoDisplay]
         TransferSystem = -22902
     }

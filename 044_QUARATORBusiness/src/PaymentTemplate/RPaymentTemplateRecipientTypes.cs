@@ -35,8 +35,8 @@ namespace QUARATOR.Business.PaymentTemplate
         /// </summary>
         ProviderService = 5,
 
-        // A template whose recipient is the agreement of a recipient bank common to all payers; its key is not given
-        // in the code (README, "Keys the code does not give")
+        // A template whose recipient is the agreement of a recipient bank common to all payers; a placeholder
+        // for the database's key
         CommonRecipientBank = -22909
     }
 }

@@ -21,8 +21,8 @@ namespace QUARATOR.Business.BankTopology
 		/// Собственная сеть расчетного агента
 		/// </summary>
 		ProviderOwnNetwork = 3,
-		// The topology of an external system in which a point of service is looked up first; its key is
-		// not given in the code (README, "Keys the code does not give")
+		// The topology of an external system in which a point of service is looked up first; a placeholder
+		// for the database's key
 		External = -22901
 	}
 }

@@ -17,8 +17,7 @@ namespace QUARATOR.Business.BankTopology
 		/// A provider's point of unaddressed payout; its code is not given in the code
 		/// </summary>
 		Unaddressed = -22823,
-		// A pay-in point of service, to which a remittance is paid in; its key is not given in the code
-		// (README, "Keys the code does not give")
+		// A pay-in point of service, to which a remittance is paid in; a placeholder for the database's key
 		PayIn = -22908
 	}
 }

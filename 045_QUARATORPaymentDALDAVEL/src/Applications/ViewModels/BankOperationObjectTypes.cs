@@ -11,8 +11,8 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
         LegalPersonAccount = (long)RObjectStandardTypes.LegalAgree,
         PhysicalPersonAccount = (long)RObjectStandardTypes.PhysicalAgree,
 
-        // The bank's own and a subsidiary bank's branches and processing centres; their codes are not given in
-        // the code (README, "Keys the code does not give")
+        // The bank's own and a subsidiary bank's branches and processing centres; placeholders for the
+        // database's keys
         OurBranch = -22914,
         OurProcessingCenter = -22915,
         FilialBranch = -22916,

@@ -12,8 +12,8 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
         PayerAgree = (long)RObjectStandardTypes.PhysicalAgree,
         GeneralAgreement = (long)RObjectStandardTypes.LegalAgree,
 
-        // The bank's transit unit, office cash, department cash and office cash in transit; their codes are not
-        // given in the code (README, "Keys the code does not give")
+        // The bank's transit unit, office cash, department cash and office cash in transit; placeholders for
+        // the database's keys
         TransitDepartment = -22922,
         OfficeCash = -22923,
         DepartmentCash = -22924,

@@ -5,8 +5,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
     /// </summary>
     public enum SWIFTSystemMessageFieldOLADirectionTypes
     {
-        // The message header (the recipient bank's SWIFT code); its key is not given in the code (README,
-        // "Keys the code does not give")
+        // The message header (the recipient bank's SWIFT code); a placeholder for the database's key
         Header = -22926
     }
 }

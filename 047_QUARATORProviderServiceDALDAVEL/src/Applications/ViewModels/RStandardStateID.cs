@@ -2,8 +2,7 @@ namespace QUARATOR.ProviderService.DALDAVEL.Applications.ViewModels
 {
     /// <summary>
     /// Application state IDs of the standard states of a notification form and a subscription.
-    /// The code does not give their keys: the values are placeholders (see README, "Keys the
-    /// code does not give").
+    /// The values are placeholders for the database's keys.
     /// </summary>
     public enum RStandardStateID : long
     {
