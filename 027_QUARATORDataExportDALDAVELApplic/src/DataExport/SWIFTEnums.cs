@@ -80,13 +80,13 @@ namespace QUARATOR.DataExport
 
     /// <summary>
     /// System fields of a message (header values the bank keeps with it), by their typical field.
-    /// The field of the message's unique reference is not given in the code.
+    /// The field of the message's unique reference is a placeholder for the database's key.
     /// </summary>
     public enum RSWIFTMessageSystemFields
     {
         Priority = 2,
         DeliveryMonitoring = 4,
-        UMID = -22601,
+        UMID = -22505,
     }
 
     /// <summary>
