@@ -916,18 +916,6 @@ namespace QUARATOR.Business.Document
 			}
 		}
 
-		/// <summary>
-		/// Фактически арестованная сумма
-		/// </summary>
-		public ISum ArrestedAmount
-		{
-			get
-			{
-				CheckLoad();
-				return Restriction.TempSum;
-			}
-		}
-
 		[RSavedProperty("N80SSUM")]
 		internal decimal? Summa
 		{

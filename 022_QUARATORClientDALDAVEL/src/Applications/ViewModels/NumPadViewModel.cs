@@ -5,8 +5,7 @@ using QUARATOR.ViewModel.Core;
 namespace QUARATOR.Client.DALDAVEL.Applications.ViewModels
 {
     /// <summary>
-    /// Model of the numeric keypad step: the value typed in is the step's input result, and it is
-    /// hidden on the screen when the step is told to hide it.
+    /// Model of the numeric keypad step: the value typed in is the step's input result.
     /// </summary>
     public class NumPadViewModel : RBasePhaseViewModel
     {
@@ -29,14 +28,6 @@ namespace QUARATOR.Client.DALDAVEL.Applications.ViewModels
                 numPadActivity.ResultValue.Value = value;
                 RaisePropertyChanged("Value");
             }
-        }
-
-        /// <summary>
-        /// The typed value is masked on the screen ("СкрыватьРезультатВвода").
-        /// </summary>
-        public bool IsValueHidden
-        {
-            get { return numPadActivity.HideValue != null && numPadActivity.HideValue.Value == true; }
         }
     }
 }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Windows;
-using System.Windows.Input;
 
 using QUARATOR.Business.Core.AdditionalInfo;
 using QUARATOR.Business.TypeManager;
@@ -13,8 +12,8 @@ using QUARATOR.View.Core;
 namespace QUARATOR.ViewModel.Core
 {
 	/// <summary>
-	/// Модель представления значения дополнительного атрибута в AttributeValueViewer: значение,
-	/// его вложенные значения (по порядку сортировки атрибутов) и добавление элемента списка
+	/// Модель представления значения дополнительного атрибута в AttributeValueViewer: значение
+	/// и его вложенные значения (по порядку сортировки атрибутов)
 	/// </summary>
 	internal class AttributeValueViewModel : ObservableObject
 	{
@@ -23,7 +22,6 @@ namespace QUARATOR.ViewModel.Core
 		private AttributeValueViewModel m_Parent;
 		private AttributeValueViewModelCollection m_ChildItems;
 		private bool m_IsReadOnly;
-		private RDelegateCommand m_AddNewItemCommand;
 
 		/// <summary>
 		/// В список добавлен новый элемент (родитель, новый элемент)
@@ -175,40 +173,6 @@ namespace QUARATOR.ViewModel.Core
 		public void SetEmptyChildItems()
 		{
 			m_ChildItems = new AttributeValueViewModelCollection();
-		}
-
-		/// <summary>
-		/// Добавить элемент в список значений
-		/// </summary>
-		public ICommand AddNewItemCommand
-		{
-			get
-			{
-				if (m_AddNewItemCommand == null)
-				{
-					m_AddNewItemCommand = new RDelegateCommand(AddNewItem, () => m_AttributeValue is IAttributeListValue && !IsReadOnly);
-				}
-
-				return m_AddNewItemCommand;
-			}
-		}
-
-		public void AddNewItem()
-		{
-			IAttributeListValue list = m_AttributeValue as IAttributeListValue;
-			if (list == null)
-			{
-				return;
-			}
-
-			AttributeValueViewModel newItem = CreateChild(list.AddNewItem());
-			ChildItems.Add(newItem);
-
-			Action<AttributeValueViewModel, AttributeValueViewModel> handler = AddNewItemEvent;
-			if (handler != null)
-			{
-				handler(this, newItem);
-			}
 		}
 
 		/// <summary>
