@@ -9,11 +9,6 @@ namespace AForge.Video
 {
     public class NewFrameEventArgs : EventArgs
     {
-        public NewFrameEventArgs(Bitmap frame)
-        {
-            Frame = frame;
-        }
-
         public Bitmap Frame { get; private set; }
     }
 
@@ -31,12 +26,6 @@ namespace AForge.Video.DirectShow
     /// <summary>A device: its name and the moniker string that opens it.</summary>
     public class FilterInfo
     {
-        public FilterInfo(string name, string monikerString)
-        {
-            Name = name;
-            MonikerString = monikerString;
-        }
-
         public string Name { get; private set; }
         public string MonikerString { get; private set; }
     }
@@ -54,12 +43,9 @@ namespace AForge.Video.DirectShow
     {
         public VideoCaptureDevice(string deviceMoniker)
         {
-            Source = deviceMoniker;
         }
 
         public event NewFrameEventHandler NewFrame;
-
-        public string Source { get; private set; }
 
         public bool IsRunning { get; private set; }
 
@@ -75,13 +61,6 @@ namespace AForge.Video.DirectShow
 
         public void DisplayPropertyPage(IntPtr parentWindow)
         {
-        }
-
-        /// <summary>Hands a captured frame to the NewFrame handlers while the device runs.</summary>
-        protected void OnNewFrame(Bitmap frame)
-        {
-            if (IsRunning && NewFrame != null)
-                NewFrame(this, new NewFrameEventArgs(frame));
         }
     }
 }

@@ -1,6 +1,6 @@
 // Stand-in for CrystalDecisions.CrystalReports.Engine, the Crystal Reports renderer's report document.
 // The renderer can't be had here: a template file is not read (its tables, fields, subreports and
-// parameters stay empty), the data source is kept, and printing and export produce nothing.
+// parameters stay empty), and filling, printing and export produce nothing.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -22,9 +22,6 @@ namespace CrystalDecisions.CrystalReports.Engine
         /// <summary>The name of the loaded template (its file name without the extension).</summary>
         public string Name { get; private set; }
 
-        /// <summary>The data the report is filled with, as last set.</summary>
-        public object DataSource { get; private set; }
-
         public Database Database { get { return _database; } }
         public Subreports Subreports { get { return _subreports; } }
         public ParameterFields ParameterFields { get { return _parameterFields; } }
@@ -33,24 +30,21 @@ namespace CrystalDecisions.CrystalReports.Engine
         public virtual void Load(string filename)
         {
             if (!System.IO.File.Exists(filename))
-                throw new LoadSaveReportException("The report file " + filename + " was not found.");
+                throw new System.IO.FileNotFoundException("The report file " + filename + " was not found.", filename);
             IsLoaded = true;
             Name = System.IO.Path.GetFileNameWithoutExtension(filename);
         }
 
         public virtual void SetDataSource(DataTable dataTable)
         {
-            DataSource = dataTable;
         }
 
         public virtual void SetDataSource(DataSet dataSet)
         {
-            DataSource = dataSet;
         }
 
         public virtual void SetDataSource(object dataSource)
         {
-            DataSource = dataSource;
         }
 
         public virtual void Export()
@@ -72,14 +66,6 @@ namespace CrystalDecisions.CrystalReports.Engine
         public void Dispose()
         {
             IsLoaded = false;
-            DataSource = null;
-        }
-    }
-
-    public class LoadSaveReportException : Exception
-    {
-        public LoadSaveReportException(string message) : base(message)
-        {
         }
     }
 
@@ -120,12 +106,8 @@ namespace CrystalDecisions.CrystalReports.Engine
         public string Location { get; internal set; }
         public DatabaseFieldDefinitions Fields { get { return _fields; } }
 
-        /// <summary>The data this table is filled with, as last set.</summary>
-        public object DataSource { get; private set; }
-
         public void SetDataSource(object dataSource)
         {
-            DataSource = dataSource;
         }
     }
 

@@ -1,6 +1,6 @@
 // Stand-in for CrystalDecisions.ReportAppServer.DataDefModel and .DataSetConversion, the Crystal
 // Reports renderer's own description of a data set: DataSetConverter describes each table of a
-// DataSet by its name and its columns' names, types and lengths.
+// DataSet by its name and its columns' names and lengths.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -11,18 +11,12 @@ namespace CrystalDecisions.ReportAppServer.DataDefModel
 {
     public enum CrFieldValueTypeEnum
     {
-        crFieldValueTypeUnknownField,
-        crFieldValueTypeNumberField,
-        crFieldValueTypeStringField,
-        crFieldValueTypeBooleanField,
-        crFieldValueTypeDateField,
-        crFieldValueTypeDateTimeField
+        crFieldValueTypeDateField = 4
     }
 
     public enum CrFieldDisplayNameTypeEnum
     {
-        crFieldDisplayNameName,
-        crFieldDisplayNameFormula
+        crFieldDisplayNameName
     }
 
     public enum CeLocale
@@ -71,7 +65,6 @@ namespace CrystalDecisions.ReportAppServer.DataDefModel
     {
         private readonly Fields _dataFields = new Fields();
 
-        public string Name { get; set; }
         public string Alias { get; set; }
         public Fields DataFields { get { return _dataFields; } }
     }
@@ -104,9 +97,6 @@ namespace CrystalDecisions.ReportAppServer.DataDefModel
         private readonly Tables _tables = new Tables();
 
         public Tables Tables { get { return _tables; } }
-
-        /// <summary>The described DataSet, whose rows fill the report.</summary>
-        internal DataSet Data { get; set; }
     }
 }
 
@@ -116,40 +106,19 @@ namespace CrystalDecisions.ReportAppServer.DataSetConversion
     {
         public static ISCRDataSet Convert(DataSet dataSet)
         {
-            SCRDataSet result = new SCRDataSet { Data = dataSet };
+            SCRDataSet result = new SCRDataSet();
             foreach (DataTable dataTable in dataSet.Tables)
             {
-                Table table = new Table { Name = dataTable.TableName, Alias = dataTable.TableName };
+                Table table = new Table { Alias = dataTable.TableName };
                 foreach (DataColumn column in dataTable.Columns)
                     table.DataFields.Items.Add(new DBField
                     {
                         Name = column.ColumnName,
-                        Type = TypeOf(column.DataType),
                         Length = column.MaxLength > 0 ? column.MaxLength : 0
                     });
                 result.Tables.Items.Add(table);
             }
             return result;
-        }
-
-        private static CrFieldValueTypeEnum TypeOf(Type type)
-        {
-            switch (Type.GetTypeCode(type))
-            {
-                case TypeCode.String:
-                case TypeCode.Char:
-                    return CrFieldValueTypeEnum.crFieldValueTypeStringField;
-                case TypeCode.Boolean:
-                    return CrFieldValueTypeEnum.crFieldValueTypeBooleanField;
-                case TypeCode.DateTime:
-                    return CrFieldValueTypeEnum.crFieldValueTypeDateTimeField;
-                case TypeCode.Byte: case TypeCode.SByte: case TypeCode.Int16: case TypeCode.UInt16:
-                case TypeCode.Int32: case TypeCode.UInt32: case TypeCode.Int64: case TypeCode.UInt64:
-                case TypeCode.Single: case TypeCode.Double: case TypeCode.Decimal:
-                    return CrFieldValueTypeEnum.crFieldValueTypeNumberField;
-                default:
-                    return CrFieldValueTypeEnum.crFieldValueTypeUnknownField;
-            }
         }
     }
 }

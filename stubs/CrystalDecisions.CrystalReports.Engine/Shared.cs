@@ -6,18 +6,14 @@ namespace CrystalDecisions.Shared
 {
     public enum ExportFormatType
     {
-        NoFormat = 0,
         CrystalReport = 1,
         RichText = 2,
         WordForWindows = 3,
         Excel = 4,
         PortableDocFormat = 5,
-        HTML32 = 6,
-        HTML40 = 7,
         ExcelRecord = 8,
         Text = 9,
         CharacterSeparatedValues = 10,
-        TabSeperatedText = 11,
         EditableRTF = 12,
         Xml = 13,
         RPTR = 14,
@@ -26,19 +22,12 @@ namespace CrystalDecisions.Shared
 
     public enum ExportDestinationType
     {
-        NoDestination,
-        DiskFile
+        DiskFile = 1
     }
 
     public enum FieldValueType
     {
-        UnknownField,
-        NumberField,
-        StringField,
-        BooleanField,
-        DateField,
-        DateTimeField,
-        TimeField
+        DateField = 4
     }
 
     public enum AreaSectionKind

@@ -9,20 +9,11 @@ namespace ICSharpCode.AvalonEdit.Document
     {
         int Offset { get; }
         int Length { get; }
-        int EndOffset { get; }
     }
 
     /// <summary>One line of a document, without its line break.</summary>
     public class DocumentLine : ISegment
     {
-        public DocumentLine(int lineNumber, int offset, int length)
-        {
-            LineNumber = lineNumber;
-            Offset = offset;
-            Length = length;
-        }
-
-        public int LineNumber { get; private set; }
         public int Offset { get; private set; }
         public int Length { get; private set; }
         public int EndOffset { get { return Offset + Length; } }
@@ -32,15 +23,6 @@ namespace ICSharpCode.AvalonEdit.Document
     public class TextDocument
     {
         private string _text = string.Empty;
-
-        public TextDocument()
-        {
-        }
-
-        public TextDocument(string text)
-        {
-            _text = text ?? string.Empty;
-        }
 
         public string Text
         {

@@ -1,6 +1,5 @@
 // Stand-in for ICSharpCode.AvalonEdit.Highlighting and .Highlighting.Xshd (the AvalonEdit text editor
-// library): a syntax definition read from its XSHD text keeps its name; nothing is painted with it.
-using System;
+// library): a syntax definition is read from its XSHD text; nothing is painted with it.
 using System.Xml;
 using System.Xml.Linq;
 
@@ -8,12 +7,10 @@ namespace ICSharpCode.AvalonEdit.Highlighting
 {
     public interface IHighlightingDefinition
     {
-        string Name { get; }
     }
 
     public interface IHighlightingDefinitionReferenceResolver
     {
-        IHighlightingDefinition GetDefinition(string name);
     }
 
     /// <summary>The editor's built-in definitions; this stand-in has none.</summary>
@@ -22,18 +19,6 @@ namespace ICSharpCode.AvalonEdit.Highlighting
         private static readonly HighlightingManager _instance = new HighlightingManager();
 
         public static HighlightingManager Instance { get { return _instance; } }
-
-        public IHighlightingDefinition GetDefinition(string name)
-        {
-            return null;
-        }
-    }
-
-    public class HighlightingDefinitionInvalidException : Exception
-    {
-        public HighlightingDefinitionInvalidException(string message) : base(message)
-        {
-        }
     }
 }
 
@@ -46,18 +31,12 @@ namespace ICSharpCode.AvalonEdit.Highlighting.Xshd
         {
             XElement root = XDocument.Load(reader).Root;
             if (root == null || root.Name.LocalName != "SyntaxDefinition")
-                throw new HighlightingDefinitionInvalidException("The text is not a syntax definition.");
-            return new XshdDefinition((string)root.Attribute("name"));
+                throw new XmlException("The text is not a syntax definition.");
+            return new XshdDefinition();
         }
 
         private class XshdDefinition : IHighlightingDefinition
         {
-            public XshdDefinition(string name)
-            {
-                Name = name;
-            }
-
-            public string Name { get; private set; }
         }
     }
 }

@@ -9,27 +9,17 @@ namespace ICSharpCode.AvalonEdit.Rendering
 {
     public class VisualLineElementTextRunProperties
     {
-        public Brush BackgroundBrush { get; private set; }
-        public Brush ForegroundBrush { get; private set; }
-
         public void SetBackgroundBrush(Brush brush)
         {
-            BackgroundBrush = brush;
         }
 
         public void SetForegroundBrush(Brush brush)
         {
-            ForegroundBrush = brush;
         }
     }
 
     public class VisualLineElement
     {
-        public VisualLineElement()
-        {
-            TextRunProperties = new VisualLineElementTextRunProperties();
-        }
-
         public VisualLineElementTextRunProperties TextRunProperties { get; private set; }
     }
 

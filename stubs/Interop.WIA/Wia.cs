@@ -8,49 +8,29 @@ namespace WIA
 {
     public enum WiaDeviceType
     {
-        UnspecifiedDeviceType = 0,
-        ScannerDeviceType = 1,
-        CameraDeviceType = 2,
-        VideoDeviceType = 3
+        ScannerDeviceType = 1
     }
 
     public enum WiaImageIntent
     {
-        UnspecifiedIntent = 0,
-        ColorIntent = 1,
-        GrayscaleIntent = 2,
-        TextIntent = 4
+        UnspecifiedIntent = 0
     }
 
     public enum WiaImageBias
     {
-        MinimizeSize = 65536,
-        MaximizeQuality = 131072
+        MinimizeSize = 65536
     }
 
     /// <summary>Bytes of an acquired image.</summary>
     public class ImageFileData
     {
-        public ImageFileData(byte[] data)
-        {
-            BinaryData = data;
-        }
-
         public object BinaryData { get; private set; }
     }
 
     /// <summary>An acquired image in the format that was asked for.</summary>
     public class ImageFile
     {
-        public ImageFile(byte[] data, string formatID)
-        {
-            FileData = new ImageFileData(data);
-            FormatID = formatID;
-        }
-
         public ImageFileData FileData { get; private set; }
-
-        public string FormatID { get; private set; }
     }
 
     /// <summary>The acquisition dialogs.</summary>

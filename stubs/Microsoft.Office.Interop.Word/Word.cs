@@ -9,7 +9,6 @@ namespace Microsoft.Office.Interop.Word
     public enum WdSaveFormat
     {
         wdFormatDocument = 0,
-        wdFormatTemplate = 1,
         wdFormatText = 2,
         wdFormatRTF = 6,
         wdFormatDOSText = 4,
@@ -21,15 +20,12 @@ namespace Microsoft.Office.Interop.Word
     public enum WdSectionStart
     {
         wdSectionContinuous = 0,
-        wdSectionNewColumn = 1,
         wdSectionNewPage = 2
     }
 
     public enum WdFontBias
     {
-        wdFontBiasDontCare = 255,
-        wdFontBiasDefault = 0,
-        wdFontBiasFareast = 1
+        wdFontBiasDontCare = 255
     }
 
     public class Application

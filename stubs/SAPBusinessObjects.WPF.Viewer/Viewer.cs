@@ -137,9 +137,7 @@ namespace SAPBusinessObjects.WPF.Viewer
     {
         public enum SidePanelKind
         {
-            None,
-            GroupTree,
-            Parameters
+            GroupTree = 1
         }
     }
 }

@@ -5,40 +5,29 @@ using System;
 
 namespace Oracle.DataAccess.Client
 {
-    public enum OracleAQMessageType { Raw, Udt, Xml }
-    public enum OracleAQVisibilityMode { Immediate, OnCommit }
-    public enum OracleAQDequeueMode { Browse, Locked, Remove, RemoveNoData }
-    public enum OracleAQNavigationMode { FirstMessage, FirstMessageMultiGroup, NextMessage, NextMessageMultiGroup, NextTransaction }
-    public enum OracleAQMessageDeliveryMode { Persistent, Buffered, PersistentOrBuffered }
+    public enum OracleAQMessageType { Udt }
+    public enum OracleAQVisibilityMode { Immediate }
+    public enum OracleAQDequeueMode { Browse }
+    public enum OracleAQNavigationMode { FirstMessage }
+    public enum OracleAQMessageDeliveryMode { PersistentOrBuffered }
 
     public class OracleAQDequeueOptions
     {
         public OracleAQVisibilityMode Visibility { get; set; }
-        public OracleAQDequeueMode DequeueMode { get; set; } = OracleAQDequeueMode.Remove;
-        public OracleAQNavigationMode NavigationMode { get; set; } = OracleAQNavigationMode.NextMessage;
+        public OracleAQDequeueMode DequeueMode { get; set; }
+        public OracleAQNavigationMode NavigationMode { get; set; }
         public OracleAQMessageDeliveryMode DeliveryMode { get; set; }
         public byte[] MessageId { get; set; }
-        public string Correlation { get; set; }
-        public int Wait { get; set; } = -1;
+        public int Wait { get; set; }
     }
 
     public class OracleAQMessage
     {
         public object Payload { get; set; }
-        public string Correlation { get; set; }
-        public byte[] MessageId { get; internal set; }
     }
 
     public class OracleAQMessageAvailableEventArgs : EventArgs
     {
-        internal OracleAQMessageAvailableEventArgs(string queueName, byte[][] messageId, string correlation)
-        {
-            QueueName = queueName;
-            MessageId = messageId;
-            Correlation = correlation;
-        }
-
-        public string QueueName { get; private set; }
         public byte[][] MessageId { get; private set; }
         public string Correlation { get; private set; }
     }
@@ -52,14 +41,11 @@ namespace Oracle.DataAccess.Client
 
         public OracleAQQueue(string name, OracleConnection con)
         {
-            if (string.IsNullOrEmpty(name))
-                throw new ArgumentNullException("name");
             m_Name = name;
             m_Connection = con;
             DequeueOptions = new OracleAQDequeueOptions();
         }
 
-        public string Name { get { return m_Name; } }
         public OracleConnection Connection { get { return m_Connection; } }
         public OracleAQMessageType MessageType { get; set; }
         public string UdtTypeName { get; set; }
@@ -96,23 +82,13 @@ namespace Oracle.DataAccess.Client
     [AttributeUsage(AttributeTargets.Class | AttributeTargets.Struct)]
     public sealed class OracleCustomTypeMappingAttribute : Attribute
     {
-        public OracleCustomTypeMappingAttribute(string udtTypeName)
-        {
-            UdtTypeName = udtTypeName;
-        }
-
-        public string UdtTypeName { get; private set; }
+        public OracleCustomTypeMappingAttribute(string udtTypeName) { }
     }
 
     [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property)]
     public sealed class OracleObjectMappingAttribute : Attribute
     {
-        public OracleObjectMappingAttribute(string attributeName)
-        {
-            AttributeName = attributeName;
-        }
-
-        public string AttributeName { get; private set; }
+        public OracleObjectMappingAttribute(string attributeName) { }
     }
 
     /// <summary>Reads and writes the attributes of a user-defined type instance; no instance comes from a server here.</summary>

@@ -7,15 +7,11 @@ using System.Data.Common;
 
 namespace Oracle.DataAccess.Client
 {
-    public sealed class OracleCommand : DbCommand, ICloneable
+    public sealed class OracleCommand : DbCommand
     {
         private OracleConnection m_Connection;
         private OracleTransaction m_Transaction;
         private readonly OracleParameterCollection m_Parameters = new OracleParameterCollection();
-
-        public OracleCommand() : this(string.Empty, null) { }
-
-        public OracleCommand(string cmdText) : this(cmdText, null) { }
 
         public OracleCommand(string cmdText, OracleConnection conn)
         {
@@ -41,8 +37,6 @@ namespace Oracle.DataAccess.Client
 
         public int InitialLOBFetchSize { get; set; }
 
-        public long FetchSize { get; set; }
-
         /// <summary>The size of one fetched row: no columns come back here.</summary>
         public long RowSize { get { return 0; } }
 
@@ -62,12 +56,6 @@ namespace Oracle.DataAccess.Client
 
         protected override DbParameterCollection DbParameterCollection { get { return m_Parameters; } }
 
-        public new OracleTransaction Transaction
-        {
-            get { return m_Transaction; }
-            set { m_Transaction = value; }
-        }
-
         protected override DbTransaction DbTransaction
         {
             get { return m_Transaction; }
@@ -78,14 +66,9 @@ namespace Oracle.DataAccess.Client
 
         public override void Prepare() { }
 
-        public new OracleParameter CreateParameter()
-        {
-            return new OracleParameter();
-        }
-
         protected override DbParameter CreateDbParameter()
         {
-            return CreateParameter();
+            return new OracleParameter();
         }
 
         /// <summary>Runs the statement: no rows are affected (-1 for a procedure call, as the client reports it).</summary>
@@ -101,11 +84,6 @@ namespace Oracle.DataAccess.Client
             return null;
         }
 
-        public new OracleDataReader ExecuteReader()
-        {
-            return ExecuteReader(CommandBehavior.Default);
-        }
-
         public new OracleDataReader ExecuteReader(CommandBehavior behavior)
         {
             Execute();
@@ -115,22 +93,6 @@ namespace Oracle.DataAccess.Client
         protected override DbDataReader ExecuteDbDataReader(CommandBehavior behavior)
         {
             return ExecuteReader(behavior);
-        }
-
-        public object Clone()
-        {
-            OracleCommand clone = new OracleCommand(CommandText, m_Connection)
-            {
-                CommandType = CommandType,
-                BindByName = BindByName,
-                InitialLONGFetchSize = InitialLONGFetchSize,
-                InitialLOBFetchSize = InitialLOBFetchSize
-            };
-            foreach (OracleParameter parameter in m_Parameters)
-            {
-                clone.Parameters.Add(new OracleParameter(parameter.ParameterName, parameter.OracleDbType, parameter.Size, parameter.Value, parameter.Direction));
-            }
-            return clone;
         }
 
         private void Execute()
@@ -143,7 +105,7 @@ namespace Oracle.DataAccess.Client
             foreach (OracleParameter parameter in m_Parameters)
             {
                 if (parameter.Direction != ParameterDirection.Input)
-                    parameter.SetUnsetOutput(m_Connection);
+                    parameter.SetUnsetOutput();
             }
         }
     }

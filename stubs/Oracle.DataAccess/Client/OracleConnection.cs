@@ -8,12 +8,10 @@ using System.Globalization;
 
 namespace Oracle.DataAccess.Client
 {
-    public sealed class OracleConnection : DbConnection, ICloneable
+    public sealed class OracleConnection : DbConnection
     {
         private string m_ConnectionString;
         private ConnectionState m_State = ConnectionState.Closed;
-
-        public OracleConnection() { }
 
         public OracleConnection(string connectionString)
         {
@@ -78,28 +76,18 @@ namespace Oracle.DataAccess.Client
 
         public new OracleTransaction BeginTransaction()
         {
-            return BeginTransaction(IsolationLevel.ReadCommitted);
+            return (OracleTransaction)BeginDbTransaction(IsolationLevel.ReadCommitted);
         }
 
-        public new OracleTransaction BeginTransaction(IsolationLevel isolationLevel)
+        protected override DbTransaction BeginDbTransaction(IsolationLevel isolationLevel)
         {
             CheckOpen();
             return new OracleTransaction(this, isolationLevel);
         }
 
-        protected override DbTransaction BeginDbTransaction(IsolationLevel isolationLevel)
-        {
-            return BeginTransaction(isolationLevel);
-        }
-
-        public new OracleCommand CreateCommand()
-        {
-            return new OracleCommand(string.Empty, this);
-        }
-
         protected override DbCommand CreateDbCommand()
         {
-            return CreateCommand();
+            return new OracleCommand(string.Empty, this);
         }
 
         /// <summary>The session's language settings: those of this client.</summary>
@@ -107,11 +95,6 @@ namespace Oracle.DataAccess.Client
         {
             CheckOpen();
             return OracleGlobalization.FromCulture(CultureInfo.CurrentCulture);
-        }
-
-        public object Clone()
-        {
-            return new OracleConnection(m_ConnectionString);
         }
 
         internal void CheckOpen()
@@ -132,20 +115,12 @@ namespace Oracle.DataAccess.Client
     public sealed class OracleGlobalization : IDisposable
     {
         public string Calendar { get; set; }
-        public string Comparison { get; set; }
         public string Currency { get; set; }
         public string DateFormat { get; set; }
-        public string DateLanguage { get; set; }
-        public string DualCurrency { get; set; }
-        public string ISOCurrency { get; set; }
         public string Language { get; set; }
-        public bool LengthSemantics { get; set; }
-        public string NCharConversionException { get; set; }
         public string NumericCharacters { get; set; }
         public string Sort { get; set; }
         public string Territory { get; set; }
-        public string TimeStampFormat { get; set; }
-        public string TimeStampTZFormat { get; set; }
         public string TimeZone { get; set; }
 
         internal static OracleGlobalization FromCulture(CultureInfo culture)
@@ -154,10 +129,8 @@ namespace Oracle.DataAccess.Client
             return new OracleGlobalization
             {
                 Calendar = "GREGORIAN",
-                Comparison = "BINARY",
                 Currency = culture.NumberFormat.CurrencySymbol,
                 DateFormat = culture.DateTimeFormat.ShortDatePattern,
-                DateLanguage = culture.EnglishName,
                 Language = culture.EnglishName,
                 NumericCharacters = culture.NumberFormat.NumberDecimalSeparator + culture.NumberFormat.NumberGroupSeparator,
                 Sort = "BINARY",
@@ -179,8 +152,6 @@ namespace Oracle.DataAccess.Client
             m_Connection = connection;
             m_IsolationLevel = isolationLevel;
         }
-
-        public new OracleConnection Connection { get { return m_Connection; } }
 
         protected override DbConnection DbConnection { get { return m_Connection; } }
 

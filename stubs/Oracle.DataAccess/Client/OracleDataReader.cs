@@ -90,7 +90,6 @@ namespace Oracle.DataAccess.Client
         public override long GetInt64(int ordinal) { throw NoColumn(ordinal); }
         public override string GetString(int ordinal) { throw NoColumn(ordinal); }
         public OracleDecimal GetOracleDecimal(int ordinal) { throw NoColumn(ordinal); }
-        public OracleString GetOracleString(int ordinal) { throw NoColumn(ordinal); }
         public OracleClob GetOracleClob(int ordinal) { throw NoColumn(ordinal); }
         public OracleXmlType GetOracleXmlType(int ordinal) { throw NoColumn(ordinal); }
         public XmlReader GetXmlReader(int ordinal) { throw NoColumn(ordinal); }
@@ -113,15 +112,10 @@ namespace Oracle.DataAccess.Client
 
     public sealed class OracleDataAdapter : DbDataAdapter
     {
-        public OracleDataAdapter() { }
-
         public OracleDataAdapter(OracleCommand selectCommand)
         {
             SelectCommand = selectCommand;
         }
-
-        public OracleDataAdapter(string selectCommandText, OracleConnection selectConnection)
-            : this(new OracleCommand(selectCommandText, selectConnection)) { }
 
         public new OracleCommand SelectCommand
         {

@@ -40,8 +40,6 @@ namespace Oracle.DataAccess.Client
     public enum OracleParameterStatus
     {
         Success,
-        NullFetched,
-        NullInsert,
-        Truncation
+        NullFetched
     }
 }

@@ -35,12 +35,6 @@ namespace Oracle.DataAccess.Client
             Size = size;
         }
 
-        public OracleParameter(string parameterName, OracleDbType type, ParameterDirection direction)
-            : this(parameterName, type)
-        {
-            Direction = direction;
-        }
-
         public OracleParameter(string parameterName, OracleDbType type, object obj, ParameterDirection direction)
             : this(parameterName, type)
         {
@@ -73,7 +67,7 @@ namespace Oracle.DataAccess.Client
         public override DbType DbType
         {
             get { return ToDbType(m_OracleDbType); }
-            set { OracleDbType = FromDbType(value); }
+            set { throw new NotSupportedException(); }
         }
 
         public override ParameterDirection Direction { get; set; } = ParameterDirection.Input;
@@ -122,13 +116,13 @@ namespace Oracle.DataAccess.Client
         /// Sets what the execution of a command returns for an output parameter that the server left unset:
         /// the null of its Oracle type.
         /// </summary>
-        internal void SetUnsetOutput(OracleConnection connection)
+        internal void SetUnsetOutput()
         {
             Status = OracleParameterStatus.NullFetched;
             switch (m_OracleDbType)
             {
                 case OracleDbType.RefCursor:
-                    m_Value = new OracleRefCursor(connection);
+                    m_Value = new OracleRefCursor();
                     Status = OracleParameterStatus.Success;
                     break;
                 case OracleDbType.Byte:
@@ -221,31 +215,6 @@ namespace Oracle.DataAccess.Client
                 default: return DbType.String;
             }
         }
-
-        static OracleDbType FromDbType(DbType type)
-        {
-            switch (type)
-            {
-                case DbType.Byte: return OracleDbType.Byte;
-                case DbType.Int16: return OracleDbType.Int16;
-                case DbType.Int32: return OracleDbType.Int32;
-                case DbType.Int64: return OracleDbType.Int64;
-                case DbType.Single: return OracleDbType.Single;
-                case DbType.Double: return OracleDbType.Double;
-                case DbType.Decimal:
-                case DbType.Currency:
-                case DbType.VarNumeric: return OracleDbType.Decimal;
-                case DbType.Date: return OracleDbType.Date;
-                case DbType.DateTime:
-                case DbType.DateTime2: return OracleDbType.TimeStamp;
-                case DbType.DateTimeOffset: return OracleDbType.TimeStampTZ;
-                case DbType.Time: return OracleDbType.IntervalDS;
-                case DbType.Binary: return OracleDbType.Raw;
-                case DbType.StringFixedLength:
-                case DbType.AnsiStringFixedLength: return OracleDbType.Char;
-                default: return OracleDbType.Varchar2;
-            }
-        }
     }
 
     public sealed class OracleParameterCollection : DbParameterCollection
@@ -283,21 +252,6 @@ namespace Oracle.DataAccess.Client
         public OracleParameter Add(string name, OracleDbType dbType)
         {
             return Add(new OracleParameter(name, dbType));
-        }
-
-        public OracleParameter Add(string name, OracleDbType dbType, ParameterDirection direction)
-        {
-            return Add(new OracleParameter(name, dbType, direction));
-        }
-
-        public OracleParameter Add(string name, OracleDbType dbType, object val, ParameterDirection direction)
-        {
-            return Add(new OracleParameter(name, dbType, val, direction));
-        }
-
-        public OracleParameter Add(string name, OracleDbType dbType, int size)
-        {
-            return Add(new OracleParameter(name, dbType, size));
         }
 
         public override int Add(object value)

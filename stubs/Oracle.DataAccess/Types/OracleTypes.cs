@@ -13,12 +13,6 @@ namespace Oracle.DataAccess.Types
         bool IsNull { get; }
     }
 
-    /// <summary>Raised when the value of a database null is read.</summary>
-    public class OracleNullValueException : InvalidOperationException
-    {
-        public OracleNullValueException() : base("Value is null") { }
-    }
-
     public struct OracleDecimal : INullable
     {
         private readonly decimal m_Value;
@@ -38,7 +32,7 @@ namespace Oracle.DataAccess.Types
         {
             get
             {
-                if (!m_HasValue) throw new OracleNullValueException();
+                if (!m_HasValue) throw new InvalidOperationException("Value is null");
                 return m_Value;
             }
         }
@@ -86,7 +80,7 @@ namespace Oracle.DataAccess.Types
         {
             get
             {
-                if (m_Value == null) throw new OracleNullValueException();
+                if (m_Value == null) throw new InvalidOperationException("Value is null");
                 return m_Value;
             }
         }
@@ -127,7 +121,7 @@ namespace Oracle.DataAccess.Types
         {
             get
             {
-                if (!m_HasValue) throw new OracleNullValueException();
+                if (!m_HasValue) throw new InvalidOperationException("Value is null");
                 return m_Value;
             }
         }
@@ -142,8 +136,6 @@ namespace Oracle.DataAccess.Types
     public class OracleClob : MemoryStream, INullable
     {
         private readonly string m_Value;
-
-        public OracleClob(OracleConnection connection) : this((string)null) { }
 
         internal OracleClob(string value) : base(value == null ? new byte[0] : Encoding.Unicode.GetBytes(value), false)
         {
@@ -161,8 +153,6 @@ namespace Oracle.DataAccess.Types
     public class OracleBlob : MemoryStream, INullable
     {
         private readonly byte[] m_Value;
-
-        public OracleBlob(OracleConnection connection) : this((byte[])null) { }
 
         internal OracleBlob(byte[] value) : base(value ?? new byte[0], false)
         {
@@ -206,16 +196,9 @@ namespace Oracle.DataAccess.Types
     /// <summary>A cursor that a stored procedure returns; its reader has the rows that the server sent, none here.</summary>
     public class OracleRefCursor : IDisposable, INullable
     {
-        private readonly OracleConnection m_Connection;
-
-        internal OracleRefCursor(OracleConnection connection)
-        {
-            m_Connection = connection;
-        }
+        internal OracleRefCursor() { }
 
         public bool IsNull { get { return false; } }
-
-        public OracleConnection Connection { get { return m_Connection; } }
 
         public OracleDataReader GetDataReader()
         {
