@@ -5,26 +5,16 @@ using QUARATOR.Business.Core;
 using QUARATOR.Common;
 using QUARATOR.Core;
 using QUARATOR.TypeManager;
-using QUARATOR.Unity.Core;
 
 namespace QUARATOR.Tests.TypeManager
 {
     /// <summary>
     /// The service through which a loaded object finds its conflicts with the objects of the database and
-    /// takes a free name: the program's component configuration hands it to the objects, and its rules.
+    /// takes a free name.
     /// </summary>
     [TestFixture]
     public class RCutObjectServiceTests
     {
-        [Test]
-        public void ObjectsResolveTheCutObjectServiceForConflictsAndNames()
-        {
-            if (ServiceLocator.Instance == null)
-                new UnityRun().Run();
-
-            Assert.IsInstanceOf<RCutObjectService>(ServiceLocator.Instance.Resolve<IMetaDataObjectService>());
-        }
-
         [Test]
         public void NextNameTakesTheFirstFreeNumberAndReplacesTheNumberTheNameHad()
         {

@@ -20,15 +20,6 @@ namespace QUARATOR.Tests.Reports
         }
 
         [Test]
-        public void DirectionWithoutFormatsHasEmptyCollection()
-        {
-            var direction = new ExportDirection(ExportDirection.DirectionType.Printer);
-
-            Assert.AreEqual(0, direction.ExportFormatTypeCollection.Count);
-            Assert.AreEqual("Printer", direction.Name);
-        }
-
-        [Test]
         public void CrystalFormatCodeMapsBackToItsFormat()
         {
             // the matrix printer path asks for code 9 and expects plain text

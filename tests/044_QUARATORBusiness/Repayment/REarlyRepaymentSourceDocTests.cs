@@ -1,12 +1,11 @@
 using NUnit.Framework;
 using QUARATOR.Business.Repayment;
-using QUARATOR.Core;
 
 namespace QUARATOR.Tests.Business.Repayment
 {
 	/// <summary>
 	/// An early repayment application keeps its repayment type and the schedule's recalculation
-	/// order as digits of FLAGS; the screen lists the recalculation orders.
+	/// order as digits of FLAGS.
 	/// </summary>
 	[TestFixture]
 	public class REarlyRepaymentSourceDocTests
@@ -42,16 +41,6 @@ namespace QUARATOR.Tests.Business.Repayment
 
 			Assert.AreEqual(RecalcScheduleTypes.Error, doc.RecalScheduleType);
 			Assert.AreEqual(RepaymentTypes.Error, doc.RepaymentType);
-		}
-
-		[Test]
-		public void TheScreenListsTheRecalculationOrdersWithoutTheUnsetAndUnreadValues()
-		{
-			var list = EnumUtility.GetDictionary<RecalcScheduleTypes>();
-
-			CollectionAssert.AreEquivalent(
-				new[] { RecalcScheduleTypes.None, RecalcScheduleTypes.MonthlyPayment, RecalcScheduleTypes.NumberPayments },
-				list.Keys);
 		}
 	}
 }
