@@ -505,7 +505,7 @@ namespace QUARATOR.ViewModel.Core
 			{
 				if (m_ResourceManager == null)
 				{
-					var assembly = AssemblyHelper.LoadFrom("QUARATOR.PresentationCore");
+					var assembly = typeof(RViewModelMenuItem).Assembly;
 					var rm = new ResourceManager("QUARATOR.View.Core.Properties.Resources", assembly); 
 					m_ResourceManager = rm;
 				}

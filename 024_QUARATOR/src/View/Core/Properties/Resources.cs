@@ -2,8 +2,7 @@ namespace QUARATOR.View.Core.Properties
 {
     /// <summary>
     /// Image resources of the views, read by name through ResourceManager and merged into the
-    /// application's resources by RResourceDictionary. The images themselves are not part of
-    /// the sources, so the set holds none.
+    /// application's resources by RResourceDictionary.
     /// </summary>
     internal class Resources
     {
@@ -29,6 +28,14 @@ namespace QUARATOR.View.Core.Properties
         {
             get { return resourceCulture; }
             set { resourceCulture = value; }
+        }
+
+        /// <summary>
+        /// The icon of a folder among the items of a tree.
+        /// </summary>
+        internal static System.Drawing.Bitmap Folder
+        {
+            get { return (System.Drawing.Bitmap)ResourceManager.GetObject("Folder", resourceCulture); }
         }
     }
 }
