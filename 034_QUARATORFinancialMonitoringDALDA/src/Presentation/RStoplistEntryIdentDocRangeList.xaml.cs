@@ -40,9 +40,9 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Presentation
               typeof(RStoplistEntryIdentDocRangeList));
         #endregion
         #region Public properties
-        public RStoplistEntryIdentDocs StoplistEntryIdentDocRangeCollection
+        public RStoplistEntryIdentDocRanges StoplistEntryIdentDocRangeCollection
         {
-            get { return (RStoplistEntryIdentDocs)GetValue(StoplistEntryIdentDocRangeCollectionProperty); }
+            get { return (RStoplistEntryIdentDocRanges)GetValue(StoplistEntryIdentDocRangeCollectionProperty); }
             set { SetValue(StoplistEntryIdentDocRangeCollectionProperty, value); }
         }
 
