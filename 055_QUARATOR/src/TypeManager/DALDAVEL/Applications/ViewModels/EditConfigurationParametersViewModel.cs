@@ -116,11 +116,11 @@ namespace QUARATOR.TypeManager.DALDAVEL.Applications.ViewModels
             using (IRSaveProvider provider = REnvironment.Current.SaveProviderPool.GetProvider())
             {
                 RUserCollection rows = new RUserCollection((RUserCollectionTypes)(int)IdConfigurationParameters, provider, false);
-                IStandardCollectionItem row = rows.FirstOrDefault(item => item.ID == (NumberKeyConfigurationParameter ?? 0)
+                RStandardCollectionItem row = rows.OfType<RStandardCollectionItem>().FirstOrDefault(item => item.ID == (NumberKeyConfigurationParameter ?? 0)
                     && item.StringID == (StringKeyConfigurationParameter ?? string.Empty));
                 if (row != null)
                 {
-                    LongDescription = row.FullName;
+                    LongDescription = row.Name;
                     ShortDescription = row.ShortName;
                 }
             }
