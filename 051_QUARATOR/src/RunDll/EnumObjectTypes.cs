@@ -2,9 +2,8 @@ namespace RunDll
 {
     /// <summary>
     /// Object types of the events that the start filters before it hands them on to the host
-    /// window. The type ID of enquiry requests is a placeholder for the database's key: one that no
-    /// object type uses, so every event with an XML form is handed on until the bank's ID is put
-    /// here.
+    /// window. The type ID of enquiry requests is a placeholder for the database's key, one that no
+    /// object type uses.
     /// </summary>
     internal enum EnumObjectTypes : long
     {

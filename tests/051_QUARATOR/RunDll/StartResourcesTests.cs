@@ -12,6 +12,7 @@ namespace QUARATOR.Tests.RunDll
     /// The start and the controls load their dictionaries, views and images by address from the one built
     /// assembly (/QUARATOR.Core;component/path); WPF finds such a resource in the assembly's
     /// QUARATOR.Core.g.resources under its path in lower case, a compiled XAML with .baml for .xaml.
+    /// The code reads its other resources by name from the assembly's resource sets, through their classes.
     /// </summary>
     [TestFixture]
     public class StartResourcesTests
@@ -53,6 +54,26 @@ namespace QUARATOR.Tests.RunDll
             }
 
             List<string> missing = addresses.Where(address => !resources.Contains(ResourceName(address))).ToList();
+
+            CollectionAssert.IsEmpty(missing);
+        }
+
+        [Test]
+        public void EveryNameThatTheCodeReadsFromAResourceSetIsInIt()
+        {
+            // the start's messages and logo, the operation engine's SQL, the report editor's highlighting rules,
+            // the menu items' icons, the data layer's wait cursor
+            string[] sets =
+            {
+                "RunAssembly.Resources", "QUARATOR.OperationEngine.Resources.Resources", "QUARATOR.ReportGeneration.Properties.Resources",
+                "QUARATOR.View.Core.Properties.Resources", "QUARATOR.CYDALIX.Resources",
+            };
+            System.Reflection.Assembly assembly = typeof(RunAssembly.Resources).Assembly;
+
+            List<string> missing = (from set in sets
+                                    from property in assembly.GetType(set, true).GetProperties(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic)
+                                    where property.Name != "ResourceManager" && property.Name != "Culture" && property.GetValue(null) == null
+                                    select set + "." + property.Name).ToList();
 
             CollectionAssert.IsEmpty(missing);
         }
