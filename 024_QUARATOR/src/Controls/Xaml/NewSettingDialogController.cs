@@ -18,8 +18,43 @@ namespace QUARATOR.Controls.Xaml
         /// </summary>
         public event EventHandler Closing;
 
+        /// <summary>
+        /// Shows the dialog over the window; on save the form's present look is saved as a new setting
+        /// of the collection, a copy of the current one's styles under the name, comment and flags entered
+        /// (for all users the setting has no employee).
+        /// </summary>
         public NewSettingDialogController(Window win, FrameworkElement Form, decimal CurrentSettingID, RSettingCollection SettingCollection)
         {
+            RSetting current = SettingCollection.FindByID(CurrentSettingID);
+            NewSettingDialogView = new NewSettingDialog { Owner = win };
+            NewSettingDialogView.Cancel.Click += Model_Closing;
+            NewSettingDialogView.Ok.Click += (sender, e) =>
+            {
+                RSetting setting = current != null ? current.Clone() : new RSetting(0, string.Empty, SettingCollection.FOID, null, null, null, null, 0, string.Empty);
+                setting.ID = 0;
+                setting.Name = NewSettingDialogView.Name.Text;
+                setting.COMM = NewSettingDialogView.Comment.Text;
+                setting.IsDefault = NewSettingDialogView.defaultSetting.IsChecked == true;
+                setting.EMID = NewSettingDialogView.AllUser.IsChecked == true ? null : SettingCollection.EMID;
+                IRSaveProvider provider = REnvironment.Current.SaveProviderPool.GetProvider();
+                try
+                {
+                    SettingCollection.Add(setting);
+                    setting.SaveAllSetting(provider, Form);
+                }
+                catch (Exception ex)
+                {
+                    SettingCollection.Remove(setting);
+                    REnvironment.Current.ShowExceptionMessage(ex);
+                    return;
+                }
+                finally
+                {
+                    REnvironment.Current.SaveProviderPool.ReleaseProvider(provider);
+                }
+                Model_Closing(sender, e);
+            };
+            NewSettingDialogView.Show();
         }
 
         void Model_Closing(object sender, EventArgs e)
