@@ -32,6 +32,7 @@ namespace QUARATOR.BankTopology.DALDAVEL.Applications.ViewModels
         }
 
         private RTerminal _terminal;
+        private RTypeTerminalCollection _typeTerminalList;
         private ICurrency _selCurrency;
         private RTerminalCurrency _selTerminalCurrency;
         private ICommand _addCurrency;
@@ -111,6 +112,20 @@ namespace QUARATOR.BankTopology.DALDAVEL.Applications.ViewModels
         public Boolean IsEnabledTerminalId
         {
             get { return Terminal != null && Terminal.New; }
+        }
+
+        /// <summary>Типы терминалов</summary>
+        public RTypeTerminalCollection TypeTerminalList
+        {
+            get
+            {
+                if (_typeTerminalList == null)
+                {
+                    _typeTerminalList = new RTypeTerminalCollection();
+                    _typeTerminalList.Load();
+                }
+                return _typeTerminalList;
+            }
         }
 
         /// <summary>Валюты, которые обслуживает терминал (без удаленных)</summary>
