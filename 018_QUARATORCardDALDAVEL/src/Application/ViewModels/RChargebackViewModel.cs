@@ -64,6 +64,9 @@ namespace QUARATOR.Card.DALDAVEL.Application.ViewModels
             {
                 // The step's return transaction type replaces the emission type the copy sets.
                 ChargebackMessage.TPRF = (int?)_activity.TypeOfMess.Value ?? ChargebackMessage.TPRF;
+                // The copy holds the original's whole amount, the base of a chargeback's sum scaled
+                // to its share of the full amount.
+                ChargebackMessage.СhargebackTrAmountFull = ChargebackMessage.TrAmount;
             }
             else if (IsEditObject && ChargebackMessage.SCDE >= 2)
             {

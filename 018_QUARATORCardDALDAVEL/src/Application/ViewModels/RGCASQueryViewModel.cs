@@ -78,6 +78,30 @@ namespace QUARATOR.Card.DALDAVEL.Application.ViewModels
             }
         }
 
+        /// <summary>The queries «from pull» (a replacement card, cash) name the pull card they take.</summary>
+        public bool IsFromPull
+        {
+            get { return GcasQuery is RGCASReplacmentCardFromPullQuery || GcasQuery is RGCASQueryForCashFromPull; }
+        }
+
+        /// <summary>Номер карты из пула</summary>
+        public string PullCardNumber
+        {
+            get
+            {
+                RGCASReplacmentCardFromPullQuery replacement = GcasQuery as RGCASReplacmentCardFromPullQuery;
+                if (replacement != null)
+                    return replacement.GetPullCardNumber();
+                RGCASQueryForCashFromPull cash = GcasQuery as RGCASQueryForCashFromPull;
+                return cash == null ? null : cash.GetPullCardNumber();
+            }
+            set
+            {
+                GcasQuery.SetPullCardNumber(value);
+                RaisePropertyChanged(() => PullCardNumber);
+            }
+        }
+
         protected override bool OnCanOkCommand()
         {
             return base.OnCanOkCommand() && IsEnabled && GcasQuery != null && GcasQuery.NeedToSave;
