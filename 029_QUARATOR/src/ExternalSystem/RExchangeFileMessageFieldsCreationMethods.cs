@@ -28,9 +28,9 @@ namespace QUARATOR.ExternalSystem
 		Whole,
 
 		/// <summary>
-		/// Сообщение формируется пользовательской функцией
+		/// Сообщение формируется пользовательской функцией (процедурой): код способа -1
 		/// </summary>
-		CustomFunction,
+		CustomFunction = -1,
 
 		/// <summary>
 		/// Kept far from the real methods so that adding members never collides with it.

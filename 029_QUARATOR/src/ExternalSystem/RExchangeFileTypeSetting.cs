@@ -317,7 +317,8 @@ namespace QUARATOR.ExternalSystem
         /// Способ управления полями сообщений в файле: 
         ///  0 по стандарту, 
         ///  1 битовые карты, 
-        /// -1 целиком сообщения, 
+        /// -1 формирование процедурой, 
+        /// другие отрицательные - целиком сообщения, 
         /// >1 символ-разделитель.
         /// </summary>
         /// <remarks>
@@ -348,7 +349,8 @@ namespace QUARATOR.ExternalSystem
         /// Способ управления полями сообщений в файле: 
         ///  0 по стандарту, 
         ///  1 битовые карты, 
-        /// -1 целиком сообщения, 
+        /// -1 формирование процедурой, 
+        /// другие отрицательные - целиком сообщения, 
         /// >1 символ-разделитель.
         /// </summary>
         public RExchangeFileMessageFieldsCreationMethods MessageCreationMethods
@@ -358,9 +360,10 @@ namespace QUARATOR.ExternalSystem
                 CheckLoad();
                 if(!messageCreationMethods.HasValue)
                 {
-                    // The MCON code maps to an enum: 0 Standart, 1 BitMaps, negative Whole, above
-                    // 1 Separator, and null Unknow. The result is cached on first read, so a later
-                    // MCON change does not update it.
+                    // The MCON code maps to an enum: 0 Standart, 1 BitMaps, -1 CustomFunction (the
+                    // fields formed by a procedure), another negative Whole, above 1 Separator, and
+                    // null Unknow. The result is cached on first read, so a later MCON change does
+                    // not update it.
                     if(MCON == 0 && MCON != null)
                     {
                         messageCreationMethods = RExchangeFileMessageFieldsCreationMethods.Standart;
@@ -368,6 +371,10 @@ namespace QUARATOR.ExternalSystem
                     else if(MCON == 1 && MCON != null)
                     {
                         messageCreationMethods = RExchangeFileMessageFieldsCreationMethods.BitMaps;
+                    }
+                    else if(MCON == -1)
+                    {
+                        messageCreationMethods = RExchangeFileMessageFieldsCreationMethods.CustomFunction;
                     }
                     else if(MCON < 0 && MCON != null)
                     {
@@ -389,7 +396,8 @@ namespace QUARATOR.ExternalSystem
         /// Способ управления полями сообщений в файле: 
         ///  0 по стандарту, 
         ///  1 битовые карты, 
-        /// -1 целиком сообщения, 
+        /// -1 формирование процедурой, 
+        /// другие отрицательные - целиком сообщения, 
         /// >1 символ-разделитель.
         /// </summary>
         private Nullable<RExchangeFileMessageFieldsCreationMethods> messageCreationMethods;

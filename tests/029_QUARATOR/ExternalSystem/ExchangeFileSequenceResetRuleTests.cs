@@ -6,7 +6,8 @@ namespace QUARATOR.Tests.ExternalSystem
 {
 	/// <summary>
 	/// The reset of an exchange file type's numbering is kept at position 3 of the flag string
-	/// T91FPRP, which the save sends and the load sets back.
+	/// T91FPRP, which the save sends and the load sets back; the code T91MCON tells how the messages'
+	/// fields are formed.
 	/// </summary>
 	[TestFixture]
 	public class ExchangeFileSequenceResetRuleTests
@@ -33,6 +34,21 @@ namespace QUARATOR.Tests.ExternalSystem
 			Assert.AreEqual(RExchangeFileNumberSequenceResetModes.Permanent, Loaded(sent).SequenceResetRule);
 			// The flags around it keep their positions.
 			Assert.AreEqual("10A61", sent);
+		}
+
+		[Test]
+		public void FieldsFormedByAProcedureAreACustomFunctionAndOtherNegativeCodesAWholeMessage()
+		{
+			Assert.AreEqual(RExchangeFileMessageFieldsCreationMethods.CustomFunction, WithFieldsMethod(-1m).MessageCreationMethods);
+			Assert.AreEqual(RExchangeFileMessageFieldsCreationMethods.Whole, WithFieldsMethod(-2m).MessageCreationMethods);
+		}
+
+		// The code of the fields' method is the setting's saved property T91MCON, private to it.
+		private static RExchangeFileTypeSetting WithFieldsMethod(decimal mcon)
+		{
+			RExchangeFileTypeSetting setting = new RExchangeFileTypeSetting { New = true };
+			typeof(RExchangeFileTypeSetting).GetProperty("MCON", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(setting, (decimal?)mcon);
+			return setting;
 		}
 
 		[Test]
