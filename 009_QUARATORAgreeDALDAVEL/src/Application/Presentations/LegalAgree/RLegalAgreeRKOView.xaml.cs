@@ -17,5 +17,9 @@ namespace QUARATOR.Agree.DALDAVEL.Application.Presentations.LegalAgree
     /// </summary>
     public partial class RLegalAgreeRKOView : RContentControl
     {
+        public RLegalAgreeRKOView()
+        {
+            InitializeComponent();
+        }
     }
 }

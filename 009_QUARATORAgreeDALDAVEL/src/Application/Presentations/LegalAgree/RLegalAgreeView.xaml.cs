@@ -17,5 +17,9 @@ namespace QUARATOR.Agree.DALDAVEL.Application.Presentations.LegalAgree
     /// </summary>
     public partial class RLegalAgreeView : RContentControl
     {
+        public RLegalAgreeView()
+        {
+            InitializeComponent();
+        }
     }
 }
