@@ -16,6 +16,7 @@ namespace QUARATOR.Address.DALDAVEL.Presentation
             // The activity must name the calendar; reading Value on an empty nullable throws
             // InvalidOperationException.
             Calendar = new RCalendar((long)((RCalendarDateActivity)activity).PrimaryObjectID.Value);
+            UseStandardUserConfirmFramework = true;
         }
 
         /// <summary>
