@@ -107,8 +107,9 @@ namespace QUARATOR.CardFile.Applications.Activities
             get
             {
                 // This reads the first operation document, so it depends on OnStarting having
-                // ensured there is exactly one. With no documents the index throws.
-                return ScriptState.OperationDocuments[0].PrimaryObjectTypeID;
+                // ensured there is exactly one. While it names no source document, the one to
+                // create is of the type the step names.
+                return CardSourceDocID == null ? (long)NewCardSourceDocTypeID.Value.Value : ScriptState.OperationDocuments[0].PrimaryObjectTypeID;
             }
         }
 
@@ -120,8 +121,9 @@ namespace QUARATOR.CardFile.Applications.Activities
             get
             {
                 // The cast assumes the single operation document is an IDraftOperationDocument;
-                // any other document type throws an InvalidCastException.
-                return ((IDraftOperationDocument)ScriptState.OperationDocuments[0]).PrimaryObjectID;
+                // any other document type throws an InvalidCastException. An ID of 0 names none.
+                decimal id = ((IDraftOperationDocument)ScriptState.OperationDocuments[0]).PrimaryObjectID;
+                return id == 0 ? (decimal?)null : id;
             }
         }
 		#endregion
@@ -144,6 +146,12 @@ namespace QUARATOR.CardFile.Applications.Activities
             else if (ScriptState.OperationDocuments.Count > 1)
             {
                 ScriptState.AddError("OPERDOC004", ScriptState.OPID.ToString());
+                Terminate();
+            }
+            else if (CardSourceDocID == null && (NewCardSourceDocTypeID == null || NewCardSourceDocTypeID.Value == null))
+            {
+                // The document names no source document, so one is created, of the type the step names.
+                ScriptState.AddError("ERROR_PARAMS", "Не задан параметр 'ТипСоздаваемогоОбъекта'");
                 Terminate();
             }
             // Only CreateAndSelect and AutoCreateAndSelect are accepted. A missing mode counts as
@@ -179,6 +187,20 @@ namespace QUARATOR.CardFile.Applications.Activities
             // The view model reads WorkMode and the source document ID and type through this
             // activity, so it depends on the single-document check above.
             return new RCardSourceDocViewModel(this);
+        }
+
+        /// <summary>
+        /// In the automatic mode the document is saved and selected without the user once OK is
+        /// allowed; otherwise the screen waits for the user.
+        /// </summary>
+        protected override void OnFinallyStarted()
+        {
+            base.OnFinallyStarted();
+            RCardSourceDocViewModel model = ViewModel as RCardSourceDocViewModel;
+            if (WorkMode == QUARATOR.Core.WorkModeType.AutoCreateAndSelect && model != null && model.OkCommand.CanExecute(null))
+            {
+                model.OkCommand.Execute(null);
+            }
         }
         #endregion
     }

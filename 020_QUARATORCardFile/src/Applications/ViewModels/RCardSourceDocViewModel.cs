@@ -1,4 +1,5 @@
 using QUARATOR.Activity.Core;
+using QUARATOR.Business.BankOperation;
 using QUARATOR.Business.Card;
 using QUARATOR.BusinessFactory;
 using QUARATOR.CardFile.Applications.Activities;
@@ -9,8 +10,9 @@ namespace QUARATOR.CardFile.Applications.ViewModels
 {
     /// <summary>
     /// Model of the screen of a card source document that the operation creates and selects: the
-    /// document of the operation's only document, saved on OK; in the automatic mode it is saved
-    /// and selected without the user.
+    /// document of the operation's only document, or a new one of the type the step names, saved
+    /// on OK and named by the operation's document; in the automatic mode it is saved and selected
+    /// without the user.
     /// </summary>
     public class RCardSourceDocViewModel : RBaseEditablePhaseViewModel
     {
@@ -34,7 +36,7 @@ namespace QUARATOR.CardFile.Applications.ViewModels
 
         /// <summary>
         /// The source document that the operation's document names, of the type chosen when it
-        /// was created.
+        /// was created; while it names none, a new one of the operation's document.
         /// </summary>
         public RBaseCardOperationSourceDoc SourceDoc
         {
@@ -44,6 +46,18 @@ namespace QUARATOR.CardFile.Applications.ViewModels
                 {
                     sourceDoc = RBusinessObjectFactory.Current.GetObject(CardSourceDocActivity.CardSourceDocID.Value,
                         CardSourceDocActivity.CardSourceDocTypeID) as RBaseCardOperationSourceDoc;
+                }
+                else if (sourceDoc == null)
+                {
+                    sourceDoc = RBusinessObjectFactory.Current.CreateObject(CardSourceDocActivity.CardSourceDocTypeID) as RBaseCardOperationSourceDoc;
+                    sourceDoc.New = true;
+                    sourceDoc.OperationDocumentID = ScriptState.OperationDocuments[0].ID;
+                    // The card part comes with the kind of document chosen.
+                    sourceDoc.PropertyChanged += (sender, e) =>
+                    {
+                        if (e.PropertyName == "Classifier")
+                            RaisePropertyChanged(() => ExtendedCardSourceDoc);
+                    };
                 }
                 return sourceDoc;
             }
@@ -61,15 +75,6 @@ namespace QUARATOR.CardFile.Applications.ViewModels
             }
         }
 
-        protected override void OnInitialize()
-        {
-            base.OnInitialize();
-            if (CardSourceDocActivity.WorkMode == QUARATOR.Core.WorkModeType.AutoCreateAndSelect)
-            {
-                OnOkCommand();
-            }
-        }
-
         protected override bool OnCanOkCommand()
         {
             return base.OnCanOkCommand() && SourceDoc != null;
@@ -80,6 +85,14 @@ namespace QUARATOR.CardFile.Applications.ViewModels
             if (SourceDoc.NeedToSave)
             {
                 SourceDoc.Save(provider);
+            }
+            // A document created here is named by the operation's document.
+            if (CardSourceDocActivity.CardSourceDocID == null)
+            {
+                IOperationDocument document = ScriptState.OperationDocuments[0];
+                document.PrimaryObjectID = SourceDoc.ID;
+                document.PrimaryObjectBaseTypeID = SourceDoc.TypeID;
+                document.Save(provider);
             }
             base.VirtOnSave(provider, okCommandParam);
         }
