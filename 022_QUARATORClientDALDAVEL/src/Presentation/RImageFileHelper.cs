@@ -393,6 +393,54 @@ namespace QUARATOR.Client.DALDAVEL.Presentation
 		}
 		
         /// <summary>
+        /// Records the controller's decision on a file; the view's decision column reads the list
+        /// again.
+        /// </summary>
+        public void SetControllerAction(RFileObject file, ControllerDocAttachedFilesAction action)
+        {
+            ControllerActionList[file] = action;
+            RaisePropertyChanged(() => ControllerActionList);
+        }
+
+        /// <summary>
+        /// Adds the file read from disk to a document's files as a new one, which PrepareToSave
+        /// makes Added.
+        /// </summary>
+        public RFileObject AddFile(ROwnerFileObjectCollection attachedFiles, string fileName)
+        {
+            RFileObject file = new RFileObject { New = true };
+            file.LoadFile(fileName);
+            file.ApplicationState = RFileObjectStates.New;
+            attachedFiles.Add(file);
+            return file;
+        }
+
+        /// <summary>
+        /// Adds the file read from disk in place of a document's file: a new file is dropped, a
+        /// stored one becomes Updated, whose link PrepareToSave closes.
+        /// </summary>
+        public RFileObject ReplaceFile(ROwnerFileObjectCollection attachedFiles, RFileObject file, string fileName)
+        {
+            RFileObject replacement = AddFile(attachedFiles, fileName);
+            if (file.ApplicationState == RFileObjectStates.New)
+                attachedFiles.Remove(file);
+            else
+                file.ApplicationState = RFileObjectStates.Updated;
+            return replacement;
+        }
+
+        /// <summary>
+        /// A new file is dropped; a stored one becomes Deleted, which PrepareToSave marks deleted.
+        /// </summary>
+        public void DeleteFile(ROwnerFileObjectCollection attachedFiles, RFileObject file)
+        {
+            if (file.ApplicationState == RFileObjectStates.New)
+                attachedFiles.Remove(file);
+            else
+                file.ApplicationState = RFileObjectStates.Deleted;
+        }
+
+        /// <summary>
         /// This returns null when the file has no entry or the entry holds null. Callers must check
         /// before encoding.
         /// </summary>

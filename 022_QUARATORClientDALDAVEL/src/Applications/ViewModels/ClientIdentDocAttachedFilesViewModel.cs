@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Windows.Input;
+using Microsoft.Win32;
 using QUARATOR.Activity.Core;
 using QUARATOR.Activity.OperationEngine;
 using QUARATOR.Business.Client;
@@ -97,6 +98,11 @@ namespace QUARATOR.Client.DALDAVEL.Applications.ViewModels
         /// Признак отображения поля "формат"
         /// </summary>
         private bool showFileMode;
+
+        /// <summary>
+        /// Выбранный файл
+        /// </summary>
+        private RFileObject selectedFile;
 
         #endregion
 
@@ -302,6 +308,62 @@ namespace QUARATOR.Client.DALDAVEL.Applications.ViewModels
                 }
                 return this.allFiles;
             }
+        }
+
+        /// <summary>
+        /// The file selected among the document's files, which the file commands act on.
+        /// </summary>
+        public RFileObject SelectedFile
+        {
+            get
+            {
+                return this.selectedFile;
+            }
+            set
+            {
+                this.selectedFile = value;
+                RaisePropertyChanged(() => this.SelectedFile);
+            }
+        }
+
+        /// <summary>
+        /// In the edit mode: adds a file chosen on disk to the selected document.
+        /// </summary>
+        public ICommand AddFileCommand
+        {
+            get { return new RDelegateCommand(() => this.WithChosenFile(name => this.ImageHelper.AddFile(this.AllFiles, name)), this.CanEditFiles); }
+        }
+
+        /// <summary>
+        /// In the edit mode: puts a file chosen on disk in place of the selected one.
+        /// </summary>
+        public ICommand ReplaceFileCommand
+        {
+            get { return new RDelegateCommand(() => this.WithChosenFile(name => this.ImageHelper.ReplaceFile(this.AllFiles, this.SelectedFile, name)), this.CanChangeSelectedFile); }
+        }
+
+        /// <summary>
+        /// In the edit mode: deletes the selected file.
+        /// </summary>
+        public ICommand DeleteFileCommand
+        {
+            get { return new RDelegateCommand(() => this.ImageHelper.DeleteFile(this.AllFiles, this.SelectedFile), this.CanChangeSelectedFile); }
+        }
+
+        /// <summary>
+        /// In the controller's mode: approves the action on the selected file.
+        /// </summary>
+        public ICommand ApproveFileCommand
+        {
+            get { return new RDelegateCommand(() => this.ImageHelper.SetControllerAction(this.SelectedFile, ControllerDocAttachedFilesAction.Approve), this.CanDecideOnSelectedFile); }
+        }
+
+        /// <summary>
+        /// In the controller's mode: rejects the action on the selected file.
+        /// </summary>
+        public ICommand RejectFileCommand
+        {
+            get { return new RDelegateCommand(() => this.ImageHelper.SetControllerAction(this.SelectedFile, ControllerDocAttachedFilesAction.Cancel), this.CanDecideOnSelectedFile); }
         }
 
         /// <summary>
@@ -637,6 +699,45 @@ namespace QUARATOR.Client.DALDAVEL.Applications.ViewModels
                 }
                 return this.editImagesFileCommand;
             }
+        }
+
+        private bool CanEditFiles()
+        {
+            return this.ImageHelper.WorkMode == ImageFilesWorkModes.Edit && !this.IsReadOnly && this.AllFiles != null;
+        }
+
+        /// <summary>
+        /// A file whose deletion or replacement is pending is not changed again.
+        /// </summary>
+        private bool CanChangeSelectedFile()
+        {
+            return this.CanEditFiles() && this.SelectedFile != null &&
+                this.SelectedFile.ApplicationState != RFileObjectStates.Deleted && this.SelectedFile.ApplicationState != RFileObjectStates.Updated;
+        }
+
+        /// <summary>
+        /// The controller decides on the files that Validate asks a decision for.
+        /// </summary>
+        private bool CanDecideOnSelectedFile()
+        {
+            return this.ImageHelper.WorkMode == ImageFilesWorkModes.Controller && this.SelectedFile != null &&
+                (this.SelectedFile.ApplicationState == RFileObjectStates.New || this.SelectedFile.ApplicationState == RFileObjectStates.Deleted ||
+                 this.SelectedFile.ApplicationState == RFileObjectStates.Updated);
+        }
+
+        /// <summary>
+        /// Asks for a file in the step's load folder, of the step's extensions (listed with a comma),
+        /// and passes the one chosen on.
+        /// </summary>
+        private void WithChosenFile(Action<string> action)
+        {
+            OpenFileDialog dialog = new OpenFileDialog();
+            if (this.ImageHelper.LoadDirectory != null)
+                dialog.InitialDirectory = this.ImageHelper.LoadDirectory.FullName;
+            if (!string.IsNullOrEmpty(this.ImageHelper.AvailableFileExtensions))
+                dialog.Filter = "Изображения|*." + string.Join(";*.", this.ImageHelper.AvailableFileExtensions.Split(',').Select(e => e.Trim(' ', '.', '*')));
+            if (dialog.ShowDialog() == true)
+                action(dialog.FileName);
         }
 
         /// <summary>
