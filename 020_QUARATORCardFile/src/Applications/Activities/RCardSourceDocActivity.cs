@@ -148,12 +148,6 @@ namespace QUARATOR.CardFile.Applications.Activities
                 ScriptState.AddError("OPERDOC004", ScriptState.OPID.ToString());
                 Terminate();
             }
-            else if (CardSourceDocID == null && (NewCardSourceDocTypeID == null || NewCardSourceDocTypeID.Value == null))
-            {
-                // The document names no source document, so one is created, of the type the step names.
-                ScriptState.AddError("ERROR_PARAMS", "Не задан параметр 'ТипСоздаваемогоОбъекта'");
-                Terminate();
-            }
             // Only CreateAndSelect and AutoCreateAndSelect are accepted. A missing mode counts as
             // CreateAndSelect because of the getter default, so it passes this check.
             if (WorkModeID.Value != (int)QUARATOR.Core.WorkModeType.CreateAndSelect &&
