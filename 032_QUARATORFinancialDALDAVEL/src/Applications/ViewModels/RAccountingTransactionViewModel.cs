@@ -827,6 +827,61 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.ViewModels
 				(this.SelectedTransaction.Role == AccountingTransactionRole.ReverseTransaction));
 		}
 
+		/// <summary>
+		/// Выбор счета по дебету, кредиту и курсовой разнице корректирующей проводки; the sum keeps
+		/// its amount in the chosen account's currency, as the memorial order's account selection does.
+		/// </summary>
+		public ICommand SelectDebitCommand
+		{
+			get
+			{
+				return new RDelegateCommand(
+						() => { this.SelectAccount(account => { this.SelectedTransaction.PrimaryTransaction.DebitSum = new RSum(account.Currency) { Amount = this.SelectedTransaction.DebitSumAmount }; this.SelectedTransactionDebit = account; }); },
+						() => { return this.SelectedTransactionIsAdjustment; });
+			}
+		}
+
+		public ICommand SelectCreditCommand
+		{
+			get
+			{
+				return new RDelegateCommand(
+						() => { this.SelectAccount(account => { this.SelectedTransaction.PrimaryTransaction.CreditSum = new RSum(account.Currency) { Amount = this.SelectedTransaction.CreditSumAmount }; this.SelectedTransactionCredit = account; }); },
+						() => { return this.SelectedTransactionIsAdjustment; });
+			}
+		}
+
+		public ICommand SelectExchangeDifferenceCommand
+		{
+			get
+			{
+				return new RDelegateCommand(
+						() => { this.SelectAccount(account => { this.SelectedTransaction.PrimaryTransaction.ExchangeRateDifferenceSum = new RSum(account.Currency); this.SelectedTransactionExchangeDifference = account; }); },
+						() => { return this.SelectedTransactionIsAdjustment && this.SelectedTransaction.ExchangeDifferenceIsEnabled; });
+			}
+		}
+
+		/// <summary>
+		/// Runs the account selection and hands the chosen account on; a cancelled or empty choice
+		/// changes nothing.
+		/// </summary>
+		private void SelectAccount(Action<IBaseAccount> setAccount)
+		{
+			RNamedNullableValueListBase operationParameters = new RNamedNullableValueList();
+			operationParameters.Add(new RNamedNullableValue("SelectObject", new BoolWrapper(true)));
+			ExecuteTypicalOperation(TypicalOperationSystemName.SelectAccount, operationParameters, sender =>
+			{
+				if (sender.Result.Status == ActivityResultStatus.Succeeded)
+				{
+					decimal accountID = Convert.ToDecimal(((IBankOperationResult)sender.Result.ResultObject).Value ?? 0);
+					if (accountID > 0)
+					{
+						setAccount(RBusinessObjectFactory.Current.GetObject(accountID, typeof(IBaseAccount)) as IBaseAccount);
+					}
+				}
+			});
+		}
+
 		#endregion
 	}
 }
