@@ -23,6 +23,12 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.Activities
         {
         }
 
+        /// <summary>
+        /// Имя услуги оформления, выбранной на шаге
+        /// </summary>
+        [ActivityParameter(AlternativeName = "ИмяУслугиОформления")]
+        public StringWrapper ServiceName { get; set; }
+
         #region Выполнение действия
 
         protected override IViewModel OnGetViewModel()

@@ -1,4 +1,6 @@
 using QUARATOR.Activity.Core;
+using QUARATOR.Business.Payment;
+using QUARATOR.Payment.DALDAVEL.Applications.Activities;
 using QUARATOR.ViewModel.Core;
 
 namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
@@ -8,9 +10,37 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
     /// </summary>
     public class CashOrderPaymentSourceDocViewModel : RBaseEditablePhaseViewModel
     {
+        private RClientSourceDoc sourceDoc;
+
         public CashOrderPaymentSourceDocViewModel(IActivity activity)
             : base(activity)
         {
+        }
+
+        /// <summary>
+        /// Документ клиента по операции: the one the operation document names, loaded as the cash
+        /// operation loads it (a new one where the load fails), or a new one where there is none yet
+        /// </summary>
+        public RClientSourceDoc SourceDoc
+        {
+            get
+            {
+                if (sourceDoc == null)
+                {
+                    decimal? documentID = ((CashOrderPaymentSourceDocActivity)Activity).OperationDocumentID;
+                    if (documentID.HasValue)
+                    {
+                        sourceDoc = new RClientSourceDoc(documentID.Value);
+                        sourceDoc.IsCreateNewIfLoadFail = true;
+                        sourceDoc.Load();
+                    }
+                    else
+                    {
+                        sourceDoc = new RClientSourceDoc(true);
+                    }
+                }
+                return sourceDoc;
+            }
         }
     }
 }
