@@ -18,6 +18,9 @@ namespace QUARATOR.Controls.Xaml
         public static readonly DependencyProperty FractionPartProperty = DependencyProperty.Register("FractionPart", typeof(int), typeof(RNumberTextBox),
             new FrameworkPropertyMetadata(2, OnFractionPartChanged));
 
+        public static readonly DependencyProperty IsCorrectProperty = DependencyProperty.Register("IsCorrect", typeof(bool), typeof(RNumberTextBox),
+            new FrameworkPropertyMetadata(false, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
+
         public static readonly RoutedEvent ValueChangedEvent = EventManager.RegisterRoutedEvent("ValueChanged", RoutingStrategy.Bubble,
             typeof(NumberChangedRoutedEventHandler), typeof(RNumberTextBox));
 
@@ -27,6 +30,15 @@ namespace QUARATOR.Controls.Xaml
         {
             get { return (decimal?)GetValue(ValueProperty); }
             set { SetValue(ValueProperty, value); }
+        }
+
+        /// <summary>
+        /// True while the text holds a number; an empty or unreadable text is not correct.
+        /// </summary>
+        public bool IsCorrect
+        {
+            get { return (bool)GetValue(IsCorrectProperty); }
+            set { SetValue(IsCorrectProperty, value); }
         }
 
         public int FractionPart
@@ -71,7 +83,9 @@ namespace QUARATOR.Controls.Xaml
         protected override void OnTextChanged(TextChangedEventArgs e)
         {
             decimal? value;
-            if (TryParse(Text, out value) && value != Value)
+            bool parsed = TryParse(Text, out value);
+            IsCorrect = parsed && value.HasValue;
+            if (parsed && value != Value)
             {
                 m_IsTextChanging = true;
                 try
