@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Windows;
+using System.Windows.Input;
 
 using QUARATOR.Business.Core.AdditionalInfo;
 using QUARATOR.Business.TypeManager;
@@ -12,8 +13,8 @@ using QUARATOR.View.Core;
 namespace QUARATOR.ViewModel.Core
 {
 	/// <summary>
-	/// Модель представления значения дополнительного атрибута в AttributeValueViewer: значение
-	/// и его вложенные значения (по порядку сортировки атрибутов)
+	/// Модель представления значения дополнительного атрибута в AttributeValueViewer: значение,
+	/// его вложенные значения (по порядку сортировки атрибутов) и добавление элемента списка
 	/// </summary>
 	internal class AttributeValueViewModel : ObservableObject
 	{
@@ -22,6 +23,7 @@ namespace QUARATOR.ViewModel.Core
 		private AttributeValueViewModel m_Parent;
 		private AttributeValueViewModelCollection m_ChildItems;
 		private bool m_IsReadOnly;
+		private RDelegateCommand m_AddNewItemCommand;
 
 		/// <summary>
 		/// В список добавлен новый элемент (родитель, новый элемент)
@@ -173,6 +175,42 @@ namespace QUARATOR.ViewModel.Core
 		public void SetEmptyChildItems()
 		{
 			m_ChildItems = new AttributeValueViewModelCollection();
+		}
+
+		/// <summary>
+		/// Добавить элемент в список значений
+		/// </summary>
+		public ICommand AddNewItemCommand
+		{
+			get
+			{
+				if (m_AddNewItemCommand == null)
+				{
+					m_AddNewItemCommand = new RDelegateCommand(AddNewItem, () => m_AttributeValue is IAttributeListValue && !IsReadOnly);
+				}
+
+				return m_AddNewItemCommand;
+			}
+		}
+
+		public void AddNewItem()
+		{
+			IAttributeListValue list = m_AttributeValue as IAttributeListValue;
+			if (list == null)
+			{
+				return;
+			}
+
+			// The items are read before the list grows, so the new item is added once.
+			AttributeValueViewModelCollection items = ChildItems;
+			AttributeValueViewModel newItem = CreateChild(list.AddNewItem());
+			items.Add(newItem);
+
+			Action<AttributeValueViewModel, AttributeValueViewModel> handler = AddNewItemEvent;
+			if (handler != null)
+			{
+				handler(this, newItem);
+			}
 		}
 
 		/// <summary>

@@ -232,8 +232,7 @@ public class RAttributeValueViewerActivity : QUARATOR.Activity.Core.RBasePhaseAc
         return view;
     }
     /// <summary>
-    /// Each group box goes to Grid row i; the grid must provide enough row definitions, otherwise
-    /// later boxes share the last row.
+    /// Each group box goes to Grid row i, a row of its own that shares the height with the others.
     /// </summary>
     private QUARATOR.View.Core.IView GetNoTabView() {
         QUARATOR.View.Core.RAttributeValueViewerNoTabView view = new QUARATOR.View.Core.RAttributeValueViewerNoTabView();
@@ -244,6 +243,7 @@ public class RAttributeValueViewerActivity : QUARATOR.Activity.Core.RBasePhaseAc
             groupBox.Header = attributeValueViewerParameter.Caption;
             QUARATOR.View.Core.AttributeValueViewer attrValueViewer = this.CreateAttributeValueViewer(attributeValueViewerParameter);
             groupBox.Content = attrValueViewer;
+            tabCntrl.RowDefinitions.Add(new System.Windows.Controls.RowDefinition());
             groupBox.SetValue(System.Windows.Controls.Grid.RowProperty, i);
             tabCntrl.Children.Add(groupBox);
         }
