@@ -180,6 +180,17 @@ namespace QUARATOR.Address.DALDAVEL
             return true;
 
         }
+
+        /// <summary>
+        /// Finds the reference book's addresses by the typed part of a name and offers them in a
+        /// new list, so the bound list shows them.
+        /// </summary>
+        private void FindAddressesButton_Click(object sender, RoutedEventArgs e)
+        {
+            searchResults = new QUARATOR.Collection.RStandardCollection();
+            searchResults.Load(SearchAddressesAdapter);
+            RaisePropertyChanged("SearchResults");
+        }
         #endregion Find Reference Book Address
 
         #region Reference book element selection
