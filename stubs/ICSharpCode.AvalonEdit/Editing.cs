@@ -12,5 +12,8 @@ namespace ICSharpCode.AvalonEdit.Editing
         }
 
         public TextDocument Document { get; set; }
+
+        /// <summary>Raised when the selection changes; nothing is selected here.</summary>
+        public event System.EventHandler SelectionChanged;
     }
 }
