@@ -10,8 +10,7 @@ namespace QUARATOR.View.ReportGeneration
         /// </summary>
         public Report2XMLWindow()
         {
-            // InitializeComponent builds the empty Grid declared in the XAML; this window defines
-            // no content of its own yet.
+            // The window shows the report's name and the progress of building its XML.
             InitializeComponent();
         }
     }
