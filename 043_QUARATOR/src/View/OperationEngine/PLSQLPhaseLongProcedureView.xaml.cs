@@ -14,8 +14,8 @@ namespace QUARATOR.View.OperationEngine
     public partial class PLSQLPhaseLongProcedureView : Core.RContentControl
     {
         /// <summary>
-        /// Builds the view from its XAML: a stack of two heading text blocks over a text box, none
-        /// of which this class sets itself.
+        /// Builds the view from its XAML: the phase's name and iteration, the progress, the threads
+        /// and the text box into which the activity writes the selected thread's log.
         /// </summary>
         public PLSQLPhaseLongProcedureView()
         {

@@ -15,8 +15,8 @@ namespace QUARATOR.View.OperationEngine
     public partial class PLSQLPhaseViewWithContinuation : Core.RContentControl
     {
         /// <summary>
-        /// Builds the view from its XAML, which declares no child content, so the control stays
-        /// empty until content is given from outside.
+        /// Builds the view from its XAML: the operation's and the phase's names, shown while the
+        /// procedure runs.
         /// </summary>
         public PLSQLPhaseViewWithContinuation()
         {
