@@ -25,7 +25,8 @@ namespace QUARATOR.Payment.DALDAVEL.Presentation
     public partial class CashCheckView : RContentControl
     {
         /// <summary>
-        /// Only loads the layout from the XAML, which holds a tab control with a single Result tab.
+        /// Only loads the layout from the XAML: the check's number, account, sum, cash symbol and
+        /// purpose on its Result tab.
         /// </summary>
         public CashCheckView()
         {
