@@ -15,6 +15,14 @@ namespace QUARATOR.ProviderService.DALDAVEL.Presentation
         }
 
         /// <summary>
+        /// The item chosen in the tree becomes the selected menu item.
+        /// </summary>
+        private void RecipientTreeView_SelectedItemChanged(object sender, RoutedPropertyChangedEventArgs<object> e)
+        {
+            SelectedTypicalMenuItem = e.NewValue as RTypicalMenuItem;
+        }
+
+        /// <summary>
         /// Registered without metadata, so the value is null until a list is assigned or bound.
         /// </summary>
         public static readonly DependencyProperty TypicalMenuItemsProperty = DependencyProperty.Register("TypicalMenuItems", typeof(RTypicalMenuItems), typeof(RTypicalMenuItemSelector));
