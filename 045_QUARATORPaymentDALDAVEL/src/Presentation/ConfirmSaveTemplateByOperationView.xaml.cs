@@ -9,7 +9,7 @@ namespace QUARATOR.Payment.DALDAVEL.Presentation
     {
         public ConfirmSaveTemplateByOperationView()
         {
-            // Loads an empty Grid; this view has no named elements.
+            // Loads the choice between the client and the agreement; this view has no named elements.
             InitializeComponent();
         }
     }

@@ -5,8 +5,8 @@ namespace QUARATOR.Payment.DALDAVEL.Presentation
     public partial class InformationMessageTemplateView : RContentControl
     {
         /// <summary>
-        /// The template markup holds only an empty Grid, so InitializeComponent here creates no
-        /// named controls.
+        /// The template markup shows the template's typical message, direction, recipient, service,
+        /// contact, subject and text; it names no controls.
         /// </summary>
         public InformationMessageTemplateView()
         {
