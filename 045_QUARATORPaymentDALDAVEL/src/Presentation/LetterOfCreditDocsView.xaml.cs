@@ -18,8 +18,8 @@ namespace QUARATOR.Payment.DALDAVEL.Presentation
 	public partial class LetterOfCreditDocsView : RContentControl
 	{
 		/// <summary>
-		/// Only loads the XAML layout, an empty grid; this view adds no code-behind behaviour of
-		/// its own.
+		/// Only loads the XAML layout, the letter of credit's documents; this view adds no
+		/// code-behind behaviour of its own.
 		/// </summary>
 		public LetterOfCreditDocsView()
 		{

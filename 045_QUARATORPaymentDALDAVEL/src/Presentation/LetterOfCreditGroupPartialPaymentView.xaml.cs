@@ -18,8 +18,8 @@ namespace QUARATOR.Payment.DALDAVEL.Presentation
 	public partial class LetterOfCreditGroupPartialPaymentView : RContentControl
 	{
 		/// <summary>
-		/// Only loads the XAML layout, an empty grid; this view adds no code-behind behaviour of
-		/// its own here.
+		/// Only loads the XAML layout, the credit's partial payment groups; this view adds no
+		/// code-behind behaviour of its own here.
 		/// </summary>
 		public LetterOfCreditGroupPartialPaymentView()
 		{

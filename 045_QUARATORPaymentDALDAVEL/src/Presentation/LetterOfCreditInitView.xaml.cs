@@ -18,8 +18,8 @@ namespace QUARATOR.Payment.DALDAVEL.Presentation
 	public partial class LetterOfCreditInitView : RContentControl
 	{
 		/// <summary>
-		/// Only loads the XAML layout with its four named radio buttons; no code-behind behaviour
-		/// is added here.
+		/// Only loads the XAML layout: the issuing and executing banks, this bank or another
+		/// by its BIC; no code-behind behaviour is added here.
 		/// </summary>
 		public LetterOfCreditInitView()
 		{

@@ -18,8 +18,8 @@ namespace QUARATOR.Payment.DALDAVEL.Presentation
 	public partial class LetterOfCreditView : RContentControl
 	{
 		/// <summary>
-		/// Only loads the XAML layout with its five named radio buttons; no code-behind behaviour
-		/// is added.
+		/// Only loads the XAML layout: the letter of credit, its payer, recipient, banks and
+		/// documents; no code-behind behaviour is added.
 		/// </summary>
 		public LetterOfCreditView()
 		{
