@@ -28,13 +28,12 @@ namespace QUARATOR.Payment.DALDAVEL.Presentation
     public partial class MigomBankSettlementView : RContentControl
     {
         /// <summary>
-        /// The markup holds only an empty Grid, so this form exposes no named controls for code to
-        /// address.
+        /// The markup lists the agreement pairs to settle, each with its mark; this form exposes no
+        /// named controls for code to address.
         /// </summary>
         public MigomBankSettlementView()
         {
-            // Loads the markup, which sets the content to the empty Grid; nothing else is created
-            // here.
+            // Loads the markup; nothing else is created here.
             InitializeComponent();
         }
 
