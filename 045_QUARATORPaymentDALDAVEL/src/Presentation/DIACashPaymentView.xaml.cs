@@ -32,8 +32,8 @@ namespace QUARATOR.Payment.DALDAVEL.Presentation
     public partial class DIACashPaymentView : RContentControl
     {
         /// <summary>
-        /// Tabbed screen with tabs named Main, Recipient, DIARecipient, AddInfo and Result; only
-        /// Main holds a field in its markup.
+        /// Tabbed screen with tabs named Main, Recipient, DIARecipient, AddInfo and Result, each
+        /// bound to the payment the view model holds.
         /// </summary>
         public DIACashPaymentView()
         {

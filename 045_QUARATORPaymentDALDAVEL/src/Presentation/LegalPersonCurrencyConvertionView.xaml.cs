@@ -26,8 +26,8 @@ namespace QUARATOR.Payment.DALDAVEL.Presentation
     public partial class LegalPersonCurrencyConvertionView : RContentControl
     {
         /// <summary>
-        /// The form holds only named controls with no bindings or handlers in its markup, so any
-        /// behaviour has to be attached after construction.
+        /// The form's markup binds the legal person, the accounts, currencies, sums and courses of the
+        /// conversion to the view model; it has no handlers.
         /// </summary>
         public LegalPersonCurrencyConvertionView()
         {
