@@ -19,8 +19,8 @@ namespace QUARATOR.ProviderService.DALDAVEL.Presentation
     public partial class RTypicalNotificationEditView
     {
         /// <summary>
-        /// The layout is an empty Grid, so this call creates no named elements. Anything this view
-        /// shows must be added in the XAML or in code.
+        /// The layout binds the typical notification's event, form, channel, sending and keeping
+        /// modes and report to the view model; it names no elements.
         /// </summary>
         public RTypicalNotificationEditView()
         {
