@@ -141,6 +141,11 @@ namespace QUARATOR.Controls.Xaml
             }
         }
 
+        static RDataGrid()
+        {
+            DefaultStyleKeyProperty.OverrideMetadata(typeof(RDataGrid), new FrameworkPropertyMetadata(typeof(RDataGrid)));
+        }
+
         public RDataGrid()
         {
             VerticalScrollBarInterval = 33;
