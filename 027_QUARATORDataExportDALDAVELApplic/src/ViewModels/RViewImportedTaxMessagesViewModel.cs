@@ -3,9 +3,9 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
-using System.Xml.Linq;
 using QUARATOR.Activity.Core;
 using QUARATOR.Common;
+using QUARATOR.Core;
 using QUARATOR.DataExport.DALDAVEL.Applications.Activities;
 using QUARATOR.View.Core;
 using QUARATOR.ViewModel.Core;
@@ -79,7 +79,7 @@ namespace QUARATOR.DataExport.DALDAVEL.Applications.ViewModels
 
         /// <summary>
         /// Текст выбранного сообщения, read in the windows-1251 code page the messages are written
-        /// in; XML is shown indented, as the file viewer shows it, other text as it is
+        /// in; XML is shown indented, other text as it is
         /// </summary>
         public string SelectedFileText
         {
@@ -89,15 +89,7 @@ namespace QUARATOR.DataExport.DALDAVEL.Applications.ViewModels
                 {
                     return string.Empty;
                 }
-                string text = File.ReadAllText(SelectedFile.FullName, Encoding.GetEncoding(1251));
-                try
-                {
-                    return XElement.Parse(text).ToString();
-                }
-                catch (Exception)
-                {
-                    return text;
-                }
+                return XMLHelper.FormatXml(File.ReadAllText(SelectedFile.FullName, Encoding.GetEncoding(1251)));
             }
         }
     }
