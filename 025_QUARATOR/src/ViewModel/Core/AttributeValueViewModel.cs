@@ -193,13 +193,9 @@ namespace QUARATOR.ViewModel.Core
 			}
 		}
 
-		public void AddNewItem()
+		private void AddNewItem()
 		{
-			IAttributeListValue list = m_AttributeValue as IAttributeListValue;
-			if (list == null)
-			{
-				return;
-			}
+			IAttributeListValue list = (IAttributeListValue)m_AttributeValue;
 
 			// The items are read before the list grows, so the new item is added once.
 			AttributeValueViewModelCollection items = ChildItems;
