@@ -30,7 +30,7 @@ namespace QUARATOR.ExternalSystem
 		/// <summary>
 		/// Сообщение формируется пользовательской функцией (процедурой): код способа -1
 		/// </summary>
-		CustomFunction = -1,
+		CustomFunction,
 
 		/// <summary>
 		/// Kept far from the real methods so that adding members never collides with it.
