@@ -112,9 +112,9 @@ namespace QUARATOR.ReportGeneration.MasterReport
             // The filter's Ok runs the report, as it refills a grid.
             FilterViewModel.NextEvent += (sender, e) => ExecuteCommand.Execute(null);
             RaisePropertyChanged("FilterViewModel");
-            // The filter is needed only when it is asked for or the parameters given are not enough;
-            // a step started to close the window ends as it starts.
-            if (showFilter == "ShowIfNecessary" && Errors.Count == 0 && !m_SqlCollection.Parameters.HasNotValidParameters
+            // The filter is needed only when it is asked for (1, "Show") or the parameters given are
+            // not enough; a step started to close the window ends as it starts.
+            if ((showFilter == "ShowIfNecessary" || showFilter == "NotShow" || showFilter == "2") && Errors.Count == 0 && !m_SqlCollection.Parameters.HasNotValidParameters
                 && Execute() && closeMasterWindowIfOk)
                 ((RBaseReportActivity)Activity).CloseThis = true;
         }
@@ -148,12 +148,13 @@ namespace QUARATOR.ReportGeneration.MasterReport
         }
 
         /// <summary>
-        /// The form named (else the first allowed output form) picks the export tool, ReportDir
-        /// names its output and ExportFormatString the file format (else the first one).
+        /// The form named (else the default allowed output form, or the first) picks the export tool,
+        /// ReportDir names its output ("Print" the printer) and ExportFormatString the file format
+        /// (else the first one); a saved file is opened when OpenSavedFile is set.
         /// </summary>
         private void Run(ProgressRefl progress)
         {
-            RReportForm form = ((RBaseReportActivity)Activity).EnabledFroms.FirstOrDefault(f =>
+            RReportForm form = ((RBaseReportActivity)Activity).EnabledFroms.OrderByDescending(f => f.IsDefault).FirstOrDefault(f =>
                 string.IsNullOrEmpty(TemplateFormName) ? f.IsXamlTable || f.IsFileTemplate : f.Name == TemplateFormName);
             if (form == null)
                 throw new Exception("Не найдена форма вывода \"" + TemplateFormName + "\"");
@@ -161,7 +162,7 @@ namespace QUARATOR.ReportGeneration.MasterReport
             Helper.GetConfigFileDirectory(Helper.ConfigReportDirName, out directory);
             string template = directory + form.TemplateFileName;
             ReportExportTool tool = new ReportTemplateView(form, directory).ExportTool;
-            ExportDirection direction = tool.ExportDirectionCollection.FirstOrDefault(d => string.IsNullOrEmpty(ReportDir) || d.Name == ReportDir);
+            ExportDirection direction = tool.ExportDirectionCollection.FirstOrDefault(d => string.IsNullOrEmpty(ReportDir) || d.Name == (ReportDir == "Print" ? "Printer" : ReportDir));
             ExportFormatType format = direction == null ? null : string.IsNullOrEmpty(ExportFormatString)
                 ? direction.ExportFormatTypeCollection.FirstOrDefault() : direction.ExportFormatTypeCollection.FindBy3CardRId(ExportFormatString);
             if (direction == null || (format == null && direction.TypeName == ExportDirection.DirectionType.File))
@@ -197,6 +198,8 @@ namespace QUARATOR.ReportGeneration.MasterReport
                 default:
                     throw new Exception("Для инструмента вывода \"" + tool.Name + "\" вывод \"" + direction.Name + "\" не поддерживается");
             }
+            if (OpenSavedFile && !progress.Error && direction.TypeName == ExportDirection.DirectionType.File && System.IO.File.Exists(SavePath))
+                System.Diagnostics.Process.Start(SavePath);
         }
     }
 }

@@ -40,7 +40,7 @@ namespace QUARATOR.ReportGeneration.ReportExec
       RBaseReportActivity repActivity = new RBaseReportActivity(ScriptState);
       repActivity.ReportNameBase = _reportName;
       if (param != null && param.ToString() == "Print")
-        repActivity.ReportDirBase = "Printer";
+        repActivity.ReportDirBase = "Print";
       repActivity.ParametersStringBase = string.Format("Договор={0};", _agreeId);
       repActivity.ShowFilterBase = _mode == Mode.Select ? "Show" : "ShowIfNecessary";
       Activity.AddChildActivity(repActivity);

@@ -149,7 +149,7 @@ namespace QUARATOR.ReportGeneration.ReportExec
       if (string.IsNullOrWhiteSpace(_reportName))
         repActivity.ReportNameBase = "ncd_g04_0017";
       if (param != null && param.ToString() == "Print")
-        repActivity.ReportDirBase = "Printer";
+        repActivity.ReportDirBase = "Print";
 
        // Parameters are written as "name=value;". Each date appears only when set, formatted
        // dd.MM.yyyy.
