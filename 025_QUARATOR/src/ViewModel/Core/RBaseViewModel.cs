@@ -31,7 +31,7 @@ namespace QUARATOR.ViewModel.Core
 		private string m_Title;
 		private bool m_IsLongAction;
 		private string m_LongActionText;
-		private ViewModelEditMode m_EditMode;
+		private ViewModelEditMode m_EditMode = ViewModelEditMode.None;
 		private OnEventHandler m_EventHandler;
 		private IEventManager m_EventManager;
 		private bool m_OperationEvents;

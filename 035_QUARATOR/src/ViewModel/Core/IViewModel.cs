@@ -9,7 +9,7 @@ using QUARATOR.Activity.Core;
 namespace QUARATOR.ViewModel.Core
 {
     /// <summary>
-    /// Mode a view model opens in; ViewObject is 0, so an unset value means read-only viewing.
+    /// Mode a view model opens in; a view model that sets none is in None, not read-only viewing.
     /// </summary>
     public enum ViewModelEditMode
     {
