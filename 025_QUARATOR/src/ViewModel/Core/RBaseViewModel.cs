@@ -306,8 +306,13 @@ namespace QUARATOR.ViewModel.Core
 			m_Result = result;
 		}
 
+		/// <summary>
+		/// Запустить дочернюю деятельность деятельности модели: её завершение передаётся деятельности
+		/// (OnTerminatingChildActivity), как и при запуске с ожиданием
+		/// </summary>
 		public void StartChildActivity(IActivity childActivity, IActivityParameters parameters)
 		{
+			m_Activity.AddChildActivity(childActivity);
 			childActivity.Start(parameters);
 		}
 
