@@ -55,16 +55,17 @@ namespace QUARATOR.Activity.Core.LongProcedure
         }
 
         /// <summary>
-        /// Пустое имя означает, что откатывать нечего.
+        /// По умолчанию откат выполняет та же процедура с теми же параметрами: направление она
+        /// получает признаком отката. Пустое имя означает, что откатывать нечего.
         /// </summary>
         protected virtual string GetRollbackProcedureName()
         {
-            return string.Empty;
+            return GetProcedureName();
         }
 
         protected virtual string GetRollbackProcedureParams()
         {
-            return string.Empty;
+            return GetProcedureParams();
         }
 
         protected virtual decimal? GetIdXaml()
