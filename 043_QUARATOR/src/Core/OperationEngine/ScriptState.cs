@@ -67,7 +67,7 @@ namespace QUARATOR.Core.OperationEngine
         /// </summary>
         /// <param name="bankOperation">Выполняемая операция.</param>
         /// <param name="phid">Номер этапа в операции.</param>
-        /// <param name="rollback">Признак отката (OPTP).</param>
+        /// <param name="rollback">Признак отката.</param>
         /// <param name="user">Сотрудник.</param>
         /// <param name="workstation">Рабочее место.</param>
         /// <param name="department">Подразделение.</param>
@@ -88,6 +88,14 @@ namespace QUARATOR.Core.OperationEngine
             IsHideUserInterface = hideUserInterface;
             SEID = seid;
             OPID = bankOperation != null ? bankOperation.ID : 0;
+            RBankOperation operation = bankOperation as RBankOperation;
+            if (operation != null)
+            {
+                PRID = operation.ParentOperationID;
+                OPID_EMID = operation.UserID;
+                OPID_OFID = operation.WorkPlaceID;
+                OPID_OWID = operation.OwnerDivisionID;
+            }
         }
 
         #endregion
@@ -124,7 +132,8 @@ namespace QUARATOR.Core.OperationEngine
         public bool IsHideUserInterface { get; private set; }
 
         /// <summary>
-        /// Группа типов банковских операций; задается тем, кто создает состояние.
+        /// Родительская операция (0 у операции, которая не дочерняя); сотрудник, рабочее место и
+        /// подразделение операции (OPID_EMID, OPID_OFID, OPID_OWID) - из загруженной операции.
         /// </summary>
         [DataMember]
         public decimal PRID { get; set; }
@@ -231,11 +240,25 @@ namespace QUARATOR.Core.OperationEngine
         public bool IsRollback { get { return Rollback; } }
 
         /// <summary>
-        /// Тип выполнения: 1 - откат, 0 - прямое выполнение.
+        /// Тип (типовая операция) выполняемой операции и тип (типовой этап) текущего этапа.
         /// </summary>
-        public long OPTP { get { return Rollback ? 1 : 0; } }
+        public long OPTP
+        {
+            get
+            {
+                RBankOperation operation = m_BankOperation as RBankOperation;
+                return operation != null ? operation.TypicalOperationID : 0;
+            }
+        }
 
-        public long PHTP { get { return OPTP; } }
+        public long PHTP
+        {
+            get
+            {
+                IBankPhase phase = Phase;
+                return phase != null && phase.TypicalPhase != null ? Convert.ToInt64(phase.TypicalPhase.ID) : 0;
+            }
+        }
 
         public bool Logging
         {
@@ -400,7 +423,7 @@ namespace QUARATOR.Core.OperationEngine
             fields[8] = EMID.ToString(CultureInfo.InvariantCulture);
             fields[9] = OFID.ToString(CultureInfo.InvariantCulture);
             fields[10] = OWID.ToString(CultureInfo.InvariantCulture);
-            fields[13] = OPTP.ToString(CultureInfo.InvariantCulture);
+            fields[13] = Rollback ? "1" : "0";
             fields[22] = "0";
             fields[23] = IsHideUserInterface ? "1" : "0";
             return string.Join(";", fields);

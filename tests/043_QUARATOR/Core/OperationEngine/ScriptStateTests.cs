@@ -1,4 +1,5 @@
 using NUnit.Framework;
+using QUARATOR.BankOperation;
 using QUARATOR.Activity.Core;
 using QUARATOR.Common;
 using QUARATOR.Core.OperationEngine;
@@ -41,6 +42,28 @@ namespace QUARATOR.Tests.Core.OperationEngine
             Assert.AreEqual("55", fields[5]);
             Assert.AreEqual("1", fields[13]);
             Assert.AreEqual("1", fields[23]);
+        }
+
+        [Test]
+        public void CodesOfTheStateAreThoseOfTheOperationAndTheRollbackStaysApart()
+        {
+            RBankOperation operation = new RBankOperation();
+            operation.New = true;
+            operation.TypicalOperationID = 501;
+            operation.ParentOperationID = 77;
+            operation.UserID = 8;
+            operation.WorkPlaceID = 9;
+            operation.OwnerDivisionID = 10;
+
+            ScriptState state = new ScriptState(operation, 3, true, null, null, null, new ActivityParameters(), true, null);
+
+            Assert.AreEqual(501, state.OPTP);
+            Assert.AreEqual(77m, state.PRID);
+            Assert.AreEqual(8m, state.OPID_EMID);
+            Assert.AreEqual(9m, state.OPID_OFID);
+            Assert.AreEqual(10m, state.OPID_OWID);
+            // The rollback flag stays in field 13, where StartForm reads it.
+            Assert.AreEqual("1", state.Serialize().Split(';')[13]);
         }
     }
 }
