@@ -31,7 +31,7 @@ namespace QUARATOR.ViewModel.Core
 		private string m_Title;
 		private bool m_IsLongAction;
 		private string m_LongActionText;
-		private ViewModelEditMode m_EditMode;
+		private ViewModelEditMode m_EditMode = ViewModelEditMode.None;
 		private OnEventHandler m_EventHandler;
 		private IEventManager m_EventManager;
 		private bool m_OperationEvents;
@@ -306,8 +306,13 @@ namespace QUARATOR.ViewModel.Core
 			m_Result = result;
 		}
 
+		/// <summary>
+		/// Запустить дочернюю деятельность деятельности модели: её завершение передаётся деятельности
+		/// (OnTerminatingChildActivity), как и при запуске с ожиданием
+		/// </summary>
 		public void StartChildActivity(IActivity childActivity, IActivityParameters parameters)
 		{
+			m_Activity.AddChildActivity(childActivity);
 			childActivity.Start(parameters);
 		}
 
