@@ -35,7 +35,7 @@ namespace QUARATOR.Controls.Xaml
         public static readonly DependencyProperty ExternalToolBarSourceProperty =
             DependencyProperty.Register("ExternalToolBarSource", typeof(ObservableCollection<object>), typeof(RDataGrid));
         public static readonly DependencyProperty DynamicContextMenuSourceProperty =
-            DependencyProperty.Register("DynamicContextMenuSource", typeof(ObservableCollection<object>), typeof(RDataGrid));
+            DependencyProperty.Register("DynamicContextMenuSource", typeof(ObservableCollection<object>), typeof(RDataGrid), new FrameworkPropertyMetadata(null, OnDynamicContextMenuSourceChanged));
         public static readonly DependencyProperty FilterFormProperty =
             DependencyProperty.Register("FilterForm", typeof(FrameworkElement), typeof(RDataGrid));
 
@@ -93,7 +93,10 @@ namespace QUARATOR.Controls.Xaml
             set { SetValue(ExternalToolBarSourceProperty, value); }
         }
 
-        /// <summary>Items the context menu is filled with each time it opens.</summary>
+        /// <summary>
+        /// Items of the context menu. They reach the menu when they are set, so the items that a
+        /// screen builds while the menu opens are the ones it shows; a grid with no menu gets one.
+        /// </summary>
         public ObservableCollection<object> DynamicContextMenuSource
         {
             get { return (ObservableCollection<object>)GetValue(DynamicContextMenuSourceProperty); }
@@ -156,6 +159,17 @@ namespace QUARATOR.Controls.Xaml
         static void OnShowContextMenuChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             ContextMenuService.SetIsEnabled(d, (bool)e.NewValue);
+        }
+
+        static void OnDynamicContextMenuSourceChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            RDataGrid grid = (RDataGrid)d;
+            if (grid.ContextMenu == null && e.NewValue != null)
+                grid.ContextMenu = new ContextMenu();
+            // The menu that shows the former items, or has none of its own, shows the new ones.
+            ContextMenu menu = grid.ContextMenu;
+            if (menu != null && (menu.ItemsSource != null ? menu.ItemsSource == e.OldValue : menu.Items.Count == 0))
+                menu.ItemsSource = (ObservableCollection<object>)e.NewValue;
         }
 
         void RDataGrid_ContextMenuOpening(object sender, ContextMenuEventArgs e)
