@@ -7,7 +7,7 @@ namespace QUARATOR.Controls.Xaml
 {
     /// <summary>
     /// Filters a collection view by the text typed in a text box: while the filter is on, only
-    /// the items whose displayed value contains the text are shown.
+    /// the items whose displayed value contains the text are shown. It is on from the start.
     /// </summary>
     public class RTextSearchFilter
     {
@@ -28,10 +28,11 @@ namespace QUARATOR.Controls.Xaml
             m_DisplayMemberPath = displayMemberPath;
             m_Comparison = ignoreCase ? StringComparison.CurrentCultureIgnoreCase : StringComparison.CurrentCulture;
             m_TextBox.TextChanged += TextBox_TextChanged;
+            IsFiltered = true;
         }
 
         /// <summary>
-        /// Turns the filter on the view on or off.
+        /// Turns the filter on the view on or off; typing narrows the view again once it is back on.
         /// </summary>
         public bool IsFiltered
         {
@@ -47,7 +48,6 @@ namespace QUARATOR.Controls.Xaml
                 }
                 else
                 {
-                    m_TextBox.TextChanged -= TextBox_TextChanged;
                     if (m_View.Filter != null && m_View.Filter.Method.Name == "FilterRegMetod")
                         m_View.Filter = null;
                 }
