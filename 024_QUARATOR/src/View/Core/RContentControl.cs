@@ -12,6 +12,8 @@ namespace QUARATOR.View.Core
 {
     /// <summary>
     /// Base of the activities' WPF views: an MDI child window whose data context is the view model.
+    /// The window takes the view model's title and visibility, and shows the view model's long
+    /// action as well as its own.
     /// </summary>
     public class RContentControl : RMdiChild, IView, INotifyPropertyChanged
     {
@@ -21,18 +23,35 @@ namespace QUARATOR.View.Core
         public static readonly DependencyProperty LongActionTextProperty = DependencyProperty.Register("LongActionText", typeof(string), typeof(RContentControl),
             new FrameworkPropertyMetadata(string.Empty, OnLongActionChanged));
 
+        private static readonly DependencyProperty ModelIsLongActionProperty = DependencyProperty.Register("ModelIsLongAction", typeof(bool), typeof(RContentControl),
+            new FrameworkPropertyMetadata(false, OnLongActionChanged));
+
+        private static readonly DependencyProperty ModelLongActionTextProperty = DependencyProperty.Register("ModelLongActionText", typeof(string), typeof(RContentControl),
+            new FrameworkPropertyMetadata(string.Empty, OnLongActionChanged));
+
+        /// <summary>
+        /// The view model's visibility; null while there is no view model, which leaves the view as it is.
+        /// </summary>
+        private static readonly DependencyProperty ModelVisibilityProperty = DependencyProperty.Register("ModelVisibility", typeof(object), typeof(RContentControl),
+            new FrameworkPropertyMetadata(null, (d, e) => { if (e.NewValue is Visibility) ((UIElement)d).Visibility = (Visibility)e.NewValue; }));
+
         private IAddChild m_ViewContainer;
         private LongActionAdorner m_LongActionAdorner;
 
         public RContentControl()
         {
             DataContextChanged += (s, e) => RaisePropertyChanged("DataContext");
+            SetBinding(TitleProperty, new System.Windows.Data.Binding("Title") { TargetNullValue = string.Empty });
+            SetBinding(ModelVisibilityProperty, "Visibility");
+            SetBinding(ModelIsLongActionProperty, "IsLongAction");
+            SetBinding(ModelLongActionTextProperty, "LongActionText");
         }
 
         public event PropertyChangedEventHandler PropertyChanged;
 
         /// <summary>
-        /// While true the view shows its busy state with LongActionText as the message.
+        /// While true the view shows its busy state with LongActionText as the message; the view
+        /// model's long action, with its own text, shows the same.
         /// </summary>
         public bool IsLongAction
         {
@@ -93,7 +112,7 @@ namespace QUARATOR.View.Core
 
         private void UpdateLongActionState()
         {
-            bool busy = IsLongAction;
+            bool busy = IsLongAction || (bool)GetValue(ModelIsLongActionProperty);
             Cursor = busy ? Cursors.Wait : null;
             IsHitTestVisible = !busy;
             AdornerLayer layer = AdornerLayer.GetAdornerLayer(this);
@@ -130,7 +149,7 @@ namespace QUARATOR.View.Core
             {
                 Rect bounds = new Rect(m_View.RenderSize);
                 drawingContext.DrawRectangle(new SolidColorBrush(Color.FromArgb(0x80, 0xFF, 0xFF, 0xFF)), null, bounds);
-                string text = m_View.LongActionText;
+                string text = (bool)m_View.GetValue(ModelIsLongActionProperty) ? (string)m_View.GetValue(ModelLongActionTextProperty) : m_View.LongActionText;
                 if (string.IsNullOrEmpty(text))
                     return;
                 FormattedText formatted = new FormattedText(text, CultureInfo.CurrentUICulture, m_View.FlowDirection,

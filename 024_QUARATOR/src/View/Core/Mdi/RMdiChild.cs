@@ -44,6 +44,7 @@ namespace QUARATOR.View.Core.Mdi
         {
             FocusableProperty.OverrideMetadata(typeof(RMdiChild), new FrameworkPropertyMetadata(false));
             KeyboardNavigation.TabNavigationProperty.OverrideMetadata(typeof(RMdiChild), new FrameworkPropertyMetadata(KeyboardNavigationMode.Cycle));
+            VisibilityProperty.OverrideMetadata(typeof(RMdiChild), new FrameworkPropertyMetadata(Visibility.Visible, OnVisibilityChanged));
         }
 
         /// <summary>
@@ -135,13 +136,15 @@ namespace QUARATOR.View.Core.Mdi
         }
 
         /// <summary>
-        /// Shows the child in a window of its own.
+        /// Shows the child in a window of its own; the window of a child that is not visible stays
+        /// hidden until the child is.
         /// </summary>
         public void Show()
         {
             if (m_HostWindow == null)
                 Attach(false);
-            m_HostWindow.Show();
+            if (Visibility == Visibility.Visible)
+                m_HostWindow.Show();
         }
 
         /// <summary>
@@ -336,6 +339,20 @@ namespace QUARATOR.View.Core.Mdi
             RMdiChild child = (RMdiChild)d;
             if (child.m_HostWindow != null)
                 child.m_HostWindow.Title = (string)e.NewValue;
+        }
+
+        /// <summary>
+        /// The window follows the child's visibility; a dialog's is left, as hiding it would end it.
+        /// </summary>
+        private static void OnVisibilityChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            RMdiChild child = (RMdiChild)d;
+            if (child.m_HostWindow == null || child.m_IsModal)
+                return;
+            if ((Visibility)e.NewValue == Visibility.Visible)
+                child.m_HostWindow.Show();
+            else
+                child.m_HostWindow.Hide();
         }
 
         private static void OnResizeChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
