@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.ComponentModel;
 using System.Globalization;
 using System.Linq;
 using System.Windows.Forms;
@@ -10,8 +11,10 @@ using QUARATOR.Activity.Core;
 using QUARATOR.Business.TypeManager.Report;
 using QUARATOR.Collection;
 using QUARATOR.Core;
+using QUARATOR.CoreActivities.DataGrid;
 using QUARATOR.TypeManager;
 using QUARATOR.TypeManager.Report;
+using QUARATOR.ViewModel.Core;
 using WpfBinding = System.Windows.Data.Binding;
 using WpfDataGridBoundColumn = System.Windows.Controls.DataGridBoundColumn;
 using WpfDataGridColumn = System.Windows.Controls.DataGridColumn;
@@ -22,7 +25,9 @@ namespace QUARATOR.Controls.Xaml
     /// Windows Forms report grid: hosts an rDataGridView bound to the report's rows, builds its
     /// columns from the report's table form or from WPF column descriptions, keeps SelectedItems
     /// and SelectedItem in step with the selected rows, runs RowDoubleClickCommand on a row
-    /// double click and hands its column layout to the user settings as XML.
+    /// double click and hands its column layout to the user settings as XML. Over the rows stands
+    /// a toolbar of the items, refresh and filter commands handed in; the context menu shows the
+    /// items handed in, which the screen's view model (the DataContext) builds anew as it opens.
     /// </summary>
     public class RDataGridView : UserControl
     {
@@ -31,6 +36,7 @@ namespace QUARATOR.Controls.Xaml
         private IEnumerable m_ItemsSource;
         private ObservableCollectionAdv<object> m_SelectedItems = new ObservableCollectionAdv<object>();
         private bool m_InnerSelect;
+        private readonly ToolStrip m_ToolBar = new ToolStrip { Dock = DockStyle.Top, Visible = false };
 
         public RDataGridView()
         {
@@ -42,7 +48,88 @@ namespace QUARATOR.Controls.Xaml
             dataGridView.ReadOnly = true;
             dataGridView.SelectionChanged += dataGridView_SelectionChanged;
             dataGridView.CellDoubleClick += dataGridView_CellDoubleClick;
+            dataGridView.ContextMenuStrip = new ContextMenuStrip();
+            dataGridView.ContextMenuStrip.Opening += ContextMenu_Opening;
+            dataGridView.ContextMenuStrip.Closed += ContextMenu_Closed;
             Controls.Add(dataGridView);
+            Controls.Add(m_ToolBar);
+        }
+
+        /// <summary>
+        /// The toolbar of what the screen has handed in by the time the grid is shown: its toolbar
+        /// items, then the refresh and filter commands.
+        /// </summary>
+        protected override void OnLoad(System.EventArgs e)
+        {
+            base.OnLoad(e);
+            m_ToolBar.Items.Clear();
+            if (ExternalToolBarSource != null)
+                m_ToolBar.Items.AddRange(CreateItems(ExternalToolBarSource));
+            AddButton("Обновить", RefreshCommand);
+            AddButton("Фильтр", ShowFilterCommand);
+            m_ToolBar.Visible = m_ToolBar.Items.Count > 0;
+        }
+
+        private void AddButton(string text, RDelegateCommand command)
+        {
+            if (command != null)
+                m_ToolBar.Items.Add(text, null, (s, e) => { if (command.CanExecute(null)) command.Execute(null); });
+        }
+
+        /// <summary>
+        /// Strip items of the view model's menu items: a separator, or the caption (the hint where
+        /// there is none) with the items under it, enabled as the item is, that runs its command.
+        /// </summary>
+        private static ToolStripItem[] CreateItems(IEnumerable items)
+        {
+            List<ToolStripItem> result = new List<ToolStripItem>();
+            foreach (IViewModelMenuItem item in items.OfType<IViewModelMenuItem>())
+            {
+                if (item.IsSeparator)
+                {
+                    result.Add(new ToolStripSeparator());
+                    continue;
+                }
+                ToolStripMenuItem stripItem = new ToolStripMenuItem(string.IsNullOrEmpty(item.Header) ? item.ToolTip : item.Header);
+                stripItem.ToolTipText = item.ToolTip;
+                stripItem.Checked = item.Checked;
+                stripItem.Enabled = item.Enabled;
+                stripItem.Tag = item;
+                ICommand command = item.ItemCommand;
+                object parameter = item.ItemCommandParameter;
+                if (command != null)
+                    stripItem.Click += (s, e) => { if (command.CanExecute(parameter)) command.Execute(parameter); };
+                if (item.ChildrenItems != null)
+                    stripItem.DropDownItems.AddRange(CreateItems(item.ChildrenItems));
+                result.Add(stripItem);
+            }
+            return result.ToArray();
+        }
+
+        /// <summary>
+        /// The view model builds the menu for the rows selected now, as the screen's WPF grid has
+        /// it built while its menu opens; an empty menu does not open.
+        /// </summary>
+        void ContextMenu_Opening(object sender, CancelEventArgs e)
+        {
+            DataGridViewModelBase model = DataContext as DataGridViewModelBase;
+            if (model != null)
+            {
+                model.ReSetContextMenu();
+                DynamicContextMenuSource = model.ContextMenu;
+            }
+            ContextMenuStrip menu = (ContextMenuStrip)sender;
+            menu.Items.Clear();
+            if (DynamicContextMenuSource != null)
+                menu.Items.AddRange(CreateItems(DynamicContextMenuSource));
+            e.Cancel = menu.Items.Count == 0;
+        }
+
+        void ContextMenu_Closed(object sender, ToolStripDropDownClosedEventArgs e)
+        {
+            DataGridViewModelBase model = DataContext as DataGridViewModelBase;
+            if (model != null)
+                model.ContextMenuClosed();
         }
 
         /// <summary>The rows shown; a list is bound as it is, any other sequence as a copy.</summary>
@@ -131,6 +218,10 @@ namespace QUARATOR.Controls.Xaml
         {
             if (!m_InnerSelect)
                 ReadSelection();
+            // The toolbar's items are enabled as the view model's are for the rows selected now.
+            foreach (ToolStripItem item in m_ToolBar.Items)
+                if (item.Tag is IViewModelMenuItem)
+                    item.Enabled = ((IViewModelMenuItem)item.Tag).Enabled;
         }
 
         private void ReadSelection()
