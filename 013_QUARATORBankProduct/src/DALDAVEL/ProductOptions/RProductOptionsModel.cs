@@ -163,6 +163,14 @@ namespace QUARATOR.BankProduct.DALDAVEL.ProductOptions
 
         #endregion DeleteCommand
 
+        /// <summary>
+        /// «Отмена» ends the step without saving the options, as closing it does.
+        /// </summary>
+        public System.Windows.Input.ICommand CancelCommand
+        {
+            get { return CloseCommand; }
+        }
+
         #region SetProductCommand
         private System.Windows.Input.ICommand _SetProductCommand;
 

@@ -303,7 +303,8 @@ namespace QUARATOR.View.Core
 
         private void CopyCmdExecuted(object target, ExecutedRoutedEventArgs e)
         {
-            IError err = SelectedError;
+            // In a step the list is bound to the step's model, not to this form: its selection is read.
+            IError err = lstErrors.SelectedItem as IError;
             if (err != null)
             {
                 try
@@ -321,7 +322,7 @@ namespace QUARATOR.View.Core
 
         private void CopyCmdCanExecute(object sender, CanExecuteRoutedEventArgs e)
         {
-            e.CanExecute = (SelectedError != null);
+            e.CanExecute = (lstErrors.SelectedItem != null);
         }
 
         #endregion

@@ -55,5 +55,20 @@ namespace QUARATOR.ViewModel.Core
         {
             get { return m_ErrorCollection; }
         }
+
+        private IError m_SelectedError;
+
+        /// <summary>
+        /// The error chosen in the form's list, whose text the form copies.
+        /// </summary>
+        public IError SelectedError
+        {
+            get { return m_SelectedError; }
+            set
+            {
+                m_SelectedError = value;
+                RaisePropertyChanged(() => SelectedError);
+            }
+        }
     }
 }

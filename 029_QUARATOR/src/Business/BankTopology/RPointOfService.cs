@@ -567,6 +567,47 @@ namespace QUARATOR.Business.BankTopology
         }
 
         /// <summary>
+        /// The country of the point, from its provider address, where the remittance screens keep its place in the
+        /// provider's topology.
+        /// </summary>
+        public QUARATOR.Business.Address.RCountry Country
+        {
+            get { return ProviderAddress.Country; }
+        }
+
+        /// <summary>
+        /// The region of the point, by name, from its provider address.
+        /// </summary>
+        public string Region
+        {
+            get { return ProviderAddress.Region.Name; }
+        }
+
+        /// <summary>
+        /// The area of the point, by name, from its provider address.
+        /// </summary>
+        public string Area
+        {
+            get { return ProviderAddress.Area.Name; }
+        }
+
+        /// <summary>
+        /// The city of the point, by name, from its provider address.
+        /// </summary>
+        public string City
+        {
+            get { return ProviderAddress.City.Name; }
+        }
+
+        /// <summary>
+        /// The settlement of the point, by name, from its provider address.
+        /// </summary>
+        public string PopulationAggregate
+        {
+            get { return ProviderAddress.PopulationAggregate.Name; }
+        }
+
+        /// <summary>
         /// Список видов платежей действующих в точке обслуживания
         /// </summary>
         public QUARATOR.Business.Payment.RKindOfLegalPaymentCollection KindOfPaymentList

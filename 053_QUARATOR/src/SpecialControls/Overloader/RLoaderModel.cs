@@ -167,6 +167,14 @@ namespace QUARATOR.SpecialControls.Overloader
 			RaisePropertyChanged(() => Items);
 		}
 
+		/// <summary>
+		/// «Отмена» ends the step without loading, as closing it does.
+		/// </summary>
+		public ICommand CancelCommand
+		{
+			get { return CloseCommand; }
+		}
+
 		public string DirectoryOrFileName { get; set; }
 
 		private string _logFileName;
