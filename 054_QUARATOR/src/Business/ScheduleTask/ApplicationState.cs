@@ -6,9 +6,9 @@ namespace QUARATOR.Business.ScheduleTask
     public enum ApplicationState
     {
         /// <summary>
-        /// Being edited, as a new task starts. Its database code is not given in the code, so the
-        /// value matches no stored state.
+        /// Being edited, as a new task starts: the task editor lets a new task be saved only in
+        /// state 0.
         /// </summary>
-        OnEditing = -1,
+        OnEditing = 0,
     }
 }

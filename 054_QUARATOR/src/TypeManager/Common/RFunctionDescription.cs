@@ -277,6 +277,25 @@ namespace QUARATOR.TypeManager.Common
 
         [RServiceProperty("EXTPARAM", OutDbType = DbParameterType.NClob)]
         public string Body { get; set; }
+
+        // The other parameters that RTuneObject passes to the same procedure; a function leaves them empty
+        [RServiceProperty("PSTAT")]
+        public int State { get; set; }
+
+        [RServiceProperty("SOURCEID")]
+        public decimal? SourceID { get; set; }
+
+        [RServiceProperty("SOURCETYPE")]
+        public long? SourceType { get; set; }
+
+        [RServiceProperty("BLOK")]
+        public string Block { get; set; }
+
+        [RServiceProperty("MAXR")]
+        public decimal? MaxValue { get; set; }
+
+        [RServiceProperty("MINR")]
+        public decimal? MinValue { get; set; }
     }
 
     /// <summary>

@@ -832,7 +832,7 @@ namespace QUARATOR.Business.TypeManager.Report
         /// </summary>
         public IList<RReportForm> GetFormsEnabled(IScriptState scriptState, bool forTest, IEnumerable<INamedValue> parameters)
         {
-            return GetFormsEnabled(scriptState, forTest, RReportFormFlags.NoBits);
+            return GetFormsEnabled(scriptState, forTest, RReportFormFlags.NoBits, parameters);
         }
 
         /// <summary>
@@ -840,11 +840,39 @@ namespace QUARATOR.Business.TypeManager.Report
         /// </summary>
         public IList<RReportForm> GetFormsEnabled(IScriptState scriptState, bool forTest, RReportFormFlags flags)
         {
+            return GetFormsEnabled(scriptState, forTest, flags, null);
+        }
+
+        private RReportFormSelector _formSelector;
+
+        /// <summary>
+        /// The same; where the report has a form selection tree, only the forms it chooses by the
+        /// user, the script's operation and phase, the debug flag (a test run) and the parameters.
+        /// </summary>
+        private IList<RReportForm> GetFormsEnabled(IScriptState scriptState, bool forTest, RReportFormFlags flags, IEnumerable<INamedValue> parameters)
+        {
+            IList<IBDObjectReference> chosen = null;
+            if (FormTreeID != 0)
+            {
+                List<INamedValue> values = parameters == null ? new List<INamedValue>() : parameters.ToList();
+                values.Add(new NamedValue(REnvironment.Current.User.ID, "User"));
+                if (scriptState != null)
+                {
+                    values.Add(new NamedValue(scriptState.OPID, "OPID"));
+                    values.Add(new NamedValue(scriptState.OPTP, "OPTP"));
+                    values.Add(new NamedValue(scriptState.PHTP, "PHTP"));
+                    values.Add(new NamedValue(scriptState.PHID, "PHID"));
+                }
+                values.Add(new NamedValue(forTest, "IsDebug"));
+                if (_formSelector == null)
+                    _formSelector = new RReportFormSelector(this);
+                chosen = _formSelector.ConditionTree.Execute(values);
+            }
             RReportFormFlags kinds = flags & FormKindFlags;
             List<RReportForm> result = new List<RReportForm>();
             foreach (RReportForm form in AllForms)
             {
-                if (form.Deleted || form.IsInactive)
+                if (form.Deleted || form.IsInactive || (chosen != null && !chosen.Contains(form)))
                     continue;
                 if (kinds != RReportFormFlags.NoBits && (form.Flags & kinds) == 0)
                     continue;
@@ -861,7 +889,7 @@ namespace QUARATOR.Business.TypeManager.Report
         /// </summary>
         public RReportForm GetDefaultOrFirstPresentetionForm(IScriptState scriptState, bool forTest, RReportFormFlags flags, IEnumerable<INamedValue> parameters)
         {
-            return GetFormsEnabled(scriptState, forTest, flags).FirstOrDefault();
+            return GetFormsEnabled(scriptState, forTest, flags, parameters).FirstOrDefault();
         }
 
         /// <summary>
@@ -909,7 +937,7 @@ namespace QUARATOR.Business.TypeManager.Report
         /// </summary>
         public RReportForm GetDefaultOrFirstInputForm(IScriptState scriptState, bool forTest, IEnumerable<INamedValue> parameters)
         {
-            return GetFormsEnabled(scriptState, forTest, RReportFormFlags.XamlForm).FirstOrDefault();
+            return GetFormsEnabled(scriptState, forTest, RReportFormFlags.XamlForm, parameters).FirstOrDefault();
         }
 
         /// <summary>
@@ -1078,6 +1106,10 @@ namespace QUARATOR.Business.TypeManager.Report
             value = row["R04FNCN"];
             if (value != DBNull.Value)
                 FetchCount = Convert.ToInt32(value);
+            value = row["R04TREE"];
+            if (value != DBNull.Value)
+                FormTreeID = Convert.ToDecimal(value);
+            Description = GetString(row, "R04DESC");
             SetStoredQuery(GetString(row, "R04QURY"));
             New = false;
         }
@@ -1156,6 +1188,58 @@ namespace QUARATOR.Business.TypeManager.Report
                     transition.ForEdit = ForEdit;
                     transition.Load(reader);
                     Transitions.Add(transition);
+                }
+            }
+
+            ReportParamMappingCollection.Clear();
+            command = new RBaseCommand("select * from R03 where R03PTID = :ID or R03PTID in (select R02PRID from R02 where R02RTCD = :ID)");
+            command.Parameters.Add("ID", ID);
+            using (IDataReader reader = provider.ExecuteReader(command.SQL, command.Parameters))
+                LoadRelatations(reader);
+        }
+
+        /// <summary>
+        /// Puts the parameter relations (R03) on the loaded parameters. A parameter's label (type 1)
+        /// and a report parameter's mapping (transition 0) stand under the report (R03PTID), with the
+        /// parameter in R03PRID; a dependency (types 2 to 5, no transition) stands under the parameter
+        /// that depends, with the one it depends on in R03PRID. Transitions read their own mappings.
+        /// </summary>
+        internal void LoadRelatations(IDataReader reader)
+        {
+            while (reader.Read())
+            {
+                object transition = reader["R03TRID"];
+                decimal parentID = Convert.ToDecimal(reader["R03PTID"]);
+                if (transition != DBNull.Value)
+                {
+                    if (Convert.ToDecimal(transition) != 0 || parentID != ID)
+                        continue;
+                    RReportReportMapping mapping = new RReportReportMapping(this);
+                    mapping.Load(reader);
+                    ReportParamMappingCollection.Add(mapping);
+                    continue;
+                }
+                RParameterRelatationType type = (RParameterRelatationType)Convert.ToInt32(reader["R03TYPE"]);
+                RReportParameter parameter = Parameters.FindByID(Convert.ToDecimal(reader["R03PRID"]));
+                if (type == RParameterRelatationType.ReportRelatation)
+                {
+                    if (parameter == null || parentID != ID)
+                        continue;
+                    RReportParameterLabel label = new RReportParameterLabel(parameter, false);
+                    label.Load(reader);
+                    parameter.ParameterLabelCollection.Add(label);
+                }
+                else
+                {
+                    RReportParameter dependent = Parameters.FindByID(parentID);
+                    if (dependent == null || parameter == null)
+                        continue;
+                    RDependedParameterLabel label = new RDependedParameterLabel(dependent, parameter, string.Empty, string.Empty, string.Empty, type);
+                    label.Load(reader);
+                    (type == RParameterRelatationType.DependsMinKey ? dependent.MinDependsOnParametersCollection
+                        : type == RParameterRelatationType.DependsMaxKey ? dependent.MaxDependsOnParametersCollection
+                        : type == RParameterRelatationType.DefaultDepends ? dependent.DefaultDependsOnParametersCollection
+                        : dependent.DependsOnParametersCollection).Add(label);
                 }
             }
         }
@@ -1273,6 +1357,13 @@ namespace QUARATOR.Business.TypeManager.Report
             if (isNew)
                 SetID(adapter.ReportID);
             Parameters.Save(provider);
+            foreach (RReportParameter parameter in Parameters.Where(p => !p.Deleted))
+            {
+                parameter.DependsOnParametersCollection.Save(provider);
+                parameter.MinDependsOnParametersCollection.Save(provider);
+                parameter.MaxDependsOnParametersCollection.Save(provider);
+                parameter.DefaultDependsOnParametersCollection.Save(provider);
+            }
             Columns.Save(provider);
             Transitions.Save(provider);
             ReportParamMappingCollection.Save(provider);

@@ -1,3 +1,5 @@
+using System;
+using System.Data;
 using QUARATOR.Common;
 
 namespace QUARATOR.Business.TypeManager.Report
@@ -80,6 +82,23 @@ namespace QUARATOR.Business.TypeManager.Report
                 _fieldName = value ?? string.Empty;
                 NotifyPropertyChanged("FieldName");
             }
+        }
+
+        /// <summary>
+        /// Reads the relation from its R03 row.
+        /// </summary>
+        protected override void VirtLoad(IDataRecord row)
+        {
+            ID = Convert.ToDecimal(row["R03RLID"]);
+            Name = Convert.ToString(row["R03TOKN"]);
+            RelatationType = (RParameterRelatationType)Convert.ToInt32(row["R03TYPE"]);
+            object flags = row["R03FLAG"];
+            Flags = flags == DBNull.Value ? 0 : (RReportParameterRelatationFlags)Convert.ToUInt32(flags);
+            Condition = Convert.ToString(row["R03COND"]);
+            FieldName = Convert.ToString(row["R03CFLD"]);
+            New = false;
+            if (ForEdit)
+                SavedPropColl.SetDinProp(this);
         }
 
         protected override void VirtSave(IRSaveProvider provider)
