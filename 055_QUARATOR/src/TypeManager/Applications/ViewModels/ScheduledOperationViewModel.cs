@@ -1,4 +1,7 @@
 using QUARATOR.Activity.Core;
+using QUARATOR.Business.ScheduleTask;
+using QUARATOR.BusinessFactory;
+using QUARATOR.Common;
 using QUARATOR.ViewModel.Core;
 
 namespace QUARATOR.TypeManager.Applications.ViewModels
@@ -11,6 +14,9 @@ namespace QUARATOR.TypeManager.Applications.ViewModels
         public ScheduledOperationViewModel(IActivity activity)
             : base(activity)
         {
+            UseStandardUserConfirmFramework = true;
+            ConfirmQuestionOnOk = true;
+            QuestionTitleOnOk = "Сохранить запланированную операцию?";
         }
 
         /// <summary>
@@ -22,5 +28,42 @@ namespace QUARATOR.TypeManager.Applications.ViewModels
         /// True when the form opens a copy as a new record
         /// </summary>
         public bool IsCreateNew { get; set; }
+
+        private RScheduledOperation objScheduledOperation;
+        /// <summary>
+        /// The operation of the step's document, or a new one when the form opens a new record; taken on first use,
+        /// after the activity has set the flags
+        /// </summary>
+        public RScheduledOperation ScheduledOperation
+        {
+            get
+            {
+                if (objScheduledOperation == null)
+                {
+                    if (IsCreateNew)
+                    {
+                        objScheduledOperation = new RScheduledOperation();
+                        objScheduledOperation.Create();
+                    }
+                    else
+                        objScheduledOperation = RBusinessObjectFactory.Current.GetObject(ScriptState.OperationDocuments[0].PrimaryObjectID,
+                            ScriptState.OperationDocuments[0].PrimaryObjectTypeID) as RScheduledOperation;
+                }
+                return objScheduledOperation;
+            }
+        }
+
+        /// <summary>
+        /// OK saves only in edit mode and only what has changed
+        /// </summary>
+        protected override bool OnCanOkCommand()
+        {
+            return IsEditMode && base.OnCanOkCommand() && ScheduledOperation.NeedToSave;
+        }
+
+        protected override void VirtOnSave(IRSaveProvider provider, object okCommandParam)
+        {
+            ScheduledOperation.Save(provider);
+        }
     }
 }
