@@ -94,7 +94,21 @@ namespace QUARATOR.Business.Card
 
         public decimal? СhargebackTrAmountFull { get; set; }
 
-        public bool IsSumDepend { get; set; }
+        private bool _isSumDepend;
+
+        /// <summary>
+        /// Whether the chargeback sum follows the operation's sum; the screen takes the full
+        /// chargeback sum only while it is set, so a change is announced.
+        /// </summary>
+        public bool IsSumDepend
+        {
+            get => _isSumDepend;
+            set
+            {
+                _isSumDepend = value;
+                RaisePropertyChanged(() => IsSumDepend);
+            }
+        }
 
         /// <summary>
         ///     Сумма операции ВПЛ
