@@ -1,4 +1,5 @@
 using QUARATOR.Activity.Core;
+using QUARATOR.Business.BankOperation;
 using QUARATOR.Business.Financial;
 using QUARATOR.Business.Payment;
 using QUARATOR.BusinessFactory;
@@ -12,8 +13,8 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
     /// <summary>
     /// View model of the phase that enters a cash document (a receipt, a disbursement or a check, by
     /// the activity's type): in the creation mode a new document of that type on the activity's
-    /// account with its amount and cash symbol, otherwise the document the activity names; saved, or
-    /// deleted in the deletion mode, when the phase is confirmed
+    /// account with its amount and cash symbol, named then by the operation's document, otherwise the
+    /// document the activity names; saved, or deleted in the deletion mode, when the phase is confirmed
     /// </summary>
     public class CashDocumentViewModel : RBaseEditablePhaseViewModel
     {
@@ -73,6 +74,15 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                 return;
             }
             Document.Save(provider);
+            // A document created here is named by the operation's document, where the next step
+            // finds it.
+            if (EditMode == ViewModelEditMode.NewObject && ScriptState.OperationDocuments.Count > 0)
+            {
+                IOperationDocument operationDocument = ScriptState.OperationDocuments[0];
+                operationDocument.PrimaryObjectID = Document.ID;
+                operationDocument.PrimaryObjectBaseTypeID = Document.TypeID;
+                operationDocument.Save(provider);
+            }
         }
     }
 }

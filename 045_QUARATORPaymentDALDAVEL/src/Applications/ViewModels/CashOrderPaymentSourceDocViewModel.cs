@@ -1,12 +1,15 @@
 using QUARATOR.Activity.Core;
 using QUARATOR.Business.Payment;
+using QUARATOR.Common;
+using QUARATOR.Core;
 using QUARATOR.Payment.DALDAVEL.Applications.Activities;
 using QUARATOR.ViewModel.Core;
 
 namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
 {
     /// <summary>
-    /// View model of the phase that enters the source document of a cash order
+    /// View model of the phase that enters the source document of a cash order in the activity's work
+    /// mode: saved, or deleted in the deletion mode, when the phase is confirmed
     /// </summary>
     public class CashOrderPaymentSourceDocViewModel : RBaseEditablePhaseViewModel
     {
@@ -15,6 +18,12 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
         public CashOrderPaymentSourceDocViewModel(IActivity activity)
             : base(activity)
         {
+            WorkModeType workMode = ((CashOrderPaymentSourceDocActivity)activity).WorkMode;
+            EditMode = workMode == WorkModeType.View ? ViewModelEditMode.ViewObject
+                : workMode == WorkModeType.New ? ViewModelEditMode.NewObject
+                : workMode == WorkModeType.Delete ? ViewModelEditMode.DeleteObject
+                : ViewModelEditMode.EditObject;
+            UseStandardUserConfirmFramework = EditMode != ViewModelEditMode.ViewObject;
         }
 
         /// <summary>
@@ -41,6 +50,16 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                 }
                 return sourceDoc;
             }
+        }
+
+        protected override void VirtOnSave(IRSaveProvider provider, object okCommandParam)
+        {
+            if (EditMode == ViewModelEditMode.DeleteObject)
+            {
+                SourceDoc.Delete(provider);
+                return;
+            }
+            SourceDoc.Save(provider);
         }
     }
 }
