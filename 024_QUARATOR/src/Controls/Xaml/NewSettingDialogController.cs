@@ -20,18 +20,23 @@ namespace QUARATOR.Controls.Xaml
 
         /// <summary>
         /// Shows the dialog over the window; on save the form's present look is saved as a new setting
-        /// of the collection, a copy of the current one's styles under the name, comment and flags entered
-        /// (for all users the setting has no employee).
+        /// of the collection, a copy of the current one's styles (also one made by changes and not yet
+        /// saved) under the name, comment and flags entered (for all users the setting has no employee).
         /// </summary>
-        public NewSettingDialogController(Window win, FrameworkElement Form, decimal CurrentSettingID, RSettingCollection SettingCollection)
+        public NewSettingDialogController(Window win, FrameworkElement Form, RSetting CurrentSetting, RSettingCollection SettingCollection)
         {
-            RSetting current = SettingCollection.FindByID(CurrentSettingID);
             NewSettingDialogView = new NewSettingDialog { Owner = win };
             NewSettingDialogView.Cancel.Click += Model_Closing;
             NewSettingDialogView.Ok.Click += (sender, e) =>
             {
-                RSetting setting = current != null ? current.Clone() : new RSetting(0, string.Empty, SettingCollection.FOID, null, null, null, null, 0, string.Empty);
+                RSetting setting = CurrentSetting != null ? CurrentSetting.Clone() : new RSetting(0, string.Empty, SettingCollection.FOID, null, null, null, null, 0, string.Empty);
                 setting.ID = 0;
+                // The copied styles are the new setting's own rows.
+                foreach (RStyle style in setting.StyleList)
+                {
+                    style.ID = 0;
+                    style.New = true;
+                }
                 setting.Name = NewSettingDialogView.Name.Text;
                 setting.COMM = NewSettingDialogView.Comment.Text;
                 setting.IsDefault = NewSettingDialogView.defaultSetting.IsChecked == true;
@@ -40,10 +45,14 @@ namespace QUARATOR.Controls.Xaml
                 try
                 {
                     SettingCollection.Add(setting);
+                    provider.BeginTransaction(null);
                     setting.SaveAllSetting(provider, Form);
+                    provider.Commit();
                 }
                 catch (Exception ex)
                 {
+                    if (provider.IsTransactionActive)
+                        provider.Rollback();
                     SettingCollection.Remove(setting);
                     REnvironment.Current.ShowExceptionMessage(ex);
                     return;

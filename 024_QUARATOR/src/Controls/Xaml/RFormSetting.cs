@@ -183,7 +183,7 @@ namespace QUARATOR.Controls.Xaml
 
         void ShowSettingDialog(object sender, ExecutedRoutedEventArgs e)
         {
-            NewSettingDialogController DialogController = new NewSettingDialogController(null, Form, Setting.ID, SettingCollection);
+            NewSettingDialogController DialogController = new NewSettingDialogController(null, Form, Setting, SettingCollection);
             DialogController.Closing += new EventHandler(DialogController_Closing);
         }
 
