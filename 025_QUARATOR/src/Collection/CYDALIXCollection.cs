@@ -151,9 +151,32 @@ namespace QUARATOR.Collection
 			get { return m_SourceTable; }
 			set
 			{
+				if (m_SourceTable != null)
+				{
+					m_SourceTable.RowChanged -= SourceTable_RowChanged;
+					m_SourceTable.RowDeleted -= SourceTable_RowChanged;
+				}
 				m_SourceTable = value;
+				if (value != null)
+				{
+					value.RowChanged += SourceTable_RowChanged;
+					value.RowDeleted += SourceTable_RowChanged;
+				}
 				m_Properties = null;
 			}
+		}
+
+		/// <summary>
+		/// Строка, добавленная в таблицу вне заполнения, становится строкой коллекции; удаленная - перестает ею быть
+		/// </summary>
+		private void SourceTable_RowChanged(object sender, DataRowChangeEventArgs e)
+		{
+			if (m_FillingProcess != null)
+				return;
+			if (e.Action == DataRowAction.Add)
+				Add(new CYDALIXDataRowWrapper(e.Row, this));
+			else if (e.Action == DataRowAction.Delete)
+				Remove(new CYDALIXDataRowWrapper(e.Row, this));
 		}
 
 		public DataTable ResultTable
@@ -332,7 +355,7 @@ namespace QUARATOR.Collection
 			if (add && m_SourceTable != null)
 			{
 				foreach (CYDALIXDataRowWrapper fresh in rows.Values)
-					Add(new CYDALIXDataRowWrapper(m_SourceTable.Rows.Add(fresh.Row.ItemArray), this));
+					m_SourceTable.Rows.Add(fresh.Row.ItemArray);
 			}
 		}
 
@@ -380,7 +403,7 @@ namespace QUARATOR.Collection
 			m_FillException = null;
 			RCollectionFillingProcess process = new RCollectionFillingProcess(this);
 			m_FillingProcess = process;
-			m_State = process.State;
+			m_State = RAsyncCollectionState.Filling;
 			EventHandler handler = CollectionFillStarted;
 			if (handler != null)
 				handler(this, EventArgs.Empty);
@@ -389,7 +412,7 @@ namespace QUARATOR.Collection
 
 		private void FinishFilling(RCollectionFillingProcess process, bool clear)
 		{
-			m_State = process.State;
+			m_State = m_FillException != null ? RAsyncCollectionState.FilledWithException : process.State;
 			if (m_FillingProcess == process)
 				m_FillingProcess = null;
 			process.Dispose();
@@ -414,7 +437,6 @@ namespace QUARATOR.Collection
 			if (row == null || m_SourceTable == null)
 				return;
 			m_SourceTable.ImportRow(row);
-			Add(new CYDALIXDataRowWrapper(m_SourceTable.Rows[m_SourceTable.Rows.Count - 1], this));
 		}
 
 		/// <summary>
@@ -480,7 +502,6 @@ namespace QUARATOR.Collection
 				if (!string.IsNullOrWhiteSpace(ObjectNameColumnName))
 					row[ObjectNameColumnName] = (object)item.Name ?? DBNull.Value;
 				m_SourceTable.Rows.Add(row);
-				wrapper = new CYDALIXDataRowWrapper(row, this);
 			}
 			if (wrapper != null)
 				Add(wrapper);
@@ -561,7 +582,7 @@ namespace QUARATOR.Collection
 		{
 			CYDALIXCollection result = Clone();
 			if (m_SourceTable != null)
-				result.m_SourceTable = withRows ? m_SourceTable.Copy() : m_SourceTable.Clone();
+				result.SourceTable = withRows ? m_SourceTable.Copy() : m_SourceTable.Clone();
 			return result;
 		}
 
@@ -569,7 +590,7 @@ namespace QUARATOR.Collection
 		{
 			Stop();
 			ClearItems();
-			m_SourceTable = null;
+			SourceTable = null;
 		}
 
 		/// <summary>

@@ -66,13 +66,9 @@ namespace QUARATOR.Common
 		}
 
 		/// <summary>
-		/// Debug mode: on in a debug build, and switched on by the start when the debug marker file
-		/// is present.
+		/// Debug mode: switched on by the start when the debug marker file is present.
 		/// </summary>
 		public bool IsDebug { get; set; }
-#if DEBUG
-			= true;
-#endif
 
 		protected REnvironment()
 		{

@@ -19,13 +19,8 @@ namespace QUARATOR.Core
 		{
 		}
 
-		public LoadedCollectionAttribute(string name)
-		{
-			Name = name;
-		}
-
 		/// <param name="constructorParams">Параметры конструктора элемента коллекции</param>
-		public LoadedCollectionAttribute(object[] constructorParams)
+		public LoadedCollectionAttribute(params object[] constructorParams)
 		{
 			m_ConstructorParams = constructorParams;
 		}

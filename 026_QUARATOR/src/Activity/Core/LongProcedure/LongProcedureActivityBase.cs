@@ -143,6 +143,15 @@ namespace QUARATOR.Activity.Core.LongProcedure
 
         protected override IView OnGetView()
         {
+            // A view kept in X10 is shown in place of the default one; the protocol goes to its
+            // TextBox named "textBox".
+            decimal? idXaml = GetIdXaml();
+            if (idXaml != null)
+            {
+                var stored = System.Windows.Markup.XamlReader.Parse(new QUARATOR.Core.Objects.RRepositoryXMLDocument(idXaml.Value).DocumentText) as System.Windows.FrameworkElement;
+                ProtocolTextBox = stored.FindName("textBox") as TextBox;
+                return stored as IView;
+            }
             var view = new LongProcedureDefaultView();
             ProtocolTextBox = view.textBox;
             return view;

@@ -9,6 +9,14 @@ namespace QUARATOR.Business.TypeManager.Report
     /// </summary>
     public class RDependedParameterLabel : RReportParameterRelatation
     {
+        /// <summary>
+        /// Новая зависимость параметра; так ее строит коллекция зависимостей, загружаемая вместе с параметром
+        /// </summary>
+        public RDependedParameterLabel(RReportParameter reportParameter)
+            : this(reportParameter, true)
+        {
+        }
+
         public RDependedParameterLabel(RReportParameter reportParameter, bool isNew)
             : base(reportParameter, isNew)
         {
