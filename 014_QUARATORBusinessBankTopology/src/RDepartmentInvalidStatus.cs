@@ -10,7 +10,7 @@ namespace QUARATOR.Business.BankTopology
     public class RDepartmentInvalidStatus : RGeneralException
     {
         public RDepartmentInvalidStatus(decimal id, string name)
-            : base("Department " + id + " " + name + " has an invalid status")
+            : base("Подразделение " + id + " " + name + " имеет недопустимый статус")
         {
         }
     }

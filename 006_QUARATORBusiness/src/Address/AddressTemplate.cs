@@ -8,9 +8,9 @@ namespace QUARATOR.Business.Address
         public enum AddressTemplateID
         {
             /// <summary>
-            /// The address in one line. Its code is not given; this value matches no real template.
+            /// The address in one line, as the historical legal entity formats its full address.
             /// </summary>
-            AddressLine1 = -1
+            AddressLine1 = 16
         }
     }
 }

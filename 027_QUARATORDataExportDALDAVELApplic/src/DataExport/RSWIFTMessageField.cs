@@ -25,6 +25,7 @@ namespace QUARATOR.DataExport
         private int m_Order;
         private decimal m_State;
         private ISWIFTMessageTypicalField m_TypicalField;
+        private string m_MessageTypeName;
 
         public RSWIFTMessageField()
             : base()
@@ -171,17 +172,35 @@ namespace QUARATOR.DataExport
 
         /// <summary>
         /// Creates a new system field of the message (a header value that the bank keeps with
-        /// the message): its typical field is the system field given; the field is not saved.
+        /// the message): its typical field is the system field named systemName (its StringID),
+        /// whose ID is looked up when the field is saved; the header's place that the callers give
+        /// last is not needed for that. The field is not saved.
         /// </summary>
         public static RSWIFTMessageField CreateNewSWIFTMessageSystemField(string code, string systemName, string value, string messageTypeName,
-            decimal messageID, IScriptState scriptState, decimal systemFieldID)
+            decimal messageID, IScriptState scriptState, decimal place)
         {
-            RSWIFTMessageField field = new RSWIFTMessageField();
+            RSWIFTMessageField field = new RSWIFTMessageField { New = true, m_MessageTypeName = messageTypeName };
             field.MessageID = messageID;
             field.TypicalFieldType = (decimal)RObjectStandardTypes.RSWIFTMessageSystemTypicalField;
-            field.TypicalFieldID = systemFieldID;
+            field.TypicalField = new RSWIFTMessageSystemTypicalField { New = true, StringID = systemName };
             field.Value = value ?? string.Empty;
             return field;
+        }
+
+        /// <summary>
+        /// A system field made by CreateNewSWIFTMessageSystemField is saved under the ID of its
+        /// system field, looked up by its name.
+        /// </summary>
+        protected override void VirtSave(IRSaveProvider provider)
+        {
+            RSWIFTMessageSystemTypicalField systemField = m_TypicalField as RSWIFTMessageSystemTypicalField;
+            if (m_TypicalFieldID == 0 && systemField != null)
+            {
+                RGetSWIFTTypicalFieldAdapter adapter = new RGetSWIFTTypicalFieldAdapter { MessageTypeName = m_MessageTypeName, Code = systemField.StringID };
+                adapter.Execute(provider);
+                m_TypicalFieldID = adapter.TypicalFieldID ?? 0;
+            }
+            base.VirtSave(provider);
         }
 
         /// <summary>
@@ -198,7 +217,7 @@ namespace QUARATOR.DataExport
             adapter.Sequence = sequence;
             adapter.Execute();
 
-            RSWIFTMessageField field = new RSWIFTMessageField();
+            RSWIFTMessageField field = new RSWIFTMessageField { New = true };
             field.MessageID = messageID;
             field.TypicalFieldType = adapter.TypicalFieldType ?? (decimal)RObjectStandardTypes.RSWIFTMessageTypicalField;
             field.TypicalFieldID = adapter.TypicalFieldID ?? 0;

@@ -1,12 +1,14 @@
+using System.Linq;
 using NUnit.Framework;
+using QUARATOR.Core;
 using QUARATOR.DataExport;
 
 namespace QUARATOR.Tests.DataExport
 {
     /// <summary>
     /// The rules the SWIFT message screens rest on: the option letter a field carries in the
-    /// message, the charges code of field 71A, and the place of a field that is added to or taken
-    /// out of a message.
+    /// message, the charges code of field 71A, the place of a field that is added to or taken
+    /// out of a message, and the system field that a header value is kept under.
     /// </summary>
     [TestFixture]
     public class SWIFTMessageFieldsTests
@@ -49,6 +51,21 @@ namespace QUARATOR.Tests.DataExport
 
             Assert.AreEqual(new[] { 1, 2 }, new[] { first.Order, second.Order });
             Assert.AreEqual(2, fields.Count);
+        }
+
+        [Test]
+        public void AHeaderValueIsFoundUnderTheSystemFieldOfItsName()
+        {
+            // As routing writes the recipient bank's header, giving the header's direction last.
+            RSWIFTMessageField field = RSWIFTMessageField.CreateNewSWIFTMessageSystemField(string.Empty, "HEADER_RECIPIENT_BANK_SWIFT",
+                "BANKRUMMXXX", "MT103", 7m, null, -22926m);
+            RSWIFTMessageFieldCollection fields = new RSWIFTMessageFieldCollection();
+            fields.AddWithOrder(field);
+
+            Assert.AreSame(field, fields.FirstOrDefault(cur => cur.TypicalFieldType == (decimal)RObjectStandardTypes.RSWIFTMessageSystemTypicalField
+                && (cur.TypicalField as RSWIFTMessageSystemTypicalField).StringID == "HEADER_RECIPIENT_BANK_SWIFT"));
+            Assert.AreEqual("BANKRUMMXXX", field.Value);
+            Assert.IsTrue(field.New);
         }
     }
 }

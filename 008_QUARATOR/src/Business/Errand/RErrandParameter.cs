@@ -9,7 +9,8 @@ namespace QUARATOR.Business.Errand
     /// <summary>
     /// Характеристика поручения: the value of one typical parameter in an errand, kept as the text
     /// of Expression. A number or a date is written there in the invariant form and read back
-    /// from it; a text that is not one reads as null.
+    /// from it; a text that is not one reads as null. Setting a number or a date to null clears
+    /// only a number or a date, so copying all three views of a value keeps it.
     /// </summary>
     [RLoadProcedure("IQ_BASE.T51_GetCRS", AutoAddErrorParam = false, ThisOnly = true)]
     [RSavedProcedure("IQ_BASE.T51_Save", CallLoad = false, ThisOnly = true)]
@@ -86,7 +87,8 @@ namespace QUARATOR.Business.Errand
             }
             set
             {
-                Expression = value.HasValue ? value.Value.ToString(CultureInfo.InvariantCulture) : null;
+                if (value.HasValue || ExpressionNumber.HasValue)
+                    Expression = value.HasValue ? value.Value.ToString(CultureInfo.InvariantCulture) : null;
                 RaisePropertyChanged(() => ExpressionNumber);
             }
         }
@@ -102,7 +104,8 @@ namespace QUARATOR.Business.Errand
             }
             set
             {
-                Expression = value.HasValue ? value.Value.ToString(DateFormat, CultureInfo.InvariantCulture) : null;
+                if (value.HasValue || ExpressionDate.HasValue)
+                    Expression = value.HasValue ? value.Value.ToString(DateFormat, CultureInfo.InvariantCulture) : null;
                 RaisePropertyChanged(() => ExpressionDate);
             }
         }

@@ -47,6 +47,7 @@ namespace QUARATOR.Business.Document
 		private ITypicalRestriction m_TypicalRestriction;
 		private IUserCollectionItem m_DecisionType;
 		private bool m_IsChanged;
+		private decimal? m_SavedLimitInMinimalUnit;
 
 		public RBankruptcyCase()
 			: base(ObjectUsingMode.Edit)
@@ -170,6 +171,7 @@ namespace QUARATOR.Business.Document
 			set
 			{
 				m_PublishDate = value;
+				m_IsChanged = true;
 				NotifyPropertyChanged(() => PublishDate);
 			}
 		}
@@ -185,6 +187,7 @@ namespace QUARATOR.Business.Document
 			set
 			{
 				m_CaseNumber = value;
+				m_IsChanged = true;
 				NotifyPropertyChanged(() => CaseNumber);
 			}
 		}
@@ -200,6 +203,7 @@ namespace QUARATOR.Business.Document
 			set
 			{
 				m_Court = value;
+				m_IsChanged = true;
 				NotifyPropertyChanged(() => Court);
 			}
 		}
@@ -214,6 +218,7 @@ namespace QUARATOR.Business.Document
 			set
 			{
 				m_Comment = value;
+				m_IsChanged = true;
 				NotifyPropertyChanged(() => Comment);
 			}
 		}
@@ -352,6 +357,7 @@ namespace QUARATOR.Business.Document
 			{
 				m_DebitTransactionLimitAmount.AmountInMinimalUnit = Convert.ToDecimal(reader["N80SSUM"]);
 			}
+			m_SavedLimitInMinimalUnit = m_DebitTransactionLimitAmount.AmountInMinimalUnit;
 		}
 
 		protected override IErrorCollection VirtCheckValue(string propName, object propValue)
@@ -380,12 +386,13 @@ namespace QUARATOR.Business.Document
 		}
 
 		/// <summary>
-		/// The permissions, the linked objects and the decision are not saved properties, so
-		/// their changes are tracked here.
+		/// The permissions, the linked objects, the case's details and the decision are not saved
+		/// properties, so their changes are tracked here; the debit limit is edited in its sum and
+		/// compared with the one last read or saved.
 		/// </summary>
 		protected override bool IsChanged()
 		{
-			return base.IsChanged() || m_IsChanged;
+			return base.IsChanged() || m_IsChanged || m_DebitTransactionLimitAmount?.AmountInMinimalUnit != m_SavedLimitInMinimalUnit;
 		}
 
 		protected override void VirtDelete(IRSaveProvider pConnection)
@@ -428,6 +435,7 @@ namespace QUARATOR.Business.Document
 
 				service.Execute(pConnection);
 				m_IsChanged = false;
+				m_SavedLimitInMinimalUnit = DebitTransactionLimitAmount.AmountInMinimalUnit;
 			}
 
 			base.VirtSave(pConnection);

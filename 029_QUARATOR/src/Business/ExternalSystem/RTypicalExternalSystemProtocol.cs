@@ -9,7 +9,10 @@ namespace QUARATOR.Business.ExternalSystem
     /// A typical protocol of exchange with external systems.
     /// </summary>
     [RLoadProcedure("EXTERNAL_SYSTEM.TypicalProtocol_GetCRS", AutoAddErrorParam = false)]
-    [RSavedClassProperty("p_nPRID", "p_nPRID", "ID", LoadOraType = DbParameterType.Number, LoadDirection = ParameterDirection.Input)]
+    [RSavedProcedure("EXTERNAL_SYSTEM.TypicalProtocol_Save")]
+    [RSavedClassProperty("p_nPRID", "p_nPRID", "ID", LoadOraType = DbParameterType.Number, LoadDirection = ParameterDirection.Input, SavedOraType = DbParameterType.Number, SavedDirection = ParameterDirection.InputOutput)]
+    [RSavedClassProperty("i35name", "p_sNAME", "Name")]
+    [RSavedClassProperty("", "p_bNew", "New", SavedOraType = DbParameterType.Number, SavedDirection = ParameterDirection.Input)]
     public class RTypicalExternalSystemProtocol : RObject
     {
         public RTypicalExternalSystemProtocol() :

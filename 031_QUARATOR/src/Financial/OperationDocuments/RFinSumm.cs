@@ -16,7 +16,8 @@ namespace QUARATOR.Financial.OperationDocuments
 {
     /// <summary>
     /// Сумма схемы разложения ТОД: переменная, значение которой вычисляется деревом формулы,
-    /// а валюта - деревом валюты. Строки читаются процедурой FINANCIALSHEMA.GetTypicalSummas.
+    /// а валюта - деревом валюты. Строки читаются процедурой FINANCIALSHEMA.GetTypicalSummas. A sum
+    /// is saved and deleted through SaveSchemeSummsAdapter, its trees saved before its row.
     /// </summary>
     [RLoadProcedure("Dummy")]
     [RSavedProcedure("Dummy")]
@@ -168,6 +169,40 @@ namespace QUARATOR.Financial.OperationDocuments
             }
         }
 
+        /// <summary>
+        /// Needs saving when the sum itself or one of its trees has changed.
+        /// </summary>
+        public override bool NeedToSave
+        {
+            get { return base.NeedToSave || (_formulTree != null && _formulTree.NeedToSave) || (_currencyTree != null && _currencyTree.NeedToSave); }
+        }
+
+        protected override void VirtSave(IRSaveProvider pConnection)
+        {
+            // The trees are saved first, so that the row gets their IDs.
+            if (_formulTree != null)
+            {
+                _formulTree.Save(pConnection);
+                FormulTreeID = _formulTree.ConditionTree.ID;
+            }
+            if (_currencyTree != null)
+            {
+                _currencyTree.Save(pConnection);
+                CurrencyTreeID = _currencyTree.ConditionTree.ID;
+            }
+            SaveSchemeSummsAdapter adapter = new SaveSchemeSummsAdapter(this);
+            adapter.Execute(pConnection);
+            ID = adapter.ID;
+        }
+
+        /// <summary>
+        /// A deleted sum goes through the same adapter, which its Deleted mark tells to remove it.
+        /// </summary>
+        protected override void VirtDelete(IRSaveProvider pConnection)
+        {
+            new SaveSchemeSummsAdapter(this).Execute(pConnection);
+        }
+
         #region IVariableDescription
 
         public string GroupName { get { return "Суммы схемы разложения"; } }
@@ -218,5 +253,41 @@ namespace QUARATOR.Financial.OperationDocuments
         }
 
         #endregion
+    }
+
+    /// <summary>
+    /// Saves one sum of the posting scheme, as SaveSchemeAccountsAdapter saves an account.
+    /// </summary>
+    [RServiceName("financialshema.Save_SchemeSumms", AutoAddErrorParam = true)]
+    class SaveSchemeSummsAdapter : RExecServiceAdapter
+    {
+        [RServiceProperty("ID", Direction = ParameterDirection.InputOutput, OutDbType = DbParameterType.Int64)]
+        public decimal ID { get; private set; }
+        [RServiceProperty("Name")]
+        public string Name { get; private set; }
+        [RServiceProperty("Comment")]
+        public string Comment { get; private set; }
+        [RServiceProperty("BaseID")]
+        public decimal BaseID { get; private set; }
+        [RServiceProperty("FormulTreeID")]
+        public decimal FormulTreeID { get; private set; }
+        [RServiceProperty("CurrencyTreeID")]
+        public decimal CurrencyTreeID { get; private set; }
+        [RServiceProperty("New")]
+        public bool New { get; private set; }
+        [RServiceProperty("Deleted")]
+        public bool Deleted { get; private set; }
+
+        public SaveSchemeSummsAdapter(RFinSumm summ)
+        {
+            ID = summ.ID;
+            Name = summ.Name;
+            Comment = summ.Comment;
+            BaseID = summ._baseDocument.ID;
+            FormulTreeID = summ.FormulTreeID;
+            CurrencyTreeID = summ.CurrencyTreeID;
+            New = summ.New;
+            Deleted = summ.Deleted;
+        }
     }
 }

@@ -10,8 +10,9 @@ namespace QUARATOR.ProviderService.DALDAVEL.Applications.ViewModels
 {
     /// <summary>
     /// Подписка подписчика на одну типовую форму уведомления. The mask holds, for each client
-    /// channel the form is sent by, a subscribe bit (the channel's own value) and an unsubscribe
-    /// bit (the same value shifted by seven, as NotificationChannels.UnsubscrEmail is). A channel
+    /// channel the form is sent by, a subscribe bit (NotificationChannelsMask's bit of the channel:
+    /// 1 shifted by its ordinal, Email 1 is 2) and an unsubscribe bit (the same bit shifted by
+    /// seven, as NotificationChannelsMask.UnsubscrEmail is). A channel
     /// with neither bit follows the subscriber's global settings: it is turned off when the
     /// subscriber has turned it off everywhere, and is implicitly subscribed otherwise.
     /// </summary>
@@ -139,7 +140,7 @@ namespace QUARATOR.ProviderService.DALDAVEL.Applications.ViewModels
             int mask = (int)m_Mask;
             foreach (NotificationChannelViewModel channelVM in FormChannels)
             {
-                int channel = (int)channelVM.NotificationChannel.NotificationChannel;
+                int channel = Bit(channelVM.NotificationChannel.NotificationChannel);
                 if (channelVM.IsChannelUsed)
                 {
                     mask = (mask | channel) & ~(channel << UnsubscribeShift);
@@ -186,14 +187,19 @@ namespace QUARATOR.ProviderService.DALDAVEL.Applications.ViewModels
             get { return GetFormTypicalNotifications().Select(typicalNotification => typicalNotification.NotificationChannel).Distinct(); }
         }
 
+        private static int Bit(NotificationChannels channel)
+        {
+            return 1 << (int)channel;
+        }
+
         private bool IsSubscribed(NotificationChannels channel)
         {
-            return ((int)m_Mask & (int)channel) != 0;
+            return ((int)m_Mask & Bit(channel)) != 0;
         }
 
         private bool IsUnsubscribed(NotificationChannels channel)
         {
-            return ((int)m_Mask & ((int)channel << UnsubscribeShift)) != 0;
+            return ((int)m_Mask & (Bit(channel) << UnsubscribeShift)) != 0;
         }
 
         private bool IsExplicit(NotificationChannels channel)

@@ -89,16 +89,18 @@ namespace QUARATOR.Payment.LetterOfCredit
         }
 
         /// <summary>
-        /// Сумма аккредитива: SUMM in minimal units of the currency CURC. Without a currency it
-        /// stays null.
+        /// Сумма аккредитива: SUMM in minimal units of the currency CURC, the resident currency for
+        /// a letter without one. Both are written back on save.
         /// </summary>
         public RSum Summ
         {
             get
             {
-                if (_summ == null && CURC.HasValue)
+                if (_summ == null)
                 {
-                    _summ = new RSum(RBusinessObjectFactory.Current.GetObject<ICurrency>(CURC.Value), SUMM ?? 0);
+                    _summ = new RSum(CURC.HasValue ? RBusinessObjectFactory.Current.GetObject<ICurrency>(CURC.Value) : RCurrency.ResidentCurrency);
+                    if (SUMM.HasValue)
+                        _summ.AmountInMinimalUnit = SUMM;
                 }
                 return _summ;
             }
@@ -166,7 +168,7 @@ namespace QUARATOR.Payment.LetterOfCredit
 
         public override bool NeedToSave
         {
-            get { return base.NeedToSave || (_structure != null && _structure.NeedToSave); }
+            get { return base.NeedToSave || (_structure != null && _structure.NeedToSave) || (_summ != null && _summ.AmountInMinimalUnit != SUMM); }
         }
 
         protected override void VirtLoad(IDataRecord rec)
@@ -193,6 +195,11 @@ namespace QUARATOR.Payment.LetterOfCredit
             if (_bankRemuneration != null)
             {
                 BNRM = _bankRemuneration.AmountInMinimalUnit;
+            }
+            if (_summ != null)
+            {
+                SUMM = _summ.AmountInMinimalUnit;
+                CURC = _summ.Currency.ID;
             }
             base.VirtSave(pConnection);
         }

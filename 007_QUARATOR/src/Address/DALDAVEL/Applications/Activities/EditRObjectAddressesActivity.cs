@@ -1,14 +1,15 @@
 using QUARATOR.Activity.Core;
 using QUARATOR.Address.DALDAVEL.Applications.ViewModels;
+using QUARATOR.Address.DALDAVEL.Presentation;
 using QUARATOR.Core;
 using QUARATOR.Core.OperationEngine;
+using QUARATOR.View.Core;
 using QUARATOR.ViewModel.Core;
 
 namespace QUARATOR.Address.DALDAVEL.Applications.Activities
 {
     /// <summary>
-    /// Редактирование адресов, контактов и графиков приёма объекта; the phase's view comes from the
-    /// script state.
+    /// Редактирование адресов, контактов и графиков приёма объекта.
     /// </summary>
     public class EditRObjectAddressesActivity : RBasePhaseActivity
     {
@@ -30,6 +31,11 @@ namespace QUARATOR.Address.DALDAVEL.Applications.Activities
         /// </summary>
         [ActivityParameter(AlternativeName = "ИДТипаОбъекта")]
         public NumberWrapper ObjectTypeID { get; set; }
+
+        protected override IView OnGetView()
+        {
+            return new EditRObjectAddressesView();
+        }
 
         protected override IViewModel OnGetViewModel()
         {

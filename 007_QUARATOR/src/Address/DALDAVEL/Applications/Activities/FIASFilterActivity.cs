@@ -1,5 +1,7 @@
 using QUARATOR.Activity.Core;
 using QUARATOR.Address.DALDAVEL.Applications.ViewModels;
+using QUARATOR.Address.DALDAVEL.Presentation;
+using QUARATOR.View.Core;
 using QUARATOR.ViewModel.Core;
 
 namespace QUARATOR.Address.DALDAVEL.Applications.Activities
@@ -17,6 +19,11 @@ namespace QUARATOR.Address.DALDAVEL.Applications.Activities
         public string Title { get; set; }
 
         public OnCloseFIASFilterDelegate OnCloseAction { get; set; }
+
+        protected override IView OnGetView()
+        {
+            return new FIASFilterView();
+        }
 
         protected override IViewModel OnGetViewModel()
         {

@@ -1,14 +1,16 @@
 using QUARATOR.Activity.Core;
 using QUARATOR.Address.DALDAVEL.Applications.ViewModels;
+using QUARATOR.Address.DALDAVEL.Presentation;
 using QUARATOR.Core;
 using QUARATOR.Core.OperationEngine;
+using QUARATOR.View.Core;
 using QUARATOR.ViewModel.Core;
 
 namespace QUARATOR.Address.DALDAVEL.Applications.Activities
 {
     /// <summary>
     /// Поиск адресных объектов и домов ФИАС по отчётам; in choice mode the chosen record's ID and
-    /// type ID are the result. The phase's view comes from the script state.
+    /// type ID are the result.
     /// </summary>
     public class RFIASAddressesActivity : RBasePhaseActivity
     {
@@ -60,6 +62,11 @@ namespace QUARATOR.Address.DALDAVEL.Applications.Activities
         /// Идентификатор типа выбранной записи
         /// </summary>
         public NumberWrapper ResultTypeID { get; set; }
+
+        protected override IView OnGetView()
+        {
+            return new RFIASAddressesView();
+        }
 
         protected override IViewModel OnGetViewModel()
         {

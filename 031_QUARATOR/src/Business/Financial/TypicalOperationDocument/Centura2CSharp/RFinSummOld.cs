@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using QUARATOR.Business.Core;
+using QUARATOR.Business.Financial.Internal.Service;
 using QUARATOR.Business.TypeManager;
 using QUARATOR.Common;
 using QUARATOR.Core;
@@ -13,8 +14,10 @@ namespace QUARATOR.Business.Financial.TypicalOperationDocument.Centura2CSharp
 {
     /// <summary>
     /// Учетная цена (сумма) схемы разложения: строка, которую читает
-    /// FINANCIALSHEMA.GetTypicalSummas. Шаблоны схемы ссылаются на сумму по её имени.
+    /// FINANCIALSHEMA.GetTypicalSummas. Шаблоны схемы ссылаются на сумму по её имени. The sum is
+    /// saved and deleted by that name too (FINANCIALSHEMA.TypicalSumma_Insert, _Update, _Delete).
     /// </summary>
+    [RSavedClassProperty("T60SMNM", "T60SMNM", "Name")]
     internal class RFinSummOld : RFinancialAccountingSxemaChildObject, IVariableDescription
     {
         private static RFinSummOld m_Empty;
@@ -39,6 +42,7 @@ namespace QUARATOR.Business.Financial.TypicalOperationDocument.Centura2CSharp
 
         #region Свойства
 
+        [RSavedProperty("T60SMAS")]
         public string Comment
         {
             get { return m_Comment; }
@@ -52,6 +56,7 @@ namespace QUARATOR.Business.Financial.TypicalOperationDocument.Centura2CSharp
         /// <summary>
         /// Выражение, по которому вычисляется сумма
         /// </summary>
+        [RSavedProperty("T60SMFR")]
         public string Formula
         {
             get { return m_Formula; }
@@ -76,13 +81,15 @@ namespace QUARATOR.Business.Financial.TypicalOperationDocument.Centura2CSharp
         }
 
         /// <summary>
-        /// How the sum is calculated
+        /// How the sum is calculated; saved as the sum's flags
         /// </summary>
+        [RSavedProperty("T60SMFL")]
         public RSummCalculationMethod CalculationMethod { get; set; }
 
         /// <summary>
         /// How the currency of the sum is found
         /// </summary>
+        [RSavedProperty("T60CRMT")]
         public RSummCurrencyCalculationMethod CurrencyCalculationMethod { get; set; }
 
         /// <summary>
@@ -110,9 +117,33 @@ namespace QUARATOR.Business.Financial.TypicalOperationDocument.Centura2CSharp
             m_Formula = value == DBNull.Value ? null : value.ToString();
             value = row["T60BASE"];
             m_IsBase = value != DBNull.Value && Convert.ToDecimal(value) != 0;
+            value = row["T60SMFL"];
+            CalculationMethod = value == DBNull.Value ? RSummCalculationMethod.Formula : (RSummCalculationMethod)Convert.ToInt32(value);
+            value = row["T60CRMT"];
+            CurrencyCalculationMethod = value == DBNull.Value ? RSummCurrencyCalculationMethod.None : (RSummCurrencyCalculationMethod)Convert.ToInt32(value);
             if (this.IsEditMode)
             {
                 this.SavedPropColl.SetDinProp(this);
+            }
+        }
+
+        protected override void VirtDelete(IRSaveProvider provider)
+        {
+            new RTypicalSummaDeleteService { TypicalDocumentID = FinancialAccountingSxema.BalanceBaseID, Name = OldName }.Execute(provider);
+        }
+
+        protected override void VirtSave(IRSaveProvider provider)
+        {
+            if (New || Changed || IsLoadedFromXml)
+            {
+                RTypicalSummaInsertService service = New || IsLoadedFromXml ? new RTypicalSummaInsertService() : new RTypicalSummaUpdateService { OldName = OldName };
+                service.TypicalDocumentID = FinancialAccountingSxema.BalanceBaseID;
+                service.Name = Name;
+                service.Comment = Comment;
+                service.SummFormula = Formula;
+                service.SummFlags = ((int)CalculationMethod).ToString();
+                service.CurrencyMethodFormula = ((int)CurrencyCalculationMethod).ToString();
+                service.Execute(provider);
             }
         }
 
