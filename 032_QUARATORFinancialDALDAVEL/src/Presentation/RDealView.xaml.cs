@@ -6,6 +6,7 @@ using QUARATOR.Client.DALDAVEL.Presentation;
 using QUARATOR.Collection;
 using QUARATOR.Common;
 using QUARATOR.Controls.Xaml;
+using QUARATOR.Financial.DALDAVEL.Applications.ViewModels;
 
 namespace QUARATOR.Financial.DALDAVEL.Presentation;
 
@@ -24,4 +25,14 @@ public partial class RDealView
     this.InitializeComponent();
   }
   #endregion
+
+  /// <summary>
+  /// Hands the rows chosen in the treasures' grid to the model, whose removal command reads them.
+  /// </summary>
+  private void OnTreasuresSelectionChanged(object sender, SelectionChangedEventArgs e)
+  {
+    RDealViewModel model = DataContext as RDealViewModel;
+    if (model != null)
+      model.SelectedTreasures = gridTreasures.SelectedItems;
+  }
 }

@@ -440,8 +440,9 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.ViewModels
         /// </summary>
         public RObject Treasure
         {
-            // The property is write-only. Each assignment adds one treasure to the deal, and the
-            // constructor uses it to add the bars passed in by the activity.
+            // Each assignment adds one treasure to the deal, and the constructor uses it to add the
+            // bars passed in by the activity. Nothing is kept: the view's selector reads null.
+            get { return null; }
             set
             {
                 RTreasureInDeal objTreasureInDeal = new RTreasureInDeal();
