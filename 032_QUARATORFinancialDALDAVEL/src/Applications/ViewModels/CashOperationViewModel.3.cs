@@ -535,8 +535,7 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.ViewModels
                 {
                     // The stored amount holds this value with the opposite sign, so it is negated
                     // to show it as a positive contribution.
-                    tmp.Sum.Amount *= -1;
-                    s += tmp.Sum.ToString();
+                    s += new RSum(tmp.Sum.Currency) { Amount = -tmp.Sum.Amount }.ToString();
                 }
                 return s;
             }
