@@ -105,6 +105,7 @@ namespace QUARATOR.Payment.LetterOfCredit
                     DBST = value == null ? null : (decimal?)value.TypeID;
                 }
                 NotifyPropertyChanged(() => PayerIndividual);
+                NotifyPropertyChanged(() => PayerIndividualClient);
             }
         }
 
@@ -127,6 +128,7 @@ namespace QUARATOR.Payment.LetterOfCredit
                     DBST = value == null ? null : (decimal?)value.TypeID;
                 }
                 NotifyPropertyChanged(() => PayerLegal);
+                NotifyPropertyChanged(() => PayerLegalClient);
             }
         }
 
@@ -272,6 +274,7 @@ namespace QUARATOR.Payment.LetterOfCredit
                     CBST = value == null ? null : (decimal?)value.TypeID;
                 }
                 NotifyPropertyChanged(() => RecipIndividual);
+                NotifyPropertyChanged(() => RecipIndividualClient);
             }
         }
 
@@ -294,6 +297,7 @@ namespace QUARATOR.Payment.LetterOfCredit
                     CBST = value == null ? null : (decimal?)value.TypeID;
                 }
                 NotifyPropertyChanged(() => RecipLegal);
+                NotifyPropertyChanged(() => RecipLegalClient);
             }
         }
 
