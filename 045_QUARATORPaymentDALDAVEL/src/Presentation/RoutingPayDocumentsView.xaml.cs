@@ -1,5 +1,8 @@
+using System.Collections;
+using System.Windows.Controls;
 using System.Windows.Input;
 using QUARATOR.Core;
+using QUARATOR.Payment.DALDAVEL.Applications.ViewModels;
 using QUARATOR.View.Core;
 
 namespace QUARATOR.Payment.DALDAVEL.Presentation
@@ -58,6 +61,17 @@ namespace QUARATOR.Payment.DALDAVEL.Presentation
                 else
                     column1.Width = new System.Windows.GridLength(1, System.Windows.GridUnitType.Auto);
             }
+        }
+
+        /// <summary>
+        /// The routing takes the documents chosen in the grid; the grid offers them only as a
+        /// read-only list, so a copy is handed to the view model on each change.
+        /// </summary>
+        private void dtgr_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            RoutingPayDocumentsViewModel viewModel = DataContext as RoutingPayDocumentsViewModel;
+            if (viewModel != null)
+                viewModel.PayDocuments.SelectedCollectionDocument = new ArrayList(dtgr.SelectedItems);
         }
 	    
     }
