@@ -321,7 +321,8 @@ namespace QUARATOR.ViewModel.TypeManager
                 TreeCondtionReportBasedValidationRule rptRule = this.m_ValidationRule as TreeCondtionReportBasedValidationRule;
                 if (rptRule != null)
                 {
-                    rptRule.Report = value;
+                    // A report chosen by its ID is not loaded yet, and the rule keeps its short name.
+                    rptRule.Report = value == null ? null : CydaLixReport.GetReport(value.ID);
                     this.RaisePropertyChanged(() => this.Report);
                     // ValidationRule briefly reads as null and is raised twice so bindings see a
                     // real change and re-read the rule after the report swap; the finally block

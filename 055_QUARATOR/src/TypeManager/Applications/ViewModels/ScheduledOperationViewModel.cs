@@ -1,7 +1,10 @@
+using System;
 using QUARATOR.Activity.Core;
 using QUARATOR.Business.ScheduleTask;
+using QUARATOR.Business.TypeManager;
 using QUARATOR.BusinessFactory;
 using QUARATOR.Common;
+using QUARATOR.Core;
 using QUARATOR.ViewModel.Core;
 
 namespace QUARATOR.TypeManager.Applications.ViewModels
@@ -50,6 +53,21 @@ namespace QUARATOR.TypeManager.Applications.ViewModels
                             ScriptState.OperationDocuments[0].PrimaryObjectTypeID) as RScheduledOperation;
                 }
                 return objScheduledOperation;
+            }
+        }
+
+        /// <summary>
+        /// Parameters of the list of typical operations the operation is chosen in: timetable operations, no filter, as a
+        /// reglament's editor gives them
+        /// </summary>
+        public RNamedNullableValueListBase ObjectSelectorParameters
+        {
+            get
+            {
+                RNamedNullableValueList rnvl = new RNamedNullableValueList();
+                rnvl.Add(new RNamedNullableValue("FLAGS", new NumberWrapper(Convert.ToDecimal(ClassificationOpFlags.Timetable))));
+                rnvl.Add(new RNamedNullableValue("ПоказыватьФильтр", new NumberWrapper(Convert.ToDecimal(false))));
+                return rnvl;
             }
         }
 
