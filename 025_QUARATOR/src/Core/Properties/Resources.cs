@@ -50,7 +50,7 @@ namespace QUARATOR.Core.Properties
 						"<component interfaceName=\"QUARATOR.Business.TypeManager.IRObjectContextMenu\" realizationType=\"QUARATOR.Business.TypeManager.RObjectContextMenu\" isSingleton=\"false\"/>" +
 						"<component interfaceName=\"QUARATOR.Business.TypeManager.Report.IReportHelper\" realizationType=\"QUARATOR.Business.TypeManager.Report.RReportHelper\" isSingleton=\"true\"/>" +
 						"<component interfaceName=\"QUARATOR.Business.TypeManager.Report.IXAMLParsingService\" realizationType=\"QUARATOR.Business.TypeManager.Report.RXAMLParsingService\" isSingleton=\"true\"/>" +
-						"<component interfaceName=\"QUARATOR.Business.TypeManager.Report.IUserSettingAdapter\" realizationType=\"QUARATOR.Controls.Xaml.RUserSettingAdapter\" isSingleton=\"true\"/>" +
+						"<component interfaceName=\"QUARATOR.Business.TypeManager.Report.IUserSettingAdapter\" realizationType=\"QUARATOR.Controls.Xaml.RUserSettingAdapter\" isSingleton=\"false\"/>" +
 						"<component interfaceName=\"QUARATOR.Business.TypeManager.Report.IReportTransitionService\" realizationType=\"QUARATOR.CoreActivities.DataGrid.RReportTransitionService\" isSingleton=\"true\"/>" +
 						"<component interfaceName=\"QUARATOR.Business.TypeManager.ISystemPreferences\" realizationType=\"QUARATOR.Business.TypeManager.RSystemPreferences\" isSingleton=\"true\"/>" +
 						"<component interfaceName=\"QUARATOR.Activity.Event.IQueueActivity\" realizationType=\"QUARATOR.Activity.Event.QueueActivity\" isSingleton=\"false\"/>" +

@@ -1093,8 +1093,8 @@ namespace QUARATOR.Controls.Xaml
 
         }
         /// <summary>
-        /// A row with children offers only "expand node". A click outside any row offers expand all
-        /// and collapse all. A leaf row gives an empty menu.
+        /// A row with children offers "expand node". A click outside any row offers expand all
+        /// and collapse all. Every menu ends with "find", which opens the search box.
         /// </summary>
         internal ObservableCollection<Object> GetInnerContextMenuSource(TreeViewItem TVItem)
         {
@@ -1127,6 +1127,12 @@ namespace QUARATOR.Controls.Xaml
                     ItemCommand = this.CollapseCommand
                 });
             }
+            ret.Add(new RViewModelMenuItem
+            {
+                Icon = RResourceDictionary.GetImage("Search"),
+                Header = "Найти",
+                ItemCommand = this.ShowTVFilterCommand
+            });
             return ret;
         }
         #endregion

@@ -6,7 +6,8 @@ using QUARATOR.View.Core;
 namespace QUARATOR.TypeManager.Applications.TypicalMenuCreatorNamespace
 {
     /// <summary>
-    /// View of a typical menu: its items, the selected item's name, and the buttons that add, delete, move and save
+    /// View of a typical menu: its items with the buttons that add, edit, delete, move and save, and the
+    /// element form (name, hot key, operation, report and conditions) shown while an element is added or edited
     /// </summary>
     public partial class TypicalMenuCreator : RContentControl
     {
