@@ -188,6 +188,9 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.ViewModels
 			{
 				_SelectedRoute = value;
 				RaisePropertyChanged<RObjectRoute>(() => SelectedRoute);
+				// The step's editing and the executor's choice among users of its role follow the step.
+				RaisePropertyChanged(() => IsEdit);
+				RaisePropertyChanged(() => UserSelectorParam);
 			}
 		}
 		

@@ -750,6 +750,20 @@ namespace QUARATOR.Documents.DALDAVEL.TrustAgree.ViewModels
             }
         }
 
+        /// <summary>
+        /// The deal type chosen through GetMetadataTypicalOperation: the operation gives the type's ID,
+        /// and a type declaration comes from the type pull, not from the object factory.
+        /// </summary>
+        public QUARATOR.Business.Core.IObject SelectedTypeObject
+        {
+            get { return TypicalAuthority.TypeObject; }
+            set
+            {
+                TypicalAuthority.TypeObject = value == null ? null : QUARATOR.TypeManager.RTypePull.GetTypeDeclaration(value.ID);
+                NotifyPropertyChanged(() => SelectedTypeObject);
+            }
+        }
+
         #endregion
 
         #endregion
