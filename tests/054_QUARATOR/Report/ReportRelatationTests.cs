@@ -3,13 +3,14 @@ using System.Data;
 using System.Linq;
 using NUnit.Framework;
 using QUARATOR.Business.TypeManager.Report;
+using QUARATOR.Collection.Builder;
 
 namespace QUARATOR.Tests.Report
 {
     /// <summary>
     /// A report read from the database puts the rows of its parameter relations (R03) where the
     /// running report and its editor look for them: a label under its parameter, a dependency under
-    /// the parameter that depends, a report-parameter mapping under the report.
+    /// the parameter that depends, a report-parameter mapping under the report and its parameter.
     /// </summary>
     [TestFixture]
     public class ReportRelatationTests
@@ -68,6 +69,38 @@ namespace QUARATOR.Tests.Report
             Assert.IsFalse(account.DependsOnParametersCollection.Changed || branch.ParameterLabelCollection.Changed);
 
             Assert.AreEqual(5m, report.ReportParamMappingCollection.Single().ID);
+        }
+
+        [Test]
+        public void AReportParameterHoldsItsOwnMappingsUntilItIsDeleted()
+        {
+            CydaLixReport report = new CydaLixReport();
+            report.ID = 42m;
+            report.ForEdit = true;
+            RReportParameter child = report.AddParameter(0);
+            child.Name = "CHILD";
+            child.ParameterType = CYDALIXParameterType.Report;
+            RReportParameter other = report.AddParameter(1);
+            other.Name = "OTHER";
+            other.ParameterType = CYDALIXParameterType.Report;
+
+            DataTable table = Relatations();
+            Add(table, 1m, 42m, 0, 0m, 0m, 0m, "CHILD", "BRANCH", "BRANCH_ID");
+            Add(table, 2m, 42m, 0, 0m, 0m, 0m, "CHILD", "ACCOUNT", "ACCOUNT_ID");
+            using (DataTableReader reader = table.CreateDataReader())
+                report.LoadRelatations(reader);
+            CollectionAssert.AreEqual(new[] { 1m, 2m }, child.ReportParamMappingCollection.Select(m => m.ID));
+
+            // As the editor adds a mapping: to the report's collection, then RefreshReportMapping.
+            report.ReportParamMappingCollection.Add(new RReportReportMapping(report, child) { New = true });
+            report.RefreshReportMapping();
+            CollectionAssert.AreEqual(report.ReportParamMappingCollection, child.ReportParamMappingCollection);
+            Assert.AreEqual(3, child.ReportParamMappingCollection.Count(m => !m.Deleted));
+            Assert.AreEqual(0, other.ReportParamMappingCollection.Count);
+
+            child.Deleted = true;
+            report.RefreshReportMapping();
+            Assert.IsTrue(report.ReportParamMappingCollection.All(m => m.Deleted));
         }
     }
 }

@@ -722,14 +722,21 @@ namespace QUARATOR.Business.TypeManager.Report
         }
 
         /// <summary>
-        /// Пересчитывает маппинги параметров-отчетов по текущему составу параметров.
+        /// Marks deleted the mappings whose report parameter is no longer one of the report's
+        /// parameters, and puts the others under their parameters, where the editor and the
+        /// running report look for them; the report's own collection is the one saved.
         /// </summary>
         public void RefreshReportMapping()
         {
             foreach (RReportReportMapping mapping in ReportParamMappingCollection.ToList())
             {
-                if (!mapping.Deleted && !Parameters.Any(p => !p.Deleted && p.Name == mapping.DestinationParameterName))
+                if (!mapping.Deleted && !Parameters.Any(p => !p.Deleted && p == mapping.Parameter))
                     mapping.Deleted = true;
+            }
+            foreach (RReportParameter parameter in Parameters.Where(p => p.ReportParamMappingCollection != null))
+            {
+                parameter.ReportParamMappingCollection.Clear();
+                parameter.ReportParamMappingCollection.AddRange(ReportParamMappingCollection.Where(m => !m.Deleted && m.Parameter == parameter));
             }
             NotifyPropertyChanged("ReportParamMappingCollection");
         }
@@ -1200,9 +1207,11 @@ namespace QUARATOR.Business.TypeManager.Report
 
         /// <summary>
         /// Puts the parameter relations (R03) on the loaded parameters. A parameter's label (type 1)
-        /// and a report parameter's mapping (transition 0) stand under the report (R03PTID), with the
-        /// parameter in R03PRID; a dependency (types 2 to 5, no transition) stands under the parameter
-        /// that depends, with the one it depends on in R03PRID. Transitions read their own mappings.
+        /// stands under the report (R03PTID), with the parameter in R03PRID; so does a report
+        /// parameter's mapping (transition 0), with the parameter named in R03TOKN, and it goes
+        /// under that parameter too; a dependency (types 2 to 5, no transition) stands under the
+        /// parameter that depends, with the one it depends on in R03PRID. Transitions read their
+        /// own mappings.
         /// </summary>
         internal void LoadRelatations(IDataReader reader)
         {
@@ -1217,6 +1226,8 @@ namespace QUARATOR.Business.TypeManager.Report
                     RReportReportMapping mapping = new RReportReportMapping(this);
                     mapping.Load(reader);
                     ReportParamMappingCollection.Add(mapping);
+                    if (mapping.Parameter != null && mapping.Parameter.ReportParamMappingCollection != null)
+                        mapping.Parameter.ReportParamMappingCollection.Add(mapping);
                     continue;
                 }
                 RParameterRelatationType type = (RParameterRelatationType)Convert.ToInt32(reader["R03TYPE"]);

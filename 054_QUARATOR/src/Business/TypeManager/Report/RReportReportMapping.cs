@@ -50,6 +50,9 @@ namespace QUARATOR.Business.TypeManager.Report
                    "в отчете " + Report.ShortName + " не найден целевой параметр " + value);
             }
         }
+        /// <summary>The report-type parameter of this report that the mapping belongs to</summary>
+        internal RReportParameter Parameter { get { return tParameter; } }
+
         [RSavedProperty("DestinationParameterName")]
         public override string DestinationParameterName
         {
