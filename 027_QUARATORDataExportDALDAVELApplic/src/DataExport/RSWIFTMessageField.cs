@@ -173,8 +173,9 @@ namespace QUARATOR.DataExport
         /// <summary>
         /// Creates a new system field of the message (a header value that the bank keeps with
         /// the message): its typical field is the system field named systemName (its StringID),
-        /// whose ID is looked up when the field is saved; the header's place that the callers give
-        /// last is not needed for that. The field is not saved.
+        /// whose ID is looked up when the field is saved. The field is not saved. place is not used:
+        /// the callers give there a number of the field on their screen (RSWIFTMessageSystemFields),
+        /// 1 or 2, or the routing's header direction, none of which names the field.
         /// </summary>
         public static RSWIFTMessageField CreateNewSWIFTMessageSystemField(string code, string systemName, string value, string messageTypeName,
             decimal messageID, IScriptState scriptState, decimal place)
@@ -289,7 +290,7 @@ namespace QUARATOR.DataExport
 
     /// <summary>
     /// Looks up the typical field of a message type by its code, option letter and sequence
-    /// (any option or sequence when none is given).
+    /// (any option or sequence when none is given), or its system field by its name as the code.
     /// </summary>
     [RServiceName("SWIFT_DATA_EXCHANGE.GetTypicalFieldByCode", AutoAddErrorParam = true)]
     internal class RGetSWIFTTypicalFieldAdapter : RExecServiceAdapter

@@ -79,8 +79,9 @@ namespace QUARATOR.DataExport
     }
 
     /// <summary>
-    /// System fields of a message (header values the bank keeps with it), by their typical field.
-    /// The field of the message's unique reference is a placeholder for the database's key.
+    /// The numbers that the SWIFT screens give for a message's system fields (header values the bank
+    /// keeps with it) as the last argument of CreateNewSWIFTMessageSystemField, which finds the
+    /// field by its name and does not use them. The unique reference's is a placeholder.
     /// </summary>
     public enum RSWIFTMessageSystemFields
     {

@@ -36,7 +36,7 @@ namespace QUARATOR.Tests.Business.Errand
 			// A promo action's new category takes each value as text, number and date in turn.
 			var source = new RErrandParameter { Code = "$MINDPROMO" };
 			var copy = new RErrandParameter { Code = "$MINDPROMO" };
-			foreach (string value in new[] { "Осенняя акция", "1234.5", "2024-02-29 13:05:00" })
+			foreach (string value in new[] { "Осенняя акция", "1234.5", "1,5", "2024-02-29 13:05:00" })
 			{
 				source.Expression = value;
 				copy.Expression = source.Expression;

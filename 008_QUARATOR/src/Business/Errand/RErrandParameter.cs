@@ -9,8 +9,9 @@ namespace QUARATOR.Business.Errand
     /// <summary>
     /// Характеристика поручения: the value of one typical parameter in an errand, kept as the text
     /// of Expression. A number or a date is written there in the invariant form and read back
-    /// from it; a text that is not one reads as null. Setting a number or a date to null clears
-    /// only a number or a date, so copying all three views of a value keeps it.
+    /// from it; a text that is not one reads as null. Setting a number or a date that the text
+    /// already reads as (null included) leaves the text as it is, so copying all three views of a
+    /// value keeps it.
     /// </summary>
     [RLoadProcedure("IQ_BASE.T51_GetCRS", AutoAddErrorParam = false, ThisOnly = true)]
     [RSavedProcedure("IQ_BASE.T51_Save", CallLoad = false, ThisOnly = true)]
@@ -87,7 +88,7 @@ namespace QUARATOR.Business.Errand
             }
             set
             {
-                if (value.HasValue || ExpressionNumber.HasValue)
+                if (value != ExpressionNumber)
                     Expression = value.HasValue ? value.Value.ToString(CultureInfo.InvariantCulture) : null;
                 RaisePropertyChanged(() => ExpressionNumber);
             }
@@ -104,7 +105,7 @@ namespace QUARATOR.Business.Errand
             }
             set
             {
-                if (value.HasValue || ExpressionDate.HasValue)
+                if (value != ExpressionDate)
                     Expression = value.HasValue ? value.Value.ToString(DateFormat, CultureInfo.InvariantCulture) : null;
                 RaisePropertyChanged(() => ExpressionDate);
             }

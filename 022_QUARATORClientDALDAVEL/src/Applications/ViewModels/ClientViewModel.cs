@@ -137,6 +137,7 @@ namespace QUARATOR.Client.DALDAVEL.Applications.ViewModels
                 Client = GetNewClient();
             }
 
+            EditMode = PhaseActivity.WorkingMode;
             IsMainFormEnabled = true;
             IsFioReadOnly = isFioReadOnly;
             IsServiceMode = isServiceMode;

@@ -57,7 +57,7 @@ namespace QUARATOR.Controls.Xaml
 
         /// <summary>
         /// The toolbar of what the screen has handed in by the time the grid is shown: its toolbar
-        /// items, then the refresh and filter commands.
+        /// items, then the refresh command and, where the filter is shown, the filter command.
         /// </summary>
         protected override void OnLoad(System.EventArgs e)
         {
@@ -66,7 +66,7 @@ namespace QUARATOR.Controls.Xaml
             if (ExternalToolBarSource != null)
                 m_ToolBar.Items.AddRange(CreateItems(ExternalToolBarSource));
             AddButton("Обновить", RefreshCommand);
-            AddButton("Фильтр", ShowFilterCommand);
+            AddButton("Фильтр", ShowFilter ? ShowFilterCommand : null);
             m_ToolBar.Visible = m_ToolBar.Items.Count > 0;
         }
 

@@ -59,7 +59,8 @@ namespace QUARATOR.ViewModel.Core
         private IError m_SelectedError;
 
         /// <summary>
-        /// The error chosen in the form's list, whose text the form copies.
+        /// The error chosen in the form's list, whose selection is bound here; the form copies the
+        /// text of the list's selection itself.
         /// </summary>
         public IError SelectedError
         {

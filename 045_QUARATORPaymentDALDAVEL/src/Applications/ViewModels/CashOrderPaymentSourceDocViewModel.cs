@@ -1,4 +1,5 @@
 using QUARATOR.Activity.Core;
+using QUARATOR.Business.BankOperation;
 using QUARATOR.Business.Payment;
 using QUARATOR.Common;
 using QUARATOR.Core;
@@ -9,7 +10,8 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
 {
     /// <summary>
     /// View model of the phase that enters the source document of a cash order in the activity's work
-    /// mode: saved, or deleted in the deletion mode, when the phase is confirmed
+    /// mode: saved, or deleted in the deletion mode, when the phase is confirmed; one made in the
+    /// creation mode is named then by the operation's document
     /// </summary>
     public class CashOrderPaymentSourceDocViewModel : RBaseEditablePhaseViewModel
     {
@@ -60,6 +62,15 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                 return;
             }
             SourceDoc.Save(provider);
+            // A document created here is named by the operation's document, where the next step
+            // finds it.
+            if (EditMode == ViewModelEditMode.NewObject && ScriptState.OperationDocuments.Count > 0)
+            {
+                IOperationDocument operationDocument = ScriptState.OperationDocuments[0];
+                operationDocument.PrimaryObjectID = SourceDoc.ID;
+                operationDocument.PrimaryObjectBaseTypeID = SourceDoc.TypeID;
+                operationDocument.Save(provider);
+            }
         }
     }
 }

@@ -835,7 +835,8 @@ namespace QUARATOR.Business.TypeManager.Report
             RReportFormFlags.OpenOfficeTemplate;
 
         /// <summary>
-        /// Действующие формы отчета (неудаленные и активные), формы по умолчанию - первыми.
+        /// The report's enabled forms (not deleted, active and, where the report has a form
+        /// selection tree, chosen by it, also by the parameters given), the default ones first.
         /// </summary>
         public IList<RReportForm> GetFormsEnabled(IScriptState scriptState, bool forTest, IEnumerable<INamedValue> parameters)
         {
@@ -843,7 +844,8 @@ namespace QUARATOR.Business.TypeManager.Report
         }
 
         /// <summary>
-        /// Действующие формы отчета; если во flags есть виды форм, - только этих видов.
+        /// The same, the form selection tree given no parameters; where flags hold form kinds,
+        /// only forms of those kinds.
         /// </summary>
         public IList<RReportForm> GetFormsEnabled(IScriptState scriptState, bool forTest, RReportFormFlags flags)
         {
