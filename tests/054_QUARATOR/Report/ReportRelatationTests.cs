@@ -90,6 +90,7 @@ namespace QUARATOR.Tests.Report
             using (DataTableReader reader = table.CreateDataReader())
                 report.LoadRelatations(reader);
             CollectionAssert.AreEqual(new[] { 1m, 2m }, child.ReportParamMappingCollection.Select(m => m.ID));
+            Assert.AreEqual(string.Empty, child.ReportParamMappingCollection[0].Error);
 
             // As the editor adds a mapping: to the report's collection, then RefreshReportMapping.
             report.ReportParamMappingCollection.Add(new RReportReportMapping(report, child) { New = true });

@@ -44,10 +44,10 @@ namespace QUARATOR.Business.TypeManager.Report
                         break;
                     }
                 }
-                // The error is added on every call, even when a parameter was found above, so
-                // loading a saved name always records this entry.
-                AddError("Name", "innerParam", true,
-                   "в отчете " + Report.ShortName + " не найден целевой параметр " + value);
+                // A name that matches none of them leaves the parameter as it was and records an error.
+                if (tParameter == null || tParameter.Name != value)
+                    AddError("Name", "innerParam", true,
+                        "в отчете " + Report.ShortName + " не найден целевой параметр " + value);
             }
         }
         /// <summary>The report-type parameter of this report that the mapping belongs to</summary>
