@@ -1609,6 +1609,9 @@ namespace QUARATOR.Business.Agree
 			// Account links are saved on every save, even when the agreement itself has not
 			// changed.
 			АgreeAccountCollection.Save(pConnection);
+			// So are a nominal account's beneficiary documents, where they were read.
+			if (nominalAccountDocuments != null)
+				nominalAccountDocuments.Save(pConnection);
 
 			// Lets subclasses that override VirtSave reach the base save without running this
 			// class's create, modify and account steps.
