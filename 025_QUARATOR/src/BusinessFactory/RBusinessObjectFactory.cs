@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Linq;
 using System.Reflection;
 using System.Text;
 using System.Threading;
@@ -333,8 +334,10 @@ namespace QUARATOR.BusinessFactory {
                     cInfo = plainObject.Constructor;
                     if (cInfo == null) {
                         // Non-public parameterless constructors are accepted too, so business
-                        // classes may hide their constructor from callers.
-                        cInfo = type.GetConstructor(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance, null, Type.EmptyTypes, null);
+                        // classes may hide their constructor from callers; a constructor whose
+                        // parameters all have defaults counts as one and is called with them.
+                        cInfo = type.GetConstructor(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance, null, Type.EmptyTypes, null)
+                            ?? type.GetConstructors(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).FirstOrDefault(c => c.GetParameters().All(p => p.IsOptional));
                         plainObject.Constructor = cInfo;
                     }
                 }
@@ -342,11 +345,11 @@ namespace QUARATOR.BusinessFactory {
 
             if (cInfo != null) {
                 if (result == null) {
-                    result = cInfo.Invoke(new object[] { });
+                    result = cInfo.Invoke(cInfo.GetParameters().Select(p => p.DefaultValue).ToArray());
                 }
             }
             else {
-                // Thrown when a type has no parameterless constructor; the null is also stored in
+                // Thrown when a type has no constructor callable without arguments; the null is also stored in
                 // the plane, so this lookup is repeated on every later call.
                 throw new RNotFoundEmptyContructorException(type);
             }

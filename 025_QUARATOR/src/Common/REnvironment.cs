@@ -42,6 +42,7 @@ namespace QUARATOR.Common
 		private IBank m_SettlementBank;
 		private IExternalSystem m_ExternalSystem;
 		private RConfigBankReader m_BankConfigReader;
+		private RBusinessObjectFactory m_BusinessObjectFactory;
 
 		/// <summary>
 		/// Окружение процесса; создаётся при первом обращении
@@ -87,9 +88,23 @@ namespace QUARATOR.Common
 			get { return RProtocolManager.Current; }
 		}
 
+		/// <summary>
+		/// The process's business object factory; made on first use
+		/// </summary>
 		public IBusinessObjectFactory BusinessObjectFactory
 		{
-			get { return RBusinessObjectFactory.Current; }
+			get
+			{
+				if (m_BusinessObjectFactory == null)
+				{
+					lock (g_SyncRoot)
+					{
+						if (m_BusinessObjectFactory == null)
+							m_BusinessObjectFactory = new RBusinessObjectFactory();
+					}
+				}
+				return m_BusinessObjectFactory;
+			}
 		}
 
 		public IEventManager EventManager
