@@ -18,7 +18,6 @@ namespace QUARATOR.Documents.DALDAVEL.Presentation
 			// Loads the XAML layout; named fields such as txtFIO and infoPopup stay null until
 			// this runs.
 			InitializeComponent();
-			// The grid's type is of this assembly, whose events named in the markup are not connected.
 			AgreementList.SelectionChanged += AgreementList_SelectionChanged;
 		}
 

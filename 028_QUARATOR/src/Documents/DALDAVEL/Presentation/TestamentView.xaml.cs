@@ -26,7 +26,11 @@ namespace QUARATOR.Documents.DALDAVEL.Presentation
         {
             TestamentViewModel model = DataContext as TestamentViewModel;
             if (model != null)
+            {
                 model.SelectedOnViewAgreements = LegacyAgreementList.SelectedItems;
+                if (model.GetTestamentRestrictionCommand.CanExecute(null))
+                    model.GetTestamentRestrictionCommand.Execute(null);
+            }
         }
     }
 }
