@@ -18,14 +18,14 @@ namespace QUARATOR.Documents.DALDAVEL.MappingPlatPorAndReestr.AdvMappingPlatPorA
         {
             AdvMappingPlatPorAndReestrModel model = DataContext as AdvMappingPlatPorAndReestrModel;
             if (model != null)
-                model.SelectedMappedReestrs = ((DataGrid)sender).SelectedItems;
+                model.SelectedMappedReestrs = ((DataGrid)e.OriginalSource).SelectedItems;
         }
 
         private void MappedPlatPor_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             AdvMappingPlatPorAndReestrModel model = DataContext as AdvMappingPlatPorAndReestrModel;
             if (model != null)
-                model.SelectedMappedPlatPor = ((DataGrid)sender).SelectedItems;
+                model.SelectedMappedPlatPor = ((DataGrid)e.OriginalSource).SelectedItems;
         }
     }
 }
