@@ -1013,6 +1013,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
             RaisePropertyChanged(() => SelectedAgent);
             RaisePropertyChanged(() => CanMakeAgentSettlement);
             RaisePropertyChanged(() => CanMakeAgentExport);
+            RaisePropertyChanged(() => CanPrintAgentBankOrder);
         }
 
         private bool CanShowAgentSettlement()
@@ -1026,6 +1027,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
 
             RaisePropertyChanged(() => CanMakeAgentSettlement);
             RaisePropertyChanged(() => CanMakeAgentExport);
+            RaisePropertyChanged(() => CanPrintAgentBankOrder);
         }
 
         private bool CanCloseAgentSettlement()

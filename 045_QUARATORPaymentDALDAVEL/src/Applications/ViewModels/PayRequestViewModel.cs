@@ -361,6 +361,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                 // derived fields see the values after lookup.
                 CheckDebitAccount();
                 RaisePropertyChanged(() => DebitAccountNumber);
+                RaisePropertyChanged(() => DebitAccountColor);
             }
         }
         #endregion
