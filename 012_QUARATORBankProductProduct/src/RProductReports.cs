@@ -258,8 +258,9 @@ namespace QUARATOR.BankProduct.Product
 				if (value != null)
 				{
 					// Only the short name is stored. The report object is resolved again from it
-					// on the next read.
-					sReportShortName = value.ShortName;
+					// on the next read. A report chosen by its ID alone is not loaded, so its short
+					// name is taken by the ID.
+					sReportShortName = string.IsNullOrEmpty(value.ShortName) ? CydaLixReport.GetReport(value.ID).ShortName : value.ShortName;
 				}
 				else
 				{

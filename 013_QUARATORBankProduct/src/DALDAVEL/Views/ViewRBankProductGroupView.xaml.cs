@@ -7,6 +7,7 @@ namespace QUARATOR.BankProduct.DALDAVEL.Views
     using QUARATOR.View.Interfaces;
     using QUARATOR.Business.Core;
     using QUARATOR.BankProduct.Product;
+    using QUARATOR.BankProduct.DALDAVEL.ViewModels;
 
 	/// <summary>
 	/// Представление бизнес компонента.
@@ -26,5 +27,17 @@ namespace QUARATOR.BankProduct.DALDAVEL.Views
         }
 
 		#endregion ------ construction ------
+
+        /// <summary>
+        /// A tree's selection can't be bound: the section chosen is handed to the model, which keeps the
+        /// section shown.
+        /// </summary>
+        private void Sections_SelectedItemChanged(object sender, RoutedPropertyChangedEventArgs<object> e)
+        {
+            RBankProductGroupViewModel model = DataContext as RBankProductGroupViewModel;
+            TreeMenuItem item = e.NewValue as TreeMenuItem;
+            if (model != null && item != null)
+                model.SelectedMenuItem = item;
+        }
 	}
 }
