@@ -1,3 +1,6 @@
+using System.Collections;
+using System.Windows.Controls;
+using QUARATOR.Address.DALDAVEL.Applications.ViewModels;
 using QUARATOR.View.Core;
 
 namespace QUARATOR.Address.DALDAVEL.Presentation
@@ -10,6 +13,16 @@ namespace QUARATOR.Address.DALDAVEL.Presentation
         public RAddressReferenceBookView()
         {
             InitializeComponent();
+        }
+
+        /// <summary>
+        /// A grid's selected rows can't be bound: the synonyms chosen are handed to the model for «Удалить синоним».
+        /// </summary>
+        private void SynonymList_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            RAddressReferenceBookViewModel model = DataContext as RAddressReferenceBookViewModel;
+            if (model != null)
+                model.SelectedSynonyms = new ArrayList(SynonymList.SelectedItems);
         }
     }
 }
