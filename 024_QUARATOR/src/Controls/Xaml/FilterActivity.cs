@@ -1,7 +1,12 @@
 using System;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Markup;
 using QUARATOR.Activity.Core;
 using QUARATOR.Business.TypeManager.Report;
 using QUARATOR.Collection;
+using QUARATOR.View.Core;
+using QUARATOR.ViewModel.Core;
 
 namespace QUARATOR.Controls.Xaml
 {
@@ -37,6 +42,11 @@ namespace QUARATOR.Controls.Xaml
         public string ReportParameters { get; private set; }
 
         /// <summary>
+        /// The report's filter form element the screen hands in, shown where no XAML is given.
+        /// </summary>
+        public FrameworkElement FilterElement { get; set; }
+
+        /// <summary>
         /// Collection whose parameters the form edits.
         /// </summary>
         public CYDALIXCollection SqlCollection { get; set; }
@@ -67,6 +77,24 @@ namespace QUARATOR.Controls.Xaml
                     m_ParameterViewModel.CloseEvent += ParameterViewModel_CloseEvent;
                 }
             }
+        }
+
+        /// <summary>
+        /// The filter form, taken from the view of a filter shown before, over the parameter view model.
+        /// </summary>
+        protected override IView OnGetView()
+        {
+            ContentControl previous = FilterElement == null ? null : FilterElement.Parent as ContentControl;
+            if (previous != null)
+                previous.Content = null;
+            RContentControl view = new RContentControl();
+            view.Content = string.IsNullOrEmpty(FilterForm) ? FilterElement : XamlReader.Parse(FilterForm);
+            return view;
+        }
+
+        protected override IViewModel OnGetViewModel()
+        {
+            return ParameterViewModel;
         }
 
         private void ParameterViewModel_NextEvent(object sender, EventArgs e)

@@ -1,6 +1,8 @@
 using System;
 using System.ComponentModel;
 using QUARATOR.Activity.Core;
+using QUARATOR.Business.TypeManager.Report;
+using QUARATOR.Common;
 using QUARATOR.Collection;
 using QUARATOR.Collection.Builder;
 using QUARATOR.Core.OperationEngine;
@@ -99,6 +101,27 @@ namespace QUARATOR.Controls.Xaml
         public string Error
         {
             get { return ((IDataErrorInfo)this).Error; }
+        }
+
+        /// <summary>
+        /// A filter's settings are kept per report: the key is the model's type and its report's ID.
+        /// </summary>
+        protected override string GetUnicName()
+        {
+            CydaLixReport report = SqlCollection != null ? SqlCollection.Report : null;
+            if (report == null && Activity is FilterActivity)
+                report = ((FilterActivity)Activity).Report;
+            return report == null ? base.GetUnicName() : string.Format("{0}.{1}", base.GetUnicName(), report.ID);
+        }
+
+        /// <summary>
+        /// A setting applied (chosen, or the default one at start) puts its "path=value" pairs into
+        /// the parameters, as they were saved from them.
+        /// </summary>
+        protected override void SetSetting(IUserSettingItem setting)
+        {
+            if (ParameterCollection != null)
+                ParameterCollection.ParseParametersString(setting.PersentationValue, true);
         }
 
         protected override void OnOkCommand()

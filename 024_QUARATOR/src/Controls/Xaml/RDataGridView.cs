@@ -66,8 +66,37 @@ namespace QUARATOR.Controls.Xaml
             if (ExternalToolBarSource != null)
                 m_ToolBar.Items.AddRange(CreateItems(ExternalToolBarSource));
             AddButton("Обновить", RefreshCommand);
-            AddButton("Фильтр", ShowFilter ? ShowFilterCommand : null);
+            AddButton("Фильтр", ShowFilter ? ShowFilterCommand ?? new RDelegateCommand(x => OpenFilter()) : null);
             m_ToolBar.Visible = m_ToolBar.Items.Count > 0;
+        }
+
+        /// <summary>
+        /// Opens the report's filter over FilterViewModel (made from the rows' collection where none is
+        /// handed in) in the filter activity kept in FilterFormAcivity; an activity starts once, so a
+        /// filter shown before is made anew. Its OK reloads the rows.
+        /// </summary>
+        private void OpenFilter()
+        {
+            CYDALIXCollection collection = ItemsSource as CYDALIXCollection;
+            if (FilterViewModel == null)
+                FilterViewModel = ParameterViewModelHelper.MadeViewModel_(ParentActivity, collection);
+            if (FilterFormAcivity == null || FilterFormAcivity.State != ActivityState.Created)
+            {
+                if (FilterFormAcivity != null)
+                    FilterFormAcivity.ParameterViewModel = null;
+                FilterFormAcivity = new FilterActivity(collection == null ? null : collection.Report, null, collection, null) { FilterElement = FilterForm };
+                FilterFormAcivity.ParameterViewModel = FilterViewModel;
+                FilterFormAcivity.Terminated += FilterActivity_Terminated;
+            }
+            FilterFormAcivity.Start(new ActivityParameters(), ParentActivity as IVisualActivity, "Фильтр");
+        }
+
+        void FilterActivity_Terminated(IActivity sender)
+        {
+            sender.Terminated -= FilterActivity_Terminated;
+            FilterActivity filter = (FilterActivity)sender;
+            if (sender.Result != null && sender.Result.Status == ActivityResultStatus.Ok && filter.SqlCollection != null)
+                filter.SqlCollection.AsyncFill();
         }
 
         private void AddButton(string text, RDelegateCommand command)
@@ -167,6 +196,9 @@ namespace QUARATOR.Controls.Xaml
         public ParameterViewModelBase FilterViewModel { get; set; }
 
         public FilterActivity FilterFormAcivity { get; set; }
+
+        /// <summary>The report's filter form that the filter activity shows.</summary>
+        public System.Windows.FrameworkElement FilterForm { get; set; }
 
         public RBaseActivity ParentActivity { get; set; }
 

@@ -746,6 +746,8 @@ namespace QUARATOR.CoreActivities.DataGrid
 
             dataGrid.DataContext = dataGridViewModel;
             dataGrid.FilterViewModel = dataGridViewModel.FilterViewModel;
+            dataGrid.FilterForm = filterElement;
+            dataGrid.ParentActivity = activity;
 
             dataGrid.ExternalToolBarSource = dataGridViewModel.ToolBarItems;
             dataGrid.DynamicContextMenuSource = dataGridViewModel.ContextMenu;
