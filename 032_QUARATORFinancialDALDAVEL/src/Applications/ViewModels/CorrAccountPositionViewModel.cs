@@ -117,6 +117,7 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.ViewModels
             {
                 this.corrAccountPosition = value;
                 this.RaisePropertyChanged(()=>this.CorrAccountPosition);
+                this.RaisePropertyChanged(() => this.CorrAccountPositionColorIndex);
             } 
         }
 
@@ -131,6 +132,7 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.ViewModels
             {
                 this.totalCorrAccountPosition = value;
                 this.RaisePropertyChanged(()=>this.TotalCorrAccountPosition);
+                this.RaisePropertyChanged(() => this.TotalCorrAccountPositionColorIndex);
             } 
         }
 
