@@ -1,3 +1,6 @@
+using System.Windows;
+using QUARATOR.Financial.DALDAVEL.Applications.ViewModels;
+
 namespace QUARATOR.Financial.DALDAVEL.Presentation
 {
     /// <summary>
@@ -8,6 +11,17 @@ namespace QUARATOR.Financial.DALDAVEL.Presentation
         public TaxReferenceCodesEditView()
         {
             InitializeComponent();
+        }
+
+        /// <summary>
+        /// Writes the profit codes ticked for the chosen deduction code back to it when their grid loses focus,
+        /// so the ticks made just before «ОК» are saved.
+        /// </summary>
+        private void OnDeductionProfitCodesLostFocus(object sender, RoutedEventArgs e)
+        {
+            TaxReferenceCodesEditViewModel model = DataContext as TaxReferenceCodesEditViewModel;
+            if (model != null)
+                model.DeductionGridLostFocusCommand.Execute(null);
         }
     }
 }
