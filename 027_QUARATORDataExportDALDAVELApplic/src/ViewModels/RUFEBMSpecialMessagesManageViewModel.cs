@@ -1318,8 +1318,8 @@ namespace QUARATOR.DataExport.DALDAVEL.Applications.ViewModels
                 // saved with whatever ID the file object holds.
                 OutcomingESID.TypeCode = SaveFile();
                 OutcomingESID.MessageTypeNumber = 501;
-                // DocExportQueryReceiverBIK is a string and is never set in the shown code, so it
-                // must be filled from the view before export or this line throws on null.
+                // DocExportQueryReceiverBIK is set only from the screen, which sends the document
+                // once it and the file are given.
                 OutcomingESID.AdditionalInfoString = DocExportQueryReceiverBIK.ToString();
             }
             else if (this.IsQueryOrderForManagementOfLiquidity)
