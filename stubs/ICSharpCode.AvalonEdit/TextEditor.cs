@@ -1,8 +1,10 @@
 // Stand-in for ICSharpCode.AvalonEdit.TextEditor (the AvalonEdit text editor library): a control that
 // holds a document; it draws nothing of its own.
 using System;
+using System.Windows;
 using System.Windows.Controls;
 using ICSharpCode.AvalonEdit.Editing;
+using ICSharpCode.AvalonEdit.Highlighting;
 
 namespace ICSharpCode.AvalonEdit
 {
@@ -11,6 +13,20 @@ namespace ICSharpCode.AvalonEdit
         private readonly TextArea _textArea = new TextArea();
 
         public TextArea TextArea { get { return _textArea; } }
+
+        public static readonly DependencyProperty SyntaxHighlightingProperty =
+            DependencyProperty.Register("SyntaxHighlighting", typeof(IHighlightingDefinition), typeof(TextEditor));
+        public static readonly DependencyProperty IsReadOnlyProperty = DependencyProperty.Register("IsReadOnly", typeof(bool), typeof(TextEditor));
+
+        /// <summary>The syntax definition the text is painted by; nothing is painted here.</summary>
+        public IHighlightingDefinition SyntaxHighlighting
+        {
+            get { return (IHighlightingDefinition)GetValue(SyntaxHighlightingProperty); }
+            set { SetValue(SyntaxHighlightingProperty, value); }
+        }
+
+        /// <summary>Whether the user may change the text; nothing is typed here.</summary>
+        public bool IsReadOnly { get { return (bool)GetValue(IsReadOnlyProperty); } set { SetValue(IsReadOnlyProperty, value); } }
 
         /// <summary>Raised when the text changes.</summary>
         public event EventHandler TextChanged;

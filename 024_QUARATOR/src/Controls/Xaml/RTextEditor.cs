@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Xml;
@@ -23,6 +24,26 @@ namespace QUARATOR.Controls.Xaml
         public RTextEditor()
         {
             OffsetUnderMouse = -1;
+            TextChanged += (sender, e) => BoundText = Text;
+        }
+
+        public static readonly DependencyProperty BoundTextProperty =
+            DependencyProperty.Register("BoundText", typeof(string), typeof(RTextEditor),
+                new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnBoundTextChanged));
+
+        /// <summary>The text as a bindable value: a model's text shown and edited in the editor.</summary>
+        public string BoundText
+        {
+            get { return (string)GetValue(BoundTextProperty); }
+            set { SetValue(BoundTextProperty, value); }
+        }
+
+        private static void OnBoundTextChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
+        {
+            RTextEditor editor = (RTextEditor)sender;
+            string text = (string)e.NewValue ?? string.Empty;
+            if (editor.Text != text)
+                editor.Text = text;
         }
 
         protected override void OnMouseLeave(MouseEventArgs e)

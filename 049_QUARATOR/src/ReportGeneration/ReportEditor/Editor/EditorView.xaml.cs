@@ -7,8 +7,9 @@ namespace QUARATOR.ReportGeneration.ReportEditor.Editor
 {
     /// <summary>
     /// View of the report editor: the report's main fields, query, columns, parameters (with the
-    /// selected parameter's labels, dependencies and child mappings), forms and transitions, with
-    /// the commands on each, the execute, save and close commands
+    /// selected parameter's labels, dependencies, values and child mappings), forms and transitions
+    /// (with the selected one's settings, mappings and condition), with the commands on each, the
+    /// check, execute, save and close commands
     /// </summary>
     public partial class EditorView : RContentControl
     {
@@ -47,6 +48,8 @@ namespace QUARATOR.ReportGeneration.ReportEditor.Editor
                 model.SelectedFormCollection = rows;
             else if (sender == TransitionsGrid)
                 model.SelectedTransitionCollection = rows;
+            else if (sender == MappingsGrid)
+                model.SelectedMappingCollection = rows;
         }
     }
 }
