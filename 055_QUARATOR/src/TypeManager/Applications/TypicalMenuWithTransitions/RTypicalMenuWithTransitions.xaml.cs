@@ -3,7 +3,8 @@ using QUARATOR.View.Core;
 namespace QUARATOR.TypeManager.Applications.TypicalMenuWithTransitions
 {
     /// <summary>
-    /// View of a menu bound to transitions: the available transitions, the typical menu items, and the bind, unbind, move and save buttons
+    /// View of a menu bound to transitions: the available transitions, the typical menu items, the object's menus with the
+    /// chosen menu's elements, and the bind, unbind, move and save buttons
     /// </summary>
     public partial class RTypicalMenuWithTransitions : RContentControl
     {
