@@ -58,7 +58,8 @@ namespace QUARATOR.CardFile.DALDAVEL.Applications.ViewModels
         /// <summary>
         /// Свойство доступности карточки
         /// </summary>
-        private bool enabled;
+        // Available from the start: only the group mode, while it is open, takes it away.
+        private bool enabled = true;
 
         /// <summary>
         /// Запрет фиксации изменений свойства
