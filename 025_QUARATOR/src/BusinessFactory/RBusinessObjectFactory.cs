@@ -77,8 +77,9 @@ namespace QUARATOR.BusinessFactory {
 
         public QUARATOR.Business.Core.IObject GetObject(decimal objectID, long typeID) {
             // The fresh instance doubles as the search key; if nothing is cached it becomes the
-            // returned and cached object.
+            // returned and cached object. It stands for a stored object whichever constructor made it.
             QUARATOR.Business.Core.IObject searchObject = CreateObject(objectID, typeID);
+            (searchObject as RBaseObject).New = false;
             QUARATOR.Business.Core.IObject obj = this.GetObject(searchObject);
             if (obj != null) {
                 (obj as RBaseObject).CheckLoad();
@@ -88,6 +89,7 @@ namespace QUARATOR.BusinessFactory {
 
         public QUARATOR.Business.Core.IObject GetObject(decimal objectID, long typeID, ObjectUsingMode usingMode) {
             QUARATOR.Business.Core.IObject searchObject = CreateObject(objectID, typeID, usingMode);
+            (searchObject as RBaseObject).New = false;
             QUARATOR.Business.Core.IObject obj = this.GetObject(searchObject);
             if (obj != null) {
                 (obj as RBaseObject).CheckLoad();
@@ -156,6 +158,7 @@ namespace QUARATOR.BusinessFactory {
             QUARATOR.Business.Core.IObject searchObject = (QUARATOR.Business.Core.IObject)CreateObject(type);
             if (objectID != null && objectID.HasValue) {
                 (searchObject as RObjectReference).SetID(objectID.Value);
+                (searchObject as RBaseObject).New = false;
             }
             return GetObject(searchObject);
         }
@@ -180,6 +183,7 @@ namespace QUARATOR.BusinessFactory {
         public QUARATOR.Business.Core.IObject GetObject(decimal objectID, Type type) {
             QUARATOR.Business.Core.IObject result = (QUARATOR.Business.Core.IObject)this.CreateObject(type);
             (result as RObjectReference).SetID(objectID);
+            (result as RBaseObject).New = false;
             result = GetObject(result);
             return result;
         }
@@ -335,7 +339,8 @@ namespace QUARATOR.BusinessFactory {
                     if (cInfo == null) {
                         // Non-public parameterless constructors are accepted too, so business
                         // classes may hide their constructor from callers; a constructor whose
-                        // parameters all have defaults counts as one and is called with them.
+                        // parameters all have defaults counts as one and is called with them (a "new"
+                        // flag among them is cleared again where an object is read by its ID).
                         cInfo = type.GetConstructor(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance, null, Type.EmptyTypes, null)
                             ?? type.GetConstructors(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).FirstOrDefault(c => c.GetParameters().All(p => p.IsOptional));
                         plainObject.Constructor = cInfo;

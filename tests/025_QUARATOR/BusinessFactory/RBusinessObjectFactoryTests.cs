@@ -1,6 +1,7 @@
 using NUnit.Framework;
 using QUARATOR.Business.Agree;
 using QUARATOR.BusinessFactory;
+using QUARATOR.Common;
 using QUARATOR.Core.Event;
 using QUARATOR.Unity.Core;
 
@@ -13,17 +14,28 @@ namespace QUARATOR.Tests.BusinessFactory
     public class RBusinessObjectFactoryTests
     {
         [Test]
-        public void AnAgreementWhoseOnlyEmptyConstructorHasDefaultArgumentsIsReadByItsType()
+        public void AnAgreementWhoseOnlyEmptyConstructorHasDefaultArgumentsIsReadByItsTypeAsAStoredObject()
         {
-            // The locator and the event manager as the start sets them up where no other is configured.
+            // The locator and the event manager as the start sets them up where no other is configured;
+            // the manager replaced is put back.
             if (ServiceLocator.Instance == null)
                 new UnityRun().Run();
+            IEventManager previous = ServiceLocator.Instance.TryResolve<IEventManager>();
             ServiceLocator.Instance.RegisterInstance<IEventManager>(new RBaseEventManager());
+            try
+            {
+                var agree = RBusinessObjectFactory.Current.GetObject(7m, typeof(RPhysicAgree));
 
-            var agree = RBusinessObjectFactory.Current.GetObject(7m, typeof(RPhysicAgree));
-
-            Assert.IsInstanceOf<RPhysicAgree>(agree);
-            Assert.AreEqual(7m, agree.ID);
+                Assert.IsInstanceOf<RPhysicAgree>(agree);
+                Assert.AreEqual(7m, agree.ID);
+                // A new object would never load its stored fields and would be saved as an insert.
+                Assert.IsFalse(((RBaseObject)agree).New);
+            }
+            finally
+            {
+                if (previous != null)
+                    ServiceLocator.Instance.RegisterInstance(previous);
+            }
         }
     }
 }
