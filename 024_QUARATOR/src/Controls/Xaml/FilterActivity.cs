@@ -80,15 +80,18 @@ namespace QUARATOR.Controls.Xaml
         }
 
         /// <summary>
-        /// The filter form, taken from the view of a filter shown before, over the parameter view model.
+        /// The filter form, taken from the view of a filter shown before, over the parameter view model,
+        /// put in the filter box (OK, cancel, settings) as the report step puts a form without «Next»;
+        /// closing its window ends the filter as its cancel does.
         /// </summary>
         protected override IView OnGetView()
         {
             ContentControl previous = FilterElement == null ? null : FilterElement.Parent as ContentControl;
             if (previous != null)
                 previous.Content = null;
-            RContentControl view = new RContentControl();
-            view.Content = string.IsNullOrEmpty(FilterForm) ? FilterElement : XamlReader.Parse(FilterForm);
+            FrameworkElement form = string.IsNullOrEmpty(FilterForm) ? FilterElement : XamlReader.Parse(FilterForm) as FrameworkElement;
+            RContentControl view = form == null ? new RContentControl() : (RContentControl)ReportHelper.InsertForm(true, form);
+            view.Closed += (s, e) => { if (State == ActivityState.Started) ParameterViewModel_CloseEvent(s, e); };
             return view;
         }
 

@@ -36,10 +36,14 @@ namespace QUARATOR.Controls.Xaml
         /// </summary>
         public event EventHandler CloseEvent;
 
+        /// <summary>
+        /// A model handed to an activity (the grid hands its filter's to each filter it opens) ends
+        /// it with Cancel until its OK.
+        /// </summary>
         public new IActivity Activity
         {
             get { return base.Activity; }
-            set { base.Activity = value; }
+            set { base.Activity = value; SetResult(RActivityResult.Cancel); }
         }
 
         /// <summary>
@@ -126,6 +130,8 @@ namespace QUARATOR.Controls.Xaml
 
         protected override void OnOkCommand()
         {
+            // The activity ends with its view model's result (RBaseVisualActivity.BeforeTerminate).
+            SetResult(RActivityResult.Ok);
             EventHandler handler = NextEvent;
             if (handler != null)
             {
