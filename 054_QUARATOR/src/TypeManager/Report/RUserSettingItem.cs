@@ -1,4 +1,3 @@
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using QUARATOR.Business.TypeManager.Report;
@@ -20,12 +19,11 @@ namespace QUARATOR.TypeManager.Report
         public bool RunWithOutFilter { get; set; }
 
         /// <summary>
-        /// The values as "name=value" pairs joined by ';', as the adapter splits them to restore a screen;
-        /// a value of several items (a parameter's values) is its items joined by ','.
+        /// The values as "name=value" pairs joined by ';', as the adapter splits them to restore a screen.
         /// </summary>
         public string PersentationValue
         {
-            get { return string.Join(";", this.Select(v => v.Name + "=" + (v.Value is IEnumerable && !(v.Value is string) ? string.Join(",", ((IEnumerable)v.Value).Cast<object>()) : v.Value))); }
+            get { return string.Join(";", this.Select(v => v.Name + "=" + v.Value)); }
         }
     }
 }
