@@ -258,8 +258,8 @@ namespace QUARATOR.CardFile.DALDAVEL.Applications.ViewModels
 
         protected void GroupModeBreak()
         {
-            // This throws if group mode was never started, because the worker is only created in
-            // GroupModeOk.
+            // The worker is only created in GroupModeOk, so the views offer this only while
+            // StartGroupModeProcess is set.
             this.backgroundWorkerGroupMode.CancelAsync();
         }
 
