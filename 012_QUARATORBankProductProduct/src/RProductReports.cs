@@ -14,6 +14,7 @@ using QUARATOR.TypeManager.Database;
 using QUARATOR.TypeManager.Devices;
 using QUARATOR.TypeManager.Security;
 using QUARATOR.Business.TypeManager.Report;
+using QUARATOR.TypeManager.Report;
 
 
 namespace QUARATOR.BankProduct.Product
@@ -259,8 +260,8 @@ namespace QUARATOR.BankProduct.Product
 				{
 					// Only the short name is stored. The report object is resolved again from it
 					// on the next read. A report chosen by its ID alone is not loaded, so its short
-					// name is taken by the ID.
-					sReportShortName = string.IsNullOrEmpty(value.ShortName) ? CydaLixReport.GetReport(value.ID).ShortName : value.ShortName;
+					// name is taken from the report list by the ID.
+					sReportShortName = string.IsNullOrEmpty(value.ShortName) ? RReportsList.GetShortName(value.ID) : value.ShortName;
 				}
 				else
 				{
