@@ -1743,7 +1743,8 @@ namespace QUARATOR.Reports
     bool enableEditInVisualStudio = true;
     bool CanEditInVisualStudio()
     {
-      return (enableEditInVisualStudio && File.Exists(fsCSProjectTemplatePath));
+      // The edited XAML is written back into the form, which the read-only mode forbids.
+      return (!IsReadonly && enableEditInVisualStudio && File.Exists(fsCSProjectTemplatePath));
     }
 
     ICommand _showCommand;

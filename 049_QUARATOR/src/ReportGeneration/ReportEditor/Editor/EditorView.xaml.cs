@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Windows.Controls;
+using QUARATOR.Collection;
 using QUARATOR.Reports;
 using QUARATOR.View.Core;
 
@@ -50,6 +51,18 @@ namespace QUARATOR.ReportGeneration.ReportEditor.Editor
                 model.SelectedTransitionCollection = rows;
             else if (sender == MappingsGrid)
                 model.SelectedMappingCollection = rows;
+        }
+
+        /// <summary>
+        /// The type chosen goes into the parameter's report short name or type ID as the type's ID. The box shows the
+        /// value one way: a report's short name matches no type, and a two-way box would write its empty choice back.
+        /// </summary>
+        private void ParamType_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            ReporEditorViewModel model = DataContext as ReporEditorViewModel;
+            IStandardCollectionItem type = ((ComboBox)sender).SelectedItem as IStandardCollectionItem;
+            if (model != null && model.SelectedParameter != null && type != null && model.SelectedParameter.ParamReportShortNameOrTypeId != type.StringID)
+                model.SelectedParameter.ParamReportShortNameOrTypeId = type.StringID;
         }
     }
 }
