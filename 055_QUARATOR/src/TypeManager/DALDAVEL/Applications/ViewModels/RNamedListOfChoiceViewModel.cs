@@ -843,6 +843,7 @@ namespace QUARATOR.TypeManager.DALDAVEL.Applications.ViewModels
                 this.RaisePropertyChanged(() => IsRootNodeSelected);
                 this.RaisePropertyChanged(() => IsNotRootNodeSelected);
                 this.RaisePropertyChanged(() => CurrentNodeExpression);
+                this.RaisePropertyChanged(() => CurrentTypeOfBranchEnterCondition);
             }
         }
 
