@@ -100,6 +100,20 @@ namespace QUARATOR.Controls.Xaml
             return ParameterViewModel;
         }
 
+        /// <summary>
+        /// A filter that ends lets go of its model's events, so the next filter of the grid takes the model;
+        /// the model stays its view model, which the model's settings adapter reads.
+        /// </summary>
+        protected override void OnTerminating()
+        {
+            if (m_ParameterViewModel != null)
+            {
+                m_ParameterViewModel.NextEvent -= ParameterViewModel_NextEvent;
+                m_ParameterViewModel.CloseEvent -= ParameterViewModel_CloseEvent;
+            }
+            base.OnTerminating();
+        }
+
         private void ParameterViewModel_NextEvent(object sender, EventArgs e)
         {
             SetResult(new RActivityResult(ActivityResultStatus.Ok));

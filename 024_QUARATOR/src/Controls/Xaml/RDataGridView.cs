@@ -82,8 +82,6 @@ namespace QUARATOR.Controls.Xaml
                 FilterViewModel = ParameterViewModelHelper.MadeViewModel_(ParentActivity, collection);
             if (FilterFormAcivity == null || FilterFormAcivity.State != ActivityState.Created)
             {
-                if (FilterFormAcivity != null)
-                    FilterFormAcivity.ParameterViewModel = null;
                 FilterFormAcivity = new FilterActivity(collection == null ? null : collection.Report, null, collection, null) { FilterElement = FilterForm };
                 FilterFormAcivity.ParameterViewModel = FilterViewModel;
                 FilterFormAcivity.Terminated += FilterActivity_Terminated;
