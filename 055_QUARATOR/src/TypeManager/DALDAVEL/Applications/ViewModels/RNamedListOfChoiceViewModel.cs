@@ -844,6 +844,7 @@ namespace QUARATOR.TypeManager.DALDAVEL.Applications.ViewModels
                 this.RaisePropertyChanged(() => IsNotRootNodeSelected);
                 this.RaisePropertyChanged(() => CurrentNodeExpression);
                 this.RaisePropertyChanged(() => CurrentTypeOfBranchEnterCondition);
+                this.RaisePropertyChanged(() => IsNotExpression);
             }
         }
 
