@@ -77,6 +77,9 @@ namespace QUARATOR.Controls.Xaml
         /// </summary>
         private void OpenFilter()
         {
+            // A filter already open stays the one the grid waits for.
+            if (FilterFormAcivity != null && (FilterFormAcivity.State == ActivityState.Starting || FilterFormAcivity.State == ActivityState.Started))
+                return;
             CYDALIXCollection collection = ItemsSource as CYDALIXCollection;
             if (FilterViewModel == null)
                 FilterViewModel = ParameterViewModelHelper.MadeViewModel_(ParentActivity, collection);
