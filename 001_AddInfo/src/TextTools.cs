@@ -382,7 +382,7 @@ namespace AddInfo
                                 return s1 + replasement + s2;
                             }
                         }
-                        else return null;
+                        else return m.Value;
                     });
                 // This overload is case-sensitive and uses Singleline, so "." also matches
                 // newlines.
@@ -425,7 +425,7 @@ namespace AddInfo
                                return s1 + replasement + s2;
                            }
                        }
-                       else return null;
+                       else return m.Value;
                    });
                a = reg.Replace(value, myMatchEvaluator);
            }
@@ -496,7 +496,7 @@ namespace AddInfo
                                 return s1 + set_fore + s.Value + set_back + s2;
                             }
                         }
-                        else return null;
+                        else return m.Value;
                     });
                 // Ignores case and uses Singleline for the whole pass.
                 a = Regex.Replace(value, pattern, myMatchEvaluator, RegexOptions.IgnoreCase | RegexOptions.Singleline);
@@ -539,7 +539,7 @@ namespace AddInfo
                                 return s1 + set_fore + s.Value + set_back + s2;
                             }
                         }
-                        else return null;
+                        else return m.Value;
                     });
                 // Uses only the options built into reg.
                 a = reg.Replace(value, myMatchEvaluator);
@@ -605,7 +605,7 @@ namespace AddInfo
             try
             {
                 // Only row 0, the first match, is used. Every column holds that match's position,
-                // so the span is rebuilt once per group count.
+                // so the span is rebuilt once.
                 patch = TextTools.Regs(pattern, text, ref Start, ref Len);
                 if (patch != null)
                 {
@@ -615,6 +615,7 @@ namespace AddInfo
                         string stext = text.Substring(Start[0, i], Len[0, i]);
                         string text2 = text.Substring(Start[0, i] + Len[0, i]);
                         text = text1 + text_for_replace + text2;
+                        break;
                     }
                 }
             }
@@ -1175,12 +1176,13 @@ namespace AddInfo
         //Добавление в таблицу строк новой строки
         public static string[,] ADD(string[,] Arr1, string[] Arr2)
         {
-            int Len1 = Arr1.GetUpperBound(0);
+            int Len1 = Arr1.GetLength(0);
             int Len2 = Arr2.Length;
-            if (Arr1.GetUpperBound(1) > Len2) Len2 = Arr1.GetUpperBound(1);
-            string[,] Arr3 = new string[Len1, Len2];
-            Arr1.CopyTo(Arr3, 0);
-            Arr2.CopyTo(Arr3, Len1);
+            if (Arr1.GetLength(1) > Len2) Len2 = Arr1.GetLength(1);
+            string[,] Arr3 = new string[Len1 + 1, Len2];
+            for (int i = 0; i < Len1; i++)
+                for (int j = 0; j < Arr1.GetLength(1); j++) Arr3[i, j] = Arr1[i, j];
+            for (int j = 0; j < Arr2.Length; j++) Arr3[Len1, j] = Arr2[j];
             return Arr3;
         }
 
@@ -1517,7 +1519,7 @@ namespace AddInfo
             if (position < text.Length)
                 while (r < text.Length)
                 {
-                    if (isReg(@"\W", text.Substring(r - 1, 1))) { break; }
+                    if (isReg(@"\W", text.Substring(r, 1))) { break; }
                     r++;
                 }
             // Returns the text from l up to r, which can be "" when the cursor is not on a word.
@@ -1531,7 +1533,7 @@ namespace AddInfo
             if (position < text.Length)
                 while (dl < text.Length)
                 {
-                    if (isReg(@"\n", text.Substring(dl - 1, 1))) { break; }
+                    if (dl > 0 && isReg(@"\n", text.Substring(dl - 1, 1))) { break; }
                     dl++;
                 }
             // Returns the index just before where the scan stopped.
@@ -1556,7 +1558,7 @@ namespace AddInfo
                 {
                     // param[i] goes into the pattern as is, so regex characters in a name act as
                     // regex syntax.
-                    if (isReg(@"[^;//#]*(\s|^)" + param[i] + @"\s*=", Arr[j])){
+                    if (isReg(@"^[^;//#]*(\s|^)" + param[i] + @"\s*=", Arr[j])){
                         // The value must be in single quotes, as name = 'value'. Greedy (.*) runs
                         // to the last quote on the line. A later line for the same name overwrites
                         // an earlier one.
@@ -1587,11 +1589,11 @@ namespace AddInfo
 
             for (int i = 0; i < param.Length; i++)
             {
-                if (isReg(@"[^;//#]*(\s|^)" + param[i] + @"\s*=", text))
+                if (isReg(@"^[^;//#\n]*(\s|^)" + param[i] + @"\s*=", text, RegexOptions.IgnoreCase | RegexOptions.Multiline))
                 {
-                    // Takes the first definition in the file. The lazy match ends at the first
-                    // quote followed by optional ';' and the end of a line.
-                    string[] Ar1 = Reg(param[i] + @"\s*=\s*'(.*?)'\s*;*\s*($|\n)", text, RegexOptions.IgnoreCase | RegexOptions.Singleline);
+                    // Takes the first definition in the file outside comments. The lazy match ends
+                    // at the first quote followed by optional ';' and the end of a line.
+                    string[] Ar1 = Reg(@"^[^;//#\n]*?(?:\s|^)" + param[i] + @"\s*=\s*'(.*?)'\s*;*\s*($|\n)", text, RegexOptions.IgnoreCase | RegexOptions.Singleline | RegexOptions.Multiline);
                     if (Ar1 != null) param2[i] = Ar1[1];
                     else Alert("Параметр " + param[i] + "  определен не корректно!");
                 }
