@@ -12,8 +12,13 @@ namespace AddInfo {
         [DllImport("user32.dll")] //Этот вызов позволит оторвать форму от родителя
         public static extern IntPtr SetParent(IntPtr hWndChild, IntPtr hWndNewParent);
 
-        [DllImport("user32.dll")]
-        public static extern int SetForegroundWindow(ref IntPtr hwnd);
+        [DllImport("user32.dll", EntryPoint = "SetForegroundWindow")]
+        private static extern int SetForegroundWindowNative(IntPtr hwnd);
+
+        public static int SetForegroundWindow(ref IntPtr hwnd)
+        {
+            return SetForegroundWindowNative(hwnd);
+        }
 
         [DllImportAttribute("User32.dll")]
         public static extern int SendMessage(IntPtr hWnd,  // handle to destination window 
