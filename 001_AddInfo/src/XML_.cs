@@ -140,7 +140,9 @@ namespace AddInfo
 						IMIC = Convert.ToInt16(NODES.Item(i).Attributes.GetNamedItem("x:imic").Value);
 					}
 					catch
-					{}
+					{
+						IMIC = 0;
+					}
 					try
 					{
 						//Читаем тип элемента DEVL - Используй-Виртуальный Атрибут(FIXED TYPE) 
@@ -196,7 +198,9 @@ namespace AddInfo
 							PATN = mb_nodes.Item(0).Attributes.GetNamedItem("x:type").Value;
 						}
 						catch
-						{}
+						{
+							PATN = "";
+						}
 					}
 					//Вытаскиваем значения для Библиографии и реестра возможных значений
 					if (TextTools.isReg(@"^B_|^L_", TYPE, RegexOptions.None)) {
@@ -311,6 +315,10 @@ namespace AddInfo
 					if (BIN.Count > 0)
 					{
 						binary = Convert.FromBase64String((BIN)[0].InnerText);
+					}
+					else
+					{
+						binary = new byte[0];
 					}
 					//Грузим текст редактирования /XML/
 					XmlNodeList INFO = NODES.Item(j).SelectNodes("./Info");
