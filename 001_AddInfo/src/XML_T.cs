@@ -189,7 +189,7 @@ namespace AddInfo
             if (Value.Length > ValueMaxLen)
             {
                 Value = Value.Replace("\n", " ").Replace("\r","");
-                Value = Value.Substring(0, ValueMaxLen - 3) + "...";
+                Value = Value.Substring(0, Math.Min(Value.Length, ValueMaxLen - 3)) + "...";
                 isCut = true;
             }
             return Value;
