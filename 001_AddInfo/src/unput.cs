@@ -101,6 +101,7 @@ namespace AddInfo
         {
             InitializeComponent();
             textBox1.Text = text;
+            chanded = false;
         }
        public unput(String header, String text, Boolean enable)
         {
@@ -108,6 +109,7 @@ namespace AddInfo
             this.Text = header;
             textBox1.Text = text;
             textBox1.Enabled = enable;
+            if (!enable) chanded = false;
             // An editable dialog keeps changes on any close without asking. A read-only one hides
             // the menu, and its box cannot be edited.
             this.Save = enable;
