@@ -235,10 +235,10 @@ namespace TreeProject
             try
             {
                 IRDataReader reader = oReader.ExecuteReader();
-                // An aggregate always returns one row, but max over no rows is null, and int.Parse
-                // of its empty text throws.
+                // An aggregate always returns one row, but max over no rows is null, which leaves
+                // identif at 0.
                 reader.Read();
-                identif = int.Parse(reader["MAX"].ToString());
+                if (reader["MAX"] != DBNull.Value) identif = int.Parse(reader["MAX"].ToString());
                 if (identif < 500 && !opMode) identif = 500;
                 reader.Close();
             }
