@@ -1885,6 +1885,8 @@ namespace TreeProject
 			//процесс завершения добавления (до нажатия ОК 
 			//в цикле по добавляемым запросам
 
+			MethodInvoker saveQueries=delegate
+			{
 			int h=0;
 			// New query numbers are stored from the front of masNewQuery, and the first 0 ends the
 			// list. Each number is written to the database only if it is a user number (500 and
@@ -1920,6 +1922,13 @@ namespace TreeProject
                 QS.DeleteQuery(masDelQuery[gc], oracleCon1);
                 gc++;
             }
+            // Once written, the lists are emptied, so another OK does not repeat the inserts and
+            // deletes.
+            masNewQuery = new int[100];
+            countNewQuery = 0;
+            masDelQuery = new int[100];
+            countNewDelQuery = 0;
+			};
 
 
 
@@ -2065,7 +2074,16 @@ namespace TreeProject
 					break;
 				}
 			}
-			else if (!this.TBCodeR.Text.Equals(""))	pFiles2.WayFormFields=Int32.Parse(this.TBCodeR.Text);
+			else if (!this.TBCodeR.Text.Equals(""))
+			{
+				if (!Int32.TryParse(this.TBCodeR.Text,out iNumber))
+				{
+					MessageBox.Show("Поле кода разделителя заполнено неверно.");
+					pr_nFalse=false;
+				}
+				else
+					pFiles2.WayFormFields=iNumber;
+			}
 			
 			// The four exclusion boxes form a bit mask: Exc1=8, Exc2=4, Exc3=2, Exc4=1, so all
 			// four checked give 15. When none is checked, the value is stored as NULL rather than
@@ -2315,6 +2333,7 @@ namespace TreeProject
 				// successful add.
 				if ((this.pFiles1.Index>80)||(this.operationMode))
 				{
+					saveQueries();
 					//добавляем тип файлов в множества типов файлов
 					TOFs.Add(pFiles1, pFiles2, oracleCon1);
 					recentAlg=pFiles1.TypeForm;
