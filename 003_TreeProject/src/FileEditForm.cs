@@ -319,10 +319,10 @@ namespace TreeProject
                 case '3': this.CBTypeCounter.Text = this.CBTypeCounter.Items[3].ToString(); break;
                 default: this.CBTypeCounter.Text = this.CBTypeCounter.Items[4].ToString(); break;
             }
-            // A blank length character is not consumed, so i stays on it and the header flag is
-            // read from that same position.
-            if (((stAdd.FeaturesFFile.Length) > 3) && (!(stAdd.FeaturesFFile[i].Equals(' '))))
-                this.CBLengthIM.Text = stAdd.FeaturesFFile[i++].ToString();
+            // A blank length character leaves the length unset; i moves past it either way, so the
+            // header flag is read from the next position.
+            if (((stAdd.FeaturesFFile.Length) > 3) && (!(stAdd.FeaturesFFile[i++].Equals(' '))))
+                this.CBLengthIM.Text = stAdd.FeaturesFFile[i - 1].ToString();
             if (((stAdd.FeaturesFFile.Length) > 4) && (stAdd.FeaturesFFile[i++].Equals('1')))
                 this.CHBHeader.Checked = true;
             if (((stAdd.FeaturesFFile.Length) > 5) && (stAdd.FeaturesFFile[i++].Equals('1')))
@@ -521,8 +521,8 @@ namespace TreeProject
             // as the combo items.
             pFiles1.Index=masIndFormat[CBFormat.SelectedIndex];
 
-            // Rebuilds the same "numbers^sections" layout that InitForm parses. Empty sections are
-            // left out, so later sections shift toward the front when read back.
+            // Rebuilds the same "numbers^sections" layout that InitForm parses. Empty sections keep
+            // their separator, so later sections stay in place when read back.
             for (int i1 = 0; i1 < this.CBNumbersOfQuery.Items.Count; i1++)
             {
                 pFiles1.Query = pFiles1.Query + this.CBNumbersOfQuery.Items[i1].ToString();
@@ -530,11 +530,11 @@ namespace TreeProject
                 pFiles1.Query = pFiles1.Query + ",";
             }
             pFiles1.Query=pFiles1.Query+"^";
-            if (TBQueryRecoilF.Text!="")pFiles1.Query = pFiles1.Query + TBQueryRecoilF.Text + "^";
+            if (TBQueryRecoilF.Text!="")pFiles1.Query = pFiles1.Query + TBQueryRecoilF.Text + "^"; else pFiles1.Query = pFiles1.Query + "^";
 
-            if (TBCheckWMess.Text!="")pFiles1.Query = pFiles1.Query + TBCheckWMess.Text + "^";
+            if (TBCheckWMess.Text!="")pFiles1.Query = pFiles1.Query + TBCheckWMess.Text + "^"; else pFiles1.Query = pFiles1.Query + "^";
 
-            if (TBQueryRecoilR.Text!="")pFiles1.Query = pFiles1.Query + TBQueryRecoilR.Text + "^";
+            if (TBQueryRecoilR.Text!="")pFiles1.Query = pFiles1.Query + TBQueryRecoilR.Text + "^"; else pFiles1.Query = pFiles1.Query + "^";
 
             if (TBQueryProcR.Text!="")pFiles1.Query = pFiles1.Query + TBQueryProcR.Text;
             
@@ -567,9 +567,14 @@ namespace TreeProject
                     case 6: pFiles2.WayFormFields = 94; break;
                     // When the combo has text but no listed item is selected, a byte taken from
                     // the combo text is stored as the code.
-                    default:pFiles2.WayFormFields=(byte)(this.CBWayFormFields.ToString())[0];break;
+                    default:pFiles2.WayFormFields=(byte)(this.CBWayFormFields.Text)[0];break;
                 }
-            else pFiles2.WayFormFields = int.Parse(this.TBCodeR.Text);
+            else if (!(int.TryParse(this.TBCodeR.Text, out index)))
+            {
+                MessageBox.Show("Поле кода заполнено неверно.");
+                buf = false;
+            }
+            else pFiles2.WayFormFields = index;
             
             // Заполняем поле Доп. для условия выбора сообщения
 
@@ -704,12 +709,12 @@ namespace TreeProject
                         if (this.CHBHandleI.Checked) pFiles2.ConvProperty.PropertiesI += " @WND@";
                     }
 
-                    // A name counts as a duplicate only when another entry with a different format
-                    // index uses it.
+                    // A name counts as a duplicate when any other entry uses it, in this format or
+                    // another, as the add form checks it; the edited entry itself is skipped.
                     for (int i1 = 0; i1 < TOFs.Count; i1++)
                     {
                         StructTypeOfFile st1 = TOFs.GetByIndex(i1);
-                        if (pFiles1.Name.Equals(st1.Name) && !(pFiles1.Index.Equals(st1.Index) ))
+                        if (pFiles1.Name.Equals(st1.Name) && !(pFiles1.Index.Equals(st1.Index) && pFiles1.NameInFormat.Equals(st1.NameInFormat)))
                         {
                             buf = false;
                             MessageBox.Show("В рамках данного формата существует тип файла с таким наименованием");
