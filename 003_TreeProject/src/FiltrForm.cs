@@ -204,7 +204,7 @@ namespace TreeProject
                 comboBox2.Items.Insert(i + 1, stty.Name.ToString());
             }
             // Position i holds format i-1.
-            for (int i = 1; i < FormatsF.Count; i++)
+            for (int i = 1; i <= FormatsF.Count; i++)
             {
                 StructFormatsOfFile stfr = new StructFormatsOfFile();
                 stfr = FormatsF.GetByIndex(i - 1);
@@ -321,10 +321,10 @@ namespace TreeProject
                 {
                     comboBox1.Items.Clear();
                     comboBox1.Items.Insert(0, "");
-                    for (int i = 1; i < FormatsF.Count; i++)
+                    for (int i = 1; i <= FormatsF.Count; i++)
                     {
                         StructFormatsOfFile stfr = new StructFormatsOfFile();
-                        stfr = FormatsF.GetByIndex(i);
+                        stfr = FormatsF.GetByIndex(i - 1);
                         masIndFormat[i] = stfr.Index;
                         comboBox1.Items.Insert(i, stfr.Name.ToString());
                     }
@@ -364,17 +364,17 @@ namespace TreeProject
                 comboBox1.Items.Clear();
                 comboBox1.Items.Insert(0, "");
 
-                // Here position i holds format i.
-                for (int i = 1; i < FormatsF.Count; i++)
+                // Here position i holds format i-1.
+                for (int i = 1; i <= FormatsF.Count; i++)
                 {
                     StructFormatsOfFile stfr = new StructFormatsOfFile();
-                    stfr = FormatsF.GetByIndex(i);
+                    stfr = FormatsF.GetByIndex(i - 1);
                     masIndFormat[i] = stfr.Index;
                     comboBox1.Items.Insert(i, stfr.Name.ToString());
                 }
 
                 // Narrows the type list by the last recorded format Index.
-                if (curForStritFormat != "")
+                if (!string.IsNullOrEmpty(curForStritFormat))
                 {
                     int[] heh = new int[1000];
                     int count = 1;
@@ -439,7 +439,7 @@ namespace TreeProject
             }
 
             // Runs whether checkBox2 is checked or not.
-            if (curForStritFile != "")
+            if (!string.IsNullOrEmpty(curForStritFile))
             {
                 int[] heh = new int[1000];
                 int count = 1;
@@ -463,10 +463,10 @@ namespace TreeProject
                 comboBox1.Items.Clear();
                 comboBox1.Items.Insert(0, "");
 
-                for (int i = 1; i < FormatsF.Count; i++)
+                for (int i = 1; i <= FormatsF.Count; i++)
                 {
                     StructFormatsOfFile stfr = new StructFormatsOfFile();
-                    stfr = FormatsF.GetByIndex(i);
+                    stfr = FormatsF.GetByIndex(i - 1);
                     masIndFormat[i] = stfr.Index;
                     comboBox1.Items.Insert(i, stfr.Name.ToString());
                 } 
