@@ -367,10 +367,12 @@ namespace TreeProject
 		{
 			string algForm = this.TBAlgForm.Text;
 			string text = this.TBNumbersQuery.SelectedText;
+			int number;
+			bool isNumber = int.TryParse(text, out number);
 			int i = 0;
 			while (i < Application.OpenForms.Count)
 			{
-				if (Application.OpenForms[i].Name == "MainFormQueries" && algForm.Equals(((MainFormQueries)(object)Application.OpenForms[i]).QueryVar.AlgForm) && ((MainFormQueries)(object)Application.OpenForms[i]).QueryVar.Identif == int.Parse(text.ToString()))
+				if (Application.OpenForms[i].Name == "MainFormQueries" && algForm.Equals(((MainFormQueries)(object)Application.OpenForms[i]).QueryVar.AlgForm) && isNumber && ((MainFormQueries)(object)Application.OpenForms[i]).QueryVar.Identif == number)
 				{
 					Application.OpenForms[i].Activate();
 					break;
