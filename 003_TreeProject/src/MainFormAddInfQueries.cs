@@ -249,9 +249,9 @@ namespace TreeProject
 		private void dataGridView1_DoubleClick3(object sender, EventArgs e)
 		{
 			var childForm = (incQueryAddInfRedactForm) sender;
-			// oldVariables points to the same object as STRNEW, so the comparison in case 3
-			// compares STRNEW with itself.
-			StrIncQueryAddIExp oldVariables = childForm.STRNEW;
+			// oldVariables holds the record as it was when the editor opened, so the comparison
+			// in case 3 compares STRNEW with that record.
+			StrIncQueryAddIExp oldVariables = childForm.OldFields;
 			switch (childForm.IsChange)
 			{
 				//Была добавлена одна из связей между параметрами формата
@@ -278,34 +278,53 @@ namespace TreeProject
 				//Была изменена одна из связей между параметрами формата
 				//и какими-либо правилами (условиями) или функциями обработки
 				case 2:
+					DataGridViewRow editedRow = FindRecordRow(oldVariables);
+					if (editedRow == null)
+						break;
 					// When an edited record moves to another algorithm it no longer belongs in
 					// this list and its row is removed instead of updated.
 					if (childForm.STRNEW.AlgForm.Equals(queryVar.AlgForm))
 					{
-						// These updates assume the row selected when the editor opened is still
-						// selected.
-						dataGridView1.SelectedRows[0].Cells[2].Value = childForm.STRNEW.AlgForm;
+						// These updates go to the row holding the record the editor was opened for.
+						editedRow.Cells[2].Value = childForm.STRNEW.AlgForm;
 						if (!childForm.STRNEW.FuncCodeS.IsNull)
-							dataGridView1.SelectedRows[0].Cells[0].Value = childForm.STRNEW.FuncCode;
-						else dataGridView1.SelectedRows[0].Cells[0].Value = DBNull.Value;
-						dataGridView1.SelectedRows[0].Cells[1].Value = childForm.STRNEW.NumbQuery;
-						dataGridView1.SelectedRows[0].Cells[3].Value = childForm.STRNEW.Code;
-						dataGridView1.SelectedRows[0].Cells[4].Value = childForm.STRNEW.Identif;
+							editedRow.Cells[0].Value = childForm.STRNEW.FuncCode;
+						else editedRow.Cells[0].Value = DBNull.Value;
+						editedRow.Cells[1].Value = childForm.STRNEW.NumbQuery;
+						editedRow.Cells[3].Value = childForm.STRNEW.Code;
+						editedRow.Cells[4].Value = childForm.STRNEW.Identif;
 					}
 
-					else dataGridView1.Rows.Remove(dataGridView1.SelectedRows[0]);
+					else dataGridView1.Rows.Remove(editedRow);
 					break;
 				case 3:
 				{
-					if ((childForm.STRNEW.AlgForm.Equals(oldVariables.AlgForm))
+					DataGridViewRow deletedRow = FindRecordRow(oldVariables);
+					if ((deletedRow != null)
+						&& (childForm.STRNEW.AlgForm.Equals(oldVariables.AlgForm))
 						&& (childForm.STRNEW.Identif.Equals(oldVariables.Identif))
 						&& (childForm.STRNEW.Code.Equals(oldVariables.Code))
 						&& (childForm.STRNEW.FuncCode.Equals(oldVariables.FuncCode)))
-					dataGridView1.Rows.Remove(dataGridView1.SelectedRows[0]);
+					dataGridView1.Rows.Remove(deletedRow);
 				}
 					break;
 			}
 			
+		}
+
+		private DataGridViewRow FindRecordRow(StrIncQueryAddIExp record)
+		{
+			string funcCode = record.FuncCodeS.IsNull ? "" : record.FuncCode.ToString();
+			foreach (DataGridViewRow row in dataGridView1.Rows)
+			{
+				if (!row.IsNewRow
+					&& Convert.ToString(row.Cells[2].Value) == record.AlgForm
+					&& Convert.ToString(row.Cells[0].Value) == funcCode
+					&& Convert.ToString(row.Cells[3].Value) == record.Code
+					&& Convert.ToString(row.Cells[4].Value) == record.Identif)
+					return row;
+			}
+			return null;
 		}
 
 		protected override void Dispose(bool disposing)
