@@ -284,7 +284,7 @@ namespace TreeProject
                     break;
 
                 case 3: // удаление
-                    if ((_file.STRNEW.AlgForm.Equals(newFields.AlgForm)) && (_file.STRNEW.Identif.Equals(newFields.Identif)))
+                    if ((this.dataGridView1.SelectedRows[0].Cells[4].Value.ToString().Equals(newFields.AlgForm)) && (this.dataGridView1.SelectedRows[0].Cells[0].Value.ToString().Equals(newFields.IdentifS.IsNull ? "" : newFields.Identif.ToString())))
                         this.dataGridView1.Rows.Remove(this.dataGridView1.SelectedRows[0]);
                     break;
             }
