@@ -46,6 +46,7 @@ namespace TreeProject {
 		/// </summary>
 		protected MessageFile mesList;
 		private DataSet DataS1;
+		private Dictionary<SubfieldRedactForm, DataRow> editedRows = new Dictionary<SubfieldRedactForm, DataRow>();
 		#endregion
 		/// <summary>
 		/// Clean up any resources being used.
@@ -219,6 +220,7 @@ namespace TreeProject {
 		private void dataGridView1_DoubleClick(object sender, EventArgs e) {
 			// This needs a selected row. A null version cell gives an empty string from ToString,
 			// so it maps to VersionS.IsNull instead of going to int.Parse.
+			if (dataGridView1.SelectedRows.Count == 0) return;
 			StrSubFields subS1 = new StrSubFields();
 			subS1.AlgForm = dataGridView1.SelectedRows[0].Cells[3].Value.ToString();
 			if(!dataGridView1.SelectedRows[0].Cells[1].Value.ToString().Equals("")) subS1.Version = int.Parse(dataGridView1.SelectedRows[0].Cells[1].Value.ToString()); else subS1.VersionS.IsNull = true;
@@ -242,6 +244,8 @@ namespace TreeProject {
 				SubfieldRedactForm SFR = new SubfieldRedactForm(oracleCon1, operationMode,mesList);
 				SFR.MdiParent = this.MdiParent;
 				SFR.Init(subS1);
+				editedRows[SFR] = ((DataRowView)dataGridView1.SelectedRows[0].DataBoundItem).Row;
+				SFR.FormClosed += delegate { editedRows.Remove(SFR); };
 				// When the editor closes, the grid is updated from its result without re-querying
 				// the database.
 				SFR.FormClosing += new FormClosingEventHandler(this.dataGridView1_DoubleClick3);
@@ -286,7 +290,7 @@ namespace TreeProject {
 			// sender is always the SubfieldRedactForm hooked above. IsChange selects the grid
 			// update, and any other value leaves the grid untouched.
 			SubfieldRedactForm SFR = (SubfieldRedactForm) sender;
-			StrSubFields old = SFR.STRNEW;
+			StrSubFields old = SFR.OldFields;
 			switch(SFR.IsChange) {
 				case 1: {//добавление новой строки
 						// A new row is shown only if it belongs to the algorithm listed here. Its
@@ -300,27 +304,34 @@ namespace TreeProject {
 						break;
 					}
 				case 2: {//возможное обновление измененной строки
-						// The update assumes the selection is still the row that was edited. A row
+						// The update goes to the row that was opened in this editor. A row
 						// moved to another algorithm is dropped from this list.
+						DataRow row = EditedRow(SFR);
 						if(SFR.STRNEW.AlgForm.Equals(subfieldVar.AlgForm)) {
-							dataGridView1.SelectedRows[0].Cells[3].Value = SFR.STRNEW.AlgForm;
+							row[3] = SFR.STRNEW.AlgForm;
 							// A null version is written back as DBNull so that a later edit reads
 							// it again as IsNull.
-							if(!SFR.STRNEW.VersionS.IsNull) dataGridView1.SelectedRows[0].Cells[1].Value = SFR.STRNEW.Version;
-							else dataGridView1.SelectedRows[0].Cells[1].Value = DBNull.Value;
-							dataGridView1.SelectedRows[0].Cells[0].Value = SFR.STRNEW.Code;
-							dataGridView1.SelectedRows[0].Cells[2].Value = SFR.STRNEW.FieldList;
-							dataGridView1.SelectedRows[0].Cells[4].Value = SFR.STRNEW.Name;
+							if(!SFR.STRNEW.VersionS.IsNull) row[1] = SFR.STRNEW.Version;
+							else row[1] = DBNull.Value;
+							row[0] = SFR.STRNEW.Code;
+							row[2] = SFR.STRNEW.FieldList;
+							row[4] = SFR.STRNEW.Name;
 						}
-						else dataGridView1.Rows.Remove(dataGridView1.SelectedRows[0]);
+						else row.Delete();
 						break;
 					}
 				case 3: {//возможное удаление измененной строки
 						if(SFR.STRNEW.AlgForm.Equals(old.AlgForm)&&SFR.STRNEW.Code.Equals(old.Code)&&SFR.STRNEW.Version.Equals(old.Version))
-							dataGridView1.Rows.Remove(dataGridView1.SelectedRows[0]);
+							EditedRow(SFR).Delete();
 						break;
 					}
 			}
+		}
+
+		private DataRow EditedRow(SubfieldRedactForm SFR) {
+			DataRow row;
+			if (editedRows.TryGetValue(SFR, out row)) return row;
+			return ((DataRowView)dataGridView1.SelectedRows[0].DataBoundItem).Row;
 		}
 		#endregion
 	}
