@@ -257,6 +257,7 @@ namespace TreeProject
 			p_query.Direction = System.Data.ParameterDirection.InputOutput;
 			oracleComm.Parameters.Add(p_query);
 
+			StructContMessage readRow = new StructContMessage();
 		    OracleParameter p_rowid = new OracleParameter("p_rowid", messy1.Rowid);
 		    p_rowid.Direction = System.Data.ParameterDirection.InputOutput;
 		    oracleComm.Parameters.Add(p_rowid);
@@ -324,6 +325,7 @@ namespace TreeProject
 						    if(SLTreeNodes[y]==null) break;
 						SLTreeNodes.Add(y,messy);
 					}
+					readRow = GetByRowid(messy.Rowid);
 				}
 				dataReader.Close();
 			}
@@ -331,11 +333,10 @@ namespace TreeProject
 			{
 				((RDisposableObject)oracleComm).Dispose();
 			}
-			// Returns the entry at the highest key. That is the newly read row only when it went
-			// to the end. When a lower free key was reused, or the row was already present, this
-			// is some other entry. With an empty list, GetByIndex(-1) throws
-			// ArgumentOutOfRangeException.
-			return (StructContMessage)this.SLTreeNodes.GetByIndex(SLTreeNodes.Count-1);
+			// Returns the list entry holding the last row read, whether it was newly added or
+			// already present. When no row was read, a freshly constructed StructContMessage is
+			// returned.
+			return readRow;
 		}
 
 		/// <summary>
@@ -699,16 +700,15 @@ namespace TreeProject
 			try
 			{
 				oracleComm.ExecuteNonQuery();
-			}
-			finally
-			{
-				// The removal runs in finally, so the local entry goes away even when the
-				// procedure throws, and the list can then disagree with the database. RemoveAt
-				// takes a position, and GetIndex supplies one. The freed key becomes available to
-				// the next slot search.
+				// The removal runs only after the procedure succeeds. RemoveAt takes a position,
+				// and GetIndex supplies one. The freed key becomes available to the next slot
+				// search.
 				int index = GetIndex(messy1.Rowid);
 				if(index!=-1)
 					this.SLTreeNodes.RemoveAt(index);
+			}
+			finally
+			{
 				((RDisposableObject)oracleComm).Dispose();
 				((RDisposableObject)oracleComm).Dispose();
 			}
