@@ -300,8 +300,8 @@ namespace TreeProject
 		}
 
 		/// <summary>
-		/// Reloads a single entry by the Rowid of messy1 and returns the entry at the last
-		/// position.
+		/// Reloads a single entry by the Rowid of messy1 and returns the entry held with that
+		/// Rowid.
 		/// </summary>
 		public StructMessageOfFile Read(StructMessageOfFile messy1, CYDALIXConnection oracleCon)
 		{	
@@ -402,10 +402,9 @@ namespace TreeProject
 			{
 				oracleCmd1.Dispose();
 			}
-			// The last position holds the highest slot key. That is not always the entry just
-			// read, for example when its Rowid was already present or a gap was filled. This
-			// throws when the list is empty.
-			return (StructMessageOfFile)(SLTreeNodes.GetByIndex(SLTreeNodes.Count-1));
+			// Looks the entry up by Rowid, so the result does not depend on which slot it took.
+			// An empty StructMessageOfFile comes back when no entry has that Rowid.
+			return GetByRowid(messy1.Rowid);
 		}	
 		
 		/// <summary>
