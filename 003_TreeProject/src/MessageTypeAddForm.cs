@@ -675,10 +675,10 @@ namespace TreeProject
         protected void TBQFix_TextChanged(object sender, EventArgs e)
         {
             string strTemp;
-            // Replaces only the third part. TBQuery needs at least one '^'; otherwise index 1
-            // throws and nothing catches it.
-            strTemp = TBQuery.Text.Split('^')[0] + "^" + 
-                      TBQuery.Text.Split('^')[1] + "^" + TBQFix.Text.ToString();
+            // Replaces only the third part. If TBQuery has no '^', its text becomes the first
+            // part and the second part is empty.
+            strTemp = (TBQuery.Text + "^").Split('^')[0] + "^" + 
+                      (TBQuery.Text + "^").Split('^')[1] + "^" + TBQFix.Text.ToString();
             TBQuery.Text = strTemp;
         }
 
