@@ -80,6 +80,7 @@ namespace TreeProject
             oraCommand.InitialLONGFetchSize = 65535;
 
             StrSubFields stru = new StrSubFields();
+            int countBefore = SLTreeNodes.Count;
 
             try {
                 oraCommand.ExecuteNonQuery();
@@ -117,7 +118,7 @@ namespace TreeProject
 
             // Only the last row read is returned; earlier rows stay in the list and can be reached
             // through GetByIndex.
-            if (SLTreeNodes.Count != 0)
+            if (SLTreeNodes.Count > countBefore)
                 stru = (StrSubFields)SLTreeNodes.GetByIndex(SLTreeNodes.Count - 1);
             else
             {
