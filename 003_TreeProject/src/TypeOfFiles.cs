@@ -612,10 +612,6 @@ namespace TreeProject
 			try
 			{
 				OraCom.ExecuteNonQuery();
-			}
-			finally
-			{
-				((RDisposableObject)OraCom).Dispose();
 				int k = 0;
 				while(k < SLTreeNodes.Count)
 				{
@@ -626,6 +622,10 @@ namespace TreeProject
 					k++;
 				}
 				SLTreeNodes.Add(k, strT);
+			}
+			finally
+			{
+				((RDisposableObject)OraCom).Dispose();
 			}
 		}
 
@@ -738,14 +738,16 @@ namespace TreeProject
 			{
 				OraCom.ExecuteNonQuery();
 
+				StructTypeOfFile strT1 = GetFileTypeT(strT.Index, strT.NameInFormat);
+				if(strT1 != null)
+				{
+					strT1.Name = strT.Name;
+					strT1.Query = strT.Query;
+					strT1.Type = strT.Type;
+				}
 			}
 			finally
 			{
-				StructTypeOfFile strT1 = GetFileTypeT(strT.Index, strT.NameInFormat);
-				strT1.Name = strT.Name;
-				strT1.Query = strT.Query;
-				strT1.Type = strT.Type;
-
 				((RDisposableObject)OraCom).Dispose();
 			}
 		}
@@ -855,13 +857,13 @@ namespace TreeProject
 			try
 			{
 				OraCom.ExecuteNonQuery();
-			}
-			finally
-			{
+
 				int j = GetIndex(Index, nameInF);
 				if(j != -1)
 					SLTreeNodes.RemoveAt(j);
-
+			}
+			finally
+			{
 				((RDisposableObject)OraCom).Dispose();
 			}
 		}
