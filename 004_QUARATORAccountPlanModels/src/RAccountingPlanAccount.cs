@@ -575,9 +575,10 @@ namespace QUARATOR.AccountPlan.Models
                     value = 0;
                 if (value > 99)
                     value = 99;
+                value = decimal.Truncate(value);
                 if (WeightOfAccount != value)
                 {
-                    string weight = value.ToString();
+                    string weight = ((int)value).ToString();
                     if (value < 10)
                         weight = string.Format("0{0}", weight);
                     this.NodeFlags = _setValueFlag(this.NodeFlags, 8, weight);
