@@ -75,6 +75,7 @@ namespace QUARATOR.AccountPlan.Applications.Activities
                                              "В операции {0} необходимо задать параметр ACGN или или передать Групповое имя в основном объекте операционного документа.",
                                              ScriptState.OPID.ToString()));
                     Terminate();
+                    return;
                 }
             }
 
