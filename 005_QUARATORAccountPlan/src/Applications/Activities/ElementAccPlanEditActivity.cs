@@ -62,6 +62,7 @@ namespace QUARATOR.AccountPlan.Applications.Activities
                 {
                     ScriptState.AddError("GL002", ScriptState.OperationDocuments[0].PrimaryObjectID.ToString());
                     Terminate();
+                    return;
                 }
                 model.CreateElemLevel = Convert.ToInt32(IntElementLevel.Value);
             }
@@ -72,6 +73,7 @@ namespace QUARATOR.AccountPlan.Applications.Activities
                 {
                     ScriptState.AddError("OPERDOC004", ScriptState.OPID.ToString());
                     Terminate();
+                    return;
                 }
             }
             else{
@@ -80,6 +82,7 @@ namespace QUARATOR.AccountPlan.Applications.Activities
                 if(IdAccountingPlan.IsNull || IdAccountingPlan.Value == null){
                     ScriptState.AddError("GL004", "");
                     Terminate();
+                    return;
                 }
                 model.IdAccountingPlan = Convert.ToInt32(IdAccountingPlan.Value);
             }
