@@ -465,7 +465,7 @@ namespace QUARATOR.AccountPlan.Applications.ViewModels
                             edtAcgn.Load();
                             // найдём такого в коллекции
                             SimpleAcgnCollection edtColl = SimpleAcgnCollection.GetSimpleAcgnCollection();
-                            RSimpleAcgn edtSAcgn = edtColl.First(itm => itm.ID == edtAcgn.ID);
+                            RSimpleAcgn edtSAcgn = edtColl.FirstOrDefault(itm => itm.ID == edtAcgn.ID);
                             if (edtSAcgn != null)
                             {
                                 // заменим атоирбуты
@@ -487,7 +487,7 @@ namespace QUARATOR.AccountPlan.Applications.ViewModels
                             // A state above 1 means the group name is no longer active. A null
                             // argument makes VirtMainThreadMethod reapply the active-only filters
                             // so the item drops out of view.
-                            if (edtSAcgn.SostId > 1)
+                            if (edtSAcgn != null && edtSAcgn.SostId > 1)
                             {
                                 // объект не действующий - нужно перечитать
                                 CallVirtMainThreadMethod(null);
@@ -1664,7 +1664,7 @@ namespace QUARATOR.AccountPlan.Applications.ViewModels
                             edtAcc.Load();
                             // найдём такой в коллекции
                             RSimpleAccPlanAccountCollection edtColl = RSimpleAccPlanAccountCollection.GetSimpleAccPlanCollection();
-                            RSimpleAccPlanAccount edtSAcc = edtColl.First(itm => itm.ID == edtAcc.ID);
+                            RSimpleAccPlanAccount edtSAcc = edtColl.FirstOrDefault(itm => itm.ID == edtAcc.ID);
                             if (edtSAcc != null)
                             {
                                 // заменим атоирбуты
@@ -1682,7 +1682,7 @@ namespace QUARATOR.AccountPlan.Applications.ViewModels
                             }
                             // A status other than 1 means the account is no longer active. The
                             // null call reapplies the filters.
-                            if (edtSAcc.IntAccountStatus != 1)
+                            if (edtSAcc != null && edtSAcc.IntAccountStatus != 1)
                             {
                                 // объект не действующий - нужно перечитать
                                 CallVirtMainThreadMethod(null);
@@ -2183,7 +2183,10 @@ namespace QUARATOR.AccountPlan.Applications.ViewModels
 
                     // Перечитаем
                     _elements = null;
+                    _selectedElement = null;
                     NotifyPropertyChanged(() => Elements);
+                    this.RaisePropertyChanged(() => SelectedElement);
+                    this.RaisePropertyChanged(() => AccPlanContextMenu);
                 }
 
             }
