@@ -81,8 +81,9 @@ namespace QUARATOR.AccountPlan.Applications.ViewModels
                     {
                         _selectedAcgn = _LoadAcgnFromSS();
                     }
-                    // If loading failed, the unloaded instance is still returned and read here.
-                    _isSaldoOriginal = _selectedAcgn.IsSaldo;
+                    // If loading failed, the unloaded instance or null is returned; the flag is read only when present.
+                    if (_selectedAcgn != null)
+                        _isSaldoOriginal = _selectedAcgn.IsSaldo;
                 }
                 return _selectedAcgn;
             }
