@@ -115,13 +115,13 @@ namespace QUARATOR.AccountPlan.DALDAVEL.Controls
                 {
                     (itemControl as TreeViewItem).IsExpanded = true;
                     itemControl.UpdateLayout();
-                    // Busy-waits on the UI thread until the children are generated or about 300
-                    // seconds pass in either direction of the clock.
-                    var dt = DateTime.Now;
-                    while (genCurs.Status != System.Windows.Controls.Primitives.GeneratorStatus.ContainersGenerated)
+                    // If the children are not generated yet, retries the selection once this
+                    // level's generator reports its containers.
+                    if (genCurs.Status != System.Windows.Controls.Primitives.GeneratorStatus.ContainersGenerated)
                     {
-                        var totS = dt.Subtract(DateTime.Now).TotalSeconds;
-                        if (totS > 300 || totS < -300) { break; }
+                        genCurs.StatusChanged -= contGen_StatusChanged;
+                        genCurs.StatusChanged += contGen_StatusChanged;
+                        return;
                     }
                 }
                 sAcc = _parentAccountsStack.Pop();
