@@ -207,6 +207,10 @@ namespace QUARATOR.AccountPlan.DALDAVEL.Controls
 					OnPropertyChanged("IsValidateResiduesEnable");
 					break;
 				case "MemberType":
+					OnPropertyChanged("VisibleCanCash");
+					OnPropertyChanged("IsSaldoEnable");
+					OnPropertyChanged("IsValidateResiduesEnable");
+					OnPropertyChanged("ParentAccountTypeCollection");
 					OnPropertyChanged("IsOpenAutoEnable");
 					OnPropertyChanged("IsOpenAlterEnable");
 					OnPropertyChanged("SelectedMBST");
