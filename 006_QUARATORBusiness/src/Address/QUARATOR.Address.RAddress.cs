@@ -715,47 +715,47 @@ namespace QUARATOR.Business.Address
                 {
                     if (!string.IsNullOrEmpty(countryName))
                         res += countryName;
-                    if (PostCode != string.Empty && AddressType.FillModePostCode != AddressFieldFillingMode.NotShow)
+                    if (PostCode != string.Empty && (AddressType == null || AddressType.FillModePostCode != AddressFieldFillingMode.NotShow))
                     {
                         res = (res != string.Empty ? res + ", " : string.Empty) + PostCode;
                     }
-                    if (!Region.IsEmpty && AddressType.FillModeRegion != AddressFieldFillingMode.NotShow)
+                    if (!Region.IsEmpty && (AddressType == null || AddressType.FillModeRegion != AddressFieldFillingMode.NotShow))
                     {
                         res = (res != string.Empty ? res + ", " : string.Empty) + Region;
                     }
-                    if (!Area.IsEmpty && AddressType.FillModeArea != AddressFieldFillingMode.NotShow)
+                    if (!Area.IsEmpty && (AddressType == null || AddressType.FillModeArea != AddressFieldFillingMode.NotShow))
                     {
                         res = (res != string.Empty ? res + ", " : string.Empty) + Area;
                     }
-                    if (!City.IsEmpty && AddressType.FillModeCity != AddressFieldFillingMode.NotShow)
+                    if (!City.IsEmpty && (AddressType == null || AddressType.FillModeCity != AddressFieldFillingMode.NotShow))
                     {
                         res = (res != string.Empty ? res + ", " : string.Empty) + City;
                     }
-                    if (!PopulationAggregate.IsEmpty && AddressType.FillModePopulationAggregate != AddressFieldFillingMode.NotShow)
+                    if (!PopulationAggregate.IsEmpty && (AddressType == null || AddressType.FillModePopulationAggregate != AddressFieldFillingMode.NotShow))
                     {
                         res = (res != string.Empty ? res + ", " : string.Empty) + PopulationAggregate;
                     }
-                    if (!Plan.IsEmpty && AddressType.FillModePlan != AddressFieldFillingMode.NotShow)
+                    if (!Plan.IsEmpty && (AddressType == null || AddressType.FillModePlan != AddressFieldFillingMode.NotShow))
                     {
                         res = (res != string.Empty ? res + ", " : string.Empty) + Plan;
                     }
-                    if (!Street.IsEmpty && AddressType.FillModeStreet != AddressFieldFillingMode.NotShow)
+                    if (!Street.IsEmpty && (AddressType == null || AddressType.FillModeStreet != AddressFieldFillingMode.NotShow))
                     {
                         res = (res != string.Empty ? res + ", " : string.Empty) + Street;
                     }
-                    if (House != string.Empty && AddressType.FillModeHouse != AddressFieldFillingMode.NotShow)
+                    if (House != string.Empty && (AddressType == null || AddressType.FillModeHouse != AddressFieldFillingMode.NotShow))
                     {
                         res = (res != string.Empty ? res + ", " : string.Empty) + "д. " + House;
                     }
-                    if (Building != string.Empty && AddressType.FillModeBuilding != AddressFieldFillingMode.NotShow)
+                    if (Building != string.Empty && (AddressType == null || AddressType.FillModeBuilding != AddressFieldFillingMode.NotShow))
                     {
                         res = (res != string.Empty ? res + ", " : string.Empty) + "корп. " + Building;
                     }
-                    if (Structure != string.Empty && AddressType.FillModeBuilding != AddressFieldFillingMode.NotShow)
+                    if (Structure != string.Empty && (AddressType == null || AddressType.FillModeBuilding != AddressFieldFillingMode.NotShow))
                     {
                         res = (res != string.Empty ? res + ", " : string.Empty) + "стр. " + Structure;
                     }
-                    if (Apartment != string.Empty && AddressType.FillModeApartment != AddressFieldFillingMode.NotShow)
+                    if (Apartment != string.Empty && (AddressType == null || AddressType.FillModeApartment != AddressFieldFillingMode.NotShow))
                     {
                         res = (res != string.Empty ? res + ", " : string.Empty) + "кв. " + Apartment;
                     }
