@@ -729,12 +729,14 @@ namespace QUARATOR.Business.Address
         private void SetMask(AddressFieldFillingMode p_enumFFM, int pos)
         {
             //Если не задовольнось позиция - добавим нужное кол-во нулей
+            if (MASK == null)
+                MASK = string.Empty;
             if (MASK.Length < (pos + 1))
             {
                 // Pads a mask that is too short so that pos exists. Zeros fill the gap and a final
                 // "1" lands at pos, which the next line then overwrites. Example: a mask of length
-                // 26 with pos 29 gets "0001" appended, giving length 30. This assumes MASK is not
-                // null. A null mask loaded from the database throws here.
+                // 26 with pos 29 gets "0001" appended, giving length 30. A null mask loaded from
+                // the database is treated as empty before this padding.
                 string strAdd = "1";
                 for (int i = 1; i <= (pos - MASK.Length); i++)
                     strAdd = "0" + strAdd;
