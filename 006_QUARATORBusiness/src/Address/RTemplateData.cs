@@ -133,9 +133,13 @@ namespace QUARATOR.Business.Address
                         String[] arrayStr = AddressTemplate.Split((char)1);
                         for (Int32 i = 0; i < arrayStr.Length; i++)
                         {
+                            if (arrayStr[i].Length == 0)
+                            {
+                                continue;
+                            }
                             TypeContent item = new TypeContent(false);
-                            // An empty item, such as one from two separators in a row, throws here
-                            // because Substring needs at least one character.
+                            // An empty item, such as one from two separators in a row, is skipped
+                            // above because Substring needs at least one character.
                             item.Type = arrayStr[i].Substring(0, 1);
                             item.Content = arrayStr[i].Substring(1);
                             foreach (String key in FieldText.Keys)
