@@ -382,6 +382,7 @@ namespace QUARATOR.Business.Address.ReferenceBooks
             {
                 // Empty and null both mean no import system. The setter stores the item's
                 // StringID, or an empty string for null.
+                CheckLoad();
                 if (!string.IsNullOrEmpty(sExternalSystemName))
                 {
                     return RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.ExternalSystemNames).FindByID(sExternalSystemName);
