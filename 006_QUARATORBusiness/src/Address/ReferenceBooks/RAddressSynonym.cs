@@ -163,7 +163,7 @@ namespace QUARATOR.Business.Address.ReferenceBooks
             {
                 // Empty and null both mean no import system. The setter stores the item's
                 // StringID, or an empty string for null.
-                if (!string.IsNullOrEmpty(this.sExternalSystemName))
+                if (!string.IsNullOrEmpty(this.ExternalSystemName))
                 {
                     return RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.ExternalSystemNames).FindByID(this.sExternalSystemName);
                 }
