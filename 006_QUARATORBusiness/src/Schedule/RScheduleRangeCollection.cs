@@ -104,9 +104,10 @@ namespace QUARATOR.Business.Schedule
                 RScheduleRange.GetWeekDayName(range.StartRangeDay) + "-" + RScheduleRange.GetWeekDayName(range.FinishRangeDay) + ")"));
               break;
             }
-            // Only a start strictly inside another range is rejected, e.g. Wed within Mon-Fri; a
-            // start equal to either end passes here.
-            if (editingRange.StartRangeDay > range.StartRangeDay && editingRange.StartRangeDay < range.FinishRangeDay)
+            // A start strictly inside the other range, either way round, is rejected, e.g. Wed
+            // within Mon-Fri; a start equal to either end passes here.
+            if ((editingRange.StartRangeDay > range.StartRangeDay && editingRange.StartRangeDay < range.FinishRangeDay) ||
+                (range.StartRangeDay > editingRange.StartRangeDay && range.StartRangeDay < editingRange.FinishRangeDay))
             {
               Errors.Add(new RError("TEXT", "Диапазон дней недели не должен пересекаться с другими диапазонами (" +
                 RScheduleRange.GetWeekDayName(range.StartRangeDay) + "-" + RScheduleRange.GetWeekDayName(range.FinishRangeDay) +")"));
