@@ -40,6 +40,8 @@ namespace QUARATOR.Address.DALDAVEL
             if (control != null)
             {
                 control.referenceBookTypeID = control.ReferenceBookTypeID;
+                control.referenceBookCountries = null;
+                control.referenceBookRootElement = null;
                 // A type ID of 0 loads no countries, because the getters only load when
                 // referenceBookTypeID > 0.
                 if (control.referenceBookTypeID != 0)
@@ -297,7 +299,7 @@ namespace QUARATOR.Address.DALDAVEL
         RAddressReferenceBookElement referenceBookRootElement = null;
 
         /// <summary>
-        /// Loaded once, and only for a positive type ID, by asking for the element with ID -1 of
+        /// Loaded once per type ID, and only for a positive type ID, by asking for the element with ID -1 of
         /// this type. The root is kept only when exactly one row comes back; otherwise it stays
         /// null, and a later read tries again.
         /// </summary>
@@ -346,7 +348,7 @@ namespace QUARATOR.Address.DALDAVEL
         {
             get
             {
-                // Built only once per instance, from the root's children, skipping state 2 and
+                // Built once per type ID, from the root's children, skipping state 2 and
                 // sorted by name. Unlike the lower lists, it gets no blank row.
                 if (referenceBookCountries == null && referenceBookTypeID > 0)
                 {
@@ -511,10 +513,11 @@ namespace QUARATOR.Address.DALDAVEL
             }
             set
             {
-                // Street is the lowest level, so nothing below it is reloaded. This setter also
-                // does not recompute SelectedReferenceBookElement.
+                // Street is the lowest level, so nothing below it is reloaded. This setter only
+                // recomputes SelectedReferenceBookElement.
                 selectedStreet = value;
                 RaisePropertyChanged("SelectedStreet");
+                SetSelectedReferenceBookElement();
             }
         }
         QUARATOR.Business.Address.ReferenceBooks.RAddressReferenceBookElement selectedStreet = null;
