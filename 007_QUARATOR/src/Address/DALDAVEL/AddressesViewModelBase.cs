@@ -96,8 +96,8 @@ namespace QUARATOR.Address.DALDAVEL
                 {
                     foreach (var addressType in AddressTypeCollection)
                     {
-                        // FindByAddressType searches the whole collection, so a type whose address
-                        // is only marked Deleted is not offered here.
+                        // FindByAddressType skips addresses marked Deleted, so a type whose address
+                        // is only marked Deleted is offered here again.
                         if (Addresses.FindByAddressType(addressType.Type) == null && addressType.HasUserModifyAccess && addressType.HasUserReadAccess)
                         {
                             var address = new RAddress(true) { AddressType = addressType, Owner = AddressCollection.Owner };
