@@ -45,12 +45,12 @@ namespace QUARATOR.Address.DALDAVEL.Applications.Activities
 
         protected override void OnStarting(IActivityParameters activityParameters)
         {
-			if (WorkRegime == null || WorkRegime.Value == null)
+			if (WorkRegime != null && WorkRegime.Value == null)
 				WorkRegime.Value = 0; // установка рабочего режима
 
 			// Only create mode may start without an operation document. View and edit need exactly
 			// one, because the next check rejects more than one.
-			if (ScriptState.OperationDocuments.Count == 0 && WorkRegime.Value != 2m)
+			if (ScriptState.OperationDocuments.Count == 0 && WorkRegime?.Value != 2m)
 			{
 				ScriptState.AddError("VBS04", ScriptState.OPID.ToString());
 				Terminate();
@@ -66,6 +66,7 @@ namespace QUARATOR.Address.DALDAVEL.Applications.Activities
             {
                 ScriptState.AddError("ERROR_PARAMS", "РежимРаботы");
                 Terminate();
+                return;
             }
 
 
