@@ -180,11 +180,12 @@ namespace QUARATOR.Address.DALDAVEL.Applications.ViewModels
                 // Walks up from the selected element to the top. Each ancestor's Childs list is
                 // cut down to the one child on the path, so the tree shows only the route to the
                 // selection. This changes the ancestor objects themselves. If the selected element
-                // has no parent, the loop does not run and the result stays null.
+                // has no parent, the loop does not run and the selected element itself is the root.
                 if (objAddressReferenceBookRootElement == null && SelectedHierarhyPositionElement != null)
                 {
                     RAddressReferenceBookElement child;
                     RAddressReferenceBookElement parent = SelectedHierarhyPositionElement;
+                    objAddressReferenceBookRootElement = parent;
                     while (parent.ParentElement != null)
                     {
                         child = parent;
