@@ -94,7 +94,7 @@ namespace QUARATOR.Address.DALDAVEL.Applications.ViewModels
         {
             // Confirming needs a chosen schedule type; without one the command stays disabled
             // whatever the content holds.
-            if (this.Schedule.ScheduleType != null)
+            if (this.Schedule != null && this.Schedule.ScheduleType != null)
             {
                 // Only condition schedules must have every condition parameter filled in; other
                 // schedules skip this check.
