@@ -379,8 +379,8 @@ namespace QUARATOR.Business.Address.DALDAVEL.Applications.ViewModels
                 if (AddressTemplate.Name == null || AddressTemplate.Name == "")
                     errors.Add(new RError("", "Не задано описание шаблона"));
             }
-            // Address type is required when the owner status is set; this first check adds the
-            // error only when the owner has more than one address type.
+            // Address type is required when the owner status is set; the error is added only
+            // when the owner has more than one address type.
             if (AddressTemplate.MemberStatus > 0)
             {
                 if (AddressTemplate.AddressType == -1)
@@ -389,10 +389,6 @@ namespace QUARATOR.Business.Address.DALDAVEL.Applications.ViewModels
                         errors.Add(new RError("", "Не задан тип адреса"));
                 }
             }
-            // Fires whenever the owner status is set and the address type is not, so the error can
-            // be listed twice.
-            if (AddressTemplate.MemberStatus != -1 && AddressTemplate.AddressType == -1)
-                errors.Add(new RError("", "Не задан тип адреса"));
             
             // At least one field row is required.
             if (AddressTemplate.TemplateStrings.Count == 0)
