@@ -275,8 +275,8 @@ namespace QUARATOR.Business.Address.DALDAVEL.Applications.ViewModels
 
         protected override void VirtOnSave(IRSaveProvider provider, object okCommandParam)
         {
-            // Only edit mode saves the record, and an id of -1 skips the save.
-            if (IsEditMode && Country.ID != -1)
+            // Edit and create modes save the record, and an id of -1 skips the save.
+            if ((IsEditMode || IsNew) && Country.ID != -1)
                 Country.Save(provider);
 
             base.VirtOnSave(provider, okCommandParam);
