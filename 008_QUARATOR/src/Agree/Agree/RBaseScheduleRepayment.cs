@@ -98,8 +98,8 @@ namespace QUARATOR.Agree.Agree
         }
 
         /// <summary>
-        /// Unlike the FinancialStreams getter, this does not fill OrigFinancialStreams, so the
-        /// fixed-period check is skipped after a load made this way.
+        /// Like the FinancialStreams getter, this also fills OrigFinancialStreams, the snapshot
+        /// used by the fixed-period check.
         /// </summary>
         protected override void VirtLoad(IRSaveProvider pConnection)
         {
@@ -108,6 +108,7 @@ namespace QUARATOR.Agree.Agree
             var rstr = new StreamsRepaymentCollection(this.ID);
             rstr.Load();
             _financialStreams = new List<StreamRepayment>(rstr);
+            OrigFinancialStreams = new List<StreamRepayment>(rstr);
         }
 
         protected override IErrorCollection VirtValidateBeforeSaving(IRSaveProvider provider)
