@@ -1421,7 +1421,7 @@ namespace QUARATOR.Agree.Agree
         {
             var errcoll = base.VirtValidateBeforeSaving(provider);
             if (!IsIndividualSchema ||
-                (IsIndividualSchema && CanSaveNewIndividualSchema))
+                (IsIndividualSchema && (!New || (New && CanSaveNewIndividualSchema))))
             {
                 // Rate and tariff validation run only when the schema would actually be saved,
                 // matching the condition in VirtSave.
