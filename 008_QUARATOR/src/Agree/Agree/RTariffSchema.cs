@@ -62,6 +62,7 @@ namespace QUARATOR.Agree.Agree
             set
             {
                 _tariffShemaPurposeCode = value;
+                _tariffName = null;
                 NotifyPropertyChanged(() => TariffShemaPurposeCode);
                 NotifyPropertyChanged(() => TariffName);
             }
@@ -73,8 +74,8 @@ namespace QUARATOR.Agree.Agree
         {
             get
             {
-                // The name is cached, and setting TariffShemaPurposeCode does not clear the cache,
-                // so the first name found stays.
+                // The name is cached, and setting TariffShemaPurposeCode clears the cache,
+                // so the name is looked up again.
                 if (string.IsNullOrEmpty(_tariffName))
                 {
                     // Purpose codes up to 10 are named from the standard list. Higher codes are
