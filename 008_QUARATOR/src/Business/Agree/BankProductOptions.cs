@@ -24,6 +24,7 @@ namespace QUARATOR.Business.Agree
         {
             //Для прогнозирования
             lObj = new _subOPtionObj(id,product.MetaDataID, usingMode){New = isNew};
+            Product = product;
 
             XmlDocument xDoc = null;
 
