@@ -66,7 +66,7 @@ namespace QUARATOR.Business.Agree.LegalAgree
         {
             // For an unsaved agreement with ID 0, RoutingUtilityPayments is null unless it was
             // assigned, so Changed must not be reached on a null collection.
-            if (RoutingUtilityPayments.Changed)
+            if (RoutingUtilityPayments != null && RoutingUtilityPayments.Changed)
             { RoutingUtilityPayments.Save(pConnection); }
             // The routing links are saved before the base agreement.
             base.VirtSave(pConnection);
