@@ -408,11 +408,11 @@ namespace QUARATOR.Business.Agree.LegalAgree
                 // template 6 address are used.
                 if (AgreeCurrency != RCurrency.ResidentCurrency || EngName)
                 {
-                    // If InternationalName is null, the current recipient name is transliterated
-                    // instead; on a fresh template that name may be unset.
+                    // If InternationalName is null, the legal entity's name is transliterated
+                    // instead.
                     objExternalPaymentDetails.RecipientName = ((ILegal)Owner).InternationalName ??
                                                               TransliterateName(
-                                                                  objExternalPaymentDetails.RecipientName);
+                                                                  ((ILegal)Owner).Name);
                     objExternalPaymentDetails.RecipientAddress = TransliterateName(
                         RAddress.GetObjectFullAddressByTemplate(15, (RLegal)Owner));
                 }
