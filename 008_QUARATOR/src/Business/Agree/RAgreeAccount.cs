@@ -940,6 +940,7 @@ namespace QUARATOR.Business.Agree
         {
             CreateAgreeAccountAdapter2 objAdapter = new CreateAgreeAccountAdapter2(this, pConnection);
             objAdapter.PSUBOBJ = createSubObj ? 1 : 0;
+            string sMetricHashCode = _metricHashCode;
             try
             {
                 objAdapter.Execute(pConnection);
@@ -966,9 +967,9 @@ namespace QUARATOR.Business.Agree
                 }
                 // A metric hash given before creation is copied onto the account loaded from the
                 // database, which would otherwise not have it.
-                if (!string.IsNullOrEmpty(MetricHashCode))
+                if (!string.IsNullOrEmpty(sMetricHashCode))
                 {
-                    Account.MetricValue = MetricHashCode;
+                    Account.MetricValue = sMetricHashCode;
                 }
                 //сброс кеширования свойства, определяющего редактируемость счета
                 isEditableNameAccount = null;
@@ -1232,7 +1233,7 @@ namespace QUARATOR.Business.Agree
                 // Only an account that exists in the database is kept as DeletedAccount, and only
                 // the first one is kept, so repeated detaching does not overwrite it. A new
                 // unsaved account is simply dropped.
-                if (!Account.New && DeletedAccount == null)
+                if (Account != null && !Account.New && DeletedAccount == null)
                 {
                     DeletedAccount = this.Account;
                 }
@@ -1291,6 +1292,7 @@ namespace QUARATOR.Business.Agree
             cmd.Parameters.Add("ProductID", this.Agree.AGTP);
             cmd.Parameters.Add("AccountName", this.Acgn);
             cmd.Parameters.Add("AccountCurrency", this.CurrCode);
+            using (connection)
             using (IRDataReader reader = connection.ExecuteReader(cmd.SQL, cmd.Parameters))
             {
 
@@ -1435,9 +1437,11 @@ namespace QUARATOR.Business.Agree
         //проставление схемы начисления сумм
         public void setReducedInterestShema(decimal value)
         {
-            // The same ID check runs against the interest schema, but the new schema goes to
-            // tariff -1, not tariff 1. No earlier schema is closed and no end date is set.
-            if (this.InterestShema == null || (this.InterestShema != null && this.InterestShema.ID != value))
+            // The ID check runs against the current schema of tariff -1, where the new schema
+            // goes. No earlier schema is closed and no end date is set.
+            RTarif objReducedTarif = Tariffs.GetTarif(-1);
+            RAccountShema objReducedShema = objReducedTarif == null ? null : objReducedTarif.GetAccountShema(REnvironment.Current.OperDate);
+            if (objReducedShema == null || objReducedShema.ID != value)
             {
                 DateTime? StartDate = REnvironment.Current.OperDate;
 
