@@ -80,8 +80,8 @@ namespace QUARATOR.Business.Agree
 
             // ищем счета по договоренности 
             RAgreeAccountService ser = new RAgreeAccountService(_agree.ID);
-            // The reader is disposed here, but this provider is never wrapped in a using block.
-            IRSaveProvider con = REnvironment.Current.SaveProviderPool.GetProvider();
+            // The provider and the reader are both disposed when reading ends.
+            using (IRSaveProvider con = REnvironment.Current.SaveProviderPool.GetProvider())
             using (IRDataReader reader = ser.GetDataReader(con))
             {
                 while (reader.Read())
@@ -288,9 +288,9 @@ namespace QUARATOR.Business.Agree
                                     // to the next account.
                                     err.Add(new RError("L1228", account.AccountName + " " + e));
                                 }
-                                // This also fires when currAccNumber is empty, since an empty
-                                // string never equals a named account.
-                                if (refreshByDate && currAccNumber != account.Account.Name)
+                                // Fires only when an old number was remembered and it differs
+                                // from the new one.
+                                if (refreshByDate && !String.IsNullOrEmpty(currAccNumber) && currAccNumber != account.Account.Name)
                                 {
                                     err.Add(new RWarning("MM999", "В связи c изменением срока договора номер счёта " + currAccNumber + " изменился на " + account.Account.Name));
                                 }
