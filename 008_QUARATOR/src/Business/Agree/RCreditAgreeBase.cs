@@ -418,7 +418,7 @@ namespace QUARATOR.Business.Agree
             get
             {
                 // An unsaved agreement (ID 0) has no liabilities to load, so this returns null.
-                // VirtSave and validation use it without a null check.
+                // VirtSave uses it without a null check.
                 if (_agreeLiabilities == null && ID != 0)
                 {
                     _agreeLiabilities = new RAgreeLiabilityCollection(this);
@@ -605,7 +605,7 @@ namespace QUARATOR.Business.Agree
 
             // Each pair of live liabilities that are equal adds an error, so a duplicate pair
             // reports at least twice, once from each side.
-            for (int i = 0; i < AgreeLiabilities.Count; i++)
+            for (int i = 0; AgreeLiabilities != null && i < AgreeLiabilities.Count; i++)
             {
                 for (int j = 0; j < AgreeLiabilities.Count; j++)
                 {
