@@ -583,7 +583,12 @@ namespace QUARATOR.Business.Agree
 				// ways, so PeriodTypeItem has no backing field of its own.
 				return RUnitToDays.Symbol2Number(DTTP);
 			}
-			set { DTTP = RUnitToDays.Number2Symbol(value); }
+			set
+			{
+				DTTP = RUnitToDays.Number2Symbol(value);
+				//установить признак изменения
+				NotifyPropertyChanged("PeriodTypeItem");
+			}
 		}
 		/// <summary>
 		/// Количество периодов
