@@ -173,8 +173,8 @@ namespace QUARATOR.Business.Agree
                 // Assumes u_baseAgree is an RCreditLineAgree; another type gives null and fails in
                 // the loop.
                 RCreditLineAgree creditLine =  u_baseAgree as RCreditLineAgree;
-                // If no graph entry is equal to the service result, TrushForCreditLine stays unset
-                // and b_transhIsPlaned stays false.
+                // If no graph entry is equal to the service result, the tranche loaded by the
+                // service is used as the planned tranche.
                 foreach (RTranshGraphForCreditLineAgree transh in creditLine.TranshGraphics)
                 {
                     if (transh.Equals(___getTransh.CurrentTrunsh))
@@ -183,6 +183,11 @@ namespace QUARATOR.Business.Agree
                         b_transhIsPlaned = true;
                         break;
                     }
+                }
+                if (TrushForCreditLine == null)
+                {
+                    TrushForCreditLine = ___getTransh.CurrentTrunsh;
+                    b_transhIsPlaned = true;
                 }
 
             }
@@ -299,10 +304,10 @@ namespace QUARATOR.Business.Agree
             IErrorCollection errors = base.VirtValidateBeforeSaving(provider);
             if (New)
             {
-                // For a new tranche, it counts as too many once the line's graph already holds
+                // For a new tranche, it counts as too many once the line's graph holds more than
                 // ScheduleMaxRepayPeriods entries; the new entry was appended in the constructor.
                 // A limit of zero means no limit.
-                if ((BaseAgree as RCreditLineAgree).BankProduct.CreditProductPart.ScheduleMaxRepayPeriods > 0 && (BaseAgree as RCreditLineAgree).BankProduct.CreditProductPart.ScheduleMaxRepayPeriods <= (BaseAgree as RCreditLineAgree).TranshGraphics.Count)
+                if ((BaseAgree as RCreditLineAgree).BankProduct.CreditProductPart.ScheduleMaxRepayPeriods > 0 && (BaseAgree as RCreditLineAgree).BankProduct.CreditProductPart.ScheduleMaxRepayPeriods < (BaseAgree as RCreditLineAgree).TranshGraphics.Count)
                 {
                     errors.Add(new RError("TEXT", "Число траншей превышает максимально допустимое по продукту"));
                 }
