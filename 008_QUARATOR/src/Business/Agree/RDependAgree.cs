@@ -29,6 +29,7 @@ namespace QUARATOR.Business.Agree
             }
 
 
+            New = true;
             pLink = new RLinkAgreeToDependentAgree(baseAgree.ID, this);
             ProductCode = product.ID;
             // A product with no typical category gives type 0.
