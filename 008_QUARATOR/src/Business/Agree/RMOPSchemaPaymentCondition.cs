@@ -40,8 +40,8 @@ namespace QUARATOR.Business.Agree
         {
             if (bNew)
             {
-                MinRepamentSum = 0;
-                MaxRepamentSum = 0;
+                MinRepament = 0;
+                MaxRepament = 0;
             }
         }
 
