@@ -343,7 +343,9 @@ namespace QUARATOR.Business.Agree
         {
             // Shifts every later item down by one and relies on order numbers equal to 1-based
             // positions. Deleting order 2 of 4 renumbers the items at indexes 2 and 3 to 2 and 3.
-            for (int i = (int)SelectedSettingRepayment.OrderNumber + 1; i <= this.Count; i++)
+            if (SelectedSettingRepayment == null) { return; }
+
+            for (int i = (int)(SelectedSettingRepayment.OrderNumber ?? this.Count) + 1; i <= this.Count; i++)
             {
                 this[i - 1].OrderNumber = (decimal)(i - 1);
             }
