@@ -65,8 +65,10 @@ namespace QUARATOR.Business.Agree
             }
             set
             {
-                // Setting the ID does not clear a cached RepaymentType. A cached object keeps
-                // being returned even if this ID changes afterwards.
+                // Setting a different ID clears a cached RepaymentType so that it is looked up
+                // again for the new ID.
+                if (nRepaymentTypeID != value)
+                    objRepaymentType = null;
                 nRepaymentTypeID = value;
                 NotifyPropertyChanged(() => RepaymentTypeID);
                 NotifyPropertyChanged(() => RepaymentType);
