@@ -526,7 +526,7 @@ namespace QUARATOR.Business.Agree
 		{
 			var transhGraph = (RTranshGraphForCreditLineAgree)base.MemberwiseClone();
 			if (transhGraph.u_durationPeriod != null)
-				transhGraph.u_durationPeriod.PropertyChanged -= u_durationPeriod_PropertyChanged;
+				transhGraph.u_durationPeriod.PropertyChanged -= transhGraph.u_durationPeriod_PropertyChanged;
 			// MemberwiseClone shares the cached period object. Clearing it makes the clone build
 			// and subscribe its own on first read.
 			transhGraph.u_durationPeriod = null;
