@@ -1436,13 +1436,22 @@ namespace QUARATOR.Business.BankPromoAction
                     SetAgreeParameters(false);
 
                 // The three execution trees are cleared only when the category uses none of them.
-                // A tree-based category therefore keeps the other two tree objects, which share
-                // the same report and tree parameters.
+                // A tree-based category replaces the other two tree objects, which share the same
+                // report and tree parameters, with empty trees.
                 if (Category != RTypicalBankPromoActionCategories.ReturnOperationAmount && Category != RTypicalBankPromoActionCategories.DecreaseOperationFee && Category != RTypicalBankPromoActionCategories.OnEvent)
                 {
                     TreeToReturnOperationAmount.Clear();
                     TreeToDecreaseOperationFee.Clear();
                     TreeToOnEvent.Clear();
+                }
+                else
+                {
+                    if (Category != RTypicalBankPromoActionCategories.ReturnOperationAmount)
+                        this.treeToReturnOperationAmount = new RReportBasedConditionTree(null, null);
+                    if (Category != RTypicalBankPromoActionCategories.DecreaseOperationFee)
+                        this.treeToDecreaseOperationFee = new RReportBasedConditionTree(null, null);
+                    if (Category != RTypicalBankPromoActionCategories.OnEvent)
+                        this.treeToOnEvent = new RReportBasedConditionTree(null, null);
                 }
 
                 // Outside GroupChangeObjectParameters, the card parameters and additional info are
@@ -1497,7 +1506,7 @@ namespace QUARATOR.Business.BankPromoAction
         public new void SetAsNew()
         {
             // Only the trees of the current category are reset. For GroupChangeObjectParameters,
-            // ObjectAddInfo may be null and would then throw. The run history is cleared so a copy
+            // ObjectAddInfo may be null and is then skipped. The run history is cleared so a copy
             // starts without past executions.
             base.SetAsNew();
             TreeToIncludeAgrees.SetAsNew();
@@ -1513,7 +1522,8 @@ namespace QUARATOR.Business.BankPromoAction
                     TreeToOnEvent.SetAsNew();
                     break;
                 case RTypicalBankPromoActionCategories.GroupChangeObjectParameters:
-                    ObjectAddInfo.SetAsNew();
+                    if (ObjectAddInfo != null)
+                        ObjectAddInfo.SetAsNew();
                     CardGroupParameters.SetAsNew();
                     break;
             }
