@@ -269,13 +269,14 @@ namespace QUARATOR.Business.Errand
         public void SetAsNew()
         {
             // Resetting ID to 0 and marking every parameter new makes the next save insert copies
-            // instead of updating existing rows.
-            New = true;
-            ID = 0;
+            // instead of updating existing rows. The parameters are read before New is set,
+            // because a new template loads none.
             foreach (RErrandParameter param in Parameters)
             {
                 param.New = true;
             }
+            New = true;
+            ID = 0;
         }
 
         #region Overrides
