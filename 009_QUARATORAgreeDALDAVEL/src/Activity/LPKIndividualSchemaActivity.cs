@@ -110,9 +110,9 @@ namespace QUARATOR.Agree.DALDAVEL.Activity
                 // is 1.
                 this.ReadOnly.Value = 0;
             }
-            // The parameter has no lazy getter, so AgreeID must be non-null here or this line
-            // throws.
-            if (this.AgreeID.IsNull || this.AgreeID.Value == null)
+            // The parameter has no lazy getter, so AgreeID is null here when the script omits
+            // it.
+            if (this.AgreeID == null || this.AgreeID.IsNull || this.AgreeID.Value == null)
             {
                 if (this.ScriptState.OperationDocuments.Count == 1)
                 {
@@ -123,7 +123,7 @@ namespace QUARATOR.Agree.DALDAVEL.Activity
             }
             // With no agreement found, both errors are added; GetAgree below still runs
             // afterwards.
-            if(this.AgreeID.Value == null)
+            if(this.AgreeID == null || this.AgreeID.Value == null)
             {
                 this.ScriptState.AddError("TEXT", "Не задан договор!");
                 this.ScriptState.AddError("VBS04", this.ScriptState.OPID.ToString());
