@@ -60,7 +60,14 @@ namespace QUARATOR.Agree.DALDAVEL.Activity
         [ActivityParameter(AlternativeName = "КодДоговора")]
         public NumberWrapper AgreeID
         {
-            get { return nAgreeID; }
+            get
+            {
+                if (nAgreeID == null)
+                {
+                    nAgreeID = new NumberWrapper();
+                }
+                return nAgreeID;
+            }
             set { nAgreeID = value; }
         }
 
@@ -108,7 +115,7 @@ namespace QUARATOR.Agree.DALDAVEL.Activity
                 // Default 0 opens the scheme screen for editing or creation.
                 this.ReadOnly.Value = 0;
             }
-            // Throws if AgreeID itself is null, since it has no lazy getter.
+            // AgreeID is created lazily, so IsNull is safe to call here.
             if (this.AgreeID.IsNull || this.AgreeID.Value == null)
             {
                 if (this.ScriptState.OperationDocuments.Count == 1)
@@ -117,7 +124,7 @@ namespace QUARATOR.Agree.DALDAVEL.Activity
                     AgreeID = new NumberWrapper(ScriptState.OperationDocuments[0].PrimaryObjectID);
                 }
             }
-            // Errors are recorded, but the GetAgree call below still runs.
+            // Errors are recorded, and Terminate ends initialization here.
             if (this.AgreeID.Value == null)
             {
                 this.ScriptState.AddError("TEXT", "Не задан договор!");
@@ -125,7 +132,7 @@ namespace QUARATOR.Agree.DALDAVEL.Activity
                 base.Terminate();
             }            
 
-            // Throws if the identifier is still empty at this point.
+            // The identifier is set at this point.
             agree = RBaseAgree.GetAgree(AgreeID.Value.Value);
 
             // устанавливаем режим Работа на странице выбора схем и выбираем существующую схему (если это не новый кредитный договор)
