@@ -43,7 +43,7 @@ namespace QUARATOR.Agree.DALDAVEL.Application.Activities.Capital
             get
             {
                 var mode = WorkModes.View;
-                if (!Mode.IsNull && Mode.IsNumber)
+                if (Mode != null && !Mode.IsNull && Mode.IsNumber)
                 {
                     // The cast is nullable so an empty value reaches the HasValue check instead of
                     // throwing.
