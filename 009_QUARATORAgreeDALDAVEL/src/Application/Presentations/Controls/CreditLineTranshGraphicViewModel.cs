@@ -203,10 +203,10 @@ namespace QUARATOR.Agree.DALDAVEL.Application.Presentations.Controls
             {
                 if (this.TranshGraphics != null)
                 {
-                    // Rows marked Deleted are still in the collection and are summed here, because
-                    // Sum runs over the raw list and not the filtered view. A missing sum or
-                    // amount counts as 0.
-                    return this.TranshGraphics.Sum(i => i.TranshGraphic != null && i.TranshGraphic.TranshSum != null ? i.TranshGraphic.TranshSum.Amount ?? 0 : 0);
+                    // Rows marked Deleted are still in the collection, because Sum runs over the
+                    // raw list and not the filtered view, so they are skipped here. A missing sum
+                    // or amount counts as 0.
+                    return this.TranshGraphics.Sum(i => i.TranshGraphic != null && !i.TranshGraphic.Deleted && i.TranshGraphic.TranshSum != null ? i.TranshGraphic.TranshSum.Amount ?? 0 : 0);
                 }
                 return 0;
             }
@@ -232,9 +232,8 @@ namespace QUARATOR.Agree.DALDAVEL.Application.Presentations.Controls
         {
             get
             {
-                // Unlike RemainedNotGivenSumm, this reads .Value directly, so a null limit amount
-                // throws instead of counting as 0.
-                return this.Agree.CreditLineSUM.Amount.Value - this.PlanedTranshTotalSumm;
+                // Like RemainedNotGivenSumm, a null limit amount counts as 0.
+                return (this.Agree.CreditLineSUM.Amount ?? 0) - this.PlanedTranshTotalSumm;
             }
         }
 
@@ -520,9 +519,8 @@ namespace QUARATOR.Agree.DALDAVEL.Application.Presentations.Controls
 
         bool pr_canAddTranshGraphic(object ob)
         {
-            // A maximum of 0 means adding is always allowed. A null maximum makes the comparison
-            // below false, which blocks adding.
-            if (this.Agree.BankProduct.CreditProductPart.ScheduleMaxRepayPeriods == 0)
+            // A maximum of 0 or null means adding is always allowed.
+            if ((this.Agree.BankProduct.CreditProductPart.ScheduleMaxRepayPeriods ?? 0) == 0)
             {
                 return true;
             }
@@ -552,8 +550,12 @@ namespace QUARATOR.Agree.DALDAVEL.Application.Presentations.Controls
             maxTranshCount++;
             _rTranshGraphWrapper newtransh = new _rTranshGraphWrapper(new RTranshGraphForCreditLineAgree(this.Agree, maxTranshCount, 15, true), true, this.SubProductTrancheCollection);
             newtransh.TranshGraphic.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(this.TranshGraphic_PropertyChanged);
-            // Throws if no default subordinated product of category 15 or 26 exists.
-            newtransh.TranshGraphic.ProductCode = this.Agree.BankProduct.SubordinatedProductLinks.FirstOrDefault(i => (i.SubordinatedProduct.TypicalAgreeCategoryID == 15 || i.SubordinatedProduct.TypicalAgreeCategoryID == 26) && i.IsDefault).SubordinatedProduct.ID;
+            // The product code is left unset if no default subordinated product of category 15 or 26 exists.
+            RProductLink defaultLink = this.Agree.BankProduct.SubordinatedProductLinks.FirstOrDefault(i => (i.SubordinatedProduct.TypicalAgreeCategoryID == 15 || i.SubordinatedProduct.TypicalAgreeCategoryID == 26) && i.IsDefault);
+            if (defaultLink != null)
+            {
+                newtransh.TranshGraphic.ProductCode = defaultLink.SubordinatedProduct.ID;
+            }
             newtransh.TranshGraphic.AdditionalDaysCount = 0;
             newtransh.TranshGraphic.PeriodsNumberOfActionDaterange = 1;
             newtransh.TranshGraphic.PeriodsTypeOfActionDaterange = RUnitToDays.Number2Symbol(RPeriodCode.Day);
