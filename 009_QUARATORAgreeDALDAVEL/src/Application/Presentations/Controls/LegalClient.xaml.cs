@@ -108,7 +108,6 @@ namespace QUARATOR.Agree.DALDAVEL.Application.Presentations.Controls
       // address would be shown.
       u_address = null;
       RaisePropertyChanged<RAddress>(() => LegalAddress);
-      RaisePropertyChanged<string>(() => LegalAddress.ToString);
       RaisePropertyChanged<string>(() => _client.RussianGovernmentRegistrationNumber);
       RaisePropertyChanged<string>(() => _client.CodeOfRegistration);
       RaisePropertyChanged<string>(() => _client.INN);
