@@ -177,6 +177,8 @@ namespace QUARATOR.Agree.DALDAVEL.Application.Presentations.Controls.Links {
 			if (lAccountOperationTrust != null) {
 				RBaseAgree lAgree = value as RBaseAgree;
 				if (lAgree != null) {
+					if (lAgree != lAccountOperationTrust.u_agree)
+						lAccountOperationTrust.b_linkAreInitialies = false;
 					lAccountOperationTrust.u_agree = lAgree;
 					lAccountOperationTrust.pr_initialiseLinks();
 				}
@@ -315,8 +317,8 @@ namespace QUARATOR.Agree.DALDAVEL.Application.Presentations.Controls.Links {
 		}
 
 		private void pr_initialiseLinks() {
-			// This notification is raised only once, for the first non-null agreement. Later
-			// agreements update u_agree without this notification.
+			// This notification is raised once for each new non-null agreement. Setting the same
+			// agreement again does not repeat it.
 			if (!b_linkAreInitialies) {
 				if (u_agree != null) {
 					RaisePropertyChanged(() => AccoutnOperationTrusts);
