@@ -186,7 +186,8 @@ namespace QUARATOR.Agree.DALDAVEL.Application.Presentations.Controls
                 FixDate = scriptState.ODDT;
                 // Extra limits are offered only when the composition item has the string id "0";
                 // the setter also resets the extra condition to "0" otherwise.
-                MOPAdditionalConditionsAvailable = MOPSchema.MOPConsistance.StringID == "0";
+                if (null != MOPSchema.MOPConsistance)
+                    MOPAdditionalConditionsAvailable = MOPSchema.MOPConsistance.StringID == "0";
                 // The function section starts enabled only if the schema already holds a function
                 // text.
                 b_mopFunctionIsEnabled = !string.IsNullOrEmpty(MOPSchema.MOPFunctuon);
