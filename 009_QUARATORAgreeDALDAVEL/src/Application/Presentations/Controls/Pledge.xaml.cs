@@ -321,6 +321,7 @@ namespace QUARATOR.Agree.DALDAVEL.Application.Presentations.Controls
             // The same collection instance is cleared and refilled, so bound views keep their
             // source.
             _pledgesCollection.Clear();
+            _selectedPledge = null;
             // With no agreement, no links or no pledge typical link, the list is only emptied and
             // no property change is raised.
             if (newAgree != null && newAgree.ObjectLinkCollection != null)
