@@ -139,6 +139,8 @@ namespace QUARATOR.Agree.DALDAVEL.Application.Presentations.Controls
                 oldAgree.PropertyChanged -= _Agree_PropertyChanged;
                 if (oldAgree.ObjectLinkCollection != null)
                 {
+                    foreach (IObjectLink link in oldAgree.ObjectLinkCollection)
+                        ((INotifyPropertyChanged)link).PropertyChanged -= link_PropertyChanged;
                     ((INotifyCollectionChanged)oldAgree.ObjectLinkCollection).CollectionChanged -=
                         _Agree_ObjectLinkCollectionOnCollectionChanged;
                 }
@@ -149,6 +151,8 @@ namespace QUARATOR.Agree.DALDAVEL.Application.Presentations.Controls
                 newAgree.PropertyChanged += _Agree_PropertyChanged;
                 if (newAgree.ObjectLinkCollection != null)
                 {
+                    foreach (IObjectLink link in newAgree.ObjectLinkCollection)
+                        ((INotifyPropertyChanged)link).PropertyChanged += link_PropertyChanged;
                     ((INotifyCollectionChanged)newAgree.ObjectLinkCollection).CollectionChanged +=
                         _Agree_ObjectLinkCollectionOnCollectionChanged;
                 }
@@ -156,6 +160,8 @@ namespace QUARATOR.Agree.DALDAVEL.Application.Presentations.Controls
                 // Recomputed here because the answer depends on the links of the newly bound
                 // agreement.
                 OnPropertyChanged(nameof(IsAccessAutoMode));
+                OnPropertyChanged(nameof(Certificate));
+                OnPropertyChanged(nameof(IsNotCertificate));
             }
 
         }
@@ -201,6 +207,7 @@ namespace QUARATOR.Agree.DALDAVEL.Application.Presentations.Controls
                     }
                     break;
             }
+            OnPropertyChanged(nameof(IsAccessAutoMode));
         }
 
         private void link_PropertyChanged(object sender, PropertyChangedEventArgs e)
@@ -276,7 +283,7 @@ namespace QUARATOR.Agree.DALDAVEL.Application.Presentations.Controls
         {
             // Creation is allowed only in edit mode (IsReadOnlyMode defaults to true) and only
             // when no certificate exists, so an existing certificate is never replaced.
-            return !IsReadOnlyMode && Certificate == null;
+            return !IsReadOnlyMode && Agree != null && Certificate == null;
         }
 
         private void NewCertificateExecute(object param)
