@@ -278,7 +278,8 @@ namespace QUARATOR.Agree.DALDAVEL.Application.Presentations.Controls
 				// Rebuilt whenever the cached sum's amount differs from the stored attribute, so
 				// edits made through PledgeAmount show up here. The old instance is unhooked first
 				// so it can no longer write into this entry.
-				if (_pledgeSum == null || _pledgeSum.AmountInMinimalUnit != this.PledgeAmount)
+				if (_pledgeSum == null || _pledgeSum.AmountInMinimalUnit != this.PledgeAmount
+					|| _getCurrencyID(_pledgeSum.Currency) != this.CurrencyID)
 				{
 					if (_pledgeSum != null)
 					{
@@ -294,12 +295,25 @@ namespace QUARATOR.Agree.DALDAVEL.Application.Presentations.Controls
 			{
 				if (_pledgeSum != value)
 				{
+					if (_pledgeSum != null)
+					{
+						_pledgeSum.PropertyChanged -= new System.ComponentModel.PropertyChangedEventHandler(_pledgeSum_PropertyChanged);
+					}
 					_pledgeSum = value;
+					if (_pledgeSum != null)
+					{
+						_pledgeSum.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(_pledgeSum_PropertyChanged);
+					}
 					this.Currency = _pledgeSum.Currency;
 					// A null amount is stored as 0, which validation rejects.
 					this.PledgeAmount = _pledgeSum.AmountInMinimalUnit ?? 0;
 				}
 			}
+		}
+
+		private static decimal _getCurrencyID(ICurrency currency)
+		{
+			return (currency == null || currency == RCurrency.Empty) ? 0 : currency.ID;
 		}
 
 		private void _pledgeSum_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
@@ -361,7 +375,15 @@ namespace QUARATOR.Agree.DALDAVEL.Application.Presentations.Controls
 			{
 				if (_coveredSum != value)
 				{
+					if (_coveredSum != null)
+					{
+						_coveredSum.PropertyChanged -= new System.ComponentModel.PropertyChangedEventHandler(_coveredSum_PropertyChanged);
+					}
 					_coveredSum = value;
+					if (_coveredSum != null)
+					{
+						_coveredSum.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(_coveredSum_PropertyChanged);
+					}
 					this.CoveredAmount = _coveredSum.AmountInMinimalUnit ?? 0;
 				}
 			}
