@@ -145,7 +145,7 @@ namespace QUARATOR.Agree.DALDAVEL.Application.Presentations.Controls
             set
             {
                 EndDateTh = 0;
-                _creditRangesIsCorrect = true;
+                _creditRangesIsCorrect = StartDateTh == 0;
                 Agree.OverdraftDateExpiration = value;
                 RaisePropertyChanged(() => EndDate);
                 // As in StartDate, only the first clause is guarded by the null check on value
@@ -291,8 +291,8 @@ namespace QUARATOR.Agree.DALDAVEL.Application.Presentations.Controls
             }
         }
         /// <summary>
-        /// True when both the date range and the sum are correct, despite the name; it is what
-        /// ErrorsExist receives.
+        /// True when both the date range and the sum are correct, despite the name; its negation is
+        /// what ErrorsExist receives.
         /// </summary>
         public bool _ErrorFlag
         {
@@ -314,7 +314,7 @@ namespace QUARATOR.Agree.DALDAVEL.Application.Presentations.Controls
                 b_creditRangeIsCorrect = value;
                 // ErrorsExist is rewritten on every assignment, so the control always reflects
                 // both flags together.
-                _hWnd.ErrorsExist = _ErrorFlag;
+                _hWnd.ErrorsExist = !_ErrorFlag;
             }
         }
 
@@ -328,7 +328,7 @@ namespace QUARATOR.Agree.DALDAVEL.Application.Presentations.Controls
             set
             {
                 b_creditSumIsCorrect = value;
-                _hWnd.ErrorsExist = _ErrorFlag;
+                _hWnd.ErrorsExist = !_ErrorFlag;
             }
         }
     }
