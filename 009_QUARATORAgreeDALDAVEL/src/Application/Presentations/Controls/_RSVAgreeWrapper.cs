@@ -852,20 +852,21 @@ namespace QUARATOR.Agree.DALDAVEL.Application.Presentations.Controls
                     {
                         _calcProvisionSum2 = new RSum(Agree.AgreeCurrency, CalculateSum2.AmountInMinimalUnit.Value);
                     }
-                    else if (_provisionTotalSumPerCategories >= debtSumm)
+                    else if (_provisionTotalSumPerCategories < debtSumm)
                     {
                         _calcProvisionSum2 = new RSum(Agree.AgreeCurrency, CalculateSum2.AmountInMinimalUnit.Value);
                     }
-                    else if(_unusedTranshSumm == 0)
+                    else if(UnusedCreditLimit == 0)
                     {
                         _calcProvisionSum2 = new RSum(Agree.AgreeCurrency, 0);
                     }
                     else
                     {
-                        // Debt 1000, coverage 800, unused 7000, amount 7000 gives 7000 × (1 − (800
-                        // − 1000)/7000) = 7200. Coverage is below debt here, so the ratio adds to
-                        // the amount. An unused limit of zero makes this divide by zero.
-                        decimal result = CalculateSum2.AmountInMinimalUnit.Value * (1 - (_provisionTotalSumPerCategories - debtSumm) / (UnusedCreditLimit));
+                        // Debt 1000, coverage 1800, unused 7000, amount 7000 gives 7000 × (1 − (1800
+                        // − 1000)/7000) = 6200. Coverage is at or above debt here, so the excess
+                        // reduces the amount. The unused limit is non-zero here. An excess above
+                        // the unused limit leaves 0, not a negative amount.
+                        decimal result = Math.Max(0, CalculateSum2.AmountInMinimalUnit.Value * (1 - (_provisionTotalSumPerCategories - debtSumm) / (UnusedCreditLimit)));
                         _calcProvisionSum2 = new RSum(Agree.AgreeCurrency, result);
                     }
                 }
