@@ -269,7 +269,7 @@ namespace QUARATOR.Agree.DALDAVEL.Application.Presentations.Controls
                 selectedDocumentType = value;
                 RaisePropertyChanged(() => SelectedDocumentType);
 
-                if (selectedDocumentType != null)
+                if (selectedDocumentType != null && (selectedDocument == null || selectedDocument.New))
                 {
                     AddDocumentWithType(selectedDocumentType, index);
                 }
