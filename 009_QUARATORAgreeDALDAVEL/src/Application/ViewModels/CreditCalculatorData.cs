@@ -8,7 +8,7 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels
     /// <summary>
     /// View-model state for one loan calculation. Every settable property raises its own change
     /// notification so bound WPF controls refresh. The *Exp properties are computed on read and
-    /// raise notifications only when their base sum changes.
+    /// raise notifications when their base sum or the exchange rate changes.
     /// </summary>
     internal class CreditCalculatorData : ObservableObject
     {
@@ -145,6 +145,11 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels
             {
                 _currCoeff = value;
                 NotifyPropertyChanged(() => CurrCoeff);
+                // The *Exp sums are computed at this rate, so they refresh with it.
+                NotifyPropertyChanged(() => SumCreditExp);
+                NotifyPropertyChanged(() => MonthlyPaymentExp);
+                NotifyPropertyChanged(() => SumPercentExp);
+                NotifyPropertyChanged(() => SumCommExp);
             }
         }
 
