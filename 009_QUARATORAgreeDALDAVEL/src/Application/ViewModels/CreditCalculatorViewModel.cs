@@ -1961,7 +1961,8 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels
                 }
                 else
                 {
-                    this.MonthlyPayment = 0;
+                    if (!this.IsEnabledMonthlyPayment)
+                        this.MonthlyPayment = 0;
                     this.MonthlyIncome = 0;
                 }
 
