@@ -474,6 +474,7 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels
                     //создаем новую запись в истории графика и копируем в нее значения
                     var row = new StreamRepayment
                     {
+                        New = true,
                         AgreementId = agId,
                         AccountNumber = LoanDebtAccount.ID,
                         StartingDate = item.Perd,
