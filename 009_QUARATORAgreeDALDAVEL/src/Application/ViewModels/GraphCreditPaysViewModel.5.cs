@@ -278,7 +278,7 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels
                 {
                     if (row.Begd == null)
                         listErr.Add(new RError("Text", "Не задана дата выдачи транша"));
-                    else if (row.Begd > DateStartCalcSchd)
+                    else if (row.Begd > Dtex)
                         listErr.Add(new RError("Text", "Дата выдачи транша превышает срок действия лимита задолженности"));
                     // A missing fixing date is fetched from the adapter. Failures are swallowed,
                     // which leaves Fixd null, and the fixing-date check below then reports it.
