@@ -135,9 +135,10 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels
         }
       }
 
+      if (FcnStatus == 0)
       {
         // Changes are flagged, and OK disabled, only when FcnStatus is 0.
-        IsChanges(FcnStatus == 0);
+        IsChanges(true);
       }
 
       // Continue only when nothing needs moving, or when a live row ends exactly on FirstExpd to
