@@ -269,7 +269,7 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels
 
             // For overdraft products the postponement and status permissions are not applied, so
             // the defaults set in the fields stay in force.
-            if (!CreditProduct.IsOverdraft)
+            if (CreditProduct != null && !CreditProduct.IsOverdraft)
             {
                 PermissionPostpone(activityGrps.POSTPONE);
                 PermissionStatus(activityGrps.STATUS);
