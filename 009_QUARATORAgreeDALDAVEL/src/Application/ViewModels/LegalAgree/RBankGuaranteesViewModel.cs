@@ -368,7 +368,7 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels.LegalAgree
             }
             set
             {
-                GuaranteeAgree.minBalanse = value;
+                GuaranteeAgree.CollateralQuality = value;
                 this.RaisePropertyChanged(() => CollateralQuality);
             }
         }
