@@ -145,6 +145,8 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels.LegalAgree
         {
             // The route is created in the agreement's own collection, not in the view copy, so it
             // is included when the agreement is saved.
+            if (ParentPaymentSystemAgree.RoutingUtilityPayments == null)
+                return;
             RRouteUtilityPayment r = ParentPaymentSystemAgree.RoutingUtilityPayments.CreateNewElement();
             routingUtilityPayments = null;
             RaisePropertyChanged(()=>RoutingUtilityPayments);
