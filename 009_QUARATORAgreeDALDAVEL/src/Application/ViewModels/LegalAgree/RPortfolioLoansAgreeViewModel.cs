@@ -384,8 +384,7 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels.LegalAgree
                     // режим просмотра - изменения запрещены
                     if (!IsEditObject)
                     {
-                        b_RiskGroupEdit = false;
-                        return b_RiskGroupEdit;
+                        return false;
                     }
 
                     // A non-empty #HP_DEBTS value without the character "4" denies editing without
