@@ -176,7 +176,7 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels.LegalAgree
             // Stored links that are still checked and unchecked new ones are not added.
             _ServiceAgree.LegalUnits.Clear();
 
-            foreach (var status in LegalUnits)
+            foreach (var status in LegalUnits ?? new ObservableCollection<_LegalUnitWrapper>())
             {
                 if (status.EddedFromInterface && !status.DeleteFromN44 && status.ShouldExist)
                 {
