@@ -928,11 +928,10 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels
             {
                 if (u_JurProvisionAgreeListOperation == null)
                 {
-                    // Both branches select the same operation, so nMode makes no difference here.
                     if (nMode < 0)
-                        u_JurProvisionAgreeListOperation = REnvironment.Current.SystemPreferences.TypicalOperationManager.GetTypicalOperation(TypicalOperationSystemName.CreditPortfoliosList);
+                        u_JurProvisionAgreeListOperation = REnvironment.Current.SystemPreferences.TypicalOperationManager.GetTypicalOperation(TypicalOperationSystemName.CorAgrCreditsByCreditLine);
                     else
-                        u_JurProvisionAgreeListOperation = REnvironment.Current.SystemPreferences.TypicalOperationManager.GetTypicalOperation(TypicalOperationSystemName.CreditPortfoliosList);
+                        u_JurProvisionAgreeListOperation = REnvironment.Current.SystemPreferences.TypicalOperationManager.GetTypicalOperation(TypicalOperationSystemName.CreditsByCreditLine);
                 }
                 return u_JurProvisionAgreeListOperation;
             }
@@ -1680,10 +1679,9 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels
         {
             foreach (CYDALIXDataRowWrapper row in SelectedRowsWrappers)
             {
-                // SEID is overwritten with 0 here and 1 below; pr_ContinueCommandCommandCommand
-                // later compares SEID with each document's SourceDocumentID, so changing it
-                // affects which documents are marked.
-                pr_setColumnValueForRow(row, "SEID", 0);
+                // ISSELECTED is set to 0 here and 1 below; pr_ContinueCommandCommandCommand
+                // marks only documents of rows with ISSELECTED = 1, matched by SEID.
+                pr_setColumnValueForRow(row, "ISSELECTED", 0);
             }
         }
 
@@ -1716,7 +1714,7 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels
         {
             foreach (CYDALIXDataRowWrapper row in SelectedRowsWrappers)
             {
-                pr_setColumnValueForRow(row, "SEID", 1);
+                pr_setColumnValueForRow(row, "ISSELECTED", 1);
             }
         }
 
