@@ -113,6 +113,7 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels
                     List<IObjectLink> VisitLinks = ((RObject)VisitSafeCell).ObjectLinkCollection.Where<IObjectLink>
                                         (o => o.State.ApplicationStateID == (int)StateSystemName.Actual &&
                                             o.TypicalLink.ID == 9 && o.Member is RSafeCell).ToList<IObjectLink>();
+                    _SafeCells = new List<RSafeCellShort>();
                     if (VisitLinks.Count > 0)
                     {
                         RSafeCell SafeCell = (RSafeCell)VisitLinks[0].Member;
