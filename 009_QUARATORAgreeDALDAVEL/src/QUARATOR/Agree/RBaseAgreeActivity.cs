@@ -224,7 +224,7 @@ namespace QUARATOR.Agree
             {
                 // When no agreement ID was passed, it is taken from the operation's only document,
                 // but only if AgreeIsCreated is "1". With exactly one document and no such flag,
-                // the field stays as it was and may be returned as null.
+                // an empty wrapper is returned.
                 if (_agreeID == null || !_agreeID.Value.HasValue)
                 {
                     if (ScriptState.BankOperation.OperationDocuments.Count == 1)
@@ -244,6 +244,10 @@ namespace QUARATOR.Agree
                         // an empty wrapper is returned.
                         _agreeID = new NumberWrapper();
                     }
+                }
+                if (_agreeID == null)
+                {
+                    _agreeID = new NumberWrapper();
                 }
                 return _agreeID;
             }
@@ -1036,10 +1040,10 @@ namespace QUARATOR.Agree
             viewModel.AgreeVM.AgreeActivateDate = ScriptState.ODDT;
             //договор не создаем, если и так создается сам
             //передаем идентификатор типового продукта 
-            if (!ProductID.IsNull && ProductID.Value > 0 && ProductID.Value != null)
+            if (!ProductID.IsNull && ProductID.Value > 0 && ProductID.Value != null && Product != null)
             {
-                // Product is used here, so this branch relies on ProductID being positive; in edit
-                // modes Product is null.
+                // Product is used here, so this branch relies on ProductID being positive and on
+                // Product being built, which happens only in create modes.
                 viewModel.AgreeVM.ProductTpid = Product.MetaDataID;
                 viewModel.AgreeVM.AGTP = Convert.ToDecimal(ProductID.Value);
                 //определяем валюту договора, берем дефолтную валюту из типа
@@ -1082,10 +1086,8 @@ namespace QUARATOR.Agree
                 {
                     if (pr_isCreateMode())
                     {
-                        // Checks the list against ServiceDepartmentID, not CreateDepartmentID, so
-                        // the creating department is accepted only when the service department is
-                        // listed.
-                        var res = viewModel.ServiceDepartments.Any(i => i.ID == ServiceDepartmentID.Value);
+                        // The creating department is accepted only when it is listed.
+                        var res = viewModel.ServiceDepartments.Any(i => i.ID == CreateDepartmentID.Value);
                         if (res == true)
                             viewModel.AgreeVM.CreateDepartment = dep;
                     }
