@@ -1700,13 +1700,13 @@ namespace QUARATOR.Agree.DALDAVEL
             try
             {
                 var operationresult = sender.Result.ResultObject as IBankOperationResult;
-                if (operationresult != null)
+                // A null or zero result means no account was chosen, so the link is left unchanged.
+                if (operationresult != null && Convert.ToDecimal(operationresult.Value) != 0)
                 {
-                    var val = operationresult.Value ?? (object)0;
+                    var val = operationresult.Value;
                     if (this.SelectedAccount != null && this.SelectedAccount.ProductAccount.IsReferenceToAnotherContractAccount)
                     {
-                        // A null result value becomes 0 and is looked up as an account ID.
-                        var selacc = RAccountManager.GetAccountByID((decimal)val);
+                        var selacc = RAccountManager.GetAccountByID(Convert.ToDecimal(val));
                         selacc.Load();
                         this.SelectedAccount.AccountNumberCode = selacc.ID;
                         this.SelectedAccount.AccountName = selacc.Name;
@@ -1723,7 +1723,10 @@ namespace QUARATOR.Agree.DALDAVEL
             {
                 throw;
             }
-            sender.Terminated -= new TerminateEventHandler(this.AddrefAccountOperationTerminated);
+            finally
+            {
+                sender.Terminated -= new TerminateEventHandler(this.AddrefAccountOperationTerminated);
+            }
         }
 
         private ITypicalOperation u_AddrefAccountOperation;
