@@ -166,13 +166,13 @@ namespace QUARATOR.Agree.DALDAVEL
                 }
                 else
                 {
-                    // These reads assume Summ, Ovverdraft and CreditLineSUM are non-null on an
-                    // existing agreement, unlike the null-guarded branch above.
-                    if (this.AgreeVM.Summ.Amount != OldSumm) chngVal = Concat(chngVal, ",", "1");
+                    // Summ, Ovverdraft and CreditLineSUM may be null, as in the branch above; an
+                    // empty amount object compares as a null amount.
+                    if ((this.AgreeVM.Summ != null ? this.AgreeVM.Summ.Amount : null) != OldSumm) chngVal = Concat(chngVal, ",", "1");
                     if (CreditAgree.RiskGroupCode != OldRiskGroupCode) chngVal = Concat(chngVal, ",", "4");
-                    if (CreditAgree.Ovverdraft.Amount != OldOvverdraft && !CreditAgree.BankProduct.CreditProductPart.IsCredit)
+                    if ((CreditAgree.Ovverdraft != null ? CreditAgree.Ovverdraft.Amount : null) != OldOvverdraft && !CreditAgree.BankProduct.CreditProductPart.IsCredit)
                         chngVal = Concat(chngVal, ",", "2");
-                    if (CreditAgree.CreditLineSUM.Amount != OldCreditLineSUM) chngVal = Concat(chngVal, ",", "3");
+                    if ((CreditAgree.CreditLineSUM != null ? CreditAgree.CreditLineSUM.Amount : null) != OldCreditLineSUM) chngVal = Concat(chngVal, ",", "3");
                     if (CreditAgree.RezProcent != OldRezProcent) chngVal = Concat(chngVal, ",", "6");
                     if (CreditAgree.AgreeCreditProvisions.Changed) chngVal = Concat(chngVal, ",", "5");
                 }
@@ -273,9 +273,10 @@ namespace QUARATOR.Agree.DALDAVEL
                     _ID = _s_id;
                 }
                 // Finds the unit whose code matches the stored one, with null treated as the whole
-                // term; it can yield null for an unknown code.
+                // term; an unknown code is kept as a unit of its own.
                 this.SelectedUnitOFTime = UnitOfTimeMeasureValueCollection
-                    .FirstOrDefault(i => i.SelectedValuePath == (this.AgreeLiability.UnitOfTimeMeasureValue ?? string.Empty));
+                    .FirstOrDefault(i => i.SelectedValuePath == (this.AgreeLiability.UnitOfTimeMeasureValue ?? string.Empty))
+                    ?? new UnitOFTime(this.AgreeLiability.UnitOfTimeMeasureValue, this.AgreeLiability.UnitOfTimeMeasureValue);
                 // A new row starts on the first unit, the whole term, with empty amount and count;
                 // this overrides the lookup just above.
                 if (addedFromInterface)
