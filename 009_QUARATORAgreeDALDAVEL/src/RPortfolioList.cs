@@ -1,5 +1,6 @@
 #region Using
 
+using System;
 using System.Collections.Generic;
 using QUARATOR.Business.Agree.LegalAgree;
 using QUARATOR.Common;
@@ -16,7 +17,14 @@ namespace QUARATOR.Agree.DALDAVEL
         static RPortfolioList()
         {
             cutPortfel = new List<RLegalAgreeBase>();
-            Reload();
+            try
+            {
+                Reload();
+            }
+            catch (Exception)
+            {
+                _isPortfelChanded = true;
+            }
         }
 
         private static bool _isPortfelChanded = false;
@@ -27,7 +35,7 @@ namespace QUARATOR.Agree.DALDAVEL
         {
             get
             {
-                // The flag is never reset here, so once set every read reloads.
+                // The flag is cleared only by a successful reload, so while set every read reloads.
                 if (_isPortfelChanded)
                     Reload();
 
@@ -65,6 +73,7 @@ namespace QUARATOR.Agree.DALDAVEL
                         cutPortfel.Add(mo);
 
                     }
+                    _isPortfelChanded = false;
                 }
             }
         }
