@@ -374,10 +374,10 @@ namespace QUARATOR.Agree.DALDAVEL
 
                         // ячейка
                         decimal осНомерЯчейки = ScriptState.GetParamN("SafeCellID") ?? 0;
-                        // A missing SafeCellID is read as 0, and in that case no cell is linked
-                        // while creation continues.
+                        // A missing SafeCellID is read as 0, and in that case creation stops
+                        // with a general exception.
                         if (осНомерЯчейки == 0)
-                            new RGeneralException(@"Не задана сейфовая ячейка");
+                            throw new RGeneralException(@"Не задана сейфовая ячейка");
                         else
                         {
                             // Only the ID and type are set, and New is false. The link therefore
