@@ -238,7 +238,7 @@ namespace QUARATOR.Agree.DALDAVEL.ViewModels
                     if (ListTariffs.Any(t => (t.ID == 1 || t.ID == -1) && t.IsChecked) && method != null &&
                         method.ID > 0 && method.CompSum.Contains("FIXED_SUM"))
                     {
-                        IError err = new RError("Text", "Использование метода \"" + Method.Name +
+                        IError err = new RError("Text", "Использование метода \"" + method.Name +
                             "\" совместно с типами тарифов\n" +
                             " \"Начисление процентов по счёту\" и \"Пониженная схема начисления процентов по счёту\"" +
                             " не поддерживается");
