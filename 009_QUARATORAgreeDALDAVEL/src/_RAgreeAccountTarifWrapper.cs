@@ -103,12 +103,13 @@ namespace QUARATOR.Agree.DALDAVEL {
           this.u_selectedAvailableSchema = value;
         } else {
           // A null selection falls back to the entry with ID 0, which is added only for tariff IDs
-          // 1 and -1; for other tariffs FirstOrDefault returns null and the next line throws, and
-          // it also throws if SelectedSchema is null.
+          // 1 and -1; for other tariffs FirstOrDefault returns null and the selected row's schema
+          // is left as it is, as it also is when SelectedSchema is null.
           this.u_selectedAvailableSchema = this.AvailableSchemas.FirstOrDefault(i => i.Schema.ID == 0);
           // Here the existing object from the list is shared with the selected row, not copied,
           // unlike the non-null branch.
-          this.SelectedSchema.Schema = this.u_selectedAvailableSchema.Schema;
+          if (this.SelectedSchema != null && this.u_selectedAvailableSchema != null)
+            this.SelectedSchema.Schema = this.u_selectedAvailableSchema.Schema;
         }
         this.RaisePropertyChanged(() => SelectedAvailableSchema);
       }
