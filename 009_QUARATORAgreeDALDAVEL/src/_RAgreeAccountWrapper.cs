@@ -125,13 +125,13 @@ namespace QUARATOR.Agree.DALDAVEL
                 }
 
                 // Plans the product marks as not bound to the account are skipped. A link of type
-                // 1 or -1 is not searched for, so with the flag false it adds an extra new plan
-                // with that ID, and duplicate links add duplicate wrappers.
+                // 1 or -1 is skipped too, as those plans are already in the list, and duplicate
+                // links add duplicate wrappers.
                 foreach (RProductAccountTariffLink l in AgreeAcount.ProductAccount.TariffCollection)
                 {
                     if (!l.IsNotUsedBindingToAccount)
                     {
-                        isID1Found = false;
+                        isID1Found = l.TariffType.ID == 1 || l.TariffType.ID == -1;
 
                         if (l.TariffType.ID != 1 && l.TariffType.ID != -1)
                         {
