@@ -152,6 +152,7 @@ namespace QUARATOR.Agree.DALDAVEL {
         if (this.Schema != null) {
           // Flags stored on the schema take priority over product defaults.
           if (this.Schema._Flags != null) return this.Schema.Flags;
+          if (this.ProductAccount == null) flags = 0;
           if (!flags.HasValue) {
             RTarrigFlag calcFlags = 0;
             // Tariff 1 takes the fixed-rate and start-from-last-payment settings of the main
