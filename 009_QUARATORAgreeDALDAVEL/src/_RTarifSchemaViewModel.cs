@@ -233,11 +233,11 @@ namespace QUARATOR.Agree.DALDAVEL
         }
 
         /// <summary>
-        /// Open only while the account is open; it does not check that a plan is selected.
+        /// Open only while the account is open and a plan is selected.
         /// </summary>
         private bool pr_canSetDefaultSchemaCommand()
         {
-            if (SelectedAccountWrapper.AgreeAcount.IsClosedAccount)
+            if (SelectedAccountWrapper.SelectedTarif == null || SelectedAccountWrapper.AgreeAcount.IsClosedAccount)
                 return false;
 
             return true;
