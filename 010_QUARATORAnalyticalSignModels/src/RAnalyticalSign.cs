@@ -246,14 +246,15 @@ namespace QUARATOR.AnalyticalSign.Models
         }
 
         /// <summary>
-        /// This is private but still persisted through the attribute. Unlike the other persisted
-        /// properties, it does not call CheckLoad.
+        /// This is private but still persisted through the attribute. Like the other persisted
+        /// properties, it calls CheckLoad.
         /// </summary>
         [RSavedProperty("F92TYPE", "p_F92TYPE")]
         private decimal IntType
         {
             get
             {
+                CheckLoad();
                 return m_Type;
             }
             set
