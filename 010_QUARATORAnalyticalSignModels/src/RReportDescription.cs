@@ -126,16 +126,18 @@ namespace QUARATOR.AnalyticalSign.Models {
         }
 
         /// <summary>
-        /// Unlike the other fields this is read without CheckLoad and raises no change
+        /// Like the other fields this is read through CheckLoad and raises a change
         /// notification.
         /// </summary>
         [RSavedProperty("F03XCON", "p_sXCON")]
         public string Structure {
             get {
+                CheckLoad();
                 return m_sStructure;
             }
             set {
                 m_sStructure = value;
+                NotifyPropertyChanged("Structure");
             }
         }
 
