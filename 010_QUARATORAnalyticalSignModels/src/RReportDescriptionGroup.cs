@@ -202,6 +202,14 @@ namespace QUARATOR.AnalyticalSign.Models {
             base.VirtSave(pConnection);
         }
 
+        /// <summary>
+        /// The form list counts as saved only once the transaction is committed.
+        /// </summary>
+        protected override void VirtOnCommit() {
+            base.VirtOnCommit();
+            this.NeedToSaveReportDescriptionList = false;
+        }
+
         #endregion Protected Methods
 
     }
