@@ -8,13 +8,13 @@ using QUARATOR.Core;
 namespace QUARATOR.BankOperation
 {
     /// <summary>
-    /// IsRollback has the value 0, so it occupies no bit; the BitGet and SetFlag calls for it
-    /// depend on how those helpers treat a zero flag.
+    /// Each flag occupies its own bit, so the BitGet and SetFlag calls read and write it
+    /// independently of the others.
     /// </summary>
     [Flags]
     enum OperationProtocolRecordFlags
     {
-        IsRollback = 0,
+        IsRollback = 2,
         IsSystem = 1
     }
 
