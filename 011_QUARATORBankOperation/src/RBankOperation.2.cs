@@ -38,6 +38,7 @@ namespace QUARATOR.BankOperation {
 				// Moving back to an earlier phase drops the cached phase list so it is reloaded
 				// from the database. Moving forward keeps it.
 				if (value < m_CurrentPhaseNumber) ResetPhases();
+				if (value != m_CurrentPhaseNumber) m_CurrentPhase = null;
 				m_CurrentPhaseNumber = value;
 				RaisePropertyChanged(() => CurrentPhaseNumber);
 			}
@@ -656,8 +657,8 @@ namespace QUARATOR.BankOperation {
 				return (m_TypicalOperationDocumentID.HasValue ? new decimal?(m_TypicalOperationDocumentID.Value) : null);
 			}
 			set {
-				// A null assignment stores 0, not null, so the getter then returns 0 and
-				// TypicalOperationDocument tries to resolve ID 0 instead of returning Empty.
+				// A null assignment stores 0, not null, so the getter then returns 0; ID 0 still
+				// resolves to the empty typical document, and callers reading .Value get 0.
 				m_TypicalOperationDocumentID = value.HasValue ? (long?)value.Value : 0;
 			}
 		}
