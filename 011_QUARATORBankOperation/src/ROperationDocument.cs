@@ -479,7 +479,7 @@ namespace QUARATOR.BankOperation
             this.Errors = errors;
             // save to oll value
             m_nSavedLastCompletedPhase = LastCompletedPhase;
-            LastCompletedPhase = this.BankOperation.CurrentPhaseNumber;
+            LastCompletedPhase = this.BankOperation.CurrentPhaseNumber - 1;
             var obj = new RRollbackOperationDocumentService();
             obj.OperationDocumentID = ID;
             if (errors != null)
