@@ -20,13 +20,13 @@ namespace QUARATOR.BankOperation.Service
 		public int Result { get; private set; }
 
 		/// <summary>
-		/// Here the error fields are input only, so any errors the procedure produces are not read
-		/// back.
+		/// Here the error fields are sent in and read back, so any errors the procedure produces
+		/// reach the caller.
 		/// </summary>
-		[RServiceProperty("p_sERRS", Direction = ParameterDirection.Input, OutDbType = DbParameterType.NVarChar, Size = 2000)]
+		[RServiceProperty("p_sERRS", Direction = ParameterDirection.InputOutput, OutDbType = DbParameterType.NVarChar, Size = 2000)]
 		public string Errors { get; set; }
 
-		[RServiceProperty("p_sERRP", Direction = ParameterDirection.Input, OutDbType = DbParameterType.NVarChar, Size = 2000)]
+		[RServiceProperty("p_sERRP", Direction = ParameterDirection.InputOutput, OutDbType = DbParameterType.NVarChar, Size = 2000)]
 		public string ErrorParams { get; set; }
 
 		[RServiceProperty("p_nDCID", Direction = ParameterDirection.Input, OutDbType = DbParameterType.Decimal)]
