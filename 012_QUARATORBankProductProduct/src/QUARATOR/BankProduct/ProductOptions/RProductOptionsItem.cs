@@ -285,9 +285,8 @@ public object Value
 
         public override string ToString()
         {
-            // string.Format treats the attribute name as a format string, so braces in it can make
-            // this throw.
-            return string.Format(this.AttrNam);
+            // The attribute name is returned as it is.
+            return this.AttrNam;
         }
     }
 }
