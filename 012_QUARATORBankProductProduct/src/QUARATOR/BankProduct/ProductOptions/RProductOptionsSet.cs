@@ -81,9 +81,14 @@ namespace QUARATOR.BankProduct.ProductOptions
             {
                 agreementCode = value;
                 NotifyPropertyChanged(() => this.AgreementCode);
-                // The product depends on the agreement code, so the cached product is dropped and
-                // rebuilt on next read.
+                // The product and its options depend on the agreement code, so the cached values
+                // are dropped and rebuilt on next read.
                 _product = null;
+                _optionsAttributes = null;
+                _agreeTermAttr = null;
+                _agreeCurrencyAttr = null;
+                _usedOptions = null;
+                _avaiableOptions = null;
                 NotifyPropertyChanged(() => this.Product);
             }
         }
@@ -475,9 +480,11 @@ namespace QUARATOR.BankProduct.ProductOptions
             {
                 this.AgreementCode = Convert.ToDecimal(_object);
             }
-            // M40CSTP is read but not applied, so CorrectionSetType keeps its default of 231 after
-            // loading.
             _object = row["M40CSTP"];
+            if (_object != DBNull.Value)
+            {
+                this.CorrectionSetType = Convert.ToDecimal(_object);
+            }
 
             _object = row["M40INDT"];
             if (_object != DBNull.Value)
@@ -505,6 +512,7 @@ namespace QUARATOR.BankProduct.ProductOptions
         public List<List<RCellValue>> GetOptionsData()
         {
             List<List<RCellValue>> rowList = new List<List<RCellValue>>();
+            if (UsedOptions != null)
             foreach (RProductOption option in UsedOptions)
             {
                 rowList.AddRange(option.GetOptionData());
