@@ -135,12 +135,11 @@ namespace QUARATOR.BankProduct.Product
 
                 if (objEventType != null)
                 {
-                    String sRegexEventType = Regex.Match(this.Algoritm, @"^\d+").ToString();
+                    String sRegexEventType = Regex.Match(this.Algoritm ?? String.Empty, @"^\d+").ToString();
                     if (sRegexEventType.Length > 0)
                     {
-                        // Replace changes every occurrence of the old number in the string, not
-                        // only the leading one.
-                        this.sAlgoritm = this.sAlgoritm.Replace(sRegexEventType, objEventType.ID.ToString());
+                        // Only the leading number is changed; the rest of the string is kept.
+                        this.sAlgoritm = objEventType.ID.ToString() + this.sAlgoritm.Substring(sRegexEventType.Length);
                     }
                     else
                     {
@@ -153,6 +152,7 @@ namespace QUARATOR.BankProduct.Product
                     // Clearing the event type empties the whole algorithm, so period type and
                     // start type are also reported as changed.
                     this.sAlgoritm = String.Empty;
+                    this.objPeriodType = null;
                     this.NotifyPropertyChanged(() => this.PeriodType);
                     this.NotifyPropertyChanged(() => this.PeriodStartType);
                 }
@@ -190,15 +190,16 @@ namespace QUARATOR.BankProduct.Product
 
                 if (objPeriodType != null)
                 {
-                    String sRegexEventType = Regex.Match(this.Algoritm, @"^\d+").ToString();
+                    String sRegexEventType = Regex.Match(this.Algoritm ?? String.Empty, @"^\d+").ToString();
                     // Writes the period type at the same position the getter reads, so both must
                     // keep the same offset.
-                    this.sAlgoritm = this.sAlgoritm.ByteSet(sRegexEventType.Length + 1, objPeriodType.StringID);
+                    this.sAlgoritm = (this.sAlgoritm ?? String.Empty).ByteSet(sRegexEventType.Length + 1, objPeriodType.StringID);
                 }
                 else
                 {
                     // Clearing the period type empties the whole algorithm, event type included.
                     this.sAlgoritm = String.Empty;
+                    this.objEventType = null;
                 }
 
                 this.RaisePropertyChanged(() => this.PeriodType);
@@ -238,11 +239,13 @@ namespace QUARATOR.BankProduct.Product
                 {
                     // Choosing None empties the whole algorithm, event and period types included.
                     this.sAlgoritm = String.Empty;
+                    this.objEventType = null;
+                    this.objPeriodType = null;
                 }
                 else
                 {
-                    String sRegexEventType = Regex.Match(this.Algoritm, @"^\d+").ToString();
-                    this.sAlgoritm = this.Algoritm.ByteSet(sRegexEventType.Length + 2, ((int)value).ToString());
+                    String sRegexEventType = Regex.Match(this.Algoritm ?? String.Empty, @"^\d+").ToString();
+                    this.sAlgoritm = (this.Algoritm ?? String.Empty).ByteSet(sRegexEventType.Length + 2, ((int)value).ToString());
                 }
 
                 this.RaisePropertyChanged(() => this.PeriodStartType);
