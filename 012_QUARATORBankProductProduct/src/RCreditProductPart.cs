@@ -2840,8 +2840,10 @@ namespace QUARATOR.BankProduct.Product
 			}
 			else if (String.Compare(propName, "RepayProhibPeriodUnitType", true) == 0)
 			{
-				// The check runs only while no loan schedule item is cached in the field.
-				if (this.objScheduleTypeOfLoanRepayment == null)
+				// The check runs only while no loan schedule item is cached in the field and no unit
+				// type is chosen.
+				IStandardCollectionItem objValue = propValue as IStandardCollectionItem;
+				if (this.objScheduleTypeOfLoanRepayment == null && objValue == null)
 				{
 					if ((this.RepayProhibPeriodUnitCount != 0 || this.RepayProhibPeriodUnitCount == null) && this.ScheduleTypeOfLoanRepayment != null && (this.ScheduleTypeOfLoanRepayment.ID == 1 || this.IsOverdraft))
 					{
