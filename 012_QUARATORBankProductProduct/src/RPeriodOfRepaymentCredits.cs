@@ -142,10 +142,10 @@ namespace QUARATOR.BankProduct.Product
                 case "ID":
                     this.nProductID = this.Product.ID;
                     break;
-                // The period row is marked deleted while the product is a credit and undeleted
+                // The period row is undeleted while the product is a credit and marked deleted
                 // otherwise, so its save or delete follows the product's IsCredit flag.
                 case "IsCredit":
-                    if (!this.Product.IsCredit)
+                    if (this.Product.IsCredit)
                     {
                         this.Deleted = false;
                     }
