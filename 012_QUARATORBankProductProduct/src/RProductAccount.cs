@@ -1058,6 +1058,8 @@ namespace QUARATOR.BankProduct.Product
 					//подготовить шаблон доп параметров
 					//при загрузке счета не срабатывает! При создании только свойство "расчётный" принимает значения вместе с именем счета
 					ExtendPropertiesXML = null;
+					SelectedWhoProvidedStatementsList = null;
+					SelectedProcedureIssuingStatementsList = null;
 					NotifyPropertyChanged(() => AccountType);
 
 				}
