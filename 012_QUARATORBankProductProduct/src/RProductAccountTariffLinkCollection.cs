@@ -105,15 +105,16 @@ namespace QUARATOR.BankProduct.Product
         #region OverrideMethod
 
         /// <summary>
-        /// After the base read, each link gets the owning account's product; this throws if
-        /// ProductAccount is null.
+        /// After the base read, each link gets the owning account's product; without an account
+        /// or its product, each link keeps the product of its own row.
         /// </summary>
         public override void Load(IRSaveProvider provider)
         {
             base.Load(provider);
             foreach (RProductAccountTariffLink objAccountTariffLink in this)
             {
-                objAccountTariffLink.Product = ProductAccount.Product;
+                if (ProductAccount != null && ProductAccount.Product != null)
+                    objAccountTariffLink.Product = ProductAccount.Product;
             }
         }
 
