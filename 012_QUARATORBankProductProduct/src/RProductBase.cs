@@ -506,16 +506,16 @@ namespace QUARATOR.BankProduct.Product
             IsLevellingExpirationDate = false;
             IsNotAutoFillExpirationDate = false;
           }
-          // The close-with-parent flag follows the term. Because the IsCloseWithParent setter
-          // resets ContractTerm to None whenever the flag actually changes, these two setters call
-          // each other.
+          // The close-with-parent flag follows the term. It is written directly, because the
+          // IsCloseWithParent setter resets ContractTerm to None whenever the flag actually
+          // changes.
           if (objContractTerm == RContractTerms.ByMain)
           {
-            IsCloseWithParent = true;
+            if (!IsCloseWithParent) Flags = Flags.ByteSet(6, "1");
           }
           else
           {
-            IsCloseWithParent = false;
+            if (IsCloseWithParent) Flags = Flags.ByteSet(6, "0");
           }
 
           // For TypeID 170, switching away from a list or date term empties attribute "12" or
@@ -1622,7 +1622,7 @@ namespace QUARATOR.BankProduct.Product
       }
       set
       {
-        if (value == RSoldTypicalAgreeClassifier.None)
+        if (value == RSoldTypicalAgreeClassifier.UsualAgree)
         {
           Flags = Flags.ByteSet(5, "0");
         }
