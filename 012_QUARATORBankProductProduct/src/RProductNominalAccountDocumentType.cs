@@ -284,12 +284,13 @@ namespace QUARATOR.BankProduct.Product
             get
             {
                 CheckLoad();
-                // CheckLoad is expected to create links. The setter does not call it, so setting
-                // the value before any load or ActualDocuments read finds links null.
+                // CheckLoad is expected to create links.
                 return links.OnlyOneDocument;
             }
             set
             {
+                CheckLoad();
+                CheckActualDocuments();
                 links.OnlyOneDocument = value;
                 RaisePropertyChanged(() => OnlyOneDocument);
             }
@@ -339,6 +340,7 @@ namespace QUARATOR.BankProduct.Product
 
         private void CheckOnSave()
         {
+            CheckActualDocuments();
             // A snapshot is taken with ToList because DeleteDocument can remove new links from the
             // collection during the loop.
             var typesForDelete = links.Where(p => !p.Deleted).ToList();
