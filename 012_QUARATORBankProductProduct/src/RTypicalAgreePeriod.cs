@@ -48,6 +48,7 @@ namespace QUARATOR.BankProduct.Product
             set
             {
                 this.sPeriodUnitTypeID = value;
+                this.objPeriodUnitType = null;
                 NotifyPropertyChanged(() => this.PeriodUnitTypeID);
                 NotifyPropertyChanged(() => this.PeriodUnitType);
             }
@@ -79,8 +80,8 @@ namespace QUARATOR.BankProduct.Product
             }
             get
             {
-                // Resolved once from the duration unit list and cached until the unit type is set
-                // through this property.
+                // Resolved once from the duration unit list and cached until the unit type or its
+                // ID is set.
                 if (objPeriodUnitType == null && !String.IsNullOrEmpty(this.PeriodUnitTypeID))
                 {
                     objPeriodUnitType = RBankProductCollectionPull.AvailableDurationUnitTypeList.FindByID(PeriodUnitTypeID);
