@@ -106,6 +106,8 @@ namespace QUARATOR.BankProduct.Product
         /// </summary>
         public static TypicalOperationDirectoryCollection Result;
 
+        private static TypicalOperationDirectoryCollection _full;
+
         /// <summary>
         /// Initializes the <see cref="TypicalOperationDirectoryColl"/> class.
         /// </summary>
@@ -122,21 +124,22 @@ namespace QUARATOR.BankProduct.Product
             tod.Name = "<<добавляемая операция>>";
             collTOD.Add(tod);
             
+            _full = collTOD;
             Result = collTOD;
         }
 
       
 
         /// <summary>
-        /// Filters the current Result and replaces it, so repeated calls narrow the list further
-        /// and rows dropped earlier never return. Only 101 (individuals) and 109 (legal entities)
+        /// Filters the full loaded list and replaces Result, so each call starts again from all
+        /// operations. Only 101 (individuals) and 109 (legal entities)
         /// keep anything; any other value leaves the list empty. The placeholder entry has no
         /// classification bits, so it is dropped.
         /// </summary>
         public static void Reload(decimal mbst)
         {
             TypicalOperationDirectoryCollection collT = new TypicalOperationDirectoryCollection();
-            foreach (var Item in TypicalOperationDirectoryColl.Result)
+            foreach (var Item in TypicalOperationDirectoryColl._full)
             {
                 // An operation marked for both kinds of contract is kept for either value.
                 if (mbst == 101 && Item.IsContractsForIndividuals)
