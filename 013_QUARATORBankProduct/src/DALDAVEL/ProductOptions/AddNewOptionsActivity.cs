@@ -68,7 +68,7 @@ namespace QUARATOR.BankProduct.DALDAVEL.ProductOptions
 
         internal void OnOk()
         {
-            base.OnOkCommand();
+            OnOkCommand();
         }
 
         /// <summary>
