@@ -33,24 +33,32 @@ namespace QUARATOR.BankProduct.DALDAVEL.ProductOptions
                 return;
             }
 
+            IRSaveProvider saveProvider = null;
+            bool inTransaction = false;
             try
             {
                 // The set is built before the transaction opens, so a failure here reports an
                 // error without beginning a transaction.
                 RProductOptionsSet tmpOptions = new RProductOptionsSet(_id);
-                IRSaveProvider saveProvider = REnvironment.Current.SaveProviderPool.GetProvider();
+                saveProvider = REnvironment.Current.SaveProviderPool.GetProvider();
                 saveProvider.BeginTransaction(_scriptState);
+                inTransaction = true;
                 // The Deleted flag is set before Delete is called on the same provider that owns
                 // the transaction.
                 tmpOptions.Deleted = true;
                 tmpOptions.Delete(saveProvider);
                 // Commit is reached only if Delete did not throw.
                 saveProvider.Commit();
+                inTransaction = false;
             }
             catch (Exception ex)
             {
                 // Any exception, from building the set through Commit, is reported under the same
                 // ERROR_PARAM code, with its message only.
+                if (inTransaction)
+                {
+                    saveProvider.Rollback();
+                }
                 _scriptState.AddError("ERROR_PARAM", ex.Message);
             }
 
