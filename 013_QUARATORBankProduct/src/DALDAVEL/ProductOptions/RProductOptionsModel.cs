@@ -247,7 +247,7 @@ namespace QUARATOR.BankProduct.DALDAVEL.ProductOptions
             var row = array.GetUpperBound(0);
             var column = array.GetUpperBound(1);
 
-            for (int i = 1; i < row; i++)
+            for (int i = 1; i <= row; i++)
             {
                 if (headSrokC == 0)
                 {
@@ -359,7 +359,7 @@ namespace QUARATOR.BankProduct.DALDAVEL.ProductOptions
         /// </summary>
         private static int GetTimeColumn(int lastColumn, object[,] array, int row, RProductOptionsItem ite)
         {
-            for (int j = 3; j < lastColumn; j++)
+            for (int j = 3; j <= lastColumn; j++)
             {
                 object value = array[row, j];
                 if (value != null)
