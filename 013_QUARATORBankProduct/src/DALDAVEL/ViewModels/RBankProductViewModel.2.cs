@@ -69,10 +69,10 @@ namespace QUARATOR.BankProduct.DALDAVEL.ViewModels
                     // по умолчанию устанавливается Начальное значение
                     objContractTermsList.Remove(RContractTerms.None);
 
-                    // SubordinatesCategories can be null here, which would make Count() throw; the
+                    // SubordinatesCategories can be null here, so it is checked before Count(); the
                     // list is only built once, so later changes to categories or person type need
                     // the private setter to reset it.
-                    if (SubordinatesCategories.Count() > 0 || IsLegalPersonBankProduct)
+                    if ((SubordinatesCategories != null && SubordinatesCategories.Count() > 0) || IsLegalPersonBankProduct)
                     {
                         objContractTermsList.Remove(RContractTerms.WiithoutContract);
                     }
@@ -650,7 +650,7 @@ namespace QUARATOR.BankProduct.DALDAVEL.ViewModels
             {
                 // The attribute value counts as true only when it is a decimal greater than 0; any
                 // other type or null gives false.
-                object subCatObj = this.Product["IsSubordinateProductCategory"].Value;
+                object subCatObj = this.Product["IsSubordinateProductCategory"] != null ? this.Product["IsSubordinateProductCategory"].Value : null;
                 decimal? subCatInt = subCatObj as decimal?;
                 if (subCatInt != null && subCatInt > 0)
                 {
