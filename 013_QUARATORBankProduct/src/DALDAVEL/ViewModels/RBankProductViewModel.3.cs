@@ -112,8 +112,8 @@ namespace QUARATOR.BankProduct.DALDAVEL.ViewModels
                 {
                     this.CreditProductPart.CreditMaxSum = value;
                 }
-                // Here the errors are added or cleared only when both sums are set. For example,
-                // max 100 and min 500 add the error, and max 600 with min 500 clears it.
+                // Here the errors are added only when both sums are set and cleared otherwise. For
+                // example, max 100 and min 500 add the error, and max 600 with min 500 clears it.
                 if (this.CreditMaxSum != null)
                 {
                     if (this.CreditMinSum != null)
@@ -129,6 +129,16 @@ namespace QUARATOR.BankProduct.DALDAVEL.ViewModels
                             RemoveError("CreditMinSum");
                         }
                     }
+                    else
+                    {
+                        RemoveError("CreditMaxSum");
+                        RemoveError("CreditMinSum");
+                    }
+                }
+                else
+                {
+                    RemoveError("CreditMaxSum");
+                    RemoveError("CreditMinSum");
                 }
                 RaisePropertyChanged(() => CreditMaxSum);
             }
