@@ -364,7 +364,7 @@ namespace QUARATOR.BankProduct.DALDAVEL.ViewModels
             // Condition commands need the credit flag on both the product and its credit part,
             // plus a set schedule type with an ID other than 1.
             if (IsEditOrNewObject && Product.IsCredit && CreditProductPart.IsCredit && CreditProductPart.ScheduleTypeOfLoanRepayment != null &&
-                CreditProductPart.ScheduleTypeOfLoanRepayment.ID != 1) return true;
+                CreditProductPart.ScheduleTypeOfLoanRepayment.ID != 1 && SelectedConditionsForMOP != null) return true;
             return false;
         }
 
