@@ -180,7 +180,7 @@ namespace QUARATOR.BankProduct.DALDAVEL.ViewModels
                     // If the entry now selected is about to be removed, the selection is first
                     // moved to the placeholder at index 0, so the binding never points at an item
                     // that is no longer in the list.
-                    if (item.AccountType.ID == this.SelectedAccountReference.AccountType.ID)
+                    if (this.SelectedAccountReference != null && item.AccountType.ID == this.SelectedAccountReference.AccountType.ID)
                     {
                         this.SelectedAccountReference = this.AvailableForRefProductAccountsList[0];
                     }
@@ -226,12 +226,15 @@ namespace QUARATOR.BankProduct.DALDAVEL.ViewModels
             // so none of them can point at a scheme from the other category.
             if(e.PropertyName == "TypicalAgreeCategory")
             {
+                this.objAllAvailSchemas = null;
+                this.objAvailableInterestSchemaListAlreadyLoad = null;
                 if (IsNeedAvailableInterestSchemaListReload)
                 {
                     this.AvailableInterestSchemaList = null;
                 }
                 ProductAccount.AccountInterestSchema = null;
                 this.AvailableByT40InterestSchemaList = null;
+                ProductAccount.AccountInterestSchemaAfterContractEndDate = null;
                 ProductAccount.AccountInterestSchemaIDAfterContractEndDateBeforeProlongID = null;
 
                 this.AvailableReducedInterestSchemaList = null;
@@ -707,7 +710,7 @@ namespace QUARATOR.BankProduct.DALDAVEL.ViewModels
 
         /// <summary>
         /// Returns the available schemes of type p_nType for the product's typical category and the
-        /// named list p_nCTID. Each combination is loaded from storage only once per view model;
+        /// named list p_nCTID. Each combination is loaded from storage only once per category;
         /// after that the cached copy is filtered in memory. The key for type 1, category 5 and no
         /// list is "1^5^".
         /// </summary>
@@ -752,9 +755,9 @@ namespace QUARATOR.BankProduct.DALDAVEL.ViewModels
                 // если схема уже грузилась в Client
                 else
                 {
-                    // The cache filter checks only type and named list, not category. Results from
-                    // an earlier category with the same type and list are therefore returned as
-                    // well.
+                    // The cache filter checks only type and named list, not category. The cache
+                    // is emptied when the category changes, so it holds only the current
+                    // category's schemes.
                     var lstSkaneSchema = from entry in objAllAvailSchemas
                                          where ((entry.InterestSchemaTypeId == p_nType)
                                                 && (entry.LOVId == p_nCTID)
@@ -1616,7 +1619,7 @@ namespace QUARATOR.BankProduct.DALDAVEL.ViewModels
                         if (SelectedCurrency.ID != 0)
                         {
                             var objItemWrap = this.Product.AccountCollection.Where(entry => !entry.Deleted
-                                                                                            && entry.AccountType.ID == SelectedAccountType.ID
+                                                                                            && SelectedAccountType.Equals(entry.AccountType)
                                                                                             && (entry.Currency == SelectedCurrency || (entry.CurrencyID == 0 && entry.CurrencyID != null))).ToList();
                             if (objItemWrap.Count() > 1)
                             {
@@ -1627,7 +1630,7 @@ namespace QUARATOR.BankProduct.DALDAVEL.ViewModels
                         {
                             // An "any currency" account must be the only non-deleted account of
                             // its type, because it would overlap with every concrete currency.
-                            var objItemWrap = this.Product.AccountCollection.Where(entry => !entry.Deleted && entry.AccountType.ID == SelectedAccountType.ID).ToList();
+                            var objItemWrap = this.Product.AccountCollection.Where(entry => !entry.Deleted && SelectedAccountType.Equals(entry.AccountType)).ToList();
                             if (objItemWrap.Count() > 1)
                             {
                                 objError.Add(new RError("TEXT", "Счет с групповым именем " + SelectedAccountType.Name + " и валютой " + SelectedCurrency.Name + " зарегистрировать нельзя, т.к. есть другие счета с заданными валютами"));
@@ -1661,7 +1664,7 @@ namespace QUARATOR.BankProduct.DALDAVEL.ViewModels
                         }
                         else 
                         {
-                            var objItemWrap = this.Product.AccountCollection.Where(entry => !entry.Deleted && entry.AccountType.ID == SelectedAccountType.ID).ToList();
+                            var objItemWrap = this.Product.AccountCollection.Where(entry => !entry.Deleted && SelectedAccountType.Equals(entry.AccountType)).ToList();
                             if (objItemWrap.Count() > 1)
                             {
                                 objError.Add(new RError("TEXT", "Счет с групповым именем " + SelectedAccountType.Name + " и валютой " + SelectedCurrency.Name + " зарегистрировать нельзя, т.к. есть другие счета с заданными валютами"));
@@ -1675,7 +1678,7 @@ namespace QUARATOR.BankProduct.DALDAVEL.ViewModels
                         // account.
                         if (IsMainAgreeAccount)
                         {
-                            var objItemWrap = this.Product.AccountCollection.Where(entry => !entry.Deleted && entry.AccountType.ID == SelectedAccountType.ID).ToList();
+                            var objItemWrap = this.Product.AccountCollection.Where(entry => !entry.Deleted && SelectedAccountType.Equals(entry.AccountType)).ToList();
                             if (objItemWrap.Count() > 1)
                             {
                                 objError.Add(new RError("TEXT", "У договора уже зарегистрирован основной счет договора!"));
