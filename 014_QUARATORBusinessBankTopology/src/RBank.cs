@@ -424,7 +424,11 @@ namespace QUARATOR.Business.BankTopology
         public void AddIntermediaryBank(RIntermediaryBank IntermediaryBank)
         {
             // Uses the cached collection directly. It stays null until IntermediaryBanks has been
-            // read once, so calling this before that read throws NullReferenceException.
+            // read once, so that read is made here first when needed.
+            if (intermediaryBanks == null)
+            {
+                RIntermediaryBankCollection loaded = IntermediaryBanks;
+            }
             intermediaryBanks.Add(IntermediaryBank);
             NotifyPropertyChanged(() => IntermediaryBanks);
         }
