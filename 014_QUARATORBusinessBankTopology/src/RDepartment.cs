@@ -881,7 +881,7 @@ namespace QUARATOR.Business.BankTopology
         {
             get
             {
-                return !string.IsNullOrEmpty(m_DepartmentFlagsString) && m_DepartmentFlagsString[0] == '1';
+                return !string.IsNullOrEmpty(DepartmentFlagsString) && DepartmentFlagsString[0] == '1';
             }
             set
             {
