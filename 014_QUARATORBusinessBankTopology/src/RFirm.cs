@@ -173,7 +173,7 @@ namespace QUARATOR.Business.BankTopology {
         if(value == null) { 
           StatusID = 0;
         } else {
-          StatusID = value.ID;
+          StatusID = value.ApplicationStateID;
         }
       }
     }
