@@ -91,9 +91,8 @@ namespace QUARATOR.Business.BankTopology
 			{
 				if (m_linkedObject == null)
 				{
-					// Unlike Owner, this reads the fields directly and skips CheckLoad, so on an
-					// unloaded object it resolves with whatever IDs are currently held.
-					m_linkedObject = RBusinessObjectFactory.Current.GetObject(m_nLinkedObjectID, m_nLinkedObjectTypeID);
+					// Like Owner, this reads through the properties so CheckLoad runs first.
+					m_linkedObject = RBusinessObjectFactory.Current.GetObject(LinkedObjectID, LinkedObjectTypeID);
 				}
 				return m_linkedObject;
 			}
