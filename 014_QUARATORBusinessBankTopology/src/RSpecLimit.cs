@@ -169,7 +169,7 @@ namespace QUARATOR.Business.BankTopology
             switch (e.PropertyName)
             {
                 case "Currency":
-                    if (sender_.Currency != null)
+                    if (sender_.Currency != null && sender_.Currency != RCurrency.Empty)
                         CurCode = sender_.Currency.ID;
                     else
                         CurCode = null;
