@@ -76,7 +76,7 @@ namespace QUARATOR.Business.BankTopology
 
         protected override void VirtLoad(System.Data.IDataRecord rec)
         {
-            // Exceptions are swallowed. _IsLoad becomes false and the fields may be partly filled.
+            // On an exception _IsLoad becomes false and the exception is passed on to the caller.
             try
             {
                 _IsLoad = true;
@@ -93,6 +93,7 @@ namespace QUARATOR.Business.BankTopology
             catch (Exception)
             {
                 _IsLoad = false;
+                throw;
             }
         }
 
