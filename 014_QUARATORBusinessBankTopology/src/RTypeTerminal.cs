@@ -52,6 +52,7 @@ namespace QUARATOR.Business.BankTopology
         {
             get
             {
+                CheckLoad();
                 return _sostId;
             }
             set
@@ -72,8 +73,8 @@ namespace QUARATOR.Business.BankTopology
         {
             get
             {
-                // CheckLoad runs only on this getter. SostId and PinFormat return their fields
-                // without loading.
+                // CheckLoad runs on this getter, as on SostId and PinFormat, before returning the
+                // field.
                 CheckLoad();
                 return _deviceTypeId;
             }
@@ -95,6 +96,7 @@ namespace QUARATOR.Business.BankTopology
         {
             get
             {
+                CheckLoad();
                 return _pinFormat;
             }
             set
