@@ -139,7 +139,7 @@ namespace QUARATOR.Business.BankTopology
 				RError e = new RError("TEXT", "Пользователь с таким входным именем уже существует");
 				errors.Add(e);
 			}
-			if (RegistrationDepartment == null)
+			if (DepartmentID == 0 || RegistrationDepartment == null)
 			{
 				RError e = new RError("TEXT", "Не задано подразделение регистрации пользователя");
 				errors.Add(e);
