@@ -565,7 +565,7 @@ public RPotentialUserAccessRight()
                 // later changes to OwnerRolesIDs do not change it. A value of -1 assigned through
                 // the setter puts the flag back into the not-yet-worked-out state.
                 if (m_DecIsRoleFlag == -1)
-                    m_DecIsRoleFlag = OwnerRolesIDs.Count() > 0 ? 1 : 0;
+                    m_DecIsRoleFlag = !string.IsNullOrEmpty(OwnerRolesIDs) ? 1 : 0;
 
                 return m_DecIsRoleFlag;
 			}
