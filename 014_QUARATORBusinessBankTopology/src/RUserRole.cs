@@ -629,7 +629,7 @@ namespace QUARATOR.Business.BankTopology
 
 			foreach (IUser User in Users)
 			{
-				if (RoleOwnersInner.Where(objAccessRight => objAccessRight.LinkedObjectID == User.ID &&
+				if (RoleOwnersInner.Where(objAccessRight => objAccessRight.OwnerID == User.ID &&
 					objAccessRight.LinkedObjectTypeID == (long)RObjectStandardTypes.Employee).Count() == 0)
 				{
 					RObjectAccessRight newOwnerRight = new RObjectAccessRight(User.ID, (long)RObjectStandardTypes.Employee, ID, (long)RObjectStandardTypes.Employee);
@@ -640,7 +640,7 @@ namespace QUARATOR.Business.BankTopology
 
 			foreach (RObjectAccessRight objAccessRight in RoleOwnersInner.Where(obj => !obj.New))
 			{
-				if (Users.Where(user => user.ID == objAccessRight.LinkedObjectID &&
+				if (Users.Where(user => user.ID == objAccessRight.OwnerID &&
 					objAccessRight.LinkedObjectTypeID == (long)RObjectStandardTypes.Employee).Count() == 0)
 					objAccessRight.Deleted = true;
 			}
@@ -755,6 +755,8 @@ namespace QUARATOR.Business.BankTopology
 					if (!New)
 					{
 						m_RoleRolesInner.Load();
+						foreach (RObjectAccessRight accessRight in m_RoleRolesInner)
+							m_InitialRoleRolesInner.Add(accessRight);
 					}
 				}
 				return m_RoleRolesInner;
@@ -899,6 +901,8 @@ namespace QUARATOR.Business.BankTopology
 			m_InitialRoleOwnersInner = new RRoleOwners(this);
 			m_RoleOwnersInner = new RRoleOwners(this);
 			m_RoleOwnersInner.Load();
+			foreach (RObjectAccessRight accessRight in m_RoleOwnersInner)
+				m_InitialRoleOwnersInner.Add(accessRight);
 		}
 
 		/// <summary>
@@ -911,8 +915,7 @@ namespace QUARATOR.Business.BankTopology
 				CheckLoad();
 				if (m_Users == null)
 				{
-					// Users are taken from OwnerID, while synchronization matches them on
-					// LinkedObjectID.
+					// Users are taken from OwnerID, the same ID that synchronization matches them on.
 					m_Users = new List<IUser>(RoleOwnersInner.Select(roleOwner => RUser.GetUser(roleOwner.OwnerID)));
 				}
 				return m_Users;
