@@ -278,7 +278,7 @@ namespace QUARATOR.Business.BankTopology
         {
             get
             {
-                if (_ownerId > 0 && _ownerDepartment == null)
+                if (OwnerId > 0 && _ownerDepartment == null)
                 {
                     // Any failure to fetch or load the department leaves a placeholder RDepartment
                     // with the owner ID and an empty name. The getter therefore does not throw,
@@ -695,6 +695,7 @@ namespace QUARATOR.Business.BankTopology
             RefreshAvailableDepartment();
             RefreshAccounts();
             TerminalId = -1;
+            _terminal = null;
             base.OnRefresh();
         }
         #endregion
