@@ -41,6 +41,7 @@ namespace QUARATOR.BankTopology.DALDAVEL.Applications.Activities
 			{
 				// Код ошибик.
 				Terminate();
+				return;
 			}
 
 			// A missing mode defaults to Open, which makes the single-document check below apply.
