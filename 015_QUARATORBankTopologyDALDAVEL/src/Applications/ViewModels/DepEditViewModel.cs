@@ -370,6 +370,7 @@ namespace QUARATOR.BankTopology.DALDAVEL.Applications.ViewModels
             {
                 String str = String.Format("Ошибка чтения подразделения ИД = {0}, Тип = {1}", ScriptState.OperationDocuments[0].PrimaryObjectID, ScriptState.OperationDocuments[0].PrimaryObjectTypeID);
                 MessageBox.Show(str, "Ошибка", MessageBoxButton.OK, MessageBoxImage.Error);
+                department = null;
             }
 
             return department;
@@ -398,6 +399,7 @@ namespace QUARATOR.BankTopology.DALDAVEL.Applications.ViewModels
                 if (parent == null)
                 {
                     Activity.Terminate();
+                    return null;
                 }
 
                 department.Parent = parent;
