@@ -200,6 +200,7 @@ namespace QUARATOR.BankTopology.DALDAVEL.Applications.ViewModels
 							if (firm == null)
 							{
 								Activity.Terminate();
+								return null;
 							}
 							_firm = firm.Clone() as RFirm;
 							if (_firm == null)
@@ -218,6 +219,7 @@ namespace QUARATOR.BankTopology.DALDAVEL.Applications.ViewModels
 							if (_firm == null)
 							{
 								Activity.Terminate();
+								return null;
 							}
 
 							// Blocking and unblocking differ from a plain load only in the status
@@ -290,6 +292,7 @@ namespace QUARATOR.BankTopology.DALDAVEL.Applications.ViewModels
 			}
 			catch (Exception)
 			{
+				firm = null;
 				string msg = string.Format("Ошибка чтения Фирмы ИД = {0}", ScriptState.OperationDocuments[0].PrimaryObjectID);
 				System.Windows.MessageBox.Show(msg, "Ошибка", MessageBoxButton.OK, MessageBoxImage.Hand);
 			}
@@ -320,6 +323,7 @@ namespace QUARATOR.BankTopology.DALDAVEL.Applications.ViewModels
                 if (_selLimit == null && Firm != null && Firm.LimitCollection != null && Firm.LimitCollection.Count > 0)
                 {
                     _selLimit = Firm.LimitCollection[0];
+                    _selLimit.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(_selLimit_PropertyChanged);
                 }
                 return _selLimit; 
             }
@@ -677,9 +681,9 @@ namespace QUARATOR.BankTopology.DALDAVEL.Applications.ViewModels
                 }
             }
 
-            if (nextCurrRow == null && CurrencyList != null && CurrencyList.Any())
+            if (nextCurrRow == null && SpecLimitCollection != null && SpecLimitCollection.Any(lmt => lmt != forDel))
             {
-                nextCurrRow = Firm.LimitCollection.First();
+                nextCurrRow = SpecLimitCollection.First(lmt => lmt != forDel);
             }
 
             // A row never saved is dropped from the collection outright; a stored row is only
