@@ -398,7 +398,6 @@ namespace QUARATOR.BankTopology.DALDAVEL.Applications.ViewModels
             {
                 // A right is queued when its checkbox state equals the mode (checked while
                 // granting, unchecked while revoking). Otherwise it is taken out of the queue.
-                // List.Add does not check for duplicates.
                 if (SelectedVisualRight.IsAccessEnabled == IsWorkModeAccessRightOn)
                 {
                     m_AccessRightsForSave.Add(SelectedVisualRight);
@@ -422,7 +421,10 @@ namespace QUARATOR.BankTopology.DALDAVEL.Applications.ViewModels
                 item.IsAccessEnabled = tempBool;
                 if (item.IsAccessEnabled == IsWorkModeAccessRightOn)
                 {
-                    m_AccessRightsForSave.Add(item);
+                    if (!m_AccessRightsForSave.Contains(item))
+                    {
+                        m_AccessRightsForSave.Add(item);
+                    }
                 }
                 else
                 {
