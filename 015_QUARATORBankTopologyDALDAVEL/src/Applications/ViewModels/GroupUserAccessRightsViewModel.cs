@@ -357,8 +357,7 @@ namespace QUARATOR.BankTopology.DALDAVEL.Applications.ViewModels
             if (SelectedVisualRight != null)
             {
                 // A right is queued for saving when its tick matches the mode, and dropped from
-                // the queue when it does not. List.Add does not check for duplicates, so
-                // re-ticking can queue a right twice.
+                // the queue when it does not.
                 if (SelectedVisualRight.IsAccessEnabled == IsWorkModeAccessRightOn)
                 {
                     m_AccessRightsForSave.Add(SelectedVisualRight);
@@ -380,7 +379,10 @@ namespace QUARATOR.BankTopology.DALDAVEL.Applications.ViewModels
                 visualRightItem.IsAccessEnabled = flag;
                 if (visualRightItem.IsAccessEnabled == IsWorkModeAccessRightOn)
                 {
-                    m_AccessRightsForSave.Add(visualRightItem);
+                    if (!m_AccessRightsForSave.Contains(visualRightItem))
+                    {
+                        m_AccessRightsForSave.Add(visualRightItem);
+                    }
                 }
                 else
                 {
