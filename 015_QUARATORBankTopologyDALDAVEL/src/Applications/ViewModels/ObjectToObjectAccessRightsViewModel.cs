@@ -697,7 +697,7 @@ namespace QUARATOR.BankTopology.DALDAVEL.Applications.ViewModels
                     numQuery = query.Count();
                     // The loop stops after 50 stalled rebuilds. Without this cap, a cycle of roles
                     // that never settles would keep the screen spinning forever.
-                    if (numIterQuery == 50)
+                    if (numIterQuery >= 50)
                     {
                         break;
                     }
@@ -929,7 +929,7 @@ namespace QUARATOR.BankTopology.DALDAVEL.Applications.ViewModels
                     {
                         (owner as RUser).RaiseModifyEvent(prov2);
                     }
-                    else
+                    else if (owner is RUserRole)
                     {
                         (owner as RUserRole).RaiseModifyEvent(prov2);
                     }
