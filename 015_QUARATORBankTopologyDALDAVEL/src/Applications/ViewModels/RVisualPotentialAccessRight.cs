@@ -347,7 +347,7 @@ namespace QUARATOR.BankTopology.DALDAVEL.Applications.ViewModels
 
                         if (m_OwnerRoles.Count == 0)
                         {
-                            IsAccessRightEnabled = AccessRight.DirectAccessEnabledFlag;
+                            IsAccessEnabled = AccessRight.DirectAccessEnabledFlag;
                             IsRoleAccesRight = false;
                             if (IsAccessRightEnabled)
                             {
