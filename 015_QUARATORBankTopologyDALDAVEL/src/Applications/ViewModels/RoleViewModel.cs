@@ -333,7 +333,6 @@ namespace QUARATOR.BankTopology.DALDAVEL.Applications.ViewModels
                                 pConnection.BeginTransaction(ScriptState);
                                 SaveRole(pConnection);
                                 pConnection.Commit();
-                                base.OnOkCommand();
 
                             }
                             catch (RGeneralException ex)
@@ -354,6 +353,7 @@ namespace QUARATOR.BankTopology.DALDAVEL.Applications.ViewModels
                                     {
                                         pConnection.BeginTransaction(ScriptState);
                                         SaveRole(pConnection);
+                                        pConnection.Commit();
                                     }
                                     catch (RGeneralException ex1)
                                     {
@@ -379,7 +379,6 @@ namespace QUARATOR.BankTopology.DALDAVEL.Applications.ViewModels
                                                 // to the history objects before this commit.
                                                 pConnection.HistoryObjects.Add(Role);
                                                 pConnection.Commit();
-                                                base.OnOkCommand();
                                             }
                                         }
                                     }
@@ -417,8 +416,8 @@ namespace QUARATOR.BankTopology.DALDAVEL.Applications.ViewModels
                             }
 
                             // isException stays true when the save committed, and also when the
-                            // retry raised no exception, in which case no commit or rollback was
-                            // done here. Every failure path clears it.
+                            // retry raised no exception, in which case the retry was committed
+                            // above. Every failure path clears it.
                             if (isException)
                             {
                             try
