@@ -114,11 +114,15 @@ namespace QUARATOR.BankTopology.DALDAVEL.Applications.ViewModels
                                 provider.BeginTransaction(ScriptState);
 
                                 DeleteUser(provider);
+
+                                ScriptState.ErrorCollection.Clear();
+
+                                provider.Commit();
                             }
                             catch (RGeneralException innerEx)
                             {
-                                // The retry is committed only when it threw warnings alone; if it
-                                // does not throw at all, no commit is made here.
+                                // Here the retry is committed only when it threw warnings alone; if it
+                                // does not throw at all, it is committed in the try block above.
                                 if (innerEx.ErrorCollection.GetOnlyErrorsCollection.Count > 0)
                                 {
                                     if (provider.IsTransactionActive)
