@@ -17,7 +17,7 @@ namespace QUARATOR.BankTopology.DALDAVEL.Presentation
 	/// Flat view of one account. Each Id property has a paired display name. A value of -1 in an Id
 	/// means the source object had no such part.
 	/// </summary>
-	[RSavedClassProperty("p_nACNC", "ID")]
+	[RSavedClassProperty("N67ACNC", "ID")]
 	[RSavedClassProperty("N67ACCN", "Name")]
 	public class RSimpleAccount : RObject
 	{
