@@ -65,9 +65,20 @@ namespace QUARATOR.Business.Document
 		public RClipCollection(decimal documentType, string documentStatList)
 		{
 			DocumentType = documentType;
-			// This constructor takes the state list only as a string, so the typed list stays
-			// empty and TryLoad will then never add a clip.
+			// This constructor takes the state list only as a string, so the typed list is
+			// filled from its comma-separated state values for TryLoad to check against.
 			_documentStatList = new List<RClipStates>();
+			if (!String.IsNullOrEmpty(documentStatList))
+			{
+				foreach (var part in documentStatList.Split(','))
+				{
+					RClipStates state;
+					if (Enum.TryParse(part.Trim(), out state))
+					{
+						_documentStatList.Add(state);
+					}
+				}
+			}
 			DocumentStatList = documentStatList;
 		}
 
