@@ -148,9 +148,9 @@ namespace QUARATOR.Business.Document
                 // Находим соответствующую ноду
                 XmlNode xmlNode = this.XmlDoc.SelectSingleNode(this.sSpecialAttributesNodePath);
                 this.SpecialAttributes.AppendToXML(xmlNode);
-                // Stores only the first child's XML, which drops anything before the root element,
+                // Stores only the root element's XML, which drops anything before the root element,
                 // such as an XML declaration.
-                this.XMLInfo = XmlDoc.FirstChild.OuterXml;
+                this.XMLInfo = XmlDoc.DocumentElement.OuterXml;
             }
 
             // The base save runs after XMLInfo has been refreshed, so the persisted XML includes
