@@ -513,7 +513,7 @@ namespace QUARATOR.Business.Document
                             {
                                 // Codes that fail to parse or are not found in the directory are
                                 // dropped silently; the parsed list is cached until the object is
-                                // recreated.
+                                // recreated or reloaded.
                                 var item = CBRFRestructTypeCodes.FirstOrDefault(p => p.ID == id);
                                 if (item != null)
                                     objCBRFTypeCodes.Add(item);
@@ -545,13 +545,16 @@ namespace QUARATOR.Business.Document
             {
                 OriginalFileImage = value;
                 // A positive variant ID replaces the special attributes with a copy of the
-                // variant's, then reapplies the agreement parameters; this requires
-                // CreditAgreement to be set.
+                // variant's, then reapplies the agreement parameters, or clears them when no
+                // CreditAgreement is set.
                 if (value > 0)
                 {
                     DRAStructObject tempSpecialAttributes = new DRAStructObject(this.XmlSxemaId, ObjectUsingMode.Edited);
                     tempSpecialAttributes.Load(ParamsTypicalVariant.SpecialAttributes.AppendToXML().OuterXml);
-                    tempSpecialAttributes.SetAgreeParams(CreditAgreement.ID, CreditAgreement.CURC, CreditAgreement.AgreeDeActivateDate);
+                    if (CreditAgreement != null)
+                        tempSpecialAttributes.SetAgreeParams(CreditAgreement.ID, CreditAgreement.CURC, CreditAgreement.AgreeDeActivateDate);
+                    else
+                        tempSpecialAttributes.SetAgreeParams(null, null, null);
                     SpecialAttributes = tempSpecialAttributes;
                 }
                 NotifyPropertyChanged(() => ParamsTypicalVariantId);
@@ -670,8 +673,9 @@ namespace QUARATOR.Business.Document
         {
             base.VirtLoad(rec);
             // Dropping the cached structure forces it to be rebuilt from the freshly loaded
-            // XMLInfo on next access.
+            // XMLInfo on next access; the code list is likewise reparsed from DocCondition.
             _specialAttributes = null;
+            objCBRFTypeCodes = null;
         }
 
         protected override IErrorCollection VirtCheckValue(string propName, object propValue)
