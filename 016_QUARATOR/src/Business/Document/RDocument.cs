@@ -824,13 +824,14 @@ namespace QUARATOR.Business.Document
             }
             set
             {
-                // AGID's setter clears _agreement, so the field is set again by the next two
-                // lines; with a null agreement only the stored ID is zeroed.
+                // AGID's setter clears _agreement, so the field is set again after AGID is
+                // assigned; with a null agreement only the stored ID is zeroed.
                 _agreement = value;
                 if (_agreement != null)
                 {
                     AGID = _agreement.ID;
                     _agid = value.ID;
+                    _agreement = value;
                 }
                 else
                 {
