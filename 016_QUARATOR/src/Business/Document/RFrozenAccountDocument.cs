@@ -32,8 +32,8 @@ namespace QUARATOR.Business.Document
         public RFrozenAccountDocument(bool bNew)
             : this()
         {
-            // The parameter is ignored; this constructor always marks the document as new.
-            New = true;
+            // Marks the document as new or existing according to the parameter.
+            New = bNew;
         }
 
 
