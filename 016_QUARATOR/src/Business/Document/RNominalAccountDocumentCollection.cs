@@ -92,8 +92,12 @@ namespace QUARATOR.Business.Document
         bool IsOnlyOneDocument(IProductBase bankProduct)
         {
             // Only the first link is examined. If the product has no link at all, member is null
-            // and this line throws.
+            // and many documents are allowed.
             var member = RTypicalLinkCollectionPull.GetTypicalLinkMembers(StandardTypicalLink.NominalAccountDocument, bankProduct.MetaDataID, 0).FirstOrDefault();
+            if (member == null)
+            {
+                return false;
+            }
             string flag = string.Empty;
             if (member.PrimaryMemberType.ID == bankProduct.MetaDataID)
             {
