@@ -108,6 +108,8 @@ namespace QUARATOR.Business.Document
                     // Currency is derived from CurrencyID, so both names are raised to refresh
                     // bindings.
                     NotifyPropertyChanged(() => this.Currency);
+                    NotifyPropertyChanged(() => this.PledgeSum);
+                    NotifyPropertyChanged(() => this.CoveredSum);
                 }
             }        
         }
@@ -189,10 +191,11 @@ namespace QUARATOR.Business.Document
         {
             get
             {
-                // The wrapper is rebuilt whenever the stored amount differs from it, so a direct
-                // change to PledgeAmount is picked up on the next read; the old handler is
+                // The wrapper is rebuilt whenever the stored amount or currency differs from it, so
+                // a direct change to PledgeAmount is picked up on the next read; the old handler is
                 // detached first so a stale RSum stops writing back.
-                if (_pledgeSum == null || _pledgeSum.AmountInMinimalUnit != this.PledgeAmount)
+                if (_pledgeSum == null || _pledgeSum.AmountInMinimalUnit != this.PledgeAmount
+                    || (_pledgeSum.Currency ?? RCurrency.Empty).ID != this.Currency.ID)
                 {
                     if (_pledgeSum != null)
                     {
@@ -208,11 +211,15 @@ namespace QUARATOR.Business.Document
             set
             {
                 // Assigning a new RSum copies its currency and amount into the attributes; a null
-                // amount is stored as 0. This RSum has no handler attached until a later read
-                // rebuilds the wrapper.
+                // amount is stored as 0. The handler moves from the old RSum to the new one.
                 if (_pledgeSum != value)
                 {
+                    if (_pledgeSum != null)
+                    {
+                        _pledgeSum.PropertyChanged -= _pledgeSum_PropertyChanged;
+                    }
                     _pledgeSum = value;
+                    _pledgeSum.PropertyChanged += _pledgeSum_PropertyChanged;
                     this.Currency = _pledgeSum.Currency;
                     this.PledgeAmount = (_pledgeSum.AmountInMinimalUnit == null) ? 0 : _pledgeSum.AmountInMinimalUnit.Value;
                 }
@@ -272,7 +279,8 @@ namespace QUARATOR.Business.Document
             {
                 // Same rebuild rule as PledgeSum. The covered sum uses the pledge currency and has
                 // no currency of its own to write back.
-                if (_coveredSum == null || _coveredSum.AmountInMinimalUnit != this.CoveredAmount)
+                if (_coveredSum == null || _coveredSum.AmountInMinimalUnit != this.CoveredAmount
+                    || (_coveredSum.Currency ?? RCurrency.Empty).ID != this.Currency.ID)
                 {
                     if (_coveredSum != null)
                     {
@@ -289,7 +297,12 @@ namespace QUARATOR.Business.Document
             {
                 if (_coveredSum != value)
                 {
+                    if (_coveredSum != null)
+                    {
+                        _coveredSum.PropertyChanged -= _coveredSum_PropertyChanged;
+                    }
                     _coveredSum = value;
+                    _coveredSum.PropertyChanged += _coveredSum_PropertyChanged;
                     this.CoveredAmount = (_coveredSum.AmountInMinimalUnit == null) ? 0 : _coveredSum.AmountInMinimalUnit.Value;
                 }
             }
