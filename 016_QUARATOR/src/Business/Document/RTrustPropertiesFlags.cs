@@ -32,6 +32,6 @@ namespace QUARATOR.Business.Document
         /// <summary>
         /// Полная сумма допустимых значений всех флагов
         /// </summary>
-        AllBits = DisposableTrust | InFavourOfThirdPartyTrust,
+        AllBits = DisposableTrust | InFavourOfThirdPartyTrust | FinishesSimultaneouslyWithTrustedAgree,
     }
 }
