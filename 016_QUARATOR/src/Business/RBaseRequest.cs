@@ -181,8 +181,9 @@ namespace QUARATOR.Business
         {
             base.VirtLoad(rec);
             // The structure cache is dropped so the next XmlObj access rebuilds it with the
-            // StructId read below; the parsed XmlDocument cache is not dropped here.
+            // StructId read below; the parsed XmlDocument cache is dropped as well.
             _xmlObj = null;
+            _xmlDocument = null;
             this.MappingId = XMLHelper.GetAttrDecimal(XmlDocument.DocumentElement, "MappingId", 0);
             // A missing attribute gives 0 for both ids.
             this.StructId = (long)XMLHelper.GetAttrDecimal(XmlDocument.DocumentElement, "StructId", 0);
