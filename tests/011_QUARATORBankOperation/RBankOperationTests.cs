@@ -52,5 +52,32 @@ namespace QUARATOR.Tests.BankOperation
 			Assert.AreEqual(16, operation.BankOperationMask);
 			Assert.AreEqual(0, operation.IsAutoStart);
 		}
+
+		/// <summary>
+		/// A protocol record reads its rollback and system marks apart from each other.
+		/// </summary>
+		[Test]
+		public void ProtocolRecordKeepsItsRollbackMark()
+		{
+			System.Data.DataTable table = new System.Data.DataTable();
+			foreach (string column in new[] { "PHID", "RECORD_DATE", "ISROLLBACK", "TEXT", "ISSYSTEM", "RECORD_NUMBER" })
+			{
+				table.Columns.Add(column);
+			}
+			table.Rows.Add(1, new System.DateTime(2024, 1, 2), false, "Выполнено", false, 1);
+			table.Rows.Add(2, new System.DateTime(2024, 1, 2), true, "Откат", false, 2);
+			System.Data.DataTableReader reader = table.CreateDataReader();
+
+			reader.Read();
+			OperationProtocolRecord done = new OperationProtocolRecord();
+			done.Load(reader);
+			reader.Read();
+			OperationProtocolRecord rolledBack = new OperationProtocolRecord();
+			rolledBack.Load(reader);
+
+			Assert.IsFalse(done.IsRollback);
+			Assert.IsTrue(rolledBack.IsRollback);
+			Assert.IsFalse(rolledBack.IsSystem);
+		}
 	}
 }
