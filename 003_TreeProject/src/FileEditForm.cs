@@ -462,6 +462,10 @@ namespace TreeProject
             bool buf=true;            
             int index=0;
             
+            // The query changes are written only once the checks below pass and the save is
+            // allowed, right before the file type itself.
+            MethodInvoker saveQueries = delegate
+            {
             // Запись в базу новых запросов
             AlgFormationFiles AFF=new AlgFormationFiles();
             int i = 0;
@@ -502,6 +506,13 @@ namespace TreeProject
                 AFF.DeleteQuery(masDelQuery[countDelBd],oracleCon1);
                 countDelBd++;
             }
+            // Once written, the lists are emptied, so another OK does not repeat the inserts and
+            // deletes.
+            masNewQuery = new int[100];
+            countNewQuery = 0;
+            masDelQuery = new int[100];
+            countNewDelQuery = 0;
+            };
             
             pFiles1.Name=TBNameTFile.Text;
             pFiles1.NameInFormat=TBNameInFormat.Text;
@@ -730,6 +741,7 @@ namespace TreeProject
                         {
                             // The recent* fields are set only after a successful write, together
                             // with flagOk, before the form closes.
+                            saveQueries();
                             TOFs.Redact(pFiles1, pFiles2, oracleCon1);
                             flagOk = true;
                             this.recentAlg = pFiles1.TypeForm;
