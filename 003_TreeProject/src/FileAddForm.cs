@@ -1984,9 +1984,9 @@ namespace TreeProject
 			//добавление номеров запросов из комбобокса на формирование файлов для данного типа
 			int i=0;
 			// Builds the combined query string: the linked numbers joined by commas, then '^',
-			// then each non-empty rollback or check text followed by '^', and the procedure text
-			// last with no trailing '^'. For example, 501 and 502 with only a forming-rollback
-			// text "R" give "501,502^R^".
+			// then each rollback or check text, empty or not, followed by '^', and the procedure
+			// text last with no trailing '^'. For example, 501 and 502 with only a forming-rollback
+			// text "R" give "501,502^R^^^", so the edit form reads each text back in its place.
 			for(i=0; i<this.CBNumbersOfQuery.Items.Count; i++) 
 			{
 				this.pFiles1.Query=pFiles1.Query+this.CBNumbersOfQuery.Items[i].ToString();
@@ -1997,9 +1997,9 @@ namespace TreeProject
 				this.pFiles1.Query=pFiles1.Query+",";
 			}
 			this.pFiles1.Query=pFiles1.Query+'^';
-			if (this.TBQueryRecoilF.Text!="")	this.pFiles1.Query=pFiles1.Query+this.TBQueryRecoilF.Text+'^'; 
-			if (this.TBCheckWMess.Text!="") this.pFiles1.Query=pFiles1.Query+TBCheckWMess.Text+'^';
-			if (this.TBQueryRecoilR.Text!="") this.pFiles1.Query=pFiles1.Query+this.TBQueryRecoilR.Text+'^';
+			this.pFiles1.Query=pFiles1.Query+this.TBQueryRecoilF.Text+'^'; 
+			this.pFiles1.Query=pFiles1.Query+TBCheckWMess.Text+'^';
+			this.pFiles1.Query=pFiles1.Query+this.TBQueryRecoilR.Text+'^';
 			if (this.TBQueryProcR.Text!="") this.pFiles1.Query=pFiles1.Query+this.TBQueryProcR.Text;
 
 			
