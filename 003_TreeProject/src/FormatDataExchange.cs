@@ -158,13 +158,13 @@ namespace TreeProject
 				try
 				{
 					oracleCom.ExecuteNonQuery();
+					// Only after the insert succeeds is the number read and cached; a non-numeric
+					// value or an already cached number throws here.
+					formatsOfFileEx.Index = int.Parse(((Object)parametr1.Value).ToString());
+					this.SLTreeNodes.Add(formatsOfFileEx.Index,formatsOfFileEx);
 				}
 				finally
 				{
-					// In finally, so the number is read and cached even when the insert throws; a
-					// non-numeric value or an already cached number then throws here instead.
-					formatsOfFileEx.Index = int.Parse(((Object)parametr1.Value).ToString());
-					this.SLTreeNodes.Add(formatsOfFileEx.Index,formatsOfFileEx);
 					oracleCom.Dispose();
 				}
 				numberFormat=formatsOfFileEx.Index;
@@ -202,12 +202,12 @@ namespace TreeProject
 			try
 			{
 				oracleCom.ExecuteNonQuery();
+				// The number leaves the cache only when the delete succeeds.
+				SLTreeNodes.Remove(numberFormat);
 			}
 			finally
 			{
 				oracleCom.Dispose();
-				// The number is removed from the cache even when the delete fails.
-				SLTreeNodes.Remove(numberFormat);
 			}
 		}
 
@@ -244,14 +244,16 @@ namespace TreeProject
 			try
 			{
 				oracleCom.ExecuteNonQuery();
+				// Runs only when the update succeeds; a number that is not cached is left alone.
+				StructFormatsOfFile formats=this.GetFormat(numberFormat);
+				if (formats!=null)
+				{
+					formats.Name=nameFormat;
+					formats.Type=typeFormat;
+				}
 			}
 			finally
 			{
-				// Runs even when the update fails; a number that is not cached makes formats null
-				// and throws here.
-				StructFormatsOfFile formats=this.GetFormat(numberFormat);
-				formats.Name=nameFormat;
-				formats.Type=typeFormat;
 				oracleCom.Dispose();
 			}
 		}
