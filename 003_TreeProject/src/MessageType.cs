@@ -620,16 +620,15 @@ namespace TreeProject
 			try
 			{
 				oracleCmd1.ExecuteNonQuery();	
-			}
-			finally
-			{
-				// This runs in finally, so the entry leaves the list even when the procedure call
-				// throws.
+				// The entry leaves the list only when the procedure call succeeds.
 				int index = GetIndex(tmessy.Rowid);
 				// RemoveAt takes the position from GetIndex. The slot key it frees is reused by
 				// the next add.
 				if(index != -1)
 					SLTreeNodes.RemoveAt(index);
+			}
+			finally
+			{
 				oracleCmd1.Dispose();
 			}
 		}
