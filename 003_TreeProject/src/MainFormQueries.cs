@@ -238,8 +238,8 @@ namespace TreeProject
 
         /// <summary>
         /// Runs when an editor closes; sender is that editor. IsChange 1 is add, 2 is edit, 3 is
-        /// delete; any other value leaves the grid unchanged. Edit and delete act on the row
-        /// selected at close time.
+        /// delete; any other value leaves the grid unchanged. Edit acts on the row of the record
+        /// the editor was opened for, delete on the row selected at close time.
         /// </summary>
         private void dataGridView1_DoubleClick3(object sender, EventArgs e)
         { // обновление таблицы после закрытия формы редактирования, в зависимости от проделанной операции
@@ -267,20 +267,28 @@ namespace TreeProject
                     break;
 
                 case 2: // редактирование
+                    // The row updated is the one holding the record the editor was opened for
+                    // (its algorithm and identifier cannot change), whatever row is selected now.
+                    DataGridViewRow editedRow = null;
+                    foreach (DataGridViewRow row in this.dataGridView1.Rows)
+                        if (!row.IsNewRow && row.Cells[4].Value.ToString().Equals(_file.OldFields.AlgForm) && row.Cells[0].Value.ToString().Equals(_file.OldFields.Identif.ToString()))
+                            editedRow = row;
+                    if (editedRow == null)
+                        break;
                     // If the edited algorithm differs from this list's algorithm, the row no
                     // longer belongs here and is removed from the grid.
                     if (_file.STRNEW.AlgForm.Equals(this.queryVar.AlgForm))
                     {
-                        this.dataGridView1.SelectedRows[0].Cells[4].Value = _file.STRNEW.AlgForm;
+                        editedRow.Cells[4].Value = _file.STRNEW.AlgForm;
                         if (!_file.STRNEW.IdentifS.IsNull)
-                            this.dataGridView1.SelectedRows[0].Cells[0].Value = _file.STRNEW.Identif;
+                            editedRow.Cells[0].Value = _file.STRNEW.Identif;
                         else
-                            this.dataGridView1.SelectedRows[0].Cells[0].Value = DBNull.Value;
-                        this.dataGridView1.SelectedRows[0].Cells[1].Value = _file.STRNEW.Query;
-                        this.dataGridView1.SelectedRows[0].Cells[3].Value = _file.STRNEW.Type;
+                            editedRow.Cells[0].Value = DBNull.Value;
+                        editedRow.Cells[1].Value = _file.STRNEW.Query;
+                        editedRow.Cells[3].Value = _file.STRNEW.Type;
                     }
                     else
-                        this.dataGridView1.Rows.Remove(this.dataGridView1.SelectedRows[0]);
+                        this.dataGridView1.Rows.Remove(editedRow);
                     break;
 
                 case 3: // удаление
