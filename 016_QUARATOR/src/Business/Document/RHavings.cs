@@ -583,9 +583,9 @@ namespace QUARATOR.Business.Document
                 XmlNode xnd = XmlDoc.SelectSingleNode(sSpecialAttributesNodePath);
                 SpecialAttributes.AppendToXML(xnd);
 
-                // Only the first child node of the document is stored, so the stored XML begins at
-                // that node.
-                XMLInfo = XmlDoc.FirstChild.OuterXml;
+                // Only the root element of the document is stored, so the stored XML begins at
+                // that element and an XML declaration before it is dropped.
+                XMLInfo = XmlDoc.DocumentElement.OuterXml;
             }
 
             base.VirtSave(pConnection);
