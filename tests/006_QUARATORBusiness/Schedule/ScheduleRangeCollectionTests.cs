@@ -42,6 +42,16 @@ namespace QUARATOR.Tests.Business.Schedule
 		}
 
 		[Test]
+		public void AWiderRangeMayNotEncloseAnExistingOne()
+		{
+			var content = new RScheduleRangeCollection { Range(RWeekDays.Wednesday, RWeekDays.Thursday, 9, 13) };
+
+			var enclosing = content.CheckWeekDayPeriod(Range(RWeekDays.Monday, RWeekDays.Friday, 9, 13), null);
+			Assert.AreEqual(1, enclosing.Count);
+			StringAssert.Contains("Среда-Четверг", enclosing.OfType<QUARATOR.Common.RError>().First().Parameters);
+		}
+
+		[Test]
 		public void TimesOfTheSameDaysMayNotOverlapOrTouch()
 		{
 			var content = new RScheduleRangeCollection { Range(RWeekDays.Monday, RWeekDays.Friday, 9, 12) };
