@@ -1,5 +1,6 @@
 using System;
 using NUnit.Framework;
+using QUARATOR.Business.Agree;
 using QUARATOR.Business.Document;
 
 namespace QUARATOR.Tests.Business.Document
@@ -36,6 +37,18 @@ namespace QUARATOR.Tests.Business.Document
 
 			Assert.IsFalse(trust.IsInFavourOfThirdPartyTrust);
 			Assert.IsTrue(trust.IsFinishesSimultaneouslyWithTrustedAgree);
+		}
+
+		[Test]
+		public void AnAgreementGivenToATrustIsTheOneReadBack()
+		{
+			var trust = new RTrust(true);
+			var agreement = new RBaseAgree(true) { ID = 42 };
+
+			trust.Agreement = agreement;
+
+			Assert.AreSame(agreement, trust.Agreement);
+			Assert.AreEqual(42, trust.AGID);
 		}
 
 		[Test]
