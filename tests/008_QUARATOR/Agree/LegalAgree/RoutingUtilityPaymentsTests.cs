@@ -1,4 +1,5 @@
 using NUnit.Framework;
+using QUARATOR.Business.Agree;
 using QUARATOR.Business.Agree.LegalAgree;
 using QUARATOR.Common;
 
@@ -19,6 +20,22 @@ namespace QUARATOR.Tests.Business.Agree.LegalAgree
 			payments.CreateNewElement().ExternalAgreeID = 5;
 
 			Assert.Throws<RGeneralException>(() => payments.Save(null));
+		}
+	}
+
+	/// <summary>
+	/// Conditions of a minimum-payment schema: a new one is built before its schema is chosen.
+	/// </summary>
+	[TestFixture]
+	public class MOPSchemaPaymentConditionTests
+	{
+		[Test]
+		public void ANewConditionWithoutASchemaStartsWithZeroBounds()
+		{
+			var condition = new RMOPSchemaPaymentCondition(true);
+
+			Assert.AreEqual(0m, condition.MinRepament);
+			Assert.AreEqual(0m, condition.MaxRepament);
 		}
 	}
 }
