@@ -63,8 +63,9 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels
         this.RepayPercTableData.Remove(percentTableRow);
       decimal? fcnStatus = this.FcnStatus;
       // After removal the change flag is set only when FcnStatus equals 0; a null or non-zero
-      // status clears it, even though rows were just dropped.
-      this.IsChanges((fcnStatus.GetValueOrDefault() == new decimal(0) ? 1 : 0) != 0 && fcnStatus.HasValue);
+      // status leaves it as it was.
+      if ((fcnStatus.GetValueOrDefault() == new decimal(0) ? 1 : 0) != 0 && fcnStatus.HasValue)
+        this.IsChanges(true);
     }
 
     protected bool OnCanPercentDelCommand()
@@ -127,7 +128,8 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels
         this.RepayCommTableData.Remove(percentTableRow);
       decimal? fcnStatus = this.FcnStatus;
       // Change flag follows FcnStatus exactly as in OnPercentDelCommand.
-      this.IsChanges((fcnStatus.GetValueOrDefault() == new decimal(0) ? 1 : 0) != 0 && fcnStatus.HasValue);
+      if ((fcnStatus.GetValueOrDefault() == new decimal(0) ? 1 : 0) != 0 && fcnStatus.HasValue)
+        this.IsChanges(true);
     }
 
     protected bool OnCanCommissionDelCommand()
