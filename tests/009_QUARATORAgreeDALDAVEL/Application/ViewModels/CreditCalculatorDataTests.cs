@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using NUnit.Framework;
 using QUARATOR.Agree.DALDAVEL.Application.ViewModels;
 
@@ -53,6 +54,23 @@ namespace QUARATOR.Tests.Agree.DALDAVEL.Application.ViewModels
 			Assert.AreEqual("Лет: 2 (" + range + ")", data.CreditPeriodString);
 			data.PeriodType = 0;
 			Assert.AreEqual("С " + new DateTime(2021, 3, 1).ToShortDateString() + " – по " + new DateTime(2021, 9, 1).ToShortDateString(), data.CreditPeriodString);
+		}
+
+		/// <summary>
+		/// A new exchange rate tells the fields that show the sums at the rate to refresh, so they
+		/// do not keep the sums at the old rate.
+		/// </summary>
+		[Test]
+		public void NewRateRefreshesTheSumsShownAtTheRate()
+		{
+			var data = new CreditCalculatorData { SumCredit = 1000m, MonthlyPayment = 120m, SumPercent = 300m, SumComm = 10m };
+			var raised = new List<string>();
+			data.PropertyChanged += (sender, e) => raised.Add(e.PropertyName);
+
+			data.CurrCoeff = 2.5m;
+
+			CollectionAssert.IsSubsetOf(new[] { "SumCreditExp", "MonthlyPaymentExp", "SumPercentExp", "SumCommExp" }, raised);
+			Assert.AreEqual(2500m, data.SumCreditExp);
 		}
 	}
 }
