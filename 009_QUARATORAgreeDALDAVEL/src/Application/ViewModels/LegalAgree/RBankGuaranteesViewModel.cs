@@ -154,12 +154,11 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels.LegalAgree
             {
                 if (!b_RiskGroupEdit.HasValue)
                 {
-                    // A read-only screen caches false. The cache is never cleared, so a later
-                    // switch to edit mode will not re-enable the field.
+                    // A read-only screen gives false without caching it, so a later switch to
+                    // edit mode asks again.
                     if (!this.IsEditObject)
                     {
-                        b_RiskGroupEdit = false;
-                        return b_RiskGroupEdit;
+                        return false;
                     }
                     // AccessChanges is a string of allowed change codes. When it is present but
                     // lacks "4", the risk group is read-only without asking the service. When it
