@@ -448,7 +448,7 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels
                 _postponeData.Execute(provider);
             }
             ReadAll();
-            if (CreditProduct.IsOverdraft)
+            if (CreditProduct != null && CreditProduct.IsOverdraft)
                 HideSomeContentForOverdraft();
         }
 
