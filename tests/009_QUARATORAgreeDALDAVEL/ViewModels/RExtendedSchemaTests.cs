@@ -1,5 +1,7 @@
 using NUnit.Framework;
+using QUARATOR.Agree.DALDAVEL;
 using QUARATOR.Agree.DALDAVEL.ViewModels;
+using QUARATOR.Business.Agree;
 
 namespace QUARATOR.Tests.Agree.DALDAVEL.ViewModels
 {
@@ -27,6 +29,21 @@ namespace QUARATOR.Tests.Agree.DALDAVEL.ViewModels
 
 			on.IsChecked = false;
 			Assert.AreEqual(0m, on.GetChanged());
+		}
+
+		/// <summary>
+		/// A new scheme of the main tariff wrapped without the deposit's product settings has no
+		/// flags instead of failing when they are read.
+		/// </summary>
+		[Test]
+		public void SchemaWrappedWithoutProductSettingsHasNoFlags()
+		{
+			var account = new RAgreeAccount(null, 0m, false) { New = true };
+			var schema = new RAccountShema(new RTarif(1m, account), 0m);
+			var wrapper = new _RAgreeAcountSchemaWrapper(schema, false);
+
+			Assert.AreEqual((RTarrigFlag)0, wrapper.DFlags);
+			Assert.AreEqual(false, wrapper.CalcMode);
 		}
 	}
 }
