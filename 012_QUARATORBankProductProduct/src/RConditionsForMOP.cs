@@ -127,8 +127,9 @@ namespace QUARATOR.BankProduct.Product
 			}
 			else if (e.PropertyName == "IsCredit")
 			{
-				// The product's credit flag drives the Deleted state of these conditions.
-				if (!Product.IsCredit)
+				// The product's credit flag drives the Deleted state of these conditions: they are
+				// kept while the product is a credit and marked deleted otherwise.
+				if (Product.IsCredit)
 				{
 					Deleted = false;
 				}
