@@ -44,5 +44,32 @@ namespace QUARATOR.Tests.BankProduct.Product
 			StringAssert.StartsWith("Период фиксации. ", errors.First().Parameters);
 			Assert.AreEqual(0, new RAlgoritmBeginDayWork("12M1", null).CheckValue("PeriodStartType").Count);
 		}
+
+		/// <summary>
+		/// Choosing another event changes only the event's number at the start of the algorithm;
+		/// the period unit and the start type after it stay, even where they repeat the old number.
+		/// </summary>
+		[Test]
+		public void AnotherEventKeepsThePeriodAndStartType()
+		{
+			var algoritm = new RAlgoritmBeginDayWork("1M1", null);
+
+			algoritm.EventType = new RStandardCollectionItem(2, "2", "2", "Event");
+
+			Assert.AreEqual("2M1", algoritm.Algoritm);
+		}
+
+		/// <summary>
+		/// A place with no algorithm stored yet takes the event chosen for it.
+		/// </summary>
+		[Test]
+		public void EventIsWrittenWhereNoAlgorithmIsStored()
+		{
+			var algoritm = new RAlgoritmBeginDayWork(null, "Период начисления процентов");
+
+			algoritm.EventType = new RStandardCollectionItem(12, "12", "12", "Event");
+
+			Assert.AreEqual("12", algoritm.Algoritm);
+		}
 	}
 }

@@ -35,5 +35,35 @@ namespace QUARATOR.Tests.BankProduct.Product
 			Assert.AreEqual(0m, product.MinimalPeriodOfAgree.PeriodUnitCount);
 			Assert.AreEqual(18m, product.MaximalPeriodOfAgree.PeriodUnitCount);
 		}
+
+		/// <summary>
+		/// A product whose agreements close with the main agreement keeps that term once chosen.
+		/// </summary>
+		[Test]
+		public void TermByMainAgreementIsKept()
+		{
+			var product = new RProductBase(180, true);
+
+			product.ContractTerm = RContractTerms.ByMain;
+
+			Assert.AreEqual(RContractTerms.ByMain, product.ContractTerm);
+		}
+
+		/// <summary>
+		/// The kind of agreements reads back as chosen: the usual kind as usual, and no kind as
+		/// not chosen.
+		/// </summary>
+		[Test]
+		public void KindOfAgreementsIsKept()
+		{
+			var product = new RProductBase(180, true);
+
+			product.SoldTypicalAgreeClassifier = RSoldTypicalAgreeClassifier.UsualAgree;
+			var usual = product.SoldTypicalAgreeClassifier;
+			product.SoldTypicalAgreeClassifier = RSoldTypicalAgreeClassifier.None;
+
+			Assert.AreEqual(RSoldTypicalAgreeClassifier.UsualAgree, usual);
+			Assert.AreEqual(RSoldTypicalAgreeClassifier.None, product.SoldTypicalAgreeClassifier);
+		}
 	}
 }
