@@ -557,13 +557,13 @@ namespace QUARATOR.BankTopology.DALDAVEL.Applications.ViewModels
                 provider.BeginTransaction(ScriptState);
                 foreach (IObject obj in savedObjects)
                 {
-                    // Any saved object that is not an RUser is treated as an RUserRole. Failures
+                    // Only users and roles raise the event; a workstation is skipped. Failures
                     // are rolled back, and no error is shown.
                     if (obj is RUser)
                     {
                         (obj as RUser).RaiseModifyEvent(provider);
                     }
-                    else
+                    else if (obj is RUserRole)
                     {
                         (obj as RUserRole).RaiseModifyEvent(provider);
                     }
