@@ -201,9 +201,7 @@ namespace QUARATOR.Business.BankTopology
                 err.Add(err2);
             }
 
-            // The getter returns an empty object for ID 0, so this check depends on what
-            // GetEmptyObject returns.
-            if (RegistrationDepartment == null)
+            if (DepartmentID == 0 || RegistrationDepartment == null)
             {
                 RError err3 = new RError("Не задано подразделение регистрации роли");
                 err.Add(err3);
