@@ -56,8 +56,7 @@ namespace QUARATOR.Business.BankTopology
 
 
         /// <summary>
-        /// Any failure while reading is swallowed. It leaves _IsLoad false and the fields partly
-        /// set, and nothing is rethrown.
+        /// Any failure while reading leaves _IsLoad false and is passed on to the caller.
         /// </summary>
         protected override void VirtLoad(IDataRecord rec)
         {
@@ -81,6 +80,7 @@ namespace QUARATOR.Business.BankTopology
             catch (Exception)
             {
                 _IsLoad = false;
+                throw;
             }
         }
 
