@@ -1269,6 +1269,11 @@ namespace QUARATOR.Business.BankPromoAction
             // Trees the category does not use are replaced by empty trees. They share
             // $RUNREP/$RUNTREE with the active tree, so otherwise they would load and later save
             // or delete the active tree's data.
+            ReplaceUnusedTrees();
+        }
+
+        private void ReplaceUnusedTrees()
+        {
             if (Category != RTypicalBankPromoActionCategories.ReturnOperationAmount)
                 this.treeToReturnOperationAmount = new RReportBasedConditionTree(null, null);
             if (Category != RTypicalBankPromoActionCategories.DecreaseOperationFee)
@@ -1445,14 +1450,7 @@ namespace QUARATOR.Business.BankPromoAction
                     TreeToOnEvent.Clear();
                 }
                 else
-                {
-                    if (Category != RTypicalBankPromoActionCategories.ReturnOperationAmount)
-                        this.treeToReturnOperationAmount = new RReportBasedConditionTree(null, null);
-                    if (Category != RTypicalBankPromoActionCategories.DecreaseOperationFee)
-                        this.treeToDecreaseOperationFee = new RReportBasedConditionTree(null, null);
-                    if (Category != RTypicalBankPromoActionCategories.OnEvent)
-                        this.treeToOnEvent = new RReportBasedConditionTree(null, null);
-                }
+                    ReplaceUnusedTrees();
 
                 // Outside GroupChangeObjectParameters, the card parameters and additional info are
                 // only marked deleted here. VirtSaveBase saves them in that category alone, so the
