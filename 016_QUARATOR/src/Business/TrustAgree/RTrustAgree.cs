@@ -172,7 +172,9 @@ namespace QUARATOR.Business.TrustAgree
             switch (e.PropertyName)
             {
                 case "Client":
+                    _agentIdentDoc = null;
                     NotifyPropertyChanged(() => Agent);
+                    NotifyPropertyChanged(() => AgentIdentDoc);
                     break;
                 case "Owner":
                     NotifyPropertyChanged(() => DocumentOwner);
@@ -416,7 +418,7 @@ namespace QUARATOR.Business.TrustAgree
                 var doc = authNode.OwnerDocument;
                 var domNode = doc.CreateElement(cAuthObjRestrictionNodeName);
 
-                foreach (var objR in auth.ObjectRestrictionCollection)
+                foreach (var objR in auth.ObjectRestrictionCollection ?? System.Linq.Enumerable.Empty<RAuthorityObject>())
                 {
                     if (objR.IsSelect)
                     {
