@@ -121,7 +121,7 @@ namespace QUARATOR.Business.TrustAgree
                 saveCmd.PrimaryObjId = OwnerTypicalAuthID;
                 saveCmd.ArrSecondaryObjId = itLst.ToArray();
                 saveCmd.ArrCompatibilityFlag = itLst1.ToArray();
-                saveCmd.Execute();
+                saveCmd.Execute(provider);
             }
         }
 
