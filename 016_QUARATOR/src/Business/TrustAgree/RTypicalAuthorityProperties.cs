@@ -115,6 +115,7 @@ namespace QUARATOR.Business.TrustAgree
                 tmpDoc.XmlResolver = null;
                 tmpDoc.LoadXml(TypicAuthority.XINF);
                 Init(tmpDoc);
+                _xinf = ToString();
             }
         }
         /// <summary>
