@@ -731,7 +731,8 @@ namespace QUARATOR.Business.TrustAgree
             // Rows come from the server cursor procedure for the given template and CLID. Each row
             // is copied into a new authority object, in reader order.
             var service = new RestrictionObjetClidCollectionService(typicalAuthId, CLID);
-            var dr = service.GetDataReader(REnvironment.Current.SaveProviderPool.GetProvider());
+            using (var dr = service.GetDataReader(REnvironment.Current.SaveProviderPool.GetProvider()))
+            {
             while (dr.Read())
             {
                 Int64 id = Convert.ToInt32(dr["ID"]);
@@ -747,6 +748,7 @@ namespace QUARATOR.Business.TrustAgree
                 ro.OWID = owidVal;
                 ro.Name = name;
                 ret.Add(ro);
+            }
             }
 
             return ret;
