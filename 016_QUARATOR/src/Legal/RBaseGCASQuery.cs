@@ -518,7 +518,7 @@ namespace QUARATOR.Legal
             {
                if (attr.Name == attributeName)
                {
-                  attr.SetValue(val);
+                  attr.SetValue(val ?? "");
                   result = true;
                   break;
                }
@@ -526,7 +526,7 @@ namespace QUARATOR.Legal
          }
          else
          {
-            bufXEnb.SetValue(val);
+            bufXEnb.SetValue(val ?? "");
             result = true;
          }
          // Assigning XMLShema drops the cached structure, so the next access reparses this text.
@@ -827,7 +827,7 @@ namespace QUARATOR.Legal
       /// </summary>
       public void SetCommingDate(DateTime? date)
       {
-         // A null date is written through SetValue, whose handling of null comes from LINQ to XML.
+         // A null date is written as an empty value.
          pr_SetXMLValue("RequestInfo.RegDate", "", date);
       }
 
