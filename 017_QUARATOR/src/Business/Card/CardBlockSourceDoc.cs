@@ -220,13 +220,12 @@ namespace QUARATOR.Business.Card
         /// </summary>
         public RCardStatusCodeInsertionReasons InsertionReasonCode
         {
-            // Reads InsertionReason.ID directly, so this getter throws when no reason is set; IDs
-            // outside the enum map to Unknown.
+            // A missing reason and IDs outside the enum map to Unknown.
             get
             {
                 CheckLoad();
                 RCardStatusCodeInsertionReasons code = RCardStatusCodeInsertionReasons.Unknown;
-                if (Enum.IsDefined(typeof(RCardStatusCodeInsertionReasons), InsertionReason.ID))
+                if (InsertionReason != null && Enum.IsDefined(typeof(RCardStatusCodeInsertionReasons), InsertionReason.ID))
                     code = (RCardStatusCodeInsertionReasons)InsertionReason.ID;
                 return code;
             }
