@@ -136,18 +136,18 @@ namespace QUARATOR.Business.Card
             get
             {
                 CheckLoad();
-                // The flag field is reread on every get. The setters below start from this cached
-                // copy, so a setter run before any getter works from whatever value the cache last
-                // held.
+                // The flag field is reread on every get. The setters below reread it as well
+                // before changing their bit.
                 enumAdditionalAnalyticalSignFlag = (RCardSourceDocAdditionalAnalyticalSignFlags)(AdditionalAnalyticalSignFlag.HasValue ? (uint)AdditionalAnalyticalSignFlag.Value : 0);
                 return BitUtility.BitGet<RCardSourceDocAdditionalAnalyticalSignFlags>(enumAdditionalAnalyticalSignFlag, RCardSourceDocAdditionalAnalyticalSignFlags.ExpressPersonalization);
             }
             set
             {
+                enumAdditionalAnalyticalSignFlag = (RCardSourceDocAdditionalAnalyticalSignFlags)(AdditionalAnalyticalSignFlag.HasValue ? (uint)AdditionalAnalyticalSignFlag.Value : 0);
                 if (value == true)
                 {
-                    // Only the express personalization bit changes. The other bits kept in the
-                    // cached flag value are written back unchanged.
+                    // Only the express personalization bit changes. The other bits of the flag
+                    // field are written back unchanged.
                     AdditionalAnalyticalSignFlag = (int)BitUtility.BitSet<RCardSourceDocAdditionalAnalyticalSignFlags>(enumAdditionalAnalyticalSignFlag, RCardSourceDocAdditionalAnalyticalSignFlags.ExpressPersonalization);
                 }
                 else
@@ -169,6 +169,7 @@ namespace QUARATOR.Business.Card
             }
             set
             {
+                enumAdditionalAnalyticalSignFlag = (RCardSourceDocAdditionalAnalyticalSignFlags)(AdditionalAnalyticalSignFlag.HasValue ? (uint)AdditionalAnalyticalSignFlag.Value : 0);
                 if (value)
                 {
                     AdditionalAnalyticalSignFlag = (int)BitUtility.BitSet<RCardSourceDocAdditionalAnalyticalSignFlags>(enumAdditionalAnalyticalSignFlag, RCardSourceDocAdditionalAnalyticalSignFlags.DoNotChangePIN);
@@ -193,6 +194,7 @@ namespace QUARATOR.Business.Card
             }
             set
             {
+                enumAdditionalAnalyticalSignFlag = (RCardSourceDocAdditionalAnalyticalSignFlags)(AdditionalAnalyticalSignFlag.HasValue ? (uint)AdditionalAnalyticalSignFlag.Value : 0);
                 if (value)
                 {
                     AdditionalAnalyticalSignFlag = (int)BitUtility.BitSet<RCardSourceDocAdditionalAnalyticalSignFlags>(enumAdditionalAnalyticalSignFlag, RCardSourceDocAdditionalAnalyticalSignFlags.DoNotUseEnvelopePIN);
@@ -598,11 +600,11 @@ namespace QUARATOR.Business.Card
                     {
                         if (RCardRange.NoPersDesignUnavailableErrorLevel == RFunctionalityErrorLevels.Error)
                         {
-                            ec.Add(SetError(ExtendedCardSourceDoc.CardBinRange.NoPersDesignUnavailableErrorMessage(), "CardDesign"));
+                            ec.Add(SetError(RCardRange.NoPersDesignUnavailableErrorMessage(), "CardDesign"));
                         }
                         else
                         {
-                            ec.Add(new RWarning("TEXT", ExtendedCardSourceDoc.CardBinRange.NoPersDesignUnavailableErrorMessage()));
+                            ec.Add(new RWarning("TEXT", RCardRange.NoPersDesignUnavailableErrorMessage()));
                         }
                     }
                 }

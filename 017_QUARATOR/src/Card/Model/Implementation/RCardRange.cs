@@ -2179,7 +2179,7 @@ namespace QUARATOR.Card.Model.Implementation
         /// Сообщение при неверном формате или недоступности альтернативного дизайна
         /// </summary>
         /// <returns>Сообщение об ошибке</returns>
-        public string NoPersDesignUnavailableErrorMessage()
+        public static string NoPersDesignUnavailableErrorMessage()
         {
             return RFunctionalityErrorLevelCollectionPull.Get(RFunctionalityTypes.CenterPersonalization_PLASTIC_NAME_LENGTH, "NOPERS_DESIGN_UNAVAILABILITY")
                 .GetErrorMessage(string.Empty);
