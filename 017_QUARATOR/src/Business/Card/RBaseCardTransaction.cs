@@ -1206,10 +1206,10 @@ namespace QUARATOR.Business.Card {
             base.VirtSave(pConnection);
 
             // New is tested after the base save, so this relies on the flag still being true at
-            // this point. Note that the link's FinMessageId is only set when a smart extension
+            // this point. Note that the link's FinMessageId is set whether or not a smart extension
             // exists.
             if (New) {
-                if (SmartExtensionObject != null)
+                if (ConnectionFinAuth != null)
                     ConnectionFinAuth.FinMessageId = ID;
                 if (SmartExtensionObject != null)
                     SmartExtensionObject.StateRefference = ID;
