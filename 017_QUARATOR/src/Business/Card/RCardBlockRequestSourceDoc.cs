@@ -229,13 +229,13 @@ namespace QUARATOR.Business.Card
         /// </summary>
         public RCardStatusCodeInsertionReasons CancellationReasonCode
         {
-            // Reads CancellationReason.ID directly, so this getter throws when no cancellation
-            // reason is set; IDs outside the enum map to Unknown.
+            // Returns Unknown when no cancellation reason is set; IDs outside the enum map to
+            // Unknown.
             get
             {
                 CheckLoad();
                 RCardStatusCodeInsertionReasons code = RCardStatusCodeInsertionReasons.Unknown;
-                if (Enum.IsDefined(typeof(RCardStatusCodeInsertionReasons), CancellationReason.ID))
+                if (CancellationReason != null && Enum.IsDefined(typeof(RCardStatusCodeInsertionReasons), CancellationReason.ID))
                     code = (RCardStatusCodeInsertionReasons)CancellationReason.ID;
                 return code;
             }
