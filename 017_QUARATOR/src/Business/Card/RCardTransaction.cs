@@ -82,10 +82,9 @@ namespace QUARATOR.Business.Card
             {
                 case TransactionCardFields.P002:
                     // The card number must be digits only. The pattern needs at least one digit,
-                    // so an empty string fails. A null value makes IsMatch throw
-                    // ArgumentNullException.
+                    // so an empty string fails. A null value fails as well.
                     Regex reg_exp = new Regex("^\\d+$");
-                    if (!reg_exp.IsMatch((string)propValue))
+                    if (propValue == null || !reg_exp.IsMatch((string)propValue))
                     {
                         IError error = new RError("TEXT", "Номер карты должен состоять из цифр");
                         errors.Add(error);
