@@ -202,13 +202,12 @@ namespace QUARATOR.Business.Card
                 }
 			set {
                 // Values longer than six characters are dropped without an error and the old code
-                // stays, yet the change notification still fires; a null value throws here on
-                // Length.
-                if (value.Length <= 6)
+                // stays, with no change notification; a null value clears the code.
+                if (value == null || value.Length <= 6)
                 {
 				this.sP038 = value;
-                }
                 this.NotifyPropertyChanged(() => P038);
+                }
 			}
 		}
 		/// <summary>
