@@ -117,9 +117,9 @@ namespace QUARATOR.Business.Card
       // silently. Matching is exact and case-sensitive.
       if (ChangeableCardTransactionAttrsNames.Contains(Convert.ToString(attr.Name)))
       {
-        // The displayName argument is not used; the parameter always shows attr.Name.
+        // The parameter shows displayName when given; otherwise it falls back to attr.Name.
         RCardTransactionChangeableParameter par = new RCardTransactionChangeableParameter(
-          attr, Convert.ToString(attr.Name), attr.HasPossibleValues);
+          attr, displayName, attr.HasPossibleValues);
         base.Add(par);
       }
     }
