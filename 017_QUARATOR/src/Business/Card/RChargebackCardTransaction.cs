@@ -305,9 +305,9 @@ namespace QUARATOR.Business.Card
                     break;
 
                 case "ES21":
-                    // ES21 is read without a null check, so validating a null message text throws
-                    // instead of adding an error.
-                    if (ES21.Length > 100)
+                    // A null message text passes; only a text longer than 100 characters adds an
+                    // error.
+                    if (ES21 != null && ES21.Length > 100)
                     {
                         IError error = new RError("TEXT", "Длина текстового сообщения не может превышать 100 символов");
                         errors.Add(error);
