@@ -335,11 +335,11 @@ namespace QUARATOR.Business.Card
                 }
                 else { this.MTID = 1440; }
 
-                // P024 is assigned again from the original's code. 205 or 282 gives 445, and every
-                // other code gives 400.
-                if (pRCardTransaction.P024 == 205 || pRCardTransaction.P024 == 282) //для 205 и 282, реверс - 445
+                // For an original with any other MTID, P024 is assigned from the original's code.
+                // 205 or 282 gives 445, and every other code gives 400.
+                if (pRCardTransaction.MTID != 1442 && (pRCardTransaction.P024 == 205 || pRCardTransaction.P024 == 282)) //для 205 и 282, реверс - 445
                 { this.P024 = 445; }
-                else 
+                else if (pRCardTransaction.MTID != 1442)
                 { this.P024 = 400; }//для всех остальных реверс - 400
 
 
