@@ -269,8 +269,14 @@ namespace QUARATOR.Business.SmartCard
                 }
 
 
-                // Если таймаут не истек
-                if (code != SmartcardErrorCode.Timeout)
+                // An error waits one polling interval, so the call is not repeated at once.
+                if (code != SmartcardErrorCode.Success && code != SmartcardErrorCode.Timeout)
+                {
+                    System.Threading.Thread.Sleep(1000);
+                }
+
+                // Only a successful wait reports changed readers.
+                if (code == SmartcardErrorCode.Success)
                 {
                     // Проверяем каждый статсу устройства для считывания карт.
                     for (int i = 0; i <= ReadersState.Count() - 1; i++)
