@@ -599,18 +599,18 @@ namespace QUARATOR.Card.Model.Implementation
             // The extra-fields record is kept under the negated group ID. For example, group 42
             // has its extra fields stored under -42, which is also what the RCardGroupAddInfo
             // constructor uses.
-            if (AdditionalInfo.ID == 0) { AdditionalInfo.ID = (-1) * this.ID; }
+            if (AdditionalInfo.ID != (-1) * this.ID) { AdditionalInfo.ID = (-1) * this.ID; }
             AdditionalInfo.Save(pConnection);
         }
 
         /// <summary>
-        /// The group row is deleted before its limits and extra fields. This loop reads the field
-        /// directly, so it assumes the limits collection has already been built.
+        /// The group row is deleted before its limits and extra fields. This loop reads the
+        /// property, so the limits collection is built if it has not been yet.
         /// </summary>
         protected override void VirtDelete(IRSaveProvider provider)
         {
             base.VirtDelete(provider);
-            foreach (var item in limitsCollection)
+            foreach (var item in LimitsCollection)
             {
                 item.Delete(provider);
             }
@@ -640,11 +640,14 @@ namespace QUARATOR.Card.Model.Implementation
                 out this.cardRestrictionRegion);
                 bool needToSaveOfflineParameters = false;
                 // Reads the field, not the property, so the limits collection must already exist
-                // when this runs. The loop stops at the first row that needs saving, so rows after
-                // it are not flagged as deleted here.
+                // when this runs. Every row is flagged first; the second loop stops at the first
+                // row that needs saving.
                 foreach (var item in limitsCollection)
                 {
                     item.Deleted = item.IsEmpty;
+                }
+                foreach (var item in limitsCollection)
+                {
                     if (item.NeedToSave)
                     {
                         needToSaveOfflineParameters = true;
