@@ -284,7 +284,7 @@ namespace QUARATOR.Card.Model.Implementation
         private RFinAuthorisationFlags rFinAuthorisation;
         public RFinAuthorisationFlags FinAuthorisation
         {
-            get { return rFinAuthorisation;}
+            get { this.CheckLoad(); return rFinAuthorisation;}
             set 
             {
                 rFinAuthorisation = value;
@@ -1529,7 +1529,7 @@ namespace QUARATOR.Card.Model.Implementation
             {
                 // A range counts as included only when it is unblocked (flag exactly 0) and not
                 // virtual; any other flag value excludes it.
-                return signBlockRang == decimal.Zero && !IsVirtual;
+                return SignBlockRang == decimal.Zero && !IsVirtual;
             }
         }
         /// <summary>
