@@ -74,8 +74,9 @@ namespace QUARATOR.Card.Model.Implementation
             ActualConstantCurrency = limitActivity.ActualConstantCurrency;
             ActualCashConstant = limitActivity.ActualCashConstant;
             // New entries go out with IsNew 1 so the service can insert instead of update; Deleted
-            // is never assigned here and stays 0.
+            // goes out as 1 for entries marked as deleted.
             IsNew = limitActivity.New ? 1 : 0;
+            Deleted = limitActivity.Deleted ? 1 : 0;
         }
     }
 }
