@@ -218,7 +218,7 @@ namespace QUARATOR.Card.Model.Transactions
 
                 // Null is turned into an empty string on read, so callers never get null from this
                 // property. The field is written directly, so this raises no change notification.
-                // Every other string property follows the same pattern except ApprovalCode.
+                // Every other string property follows the same pattern.
                 if(string.IsNullOrEmpty(_PAN))
                 {
                     _PAN = System.String.Empty;
@@ -427,10 +427,9 @@ namespace QUARATOR.Card.Model.Transactions
 
                 if(string.IsNullOrEmpty(_ApprovalCode))
                 {
-                    // Unlike the other string properties, this fills an empty value through the
-                    // setter. The first read of a null or empty code therefore also raises
-                    // PropertyChanged for ApprovalCode.
-                    ApprovalCode = System.String.Empty;
+                    // Like the other string properties, this fills an empty value directly in the
+                    // field, so reading raises no change notification.
+                    _ApprovalCode = System.String.Empty;
                 }
 
                 return _ApprovalCode;
