@@ -102,7 +102,7 @@ namespace QUARATOR.Card.Model.Transactions
         }
 
         private DateTime? dateCapture;
-        [RSavedProperty("C14P017", "BatchAmount")]
+        [RSavedProperty("C14P017", "DateCapture")]
         public DateTime? DateCapture
         {
             get
@@ -318,8 +318,8 @@ namespace QUARATOR.Card.Model.Transactions
                 if (_packetSum != null)
                     _packetSum.PropertyChanged -= _packetSum_PropertyChanged;
                 _packetSum = value;
-                SumCurency = PacketSumm == null ? null : PacketSumm.Currency;
-                RegisterAmount = PacketSumm == null ? (decimal?)null : PacketSumm.AmountInMinimalUnit;
+                SumCurency = value == null ? null : value.Currency;
+                RegisterAmount = value == null ? (decimal?)null : value.AmountInMinimalUnit;
                 if (_packetSum != null)
                     _packetSum.PropertyChanged += new PropertyChangedEventHandler(_packetSum_PropertyChanged);
 
