@@ -52,6 +52,8 @@ namespace QUARATOR.Card.Model.Transactions
             :
             base(bNew)
         {
+            merchantBranchCode = dMrbr;
+            paymentSystemFlag = sPsfl;
         }
 
         /// <summary>
