@@ -217,11 +217,10 @@ namespace QUARATOR.Card.DALDAVEL.Application.Activities
                     {
                         string value = string.Empty;
 
-                        // Only documents of type 1187 count; their IDs are concatenated without
-                        // any separator.
+                        // Only documents of type 1187 count; their IDs are joined with commas.
                         foreach (var item in scriptState.OperationDocuments.Where((i) => i.PrimaryObjectTypeID == 1187))
                         {
-                            value = string.IsNullOrEmpty(value) ? item.PrimaryObjectID.ToString() : value + item.PrimaryObjectID;
+                            value = string.IsNullOrEmpty(value) ? item.PrimaryObjectID.ToString() : value + "," + item.PrimaryObjectID;
                         }
 
                         if (!string.IsNullOrEmpty(value)) {
