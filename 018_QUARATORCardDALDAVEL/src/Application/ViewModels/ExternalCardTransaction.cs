@@ -23,6 +23,10 @@ namespace QUARATOR.Card.DALDAVEL.Application.ViewModels
         /// terminal code.
         /// </summary>
         private RTerminal _terminal;
+        /// <summary>
+        /// Last P041 code the lookup did not find; it is not looked up again while P041 keeps it.
+        /// </summary>
+        private string _unknownTerminalId;
 
         /// <summary>
         /// Конструктор
@@ -161,25 +165,31 @@ namespace QUARATOR.Card.DALDAVEL.Application.ViewModels
         {
             get
             {
-                // A lookup runs when no terminal is cached but P041 has a code, or when the cached
-                // terminal's code no longer matches P041.
-                if ((_terminal == null && !string.IsNullOrEmpty(P041) ||
+                // A lookup runs when no terminal is cached but P041 has a code not yet found
+                // unknown, or when the cached terminal's code no longer matches P041.
+                if ((_terminal == null && !string.IsNullOrEmpty(P041) && P041 != _unknownTerminalId ||
                      (_terminal != null && !_terminal.TerminalId.Equals(P041))))
                 {
                     RTerminalIdAdapter adap = new RTerminalIdAdapter(P041);
                     adap.Execute();
                     _idTerminal = adap.IdTerminal;
 
-                    // An id of zero or less leaves the previous _terminal in place, so a stale
-                    // terminal can be returned after P041 changes to an unknown code.
+                    // An id of zero or less clears _terminal and remembers the unknown code, so it
+                    // is not looked up again until P041 changes.
                     if (_idTerminal > 0)
                     {
+                        _unknownTerminalId = null;
                         _terminal = RBusinessObjectFactory.Current.GetObject<RTerminal>(_idTerminal);
                         _terminal.Load();
 
                         // Rewrites P041 with the loaded terminal's own code and refreshes P026, so
                         // the next read matches and skips the lookup.
                         UpdateTerminalInfo(_terminal);
+                    }
+                    else
+                    {
+                        _terminal = null;
+                        _unknownTerminalId = P041;
                     }
                 }
                 return _terminal;
