@@ -47,8 +47,9 @@ namespace QUARATOR.Card.DALDAVEL.Application.ViewModels
                 {
                     case (int)ModeOfWork.Edit:
                         // Only messages with SCDE below 2 can be edited; others open read-only.
-                        // This reads AdjustmentMessage before any id is set, so with no id and no
-                        // loaded transaction it is still null here.
+                        // The id is taken first, so AdjustmentMessage is loaded by it here.
+                        if (_activity.S01MessageId != null && _activity.S01MessageId.Value.HasValue)
+                            _iDAdjustmentTransactionId = _activity.S01MessageId.Value.Value;
                         SetEditMode(AdjustmentMessage.SCDE < 2 ? ViewModelEditMode.Edit : ViewModelEditMode.View);
                         Title = @"Редактирование сообщения урегулирования карточной транзакции";
                         break;
