@@ -266,11 +266,21 @@ namespace QUARATOR.Card.DALDAVEL.Application.ViewModels
 		{
 		    List<IDraftOperationDocument> ev_OdList = new List<IDraftOperationDocument>();
             // Position 0 is strflist and position 1 is tpidlist, because that is the order written
-            // in the match string. If the parameters property returns null, this line throws.
+            // in the match string. If the parameters property returns null, an error is shown.
+            if (AuthComissionCalculateOperationParameters == null)
+            {
+                ShowErrors(new Exception("Список параметров пуст"));
+                return;
+            }
             string strIdList = ((List<INamedNullableValue>)AuthComissionCalculateOperationParameters)[0].Value.GetValue().ToString();
             string tpIdList = ((List<INamedNullableValue>)AuthComissionCalculateOperationParameters)[1].Value.GetValue().ToString();
             string[] arrStrIdList = strIdList.Split(",".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
             string[] arrTpIdList = tpIdList.Split(",".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
+            if (arrStrIdList.Length != arrTpIdList.Length)
+            {
+                ShowErrors(new Exception("Количество идентификаторов и типов не совпадает"));
+                return;
+            }
 		    for (int i = 0; i < arrStrIdList.Length; i++)
 		    {
 		        ev_OdList.Add(new RDraftOperationDocument()
