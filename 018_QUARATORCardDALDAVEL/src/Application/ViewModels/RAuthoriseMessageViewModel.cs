@@ -83,13 +83,12 @@ namespace QUARATOR.Card.DALDAVEL.Application.ViewModels
         /// <param name="s52Id">Id объекта авторизационного сообщения</param>
         public RAuthoriseMessageViewModel(IActivity activity, decimal modeOfWork, decimal s52Id) : base(activity)
         {
-            // b_P026Correct starts true so that, if loading throws below, the category flag does
-            // not block OK on its own. It is reset from the loaded message once loading succeeds.
+            // b_P026Correct starts true and is reset from the loaded message once loading succeeds.
             b_P026Correct = true;
             try
             {
-                // Both exception handlers below are empty. If loading throws, AuthorizeMessage may
-                // be null or partly loaded, and almost every property here then reads through it.
+                // Both exception handlers below rethrow, so a failed load never leaves a view model
+                // with a null or partly loaded AuthorizeMessage.
                 AuthorizeMessage = REnvironment.Current.BusinessObjectFactory.GetObject<IAuthorizeMessage>(s52Id);
                 // New is set to false before Load, so the message is loaded and later saved as an
                 // existing record with id s52Id, even in add mode.
@@ -123,10 +122,12 @@ namespace QUARATOR.Card.DALDAVEL.Application.ViewModels
             }
             catch (RGeneralException)
             {
+                throw;
                 
             }
             catch (System.Exception)
             {
+                throw;
 
             }
         }
