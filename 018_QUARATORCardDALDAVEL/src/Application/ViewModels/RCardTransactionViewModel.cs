@@ -948,10 +948,9 @@ namespace QUARATOR.Card.DALDAVEL.Application.ViewModels
         public RCardTransactionViewModel(IActivity activity, decimal modeOfWork, decimal s01Id)
             : base(activity)
         {
-            // Both catch blocks swallow every exception from loading and mode selection. If the
-            // factory or Load throws, FinancialMessage may stay null or partly loaded, the edit
-            // mode stays whatever the base set, and every property getter below will then throw on
-            // access.
+            // Both catch blocks rethrow every exception from loading and mode selection, so a
+            // failure in the factory or Load reaches the caller instead of leaving FinancialMessage
+            // null or partly loaded with the edit mode unset.
             try
             {
                 // Loads the transaction by id through the business-object factory; every property
@@ -997,9 +996,13 @@ namespace QUARATOR.Card.DALDAVEL.Application.ViewModels
                 RaisePropertyChanged(() => FinancialMessage);
             }
             catch (RGeneralException)
-            { }
+            {
+                throw;
+            }
             catch (Exception)
-            { }
+            {
+                throw;
+            }
 
         }
 
