@@ -1002,8 +1002,11 @@ namespace QUARATOR.Card.DALDAVEL.Application.ViewModels
             {
               indAuth = null;
             }
-            AuthMessage = indAuth;
-            WriteAuthParamInFin(AuthMessage);
+            if (indAuth != null)
+            {
+              AuthMessage = indAuth;
+              WriteAuthParamInFin(AuthMessage);
+            }
           }
         }
       }
@@ -1023,7 +1026,8 @@ namespace QUARATOR.Card.DALDAVEL.Application.ViewModels
       NotifyPropertyChanged(() => CardNumber);
       CardTransaction.ESH9 = authMes.ProcessingClass;
       NotifyPropertyChanged(() => SelectedCardProgramm);
-      CardTransaction.TransactionSum = authMes.OperationSumm;
+      OperationSum = authMes.OperationSumm.Amount;
+      SelectedCurrency = authMes.OperationSumm.Currency;
       NotifyPropertyChanged(() => OperationSum);
       CardTransaction.TCCA.Amount = 0;
       NotifyPropertyChanged(() => SumCommission);
