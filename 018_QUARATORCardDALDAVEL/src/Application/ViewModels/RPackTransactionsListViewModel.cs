@@ -298,9 +298,11 @@ namespace QUARATOR.Card.DALDAVEL.Application.ViewModels
             foreach (CYDALIXDataRowWrapper row in SelectedRows.Where(r => !string.IsNullOrEmpty(r["CBTCH"].ToString()) && Convert.ToDecimal(r["CBTCH"].ToString()) > 0))
                 try
                 {
-                    // The numbers are appended with no separator between them, so for several rows
-                    // the values run together in one string.
-                    sbbatches.Append(Convert.ToDecimal(row["CBTCH"]));
+                    // The numbers are separated by commas, so for several rows
+                    // the values form a list.
+                    var value = Convert.ToDecimal(row["CBTCH"]);
+                    if (sbbatches.Length > 0) sbbatches.Append(',');
+                    sbbatches.Append(value);
                 }
                 catch (FormatException)
                 {
