@@ -160,7 +160,7 @@ namespace QUARATOR.Card.DALDAVEL.Application.ViewModels
               _postRejectMessage.CopyFromOriginal(this.CardTransactionRcvReject.OriginalCardTransaction, this.CardTransactionRcvReject.NotOriginalExtension, this.nEMID);
               // When the original transaction has a smart extension, the new message gets a clone
               // of a newly created extension rather than the original's extension values.
-              if (this._cardTransaction.SmartExtension != null)
+              if (this.CardTransaction != null && this.CardTransaction.SmartExtension != null)
               {
                 RCardTransactionSmartExtention _cardTransactionSmartExtention = new RCardTransactionSmartExtention(true);
                 _postRejectMessage.SmartExtension = (RCardTransactionSmartExtention)_cardTransactionSmartExtention.Clone();
