@@ -296,6 +296,7 @@ namespace QUARATOR.Card.DALDAVEL.Application.ViewModels
                     sbType.Append(Convert.ToInt16(item["NMBTP"]).ToString());
                 }
                 catch (FormatException) { }
+                catch (InvalidCastException) { }
                 if (sbId.Length > 0)
                 {
                     par = new RNamedNullableValueList();
