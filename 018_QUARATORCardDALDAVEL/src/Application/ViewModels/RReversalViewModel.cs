@@ -67,6 +67,8 @@ namespace QUARATOR.Card.DALDAVEL.Application.ViewModels
 				switch ((int)activityMy.ModeOfWork.Value)
 				{
 					case 1:
+						if (activityMy.S01MessageId != null && activityMy.S01MessageId.Value != null)
+							_idReversalTransactionId = activityMy.S01MessageId.Value.Value;
 						// In edit mode, an SCDE value below 2 locks the common fields.
 						this.SetEditMode(ReversalMessage.SCDE < 2 ? ViewModelEditMode.EditButLockCommon : ViewModelEditMode.Edit);
 						this.Title = "Редактирование сообщения отмены карточной транзакции";
