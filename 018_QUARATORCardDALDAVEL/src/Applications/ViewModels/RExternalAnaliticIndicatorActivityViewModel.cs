@@ -444,6 +444,11 @@ namespace QUARATOR.Card.DALDAVEL.Applications.ViewModels
         {
             // This runs after DoWork ends, whether or not DoWork threw, and always restores the
             // idle state.
+            if (e.Error != null)
+            {
+                this.ClonedType = null;
+                this.ShowErrors(e.Error);
+            }
             this.IsEnabled = true;
             this.ReadyStateName = "Готов";
         }
