@@ -351,8 +351,8 @@ namespace QUARATOR.CardFile.Applications.ViewModels
             catch (Exception excp)
             {
                 provider.Rollback();
-                // A failure is shown instead of thrown, and the phase still completes below.
-                ShowErrors(new RGeneralException(excp.StackTrace).ErrorCollection, "Ошибка сохранения акцепта");
+                // A failure is thrown, so the phase is not completed and the card-file sum is kept.
+                throw new RGeneralException("Ошибка сохранения акцепта", excp);
             }
             OnOkCommand();
           
