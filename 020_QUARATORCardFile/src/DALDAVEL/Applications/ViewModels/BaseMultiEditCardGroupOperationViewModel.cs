@@ -199,6 +199,11 @@ namespace QUARATOR.CardFile.DALDAVEL.Applications.ViewModels
             // Enabled back to true.
             StartGroupModeProcess = false;
             IsShowGroupMode = false;
+
+            if (e.Error != null)
+            {
+                ShowErrors(e.Error);
+            }
         }
 
         private void backgroundWorkerGroupMode_ProgressChanged(Object sender, ProgressChangedEventArgs e)
