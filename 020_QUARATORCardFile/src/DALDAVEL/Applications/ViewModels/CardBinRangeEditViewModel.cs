@@ -655,10 +655,12 @@ namespace QUARATOR.CardFile.DALDAVEL.Applications.ViewModels
                             }
                             else
                             {
-                                // Committing here leaves result false, because the assignment
-                                // after Commit in the try block was skipped. The caller therefore
-                                // still treats the save as unsuccessful.
+                                // The assignment after Commit in the try block was skipped, so
+                                // result is set here. The caller therefore treats the save as
+                                // successful.
                                 saveProvider.Commit();
+
+                                result = true;
                             }
                         }
                     }
