@@ -571,12 +571,12 @@ namespace QUARATOR.CardFile.DALDAVEL.Applications.ViewModels
         {
             if (_CBTobj != null)
             {
-                // Unsaved types are removed outright. Reselection uses First(), which throws if
-                // the list is now empty.
+                // Unsaved types are removed outright. Reselection takes the first item, or clears
+                // the selection if the list is now empty.
                 if (_CBTobj.New)
                 {
                     _CBTcoll.Remove(_CBTobj);
-                    CBTobj = CBTcoll.First();
+                    CBTobj = CBTcoll.FirstOrDefault();
                     this.RaisePropertyChanged(() => CBTcoll);
                     return;
                 }
