@@ -167,8 +167,9 @@ namespace QUARATOR.CardFile.DALDAVEL.Applications.ViewModels
                 }
             }
 
-            // The title is set even after a load error, and it reads VisibleCardNumber.
-            Title = "Подробная информация по карте " + this.VisibleCardNumber;
+            // The title is set only when a card is present, and it reads VisibleCardNumber.
+            if (Card != null)
+                Title = "Подробная информация по карте " + this.VisibleCardNumber;
         }
 
 
