@@ -316,6 +316,14 @@ namespace QUARATOR.CardFile.DALDAVEL.Applications.ViewModels
                             throw new RGeneralException(e.ErrorCollection);
                         }
                     }
+                    catch (Exception e)
+                    {
+                        if (saveProvider.IsTransactionActive)
+                        {
+                            saveProvider.Rollback();
+                        }
+                        throw new RGeneralException(e.ToString());
+                    }
                }
             }
             return isSaved;
