@@ -139,7 +139,7 @@ namespace QUARATOR.CardFile.DALDAVEL.Applications.ViewModels
             set
             {
 
-                this.selectedMultiCardGroup = value;
+                this.selectedMultiCardGroup = value ?? RCardGroupCollectionPull.EmptyCardGroup;
 
                 RaisePropertyChanged(() => this.SelectedMultiCardGroup);
 
