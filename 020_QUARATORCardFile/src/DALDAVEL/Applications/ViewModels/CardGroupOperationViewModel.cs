@@ -503,6 +503,7 @@ namespace QUARATOR.CardFile.DALDAVEL.Applications.ViewModels
             // Designs depend on the range, so the cached list is dropped and the current design is
             // looked up again by ID in the rebuilt list; a design that is no longer offered
             // becomes null.
+            cardDesignsSourceDocCash.Remove(SelectedDocument.ID);
             cardDesigns = null;
             if (SelectedDocument.ExtendedCardSourceDoc.CardBinRange != null && SelectedDocument.ExtendedCardSourceDoc.CardBinRange.IsPreparedCardRange == false)
             {
