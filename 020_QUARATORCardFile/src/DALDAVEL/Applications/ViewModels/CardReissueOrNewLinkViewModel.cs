@@ -472,7 +472,7 @@ namespace QUARATOR.CardFile.DALDAVEL.Applications.ViewModels
 				{
 					doc.ExtendedCardSourceDoc.CardBinRange = MultiCardBinRange != RCardDataRangeCollectionPull.EmptyCardRange ? MultiCardBinRange : null;
 					
-					if (!doc.ExtendedCardSourceDoc.CardBinRange.IsPreparedCardRange)
+					if (doc.ExtendedCardSourceDoc.CardBinRange != null && !doc.ExtendedCardSourceDoc.CardBinRange.IsPreparedCardRange)
 					{
 						doc.CardNumber = CardManager.GenerateCardNumber(doc.ExtendedCardSourceDoc.CardBinRange, doc.ExtendedCardSourceDoc.ReissueCard.Agree, doc.OperationDocumentID, this.ScriptState);
 					}
@@ -482,18 +482,27 @@ namespace QUARATOR.CardFile.DALDAVEL.Applications.ViewModels
 					}
 					// A fixed name stored for this doc takes precedence over the name computed
 					// from the client and range.
-					if (!doc.ExtendedCardSourceDoc.CardBinRange.IsPreparedCardRange && !noRecalculateClientEmbossName && doc.ExtendedCardSourceDoc.Client != null)
+					if (doc.ExtendedCardSourceDoc.CardBinRange != null && !doc.ExtendedCardSourceDoc.CardBinRange.IsPreparedCardRange && !noRecalculateClientEmbossName && doc.ExtendedCardSourceDoc.Client != null)
 					{
 						string fixName = GetFixClientEmbossingName(doc.ID);
 						doc.ExtendedCardSourceDoc.EmbossingClientName = string.IsNullOrEmpty(fixName) ? RCardBase.GetClientEmbossName(doc.ExtendedCardSourceDoc.Client, doc.ExtendedCardSourceDoc.CardBinRange) : fixName;
 					}
-					RecalculateDesigns(doc);
+					// The range's designs are recalculated; a doc with no range gets an empty design
+					// collection, as the range setter does.
+					if (doc.ExtendedCardSourceDoc.CardBinRange != null)
+					{
+						RecalculateDesigns(doc);
+					}
+					else
+					{
+						cardDesigns = new RCardDisingCollection();
+					}
 				}
 			}
 
 			// Prepared-range cards keep the design and dates read from the prepared card, so group
 			// design and date changes are not applied to them.
-			if (!doc.ExtendedCardSourceDoc.CardBinRange.IsPreparedCardRange)
+			if (doc.ExtendedCardSourceDoc.CardBinRange == null || !doc.ExtendedCardSourceDoc.CardBinRange.IsPreparedCardRange)
 			{
 				if (IsCheckedMultiCardDesign)
 				{
