@@ -204,7 +204,7 @@ namespace QUARATOR.CardFile.DALDAVEL.Applications.ViewModels
                 // removed.
                 if (!activity.ClientEmbossingNameByAgreeOwner.IsNull)
                 {
-                    if (activity.ClientEmbossingNameByAgreeOwner.Value.Value && Client.ID == AgreeOwner.ID)
+                    if (activity.ClientEmbossingNameByAgreeOwner.Value.Value && Client != null && Client.ID == AgreeOwner.ID)
                     {
                         SetFixClientEmbossingName(SelectedDocument.ID, SelectedDocument.ExtendedCardSourceDoc.ReissueCard.CardholdEmbossName);
                     }
@@ -223,7 +223,7 @@ namespace QUARATOR.CardFile.DALDAVEL.Applications.ViewModels
                 // documents.
                 cardOwnerDocuments = null;
                 this.RaisePropertyChanged(() => CardOwnerDocuments);
-                if (CardOwnerDocuments.Count > 0)
+                if (CardOwnerDocuments != null && CardOwnerDocuments.Count > 0)
                     IdentDocType = CardOwnerDocuments[0];
                 else
                     IdentDocType = null;
