@@ -529,8 +529,8 @@ namespace QUARATOR.CardFile.DALDAVEL.Applications.ViewModels
     /// </summary>
     public IDepartment CreationDepartment
     {
-      // Null is never returned; RDepartment.Empty stands in, so the null checks on
-      // CreationDepartment in CheckParam and CreateCards never fire through this getter.
+      // Null is never returned; RDepartment.Empty stands in, so CheckParam and CreateCards test
+      // the field for a missing department.
       get
       {
         if (creationDepartment != null)
@@ -811,7 +811,7 @@ namespace QUARATOR.CardFile.DALDAVEL.Applications.ViewModels
             
             // With NOPERS_CARD_OWID set to Forbidden, a missing creation department stops the save
             // inside the transaction; the Warning level is only shown by CheckParam.
-            if (CreationDepartment == null)
+            if (creationDepartment == null)
             {
               RFunctionalityErrorLevel level = RFunctionalityErrorLevelCollectionPull.Get(
                 RFunctionalityTypes.OtherSettings, "NOPERS_CARD_OWID");
@@ -986,7 +986,7 @@ namespace QUARATOR.CardFile.DALDAVEL.Applications.ViewModels
       }
       // At the Warning level a missing creation department is shown as a field error without
       // blocking the save; Forbidden is enforced in CreateCards.
-      if (CreationDepartment == null)
+      if (creationDepartment == null)
       {
         // определение уровня вывода сообщения о необходимости указания стоков
         RFunctionalityErrorLevel level = RFunctionalityErrorLevelCollectionPull.Get(
