@@ -155,15 +155,14 @@ namespace QUARATOR.CardFile.DALDAVEL.Applications.ViewModels
 
             // A card that is still valid counts from today: with DaysBeforeDelete = 30 and today
             // 10 March, the result is 9 April.
-            if (card.ExpiryDate > today)
+            if (!card.ExpiryDate.HasValue || card.ExpiryDate > today)
             {
                 ret =  today.AddDays((int)card.CardDateRange.DaysBeforeDelete);
             }
             else
             {
                 // An expired card counts from the day after expiry: an expiry of 31 January with
-                // 30 days gives 1 March. If ExpiryDate is null the comparison above is false and
-                // this branch is taken.
+                // 30 days gives 1 March. A card without ExpiryDate counts from today above.
                 ret = card.ExpiryDate.Value.AddDays((int)card.CardDateRange.DaysBeforeDelete+1);
             }
             return ret;
