@@ -177,7 +177,7 @@ namespace QUARATOR.Business.Client
         {
             get
             {
-                if (nTSEX != 1)
+                if (TSEX != 1)
                     return "Женский";                
                 else 
                     return "Мужской";
@@ -187,7 +187,7 @@ namespace QUARATOR.Business.Client
         {
             get
             {
-                if (nTSEX != 1) //1 - Мужской пол
+                if (TSEX != 1) //1 - Мужской пол
                     return false;
                 else
                     return true;
@@ -200,7 +200,7 @@ namespace QUARATOR.Business.Client
                 // This is true only for 0, while SEX treats every value other than 1 as female. A
                 // value such as 2 therefore shows "Женский" but gives false for both isMan and
                 // isWoman.
-                if (nTSEX != 0)
+                if (TSEX != 0)
                     return false;
                 else
                     return true;
