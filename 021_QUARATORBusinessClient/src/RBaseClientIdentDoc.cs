@@ -402,7 +402,7 @@ namespace QUARATOR.Business.Client
 				// series "12 34", number "567890" and nothing else gives "<type name>, серия 12
 				// 34, № 567890".
 				StringBuilder stbInfo = new StringBuilder(100);
-				stbInfo.Append(Type.Name);
+				stbInfo.Append(Type != null ? Type.Name : string.Empty);
 				if (!string.IsNullOrEmpty(Series))
 				{
 					stbInfo.Append(", серия ");
