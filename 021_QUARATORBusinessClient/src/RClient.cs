@@ -139,12 +139,12 @@ namespace QUARATOR.Business.Client
                 // A document created here gets the handler that adds or removes it on Number
                 // changes. A document already in IdentDocs gets only the shared handler. The cache
                 // is never reset here, so a different SNILS document can replace it only through
-                // IdentDocs_CollectionChanged.
+                // IdentDocs_CollectionChanged or after the cached one is marked deleted.
                 if (m_SnilsDocument == null)
                 {
                     // ищем документ клиента на СНИЛС
                     RClientIdentDoc objDoc =
-                        IdentDocs.Where(doc => doc.Type.ID == 14 && doc.IsActive)
+                        IdentDocs.Where(doc => doc.Type.ID == 14 && doc.IsActive && !doc.Deleted)
                             .FirstOrDefault();
                     // если документа нет - создаем
                     if (objDoc == null)
@@ -157,6 +157,7 @@ namespace QUARATOR.Business.Client
                     else
                     {
                         m_SnilsDocument = objDoc as RSnilsIdentDoc;
+                        m_SnilsDocument.PropertyChanged -= IdentDoc_PropertyChanged;
                         m_SnilsDocument.PropertyChanged += IdentDoc_PropertyChanged;
                     }
                 }
@@ -335,6 +336,11 @@ namespace QUARATOR.Business.Client
                     // Deleting any SNILS document clears the number on the cached one. If the
                     // cached one is new, its handler then removes it from IdentDocs.
                     SnilsDocument.Number = string.Empty;
+                    if (objDoc == m_SnilsDocument)
+                    {
+                        m_SnilsDocument.PropertyChanged -= m_SnilsDocument_PropertyChanged;
+                        m_SnilsDocument = null;
+                    }
                 }
                 // сбрасываем фильтрованные вьюхи
                 objActiveIdentDocList = null;
