@@ -239,9 +239,10 @@ namespace QUARATOR.Business.Client {
         return sSerialValidationRegex;
       }
       set {
-        // The compiled Regex in objSerialValidationRegexExpression is not cleared here, so after a
-        // change it keeps matching the pattern it was first built from.
+        // The compiled Regex in objSerialValidationRegexExpression is cleared here, so after a
+        // change it is rebuilt from the new pattern on next use.
         sSerialValidationRegex = value;
+        objSerialValidationRegexExpression = null;
         RaisePropertyChanged(()=>SerialValidationRegex);
       }
     }
@@ -270,8 +271,9 @@ namespace QUARATOR.Business.Client {
         return sNumberValidationRegex;
       }
       set {
-        // The cached objNumberValidationRegexExpression is not rebuilt when this value changes.
+        // The cached objNumberValidationRegexExpression is rebuilt when this value changes.
         sNumberValidationRegex = value;
+        objNumberValidationRegexExpression = null;
         RaisePropertyChanged(() => NumberValidationRegex);
       }
     }
