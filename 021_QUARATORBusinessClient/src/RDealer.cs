@@ -157,8 +157,8 @@ public class RDealer : RBailiffClient
 				break;
 
 			case "NAMF":
-				// A null value throws here before the blank-name check runs.
-				string nameF = propValue.ToString();
+				// A null value is treated as a blank name.
+				string nameF = Convert.ToString(propValue);
 				if (String.IsNullOrEmpty(nameF) || String.IsNullOrWhiteSpace(nameF))
 				{
 					Result.Add(new RError("TEXT", "Необходимо задать фамилию дилера."));
@@ -166,7 +166,7 @@ public class RDealer : RBailiffClient
 				break;
 
 			case "NAMI":
-				string nameI = propValue.ToString();
+				string nameI = Convert.ToString(propValue);
 				if (String.IsNullOrEmpty(nameI) || String.IsNullOrWhiteSpace(nameI))
 				{
 					Result.Add(new RError("TEXT", "Необходимо задать имя дилера."));
