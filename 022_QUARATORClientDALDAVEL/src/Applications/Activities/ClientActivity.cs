@@ -147,6 +147,9 @@ namespace QUARATOR.Client.DALDAVEL.Applications.Activities
             // so OnStarting still calls base.
             try
             {
+                if (this.WorkingModePhaseProperty.IsNull)
+                    throw new RGeneralException("Параметр этапа РежимРаботы не задан");
+
                 //нет связанных документов
                 if (WorkingMode != ViewModelEditMode.Create && ScriptState.OperationDocuments.Count == 0)
                 {
@@ -173,11 +176,6 @@ namespace QUARATOR.Client.DALDAVEL.Applications.Activities
                     if(ScriptState.OperationDocuments.Count > 1) //выбраны больше одного документа для работы на данном этапе
                         throw new RGeneralException("OPERDOC004", ScriptState.OPID.ToString());
 
-
-                // Checked after the id branch, so a missing mode there has already been cast
-                // through WorkingMode above.
-                if (this.WorkingModePhaseProperty.IsNull)
-                    throw new RGeneralException("Параметр этапа РежимРаботы не задан");
 
                 //если работаем с документом
                 if (WorkingMode != ViewModelEditMode.Create && ScriptState.OperationDocuments.Count == 1)
