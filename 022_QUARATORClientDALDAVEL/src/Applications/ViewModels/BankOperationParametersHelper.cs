@@ -75,9 +75,6 @@ namespace QUARATOR.Client.DALDAVEL.Applications.ViewModels
                     if (!pr_getselectedRowColumnValue<string>(param[1], out string strParam))
                         return false;
                     parametersList.Add(new RNamedNullableValue(param[0], new StringWrapper(strParam)));
-                    // This break leaves the loop, so pairs after the first one whose name is not
-                    // an operation parameter are never read, and the method still returns true.
-                    break;
                 }
             }
 
