@@ -353,7 +353,7 @@ namespace QUARATOR.Client.DALDAVEL.Applications.ViewModels
 
         private bool CanDeleteDocument()
         {
-            return true;
+            return !IsReadOnly;
         }
 
         /// <summary>
