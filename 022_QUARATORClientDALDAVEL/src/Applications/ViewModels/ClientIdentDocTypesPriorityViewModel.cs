@@ -116,6 +116,7 @@ namespace QUARATOR.Client.DALDAVEL.Applications.ViewModels
             {
                 using (IRSaveProvider saveProvider = REnvironment.Current.SaveProviderPool.GetProvider())
                 {
+                    Action restore = null;
                     try
                     {
                         saveProvider.BeginTransaction(this.ScriptState);
@@ -126,6 +127,9 @@ namespace QUARATOR.Client.DALDAVEL.Applications.ViewModels
                         {
                             if (ident.IdentDocType.Priority != ident.WorkPriority)
                             {
+                                RClientIdentDocTypeWorking changed = ident;
+                                var oldPriority = changed.IdentDocType.Priority;
+                                restore += () => changed.IdentDocType.Priority = oldPriority;
                                 ident.IdentDocType.Priority = ident.WorkPriority;
                                 ident.IdentDocType.Save(saveProvider);
                             }
@@ -137,11 +141,13 @@ namespace QUARATOR.Client.DALDAVEL.Applications.ViewModels
                     catch (RGeneralException err)
                     {
                         saveProvider.Rollback();
+                        if (restore != null) restore();
                         this.ShowErrors(err.ErrorCollection);
                     }
                     catch (Exception err)
                     {
                         saveProvider.Rollback();
+                        if (restore != null) restore();
                         this.ShowErrors(new RGeneralException(err.ToString()).ErrorCollection);
                     }
                 }
@@ -161,10 +167,10 @@ namespace QUARATOR.Client.DALDAVEL.Applications.ViewModels
         private void UpPriority()
         {
             int index = identDocTypeList.IndexOf(identDocType);
-            // Items above the pair are renumbered 1..n by position, so gaps or nulls in stored
+            // All items are renumbered 1..n by position, so gaps or nulls in stored
             // priorities are closed. Moving index 3 up: items 0 and 1 get 1 and 2, item 2 gets 4,
             // item 3 gets 3.
-            for (int cnt = 0; cnt < index - 1; cnt++)
+            for (int cnt = 0; cnt < identDocTypeList.Count; cnt++)
             {
                 identDocTypeList[cnt].WorkPriority = cnt + 1;
             }
@@ -185,8 +191,8 @@ namespace QUARATOR.Client.DALDAVEL.Applications.ViewModels
         {
             int index = identDocTypeList.IndexOf(identDocType);
             // Moving index 2 down: items 0 and 1 get 1 and 2, item 2 gets 4, item 3 gets 3. Items
-            // below the pair keep their priorities.
-            for (int cnt = 0; cnt < index; cnt++)
+            // below the pair are renumbered by position too.
+            for (int cnt = 0; cnt < identDocTypeList.Count; cnt++)
             {
                 identDocTypeList[cnt].WorkPriority = cnt + 1;
             }
