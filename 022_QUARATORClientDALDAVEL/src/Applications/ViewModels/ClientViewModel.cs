@@ -1254,6 +1254,7 @@ namespace QUARATOR.Client.DALDAVEL.Applications.ViewModels
 				else
 				{
 					m_bNeedToSaveClientStoplistInfo = false;
+					IsLongAction = false;
 				}
 
 				// The activity is dropped, so the next access resolves a fresh instance.
@@ -1277,8 +1278,9 @@ namespace QUARATOR.Client.DALDAVEL.Applications.ViewModels
                 else
                 {
                     // If the user cancels, no document type change is saved. The long-action
-                    // indicator is not reset on this path.
+                    // indicator is cleared on this path.
                     m_bNeedToSaveActiveDocumentChange = false;
+                    IsLongAction = false;
                 }
 
                 ClientObjectsDocumentTypeChangeActivity = null;
