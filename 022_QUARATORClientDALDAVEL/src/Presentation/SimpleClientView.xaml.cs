@@ -120,8 +120,10 @@ namespace QUARATOR.Client.DALDAVEL.Presentation
             // and each property bound to client data is raised again. Contacts has no cache and
             // only needs the event.
             view.documents = null;
+            view.selectedDocument = null;
             view.RaisePropertyChanged("SelectedDocument");
             view.addresses = null;
+            view.selectedAddress = null;
             view.RaisePropertyChanged("Addresses");
             view.RaisePropertyChanged("SelectedAddress");
             view.RaisePropertyChanged("NotUsedAddressTypeCollection");
@@ -442,6 +444,7 @@ namespace QUARATOR.Client.DALDAVEL.Presentation
                         // ClientSelectedDocument back.
                         view.internalDocumentsetter = true;
                         view.SelectedDocument = view.Documents[index];
+                        view.internalDocumentsetter = false;
                     }
                     else
                     {
@@ -546,6 +549,8 @@ namespace QUARATOR.Client.DALDAVEL.Presentation
         private void confirmNewAddress_Click(object sender, RoutedEventArgs e)
         {
             this.newAddressPopup.IsOpen = false;
+            if (this.Client == null)
+                return;
             var address = new RAddress();
             address.Create(new RObject(this.Client == null ? 0 : this.Client.ID, this.Client.TypeID, String.Empty), (RAddressType)this.newAddressType.SelectedItem);
             //Этот метод убран из конструктора, чтобы не делал запрос лишний
