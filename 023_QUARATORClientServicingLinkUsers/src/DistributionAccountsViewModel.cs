@@ -290,13 +290,13 @@ namespace QUARATOR.ClientServicing.LinkUsersOfAccounts {
             // In "new only" mode every selected user prints their unprinted acts, whatever
             // accounts are selected. In the other mode the selected accounts are printed for each
             // user, and only when at least one account is selected.
-            if (this.IsNewPrint) {
+            if (this.IsNewPrint && this.SelectedUser2Collection != null) {
                 foreach (RUser2 u in this.SelectedUser2Collection) {
                     Print(u, true, false, ref countdoc); 
                 }
             }
             else {
-                if (this.SelectedUserAccountCollection != null && this.SelectedUserAccountCollection.Count > 0) {
+                if (this.SelectedUser2Collection != null && this.SelectedUserAccountCollection != null && this.SelectedUserAccountCollection.Count > 0) {
                     foreach (RUser2 u in this.SelectedUser2Collection) {
                         Print(u, false, false, ref countdoc);
                     }                    
@@ -435,8 +435,9 @@ namespace QUARATOR.ClientServicing.LinkUsersOfAccounts {
             // the same.
             if (IsPrint) {
                 user.RaisePropertyChangeThisClass();
-                // These values are appended to a list that is created once and reused, so every
-                // further print adds another set of the same names to it.
+                // A fresh list is created for each print, so only this print's values follow the
+                // report name.
+                this.NamedNullableValueList = null;
                 this.NamedNullableValueList.Add(new RNamedNullableValue("ParametersString", new StringWrapper(paramstr))); 
                 this.NamedNullableValueList.Add(new RNamedNullableValue("ReportDir", new StringWrapper(IsPreview ? "Screen" : "Printer")));
                 this.NamedNullableValueList.Add(new RNamedNullableValue("ShowFilter", new StringWrapper("NotShow")));
