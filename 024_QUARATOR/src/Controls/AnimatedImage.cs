@@ -199,7 +199,7 @@ namespace QUARATOR.Controls
                     m_Decoder = BitmapDecoder.Create(_uri, BitmapCreateOptions.PreservePixelFormat,
                           BitmapCacheOption.Default);
 
-                    // The canvas takes the size and DPI of the first frame. Later frames are drawn
+                    // The canvas takes the pixel size of the first frame at 96 DPI. Later frames are drawn
                     // into it and are offset only when alignment is not Left or Top.
                     if (m_Decoder.Frames.Count > 0)
                     {
@@ -209,7 +209,7 @@ namespace QUARATOR.Controls
                         //Создаем холст для отображения графики с размерами первого фрэйма и 
                         //параметрами графики по умолчанию
                         m_RenderBitmap = new RenderTargetBitmap(current.PixelWidth,
-                              current.PixelHeight, (int)current.DpiX, (int)current.DpiY,
+                              current.PixelHeight, 96, 96,
                               PixelFormats.Default);
 
                         //Устанавливаем ссылку на кадры анимации
@@ -256,7 +256,7 @@ namespace QUARATOR.Controls
                     m_Decoder = BitmapDecoder.Create(_memorystream, BitmapCreateOptions.PreservePixelFormat,
                           BitmapCacheOption.Default);
 
-                    // Unlike the Uri path, the canvas here is fixed at 96 DPI, so the canvas size
+                    // As in the Uri path, the canvas is fixed at 96 DPI, so the canvas size
                     // in device units equals the first frame's pixel size.
                     if (m_Decoder.Frames.Count > 0)
                     {
