@@ -176,13 +176,13 @@ namespace QUARATOR.Controls
         }
         private DateTime m_HelperStartTime;
         /// <summary>
-        /// The root visual must be an RContentControl or this throws; without a phase view model
+        /// Without an RContentControl root visual or a phase view model
         /// the default help file opens.
         /// </summary>
         private void OnHelp()
         {
-            RContentControl rcc = Source.RootVisual as RContentControl;
-            QUARATOR.ViewModel.OperationEngine.IPhaseViewModel pvm = rcc.DataContext as QUARATOR.ViewModel.OperationEngine.IPhaseViewModel;
+            RContentControl rcc = Source?.RootVisual as RContentControl;
+            QUARATOR.ViewModel.OperationEngine.IPhaseViewModel pvm = rcc?.DataContext as QUARATOR.ViewModel.OperationEngine.IPhaseViewModel;
             Process helperProcess = CreateHelperProcess();
             string Arguments = "defaulthelp.chm";
             if (pvm != null)
@@ -238,8 +238,9 @@ namespace QUARATOR.Controls
         protected override void OnGotFocus(EventArgs e)
         {
                 base.OnGotFocus(e);
-                // Child must be set; with no child this throws on focus.
-                Child.Focus();
+                // With no child, focus stays on this control.
+                if (Child != null)
+                    Child.Focus();
         }
         #region Hwnd source hook
         private IntPtr HwndSourceHook(IntPtr hwnd, int msg, IntPtr wParam, IntPtr lParam, ref bool handled)
