@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Collections.Specialized;
 using System.Reflection;
 using System.Windows;
 using System.Windows.Controls;
@@ -25,6 +26,10 @@ namespace QUARATOR.Controls
         /// otherwise write SelectedValues back again.
         /// </summary>
         private bool m_DisablePropertyProcessing;
+        /// <summary>
+        /// Values that could not all be matched to items yet; applied again when the items change.
+        /// </summary>
+        private IList m_PendingValues;
 
         static ListBoxEx()
         {
@@ -169,7 +174,7 @@ namespace QUARATOR.Controls
                                 else
                                 {
                                     // A value with no matching item (e.g. items not yet loaded)
-                                    // stops the loop and schedules a retry.
+                                    // stops the loop; the values are retried when the items change.
                                     flag = true;
                                     break;
                                 }
@@ -186,12 +191,22 @@ namespace QUARATOR.Controls
                     this.m_DisablePropertyProcessing = false;
                 }
             }
-            if (flag)
+            // Keeps the list for a retry at Background priority once the items change.
+            this.m_PendingValues = flag ? newItems : null;
+        }
+
+        protected override void OnItemsChanged(NotifyCollectionChangedEventArgs e)
+        {
+            base.OnItemsChanged(e);
+            if (this.m_PendingValues != null)
             {
-                // Retries at Background priority with the same list; this repeats for as long as
-                // some value never finds an item.
-                this.Dispatcher.BeginInvoke(new ListBoxEx.SetSelectedItemsHandler(this.SetSelectedValues),
-                    DispatcherPriority.Background, new object[] { newItems });
+                this.Dispatcher.BeginInvoke(DispatcherPriority.Background, new Action(() =>
+                {
+                    if (this.m_PendingValues != null)
+                    {
+                        this.SetSelectedValues(this.m_PendingValues);
+                    }
+                }));
             }
         }
     }
