@@ -214,7 +214,7 @@ namespace QUARATOR.Controls
             ctrl.ReportBind = e.NewValue as string;
             if (ctrl.ReportBind != null)
             {
-                ctrl.ReportBindStuct = ctrl.GetParamStruct(ctrl.ReportBind);
+                ctrl.ReportBindStuct = ctrl.GetParamStruct(ctrl.ReportBind) ?? new List<KeyValuePair<string, string>>();
             }
         }
 
