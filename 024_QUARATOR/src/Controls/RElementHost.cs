@@ -94,15 +94,18 @@ namespace QUARATOR.Controls
         {
             if (Source != null)
             {
-                // The hook is removed before Dispose; after this the element must be set again to
-                // show on a recreated handle.
+                // The hook is removed before Dispose; the element is kept while the handle is
+                // being recreated so the new source shows it again.
                 Source.RemoveHook(HwndSourceHook);
 
                 Source.Dispose();
 
                 Source = null;
             }
-            m_RootVisual = null;
+            if (!RecreatingHandle)
+            {
+                m_RootVisual = null;
+            }
             base.OnHandleDestroyed(e);
         }
         private void CreateHwndSource()
