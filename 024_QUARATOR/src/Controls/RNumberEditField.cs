@@ -15,7 +15,7 @@ namespace QUARATOR.Controls
         }
         /// <summary>
         /// Returns null for empty text or text that decimal.TryParse rejects under the current
-        /// culture, so the null case covers both.
+        /// culture, also after swapping dots for commas, so the null case covers both.
         /// </summary>
         private decimal? GetValue()
         {
@@ -24,6 +24,10 @@ namespace QUARATOR.Controls
             {
                 decimal val;
                 bool ok = decimal.TryParse(this.Text, out val);
+                if (!ok)
+                {
+                    ok = decimal.TryParse(this.Text.Replace('.', ','), out val);
+                }
                 if (ok)
                 {
                     res = val;
