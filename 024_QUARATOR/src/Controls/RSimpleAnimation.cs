@@ -99,6 +99,9 @@ namespace QUARATOR.Controls
                 // assignments do not leak handles.
                 if (module != IntPtr.Zero)
                 {
+                    // ACM_OPEN with a null resource closes the current clip before its module goes away.
+                    Message closeMsg = Message.Create(nw.Handle, 0x464, IntPtr.Zero, IntPtr.Zero);
+                    nw.DefWndProc(ref closeMsg);
                     NativeMethods.FreeLibrary(module);
                     module = IntPtr.Zero;
                 }
