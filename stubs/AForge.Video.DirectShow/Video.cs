@@ -59,6 +59,11 @@ namespace AForge.Video.DirectShow
             IsRunning = false;
         }
 
+        public void SignalToStop()
+        {
+            IsRunning = false;
+        }
+
         public void DisplayPropertyPage(IntPtr parentWindow)
         {
         }

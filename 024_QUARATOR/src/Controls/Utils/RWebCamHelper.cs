@@ -61,16 +61,16 @@ namespace QUARATOR.Controls.Utils
         static SetImageBytesFromWebCamDelegate SetWebCamByteDelegate;
         public delegate void SetImageBytesFromWebCamDelegate(byte[] imageBytes);
         /// <summary>
-        /// The callback is stored before the busy check, so a refused call still replaces the
-        /// callback of the running capture.
+        /// The callback is stored only when a capture starts, so a refused call leaves the
+        /// callback of the running capture in place.
         /// </summary>
         public static bool StartWebCamActivity(SetImageBytesFromWebCamDelegate setResult)
         {
-            SetWebCamByteDelegate = setResult;
             bool Out=false;
 
             if (CanStartWebCamActivity())
             {
+                SetWebCamByteDelegate = setResult;
                 var args = new ActivityParameters();
                 lock (lockObject)
                 {
@@ -204,7 +204,7 @@ namespace QUARATOR.Controls.Utils
                 stopFlag = true;
                 if (FinalVideo.IsRunning)
                 {
-                    Stop();
+                    FinalVideo.SignalToStop();
                 }
                 FinalVideo = null;
             }
