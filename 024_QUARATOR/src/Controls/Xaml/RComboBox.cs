@@ -178,8 +178,10 @@ namespace QUARATOR.Controls.Xaml
             {
                 // get edit text box of the combo box
                 _EditableTextBox = _GetEditableTextBox();
+                EditableTextBox = _EditableTextBox;
                 if (_EditableTextBox != null)
                 {
+                    _EditableTextBox.TextChanged += textBox_TextChanged;
                     _EditableTextBox.PreviewTextInput += _EditableTextBox_PreviewTextInput;
                     _EditableTextBox.PreviewKeyDown += txtSearchBox_PreviewKeyDown;
                 }
@@ -414,6 +416,13 @@ namespace QUARATOR.Controls.Xaml
 
 
             base.OnItemsSourceChanged(oldValue, newValue);
+
+            if (_textSearchFilter != null)
+            {
+                _textSearchFilter.IsFiltered = false;
+                _textSearchFilter = null;
+                _ChangedFilterState(FilterTextBoxState);
+            }
 
             // Проверка для автовозможностей комбобокса
             // Если, - список не пуст
