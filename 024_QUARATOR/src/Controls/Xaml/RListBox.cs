@@ -344,9 +344,11 @@ namespace QUARATOR.Controls.Xaml {
                             this.SelectedValue = SelectedValues[0];
                         else
                                     if (SelectedValues.Count > 1)
-
+                            {
+                                synchroniz = false;
                             throw new Exception("Элементу RListBox в режиме " +
                                 "SelectionMode.Single нельзя присваивать больше одного выделенного значения");
+                            }
                     }
 
                 }
