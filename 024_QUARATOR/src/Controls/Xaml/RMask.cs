@@ -163,7 +163,7 @@ namespace QUARATOR.Controls.Xaml
 
         private void Pasting(object sender, DataObjectPastingEventArgs e)
         {
-            RMaskedTextBox tb = sender as RMaskedTextBox;
+            TextBox tb = sender as TextBox;
 
             if (e.DataObject.GetDataPresent(typeof(System.String)))
             {
@@ -197,7 +197,7 @@ namespace QUARATOR.Controls.Xaml
 
         private void Copying(object sender, DataObjectCopyingEventArgs e)
         {
-            RMaskedTextBox tb = sender as RMaskedTextBox;
+            TextBox tb = sender as TextBox;
 
             if (e.DataObject.GetDataPresent(DataFormats.Text))
             {
