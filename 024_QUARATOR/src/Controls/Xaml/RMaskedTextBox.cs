@@ -130,7 +130,7 @@ namespace QUARATOR.Controls.Xaml
                                 break;
                             fractPart++;
                         }
-                        rMaskedTextBox.FractionPart = fractPart;
+                        rMaskedTextBox.FractionPart = mask.IndexOf('.') < 0 ? 0 : fractPart;
                     }
                 }
                 rMaskedTextBox._isMaskChanged = true;
@@ -292,7 +292,9 @@ namespace QUARATOR.Controls.Xaml
             if (e.NewValue.HasValue)
             {
                 string format = "{0:" + Mask + "}";
-                val = string.Format(format, e.NewValue.Value).Replace(',', '.').Replace(" ", "");
+                var numberFormat = (NumberFormatInfo)CultureInfo.CurrentCulture.NumberFormat.Clone();
+                numberFormat.NumberGroupSeparator = " ";
+                val = string.Format(numberFormat, format, e.NewValue.Value).Replace(',', '.').Replace(" ", "");
             }
             bool ischanget = _isValueChanged;
             _isValueChanged = false;
