@@ -105,7 +105,7 @@ namespace QUARATOR.Controls.Xaml
 
         public static readonly DependencyProperty TextBoxBorderThicknessProperty =
         DependencyProperty.Register("TextBoxBorderThickness", typeof(Thickness), typeof(RNamedTextBox),
-         new UIPropertyMetadata(null));
+         new UIPropertyMetadata(default(Thickness)));
         public Thickness TextBoxBorderThickness
         {
             get { return (Thickness)GetValue(TextBoxBorderThicknessProperty); }
