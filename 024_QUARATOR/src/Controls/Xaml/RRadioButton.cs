@@ -51,7 +51,7 @@ namespace QUARATOR.Controls.Xaml
                                 // call a no-op until it is reset.
                                 _needOnContentChanged = false;
                                 v = s;
-                                Content = v;
+                                SetCurrentValue(ContentProperty, v);
                                 _needOnContentChanged = true;
                             }
                         }
