@@ -393,7 +393,7 @@ namespace QUARATOR.Controls.Xaml
                 {
                     IsCorrect = true;
                     // Value follows Text only for accepted input; rejected input empties Value
-                    // unless EnableIncorrectInput lets the wrong text through.
+                    // unless EnableIncorrectInput lets the wrong text through or the restored text passes.
                     Value = Text;
                 }
                 else
@@ -405,8 +405,9 @@ namespace QUARATOR.Controls.Xaml
                     }
                     else
                     {
-                        IsCorrect = false;
-                        Value = String.Empty;
+                        bool restoredOk = ((CheckEmptyValueByRegexp == false) && String.IsNullOrEmpty(Text)) || RegExTestString(Text);
+                        IsCorrect = restoredOk;
+                        Value = restoredOk ? Text : String.Empty;
                     }
                 }
 
