@@ -170,6 +170,12 @@ namespace QUARATOR.View.Core
 					return;
 				}
 
+				if (_isConnected)
+				{
+					DisconnectHandler();
+					_isConnected = false;
+				}
+
 				_object = value;
 				ParameterChanged();
 			}
