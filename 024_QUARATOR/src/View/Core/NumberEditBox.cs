@@ -358,7 +358,9 @@ namespace QUARATOR.View.Core
                         result = Int32.TryParse(text, out numInt);
                         if (result)
                         {
-                            if (numInt < MinValue) result = false;
+                            // A non-negative number below MinValue can still reach the range as
+                            // more digits are typed, so only a negative one is rejected here.
+                            if (numInt < MinValue && numInt < 0) result = false;
                             if (numInt > MaxValue) result = false;
                         }
                         else
@@ -377,7 +379,9 @@ namespace QUARATOR.View.Core
                         result = double.TryParse(text, out num);
                         if (result)
                         {
-                            if (num < MinValue) result = false;
+                            // As for an integer, only a negative number below MinValue is
+                            // rejected while typing.
+                            if (num < MinValue && num < 0) result = false;
                             if (num > MaxValue) result = false;
                             if (result)
                             {
