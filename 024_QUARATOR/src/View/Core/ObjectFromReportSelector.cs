@@ -149,7 +149,7 @@ namespace QUARATOR.View.Core
                 }
                 else
                 {
-                    return false;
+                    return _report != null;
                 }
             }
         }
