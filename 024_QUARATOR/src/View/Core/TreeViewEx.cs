@@ -160,11 +160,9 @@ namespace QUARATOR.View.Core
                 while (stack.Count > 0 && containerX != null)
                 {
                     node = stack.Pop();
+                    containerX.IsExpanded = true;
+                    containerX.UpdateLayout();
                     containerX = containerX.GetContainerFromItemNew(node) as TreeViewItemEx;
-                    if (containerX != null)
-                    {
-                        bool _ = containerX.IsExpanded;
-                    }
                 }
             }
 
