@@ -178,11 +178,23 @@ namespace QUARATOR.View.Core
 
                 if (containerX == null && !flag)
                 {
-                    bool _ = this.IsExpanded;
+                    CollapseSubtree(this);
                 }
             }
 
             return containerX;
+        }
+
+        private static void CollapseSubtree(TreeViewItem item)
+        {
+            for (int i = 0; i < item.Items.Count; i++)
+            {
+                if (item.ItemContainerGenerator.ContainerFromIndex(i) is TreeViewItem child)
+                {
+                    CollapseSubtree(child);
+                }
+            }
+            item.IsExpanded = false;
         }
 
         internal TreeViewItem GetContainerFromItemNew(object obj)
@@ -294,9 +306,8 @@ namespace QUARATOR.View.Core
         {
             get
             {
-                // Each TreeViewItemEx ancestor adds its own Level, so values grow faster than
-                // depth. Items directly under the tree are 1, then 2, 4 and 8 for depths two to
-                // four.
+                // Each TreeViewItemEx ancestor adds one. Items directly under the tree are 1,
+                // then 2, 3 and 4 for depths two to four.
                 int level = 1;
 
                 var parentItemsControl = (ParentItemsControl);
@@ -305,7 +316,7 @@ namespace QUARATOR.View.Core
                 {
                     if (parentItemsControl is TreeViewItemEx parent)
                     {
-                        level += parent.Level;
+                        level += 1;
                     }
                     parentItemsControl = ItemsControl.ItemsControlFromItemContainer(parentItemsControl);
                 }
