@@ -253,7 +253,7 @@ namespace QUARATOR.View.Core
                 System.Windows.Size measureSize = new System.Windows.Size(double.PositiveInfinity, double.PositiveInfinity);
 
                 if (!maxSize.IsEmpty)
-                    measureSize = new System.Windows.Size(maxSize.Width, maxSize.Height);
+                    measureSize = new System.Windows.Size(maxSize.Width > 0 ? controlContent.MaxWidth : double.PositiveInfinity, maxSize.Height > 0 ? controlContent.MaxHeight : double.PositiveInfinity);
 
 
                 controlContent.Measure(measureSize);
