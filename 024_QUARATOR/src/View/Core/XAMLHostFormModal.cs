@@ -115,8 +115,9 @@ namespace QUARATOR.View.Core
                 if (!maxWindowSize.IsEmpty)
                 {
                     // IsEmpty is true only when both dimensions are 0, so a single set maximum
-                    // dimension is enough to replace the unbounded constraint.
-                    constraintSize = new System.Windows.Size(maxWindowSize.Width, maxWindowSize.Height);
+                    // dimension replaces the unbounded constraint in that dimension only, in
+                    // device-independent units as Measure takes them.
+                    constraintSize = new System.Windows.Size(maxWindowSize.Width > 0 ? frameworkElement.MaxWidth : double.PositiveInfinity, maxWindowSize.Height > 0 ? frameworkElement.MaxHeight : double.PositiveInfinity);
                 }
 
                 // Measure has to run before DesiredSize is read below and before Width and Height
