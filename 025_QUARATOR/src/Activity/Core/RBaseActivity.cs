@@ -243,10 +243,9 @@ namespace QUARATOR.Activity.Core
 								bool bSetProperty = true;
 
 								Type propertyType = info.PropertyType;
-								// A parameter whose Value is null throws NullReferenceException
-								// here, which the catch below turns into a rollback to the old
-								// state.
-								Type valueType = pValue.Value.GetType();
+								// A parameter whose Value is null has no value type here and is
+								// passed to SetValue as is below.
+								Type valueType = pValue.Value?.GetType();
 
 								// Assignable values are set directly; otherwise an ObjectWrapper
 								// or StringWrapper is unwrapped and its inner value used if that
