@@ -399,7 +399,7 @@ namespace QUARATOR.AddInfo
         {
             get
             {
-                if (_prop != null && !_prop.CanRead)
+                if (_prop != null && !_prop.CanWrite)
                 {
                     return true;
                 }
