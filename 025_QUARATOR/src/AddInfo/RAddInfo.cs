@@ -331,9 +331,10 @@ namespace QUARATOR.AddInfo
             if (IsBynaryData) return;
             // Items are joined with ";", for example {"A","B"} gives "A;B"; an empty list gives
             // "".
-            Value = GetValue(Values);
-            // Editing the list alone does not mark the field as changed, because the Value setter
-            // sets the flag and it is cleared right after.
+            _value = GetValue(Values);
+            NotifyPropertyChanged("Value");
+            // Editing the list alone does not mark the field as changed; the flag is cleared
+            // here.
             _changed = false;
         }
 
