@@ -134,7 +134,7 @@ namespace QUARATOR.AddInfo
             get
             {
                 if (RecordType == AddInfoRecordType.BynaryData)
-                    return ExternalBinaryDataViewer;
+                    return ExternalBinaryDataViewer == "" ? "@Internal@" : ExternalBinaryDataViewer;
                 else
                     return FieldFormat;
             }
@@ -148,7 +148,7 @@ namespace QUARATOR.AddInfo
                     ExternalBinaryDataViewer = value;
                     // "@Internal@" is stored as an empty viewer, so NeedExternalViewer returns
                     // false for it.
-                    if (ExternalBinaryDataViewer.CompareTo("@Internal@") == 0)
+                    if (ExternalBinaryDataViewer.Trim().CompareTo("@Internal@") == 0)
                         ExternalBinaryDataViewer = "";
                 }
                 else
@@ -383,7 +383,7 @@ namespace QUARATOR.AddInfo
 
         public bool NeedExternalViewer()
         {
-            return (ExternalBinaryDataViewer.CompareTo("") != 0);
+            return !String.IsNullOrEmpty(ExternalBinaryDataViewer);
         }
 
         #region IComparable<AddInfoRecord> Members
