@@ -92,6 +92,8 @@ namespace QUARATOR.Business.Core.AdditionalInfo
                         if (i >= 0)
                         {
                             ValueInternal = reader[i];
+                            byte[] lBytes = reader[i] as byte[];
+                            m_IsEmpty = reader.IsDBNull(i) || (lBytes != null && lBytes.LongLength == 0);
                             break;
                         }
                     }
