@@ -1032,8 +1032,19 @@ namespace QUARATOR.Business.Core.AdditionalInfo
         {
             if (!String.IsNullOrEmpty(node.InnerText))
             {
-                DateTime dt = XmlConvert.ToDateTime(node.InnerText);
-                LoadFromSerializedValue(dt);
+                String[] parts = node.InnerText.Split(AttributeValue.ValuesSeparator);
+                if (parts.Length > 1)
+                {
+                    List<DateTime> dts = new List<DateTime>();
+                    foreach (String part in parts)
+                        dts.Add(XmlConvert.ToDateTime(part));
+                    LoadFromSerializedValue(GetSerializedValueForValue(dts));
+                }
+                else
+                {
+                    DateTime dt = XmlConvert.ToDateTime(node.InnerText);
+                    LoadFromSerializedValue(dt);
+                }
             }
             if (Owner.IsEditMode)
 			{
@@ -1055,6 +1066,17 @@ namespace QUARATOR.Business.Core.AdditionalInfo
             if (dt.HasValue)
             {
                 str = XmlConvert.ToString(dt.Value, "yyyy-MM-ddTHH:mm:ss");
+            }
+            else if (val is IList)
+            {
+                StringBuilder sb = new StringBuilder();
+                foreach (DateTime item in GetDateTimeCollectionFromValue(val))
+                {
+                    if (sb.Length > 0)
+                        sb.Append(AttributeValue.ValuesSeparator);
+                    sb.Append(XmlConvert.ToString(item, "yyyy-MM-ddTHH:mm:ss"));
+                }
+                str = sb.ToString();
             }
 
             if (!String.IsNullOrWhiteSpace(str))
