@@ -501,14 +501,16 @@ namespace QUARATOR.Business.Core.AdditionalInfo
 
 									using (System.Data.IDataReader reader = provider.ExecuteReader(parserCmd.SQL, parserCmd.Parameters))
 									{
+										bool isRowRead = false;
 										while (reader.Read())
 										{
 											// Each table query must return at most one row. A
 											// second row throws InvalidOperationException.
-											if (noNeedToLoad)
+											if (isRowRead)
 											{
 												throw new InvalidOperationException("Для запроса " + parserCmd.SQL + " получено более одной записи");
 											}
+											isRowRead = true;
 											noNeedToLoad = true;
 
 											foreach (RField field in selectRealization.Attributes)
