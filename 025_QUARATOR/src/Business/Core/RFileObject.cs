@@ -452,7 +452,7 @@ namespace QUARATOR.Business.Core
                 body.New = false; 
 
 			string sqlString = @"select I26OBID, I26OBTP, I26DTYP, I26DNAM, I26CPTR, I26DGIN, I26OPID,I26PHID," +
-                " I26STRF, I26ISTR, I26ARHT,I26FCOD, I26COMM, I26_ARH, I26STAT, I26BLOB from I26 where i26obid = :nSTRF";
+                " I26STRF, I26ISTR, I26ARHT,I26FCOD, I26COMM, I26_ARH, I26STAT, I26BLOB from I26 where i26strf = :nSTRF";
 			RBaseCommand sqlCmd = new RBaseCommand(sqlString);
 			sqlCmd.Parameters.Add("nSTRF", ID);
 
@@ -502,7 +502,7 @@ namespace QUARATOR.Business.Core
 			newObj.Body.Value = Body.Value;
 			newObj.Body.ID = 0;
 			newObj.Body.New = true;
-			newObj.DataCoding = DataCoding;
+			newObj.dataCoding = DataCoding;
 			newObj.ArchiverType = ArchiverType;
 			newObj.Comment = Comment;
 			newObj.definePresentationDelegate = definePresentationDelegate;
