@@ -992,9 +992,8 @@ namespace QUARATOR.Business.TypeManager
 			if (obj != null && GetType() == obj.GetType())
 			{
 				RTypicalLinkMember v = (RTypicalLinkMember)obj;
-				// Equal Guids or equal IDs count as the same member. Two unsaved members that
-				// share an ID also match.
-				if (Guid == v.Guid || (ID == v.ID))
+				// Equal non-empty Guids or equal non-zero IDs count as the same member.
+				if ((!string.IsNullOrEmpty(Guid) && Guid == v.Guid) || (ID != 0 && ID == v.ID))
 				{
 					eq = true;
 				}
