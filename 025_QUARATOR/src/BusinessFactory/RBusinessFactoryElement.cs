@@ -82,6 +82,8 @@ namespace QUARATOR.BusinessFactory {
 
         private Object m_Object;
 
+        private int m_HashCode;
+
         private RBusinessFactoryPlane m_PlaneObject;
 
         internal IObject GetBusinessObject() {
@@ -139,10 +141,14 @@ namespace QUARATOR.BusinessFactory {
                 // The hash depends only on ID, so a cached object must not change ID, or its entry
                 // can no longer be found.
                 result = obj.ID.GetHashCode();
+                m_HashCode = result;
+            }
+            else {
+                result = m_HashCode;
             }
 
-            // A zero hash, from no object or a zero ID hash, falls back to the identity hash, so
-            // objects with ID 0 never match a cached entry.
+            // A zero hash, from no object ever seen or a zero ID hash, falls back to the identity
+            // hash, so objects with ID 0 never match a cached entry.
             if (result == 0) {
                 result = base.GetHashCode();
             }
