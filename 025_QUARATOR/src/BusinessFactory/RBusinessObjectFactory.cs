@@ -207,9 +207,13 @@ namespace QUARATOR.BusinessFactory {
 
                 if (plainObject.Cacheable) {
                     lock (SyncObject) {
-                        // element is re-tested under the lock, but no second search is made, so
-                        // two threads missing the same key at once can both build an element.
-                        if (element == null) {
+                        // element is re-tested under the lock and searched again, so a thread that
+                        // lost the race reuses the element added by the other thread.
+                        if (element == null && FactoryObjects.TryGetValue(new RBusinessFactoryElement(result, plainObject), out element) && element.IsActive) {
+                            element.Activate();
+                            result = element.ActiveObject;
+                        }
+                        else if (element == null) {
                             element = new RBusinessFactoryElement(result, plainObject);
                             FactoryObjects.Add(element, element);
                             (result as RBaseObject).IsEditMode = false;
@@ -596,11 +600,15 @@ namespace QUARATOR.BusinessFactory {
                                             searchObject.Refresh();
                                         }
                                         else {
-                                            FactoryObjects.Remove(element);
+                                            lock (SyncObject) {
+                                                FactoryObjects.Remove(element);
+                                            }
                                         }
                                     }
                                     else if (e.EventType == REventType.Drop) {
-                                        FactoryObjects.Remove(element);
+                                        lock (SyncObject) {
+                                            FactoryObjects.Remove(element);
+                                        }
                                     }
                                 }
                             }
