@@ -99,9 +99,12 @@ namespace QUARATOR.Collection
 
         public override void Delete(IRSaveProvider provider)
         {
-            m_DeletedObjects = new List<T>();
-            provider.OnCommit += new EventHandler(OnCommit);
-            provider.OnRollback += new EventHandler(OnRollback);
+            if (!IsSaveAlreadyCalled)
+            {
+                m_DeletedObjects = new List<T>();
+                provider.OnCommit += new EventHandler(OnCommit);
+                provider.OnRollback += new EventHandler(OnRollback);
+            }
 
             foreach (T item in this)
             {
