@@ -51,10 +51,12 @@ namespace QUARATOR.Collection.Builder
                     param.ValueChanged -= cydaLixParameter_ValueChanged;
             }
 
-            // NewItems is null for Remove and Reset actions, so this loop dereferences null on
-            // those changes.
-            foreach (CydaLixParameter param in e.NewItems)
-                param.ValueChanged += cydaLixParameter_ValueChanged;
+            // NewItems is null for Remove and Reset actions, so those changes skip this loop.
+            if (e.NewItems != null)
+            {
+                foreach (CydaLixParameter param in e.NewItems)
+                    param.ValueChanged += cydaLixParameter_ValueChanged;
+            }
 
             // Any change of membership can change the set of invalid parameters.
             _validChanged = true;
