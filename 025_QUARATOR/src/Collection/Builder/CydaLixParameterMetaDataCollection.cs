@@ -151,9 +151,9 @@ namespace QUARATOR.Collection.Builder
                         if (decimal.TryParse(_reportId, out reportId))
                         {
                             _report = (QUARATOR.TypeManager.RTypePull.GetMetadataType(reportId) as IReport);
-                            // If GetMetadataType returns no IReport, the cast gives null and this
-                            // line throws NullReferenceException.
-                            if (_report.Parameters.Count == 0)
+                            // If GetMetadataType returns no IReport, the cast gives null and
+                            // ParamReport returns null.
+                            if (_report != null && _report.Parameters.Count == 0)
                                 REnvironment.Current.Protocol.PutDebugMessage(string.Format("У типа {0} нет параметров нах такой нужен", _report));
                         }
                         else
