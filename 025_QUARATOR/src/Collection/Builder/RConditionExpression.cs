@@ -98,7 +98,7 @@ namespace QUARATOR.Collection.Builder
                 if (!string.IsNullOrEmpty(leftText))
                 {
                     string compareText = this.CompareExpression.GetText(sqlQuery, parameters, forExec).Trim().ToUpper();
-                    if (compareText == "=")
+                    if ((compareText == "=") || (compareText == "<>"))
                     {                        
                         IParameterExpression param=this.RightExpression as IParameterExpression;
                         if (param == null)
@@ -110,7 +110,7 @@ namespace QUARATOR.Collection.Builder
                             {
                                 paramCount = rightParam.Values.Count;
                                 string sV = rightParam.Values.ValuesStr;
-                                if ((!string.IsNullOrEmpty(sV)) && (sV.Contains("*")))
+                                if ((compareText == "=") && (!string.IsNullOrEmpty(sV)) && (sV.Contains("*")))
                                 {
                                     compareText = "LIKE";
                                 }
@@ -127,7 +127,7 @@ namespace QUARATOR.Collection.Builder
                             compareText = "NOT IN";
                         }
 
-                    if (rightText.Contains("NULL", StringComparison.InvariantCultureIgnoreCase))
+                    if (Regex.IsMatch(rightText, @"\bNULL\b", RegexOptions.IgnoreCase))
                     {
                         string rtext = rightText.ToUpper();
                         if ((rtext == "NULL")||(rtext == "TO_NUMBER(NULL)")||(rtext == "TO_DATE(NULL)"))
@@ -154,7 +154,12 @@ namespace QUARATOR.Collection.Builder
                             string addOper = " OR ";
                             if (compareText.Contains("NOT"))
                                 addOper = " AND ";
-                            rightText = '(' + leftText + ' ' + compareText + " (" + sb + ")" + addOper + leftText + ' '+ GetCompareTextForNULL(compareText)+  " NULL )";
+                            string inPart = leftText + ' ' + compareText + " (" + sb + ")" + addOper;
+                            if (sb.Length == 0)
+                                inPart = string.Empty;
+                            else if (paramCount >= MaxORParam)
+                                inPart = string.Join(addOper, this.SplitTextByCount(sb.ToString(), MaxORParam).Where(s => !string.IsNullOrWhiteSpace(s)).Select(s => leftText + ' ' + compareText + " (" + s + ")")) + addOper;
+                            rightText = '(' + inPart + leftText + ' '+ GetCompareTextForNULL(compareText)+  " NULL )";
                             compareText = leftText = string.Empty;
                         }                        
                     }
@@ -193,7 +198,7 @@ namespace QUARATOR.Collection.Builder
                         rightText = UnionParts(leftRez);
                     }
                     List<string> tempRez;
-                    if (paramCount < MaxORParam)
+                    if ((paramCount < MaxORParam) || string.IsNullOrEmpty(compareText))
                     {
                         rez.Append(leftText);
                         rez.Append(' ');
@@ -213,7 +218,7 @@ namespace QUARATOR.Collection.Builder
                             {
                                 if (!first)
                                 {
-                                    rez.Append(" or ");
+                                    rez.Append(compareText == "NOT IN" ? " and " : " or ");
                                 }
                                 else first = false;
                                 rez.Append(leftText);
