@@ -288,10 +288,10 @@ namespace QUARATOR.Collection.Builder
 				p.Direct = ParameterDirection.Input;
 				p.Value = DBNull.Value;
 
-				// A parameter with one value, or any comparison operator after a placeholder
-				// anywhere in the condition, binds the placeholder as a scalar; otherwise it
+				// A parameter with one value, or a comparison operator after its own placeholder
+				// in the condition, binds the placeholder as a scalar; otherwise it
 				// becomes an array variable declared in the block.
-				if (param.OnlyOneValue || RegexOldSintaxis.IsMatch(code))// условие параметра не для списка
+				if (param.OnlyOneValue || RegexOldSintaxis.Matches(code).Cast<Match>().Any(m => m.Groups["PARAM"].Value == param.Name))// условие параметра не для списка
 				{
 					code = code.Replace("<" + param.Name + ">", p.Name);
 					if (param.IsEnabled)
@@ -301,11 +301,11 @@ namespace QUARATOR.Collection.Builder
 							// With more than one value only a bare "IS NULL" or "IS NOT NULL" test
 							// can be decided, and it is decided here without touching the
 							// database; any other scalar use fails.
-							if(Regex.IsMatch(code.ToUpper().Trim(), p.Name + @"\s+IS\s+NULL$"))
+							if(Regex.IsMatch(code.ToUpper().Trim(), "^" + p.Name + @"\s+IS\s+NULL$"))
 							{
 								return false;
 							}
-							if(Regex.IsMatch(code.ToUpper().Trim(), p.Name + @"\s+IS\s+NOT\s+NULL$"))
+							if(Regex.IsMatch(code.ToUpper().Trim(), "^" + p.Name + @"\s+IS\s+NOT\s+NULL$"))
 							{
 								return true;
 							}
