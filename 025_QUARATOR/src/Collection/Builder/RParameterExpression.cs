@@ -150,9 +150,15 @@ namespace QUARATOR.Collection.Builder
                                 case RPrimitiveTypes.Number:
                                     stemp = paramValues[i].ToString().Replace(",", ".");
                                     break;
+                                case RPrimitiveTypes.LONGVARCHARType:
+                                    stemp = Convert.ToDecimal(paramValues[i]).ToString().Replace(",", ".");
+                                    break;
                                 case RPrimitiveTypes.Date:
                                     DateTime dt = (DateTime)paramValues[i];
                                     stemp = "to_date('" + dt.ToString("dd-MM-yyyy HH:mm:ss", CultureInfo.InvariantCulture) + "', 'dd-MM-yyyy hh24:mi:ss')";
+                                    break;
+                                default:
+                                    stemp = paramValues[i].ToString();
                                     break;
                             }
 
