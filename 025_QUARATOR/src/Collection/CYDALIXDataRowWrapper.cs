@@ -33,6 +33,11 @@ namespace QUARATOR.Collection
 			
 		#endregion
 
+		private DataRowVersion ReadVersion()
+		{
+			return m_DataRow.RowState == DataRowState.Deleted ? DataRowVersion.Original : DataRowVersion.Default;
+		}
+
 		internal void Detach()
 		{
 			this.DisposeEvents();
@@ -197,7 +202,7 @@ namespace QUARATOR.Collection
 				string rtn= string.Empty;
 				if (m_Collection != null && !string.IsNullOrWhiteSpace(m_Collection.ObjectNameColumnName))
 				{
-					rtn= Convert.ToString(Row[m_Collection.ObjectNameColumnName]);
+					rtn= Convert.ToString(Row[m_Collection.ObjectNameColumnName, ReadVersion()]);
 				}
 				return rtn;
 			}
@@ -209,7 +214,7 @@ namespace QUARATOR.Collection
 				object rtn = null; 
 				if (m_Collection != null && !string.IsNullOrWhiteSpace(m_Collection.ObjectIDColumnName))
 				{ 
-					rtn = Row[m_Collection.ObjectIDColumnName]; 
+					rtn = Row[m_Collection.ObjectIDColumnName, ReadVersion()]; 
 					// A null ID surfaces as null, or as an empty string when the ID column is a
 					// string, so bound string controls never receive DBNull.
 					if (rtn == DBNull.Value)
