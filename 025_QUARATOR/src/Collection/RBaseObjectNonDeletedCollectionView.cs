@@ -17,7 +17,7 @@ namespace QUARATOR.Collection
             : base(collection)
         {
             // Existing items are subscribed here; items that arrive later are subscribed in
-            // OnCollectionChanged.
+            // ProcessCollectionChanged.
             AttachPropertyChanged(this.SourceCollection);
             this.Filter = new Predicate<object>(NonDeletedFilter);
         }
@@ -60,10 +60,10 @@ namespace QUARATOR.Collection
             }
         }
 
-        protected override void OnCollectionChanged(NotifyCollectionChangedEventArgs args)
+        protected override void ProcessCollectionChanged(NotifyCollectionChangedEventArgs args)
         {
-            // Handlers follow items as they are added, removed or replaced, so removed items no
-            // longer trigger refreshes.
+            // Handlers follow items as they are added, removed or replaced in the source
+            // collection, so removed items no longer trigger refreshes.
             switch (args.Action)
             {
                 case NotifyCollectionChangedAction.Add:
@@ -90,6 +90,11 @@ namespace QUARATOR.Collection
                     break;
             }
 
+            base.ProcessCollectionChanged(args);
+        }
+
+        protected override void OnCollectionChanged(NotifyCollectionChangedEventArgs args)
+        {
             // Errors from the base view are logged instead of reaching the source collection's
             // notifier.
             try
