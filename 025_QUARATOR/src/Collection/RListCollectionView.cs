@@ -15,15 +15,24 @@ namespace QUARATOR.Collection
     public class RListCollectionView : ListCollectionView
     {
         /// <summary>
-        /// Both overloads pass the source on only as IList.
+        /// Both overloads pass the source on as IList, copying it into a list when it is not one.
         /// </summary>
         public RListCollectionView(ICollection collection)
-            : this(collection as IList)
+            : this(AsList(collection))
         { }
 
         public RListCollectionView(IEnumerable collection)
-            : this(collection as IList)
+            : this(AsList(collection))
         { }
+
+        private static IList AsList(IEnumerable collection)
+        {
+            IList list = collection as IList;
+            if (list != null || collection == null) return list;
+            ArrayList result = new ArrayList();
+            foreach (object item in collection) result.Add(item);
+            return result;
+        }
 
         public RListCollectionView(IList collection)
             : base(collection)
