@@ -294,17 +294,13 @@ namespace QUARATOR.Collection
         }
 
         /// <summary>
-        /// The hash is built only from the texts, so two items that Equals accepts through the text
-        /// comparison get the same hash. Items that are equal by ID but have different names can
-        /// hash differently.
+        /// The hash is built only from the string code, which both comparisons in Equals require
+        /// to match, so any two items that Equals accepts get the same hash.
         /// </summary>
         public override int GetHashCode()
         {
             StringBuilder sb = new StringBuilder(100);
 
-            sb.Append(FullName);
-            sb.Append(Name);
-            sb.Append(ShortName);
             sb.Append(StringID);
 
             return sb.ToString().GetHashCode();
@@ -1044,18 +1040,19 @@ namespace QUARATOR.Collection
 
             lock (typeof(RUserCollectionPull))
             {
-                bAlreadyDefined = m_UserCollectionCache.TryGetValue(collectionID, out collection);
+                bAlreadyDefined = !checkRights && m_UserCollectionCache.TryGetValue(collectionID, out collection);
 
                 // As with standard collections, the collection is loaded and cached under the
-                // lock. checkRights is applied only on the first load of a type, and later calls
-                // get the cached result whatever checkRights they pass.
+                // lock. Only the load without rights checking is cached; a load with checkRights
+                // is done for each call and never stored.
                 if (!bAlreadyDefined)
                 {
                     using (IRSaveProvider pConnection = QUARATOR.Common.REnvironment.Current.SaveProviderPool.GetProvider())
                     {
                         collection = new RUserCollection(collectionID, pConnection, false, checkRights);
                     }
-                    m_UserCollectionCache.Add(collectionID, collection);
+                    if (!checkRights)
+                        m_UserCollectionCache.Add(collectionID, collection);
                 }
             }
 
