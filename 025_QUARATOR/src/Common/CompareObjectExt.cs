@@ -200,9 +200,8 @@ namespace QUARATOR.Common
         {
             var ret = new RCompareResalt(propertyName, bo, otherObject, name);
             IList bocoll = bo.GetObjectSubItem(propertyName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) as IList;
-            // Dereferences otherObject without a check, so a null otherObject throws here when a
-            // collection is reached.
-            IList othercoll = otherObject.GetObjectSubItem(propertyName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) as IList;
+            // A null otherObject is treated as a null collection on the other side.
+            IList othercoll = otherObject == null ? null : otherObject.GetObjectSubItem(propertyName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) as IList;
             if (bocoll == null && othercoll == null)
                 return;
             if ((bocoll != null && bocoll.Count == 0 && othercoll == null)
