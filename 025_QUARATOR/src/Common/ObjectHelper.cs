@@ -85,7 +85,7 @@ namespace QUARATOR.Common
                 // Convert.ToString decides which separator appears.
                 if (CommonExt.IsNumericType(pi.PropertyType))
                 {
-                    if (id.Contains(',') || id.Contains('.'))
+                    if ((id.Contains(',') || id.Contains('.')) && !id.Contains('E') && !id.Contains('e'))
                     { 
                         id = id.TrimEnd(new char[]{'0'}).TrimEnd(new char[] { ',' }).TrimEnd(new char[] { '.' }); 
                     }       
