@@ -226,8 +226,8 @@ namespace QUARATOR.Common
 
             // Group 1 holds the hidden/read-only flags and group 2 the comparison sign; both may
             // be empty, so the match always succeeds.
-            Regex reg_att = new Regex(@"(Hidden\s*ReadOnly|ReadOnly\s*Hidden|R\s*H|H\s*R|R|H|)\s*(<=|>=|like|not\s+like|!|=|<>|<|>|)\s*", RegexOptions.IgnoreCase);
-            Match m_att = reg_att.Match(parAtt);
+            Regex reg_att = new Regex(@"(Hidden\s*ReadOnly|ReadOnly\s*Hidden|R\s*H|H\s*R|ReadOnly\?|R\?|R|H|)\s*(<=|>=|like|not\s+like|!|=|<>|<|>|)\s*", RegexOptions.IgnoreCase);
+            Match m_att = reg_att.Match(parAtt.Trim());
             if (!m_att.Success)
                 throw new Exception("не разобран атрибут " + parAtt);
 
@@ -580,7 +580,8 @@ namespace QUARATOR.Common
                     {
                         continue;
                     }
-                    break;
+                    if (flag)
+                        break;
                 }
             }
             return flag;
@@ -704,7 +705,7 @@ namespace QUARATOR.Common
                 CydaLixParameter param = coll.Parameters.GetByName(paramName, false);
                 if (param != null)
                 {
-                    setParamValue(paramName, param, paramValue.ToString());
+                    setParamValue(paramName, param, paramValue == null ? "NULL" : paramValue.ToString());
                 }
             }
             return flag;
