@@ -252,9 +252,9 @@ namespace QUARATOR.Common
               + ") a left join a16 on a16obid = ObjectID and a16obtp = TypeID and a16stat = 1 "              
               + ((objectID != 0 || stateID != -1 || flag != -1 || name != string.Empty) ? " where " : string.Empty)
               + (objectID != 0 ? " a.ObjectID = " + objectID : string.Empty)
-              + ((stateID != -1 || flag != -1 || name != string.Empty) && objectID != 0 ? " and " : string.Empty)
+              + (stateID != -1 && objectID != 0 ? " and " : string.Empty)
               + (stateID != -1 ? " a.StateID = " + stateID : string.Empty)
-              + ((flag != -1 || name != string.Empty) && (stateID != -1 || objectID != 0) ? " and " : string.Empty)
+              + (flag != -1 && (stateID != -1 || objectID != 0) ? " and " : string.Empty)
               + (flag != -1 ? " " + " case when a16obid is not null then 1 else 0 end = " + flag : string.Empty)
               + ((flag != -1 || stateID != -1 || objectID != 0) && name != string.Empty ? " and " : string.Empty)
               + (name != string.Empty ? " UPPER(a.ObjectName) like " + ("('%" + name.ToUpper().Replace("'", "''")) + "%')" : string.Empty)              
