@@ -1669,6 +1669,7 @@ namespace QUARATOR.Common
 			if (!isUnique)
 			{
 				AddError(fieldName, new RError("Неуникальное свойство \"" + fieldName + "\""));
+				return;
 			}
 			else
 			{
