@@ -32,7 +32,7 @@ namespace QUARATOR.Common
         {
             get
             {
-                // The count is rebuilt on every read; each child AreEqual call also appends to
+                // The count is rebuilt on every read; each child AreEqual call also rebuilds
                 // that child's protocol.
                 _difCount = 0;
                 foreach (var dif in DifList)
@@ -55,6 +55,7 @@ namespace QUARATOR.Common
                     return base.AreEqual;
                 }
                 CompareDifferentType difType = CompareDifferentType.None;
+                DiffProtocol.Clear();
 
                 foreach (var dif in DifList)
                 {
