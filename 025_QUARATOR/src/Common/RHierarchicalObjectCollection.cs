@@ -166,7 +166,7 @@ namespace QUARATOR.Common
                 // Unlike the children and parent-id lookups, an empty name gives null here, and
                 // callers treat null as no ordering.
                 if (m_parentOrdinalNumberInfo == null
-                    && m_HierarchicalProp.OrdinalNumber != string.Empty)
+                    && !string.IsNullOrEmpty(m_HierarchicalProp.OrdinalNumber))
                 {
                     m_parentOrdinalNumberInfo = ItemType.GetProperty(m_HierarchicalProp.OrdinalNumber);
                 }
@@ -317,7 +317,7 @@ namespace QUARATOR.Common
                         T item = this[i - 1];
 
                         // Если объект подчиненый 
-                        decimal _parentID = (decimal)ParentIdInfo.GetValue(item, null);
+                        decimal _parentID = (decimal)(ParentIdInfo.GetValue(item, null) ?? -1m);
                         if (_parentID > 0)
                         {
                             this.Remove(item);
@@ -352,7 +352,7 @@ namespace QUARATOR.Common
             foreach (T item in coll)
             {
                 RObjectCollection<T> children = (RObjectCollection<T>)ParentChildrenInfo.GetValue(item, null);
-                
+                if (children != null)
                 {
                     SortHierarhicalCollection(children);
                 }
@@ -396,7 +396,9 @@ namespace QUARATOR.Common
                         }
                     }
                     catch
-                    {}
+                    {
+                        i++;
+                    }
                 }
             }
             return coll;
