@@ -71,7 +71,7 @@ namespace QUARATOR.Common
                     valResult = this.Where(o => Convert.ToDateTime(o.Value).Equals(val))
                     .FirstOrDefault();
                 else
-                    valResult = this.Where(o => Convert.ToString(o.Value).Equals(val))
+                    valResult = this.Where(o => Convert.ToString(o.Value).Equals(Convert.ToString(val)))
                     .FirstOrDefault(); ;
             }
             return valResult;
