@@ -697,8 +697,7 @@ namespace QUARATOR.Common
 			bool toAudit = base.VirtCheckToAudit(provider);
 			tm.IType _metadataObject = MetadataObject;
 			// Parent-type audit rules are checked only when the base has not already asked for an
-			// audit. The break leaves the inner loop only, so a later parent type's enabled rule
-			// can set the result back to false.
+			// audit. Checking stops at the first enabled rule that asks for an audit.
 			if ((toAudit == false) & (_metadataObject != null))
 			{
 				//проверяем родительские типы
@@ -714,6 +713,10 @@ namespace QUARATOR.Common
 								break;
 							}
 						}
+					}
+					if (toAudit == true)
+					{
+						break;
 					}
 				}
 			}
