@@ -111,15 +111,16 @@ namespace QUARATOR.Common
 						this.b20curc = sourceSum.Currency.ID;
 					}
 				}
-				if (!RestrictionType.OperationCountersEnabled)
+				if (RestrictionType == null || !RestrictionType.OperationCountersEnabled)
 				{
 					SourceCount = null;
 					TempCount = null;
 				}
 
-				// The flag is always overwritten from the restriction type on each save check, so
-				// a value set directly on Flag does not survive saving.
-				this.Flag = this.RestrictionType.Flag;
+				// The flag is overwritten from the restriction type, when one is set, on each save
+				// check, so a value set directly on Flag does not survive saving.
+				if (this.RestrictionType != null)
+					this.Flag = this.RestrictionType.Flag;
 
 				// This getter changes state: reading NeedToSave clears sums and counters that the
 				// type does not use.
