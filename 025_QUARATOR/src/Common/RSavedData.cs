@@ -423,6 +423,8 @@ namespace QUARATOR.Common
 
 
             RDynamicPropertyCollection retDin = null;
+            lock (adapter)
+            {
             adapter.GetAdapterPropertys(pitem, provider);
             // Context parameters get values only inside an active transaction with a script state.
             // Otherwise they keep whatever value the adapter already holds.
@@ -483,6 +485,7 @@ namespace QUARATOR.Common
             if (serv != RObjectService.Load)
             {
                 adapter.SetAdapterPropertys(pitem);
+            }
             }
 
             return retDin;
@@ -979,9 +982,13 @@ namespace QUARATOR.Common
 
         internal static RSavedPropertyClass GetSavedPropertyClass(Type pclass)
         {
-            // Unlocked first look, then a second look under the lock so each type is built only
-            // once. The list itself may be read while another thread is adding to it.
-            RSavedPropertyClass ret = GL_SPCC[pclass];
+            // First look, then a second look under the lock so each type is built only
+            // once. Both looks are made under the lock.
+            RSavedPropertyClass ret;
+            lock (_LockObject)
+            {
+                ret = GL_SPCC[pclass];
+            }
 
             if (ret == null)
             {
@@ -1005,7 +1012,12 @@ namespace QUARATOR.Common
            
             // Double-checked the same way as GetSavedPropertyClass. A chain is stored only after
             // init has run, so readers never see a half-built chain.
-            if (!g_FullTypeInheritance.TryGetValue(t, out RV))
+            bool found;
+            lock (_LockObject)
+            {
+                found = g_FullTypeInheritance.TryGetValue(t, out RV);
+            }
+            if (!found)
             {
                 lock (_LockObject)
                 {
