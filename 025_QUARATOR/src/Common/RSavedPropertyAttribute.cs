@@ -98,10 +98,9 @@ namespace QUARATOR.Common
                 }
                 if (_Pathlen > 1)
                 {
-                    // Copying the array onto itself changes nothing, so RefPath is the whole path
-                    // joined, not the path without its last name.
+                    // RefPath is the path without its last name.
                     Array.Copy(propsplit, propsplit, _Pathlen - 1);
-                    _RefPath = string.Join(".", propsplit);
+                    _RefPath = string.Join(".", propsplit, 0, _Pathlen - 1);
                 }
                 else _RefPath = string.Empty;
             }
@@ -335,11 +334,11 @@ namespace QUARATOR.Common
                 case RObjectService.Insert:
                     def = SavedNewName;
                     // Insert uses the save parameter unless a separate new-object parameter is
-                    // set. If both are null, def.Name throws a NullReferenceException.
+                    // set. If both are null, there is no insert parameter.
                     if (def == null) def = SavedName;
                     // An empty name, as with the load-only XML attribute, means no insert
                     // parameter.
-                    if (def.Name == string.Empty) def = null;
+                    if (def != null && def.Name == string.Empty) def = null;
                     break;
                 default:
                     def = null;
