@@ -31,7 +31,9 @@ namespace QUARATOR.Common
             // the cache.
             Type this_type = this.GetType();
             PrepareProxyInfo(this_type);
-            RServiceAdapterInfo adapter_info = m_ServiceAdapterInfoCache[this_type];
+            RServiceAdapterInfo adapter_info;
+            lock (typeof(RServiceAdapter))
+                adapter_info = m_ServiceAdapterInfoCache[this_type];
             init(adapter_info.ProcedureName, adapter_info.AutoError);
             // Builds parameters from every mapped property, including defaults, and sorts them
             // into cursor and ordinary parameters.
@@ -375,7 +377,8 @@ namespace QUARATOR.Common
             List<PropertyInfoMap2ServiceAttribute> propmap = null;
             RServiceAdapterInfo info = null;
 
-            info = m_ServiceAdapterInfoCache[ptype];
+            lock (typeof(RServiceAdapter))
+                info = m_ServiceAdapterInfoCache[ptype];
             propmap = info.ListPropertyInfoMap2ServiceAttribute;
             RLinkPropertyParamColl rez = new RLinkPropertyParamColl(propmap.Count);
             foreach (PropertyInfoMap2ServiceAttribute pair in propmap)
