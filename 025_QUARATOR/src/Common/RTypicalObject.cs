@@ -42,7 +42,7 @@ namespace QUARATOR.Common
 				// and 10000 or more do not. Example: ID 42 is standard and ID 10000 is not.
 				return _isStandard.HasValue
 					? _isStandard.Value
-					: (ID < (decimal)10000) && (ID != (decimal)0);
+					: (ID < (decimal)10000) && (ID > (decimal)0);
 			}
 			set
 			{
