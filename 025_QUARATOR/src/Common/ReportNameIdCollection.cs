@@ -93,6 +93,8 @@ namespace QUARATOR.Common
         /// <param name="id">Report ID</param>
         public static String GetShortName(Decimal id)
         {
+            lock (_reportCollection)
+            {
             if (!_reportCollection.ContainsValue(id))
             {
                 // Id -1 is never loaded; it is cached under the fixed name "~GenParam~".
@@ -116,6 +118,7 @@ namespace QUARATOR.Common
                 }
             }
             return (result);
+            }
         }
 
        
