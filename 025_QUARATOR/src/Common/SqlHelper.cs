@@ -28,7 +28,8 @@ namespace QUARATOR.Common
          DataTable etalonTable = null;
 
          RBaseCommand cmd = SqlHelper.MadeCommand(select, par);
-         using (IDataReader dr = REnvironment.Current.SaveProviderPool.GetProvider()
+         using (IRSaveProvider prov = REnvironment.Current.SaveProviderPool.GetProvider())
+         using (IDataReader dr = prov
              .ExecuteReader(cmd.SQL, (IDynamicPropertyCollection)cmd.Parameters))
          {
             while (dr.Read())
@@ -98,14 +99,24 @@ namespace QUARATOR.Common
 
       /// <summary>
       /// Runs the statement in its own transaction on a pooled provider. If execution throws,
-      /// Commit is skipped and no rollback is attempted here.
+      /// the transaction is rolled back.
       /// </summary>
       public static void ExecuteDml(string select, params NamedValue[] par)
       {
-         IRSaveProvider prov = REnvironment.Current.SaveProviderPool.GetProvider();
-         prov.BeginTransaction((IScriptState)null);
-         SqlHelper.ExecuteDml(select, prov, par);
-         prov.Commit();
+         using (IRSaveProvider prov = REnvironment.Current.SaveProviderPool.GetProvider())
+         {
+            prov.BeginTransaction((IScriptState)null);
+            try
+            {
+               SqlHelper.ExecuteDml(select, prov, par);
+               prov.Commit();
+            }
+            catch
+            {
+               prov.Rollback();
+               throw;
+            }
+         }
       }
 
       public static void ExecuteDml(string select, IRSaveProvider prov, params NamedValue[] par)
@@ -142,10 +153,20 @@ namespace QUARATOR.Common
       /// </summary>
       public static void ExecuteProcedure(string select, params ISavedParam[] par)
       {
-         IRSaveProvider prov = REnvironment.Current.SaveProviderPool.GetProvider();
-         prov.BeginTransaction((IScriptState)null);
-         SqlHelper.ExecuteProcedure(select, prov, par);
-         prov.Commit();
+         using (IRSaveProvider prov = REnvironment.Current.SaveProviderPool.GetProvider())
+         {
+            prov.BeginTransaction((IScriptState)null);
+            try
+            {
+               SqlHelper.ExecuteProcedure(select, prov, par);
+               prov.Commit();
+            }
+            catch
+            {
+               prov.Rollback();
+               throw;
+            }
+         }
       }
 
       public static void ExecuteProcedure(string select, IRSaveProvider prov, params ISavedParam[] par)
