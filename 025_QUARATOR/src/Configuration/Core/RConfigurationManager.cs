@@ -200,9 +200,9 @@ namespace QUARATOR.Configuration.Core
         public RApplicationDirectoriesSection GetReportSection()
         {
             RApplicationDirectoriesSection parameters = _reportSection;
-            // The named file is read even when a report section was set from code. When the file
-            // is named, its value replaces the one set in code.
-            if (!string.IsNullOrEmpty(LocalConfigFileName))
+            // The named file is read only when no report section was set from code. A value set
+            // in code takes precedence over the file.
+            if (parameters == null && !string.IsNullOrEmpty(LocalConfigFileName))
             {
                 // Установлено свойство, указывающее, где искать конфигурационный файл не в директорией выполняемого приложения            
                 ExeConfigurationFileMap fileMap = new ExeConfigurationFileMap();
