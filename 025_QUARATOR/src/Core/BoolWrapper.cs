@@ -104,10 +104,14 @@ namespace QUARATOR.Core
 
             if (sourceObj != null)
             {
-                // Convert.ToBoolean parses only "True" or "False" in any letter case, so the "1"
-                // and "0" that Serialize writes would throw FormatException here; a number is true
+                // Convert.ToBoolean parses only "True" or "False" in any letter case, so the "1",
+                // "0" and empty text that Serialize writes are handled before it; a number is true
                 // when it is non-zero.
-                bValue = Convert.ToBoolean(sourceObj);
+                string sValue = sourceObj as string;
+                if (sValue != null && (sValue.Trim() == "1" || sValue.Trim() == "0"))
+                    bValue = sValue.Trim() == "1";
+                else if (sValue == null || sValue.Length > 0)
+                    bValue = Convert.ToBoolean(sourceObj);
             }
 
             Value = bValue;
