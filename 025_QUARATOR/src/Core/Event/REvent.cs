@@ -358,8 +358,8 @@ namespace QUARATOR.Core.Event
         }
 
         /// <summary>
-        /// Built only from the first ObjectID, so events that are equal by ID set still produce the
-        /// same hash whichever object comes first only when that first ID matches; string
+        /// Built from the ObjectID for a single object and from the object count otherwise, so
+        /// events that are equal by ID set produce the same hash whatever the order; string
         /// concatenation without separators means e.g. IDs 12 and 3 versus 1 and 23 hash alike,
         /// which is allowed.
         /// </summary>
@@ -367,7 +367,7 @@ namespace QUARATOR.Core.Event
         {
             StringBuilder sb = new StringBuilder();
             sb.Append(this.EventType);
-            sb.Append(this.ObjectID);
+            sb.Append(this.Objects.Count == 1 ? this.ObjectID : this.Objects.Count);
             sb.Append(this.ObjectTypeID);
             sb.Append(this.SourceWorkstationID);
             return sb.ToString().GetHashCode();
