@@ -208,6 +208,7 @@ namespace QUARATOR.Core.Event
                 {
                     using (UdpClient u = new UdpClient())
                     {
+                        u.Client.SetSocketOption(SocketOptionLevel.IP, SocketOptionName.MulticastTimeToLive, TTL);
                         IPEndPoint iep = new IPEndPoint(groupAddress, port);
                         byte[] buffer = m_Encoding.GetBytes(strMessage);
                         u.Send(buffer, buffer.Length, iep);
