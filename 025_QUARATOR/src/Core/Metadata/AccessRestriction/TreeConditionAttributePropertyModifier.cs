@@ -298,7 +298,7 @@ namespace QUARATOR.Core.Metadata.AccessRestriction
       if (tree == null
        || tree.New)
       {
-        this.m_ConditionTree = tcSource.ConditionTree;
+        this.ConditionTree = tcSource.ConditionTree;
       }
       else
       {
