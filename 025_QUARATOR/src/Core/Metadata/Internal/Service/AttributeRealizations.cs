@@ -627,13 +627,14 @@ namespace QUARATOR.Core.Metadata.Internal.Service
 		public decimal PRCN { get; set; }
 
 		/// <summary>
-		/// Uses the owner's TypeID, unlike RDopInfoObjectDeleteService, which uses B88TypeID. RECN
+		/// Uses the owner's B88TypeID, like RDopInfoObjectDeleteService; owner must be an
+		/// RObjectReference. RECN
 		/// and PRCN are sent as 0, not null.
 		/// </summary>
 		public RDopInfoValueDeleteService(IObjectReference owner, IAttributeRealizationDopInfo attributeRealization)
 		{
 			INCD = attributeRealization.CategoryID;
-			MBST = owner.TypeID;
+			MBST = ((RObjectReference)owner).B88TypeID;
 			MBID = owner.ID;
 		}
 	}
