@@ -106,8 +106,8 @@ namespace QUARATOR.Core.Metadata
         }
 
         /// <summary>
-        /// The attribute is found by any of its names; a missing type or attribute is not checked
-        /// here and surfaces later when the triangle's Attribute is used.
+        /// The attribute is found by any of its names; a missing type is not checked here, and a
+        /// missing attribute is not registered.
         /// </summary>
         public void RegisterMetadata_LinkAttribute2Property(long typeID, String attributeName, String propertyName, String possibleValuesPropertyName)
         {
@@ -117,6 +117,10 @@ namespace QUARATOR.Core.Metadata
         }
         public void RegisterMetadata_LinkAttribute2Property(IAttribute attribute, String propertyName, String possibleValuesPropertyName)
         {
+            if (attribute == null)
+            {
+                return;
+            }
             MetadataManagerTriangle triangle = new MetadataManagerTriangle(attribute, propertyName, possibleValuesPropertyName);
             // Duplicates are not rejected; the Find methods return the first matching
             // registration.
