@@ -259,6 +259,7 @@ namespace QUARATOR.Core.Metadata.ValidationRule
                 {
                     c.Delete(pConnection);
                 }
+                this.m_DeletedTrees.Clear();
             }
             // Queued trees are deleted through the same provider before the rule itself is saved.
             base.VirtSave(pConnection);
