@@ -260,10 +260,14 @@ namespace QUARATOR.Core.Metadata.ValidationRule
 				if (xmlNodeList.Count > 0)
 				{
 					// Elements are matched by position; an element with no text leaves that
-					// parameter empty. More elements than the template has parameters throws.
+					// parameter empty. Elements beyond the template's parameters are ignored.
 					int num = 0;
 					foreach (XmlNode item in xmlNodeList)
 					{
+						if (num >= Parameters.Count)
+						{
+							break;
+						}
 						xmlAttribute = item.Attributes["attribute"];
 						if (xmlAttribute == null)
 						{
