@@ -441,7 +441,7 @@ namespace QUARATOR.Core.Metadata.ValueRestriction
             {
                 get
                 {
-                    if (this.m_ReportParameter == null)
+                    if (this.m_ReportParameter == null && ReportRestriction.Report != null)
                         this.m_ReportParameter = ReportRestriction.Report.Parameters.SingleOrDefault(p => String.Compare(p.Name, m_ReportParameterName, true) == 0);
 
                     return this.m_ReportParameter;
