@@ -206,22 +206,22 @@ namespace QUARATOR.Core.Metadata.ValueRestriction
                 ICollection<INamedValue> dependedParams = Attribute.GetValuesDependsFromAttributes_PossibleValues(contextObject, attrVal);
                 if (dependedParams != null)
                     parameters.AddRange(dependedParams);
-                // CURVAL carries the whole entered list and is bound to the $ATTRVAL token in the
-                // check query.
-                parameters.Add(new NamedValue(value, "CURVAL"));
+                // Each entered value is checked by its own query: CURVAL carries that one value
+                // and is bound to the $ATTRVAL token in the check query, so a value that is not
+                // allowed is reported even when the others are. Null elements are never reported.
+                foreach (Object val in value)
+                    if (val != null)
+                    {
+                        List<INamedValue> valueParameters = new List<INamedValue>(parameters);
+                        valueParameters.Add(new NamedValue(new List<Object> { val }, "CURVAL"));
 
-                using (CYDALIXCollection possibleValuesCollection = new CYDALIXCollection(CheckValuesExpression, parameters))
-                {
-                    possibleValuesCollection.Fill();
-                    // Any rows returned are taken as proof that every entered value is allowed.
-                    // The check query filters with "in", so when nothing comes back, every
-                    // non-null value is reported, even if only one of them is missing. Null
-                    // elements are never reported.
-                    if (possibleValuesCollection.Count == 0)
-                        foreach (Object val in value)
-                            if (val != null)
+                        using (CYDALIXCollection possibleValuesCollection = new CYDALIXCollection(CheckValuesExpression, valueParameters))
+                        {
+                            possibleValuesCollection.Fill();
+                            if (possibleValuesCollection.Count == 0)
                                 errorCollection.Add(new RWarning("TEXT", String.Format("Значение '{0}' не найдено среди допустимых значений для '{1}' типа '{2}'", val, Attribute.Name, Attribute.TypeDeclaration.Name)));
-                }
+                        }
+                    }
             }
             return errorCollection;
         }
