@@ -30,13 +30,19 @@ namespace QUARATOR.Core
 		/// <summary>
 		/// Объект синхронизации
 		/// </summary>
-		protected readonly object SyncObject = new SyncObjectImpl();
+		protected object SyncObject = new SyncObjectImpl();
 
 		#endregion
 		#region Constructors
 
 		protected MultiThreadCompatibleObject()
 		{
+		}
+
+		[OnDeserializing]
+		private void OnDeserializingSyncObject(StreamingContext context)
+		{
+			SyncObject = new SyncObjectImpl();
 		}
 
 		#endregion
