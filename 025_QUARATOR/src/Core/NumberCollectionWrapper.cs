@@ -90,10 +90,16 @@ namespace QUARATOR.Core
 
             if (sourceObj != null)
             {
-                // A string is IEnumerable, so a string source is split into chars, and
-                // Convert.ToDecimal throws InvalidCastException for a char.
+                // A string source is split on ';' as in the string constructor; other
+                // IEnumerable sources are converted item by item.
+                string strVal = sourceObj as string;
                 IEnumerable enumVal = sourceObj as IEnumerable;
-                if (enumVal != null)
+                if (strVal != null)
+                {
+                    if (strVal.Length > 0)
+                        value = new NumberCollectionWrapper(strVal).Value;
+                }
+                else if (enumVal != null)
                 {
                     foreach (object obj in enumVal)
                     {
