@@ -286,6 +286,8 @@ namespace QUARATOR.Core.Objects
 			}
 			set
 			{
+				if (!isloadXDOC && ID > 0)
+					LoadXDOC();
 				XDOC = value;
 				// Also sets the save parameter, which NeedToSave compares with the text as loaded.
 				documentTextToSave = value;
@@ -309,6 +311,8 @@ namespace QUARATOR.Core.Objects
 			}
 			set
 			{
+				if (!isloadXDOC && ID > 0)
+					LoadXDOC();
 				documentXML = value;
 				RaisePropertyChanged(() => DocumentXML);
 				// Updates XDOC but not documentTextToSave; NeedToSave refreshes that from
