@@ -83,9 +83,9 @@ namespace QUARATOR.Core.OperationEngine
                     Type[] ts = assemblyCur.GetTypes();
                     foreach (Type type in ts)
                     {
-                        // type.Namespace is null for types in the global namespace, and IndexOf on
-                        // it throws NullReferenceException; such a type aborts the whole scan.
-                        if (!type.IsNested && !type.IsNotPublic && type.Namespace.IndexOf("System.Runtime") <= -1
+                        // type.Namespace is null for types in the global namespace; such types
+                        // are skipped.
+                        if (!type.IsNested && !type.IsNotPublic && type.Namespace != null && type.Namespace.IndexOf("System.Runtime") <= -1
                             && type.Namespace.IndexOf("System.Security") <= -1
                             && type.Namespace.IndexOf("System.Windows") <= -1
                             && type.Namespace.IndexOf("System.IO") <= -1
