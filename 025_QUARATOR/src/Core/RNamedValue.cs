@@ -141,9 +141,9 @@ namespace QUARATOR.Core
 
         private string GetXMLString()
         {
-            // Name and value are inserted without escaping, so quotes or angle brackets in them
-            // end up in the XML text as is.
-            return String.Format("<Parameter name=\"{0}\" value=\"{1}\"/>", this.Name, this.Value.ToString());
+            // Name and value are escaped so quotes, ampersands or angle brackets in them
+            // do not alter the XML text.
+            return String.Format("<Parameter name=\"{0}\" value=\"{1}\"/>", System.Security.SecurityElement.Escape(this.Name), System.Security.SecurityElement.Escape(this.Value.ToString()));
         }
     }
 
