@@ -78,23 +78,23 @@ namespace QUARATOR.Core.ViewModel
 
 		/// <summary>
 		/// Windows Forms reports modifiers only as a combined flag, so this path can only clear the
-		/// left-side fields, and only when exactly one modifier is reported.
+		/// left-side fields, based on the key code of the released modifier key.
 		/// </summary>
 		void Element_KeyUpWinForm(object sender, System.Windows.Forms.KeyEventArgs e)
 		{
-			switch (e.Modifiers)
+			switch (e.KeyCode)
 			{
-				case System.Windows.Forms.Keys.Control:
+				case System.Windows.Forms.Keys.ControlKey:
 					{
 						this._leftCtrllPressed=false;
 						break;
 					}
-				case System.Windows.Forms.Keys.Alt:
+				case System.Windows.Forms.Keys.Menu:
 					{
 						this._leftAltPressed=false;
 						break;
 					}
-				case System.Windows.Forms.Keys.Shift:
+				case System.Windows.Forms.Keys.ShiftKey:
 					{
 						this._leftShiftPressed=false;
 						break;
