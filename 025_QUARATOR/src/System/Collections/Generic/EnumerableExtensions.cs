@@ -110,14 +110,14 @@ namespace System.Collections.Generic
 		/// <param name="val">объект с искомым значением свойства</param>
 		public static bool Exists2(this IEnumerable arr1, string findItemPropName, object val)
 		{
-			// The value is read from val and compared against each item's property text; a null
-			// property on an item throws.
+			// The value is read from val and compared against each item's property text; two
+			// nulls also match.
 			object val2 = ObjectHelper.GetObjectSubItem(val, findItemPropName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
 			foreach (object item in arr1)
 			{
 				object val1 = ObjectHelper.GetObjectSubItem(item, findItemPropName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-				if ((val2 != null && val != null && val2.ToString() == val1.ToString()) ||
-					(val2 == null && val == null))
+				if ((val2 != null && val1 != null && val2.ToString() == val1.ToString()) ||
+					(val2 == null && val1 == null))
 					return true;
 			}
 			return false;
