@@ -32,7 +32,7 @@ namespace System.Diagnostics
          if ( Method_FormatNameAndSig != null )
          {
             res.AppendLine("Stack Trace:");
-            StackTrace st = new StackTrace(true);
+            StackTrace st = stackTrace;
             for ( int i = st.FrameCount - 1; i >= 0; i-- )
             {
                StackFrame sf = st.GetFrame(i);
