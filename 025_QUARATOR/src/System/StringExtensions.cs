@@ -628,6 +628,10 @@ namespace System
                         isLetterOrNumber = false;
                      }
                   }
+                  if ( i > 0 && rIsSymbolInIdentifire.IsMatch(findFirst.ToString()) && rIsSymbolInIdentifire.IsMatch(input[i - 1].ToString()) )
+                  {
+                     isLetterOrNumber = false;
+                  }
                   if ( isLetterOrNumber )
                   {
                      sb.Append(replace);
@@ -690,8 +694,10 @@ namespace System
             }
 
 
-            if ( item == '*' && isCommented == CydaLixQuery.CommType.multyLineComment && inputLength > i + 1 && input[i + 1] == '/' )
+            if ( item == '*' && (isCommented == CydaLixQuery.CommType.multyLineComment || isCommented == CydaLixQuery.CommType.Hint) && inputLength > i + 1 && input[i + 1] == '/' )
             {
+               if ( isCommented == CydaLixQuery.CommType.Hint )
+                  sb.Append("*/");
                isCommented = CydaLixQuery.CommType.none;
                i++;
                continue;
