@@ -38,9 +38,9 @@ namespace QUARATOR.TypeManager
 		{
 			base.OnOwnedObject_PropertyChanged(sender, e);
 			var attr = sender as IAttribute;
-			// sender may not be an IAttribute, in which case attr is null; SyncWithAttribute then
-			// reads its Name only when propName is null, empty or "Name".
-			SyncWithAttribute(attr, e.PropertyName);
+			// sender may not be an IAttribute, in which case attr is null and no sync is done.
+			if (attr != null)
+				SyncWithAttribute(attr, e.PropertyName);
 		}
 
 		private void SyncWithAttribute(IAttribute attribute, string propName)
@@ -100,7 +100,7 @@ namespace QUARATOR.TypeManager
 			// Реализуем так, чтобы конструктор не пробрасывал читателя, чтобы всё читалось отдельно
 			SetTypeID(reader.GetInt64(0));
 			// Column ordinals are fixed by the load query; columns 14, 12, 21 and 22 are read as
-			// strings with no DBNull check.
+			// strings, with DBNull read as an empty string.
 			SetID(reader.GetDecimal(1));
 			this.Name = reader.GetString(10);
 			// Сразу - Атрибут
@@ -114,10 +114,10 @@ namespace QUARATOR.TypeManager
 			CRNT = reader.GetInt32(20);
 
 
-			DefaultValueExpression = reader.GetString(14);
-			B87INTM = reader.GetString(12);
-			B87PROC = reader.GetString(21);
-			B87SUSE = reader.GetString(22);
+			DefaultValueExpression = reader.IsDBNull(14) ? string.Empty : reader.GetString(14);
+			B87INTM = reader.IsDBNull(12) ? string.Empty : reader.GetString(12);
+			B87PROC = reader.IsDBNull(21) ? string.Empty : reader.GetString(21);
+			B87SUSE = reader.IsDBNull(22) ? string.Empty : reader.GetString(22);
 
 			DopInfoFlags = RDopInfoFlags.None;
 			if (reader.IsDBNull(15) == false)
