@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Text.RegularExpressions;
 using QUARATOR.Business.Core;
 using QUARATOR.Business.TypeManager;
 using QUARATOR.Common;
@@ -70,6 +71,9 @@ namespace QUARATOR.TypeManager
         }
 
         private RAttributeRealizationFlags m_nFlags;
+
+        [ThreadStatic]
+        private static List<RAttributeRealization> t_ExpandingRealizations;
 
         #endregion Properties
 
@@ -245,6 +249,14 @@ namespace QUARATOR.TypeManager
         /// </summary>
         internal string GetExpandedExpression(HashSet<ITypeTableRealization> tables)
         {
+            // Realizations being expanded on this thread; metadata is shared between threads.
+            if (t_ExpandingRealizations == null)
+                t_ExpandingRealizations = new List<RAttributeRealization>();
+            if (t_ExpandingRealizations.Exists(r => ReferenceEquals(r, this)))
+                throw new InvalidOperationException("Циклическая зависимость атрибута '" + Attribute.ShortestName + "' в типе '" + Attribute.TypeDeclaration.Name + "'");
+            t_ExpandingRealizations.Add(this);
+            try
+            {
             string expression = Expression;
             foreach (IAttribute depAttr in DependsOnAttributes)
             {
@@ -278,12 +290,17 @@ namespace QUARATOR.TypeManager
                     throw new InvalidOperationException("Пустая реализация атрибута '" + depAttr.ShortestName + "' в типе '" + depAttr.TypeDeclaration.Name + "'");
 
                 if (!string.IsNullOrWhiteSpace(depAttr.ShortName))
-                    expression = expression.Replace("[" + depAttr.ShortName + "]", depAttrExpr);
+                    expression = Regex.Replace(expression, Regex.Escape("[" + depAttr.ShortName + "]"), m => depAttrExpr, RegexOptions.IgnoreCase | RegexOptions.CultureInvariant);
 
-                expression = expression.Replace("[" + depAttr.Name + "]", depAttrExpr);
+                expression = Regex.Replace(expression, Regex.Escape("[" + depAttr.Name + "]"), m => depAttrExpr, RegexOptions.IgnoreCase | RegexOptions.CultureInvariant);
             }
 
             return expression;
+            }
+            finally
+            {
+                t_ExpandingRealizations.RemoveAt(t_ExpandingRealizations.Count - 1);
+            }
         }
 
 		#endregion Misc Implementation
