@@ -1681,11 +1681,10 @@ namespace QUARATOR.TypeManager
 				}
 
 				// Однако, допускаем, что пользователь может сохранить значение без задания значения для обязательного атрибута.
-				if (IsWithoutMandatoryAndValidationRulesMode)
+				if (IsWithoutMandatoryAndValidationRulesMode && res != null)
 				{
 					bool addEmptyValue = false;
-					// This loop runs even when no branch above built a list, so res can be null
-					// here.
+					// This block is skipped when no branch above built a list.
 					foreach (INamedValue tmpValue in res)
 					{
 						string str = System.Convert.ToString(tmpValue.Value);
@@ -5082,7 +5081,7 @@ namespace QUARATOR.TypeManager
 					{
 						decimal decTemp = Convert.ToDecimal(member);
 						decimal decTmp = decimal.Truncate(decTemp);
-						decimal decFrac = decimal.Subtract(decTemp, decTmp);
+						decimal decFrac = Math.Abs(decimal.Subtract(decTemp, decTmp));
 						if (decFrac > 0)
 						{
 							bool isScaleError = false;
