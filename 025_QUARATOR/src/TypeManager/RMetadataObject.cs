@@ -332,6 +332,8 @@ namespace QUARATOR.TypeManager
 	        MergeMode mergeMode = MergeMode.Normal;
 
 	        RMetadataObject mdo = CreateMetadataObject(typeNode);
+            if (mdo == null)
+                return;
             mdo.LoadFromXML(typeNode);
 
 	        RMetadataType existingType = (RMetadataType) RTypePull.CreateMetadataType((long) mdo.ID, true);
