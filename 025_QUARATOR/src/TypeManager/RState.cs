@@ -126,6 +126,8 @@ namespace QUARATOR.TypeManager
         #region Условия меню контекстного состояния
         // методы управления условиями, которые определяют, какое меню состояния видно пользователю
 
+        private bool m_bResolvingLinkedConditionTree;
+
         /// <summary>
         /// Получить <see cref="IConditionTree">дерево условий</see>, используемое состояниями
         /// для управления видимостью меню состояния объекта
@@ -140,9 +142,17 @@ namespace QUARATOR.TypeManager
             if (IsUseLinkToContextMenuConditionTree)
             {
                 IState refSourceState = this.SourceStateForContextMenuConditionTree;
-                if (refSourceState != Empty)
+                if ((refSourceState != Empty) && (!m_bResolvingLinkedConditionTree))
                 {
-                    ct = refSourceState.ContextMenuConditionTree;
+                    m_bResolvingLinkedConditionTree = true;
+                    try
+                    {
+                        ct = refSourceState.ContextMenuConditionTree;
+                    }
+                    finally
+                    {
+                        m_bResolvingLinkedConditionTree = false;
+                    }
                 }
             }
             else
@@ -1062,6 +1072,7 @@ namespace QUARATOR.TypeManager
                     if (m_ContextMenuConditionTree.IsEmpty)
                     {
                         m_ContextMenuConditionTree.Delete(pConnection);
+                        ContextMenuConditionTree = null;
                     }
                     else
                     {
