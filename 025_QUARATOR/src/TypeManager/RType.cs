@@ -1470,6 +1470,14 @@ namespace QUARATOR.TypeManager
                         if (result) { break; }
                     }
                 }
+                if (!result && this.AuditRulesIsLoaded)
+                {
+                    foreach (AuditRule item in this.AuditRules)
+                    {
+                        result |= item.NeedToSave;
+                        if (result) { break; }
+                    }
+                }
                 return result;
             }
         }
@@ -1498,7 +1506,7 @@ namespace QUARATOR.TypeManager
         public IState AddState()
         {
             RState result = new RState(this, IsEditMode);
-            States.Add(result);
+            ApplicationStates.Add(result);
             return result;
         }
 
