@@ -109,7 +109,7 @@ namespace QUARATOR.TypeManager
                     catch (Exception ex)
                     {
                         // After this, every later call skips loading and returns null without
-                        // throwing or logging again.
+                        // throwing or logging again, until Assembly or ClassName is set.
                         m_FailedAssemblyLoad = true;
                         RProtocolManager.Current.PutExceptionMessage(ex);
                     }
@@ -142,6 +142,7 @@ namespace QUARATOR.TypeManager
         private void ResetType()
         {
             m_Type = null;
+            m_FailedAssemblyLoad = false;
             NotifyPropertyChanged(() => Type);
         }
 
