@@ -744,7 +744,12 @@ namespace QUARATOR.TypeManager
 		{
 			RTypeCollection types = new RTypeCollection();
 			// Scans only what is currently cached, so the result is complete only after LoadFull.
-			foreach (RMetadataType type in m_TypeDeclarationCache.Values)
+			List<IMetadataType> cachedTypes = null;
+			lock (m_TypeDeclarationCache)
+			{
+				cachedTypes = new List<IMetadataType>(m_TypeDeclarationCache.Values);
+			}
+			foreach (RMetadataType type in cachedTypes)
 			{
 				if (type.ParentTypeID == parentTypeID)
 				{
