@@ -32,7 +32,8 @@ namespace QUARATOR.Unity.Core
     class ServiceLocatorHelper : MultiThreadCompatibleObject, IServiceLocator
     {
 		private IDictionary<Type, Interface2TypeDescription> m_Interface2TypeMap;
-		private Exception tryResolveInnerException;
+		[ThreadStatic]
+		private static Exception tryResolveInnerException;
 
 		public ServiceLocatorHelper()
             : base()
@@ -99,7 +100,7 @@ namespace QUARATOR.Unity.Core
 		private object _TryResolve(Type typeToResolve)
 		{
 			object retVal = null;
-			// The last failure is kept in a shared field for Resolve to rethrow; it is reset on
+			// The last failure is kept in a per-thread field for Resolve to rethrow; it is reset on
 			// each attempt.
 			tryResolveInnerException = null;
 			lock (SyncObject)
