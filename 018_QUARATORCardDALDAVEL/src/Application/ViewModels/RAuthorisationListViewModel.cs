@@ -484,9 +484,6 @@ namespace QUARATOR.Card.DALDAVEL.Application.ViewModels
 					if (!pr_getselectedRowColumnValue(paramList[1], out strValue))
 						return false;
 					parametersList.Add(new RNamedNullableValue(paramList[0], new StringWrapper(strValue)));
-					// The break leaves the foreach, so pairs after an undeclared parameter are
-					// ignored.
-					break;
 				}
 			}
 			return true;
