@@ -2193,9 +2193,6 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels
                     if (!pr_getselectedRowColumnValue(splitParamWithField[1], out stringColumnValue))
                         return false;
                     parametersList.Add(new RNamedNullableValue(string.Format("{0}", splitParamWithField[0]), new StringWrapper(stringColumnValue)));
-                    // This break leaves the for loop, so pairs after an undeclared parameter are
-                    // not processed; the method still returns true.
-                    break;
                 }
             }
             return true;
