@@ -618,8 +618,7 @@ namespace QUARATOR.CardFile.DALDAVEL.Applications.ViewModels
             }
 
             // The second pass does not rebuild PaymentSystems, because the first pass already
-            // copied the screen list into the range. Any exception that is not an
-            // RGeneralException is not caught here and reaches the caller.
+            // copied the screen list into the range.
             if (isSaveError)
             {
                 using (var saveProvider = REnvironment.Current.SaveProviderPool.GetProvider())
@@ -663,6 +662,12 @@ namespace QUARATOR.CardFile.DALDAVEL.Applications.ViewModels
                                 result = true;
                             }
                         }
+                        catch (Exception e)
+                        {
+                            if (saveProvider.IsTransactionActive) { saveProvider.Rollback(); }
+
+                            throw new RGeneralException(e.ToString());
+                        }
                     }
                 }
             }
@@ -691,6 +696,12 @@ namespace QUARATOR.CardFile.DALDAVEL.Applications.ViewModels
                         if (saveProvider.IsTransactionActive) { saveProvider.Rollback(); }
 
                         throw new RGeneralException(ge.ErrorCollection);
+                    }
+                    catch (Exception e)
+                    {
+                        if (saveProvider.IsTransactionActive) { saveProvider.Rollback(); }
+
+                        throw new RGeneralException(e.ToString());
                     }
                 }
             }
