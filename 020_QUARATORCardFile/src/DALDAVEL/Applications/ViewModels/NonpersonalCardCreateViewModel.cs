@@ -829,8 +829,7 @@ namespace QUARATOR.CardFile.DALDAVEL.Applications.ViewModels
           catch (RGeneralException exc)
           {
             // Both branches roll back and rethrow as RGeneralException, so the outer catch handles
-            // one exception type; other exception types escape the outer catch and reach
-            // OnOkCommand.
+            // one exception type.
             if (pConnection.IsTransactionActive)
             {
               pConnection.Rollback();
@@ -880,6 +879,14 @@ namespace QUARATOR.CardFile.DALDAVEL.Applications.ViewModels
               }
               pConnection.Commit();
               result = true;
+            }
+            catch (Exception exc)
+            {
+              if (pConnection.IsTransactionActive)
+              {
+                pConnection.Rollback();
+              }
+              throw new RGeneralException(exc.ToString());
             }
           }
         }
