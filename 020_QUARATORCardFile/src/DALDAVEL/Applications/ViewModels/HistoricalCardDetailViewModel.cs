@@ -54,8 +54,9 @@ namespace QUARATOR.CardFile.DALDAVEL.Applications.ViewModels
                 this.Activity.Terminate();
             }
 
-            // The title is set even after an error, and reads the card number.
-            Title = "Подробная информация по срезу истории по карте " + this.VisibleCardNumber;
+            // The title is set only when a card is present, and reads the card number.
+            if (Card != null)
+                Title = "Подробная информация по срезу истории по карте " + this.VisibleCardNumber;
         }
 
     }
