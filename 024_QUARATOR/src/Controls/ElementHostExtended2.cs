@@ -109,8 +109,8 @@ namespace QUARATOR.Controls
             base.OnHandleCreated(e);
         }
         /// <summary>
-        /// Disposes the source and clears the child, so a recreated handle hosts nothing until
-        /// Child is set again.
+        /// Disposes the source and clears the child, but keeps the child while the handle is
+        /// being recreated, so the new source shows it again.
         /// </summary>
         protected override void OnHandleDestroyed(EventArgs e)
         {
@@ -122,7 +122,10 @@ namespace QUARATOR.Controls
 
                 Source = null;
             }
-            m_RootVisual = null;
+            if (!RecreatingHandle)
+            {
+                m_RootVisual = null;
+            }
             base.OnHandleDestroyed(e);
         }
         private void CreateHwndSource()
