@@ -44,7 +44,7 @@ namespace QUARATOR.Controls.Xaml
                                 content = first_letter + content;
                                 _needOnContentChanged = false;
                                 newContent = content;
-                                Content = newContent;
+                                SetCurrentValue(ContentProperty, newContent);
                                 // The flag is turned back on after the nested change, so later
                                 // content changes are capitalised again.
                                 _needOnContentChanged = true;
