@@ -104,8 +104,9 @@ namespace QUARATOR.Common
 		{
 			get
 			{
-				// This getter also sets DifferentType and appends to DiffProtocol, so each read
-				// for an unequal result adds the entry to the log again.
+				// This getter also sets DifferentType and rebuilds DiffProtocol, so each read
+				// leaves the entry in the log once.
+				DiffProtocol.Clear();
 				if (BaseValue == null && OtherValue == null)
 				{
 					DifferentType = CompareDifferentType.None;
