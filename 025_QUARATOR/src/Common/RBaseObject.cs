@@ -1347,7 +1347,7 @@ namespace QUARATOR.Common
 					// Convert.ToString uses the current culture, so either separator may appear.
 					// Trailing zeros and a bare separator are trimmed: "12.500" becomes "12.5" and
 					// "3,000" becomes "3". "10" has no separator and stays as it is.
-					if (val.Contains(',') || val.Contains('.'))
+					if ((val.Contains(',') || val.Contains('.')) && !val.Contains('E') && !val.Contains('e'))
 					{
 						val = val.TrimEnd('0').TrimEnd(',').TrimEnd('.');
 					}
