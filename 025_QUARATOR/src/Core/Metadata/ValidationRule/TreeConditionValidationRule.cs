@@ -382,10 +382,10 @@ namespace QUARATOR.Core.Metadata.ValidationRule
             TreeConditionValidationRule src = (TreeConditionValidationRule)source;
             IConditionTree tree = GetConditionTree();
             // If this rule has no tree or only an unsaved one, the source tree object is taken
-            // over by reference.
+            // over by reference, and its id with it.
             if (tree == null || ((IBaseObject)tree).New)
             {
-                m_ConditionTree = src.ConditionTree;
+                this.ConditionTree = src.ConditionTree;
             }
             else
             {
