@@ -264,25 +264,25 @@ namespace QUARATOR.Business.Card
         /// <param name="nEMID">Код эмитента</param>
         public void CopyFromOriginal(RCardTransaction pRCardTransaction, ICardTransactionNotOriginal pNotOriginalExtension, decimal? nEMID)
         {
-            // A null original leaves the object unchanged; null text fields on the original make
-            // string.Copy throw.
+            // A null original leaves the object unchanged; a text field that is not set on the
+            // original stays null here.
             if (pRCardTransaction != null)
             {
                 //Заполняем информацию на основании оригинальной карточной транзакции
-                P002 = string.Copy(pRCardTransaction.P002);
-                ESH9 = string.Copy(pRCardTransaction.ESH9);
-                PSFL = string.Copy(pRCardTransaction.PSFL);
-                P043 = string.Copy(pRCardTransaction.P043);
-                P031 = string.Copy(pRCardTransaction.P031);
-                P022 = string.Copy(pRCardTransaction.P022);
-                P037 = string.Copy(pRCardTransaction.P037);
-                SH06 = string.Copy(pRCardTransaction.SH06);
-                ADCI = string.Copy(pRCardTransaction.ADCI);
-                P123 = string.Copy(pRCardTransaction.P123);
-                SRVI = string.Copy(pRCardTransaction.SRVI);
-                P041 = string.Copy(pRCardTransaction.P041);
-                P042 = string.Copy(pRCardTransaction.P042);
-                TRNT = string.Copy(pRCardTransaction.TRNT);
+                P002 = pRCardTransaction.P002 == null ? null : string.Copy(pRCardTransaction.P002);
+                ESH9 = pRCardTransaction.ESH9 == null ? null : string.Copy(pRCardTransaction.ESH9);
+                PSFL = pRCardTransaction.PSFL == null ? null : string.Copy(pRCardTransaction.PSFL);
+                P043 = pRCardTransaction.P043 == null ? null : string.Copy(pRCardTransaction.P043);
+                P031 = pRCardTransaction.P031 == null ? null : string.Copy(pRCardTransaction.P031);
+                P022 = pRCardTransaction.P022 == null ? null : string.Copy(pRCardTransaction.P022);
+                P037 = pRCardTransaction.P037 == null ? null : string.Copy(pRCardTransaction.P037);
+                SH06 = pRCardTransaction.SH06 == null ? null : string.Copy(pRCardTransaction.SH06);
+                ADCI = pRCardTransaction.ADCI == null ? null : string.Copy(pRCardTransaction.ADCI);
+                P123 = pRCardTransaction.P123 == null ? null : string.Copy(pRCardTransaction.P123);
+                SRVI = pRCardTransaction.SRVI == null ? null : string.Copy(pRCardTransaction.SRVI);
+                P041 = pRCardTransaction.P041 == null ? null : string.Copy(pRCardTransaction.P041);
+                P042 = pRCardTransaction.P042 == null ? null : string.Copy(pRCardTransaction.P042);
+                TRNT = pRCardTransaction.TRNT == null ? null : string.Copy(pRCardTransaction.TRNT);
                 P026 = pRCardTransaction.P026;
                 P003 = pRCardTransaction.P003;
                 P032 = pRCardTransaction.P032;

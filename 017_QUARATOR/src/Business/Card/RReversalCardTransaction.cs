@@ -267,22 +267,21 @@ namespace QUARATOR.Business.Card
             // runs.
             if (pRCardTransaction != null)
             {// переносим данные из оригинала
-                // string.Copy throws ArgumentNullException for a null source, so every text field
-                // copied here must be set on the original.
-                this.P002 = string.Copy(pRCardTransaction.P002);//Номер карты
-                this.ESH9 = string.Copy(pRCardTransaction.ESH9);
-                this.PSFL = string.Copy(pRCardTransaction.PSFL);
-                this.P043 = string.Copy(pRCardTransaction.P043);
-                this.P031 = string.Copy(pRCardTransaction.P031);
-                this.P022 = string.Copy(pRCardTransaction.P022);
-                this.P037 = string.Copy(pRCardTransaction.P037);
-                this.SH06 = string.Copy(pRCardTransaction.SH06);
-                this.ADCI = string.Copy(pRCardTransaction.ADCI);
-                this.P123 = string.Copy(pRCardTransaction.P123);
-                this.SRVI = string.Copy(pRCardTransaction.SRVI);
-                this.P041 = string.Copy(pRCardTransaction.P041);
-                this.P042 = string.Copy(pRCardTransaction.P042);
-                this.TRNT = string.Copy(pRCardTransaction.TRNT);
+                // A text field that is not set on the original stays null here.
+                this.P002 = pRCardTransaction.P002 == null ? null : string.Copy(pRCardTransaction.P002);//Номер карты
+                this.ESH9 = pRCardTransaction.ESH9 == null ? null : string.Copy(pRCardTransaction.ESH9);
+                this.PSFL = pRCardTransaction.PSFL == null ? null : string.Copy(pRCardTransaction.PSFL);
+                this.P043 = pRCardTransaction.P043 == null ? null : string.Copy(pRCardTransaction.P043);
+                this.P031 = pRCardTransaction.P031 == null ? null : string.Copy(pRCardTransaction.P031);
+                this.P022 = pRCardTransaction.P022 == null ? null : string.Copy(pRCardTransaction.P022);
+                this.P037 = pRCardTransaction.P037 == null ? null : string.Copy(pRCardTransaction.P037);
+                this.SH06 = pRCardTransaction.SH06 == null ? null : string.Copy(pRCardTransaction.SH06);
+                this.ADCI = pRCardTransaction.ADCI == null ? null : string.Copy(pRCardTransaction.ADCI);
+                this.P123 = pRCardTransaction.P123 == null ? null : string.Copy(pRCardTransaction.P123);
+                this.SRVI = pRCardTransaction.SRVI == null ? null : string.Copy(pRCardTransaction.SRVI);
+                this.P041 = pRCardTransaction.P041 == null ? null : string.Copy(pRCardTransaction.P041);
+                this.P042 = pRCardTransaction.P042 == null ? null : string.Copy(pRCardTransaction.P042);
+                this.TRNT = pRCardTransaction.TRNT == null ? null : string.Copy(pRCardTransaction.TRNT);
                 this.P026 = pRCardTransaction.P026;
                 this.P003 = pRCardTransaction.P003;
                 this.P032 = pRCardTransaction.P032;
