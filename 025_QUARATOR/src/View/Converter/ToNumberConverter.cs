@@ -57,7 +57,9 @@ namespace QUARATOR.View.Converter
 				type = Type.GetType(sType, false);
 			if (type == null)
 				type = typeof(int);
-			if (value != null && value != System.DBNull.Value)
+			type = Nullable.GetUnderlyingType(type) ?? type;
+			if (value != null && value != System.DBNull.Value &&
+				!(value is string && string.IsNullOrWhiteSpace((string)value)))
 			{
 				try
 				{
