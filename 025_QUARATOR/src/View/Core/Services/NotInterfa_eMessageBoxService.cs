@@ -36,10 +36,8 @@ namespace QUARATOR.View.Core.Services
         /// <param name="caption">Заглавие сообщения об ошибке.</param>
         public MessageBoxServiceResult Show(string messageBoxText, string caption)
         {
-            // The caption is not logged; the text goes out as a debug message whatever MessageType
-            // holds.
-            REnvironment.Current.Protocol.PutDebugMessage(messageBoxText);
-            REnvironment.Current.Protocol.PutDebugMessage(messageBoxText);
+            // The caption is not logged; the text goes out with the type that MessageType holds.
+            REnvironment.Current.Protocol.PutMessage(MessageType, messageBoxText);
             return MessageBoxServiceResult.OK;
         }
 
