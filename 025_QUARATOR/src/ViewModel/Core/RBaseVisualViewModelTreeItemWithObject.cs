@@ -32,9 +32,12 @@ namespace QUARATOR.ViewModel.Core
             ItemCommandParameter = newM.ItemCommandParameter;
             Key = newM.Key;
             Modifier = newM.Modifier;
-            // Header writes through to m_Item.Name, so when the source wraps no object this line
-            // throws on a null item.
-            Header = null == newM.Header ? string.Empty : newM.Header;
+            // Header writes through to m_Item.Name, so it is copied only when the source wraps an
+            // object.
+            if (null != m_Item)
+            {
+                Header = null == newM.Header ? string.Empty : newM.Header;
+            }
             OrdinalNumber = newM.OrdinalNumber;
             Parent = newM.Parent;
             Separator = newM.Separator;
