@@ -68,7 +68,7 @@ namespace QUARATOR.ViewModel.Core
             {
                 typicalOperation = value;
 
-                RaisePropertyChanged(() => typicalOperation);
+                RaisePropertyChanged(() => TypicalOperation);
             }
         }
 
@@ -97,7 +97,7 @@ namespace QUARATOR.ViewModel.Core
                 // be set before this property is first assigned.
                 parentFormEnabledChangedCommand.Execute(IsParentFormEnabled);
 
-                RaisePropertyChanged(() => isParentFormEnabled);
+                RaisePropertyChanged(() => IsParentFormEnabled);
             }
         }
 
@@ -113,7 +113,7 @@ namespace QUARATOR.ViewModel.Core
             {
                 isShowSelectedObject = value;
 
-                RaisePropertyChanged(() => isShowSelectedObject);
+                RaisePropertyChanged(() => IsShowSelectedObject);
             }
         }
 
