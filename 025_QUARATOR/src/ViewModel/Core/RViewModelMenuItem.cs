@@ -16,6 +16,7 @@ using System.Drawing;
 using System.Windows;
 using System.Windows.Forms;
 using System.Windows.Interop;
+using System.Runtime.InteropServices;
 
 namespace QUARATOR.ViewModel.Core
 {
@@ -41,6 +42,10 @@ namespace QUARATOR.ViewModel.Core
         /// for all items.
         /// </summary>
         static ResourceManager m_ResourceManager;
+
+        [DllImport("gdi32.dll")]
+        [return: MarshalAs(UnmanagedType.Bool)]
+        private static extern bool DeleteObject(IntPtr hObject);
         private Visibility _visibility;
         public Visibility Visibility
         {
@@ -521,14 +526,23 @@ namespace QUARATOR.ViewModel.Core
 					
 					if (image != null)
 					{
-						// The HBITMAP from GetHbitmap is never released here. The image is frozen
+						// The HBITMAP from GetHbitmap is released once the source is created. The image is frozen
 						// so it can be used on other threads.
-						System.Windows.Media.ImageSource imageSource = 
-							Imaging.CreateBitmapSourceFromHBitmap(
-							image.GetHbitmap(), 
-							IntPtr.Zero,
-							Int32Rect.Empty,
-							System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());
+						IntPtr hBitmap = image.GetHbitmap();
+						System.Windows.Media.ImageSource imageSource;
+						try
+						{
+							imageSource = 
+								Imaging.CreateBitmapSourceFromHBitmap(
+								hBitmap, 
+								IntPtr.Zero,
+								Int32Rect.Empty,
+								System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());
+						}
+						finally
+						{
+							DeleteObject(hBitmap);
+						}
 						imageSource.Freeze();
 						Icon = imageSource;
 					}
