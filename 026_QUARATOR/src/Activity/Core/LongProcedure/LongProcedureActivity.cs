@@ -18,9 +18,9 @@ namespace QUARATOR.Activity.Core.LongProcedure
 
         protected override string GetProcedureName()
         {
-            // ProcedureName has no default, so an unset parameter leaves it null and this read
-            // throws; the same holds for the other string getters below.
-            if (!ProcedureName.IsNull)
+            // ProcedureName has no default, so an unset parameter leaves it null; the same holds
+            // for the other string getters below.
+            if ((ProcedureName != null) && (!ProcedureName.IsNull))
             {
                 return ProcedureName.Value;
             }
@@ -32,7 +32,7 @@ namespace QUARATOR.Activity.Core.LongProcedure
 
         protected override string GetProcedureParams()
         {
-            if (!ProcedureParams.IsNull)
+            if ((ProcedureParams != null) && (!ProcedureParams.IsNull))
             {
                 return ProcedureParams.Value;
             }
@@ -44,7 +44,7 @@ namespace QUARATOR.Activity.Core.LongProcedure
 
         protected override string GetProcedureUnicName()
         {
-            if (!ProcedureUnicName.IsNull)
+            if ((ProcedureUnicName != null) && (!ProcedureUnicName.IsNull))
             {
                 return ProcedureUnicName.Value;
             }
@@ -56,7 +56,7 @@ namespace QUARATOR.Activity.Core.LongProcedure
 
         protected override string GetRollbackProcedureName()
         {
-            if (!RollbackProcedureName.IsNull)
+            if ((RollbackProcedureName != null) && (!RollbackProcedureName.IsNull))
             {
                 return RollbackProcedureName.Value;
             }
@@ -68,7 +68,7 @@ namespace QUARATOR.Activity.Core.LongProcedure
 
         protected override string GetRollbackProcedureParams()
         {
-            if (!RollbackProcedureParams.IsNull)
+            if ((RollbackProcedureParams != null) && (!RollbackProcedureParams.IsNull))
             {
                 return RollbackProcedureParams.Value;
             }
