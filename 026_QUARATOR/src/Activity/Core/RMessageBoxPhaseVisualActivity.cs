@@ -124,7 +124,7 @@ namespace QUARATOR.Activity.Core
             if (viewModel != null)
             {
                 // An unset title leaves the view model's own default in place.
-                if (!Title.IsNull)
+                if (Title != null && !Title.IsNull)
                 {
                     viewModel.Title = Title.Value;
                 }
