@@ -142,7 +142,11 @@ namespace QUARATOR.Activity.Reglament
                                 {
                                     // Выясняем наиболее близкое время запуска
                                     TimeSpan currentTimeSpan = reglTask.StartDate_Plan - service.ServerDate;
-                                    if (currentTimeSpan < shortestTimeSpan)
+                                    if (currentTimeSpan < TimeSpan.Zero)
+                                    {
+                                        workNeeded = true;
+                                    }
+                                    else if (currentTimeSpan < shortestTimeSpan)
                                     {
                                         shortestTimeSpan = currentTimeSpan;
                                         workNeeded = true;
