@@ -115,7 +115,7 @@ namespace QUARATOR.Activity.Reglament
                                 // Add returns false for an object the set already holds, so a
                                 // repeated insert is not logged twice.
                                 reglament = RBusinessObjectFactory.Current.GetObject(eventObj.ObjectID, e.ObjectTypeID, ObjectUsingMode.BusinessRules) as RTypicalReglament;
-                                if (TypicalReglaments.Add(reglament))
+                                if ((reglament != null) && reglament.HasRight && TypicalReglaments.Add(reglament))
                                 {
                                     RProtocolManager.Current.PutMessage(RProtocolMessageTypes.VerboseSystemOnly, string.Format("Исполнение регламентных операций: Создан новый типовой регламент: ID = {0}", (Int64)reglament.ID));
                                 }
