@@ -26,14 +26,19 @@ namespace QUARATOR.CoreActivities.DataExport.Crystall
 
 
             //Подключаем сохраняемый вид формы
+#if DEBUG
             var path = "D:\\2.08.0016.1\\TestInterfase\\TestInterfase\\ExcelExportDialogView.xaml";
 
             if (File.Exists(path))
             {
                 var s = File.ReadAllText(path);
                 var s2 = XamlReader.Parse(s) as ContentControl;
-                this.Content = s2.Content;
+                if (s2 != null)
+                {
+                    this.Content = s2.Content;
+                }
             }
+#endif
 
             this.DataContext = new ExcelExportDialogModel(this, this.ExcelFormatOptions);
         }
