@@ -387,8 +387,8 @@ namespace QUARATOR.CoreActivities.DataExport.Crystall
                     var subRepSqlCollection = new CYDALIXCollection(reportTransition.TargetReport.SqlExpression);
                     ParameterExt.ParseParametersString(subRepSqlCollection, subRepParametersString, true);
 
-                    // progress is used without a null check on this path, unlike in Run.
-                    progress.ProgressDescr = $"Выполнение подотчета {reportTransition.TargetReport.ShortName}";
+                    // The subreport stage is reported through progress, as in Run.
+                    ReportExportTool.SetDiscr(progress, $"Выполнение подотчета {reportTransition.TargetReport.ShortName}");
                     try
                     {
                         subRepSqlCollection.Fill();
