@@ -425,7 +425,7 @@ namespace QUARATOR.CoreActivities.DataGrid
             decimal id;
             // An empty name with no report falls back to the first operation document, whose
             // PrimaryObjectID is taken as a report id.
-            if (String.IsNullOrEmpty(reportName.Trim()) && report == null)
+            if (String.IsNullOrWhiteSpace(reportName) && report == null)
             {
                 if (ScriptState.OperationDocuments.Count > 0)
                 {
@@ -946,7 +946,7 @@ namespace QUARATOR.CoreActivities.DataGrid
             if (filterArea != null)
                 filterArea2 = filterArea;
             else
-                if (insertFilterInTable)
+                if (insertFilterInTable && filterElement != null)
                 {
                     Grid grid = new Grid();
                     grid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
