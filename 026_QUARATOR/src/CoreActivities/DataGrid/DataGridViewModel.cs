@@ -33,6 +33,7 @@ namespace QUARATOR.CoreActivities.DataGrid
 		private ConstructorTransitionCommandParameterConverterMulti m_ConstructorParameterConverter;
 
 		private RDelegateCommand m_ShowSqlQueryCommand = null;
+		private bool m_OutputParamsFailed = false;
 
 		/// <summary>
 		/// Shared across all instances and keyed by the collection's BaseTypeID, so one database
@@ -300,10 +301,11 @@ namespace QUARATOR.CoreActivities.DataGrid
 							// The lookup and the insert happen under the same lock, so a base type
 							// is loaded and added only once; Add would throw on a duplicate key
 							// otherwise.
-							if (!g_CachedConstructorMenuItems.TryGetValue(SqlCollection.BaseTypeID, out items))
+							decimal baseTypeId = SqlCollection != null ? SqlCollection.BaseTypeID : 0;
+							if (!g_CachedConstructorMenuItems.TryGetValue(baseTypeId, out items))
 							{
 								items = LoadConstrucrorlMenuItems();
-								g_CachedConstructorMenuItems.Add(SqlCollection.BaseTypeID, items);
+								g_CachedConstructorMenuItems.Add(baseTypeId, items);
 							}
 						}
 						result = new ObservableCollection<IViewModelMenuItem>();
@@ -495,6 +497,7 @@ namespace QUARATOR.CoreActivities.DataGrid
         protected override void OnOkCommand()
         {
             SetOutputParams();
+            if (m_OutputParamsFailed) return;
 			//Удачный выход нормальный. 
 			if (ScriptState != null)
 			(ScriptState.ErrorCollection as RErrorCollection).Remove(Common.RError.USER_CANCEL);
@@ -543,6 +546,7 @@ namespace QUARATOR.CoreActivities.DataGrid
 		/// </summary>
 		public void SetOutputParams()
 		{
+			m_OutputParamsFailed = false;
 			if (SelectedItems != null && SqlCollection != null && SelectedItems.Count > 0)
 			{
 				if (!String.IsNullOrEmpty(SqlCollection.ObjectIDColumnName))
@@ -622,6 +626,7 @@ namespace QUARATOR.CoreActivities.DataGrid
 								{
 									provider.Rollback();
 									ShowErrors(new Exception(string.Format("Ошибка разбора параметра этапа ДополнительныеПараметрыВыбранногоОбъекта '{0}' не найдена колонка  '{1}'", alias_assignment, match.Groups[1].Value), ex));
+									m_OutputParamsFailed = true;
 									return;
 								}
 
@@ -633,6 +638,7 @@ namespace QUARATOR.CoreActivities.DataGrid
 							{
 								provider.Rollback();
 								ShowErrors(new Exception(string.Format("Ошибка  параметра этапа ДополнительныеПараметрыВыбранногоОбъекта '{0}' ошибка записи параметра  ", alias_assignment), ex));
+								m_OutputParamsFailed = true;
 								return;
 							}
 						}
