@@ -246,10 +246,10 @@ namespace QUARATOR.CoreActivities.DataGrid
         private ICollection<IBDObjectReference>[] SplitCollectionBy(IList<IBDObjectReference> objects, int partSize)
         {
             int nCollectionSize = objects.Count;
-            // With an empty list N is 0, so x is empty and x[0] throws.
+            // With an empty list N is 0, so an empty array is returned.
             int N = (int)Math.Ceiling(((double)nCollectionSize)/((double)partSize));
             ICollection<IBDObjectReference>[] x = new ICollection<IBDObjectReference>[N];
-            if (nCollectionSize <= partSize)
+            if (nCollectionSize > 0 && nCollectionSize <= partSize)
             {
                 x[0] = objects;
             }
