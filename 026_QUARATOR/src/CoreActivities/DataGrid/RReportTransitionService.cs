@@ -180,6 +180,7 @@ namespace QUARATOR.CoreActivities.DataGrid
                 _selectedItems = value;
                 // A new selection forces every cached checker to re-evaluate availability on the
                 // next query.
+                if (_transionsCheckerWrapperDict != null)
                 foreach (var t in _transionsCheckerWrapperDict.Values)
                     {
                     t.ReCalculate = true;
