@@ -35,7 +35,7 @@ namespace QUARATOR.CoreActivities
     {
         /// <summary>
         /// Has no initializer, so a scenario that never sets AddProcedureUP leaves it null;
-        /// StartLongProc reads its Value when not rolling back.
+        /// StartLongProc then passes no additional procedure when not rolling back.
         /// </summary>
         StringWrapper _addProcedureUP;
         StringWrapper _addProcedureRollBack = new StringWrapper();
@@ -300,7 +300,7 @@ namespace QUARATOR.CoreActivities
             // The additional procedure name depends on direction: the roll-forward one normally,
             // the rollback one when the script is rolling back.
             if (!ScriptState.Rollback)
-                addProcNaim = _baseActivity.AddProcedureUP.Value;
+                addProcNaim = _baseActivity.AddProcedureUP != null ? _baseActivity.AddProcedureUP.Value : null;
             else
                 addProcNaim = _baseActivity.AddProcedureRollBack.Value;
             decimal? numOpDoc= _baseActivity.OperationDocumentsCount != null ? _baseActivity.OperationDocumentsCount.Value : 0;
