@@ -308,7 +308,9 @@ namespace QUARATOR.CoreActivities.InputOperParam
                 }
 
             }
-            (ParamViewModel as ParameterViewModelBase).UserSettingAdapter.EnableRunWithOutFilter = false;
+            ParameterViewModelBase startedVm = _paramViewModel ?? (ScriptState.ErrorCollection.Count == 0 ? ParamViewModel as ParameterViewModelBase : null);
+            if (startedVm != null)
+                startedVm.UserSettingAdapter.EnableRunWithOutFilter = false;
         }
 
         void CaveXAML_Click(object sender, EventArgs e)
