@@ -100,7 +100,7 @@ namespace QUARATOR.CoreActivities.SelectOperDoc
             }
             // A null Invert counts as false. The model falls back to the "SelectOperDoc" report
             // when the name is blank.
-            this.Model.Init(this.ReportName.Value, base.ScriptState.OPID, this.Invert.Value ?? false, this.OutPutParam.Value);
+            this.Model.Init(this.ReportName.Value, base.ScriptState.OPID, this.Invert.Value ?? false, this.OutPutParam != null ? this.OutPutParam.Value : null);
             base.OnStarted();
         }
     }
