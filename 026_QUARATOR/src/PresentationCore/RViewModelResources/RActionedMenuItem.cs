@@ -348,8 +348,9 @@ namespace QUARATOR.PresentationCore.RViewModelResources
             set 
             {
                 if ((Item as RTypicalMenuItemWithObject).ItemInNode == null)
-                    Initialize((RTypicalMenuItemWithObject)value);
+                    Initialize((RTypicalMenuItemWithObject)Item);
 
+                (Item as RTypicalMenuItemWithObject).ItemInNode = value;
                 RaisePropertyChanged("ItemInNode");
             }
         }
