@@ -67,9 +67,8 @@ namespace QUARATOR.PresentationCore.RViewModelResources
                 foreach (RBaseVisualViewModelTreeItem item in menuItems)
                 {
                     RBaseVisualViewModelTreeItemWithObject obj1 = item as RBaseVisualViewModelTreeItemWithObject;
-                    // This assumes every item carries an object, since a plain item makes obj1
-                    // null and this line throws.
-                    if (obj1.ID == id)
+                    // A plain item makes obj1 null, so only its children are searched.
+                    if (obj1 != null && obj1.ID == id)
                     {
                         ret = item;
                         break;
@@ -95,9 +94,9 @@ namespace QUARATOR.PresentationCore.RViewModelResources
         {
             RBaseVisualViewModelTreeItem ret = null;
             RBaseVisualViewModelTreeItemWithObject obj2 = menuItemsParent as RBaseVisualViewModelTreeItemWithObject;
-            // As in findSelected, obj2 is null for an item without an object, and this line then
-            // throws.
-            if (obj2.ID == id)
+            // As in findSelected, obj2 is null for an item without an object, and then only its
+            // children are searched.
+            if (obj2 != null && obj2.ID == id)
             {
                 ret = menuItemsParent; 
             }
@@ -139,9 +138,12 @@ namespace QUARATOR.PresentationCore.RViewModelResources
                     }
                     else
                     {
-                        // This assumes the parent already has a ChildrenItems collection;
-                        // MoveElementRight creates one when it is missing, but this method does
-                        // not.
+                        // A leaf parent gets its children collection created on demand, as in
+                        // MoveElementRight.
+                        if (curItem.ChildrenItems == null)
+                        {
+                            curItem.ChildrenItems = new ObservableCollection<IViewModelMenuItem>();
+                        }
                         curItem.ChildrenItems.Add(newMI);
                     }
                 }
