@@ -170,7 +170,7 @@ namespace QUARATOR.PresentationCore.RViewModelResources
         {
             try
             {
-                // Unlike DeleteMenuObject, a failure here does not call Rollback; it only wraps
+                // As in DeleteMenuObject, a failure here calls Rollback and then wraps
                 // the exception.
                 provider.BeginTransaction(provider.ScriptState);
                 // Marked-deleted, new and changed objects in the hierarchy are all written within
@@ -180,6 +180,7 @@ namespace QUARATOR.PresentationCore.RViewModelResources
             }
             catch(Exception ex)
             {
+                provider.Rollback();
                 throw new RGeneralException("Ошибка сохранения списка объектов.", "", ex);
             }
         }
@@ -196,6 +197,7 @@ namespace QUARATOR.PresentationCore.RViewModelResources
             }
             catch(Exception ex)
             {
+                provider.Rollback();
                 throw new RGeneralException("Ошибка сохранения списка объектов.", "", ex);
             }
         }
