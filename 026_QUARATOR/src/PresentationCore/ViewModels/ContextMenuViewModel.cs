@@ -175,7 +175,7 @@ namespace QUARATOR.PresentationCore.ViewModels
                         // show in the menu.
                         m_SelectedObjectsForContextMenu = selected as List<IBDObjectReference>;
                         // A list of mixed types leaves m_CurrentTypeID at its previous value.
-                        if (IsOneTypeSelectedObjects(m_SelectedObjectsForContextMenu))
+                        if (m_SelectedObjectsForContextMenu.Count > 0 && IsOneTypeSelectedObjects(m_SelectedObjectsForContextMenu))
                         {
                             m_CurrentTypeID = m_SelectedObjectsForContextMenu[0].TypeID;
                         }
