@@ -382,10 +382,10 @@ namespace QUARATOR.Reports
         private static string ToJsValue(string value)
         {
             // Numbers and true/false go in bare; everything else becomes a quoted string. Example:
-            // "12,5" passes unquoted.
-            if (Regex.IsMatch(value, @"^(-?[0-9][0-9.,]*|true|false)$", RegexOptions.IgnoreCase))
+            // "12,5" goes in as 12.5.
+            if (Regex.IsMatch(value, @"^(-?[0-9]+([.,][0-9]+)?|true|false)$", RegexOptions.IgnoreCase))
             {
-                return value;
+                return value.Replace(',', '.');
             }
             return ToJsString(value, '"');
         }
