@@ -589,13 +589,13 @@ namespace QUARATOR.TypeManager
                 // Объединяем в 1 меню статическую и динамическую часться меню
                 m_contextMenu = ConcatObservableCollectionsRACMI(m_contextMenu, m_dynamicPartContextMenu);
             }
+            RaisePropertyChanged("ContextMenu");
         }
 
 
         /// <summary>
         /// Builds the full menu for an agreement object with the agreement operations placed first.
-        /// agreeMenu stays null when agreeID is zero or less, so the concatenation at the end would
-        /// then fail.
+        /// agreeMenu stays null when agreeID is zero or less, so then only the full menu is built.
         /// </summary>
         private void BuildAgreeMenu(decimal agreeID, long agreeTypeID)
         {
@@ -638,7 +638,8 @@ namespace QUARATOR.TypeManager
             // BuildMenu opens its own save provider for the dynamic part, separate from the one
             // used above.
             BuildMenu(selectedObject);
-            m_contextMenu = ConcatObservableCollectionsRACMI(agreeMenu.ObservableMenu, m_contextMenu);
+            if (agreeMenu != null)
+                ContextMenu = ConcatObservableCollectionsRACMI(agreeMenu.ObservableMenu, m_contextMenu);
         }
 
         /// <summary>
@@ -723,24 +724,24 @@ namespace QUARATOR.TypeManager
                     exAdapter.Execute(saveProvider);
 
                     OIDgetter.Load();
+                    foreach (var id in OIDgetter)
+                    {
+                        // If any operation ID is returned, this throws before the commit, so the
+                        // transaction is rolled back.
+                        throw new InvalidProgramException("Устаревшая функциональность");
+                    }
                 }
                 catch (Exception)
                 {
-                    // The exception is swallowed, so the caller only sees the rollback and gets no
-                    // error.
+                    // The transaction is rolled back and the exception is passed to the caller.
                     committed = false;
+                    throw;
                 }
                 finally
                 {
                     if (committed)
                     {
                         saveProvider.Commit();
-                        foreach (var id in OIDgetter)
-                        {
-                            // The rollback branch is not reached after a commit. If any operation
-                            // ID is returned, this throws after the data is already committed.
-                            throw new InvalidProgramException("Устаревшая функциональность");
-                        }
                     }
                     else
                     {
