@@ -559,6 +559,7 @@ namespace QUARATOR.TypeManager
 
                     error = transService.Error;
                     errorParams = transService.ErrorParams;
+                    goodResult = string.IsNullOrEmpty(error);
 
                     if (goodResult)
                     {
@@ -648,6 +649,7 @@ namespace QUARATOR.TypeManager
 
                     error = transService.Error;
                     errorParams = transService.ErrorParams;
+                    goodResult = string.IsNullOrEmpty(error);
 
                     if (goodResult)
                     {
