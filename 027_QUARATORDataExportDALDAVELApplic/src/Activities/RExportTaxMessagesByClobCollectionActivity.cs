@@ -160,6 +160,7 @@ namespace QUARATOR.DataExport.DALDAVEL.Applications.Activities
 									Common.RGeneralException exchange = new Common.RGeneralException("Ошибочно указана системная директория для выгрузки. Продолжение невозможно. \n StackTrace: " + e.StackTrace + ". \n Message: " + e.Message, e);
 									ScriptState.ErrorCollection.AddRange(exchange.ErrorCollection);
 									Terminate();
+									return;
 								}
                 
                 
@@ -173,7 +174,7 @@ namespace QUARATOR.DataExport.DALDAVEL.Applications.Activities
 				  	  	CreateBigTaxClob();
 							  // Only a positive ShowFinalWindow shows the message; null or zero
 							  // finishes silently.
-							  if(ShowFinalWindow != null && ShowFinalWindow.Value > 0)
+							  if(ShowFinalWindow != null && ShowFinalWindow.Value > 0 && ScriptState.ErrorCollection.Count == 0)
 							    {
 							      RMessageBox.Show("Выгрузка файлов завершена успешно");
 							    }
