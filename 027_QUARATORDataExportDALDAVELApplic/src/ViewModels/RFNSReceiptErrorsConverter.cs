@@ -56,7 +56,14 @@ namespace QUARATOR.DataExport.DALDAVEL.Applications.ViewModels
 				{
 					var xmlDoc = new XmlDocument();
 					xmlDoc.XmlResolver = null;
-					xmlDoc.InnerXml = value.ToString();
+					try
+					{
+						xmlDoc.InnerXml = value.ToString();
+					}
+					catch (XmlException)
+					{
+						return val;
+					}
 					// The XPath union matches whichever of the two receipt root types is present;
 					// a null result adds nothing to the list.
 					XmlNode nodeResult = xmlDoc.SelectSingleNode("Файл/ПОДБНПРИНТ|Файл/КВТНОПРИНТ");
