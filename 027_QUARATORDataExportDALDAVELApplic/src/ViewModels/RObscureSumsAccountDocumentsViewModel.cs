@@ -603,8 +603,9 @@ namespace QUARATOR.DataExport.DALDAVEL.Applications.ViewModels
                     }
                 }else if (e.ObjectTypeID == 10053)  //То есть на входящем документе добавили
                 {                                   //ещё один исходящий (изменили)
-                    // There is no null check on this path, unlike the 10050 branch.
-                    SelectedDocumentOutputESIDs.Load();
+                    // Skipped while no document's ESID list is loaded yet.
+                    if (SelectedDocumentOutputESIDs != null)
+                        SelectedDocumentOutputESIDs.Load();
                 }else if (e.ObjectTypeID == 743 || e.ObjectTypeID == 772)
                 {
                     // Keeps the old selection so the same document can be found by ID after the
@@ -614,9 +615,9 @@ namespace QUARATOR.DataExport.DALDAVEL.Applications.ViewModels
 
                     // Assigning the same instance raises PropertyChanged so bound views refresh.
                     CreditDocuments = CreditDocuments;
-                    // Becomes null if the document is no longer on the account. This also throws
-                    // if nothing was selected, because rem would be null.
-                    SelectedDocument = CreditDocuments.FirstOrDefault(cur => cur.ID == rem.ID);
+                    // Becomes null if the document is no longer on the account, or if nothing was
+                    // selected.
+                    SelectedDocument = CreditDocuments.FirstOrDefault(cur => rem != null && cur.ID == rem.ID);
 
                 }
 
