@@ -340,9 +340,14 @@ namespace QUARATOR.DataExport.DALDAVEL.Applications.ViewModels
             m_Field71G = CurrentMessage.FieldsCollection.FirstOrDefault(cur => cur.NameAndOption == "71G");
             if (m_Field71G != null && m_Field71G.Value != null)
             {
-                // 71G is read with the currency at positions 7–9. This is a different offset from
-                // the one the 71G currency setter writes, which puts the code at the start.
-                string curCode71G = m_Field71G.Value.Substring(7, 3);
+                // 71G is read with the currency at the start, followed by the amount, the same
+                // layout the 71G currency setter writes.
+                string curCode71G = m_Field71G.Value.Substring(0, 3);
+                decimal summ71G;
+                if (decimal.TryParse(m_Field71G.Value.Substring(3), out summ71G))
+                {
+                    m_Field71GSumm = summ71G;
+                }
                 Field71GCurrency = RCurrencyCollection.CurrencyCollection.FirstOrDefault(cur => cur.ShortName == curCode71G);
             }
 
@@ -1214,10 +1219,10 @@ namespace QUARATOR.DataExport.DALDAVEL.Applications.ViewModels
                     this.CurrentMessage.FieldsCollection.AddWithOrder(m_Field32);
                 }
                 m_Field32ACurrency = value;
-                // Splices the currency into positions 6–8 and keeps date and amount. The ICurrency
-                // is concatenated through its ToString. The stored value must be at least 9
-                // characters long.
-                Field32.Value = Field32.Value.Substring(0, 6) + value + Field32.Value.Substring(9, Field32.Value.Length - 9);
+                // Splices the currency into positions 6–8 and keeps date and amount. The currency's
+                // short name is used, and a null currency keeps the stored code. The stored value
+                // must be at least 9 characters long.
+                Field32.Value = Field32.Value.Substring(0, 6) + (value != null ? value.ShortName : Field32.Value.Substring(6, 3)) + Field32.Value.Substring(9, Field32.Value.Length - 9);
                 checkForSWIFTFormat("Field32ACurrency", Field32.Value);
                 RaisePropertyChanged(() => Field32ACurrency);
             }
@@ -1314,7 +1319,7 @@ namespace QUARATOR.DataExport.DALDAVEL.Applications.ViewModels
                 }
                 m_Field33BCurrency = value;
                 // Keeps the amount after position 3 and puts the currency text in front.
-                Field33.Value = value + Field33.Value.Substring(3, Field33.Value.Length - 3);
+                Field33.Value = (value != null ? value.ShortName : Field33.Value.Substring(0, 3)) + Field33.Value.Substring(3, Field33.Value.Length - 3);
                 checkForSWIFTFormat("Field33BCurrency", Field33.Value);
                 RaisePropertyChanged(() => Field33BCurrency);
             }
@@ -3147,8 +3152,11 @@ namespace QUARATOR.DataExport.DALDAVEL.Applications.ViewModels
                     this.CurrentMessage.FieldsCollection.AddWithOrder(m_Field71G);
                 }
                 m_Field71GCurrency = value;
-                // 71G is rebuilt as currency + amount, so a null currency throws here.
-                Field71G.Value = Field71GCurrency.ShortName + Field71GSumm;
+                // 71G is rebuilt as currency + amount; a null currency keeps the stored value.
+                if (Field71GCurrency != null)
+                {
+                    Field71G.Value = Field71GCurrency.ShortName + Field71GSumm;
+                }
                 checkForSWIFTFormat("Field71GCurrency", Field71G.Value);
                 RaisePropertyChanged(() => Field71GCurrency);
             }
@@ -3170,7 +3178,10 @@ namespace QUARATOR.DataExport.DALDAVEL.Applications.ViewModels
                     this.CurrentMessage.FieldsCollection.AddWithOrder(m_Field71G);
                 }
                 m_Field71GSumm = value;
-                Field71G.Value = Field71GCurrency.ShortName + Field71GSumm;
+                if (Field71GCurrency != null)
+                {
+                    Field71G.Value = Field71GCurrency.ShortName + Field71GSumm;
+                }
                 checkForSWIFTFormat("Field71GSumm", Field71G.Value);
                 RaisePropertyChanged(() => Field71GSumm);
             }
@@ -4026,7 +4037,15 @@ namespace QUARATOR.DataExport.DALDAVEL.Applications.ViewModels
             // queued for deletion instead of being saved with a zero value.
             if (FieldDeliveryControl.Value == "0")
             {
-                DeletedFields.Add(FieldDeliveryControl);
+                if (!DeletedFields.Contains(FieldDeliveryControl))
+                {
+                    DeletedFields.Add(FieldDeliveryControl);
+                }
+            }
+            else
+            {
+                DeletedFields.Remove(FieldDeliveryControl);
+                FieldDeliveryControl.Deleted = false;
             }
         }
 
