@@ -753,6 +753,7 @@ namespace QUARATOR.DataExport.DALDAVEL.Applications.ViewModels
                 {
                     m_FieldB72 = RSWIFTMessageField.CreateNewSWIFTMessageField("72", string.Empty, string.Empty, "MT202", m_CurrentMessageID, ScriptState, 2);
                     m_FieldB72.New = true;
+                    CurrentMessage.FieldsCollection.AddWithOrder(m_FieldB72);
                 }
 
                 // The sequence 2 field 72 is parsed the same way as the sequence 1 one.
