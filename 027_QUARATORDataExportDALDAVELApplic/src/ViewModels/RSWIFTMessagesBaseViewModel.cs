@@ -131,9 +131,10 @@ namespace QUARATOR.DataExport.DALDAVEL.Applications.ViewModels
 
         protected void checkSummNotZero(string fieldName, string fieldDescription, string val)
         {
-            // Null counts as zero. decimal.Parse uses the current culture and throws on text that
-            // is not a number.
-            if (val == null || decimal.Parse(val) == 0)
+            // Null counts as zero. decimal.TryParse uses the current culture; text that is not a
+            // number is recorded as an error.
+            decimal summ;
+            if (val == null || !decimal.TryParse(val, out summ) || summ == 0)
             {
                 this.AddError(fieldName, "Поле " + fieldDescription + " не может быть равно 0");
             }
