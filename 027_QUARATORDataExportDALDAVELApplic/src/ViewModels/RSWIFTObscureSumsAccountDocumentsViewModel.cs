@@ -67,9 +67,10 @@ namespace QUARATOR.DataExport.DALDAVEL.Applications.ViewModels
                 }
                 catch (Exception)
                 {
-                    // This error is added but then removed by ErrorCollection.Clear() further
-                    // down, so it never reaches the user.
-                    base.ErrorCollection.Add(new RGeneralException("Счет невыясненных сумм не найден"));
+                    // Shown at once, on the interface thread, because ErrorCollection.Clear() further
+                    // down removes every error gathered during construction.
+                    System.Windows.Application.Current.Dispatcher.Invoke(new Action(() =>
+                        ShowErrors(new RGeneralException("Счет невыясненных сумм не найден").ErrorCollection)));
                 }
             }
 
@@ -80,8 +81,8 @@ namespace QUARATOR.DataExport.DALDAVEL.Applications.ViewModels
                 SelectedDocument = CreditDocuments[0];
             }
 
-            // Clears every error gathered during construction, including the "account not found"
-            // message above.
+            // Clears every error gathered during construction; the "account not found" message
+            // above has already been shown.
             ErrorCollection.Clear();
             // AccountNumber loads the account by m_AccountID, so the title needs the account
             // resolved first.
@@ -459,7 +460,7 @@ namespace QUARATOR.DataExport.DALDAVEL.Applications.ViewModels
 
                 // Return and write-off are offered only for payments with no linked remittance, so
                 // an already matched payment cannot be written off twice.
-                if (SelectedDocument.LinkedRemittance == null)
+                if (SelectedDocument != null && SelectedDocument.LinkedRemittance == null)
                 {
                     RBaseVisualViewModelTreeItem itemReturn = new RBaseVisualViewModelTreeItem();
                     itemReturn.Header = "Списать документ плательщику";
