@@ -608,6 +608,18 @@ namespace QUARATOR.DataExport.DALDAVEL.Applications.ViewModels
         {
             get
             {
+                return IsReadyToCancelOrResend && FileType != "N" && FileType != "O";
+            }
+        }
+
+        /// <summary>
+        /// First-attempt messages of types C, D, E, N and O in a sent or answered state. N and O
+        /// are not cancelled, but are resent on the same terms.
+        /// </summary>
+        private Boolean IsReadyToCancelOrResend
+        {
+            get
+            {
                 Boolean retVal = false;
                 if (MesState == TaxEventsStates.Accepted
                     || MesState == TaxEventsStates.AcceptedFromCentralBank
@@ -662,7 +674,7 @@ namespace QUARATOR.DataExport.DALDAVEL.Applications.ViewModels
 
         /// <summary>
         /// P messages are judged only by being the latest redo and not yet Accepted. C, D and E
-        /// also need their account to still exist. All other types follow IsReadyToCancel.
+        /// also need their account to still exist. All other types follow IsReadyToCancelOrResend.
         /// </summary>
         public Boolean IsReadyToResend
         {
@@ -674,7 +686,7 @@ namespace QUARATOR.DataExport.DALDAVEL.Applications.ViewModels
                 {
                     addFlag = IsExistsAccountInAccountMessageType;
                 }
-                retVal = IsReadyToCancel
+                retVal = IsReadyToCancelOrResend
                         && addFlag;
                 if (FileType == "P")
                 {
