@@ -75,6 +75,7 @@ namespace QUARATOR.DataExport.DALDAVEL.Applications.ViewModels
         private bool m_IsDocExportQuery;
         private string m_FileName;
         private byte[] m_FileBody;
+        private bool m_IsFileSaved;
         private string m_DocExportQueryReceiverBIK;
 
         private bool m_IsQueryOrderForManagementOfLiquidity;
@@ -1314,9 +1315,12 @@ namespace QUARATOR.DataExport.DALDAVEL.Applications.ViewModels
             else if (this.IsDocExportQuery)
             {
                 // SaveFile runs before the message is built, and the saved file's ID becomes the
-                // TypeCode. If that save fails, the errors are shown but the message is still
-                // saved with whatever ID the file object holds.
+                // TypeCode. If that save fails, the errors are shown and no message is saved or sent.
                 OutcomingESID.TypeCode = SaveFile();
+                if (!m_IsFileSaved)
+                {
+                    return;
+                }
                 OutcomingESID.MessageTypeNumber = 501;
                 // DocExportQueryReceiverBIK is set only from the screen, which sends the document
                 // once it and the file are given.
@@ -1535,11 +1539,13 @@ namespace QUARATOR.DataExport.DALDAVEL.Applications.ViewModels
             objFileType.DataCoding = RFileObject.RFileDataCoding.Plaine;
 
             IRSaveProvider SaveProvider = REnvironment.Current.SaveProviderPool.GetProvider();
+            m_IsFileSaved = false;
             try
             {
                 SaveProvider.BeginTransaction(this.ScriptState);
                 objFileType.Save(SaveProvider);
                 SaveProvider.Commit();
+                m_IsFileSaved = true;
             }
             catch (RGeneralException ex)
             {
