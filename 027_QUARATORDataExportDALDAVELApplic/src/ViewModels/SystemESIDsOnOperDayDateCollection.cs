@@ -53,9 +53,10 @@ namespace QUARATOR.DataExport.DALDAVEL.Applications.ViewModels
             {
                 foreach (RBaseED childEd in ed.AllESIDs)
                 {
-                    // Checks only against this collection, not against noDups, so a child reached
-                    // through two parents can still be added twice.
-                    if (this.FirstOrDefault(el => ((IBDObjectReference) el).ID == childEd.ID) == null)
+                    // Checks against this collection and against noDups, so a child reached
+                    // through two parents is added once.
+                    if (this.FirstOrDefault(el => ((IBDObjectReference) el).ID == childEd.ID) == null
+                        && noDups.FirstOrDefault(el => ((IBDObjectReference) el).ID == childEd.ID) == null)
                     {
                         noDups.Add(childEd);
                     }
