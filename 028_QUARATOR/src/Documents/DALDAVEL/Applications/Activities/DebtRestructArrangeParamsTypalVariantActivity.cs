@@ -62,15 +62,13 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.Activities
                         {
                             if (base.ScriptState.OperationDocuments.Count != 1)
                             {
-                                // Termination here does not stop the method, so execution goes on
-                                // to index the document list.
-                                base.ScriptState.AddError("OPERDOC004", base.ScriptState.OPID.ToString());
-                                base.Terminate();
+                                // The error is thrown, so the catch below keeps it as the one
+                                // reported error and ends the step.
+                                throw new RGeneralException("OPERDOC004", base.ScriptState.OPID.ToString());
                             }
                             if (base.ScriptState.OperationDocuments[0].PrimaryObjectTypeID != 1238L)
                             {
-                                base.ScriptState.AddError("OPERDOC007", base.ScriptState.OPID.ToString());
-                                base.Terminate();
+                                throw new RGeneralException("OPERDOC007", base.ScriptState.OPID.ToString());
                             }
 
                             // The variant ID comes from the document; the ID parameter is not read
