@@ -145,6 +145,6 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.Activities
         /// <summary>
         /// Идентификатор договора
         /// </summary>
-        public decimal? AGID { get { if (this.AGIDProperty == null) this.AGIDProperty = new NumberWrapper(); return this.AGIDProperty.Value; } set { this.AGIDProperty.Value = value; } }
+        public decimal? AGID { get { if (this.AGIDProperty == null) this.AGIDProperty = new NumberWrapper(); return this.AGIDProperty.Value; } set { if (this.AGIDProperty == null) this.AGIDProperty = new NumberWrapper(); this.AGIDProperty.Value = value; } }
     }
 }
