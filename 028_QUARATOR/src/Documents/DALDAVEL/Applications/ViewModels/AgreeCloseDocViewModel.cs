@@ -110,6 +110,8 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.ViewModels
                             // OnInitialize catches and turns into shown errors and termination.
                             if (!_activity.DocumentId.HasValue)
                             {
+                                _doc = RBusinessObjectFactory.Current.CreateObject(_activity.DocumentType) as
+                                    AgreeCloseDoc;
                                 if (!readdoc())
                                 {
                                     msg = string.Format("Распоряжение на закрытие по  выбранному договору ({0}) не существует", _activity.AgreeId);
