@@ -388,8 +388,7 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.ViewModels
                     }
                     else
                     {
-                        // First throws if CLID points to no dealer of the agreement; reading
-                        // Dealers may itself set Dealer to the first entry.
+                        // First throws if CLID points to no dealer of the agreement.
                         this._dealer = this.Dealers.First(d => d.ID == this.Deal.CLID.Value);
                     }
                 }
@@ -666,11 +665,11 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.ViewModels
             {
                 if (this._dealers == null)
                 {
-                    // Built once from the agreement's dealers; selecting the first one overwrites
-                    // CLID on the deal, even one just loaded.
+                    // Built once from the agreement's dealers; the first one is selected only when
+                    // the deal has no CLID yet.
                     this._dealers = new ROwnerDealerCollection(this.Agree);
 
-                    if (this._dealers.Count > 0)
+                    if (this._dealers.Count > 0 && (this.Deal == null || !this.Deal.CLID.HasValue))
                     {
                         this.Dealer = this._dealers[0];
                     }
