@@ -435,11 +435,12 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.ViewModels
             }
             catch (RGeneralException e_clienterror)
             {
-              // A failure made only of warnings is committed instead of rolled back, but isCommit
-              // stays as it was, so the method can still report false after this commit.
+              // A failure made only of warnings is committed instead of rolled back, and isCommit
+              // records that commit.
               if (e_clienterror.ErrorCollection.ContainsOnlyWarnings)
               {
                 connection.Commit();
+                isCommit = true;
               }
               else
               {
