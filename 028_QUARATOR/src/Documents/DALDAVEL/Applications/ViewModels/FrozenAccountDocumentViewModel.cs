@@ -278,7 +278,7 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.ViewModels
                 AddError("StoplistSubjectNumber",
                     new RError("TEXT", "Превышено максимально допустимое количество знаков"));
             }
-            else
+            else if (SelectedFreezeReason != FreezeAssetsReason.Reason1)
             {
                 RemoveError("StoplistNumber");
                 RemoveError("StoplistSubjectNumber");
@@ -375,6 +375,8 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.ViewModels
                 where a.agree.TypeID == (Decimal) RObjectStandardTypes.Agree
                 select a;
 
+            var keptRestrictions = new List<RObjectRestriction>();
+
             foreach (ThirdPartyAgreementViewModel agreeVM in AgreementList)
             {
                 var matchedTask =
@@ -453,18 +455,20 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.ViewModels
                     FrozenAccountDocument.ObjectRestrictionCollection.Add(restriction);
                 }
 
-                // The restriction kept by this iteration of the agreement loop is the one whose ID
-                // is excluded from the query below; every other restriction on the document,
-                // together with all its links, has its Deleted flag set.
-                var FindedForDeleteRestrictions = FrozenAccountDocument.ObjectRestrictionCollection.Where((restr) => restr.ID != restriction.ID);
+                keptRestrictions.Add(restriction);
+            }
+
+            // The restrictions kept by the agreement loop are excluded from the query below;
+            // every other restriction on the document, together with all its links, has its
+            // Deleted flag set.
+            var FindedForDeleteRestrictions = FrozenAccountDocument.ObjectRestrictionCollection.Where((restr) => !keptRestrictions.Any(kept => kept.ID == restr.ID));
                 
-                foreach (var item in FindedForDeleteRestrictions)
+            foreach (var item in FindedForDeleteRestrictions)
+            {
+                item.Deleted = true;
+                foreach (var restrLinkItem in item.ObjectLinkCollection)
                 {
-                    item.Deleted = true;
-                    foreach (var restrLinkItem in item.ObjectLinkCollection)
-                    {
-                        restrLinkItem.Deleted = true;
-                    }
+                    restrLinkItem.Deleted = true;
                 }
             }
         }
