@@ -745,6 +745,11 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.ViewModels
                 {
                     if (m_bIsPayOffAgreementFirstLoad)
                     {
+                        if (ProbateCaseDocument == null)
+                        {
+                            throw new QUARATOR.Common.RGeneralException("Не задано наследственное дело в рамках которого открыто завещание");
+                        }
+
                         if (ProbateCaseDocument.PayOffAgreement == null)
                         {
                             throw new QUARATOR.Common.RGeneralException("В выбранном наследственном деле не задан договор выплаты!");
