@@ -135,6 +135,7 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.ViewModels
                     _OGCollection.Clear();
 
                 _OGCollection = null;
+                SelectedObjectGroup = null;
 
 
                 RaisePropertyChanged(() => SelectedTypeLink);
@@ -694,7 +695,7 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.ViewModels
         /// <returns></returns>
         private bool DeleteLinkCommandCanExecute()
         {
-            return !IsReadOnly && _SelectedLink != null;
+            return !IsReadOnly && _SelectedLink != null && !_SelectedLink.Deleted;
         }
 
 
