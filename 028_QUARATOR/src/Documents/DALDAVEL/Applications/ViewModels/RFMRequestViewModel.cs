@@ -438,7 +438,10 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.ViewModels
         {
             base.OnClose();
             // OnClose passes the current ID back to the activity even when nothing was saved.
-            _activity.DocumentId = doc.ID;
+            if (_doc != null)
+            {
+                _activity.DocumentId = _doc.ID;
+            }
         }
 
         protected override void OnValidate()
@@ -453,6 +456,7 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.ViewModels
             {
                 errors.Add(new RGeneralException("TEXT", "Дата регистрации не может быть больше даты исполнения"));
             }
+            ErrorCollection.AddRange(errors);
             base.OnValidate();
         }
 
