@@ -71,9 +71,9 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.ViewModels
 		{
 			get
 			{
-				// Editing is allowed only in the Delete working mode; every other mode leaves the
-				// screen read-only.
-				return (workmode != ViewModelEditMode.Delete);
+				// The screen is read-only in the Delete working mode; every other mode allows
+				// editing.
+				return (workmode == ViewModelEditMode.Delete);
 			}
 		}
 		public bool IsEdit
