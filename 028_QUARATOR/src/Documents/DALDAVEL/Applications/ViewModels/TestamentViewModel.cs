@@ -71,7 +71,7 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.ViewModels
 		/// <summary>
 		/// Keyed by agreement ID: true means heirs' limits on that agreement are shares, false
 		/// means amounts. RefreshTestamentRestrictions puts true for every agreement in
-		/// AgreementList on each call.
+		/// AgreementList that has no entry yet.
 		/// </summary>
 		private Dictionary<decimal, bool> agreementRestrictionType = new Dictionary<decimal, bool>();
 		
@@ -743,8 +743,8 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.ViewModels
 			var agreementRestrictions = Document.ObjectRestrictionCollection.SelectMany(r => r.ObjectLinkCollection
 																.Where(link => link.Member.TypeID == 105 || link.Owner.TypeID == 105))
 																.Select(link => new { Id = link.ID,
-																	Restriction = link.Owner as RObjectRestriction,
-																	Agreement = (link.Member as RAccount).Owner })
+																	Restriction = link.Owner.TypeID == 105 ? link.Member as RObjectRestriction : link.Owner as RObjectRestriction,
+																	Agreement = (link.Owner.TypeID == 105 ? link.Owner as RAccount : link.Member as RAccount).Owner })
 																.Where(a => a.Agreement.TypeID == 101);
 
 			foreach (var agreeVM in AgreementList)
@@ -845,7 +845,8 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.ViewModels
 				if (!testamentRestriction.IsRestrictionUsed)
 				{
 					// Compares agreement references, not IDs, unlike the checks below.
-					restrictionForDeletion = agreementRestrictions.Where(a => a.Agreement == testamentRestriction.RestrictionAgreement)
+					restrictionForDeletion = agreementRestrictions.Where(a => a.Agreement == testamentRestriction.RestrictionAgreement
+							&& a.Restriction.ClientId == testamentRestriction.RestrictionClient.ID)
 							.Select(a => a.Restriction);
 				}
 
@@ -956,14 +957,10 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.ViewModels
 						testamentRestrictions.Add(newRestr);
 					}
 				}
-				if (agreementRestrictionType.ContainsKey(agreeVM.ThirdPartyAgreement.ID))
+				if (!agreementRestrictionType.ContainsKey(agreeVM.ThirdPartyAgreement.ID))
 				{
-					// Every call resets each agreement to share mode, so an amount mode chosen
-					// earlier is lost on the next refresh.
-					agreementRestrictionType[agreeVM.ThirdPartyAgreement.ID] = true;
-				}
-				else
-				{
+					// An agreement seen for the first time starts in share mode; a mode chosen
+					// earlier is kept on later refreshes.
 					agreementRestrictionType.Add(agreeVM.ThirdPartyAgreement.ID, true);
 				}
 			}
