@@ -16,8 +16,11 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.ViewModels
 
         public int GetHashCode(ThirdPartyAgreementViewModel obj)
         {
-            // Throws when ThirdPartyAgreement is null, so such entries cannot go into a hashed
-            // set.
+            // Entries without an agreement all hash to zero; Equals still keeps them distinct.
+            if (null == obj.ThirdPartyAgreement)
+            {
+                return 0;
+            }
             return obj.ThirdPartyAgreement.ID.GetHashCode();
         }
     }
