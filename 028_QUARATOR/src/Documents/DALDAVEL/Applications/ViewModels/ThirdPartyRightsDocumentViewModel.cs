@@ -699,10 +699,10 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.ViewModels
 
         protected virtual void _addAgreementHandler(IBaseAgree agree, bool bSetOwner = false)
 		{
-            // When bSetOwner is true, the agreement's own owner replaces the document owner first.
-            // That setter clears AgreementList, so with several agreements each call wipes the
-            // ones added before it.
-            if (bSetOwner)
+            // When bSetOwner is true, the agreement's own owner replaces the document owner first
+            // if it differs. That setter clears AgreementList, so it runs only when the owner
+            // actually changes.
+            if (bSetOwner && !object.Equals(Document.Owner, agree.Owner))
             {
                 _addDocumentOwnerHandler(agree.Owner);
             }
@@ -1288,25 +1288,24 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.ViewModels
 					link.StartDate = DateTime.Now;
                     Document.ObjectLinkCollection.Add(link);
                 }
+            }
 
-                // The stale-link sweep joins links against every third-party pair ID. It runs once
-                // for each listed third party, which repeats the same work, but the result is the
-                // same each time.
-                var thirdPartyObjectLinkQuery = Document.ObjectLinkCollection.Join(Document.GetDocumentThirdPartyPairIDs(),
-					link => link.TypicalLinkMember.ID,
-					pairID => pairID,
-					(link, pairID) => link);
+            // The stale-link sweep joins links against every third-party pair ID. It runs once
+            // after all listed third parties are processed.
+            var thirdPartyObjectLinkQuery = Document.ObjectLinkCollection.Join(Document.GetDocumentThirdPartyPairIDs(),
+				link => link.TypicalLinkMember.ID,
+				pairID => pairID,
+				(link, pairID) => link);
 
-                foreach (RObjectLink link in thirdPartyObjectLinkQuery)
-				{					
-					// A third-party link is kept only when both the member ID and its type match a
-					// listed person, so equal IDs of different types are not confused.
-					if (ThirdPartyList.Count(a =>
-                        a.ThirdParty.ID == link.Member.ID &&
-                        a.ThirdParty.TypeID == link.Member.TypeID) == 0)
-					{
-						link.Deleted = true;
-					}
+            foreach (RObjectLink link in thirdPartyObjectLinkQuery)
+			{					
+				// A third-party link is kept only when both the member ID and its type match a
+				// listed person, so equal IDs of different types are not confused.
+				if (ThirdPartyList.Count(a =>
+                    a.ThirdParty.ID == link.Member.ID &&
+                    a.ThirdParty.TypeID == link.Member.TypeID) == 0)
+				{
+					link.Deleted = true;
 				}
 			}
 
@@ -1370,8 +1369,8 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.ViewModels
                 m_ValidationErrors.Add(new RGeneralException("TEXT", "Дата нотариальной регистрации не может быть больше текущей даты"));
 
             // In service activity mode the errors are only collected for GetValidationErrors and
-            // are not pushed to the script's error collection. m_ValidationErrors is never cleared
-            // here, so repeated validation adds the same errors again.
+            // are not pushed to the script's error collection. m_ValidationErrors is not cleared
+            // here: derived screens clear it before adding their own errors and calling this.
             if (!IsServiceActivityMode)
             {
                 ScriptState.ErrorCollection.AddRange(m_ValidationErrors);
