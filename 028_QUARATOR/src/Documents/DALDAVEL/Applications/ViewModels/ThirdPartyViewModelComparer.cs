@@ -18,7 +18,11 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.ViewModels
 
         public int GetHashCode(ThirdPartyViewModel obj)
         {
-            // Throws when ThirdParty is null.
+            // Entries with no third party all hash to zero.
+            if (null == obj.ThirdParty)
+            {
+                return 0;
+            }
             return obj.ThirdParty.ID.GetHashCode();
         }
     }
