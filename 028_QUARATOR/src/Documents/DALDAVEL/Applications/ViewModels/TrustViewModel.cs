@@ -1262,7 +1262,7 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.ViewModels
                 }
 
                 //Если доверенность автоподтверждается, устанавливаем состояние "подтвержден" и даем обновление привязки
-                if (this.PhaseActivity.AutoConfirm.HasValue)
+                if (this.PhaseActivity.AutoConfirm.HasValue && this.PhaseActivity.AutoConfirm.Value)
                 {
                     this.Trust.ApplicationState = TrustState.Confirmed;
                     this.RaisePropertyChanged(() => this.DocumentStateName);
