@@ -1184,6 +1184,7 @@ namespace QUARATOR.Documents.DALDAVEL.MappingPlatPorAndReestr.AdvMappingPlatPorA
                                     REnvironment.Current.ShowExceptionMessage("Ошибка сохранения папки " + clip.ID, ex);
                                 }
                             }
+                            REnvironment.Current.SaveProviderPool.ReleaseProvider(sp);
                             HandClips.Refresh();
                             break;
                         case "MakeHend":
@@ -1262,6 +1263,7 @@ namespace QUARATOR.Documents.DALDAVEL.MappingPlatPorAndReestr.AdvMappingPlatPorA
 
             }
 
+            REnvironment.Current.SaveProviderPool.ReleaseProvider(sp);
             HandClips.Refresh();
 
             if (errStr.Length > 0)
@@ -1470,8 +1472,13 @@ namespace QUARATOR.Documents.DALDAVEL.MappingPlatPorAndReestr.AdvMappingPlatPorA
             }
             catch (Exception ex)
             {
+                if (sp.IsTransactionActive)
+                {
+                    sp.Rollback();
+                }
                 REnvironment.Current.ShowExceptionMessage("Ошибка удаления папок ", ex);
             }
+            REnvironment.Current.SaveProviderPool.ReleaseProvider(sp);
             foreach (RClip item in todel)
             {
                 HandClipCollection.Remove(item);
@@ -1502,6 +1509,7 @@ namespace QUARATOR.Documents.DALDAVEL.MappingPlatPorAndReestr.AdvMappingPlatPorA
                     saveProvider.Rollback();
                     ShowErrors(ex);
                 }
+                REnvironment.Current.SaveProviderPool.ReleaseProvider(saveProvider);
             }
             HandClips.Refresh();
         }
@@ -2070,6 +2078,7 @@ namespace QUARATOR.Documents.DALDAVEL.MappingPlatPorAndReestr.AdvMappingPlatPorA
                             ShowErrors(ex);
                             sp.Rollback();
                         }
+                        REnvironment.Current.SaveProviderPool.ReleaseProvider(sp);
                     }
                 }
                 TestClip.Parameters.GetByName("ID_CLIP", false).Value = clip.ID;
@@ -2121,13 +2130,11 @@ namespace QUARATOR.Documents.DALDAVEL.MappingPlatPorAndReestr.AdvMappingPlatPorA
         {
             if ((long)e.ObjectType == 604)
             {
-                // Events from another workstation are ignored here, so the later check on the
-                // source workstation inside the loop can never be true and the replace branch
-                // never runs.
+                // Events from another workstation are only logged here; the check on the source
+                // workstation inside the loop decides whether a folder is replaced.
                 if ((decimal)e.SourceWorkstationID != REnvironment.Current.Workstation.ID)
                 {
                     REnvironment.Current.Protocol.PutDebugMessage("Так как обновление было с рабочего места =" + e.SourceWorkstationID + " а наше " + REnvironment.Current.Workstation.ID);
-                    return;
                 }
                 REnvironment.Current.Protocol.PutDebugMessage("Пришло сообщений  " + e.Objects.Count);
 
@@ -2135,14 +2142,14 @@ namespace QUARATOR.Documents.DALDAVEL.MappingPlatPorAndReestr.AdvMappingPlatPorA
                 bool canAdd = true;
                 foreach (var item in e.Objects)
                 {
+                    canAdd = true;
                     REnvironment.Current.Protocol.PutDebugMessage("Пришло сообщение от id " + item.ObjectID);
                     if (dict.ContainsKey(item.ObjectID))
                     {
-                        // This is the stored time minus now, so the span is zero or negative once
-                        // stored; Minutes is then never above 1 and an entry, once added, keeps
-                        // suppressing that folder.
-                        var d = dict[item.ObjectID] - DateTime.Now;
-                        if (d.Minutes > 1)
+                        // The time passed since the folder was replaced; once it is over a minute
+                        // the entry is dropped and the event is handled again.
+                        var d = DateTime.Now - dict[item.ObjectID];
+                        if (d.TotalMinutes > 1)
                         {
                             dict.Remove(item.ObjectID);
                         }
