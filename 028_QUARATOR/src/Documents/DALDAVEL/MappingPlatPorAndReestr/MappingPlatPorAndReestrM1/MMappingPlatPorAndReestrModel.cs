@@ -819,14 +819,12 @@ namespace QUARATOR.Documents.DALDAVEL.MappingPlatPorAndReestr.MappingPlatPorAndR
             // folders updated here and the objects the operations act on share one type code.
             if ((long)e.ObjectType == 604)
             {
-                // Events raised from another workstation are logged and dropped at this point.
-                // Every later step in this handler therefore runs only for changes made from this
-                // workstation.
+                // Events raised from another workstation are logged at this point and then
+                // handled like local ones.
                 if (e.SourceWorkstationID != REnvironment.Current.Workstation.ID)
                 {
                     REnvironment.Current.Protocol.PutDebugMessage("Так как обновление было с рабочего места ="
                         + e.SourceWorkstationID + " а наше " + REnvironment.Current.Workstation.ID);
-                    return;
                 }
                 RClip cl = null;
                 bool load = true;
@@ -836,16 +834,16 @@ namespace QUARATOR.Documents.DALDAVEL.MappingPlatPorAndReestr.MappingPlatPorAndR
                 // re-read for the ready list.
                 foreach (IEventObject eo in e.Objects)
                 {
+                    load = true;
                     // The dictionary holds folder IDs together with the time at which this handler
                     // swapped that folder into the manual list. While an ID is present, further
                     // events for it are skipped, so one replacement does not trigger another.
                     if (dict.ContainsKey((decimal)eo.ObjectID))
                     {
-                        // This is the stored time minus the current time. The ID is removed only
-                        // when the Minutes component of that span is greater than 1. Otherwise the
-                        // event for that ID is skipped.
-                        TimeSpan t = dict[(decimal)eo.ObjectID] - DateTime.Now;
-                        if (t.Minutes > 1)
+                        // The time passed since the folder was swapped in. The ID is removed once
+                        // it is over a minute; otherwise the event for that ID is skipped.
+                        TimeSpan t = DateTime.Now - dict[(decimal)eo.ObjectID];
+                        if (t.TotalMinutes > 1)
                         {
                             dict.Remove((decimal)eo.ObjectID);
                             REnvironment.Current.Protocol.PutDebugMessage("удаляю сообщение по" + eo.ObjectID + "по времени " + t);
@@ -879,13 +877,13 @@ namespace QUARATOR.Documents.DALDAVEL.MappingPlatPorAndReestr.MappingPlatPorAndR
                             try
                             {
                                 // If loading fails, the folder is logged as deleted and
-                                // clfromCollection stays null. The state check further down then
-                                // reads RState from that null reference.
+                                // the rest of its handling is skipped.
                                 clfromCollection = new RClip((decimal)eo.ObjectID);//только для загрузки 
                             }
                             catch (Exception)
                             {
                                 REnvironment.Current.Protocol.PutDebugMessage(eo.ObjectID + "удален  ");
+                                continue;
                             }
 
                         }
