@@ -1134,6 +1134,7 @@ namespace QUARATOR.Documents.DALDAVEL.MappingPlatPorAndReestr
                     REnvironment.Current.ShowExceptionMessage("Ошибка сохранения папки " + clip.ID, ex);
                 }
             }
+            REnvironment.Current.SaveProviderPool.ReleaseProvider(provider);
             HandClips.Refresh();
 
         }
@@ -1179,6 +1180,7 @@ namespace QUARATOR.Documents.DALDAVEL.MappingPlatPorAndReestr
                     REnvironment.Current.ShowExceptionMessage("Ошибка сохранения папки " + item.Value, ex);
                 }
             }
+            REnvironment.Current.SaveProviderPool.ReleaseProvider(provider);
 
             HandClips.Refresh();
             if (UnsaveReestrList.Length > 0)
@@ -1367,8 +1369,13 @@ namespace QUARATOR.Documents.DALDAVEL.MappingPlatPorAndReestr
             }
             catch (Exception ex)
             {
+                if (provider.IsTransactionActive)
+                {
+                    provider.Rollback();
+                }
                 REnvironment.Current.ShowExceptionMessage("Ошибка удаления папок ", ex);
             }
+            REnvironment.Current.SaveProviderPool.ReleaseProvider(provider);
             foreach (RClip item in items)
             {
                 HandClipCollection.Remove(item);
@@ -1399,6 +1406,7 @@ namespace QUARATOR.Documents.DALDAVEL.MappingPlatPorAndReestr
                     provider.Rollback();
                     ShowErrors(ex);
                 }
+                REnvironment.Current.SaveProviderPool.ReleaseProvider(provider);
             }
             HandClips.Refresh();
 
@@ -1875,6 +1883,7 @@ namespace QUARATOR.Documents.DALDAVEL.MappingPlatPorAndReestr
                         provider.Rollback();
 
                     }
+                    REnvironment.Current.SaveProviderPool.ReleaseProvider(provider);
                 }
                 TestClip.Fill();
                 clip.RemoveError("ERROR");
@@ -1959,6 +1968,7 @@ namespace QUARATOR.Documents.DALDAVEL.MappingPlatPorAndReestr
 
                         if (isClip)
                         {
+                            _existInCollection = true;
                             RClip oldClip = FindClipInHandClips((decimal)item.ObjectID);
                             if (oldClip == null)
                             {
@@ -1966,15 +1976,15 @@ namespace QUARATOR.Documents.DALDAVEL.MappingPlatPorAndReestr
                                 _existInCollection = false;
                                 try
                                 {
-                                    // A failed load is only logged, and oldClip stays null in that
-                                    // case. Reading oldClip.RState a few lines below would then
-                                    // throw.
+                                    // A failed load is only logged, and the item is then
+                                    // skipped.
                                     oldClip = (RClip)new RClip((decimal)item.ObjectID);
                                     
                                 }
                                 catch (Exception)
                                 {
                                     REnvironment.Current.Protocol.PutDebugMessage("" + item.ObjectID + "удален  ");
+                                    continue;
                                 }
                             }
                             else
