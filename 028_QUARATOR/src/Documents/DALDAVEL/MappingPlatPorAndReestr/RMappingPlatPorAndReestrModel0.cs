@@ -247,7 +247,7 @@ namespace QUARATOR.Documents.DALDAVEL.MappingPlatPorAndReestr
                 _selectedCurrency = value;
                 // The reports reload only when the chosen currency differs from the folder's.
                 // Setting the same currency again only raises the change notice.
-                if (Clip != null && _selectedCurrency != null && Clip.Valuta.ID != _selectedCurrency.ID)
+                if (Clip != null && _selectedCurrency != null && (Clip.Valuta == null || Clip.Valuta.ID != _selectedCurrency.ID))
                 {
                     Clip.Valuta = _selectedCurrency;
                     ReloadReports();
