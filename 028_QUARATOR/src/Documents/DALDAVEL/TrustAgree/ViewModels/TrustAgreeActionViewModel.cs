@@ -379,7 +379,7 @@ namespace QUARATOR.Documents.DALDAVEL.TrustAgree.ViewModels
 
             // Selecting ID, TypeID and category brings back every authority row that Distinct()
             // folded into the single view row.
-            var objs = ObjCollection.Where(itm => itm.ID == SelectedObjCat1.ID && itm.TypeId == SelectedObjCat1.TypeID && itm.TypicAuthority.CategoryId == SelectedObjCat1.CategoryID);
+            var objs = ObjCollection.Where(itm => itm.ID == SelectedObjCat1.ID && itm.TypeId == SelectedObjCat1.TypeID && itm.TypicAuthority != null && itm.TypicAuthority.CategoryId == SelectedObjCat1.CategoryID);
             foreach (var o in objs)
             {
                 var _menuItem = new QUARATOR.ViewModel.Core.RViewModelMenuItem
@@ -410,7 +410,7 @@ namespace QUARATOR.Documents.DALDAVEL.TrustAgree.ViewModels
             if (SelectedObjCat2 == null) return null;
             var ret = new System.Collections.ObjectModel.ObservableCollection<object>();
 
-            var objs = ObjCollection.Where(itm => itm.ID == SelectedObjCat2.ID && itm.TypeId == SelectedObjCat2.TypeID && itm.TypicAuthority.CategoryId == SelectedObjCat2.CategoryID);
+            var objs = ObjCollection.Where(itm => itm.ID == SelectedObjCat2.ID && itm.TypeId == SelectedObjCat2.TypeID && itm.TypicAuthority != null && itm.TypicAuthority.CategoryId == SelectedObjCat2.CategoryID);
             foreach (var o in objs)
             {
                 var _menuItem = new QUARATOR.ViewModel.Core.RViewModelMenuItem
@@ -441,7 +441,7 @@ namespace QUARATOR.Documents.DALDAVEL.TrustAgree.ViewModels
             if (SelectedObjCat3 == null) return null;
             var ret = new System.Collections.ObjectModel.ObservableCollection<object>();
 
-            var objs = ObjCollection.Where(itm => itm.ID == SelectedObjCat3.ID && itm.TypeId == SelectedObjCat3.TypeID && itm.TypicAuthority.CategoryId == SelectedObjCat3.CategoryID);
+            var objs = ObjCollection.Where(itm => itm.ID == SelectedObjCat3.ID && itm.TypeId == SelectedObjCat3.TypeID && itm.TypicAuthority != null && itm.TypicAuthority.CategoryId == SelectedObjCat3.CategoryID);
             foreach (var o in objs)
             {
                 var _menuItem = new QUARATOR.ViewModel.Core.RViewModelMenuItem
@@ -472,7 +472,7 @@ namespace QUARATOR.Documents.DALDAVEL.TrustAgree.ViewModels
             if (SelectedObjCat4 == null) return null;
             var ret = new System.Collections.ObjectModel.ObservableCollection<object>();
 
-            var objs = ObjCollection.Where(itm => itm.ID == SelectedObjCat4.ID && itm.TypeId == SelectedObjCat4.TypeID && itm.TypicAuthority.CategoryId == SelectedObjCat4.CategoryID);
+            var objs = ObjCollection.Where(itm => itm.ID == SelectedObjCat4.ID && itm.TypeId == SelectedObjCat4.TypeID && itm.TypicAuthority != null && itm.TypicAuthority.CategoryId == SelectedObjCat4.CategoryID);
             foreach (var o in objs)
             {
                 var _menuItem = new QUARATOR.ViewModel.Core.RViewModelMenuItem
@@ -625,8 +625,8 @@ namespace QUARATOR.Documents.DALDAVEL.TrustAgree.ViewModels
         /// <summary>
         /// Category 3 action. It creates the bank operation, its operation document and a client
         /// source document for the agent, all inside one transaction, and executes the operation
-        /// only after commit. Any failure rolls the whole transaction back, so no partial records
-        /// remain, and then shows the error.
+        /// only after commit. Any failure before commit rolls the whole transaction back, so no
+        /// partial records remain. Any failure shows the error.
         /// </summary>
         private object ExecAuthCategory3CommandExecute(object obj)
         {
@@ -648,6 +648,7 @@ namespace QUARATOR.Documents.DALDAVEL.TrustAgree.ViewModels
 
             QUARATOR.Common.IRSaveProvider saveProvider = QUARATOR.Common.REnvironment.Current.SaveProviderPool.GetProvider();
             saveProvider.BeginTransaction(this.ScriptState);
+            bool committed = false;
             try
             {
 
@@ -673,12 +674,14 @@ namespace QUARATOR.Documents.DALDAVEL.TrustAgree.ViewModels
                 // committed.
                 operation.Save(saveProvider);
                 saveProvider.Commit();
+                committed = true;
 
                 base.OperationEngineHelper.ExecuteBankOperation(operation as QUARATOR.Business.BankOperation.IBankOperation);
             }
             catch (Exception ex)
             {
-                saveProvider.Rollback();
+                if (!committed)
+                    saveProvider.Rollback();
                 ShowErrors(ex);
             }
 
@@ -743,6 +746,7 @@ namespace QUARATOR.Documents.DALDAVEL.TrustAgree.ViewModels
 
             QUARATOR.Common.IRSaveProvider saveProvider = QUARATOR.Common.REnvironment.Current.SaveProviderPool.GetProvider();
             saveProvider.BeginTransaction(this.ScriptState);
+            bool committed = false;
             try
             {
 
@@ -774,12 +778,14 @@ namespace QUARATOR.Documents.DALDAVEL.TrustAgree.ViewModels
                 byDoc.Save(saveProvider);
                 operation.Save(saveProvider);
                 saveProvider.Commit();
+                committed = true;
 
                 base.OperationEngineHelper.ExecuteBankOperation(operation as QUARATOR.Business.BankOperation.IBankOperation);
             }
             catch (Exception ex)
             {
-                saveProvider.Rollback();
+                if (!committed)
+                    saveProvider.Rollback();
                 ShowErrors(ex);
             }
 
