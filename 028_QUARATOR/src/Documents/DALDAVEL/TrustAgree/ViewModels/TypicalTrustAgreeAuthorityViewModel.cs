@@ -284,9 +284,10 @@ namespace QUARATOR.Documents.DALDAVEL.TrustAgree.ViewModels
                 catch (Exception)
                 {
                     ScriptState.AddError("TEXT", String.Format("Ошибка загрузки Типового полномочия. ИД = {0}!", id));
-                    // On a load failure result may still be null, so the copy step below would
-                    // then throw on Clone.
+                    // On a load failure the activity is terminated and the error is rethrown, so
+                    // the copy step below never sees a null result.
                     _activity.Terminate();
+                    throw;
                 }
 
                 if (_activity.WorkingMode == ViewModelEditMode.Copiing)
