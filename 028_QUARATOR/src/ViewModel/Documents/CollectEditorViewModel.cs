@@ -896,6 +896,16 @@ namespace QUARATOR.ViewModel.Documents
         m_SelectApplicantCommand.RaiseCanExecuteChanged();
       if (m_CreateApplicantCommand != null)
         m_CreateApplicantCommand.RaiseCanExecuteChanged();
+      if (m_CreateTemplateCommand != null)
+        m_CreateTemplateCommand.RaiseCanExecuteChanged();
+      if (m_EditTemplateCommand != null)
+        m_EditTemplateCommand.RaiseCanExecuteChanged();
+      if (m_ViewTemplateCommand != null)
+        m_ViewTemplateCommand.RaiseCanExecuteChanged();
+      if (m_SelectTemplateCommand != null)
+        m_SelectTemplateCommand.RaiseCanExecuteChanged();
+      if (m_SelectOSPCommand != null)
+        m_SelectOSPCommand.RaiseCanExecuteChanged();
     }
 
     /// <summary>
