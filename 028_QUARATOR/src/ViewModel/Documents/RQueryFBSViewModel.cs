@@ -220,7 +220,10 @@ namespace QUARATOR.ViewModel.Documents
                     }
                     // The handler is attached once, because the object is created only once per
                     // view model. It keeps FullName in step with the name parts.
-                    objQueryFBS.PropertyChanged += QueryFBS_PropertyChanged;
+                    if (objQueryFBS != null)
+                    {
+                        objQueryFBS.PropertyChanged += QueryFBS_PropertyChanged;
+                    }
                 }
                 return objQueryFBS;
             }
