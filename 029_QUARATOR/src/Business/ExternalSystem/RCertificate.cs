@@ -339,9 +339,9 @@ namespace QUARATOR.Business.ExternalSystem
                 Result.Add(new RError(null, "Не указан идентификатор сертификата"));
             }
 
-            // This checks the cached field rather than Owner, so a certificate that only has an
-            // owner ID, without the owner loaded or assigned, fails this check.
-            if (this.objOwner == null)
+            // This checks Owner, so a saved certificate that only has an owner ID loads its owner
+            // before the check.
+            if (this.Owner == null)
             {
                 Result.Add(new RError(null, "Не выбран владелец сертификата"));
             }
