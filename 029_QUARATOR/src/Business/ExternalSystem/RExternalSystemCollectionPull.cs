@@ -56,11 +56,12 @@ namespace QUARATOR.Business.ExternalSystem
                         objService = new RGetMessageHandlerXMLQueryListService();
                         emptyState = new RStandardCollectionItem();
 
-                        objMessageHandlerQueryXmlList = new RStandardCollection(false);
-                        objMessageHandlerQueryXmlList.Load(objService, provider);
+                        RStandardCollection list = new RStandardCollection(false);
+                        list.Load(objService, provider);
                         // A placeholder item with ID 0 is appended after the load, so it ends up
                         // last and callers can offer a "not selected" choice.
-                        objMessageHandlerQueryXmlList.Add(new RStandardCollectionItem(0, null, null, "<Не выбрана>"));
+                        list.Add(new RStandardCollectionItem(0, null, null, "<Не выбрана>"));
+                        objMessageHandlerQueryXmlList = list;
                     }
                 }
                 return objMessageHandlerQueryXmlList;
