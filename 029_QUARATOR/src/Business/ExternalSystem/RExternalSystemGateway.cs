@@ -123,12 +123,13 @@ namespace QUARATOR.Business.ExternalSystem
 			}
 			set
 			{
-				// This setter does not clear objLogLevel, so the getter keeps returning the cached
-				// item. Only the LogLevelID setter resets it.
+				// This setter stores the assigned item in objLogLevel, so the getter returns it.
+				// The LogLevelID setter resets it.
 				if (value != null)
 					sLogLevelID = value.StringID;
 				else
 					sLogLevelID = null;
+				objLogLevel = value;
 				NotifyPropertyChanged("LogLevel");
 				NotifyPropertyChanged("LogLevelID");
 			}
