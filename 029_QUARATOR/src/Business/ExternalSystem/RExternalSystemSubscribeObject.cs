@@ -353,7 +353,7 @@ namespace QUARATOR.Business.ExternalSystem
             }
             set
             {
-                if (objAgree != value)
+                if (objAgree != value || (value == null && AgreeID != null))
                 {
                     objAgree = value;
                     if (objAgree != null)
