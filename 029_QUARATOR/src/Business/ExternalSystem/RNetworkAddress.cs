@@ -256,9 +256,9 @@ namespace QUARATOR.Business.ExternalSystem
                 throw new RGeneralException("Не указан сетевой адрес");
             }
 
-            // Checks the cached field rather than Owner, so for a loaded object whose owner was
-            // never read or assigned this check fails.
-            if (objOwner == null)
+            // Reads Owner, so for a loaded object the owner is looked up from the stored ID and
+            // type when it was never read or assigned.
+            if (Owner == null)
             {
                 throw new RGeneralException("Не выбран владелец сетевого адреса");
             }
