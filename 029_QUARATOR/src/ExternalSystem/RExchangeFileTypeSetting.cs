@@ -1069,10 +1069,11 @@ namespace QUARATOR.ExternalSystem
         private RExchangeFileClearingMessageBatchMethods clearingBatchRule;
         public RExchangeFileClearingMessageBatchMethods ClearingBatchRule
         {
-            // Unlike the other properties, this getter does not call CheckLoad, so it reflects
-            // only what has already been loaded or set.
+            // Like the other properties, this getter calls CheckLoad, so it reflects the stored
+            // method once loaded.
             get
             {
+                CheckLoad();
                 return clearingBatchRule;
             }
             set
