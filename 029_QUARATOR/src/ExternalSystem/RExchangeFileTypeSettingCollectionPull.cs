@@ -18,7 +18,9 @@ namespace QUARATOR.ExternalSystem
         /// Once this full collection is loaded, GetExchangeFileType reads from it and stops using
         /// the per-format cache.
         /// </summary>
-        static RExchangeFileTypeSettingCollection allExchangeFileType;
+        static volatile RExchangeFileTypeSettingCollection allExchangeFileType;
+        static readonly object allExchangeFileTypeLock = new object();
+        static readonly object eftpFileTypesLock = new object();
         /// <summary>
         /// Cache of profiles loaded per format, used only while the full collection has not been
         /// loaded.
@@ -34,8 +36,15 @@ namespace QUARATOR.ExternalSystem
             {
                 if (allExchangeFileType == null)
                 {
-                    allExchangeFileType = new RExchangeFileTypeSettingCollection();
-                    allExchangeFileType.Load();
+                    lock (allExchangeFileTypeLock)
+                    {
+                        if (allExchangeFileType == null)
+                        {
+                            RExchangeFileTypeSettingCollection loaded = new RExchangeFileTypeSettingCollection();
+                            loaded.Load();
+                            allExchangeFileType = loaded;
+                        }
+                    }
                 }
                 return allExchangeFileType; 
             }
@@ -48,9 +57,12 @@ namespace QUARATOR.ExternalSystem
         {
             get
             {
-                if (eftpFileTypes == null)
+                lock (eftpFileTypesLock)
                 {
-                    eftpFileTypes = new Dictionary<decimal, RExchangeFileTypeSettingCollection>();
+                    if (eftpFileTypes == null)
+                    {
+                        eftpFileTypes = new Dictionary<decimal, RExchangeFileTypeSettingCollection>();
+                    }
                 }
                
                 return eftpFileTypes;
