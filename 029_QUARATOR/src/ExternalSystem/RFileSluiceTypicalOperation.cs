@@ -58,6 +58,7 @@ namespace QUARATOR.ExternalSystem
                 // Goes through the Stfl setter, which clears _Sluice; the field is assigned again
                 // here so the new object stays cached.
                 Stfl = _Sluice == null ? null : (decimal?)_Sluice.ID;
+                _Sluice = value;
                 RaisePropertyChanged<RFileSluiceSetting>(() => Sluice);
             }
         }
@@ -100,6 +101,7 @@ namespace QUARATOR.ExternalSystem
                 _TypicalOperation = value;
                 // As with Sluice, the field is assigned again after the Optp setter clears it.
                 Optp = _TypicalOperation == null ? null : (decimal?)_TypicalOperation.ID;
+                _TypicalOperation = value;
                 RaisePropertyChanged<RTypicalOperation>(() => TypicalOperation);
             }
         }
