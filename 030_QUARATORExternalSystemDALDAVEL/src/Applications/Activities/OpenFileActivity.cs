@@ -156,10 +156,10 @@ namespace QUARATOR.ExternalSystem.DALDAVEL.Applications.Activities
                            }
                            else
                            {
-                               // Declining to create the folder ends up in the catch below, so the
-                               // error collection gets an error built from the exception text
-                               // instead of a USER_CANCEL entry.
-                               throw new RGeneralException("USER_CANCEL");
+                               // Declining to create the folder records a USER_CANCEL entry.
+                               this.ScriptState.ErrorCollection.Clear();
+                               this.ScriptState.AddError("USER_CANCEL", "");
+                               return;
                            }
                        }
                        else
@@ -167,7 +167,9 @@ namespace QUARATOR.ExternalSystem.DALDAVEL.Applications.Activities
                            MessageBox.Show("Каталог " + fileName + " отсутствует!");
                            if (MessType.Value == 2)
                            {
-                               throw new RGeneralException("USER_CANCEL");
+                               this.ScriptState.ErrorCollection.Clear();
+                               this.ScriptState.AddError("USER_CANCEL", "");
+                               return;
                            }
                        }
                    }
@@ -217,7 +219,7 @@ namespace QUARATOR.ExternalSystem.DALDAVEL.Applications.Activities
             catch (Exception ex)
             {
 
-                // Any exception, including a failed folder creation or the user's refusal, is
+                // Any exception, including a failed folder creation, is
                 // added to the errors instead of being thrown to the caller.
                 RGeneralException excep = new RGeneralException(ex.ToString());
                 this.ScriptState.ErrorCollection.AddRange(excep.ErrorCollection);
