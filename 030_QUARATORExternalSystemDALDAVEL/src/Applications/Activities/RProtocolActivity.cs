@@ -110,7 +110,7 @@ namespace QUARATOR.ExternalSystem.DALDAVEL.Applications.Activities
                 // the range check but has no member in WorkModes, so the cast yields an unnamed
                 // value that is neither Create nor View. Such a value still counts as editable and
                 // still takes the single-document path.
-                return Mode == null || Mode.Value < 0 || Mode.Value > 3 ? WorkModes.View : (WorkModes)Mode.Value.Value;
+                return Mode == null || Mode.Value == null || Mode.Value < 0 || Mode.Value > 3 ? WorkModes.View : (WorkModes)Mode.Value.Value;
             }
         }
 
