@@ -33,6 +33,14 @@ namespace QUARATOR.ExternalSystem.DALDAVEL.Applications.ViewModels
 			service.Execute();
 		}
 
+		private static void DeleteWrittenFiles(List<string> fileNames)
+		{
+			foreach (var writtenFileName in fileNames)
+			{
+				if (System.IO.File.Exists(writtenFileName)) System.IO.File.Delete(writtenFileName);
+			}
+		}
+
 		private void FlashFileInfo(string fileName, RErrorCollection errors)
 		{
 			RClientSendFilesFlashFileInfoService service = new RClientSendFilesFlashFileInfoService(fileName, errors.Errors, errors.ErrorParams);
@@ -63,6 +71,7 @@ namespace QUARATOR.ExternalSystem.DALDAVEL.Applications.ViewModels
 				while (nextFileID != -1)
 				{
 					SendingFile = new RPostSendFile((decimal)nextFileID);
+					List<string> fileNames = new List<string>();
 					try
 					{
 						saveProvider.BeginTransaction(ScriptState);
@@ -78,7 +87,6 @@ namespace QUARATOR.ExternalSystem.DALDAVEL.Applications.ViewModels
 						if (String.IsNullOrEmpty(processNextService.Errors))
 						{
 							ROperationDocument firstElement = null;
-							List<string> fileNames = new List<string>();
 							foreach (decimal seid in processNextService.SEIDList)
 							{
 								ROperationDocument element = new ROperationDocument(seid);
@@ -114,6 +122,7 @@ namespace QUARATOR.ExternalSystem.DALDAVEL.Applications.ViewModels
 									// An existing file is never overwritten.
 									if (!System.IO.File.Exists(fileName))
 									{
+										fileNames.Add(fileName);
 										sendingfile.Name = fileName;
 										sendingfile.SaveFileName(saveProvider);
 
@@ -141,7 +150,6 @@ namespace QUARATOR.ExternalSystem.DALDAVEL.Applications.ViewModels
 											}
 										}
 										element.CompleteElement(saveProvider);
-										fileNames.Add(fileName);
 										FlashFileInfo(fileName);
 										filesCount += 1;
 									}
@@ -193,13 +201,13 @@ namespace QUARATOR.ExternalSystem.DALDAVEL.Applications.ViewModels
 					}
 					catch (RGeneralException ex)
 					{
-						if (saveProvider.IsTransactionActive) saveProvider.Rollback();
+						if (saveProvider.IsTransactionActive) { saveProvider.Rollback(); DeleteWrittenFiles(fileNames); }
 						errors.AddRange(ex.ErrorCollection);
 						break;
 					}
 					catch (Exception ex)
 					{
-						if (saveProvider.IsTransactionActive) saveProvider.Rollback();
+						if (saveProvider.IsTransactionActive) { saveProvider.Rollback(); DeleteWrittenFiles(fileNames); }
 						errors.Add(new RError("TEXT", ex.Message));
 						break;
 					}
