@@ -234,7 +234,20 @@ namespace QUARATOR.ExternalSystem.DALDAVEL.Applications.ViewModels
                         ProcessMessageDelegate operation = new ProcessMessageDelegate(ProcessMessage);
 
                         // запуск в отдельном потоке
-                        operation.BeginInvoke(dAimNumber, null, null);
+                        operation.BeginInvoke(dAimNumber, ar =>
+                        {
+                            try
+                            {
+                                operation.EndInvoke(ar);
+                            }
+                            catch (System.Exception ex)
+                            {
+                                // Формирование текстовой информации для монитора сообщений
+                                AddTextToProtocol(String.Format("Ошибка обработки сообщения {0}: {1}",
+                                                                   Convert.ToInt64(dAimNumber),
+                                                                   ex.ToString()));
+                            }
+                        }, null);
 
                         // Формирование текстовой информации для монитора сообщений
                         AddTextToProtocol(String.Format("Получено извещение о поступлении нового сообщения: {0}", Convert.ToInt64(dAimNumber)));
@@ -287,8 +300,8 @@ namespace QUARATOR.ExternalSystem.DALDAVEL.Applications.ViewModels
                 // Открытие транзакции для захвата обращения на обработку
                 provider.BeginTransaction(this.ScriptState);
 
-                // The finally block commits only if isHandling is still true there. A claim that
-                // succeeded stays committed even if a later step in this try throws.
+                // The finally block commits only if isHandling is still true there. An exception
+                // in this try clears isHandling, so the claim is rolled back.
                 try
                 {
                     // LP06-00001300 Вызов мегаметода для перевода сообщения в статус обработка начата и дальше при AutoMode = true начинается обработка сообщения
@@ -355,6 +368,7 @@ namespace QUARATOR.ExternalSystem.DALDAVEL.Applications.ViewModels
                     // The thread-pool caller does not wait for this method.
                     operation = null;
                     isPlSql = false;
+                    isHandling = false;
                     throw;
                 }
                 finally
