@@ -506,16 +506,6 @@ namespace QUARATOR.ExternalSystem.DALDAVEL.Applications.ViewModels
             }
             else
             {
-                while (true)
-                {
-                    if (Activity.State == ActivityState.Terminated)
-                    {
-                        break;
-                    }
-
-                    System.Threading.Thread.Sleep(1000);
-                }
-
                 OnProcessReportComplete();
             }
         }
@@ -560,6 +550,11 @@ namespace QUARATOR.ExternalSystem.DALDAVEL.Applications.ViewModels
             // Report generation and row scanning are chained. The scan starts only after the
             // report worker has filled ReportResult.
             IsLongAction = false;
+            if (e.Error != null)
+            {
+                ShowErrors(e.Error);
+                return;
+            }
             bwScan.RunWorkerAsync();
         }
 
