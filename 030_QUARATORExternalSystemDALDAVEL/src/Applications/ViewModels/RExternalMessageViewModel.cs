@@ -175,7 +175,7 @@ namespace QUARATOR.ExternalSystem.DALDAVEL.Applications.ViewModels
                     }
 
                     // return the indented formatted xml
-                    sResponseBody = strbuilder.ToString();
+                    var sBody = strbuilder.ToString();
 
                     var cardManager = RBusinessObjectFactory.Current.CreateObject(typeof(ICardManager)) as ICardManager;
                     if (cardManager != null && !cardManager.IsVisibleFullCardNumberAccess)
@@ -190,9 +190,11 @@ namespace QUARATOR.ExternalSystem.DALDAVEL.Applications.ViewModels
                         {
                             Regex regPhone = new Regex(strfind);
 
-                            sResponseBody = regPhone.Replace(sResponseBody, strmask);
+                            sBody = regPhone.Replace(sBody, strmask);
                         }
                     }
+
+                    sResponseBody = sBody;
                 }
 
                 return sResponseBody;
