@@ -234,6 +234,10 @@ namespace QUARATOR.ExternalSystem.DALDAVEL.Applications.ViewModels
         private NamedValue GetParameterPossibleValues(CydaLixParameterMetaData cur)
         {
             NamedValue namedValue = null;
+            if (UsedDefaultParameters.TryGetValue(cur.Name, out namedValue))
+            {
+                return namedValue;
+            }
             ICollection<INamedValue> nvs = new NamedValueCollection();
             CydaLixParameter pr = this.SQLReportParameters[cur.Name];
             if (pr != null)
@@ -256,8 +260,8 @@ namespace QUARATOR.ExternalSystem.DALDAVEL.Applications.ViewModels
                 {
                     namedValue = new NamedValue(nvs.First().Value, cur.Name);
                 }
-                // Dictionary.Add throws if cur.Name already has an entry. Callers must not resolve
-                // the same parameter twice with one dictionary.
+                // A parameter that already has an entry is returned from the dictionary above,
+                // so each name is added only once.
                 UsedDefaultParameters.Add(cur.Name, namedValue);
             }
             return namedValue;
