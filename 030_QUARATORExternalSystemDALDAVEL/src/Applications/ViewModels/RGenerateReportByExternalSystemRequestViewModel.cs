@@ -449,7 +449,7 @@ namespace QUARATOR.ExternalSystem.DALDAVEL.Applications.ViewModels
 
         private bool CanFind()
         {
-            bool flag = true;
+            bool flag = !doRequestFlag;
             return flag;
         }
 
