@@ -76,14 +76,11 @@ namespace QUARATOR.ExternalSystem.DALDAVEL.Applications.ViewModels
         {
             get
             {
-                // The flag is computed once from the work mode and cached. A work mode changed
-                // later is not reflected.
                 if (!bIsEditable.HasValue)
                 {
-                    var objActivity = Activity as RNetworkAddressActivity;
-                    // It is false in New mode and true in every other mode. This drives both the
-                    // OK command and the owner selector.
-                    bIsEditable = (objActivity.WorkMode == WorkModeType.New ? false : true);
+                    // It is true in every work mode, New included. This drives both the OK
+                    // command and the owner selector.
+                    bIsEditable = true;
                 }
 
                 return bIsEditable.Value;
