@@ -78,6 +78,7 @@ namespace QUARATOR.ExternalSystem.DALDAVEL.Applications.ViewModels
             get
             {
                 string result;
+                IObject obj = SubscribedObject;
                 if (objSubsObject == null)
                 {
                     result = SubscribedObject.ID + " - " + SubscribedObject.Name;
