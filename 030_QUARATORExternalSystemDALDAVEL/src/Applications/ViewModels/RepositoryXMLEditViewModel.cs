@@ -220,9 +220,9 @@ namespace QUARATOR.ExternalSystem.DALDAVEL.Applications.ViewModels
             set
             {
                 this.replaceDocument = value;
-                // Choosing null or the unnamed placeholder stores an empty parent name rather than
-                // null.
-                this.Document.ParentDocumentName = this.replaceDocument != null && !string.IsNullOrEmpty(this.replaceDocument.Name) ? this.replaceDocument.Name : string.Empty;
+                // Choosing null, an unnamed document or the placeholder at ID 0 stores an empty
+                // parent name rather than null.
+                this.Document.ParentDocumentName = this.replaceDocument != null && this.replaceDocument.ID != 0 && !string.IsNullOrEmpty(this.replaceDocument.Name) ? this.replaceDocument.Name : string.Empty;
                 this.RaisePropertyChanged(() => this.ReplaceDocument);
             }
         }
