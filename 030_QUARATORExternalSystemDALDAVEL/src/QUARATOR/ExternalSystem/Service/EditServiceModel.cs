@@ -64,6 +64,7 @@ namespace QUARATOR.ExternalSystem.Service
         }
 
         RAnyService service;
+        bool serviceLoadFailed;
 
         /// <summary>
         /// текущая услуга
@@ -72,10 +73,9 @@ namespace QUARATOR.ExternalSystem.Service
         {
             get 
             {
-                // The record is loaded once. If loading fails, the error is shown and service
-                // stays null, so every later read tries the load again and can show the dialog
-                // again.
-                if (service == null)
+                // The record is loaded once. If loading fails, the error is shown once and service
+                // stays null.
+                if (service == null && !serviceLoadFailed)
                 {
                     try
                     {
@@ -85,6 +85,8 @@ namespace QUARATOR.ExternalSystem.Service
                     }
                     catch (Exception ex)
                     {
+                        service = null;
+                        serviceLoadFailed = true;
                         REnvironment.Current.ShowExceptionMessage(
                             new Exception("Ошибка загрузки RAnyService с id=" + serviceId.ToString(), ex));
                     }
