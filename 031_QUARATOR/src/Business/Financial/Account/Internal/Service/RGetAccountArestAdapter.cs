@@ -32,7 +32,7 @@ namespace QUARATOR.Business.Financial.Account.Internal.Service
     /// <summary>
     /// The sum comes back as the function's return value.
     /// </summary>
-    [RServiceProperty(OutDbType = DbParameterType.Int64, Direction = System.Data.ParameterDirection.ReturnValue)]
+    [RServiceProperty(OutDbType = DbParameterType.Decimal, Direction = System.Data.ParameterDirection.ReturnValue)]
     protected decimal arestSum { get; set; }
     [RNonServiceProperty]
     private ICurrency Currency { get; set; }
