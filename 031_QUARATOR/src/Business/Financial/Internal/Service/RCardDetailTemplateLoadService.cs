@@ -52,7 +52,7 @@ namespace QUARATOR.Business.Financial.Internal.Service
 		/// <summary>
 		/// Результат выполнения, SQL-выражение для получения значения признака
 		/// </summary>
-		[RServiceProperty("ret", Direction = ParameterDirection.ReturnValue, OutDbType = DbParameterType.RefCursor, Size = 32000)]
+		[RServiceProperty("ret", Direction = ParameterDirection.ReturnValue, OutDbType = DbParameterType.Varchar2, Size = 32000)]
 		public string SQL
 		{
 			get;
