@@ -700,12 +700,12 @@ namespace QUARATOR.Business.Financial.OperationDocuments
         {
             get
             {
-                // Reads the field directly, skipping CheckLoad, so on an unloaded object this
-                // returns null until another getter triggers the load.
-                if (nGroupCourseRatesID.HasValue)
+                // Reads through GroupCourseRatesID, so an unloaded object is loaded first.
+                decimal? groupID = GroupCourseRatesID;
+                if (groupID.HasValue)
                 {
                     // A new RExchangeRate is created on each read; nothing is cached.
-                    return new RExchangeRate(nGroupCourseRatesID.Value);
+                    return new RExchangeRate(groupID.Value);
                 }
                 return null;
             }
