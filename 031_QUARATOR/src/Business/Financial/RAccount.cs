@@ -1968,7 +1968,9 @@ namespace QUARATOR.Business.Financial
             {
                 // The database procedure may fill in or adjust account fields, such as the owner,
                 // the department or the balance account, before the template reads them.
-                CheckLoadParam(out errorCollection);
+                IErrorCollection checkErrors;
+                CheckLoadParam(out checkErrors);
+                errorCollection.AddRange(checkErrors as RErrorCollection);
 
                 // An account that already has a number keeps it. Only its check key is
                 // recalculated at line 1869.
