@@ -251,13 +251,13 @@ namespace QUARATOR.Business.Financial
                     {
                         if (TreasureCurrencyID > 0)
                         {
-                            // Unlike the other sums, the treasure sum subscribes to no handler, so
-                            // edits on the returned object are not copied back to TreasureSummID
-                            // or TreasureCurrencyID.
+                            // Edits on the returned object are copied back to TreasureSummID
+                            // and TreasureCurrencyID by the handler.
                             objTreasureSum = new RSum();
 
                             objTreasureSum.AmountInMinimalUnit = TreasureSummID;
                             objTreasureSum.Currency = RBusinessObjectFactory.Current.GetObject(TreasureCurrencyID, typeof(ICurrency)) as ICurrency;
+                            objTreasureSum.PropertyChanged += new PropertyChangedEventHandler(objTreasureSum_PropertyChanged);
                         }
                     }
                 }
@@ -267,7 +267,12 @@ namespace QUARATOR.Business.Financial
             {
                 if (value != null)
                 {
+                    if (objTreasureSum != null)
+                    {
+                        objTreasureSum.PropertyChanged -= new PropertyChangedEventHandler(objTreasureSum_PropertyChanged);
+                    }
                     objTreasureSum = value;
+                    objTreasureSum.PropertyChanged += new PropertyChangedEventHandler(objTreasureSum_PropertyChanged);
 
                     // AmountInMinimalUnit must have a value and Currency must not be null, or this
                     // throws.
@@ -280,6 +285,20 @@ namespace QUARATOR.Business.Financial
                 }
                 NotifyPropertyChanged("TreasureSum");
             }
+        }
+
+        private void objTreasureSum_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            ISum l_Sum = (ISum)sender;
+            if (e.PropertyName == "AmountInMinimalUnit")
+            {
+                base.TreasureSummID = l_Sum.AmountInMinimalUnit;
+            }
+            else if (e.PropertyName == "Currency")
+            {
+                base.TreasureCurrencyID = l_Sum.Currency.ID;
+            }
+            NotifyPropertyChanged("TreasureSum");
         }
         #endregion
 
