@@ -224,6 +224,7 @@ namespace QUARATOR.Business.Financial
                 }
                 else
                 {
+                    objTypicalNominal = null;
                     TypicalNominalID = 0;
                 }
                 NotifyPropertyChanged("TypicalNominal");
