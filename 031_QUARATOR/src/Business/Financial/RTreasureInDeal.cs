@@ -286,6 +286,7 @@ namespace QUARATOR.Business.Financial
 						throw ex;
 					}
 				}
+				nTreasureID = Treasure.ID;
 			}
 
 			//Если объект изменился - сохраняем изменения
