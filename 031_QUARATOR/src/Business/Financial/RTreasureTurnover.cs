@@ -112,8 +112,8 @@ public class RTreasureTurnover : RBaseObject
         {
             if (PiecesRegister || NominalRegister)
             {
-                // Reached only with a register kept, so TypicalTreasure must be set here.
-                if (!PiecesRegister || TypicalTreasure.IsNumberRequired || TypicalTreasure.IsSeriesRequired)
+                // Reached only with a register kept; TypicalTreasure may not be set yet.
+                if (!PiecesRegister || (TypicalTreasure != null && (TypicalTreasure.IsNumberRequired || TypicalTreasure.IsSeriesRequired)))
                     return false;
             }
             return true;
