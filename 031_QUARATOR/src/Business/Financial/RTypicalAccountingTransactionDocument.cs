@@ -69,7 +69,7 @@ namespace QUARATOR.Business.Financial
         #region Шаблон финансового номера исполнительного документа
 
         private string m_FinNumberTemplate;
-        [RSavedProperty("FinStornoNumberTemplate")]
+        [RSavedProperty("FinNumberTemplate")]
         public string FinNumberTemplate
         {
             get
