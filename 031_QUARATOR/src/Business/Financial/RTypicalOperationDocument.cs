@@ -210,11 +210,13 @@ namespace QUARATOR.Business.Financial
 				NotifyPropertyChanged("AnalyticalSignReportName");
 
                 // Changing the report name invalidates everything built from it: the cached
-                // report, its error and the merged variable list. Only _analyticalSignReport and
-                // _availableVariableCollection are cleared; _report, _baseVariableCollection and
-                // _availableVariables keep their old values.
+                // report, its error and the merged variable list. The cached reports, base
+                // variables and variable lists are all cleared.
                 RemoveError("AnalyticalSignReport", "Error");
                 _analyticalSignReport = null;
+                _report = null;
+                _baseVariableCollection = null;
+                _availableVariables = null;
                 NotifyPropertyChanged("AnalyticalSignReport");
                 _availableVariableCollection = null;
                 NotifyPropertyChanged("AvailableVariableCollectionCollection");
@@ -428,8 +430,11 @@ namespace QUARATOR.Business.Financial
                     // Each new sum becomes a variable of domain 24, named after the sum. The "as"
                     // cast is not null-checked here, unlike the removal branch below.
                     var newvariable = new RVariableDescription(fChangedSumm.Name, fChangedSumm.Comment, RDomainPull.GetDomain(24L));
-                    AvailableVariableCollection.Add(newvariable);
-                    AvailableVariables.Add(newvariable);
+                    if (AvailableVariableCollection != null)
+                    {
+                        AvailableVariableCollection.Add(newvariable);
+                        AvailableVariables.Add(newvariable);
+                    }
 
 
                 }
@@ -439,7 +444,7 @@ namespace QUARATOR.Business.Financial
                 foreach (var fChangedItem in e.OldItems)
                 {
                     var fChangedSumm = fChangedItem as QUARATOR.Financial.OperationDocuments.RFinSumm;
-                    if (fChangedSumm != null)
+                    if (fChangedSumm != null && AvailableVariableCollection != null)
                     {
                         // Only AvailableVariableCollection is updated on removal. The entry stays
                         // in AvailableVariables, and the object removed is the sum itself, not the
@@ -774,6 +779,7 @@ namespace QUARATOR.Business.Financial
             FinItemCollection.Save(pConnection);
             // The tree is saved after the financing items it refers to, and its ID is then copied
             // into TreeId so the document row written below points to it.
+            (ConditionTree as RConditionTree).SourceID = ID;
             ConditionTree.Save(pConnection);
             TreeId = ConditionTree.ID;
 
@@ -875,21 +881,27 @@ namespace QUARATOR.Business.Financial
             }
             RBaseCommand command = new RBaseCommand(cmdText);
             command.Parameters.Add("ID", parID);
-            // If the query or read throws, a provider taken from the pool here is not released.
-            using (IDataReader dr = pConnection.ExecuteReader(command.SQL, command.Parameters))
+            // A provider taken from the pool here is released even if the query or read throws.
+            try
             {
-                if (dr.Read())
+                using (IDataReader dr = pConnection.ExecuteReader(command.SQL, command.Parameters))
                 {
-                    retval = Convert.ToString(dr[0]);
-                }
-                else
-                {
-                    throw new System.Exception("Не найден операционный документ  c id=" + ID);
+                    if (dr.Read())
+                    {
+                        retval = Convert.ToString(dr[0]);
+                    }
+                    else
+                    {
+                        throw new System.Exception("Не найден операционный документ  c id=" + ID);
+                    }
                 }
             }
-            if (needRelease)
+            finally
             {
-                REnvironment.Current.SaveProviderPool.ReleaseProvider(pConnection);
+                if (needRelease)
+                {
+                    REnvironment.Current.SaveProviderPool.ReleaseProvider(pConnection);
+                }
             }
             return retval;
         }
