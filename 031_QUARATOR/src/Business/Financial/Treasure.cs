@@ -121,6 +121,7 @@ namespace QUARATOR.Business.Financial
                 {
                     objTypicalTreasure = value;
                     TypicalTreasureID = objTypicalTreasure.ID;
+                    _TreasureSum = null;
                 }
                 else
                     throw new ArgumentNullException("Для ценности должна быть указана типовая ценность");
@@ -381,7 +382,10 @@ namespace QUARATOR.Business.Financial
                     TypicalNominalID = objTypicalNominal.NominalID;
                 }
                 else
+                {
+                    objTypicalNominal = null;
                     TypicalNominalID = 0;
+                }
 
                 NotifyPropertyChanged("TypicalNominal");
                 NotifyPropertyChanged("TreasureSum");
@@ -527,8 +531,8 @@ namespace QUARATOR.Business.Financial
             get
             {
                 // The sum object is created once with the currency of the typical treasure; later
-                // reads only recompute the amount, so a change of typical treasure does not update
-                // the currency here.
+                // reads only recompute the amount; a change of typical treasure discards it so it
+                // is rebuilt with the new currency.
                 if (_TreasureSum == null)
                 {
                     _TreasureSum = new RSum();
