@@ -222,9 +222,8 @@ namespace QUARATOR.Business.Financial.TypicalOperationDocument.Centura2CSharp
                     }
                 }
 
-                // The condition is checked only while the typical-account list is enabled. So
-                // under ID-based search the criteria text is not validated at all.
-                if (IsTypicalAccountsEnabled && string.Compare(propName, GetPropertyName<string>(() => Criteria), true) == 0)
+                // The condition is checked for every search method.
+                if (string.Compare(propName, GetPropertyName<string>(() => Criteria), true) == 0)
                 {
                     if (propValue != null)
                     {
@@ -845,7 +844,7 @@ namespace QUARATOR.Business.Financial.TypicalOperationDocument.Centura2CSharp
             // Changing the source resets the method to the first one allowed if the current one no
             // longer fits. It then clears the type and sign. Every source has at least one method,
             // which keeps methods[0] valid as long as the enum has no other members. A value
-            // outside the listed sources gives an empty list, and methods[0] would throw.
+            // outside the listed sources gives an empty list, and the method falls back to No.
             set
             {
                 m_AccountSourceObject = value;
@@ -857,7 +856,7 @@ namespace QUARATOR.Business.Financial.TypicalOperationDocument.Centura2CSharp
                     // The method setter already clears the type and sign and raises its own
                     // notifications. The clearing is repeated just below for the case where the
                     // method does not change.
-                    AccountSearchMethod = methods[0];
+                    AccountSearchMethod = methods.Count > 0 ? methods[0] : RAccountSearchMethod.No;
                 }
                 RaisePropertyChanged(() => Formula);
                 RaisePropertyChanged(() => IsAnalyticalSignsEnabled);
