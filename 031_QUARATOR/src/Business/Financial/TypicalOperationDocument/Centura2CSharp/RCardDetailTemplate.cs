@@ -360,7 +360,7 @@ namespace QUARATOR.Business.Financial.TypicalOperationDocument.Centura2CSharp
 				CardDetailContentEvaluationMethod = RCardDetailContentEvaluationMethod.Constant;
 				if (!String.IsNullOrWhiteSpace(value))
 				{
-					string[] delim = value.Split(':');
+					string[] delim = value.Split(new[] { ':' }, 2);
 
 					// Throws if the part before the colon is not an integer.
 					CardDetailContentEvaluationMethod =
@@ -626,7 +626,7 @@ namespace QUARATOR.Business.Financial.TypicalOperationDocument.Centura2CSharp
 
 			string xpoP003Code = XMLHelper.GetValueSafety(node, "CardP003Code");
 			// The expression set by the base XML load decides the mode, as on database load.
-			string xpoP003CodeEvaluationExpr = CardP003CodeEvaluationExpression;
+			string xpoP003CodeEvaluationExpr = m_CardP003CodeEvaluationExpression;
 			if (!string.IsNullOrEmpty(xpoP003CodeEvaluationExpr))
 			{
 				this.CardP003CodeEvaluationMethod = RCardP003CodeEvaluationMethod.Expression;
