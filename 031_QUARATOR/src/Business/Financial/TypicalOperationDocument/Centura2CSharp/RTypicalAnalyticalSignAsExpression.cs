@@ -147,7 +147,7 @@ namespace QUARATOR.Business.Financial.TypicalOperationDocument.Centura2CSharp
             {
                 decimal idls = Convert.ToDecimal(value);
                 if (idls > 0)
-                    this.PossibleValuesQuery = ReportColumnPossibleValuesList.Find(idls);
+                    this.PossibleValuesQueryID = idls;
             }
 
             if (this.IsEditMode)
