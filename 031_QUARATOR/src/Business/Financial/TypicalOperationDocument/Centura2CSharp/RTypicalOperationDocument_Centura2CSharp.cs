@@ -327,7 +327,7 @@ namespace QUARATOR.Business.Financial.TypicalOperationDocument.Centura2CSharp
                         }
                         // Caching empty instead of null stops the service from being called again
                         // when it returns nothing.
-                        m_SQL = sql ?? string.Empty;
+                        sql = m_SQL = sql ?? string.Empty;
                     }
                 }
             }
