@@ -293,8 +293,9 @@ namespace QUARATOR.Business.Financial.TypicalOperationDocument.Centura2CSharp
             // and a positive value is a real document. IsRealWire and
             // AccountingTransactionDocument rely on this split.
             get { return AccountngDocumentID == -1L; }
-            // Any assignment marks the row as a separator. No property change is raised here.
-            set { AccountngDocumentID = -1L; }
+            // True marks the row as a separator; false clears only a separator mark and leaves a
+            // real document alone. No property change is raised here.
+            set { if (value) { AccountngDocumentID = -1L; } else if (AccountngDocumentID == -1L) { AccountngDocumentID = 0L; } }
         }
 
         /// <summary>
