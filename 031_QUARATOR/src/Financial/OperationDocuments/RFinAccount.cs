@@ -323,10 +323,9 @@ namespace QUARATOR.Financial.OperationDocuments
         protected override void SetNodes(XmlNode Node)
         {
             // Дерево.
-            XmlNode treeNode = Node.SelectSingleNode(@"//ConditionTree");
-            // A tree is read only when the XML has a ConditionTree node; the whole node is passed
-            // on.
-            if (treeNode != null)
+            // Each child node of the account comes here; only the account's own ConditionTree
+            // node builds the tree, and that node is passed on whole.
+            if (Node.Name == "ConditionTree")
             {
                 _conditionTree = new RDopTree(Node, true);
             }
