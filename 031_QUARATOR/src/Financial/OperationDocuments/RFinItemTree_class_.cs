@@ -420,9 +420,9 @@ $Procedurs;";
                 // For example, a numeric variable named RATE bound as B1 turns every ":B1" in the
                 // body into FFF.GetN('RATE'); strings use GetS and anything else GetD.
                 dbName = String.Format("FFF.Get{0}('{1}')", replace, pair.Value.Name);
-                // Plain text replacement, so a bind name that is a prefix of another (B1 and B10)
-                // also rewrites part of the longer one.
-                body = body.Replace(":"+pair.Key, dbName);
+                // Only whole bind names are replaced, so a bind name that is a prefix of another
+                // (B1 and B10) does not rewrite part of the longer one.
+                body = Regex.Replace(body, ":" + Regex.Escape(pair.Key) + @"(?!\w)", m => dbName);
             }
             return body + end;
         }
@@ -476,7 +476,7 @@ $Procedurs;";
             RWireTreeProcedure procedure = GetProcedure(treeProvider,procNam);
             if (procedure == null)
             {
-                if (treeProvider != null)
+                if (treeProvider != null && treeProvider.ConditionTree != null)
                 {
                     // The suffix is the current procedure count, which keeps generated names
                     // unique within one MadePlTree run.
