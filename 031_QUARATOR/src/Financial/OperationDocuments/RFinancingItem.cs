@@ -1245,9 +1245,9 @@ namespace QUARATOR.Financial.OperationDocuments
             // no accounting transaction document. In that case the XML for that tree is skipped.
             if (prov == null)
                 return;
-            // A path that starts with "//" searches the whole XML document that root belongs to,
-            // not only the nodes under root. The first match anywhere is taken.
-            var l = root.SelectSingleNode(path + "/ConditionTree");
+            // The path is searched relative to root, so only the nodes under root are looked at.
+            // The first match there is taken.
+            var l = root.SelectSingleNode("." + path + "/ConditionTree");
             if (l != null)
             {
                 prov.ConditionTree = new RConditionTree(l, true);
