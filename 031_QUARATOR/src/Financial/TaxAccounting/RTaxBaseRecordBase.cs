@@ -147,11 +147,16 @@ namespace QUARATOR.Financial.TaxAccounting
                 this.CheckLoad();
                 return this._jpid;
             }
-            // Also raises TaxAgent changed, but the cached agent is not cleared, so TaxAgent keeps
-            // returning the old department until its setter is used.
+            // Also raises TaxAgent changed; a cached agent of another legal person is cleared
+            // together with Sbcd, so TaxAgent looks the department up again on the next read.
             set
             {
                 this._jpid = value;
+                if ((this._taxAgent != null) && (value != this._taxAgent.LegalPerson.ID))
+                {
+                    this._taxAgent = null;
+                    this.Sbcd = null;
+                }
                 base.RaisePropertyChanged<decimal?>(() => this.Jpid);
                 base.RaisePropertyChanged<IDepartment>(() => this.TaxAgent);
             }
