@@ -1186,7 +1186,7 @@ namespace QUARATOR.Financial.DALDAVEL.Application.ViewModels
                         // Конец удаления временных параметров
 
                         // Заполнение договора-источника счета
-                        if (this.SourceAccount == SourceAccounts.MainAcc.ToString())
+                        if (this.SourceAccount == SourceAccounts.MainAcc.ToString() && agree != null)
                         {
                             RAccountCollection list = new RAccountCollection(agree);
                             list.ActualDate = this.ScriptState.ODDT;
@@ -1234,8 +1234,13 @@ namespace QUARATOR.Financial.DALDAVEL.Application.ViewModels
                                 opdoc.SecondaryObjectBaseTypeID = (Int64)RObjectStandardTypes.ClientAgreement;
                             opdoc.SecondaryObjectDivisionID = 0;
 
-                            opdoc.Parameters.Add("agreelist", agree.ID);
-                            opdoc.Parameters.Add("clientlist", agree.Owner.ID);
+                            if (agree != null)
+                            {
+                                opdoc.Parameters.Add("agreelist", agree.ID);
+                                opdoc.Parameters.Add("clientlist", agree.Owner.ID);
+                            }
+                            else if (opdoc.PrimaryObject is RClient)
+                                opdoc.Parameters.Add("clientlist", ((RClient)opdoc.PrimaryObject).ID);
                         }
                         else if (this.SourceAccount == SourceAccounts.OWID130.ToString())
                         {
