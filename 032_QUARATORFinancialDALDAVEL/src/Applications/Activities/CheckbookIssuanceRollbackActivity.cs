@@ -66,7 +66,7 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.Activities
 				{
 					System.Windows.MessageBox.Show(@"Внимание: Созданные ранее учетные документы переданы во внешние системы. Откат невозможен.", "Откат операции выдачи чековой книжки РКО", System.Windows.MessageBoxButton.OK);
 
-					// Mode 2 has no return after Terminate, so base.OnStarted still runs.
+					// Terminate throws on the starting thread, so base.OnStarted does not run.
 					ScriptState.ErrorCollection.Add(RError.USER_CANCEL);
 					Terminate();
 				}
