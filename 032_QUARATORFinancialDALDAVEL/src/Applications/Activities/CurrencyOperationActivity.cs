@@ -108,7 +108,7 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.Activities
         /// </summary>
         protected override void OnStarting(IActivityParameters activityParameters)
         {
-            if ((base.ScriptState.OperationDocuments.Count == 0) && Equals(this.CurrencyOperID, null))
+            if ((base.ScriptState.OperationDocuments.Count == 0) && !this.CurrencyOperID.Value.HasValue)
             {
                 decimal? value = this.Mode.Value;
                 decimal num = 3M;
