@@ -318,9 +318,9 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.Activities
                     bop = ScriptState.BankOperation.Parameters.Find(par_name);
                     if (bop != null)
                     {
-                        // A bank operation value can itself be null; the later ToString calls in
-                        // pr_setParamsToReport2 would then throw NullReferenceException.
-                        dict_PreSetParams.Add(par_name, bop.Value);
+                        // A bank operation value can itself be null; it is stored as "" so the
+                        // later ToString calls in pr_setParamsToReport2 always have a value.
+                        dict_PreSetParams.Add(par_name, bop.Value ?? "");
 
                     }
                     else
