@@ -310,9 +310,9 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.Activities
                     bop = ScriptState.BankOperation.Parameters.Find(par_name);
                     if (bop != null)
                     {
-                        // A null bank operation value stays null here and would make the ToString
-                        // calls that follow throw.
-                        dict_PreSetParams.Add(par_name, bop.Value);
+                        // A null bank operation value is stored as "" so the ToString calls that
+                        // follow do not throw.
+                        dict_PreSetParams.Add(par_name, (object)bop.Value ?? "");
 
                     }
                     else
