@@ -139,7 +139,7 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.Activities
         /// <summary>
         /// год
         /// </summary>
-        protected decimal  ParamTaxYear { get { return TaxYearProperty.Value ?? 0; } }
+        protected decimal  ParamTaxYear { get { return TaxYearProperty == null ? 0 : (TaxYearProperty.Value ?? 0); } }
 
         /// <summary>
         /// ID клиента
