@@ -70,15 +70,14 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.Converters
                 value5 = (value7 > 5 ? values[5] : null) as List<decimal>;
                 value6 = (value7 > 6 ? values[6] : null) as decimal?;
                 // The loaded user list is cached in the field and reused on later calls; the
-                // fixed-id branch replaces the cache with a single user, so later calls reuse that
-                // one-item list.
+                // fixed-id branch builds its own single-user list and leaves the cache untouched.
                 if (CurrentRecipient.Equals((int)RTreasuresStoringPlaceType.User)) //Пользователь
                 {
                     if (value0.HasValue)
                     {
-                        p_users = new RUsers();
-                        p_users.Add(RUser.GetUser(value0.Value));
-                        return p_users;
+                        RUsers fixedUsers = new RUsers();
+                        fixedUsers.Add(RUser.GetUser(value0.Value));
+                        return fixedUsers;
                     }
                     else if (p_users == null)
                     {
