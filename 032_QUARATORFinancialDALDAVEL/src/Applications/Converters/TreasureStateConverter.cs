@@ -41,8 +41,8 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.Converters
             if ((rt != null) && (rs != null) && (lts != null))
             {
                 decimal quantity;
-                // FirstOrDefault yields null when no total matches the pair, and the next lines
-                // then dereference it.
+                // TreasuresTotal is a value type, so FirstOrDefault yields an empty total when none matches
+                // the pair.
                 TreasuresTotal tt = lts.FirstOrDefault(i => i.TypicalTreasure == rt && i.TypicalState == rs);
                 // Category 1 outside state 4 is shown by amount; every other case by unit count. A
                 // null total shows as 0, e.g. "Name <State> (остаток: 0)".
