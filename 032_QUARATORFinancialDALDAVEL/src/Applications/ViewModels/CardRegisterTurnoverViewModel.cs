@@ -508,7 +508,7 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.ViewModels
                 decimal? debitRegisterID = null;
                 decimal? registerTypeID = null;
                 RObject departmentObject = null;
-                if (obj[0].GetType() != null)
+                if (obj[0] != null)
                 {
                     if (obj[0].GetType() == typeof(RWorkstation))
                     {
@@ -1026,7 +1026,7 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.ViewModels
                     if (!(CRegisterID != null && treasureID != -1 && DRegisterID != null && (pMode == 4 || pMode == 3)))
                     {
                         //Если ВО && МКР
-                        if (!(pMode == 1 && (CRegisterID != null)))
+                        if (!(pMode == 1 && CRegisterID != null && CRegisterID != ((decimal?)(-1)) && (ObjectHelper.GetSubItem(item, "BROKEN") == DBNull.Value || Convert.ToDecimal(ObjectHelper.GetSubItem(item, "BROKEN")) != 1)))
                         {
                             //Если МКР && ОТО 
                             if (!(pMode == 2 && CRegisterID != ((decimal?)(-1)) && CRegisterID != null && Convert.ToDecimal(ObjectHelper.GetSubItem(item, "BROKEN")) == 1))
@@ -1117,9 +1117,9 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.ViewModels
                             decimal teasureStateID = OtherRegistr ? t.CreditTreasureTurnover.TypicalTreasureState.TypicalState.StateID : t.DebitTreasureTurnover.TypicalTreasureState.TypicalState.StateID;
                             if (teasureStateID == treasureStateID)
                             {
-                                if (!OtherRegistr || t.CreditTreasureTurnover.TreasureStoringPlace.ID == CRegisterID)
+                                if (!OtherRegistr || (t.CreditTreasureTurnover.TreasureStoringPlace == null ? CRegisterID == -1 : t.CreditTreasureTurnover.TreasureStoringPlace.ID == CRegisterID))
                                 {
-                                    if (!OtherRegistr || t.CreditTreasureTurnover.TreasureStoringPlace.TypeID == CRegisterTypeID)
+                                    if (!OtherRegistr || t.CreditTreasureTurnover.TreasureStoringPlace == null || t.CreditTreasureTurnover.TreasureStoringPlace.TypeID == CRegisterTypeID)
                                         return true;
                                 }
                             }
@@ -1186,6 +1186,15 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.ViewModels
                 // and the operation document.
                 objSaveProvider.Rollback();
                 ShowErrors(ex);
+            }
+            catch (Exception)
+            {
+                objSaveProvider.Rollback();
+                throw;
+            }
+            finally
+            {
+                objSaveProvider.Dispose();
             }
         }
         #endregion RunCalculate
