@@ -21,7 +21,7 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.ViewModels
     internal class CashOperationTreasuresViewModel : RBaseEditablePhaseViewModel
     {
         /// <summary>
-        /// The register picker window is created once and reused; its DataContext is this view
+        /// The register picker window is created again whenever it has been closed; its DataContext is this view
         /// model, so its selection lands in SelectedItemsRegisterTreasureList.
         /// </summary>
         private RegisterTreasuresListView RTLForm;
@@ -275,7 +275,7 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.ViewModels
                 // Enabled when something is still missing (positive difference) or when nothing
                 // has been entered yet (amount exactly zero); the explicit null checks keep a null
                 // amount from enabling it.
-                if (this.DifferenceAmounts.Amount > 0 && this.DifferenceAmounts.Amount != null || (this.Amount.Amount == 0 && this.Amount.Amount != null))
+                if (this.DifferenceAmounts != null && this.DifferenceAmounts.Amount > 0 && this.DifferenceAmounts.Amount != null || (this.Amount != null && this.Amount.Amount == 0 && this.Amount.Amount != null))
                     return true;
                 return false;
             }
@@ -341,7 +341,7 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.ViewModels
 
         private void GetTreasureFromRegister()
         {
-            if (this.RTLForm == null)
+            if (this.RTLForm == null || !this.RTLForm.IsLoaded)
             {
                 this.RTLForm = new RegisterTreasuresListView();
             }
@@ -509,7 +509,7 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.ViewModels
 
         private void OkRTLForm()
         {
-            if (this.SelectedItemsRegisterTreasureList != null)
+            if (this.SelectedItemsRegisterTreasureList != null && this.SelectedItemsRegisterTreasureList.Count > 0)
             {
                 foreach (RRegisterTreasure sTreasure in this.SelectedItemsRegisterTreasureList)
                 {
