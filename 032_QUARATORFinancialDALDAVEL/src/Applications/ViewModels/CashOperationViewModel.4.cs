@@ -184,7 +184,8 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.ViewModels
             LongActionText = "Идет создание учетных документов";
             if (OnCalcValidate())
             {
-                var provider = REnvironment.Current.SaveProviderPool.GetProvider();
+                using (var provider = REnvironment.Current.SaveProviderPool.GetProvider())
+                {
                 IErrorCollection ec = GetTemporaryErrors;
                 // Pending temporary errors stop the calculation before any transaction is opened.
                 if (ec.Count > 0)
@@ -229,13 +230,12 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.ViewModels
 
                     // Saving is enabled directly except for the two combinations that
                     // OnCalcValidate flags as a preliminary calculation.
-                    if (!(SelectedAmType == AmountType.CurrencyAccount && SelectedOperation.ID == (decimal)OperationType.Buy) &&
-                        !(SelectedAmType == AmountType.ValueTREASURE && SelectedOperation.ID == (decimal)OperationType.Sale))
-                            IsEnabledBtnSave = true;
+                    IsEnabledBtnSave = !(SelectedAmType == AmountType.CurrencyAccount && SelectedOperation.ID == (decimal)OperationType.Buy) &&
+                        !(SelectedAmType == AmountType.ValueTREASURE && SelectedOperation.ID == (decimal)OperationType.Sale);
                     // When accounting entries exist, the suspicious-operation check decides
-                    // whether saving stays enabled, overriding the value set just above.
+                    // whether saving stays enabled, but cannot enable it for a preliminary calculation.
                     if (AccountingTransactionCollection.Count > 0)
-                        IsEnabledBtnSave = CheckSuspectOperation();
+                        IsEnabledBtnSave = CheckSuspectOperation() && IsEnabledBtnSave;
                     CalculateIsOk = true;
                     IsFirstStart = false;
                     IsLongAction = false;
@@ -251,6 +251,7 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.ViewModels
                     provider.Rollback();
                     IsLongAction = false;
                     ShowErrors(x);
+                }
                 }
             }
             IsLongAction = false;
