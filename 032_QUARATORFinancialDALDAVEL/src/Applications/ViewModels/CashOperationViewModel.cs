@@ -606,11 +606,12 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.ViewModels
                         // The saved incoming sum is copied back into the incoming cash turnover,
                         // so the screen shows the amounts already entered. The register state is
                         // found by matching currency ID. FirstOrDefault returns null when no
-                        // register holds that currency, and the next line then throws.
+                        // register holds that currency, and the turnover's treasure is then left as is.
                         if(this.objClientDoc.Sum != null)
                         {
                             var Test = this.RegistersTreasureStates.FirstOrDefault(i => i.TypicalTreasure.Currency.ID == this.objClientDoc.Sum.Currency.ID);
-                            this.InTreasure.CreditTreasureTurnover.TypicalTreasure = Test.TypicalTreasure;
+                            if (Test != null)
+                                this.InTreasure.CreditTreasureTurnover.TypicalTreasure = Test.TypicalTreasure;
                             // A missing minimal-unit amount becomes 0, so the turnover always gets
                             // a sum in the document's currency.
                             this.InTreasure.CreditTreasureTurnover.Amount = new RSum(this.objClientDoc.Sum.Currency, this.objClientDoc.Sum.AmountInMinimalUnit ?? 0);
@@ -621,7 +622,8 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.ViewModels
                         if (this.objClientDoc.ExchangeSum != null)
                         {
                             var Test2 = this.RegistersTreasureStates.FirstOrDefault(i => i.TypicalTreasure.Currency.ID == this.objClientDoc.ExchangeSum.Currency.ID);
-                            this.OutTreasure.DebitTreasureTurnover.TypicalTreasure = Test2.TypicalTreasure;
+                            if (Test2 != null)
+                                this.OutTreasure.DebitTreasureTurnover.TypicalTreasure = Test2.TypicalTreasure;
                             this.OutTreasure.DebitTreasureTurnover.Amount = new RSum(this.objClientDoc.ExchangeSum.Currency, this.objClientDoc.ExchangeSum.AmountInMinimalUnit ?? 0);
                         }
                     }
