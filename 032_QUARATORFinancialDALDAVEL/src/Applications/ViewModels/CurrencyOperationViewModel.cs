@@ -522,11 +522,11 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.ViewModels
                     }
                     else
                     {
-                        // An unknown number is still kept as text while AccountID keeps its
-                        // previous value; the Account validation reports this only while AccountID
-                        // is empty.
+                        // An unknown number is still kept as text while AccountID is cleared; the
+                        // Account validation reports this only while AccountID is empty.
                         MessageBox.Show("Введенный номер счета не найден!", "Поиск счета", MessageBoxButton.OK, MessageBoxImage.Asterisk, MessageBoxResult.No);
                         sAccount = value;
+                        CurrencyOperation.AccountID = null;
                     }
                 }
                 else
@@ -921,10 +921,10 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.ViewModels
                         CurrentTransactionForIsGroup.Execute();
 
                         RGetRECRTDT ReestrDate = new RGetRECRTDT();
-                        CurrentTransactionForIsGroup.Execute();
+                        ReestrDate.Execute();
 
                         CurrencyOperation.StartDateCurse = CurrentTransactionForIsGroup.RECDTEF;
-                        CurrencyOperation.DateOperDayCurse = CurrentTransactionForIsGroup.RECDTEF;
+                        CurrencyOperation.DateOperDayCurse = ReestrDate.RECRTDT;
                     }
                     catch (Exception)
                     {
