@@ -291,14 +291,13 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.ViewModels
 		{
 			get
 			{
-				// With -1 and a selection, reversal entries open on tab 3 and others on tab 0. Any
-				// other stored value is reset to 0 on read, so a set index does not survive the
-				// next read.
+				// With -1 and a selection, reversal entries open on tab 3 and others on tab 0. With
+				// -1 and no selection the index becomes 0; any other stored value is kept.
 				if (tabControlSelectedIndex == -1 && SelectedTransaction != null)
 				{
 					tabControlSelectedIndex = (SelectedTransaction.Role == AccountingTransactionRole.ReverseTransaction) ? 3 : 0;
 				}
-				else
+				else if (tabControlSelectedIndex == -1)
 				{
 					tabControlSelectedIndex = 0;
 				}
@@ -560,6 +559,11 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.ViewModels
 					else if (this.WorkMode == AccountingTransactionWorkModeType.DeleteAccountingTransactions)
 					{
 						this.SetTransaction(transactionID, RAccountingTransactionSaveMode.Delete);
+					}
+
+					if ((this.SelectedTransaction == null) || (this.SelectedTransaction.PrimaryTransaction.ID != transactionID))
+					{
+						return;
 					}
 
 					//проверяем наличие сторнирующей проводки
