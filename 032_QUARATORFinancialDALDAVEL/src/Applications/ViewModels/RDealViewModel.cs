@@ -134,10 +134,12 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.ViewModels
             }
 
             Enabled = true;
-            // Subscriptions are made after construction is complete, so the entries added in the
-            // constructor do not trigger the quotation-change handler.
+            // Subscriptions are made after construction is complete, so adding the entries in the
+            // constructor does not trigger the quotation-change handler; later edits of them do.
             objDeal.PropertyChanged += objDeal_PropertyChanged;
             objDeal.TreasureInDealCollection.CollectionChanged += TreasureInDealCollection_CollectionChanged;
+            foreach (RTreasureInDeal objEntry in objDeal.TreasureInDealCollection)
+                objEntry.PropertyChanged += TreasureInDeal_PropertyChanged;
         }
 
         #region ОБРАБОТА ЗАКРЫТИЯ ФОРМЫ
