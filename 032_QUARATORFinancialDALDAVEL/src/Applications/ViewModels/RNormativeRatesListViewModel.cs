@@ -23,8 +23,8 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.ViewModels
             // Base handling runs first for every event, including normative-rate ones.
             base.OnEvent(e);
             // Both sides are cast to long because they are different enum types. Only insert,
-            // modify or delete events about objects other than normative rates start the refill.
-            if ((long)e.ObjectType != (long)QUARATOR.Business.Financial.ObjectType.reNormativeRate &&
+            // modify or delete events about normative rates start the refill.
+            if ((long)e.ObjectType == (long)QUARATOR.Business.Financial.ObjectType.reNormativeRate &&
               (e.EventType == REventType.ObjectAdded ||
                e.EventType == REventType.ObjectModified ||
                e.EventType == REventType.ObjectDeleted))
