@@ -159,7 +159,7 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.ViewModels
                 // MemberStatusCode, so those must be set before this is first bound; later changes
                 // to them do not reload it.
                 return new RTypicalTreasureCollection(pTypicalTreasureCollection.Where(item => item.States.Any(s => !RegistersTreasureStates.Any(r => s.TypicalTreasure.ID == r.TypicalTreasure.ID 
-                                                                                           && s.TreasureCategoryStateID == r.TypicalState.StateID
+                                                                                           && r.TreasureCategoryStateID == s.TypicalState.StateID
                                                                                            && !r.Deleted))));
             }
         }
@@ -364,10 +364,11 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.ViewModels
         {
             get
             {
-                // No CanExecute is given, so this command stays available even when the form is
-                // read-only.
+                // Like add and delete, this command is unavailable when the form is read-only.
                 return new RDelegateCommand(() => {
                     AddAllStates();
+                },() => {
+                    return !IsReadOnly;
                 });
             }
         }
