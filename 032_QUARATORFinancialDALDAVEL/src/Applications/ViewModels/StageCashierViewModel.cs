@@ -1402,14 +1402,13 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.ViewModels
             {
                 _ischarge = false;
                 _KassaOperationCategory = KassaDocCategory.None;
-                // The fallback uses an empty turnover, so firstsum may be null. The null checks
-                // below keep the usersum setter from dereferencing it, but the setter still reads
-                // firstsum.Amount when usersum is assigned.
+                // The fallback uses an empty turnover, whose amount may be null. An empty sum is
+                // used in that case, so the usersum setter always has objects to work on.
                 ts = new RTreasureTurnover();
                 _first = ts;
                 _two = ts;
                 _change = ts;
-                _firstsum = _first.Amount;
+                _firstsum = _first.Amount ?? new RSum();
                 _userchange = _firstsum == null ? null : _firstsum.Clone() as RSum;
                 _usersum = _firstsum == null ? null : _firstsum.Clone() as RSum;
                 usersum = _firstsum == null ? 0 : firstsum.Amount;
@@ -1542,7 +1541,7 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.ViewModels
 
                     //Делаем движение по счетам
                     if (_activity.NoActual.IsNull
-                        || (!_activity.NoActual.IsNull && _activity.NoActual.Value.GetValueOrDefault() != 0))
+                        || (!_activity.NoActual.IsNull && _activity.NoActual.Value.GetValueOrDefault() != 1))
                     {
                         RAccountingProcess.Actual(p, opd, _activity.ScriptState.OPID,
                             _activity.SwodWork.IsNull ? 1 : _activity.SwodWork.Value.Value);
