@@ -1396,6 +1396,11 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.ViewModels
         /// </summary>
         private void registerSurplus()
         {
+            if (!ValidateForm())
+            {
+                return;
+            }
+
             using (IRSaveProvider provider = REnvironment.Current.SaveProviderPool.GetProvider())
             {
                 lock (provider)
@@ -1432,6 +1437,11 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.ViewModels
         /// </summary>
         private void registerDeficit()
         {
+            if (!ValidateForm())
+            {
+                return;
+            }
+
             using (IRSaveProvider provider = REnvironment.Current.SaveProviderPool.GetProvider())
             {
                 lock (provider)
@@ -1531,8 +1541,8 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.ViewModels
         /// </summary>
         protected void TreasureReviseSave(IRSaveProvider provider, IBankOperation bankOperation, bool IsDeficit)
         {
-            // If the form fails validation, nothing is saved; the caller still commits and
-            // executes the operation, only without these records.
+            // If the form fails validation, nothing is saved; the callers validate the form
+            // before creating the operation, so they do not commit or execute it then.
             if (ValidateForm())
             {
                 QUARATOR.BankOperation.ROperationDocument objOperationDocument = new QUARATOR.BankOperation.ROperationDocument(bankOperation);
@@ -1859,7 +1869,7 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.ViewModels
 
         private void GetTreasureFromRegister()
         {
-            if (RTLForm == null)
+            if (RTLForm == null || !RTLForm.IsVisible)
             {
                 RTLForm = new RegisterTreasuresListView();
             }
