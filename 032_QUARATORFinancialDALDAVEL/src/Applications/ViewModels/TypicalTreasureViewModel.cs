@@ -84,7 +84,7 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.ViewModels
             {
                 // Reads the field directly, so it yields null until Treasure has been read at
                 // least once.
-                return objTreasure.Category;
+                return objTreasure == null ? null : objTreasure.Category;
             }
 
             set
@@ -352,7 +352,7 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.ViewModels
                 // returns a new list of the states for the current category that no live row
                 // already uses, so one state cannot be added twice.
                 return new RTreasureCategoryTypicalStates(
-                    pTreasureCategoryTypicalStates.GetStatesForCategoty(objTreasure.Category).Where(item =>
+                    pTreasureCategoryTypicalStates.GetStatesForCategoty(Treasure.Category).Where(item =>
                         !Treasure.States.Any(p => p.TreasureCategoryStateID == item.StateID && !p.Deleted)));
             }
         }
