@@ -690,7 +690,7 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.ViewModels
         {
           // The tariff scheme text is built only for owner types 101 and 109, the same types
           // pr_getAgree accepts. For any other owner the result stays null.
-          if (N67Account.Owner.TypeID == 101L || N67Account.Owner.TypeID == 109L)
+          if (N67Account.Owner != null && (N67Account.Owner.TypeID == 101L || N67Account.Owner.TypeID == 109L))
           {
             var sch = N67Account.GetTariffScheme(1, u_viewModel.ScriptState.ODDT);
 
@@ -830,11 +830,11 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.ViewModels
           // 0 gives X 800 and an available balance of 800.
           if (N67Account.IsPassiv == true)
           {
-            X = N67Account.Rest.Amount - Debit.Amount + Overdraft;
+            X = N67Account.Rest.Amount - Debit.Amount;
           }
           else
           {
-            X = N67Account.Rest.Amount - Credit.Amount + Overdraft;
+            X = N67Account.Rest.Amount - Credit.Amount;
           }
           if (IsMainAgreeAccount == true)
             X = X + Overdraft;
@@ -869,13 +869,13 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.ViewModels
       get
       {
         // Computed once. It stays 0 unless there is an agreement and the account is main, and is
-        // then taken in minimal currency units on the operational date.
+        // then taken on the operational date.
         if (over == -1 && over != null)
         {
           over = 0;
           if (Agree != null && IsMainAgreeAccount == true)
           {
-            over = ((RBaseAgree)Agree).GetAddSum(u_viewModel.ScriptState.ODDT).AmountInMinimalUnit;
+            over = ((RBaseAgree)Agree).GetAddSum(u_viewModel.ScriptState.ODDT).Amount;
           }
 
         }
@@ -888,13 +888,13 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.ViewModels
       get
       {
         // Same caching scheme as Overdraft: -1 means not computed yet, and the value is taken in
-        // minimal currency units.
+        // the same units as the account rest.
         if (MinBalance == -1 && MinBalance != null)
         {
           MinBalance = 0;
           if (Agree != null && IsMainAgreeAccount == true)
           {
-            MinBalance = ((RBaseAgree)Agree).GetMinDepositBalance().AmountInMinimalUnit;
+            MinBalance = ((RBaseAgree)Agree).GetMinDepositBalance().Amount;
           }
 
         }
