@@ -1102,8 +1102,9 @@ namespace QUARATOR.Financial.DALDAVEL.OperationDocument
                     case "Add":
                     case "SaveAs":
                     case "Load":
-                    case "Test":
                         return true;
+                    case "Test":
+                        return SelectedTest != null;
                     case "Save":
                         // Save writes to the file last loaded or saved; until a file is chosen
                         // only Save As is available.
