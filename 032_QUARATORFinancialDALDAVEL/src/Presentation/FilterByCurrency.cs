@@ -41,6 +41,7 @@ public class FilterByCurrency : RBaseObject
         // unchecks all boxes.
         this.AllCurrencyCollection = this.GetCurrencyViewerCollection(this.IsAll);
         this.RaisePropertyChanged<bool>((System.Linq.Expressions.Expression<System.Func<bool>>) (() => this.IsAll));
+        this.RaisePropertyChanged<CurrencyViewerCollection>((System.Linq.Expressions.Expression<System.Func<CurrencyViewerCollection>>) (() => this.SelectedCurrencyCollection));
       }
     }
 
