@@ -90,6 +90,7 @@ namespace QUARATOR.Activity.TypeManager
               if (flag1)
                 xml.Attributes["Name"].Value = docDialogModel.Name;
               this.saveOperDoc(xml);
+              return;
             }
             else
             {
