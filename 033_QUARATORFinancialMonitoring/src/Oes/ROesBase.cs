@@ -238,9 +238,12 @@ namespace QUARATOR.FinancialMonitoring.Oes
         {
             get
             {
-                // int.Parse throws on an empty string, so a record whose inner value was never set
-                // fails here rather than yielding a default sign.
-                return (OesProvisionIndependenceSign)int.Parse( ProvisionIndependenceSignInner );
+                // A record whose inner value was never set has an empty string here and yields the
+                // default sign.
+                string sInner = ProvisionIndependenceSignInner;
+                if( sInner.Length == 0 )
+                    return default( OesProvisionIndependenceSign );
+                return (OesProvisionIndependenceSign)int.Parse( sInner );
             }
             set
             {
