@@ -115,11 +115,14 @@ namespace QUARATOR.FinancialMonitoring.Oes
         {
 			base.VirtSave(pConnection);
 			
-			// The details are saved before the client; with no members the client save fails.
+			// The details are saved before the client; with no members there is no client to save.
 			FreezeAssetsInfo.Save(pConnection);
 			
-			((ROesMemberBase)ClientInfo).Oes = this;
-			ClientInfo.Save(pConnection);
+			if (ClientInfo != null)
+			{
+				((ROesMemberBase)ClientInfo).Oes = this;
+				ClientInfo.Save(pConnection);
+			}
 		}
 
 
