@@ -274,14 +274,15 @@ namespace QUARATOR.FinancialMonitoring.Oes
                     {
                         SetTypeID(RObjectStandardTypes.OesLegalMember);
                     }
-                    // Only one of the two IDs is set here; the other keeps its old value until
-                    // VirtSave clears it.
+                    // A history client sets only the history ID and the operation ID keeps its old
+                    // value until VirtSave clears it; any other client also clears the history ID.
                     if (value is IHistoricalRegisteredClient || value is IHistoricalRegisteredLegal)
                     {
                         ClientHistoryID = value.ID;
                     }
                     else
                     {
+                        ClientHistoryID = null;
                         ClientOperationInfoID = value.ID;
                     }
                 }
@@ -870,7 +871,7 @@ namespace QUARATOR.FinancialMonitoring.Oes
             else
             {
                 ClientHistoryID = null;
-                ClientOperationInfoID = Client.ID;
+                ClientOperationInfoID = Client == null ? (decimal?)null : Client.ID;
             }
 
             base.VirtSave(pConnection);
