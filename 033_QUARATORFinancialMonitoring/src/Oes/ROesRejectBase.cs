@@ -47,9 +47,14 @@ namespace QUARATOR.FinancialMonitoring.Oes
 		{
 			get
 			{
-				// The client is always the first member; with no members there is no client.
+				// The client is the first member not marked deleted; with no members there is no client.
 				if (Members.Count <= 0)
 					return null;
+				foreach (var member in Members)
+				{
+					if (!member.Deleted)
+						return member;
+				}
 				return Members[0];
 			}
 
