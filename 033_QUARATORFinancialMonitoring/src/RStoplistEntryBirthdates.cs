@@ -71,9 +71,9 @@ namespace QUARATOR.FinancialMonitoring
 
             base.Save(provider);
 
-            // Runs after saving whenever no birthdates remain, even when nothing changed; Count
-            // still includes rows only marked Deleted.
-            if (Count == 0)
+            // Runs after saving whenever no birthdates remain, even when nothing changed; rows
+            // only marked Deleted do not count as remaining.
+            if (!this.Any(date => !date.Deleted))
             {
                 new StoplistEntry_Q06Fulfill()
                 { StoplistEntryID = StoplistEntry.ID, StoplistID = StoplistEntry.Stoplist.ID }.Execute(provider);
