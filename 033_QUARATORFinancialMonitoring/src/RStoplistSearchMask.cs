@@ -155,9 +155,13 @@ namespace QUARATOR.FinancialMonitoring
             }
             set 
             { 
-                // Setting the object does not update m_nStoplistID; the saved p_nSLID comes from
-                // Stoplist.ID, while StoplistID keeps its previous value.
+                // Setting the object also updates m_nStoplistID; the saved p_nSLID comes from
+                // Stoplist.ID.
                 m_Stoplist = value; 
+                if (value != null)
+                {
+                    m_nStoplistID = value.ID;
+                }
             }
         }
 
@@ -273,8 +277,7 @@ namespace QUARATOR.FinancialMonitoring
         /// </summary>
         public void SetMask(RStoplistSearchMask mask)
         {
-            // Copies the resolved stop-list object; the target's StoplistID field is not changed
-            // by this assignment.
+            // Copies the resolved stop-list object; the target's StoplistID field follows it.
             Stoplist = mask.Stoplist;
             DestinationObjectType = mask.DestinationObjectType;
             Priority = mask.Priority;
