@@ -142,7 +142,7 @@ namespace QUARATOR.FinancialMonitoring
 			return new RStoplistVersion
 			{
 				Version = xmlElement.GetAttribute("Version"),
-				Date = string.IsNullOrEmpty(sDate) ? (DateTime?)null : Convert.ToDateTime(sDate),
+				Date = string.IsNullOrEmpty(sDate) ? (DateTime?)null : DateTime.ParseExact(sDate, "dd.MM.yyyy", CultureInfo.InvariantCulture),
 				StartDate = string.IsNullOrEmpty(sStartDate) ? (DateTime?)null : DateTime.ParseExact(sStartDate,"dd.MM.yyyyTHH:mm:ss", CultureInfo.InvariantCulture)
 			};
 		}
