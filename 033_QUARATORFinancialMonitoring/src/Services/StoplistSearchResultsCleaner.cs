@@ -35,8 +35,8 @@ namespace QUARATOR.FinancialMonitoring.Services
     {
       // Enum view of the status sent as p_STAT. Setting it stores the enum's numeric value in
       // InnerSTAT.
-      get { return (StoplistMatchStatus)this.InnerSTAT; }
-      set { this.InnerSTAT = (Decimal)value; }
+      get { return (StoplistMatchStatus?)this.InnerSTAT; }
+      set { this.InnerSTAT = (Decimal?)value; }
     }
 
     /// <summary>
