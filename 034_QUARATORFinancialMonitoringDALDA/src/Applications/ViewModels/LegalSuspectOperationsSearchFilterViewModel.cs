@@ -188,6 +188,7 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.ViewModels {
                     m_bFirstLoad_Keywords = true;
                     SelectedKeywords.Clear();
                     RaisePropertyChanged(() => DoUseGlobalVocabulary);
+                    RaisePropertyChanged(() => KeywordsVocabulary);
                 }
             }
         }
@@ -261,7 +262,7 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.ViewModels {
         protected override void OnCloseCommand() {
             // Raised only for personal-list edits, and only if someone subscribed. The args carry
             // the live collection, not a copy.
-            if(m_bKeywordsChanged && LocalVocabularyChanged != null) {
+            if(m_bKeywordsChanged && !DoUseGlobalVocabulary && LocalVocabularyChanged != null) {
                 LocalVocabularyChangedEventArgs e = new LocalVocabularyChangedEventArgs(KeywordsVocabulary);
                 LocalVocabularyChanged(this, e);
             }
@@ -304,6 +305,12 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.ViewModels {
 
             // The sum is always sent; 0 is passed when nothing was chosen.
             arguments.Add(new NamedValue(SelectedSum, "СуммаОперации"));
+            if(DateFrom.HasValue) {
+                arguments.Add(new NamedValue(DateFrom.Value, "Дата_from"));
+            }
+            if(DateTo.HasValue) {
+                arguments.Add(new NamedValue(DateTo.Value, "Дата_to"));
+            }
             // The where-to-search flags are sent only together with keywords, because on their own
             // they have nothing to match.
             if(SelectedKeywords.Count > 0) {
