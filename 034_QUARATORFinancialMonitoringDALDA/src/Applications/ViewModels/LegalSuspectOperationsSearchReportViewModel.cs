@@ -86,11 +86,11 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.ViewModels {
                 var closeResult = MessageBox.Show("Изменен состав словаря поиска подозрительных операций, сохранить изменения?", "Изменение словаря", MessageBoxServiceButton.OKCancel, MessageBoxServiceImage.Question);
                 if(closeResult == MessageBoxServiceResult.OK) {
                     // In this mode the words are handed to the activity as a ';'-joined string for
-                    // a later step to save. For example, a, b, c becomes "a;b;c". Aggregate would
-                    // throw if the list were empty.
+                    // a later step to save. For example, a, b, c becomes "a;b;c". An empty list
+                    // becomes an empty string.
                     if(PhaseActivity.DoUseExternalPhaseForEditVocabulary) {
                         PhaseActivity.NeedToSaveVocabulary = true;
-                        PhaseActivity.NewVocabularyContents = NewVocabulary.Aggregate((first, second) => string.Format("{0};{1}", first, second));
+                        PhaseActivity.NewVocabularyContents = string.Join(";", NewVocabulary.ToArray());
                         success = true;
                     }
                     else {
