@@ -110,9 +110,10 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.ViewModels {
                 ScriptState.ErrorCollection.Clear();
                 ScriptState.ErrorCollection.Add(ex);
                 Activity.Terminate();
+                return;
             }
-            // This runs even after the catch above has terminated the activity, so the initial
-            // field errors are shown as soon as the screen opens.
+            // This runs once the object has been prepared, so the initial field errors are shown
+            // as soon as the screen opens.
             CheckProperty();
         }
         #endregion
@@ -267,13 +268,13 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.ViewModels {
                 if(string.IsNullOrWhiteSpace(StoplistNumber)) {
                     AddError("StoplistNumber", new RError("TEXT", "Номер перечня должен быть задан"));
                 }
-                else {
+                else if(Oes.FreezeAssetsInfo.IdCode.Length <= 24) {
                     RemoveError("StoplistNumber");
                 }
                 if(StoplistSubjectNumber == null) {
                     AddError("StoplistSubjectNumber", new RError("TEXT", "Номер записи должен быть задан"));
                 }
-                else {
+                else if(Oes.FreezeAssetsInfo.IdCode.Length <= 24) {
                     RemoveError("StoplistSubjectNumber");
                 }
                 RemoveError("DecisionDate");
@@ -1308,8 +1309,7 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.ViewModels {
 
         /// <summary>
         /// With no member yet, a new internal member of the current kind is created. With an
-        /// existing member, its kind is kept and only the client is replaced, so a member stored as
-        /// natural receives NaturalClient even after a legal client was chosen.
+        /// existing member, its kind is set to the current kind and its client is replaced.
         /// </summary>
         protected void SyncClientInfo() {
             if(Oes.ClientInfo == null) {
@@ -1329,10 +1329,12 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.ViewModels {
                 }
             }
             else {
-                if(Oes.ClientInfo.IsNaturalMember) {
+                if(IsNaturalClient) {
+                    (Oes.ClientInfo as ROesMemberBase).OesType = OesMemberType.Natural;
                     (Oes.ClientInfo as ROesMemberBase).Client = NaturalClient;
                 }
                 else {
+                    (Oes.ClientInfo as ROesMemberBase).OesType = OesMemberType.Legal;
                     (Oes.ClientInfo as ROesMemberBase).Client = LegalClient;
                 }
             }
