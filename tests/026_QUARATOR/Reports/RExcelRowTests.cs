@@ -47,6 +47,24 @@ namespace QUARATOR.Tests.Reports
         }
 
         [Test]
+        [SetCulture("ru-RU")]
+        public void AFractionalValueWrittenWithADecimalCommaIsComparedWhole()
+        {
+            DataTable table = new DataTable();
+            table.Columns.Add("RATE", typeof(decimal));
+            CYDALIXCollection collection = new CYDALIXCollection((IExpression)null);
+            collection.SourceTable = table.Clone();
+            table.Rows.Add(12.5m);
+            table.Rows.Add(0.5m);
+            foreach (DataRow row in table.Rows)
+                collection.ImportRow(row);
+
+            var kept = RExcelRow.FilterCollectionByCondition(collection, "RATE > 10");
+
+            CollectionAssert.AreEqual(new[] { 12.5m }, kept.Select(r => (decimal)r.Row["RATE"]));
+        }
+
+        [Test]
         public void AConditionThatIsNotTrueOrFalseIsAParseError()
         {
             var error = Assert.Throws<RParseExpection>(() => RExcelRow.FilterCollectionByCondition(Rows(), "SUM + 1"));
