@@ -904,11 +904,10 @@ namespace RunDll
                                 // Each image is copied into a GDI bitmap and turned into a frozen
                                 // WPF bitmap stored under the file name without its extension. A
                                 // second file with the same name makes Resources.Add throw, and it
-                                // is then skipped as if it were a bad file. The HBITMAP from
-                                // GetHbitmap is never released.
+                                // is then skipped as if it were a bad file. The HBITMAP the
+                                // conversion goes through is released.
                                 Bitmap bitmap = new Bitmap(System.Drawing.Image.FromFile(strFileName));
-                                IntPtr hBitmap = bitmap.GetHbitmap();
-                                ImageSource wpfBitmap = Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());
+                                ImageSource wpfBitmap = QUARATOR.Controls.Utils.BitmapToBitmapSource.ToBitmapSource(bitmap);
                                 wpfBitmap.Freeze();
                                 string fileName = System.IO.Path.GetFileNameWithoutExtension(strFileName);
 

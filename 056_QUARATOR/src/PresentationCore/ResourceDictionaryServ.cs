@@ -140,11 +140,7 @@ namespace QUARATOR.PresentationCore
 
                             if (bmp != null)
                             {
-                                ImageSource imgSrc = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(
-                                                                  			bmp.GetHbitmap(),
-                                                                  			IntPtr.Zero,
-                                                                  			Int32Rect.Empty,
-                                                                  			BitmapSizeOptions.FromEmptyOptions());
+                                ImageSource imgSrc = QUARATOR.Controls.Utils.BitmapToBitmapSource.ToBitmapSource(bmp);
                                 // Frozen so one instance can be shared by many elements and across
                                 // threads.
                                 imgSrc.Freeze();
