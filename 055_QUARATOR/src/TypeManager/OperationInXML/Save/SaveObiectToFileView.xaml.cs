@@ -18,6 +18,7 @@ namespace QUARATOR.TypeManager.OperationInXML.Save
         public SaveObiectToFileView()
 		{
 			this.InitializeComponent();
+#if DEBUG
             // The view is replaced by markup from this file only when the file exists; otherwise
             // the compiled layout with its ShowTree check box stays.
             string xaml = @"D:\2.08.0000\TestInterfase\TestInterfase\SaveObiectToFileView.xaml";
@@ -31,6 +32,7 @@ namespace QUARATOR.TypeManager.OperationInXML.Save
                 InnerContent.Children.Clear();
                 InnerContent.Children.Add(XamlReader.Parse(code) as FrameworkElement);
             }
+#endif
         }
 	
 	}

@@ -115,6 +115,7 @@ namespace QUARATOR.Controls.Xaml.SpecialControls
 		public RComparePropertyControl()
 		{
 			this.InitializeComponent();
+#if DEBUG
             // If this file exists, its parsed XAML replaces the compiled content. A parse failure
             // is shown in a message box and the compiled content stays. A root that is not a
             // FrameworkElement leaves Content null.
@@ -131,6 +132,7 @@ namespace QUARATOR.Controls.Xaml.SpecialControls
                     MessageBox.Show(ex.ToString());
                 }
             }
+#endif
        }
     }
 }
