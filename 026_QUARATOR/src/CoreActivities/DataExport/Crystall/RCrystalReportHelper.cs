@@ -395,17 +395,25 @@ namespace QUARATOR.CoreActivities.DataExport.Crystall
                     }
                     catch (Exception ex)
                     {
-                        progress.ProgressDescr = $"Ошибка подотчета c параметрами {subRepParametersString} {ex.Message}";
-                        progress.Error = true;
-                        throw new Exception(progress.ProgressDescr);
+                        string descr = $"Ошибка подотчета c параметрами {subRepParametersString} {ex.Message}";
+                        if (progress != null)
+                        {
+                            progress.ProgressDescr = descr;
+                            progress.Error = true;
+                        }
+                        throw new Exception(descr);
                     }
                     // Fill may report a failure through FillException instead of throwing; both
                     // cases stop the whole report.
                     if (subRepSqlCollection.FillException != null)
                     {
-                        progress.ProgressDescr = $"Ошибка подотчета c параметрами {subRepParametersString} {subRepSqlCollection.FillException}";
-                        progress.Error = true;
-                        throw new Exception(progress.ProgressDescr);
+                        string descr = $"Ошибка подотчета c параметрами {subRepParametersString} {subRepSqlCollection.FillException}";
+                        if (progress != null)
+                        {
+                            progress.ProgressDescr = descr;
+                            progress.Error = true;
+                        }
+                        throw new Exception(descr);
                     }
                     subRepSqlCollection.ResultTable.TableName = tableName;
                     dt = subRepSqlCollection.ResultTable;
@@ -453,9 +461,13 @@ namespace QUARATOR.CoreActivities.DataExport.Crystall
             }
             catch (Exception ex)
             {
-                progress.ProgressDescr = $"Ошибка подотчета   {ex.Message} ";
-                progress.Error = true;
-                throw new Exception(progress.ProgressDescr);
+                string descr = $"Ошибка подотчета   {ex.Message} ";
+                if (progress != null)
+                {
+                    progress.ProgressDescr = descr;
+                    progress.Error = true;
+                }
+                throw new Exception(descr);
             }
             REnvironment.Current.Protocol.PutDebugMessage($"Добавили таблицу подотчета {subReportTableName} count={dt.Rows.Count}");
 
