@@ -375,10 +375,9 @@ namespace QUARATOR.CardNET.DALDAVEL.Application.ViewModel
             set
             {
                 selectedGroup = value;
-                // This raises the notification under the field's name, "selectedGroup", not the
-                // property's name. A card is built only when a non-null group is chosen, and
-                // clearing the selection leaves the current card in place.
-                RaisePropertyChanged(() => this.selectedGroup);
+                // A card is built only when a non-null group is chosen, and clearing the selection
+                // leaves the current card in place.
+                RaisePropertyChanged(() => this.SelectedGroup);
                 if (value != null)
                 {
                     newCardGroupSelected(value);
