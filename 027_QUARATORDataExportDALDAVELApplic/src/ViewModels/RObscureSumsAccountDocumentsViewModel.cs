@@ -72,7 +72,9 @@ namespace QUARATOR.DataExport.DALDAVEL.Applications.ViewModels
                 }
                 catch (Exception)
                 {
-                    ErrorCollection.Add(new QUARATOR.Common.RGeneralException("Счет невыясненных сумм не найден"));
+                    // Shown on the interface thread; the view model is built on the starting thread.
+                    System.Windows.Application.Current.Dispatcher.Invoke(new Action(() =>
+                        ShowErrors(new QUARATOR.Common.RGeneralException("Счет невыясненных сумм не найден").ErrorCollection)));
                 }
             }
             else
@@ -88,8 +90,8 @@ namespace QUARATOR.DataExport.DALDAVEL.Applications.ViewModels
             {
                 SelectedDocument = CreditDocuments[0];
             }
-            // Clearing the errors here also removes the "account not found" error added above, so
-            // that message is never left in the collection once the constructor finishes.
+            // Clears every error gathered during construction; the "account not found" message
+            // above has already been shown.
             ErrorCollection.Clear();
             Title = "Документы на счете невыясненных сумм - " + m_AccountNumber;
         }
@@ -568,9 +570,8 @@ namespace QUARATOR.DataExport.DALDAVEL.Applications.ViewModels
                 freeMesFormOpen.ItemCommand = ShowFreeFormMessageCommand;
                 menuItems.Add(freeMesFormOpen);
 
-                // Write-off items appear only for documents with no linked remittance. A null
-                // SelectedDocument throws here.
-                if (SelectedDocument.LinkedRemittance == null)
+                // Write-off items appear only for a selected document with no linked remittance.
+                if (SelectedDocument != null && SelectedDocument.LinkedRemittance == null)
                 {
 
                     RBaseVisualViewModelTreeItem returnPayDoc = new RBaseVisualViewModelTreeItem();
