@@ -1024,9 +1024,10 @@ namespace QUARATOR.DataExport.DALDAVEL.Applications.ViewModels
                     CurrentMessage.FieldsCollection.AddWithOrder(m_FieldA32);
                 }
                 m_FieldA32ACurrency = value;
-                // Characters 6 to 8 of field 32A are replaced by the string form of the currency,
-                // and the date before them and the amount after them are kept.
-                FieldA32.Value = FieldA32.Value.Substring(0, 6) + value + FieldA32.Value.Substring(9, FieldA32.Value.Length - 9);
+                // Characters 6 to 8 of field 32A are replaced by the currency's short name, and the
+                // date before them and the amount after them are kept. A null currency keeps the
+                // stored code.
+                FieldA32.Value = FieldA32.Value.Substring(0, 6) + (value != null ? value.ShortName : FieldA32.Value.Substring(6, 3)) + FieldA32.Value.Substring(9, FieldA32.Value.Length - 9);
                 checkForSWIFTFormat("FieldA32ACurrency", FieldA32.Value);
                 RaisePropertyChanged(() => FieldA32ACurrency);
             }
@@ -3232,9 +3233,9 @@ namespace QUARATOR.DataExport.DALDAVEL.Applications.ViewModels
                 }
 
                 m_FieldB33BCurrency = value;
-                // The first three characters are replaced by the currency string, and the amount
-                // after them is kept.
-                FieldB33.Value = value + FieldB33.Value.Substring(3, FieldB33.Value.Length - 3);
+                // The first three characters are replaced by the currency's short name, and the
+                // amount after them is kept. A null currency keeps the stored code.
+                FieldB33.Value = (value != null ? value.ShortName : FieldB33.Value.Substring(0, 3)) + FieldB33.Value.Substring(3, FieldB33.Value.Length - 3);
                 checkForSWIFTFormat("FieldB33BCurrency", FieldB33.Value);
 
                 RaisePropertyChanged(() => FieldB33BCurrency);
@@ -4162,18 +4163,33 @@ namespace QUARATOR.DataExport.DALDAVEL.Applications.ViewModels
 
             // Delivery control "0" means no monitoring was requested, and an empty MUR means
             // nothing to send. Both system fields are therefore marked for deletion instead of
-            // being saved empty.
+            // being saved empty. A field filled again is taken off the list.
             if (this.FieldDeliveryControl.Value == "0")
-                this.DeletedFields.Add(this.FieldDeliveryControl);
+            {
+                if (!this.DeletedFields.Contains(this.FieldDeliveryControl))
+                    this.DeletedFields.Add(this.FieldDeliveryControl);
+            }
+            else
+            {
+                this.DeletedFields.Remove(this.FieldDeliveryControl);
+                this.FieldDeliveryControl.Deleted = false;
+            }
 
             if (string.IsNullOrEmpty(this.FieldMUR.Value))
-                this.DeletedFields.Add(this.FieldMUR);
+            {
+                if (!this.DeletedFields.Contains(this.FieldMUR))
+                    this.DeletedFields.Add(this.FieldMUR);
+            }
+            else
+            {
+                this.DeletedFields.Remove(this.FieldMUR);
+                this.FieldMUR.Deleted = false;
+            }
         }
 
         /// <summary>
         /// Values must be built before the deletions and the collection save, so the rule check
-        /// sees the final values. Running this twice in one session adds the same deleted fields to
-        /// the list again.
+        /// sees the final values.
         /// </summary>
         private void saveAllMessageFields(IRSaveProvider provider)
         {
