@@ -34,8 +34,9 @@ namespace QUARATOR.Business.ExternalSystem
                 // the database are not seen until the static field is reset.
                 if (systems == null)
                 {
-                    systems = new RExternalSystemCollection(ExternalSystemObjectFlags.Extended);
-                    systems.Load();
+                    RExternalSystemCollection loaded = new RExternalSystemCollection(ExternalSystemObjectFlags.Extended);
+                    loaded.Load();
+                    systems = loaded;
                 }
                 return systems;
             }
