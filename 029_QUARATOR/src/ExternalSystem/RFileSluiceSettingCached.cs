@@ -724,8 +724,9 @@ namespace QUARATOR.ExternalSystem
                 // The pool loads every setting on first use and keeps them until Clear is called.
                 if (allSluices == null)
                 {
-                    allSluices = new RFileSluiceSettingCollection();
-                    allSluices.Load();
+                    RFileSluiceSettingCollection loaded = new RFileSluiceSettingCollection();
+                    loaded.Load();
+                    allSluices = loaded;
                 }
 
                 return allSluices;
