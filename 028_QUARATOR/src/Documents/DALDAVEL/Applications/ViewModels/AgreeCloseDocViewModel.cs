@@ -454,8 +454,9 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.ViewModels
 				
 			}
            
-            // The errors gathered above are never passed to the base validation or shown, so these
-            // checks do not block saving.
+            // The errors gathered above go to the view model's errors, so these checks block
+            // saving.
+            ErrorCollection.AddRange(errors);
             base.OnValidate();
 
         }
