@@ -44,5 +44,13 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.ViewModels
         {
             get { return this.Document as RLegalTrust; }
         }
+
+        protected override void OnValidate()
+        {
+            // The errors of an earlier run are dropped, so a date once corrected no longer
+            // blocks saving.
+            this.m_ValidationErrors.Clear();
+            base.OnValidate();
+        }
     }
 }

@@ -37,5 +37,13 @@ namespace QUARATOR.Documents.DALDAVEL.TrustAgree.ViewModels
         {
             get { return this.Document as RTrustAgree; }
         }
+
+        protected override void OnValidate()
+        {
+            // The errors of an earlier run are dropped, so a date once corrected no longer
+            // blocks saving.
+            this.m_ValidationErrors.Clear();
+            base.OnValidate();
+        }
     }
 }
