@@ -887,8 +887,8 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.ViewModels
 				// activity.
 				AddAgreementsFromList(((TestamentActivity)PhaseActivity).AgreeList, false);
 				AddThirdPartiesFromList(((TestamentActivity)PhaseActivity).ClientList);
-				// With auto-confirm set, the new testament starts in state Registered.
-				if (((TestamentActivity)PhaseActivity).AutoConfirm != null)
+				// With auto-confirm on, the new testament starts in state Registered.
+				if (((TestamentActivity)PhaseActivity).AutoConfirm == true)
 				{
 					Testament.ApplicationState = TestamentState.Registered;
 					RaisePropertyChanged(() => this.DocumentStateName);
