@@ -684,6 +684,7 @@ namespace QUARATOR.Documents.DALDAVEL.TrustAgree.ViewModels
                     saveProvider.Rollback();
                 ShowErrors(ex);
             }
+            QUARATOR.Common.REnvironment.Current.SaveProviderPool.ReleaseProvider(saveProvider);
 
             return auth;
         }
@@ -788,6 +789,7 @@ namespace QUARATOR.Documents.DALDAVEL.TrustAgree.ViewModels
                     saveProvider.Rollback();
                 ShowErrors(ex);
             }
+            QUARATOR.Common.REnvironment.Current.SaveProviderPool.ReleaseProvider(saveProvider);
 
             return auth;
         }
