@@ -119,7 +119,7 @@ namespace QUARATOR.ExternalSystem.DALDAVEL.Applications.ViewModels
                     }
 
                     // return the indented formatted xml
-                    sRequestBody = strbuilder.ToString();
+                    var sBody = strbuilder.ToString();
 
                     var cardManager = RBusinessObjectFactory.Current.CreateObject(typeof (ICardManager)) as ICardManager;
                     if (cardManager != null && !cardManager.IsVisibleFullCardNumberAccess)
@@ -140,9 +140,11 @@ namespace QUARATOR.ExternalSystem.DALDAVEL.Applications.ViewModels
 
                             // Regex.Replace swaps every match for strmask, so the mask may use
                             // group references such as $1 to keep part of the digits.
-                            sRequestBody = regPhone.Replace(sRequestBody, strmask);
+                            sBody = regPhone.Replace(sBody, strmask);
                         }
                     }
+
+                    sRequestBody = sBody;
                 }
 
                 return sRequestBody;
