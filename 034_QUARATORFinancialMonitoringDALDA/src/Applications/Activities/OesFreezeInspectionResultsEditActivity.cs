@@ -70,7 +70,7 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.Activities
             try
             {
                 // Проверяем наличие ИД ОЭС, если режим работы не "создать" и операционный документ отсутствует
-                if (WorkingMode != ViewModelEditMode.Add && ScriptState.OperationDocuments.Count == 0)
+                if (!WorkingModeProperty.IsNull && WorkingMode != ViewModelEditMode.Add && ScriptState.OperationDocuments.Count == 0)
                 {
                     if (!OesId.HasValue)
                     {
@@ -84,8 +84,8 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.Activities
                     throw new RGeneralException("OPERDOC004", ScriptState.OPID.ToString());
                 }
                 
-                // Checked after WorkingMode has already been read above, which throws when the
-                // value is unset.
+                // WorkingMode is read above only when the parameter is set; an unset value is
+                // reported here.
                 if (WorkingModeProperty.IsNull)
                 {
                     throw new RGeneralException("Параметр этапа РежимРаботы не задан");

@@ -72,18 +72,18 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.Activities
             try
             {
                 //Проверка на режим работы
-                if (this.WorkingMode == ViewModelEditMode.CreateCopy &&
+                if (!this.WorkingModeProperty.IsNull && this.WorkingMode == ViewModelEditMode.CreateCopy &&
                     this.StoplistIdProperty.IsNull)
                     throw new RGeneralException("ИД Стоп-листа не задан в параметре этапа");
 
                 // Any mode other than CreateCopy works on the single operation document, so
                 // exactly one is required, not zero and not several.
-                if (this.WorkingMode != ViewModelEditMode.CreateCopy &&
+                if (!this.WorkingModeProperty.IsNull && this.WorkingMode != ViewModelEditMode.CreateCopy &&
                     ScriptState.OperationDocuments.Count != 1)
                     throw new RGeneralException("OPERDOC004", ScriptState.OPID.ToString());
 
-                // The earlier checks already read WorkingMode, so a null mode parameter throws
-                // there before this check runs.
+                // The earlier checks read WorkingMode only when the parameter is set; an unset
+                // value is reported here.
                 if (this.WorkingModeProperty.IsNull)
                     throw new RGeneralException("Параметр этапа РежимРаботы не задан");
             }

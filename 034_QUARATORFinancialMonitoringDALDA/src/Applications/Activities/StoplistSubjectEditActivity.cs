@@ -39,8 +39,7 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.Activities
         {
             get
             {
-                // Throws if "РежимРаботы" is null, so the first check in OnStarting fails on a
-                // missing mode before the explicit null check.
+                // Throws if "РежимРаботы" is null; OnStarting checks that before reading it.
                 return (ViewModelEditMode)(int)WorkingModeProperty.Value.Value;
             }
         }
@@ -114,7 +113,7 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.Activities
             try
             {
                 //Проверка для случий, когда операция не сформировала схему документов
-                if (this.WorkingMode != ViewModelEditMode.CreateCopy && ScriptState.OperationDocuments.Count == 0)
+                if (!this.WorkingModeProperty.IsNull && this.WorkingMode != ViewModelEditMode.CreateCopy && ScriptState.OperationDocuments.Count == 0)
                     if (!this.StoplistSubjectId.HasValue)
                         throw new RGeneralException("ИД записи стоп-листа не задан ни в параметре этапа, ни в операционном документе");
 
