@@ -81,10 +81,13 @@ namespace QUARATOR.FinancialMonitoring.Oes
 		{
 			base.VirtSave(pConnection);
 
-			((ROesMemberBase)ClientInfo).Oes = this;
 			// The owner is set just before saving so the member is tied to this message; with no
-			// members this fails.
-			ClientInfo.Save(pConnection);
+			// members there is no client to save.
+			if (ClientInfo != null)
+			{
+				((ROesMemberBase)ClientInfo).Oes = this;
+				ClientInfo.Save(pConnection);
+			}
 		}
 	}
 }
