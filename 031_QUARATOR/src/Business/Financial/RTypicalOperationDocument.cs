@@ -792,10 +792,10 @@ namespace QUARATOR.Business.Financial
         public override void LoadFromXmlNode(XmlNode root)
         {
             base.LoadFromXmlNode(root);
-            // The "//" XPath searches the whole document, not just the children of root. Financing
-            // items must already be loaded, because the references are taken from the current
-            // FinItemCollection.
-            XmlNode NodeCondition = root.SelectSingleNode("//ConditionTree");
+            // Only the document's own tree, a child of root, is read; the trees of its accounts
+            // lie deeper. Financing items must already be loaded, because the references are
+            // taken from the current FinItemCollection.
+            XmlNode NodeCondition = root.SelectSingleNode("ConditionTree");
             if (NodeCondition != null)
             {
                 ICollection<IBDObjectReference> refCollection = new Collection<IBDObjectReference>();
