@@ -83,5 +83,23 @@ namespace QUARATOR.Tests.Business.Financial
             wire.AppropriateSummSignCondition = AppropriateSummSignCondition.Any;
             Assert.AreEqual("+/-", wire.AppropriateSummSignConditionText);
         }
+
+        [Test]
+        public void UntickingTheSeparatorKeepsTheWiresDocument()
+        {
+            RTypicalWire wire = NewWire();
+            PropertyInfo document = Column("AccountngDocumentID");
+            document.SetValue(wire, 7L);
+
+            // The check box writes false to a real wire as well.
+            wire.IsSeparator = false;
+            Assert.AreEqual(7L, document.GetValue(wire));
+            Assert.IsTrue(wire.IsRealWire);
+
+            wire.IsSeparator = true;
+            Assert.AreEqual(-1L, document.GetValue(wire));
+            wire.IsSeparator = false;
+            Assert.IsFalse(wire.IsSeparator);
+        }
     }
 }
