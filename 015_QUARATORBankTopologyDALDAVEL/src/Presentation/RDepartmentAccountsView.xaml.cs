@@ -788,6 +788,7 @@ namespace QUARATOR.BankTopology.DALDAVEL.Presentation
                 using (IRSaveProvider provider = REnvironment.Current.SaveProviderPool.GetProvider())
                 {
                     accountNumber = SelectedDepartmentAccount.GenerateAccountNumberNew(provider);
+                    errorCollection.AddRange(provider.ErrorCollection);
                 }
                 if (!string.IsNullOrEmpty(accountNumber))
                 {
