@@ -128,7 +128,7 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.Activities
         /// <summary>
         /// ID агента
         /// </summary>
-        protected decimal ParamAgentId { get { return AgentIdProperty.Value ?? 0; } }
+        protected decimal ParamAgentId { get { return AgentIdProperty == null ? 0 : (AgentIdProperty.Value ?? 0); } }
 
         /// <summary>
         /// год
