@@ -102,7 +102,7 @@ namespace QUARATOR.Card.DALDAVEL.Application.Activities
 					
 					IBankOperationParameter bop_prm = ScriptState.BankOperation.Parameters.Find(sParamName);
 					if (bop_prm != null) {
-						dict_PreSetParams.Add(sParamName, bop_prm.Value);
+						dict_PreSetParams.Add(sParamName, bop_prm.Value ?? "");
 					} else {
 						dict_PreSetParams.Add(sParamName, "");
 					}
