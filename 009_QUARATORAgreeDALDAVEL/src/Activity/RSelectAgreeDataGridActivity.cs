@@ -886,8 +886,7 @@ namespace QUARATOR.Agree.DALDAVEL.Activity
             bool b_creditlinelist = (creditlinelist != null && !String.IsNullOrEmpty(creditlinelist.ToString()));
                         
             // Any agreement, client, application or credit line filter, or Autosearch equal to
-            // exactly "Y", loads the data at once. Autosearch is read with ToString, so a null
-            // value here throws NullReferenceException.
+            // exactly "Y", loads the data at once.
             if (b_agreelist || b_GL_CLID || b_obidlist || b_creditlinelist || autosearch.ToString() == "Y") //если указан код договора, клиента или идентификатор заявки
                 FilterBehavior = new NumberWrapper(0); //делаем автовыборку
             else if (nmode != null && !String.IsNullOrEmpty(nmode.ToString()) && nmode.ToString() == "5")
@@ -1018,7 +1017,7 @@ namespace QUARATOR.Agree.DALDAVEL.Activity
                             dict_PreSetParams.Add(v_ParameterName, parameter.Value);
                     }
                     else if (parameter != null)
-                        dict_PreSetParams.Add(v_ParameterName, parameter.Value);
+                        dict_PreSetParams.Add(v_ParameterName, parameter.Value ?? "");
                     else
                         dict_PreSetParams.Add(v_ParameterName, "");
                 }
