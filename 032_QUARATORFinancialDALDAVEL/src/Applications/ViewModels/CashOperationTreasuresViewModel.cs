@@ -599,7 +599,7 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.ViewModels
                 if (this.TreasureTurnover.PiecesRegister && (!rTreasure.LeftRange.HasValue || !rTreasure.RightRange.HasValue))
                     this.SetError("", "Не задан диапазон");
             }
-            decimal? amount = this.DifferenceAmounts.Amount;
+            decimal? amount = this.DifferenceAmounts != null ? this.DifferenceAmounts.Amount : null;
             // Sum and count mismatches are warnings, not errors, and are skipped entirely when the
             // required sum is zero or null.
             if ((amount ?? new decimal(0)) != new decimal(0) && (this.InSumma.Amount ?? new decimal(0)) != new decimal(0))
