@@ -141,8 +141,8 @@ namespace QUARATOR.Activity.TypeManager
 
                         dlg.ShowDialog();
 
-                        // MadeNew saves right away; the switch below does nothing for it because
-                        // only Cancel and ChangeExisting have cases.
+                        // MadeNew saves right away and skips the switch below, which acts on the
+                        // answer carried over from an earlier tree.
                         if (model.Result == ConflictResult.MadeNew)
                         {
 
@@ -185,6 +185,7 @@ namespace QUARATOR.Activity.TypeManager
                                 }
                             }
                             this.saveConditionTree(xml);
+                            return;
                         }
                         else
                         {
