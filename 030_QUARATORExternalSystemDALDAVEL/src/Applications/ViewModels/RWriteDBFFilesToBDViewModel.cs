@@ -27,8 +27,8 @@ namespace QUARATOR.ExternalSystem.DALDAVEL.Applications.ViewModels
         public RWriteDBFFilesToBDViewModel(IActivity activity)
             : base(activity)
         {
-            // Terminate does not stop the constructor: if LoadType is null, loadType.Value below
-            // throws, and an empty directory makes EndsWith throw.
+            // The view model is built while the activity starts, when Terminate throws, so a failed
+            // check below ends the constructor.
             decimal? loadType = ((RWriteDBFFilesToBDActivity)Activity).LoadType.Value;
             string dirInfo = ((RWriteDBFFilesToBDActivity)Activity).LoadDirectory.Value;
 
