@@ -33,7 +33,14 @@ namespace QUARATOR.DataExport.DALDAVEL.Applications.ViewModels
 					// Setting the resolver to null stops external entities and DTDs in the receipt
 					// from being resolved.
 					xmlDoc.XmlResolver = null;
-					xmlDoc.InnerXml = value.ToString();
+					try
+					{
+						xmlDoc.InnerXml = value.ToString();
+					}
+					catch (XmlException)
+					{
+						return val;
+					}
 					XmlNode node = xmlDoc.SelectSingleNode("Файл/Документ");
 					foreach (XmlNode xNode in node.ChildNodes)
 					{
