@@ -59,7 +59,8 @@ namespace QUARATOR.Documents.DALDAVEL.TrustAgree.Activities
                 ScriptState.AddError("OPERDOC007", ScriptState.OPID.ToString());
                 Terminate();
             }
-            // The base start runs even after Terminate has been called above.
+            // Terminate throws on the starting thread, so the base start runs only when both
+            // checks pass.
             base.OnStarting(activityParameters);
         }
     }

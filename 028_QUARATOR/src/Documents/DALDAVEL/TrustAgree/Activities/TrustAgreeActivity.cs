@@ -169,7 +169,8 @@ namespace QUARATOR.Documents.DALDAVEL.TrustAgree.Activities
                     Terminate();
                     break;
             }
-            // The base start runs in every branch, including after Terminate.
+            // Terminate throws on the starting thread, so the base start runs only in the branches
+            // that do not terminate.
             base.OnStarting(activityParameters);
         }
 
