@@ -54,7 +54,7 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.Activities
             {
                 // Outside Insert mode the ID may come from the phase parameter or from a single
                 // operation document. With neither, starting fails.
-                if (WorkingMode != ViewModelEditMode.Insert && ScriptState.OperationDocuments.Count == 0)
+                if (!WorkingModePhaseProperty.IsNull && WorkingMode != ViewModelEditMode.Insert && ScriptState.OperationDocuments.Count == 0)
                 {
                     if (!StoplistId.HasValue)
                         throw new RGeneralException("ИД Стоп-листа не задан ни в параметре этапа, ни в операционном документе");
