@@ -81,7 +81,7 @@ namespace QUARATOR.BankTopology.DALDAVEL.Applications.Activities
 			{
 				// Create mode requires the object type, because ObjectType cannot take it from a
 				// document.
-				if (this.WorkingMode == QUARATOR.ViewModel.Core.ViewModelEditMode.Create)
+				if (!this.WorkingModePhaseProperty.IsNull && this.WorkingMode == QUARATOR.ViewModel.Core.ViewModelEditMode.Create)
 				{
 					if (this.ObjectTypeId == null)
 					{
@@ -89,7 +89,7 @@ namespace QUARATOR.BankTopology.DALDAVEL.Applications.Activities
 					}
 				}
 
-				if (this.WorkingMode != QUARATOR.ViewModel.Core.ViewModelEditMode.Create && ScriptState.OperationDocuments.Count == 0)
+				if (!this.WorkingModePhaseProperty.IsNull && this.WorkingMode != QUARATOR.ViewModel.Core.ViewModelEditMode.Create && ScriptState.OperationDocuments.Count == 0)
 				{
 					// Outside Create mode with no operation document, the object id must come from
 					// a parameter.
@@ -103,7 +103,8 @@ namespace QUARATOR.BankTopology.DALDAVEL.Applications.Activities
 				{
 					throw new RGeneralException("OPERDOC004", ScriptState.OPID.ToString());
 				}
-				// This null check comes after WorkingMode has already been read above.
+				// WorkingMode is read above only when the parameter is set; an unset value is reported
+				// here.
 				if (this.WorkingModePhaseProperty.IsNull)
 				{
 					throw new RGeneralException("Параметр этапа РежимРаботы не задан");
