@@ -39,7 +39,7 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.Activities
             {
                 // Outside new mode, when the operation has no document the document ID must come
                 // from the ИдДокумента stage parameter.
-                if ((this.WorkingMode != ViewModelEditMode.emForNew && this.ScriptState.OperationDocuments.Count == 0)
+                if ((!this.WorkingModePhaseProperty.IsNull && this.WorkingMode != ViewModelEditMode.emForNew && this.ScriptState.OperationDocuments.Count == 0)
                     )
                 {
                     if (!DocumentId.HasValue)
