@@ -874,7 +874,7 @@ namespace QUARATOR.FinancialMonitoring
       // The count check must come after the base save, so it sees the set as written.
       base.Save(provider);
       // если всех документов удалили, то проставить признак незаполненности данных в записи перечня
-      if (Count == 0)
+      if (!this.Any(doc => !doc.Deleted))
         new StoplistEntry_Q04Fulfill { StoplistEntryID = StoplistEntry.ID, StoplistID = StoplistEntry.Stoplist.ID }.Execute(provider);
     }
 
