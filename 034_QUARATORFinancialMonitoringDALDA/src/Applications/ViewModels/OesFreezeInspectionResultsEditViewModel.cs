@@ -150,7 +150,7 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.ViewModels
 					}
 					else
 					{
-						if (EditMode == ViewModelEditMode.Edit)
+						if (EditMode == ViewModelEditMode.Edit || EditMode == ViewModelEditMode.Copy)
 						{
 							m_Oes = RBusinessObjectFactory.Current.CreateObject(904L) as ROesFreezeInspectionResults;
 							this.m_Oes.ID = PhaseActivity.OesId.Value; //обязательно задаем до заполнения объекта
