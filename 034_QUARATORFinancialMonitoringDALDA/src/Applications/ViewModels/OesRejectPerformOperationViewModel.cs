@@ -510,6 +510,7 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.ViewModels
 
 					//инициализация клиента
 					InitExistingClient();
+					ResetSuspectCodesInnerFields();
 
 					// All properties are refreshed because every binding now points at a different
 					// report object.
@@ -527,6 +528,7 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.ViewModels
 				{
 					rejectInfo.Load();
 					Oes.RejectInfo = rejectInfo;
+					RefreshAllProperties();
 				}
 				catch
 				{
