@@ -561,8 +561,13 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.ViewModels
                     // Да, редактируем, подставляем
                     if (res == MessageBoxServiceResult.Yes)
                     {
-                        // The found record replaces the current one and is locked. Its stored
-                        // additional information is kept so that Description appends to it.
+                        // The found record replaces the current one, whose lock is released, and
+                        // is locked. Its stored additional information is kept so that
+                        // Description appends to it.
+                        if (Oes.IsLoaded)
+                        {
+                            UnBlockOes();
+                        }
                         Oes = oes;
                         // блокируем элемент
                         BlockOes();
@@ -578,8 +583,9 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.ViewModels
                 {
                      // ЭС не нашли, выполняем стандартную процедуру проверки на наличие ОД в базе
                      OperationalDocumentExistenceChecker checker = new OperationalDocumentExistenceChecker();
-                     // decimal.Parse throws on text that is not a number.
-                     var bRes = checker.CheckExistence(decimal.Parse(Oes.SuspectOperationInfo.OperationID));
+                     // Text that is not a number is treated as a document that does not exist.
+                     decimal dOperationId;
+                     var bRes = decimal.TryParse(Oes.SuspectOperationInfo.OperationID, out dOperationId) && checker.CheckExistence(dOperationId);
                      // нашли, при нажатии на кнопку "Заполнить параметры" заполняем,
                      // в противном случае ничего не происходит
                      if (bRes)
