@@ -1187,13 +1187,13 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.ViewModels
                 IEnumerable<CYDALIXDataRowWrapper> result;
                 result = m_reportOldStoplistsResultset.AsEnumerable();
 
-                // This reads the main-list filter, FilterApplied and SelectedStopListItem, not the
-                // old-list ones.
-                if (FilterApplied && SelectedStopListItem != null)
+                // This reads the old-list filter, OldStoplistsFilterApplied and
+                // SelectedOldStopListItem.
+                if (OldStoplistsFilterApplied && SelectedOldStopListItem != null)
                 {
                     result = result
                         .Where(r => decimal.Parse(r["StopListID"].ToString()) ==
-                                ((StoplistViewModel)SelectedStopListItem).StoplistID);
+                                ((StoplistViewModel)SelectedOldStopListItem).StoplistID);
                 }
                 return result;
             }
@@ -1528,9 +1528,14 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.ViewModels
         {
             string matchDefKey = string.Format("{0}^{1}^{2}^{3}", SelectedOldStoplistMatch.StoplistID.ToString(), SelectedOldStoplistMatch.MemberID.ToString(), ((decimal)SelectedOldStoplistMatch.MemberStatus).ToString(), SelectedOldStoplistMatch.Mask.ToString());
             m_OldStoplistClientNewEntries.Remove(matchDefKey);
+            foreach (string key in m_OldStoplistClientRedefinedMatches.Where(kv => kv.Value == SelectedOldStoplistMatch).Select(kv => kv.Key).ToList())
+            {
+                m_OldStoplistClientNewEntries.Remove(key);
+                m_OldStoplistClientRedefinedMatches.Remove(key);
+            }
             ChoosedNewStoplistEntry = null;
-            // Subject number -1 marks the match as not mapped. The redefinition entry stays and is
-            // still saved.
+            // Subject number -1 marks the match as not mapped. The redefinition entry is removed,
+            // so the match is not saved as mapped.
             SelectedOldStoplistMatch.StoplistSubjectNumber = -1;
             SelectedOldStoplistMatch.StoplistSubjectName = string.Empty;
 
@@ -1598,7 +1603,7 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.ViewModels
         void oldStoplistClientList_CollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
         {
             m_bChecksOldStoplistsChanged = true;
-            RaisePropertyChanged(() => OldStoplistsMatchesList);
+            RaisePropertyChanged(() => OldStoplistMatches);
         }
 
         /// <summary>
