@@ -90,11 +90,12 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Presentation
             {
                 if (SelectedClientViewModel != null)
                 {
-                    // Assumes a natural person; for any client not implementing INatural the loop
-                    // below throws on a null reference.
+                    // Only a natural person has ident docs; for any client not implementing INatural
+                    // the collection is left empty.
                     INatural client = SelectedClientViewModel.GetClient() as INatural;
 
                     m_SelectedClientIdentDocCollection.Clear();
+                    if (client != null)
                     foreach (INaturalIdentDoc identDoc in client.IdentDocs)
                     {
                         // An ident doc that is not an RClientIdentDoc is added as null, not
