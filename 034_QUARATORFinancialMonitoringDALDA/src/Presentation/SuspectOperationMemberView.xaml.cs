@@ -470,7 +470,7 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Presentation
 
         public bool IsMemberNameReadOnly
         {
-            get { return !(IsReadOnly && (OesMember as ROesUnknownTypeMember) != null );}
+            get { return !(!IsReadOnly && (OesMember as ROesUnknownTypeMember) != null );}
         }
 
         #endregion
