@@ -1296,11 +1296,12 @@ namespace QUARATOR.Business.Legal
                     // when none is set.
                     if (IndType == 0)
                         IndType = RLegalIndTypes.INDIVIDUAL_ENTREPRENEUR;
-                    // Each of these goes through SetFin. With no bank-type flag left, SetFin also
-                    // clears Bank.
-                    IsBankCounterparty = false;
-                    IsCalculationAgent = false;
-                    IsCorrespondentBank = false;
+                    // The bank-type flags are cleared together on ActivityWay, bypassing SetFin,
+                    // so the individual category is not switched back off. Bank is cleared below.
+                    ActivityWay = ActivityWay.SetFlag(JuridicalPersonActivityWay.ВANK_COUNTERPARTY, false);
+                    ActivityWay = ActivityWay.SetFlag(JuridicalPersonActivityWay.CALCULATION_AGENT, false);
+                    ActivityWay = ActivityWay.SetFlag(JuridicalPersonActivityWay.CORRESPONDENT_BANK, false);
+                    NotifyPropertyChanged(() => IsCategoryFin);
                     Bank = null;
                     NotifyPropertyChanged(() => Bank);
                 }
