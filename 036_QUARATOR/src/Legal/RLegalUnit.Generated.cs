@@ -94,9 +94,9 @@ namespace QUARATOR.Legal
             public ILegal Owner 
             {
                 get {
-                    // Reads the field rather than the property, so no load is triggered; an
-                    // unloaded unit with only an ID gives null here.
-                    if (_owner == null && _juridicalPersonId > 0)
+                    // Reads the property rather than the field, so an unloaded unit with only an
+                    // ID is loaded before the key is checked.
+                    if (_owner == null && JuridicalPersonId > 0)
                     {
                         // Resolved through the object factory; if the result is not an RLegal, the
                         // cast gives null and the lookup runs again on the next read.
