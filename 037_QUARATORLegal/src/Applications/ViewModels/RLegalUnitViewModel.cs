@@ -268,6 +268,7 @@ namespace QUARATOR.Legal.Applications.ViewModels
 							}
 						}
 					}
+					_constRangeLen = 0;
 					_raise();
 					break;
 			}
