@@ -154,7 +154,8 @@ namespace QUARATOR.Business.Payment
                 RaisePropertyChanged(() => Templates);
                 // TemplateID is taken from the first item; a null or empty collection clears it to
                 // null.
-                TemplateID = (objTemplates == null || objTemplates.Count <= 0) ? default(decimal?) : objTemplates[0].TemplateID;
+                this.nTemplateID = (objTemplates == null || objTemplates.Count <= 0) ? default(decimal?) : objTemplates[0].TemplateID;
+                RaisePropertyChanged(() => TemplateID);
 
                 // The cached LastTemplate was chosen from the old collection, so it is cleared and
                 // picked again on the next read.
