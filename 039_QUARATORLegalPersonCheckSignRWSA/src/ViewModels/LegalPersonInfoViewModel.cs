@@ -56,7 +56,11 @@ namespace QUARATOR.LegalPersonCheckSign.RWS.Applications.ViewModels
       m_BodyFile = null;
 
       //Инициализируем файл карточки
-      if (Document.AttachedFiles.Count > 0)
+      // Without a card (no owner or type for a new one) the getter has shown the error, and the
+      // step ends here.
+      if (Document == null)
+        this.Activity.Terminate();
+      else if (Document.AttachedFiles.Count > 0)
       {
         m_BodyFile = Document.AttachedFiles[0].FileBodyBytes;
         m_NameFile = Document.AttachedFiles[0].Name;
@@ -349,14 +353,17 @@ namespace QUARATOR.LegalPersonCheckSign.RWS.Applications.ViewModels
     /// </summary>
     public void CancelCardLegal()
     {
-      // If the user picks Yes and the save fails validation, the window still closes below without
-      // saving.
+      // If the user picks Yes, the save closes the window on success; on failure the window stays
+      // open.
       if (_document.Changed || _document.AttachedFiles.Changed)
       {
         MessageBoxResult x = MessageBox.Show("Данные были изменены.\r\nСохранить?", "Внимание", MessageBoxButton.YesNo, MessageBoxImage.Question);
 
         if (x == MessageBoxResult.Yes)
+        {
           SaveCardLegal();
+          return;
+        }
 
       }
       this.OnCloseCommand();
