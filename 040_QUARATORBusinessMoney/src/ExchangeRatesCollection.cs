@@ -164,7 +164,8 @@ namespace QUARATOR.Business.Money
                 }
             }
             //Если в переданной коллекции есть валюты, которых нет в базе или совпадают все значения, то мы соответсвенно задаем параметры New и удаляем из переданной коллекции элемент перебора
-            foreach (RCurrencyPair var2 in SList.ToList())
+            List<RCurrencyPair> SourceList = SList.ToList();
+            foreach (RCurrencyPair var2 in SourceList)
             {
                 // Iterates over a copy so that the Remove below can change SList without breaking
                 // the enumeration. An item starts as New and is cleared once any stored pair
@@ -188,10 +189,10 @@ namespace QUARATOR.Business.Money
             foreach (RCurrencyPair var4 in NewList)
             {
                 // Flags are set on the freshly loaded objects. A stored pair stays Deleted unless
-                // some item still left in SList after the removals above has the same second
+                // some item of the caller's original list has the same second
                 // currency.
                 var4.Deleted = true;
-                foreach (RCurrencyPair var5 in SList)
+                foreach (RCurrencyPair var5 in SourceList)
                 {
                     if (var4.SecondCurrency.ID == var5.SecondCurrency.ID)
                     {
