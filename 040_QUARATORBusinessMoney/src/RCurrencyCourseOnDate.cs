@@ -216,7 +216,7 @@ namespace QUARATOR.Business.Money
         /// Курсы валют
         /// </summary>
         [RSavedProperty("B40CURC", "", "IdSecondCurrency", LoadDirection = System.Data.ParameterDirection.Output)]
-        [RSavedProperty("B40RTYP", "", "IdBaseCurrency", LoadDirection = System.Data.ParameterDirection.Output)]
+        [RSavedProperty("B40RTYP", "", "IdExchangeRate", LoadDirection = System.Data.ParameterDirection.Output)]
         [RSavedProperty("B40BCUR", "", "IdBaseCurrency", LoadDirection = System.Data.ParameterDirection.Output)]
         public RExchangeRateCurrencyPair ExchangeRateCurrencyPair
         {
