@@ -15,6 +15,7 @@ using System.IO;
 using QUARATOR.ObjectBuilder;
 using QUARATOR.Translation;
 using QUARATOR.Business.Money;
+using System.Collections.Concurrent;
 
 namespace QUARATOR.Business.Money
 {
@@ -82,7 +83,7 @@ namespace QUARATOR.Business.Money
                 // stays until Parent is set again.
                 if (m_Parent == null)
                 {
-                    m_Parent = RBusinessObjectFactory.Current.GetObject(m_IdParent, typeof (RExchangeRate)) as RExchangeRate;
+                    m_Parent = RBusinessObjectFactory.Current.GetObject(IdParent, typeof (RExchangeRate)) as RExchangeRate;
                 }
                 return m_Parent;
             }
@@ -198,6 +199,8 @@ namespace QUARATOR.Business.Money
 
         private RExchangeRate m_BaseExchangeGroup;
 
+        private static readonly ConcurrentDictionary<Type, XmlSerializer> s_Serializers = new ConcurrentDictionary<Type, XmlSerializer>();
+
         [XmlIgnore]
         public RExchangeRate BaseExchangeGroup
         {
@@ -219,14 +222,13 @@ namespace QUARATOR.Business.Money
         {
             get
             {
-                // XmlSerializer is built with overrides each call, so the serializer is not
-                // cached; InvariantCulture keeps decimal separators culture independent.
+                // XmlSerializer is built with overrides once per type and cached;
+                // InvariantCulture keeps decimal separators culture independent.
                 StringBuilder sb = new StringBuilder();
                 string retVal = string.Empty;
                 try
                 {
-                    XmlAttributeOverrides attrs = getAttributes();
-                    XmlSerializer xs = new XmlSerializer(this.GetType(), attrs);
+                    XmlSerializer xs = s_Serializers.GetOrAdd(this.GetType(), t => new XmlSerializer(t, getAttributes()));
                     StringWriter swriter = new StringWriter(sb, CultureInfo.InvariantCulture);
                     xs.Serialize(swriter, this);
                     retVal = sb.ToString();
@@ -413,6 +415,10 @@ namespace QUARATOR.Business.Money
                 SetTypeID(other.TypeID);
                 Name = other.Name;
                 ParentDepartmentID = other.ParentDepartmentID;
+                // The owner is saved through ParentDepartment, so it follows the merged ID; a
+                // source read from XML carries the ID only.
+                if (ParentDepartmentID.HasValue)
+                    ParentDepartment = RBusinessObjectFactory.Current.GetObject(ParentDepartmentID.Value, typeof(IDepartment)) as IDepartment;
                 IdParent = other.IdParent;
             }
 
