@@ -457,14 +457,13 @@ namespace QUARATOR.Money.RWS.Applications.ViewModels
             m_provider.BeginTransaction(ScriptState);
             try
             {
-                // All start pairs are deleted and the grid rows are re-inserted in a separate
-                // transaction, so a failure between the two leaves the currency with no pairs.
+                // All start pairs are deleted here and the grid rows are re-inserted below in the
+                // same transaction, which is committed only after the inserts.
                 foreach (var item in StartCurrencyPairList)
                 {
                     item.Deleted = true;
                     item.Save(m_provider);
                 }
-                m_provider.Commit();
             }
             catch (Exception exc1)
             {
@@ -472,9 +471,9 @@ namespace QUARATOR.Money.RWS.Applications.ViewModels
                 m_provider.Rollback();
                 this.ShowErrors(exc1);
                 MessageBox.Show("Ошибка: Пару валют не удалось сохранить!");
+                return;
             }
 
-            m_provider.BeginTransaction(ScriptState);
             try
             {
                 for (int k = 0; k < DisplayListCurrencyPair.Count; k++)
