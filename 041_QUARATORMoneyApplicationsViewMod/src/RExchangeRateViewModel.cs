@@ -596,6 +596,7 @@ namespace QUARATOR.Money.Applications.ViewModels
 				m_provider.Commit();
 				
 				this.IsNewMode = false;
+				this.IsSaveAsCopyMode = false;
 
 				// Pending deletions are cleared only after a successful commit. After a rollback
 				// they stay queued, so the next save tries them again.
