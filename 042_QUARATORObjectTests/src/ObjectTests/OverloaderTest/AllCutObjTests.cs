@@ -208,11 +208,11 @@ namespace QUARATOR.Object.Tests.ObjectTests.OverloaderTest
                 var doc = new XmlDocument();
                 doc.LoadXml(xmlString);
                 XmlNode node = doc.DocumentElement.FirstChild;
-                // These edits change only the local XmlDocument. GetConflicts runs on the report
-                // object, so the flags seem to affect only the expected values.
+                // These edits are loaded back into the report object before GetConflicts runs.
                 if (!sameId) XMLHelper.SetAttr(node, "ShortName", "1");
                 if (!sameName) XMLHelper.SetAttr(node, "Name", "1");
                 if (!sameGuid) XMLHelper.SetText(node, "Guid", "1");
+                report.GetFromXml(doc.OuterXml);
 
                 var conflictList = report.GetConflicts();
                 Assert.AreEqual(expConflictsCount, conflictList.Count);
