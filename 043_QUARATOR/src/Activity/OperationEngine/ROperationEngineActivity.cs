@@ -149,9 +149,9 @@ namespace QUARATOR.Activity.OperationEngine {
 			}
 			private set {
 				m_bRollback = value;
-				// The flag is also set on the script state, so a property setter must not be used
-				// before Initialize has created it.
-				m_ScriptState.Rollback = value;
+				// The flag is also set on the script state once Initialize has created it.
+				if (m_ScriptState != null)
+					m_ScriptState.Rollback = value;
 			}
 		}
 
@@ -241,9 +241,11 @@ namespace QUARATOR.Activity.OperationEngine {
 							try
 							{
 								// Initialize is rerun with the new or paused operation so the
-								// script state and engine are built around it; this also resets
-								// the rollback flag to false.
-								Initialize(m_OperationEngine.BankOperation, false, m_User, m_Workstation, m_Department);
+								// script state and engine are built around it; the rollback flag
+								// is kept.
+								bool rollback = m_bRollback;
+								Initialize(m_OperationEngine.BankOperation, rollback, m_User, m_Workstation, m_Department);
+								IsRollback = rollback;
 								m_OperationEngine.ResumeBankOperation(provider);
 								provider.Commit();
 							}
