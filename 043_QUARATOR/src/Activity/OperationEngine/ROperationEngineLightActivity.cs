@@ -130,12 +130,11 @@ namespace QUARATOR.Activity.OperationEngine
                     {
                         ITypicalPhaseParameter param = typicalPhase.PhaseParameters[i];
                         // A parameter declared by the phase but absent from the incoming list
-                        // makes val null and throws here; the catch below turns that into
-                        // termination.
+                        // gets an empty value of the declared type.
                         INamedNullableValue val = ((INamedNullableValueList)parameters)[param.Name];
-                        DataTypeWrapper wrapper = ROperationEngineBase.GetDataTypeWrapper(val.Value != null ?
+                        DataTypeWrapper wrapper = ROperationEngineBase.GetDataTypeWrapper(val != null && val.Value != null ?
                             val.Value.GetValue() : null, param.Type);
-                        RNamedNullableValue newParam = new RNamedNullableValue(val.Name, wrapper);
+                        RNamedNullableValue newParam = new RNamedNullableValue(param.Name, wrapper);
                         this.m_PhaseActivityParameters.Add(newParam);
                     }
                 }
@@ -208,6 +207,33 @@ namespace QUARATOR.Activity.OperationEngine
             }
             if (terminate)
             {
+                if (!m_bSuccessfullStarted)
+                {
+                    try
+                    {
+                        using (IRSaveProvider provider = REnvironment.Current.SaveProviderPool.GetProvider())
+                        {
+                            lock (provider)
+                            {
+                                provider.BeginTransaction(null);
+                                try
+                                {
+                                    this.ScriptState.UnblockObject(this.OperationDocument, provider);
+                                    provider.Commit();
+                                }
+                                catch (Exception)
+                                {
+                                    provider.Rollback();
+                                    throw;
+                                }
+                            }
+                        }
+                    }
+                    catch (Exception ex)
+                    {
+                        m_InternalErrorCollection.AddRange(new RErrorCollection(ex));
+                    }
+                }
                 this.Terminate();
             }
             base.OnStarted();
