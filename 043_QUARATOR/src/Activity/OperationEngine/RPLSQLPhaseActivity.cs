@@ -104,7 +104,7 @@ namespace QUARATOR.Activity.OperationEngine
                 if (PhaseParameters != null && PhaseParameters.Value != null)
                 {
                     phaseParameters = (List<RExecutingPhaseParam>)PhaseParameters.Value;
-                    foreach (RExecutingPhaseParam phaseParameter in phaseParameters)
+                    foreach (RExecutingPhaseParam phaseParameter in phaseParameters.OrderByDescending(p => p.Name.Length))
                     {
                         // The presence test ignores case but Replace below is case-sensitive, so a
                         // name written in another case gets a bind variable that the SQL never
@@ -193,8 +193,8 @@ namespace QUARATOR.Activity.OperationEngine
                             }
                             m_ScriptParamList.Add(param);
                             // Plain text replacement: a name that is part of a longer name, such
-                            // as P1 inside P10, is replaced there too, so the order of the list
-                            // matters.
+                            // as P1 inside P10, is replaced there too, so longer names are
+                            // replaced first.
                             sConvertedSQL = sConvertedSQL.Replace(
                                 phaseParameter.Name,
                                 ":" + param.Name);
