@@ -77,7 +77,7 @@ namespace QUARATOR.Activity.OperationEngine
 		protected override void OnStarting( IActivityParameters parameters )
 		{
 			base.OnStarting( parameters );
-			if( !ScriptState.IsRollback && !LinkChildOperationToParent.IsNull )
+			if( !ScriptState.IsRollback && LinkChildOperationToParent != null && !LinkChildOperationToParent.IsNull )
 			{
 				var bLinkChildOperationToParent = LinkChildOperationToParent.Value.Value;
 				if( bLinkChildOperationToParent )
