@@ -993,6 +993,12 @@ namespace QUARATOR.Core.OperationEngine
           provider.BeginTransaction();
           try
           {
+            if (phaseCompleteExecuteService == null)
+            {
+              phaseCompleteExecuteService = new RPhaseCompleteExecuteService();
+              phaseCompleteExecuteService.OperationID = bankOperation.ID;
+              phaseCompleteExecuteService.PhaseNumber = bankPhase.OrderNumber;
+            }
             phaseCompleteExecuteService.Error = error;
             phaseCompleteExecuteService.ErrorParams = errorParams;
             phaseCompleteExecuteService.Execute(provider);
@@ -1096,6 +1102,12 @@ namespace QUARATOR.Core.OperationEngine
           provider.BeginTransaction();
           try
           {
+            if (phaseCompleteRollbackService == null)
+            {
+              phaseCompleteRollbackService = new RPhaseCompleteRollbackService();
+              phaseCompleteRollbackService.OperationID = bankOperation.ID;
+              phaseCompleteRollbackService.PhaseNumber = bankPhase.OrderNumber;
+            }
             phaseCompleteRollbackService.Error = error;
             phaseCompleteRollbackService.ErrorParams = errorParams;
             phaseCompleteRollbackService.Execute(provider);
@@ -1119,7 +1131,7 @@ namespace QUARATOR.Core.OperationEngine
       if (bankPhase.State == BankPhaseState.Ready)
       {
         // Если автостарт задана в этапе, то установить состояние флага
-        doStartBankPhase = phaseCompleteRollbackService.IsAutoStart;
+        doStartBankPhase = phaseCompleteRollbackService != null && phaseCompleteRollbackService.IsAutoStart;
 
         // ChangePhasePosition can only turn auto-start off, for a new group after an earlier phase
         // or when the earlier phase denies automatic rollback. ReturnTheme forces a start at the
