@@ -91,10 +91,11 @@ namespace QUARATOR.ViewModel.BankOperation
 
                 IBankOperation operation = BankOperation;
 
-                // BankOperation is dereferenced without a null check, so this must not be read for
-                // a planned operation built from the typical operation alone.
-                if ((operation.State == BankOperationState.Lock)
-                    || (operation.State == BankOperationState.InRollback))
+                // A planned operation built from the typical operation alone has no BankOperation,
+                // so rollback is not available for it.
+                if ((operation != null)
+                    && ((operation.State == BankOperationState.Lock)
+                    || (operation.State == BankOperationState.InRollback)))
                 {
                     BankPhaseState phaseState = operation.CurrentPhase.State;
 
@@ -127,7 +128,7 @@ namespace QUARATOR.ViewModel.BankOperation
 
                 IBankOperation operation = BankOperation;
 
-                if (operation.State == BankOperationState.Lock)
+                if ((operation != null) && (operation.State == BankOperationState.Lock))
                 {
                     BankPhaseState phaseState = operation.CurrentPhase.State;
 
