@@ -125,7 +125,7 @@ namespace QUARATOR.ViewModel.OperationEngine
 		/// </summary>
 		protected override void OnCloseCommand()
 		{
-			if (base.OnCanCloseCommand())
+			if (this.OnCanCloseCommand())
 			{
 				if (base.Activity as RMonitorActivity != null)
 				{
