@@ -159,6 +159,8 @@ namespace QUARATOR.ViewModel.OperationEngine
 			{
 				while (b_poll)
 				{
+					try
+					{
 					// The thread sleeps before it checks anything. Every change that arrives
 					// within one period is refreshed together, at least one full period after it
 					// was reported.
@@ -200,6 +202,15 @@ namespace QUARATOR.ViewModel.OperationEngine
 						// This runs on the background thread, so CanExecute handlers are
 						// re-queried from here as well as from the UI.
 						ValidateCommands();
+					}
+					}
+					catch (ThreadAbortException)
+					{
+						throw;
+					}
+					catch (Exception exc)
+					{
+						RProtocolManager.Current.PutExceptionMessage(exc);
 					}
 				}
 			}
@@ -1058,7 +1069,7 @@ namespace QUARATOR.ViewModel.OperationEngine
 
 					foreach (IBankPhase bp in helper)
 					{
-						if (bp.State != BankPhaseState.Commit && (int)bp.State != -1)
+						if (bp == null || (bp.State != BankPhaseState.Commit && (int)bp.State != -1))
 						{
 							status = false;
 							break;
