@@ -470,7 +470,10 @@ namespace QUARATOR.ViewModel.OperationEngine
         // Any other failure is recorded in the script errors and forces stage termination.
         ScriptState.ErrorCollection.Add(e);
         canBreak = true;
-        protocol.PutExceptionMessage(e);
+        if (protocol != null)
+          protocol.PutExceptionMessage(e);
+        else
+          RProtocolManager.Current.PutExceptionMessage(e);
       }
 
       //Попробовать закрыть окно
