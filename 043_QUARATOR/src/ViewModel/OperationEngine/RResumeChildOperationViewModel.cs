@@ -101,8 +101,8 @@ namespace QUARATOR.ViewModel.OperationEngine
 
             if (ScriptState.IsRollback)
             {
-                // The scan stops at the first child that cannot be rolled back, so allCanRollback
-                // stays true only if every child can.
+                // allCanRollback stays true only if every child can be rolled back; a child that
+                // cannot may still be deletable (its rollback failed at the first phase).
                 bool allCanRollback = true;
                 bool canDelete = false;
                 foreach (RBankOperationMonitor model in this.OperationModels)
@@ -110,11 +110,10 @@ namespace QUARATOR.ViewModel.OperationEngine
                     if (!model.IsCanExecuteRollback)
                     {
                         allCanRollback = false;
-                        break;
-                    }
-                    else if (!model.IsCanExecuteDelete)
-                    {
-                        canDelete = true;
+                        if (model.IsCanExecuteDelete)
+                        {
+                            canDelete = true;
+                        }
                     }
                 }
 
