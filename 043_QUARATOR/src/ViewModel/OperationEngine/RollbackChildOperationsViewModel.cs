@@ -45,8 +45,8 @@ namespace QUARATOR.ViewModel.OperationEngine
 
         /// <summary>
         /// Decides once how the children are undone. If all of them can be rolled back, their IDs
-        /// are queued and undone one at a time from CheckToFinished. Otherwise the script is
-        /// cancelled with SM007 carrying the collected IDs.
+        /// are queued and undone one at a time from CheckToFinished. Otherwise, if some can be
+        /// deleted, the script is cancelled with SM007 carrying their IDs.
         /// </summary>
         protected override void OnInitialize()
         {
@@ -58,7 +58,8 @@ namespace QUARATOR.ViewModel.OperationEngine
             // parameter.
             this.ChildOperations = childOperations;
             {
-                // The scan stops at the first child that cannot be rolled back.
+                // A child that cannot be rolled back may still be deletable (its rollback failed
+                // at the first phase); those children are collected for SM007.
                 bool allCanRollback = true;
                 bool canDelete = false;
                 List<long> opids = new List<long>();
@@ -67,12 +68,11 @@ namespace QUARATOR.ViewModel.OperationEngine
                     if (!model.IsCanExecuteRollback)
                     {
                         allCanRollback = false;
-                        break;
-                    }
-                    else if (!model.IsCanExecuteDelete)
-                    {
-                        canDelete = true;
-                        opids.Add(Convert.ToInt64(model.BankOperation.ID));
+                        if (model.IsCanExecuteDelete)
+                        {
+                            canDelete = true;
+                            opids.Add(Convert.ToInt64(model.BankOperation.ID));
+                        }
                     }
                 }
 
