@@ -32,6 +32,7 @@ namespace QUARATOR.Business.Payment
             : base(id, name)
         {
             Initialization();
+            Name = name;
         }
 
         public RBaseClientSourceDoc(Decimal id, Int64 type)
