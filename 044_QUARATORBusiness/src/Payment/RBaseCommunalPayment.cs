@@ -232,9 +232,13 @@ namespace QUARATOR.Business.Payment
 
 		public AppearanceSourceType SourceType
 		{
-			// Unlike the other getters, this one does not call CheckLoad, so reading it before a
-			// load gives the field's current value.
-			get { return objSourceType; }
+			// Like the other getters, this one calls CheckLoad, so reading it before a load
+			// triggers the load first.
+			get
+			{
+				CheckLoad();
+				return objSourceType;
+			}
 			set
 			{
 				objSourceType = value;
