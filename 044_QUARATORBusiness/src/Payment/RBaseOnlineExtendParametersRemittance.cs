@@ -94,9 +94,14 @@ namespace QUARATOR.Business.Payment
             base.OnNewChanged();
             if (this.New)
             {
+                RBaseProviderLegalPayment parameters = this.ExtendParameters;
                 this.LegalPaymentID = null;
-                if (this.ExtendParameters != null)
+                if (parameters != null)
                 {
+                    // Stored parameters never read are loaded first, so the copy carries their
+                    // values.
+                    if (!parameters.New && !parameters.IsLoad)
+                        parameters.Load();
                     this.ExtendParameters.New = true;
                     this.ExtendParameters.ID = 0;
                 }
