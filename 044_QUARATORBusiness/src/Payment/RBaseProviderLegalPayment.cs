@@ -411,9 +411,9 @@ namespace QUARATOR.Business.Payment
         protected override void VirtOnCommit()
         {
             base.VirtOnCommit();
-            // After commit the database matches the object, so the next save will not delete
-            // parameters again.
-            nTemplateIDOnLoad = null;
+            // After commit the database matches the object, so the next save deletes parameters
+            // only if the template changes again.
+            nTemplateIDOnLoad = nTemplateID;
         }
 
         /// <summary>
