@@ -97,12 +97,13 @@ namespace QUARATOR.Business.Payment
                 return objAccount;
             }
 
-            // A null value is ignored, and the cached objAccount is never replaced here, so the
-            // getter keeps returning the account it loaded first.
+            // A null value is ignored; otherwise the cached objAccount is replaced, so the
+            // getter returns the account assigned here.
             set
             {
                 if (value != null)
                 {
+                    objAccount = value;
                     Account = value.Name;
                     // The document sum and the symbol-pair total both take the account currency,
                     // so the amounts stay in one currency.
