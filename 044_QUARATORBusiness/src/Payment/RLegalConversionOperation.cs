@@ -88,8 +88,8 @@ namespace QUARATOR.Business.Payment
         {
             get
             {
-                // With no bank set, it is taken from the department and cached, so later
-                // department changes do not refresh it.
+                // With no bank set, it is taken from the department and cached; a Department
+                // assignment does not refresh it, a DepartmentID change does.
                 if (m_Bank == null)
                 {
                     m_Bank = Department.Bank;
@@ -196,9 +196,11 @@ namespace QUARATOR.Business.Payment
             }
             set
             {
-                // Changes the ID of the loaded department object itself, not which department is
-                // linked.
-                Department.ID = value;
+                // Links the department with the given ID; dropping the caches makes the next
+                // Department and Bank reads load them for the new ID.
+                base.DepartmentID = value;
+                m_Department = null;
+                m_Bank = null;
                 NotifyPropertyChanged("DepartmentID");
             }
         }
