@@ -73,6 +73,7 @@ namespace QUARATOR.Business.Payment
                     Desc = string.Empty;
                     CSymbolCode = string.Empty;
                 }
+                objCashSymbol = null;
                 NotifyPropertyChanged(()=>CashSymbol);
             }
 
