@@ -112,6 +112,8 @@ namespace QUARATOR.Business.Payment
             set
             {
                 base.RecipientAgree = value;
+                objKindOfPayment = null;
+                paymentParameters = null;
                 RaisePropertyChanged("RecipientKindOfPayments");     
                 RaisePropertyChanged("KindOfPayment");                
             }
@@ -489,8 +491,8 @@ namespace QUARATOR.Business.Payment
                 // Read before the base check so the special-payment state is still the answer when
                 // nothing else changed.
                 bool nullSaveNumber = SpecialPayment.NeedToSave;
-                objClientSourceDoc.Sum = PaymentSumm;
-                objClientSourceDoc.OperationFeeSum = PayerFee;
+                ClientSourceDoc.Sum = PaymentSumm;
+                ClientSourceDoc.OperationFeeSum = PayerFee;
                 // A payment from a contract carries no cash symbol.
                 if (PayerAgree != null)
                 {
