@@ -1097,9 +1097,9 @@ namespace QUARATOR.Business.Payment
         /// Copies the Payer, Recipient and Intermediary contractor objects back into the flat
         /// remittance fields that the save procedure writes. Reading Payer, Recipient or
         /// Intermediary here builds them from the flat fields if they were never touched, so an
-        /// unedited transfer round-trips its stored values. PayerAccount is dereferenced without a
-        /// null check, so saving requires that DACC or DebitAccount resolve to an account (or
-        /// TypeID is 10080, which yields a new blank account).
+        /// unedited transfer round-trips its stored values. PayerAgreeID is taken from the payer
+        /// account's owner only when DACC or DebitAccount resolve to an account (or TypeID is
+        /// 10080, which yields a new blank account).
         /// </summary>
         private void PrepareToSave()
         {
@@ -1112,9 +1112,12 @@ namespace QUARATOR.Business.Payment
             RBank intBank = Payer.Bank;
             // For TypeID 10080 the account's owner is a new blank agreement, so PayerAgreeID is
             // taken from whatever object PayerAccount.Owner is, not only from a loaded agreement.
-            if (PayerAccount.Owner != null)
+            RCommonRemittanceContractor payer = Payer;
+            RAccount payerAccount = PayerAccount;
+            m_Payer = payer;
+            if (payerAccount != null && payerAccount.Owner != null)
             {
-                PayerAgreeID = ((IBDObjectReference)PayerAccount.Owner).ID;
+                PayerAgreeID = ((IBDObjectReference)payerAccount.Owner).ID;
             }
             PayerAddress = Payer.Address;
             PayerCountry = Payer.Citizenship;
