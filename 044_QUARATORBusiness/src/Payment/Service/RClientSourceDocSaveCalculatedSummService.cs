@@ -55,7 +55,7 @@ namespace QUARATOR.Business.Payment.Service
         [RServiceProperty("p_nFCUR")]
         private decimal? FCUR
         {
-            get { return SourceDoc.SmallCurrency.Currency.ID; }
+            get { return SourceDoc.OperationFeeSum.Currency.ID; }
         }
     }
 }
