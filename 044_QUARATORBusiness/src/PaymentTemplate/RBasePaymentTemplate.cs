@@ -1138,8 +1138,8 @@ namespace QUARATOR.Business.PaymentTemplate
                     {
                         RecipientClient.Save(pConnection);
                         // Taking the ID after the save lets a new counterparty's freshly assigned
-                        // ID reach the template row; if the save throws, the link is left as it
-                        // was.
+                        // ID reach the template row; if the save fails with an error, the link is
+                        // left as it was.
                         nHTID = RecipientClient.ID;
                     }
                     catch (RGeneralException gEx)
@@ -1147,7 +1147,10 @@ namespace QUARATOR.Business.PaymentTemplate
                         // Warnings are collected, not thrown, so the template itself still gets
                         // saved; anything stronger aborts before the template save runs.
                         if (gEx.ErrorCollection.ContainsOnlyWarnings)
+                        {
                             errors.AddRange(gEx.ErrorCollection);
+                            nHTID = RecipientClient.ID;
+                        }
                         else
                             throw gEx;
                     }
