@@ -641,9 +641,9 @@ namespace QUARATOR.Business.PaymentTemplate
                 BankRecipientLoroAccountInBankIntermediary = String.Empty;
             }
 
-            // The NAMF field is kept only for a provider-service recipient that is a person
-            // agreement; in every other case it is blanked.
-            if (RecipientTypeValue != RPaymentTemplateRecipientTypes.ProviderService ||
+            // The NAMF field is kept for a provider-service recipient or a person agreement; in
+            // every other case it is blanked.
+            if (RecipientTypeValue != RPaymentTemplateRecipientTypes.ProviderService &&
                 RecipientObjectType != RPaymentTemplateRecipientObjectType.PersonAgree)
                 RecipientClient.NAMF = string.Empty;
 
