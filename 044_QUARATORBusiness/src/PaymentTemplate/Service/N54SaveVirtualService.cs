@@ -100,11 +100,10 @@ namespace QUARATOR.Business.PaymentTemplate.Service
         [RServiceProperty("CBKA")]
         private string CBKA
         {
-            // Unlike CSWT, CBIK and CBNK, this reads RecipientBank without a null check, so a
-            // template with no recipient bank throws here.
+            // Like CSWT, CBIK and CBNK, this sends null when the template has no recipient bank.
             get
             {
-                return this.ExternalPaymentTemplate.RecipientBank.LoroAccount;
+                return this.ExternalPaymentTemplate.RecipientBank != null ? this.ExternalPaymentTemplate.RecipientBank.LoroAccount : null;
             }
         }
 
@@ -323,11 +322,10 @@ namespace QUARATOR.Business.PaymentTemplate.Service
         [RServiceProperty("CLID")]
         private decimal? CLID
         {
-            // Unlike CLTP, this reads Owner without a null check, so a template with no owner
-            // throws here.
+            // Like CLTP, this sends null when the template has no owner.
             get
             {
-                return this.ExternalPaymentTemplate.Owner.ID;
+                return this.ExternalPaymentTemplate.Owner != null ? (decimal?)this.ExternalPaymentTemplate.Owner.ID : null;
             }
         }
 
