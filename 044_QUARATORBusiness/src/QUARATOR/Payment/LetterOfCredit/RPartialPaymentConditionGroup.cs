@@ -214,8 +214,7 @@ namespace QUARATOR.Payment.LetterOfCredit
 
         /// <summary>
         /// Copies every field, then clears the value the chosen method does not use, so only one of
-        /// Percent and ConstantAmount survives. Saving writes this group's own state, not the
-        /// destination's.
+        /// Percent and ConstantAmount survives. Saving writes the destination's cleaned state.
         /// </summary>
         public void CloneTo(RPartialPaymentConditionGroup destination, bool saveToStructure)
         {
@@ -243,7 +242,7 @@ namespace QUARATOR.Payment.LetterOfCredit
 
             if (saveToStructure)
             {
-                SaveToStructure();
+                destination.SaveToStructure();
             }
 
         }
