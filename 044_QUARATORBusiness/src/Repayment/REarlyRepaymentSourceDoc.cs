@@ -392,9 +392,9 @@ namespace QUARATOR.Business.Repayment
                     }
                 }
 
-                // Partial repayment needs a recalculation order other than None; an undefined
-                // value such as Error also fails.
-                if ((this.RepaymentType == RepaymentTypes.Partial) && ((this.RecalScheduleType == RecalcScheduleTypes.None) || (!Enum.IsDefined(typeof(RecalcScheduleTypes), this.RecalScheduleType))))
+                // Partial repayment needs a recalculation order other than None; Error or an
+                // undefined value also fails.
+                if ((this.RepaymentType == RepaymentTypes.Partial) && ((this.RecalScheduleType == RecalcScheduleTypes.None) || (this.RecalScheduleType == RecalcScheduleTypes.Error) || (!Enum.IsDefined(typeof(RecalcScheduleTypes), this.RecalScheduleType))))
                 {
                     errorCol.Add(new RError("Необходимо задать порядок пересчёта графика платежей.", ""));
                 }
@@ -422,9 +422,8 @@ namespace QUARATOR.Business.Repayment
         /// <returns></returns>
         protected override IErrorCollection VirtValidateAfterSaving(IRSaveProvider provider)
         {
-            // The base before-save checks are run here, so their errors can appear after saving as
-            // well.
-            IErrorCollection errorCol = base.VirtValidateBeforeSaving(provider);
+            // The base after-save checks are run first.
+            IErrorCollection errorCol = base.VirtValidateAfterSaving(provider);
             if (this.State != (Decimal)States.Аннулирована)
             {
                 RepaymentAfterSaveService srv = new RepaymentAfterSaveService(
