@@ -69,12 +69,12 @@ namespace QUARATOR.Payment.DALDAVEL.Activities
             }
 
             var oPW = ScriptState.Visual.Windows.Find(sWindowName);
-            // If the window is missing the step terminates, but the code still goes on to read
-            // XAMLContent from a null window.
+            // If the window is missing the step terminates and no view is returned.
             if (oPW == null)
             {
                 ScriptState.AddError("TEXT", "Описание окна этапа с именем " + sWindowName + " не найдено");
                 Terminate();
+                return null;
             }
 
 
