@@ -119,9 +119,9 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.Activities
             {
                 // A source document passed in explicitly takes priority. Otherwise the first
                 // operation document's PrimaryObjectID is used, and null is returned if there are
-                // none. SourceDocID has no lazy default, so it must be assigned before this is
-                // read.
-                if (SourceDocID.Value != null)
+                // none. SourceDocID has no lazy default, so an unassigned wrapper counts as no
+                // source document.
+                if (SourceDocID != null && SourceDocID.Value != null)
                 {
                     return SourceDocID.Value;
                 }
@@ -142,7 +142,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.Activities
         {
             get
             {
-               // Unlike OperationDocumentID, this checks the wrapper itself for null before
+               // Like OperationDocumentID, this checks the wrapper itself for null before
                // reading its value.
                if(ClientAccID !=null && ClientAccID.Value != null)
                 {
