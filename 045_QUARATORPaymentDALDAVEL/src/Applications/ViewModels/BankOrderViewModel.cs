@@ -441,16 +441,16 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                     //Создание ордера с произвольными бух.проводками
                     decimal clientAccoountID = objActivity.ClientAccountID ?? 0;
                     RAccount accClient = RBusinessObjectFactory.Current.GetObject(clientAccoountID, typeof(RAccount)) as RAccount;
+                    // Both sums start at zero in the resident currency, so the first conversions
+                    // have a currency to compare.
+                    objCurrentItem.PayerFeeSum = new RSum(RCurrency.ResidentCurrency, 0);
+                    objCurrentItem.RecipientFeeSum = new RSum(RCurrency.ResidentCurrency, 0);
                     // When the client account is not found, the current number is kept and the
                     // setter runs on it again.
                     DebitAccountNumber = accClient != null ? accClient.Name : DebitAccountNumber;
                     DebitName = DebitName;
                     CreditName = CreditName;
                     Description = Description;
-                    // Both sums start at zero in the resident currency, so the first conversions
-                    // have a currency to compare.
-                    objCurrentItem.PayerFeeSum = new RSum(RCurrency.ResidentCurrency, 0);
-                    objCurrentItem.RecipientFeeSum = new RSum(RCurrency.ResidentCurrency, 0);
                 }
                 // Assigning these properties to themselves runs their setters, so the linked
                 // account data is filled in, the sums are recalculated and the field checks run on
@@ -471,6 +471,8 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
 
                 m_sDocumentFlag = objActivity.DefaultFlagsValue;
 
+                getCourseAdapter = new RGetNationalAmountAdapter(REnvironment.Current.OperDate);
+
                 objCurrentItem.CreateDate = DateTime.Now;
                 objCurrentItem.Direction = RemittanceDirection.PaymentOrderTypeOut;
                 objCurrentItem.TransferType = PaymentType.Mail;
@@ -483,10 +485,11 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                 objCurrentItem.Creator = REnvironment.Current.User;
                 objCurrentItem.AccountingTransactionDate = REnvironment.Current.OperDate;
                 objCurrentItem.Number = objCurrentItem.Type.NumberTemplate.Interpret(objCurrentItem.AccountingTransactionDate.Value, new System.Collections.Generic.Dictionary<string, string>()).Value;
-                // Both sides take the receipt's sum object as it stands, so the order pays out the
-                // full receipt amount.
-                objCurrentItem.PayerFeeSum = objDebitPayment.Sum as QUARATOR.Business.Money.RSum;
-                objCurrentItem.RecipientFeeSum = objDebitPayment.Sum as RSum;
+                // Both sides start from the receipt's currency and amount, so the order pays out
+                // the full receipt amount.
+                RSum objBaseSum = objDebitPayment.Sum as QUARATOR.Business.Money.RSum;
+                objCurrentItem.PayerFeeSum = new RSum(objBaseSum.Currency) { Amount = objBaseSum.Amount };
+                objCurrentItem.RecipientFeeSum = new RSum(objBaseSum.Currency) { Amount = objBaseSum.Amount };
                 System.Collections.Generic.Dictionary<String, String> dicParams = new System.Collections.Generic.Dictionary<string, string>();
                 dicParams.Add("Numb", objDebitPayment.Number);
                 dicParams.Add("CreateDate" ,objDebitPayment.Date.ToString());
@@ -496,7 +499,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                 }
                 objCurrentItem.Inspector = REnvironment.Current.User;
                 objCurrentItem.Recipient.INN = objDebitPayment.Payer.INN;
-                objCurrentItem.Recipient.KPP = objDebitPayment.Recipient.KPP;
+                objCurrentItem.Recipient.KPP = objDebitPayment.Payer.KPP;
                 RDepartment currentDepartment = REnvironment.Current.Department as RDepartment;
                 // For departments with one of these two status values, the parent department's
                 // legal person supplies the payer INN and KPP.
@@ -539,14 +542,14 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                 getCourseAdapter = new RGetNationalAmountAdapter((DateTime)objCurrentItem.Date);
 
                 // The currency is taken from characters 5-7 of the account number and matched
-                // against the text of the currency IDs. The account number must therefore have at
-                // least 8 characters. When no ID matches, Currency becomes null and the amount
-                // recalculation below reads Currency.ID.
+                // against the currency IDs padded to three digits. The account number must
+                // therefore have at least 8 characters. When no ID matches, Currency becomes null
+                // and the amount recalculation below reads Currency.ID.
                 string currDebitAcc = objCurrentItem.Payer.Acc.Substring(5, 3);
-                objCurrentItem.PayerFeeSum.Currency = RCurrencyCollection.CurrencyCollection.FirstOrDefault(p => p.ID.ToString() == currDebitAcc);
+                objCurrentItem.PayerFeeSum.Currency = RCurrencyCollection.CurrencyCollection.FirstOrDefault(p => p.ID.ToString().PadLeft(3, '0') == currDebitAcc);
 
                 string currCreditAcc = objCurrentItem.Recipient.Acc.Substring(5, 3);
-                objCurrentItem.RecipientFeeSum.Currency = RCurrencyCollection.CurrencyCollection.FirstOrDefault(p => p.ID.ToString() == currCreditAcc);
+                objCurrentItem.RecipientFeeSum.Currency = RCurrencyCollection.CurrencyCollection.FirstOrDefault(p => p.ID.ToString().PadLeft(3, '0') == currCreditAcc);
                 DebitAmount = DebitAmount;
                 CreditAmount = CreditAmount;
 
