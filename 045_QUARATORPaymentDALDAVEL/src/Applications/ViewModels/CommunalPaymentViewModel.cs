@@ -200,7 +200,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                 if (modelIsLoaded)
                 {
                     Description = RemakeAssignment();
-                    PayerAgreeAccountCurrency = RecipientLegalAgree != null ? RecipientLegalAgree.AgreeCurrency : null;
+                    RecipientAgreeAccountCurrency = RecipientLegalAgree != null ? RecipientLegalAgree.AgreeCurrency : null;
                 }
                 AssigmentIsReadOnly = !string.IsNullOrEmpty(Description);
                 RaisePropertyChanged(() => FocusParametersTabElement);
@@ -588,7 +588,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                             // When a role field is cleared, the first other field with the same
                             // role and a numeric value supplies the sum, so clearing one duplicate
                             // does not null the total while another still holds it.
-                            if (parameter.TypicalLegalPaymentTemplateParameter.Role == tempParam.Role && parameter.Name != changedparam.Name)
+                            if (parameter.TypicalLegalPaymentTemplateParameter != null && parameter.TypicalLegalPaymentTemplateParameter.Role == tempParam.Role && parameter.Name != changedparam.Name)
                             {
                                 if (!string.IsNullOrEmpty(parameter.Value) && parameter.Value.TryParseToDecimal(out tempsum))
                                 {
@@ -685,7 +685,9 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                 // kind itself; the template's parameters are assigned last because setting the
                 // kind resets them.
                 KindOfPayment = template.KindOfPayment;
+                Unsigned_ParameterValue_PropertyChanged();
                 PaymentParameters = template.PaymentParameters;
+                CheckRoleParameters();
             }
         }
 
