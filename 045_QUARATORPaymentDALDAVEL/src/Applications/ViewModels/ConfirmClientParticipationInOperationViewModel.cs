@@ -882,6 +882,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                                 else
                                 {
                                     NotificationSendingStatus = "Время отведенное на подтверждение истекло, сформируйте повторно уведомление или завершите операцию";
+                                    confirmationErrorReason = 4; // время подтверждения истекло
                                 }
                             }
                         }
