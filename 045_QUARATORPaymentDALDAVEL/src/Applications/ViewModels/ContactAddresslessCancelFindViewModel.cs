@@ -302,6 +302,10 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
         {
             // The order matters here. The old results are cleared on the UI thread before the
             // worker starts.
+            if (this.doRequestFlag)
+            {
+                return;
+            }
             this.IsRequestProcessComplete = false;
             this.doRequestFlag = true;
             this.bwRequest.RunWorkerAsync();
