@@ -431,7 +431,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                         {
                             // The control number returned by the provider is copied to the
                             // transfer only on success; it is saved later by OK.
-                            Remittance.ExternalId = ServiceRegisterRemittance.CNR;
+                            Remittance.ExternalNumber = ServiceRegisterRemittance.CNR;
                             IsRequestSucceed = true;
                             SendingState = "Успешно зарегистрирован";
                         }
