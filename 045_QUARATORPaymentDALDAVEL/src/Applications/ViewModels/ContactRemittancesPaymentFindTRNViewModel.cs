@@ -489,7 +489,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
         {
             // Reset first so that OnOkCommand closes the frame only when this call fully succeeds.
             m_isCorrectEnd = false;
-            // The provider is taken from the pool but never disposed here, unlike in the search.
+            // The provider is taken from the pool and disposed when the save ends, as in the search.
             IRSaveProvider saver = REnvironment.Current.SaveProviderPool.GetProvider();
             #region Проверка корректности номера перевода и выбора перевода
             try
@@ -508,6 +508,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
             }
             catch (RGeneralException ex)
             {
+                saver.Dispose();
                 ShowErrors(ex.ErrorCollection);
                 return;
             }
@@ -538,6 +539,10 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                     saver.Rollback();
                 ShowErrors(errorCollection);
                 return;
+            }
+            finally
+            {
+                saver.Dispose();
             }
             #endregion
             m_isCorrectEnd = true;
