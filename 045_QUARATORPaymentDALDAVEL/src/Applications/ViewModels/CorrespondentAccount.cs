@@ -528,8 +528,8 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
         public void Reload(CorrespondentAccountWrapper Acc)
         {
             this.CorrAcountObj = Acc;
-            // Any exception while loading is swallowed, so the previous DocumentsCollection and
-            // counts stay on screen when a load fails.
+            // Any exception while loading is swallowed, and DocumentsCollection and the counts
+            // are then cleared, so nothing from an earlier selection stays on screen.
             try
             {
                 // The "<Нераспределенные>" and "<Все>" entries are told apart only by their
@@ -571,6 +571,10 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
             }
             catch
             {
+                DocumentsCollection = new PayDocumentCollection();
+                CountDocument = 0;
+                CountRoutingDocument = 0;
+                CountAllDocument = 0;
             }
         }
     }
