@@ -362,7 +362,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                 // The sum is read-only for a payment order whose card file has Flag "1", unless
                 // the card file's accept type is 804.
                 return IsCreditEditableMode && (
-                    !(IsPaymentOrderBool && m_CardFile.Flag == "1") ||
+                    !(IsPaymentOrderBool && m_CardFile != null && m_CardFile.Flag == "1") ||
                     (IsPaymentOrderBool && m_CardFile.Flag == "1" && m_CardFile.Accept.TypeID == 804)
                 );
             }
@@ -1718,6 +1718,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
 
             if (!IsCorrectAccounts()) { return; }
 
+            Action restoreCardFile = null;
             try
             {
                 m_provider.BeginTransaction(ScriptState);
@@ -1749,7 +1750,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                     doc.SecondaryObjectDivisionID = acountCredit.OwnerDepartment.ID;
 
                     //Сведения по первичному объекту
-                    if (m_DebitAccountId != null)
+                    if (m_DebitAccountId > 0 && m_DebitAccountId != null)
                     {
                         RAccount account = RBusinessObjectFactory.Current.GetObject(m_DebitAccountId, typeof(RAccount)) as RAccount;
                         account.Load();
@@ -1805,6 +1806,9 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                     lko.Save(m_provider);
 
                     //сразу списать сумму с картотеки
+                    Decimal? nOldCardFileSum = m_CardFile.Sum.Amount;
+                    var oldCardFileState = m_CardFile.State;
+                    restoreCardFile = () => { m_CardFile.Sum.Amount = nOldCardFileSum; m_CardFile.State = oldCardFileState; };
                     m_CardFile.Sum.Amount = m_CardFile.Sum.Amount - CurrentItem.Sum.Amount;
                     m_CardFile.State = (m_CardFile.Flag == "1") ? CardFile.RCardDocumentState.Closed : m_CardFile.State;
                     m_CardFile.Save(m_provider);
@@ -1828,10 +1832,12 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
             {
                 ShowErrors(cpEx.ErrorCollection);
                 m_provider.Rollback();
+                if (restoreCardFile != null) { restoreCardFile(); }
             }
             catch (Exception ex) 
             {
                 m_provider.Rollback();
+                if (restoreCardFile != null) { restoreCardFile(); }
                 System.Windows.MessageBox.Show(ex.Message, "Ошибка сохранения",
                     System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Hand);
             }     
