@@ -208,11 +208,11 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
             }
 
             // Если общая задолженность не найдена, то она берется из последней строки выборки
-            if (_SummaryDebt == 0)
+            if (_SummaryDebt == 0 && resultTable.Rows.Count > 0)
             {
                 // Fallback when no MAX row gave a nonzero total: the last row's DEBTSUM becomes
-                // the total debt. An empty result table has no last row, so the index here is -1
-                // and the lookup throws.
+                // the total debt. An empty result table has no last row, so the fallback is
+                // skipped there.
                 _SummaryDebt = (decimal)resultTable.Rows[resultTable.Rows.Count - 1]["DEBTSUM"];
             }
 
