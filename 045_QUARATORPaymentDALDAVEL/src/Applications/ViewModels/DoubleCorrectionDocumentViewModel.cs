@@ -154,6 +154,9 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                 {
                     objCorrectionMemOrder = RBusinessObjectFactory.Current.GetObject(objActivity.CorrIDValue.Value, typeof(RMemorialOrder)) as RMemorialOrder;
                     objCorrectionMemOrder.Load();
+
+                    //адаптер-расчетчик национальной суммы
+                    getCourseAdapter = new RGetNationalAmountAdapter(objCorrectionMemOrder.ValueDate);
                 }
                 else
                 {
@@ -1213,9 +1216,9 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
 
                 seqNum = seqNum + 1;
                 // seqNum has already been incremented here, so it is 2 only when no correcting
-                // document was made; the storno entry then uses the second accounting document ID,
-                // otherwise the first.
-                makeUchDocAdapter.FDID = (seqNum == 2) ? this.m_nUchDocID2 : this.m_nUchDocID1;
+                // document was made; the storno entry then uses the first accounting document ID,
+                // otherwise the second.
+                makeUchDocAdapter.FDID = (seqNum == 2) ? this.m_nUchDocID1 : this.m_nUchDocID2;
 
                 makeUchDocAdapter.Execute();
 
