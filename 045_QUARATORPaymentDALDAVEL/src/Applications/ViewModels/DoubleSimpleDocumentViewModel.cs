@@ -208,7 +208,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
         /// <summary>
         /// Признаки документов на учетные документы. Бурфер.
         /// </summary>
-        string m_FirstFlags, m_SecondFlags;
+        string m_FirstFlags = "00000", m_SecondFlags = "00000";
         decimal m_FirstUchDocID, m_SecondUchDocID;
         /// <summary>
         /// Verify flag value has to not be modified manually on the edit form or not.
@@ -441,7 +441,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                     // For the second document the debit sum is the source and the credit sum is
                     // the one recalculated.
                     getSecondCourseAdapter.Date = (DateTime)value;
-                    calcSecondNationalAmount(objSecondDoc.RecipientFeeSum);
+                    calcSecondNationalAmount(objSecondDoc.PayerFeeSum);
                     calcSecondSum(objSecondDoc.PayerFeeSum, objSecondDoc.RecipientFeeSum, getSecondCourseAdapter, SecondNationalAmount);
                 }
                 RaisePropertyChanged(() => SecondDate);
@@ -585,8 +585,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                 if (value != null && value.Length > 0)
                 {
                     // The lookup asks for an open account, and the flag requires the loaded state
-                    // to be Open. An empty value leaves the flag unchanged, and the check below
-                    // then reports its previous result.
+                    // to be Open. An empty value clears the flag.
                     RAccount account = GetAccountByNumber(value, AccountState.Opened);
                     if (account != null)
                     {
@@ -610,6 +609,10 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                     {
                         m_bIsCorrectDebit = false;
                     }
+                }
+                else
+                {
+                    m_bIsCorrectDebit = false;
                 }
 
                 checkDebitAccountNumber();
