@@ -229,8 +229,8 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                         this.providerMessage.ExternalSystemName = documetn.ExternalSystemName;
                         this.providerMessage.LinkedMessage = documetn;
                         // Adds to receiverList directly, which is null until ReceiverCollection
-                        // has been read once, so this line depends on the view having touched that
-                        // getter first.
+                        // has been read once, so that getter is read first.
+                        RCollectionView answerReceivers = this.ReceiverCollection;
                         this.receiverList.Add(documetn.SenderPoint);
 
                         if (this.TypicalMessagesCollection != null && this.TypicalMessagesCollection.Count > 0)
@@ -264,8 +264,11 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                         // isCreateByOtherService then blocks every command that would change them.
                         this.SelectedService = service.TypicalService;
                         this.AddingServiceCode = service.Name;
-                        // Adds to providerServices directly, which stays null until
-                        // ProviderServices has been read once.
+                        // Adds to providerServices and receiverList directly, which stay null until
+                        // ProviderServices and ReceiverCollection have been read once, so those getters
+                        // are read first.
+                        RCollectionView serviceView = this.ProviderServices;
+                        RCollectionView serviceReceivers = this.ReceiverCollection;
                         this.providerServices.Add(service);
 
                         this.receiverList.Add(service.PointOfService);
