@@ -485,8 +485,8 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                                                         this.ScriptState.Department,
                                                         this.ScriptState.ODDT);
                             // Commit comes before Execute, so the new operation exists in storage
-                            // before it runs. If Execute throws, the catch calls Rollback after
-                            // the commit has already happened.
+                            // before it runs. If Execute throws, the catch keeps the committed
+                            // operation and only shows the errors.
                             saver.Commit();
                             if (answerOperation != null)
                             {
@@ -495,14 +495,20 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                         }
                         catch (RGeneralException exc)
                         {
-                            saver.Rollback();
-                            answerOperation = null;
+                            if (saver.IsTransactionActive)
+                            {
+                                saver.Rollback();
+                                answerOperation = null;
+                            }
                             ShowErrors(exc.ErrorCollection);
                         }
                         catch (Exception exc)
                         {
-                            saver.Rollback();
-                            answerOperation = null;
+                            if (saver.IsTransactionActive)
+                            {
+                                saver.Rollback();
+                                answerOperation = null;
+                            }
                             ShowErrors(new RGeneralException(exc.ToString()).ErrorCollection);
                         }
                     }
