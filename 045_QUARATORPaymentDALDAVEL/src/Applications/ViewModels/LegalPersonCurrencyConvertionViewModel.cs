@@ -694,12 +694,12 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
         {
             get
             {
-                return m_CurrentDebitSumm.Amount;
+                return CurrentDebitSumm.Amount;
             }
 
             set
             {
-                m_CurrentDebitSumm.Amount = value;
+                CurrentDebitSumm.Amount = value;
                 changeDebitSummPriorityRecalculatedParameter();
 
                 RaisePropertyChanged(() => DecIsCurrentAccountRestNotEnough);
@@ -737,12 +737,12 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
         {
             get
             {
-                return m_CurrentCreditSumm.Amount;
+                return CurrentCreditSumm.Amount;
             }
 
             set
             {
-                m_CurrentCreditSumm.Amount = value;
+                CurrentCreditSumm.Amount = value;
                 changeCreditSummPriorityRecalculatedParameter();
 
                 RaisePropertyChanged(() => CurrentCreditSummAmount);
@@ -1226,8 +1226,8 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
 
                 recalculateIndicators();
 
-                // saveOperDoc shows its own errors instead of rethrowing them, so this method
-                // carries on to the posting step even when that save fails.
+                // saveOperDoc rethrows its errors, so a failed save stops this method before the
+                // posting step.
                 saveOperDoc();
 
                 // Postings are built on the first operation document only.
@@ -1451,8 +1451,8 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
             {
                 saveProvider.Rollback();
 
-                // The error is shown rather than thrown, so the caller does not stop.
-                ShowErrors(new RGeneralException("Ошибка сохранения операционного документа", ex));
+                // The error is thrown, so the caller stops.
+                throw new RGeneralException("Ошибка сохранения операционного документа", ex);
             }
         }
 
