@@ -50,8 +50,9 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                 LC.IsEditMode = false;
 
                 IStateCollection states = LC.MetadataObject.States;
-                // An unknown target state only adds an error and terminates the activity; the
-                // steps below still run, so the final First call would throw for that state.
+                // An unknown target state adds an error and terminates the activity. The view
+                // model is built while the activity starts, where Terminate throws, so the steps
+                // below do not run.
                 if (!states.Any(state => state.ApplicationStateID == (int)_activity.NewStateID.Value.Value))
                 {
                     ErrorCollection.Add(new RError("TEXT", "Некорректное состояние аккредитива."));
