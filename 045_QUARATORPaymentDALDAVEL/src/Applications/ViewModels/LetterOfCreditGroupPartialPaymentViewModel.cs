@@ -371,13 +371,13 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
             {
                 RPartialPaymentConditionGroup group = SelectedGroup;
                 // The index is taken over the full collection, deleted groups included, so the
-                // previous item selected below may itself be a deleted, hidden group.
+                // search below skips deleted, hidden groups.
                 Int32 _endIndex = ConditionGroups.IndexOf(group);
                 group.Deleted = true;
                 ConditionGroupsToShow.Refresh();
-                // The first group has index 0, so deleting it leaves nothing selected rather than
+                // Deleting the first visible group leaves nothing selected rather than
                 // selecting another group.
-                SelectedGroup = _endIndex > 0 ? ConditionGroups[_endIndex - 1] : null;
+                SelectedGroup = ConditionGroups.Take(_endIndex).LastOrDefault(p => !p.Deleted);
                 RemakeID();
             }
         }
