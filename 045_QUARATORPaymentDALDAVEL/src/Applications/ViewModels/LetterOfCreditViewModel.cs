@@ -1104,7 +1104,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                 {
                     cl = _getClient(lc, clientVid);
 
-                    if (cl != null && cl.ID != agOwner.ID && cl.TypeID != agOwner.TypeID)
+                    if (cl != null && (cl.ID != agOwner.ID || cl.TypeID != agOwner.TypeID))
                     {
                         throw new Exception(string.Format("{0} установленный в Аккредитиве не совпадает с владельцем договора. ИД клиента = {1}, Тип клиента = {2}",
                             clientVid == EClietVid.Payer ? "Плательщик" : "Получатель",
@@ -1181,7 +1181,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                 var ag = acc.Owner as RBaseAgree;
                 var a = _getAgree(lc, clientVid);
 
-                if (a != null && a.ID != ag.ID && a.TypeID != ag.TypeID)
+                if (a != null && (a.ID != ag.ID || a.TypeID != ag.TypeID))
                 {
                     throw new Exception(
                            string.Format("Договор {0} установленный в Аккредитиве не совпадает с владельцем счёта. ИД договора = {1}, Тип договора = {2}",
@@ -1193,7 +1193,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                 var cl = _getClient(lc, clientVid);
                 var agOwner = ag.Owner;
 
-                if (cl != null && cl.ID != agOwner.ID && cl.TypeID != agOwner.TypeID)
+                if (cl != null && (cl.ID != agOwner.ID || cl.TypeID != agOwner.TypeID))
                 {
                     throw new Exception(
                            string.Format("{0} установленный в Аккредитиве не совпадает с владельцем счёта. ИД клиента = {1}, Тип клиента = {2}",
@@ -1989,14 +1989,14 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
         {
             get
             {
-                // The getter always returns the first trust in the collection, or null when the
-                // collection is missing or empty.
+                // The getter returns the selected trust, falling back to the first trust in the
+                // collection, or null when the collection is missing or empty.
                 if (LC == null || LC.PayerTrustCollection == null ||  !LC.PayerTrustCollection.Any())
                 {
                     _selectedPayerTrust = null;
 
                 }
-                else
+                else if (_selectedPayerTrust == null || !LC.PayerTrustCollection.Contains(_selectedPayerTrust))
                 {
                     _selectedPayerTrust = LC.PayerTrustCollection[0];
                 }
@@ -2021,7 +2021,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                     _selectedRecipTrust = null;
 
                 }
-                else
+                else if (_selectedRecipTrust == null || !LC.RecipTrustCollection.Contains(_selectedRecipTrust))
                 {
                     _selectedRecipTrust = LC.RecipTrustCollection[0];
                 }
