@@ -694,8 +694,18 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                     // If the user accepts the warnings shown, the save that raised them is kept
                     // and the operation documents are still built and committed in the same
                     // transaction.
-                    makeOperationDocument();
-                    this.m_provider.Commit();
+                    try
+                    {
+                        makeOperationDocument();
+                        this.m_provider.Commit();
+                    }
+                    catch (Exception innerEx)
+                    {
+                        this.m_provider.Rollback();
+                        RGeneralException innerGex = innerEx as RGeneralException ?? new RGeneralException(string.Empty, innerEx);
+                        base.ShowErrors(innerGex.ErrorCollection);
+                        return;
+                    }
                     m_bOkPressed = true;
                     base.CloseCommand.Execute(null);
                 }
