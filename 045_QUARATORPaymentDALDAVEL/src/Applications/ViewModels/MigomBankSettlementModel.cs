@@ -71,8 +71,12 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
 
         protected override bool OnCanOkCommand()
         {
-            // Reads the field directly, so it throws if Agrees has not been read yet. OK is
+            // Reads the field directly, so OK stays disabled until Agrees has been read. OK is
             // enabled only while at least one pair is marked.
+            if (this.agrees == null)
+            {
+                return false;
+            }
             foreach (MigomBankAgreeSettlement agree in this.agrees)
             {
                 if (agree.MarkToSettlement)
