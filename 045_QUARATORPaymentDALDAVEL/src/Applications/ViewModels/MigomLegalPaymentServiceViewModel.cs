@@ -70,7 +70,10 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                     {
                         // Touching Code forces the recipient point to load, so a broken reference
                         // fails here instead of later in binding.
-                        var code = this.ReceiverPoint.Code;
+                        if (this.ReceiverPoint != null)
+                        {
+                            var code = this.ReceiverPoint.Code;
+                        }
                     }
                     catch (Exception)
                     {
