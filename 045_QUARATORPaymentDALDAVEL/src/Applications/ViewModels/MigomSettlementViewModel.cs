@@ -1496,10 +1496,9 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
         /// Runs one bank operation end to end: asks the user to confirm (except for
         /// ShowPaymentsInSettlement), then in one transaction creates the bank operation and runs
         /// the prepare service for the agents or the position, commits, and only after commit
-        /// executes the bank operation. Returns true when the user confirmed, even if the
-        /// transaction later failed and was rolled back, so callers that act on the result
-        /// (StopAgentSettlement, ActivateAgentSettlement) may update agent modes after a failed
-        /// save.
+        /// executes the bank operation. Returns true when the user confirmed and the transaction
+        /// was committed, so callers that act on the result (StopAgentSettlement,
+        /// ActivateAgentSettlement) update agent modes only after a successful save.
         /// </summary>
         private bool StartOperation(bool isSingleSettlementOperation, TypicalOperationSystemName operationName, WorkModeType mode, TypicalOperationSystemName daughterOperationName)
         {
@@ -1537,6 +1536,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
             if (result)
             {
                 RAgentSettlementPrepareService serviceAdapter = null;
+                bool committed = false;
 
                 using (IRSaveProvider saveProvider = REnvironment.Current.SaveProviderPool.GetProvider())
                 {
@@ -1624,6 +1624,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                         // Commit comes before ExecuteBankOperation so the started activity sees
                         // the prepared data.
                         saveProvider.Commit();
+                        committed = true;
 
                         IActivity activity = OperationEngineHelper.ExecuteBankOperation(bankOperation);
 
@@ -1639,6 +1640,8 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                     }
                     catch (RGeneralException ex)
                     {
+                        result = committed;
+
                         // The transaction may already be closed if the failure came from
                         // ExecuteBankOperation after Commit, so Rollback is guarded.
                         if (saveProvider.IsTransactionActive)
@@ -1650,6 +1653,8 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                     }
                     catch (Exception ex)
                     {
+                        result = committed;
+
                         if (saveProvider.IsTransactionActive)
                         {
                             saveProvider.Rollback();
