@@ -54,10 +54,10 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
             var add1 = this[additionInfo1AttributeSystemName] as IAttributeSingleValue;
             var add2 = this[additionInfo2AttributeSystemName] as IAttributeSingleValue;
             // Each attribute is expected to hold a List<string>; a missing attribute or a value of
-            // another type makes one of these null and the Count calls below throw.
-            var cv = codes.Value as List<string>;
-            var av1 = add1.Value as List<string>;
-            var av2 = add2.Value as List<string>;
+            // another type is treated as an empty list.
+            var cv = (codes != null ? codes.Value as List<string> : null) ?? new List<string>();
+            var av1 = (add1 != null ? add1.Value as List<string> : null) ?? new List<string>();
+            var av2 = (add2 != null ? add2.Value as List<string> : null) ?? new List<string>();
             if (av1.Count > 0 || av2.Count > 0)
             {
                 if (cv.Count(v => v == SuspectOperationCodesReference.Code_6001.Code) == 0)
