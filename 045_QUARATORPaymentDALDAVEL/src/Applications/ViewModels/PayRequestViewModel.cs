@@ -192,13 +192,11 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                 // title reads Type and ID.
                 objCurrentItem.Load();
                 Title = objCurrentItem.Type.Name + " (" + objCurrentItem.ID.ToString() + ")";
+                m_IsCorrectDebit = true;
+                m_DebitAccountId = 0;
             }
 
-            // These resets run for new and existing documents alike, after the setters above. A
-            // debit account found invalid during the self-assignments is therefore marked correct
-            // again, and the stored debit ID is cleared to zero.
-            m_IsCorrectDebit = true;
-            m_DebitAccountId = 0;
+            // These resets run for new and existing documents alike, after the setters above.
             m_bOkPressed = false;
             ((ICollection<IError>)ErrorCollection).Clear();
         }
@@ -837,8 +835,8 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                     // The account object is stored on the document before any checks below can
                     // reject it.
                     this.CurrentItem.Debit = account;
-                    // A technological account is flagged as incorrect here, but the currency
-                    // checks further down overwrite this flag for owner types that reach them.
+                    // A technological account is flagged as incorrect here, and the currency
+                    // checks further down keep it incorrect for owner types that reach them.
                     if (account.IsTechnological)
                     {
                         m_IsCorrectDebit = false;
@@ -866,7 +864,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                             // The debit side counts as correct only for an account in the resident
                             // currency; the error message in IsCorrectAccounts calls this a rouble
                             // account.
-                            m_IsCorrectDebit = (account.Currency.ID == RCurrency.ResidentCurrency.ID);
+                            m_IsCorrectDebit = (account.Currency.ID == RCurrency.ResidentCurrency.ID) && !account.IsTechnological;
 
                             // ID юр. лица плательщик нужен для контроля на возможность закрытия счета
 
@@ -892,7 +890,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                             DebitINN = Legal.INN;
                             this.CurrentItem.Payer.Agent = Legal;
 
-                            m_IsCorrectDebit = (account.Currency.ID == RCurrency.ResidentCurrency.ID);
+                            m_IsCorrectDebit = (account.Currency.ID == RCurrency.ResidentCurrency.ID) && !account.IsTechnological;
 
                             this.RaisePropertyChanged(() => CurrentItem);
                         }
@@ -909,7 +907,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                             DebitINN = Legal.INN;
                             this.CurrentItem.Payer.Agent = Legal;
 
-                            m_IsCorrectDebit = (account.Currency.ID == RCurrency.ResidentCurrency.ID);
+                            m_IsCorrectDebit = (account.Currency.ID == RCurrency.ResidentCurrency.ID) && !account.IsTechnological;
 
                             this.RaisePropertyChanged(() => CurrentItem);
                         }
@@ -926,7 +924,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                             DebitName = Legal.JuridicalPersonName;
                             DebitINN = Legal.INN;
                             this.CurrentItem.Payer.Agent = Legal;
-                            m_IsCorrectDebit = (account.Currency.ID == RCurrency.ResidentCurrency.ID);
+                            m_IsCorrectDebit = (account.Currency.ID == RCurrency.ResidentCurrency.ID) && !account.IsTechnological;
 
                             this.RaisePropertyChanged(() => CurrentItem);
                         }
