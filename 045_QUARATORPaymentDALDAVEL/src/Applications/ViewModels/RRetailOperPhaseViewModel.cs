@@ -2258,9 +2258,9 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                 // has a contract, is locked against changes.
                 if (this.Payer != null)
                 {
-                    // If Payer is a legal entity, PayerClient is null here and reading ClientId
-                    // throws unless the left side is false.
-                    if ((this.Payer != null && this.PayerClient.ClientId != 0) || this.PayerAgree != null)
+                    // If Payer is a legal entity, PayerClient is null here and only the contract
+                    // decides.
+                    if ((this.PayerClient != null && this.PayerClient.ClientId != 0) || this.PayerAgree != null)
                     {
                         this.FixPayer = true;
                     }
@@ -3965,9 +3965,13 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
             if (!this.checkIsSpecialPaymentInProcess)
             {
                 this.checkIsSpecialPaymentInProcess = true;
-                // The cast assumes the action returned a value. If SaveInVirtualTables caught an
-                // error and returned null, unboxing null to the enum throws.
-                value = (RSpecialPaymentTypes)this.SaveInVirtualTables(this.checkIsSpecialPayment_);
+                // The result is cast only when the action returned a value. If SaveInVirtualTables
+                // caught an error and returned null, None is kept.
+                object result = this.SaveInVirtualTables(this.checkIsSpecialPayment_);
+                if (result != null)
+                {
+                    value = (RSpecialPaymentTypes)result;
+                }
                 this.checkIsSpecialPaymentInProcess = false;
             }
 
