@@ -447,7 +447,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                         // PayerDocument holds the numeric ID of the identity document.
                         if (!((SenderAccount.Owner as RBaseAgree).Owner is RLegal))
                         {
-                            SenderIdentDocObject.ID = Decimal.Parse(CurrentDocument.PayerDocument);
+                            SenderIdentDocObject = RBusinessObjectFactory.Current.GetObject(Decimal.Parse(CurrentDocument.PayerDocument), typeof(RClientIdentDoc)) as RClientIdentDoc;
                             CurrentDocument.Payer.BithPlace = SenderBirthPlace;
                             AdditionalInformationField50 = CurrentDocument.Comment;
                         }
@@ -1197,7 +1197,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
         {
             get
             {
-                return SWIFTTransliteration.Convert(this.SenderAddressObject.ToString);
+                return SWIFTTransliteration.Convert(this.SenderAddressObject.ToString());
             }
         }
         public String SenderCountry
@@ -3066,7 +3066,12 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
         /// </summary>
         private void checkSenderAccountCurrencyEqualsCreditDocumentCurrency()
         {
-            if (SenderAccount.Currency.ID != CreditRemittance.Sum.Currency.ID)
+            RAccount account = RAccount.GetAccount(SenderAccountNumber);
+            if (account == null)
+            {
+                return;
+            }
+            if (account.Currency.ID != CreditRemittance.Sum.Currency.ID)
             {
                 base.AddError("SenderAccountNumber", "Валюта счета не соответствует валюте первичного документа для возврата");
             }
