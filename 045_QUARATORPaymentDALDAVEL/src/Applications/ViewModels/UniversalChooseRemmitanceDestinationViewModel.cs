@@ -60,7 +60,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                 }
 
                 // Проверим - а можно ли создать операцию?
-                if (ScriptState.OperationDocuments == null && ScriptState.OperationDocuments.Count == 0)
+                if (ScriptState.OperationDocuments == null || ScriptState.OperationDocuments.Count == 0)
                 {
                     throw new QUARATOR.Common.RGeneralException("В операции не задан типовой операционный документ");
                 }
@@ -439,10 +439,10 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                 payCurrency = value;
 
                 // When the amount is entered in the payout currency, the amount's currency follows
-                // the payout currency; the check is on SelectedRCurrency, not PayRCurrency.
+                // the payout currency, or becomes empty when no payout currency is set.
                 if (PaySummIsBase)
                 {
-                    if (SelectedRCurrency != null)
+                    if (PayRCurrency != null)
                     {
                         Amount.Currency = PayRCurrency;
                     }
@@ -722,12 +722,12 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                 // Для Разменных переводов - еще и сумма сразу прицепом указывается
                 remittance.IsDualCurrencyRemittance = true;
 				// The client sum is the option's send sum plus the fee, added in minimal units;
-				// for example a send sum of 10000 and a fee of 150 gives 10150. The addition
-				// changes the object returned by ClientSum.
-				remittance.ClientSum = SelectedCalculatedSumm.SendSumm as RSum;
-				
-				var sendSumn = remittance.ClientSum;
-				sendSumn.AmountInMinimalUnit = sendSumn.AmountInMinimalUnit + feeSumm.AmountInMinimalUnit;
+				// for example a send sum of 10000 and a fee of 150 gives 10150. The sum is
+				// built in a new object, so the chosen option keeps its send sum.
+				var sendSumn = new RSum();
+				sendSumn.Currency = (SelectedCalculatedSumm.SendSumm as RSum).Currency;
+				sendSumn.AmountInMinimalUnit = (SelectedCalculatedSumm.SendSumm as RSum).AmountInMinimalUnit + feeSumm.AmountInMinimalUnit;
+				remittance.ClientSum = sendSumn;
 
 				if (extendRemittance != null &&
 					extendRemittance.ExtendParameters != null)
