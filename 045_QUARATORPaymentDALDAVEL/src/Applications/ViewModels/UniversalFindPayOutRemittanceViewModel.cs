@@ -470,6 +470,11 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
     void backgroundWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
     {
       IsLongAction = false;
+      if (e.Error != null)
+      {
+        Remittance = null;
+        ShowErrors(new RGeneralException(e.Error.ToString()).ErrorCollection);
+      }
     }
 
     /// <summary>
@@ -720,9 +725,15 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
       {
         lock(Connection)
         {
+          RPointOfService originalPoint = null;
+          RAddress originalAddress = null;
+          RPointOfService originalSupposedPoint = null;
           try
           {
             Connection.BeginTransaction(ScriptState);
+            originalPoint = Remittance.Recipient.PointOfService;
+            originalAddress = PointOfService.ProviderAddress;
+            originalSupposedPoint = Remittance.SupposedDischargePointOfService;
             // Marking the loaded remittance as New makes Save store it as a new record instead of
             // updating the provider's copy.
             Remittance.New = true;
@@ -790,6 +801,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
             {
               Connection.Rollback();
             }
+            RestorePayOutPoint(originalPoint, originalAddress, originalSupposedPoint);
             throw new RGeneralException(Error.ErrorCollection);
           }
           catch(Exception Error)
@@ -798,10 +810,20 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
             {
               Connection.Rollback();
             }
+            RestorePayOutPoint(originalPoint, originalAddress, originalSupposedPoint);
             throw new RGeneralException(Error.ToString());          
           }
         }
       }
+    }
+
+    private void RestorePayOutPoint(RPointOfService originalPoint, RAddress originalAddress, RPointOfService originalSupposedPoint)
+    {
+      if (originalPoint == null)
+        return;
+      PointOfService.ProviderAddress = originalAddress;
+      Remittance.Recipient.PointOfService = originalPoint;
+      Remittance.SupposedDischargePointOfService = originalSupposedPoint;
     }
 
     /// <summary>
