@@ -108,9 +108,10 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                         if ((this.FindService.HTID == Decimal.Zero) && (this.FindService.HTID != null))
                             throw new RGeneralException("По указанной карте клиент не найден");
 
-                        this.FindClient = new RHistoricalClient(this.FindService.HTID.Value, 613L);
+                        RHistoricalClient client = new RHistoricalClient(this.FindService.HTID.Value, 613L);
                         // The client data is loaded on the UI thread through the dispatcher.
-                        System.Windows.Application.Current.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(() => { FindClient.LoadAll(); }));
+                        System.Windows.Application.Current.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(() => { client.LoadAll(); }));
+                        this.FindClient = client;
                         TabItemSelectedName = "FindResult";
                         
                         provider.Rollback();
