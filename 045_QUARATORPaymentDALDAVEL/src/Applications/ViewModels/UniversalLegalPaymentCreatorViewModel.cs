@@ -106,13 +106,13 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                     {
                         // A payment that has no template yet gets the template of the point's
                         // first kind of payment that is valid on the creation date. If the point
-                        // has no kinds, the Template check below runs against null.
+                        // has no kinds, the template stays unset and is not loaded.
                         if (this.Remittance.LegalPayment.Template == null && this.RecipientPoint.KindOfPaymentList.Count > 0)
                         {
                             this.Remittance.LegalPayment.Template = this.RecipientPoint.KindOfPaymentList[0].Templates.GetTemplateForDate(this.Remittance.CreateDate) as RTypicalLegalPaymentTemplate;
                             this.SelectedKindOfPayment = this.RecipientPoint.KindOfPaymentList[0] as RKindOfLegalPayment;
                         }
-                        if (!this.Remittance.LegalPayment.Template.IsLoad)
+                        if (this.Remittance.LegalPayment.Template != null && !this.Remittance.LegalPayment.Template.IsLoad)
                         {
                             this.Remittance.LegalPayment.Template.Load();
                         }
@@ -1280,9 +1280,8 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                         }
                     }
                 }
-                // Only an empty string is caught here. A null description does not raise this
-                // error.
-                if (Remittance.Description == string.Empty)
+                // A null or empty description raises this error.
+                if (string.IsNullOrEmpty(Remittance.Description))
                 {
                     errors.Add(new RGeneralException("Не задано назначение платежа"));
                 }
