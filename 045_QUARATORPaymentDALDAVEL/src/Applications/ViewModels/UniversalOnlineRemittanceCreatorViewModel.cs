@@ -213,9 +213,9 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
 
         /// <summary>
         /// Remittance amount held back while the payout runs in the cash-desk currency. It is
-        /// captured once, on the first switch to MainIsPaidInSum, and put back when
-        /// MainIsPaidOutSum is set, so repeated toggling never overwrites it with the zero written
-        /// in the meantime.
+        /// captured on a switch to MainIsPaidInSum when none is held, and put back and released
+        /// when MainIsPaidOutSum is set, so a repeated switch never overwrites it with the zero
+        /// written in the meantime.
         /// </summary>
         private decimal? savedRemittanceAmount = null;        
 
@@ -623,7 +623,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
 
                 // When creating a pay-in, paying in the cash-desk currency zeroes the remittance
                 // amount. The amount is saved first so MainIsPaidOutSum can restore it.
-                if (this.IsPayInService && this.WorkingMode == WorkingModeTypes.CreateMode)
+                if (value && this.IsPayInService && this.WorkingMode == WorkingModeTypes.CreateMode)
                 {
                     if (this.savedRemittanceAmount.HasValue == false)
                     {
@@ -657,14 +657,19 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                 this.RaisePropertyChanged(() => this.MainIsPaidInSum);                
 
                 // Going back to the remittance currency clears the client sum and restores the
-                // saved amount. This expects ClientSum to be non-null, that is, the dual-currency
-                // interface to be present.
-                if (this.IsPayInService && this.WorkingMode == WorkingModeTypes.CreateMode)
+                // saved amount. The client sum is cleared only when the dual-currency interface
+                // provides one.
+                if (value && this.IsPayInService && this.WorkingMode == WorkingModeTypes.CreateMode)
                 {
-                    this.ClientSum.Amount = 0;
+                    if (this.ClientSum != null)
+                    {
+                        this.ClientSum.Amount = 0;
+                    }
+
                     if (this.savedRemittanceAmount.HasValue)
                     {
                         this.Remittance.Sum.Amount = this.savedRemittanceAmount;
+                        this.savedRemittanceAmount = null;
                     }
                 }
             }
@@ -1100,6 +1105,10 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                 if (this.destinationPopulationAggregate == null)
                 {
                     this.destinationPopulationAggregate = new RPopulationAggregateStructure();
+                    if (this.Remittance.Recipient.PointOfService == null)
+                    {
+                        return this.destinationPopulationAggregate;
+                    }
 
                     // константа, повторяющиеся в функциях GetPointOrService
                     RProviderAnaliticalIndicationCollection indicationCollectionLocal  = new RProviderAnaliticalIndicationCollection();
