@@ -422,6 +422,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
             set
             {
                 currency = value;
+                selectedRcurrency = null;
                 RaisePropertyChanged(() => Currency);
                 // SelectedRCurrency depends on Currency, so both are notified together.
                 RaisePropertyChanged(() => SelectedRCurrency);
@@ -432,8 +433,8 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
         {
             get
             {
-                // Looked up lazily only once. A later change of Currency does not clear the cached
-                // value, so the old currency is kept until SelectedRCurrency is set directly.
+                // Looked up lazily and cached. A later change of Currency clears the cached
+                // value, so the currency is looked up again on the next read.
                 if (selectedRcurrency == null && Currency != null)
                 {
                     if (Currency.RefValue != null)
@@ -1206,7 +1207,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
             }
 
             // 8. Назначение - обязательный всегда.
-            if (Remittance.Description == string.Empty)
+            if (string.IsNullOrEmpty(Remittance.Description))
                 t_ErrorCollection.Add(new RGeneralException("Не задано назначение перевода"));
             // 9. Фамилия - обязательная
             if (Remittance.Recipient.Client.NAMF.Trim() == string.Empty)
@@ -1600,6 +1601,10 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                         }
                         catch (RGeneralException t_Error)
                         {
+                            if (t_SaveProvider.IsTransactionActive)
+                            {
+                                t_SaveProvider.Rollback();
+                            }
                             ShowErrors(t_Error.ErrorCollection);
                             if (WorkingMode == WorkingModeTypes.CreateMode)
                             {
