@@ -162,16 +162,16 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                 // OnValidate.
                 m_CurrentItem = RBusinessObjectFactory.Current.GetObject(m_Activity.OperationDocumentID, typeof(RDebitPayment)) as RDebitPayment;
                 m_CurrentItem.Load();
+                m_IsCorrectDebit = true;
 
                 // Заполняем заголовок окна.
                 Title = m_CurrentItem.Type.Name + " (" + m_CurrentItem.ID + ")";
             }
 
-            // The debit flag starts as true so that a document opened for viewing is not rejected
-            // by IsCorrectAccounts. The account lookup that could clear it runs only in editable
-            // modes. The credit flag is never set here and stays false until checkCreditAccount
+            // The debit flag starts as true for an existing document so that it is not rejected
+            // by IsCorrectAccounts. A new document keeps the result of its account lookup. The
+            // credit flag is never set here and stays false until checkCreditAccount
             // runs.
-            m_IsCorrectDebit = true;
             m_bOkPressed = false;
 
             //очищаем коллекцию ошибок
@@ -539,15 +539,14 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
         {
             // The sum is editable wherever the credit block is, except for a payment order taken
             // from a card file with Flag "1". For that case it is editable only when the card's
-            // acceptance type is oppodrotpc. Payment orders read m_CardFile.Flag, so this path
-            // expects a card file to be present.
+            // acceptance type is oppodrotpc. A payment order without a card file is editable.
             get
             {
                 if (IsCreditEditableMode)
                 {
                     if (IsPaymentOrderBool)
                     {
-                        if (IsPaymentOrderBool && m_CardFile.Flag != "1")
+                        if (IsPaymentOrderBool && (m_CardFile == null || m_CardFile.Flag != "1"))
                         {
                             return true;
                         }
@@ -1938,6 +1937,8 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
             {
                 return;
             }
+
+            Decimal? cardFileSum = m_CardFile != null ? m_CardFile.Sum.Amount : (Decimal?)null;
           
             try
             {
@@ -2095,10 +2096,14 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
             {
                 ShowErrors(ex.ErrorCollection);
                 m_provider.Rollback();
+                if (m_CardFile != null)
+                    m_CardFile.Sum.Amount = cardFileSum;
             }
             catch (Exception ex)
             {
                 m_provider.Rollback();
+                if (m_CardFile != null)
+                    m_CardFile.Sum.Amount = cardFileSum;
                 MessageBox.Show(ex.Message, "Ошибка сохранения", MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
