@@ -63,10 +63,9 @@ namespace QUARATOR.Payment.DALDAVEL.Model {
             lf.LTYP = ltype;
             lf.SBCD = department.Bank.ID;
             lf.Execute(provider);
-            // When no limit code is found, the outputs stay null and OBID keeps the value from an
-            // earlier call.
+            // When no limit code is found, the outputs and OBID stay null.
+            OBID = lf.OBID;
             if (lf.OBID != null) {
-                OBID = lf.OBID;
                 RObjectRestriction restriction = new RObjectRestriction(OBID.Value);
                 currency = restriction.SourceSum.Currency;
                 fixedLimit = restriction.SourceSum.AmountInMinimalUnit;
