@@ -94,6 +94,11 @@ namespace QUARATOR.Payment.DALDAVEL
                     }
                     catch (RGeneralException oRGeneralException)
                     {
+                        if (oSaveProvider.IsTransactionActive)
+                        {
+                            oSaveProvider.Rollback();
+                        }
+
                         // Errors that are only warnings are dropped; any real error is copied to
                         // the script state.
                         if (!oRGeneralException.ErrorCollection.ContainsOnlyWarnings)
@@ -133,6 +138,11 @@ namespace QUARATOR.Payment.DALDAVEL
                     }
                     catch (RGeneralException oException)
                     {
+                        if (oSaveProvider.IsTransactionActive)
+                        {
+                            oSaveProvider.Rollback();
+                        }
+
                         if (!oException.ErrorCollection.ContainsOnlyWarnings)
                         {
                             p_SS.ErrorCollection.AddRange(oException.ErrorCollection);
