@@ -353,9 +353,9 @@ namespace QUARATOR.Payment.DALDAVEL.Presentation
 
                 var valueLength = this.Value.Length;
 
-                if (valueLength >= 2)
+                if (valueLength >= 1)
                 {
-                    periodTypeText = this.Value.Substring(0, 2);
+                    periodTypeText = this.Value.Substring(0, Math.Min(2, valueLength));
                 }
                 if (valueLength >= 5)
                 {
