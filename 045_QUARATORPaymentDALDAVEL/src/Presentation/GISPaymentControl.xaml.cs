@@ -250,6 +250,9 @@ namespace QUARATOR.Payment.DALDAVEL.Presentation
                 gisPaymentControl.prevSupplierPayerID = gisPaymentControl.Budget != null ? gisPaymentControl.Budget.PayerID : string.Empty;
                 // Removing before adding keeps exactly one handler on the current payment when
                 // this callback runs again for the same payment, as on a client change.
+                RGISPayment oldBudget = e.OldValue as RGISPayment;
+                if (oldBudget != null)
+                    oldBudget.PropertyChanged -= gisPaymentControl.Budget_PropertyChanged;
                 gisPaymentControl.Unsigned_Budget_PropertyChanged();
                 gisPaymentControl.Signed_Budget_PropertyChanged();
                 gisPaymentControl.RaisePropertyChanged<bool>(() => gisPaymentControl.HasRegisterClient);
@@ -381,7 +384,7 @@ namespace QUARATOR.Payment.DALDAVEL.Presentation
             this.mobilePhone = string.Empty;
 
             //Устранение некорректного при обновлении кода плательщика через телефон
-            string payerID = this.Budget.PayerID;
+            string payerID = (this.Budget != null ? this.Budget.PayerID : null) ?? string.Empty;
             // A phone payer ID is "27", then the phone padded to 20 digits, then a 3-digit
             // citizenship code. Chars 2 to 21 hold the padded phone.
             if (payerID.Length >= 22 && payerID.Substring(0, 2).Equals("27"))
