@@ -111,9 +111,9 @@ namespace QUARATOR.Payment.DALDAVEL.Presentation
             if (values.Length > 1)
             {
                 // If the second binding value is not a bool (for example unset or
-                // DependencyProperty.UnsetValue), the as-cast gives null and isReadOnly.Value
-                // below would throw unless the template flag forces true.
-                isReadOnly = values[1] as bool?;
+                // DependencyProperty.UnsetValue), the as-cast gives null and isReadOnly
+                // falls back to false.
+                isReadOnly = (values[1] as bool?) ?? false;
             }
 
             // A template parameter marked read-only overrides whatever read-only state was bound
@@ -188,9 +188,9 @@ namespace QUARATOR.Payment.DALDAVEL.Presentation
 
             if (values.Length > 1)
             {
-                // A non-bool second value becomes null here, and isReadOnly.Value below would
-                // throw if the template flag does not set it.
-                isReadOnly = values[1] as bool?;
+                // A non-bool second value becomes null here and isReadOnly falls back to
+                // false.
+                isReadOnly = (values[1] as bool?) ?? false;
             }
 
             if (values.Length > 2)
