@@ -137,6 +137,7 @@ namespace QUARATOR.Payment.DALDAVEL.Presentation
             }
             else if (this.TemplateParameters != null)
             {
+                this.KindOfLegalPayment = null;
                 parametersTemplate = this.TemplateParameters.Parameters;
             }
 
@@ -177,7 +178,7 @@ namespace QUARATOR.Payment.DALDAVEL.Presentation
             }
             // Fields that depend on the owner but on no master field get a context with the owner
             // ID and an empty value string.
-            foreach (RProviderLegalPaymentParameter item in this.ParametersToView.Where(p => p != null && p.TypicalLegalPaymentTemplateParameter != null && !this.dependencyParameterList.Contains(p.TypicalLegalPaymentTemplateParameter.TypicalLegalPaymentParameter.Code) && p.TypicalLegalPaymentTemplateParameter.IsDependOnOwner))
+            foreach (RProviderLegalPaymentParameter item in this.ParametersToView.Where(p => p != null && this.KindOfLegalPayment != null && p.TypicalLegalPaymentTemplateParameter != null && !this.dependencyParameterList.Contains(p.TypicalLegalPaymentTemplateParameter.TypicalLegalPaymentParameter.Code) && p.TypicalLegalPaymentTemplateParameter.IsDependOnOwner))
             {
                 item.TypicalLegalPaymentParameter.ListParameterContext = new RListValueParameterContext(this.KindOfLegalPayment.Owner.ID, String.Empty);
                 RProviderLegalPaymentParameter pp = this.Parameters.FindByCode(item.TypicalLegalPaymentParameter.Code);
@@ -267,7 +268,7 @@ namespace QUARATOR.Payment.DALDAVEL.Presentation
                 foreach (RTypicalLegalPaymentParameter item in parameter.TypicalLegalPaymentTemplateParameter.DependencyListValueParameters)
                 {
                     RProviderLegalPaymentParameter pp = this.Parameters.FindByCode(item.Code);
-                    if (pp != null)
+                    if (pp != null && this.KindOfLegalPayment != null)
                     {
                         // The context carries the owner ID and the string of all current parameter
                         // values. It is rebuilt each time a master field changes, so the dependent
