@@ -82,7 +82,7 @@ namespace QUARATOR.Payment.DALDAVEL.Presentation
 
 		public static readonly DependencyProperty TrustProperty = DependencyProperty.Register(
 			"Trust",
-			typeof(ITrust),
+			typeof(IDocument),
 			typeof(OperPhaseClientAgreeView),
 			new PropertyMetadata(new PropertyChangedCallback(ViewPropertyUpdated)));
 
@@ -165,7 +165,7 @@ namespace QUARATOR.Payment.DALDAVEL.Presentation
 				if (Agree != null && MainAgreeAccounts != null && MainAgreeAccounts.Count > 0)
 					result = MainAgreeAccounts
 						.Where(o => o.Currency == Agree.AgreeCurrency)
-						.First();
+						.FirstOrDefault();
 				return result;
 			}
 		}
@@ -212,6 +212,7 @@ namespace QUARATOR.Payment.DALDAVEL.Presentation
 				// sets SelectedAccount again. The cycle ends because WPF skips
 				// PaymentCurrencyUpdated when the new value equals the current one.
 				PaymentCurrency = selectedAccount != null ? selectedAccount.Currency : null;
+				internalSetter = false;
 			}
 		}
 
@@ -502,7 +503,7 @@ namespace QUARATOR.Payment.DALDAVEL.Presentation
 				{
 					// One entry per third party listed on the document.
 					participator = new ClientAgreeOperPhaseParticipator(tr);
-					if (Trust != null && Trust.ID == participator.Trust.Document.ID && Client.ClientId == participator.Client.ClientId)
+					if (Trust != null && Trust.ID == participator.Trust.Document.ID && Client.ClientId == participator.Trust.Client.ID)
 					{
 						participator.Client = Client;
 						selectedParticipator = participator;
