@@ -211,10 +211,10 @@ namespace QUARATOR.Payment.DALDAVEL.Presentation {
       }
     }
     /// <summary>
-    /// AgreeDepartment must be set before the search, because both the bank check and the error
-    /// text read it. An agreement is accepted only if it owns the account, has StateID 1 and is
-    /// settled in AgreeDepartment's bank. Otherwise Agree keeps its previous value and an error box
-    /// is shown.
+    /// AgreeDepartment should be set before the search; while it is unset no agreement is
+    /// accepted and the error text shows no department. An agreement is accepted only if it owns
+    /// the account, has StateID 1 and is settled in AgreeDepartment's bank. Otherwise Agree keeps
+    /// its previous value and an error box is shown.
     /// </summary>
     private void FindAgree() {
       RBaseAgree agree = null;
@@ -223,6 +223,7 @@ namespace QUARATOR.Payment.DALDAVEL.Presentation {
         agree = account.Owner as RBaseAgree;
         if (agree != null
           && agree.StateID == 1
+          && AgreeDepartment != null
           && account.SettlementBank.ID == AgreeDepartment.Bank.ID) {
           // Setting Agree runs AgreePropertyUpdated, which re-validates the form.
           Agree = agree;
@@ -233,7 +234,7 @@ namespace QUARATOR.Payment.DALDAVEL.Presentation {
       if (agree == null) {
         StringBuilder msg = new StringBuilder();
         msg.AppendLine("Не найден действующий договор по счету: " + AccountNumber);
-        msg.AppendLine("в подразделении: " + AgreeDepartment.Name);
+        msg.AppendLine("в подразделении: " + (AgreeDepartment != null ? AgreeDepartment.Name : string.Empty));
         MessageBox.Show(msg.ToString(), "Ошибка", MessageBoxButton.OK, MessageBoxImage.Error);
       }
     }
