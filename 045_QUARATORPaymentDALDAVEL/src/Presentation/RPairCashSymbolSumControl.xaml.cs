@@ -65,6 +65,7 @@ namespace QUARATOR.Payment.DALDAVEL.Presentation
 		{
 			RPairCashSymbolSumControl control = d as RPairCashSymbolSumControl;
 			control.RaisePropertyChanged<bool>(() => control.IsEditableAdd);
+			control.RaisePropertyChanged<bool>(() => control.IsEditableDelete);
 		}
 
 		public bool IsEditableAdd
