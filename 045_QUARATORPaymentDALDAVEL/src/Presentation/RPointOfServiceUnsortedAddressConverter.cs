@@ -19,6 +19,8 @@ namespace QUARATOR.Payment.DALDAVEL.Presentation
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
             var unsortedAddress = value as RAddress;
+            if (unsortedAddress == null)
+                return null;
             return !string.IsNullOrEmpty(unsortedAddress.Name) ? unsortedAddress.Name : unsortedAddress.ToString;
         }
 
