@@ -165,10 +165,10 @@ namespace QUARATOR.Payment.DALDAVEL.Presentation
             ServicePointView v = d as ServicePointView;
             if (v != null)
             {
-                // Only notifications are raised here; the cached values are not cleared, so the
-                // getters do not look the attributes up again.
-                v.RaisePropertyChanged("PointSendFeature");
-                v.RaisePropertyChanged("PointPayFeature");
+                // The cached values are reset to null so the getters look the attributes up again;
+                // the setters raise the change notifications.
+                v.PointSendFeature = null;
+                v.PointPayFeature = null;
             }
         }
         #endregion
@@ -249,9 +249,8 @@ namespace QUARATOR.Payment.DALDAVEL.Presentation
                     this.pointSendFeature = string.Empty;
 
                     // When PointFeatureVisibility is false no lookup is done and the cached value
-                    // stays empty, so CanShowPointSendFeature returns false. Turning the flag on
-                    // later only raises change notifications; the empty value already cached stays
-                    // until PointOfService changes or the setter is called.
+                    // stays empty, so CanShowPointSendFeature returns false. Changing the flag or
+                    // PointOfService later resets the cached value to null, so it is looked up again.
                     if (PointFeatureVisibility)
                     {
                         var point = GetPointOfServiceFullInfo();
@@ -584,7 +583,14 @@ namespace QUARATOR.Payment.DALDAVEL.Presentation
                 // An empty feature text disables the button, so the panel never opens with nothing
                 // in it. Reading the property here can trigger the lazy lookup on the first
                 // CanExecute query.
-                result = this.PointSendFeature != string.Empty;
+                try
+                {
+                    result = this.PointSendFeature != string.Empty;
+                }
+                catch (RGeneralException)
+                {
+                    result = false;
+                }
             }
 
             return result;
@@ -610,7 +616,14 @@ namespace QUARATOR.Payment.DALDAVEL.Presentation
 
             if (result)
             {
-                result = this.PointPayFeature != string.Empty;
+                try
+                {
+                    result = this.PointPayFeature != string.Empty;
+                }
+                catch (RGeneralException)
+                {
+                    result = false;
+                }
             }
 
             return result;
