@@ -101,6 +101,8 @@ namespace QUARATOR.Payment.DALDAVEL.Presentation
                 else
                 {
                     VOPCCode = RCurrencyTransactionDirectoryCollectionPull.GetDirectory.Find(sVOPC);
+                    if (VOPCCode == null)
+                        sVOPC = value;
                 }
                 RaisePropertyChanged("VOPC");
                 RaisePropertyChanged("VOPCDesc");
