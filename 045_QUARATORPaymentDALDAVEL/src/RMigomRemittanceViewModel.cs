@@ -670,7 +670,7 @@ namespace QUARATOR.Payment.DALDAVEL
                 // list. A null list clears it.
                 if (objCashSymbols != null && CashSymbol != null)
                 {
-                    if (objCashSymbols.Find(CashSymbol.Code) == null)
+                    if (objCashSymbols.Find(CashSymbol.Code).Count == 0)
                         CashSymbol = null;
                 }
                 else
