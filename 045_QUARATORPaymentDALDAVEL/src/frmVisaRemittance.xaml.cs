@@ -205,10 +205,19 @@ namespace QUARATOR.Payment.DALDAVEL
                 catch (RGeneralException objGeneralException)
                 {
                     REnvironment.Current.ValidateResultForm.ShowErrors(objGeneralException.ErrorCollection);
+
+                    SS.ErrorCollection.AddRange(objGeneralException.ErrorCollection);
+                    frm.Close();
+                    return;
                 }
                 catch (System.Exception objException)
                 {
-                    REnvironment.Current.ValidateResultForm.ShowErrors(new RErrorCollection(objException));
+                    RErrorCollection colCardErr = new RErrorCollection(objException);
+                    REnvironment.Current.ValidateResultForm.ShowErrors(colCardErr);
+
+                    SS.ErrorCollection.AddRange(colCardErr);
+                    frm.Close();
+                    return;
                 }
 
                 objRemit = new RVisaRemittance();
