@@ -753,7 +753,15 @@ namespace QUARATOR.ProviderService.DALDAVEL.Applications.ViewModels
             CommunalPaymentActivity.ScriptState = base.ScriptState;
 
             // Создадим финансовый документ
-            SaveOperationDocument(true);
+            try
+            {
+                SaveOperationDocument(true);
+            }
+            catch (RGeneralException ex)
+            {
+                ShowErrors(ex.ErrorCollection);
+                return;
+            }
 
             CommunalPaymentActivity.OperationDocument = currentOperationDocument;
             CommunalPaymentActivity.PresetKindOfPayment = KindOfPayment;
