@@ -620,13 +620,15 @@ namespace QUARATOR.ProviderService.DALDAVEL.Applications.ViewModels
                                 this.Notification.ObjectLinkCollection.Add(objectLink);
                             }
                         }
+                    }
 
-                        // Every link on the notice whose member is not in AttachedFiles is marked
-                        // deleted, not only file links; this pass runs only when at least one file
-                        // is attached, so removing the last file removes no link.
+                    if (this.AttachedFiles != null)
+                    {
+                        // Every attached-file link on the notice whose member is not in
+                        // AttachedFiles is marked deleted; links of other kinds are kept.
                         foreach (Business.Core.RObjectLink entry in this.Notification.ObjectLinkCollection)
                         {
-                            if (this.AttachedFiles.Find(entry.Member) == null)
+                            if (entry.TypicalLinkMember.TypicalLink.ID == 157 && this.AttachedFiles.Find(entry.Member) == null)
                                 entry.Deleted = true;
                         }
                     }
