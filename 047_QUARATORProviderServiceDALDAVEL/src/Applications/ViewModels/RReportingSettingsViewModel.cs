@@ -708,8 +708,8 @@ namespace QUARATOR.ProviderService.DALDAVEL.Applications.ViewModels
                 formKindOfPaymentMenuItemsList(akopmi);
 
         	// The links are saved in their own transaction, separate from the base save. On any
-        	// exception that transaction is rolled back and the exception is not passed on, so the
-        	// caller gets no error.
+        	// exception that transaction is rolled back and the exception is passed on to the
+        	// caller as an RGeneralException, as the base menu save does.
         	using (QUARATOR.Common.IRSaveProvider p = QUARATOR.Common.REnvironment.Current.SaveProviderPool.GetProvider())
             {
                 try
@@ -724,6 +724,7 @@ namespace QUARATOR.ProviderService.DALDAVEL.Applications.ViewModels
                 catch (Exception ex)
                 {
                     p.Rollback();
+                    throw new RGeneralException("Ошибка сохранения списка объектов.", ex);
                 }
             }
         }
