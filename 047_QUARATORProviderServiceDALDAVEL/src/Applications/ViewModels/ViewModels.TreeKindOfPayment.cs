@@ -969,8 +969,8 @@ namespace QUARATOR.ProviderService.DALDAVEL.Applications.ViewModels
         private void showPayments()
         {
             ListKindOfPayment = new ObservableCollection<RActionedKindOfPayment>();
-            // This assumes the agent item has a point of service; a null value in that chain
-            // throws. Setting CurrentAgent to null also throws here.
+            // An agent item without a point of service, or a null CurrentAgent, gives an empty list.
+            if (m_CurrentAgent != null && m_CurrentAgent.PointOfServiceItem != null && m_CurrentAgent.PointOfServiceItem.PointOfService != null)
             foreach (IKindOfLegalPayment item in m_CurrentAgent.PointOfServiceItem.PointOfService.KindOfPaymentList)
             {
                 RKindOfLegalPayment KindOfPayment = (RKindOfLegalPayment)item;
@@ -1366,7 +1366,9 @@ namespace QUARATOR.ProviderService.DALDAVEL.Applications.ViewModels
                 // The leading and trailing asterisks are trimmed, and the rest is used as a
                 // case-insensitive regex. For example, "*abc*" becomes "abc". Characters with
                 // regex meaning are not escaped.
-                Regex Reg = new Regex(param.ToString().Trim(new char[] { '*' }), RegexOptions.IgnoreCase);
+                Regex Reg;
+                try { Reg = new Regex(param.ToString().Trim(new char[] { '*' }), RegexOptions.IgnoreCase); }
+                catch (ArgumentException) { return; }
                 FindCollectionAgentTree = FindInAgentTree(Reg, PointOfServiceMenu.ObservableMenu);
                 List<RBaseVisualViewModelTreeItem> FindCollectionAgentTreeList = FindCollectionAgentTree.OrderBy(x => x.Header).ToList();
                 foreach (RBaseVisualViewModelTreeItem actionedItem in FindCollectionAgentTreeList)
@@ -1426,7 +1428,9 @@ namespace QUARATOR.ProviderService.DALDAVEL.Applications.ViewModels
         {
             if (param != null)
             {
-                Regex Reg = new Regex(param.ToString().Trim(new char[] { '*' }).ToString(), RegexOptions.IgnoreCase);
+                Regex Reg;
+                try { Reg = new Regex(param.ToString().Trim(new char[] { '*' }).ToString(), RegexOptions.IgnoreCase); }
+                catch (ArgumentException) { return; }
                 m_FindCollectionMainTree = FindInMainTree(Reg, CurrentMenu.ObservableMenu);
                 List<RBaseVisualViewModelTreeItem> FindCollectionMainTreeList = m_FindCollectionMainTree.OrderBy(x => x.Header).ToList();
                 foreach (RBaseVisualViewModelTreeItem actionedItem in FindCollectionMainTreeList)
@@ -1467,11 +1471,10 @@ namespace QUARATOR.ProviderService.DALDAVEL.Applications.ViewModels
                     {
                         try
                         {
-                            // This reloads the payment owner as an RPointOfService by its ID. That
-                            // overwrites the owner on the model item itself and is not limited to
-                            // building the search text.
-                            currentItem.KindOfPayment.Owner = new RPointOfService(currentItem.KindOfPayment.Owner.ID);
-                            d += ". CODE: " + (currentItem.KindOfPayment.Owner as RPointOfService).Code;
+                            // This loads the payment owner as an RPointOfService by its ID, only
+                            // for building the search text.
+                            RPointOfService ownerPointOfService = new RPointOfService(currentItem.KindOfPayment.Owner.ID);
+                            d += ". CODE: " + ownerPointOfService.Code;
 
                             // Payments of type FictionPaymentType add no payment-name part to the
                             // search text.
