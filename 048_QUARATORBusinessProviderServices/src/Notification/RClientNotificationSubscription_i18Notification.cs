@@ -336,7 +336,7 @@ namespace QUARATOR.Business.ProviderServices.Notification
             get
             {
                 if (m_Client == null)
-                    m_Client = RBusinessObjectFactory.Current.GetObject<INatural>(this.m_nClientID);
+                    m_Client = RBusinessObjectFactory.Current.GetObject<INatural>(this.ClientID);
 
                 return m_Client;
             }
@@ -422,9 +422,9 @@ namespace QUARATOR.Business.ProviderServices.Notification
             {
                 if (objSpecialAttributes == null)
                 {
-                    // This reads Form, so a form ID missing from the shared collection raises an
-                    // exception here rather than returning null.
-                    if (Form.SpecialAttributesStructID != null)
+                    // This reads Form, so a form ID missing from the shared collection leaves the
+                    // getter returning null.
+                    if (Form != null && Form.SpecialAttributesStructID != null)
                     {
                         // With no special-attributes structure on the form the getter returns null
                         // and tries again on the next read.
