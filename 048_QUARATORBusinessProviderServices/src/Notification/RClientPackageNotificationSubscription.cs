@@ -258,7 +258,7 @@ namespace QUARATOR.Business.ProviderServices.Notification
                 // A null result from the factory is not cached, so every read repeats the lookup
                 // until a client is found.
                 if (m_Client == null)
-                    m_Client = RBusinessObjectFactory.Current.GetObject<INatural>(this.m_nClientID);
+                    m_Client = RBusinessObjectFactory.Current.GetObject<INatural>(this.ClientID);
 
                 return m_Client;
             }
@@ -295,9 +295,11 @@ namespace QUARATOR.Business.ProviderServices.Notification
 
                 if (objNotifyPackage != null)
                 {
-                    // The package ID is set through the property, which also clears the cached
-                    // package and raises both change notifications.
-                    NotifyPackageID = objNotifyPackage.ID;
+                    // The package ID field is set directly so the assigned package stays cached,
+                    // and both change notifications are raised.
+                    nNotifyPackageID = objNotifyPackage.ID;
+                    NotifyPropertyChanged(() => NotifyPackageID);
+                    NotifyPropertyChanged(() => NotifyPackage);
                 }
                 else
                     NotifyPackageID = null;
