@@ -247,6 +247,7 @@ namespace QUARATOR.Business.ProviderServices.Notification
                     // and raised together at the end.
                     if (ex.ErrorCollection.ContainsOnlyWarnings)
                     {
+                        nContentID = objContent.ID;
                         objErrorCollection.AddRange(ex.ErrorCollection);
                     }
                     else
