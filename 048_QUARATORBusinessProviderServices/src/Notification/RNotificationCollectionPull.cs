@@ -66,6 +66,7 @@ namespace QUARATOR.Business.ProviderServices.Notification
                         // The error is logged at Debug level and then rethrown, so the caller
                         // still sees the failure.
                         REnvironment.Current.Protocol.PutMessage(RProtocolMessageTypes.Debug, e.Message);
+                        objNotificationEvents = null;
                         throw;
                     }
                 }
@@ -82,6 +83,7 @@ namespace QUARATOR.Business.ProviderServices.Notification
                     catch (Exception e)
                     {
                         REnvironment.Current.Protocol.PutMessage(RProtocolMessageTypes.Debug, e.Message);
+                        objExternalNotificationEvents = null;
                         throw;
                     }
                     //И добавляем их в Стандартные объекты, чтобы потом, внешние
