@@ -867,9 +867,9 @@ namespace QUARATOR.Business.ProviderServices.Notification
 			tmp.DisableAutoLoad = true;
 			
 			// Two settings are equal when they share the same event and channel pair, or the same
-			// ID. Form and Channel are dereferenced directly, so a missing event or channel throws
-			// here, and the restore below is then skipped.
-			if ((this.Form.NotifyEventID == tmp.Form.NotifyEventID && this.Channel.ID == tmp.Channel.ID) || this.ID == tmp.ID)
+			// ID. When either object has no event or channel, only the IDs are compared.
+			if ((this.Form != null && tmp.Form != null && this.Channel != null && tmp.Channel != null
+				&& this.Form.NotifyEventID == tmp.Form.NotifyEventID && this.Channel.ID == tmp.Channel.ID) || this.ID == tmp.ID)
 			{
 				this.DisableAutoLoad = bPrevious;
 				tmp.DisableAutoLoad = bIsPrevious;
