@@ -823,6 +823,8 @@ namespace QUARATOR.Business.ProviderServices
             if (attachedFiles != null)
                 attachedFiles.MakeLinksOnSaveOwner(nLinkedFileStatus, User);
 
+            var bNeedToSave = NeedToSave;
+
             if (objMessage != null)
             {
                 try
@@ -847,8 +849,8 @@ namespace QUARATOR.Business.ProviderServices
             }
 
             // The message row is written only when something changed, so an unchanged message with
-            // a new body still stores only the body.
-            if (NeedToSave)
+            // a new body also stores the new body ID.
+            if (bNeedToSave)
             {
                 try
                 {
