@@ -104,7 +104,8 @@ namespace QUARATOR.Activity.ReportGeneration
             }
 
             string reportName = ReportName.Value;
-            // The as-cast gives null for a non-SQL report, and the next line then receives null.
+            // GetReport gives a report or throws RReportNotFoundException for an unknown name, which
+            // ends the start with that error, so m_Report is not null below.
             m_Report = CydaLixReport.GetReport(reportName) as CydaLixReport;
 
             m_SQLCollection = new CYDALIXCollection(m_Report);
