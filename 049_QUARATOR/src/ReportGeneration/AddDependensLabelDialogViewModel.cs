@@ -80,6 +80,7 @@ namespace QUARATOR.ReportGeneration
         public AddDependensLabelDialogViewModel(IEnumerable<RReportParameter> Params, RReportParameter BaseParameter)
             : base(null)
         {
+            baseParameter = BaseParameter;
             foreach (RReportParameter param in Params)
             {
                 if (!param.Equals(BaseParameter))
@@ -100,8 +101,8 @@ namespace QUARATOR.ReportGeneration
         /// </summary>
         protected override void OnOkCommand()
         {
-            // Uses the base parameter passed in by the caller only if BaseParameter was set
-            // afterwards, since the constructor argument is never stored.
+            // Uses the base parameter passed to the constructor, or the one set afterwards
+            // through BaseParameter.
             DependedLabel = new RDependedParameterLabel(baseParameter, DependedParameter, Token, Condition, ConditionField, RParameterRelatationType.Formula);
             ParentWindow.Close();
         }
