@@ -22,14 +22,14 @@ namespace QUARATOR.ReportGeneration
             {
                 _typeOfForm = value;
 
-                // Choosing the template form shows the template type selector and leaves OK as it
-                // was; OK is enabled later by picking a template type.
+                // Choosing the template form shows the template type selector and disables OK
+                // until a template type is picked.
                 if (_typeOfForm == "Шаблон")
                 {
                     TemplateTypeComboBox.Visibility = Visibility.Visible;
                     TemplateTypeTextBlock.Visibility = Visibility.Visible;
 
-                    if (string.IsNullOrEmpty(_typeOfForm))
+                    if (string.IsNullOrEmpty(_typeOfTemplate))
                     {
                         OkButton.IsEnabled = false;
                     }
