@@ -117,6 +117,7 @@ namespace QUARATOR.ReportGeneration
                     sb.Append(":FDID" + i);
                 }
                 comText += " and N29fdid in(" + sb + ")";
+                byOperation = false;
             }
             else
             {
