@@ -189,7 +189,14 @@ namespace QUARATOR.ReportGeneration
                     }
                     else
                     {
-                        reserchLoadAll = RSFLoad(_fileName, ref reloadAll) ? true : reserchLoadAll;
+                        try
+                        {
+                            reserchLoadAll = RSFLoad(_fileName, ref reloadAll) ? true : reserchLoadAll;
+                        }
+                        catch (Exception ex)
+                        {
+                            REnvironment.Current.ShowExceptionMessage(ex);
+                        }
                     }
                 };
 
@@ -296,9 +303,9 @@ namespace QUARATOR.ReportGeneration
                                 }
                             }
                         }
-                        // Argument order differs from the parameter list: mergeTransitions goes
-                        // into the reload slot and _reload into the merge slot.
-                        if (RenameDialog(report, node, ref rememberChoice, provider, ref oldID, existShortName, existName, ref megreTransitions, ref _reload))
+                        // _reload goes into the reload slot and mergeTransitions into the merge
+                        // slot.
+                        if (RenameDialog(report, node, ref rememberChoice, provider, ref oldID, existShortName, existName, ref _reload, ref megreTransitions))
                         {
                             // oldID stays 0 for a new or renamed report and holds the existing
                             // report ID on reload.
@@ -494,6 +501,7 @@ namespace QUARATOR.ReportGeneration
                             loadedReport.Name = renameReportDialogModel.Name;
                             loadedReport.ShortName = renameReportDialogModel.ShortName;
                             oldId = 0;
+                            megreTransitions = false;
                             break;
                         case RenameResult.Reload:
                         case RenameResult.ReloadAndMergeTransitions:
@@ -609,7 +617,7 @@ namespace QUARATOR.ReportGeneration
                     return false;
                 }
                 // Example: 5 lines after trimming must declare 3 reports. A non-numeric count
-                // throws, and RSFLoad has no surrounding catch.
+                // throws, and the caller catches it.
                 if ((numberReport == 2) && Convert.ToInt32(s.Trim()) != lines.Length - 2)
                 {
                     MessageBox.Show("Несоответствие заявленного количества отчетов \"" + s +
@@ -632,10 +640,13 @@ namespace QUARATOR.ReportGeneration
                             Boolean existName = RReportsList.ExistName(report.Name, -1);
                             if (existShortName || RReportsList.ExistName(report.Name, -1))
                             {
-                                // A cancelled report skips the save but leaves the transaction
-                                // begun on line 542 open.
+                                // A cancelled report skips the save and rolls back the transaction
+                                // begun above.
                                 if (!RenameDialog(report, null, ref reloadAll, provider, ref oldID, existShortName, existName, ref _reload, ref _mergeTransitions))
+                                {
+                                    provider.Rollback();
                                     continue;
+                                }
                             }
                             report.ID = oldID;
                             report.NeedUserValidate = false;
