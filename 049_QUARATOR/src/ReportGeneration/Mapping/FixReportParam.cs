@@ -318,7 +318,7 @@ namespace QUARATOR.ReportGeneration.Mapping
                                     else
                                     {
                                         MessageBox.Show("Отсутствует идентификатор документа", "Информация", MessageBoxServiceButton.Ok, MessageBoxServiceImage.Information);
-                                        this.OnClose(); 
+                                        base.OnClose();
                                         Activity.Terminate();
                                        
                                     }
@@ -429,13 +429,15 @@ namespace QUARATOR.ReportGeneration.Mapping
 
         /// <summary>
         /// On close the request ID goes back to the activity; reading Request here can build it if
-        /// it was never read.
+        /// it was never read. Without a document id outside Add mode there is no request and no ID,
+        /// and Request is not read, since that would show the missing-id message again.
         /// </summary>
         protected override void OnClose()
         {
             base.OnClose();
 
-            _activity.DocumentId = Request.ID;
+            if (_doc != null || EditMode == ViewModelEditMode.Add || _activity.DocumentId != null)
+                _activity.DocumentId = Request.ID;
 
         }
         protected override void OnValidate()
@@ -446,6 +448,8 @@ namespace QUARATOR.ReportGeneration.Mapping
             {
                 errors.Add(new RGeneralException("TEXT", "Дата регистрации не может быть больше даты исполнения"));
             }
+            // The errors go to the collection that the OK command checks after validation.
+            ErrorCollection.AddRange(errors);
             base.OnValidate();
 
         }
