@@ -341,9 +341,10 @@ namespace QUARATOR.ReportGeneration
                 ConvertParam();
             }
 
-            // Cleared so that FilterArea is looked up again in the new view. A filter area cached
-            // from an earlier view is not reset, though.
+            // Cleared so that FilterArea is looked up again in the new view, together with the
+            // filter area cached from an earlier view.
             _myView = null;
+            _filterArea = null;
             if (CloseMasterWindowIfOkBase)
             {
                 _myView = new ShortReportView();
@@ -441,8 +442,9 @@ namespace QUARATOR.ReportGeneration
                 {
                     ErrAndTerminate("Не установлен отчет");
                 }
+                return;
             }
-            // Report can still be null here after termination, in which case this call throws.
+            // Report is set here, so the enabled forms can be loaded.
             if (_enabledFroms == null)
             {
                 _enabledFroms = Report.GetFormsEnabled(ScriptState, ForTest, null);
