@@ -230,10 +230,11 @@ namespace QUARATOR.ReportGeneration
                                 bool f = true;
 
                                 // A non-null SEID takes precedence, and the operation documents
-                                // are then not read; in this branch DocumentID stays false.
+                                // are then not read.
                                 if (this.ScriptState.SEID != null )
                                 {
                                     ParametersStringBase = ParametersStringBase + ";DocumentID= " + this.ScriptState.SEID;
+                                    DocumentID = true;
                                 }
                                 else
                                 {
