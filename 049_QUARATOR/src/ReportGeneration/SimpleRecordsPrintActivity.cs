@@ -72,7 +72,7 @@ namespace QUARATOR.ReportGeneration
 		/// <summary>
 		/// Список параметров отчета
 		/// </summary>
-		StringWrapper _parametersString;
+		StringWrapper _parametersString = new StringWrapper();
 		[ActivityParameter(AlternativeName = "ПараметрыОтчета")]
 		protected virtual StringWrapper ParametersString
 		{
