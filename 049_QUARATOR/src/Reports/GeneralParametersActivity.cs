@@ -61,9 +61,13 @@ namespace QUARATOR.Reports
         {
             base.OnTerminating();
             // The base termination runs first, then the grid's result becomes the activity result;
-            // the cast leaves it null when the result is not an RActivityResult.
-            RActivityResult res = this.dataGridViewModel.GetResult() as RActivityResult;
-            this.SetResult(res);
+            // the cast leaves it null when the result is not an RActivityResult. Without a grid
+            // view model (loading failed) the result already set stays.
+            if (this.dataGridViewModel != null)
+            {
+                RActivityResult res = this.dataGridViewModel.GetResult() as RActivityResult;
+                this.SetResult(res);
+            }
         }
     }
 }
