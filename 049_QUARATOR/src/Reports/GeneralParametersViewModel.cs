@@ -28,7 +28,7 @@ namespace QUARATOR.Reports
         {
             get
             {
-                // Loaded once and kept for the life of this view model. Deletions mark objects in
+                // Loaded on first use and loaded again before each deletion. Deletions mark objects in
                 // this same instance before saving it.
                 if (_generalReport == null)
                 {
@@ -176,6 +176,11 @@ namespace QUARATOR.Reports
                 string noDel = "";
                 try
                 {
+                    // Loaded past the report cache, so it holds parameters added since and no
+                    // deletion marks left by an earlier failed save.
+                    _generalReport = new CydaLixReport(-1m);
+                    _generalReport.ForEdit = true;
+                    _generalReport.Load();
                     foreach (var item in SelectedItems)
                     {
                         paramName = ObjectHelper.GetSubItem(item, "R02NAME").ToString();
