@@ -154,9 +154,10 @@ namespace QUARATOR.Reports
                 _exportFormatString = value;
                 this.RaisePropertyChanged(() => ExportFormatString);
                 //Запись найдена в списке и устанавливаем
+                // Matched by card id, as the Direction setter and the report run look it up.
                 if (Direction != null) {
                     foreach (ExportFormatType item in Direction.ExportFormatTypeCollection) {
-                        if (item.Name == _exportFormatString) {
+                        if (string.Equals(item.TreeCardRId, _exportFormatString, StringComparison.OrdinalIgnoreCase)) {
                             _ExportFormatType = item;
                             break;
                         }
@@ -177,9 +178,8 @@ namespace QUARATOR.Reports
                 if (_direction != null) {
                     if (_direction.TypeName == ExportDirection.DirectionType.File && !string.IsNullOrEmpty(_exportFormatString)) {
 
-                        // Looks the saved string up by FindBy3CardRId, while the
-                        // ExportFormatString setter matches by Name. The saved value has to
-                        // satisfy whichever path runs.
+                        // Looks the saved string up by FindBy3CardRId, the card id that the
+                        // ExportFormatString setter matches too.
                         _ExportFormatType = _direction.ExportFormatTypeCollection.FindBy3CardRId(_exportFormatString);
 
                         if (_ExportFormatType == null) {
