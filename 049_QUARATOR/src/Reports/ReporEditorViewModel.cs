@@ -2760,8 +2760,8 @@ namespace QUARATOR.Reports
       }
     }
     /// <summary>
-    /// The copy is inserted at index, and then Add is called with it too. When the insert runs, the
-    /// same object ends up in the collection twice.
+    /// The copy is inserted at index when a later position exists, otherwise it is added at the
+    /// end.
     /// </summary>
     private void ParameterCopy()
     {
@@ -2770,7 +2770,8 @@ namespace QUARATOR.Reports
       RReportParameter par = SelectedParameter.Copy() as RReportParameter;
       if (index >= 0 && i < Report.Parameters.Count)
         Report.Parameters.Insert(index, par);
-      Report.Parameters.Add(par);
+      else
+        Report.Parameters.Add(par);
     }
     bool CanParameterCopy()
     {
@@ -3133,7 +3134,7 @@ namespace QUARATOR.Reports
         DataGridActivity act = sender as DataGridActivity;
         act.Terminated -= SelectReportActivity_Terminated;
 
-        if (!(act.IdSelectedObject == null))
+        if (!(act.IdSelectedObject == null) && !act.IdSelectedObject.IsNull)
         {
           decimal selectedObjId = Convert.ToDecimal(act.IdSelectedObject.Value);
 
@@ -3881,14 +3882,13 @@ namespace QUARATOR.Reports
         Report.UpdateSqlColumnCollection(true, true);
     }
     /// <summary>
-    /// Test runs are allowed when no column description is loading. The second state check is
-    /// combined with &amp;&amp; against a different value of the same property, so as written the
-    /// expression is always true.
+    /// Test runs are allowed when no column description is loading, that is, when its state is
+    /// neither Primary nor Busy.
     /// </summary>
     bool CanTest_()
     {
       return
-            Report.CollDiscr == null || !(Report.CollDiscr.State == RAsyncCollectionState.Primary &&
+            Report.CollDiscr == null || !(Report.CollDiscr.State == RAsyncCollectionState.Primary ||
             (Report.CollDiscr.State == RAsyncCollectionState.Busy));
     }
 
