@@ -28,6 +28,7 @@ namespace QUARATOR.CYDALIX
     internal class CYDALIXCommand : RDisposableObject, IRCommandProvider
     {
         private OracleCommand m_OracleCommand;
+        private OracleConnection m_SyncConnection;
 
         private enum AdditionalActionsBeforeExecute
         {
@@ -628,6 +629,7 @@ namespace QUARATOR.CYDALIX
             }
 
             // Monitor
+            m_SyncConnection = m_OracleCommand.Connection;
             enteredConnection = Monitor.TryEnter(m_OracleCommand.Connection);
             enteredConnectionFirstTime = enteredConnection;
             if (!enteredConnection)
@@ -694,9 +696,9 @@ namespace QUARATOR.CYDALIX
                 {
                     REnvironment.Current.Protocol.PutDebugMessage("---- SQL: Снят монопольный доступ к соединению");
                 }
-                // Monitor.Exit has to receive the same object that was entered. This holds only if
-                // m_OracleCommand.Connection did not change while the lock was held.
-                Monitor.Exit(m_OracleCommand.Connection);
+                // Monitor.Exit has to receive the same object that was entered, which is the
+                // connection recorded in EnterSyncObject.
+                Monitor.Exit(m_SyncConnection);
             }
             if (restoreCursor)
             {
@@ -754,7 +756,7 @@ namespace QUARATOR.CYDALIX
                                 // command must be pointed at the new one. Otherwise the retry
                                 // would run on the dead connection. The monitor entered earlier
                                 // locked the old connection object, and ExitSyncObject exits
-                                // m_OracleCommand.Connection, which is now the new one.
+                                // that same recorded object.
                                 m_OracleCommand.Connection = m_OracleConnection.Connection;
                             }
                             else if (additionalActions == AdditionalActionsBeforeExecute.OnConnect)
@@ -1577,7 +1579,7 @@ namespace QUARATOR.CYDALIX
                 if (val != null)
                 {
                     Type valType = val.GetType();
-                    if (valType.IsArray)
+                    if (valType.IsArray && !(val is byte[]))
                     {
                         System.Array valArray = val as System.Array;
                         ora_param.CollectionType = OracleCollectionType.PLSQLAssociativeArray;
