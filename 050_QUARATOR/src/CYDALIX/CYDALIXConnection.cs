@@ -184,6 +184,8 @@ namespace QUARATOR.CYDALIX
             {
                 m_OracleConnection.Close();
             }
+            m_OracleTransaction = null;
+            m_TransactionState = CYDALIXTransactionState.NoTransaction;
             string sConnectionString = m_ConnectionPool.ConnectionInfoProvider.GetConnectionString(m_ConnectionPool);
             m_OracleConnection = new OracleConnection(sConnectionString);
             Open();
