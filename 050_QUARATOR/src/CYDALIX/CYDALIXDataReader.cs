@@ -697,8 +697,8 @@ namespace QUARATOR.CYDALIX
 
         public object GetValue(int i)
         {
-            // Type flags are derived once from the layout and reused for every value; NextResult
-            // does not reset them.
+            // Type flags are derived once from the layout and reused for every value until
+            // NextResult resets them.
             if (m_ColumnTypeInfo == null)
                 this.PrepareColumnTypeInfo();
 
@@ -871,7 +871,10 @@ namespace QUARATOR.CYDALIX
             // on the next access.
             this.EtalonDataTable = null;
 
-            return OracleDataReader.NextResult();
+            bool result = OracleDataReader.NextResult();
+            m_ColumnTypeInfo = null;
+            m_StringCache = new RStringCacheReader[m_OracleDataReader.FieldCount];
+            return result;
         }
 
         public bool Read()
