@@ -84,7 +84,7 @@ namespace QUARATOR.CYDALIX
                                 val = ((OracleXmlType)op.Value).Value;
                                 break;
                             default:
-                                val = ((OracleString)op.Value).Value;
+                                val = (op.Value is OracleDecimal) ? (object)((OracleDecimal)op.Value).Value : ((OracleString)op.Value).Value;
                                 break;
                         }
                     }
@@ -118,14 +118,14 @@ namespace QUARATOR.CYDALIX
             // для указанного типа.
             if (curVal == null)
             {
-                // Needed when no value is supplied. A type without a parameterless constructor
-                // throws.
+                // Needed when no value is supplied. A reference type without a parameterless
+                // constructor throws.
                 ConstructorInfo ci = pt.GetConstructor(Type.EmptyTypes);
-                if (ci == null)
+                if (ci == null && !pt.IsValueType)
                 {
                     throw new Exception("Не существует конструктор без параметров для класса " + pt.ToString());
                 }
-                curVal = ci.Invoke(null);
+                curVal = (ci == null) ? Activator.CreateInstance(pt) : ci.Invoke(null);
             }
 
             // Обработка Nullable (x?)
