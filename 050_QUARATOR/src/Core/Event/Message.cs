@@ -116,9 +116,8 @@ namespace QUARATOR.Core.Event
 
 		public virtual void ToCustomObject( OracleConnection con, IntPtr pUdt )
 		{
-			// EVENTTYPE is cast straight to int, so a NULL or non-int value throws; the other
-			// fields go through Convert.
-			this.EventType = ( int ) OracleUdt.GetValue( con, pUdt, "EVENTTYPE" );
+			// All numeric fields go through Convert.
+			this.EventType = Convert.ToInt32( OracleUdt.GetValue( con, pUdt, "EVENTTYPE" ) );
 			this.ObjectID = Convert.ToInt64( OracleUdt.GetValue( con, pUdt, "OBJECTID" ) );
 			this.ObjectTypeID = Convert.ToInt64( OracleUdt.GetValue( con, pUdt, "OBJECTTYPEID" ) );
 			this.ParentObjectID = Convert.ToInt64( OracleUdt.GetValue( con, pUdt, "PARENTOBJECTID" ) );
