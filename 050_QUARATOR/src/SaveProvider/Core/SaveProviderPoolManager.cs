@@ -162,10 +162,17 @@ namespace QUARATOR.SaveProvider.Core
             IntPtr unmanagedPointer = Marshal.AllocHGlobal(buffSize);
             try
             {
+                // The buffer starts empty, so a routine that fails without writing it gives an
+                // empty result instead of whatever the memory held.
+                Marshal.WriteByte(unmanagedPointer, 0);
                 destb(bc, login, newPassword, unmanagedPointer, buffSize.ToString(), version.ToString());
                 // The result is read up to the first zero byte, so the routine must terminate it
                 // within the buffer.
                 encryptedPassword = System.Runtime.InteropServices.Marshal.PtrToStringAnsi(unmanagedPointer);
+                if (String.IsNullOrEmpty(encryptedPassword))
+                {
+                    throw new RGeneralException("SaveProviderPoolManager: Не удалось зашифровать новый пароль");
+                }
             }
             finally
             {
