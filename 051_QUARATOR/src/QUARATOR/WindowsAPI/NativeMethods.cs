@@ -12,7 +12,7 @@ namespace QUARATOR.WindowsAPI
         [StructLayout(LayoutKind.Sequential)]
         internal class COPYDATASTRUCT
         {
-            public int dwData = 0;
+            public IntPtr dwData = IntPtr.Zero;
             public int cbData = 0;
             public IntPtr lpData = IntPtr.Zero;
         }
