@@ -721,7 +721,7 @@ namespace RunDll
             }
 
             // A non-zero wait flag blocks until the pool is ready. A failure on the thread is
-            // thrown there and does not reach this caller, and the method always returns true.
+            // reported there and does not reach this caller, and the method always returns true.
             if (nWaitInitializeFinish != 0)
             {
                 m_InitializeSQLSessionThread.Join();
@@ -760,7 +760,7 @@ namespace RunDll
             {
                 System.Windows.Forms.MessageBox.Show(ex.Message, "Ошибка", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 REnvironment.Current.Protocol.PutMessage(RProtocolMessageTypes.ERROR, ex.Message);
-                throw ex;
+                return;
             }
 
             // Получаем корневую активность            
@@ -1085,6 +1085,7 @@ namespace RunDll
             out int nWidth, out int nHeight)
         {
             int nWindow = 0;
+            m_bStarted = false;
 
             bResizeable = false;
             nWidth = 0;
