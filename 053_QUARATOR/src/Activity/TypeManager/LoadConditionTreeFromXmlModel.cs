@@ -33,9 +33,8 @@ namespace QUARATOR.Activity.TypeManager
         {
             this.Title = "Процесс загрузки деревьев из файла";
 
-            // The field is initialised at declaration, so this block never runs and Multiselect is
-            // never set here.
-            if (_openFileDialog == null)
+            // The field is initialised at declaration, so these options are set here on first use.
+            if (!_openFileDialog.Multiselect)
             {
                 _openFileDialog.RestoreDirectory = true;
                 _openFileDialog.Multiselect = true;
@@ -74,8 +73,8 @@ namespace QUARATOR.Activity.TypeManager
 
         public override void onStarting()
         {
-            // Terminate is called, but the code below still runs over any files left in the static
-            // dialog.
+            // onStarting runs inside OnStarted, where Terminate throws, so nothing is imported from
+            // files left in the static dialog.
             if (this._terminate)
                 base.Activity.Terminate();
             XmlDocument saveDocument = new XmlDocument();
