@@ -60,6 +60,7 @@ namespace QUARATOR.Card.DALDAVEL.Presentation
             {
                 //Для карт не из предподготовленного диапазона внешняя генерация всегда
                 return CardNumberContext == null ||
+                       CardNumberContext.CardRange == null ||
                        CardNumberContext.CardRange.CreateCardNumber == 1; //Номер карты создаётся внешней системой
             }
         }
