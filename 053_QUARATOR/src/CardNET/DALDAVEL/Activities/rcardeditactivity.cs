@@ -45,7 +45,7 @@ namespace QUARATOR.CardNET.DALDAVEL.Activities
         /// <summary>
         /// MODE
         /// </summary>
-        [ActivityParameterAttribute(AlternativeName = "CardID")]
+        [ActivityParameterAttribute(AlternativeName = "WorkMode")]
         public NumberWrapper WorkMode
         {
             get
