@@ -405,11 +405,12 @@ namespace QUARATOR.SpecialControls.ConditionBuilder
                                     SelectedFunction.FunctionType = old.Typ;
                                 return;
                             }
+                        }
 
-                            //для оператора может быть ТОЛЬКО два параметра. Если у пользователя меньше - цикл добавления
+                        //для оператора может быть ТОЛЬКО два параметра. Если у пользователя меньше - цикл добавления
+                        if (SelectedFunction.FunctionType == FunctionPresentationType.Operator)
                             while (SelectedFunction.Parameters.Count < 2)
                                 AddParameter(RDomainPull.ObjectDomain);
-                        }
                     }
                 }
 
