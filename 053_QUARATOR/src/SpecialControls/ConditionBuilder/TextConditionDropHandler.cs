@@ -129,10 +129,10 @@ namespace QUARATOR.SpecialControls.ConditionBuilder
                     RVariableDescription rVarD = o as RVariableDescription;
                     if (rVarD != null)
                     {
-                        // For a description, any index up to the argument count is judged by
-                        // CanAddArg. For example, with 2 arguments, indexes 0, 1 and 2 all go this
+                        // For a description, an index at or past the argument count is judged by
+                        // CanAddArg. For example, with 2 arguments, indexes 2 and 3 go this
                         // way.
-                        if (rFunction.Arguments.Count >= dropInfo.InsertIndex)
+                        if (rFunction.Arguments.Count <= dropInfo.InsertIndex)
                         {
                             return rFunction.CanAddArg(rVarD);
                         }
