@@ -72,7 +72,7 @@ namespace QUARATOR.SpecialControls.ObjectLoader.QUARATOR.Activity.TypeManager
             if (activity is global::QUARATOR.Activity.OperationEngine.IPhaseActivity)
                 _scriptState = ((global::QUARATOR.Activity.OperationEngine.IPhaseActivity)activity).ScriptState;
             // An empty list leaves _items null, so nothing past this point may run; onStarting
-            // still builds its root from TypeList, which is then null.
+            // skips the export because _ok is false.
             if (items.Count == 0)
             {
                 _ok = false;
@@ -164,17 +164,6 @@ namespace QUARATOR.SpecialControls.ObjectLoader.QUARATOR.Activity.TypeManager
 
         public override void onStarting()
         {
-            // Root element name is the first type's name plus "s" with spaces turned into
-            // underscores; other characters are not changed, so LoadXml can still throw.
-            var topRootName = TypeList[0].GetTypeName(true) + "s";
-            topRootName = topRootName.Replace(" ", "_");
-
-            var doc = new XmlDocument();
-            var xml = "<" + topRootName + "/>";
-            doc.LoadXml(xml);
-
-            // The XML is prepared before base.onStarting, and it is prepared even when _ok is
-            // false.
             base.onStarting();
             if (_ok)
             {
@@ -185,6 +174,15 @@ namespace QUARATOR.SpecialControls.ObjectLoader.QUARATOR.Activity.TypeManager
                 var protocolMessages = new List<IProtocolMessage>();
                 try
                 {
+                    // Root element name is the first type's name plus "s" with spaces turned into
+                    // underscores; other characters are not changed, so LoadXml can still throw.
+                    var topRootName = TypeList[0].GetTypeName(true) + "s";
+                    topRootName = topRootName.Replace(" ", "_");
+
+                    var doc = new XmlDocument();
+                    var xml = "<" + topRootName + "/>";
+                    doc.LoadXml(xml);
+
                     foreach (var item in _items)
                     {
                         // A cancel stops the loop with a return, so messages collected so far are
@@ -255,10 +253,12 @@ namespace QUARATOR.SpecialControls.ObjectLoader.QUARATOR.Activity.TypeManager
                                     {
                                         _saveFileDialog.FileName = individualFileName;
                                         var dRes = _saveFileDialog.ShowDialog(System.Windows.Application.Current.MainWindow);
-                                        // Cancel (false) keeps the old name, so the existing file
-                                        // is still overwritten by FileWrite.
+                                        // Cancel (false) clears the name, so the existing file
+                                        // is left as it is.
                                         if (dRes == true || dRes == null)
                                             individualFileName = _saveFileDialog.FileName;
+                                        else
+                                            individualFileName = null;
                                     }
                                     catch (Exception ex1)
                                     {
@@ -272,7 +272,8 @@ namespace QUARATOR.SpecialControls.ObjectLoader.QUARATOR.Activity.TypeManager
                                     }
                                 }));
 
-                            FileWrite(individualFileName, doc.OuterXml, protocolMessages);
+                            if (individualFileName != null)
+                                FileWrite(individualFileName, doc.OuterXml, protocolMessages);
 
                             doc = new XmlDocument();
                             xml = "<" + topRootName + "/>";
