@@ -383,6 +383,13 @@ namespace QUARATOR.SpecialControls.Overloader
                         // item with conflicts.
                         SelectedItem.FindConflictsAndAutoResolve();
                         break;
+                    case "AutoResolveAll":
+                        foreach (ROverloaderItem item in Overloader.ItemCollection)
+                        {
+                            if (item.INeed && item.Resolved == false)
+                                item.FindConflictsAndAutoResolve();
+                        }
+                        break;
                     case "SaveToFile":
                         SaveToFile();
                         break;
