@@ -99,7 +99,8 @@ namespace QUARATOR.TypeManager.ConditionTree
             res = TestInsertObjectNodeInElseNode(collection, targetElseNode, dataObjectNode, dropInfo);
             if (res == true)
             {
-                collection.InsertResult(dataObject, dropInfo.InsertIndex);
+                collection.InsertResult(dataObjectNode.NodeObject, dropInfo.InsertIndex);
+                dataObjectNode.Deleted = true;
                 return;
             }
             if (res == false)
