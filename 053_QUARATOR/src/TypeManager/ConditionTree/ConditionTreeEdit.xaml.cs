@@ -130,7 +130,7 @@ namespace QUARATOR.TypeManager.ConditionTree
 			RConditionTreeEdit view = sender as RConditionTreeEdit;
 			// External items are appended to the current toolbar items and existing ones are not
 			// removed, so setting this property twice leaves both sets in the toolbar.
-			view.ToolBarSource.AddRange(e.NewValue as IEnumerable<object>); // пользователь меняет на ходу возможности тулбара
+			if (view.ViewModel != null) view.ToolBarSource.AddRange(e.NewValue as IEnumerable<object>); // пользователь меняет на ходу возможности тулбара
 		}
 
 		#endregion
