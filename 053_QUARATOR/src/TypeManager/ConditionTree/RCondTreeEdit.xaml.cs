@@ -99,16 +99,15 @@ namespace QUARATOR.TypeManager.ConditionTree
         private static void OnExternalToolBarSourceChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
         {
             RCondTreeEdit owner = sender as RCondTreeEdit;
-            // If ToolBarSource has not been built yet, this read builds it and already appends
-            // ExternalToolBarSource, which now holds the new value, so the same items are added a
-            // second time.
-            owner.ToolBarSource.AddRange(e.NewValue as IEnumerable<object>);
+            // If ToolBarSource has not been built yet, the first read will append
+            // ExternalToolBarSource, which now holds the new value, so nothing is added here.
+            if (owner.toolBarSource != null) owner.ToolBarSource.AddRange(e.NewValue as IEnumerable<object>);
         }
 
         /// <summary>
         /// Each call returns new item objects bound to the current view model's command; the getter
-        /// above calls it only once, so replacing the view model later leaves these items on the
-        /// old command.
+        /// above calls it only once, and the ViewModel setter moves these items onto the command of
+        /// a view model that replaces it.
         /// </summary>
         private ObservableCollection<object> GetInnerToolBarSource()
         {
@@ -261,6 +260,7 @@ namespace QUARATOR.TypeManager.ConditionTree
             }
             set
             {
+                RConditionTreeViewModel oldViewModel = _viewModel;
                 // Unhooks the old view model first so that a replaced view model can no longer
                 // push SelectedObject or SelectedNode back onto this control.
                 if (_viewModel != null) _viewModel.PropertyChanged -= _viewModel_PropertyChanged;
@@ -269,6 +269,15 @@ namespace QUARATOR.TypeManager.ConditionTree
                 {
                     _viewModel.PropertyChanged += _viewModel_PropertyChanged;
                     _viewModel.SelectedTest = this.SelectedTest;
+                    if (oldViewModel != null && toolBarSource != null)
+                    {
+                        foreach (object item in toolBarSource)
+                        {
+                            RViewModelMenuItem menuItem = item as RViewModelMenuItem;
+                            if (menuItem != null && object.ReferenceEquals(menuItem.ItemCommand, oldViewModel.ConditionNodeCommand))
+                                menuItem.ItemCommand = _viewModel.ConditionNodeCommand;
+                        }
+                    }
                     // This assignment happens after SelectedTest is copied, and its ToolBarSource
                     // read is what builds the toolbar items against the view model just assigned.
                     toolBar.ItemsSource = this.ToolBarSource;
