@@ -1034,10 +1034,11 @@ namespace QUARATOR.Business.Core
                             postingTypicalOberationId = objectLink.Member.ID;
                         }
 
-                        // A link is scheduled for deletion when its restriction is no longer in
-                        // LiberationTypicalRestricts, or when the usage changed from Liberation to
-                        // something else. In the second case, every matching link is removed.
-                        if (this.FindInLiberation(postingTypicalOberationId) == null
+                        // A link is scheduled for deletion when it is active and its restriction is
+                        // no longer in LiberationTypicalRestricts, or when the usage changed from
+                        // Liberation to something else. In the second case, every matching link is removed.
+                        if ((this.FindInLiberation(postingTypicalOberationId) == null
+                                && ((IStateableObject<RTypicalLinkMemberState>)objectLink).ApplicationState == RTypicalLinkMemberState.Active)
                             || (this.m_nUsedForOnLoad == RRestrictUsedFor.Liberation
                                 && this.UsedFor != RRestrictUsedFor.Liberation))
                         {
