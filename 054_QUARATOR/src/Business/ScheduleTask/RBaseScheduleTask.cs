@@ -121,13 +121,13 @@ namespace QUARATOR.Business.ScheduleTask
                 foreach (string strItem in strParameterList)
                 {
                     string[] stringSeparators1 = new string[] { "=" };
-                    // Each item must contain "=", otherwise strTrans has one element and the index
-                    // 1 throws IndexOutOfRangeException; text after a second "=" is dropped.
+                    // Items without "=" are skipped; text after a second "=" is dropped.
                     string[] strTrans = strItem.Split(stringSeparators1, StringSplitOptions.None);
 
                     // NamedValue receives the value first and the name second, the reverse of the
                     // order in the string.
-                    lstCollection.Add(new NamedValue(strTrans[1], strTrans[0]));
+                    if (strTrans.Length > 1)
+                        lstCollection.Add(new NamedValue(strTrans[1], strTrans[0]));
                 }
             }
 
