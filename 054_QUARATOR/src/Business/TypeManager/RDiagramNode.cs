@@ -179,7 +179,11 @@ namespace QUARATOR.Business.TypeManager
         [RSavedProperty("P06ROLE")]
         public NodeRole Role
         {
-            get { return m_Role; }
+            get
+            {
+                CheckLoad();
+                return m_Role;
+            }
             protected set
             {
                 m_Role = value;
