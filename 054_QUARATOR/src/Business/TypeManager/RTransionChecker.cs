@@ -965,6 +965,13 @@ namespace QUARATOR.Business.TypeManager
 						}
 					}
 				}
+				else
+				{
+					foreach (string nm in this._usedColumn)
+					{
+						this.SetProperty(new NamedValue(null, nm));
+					}
+				}
 				if (parameters != null)
 				{
 					foreach (var cl in parameters)
@@ -977,6 +984,13 @@ namespace QUARATOR.Business.TypeManager
 								break;
 							}
 						}
+					}
+				}
+				else
+				{
+					foreach (var vr in this._usedParam)
+					{
+						this.SetProperty(new NamedValue(null, vr.Name));
 					}
 				}
 				long optp;
