@@ -851,7 +851,7 @@ namespace QUARATOR.Business.TypeManager
                         // New children are inserted at their ordinal slot while the list is long
                         // enough. Example: with 3 children, number 2 goes to index 1, and number 5
                         // is appended at the end.
-                        if (this.ChildrenItems.Count >= findMI.OrdinalNumber)
+                        if (findMI.OrdinalNumber > 0 && this.ChildrenItems.Count >= findMI.OrdinalNumber)
                         {
                             this.ChildrenItems.Insert((int)findMI.OrdinalNumber - 1, findMI);
                         }
@@ -863,20 +863,26 @@ namespace QUARATOR.Business.TypeManager
                 }
 
                 // This reorders the children so each one sits at index OrdinalNumber - 1. Children
-                // whose number exceeds the count stay where they are.
+                // whose number exceeds the count stay where they are, and so does a child whose slot
+                // already holds another child of the same number.
                 for (int i = 0; i < this.ChildrenItems.Count; i++)
                 {
                     RTypicalMenuItem mi = this.ChildrenItems[i];
-                    if (mi.OrdinalNumber <= this.ChildrenItems.Count)
+                    if (mi.OrdinalNumber > 0 && mi.OrdinalNumber <= this.ChildrenItems.Count
+                        && (this.ChildrenItems[(int)mi.OrdinalNumber - 1] == mi || this.ChildrenItems[(int)mi.OrdinalNumber - 1].OrdinalNumber != mi.OrdinalNumber))
                     {
                         this.ChildrenItems.Remove(mi);
                         this.ChildrenItems.Insert((int)mi.OrdinalNumber - 1, mi);
 
                         // If moving an item leaves it with a lower number than its left neighbour,
-                        // the pass restarts from index 0. Example: numbers [3, 1, 2]. Moving 3 to
-                        // index 2 gives [1, 2, 3], and the check at index 0 is skipped because i
-                        // is 0.
-                        if (i > 0 && this.ChildrenItems[i].OrdinalNumber < this.ChildrenItems[i - 1].OrdinalNumber)
+                        // the pass restarts from index 0, unless that neighbour has nowhere to move:
+                        // its number exceeds the count, or its slot already holds it or another
+                        // child of the same number.
+                        // Example: numbers [3, 1, 2]. Moving 3 to index 2 gives [1, 2, 3], and the
+                        // check at index 0 is skipped because i is 0.
+                        if (i > 0 && this.ChildrenItems[i].OrdinalNumber < this.ChildrenItems[i - 1].OrdinalNumber
+                            && this.ChildrenItems[i - 1].OrdinalNumber <= this.ChildrenItems.Count
+                            && this.ChildrenItems[(int)this.ChildrenItems[i - 1].OrdinalNumber - 1].OrdinalNumber != this.ChildrenItems[i - 1].OrdinalNumber)
                         {
                             i = -1;
                         }
