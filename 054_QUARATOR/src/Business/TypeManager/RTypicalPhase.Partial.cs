@@ -1540,7 +1540,7 @@ namespace QUARATOR.Business.TypeManager
             }
             // If the tree was emptied and deleted but the record still pointed at it, the
             // reference is reset to 0.
-            if (ct == null && service.ConditionTreeID > 0)
+            if (ct == null && m_ConditionTree != null && service.ConditionTreeID > 0)
             {
                 service.TypicalPhaseID = ID;
                 service.ConditionTreeID = 0;
