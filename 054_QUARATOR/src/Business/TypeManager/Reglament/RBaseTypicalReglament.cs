@@ -107,7 +107,12 @@ namespace QUARATOR.Business.TypeManager.Reglament
         public string Condition
         {
             // Never returns null; an unset condition reads as an empty string.
-            get { return m_Condition ?? string.Empty; }
+            get
+            {
+                CheckLoad();
+
+                return m_Condition ?? string.Empty;
+            }
             set
             {
                 m_Condition = value;
@@ -142,7 +147,7 @@ namespace QUARATOR.Business.TypeManager.Reglament
             // item is ignored; for example, "a|1|b" yields only a=1.
             if (string.IsNullOrEmpty(serializedParameters) == false) 
             { 
-                char delim = (char)0x18;
+                char delim = '¤';
 
                 char[] arrDelim = { delim };
 
