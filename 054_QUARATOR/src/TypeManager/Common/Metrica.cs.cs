@@ -311,10 +311,10 @@ namespace QUARATOR.TypeManager.Common
                 string xml = string.Empty;
                 try
                 {
-                    XmlAttributeOverrides overrides = getAttributes();
                     // Overrides are passed so that the base-class ID, TypeID and Name are written
-                    // as the first elements.
-                    XmlSerializer xmlSerializer = new XmlSerializer(GetType(), overrides);
+                    // as the first elements. A serializer built with overrides is a new assembly,
+                    // so it is built once per type and cached.
+                    XmlSerializer xmlSerializer = s_Serializers.GetOrAdd(GetType(), t => new XmlSerializer(t, getAttributes()));
                     StringWriter stringWriter = new StringWriter(sb, CultureInfo.InvariantCulture); 
                     xmlSerializer.Serialize(stringWriter, this);
                     xml = sb.ToString();
@@ -330,6 +330,8 @@ namespace QUARATOR.TypeManager.Common
                 ;
             }
         }
+
+        static readonly System.Collections.Concurrent.ConcurrentDictionary<Type, XmlSerializer> s_Serializers = new System.Collections.Concurrent.ConcurrentDictionary<Type, XmlSerializer>();
 
         /// <summary>
         /// The elements declared on this class carry Order 4 to 10. These overrides give ID, TypeID

@@ -256,8 +256,9 @@ namespace QUARATOR.TypeManager.Common
                 String result = String.Empty;
                 try
                 {
-                    XmlAttributeOverrides xao = getAttributes();
-                    XmlSerializer serializer = new XmlSerializer(GetType(), xao);
+                    // A serializer built with overrides is a new assembly, so it is built once
+                    // per type and cached.
+                    XmlSerializer serializer = s_Serializers.GetOrAdd(GetType(), t => new XmlSerializer(t, getAttributes()));
                     StringWriter stringWriter = new StringWriter(sb, CultureInfo.InvariantCulture);
                     serializer.Serialize(stringWriter, this);
                     result = sb.ToString();
@@ -269,6 +270,8 @@ namespace QUARATOR.TypeManager.Common
                 return result;
             }
         }
+
+        private static readonly System.Collections.Concurrent.ConcurrentDictionary<Type, XmlSerializer> s_Serializers = new System.Collections.Concurrent.ConcurrentDictionary<Type, XmlSerializer>();
 
         private XmlAttributeOverrides getAttributes()
         {
