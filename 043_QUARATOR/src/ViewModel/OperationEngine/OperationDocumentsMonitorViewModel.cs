@@ -213,7 +213,7 @@ namespace QUARATOR.ViewModel.OperationEngine
 		/// <summary>
 		/// Loops until aborted. The changed set is copied and cleared under its lock, then the
 		/// refresh runs under SyncObject, so new events can queue while rows reload. Any other
-		/// exception is logged and ends refreshing for the rest of this monitor's life.
+		/// exception is logged and the next pass goes on.
 		/// </summary>
 		private void RefresherThread(object param)
 		{
@@ -230,6 +230,8 @@ namespace QUARATOR.ViewModel.OperationEngine
 			{
 				while (bChanged)
 				{
+					try
+					{
 					Thread.Sleep(nMinimalPeriod);
 
 					SEIDs = null;
@@ -251,6 +253,15 @@ namespace QUARATOR.ViewModel.OperationEngine
 						{
 							base.SqlCollection.Refresh(SEIDs);
 						}
+					}
+					}
+					catch (ThreadAbortException)
+					{
+						throw;
+					}
+					catch (Exception x)
+					{
+						RProtocolManager.Current.PutExceptionMessage(x);
 					}
 				}
 			}
