@@ -206,7 +206,7 @@ namespace QUARATOR.Activity.OperationEngine
                 {
                     // Activity parameters are bound as input only and nothing is written back to
                     // them.
-                    foreach (INamedNullableValue activityVal in parameters)
+                    foreach (INamedNullableValue activityVal in parameters.OrderByDescending(p => p.Name.Length))
                     {
                         if (sConvertedSQL.IndexOf(activityVal.Name, StringComparison.InvariantCultureIgnoreCase) != -1)
                         {
