@@ -43,6 +43,13 @@ namespace QUARATOR.Tests.CYDALIX
         }
 
         [Test]
+        public void NumberRequestedAsBoolOrFloatIsConverted()
+        {
+            Assert.AreEqual(true, ROraParamConverter.ToObject(Output(OracleDbType.Decimal, new OracleDecimal(1m), OracleParameterStatus.Success), typeof(bool)));
+            Assert.AreEqual(2.5f, ROraParamConverter.ToObject(Output(OracleDbType.Decimal, new OracleDecimal(2.5m), OracleParameterStatus.Success), typeof(float)));
+        }
+
+        [Test]
         public void GivenValueBecomesNullWhenTheParameterFetchedNull()
         {
             Assert.AreEqual(5m, ROraParamConverter.ToObject(Output(OracleDbType.Decimal, null, OracleParameterStatus.Success), typeof(decimal?), 5m));
