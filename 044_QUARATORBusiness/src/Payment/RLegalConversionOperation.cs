@@ -245,11 +245,9 @@ namespace QUARATOR.Business.Payment
             }
             set
             {
-                // The cached creator gets the new ID, with 0 for null, and the base ID is stored
-                // too, so both stay in step.
-                if (Creator != null)
-                    Creator.ID = value == null ? 0 : value.Value;
+                // Links the user with the given ID; the next Creator read loads it.
                 base.CreatorID = value;
+                m_Creator = null;
                 NotifyPropertyChanged("CreatorID");
             }
         }

@@ -481,10 +481,9 @@ namespace QUARATOR.Business.Payment
             }
             set
             {
-                // This writes the ID onto the cached Department object, not onto
-                // base.DepartmentID. Use the Department setter to change which department is
-                // referenced.
-                Department.ID = value;
+                // Links the department with the given ID; the next Department read loads it.
+                base.DepartmentID = value;
+                objDepartment = null;
                 NotifyPropertyChanged("DepartmentID");
             }
         }
@@ -533,10 +532,9 @@ namespace QUARATOR.Business.Payment
             }
             set
             {
-                // The cached creator's ID is overwritten in place, and the base ID is stored too.
-                if (Creator != null)
-                    Creator.ID = value.HasValue ? value.Value : 0;
+                // Links the user with the given ID; the next Creator read loads it.
                 base.CreatorID = value;
+                objCreator = null;
                 NotifyPropertyChanged("CreatorID");
             }
         }
