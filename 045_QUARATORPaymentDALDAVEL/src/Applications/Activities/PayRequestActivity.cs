@@ -67,7 +67,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.Activities
             {
                 // An explicit source document wins, then the first operation document; otherwise
                 // the result is null.
-                if (SourceDocID.Value != null)
+                if (SourceDocID != null && SourceDocID.Value != null)
                 {
                     return SourceDocID.Value;
                 }
