@@ -86,7 +86,6 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
 
         private void findRemittance()
         {
-            IRSaveProvider provider = REnvironment.Current.SaveProviderPool.GetProvider();
             Debug.Assert(ScriptState != null);
             Debug.Assert(ScriptState.SEID != null);
             RUser user = (RUser)ScriptState.User;
@@ -116,7 +115,8 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
             if (valid_cnr)
             {
                 // The search runs inside a transaction that is always rolled back in finally, so
-                // it never persists changes.
+                // it never persists changes; the provider goes back to the pool when it ends.
+                IRSaveProvider provider = REnvironment.Current.SaveProviderPool.GetProvider();
                 provider.BeginTransaction(ScriptState);
                 try
                 {
@@ -172,13 +172,13 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                     }
 
                     provider.Rollback();
+                    provider.Dispose();
                 }
             }
         }
 
         private void lockRemittance()
         {
-            IRSaveProvider provider = REnvironment.Current.SaveProviderPool.GetProvider();
             try
             {
                 if (CNR == null || CNR == String.Empty)
@@ -208,6 +208,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                 return;
             }
 
+            IRSaveProvider provider = REnvironment.Current.SaveProviderPool.GetProvider();
             try
             {
                 // Save and commit share one try, so any failure, not only RGeneralException, rolls
@@ -225,6 +226,10 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
 
                 ShowErrors(errorCollection);
                 return;
+            }
+            finally
+            {
+                provider.Dispose();
             }
 
 
