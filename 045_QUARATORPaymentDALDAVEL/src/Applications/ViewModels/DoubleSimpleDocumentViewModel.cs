@@ -677,6 +677,10 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                         m_bIsCorrectMiddle = false;
                     }
                 }
+                else
+                {
+                    m_bIsCorrectMiddle = false;
+                }
                 checkMiddleAccountNumber();
 
                 //Изменение кредитного счета первого документа изменяет дебетовый счет второго документа
@@ -743,6 +747,10 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                     {
                         m_bIsCorrectCredit = false;
                     }
+                }
+                else
+                {
+                    m_bIsCorrectCredit = false;
                 }
 
                 checkCreditAccountNumber();
