@@ -329,10 +329,10 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                 getSecondCourseAdapter = new RGetNationalAmountAdapter(objSecondDoc.Date);
 
                 //Проставляем валютам сумм значения по кодам валют из номеров счетов
-                objFirstDoc.PayerFeeSum.Currency = RCurrencyCollection.CurrencyCollection.FirstOrDefault(p => p.ID.ToString() == ((RBaseRemittanceContractor)objFirstDoc.Payer).Acc.Substring(5, 3));
-                objFirstDoc.RecipientFeeSum.Currency = RCurrencyCollection.CurrencyCollection.FirstOrDefault(p => p.ID.ToString() == ((RBaseRemittanceContractor)objFirstDoc.Recipient).Acc.Substring(5, 3));
-                objSecondDoc.PayerFeeSum.Currency = RCurrencyCollection.CurrencyCollection.FirstOrDefault(p => p.ID.ToString() == ((RBaseRemittanceContractor)objSecondDoc.Payer).Acc.Substring(5, 3));
-                objSecondDoc.RecipientFeeSum.Currency = RCurrencyCollection.CurrencyCollection.FirstOrDefault(p => p.ID.ToString() == ((RBaseRemittanceContractor)objSecondDoc.Recipient).Acc.Substring(5, 3));
+                objFirstDoc.PayerFeeSum.Currency = RCurrencyCollection.CurrencyCollection.FirstOrDefault(p => p.ID.ToString().PadLeft(3, '0') == ((RBaseRemittanceContractor)objFirstDoc.Payer).Acc.Substring(5, 3));
+                objFirstDoc.RecipientFeeSum.Currency = RCurrencyCollection.CurrencyCollection.FirstOrDefault(p => p.ID.ToString().PadLeft(3, '0') == ((RBaseRemittanceContractor)objFirstDoc.Recipient).Acc.Substring(5, 3));
+                objSecondDoc.PayerFeeSum.Currency = RCurrencyCollection.CurrencyCollection.FirstOrDefault(p => p.ID.ToString().PadLeft(3, '0') == ((RBaseRemittanceContractor)objSecondDoc.Payer).Acc.Substring(5, 3));
+                objSecondDoc.RecipientFeeSum.Currency = RCurrencyCollection.CurrencyCollection.FirstOrDefault(p => p.ID.ToString().PadLeft(3, '0') == ((RBaseRemittanceContractor)objSecondDoc.Recipient).Acc.Substring(5, 3));
             }
 
             // This lookup runs only for a positive SEID. For a new operation the flags keep their
