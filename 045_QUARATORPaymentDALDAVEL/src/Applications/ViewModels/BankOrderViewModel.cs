@@ -708,8 +708,18 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                 {
                     if (this.ShowErrors(ex.ErrorCollection))
                     {
-                        makeOperationDocument();
-                        m_provider.Commit();
+                        try
+                        {
+                            makeOperationDocument();
+                            m_provider.Commit();
+                        }
+                        catch (Exception innerEx)
+                        {
+                            m_provider.Rollback();
+                            RGeneralException innerRex = innerEx as RGeneralException ?? new RGeneralException(string.Empty, innerEx);
+                            this.ShowErrors(innerRex.ErrorCollection);
+                            return;
+                        }
                         m_bOkPressed = true;
                         CloseCommand.Execute(null);
                     }

@@ -1120,11 +1120,21 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                 // everything is rolled back.
                 if (this.ShowErrors(ex.ErrorCollection))
                 {
-                    // создаем операционный и бух.документы
-                    makeOperationDocument();
+                    try
+                    {
+                        // создаем операционный и бух.документы
+                        makeOperationDocument();
 
-                    // коммитим транзакцию
-                    this.m_provider.Commit();
+                        // коммитим транзакцию
+                        this.m_provider.Commit();
+                    }
+                    catch (Exception innerEx)
+                    {
+                        this.m_provider.Rollback();
+                        RGeneralException innerException = innerEx as RGeneralException ?? new RGeneralException(string.Empty, innerEx);
+                        this.ShowErrors(innerException.ErrorCollection);
+                        return;
+                    }
 
                     this.m_bOkPressed = true;
 
