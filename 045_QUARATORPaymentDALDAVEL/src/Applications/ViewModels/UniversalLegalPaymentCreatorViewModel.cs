@@ -1196,6 +1196,11 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                         }
                         catch (RGeneralException ex)
                         {
+                            if (connection.IsTransactionActive)
+                            {
+                                connection.Rollback();
+                            }
+
                             this.ShowErrors(ex.ErrorCollection);
                             if (this.WorkingMode == WorkingModeTypes.CreateMode)
                             {
