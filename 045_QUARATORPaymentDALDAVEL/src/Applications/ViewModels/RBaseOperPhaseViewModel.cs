@@ -91,7 +91,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
 				// through the CashSymbol setter against the new list.
 				if (cashSymbols != null && CashSymbol != null)
 				{
-					if (cashSymbols.Find(CashSymbol.Code) == null)
+					if (cashSymbols.Find(CashSymbol.Code).Count == 0)
 					{
 						CashSymbol = null;
 					}
