@@ -145,8 +145,8 @@ namespace QUARATOR.Controls.Xaml
 			{
 				// Assigning NTOCCode runs NTOCCodePropertyUpdated only when the value actually
 				// changes, and that callback overwrites sNTOC with the item's StringID, or with an
-				// empty string when the item is null. So a typed code that finds nothing stays in
-				// sNTOC only if NTOCCode was already null.
+				// empty string when the item is null. A typed code that finds nothing is put back
+				// afterwards, so it stays shown and is flagged as bad.
 				sNTOC = value;
 				if (String.IsNullOrEmpty(this.sNTOC))
 				{
@@ -158,6 +158,8 @@ namespace QUARATOR.Controls.Xaml
 					this.NTOCCode = RUserCollectionPull
 						.GetUserCollection(RUserCollectionTypes.StaffCodeInfo)
 						.FindByID(this.sNTOC);
+					if (this.NTOCCode == null)
+						sNTOC = value;
 				}
 				this.RaisePropertyChanged(()=>this.NTOC);
 				this.RaisePropertyChanged(()=>this.NTOCDesc);
