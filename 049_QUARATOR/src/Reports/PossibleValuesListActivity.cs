@@ -48,12 +48,16 @@ namespace QUARATOR.Reports
         }
 
         /// <summary>
-        /// Runs before termination so the grid's result is stored as the activity result.
+        /// Runs before termination so the grid's result is stored as the activity result. Without a
+        /// grid view model (loading failed) the result already set stays.
         /// </summary>
         protected override void BeforeTerminate()
         {
-            RActivityResult res = this.dataGridViewModel.GetResult() as RActivityResult;
-            this.SetResult(res);
+            if (this.dataGridViewModel != null)
+            {
+                RActivityResult res = this.dataGridViewModel.GetResult() as RActivityResult;
+                this.SetResult(res);
+            }
         }
     }
 }
