@@ -152,6 +152,7 @@ namespace QUARATOR.Business.TypeManager
         {
             get
             {
+                CheckLoad();
                 return m_imageName;
 
             }
