@@ -120,15 +120,15 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                 //Загружаем из активности объект документа
                 m_CurrentItem = RBusinessObjectFactory.Current.GetObject(m_Activity.OperationDocumentID, typeof(RCreditPayment)) as RCreditPayment;
                 m_CurrentItem.Load();
+                m_IsCorrectDebit = true;
 
                 // The title shows the stored ID, so it is set only for loaded documents. New
                 // documents get their title at the end of InitNewPaymentDocument.
                 Title = m_CurrentItem.MetadataObject.Name + " (" + m_CurrentItem.ID.ToString() + ")";
             }
 
-            // This runs after the setters, so the debit flag is true here whatever the
-            // debit-account lookup during initialisation computed.
-            m_IsCorrectDebit = true;
+            // The debit flag is set to true only for a loaded document; a new document keeps
+            // the result of the debit-account lookup during initialisation.
 	        // This stays false until a successful save. OnCloseCommand uses it to report a user
 	        // cancel.
 	        m_bOkPressed = false;
