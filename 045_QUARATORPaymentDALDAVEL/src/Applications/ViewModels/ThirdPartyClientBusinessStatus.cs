@@ -70,8 +70,8 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
 
                 if (BusinessStatusAttribute != null)
                 {
-                    // The placeholder text from EmptyBusinessStatus is stored as it stands when
-                    // the user picks it; nothing here maps it back to empty.
+                    // The value is stored as it stands; the form's view model already turns the
+                    // EmptyBusinessStatus placeholder into an empty string before setting it.
                     addinfo[BusinessStatusAttribute.ShortName].Value = value; 
                 }
             }
