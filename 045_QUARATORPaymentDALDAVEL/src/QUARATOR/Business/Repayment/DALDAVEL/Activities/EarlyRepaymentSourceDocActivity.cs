@@ -221,8 +221,8 @@ namespace QUARATOR.Business.Repayment.DALDAVEL.Activities {
         }
         
         /// <summary>
-        /// The default wrapper holds 0, so with no parameter mode 0 passes 0 on instead of the -1
-        /// meant for an absent value.
+        /// The default wrapper holds the declared default 0, so with no parameter mode 0 passes 0
+        /// on; the -1 is passed only for a parameter given without a value.
         /// </summary>
         [QUARATOR.Activity.Core.ActivityParameter(AlternativeName="СпособПересчетаГрафика")]
         public QUARATOR.Core.NumberWrapper RecalScheduleTypeDefault {
