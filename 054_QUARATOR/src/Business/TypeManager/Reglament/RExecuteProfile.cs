@@ -187,6 +187,7 @@ namespace QUARATOR.Business.TypeManager.Reglament
                 SetTypeID(source2.TypeID);
                 ApplicationStateID = source2.ApplicationStateID;
                 ProfileParametersExpressionsString = source2.ProfileParametersExpressionsString;
+                Expressions = null;
                 ReglamentOwnerType = source2.ReglamentOwnerType;
 
                 Condition = source2.Condition;
