@@ -799,8 +799,8 @@ namespace QUARATOR.Business.TypeManager.Reglament
 					result.State = ReglamentTaskGroupState.Ready;
 
 					// Templates of type TYPTREG take both cutoff dates from the service. For other
-					// types, GetStartDate supplies the end date and its return value becomes the
-					// start date.
+					// types, GetStartDate supplies the end date and also the
+					// start date through its out parameter.
 					if ((RObjectStandardTypes)TypeID == RObjectStandardTypes.TYPTREG)
 					{
 						var getDateService = new RTypicalReglamentGetNextGroupDateService(this, cutoffFromDate);
@@ -813,7 +813,7 @@ namespace QUARATOR.Business.TypeManager.Reglament
 						// cutoffFromDate is passed in as the origin and also receives the new
 						// start as an out value, so the input value is overwritten.
 						var startDate = GetStartDate(cutoffFromDate, isNew, out cutoffFromDate, out cutoffToDate);
-						result.CutoffFromDate = startDate;
+						result.CutoffFromDate = cutoffFromDate;
 						result.CutoffToDate = cutoffToDate;
 					}
 
