@@ -615,9 +615,10 @@ namespace QUARATOR.Business.TypeManager.Reglament
                         } 
                         catch(Exception ex)
                         {
-                            // After a rollback, newOperation may still refer to an operation
-                            // created in the rolled-back transaction.
+                            // After a rollback, an operation created in the rolled-back
+                            // transaction is no longer kept.
                             provider.Rollback();
+                            newOperation = null;
                             REnvironment.Current.Protocol.PutExceptionMessage(ex);
                             PutDebugMessage(String.Format("Ошибка при запуске задания '{0}': {1}", (Int64)ID, ex.Message));
                         }
