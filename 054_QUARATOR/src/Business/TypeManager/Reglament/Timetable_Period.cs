@@ -140,7 +140,7 @@ namespace QUARATOR.Business.TypeManager.Reglament
             dateToOnDayTemp = dateToOnDayTemp.AddMinutes(Math.Max(0, nDateToSecond - dateToOnDayTemp.Minute));
             dateTemp = dateTemp.AddHours(Math.Max(0, nDateFromHour - dateTemp.Hour));
             dateTemp = dateTemp.AddMinutes(Math.Max(0, nDateFromSecond - dateTemp.Minute));
-            if (dateResult < dateTemp)
+            if (dateResult < dateTemp && dateResult > dateToOnDayTemp.AddDays(-1))
             {
                 dateResult = dateTemp;
             }
