@@ -128,6 +128,12 @@ namespace QUARATOR.Business.TypeManager.Reglament
 			{
 				cutoffToDate = cutoffToDate.AddDays(1);
 				bBound = true;
+				// A time after midnight may still be inside the window that began the previous day.
+				if (dateResult <= cutoffToDate.AddDays(-1))
+				{
+					cutoffFromDate = cutoffFromDate.AddDays(-1);
+					cutoffToDate = cutoffToDate.AddDays(-1);
+				}
 			}
 
 			if (dateResult < cutoffFromDate)
