@@ -90,10 +90,15 @@ namespace QUARATOR.Business.TypeManager.Reglament
             DateTime dBeginYear = new DateTime(currentDate.Year, 1, 1);
             DateTime dTestDateTime = Add(dBeginYear, RelationalPeriodType, RelationalPeriodCount - 1);
 
+            // Before the first period start, the nearest date lies in the first period.
+            if (dTestDateTime > currentDate)
+            {
+                currentDate = dTestDateTime;
+            }
+
             PeriodType ptPeriod = PeriodType;
             // The loop walks forward period by period until one contains currentDate. It does not
-            // end if the offset start already lies after currentDate, or if Add does not advance
-            // the date.
+            // end if Add does not advance the date.
             while (bNotFond)
             {
                 DateTime dEndTestDateTime = Add(dTestDateTime, ptPeriod);
