@@ -147,8 +147,8 @@ namespace QUARATOR.Business.TypeManager.Reglament
 					break;
 				case PeriodType.Week:
 					// The week starts on Monday. For a Sunday, DayOfWeek is 0, so the date moves
-					// forward one day to the next Monday instead of back.
-					dateResult = date.AddDays(-1*((int)date.DayOfWeek-1));
+					// back six days to the preceding Monday.
+					dateResult = date.AddDays(-1*(((int)date.DayOfWeek+6)%7));
 					dateResult = dateResult.Trunc();
 					break;
 				case PeriodType.Dekad:
