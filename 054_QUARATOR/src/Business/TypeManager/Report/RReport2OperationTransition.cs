@@ -58,6 +58,7 @@ namespace QUARATOR.Business.TypeManager.Report
                 // The cached operation is dropped first; otherwise the RunBySystemName setter
                 // below would rewrite Target from the old operation.
                 _targedOperation = null;
+                _targetOperationSystemName = null;
                 if (value != null)
                 {
                     SetTargedOperationId(value.Value);
