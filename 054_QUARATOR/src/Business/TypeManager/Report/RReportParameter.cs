@@ -1701,9 +1701,9 @@ namespace QUARATOR.Business.TypeManager.Report
                 // With late loading and a self-dependency, the parameter's own current values are
                 // passed as an extra named value. Existing values are reused without refetching
                 // unless all possible values were requested, otherwise an empty value collection
-                // of the same type is passed. This branch dereferences the context as an
-                // CydaLixParameter before the null check below.
-                if (this.LateLoadPossibleValues && this.DependsOnParametersCollection.HasSelfDependency)
+                // of the same type is passed. This branch runs only when the context is a
+                // CydaLixParameter.
+                if (data != null && this.LateLoadPossibleValues && this.DependsOnParametersCollection.HasSelfDependency)
                 {
                     RValueCollection v = null;
                     if (!data.LoadAllPossibleValues && data.Values.Count > 0)
@@ -1832,7 +1832,7 @@ namespace QUARATOR.Business.TypeManager.Report
                          !this.IsCacheable) || (cache.State == RAsyncCollectionState.None))
                     {
                         dontLoad = !dontRefetch && ((LateLoadPossibleValues ||
-                            (OnlyOneValue && (data.Values.Count == 0)))) && (!data.LoadAllPossibleValues);
+                            (OnlyOneValue && (data.Values.Count == 0)))) && (data == null || !data.LoadAllPossibleValues);
                     }
                     else
                     {
