@@ -381,7 +381,7 @@ namespace QUARATOR.Business.TypeManager.Report
             paramsXaml.AppendLine("<TabItem.HeaderTemplate>");
             paramsXaml.AppendLine("<DataTemplate>");
             paramsXaml.AppendLine("<StackPanel>  <StackPanel Orientation=\"Horizontal\"  >  ");
-            paramsXaml.AppendLine("<CheckBox  IsChecked=\"{Binding RelativeSource={RelativeSource FindAncestor, AncestorType={x:Type TabItem}},Path=DataContext." + paramName + ".Parameter.IsEnabled,Mode=TwoWay}\"  /><TextBlock Text=\"" + paramCaption + "\"  Margin=\"3\" />  </StackPanel  >");
+            paramsXaml.AppendLine("<CheckBox  IsChecked=\"{Binding RelativeSource={RelativeSource FindAncestor, AncestorType={x:Type TabItem}},Path=DataContext." + paramName + ".Parameter.IsEnabled,Mode=TwoWay}\"  /><TextBlock Text=\"" + XMLHelper.XmlEscape(paramCaption) + "\"  Margin=\"3\" />  </StackPanel  >");
             if (groupSignName != null)
             {
               paramsXaml.AppendLine("<StackPanel Orientation=\"Horizontal\" >");
@@ -1233,8 +1233,8 @@ namespace QUARATOR.Business.TypeManager.Report
         if (needColor)
         {
           content.AppendLine("<velletix:RColorConverter x:Key=\"ColorConverter\"/>");
-          // NumberToBoolConverter is declared when there is color or an editable bool column,
-          // since check box cells refer to it.
+          // NumberToBoolConverter is declared when there is color or a bool column drawn through
+          // a cell template, since check box cells refer to it.
           content.AppendLine("<velletix:NumberToBoolConverter x:Key=\"NumberToBoolConverter\"  TrueNumber=\"1\" />");
         }
         else if (hesBoolEditable)
@@ -1251,7 +1251,7 @@ namespace QUARATOR.Business.TypeManager.Report
           // with that same key.
           foreach (string colName in possValuesColumnNamesList)
           {
-            content.AppendLine("<ObjectDataProvider x:Key=\"convert" + colName + "\"");
+            content.AppendLine("<ObjectDataProvider x:Key=\"convert" + colName.ToUpper() + "\"");
             content.AppendLine("ObjectType=\"{x:Type velletix:ReportColumnPossblleValuesConverter}\"");
             content.AppendLine("MethodName=\"Convert\">");
             content.AppendLine("<ObjectDataProvider.MethodParameters>");
@@ -1302,6 +1302,10 @@ namespace QUARATOR.Business.TypeManager.Report
             {
               hasBoolEditable = true;
             }
+          }
+          if (instruction.RefObject.ColumnType == CydaLixType.Bool && (!string.IsNullOrWhiteSpace(instruction.ToolTip) || instruction.RotateHeader))
+          {
+            hasBoolEditable = true;
           }
           if (instruction.RefObject.IsColor) //Если колонка задает цвет колонок таблицы
           {
@@ -1469,7 +1473,7 @@ namespace QUARATOR.Business.TypeManager.Report
           string toolTip = string.Empty;
           if (!string.IsNullOrWhiteSpace(instruction.ToolTip))
           {
-            toolTip = string.Format("ToolTip=\"{0}\"", instruction.ToolTip);
+            toolTip = string.Format("ToolTip=\"{0}\"", XMLHelper.XmlEscape(instruction.ToolTip));
           }
           if (!instruction.IsEditable && String.IsNullOrEmpty(color) && String.IsNullOrWhiteSpace(instruction.ToolTip) && !instruction.RotateHeader)
             
@@ -1538,10 +1542,9 @@ namespace QUARATOR.Business.TypeManager.Report
             //добавление колонок датагрида (<DataGridTemplateColumn.CellTemplate>)
             if (instruction.IsEditable)
             {
-              // The bool flag passed here is the grid-wide hasBoolean, so in a grid with any
-              // editable bool column, every editable column's display template becomes a check
-              // box.
-              GetCellTepmlate(color, columns, column.Name.ToUpper(), format, column.Report.ShortName, colAlignment, instruction.ShowPossValues, column.IsImage, hasBoolean);
+              // The bool flag passed here is true only for a bool column, so only its display
+              // template becomes a check box.
+              GetCellTepmlate(color, columns, column.Name.ToUpper(), format, column.Report.ShortName, colAlignment, instruction.ShowPossValues, column.IsImage, column.ColumnType == CydaLixType.Bool);
               columns.Append("<DataGridTemplateColumn.CellEditingTemplate><DataTemplate>");
               if (instruction.ShowPossValues)
               {
@@ -1875,8 +1878,8 @@ namespace QUARATOR.Business.TypeManager.Report
             val = newstyleRe.Replace(val, @" Style=""{StaticResource ParamComboBoxStyle}""");            
             break;
           case "RListBox":
-            // RListBox is given ParamComboBoxStyle here, not ParamListBoxStyle.
-            val = newstyleRe.Replace(val, @"Style=""{StaticResource ParamComboBoxStyle}""");
+            // RListBox is given ParamListBoxStyle here.
+            val = newstyleRe.Replace(val, @"Style=""{StaticResource ParamListBoxStyle}""");
             break;
           case "RMaskedTextBox":
             val = newstyleRe.Replace(val, @"Style=""{StaticResource ParamMaskedStyle}""");            
