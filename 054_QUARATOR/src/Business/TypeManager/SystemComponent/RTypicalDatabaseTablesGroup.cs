@@ -83,9 +83,10 @@ namespace QUARATOR.Business.TypeManager.SystemComponent
                     string name = Convert.ToString(reader["TABLE_NAME"]);
                     string description = Convert.ToString(reader["COMMENTS"]);
                     string isTemporary = Convert.ToString(reader["TEMPORARY"]);
-                    // This lookup covers only the direct children, which are the letter groups, so
-                    // an existing table may not be found and may be added a second time.
-                    ITypicalSystemComponent item = this.SubComponents.FindByName(name);
+                    // The letter group is found by its letter and the table is looked up within it.
+                    string groupName = name.Substring(0, 1).ToUpper();
+                    RTypicalDatabaseTableNameGroup nameGroup = this.SubComponents.FindByName(groupName) as RTypicalDatabaseTableNameGroup;
+                    ITypicalSystemComponent item = nameGroup == null ? null : nameGroup.SubComponents.FindByName(name);
                     if (item == null)
                     {
                         RTypicalDatabaseTableComponent nc = new RTypicalDatabaseTableComponent();
@@ -95,7 +96,13 @@ namespace QUARATOR.Business.TypeManager.SystemComponent
                         nc.IsStandard = true;
                         // A table is temporary only when the TEMPORARY column is exactly "Y".
                         nc.IsTemporary = isTemporary == "Y";
-                        subComponents.Add(nc);
+                        if (nameGroup == null)
+                        {
+                            nameGroup = new RTypicalDatabaseTableNameGroup(groupName);
+                            nameGroup.ID = subComponents.Count + 1;
+                            subComponents.Add(nameGroup);
+                        }
+                        nameGroup.SubComponents.Add(nc);
                     }
                 }
             }
