@@ -413,6 +413,7 @@ namespace QUARATOR.Business.TypeManager.SystemComponent
                         {
                             // Subscribes so that a reset of the source list drops the cached links
                             // and an added child gets a new candidate link.
+                            incc.CollectionChanged -= NotifyCollectionChanged_CollectionChanged;
                             incc.CollectionChanged += NotifyCollectionChanged_CollectionChanged;
                         }                        
                         foreach (ITypicalSystemComponent childComponent in component.SubComponents)
