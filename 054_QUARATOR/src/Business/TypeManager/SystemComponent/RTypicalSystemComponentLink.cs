@@ -94,7 +94,7 @@ namespace QUARATOR.Business.TypeManager.SystemComponent
                 bRes = OwnedObject.Deleted;
 
             if (!bRes)
-                bRes = LinkedComponent.Deleted;
+                bRes = LinkedComponent != null && LinkedComponent.Deleted;
             
             return bRes;
         }
