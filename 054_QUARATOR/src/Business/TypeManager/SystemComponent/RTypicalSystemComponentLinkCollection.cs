@@ -72,6 +72,7 @@ namespace QUARATOR.Business.TypeManager.SystemComponent
             // Any change to the collection drops the cached groups; they are rebuilt on the next
             // request.
             m_Groups = null;
+            ResetLinkedCount();
         }
 
         private void ResetLinkedCount()
@@ -148,7 +149,7 @@ namespace QUARATOR.Business.TypeManager.SystemComponent
             if (!m_LinkedCount.HasValue)
             {
                 // Links marked deleted stay in the collection but are not counted; the result is
-                // cached until a link's Deleted flag changes.
+                // cached until a link's Deleted flag or the collection changes.
                 m_LinkedCount = 0;
                 using (IEnumerator<ITypicalSystemComponentLink> iLink = GetEnumerator())
                 {
