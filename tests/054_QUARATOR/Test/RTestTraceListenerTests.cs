@@ -38,12 +38,12 @@ namespace QUARATOR.Tests.TypeManagerTest
             CollectionAssert.AreEqual(new[] { "first", "second" }, messages);
             StringAssert.StartsWith("first", listener.Trace);
             StringAssert.EndsWith("second", listener.Trace);
-            Assert.AreEqual("firstsecond", File.ReadAllText(file));
+            Assert.AreEqual("first" + System.Environment.NewLine + "second", File.ReadAllText(file));
 
             // Clearing empties the collected text only; the log file keeps it.
             listener.Clear();
             Assert.IsNull(listener.Trace);
-            Assert.AreEqual("firstsecond", File.ReadAllText(file));
+            Assert.AreEqual("first" + System.Environment.NewLine + "second", File.ReadAllText(file));
             File.Delete(file);
         }
     }

@@ -82,6 +82,11 @@ namespace QUARATOR.Business.TypeManager.Test
             _builder.AppendLine(message);
 
             write(message);
+
+            if (!string.IsNullOrWhiteSpace(LogFileName))
+            {
+                File.AppendAllText(LogFileName, System.Environment.NewLine);
+            }
         }
 
         private void NotifyPropertyChanged(string propertyName)
