@@ -13,7 +13,7 @@ namespace QUARATOR.TypeManager.Common
             AvaiableFunctionDescription.Add(RBaseFunction.GetFunction("-", true));
         }
         /// <summary>
-        /// Splits at the first top-level '+' or '-' that has a non-empty left side. The regex in
+        /// Splits at the last top-level '+' or '-' that has a non-empty left side. The regex in
         /// RegexList is not used here.
         /// </summary>
         public override bool Parse(string condition)
@@ -23,6 +23,7 @@ namespace QUARATOR.TypeManager.Common
             bool ret = false;
             Collection.Builder.CydaLixQuery.CommType isComment = 0;
             int i = 0;
+            int split = -1;
             for (int indx = 0; indx < condition.Length; indx++)
             {
                 char chr = condition[indx];
@@ -50,20 +51,23 @@ namespace QUARATOR.TypeManager.Common
                     {
                         string str1 = condition.Substring(0, indx).Trim();
                         string str2 = condition.Substring(indx + 1).Trim();
-                        if (!string.IsNullOrWhiteSpace(str1))
+                        if (!string.IsNullOrWhiteSpace(str1) && str1[str1.Length - 1] != '+' && str1[str1.Length - 1] != '-')
                         {
-                            // An operator with nothing after it ends the parse as a failure, and
+                            // An operator with nothing after it ends the scan, and
                             // later operators are not tried.
                             if (string.IsNullOrWhiteSpace(str2))
                                 break;
-                            StrFunction = chr.ToString();
-                            StringArguments.Add(str1);
-                            StringArguments.Add(str2);
-                            ret = true;
-                            break;
+                            split = indx;
                         }
                     }
                 }
+            }
+            if (split >= 0)
+            {
+                StrFunction = condition[split].ToString();
+                StringArguments.Add(condition.Substring(0, split).Trim());
+                StringArguments.Add(condition.Substring(split + 1).Trim());
+                ret = true;
             }
             return ret;
         }
