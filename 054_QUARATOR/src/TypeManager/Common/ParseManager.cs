@@ -56,14 +56,14 @@ namespace QUARATOR.TypeManager.Common
             return result;
         }
         /// <summary>
-        /// Unlike the overload above, this one requires a non-null parent and assumes the result is
-        /// non-null.
+        /// Unlike the overload above, this one requires a non-null parent.
         /// </summary>
         public static RVariable Parse(string condition, ObservableCollection<TextConditionError> errorList,RFunction parent)
         {
             int place = 0;
             RVariable result = Parse(place, condition, parent.AvailableVariables, errorList);
-            result.ParentFunction = parent;
+            if (result != null)
+                result.ParentFunction = parent;
             return result;
         }
 
