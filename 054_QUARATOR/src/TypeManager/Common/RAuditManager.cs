@@ -63,7 +63,7 @@ namespace QUARATOR.TypeManager.Common
         {
             get {
                 // The value -1 marks "not yet asked"; the server result is cached until the field
-                // is reset, so later place changes reuse the first answer.
+                // is reset, which happens whenever the audit place is set again.
                 if (m_IsAuditEnable == -1) {
                     RIsPlaceAuditableAdapter adapter = new RIsPlaceAuditableAdapter(m_AuditPlaceID, m_AuditPlaceTypeID);
                     adapter.Execute();
@@ -120,6 +120,7 @@ namespace QUARATOR.TypeManager.Common
         /// <param name="reportID">ID отчета</param>
         private void InitAuditPlaceByViewModel(decimal reportID)
         {
+            this.m_IsAuditEnable = -1;
             // A positive report ID makes the report the audit place; zero or a negative value
             // falls back to the current typical phase of the operation.
             if (reportID > 0)
@@ -354,7 +355,7 @@ namespace QUARATOR.TypeManager.Common
                                     // empty type with ID 7 gives "0:7^", so every row still leaves
                                     // a trace.
                                     outClobValue.Append((typ == DBNull.Value ? "0" : typ.ToString()) +
-                                        ":" + (val == DBNull.Value ? "0" : ((long)val).ToString()) + "^");
+                                        ":" + (val == DBNull.Value ? "0" : ((long)decimal.Parse(val.ToString())).ToString()) + "^");
                                 } else {
                                     decimal id = decimal.Parse(val.ToString());
                                     decimal typeID = decimal.Parse(typ.ToString());        
