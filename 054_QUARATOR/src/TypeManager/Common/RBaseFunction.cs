@@ -155,6 +155,7 @@ namespace QUARATOR.TypeManager.Common
                     }
                 }
             }
+            funList = null;
             IsChanded = false;
         }
     }
