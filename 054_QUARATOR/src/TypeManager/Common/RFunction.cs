@@ -415,9 +415,9 @@ namespace QUARATOR.TypeManager.Common
                     if (fun != null)
                     {
                         RFunction func = CreateFunction(fun);
-                        // The created function is inserted without ignoreCan, so it is checked a
-                        // second time.
-                        InsertArg(func, place);
+                        // The created function is inserted with the same ignoreCan, so a skipped
+                        // check stays skipped.
+                        InsertArg(func, place, ignoreCan);
                
                     }
                     else
