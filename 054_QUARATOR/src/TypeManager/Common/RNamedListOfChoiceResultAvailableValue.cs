@@ -223,7 +223,7 @@ namespace QUARATOR.TypeManager.Common
             bool result = false;
             try
             {
-                result = obj != null && this.Code == (obj as RNamedListOfChoiceResultAvailableValue).Code;
+                result = obj is RNamedListOfChoiceResultAvailableValue && this.Code == (obj as RNamedListOfChoiceResultAvailableValue).Code;
             }
             catch (RDBNotFoundException)
             { }
