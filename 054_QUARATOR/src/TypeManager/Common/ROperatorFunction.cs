@@ -466,6 +466,12 @@ namespace QUARATOR.TypeManager.Common
                                     
 
                                 }
+                                else if (c != null && c.VariableDescription.Domain == RDomainPull.NumberDomain
+                                    && RDomainPull.NumberDomain.AllChildren.Contains(FirstArg.Domain))
+                                {
+                                    SecondArg = variable;
+                                    result = true;
+                                }
                             }
                 }
 			}
