@@ -92,15 +92,17 @@ namespace QUARATOR.TypeManager.Common
                                              as decimal?;
                                          if (!d1.HasValue)
                                              throw new Exception(string.Format("У объекта {0} cвойство {1}={2} не получилось привести к числу. Параметр {3}", filtredObject.GetType().Name, rel.FieldName, value, param.Name));
+                                         bool anyEqual = false;
                                          foreach (object orValue in sqlParam.Values)
                                          {
                                              decimal? d2 = Convert.ChangeType(orValue, typeof(decimal)) 
                                                  as decimal?;
                                              if(!d2.HasValue)
                                                  throw new Exception(string.Format("Значение параметра {0}={1} не получилось привести к числу ", param.Name, orValue));
-                                             // Every value of the parameter must satisfy the
-                                             // condition, because continue only moves on to the
-                                             // next value. For example, with condition "<" and
+                                             // For "<" and ">", every value of the parameter must
+                                             // satisfy the condition, because continue only moves on
+                                             // to the next value; for "=", one equal value is
+                                             // enough. For example, with condition "<" and
                                              // values 5 and 10, a field of 7 passes 5? no, so it
                                              // is rejected. A field of 3 passes both and is kept.
                                              switch (condition)
@@ -117,12 +119,14 @@ namespace QUARATOR.TypeManager.Common
                                                      return false;
                                                  case "=":
                                                      if ((d1 == d2) == true)
-                                                         continue;
-                                                     return false;
+                                                         anyEqual = true;
+                                                     continue;
                                                  default:
                                                      throw new Exception(string.Format("Условие {0}  не корректно для параметра типа число. Параметр {1} ", condition, param.Name)); ;
                                              }
                                          }
+                                         if (condition == "=" && !anyEqual)
+                                             return false;
                                          break;
                                      case RPrimitiveTypes.DateTime:
                                          DateTime? date1 = Convert.ChangeType(value, typeof(DateTime)) as DateTime?;
