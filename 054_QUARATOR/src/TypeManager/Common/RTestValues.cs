@@ -31,7 +31,7 @@ namespace QUARATOR.TypeManager.Common
             s.AppendLine(string.Format("<RTest   >"));
             foreach (RVariable v in this)
             {
-                s.AppendLine(String.Format("<{0} Value=\"{1}\" />", v.Name, v.Value));
+                s.AppendLine(String.Format("<{0} Value=\"{1}\" />", v.Name, System.Security.SecurityElement.Escape(Convert.ToString(v.Value))));
             }
             s.AppendLine("</RTest>");
             return s.ToString();
