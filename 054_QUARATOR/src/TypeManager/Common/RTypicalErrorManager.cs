@@ -166,15 +166,15 @@ namespace QUARATOR.TypeManager.Common
             // A blank pattern gives an empty string, without looking at the parameters.
             if (!string.IsNullOrWhiteSpace(pattern))
             {
-                string buffer = pattern;
+                string buffer = pattern.Replace("{", "{{").Replace("}", "}}");
 
                 int count = 0;
                 int index = buffer.IndexOf('^');
                 while (index > -1)
                 {
                     // Placeholders replace the markers one at a time from the left, so they are
-                    // numbered in order of appearance. Braces already in the pattern are passed to
-                    // string.Format as they are.
+                    // numbered in order of appearance. Braces already in the pattern were doubled
+                    // above, so string.Format keeps them as literal text.
                     buffer = buffer.Substring(0, index) + 
                              "{" + count.ToString() + "}" +
                              (index >= buffer.Length ? "" : buffer.Substring(index + 1));
