@@ -317,6 +317,8 @@ namespace QUARATOR.TypeManager.Common
             if (idNode != null) this.ID = System.Convert.ToDecimal(idNode.InnerText);
             idNode = node.SelectSingleNode("TypeID");
             if (idNode != null) this.TypeID = System.Convert.ToInt64(idNode.InnerText);
+            idNode = node.SelectSingleNode("IdMetaType");
+            if (idNode != null) this.IdMetaType = System.Convert.ToDecimal(idNode.InnerText, CultureInfo.InvariantCulture);
             idNode = node.SelectSingleNode("Name");
 
             if (idNode != null) this.Name = idNode.InnerText;
