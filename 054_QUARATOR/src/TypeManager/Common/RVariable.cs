@@ -698,8 +698,9 @@ namespace QUARATOR.TypeManager.Common
                 {
                     case LanguagesOfScript.PLSQL:
                         {
-                            // The same format string is passed to to_Date as the mask.
-                            val = string.Format("to_Date('{0}','{1}')", dat, frt);
+                            // The same format is passed to to_Date as the mask, with Oracle's HH24 and mi
+                            // for the hour and the minutes.
+                            val = string.Format("to_Date('{0}','{1}')", dat, frt.Replace("HH", "HH24").Replace("mm", "mi"));
                             break;
                         }
                     case LanguagesOfScript.CSharpScript:
@@ -726,6 +727,12 @@ namespace QUARATOR.TypeManager.Common
             {
                 case LanguagesOfScript.CSharpScript:
                 case LanguagesOfScript.JScript:
+                    {
+                        val = string.Format("\"{0}\"", val.Replace("\\", "\\\\").Replace("\"", "\\\""));
+                        break;
+                    }
+                // The universal form is stored as a condition's text and ParseManager reads the
+                // text between the quotes back as it is, so nothing is escaped here.
                 case LanguagesOfScript.Universal:
                     {
                         val = string.Format("\"{0}\"", val);
