@@ -605,8 +605,7 @@ namespace QUARATOR.TypeManager.ConditionTree
         /// <summary>
         /// Rewrites Order to equal each node's index, so Order and position stay in step after
         /// every insert or move. MoveUp and MoveDown pass Order values to Move as indexes, and the
-        /// sorted view reads Order, so both depend on this. Removal does not call it, so Order
-        /// values can have gaps until the next insert or move.
+        /// sorted view reads Order, so both depend on this. Removal calls it as well.
         /// </summary>
         private void ReorderNоdes()
         {
@@ -651,6 +650,7 @@ namespace QUARATOR.TypeManager.ConditionTree
             RBaseConditionTreeNode node = this[index];
             node.ParentNode = null;
             base.RemoveItem(index);
+            ReorderNоdes();
         }
     }
     #endregion
