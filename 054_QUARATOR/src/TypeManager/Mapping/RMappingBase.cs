@@ -157,10 +157,10 @@ namespace QUARATOR.TypeManager.Mapping
 
         protected override void OnDeletedChanged()
         {
-            // Every item is flagged deleted so the item saves that follow also remove them.
+            // Every item follows the mapping's deleted flag so the item saves that follow also remove them.
             foreach (var item in MappingItems)
             {
-                item.Deleted = true;
+                item.Deleted = Deleted;
             }
         }
         #region save
