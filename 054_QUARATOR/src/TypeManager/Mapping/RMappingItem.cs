@@ -146,9 +146,9 @@ namespace QUARATOR.TypeManager.Mapping
         protected override void VirtSave(IRSaveProvider pConnection)
         {
             SaveRMappingItemAdapter adap = new SaveRMappingItemAdapter(this);
-            // The returned ID is not copied back to the item, so a new item keeps its ID until it
-            // is reloaded.
+            // The returned ID is copied back to the item, so a new item gets its database ID.
             adap.Execute(pConnection);
+            ID = adap.ID;
         }
 
         protected override void VirtLoad(IDataRecord row)
