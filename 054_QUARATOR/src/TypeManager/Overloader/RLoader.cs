@@ -161,6 +161,7 @@ namespace QUARATOR.TypeManager.Overloader
                     // current object.
                     string savePointName = "savePoint1";
                     BeginTransOrCreateSavePoint(commitOnEveryObject, scriptState, prov, savePointName);
+                    bool transOpen = true;
                     try
                     {
                         itemsCount++;
@@ -182,6 +183,7 @@ namespace QUARATOR.TypeManager.Overloader
                             if (commitOnEveryObject)
                             {
                                 prov.Commit();
+                                transOpen = false;
                             }
                             IDraftOperationDocument doc = ServiceLocator.Instance.Resolve<IDraftOperationDocument>();
                             // Cast to decimal; this throws when SavedObjectId is null.
@@ -195,11 +197,13 @@ namespace QUARATOR.TypeManager.Overloader
                                 if (commitOnEveryObject)
                                 {
                                     prov.BeginTransaction(scriptState);
+                                    transOpen = true;
                                 }
                                 operObj.Save(prov);
                                 if (commitOnEveryObject)
                                 {
                                     prov.Commit();
+                                    transOpen = false;
                                 }
                             }
                             // Blocked and user-disabled items count as skipped. ObjectDontNeedSave
@@ -229,7 +233,10 @@ namespace QUARATOR.TypeManager.Overloader
                         errorCount++;
                         oInfo.Result = LoadResult.LoadError;
                         oInfo.SendProtocolMessage(RProtocolMessageTypes.Error, ex.ToString());
-                        RollBackTransatOrSavePoint(commitOnEveryObject, prov, savePointName);
+                        if (transOpen)
+                        {
+                            RollBackTransatOrSavePoint(commitOnEveryObject, prov, savePointName);
+                        }
 
                     }
                 }
