@@ -790,7 +790,7 @@ namespace QUARATOR.TypeManager.Overloader
             List<ROverloaderTreeNode> nodes = FindNodeContainsItem(item, RootTreeNode.ChildCollection);
             foreach(ROverloaderTreeNode node in nodes)
             {
-                listItem.AddRange(AllItemsInChaildNodes(node));
+                listItem.AddRange(AllItemsInChaildNodes(node).Where(i => i != null));
             }
             foreach(ROverloaderItem itemDis in listItem.Distinct())
             {
