@@ -170,12 +170,12 @@ namespace QUARATOR.TypeManager
         }
 
 
-        public static cutPhase GetByID(decimal ID)
+        public static CutObject GetByID(decimal ID)
         {
             if (isObjectChanded)
                 Reload();
 
-            foreach (cutPhase ItemOperation in ObjectList)
+            foreach (CutObject ItemOperation in ObjectList)
             {
                 if (ItemOperation.ID == ID)
                     return ItemOperation;
@@ -183,12 +183,12 @@ namespace QUARATOR.TypeManager
             return null;
         }
 
-        public static cutPhase GetByName(String Name)
+        public static CutObject GetByName(String Name)
         {
             if (isObjectChanded)
                 Reload();
 
-            foreach (cutPhase ItemOperation in ObjectList)
+            foreach (CutObject ItemOperation in ObjectList)
             {
                 if (ItemOperation.Name == Name)
                     return ItemOperation;
