@@ -578,9 +578,9 @@ namespace QUARATOR.TypeManager
 			bool same = false;
 			foreach (var item in BaseList)
 				{
-				// Only loaded reports take part in the "e" name check, whatever this object's own
-				// type is.
-				if (item.ObjectType == LoadedObjectsType.Report
+				// Only loaded objects of the same type as this one take part in the "e" name
+				// check.
+				if (item.ObjectType == ObjectType
 					&& item.Equals(this) == false
 					&& item.ObjectName == ObjectName)
 					{
