@@ -172,7 +172,7 @@ namespace QUARATOR.TypeManager
                                     if (Ignore)
                                     {
                                         my.ChildObject = null;
-                                        my.SetChaildIdent(InitialID);
+                                        my.SetChaildIdent(InitialShortName);
                                     }
                                     else
                                     {
@@ -191,9 +191,9 @@ namespace QUARATOR.TypeManager
                         if (itransition is RReport2ReportTransition)
                         {
                             var t = itransition as RReport2ReportTransition;
-                            // TargetReport is dereferenced without a null check, so a transition
-                            // whose name does not match must already have a target report set.
-                            if (t.TargetReportName == InitialShortName || t.TargetReport.Equals(Report))
+                            // A transition is matched by the file's short name or by the target
+                            // report object already set.
+                            if (t.TargetReportName == InitialShortName || (t.TargetReport != null && t.TargetReport.Equals(Report)))
                             {
                                 // When the report is ignored, the transition is detached and given
                                 // back the file's short name.
@@ -866,14 +866,9 @@ namespace QUARATOR.TypeManager
                             var t = itransition as RReport2OperationTransition;
                             if (t.TargetOperationID == this.InitialID)
                             {
-                                // Blocks the calling thread in 100 ms steps until the transition
-                                // has resolved its operation; if Operation never becomes non-null
-                                // this loop never ends.
-                                while (t.Operation == null)
-                                {
-                                    System.Threading.Thread.Sleep(100);
-                                }
-                                if (t.Operation.Equals(TypicalOperation))
+                                // A transition whose operation is not resolved yet is matched by
+                                // its target operation ID alone.
+                                if (t.Operation == null || t.Operation.Equals(TypicalOperation))
                                 {
                                     if (Ignore)
                                     {
