@@ -381,6 +381,7 @@ namespace QUARATOR.TypeManager
             if (e.ObjectType == RObjectStandardTypes.TypicalOperation)
             {
                 isOperationsChanded = true;
+                _free_constantNames = null;
             }
         }
     }
