@@ -54,7 +54,7 @@ namespace QUARATOR.TypeManager
                 List<string> list = new List<string>();
                 // Distinct runs before OrderBy, so each author appears once, sorted by its string
                 // form.
-                list.AddRange(objectList.Select((p => p.Author)).Distinct().OrderBy(c => c.ToString()).Select(c => c.ToString()));
+                list.AddRange(objectList.Select((p => p.Author)).Where(a => a != null).Distinct().OrderBy(c => c.ToString()).Select(c => c.ToString()));
                 return list;
             }
         }
