@@ -84,9 +84,8 @@ namespace QUARATOR.TypeManager
 
             if(ReportParameter != null)
             {
-                // IsVisible is taken directly from the metadata Hidden flag, not from its
-                // negation.
-                IsVisible = ReportParameter .ParameterMetaData.Hidden;
+                // IsVisible is the negation of the metadata Hidden flag.
+                IsVisible = !ReportParameter .ParameterMetaData.Hidden;
             }
             
             Name = Parametr.Name;
