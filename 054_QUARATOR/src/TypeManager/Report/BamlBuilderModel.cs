@@ -54,8 +54,8 @@ namespace QUARATOR.TypeManager.Report
             {
                 if (parameter == null || string.IsNullOrWhiteSpace(parameter.Name)) continue;
 
-                // Spaces are stripped before matching. Each stored base name is tested with this
-                // one as a case-insensitive pattern, and a hit skips the parameter, so only the
+                // Spaces are stripped before matching. Each stored base name is compared with this
+                // one, ignoring case, and a hit skips the parameter, so only the
                 // first parameter of a pair gets an instruction.
                 Match pairParamMatch = XamlBuilder.PairParameterRegex.Match(parameter.Name.Replace(" ", ""));
                 if (pairParamMatch.Success)
@@ -64,7 +64,7 @@ namespace QUARATOR.TypeManager.Report
                     var exist = false;
                     foreach (var param in existPairParam)
                     {
-                        if (Regex.IsMatch(param, val, RegexOptions.IgnoreCase))
+                        if (string.Equals(param, val, StringComparison.OrdinalIgnoreCase))
                         {
                             exist = true;
                             break;
