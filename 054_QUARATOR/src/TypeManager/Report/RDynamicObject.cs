@@ -48,9 +48,9 @@ namespace QUARATOR.TypeManager.Report {
         public override Boolean TrySetMember(SetMemberBinder binder, object val) {
             int i = 0;
             foreach (INamedValue inv in _properties) {
-                // Names match exactly and case-sensitively, and with duplicate names only the
-                // first field is set.
-                if (inv.Name == binder.Name) {
+                // Raw or listed names match exactly and case-sensitively, and with duplicate names
+                // only the first field is set.
+                if (inv.Name == binder.Name || inv.Name.GetValidName() == binder.Name) {
                     try {
                         // The position i picks the type, so the types list must follow the same
                         // order as the fields.
@@ -91,14 +91,14 @@ namespace QUARATOR.TypeManager.Report {
         }
         private Boolean ContatnsName(String name) {
             foreach (INamedValue inv in _properties)
-                if (inv.Name == name)
+                if (inv.Name == name || inv.Name.GetValidName() == name)
                     return true;
             return false;
         }
 
         private Object getValue(String name) {
             foreach (INamedValue inv in _properties)
-                if (inv.Name == name)
+                if (inv.Name == name || inv.Name.GetValidName() == name)
                     return inv.Value;
             return null;
         }
