@@ -116,6 +116,7 @@ namespace QUARATOR.TypeManager.Report
             _savedTypeID = tupeId;
             _savedID = savedID;
             _userId = REnvironment.Current.User.ID;
+            _settingCollection.CollectionChanged += SettingCollection_CollectionChanged;
         }
 
         public RUserSettingBase(string unicName, decimal tupeId)
@@ -125,6 +126,7 @@ namespace QUARATOR.TypeManager.Report
             _savedTypeID = tupeId;
             _savedID = -1;
             _userId = REnvironment.Current.User.ID;
+            _settingCollection.CollectionChanged += SettingCollection_CollectionChanged;
             // This overload falls back to the workstation ID when no user is logged in (ID 0), so
             // settings are stored per workstation instead.
             if (_userId == 0)
@@ -153,10 +155,10 @@ namespace QUARATOR.TypeManager.Report
             _needToSave = true;
             string tName = null;
             tName = name;
-            // An existing entry with the same name is replaced. For the unnamed recent list this
-            // means the newest unnamed entry is removed before the new one is added.
+            // An existing entry with the same name is replaced. Unnamed recent entries are kept
+            // and trimmed by the count below.
             RUserSettingItem P = FindSetting(tName);
-            if (P!=null)
+            if (P!=null && !string.IsNullOrEmpty(tName))
                 SettingCollection.Remove(P);
            
             if (namedValue != null)
@@ -170,8 +172,8 @@ namespace QUARATOR.TypeManager.Report
                         break;
                     }
                 }
-                // When all values are null or empty nothing is added, but the entry with that name
-                // has already been removed above.
+                // When all values are null or empty nothing is added, but a named entry with that
+                // name has already been removed above.
                 if (!tHasInsertValue)
                     return;
                 RUserSettingItem tSetting = new RUserSettingItem() { Name = tName, Default = setAsDefault, RunWithOutFilter = setRunWithOutFilter };
@@ -312,9 +314,9 @@ namespace QUARATOR.TypeManager.Report
                             else
                             {
                                 TypeConverter tConvertor = TypeDescriptor.GetConverter(tType);
-                                // Other types are converted with the invariant culture, while
-                                // saving uses the value's own ToString().
-                                tRealValue = tConvertor.ConvertFromString(null, CultureInfo.InvariantCulture, tValue);
+                                // Other types are converted with the current culture, matching
+                                // the value's own ToString() used when saving.
+                                tRealValue = tConvertor.ConvertFromString(null, CultureInfo.CurrentCulture, tValue);
                             }
                         }
                         tSetting.Add(new NamedValue(tRealValue, tValueName));
