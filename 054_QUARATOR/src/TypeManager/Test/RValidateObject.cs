@@ -148,7 +148,18 @@ namespace QUARATOR.TypeManager.Test
             {
                 provider.BeginTransaction(scriptState);
             }
-            result.Save(provider);
+            try
+            {
+                result.Save(provider);
+            }
+            catch
+            {
+                if (!inTransaction)
+                {
+                    provider.Rollback();
+                }
+                throw;
+            }
             if (!inTransaction)
             {
                 provider.Commit();
