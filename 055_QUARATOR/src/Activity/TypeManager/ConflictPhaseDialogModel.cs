@@ -53,11 +53,11 @@ namespace QUARATOR.Activity.TypeManager
         }
 
         /// <summary>
-        /// Phase IDs are checked with ROperationList, the same list used for operations.
+        /// Phase IDs are checked with RPhaseList.
         /// </summary>
         private void testId()
         {
-            if (SetIDManual && QUARATOR.TypeManager.ROperationList.ExistId(id))
+            if (SetIDManual && QUARATOR.TypeManager.RPhaseList.ExistId(id))
             {
                 AddError("ID", "Этап с таким ID  существует");
             }
