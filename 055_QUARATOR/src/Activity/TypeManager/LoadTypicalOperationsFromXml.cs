@@ -378,7 +378,7 @@ namespace QUARATOR.Activity.TypeManager
 			int cnt = 0;
 			var cmd = new Common.RBaseCommand(@"Select count(*) from N01 where   n01stat not in (3,-2,4)   and n01optp =:OPTP");
 				cmd.Parameters.Add("OPTP", optp);
-				IRSaveProvider pConnection = Common.REnvironment.Current.SaveProviderPool.GetProvider();
+				using (IRSaveProvider pConnection = Common.REnvironment.Current.SaveProviderPool.GetProvider())
 				using (var d = pConnection.ExecuteReader(cmd.SQL, cmd.Parameters))
 				{
 					while (d.Read())
