@@ -110,8 +110,8 @@ namespace QUARATOR.Activity.TypeManager
             }
 
             {
-                // Both calls share one root document, so nodes from the first call are still
-                // present during the second.
+                // Both calls share one root document; each call clears the nodes left by the
+                // previous one.
                 string error = newLoad(oldPrList, rootDocument, root, false);
                 error += newLoad(newPrList, rootDocument, root, true);
 
@@ -133,6 +133,7 @@ namespace QUARATOR.Activity.TypeManager
         /// </summary>
         static private XmlNodeList madeXml(List<string> oldPrList, XmlDocument document, XmlNode root, string path)
         {
+            root.RemoveAll();
             foreach (string fileName in oldPrList)
             {
                 XmlDocument doc = new XmlDocument();
@@ -175,8 +176,8 @@ namespace QUARATOR.Activity.TypeManager
                 }
             }
             {
-                // The query runs over the whole shared document, so nodes added by an earlier call
-                // are returned again.
+                // The query runs over the whole shared document, which holds only the nodes added
+                // by this call.
                 XmlNodeList phaseXMLList = document.DocumentElement.SelectNodes("//TypicalPhase");
                 return phaseXMLList;
             }
