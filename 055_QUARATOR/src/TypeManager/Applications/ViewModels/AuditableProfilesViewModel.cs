@@ -293,8 +293,8 @@ namespace QUARATOR.TypeManager.Applications.ViewModels
         }
         /// <summary>
         /// The profile is marked Deleted and kept in DeletedAuditProfiles so the save can remove it
-        /// from storage. If profiles remain, the last one becomes current; otherwise the old,
-        /// removed profile stays selected.
+        /// from storage. If profiles remain, the last one becomes current; otherwise nothing is
+        /// selected.
         /// </summary>
         private void removeAuditProfile()
         {
@@ -304,6 +304,8 @@ namespace QUARATOR.TypeManager.Applications.ViewModels
             CurrentAuditProfilesCollection.Remove(CurrentAuditProfile);
             if (CurrentAuditProfilesCollection.Count > 0)
                 CurrentAuditProfile = CurrentAuditProfilesCollection[CurrentAuditProfilesCollection.Count - 1];
+            else
+                CurrentAuditProfile = null;
         }
         /// <summary>
         /// Zero means no type has been picked yet.
