@@ -563,8 +563,12 @@ namespace QUARATOR.TypeManager.Applications.ViewModels
         /// </summary>
         private void deleteElement()
         {
-            // The parent lookup assumes the selected item is not the root.
+            // The root has no parent in the tree, so it is not deleted.
             RHierarchicalStructureItem parentMenuItem = CurrentMenu.Items[0].GetItem(CurrentMenuItem.ParentID);
+            if (parentMenuItem == null)
+            {
+                return;
+            }
 
             int i = parentMenuItem.Items.IndexOf(CurrentMenuItem);
             // A removed item leaves the tree, so it is flagged and kept in DeleteCollection for
@@ -626,7 +630,6 @@ namespace QUARATOR.TypeManager.Applications.ViewModels
             if (result == MessageBoxResult.Yes)
             {
                 SaveMenuElem();
-                m_IsSomeMenuItemtWasDeleted = false;
 
             }
 
@@ -664,6 +667,7 @@ namespace QUARATOR.TypeManager.Applications.ViewModels
                 // switches to update mode.
                 CurrentMenu.New = false;
                 m_DecWorkMode = 1;
+                m_IsSomeMenuItemtWasDeleted = false;
 
                 OnOkCommand();
 
