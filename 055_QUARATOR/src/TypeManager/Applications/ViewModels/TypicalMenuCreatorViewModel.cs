@@ -85,6 +85,11 @@ namespace QUARATOR.TypeManager.Applications.ViewModels
         /// Был ли удален какой-либо из элементов 
         /// </summary>
         private bool m_IsSomeMenuItemtWasDeleted;
+
+        /// <summary>
+        /// Было ли успешно выполнено последнее сохранение меню
+        /// </summary>
+        private bool m_IsMenuSaved;
         #endregion
 
         #region Конструктор
@@ -866,13 +871,14 @@ namespace QUARATOR.TypeManager.Applications.ViewModels
                         RActionedMenuItem nextMI = CurrentMenuItem;
                         try
                         {
-                            // Errors from AddNewElement are swallowed; CurrentMenuItem is then
-                            // left as it was or as null, and the lines after it assume a new item
-                            // was added.
+                            // Errors from AddNewElement are shown and the add is abandoned.
                             CurrentMenuItem = CurrentMenu.AddNewElement(CurrentMenuItem) as RActionedMenuItem;
                         }
                         catch (Exception e)
                         {
+                            m_IsAddCommandExecuted = false;
+                            ShowErrors((new RGeneralException(e.ToString())).ErrorCollection);
+                            return;
                         }
                         (CurrentMenuItem.Item as RTypicalMenuItem).MenuType = 1;
                         // The new element is first moved one level out, then moved up one step at
@@ -1163,6 +1169,7 @@ namespace QUARATOR.TypeManager.Applications.ViewModels
                 // After any successful save the view switches to update mode, so later saves
                 // update this menu instead of creating another.
                 m_DecWorkMode = 1;
+                m_IsMenuSaved = true;
             }
             catch (RGeneralException e)
             {
@@ -1195,8 +1202,12 @@ namespace QUARATOR.TypeManager.Applications.ViewModels
             // Clearing this flag makes a later cancel keep the item; only the first return after
             // an add counts as an add.
             m_IsAddCommandExecuted = false;
-            // Throws if no item is selected. A hotkey clash is only reported here; the item is
-            // kept.
+            // Nothing is checked when no item is selected. A hotkey clash is only reported here;
+            // the item is kept.
+            if (CurrentMenuItem == null)
+            {
+                return;
+            }
             RTypicalMenuItem mi = CurrentMenuItem.Item as RTypicalMenuItem;
             RTypicalMenuItem existMi = checkMenuElementsForDoubleHotKey(mi, CurrentMenu.Menu.Items);
             if (existMi != null)
@@ -1238,9 +1249,14 @@ namespace QUARATOR.TypeManager.Applications.ViewModels
                 if (messageBoxResult == MessageBoxResult.Yes)
                 {
                     // Before saving on exit, duplicate hotkeys among new or changed items are
-                    // checked; on a clash an error is shown and the form still closes without
-                    // saving.
+                    // checked; on a clash or a failed save an error is shown and the form stays
+                    // open.
+                    m_IsMenuSaved = false;
                     if (checkMenuElementsForDoubleHotKey()) SaveMenuElem();
+                    if (!m_IsMenuSaved)
+                    {
+                        return;
+                    }
                 }
             }
             base.OnCloseCommand();
