@@ -95,8 +95,8 @@ namespace QUARATOR.TypeManager.Applications.ViewModels
                 TypeObject = ((IObjectReference)this.Report).MetadataObject;
                 objectContextMenuItems = this.Report.ReportContextMenues;
             }
-            // If the state lookup failed, objectContextMenuItems is still null here and the loop
-            // throws after the activity has been terminated.
+            // If the state lookup failed, Terminate has already left the constructor by throwing on
+            // the starting thread, so objectContextMenuItems is set here.
             foreach (RObjectContextMenu item in objectContextMenuItems)
             {
                 RActionedObjectMenu newOne = new RActionedObjectMenu(item, MenuCommand, ChangeStandardOfObjectMenuItemCommand);
@@ -578,9 +578,12 @@ namespace QUARATOR.TypeManager.Applications.ViewModels
                         break;
                     }
                 }
+                if (removeMenuItemTran == null)
+                {
+                    return;
+                }
                 m_CurrentMenuItem.Transition = null;
-                // Assumes the menu holds a record for this transition; if none matches,
-                // removeMenuItemTran is null here.
+                // A record for this transition was found in the current menu above.
                 if (!removeMenuItemTran.New)
                 {
                     m_MenuTransitionItemsForDeleting.Add(removeMenuItemTran);
@@ -833,8 +836,9 @@ namespace QUARATOR.TypeManager.Applications.ViewModels
         }
 
         /// <summary>
-        /// Menus are saved before their binding lists, and the New flags are cleared so a later
-        /// save updates the rows instead of inserting them again; detached menus are deleted last.
+        /// Menus are saved before their binding lists; the saved objects clear their New flags on
+        /// commit, so a later save updates the rows instead of inserting them again; detached menus
+        /// are deleted last.
         /// </summary>
         private void saveMenuList(IRSaveProvider provider)
         {
@@ -847,11 +851,6 @@ namespace QUARATOR.TypeManager.Applications.ViewModels
             foreach (RObjectContextMenu menu in sct)
             {
                 menu.ListObjectContextMenuItems.Save(provider);
-                menu.New = false;
-                foreach (RObjectContextMenuItem item in menu.ListObjectContextMenuItems)
-                {
-                    item.New = false;
-                }
             }
             foreach (RObjectContextMenu menu in m_MenuesForDeleting)
             {
@@ -959,8 +958,8 @@ namespace QUARATOR.TypeManager.Applications.ViewModels
         protected override void OnEvent(IEvent e)
         {
             // An update of a type 1108 menu reloads the lists and reselects the menu that was
-            // current by its ID; this expects CurrentMenu to be set. The work is queued once for
-            // each object in the event.
+            // current by its ID, or leaves none selected when none was current. The work is queued
+            // once for each object in the event.
             if(e.ObjectTypeID == 1108m && e.EventType == REventType.Update)
             {
                 foreach (IEventObject item in e.Objects)
@@ -969,7 +968,7 @@ namespace QUARATOR.TypeManager.Applications.ViewModels
                         DispatcherPriority.Normal,
                         (Action)(() =>
                         {
-                            decimal menuID = CurrentMenu.ObjectContextMenu.MainMenu.ID;
+                            decimal? menuID = CurrentMenu != null ? CurrentMenu.ObjectContextMenu.MainMenu.ID : (decimal?)null;
                             loadTypicalMenuesList();//Чтобы этот добавлялся в список доступных меню, надо перезагрузить этот список
                             formListOfTransitions();
                             formListOfTypicalMenu();
@@ -991,7 +990,7 @@ namespace QUARATOR.TypeManager.Applications.ViewModels
                             DispatcherPriority.Normal,
                             (Action)(() =>
                             {
-                                decimal menuID = CurrentMenu.ObjectContextMenu.MainMenu.ID;
+                                decimal? menuID = CurrentMenu != null ? CurrentMenu.ObjectContextMenu.MainMenu.ID : (decimal?)null;
                                 IObjectContextMenues mt = (State != null ? State.StateContextMenues : Report.ReportContextMenues);
                                 ObjectContextMenuItems.Clear();
                                 foreach (RObjectContextMenu menu in mt)
