@@ -254,8 +254,8 @@ namespace QUARATOR.TypeManager
         }
 
         /// <summary>
-        /// Only the null parameter case does anything, and it walks the filtered view, so items
-        /// hidden by ShowNeedReload are not marked.
+        /// The null parameter case walks the filtered view, so items hidden by ShowNeedReload are
+        /// not marked; otherwise the given object and its children are marked.
         /// </summary>
         private void IgnoreForAll(object x)
 		{
@@ -270,7 +270,9 @@ namespace QUARATOR.TypeManager
 						value.Ignore = true;
 					}
 				}
+				return;
 			}
+			SetIgnoreForAll(loadedObject, 0);
 		}
 		
 
