@@ -49,6 +49,10 @@ namespace QUARATOR.TypeManager.DALDAVEL.Applications.Activities
             T81_ListActivity a = (T81_ListActivity)base.Activity;
             if (a.bSelectObject.Value.Value)
             {
+                if (base.SelectedItems == null || base.SelectedItems.Count == 0)
+                {
+                    return;
+                }
                 // Only the first selected row is used.
                 CYDALIXDataRowWrapper sQLDataRowWrapper = (CYDALIXDataRowWrapper)base.SelectedItems[0];
                 // This stays "-1" when CNMK is DBNull and CSTK is empty.
