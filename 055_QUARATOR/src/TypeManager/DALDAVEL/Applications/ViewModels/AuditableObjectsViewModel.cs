@@ -183,6 +183,10 @@ namespace QUARATOR.TypeManager.DALDAVEL.Applications.ViewModels
                     CurrentAuditProfile = (RAuditProfile)CurrentAuditProfilesCollection[0];
                     OldAuditProfile = null;
                 }
+                else
+                {
+                    CurrentAuditProfile = null;
+                }
                 CurrentAuditProfilesCollection.Insert(0, new RAuditProfile() { New = true, Name = "<Не выбран>" });
 
                 ObjectName = string.Empty;
@@ -514,7 +518,7 @@ namespace QUARATOR.TypeManager.DALDAVEL.Applications.ViewModels
                 // Assigning the property to itself only raises PropertyChanged, so the bound views
                 // refresh.
                 ObjectsCollection = ObjectsCollection;
-                if (!IsFilterEnabled)
+                if (!IsFilterEnabled && m_EthalonObjectCollection != null)
                 {
                     filterObjectCollectionWithoutReload();
                 }
@@ -543,7 +547,7 @@ namespace QUARATOR.TypeManager.DALDAVEL.Applications.ViewModels
         /// <summary>
         /// Turns a user mask into a case-insensitive regex. '*' splits the mask into fragments, and
         /// word or whitespace characters are allowed between them. For example, "ab*cd" becomes
-        /// roughly "((ab)+(\w|\s)*(cd)+)+". The match is not anchored, so "xab cd" also matches.
+        /// roughly "((ab)(\w|\s)*(cd))". The match is not anchored, so "xab cd" also matches.
         /// </summary>
         private bool checkTextOnContainsWithRegexp(string text, string regexp)
         {
@@ -555,11 +559,11 @@ namespace QUARATOR.TypeManager.DALDAVEL.Applications.ViewModels
 
                 // A literal '+' in the mask is turned into a character class, so it matches the
                 // plus sign itself instead of acting as a quantifier. Other regex metacharacters
-                // are passed through unescaped.
-                listRe[i] = listRe[i].Replace("+", "([" + "+" + "])" + "+");
-                listRe[i] = "(" + listRe[i] + ")+";
+                // are escaped, so they match literally.
+                listRe[i] = Regex.Escape(listRe[i]).Replace(@"\+", "([" + "+" + "])" + "+");
+                listRe[i] = "(" + listRe[i] + ")";
             }
-            string pattern = "(" + string.Join("(" + @"\w" + "|" + @"\s" + ")*", listRe) + ")+";
+            string pattern = "(" + string.Join("(" + @"\w" + "|" + @"\s" + ")*", listRe) + ")";
             return Regex.IsMatch(text.ToLower(), pattern);
            
         }
@@ -577,8 +581,8 @@ namespace QUARATOR.TypeManager.DALDAVEL.Applications.ViewModels
             finalCollection = null;
 
             // With None every record passes. With Yes only audited records pass. Any other flag
-            // value passes nothing here.
-            IEnumerable<RAuditableObjectWithFlag> etAuditFlag = from cur in m_EthalonObjectCollection where ((AudFFlag == AuditableChooseFlags.Yes || AudFFlag == AuditableChooseFlags.None) && cur.IsAuditable == (AudFFlag == AuditableChooseFlags.Yes ? true : false)) || AudFFlag == AuditableChooseFlags.None select cur;
+            // value passes only records that are not audited.
+            IEnumerable<RAuditableObjectWithFlag> etAuditFlag = from cur in m_EthalonObjectCollection where AudFFlag == AuditableChooseFlags.None || cur.IsAuditable == (AudFFlag == AuditableChooseFlags.Yes ? true : false) select cur;
 
             if (etAuditFlag != null && etAuditFlag.Count() > 0)
             {
@@ -707,6 +711,7 @@ namespace QUARATOR.TypeManager.DALDAVEL.Applications.ViewModels
                     catch (System.Exception ex)
                     {
                         provider.Rollback();
+                        ShowErrors(new RGeneralException("Ошибка сохранения объектов аудита", ex).ErrorCollection);
                     }
 
                 }
