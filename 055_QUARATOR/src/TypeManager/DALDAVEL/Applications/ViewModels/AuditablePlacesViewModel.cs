@@ -312,8 +312,8 @@ namespace QUARATOR.TypeManager.DALDAVEL.Applications.ViewModels
 		/// <summary>
 		/// The pattern is lower-cased and split on '*'. Each piece must match as written, and the
 		/// pieces must appear in order with only word characters or whitespace between them.
-		/// Example: "ab*cd" matches "xab ecd". Other regex characters in the pattern are not
-		/// escaped, and the match is not anchored.
+		/// Example: "ab*cd" matches "xab ecd". Other regex characters in the pattern are
+		/// matched literally, and the match is not anchored.
 		/// </summary>
 		private bool checkTextOnContainsWithRegexp(string text, string regexp)
 		{
@@ -322,7 +322,7 @@ namespace QUARATOR.TypeManager.DALDAVEL.Applications.ViewModels
 			{
 				// A '+' is wrapped so it matches one or more literal plus signs instead of acting
 				// as a quantifier.
-				strs[i] = strs[i].Replace("+", "([+])+");
+				strs[i] = Regex.Escape(strs[i]).Replace("\\+", "([+])+");
 				strs[i] = "(" + strs[i] + ")+";
 			}
 			string res = "(" + String.Join("(\\w|\\s)*", strs) + ")+";
@@ -406,9 +406,15 @@ namespace QUARATOR.TypeManager.DALDAVEL.Applications.ViewModels
 				this.IsSaveEnabled = false;
 				this.filterObjectCollection();
 			}
+			catch (RGeneralException exc)
+			{
+				provider.Rollback();
+				ShowErrors(exc.ErrorCollection);
+			}
 			catch (Exception)
 			{
 				provider.Rollback();
+				throw;
 			}
 		}
 
