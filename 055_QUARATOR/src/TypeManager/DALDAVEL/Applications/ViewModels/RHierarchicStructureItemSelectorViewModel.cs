@@ -29,7 +29,7 @@ namespace QUARATOR.TypeManager.DALDAVEL.Applications.ViewModels
 
                 // Свойства активности
                 SearchWordValue.Value = WordSearch;
-                // Mode 1 allows one selected item at most (see CanAddItem); any other value allows
+                // Mode 2 allows one selected item at most (see CanAddItem); any other value allows
                 // several.
                 m_SelectionMode = act.SelectionMode.Value ?? 1; // 1. Множественный выбор | 2. Единичный выбор
                 m_hierarchicalStructureTypeID = act.HierarchicalStructureTypeID.Value ?? 0;
@@ -129,8 +129,8 @@ namespace QUARATOR.TypeManager.DALDAVEL.Applications.ViewModels
         {
             get
             {
-                // In mode 1 adding is allowed only while the collection is empty.
-                return (m_SelectionMode != 1 || SelectedItemsCollection.Count < 1);
+                // In mode 2 adding is allowed only while the collection is empty.
+                return (m_SelectionMode != 2 || SelectedItemsCollection.Count < 1);
             }
         }
 
