@@ -2791,14 +2791,14 @@ namespace QUARATOR.TypeManager.DALDAVEL.Applications.ViewModels
                         }
                         CurrentActionedList.SaveMenuAsCopy();
                         IsSaveAsCopyMode = false;
-                        m_EthalonResultsCollection = CurrentActionedListSetOfCheckedResultsCollection;
+                        m_EthalonResultsCollection = CopyCheckedResults();
                     }
                         
                     else if (IsNewMode)
                     {
                         CurrentActionedList.Menu.New = true;
                         CurrentActionedList.SaveMenu();
-                        m_EthalonResultsCollection = CurrentActionedListSetOfCheckedResultsCollection;
+                        m_EthalonResultsCollection = CopyCheckedResults();
                     }
                     else
                     {
@@ -2825,7 +2825,7 @@ namespace QUARATOR.TypeManager.DALDAVEL.Applications.ViewModels
                         }
 
                         m_provider.Commit();
-                        m_EthalonResultsCollection = CurrentActionedListSetOfCheckedResultsCollection;
+                        m_EthalonResultsCollection = CopyCheckedResults();
                         IsTestAvailable = true;
                     }
                     catch (Exception ex)
@@ -2997,6 +2997,16 @@ namespace QUARATOR.TypeManager.DALDAVEL.Applications.ViewModels
 
         private void NamedTreeChanged()
         {
+        }
+
+        private RNamedListOfChoiceResultAvailableValuesCollection CopyCheckedResults()
+        {
+            RNamedListOfChoiceResultAvailableValuesCollection copy = new RNamedListOfChoiceResultAvailableValuesCollection();
+            foreach (RNamedListOfChoiceResultAvailableValue curValue in CurrentActionedListSetOfCheckedResultsCollection)
+            {
+                copy.Add(curValue);
+            }
+            return copy;
         }
         #endregion
     }
