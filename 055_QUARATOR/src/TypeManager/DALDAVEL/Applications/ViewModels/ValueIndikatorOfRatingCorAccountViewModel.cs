@@ -295,15 +295,19 @@ namespace QUARATOR.TypeManager.DALDAVEL.Applications.ViewModels
                             }
                         if (mainattr.MaxValue != null)
                             if (Decimal.TryParse(mainattr.MaxValue, out max) && NewValue > max)
+                            {
                                 it.NewValue = max.ToString();
+                                NewValue = max;
+                            }
 
                         // Extra decimals are cut without rounding: with scale 2, 3.14159 gives
                         // fraction "0.14159", its first 4 chars "0.14", so the result is 3.14.
                         decimal iPart = decimal.Truncate(NewValue);
                         decimal dPart = decimal.Subtract(NewValue, iPart);
-                        if (dPart.ToString().Length > 0 && dPart.ToString().Length - 2 > scale)
+                        int lead = dPart < 0 ? 3 : 2;
+                        if (dPart.ToString().Length > 0 && dPart.ToString().Length - lead > scale)
                         {
-                            string dPartString = dPart.ToString().Substring(0, 2 + scale);
+                            string dPartString = dPart.ToString().Substring(0, lead + scale);
                             it.NewValue = (iPart + decimal.Parse(dPartString)).ToString();
                         }
                     }
