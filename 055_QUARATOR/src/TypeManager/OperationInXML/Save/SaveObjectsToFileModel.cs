@@ -220,7 +220,7 @@ namespace QUARATOR.TypeManager.OperationInXML.Save
             
             if (!_forTest)
             {
-                // Closing the dialog without a choice clears _ok, but Export below still runs.
+                // Closing the dialog without a choice clears _ok, so the data is not written.
                 if (SaveFileDialog.ShowDialog() == true)
                 {
                     FileName = SaveFileDialog.FileName;
@@ -273,7 +273,8 @@ namespace QUARATOR.TypeManager.OperationInXML.Save
             // Order matters: the file name must be chosen before the data is written, and the
             // activity closes afterwards whatever happened.
             FormFile_Name();
-            Export();
+            if (_ok)
+                Export();
             Activity.Terminate();
         }
         /// <summary>
