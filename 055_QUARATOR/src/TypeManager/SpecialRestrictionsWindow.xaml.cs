@@ -146,13 +146,18 @@ namespace QUARATOR.TypeManager
                         }
                     }
                 }
+                StartItem_bottom.Clear();
+                foreach (var i in TabsItem_bottom)
+                {
+                    StartItem_bottom.Add(i);
+                }
             }
             else
             {
                 Bottom_Grid.ItemsSource = TabsItem_bottom;
                 Bottom_Grid.Items.Refresh();
-                // Snapshot of the bottom list at opening, so Cancel can restore it; it is filled
-                // only when no reload from the database happens.
+                // Snapshot of the bottom list at opening, so Cancel can restore it; it is also
+                // filled after a reload from the database.
                 StartItem_bottom.Clear();
                 foreach (var i in TabsItem_bottom)
                 {
