@@ -436,7 +436,7 @@ namespace QUARATOR.ViewModel.TypeManager
         private IList<Int32> GetCheckedCategories()
         {
             var res = new List<Int32>();
-            foreach (CategoryViewModel cat in m_Categories)
+            foreach (CategoryViewModel cat in m_Categories ?? new List<CategoryViewModel>())
             {
                 res.AddRange(cat.GetCheckedCategories());
             }
