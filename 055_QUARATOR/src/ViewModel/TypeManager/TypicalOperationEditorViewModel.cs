@@ -513,16 +513,17 @@ namespace QUARATOR.ViewModel.TypeManager
                     ITypicalPhaseInOperation current = param as ITypicalPhaseInOperation;
                     int indexOfCurrentPhase = list.IndexOf(current);
                     int indexOfNewPhase = -1;
-                    foreach (ITypicalPhaseInOperation z in TypicalOperation.TypicalPhasesInOperation)
+                    for (int i = indexOfCurrentPhase - 1; i >= 0; i--)
                     {
-                        if (z == current) break;
-                        if (z.Deleted == false)
-                            indexOfNewPhase++;
+                        if (TypicalOperation.TypicalPhasesInOperation[i].Deleted == false)
+                        {
+                            indexOfNewPhase = i;
+                            break;
+                        }
                     }
-                    // The target index is the count of non-deleted phases before the current one,
-                    // minus one, used as an index into the full list. Example: with [A,
-                    // B(deleted), C] and C current, A gives 0 and B is skipped, so C moves to
-                    // index 0, ahead of A.
+                    // The target index is the index of the previous non-deleted phase in the full
+                    // list. Example: with [A, B(deleted), C] and C current, B is skipped and A
+                    // gives 0, so C moves to index 0, ahead of A.
                     list.Move(indexOfCurrentPhase, indexOfNewPhase);
 
                     // After any reorder, IdInOperation values are renumbered to match the new
