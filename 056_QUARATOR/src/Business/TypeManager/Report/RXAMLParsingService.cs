@@ -80,7 +80,8 @@ namespace QUARATOR.Business.TypeManager.Report
 
             RXAMLParsingResult parsedObjResult = null;
             var pobjects = GetParsedObjects();
-            pobjects.TryGetValue(key, out parsedObjResult);
+            lock (SyncObject)
+                pobjects.TryGetValue(key, out parsedObjResult);
             if (parsedObjResult != null)
             {
                 var ct = parsedObjResult.ControlTemplate;
@@ -93,7 +94,8 @@ namespace QUARATOR.Business.TypeManager.Report
                 }
                 catch (System.Exception)
                 {
-                    pobjects.Remove(key);
+                    lock (SyncObject)
+                        pobjects.Remove(key);
                     throw;
                 }
                 result = content as FrameworkElement;
@@ -126,8 +128,9 @@ namespace QUARATOR.Business.TypeManager.Report
                 var parsed = new RXAMLParsingResult();
                 parsed.ControlTemplate = controlTemplate;
                 var content = controlTemplate.LoadContent();
-                // Add throws if another caller stored the same key in the meantime.
-                pobjects.Add(key, parsed);
+                // A template that another caller stored under the same key in the meantime is replaced.
+                lock (SyncObject)
+                    pobjects[key] = parsed;
 
                 result = content as FrameworkElement;
             }
