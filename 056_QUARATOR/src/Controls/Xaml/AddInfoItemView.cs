@@ -43,6 +43,8 @@ namespace QUARATOR.Controls.Xaml
             if (e.NewValue != null)
             {
                 view.ItemViewModel = new AddInfoItemViewModel(e.NewValue as QUARATOR.AddInfo.RAddInfo);
+                if (view.ContextMenu != null && view.ContextMenu.ItemContainerStyleSelector is Selectors.RContextMenuStyleSelector)
+                    view.ContextMenu.ItemsSource = view.ItemViewModel.GetInnerContextMenuSource();
             }
         }
 
@@ -103,7 +105,7 @@ namespace QUARATOR.Controls.Xaml
             if (this.ContextMenu == null && this.AddInfo != null)
             {
                 // The menu is built once, on the first right-click, and kept; a later change of
-                // AddInfo does not rebuild it.
+                // AddInfo refreshes its items.
                 this.ContextMenu = new System.Windows.Controls.ContextMenu();
 
                 this.ContextMenu.ItemContainerStyleSelector = new Selectors.RContextMenuStyleSelector();
