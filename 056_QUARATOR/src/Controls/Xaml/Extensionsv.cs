@@ -37,10 +37,11 @@ namespace QUARATOR.Controls.Xaml
             else
             {
                 colDescr = new List<RCellValue>();
-                // May return null for a column with no DataPropertyName; that null is added to
-                // colDescr as is.
+                // May return null for a column with no DataPropertyName; that null is left out of
+                // colDescr.
                 coll = GetColumnDescr(dataGrid.dataGridView.Columns[column]);
-                colDescr.Add(coll);
+                if (coll != null)
+                    colDescr.Add(coll);
             }
             // Commits the pending edit first so the values read from the items include text still
             // being typed.
