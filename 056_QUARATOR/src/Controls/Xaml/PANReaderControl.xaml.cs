@@ -98,8 +98,16 @@ namespace QUARATOR.Controls.Xaml
 			// read, so handlers from an earlier run are not left on the new one.
 			readerActivity = null;
 			ReaderActivity.Terminated += ReaderActivity_Terminated;
-			ReaderActivity.Start();
 			SetIsParentFormDisable(true);
+			try
+			{
+				ReaderActivity.Start();
+			}
+			catch
+			{
+				SetIsParentFormDisable(false);
+				throw;
+			}
 		} 
 		#endregion
 
