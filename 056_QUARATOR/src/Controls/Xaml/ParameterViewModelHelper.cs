@@ -269,11 +269,11 @@ namespace QUARATOR.Controls.Xaml
 				iLGenerator1.Emit(OpCodes.Ldarg_0);
 				iLGenerator1.Emit(OpCodes.Ldfld, fieldBuilder);
 				iLGenerator1.Emit(OpCodes.Ldarg_1);
-				iLGenerator1.EmitCall(OpCodes.Callvirt, propertyInfo.GetSetMethod(), new Type[] { propertyInfo.PropertyType });
+				iLGenerator1.EmitCall(OpCodes.Callvirt, propertyInfo.GetSetMethod(), null);
 				iLGenerator1.Emit(OpCodes.Ret);
 				propertyBuilder.SetGetMethod(methodBuilder);
 				propertyBuilder.SetSetMethod(methodBuilder1);
-				break;
+				num++;
 			}
 			// The constructor runs object's constructor first, then stores the wrapped instance in
 			// _owner for the accessors to use.
