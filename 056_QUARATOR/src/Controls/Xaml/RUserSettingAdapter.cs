@@ -1068,7 +1068,7 @@ namespace QUARATOR.Controls.Xaml
                 {
 
                     UseSave = element.GetValue(UserSettingAttached.UseSettingProperty) as bool?;
-                    if ((UseSave != true && us == true) || (us != null && us == true && UseSave != false))
+                    if (UseSave == true || (us == true && UseSave != false))
                     {
                         UseSave = true;
                         if (element is CheckBox || element is TextBox || element is ComboBox ||
