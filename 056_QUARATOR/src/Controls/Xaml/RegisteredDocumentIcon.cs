@@ -25,6 +25,9 @@ namespace QUARATOR.Controls.Xaml
         [DllImport("shell32.dll", EntryPoint = "SHGetFileInfo")]
         private static extern IntPtr SHGetFileInfo(string pszPath, uint dwFileAttributes, out ShellFileInfoStructure psfi, uint cbSizeFileInfo, uint uFlags);
 
+        [DllImport("user32.dll", EntryPoint = "DestroyIcon")]
+        private static extern bool DestroyIcon(IntPtr hIcon);
+
         public static bool UseHash
         {
             get { return _useHash; }
@@ -62,7 +65,17 @@ namespace QUARATOR.Controls.Xaml
             ShellFileInfoStructure info = default(ShellFileInfoStructure);
             // The flag values are passed through unchanged to SHGetFileInfo.
             SHGetFileInfo(fileName, 16384u, out info, (uint)Marshal.SizeOf(info), 273u);
-            return Bitmap.FromHicon(info.hIcon);
+            try
+            {
+                return Bitmap.FromHicon(info.hIcon);
+            }
+            finally
+            {
+                if (info.hIcon != IntPtr.Zero)
+                {
+                    DestroyIcon(info.hIcon);
+                }
+            }
         }
     }
 }
