@@ -46,6 +46,9 @@ namespace QUARATOR.Controls.Xaml.SpecialControls
             set
             {
                 _baseObject = value;
+                _compareResalt = null;
+                _listCr = null;
+                _first = true;
                 RaisePropertyChanged(() => BaseObject);
                 RaisePropertyChanged(() => CompareResalt);
                 RaisePropertyChanged(() => ListCr);
@@ -59,6 +62,9 @@ namespace QUARATOR.Controls.Xaml.SpecialControls
             set
             {
                 _comparedObject = value;
+                _compareResalt = null;
+                _listCr = null;
+                _first = true;
                 RaisePropertyChanged(() => ComparedObject);
                 RaisePropertyChanged(() => CompareResalt);
                 RaisePropertyChanged(() => ListCr);
