@@ -28,6 +28,7 @@ namespace QUARATOR.Controls.Xaml.UserSettingAdapter {
                 _name = value;
                 // Matching an existing entry copies its flags, so saving under that name starts
                 // from its current values; if several entries share the name, the last one wins.
+                if (_userSetting != null)
                 foreach (RUserSettingItem item in _userSetting.SettingCollection) { 
                     if (item.Name == _name)
                     {
