@@ -204,10 +204,9 @@ namespace QUARATOR.Controls.Xaml
                         if (System.Text.RegularExpressions.Regex.IsMatch(split[0], "Ctrl|Control", System.Text.RegularExpressions.RegexOptions.IgnoreCase))
                             split[0] = "Control";
                         Key key = (Key)Enum.Parse(typeof(Key), split[1], true);
-                        // The modifier is only checked for a valid name; the gesture always uses
-                        // Control whatever modifier was given.
-                        Enum.Parse(typeof(ModifierKeys), split[0], true);
-                        KeyGesture kg = new KeyGesture(key, ModifierKeys.Control);
+                        // The modifier is parsed by name and used for the gesture.
+                        ModifierKeys mod = (ModifierKeys)Enum.Parse(typeof(ModifierKeys), split[0], true);
+                        KeyGesture kg = new KeyGesture(key, mod);
                         // InputGestures belongs to the shared RoutedCommand, so a gesture added
                         // here also applies wherever else the command is used.
                         item.Command.InputGestures.Add(kg);
@@ -301,10 +300,9 @@ namespace QUARATOR.Controls.Xaml
                     if (System.Text.RegularExpressions.Regex.IsMatch(split[0], "Ctrl|Control", System.Text.RegularExpressions.RegexOptions.IgnoreCase))
                         split[0] = "Control";
                     Key key = (Key)Enum.Parse(typeof(Key), split[1], true);
-                    // As in the context menu, the parsed modifier is discarded and Control is
-                    // always used.
-                    Enum.Parse(typeof(ModifierKeys), split[0], true);
-                    KeyGesture kg = new KeyGesture(key, ModifierKeys.Control);
+                    // As in the context menu, the parsed modifier is used for the gesture.
+                    ModifierKeys mod = (ModifierKeys)Enum.Parse(typeof(ModifierKeys), split[0], true);
+                    KeyGesture kg = new KeyGesture(key, mod);
                     item.Command.InputGestures.Add(kg);
                 }
                 catch (Exception ex) {
