@@ -99,9 +99,18 @@ namespace QUARATOR.PresentationCore
         // замена темы на тему из XAML-строки
         public static void ChangeThemeDictionary(string ThemesFile)
         {
-            // Only reassigns the property. The dictionary merged at startup stays in the
-            // application resources.
-            ThemesDictionary = (ResourceDictionary)XamlReader.Parse(ThemesFile);
+            // Replaces the merged theme dictionary in the application resources, keeping it
+            // before the images.
+            ResourceDictionary newThemes = (ResourceDictionary)XamlReader.Parse(ThemesFile);
+            if (app != null)
+            {
+                int idx = app.Resources.MergedDictionaries.IndexOf(ThemesDictionary);
+                if (idx >= 0)
+                    app.Resources.MergedDictionaries[idx] = newThemes;
+                else
+                    app.Resources.MergedDictionaries.Insert(0, newThemes);
+            }
+            ThemesDictionary = newThemes;
         }
 
         /// <summary>
