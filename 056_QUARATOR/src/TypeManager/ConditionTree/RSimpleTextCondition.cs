@@ -231,10 +231,10 @@ namespace QUARATOR.TypeManager.ConditionTree
 			}
 			var strAttRegEx = buildRegEx.ToString();
 			// Group 1 is the name, group 2 the operator, group 3 the value. Neither operand may
-			// contain any operator character, so "a >= 5" gives name "a", operator ">=" and value
+			// contain any operator symbol character, so "a >= 5" gives name "a", operator ">=" and value
 			// "5".
-			var textTemplate = @"\s*([^{0}]+)\s*({0})\s*([^{0}]+)$";
-			string strRegEx = string.Format(textTemplate, strAttRegEx);
+			var textTemplate = @"\s*([^{1}]+?)\s*({0})\s*([^{1}]+)$";
+			string strRegEx = string.Format(textTemplate, strAttRegEx, Regex.Escape("=!<>()+"));
 			testReg = new Regex(string.Format(strRegEx), RegexOptions.IgnoreCase);
 		}
 
@@ -263,7 +263,8 @@ namespace QUARATOR.TypeManager.ConditionTree
 			{
 				return base.getRezult();
 			}
-			if (VariableDescription != null && VariableDescription.Domain.PrimitiveType == RPrimitiveTypes.String)
+			if (VariableDescription != null && VariableDescription.Domain.PrimitiveType == RPrimitiveTypes.String
+				&& !(PossibleValues != null && PossibleValues.Exists(pv => pv.ID == 0 && pv.Tag == VarValue)))
 			{
 				return string.Format("{0} {1} '{2}'", Name, Attitude, VarValue);
 			}
