@@ -52,7 +52,7 @@ namespace QUARATOR.TypeManager.ConditionTree
 						// the whole group, so mixed AND/OR in one level is stored as a single
 						// delimiter.
 						from = i + 1 + logicDelemiter.Length;
-						i = from;
+						i = from - 1;
 					}
 				}
 			}
@@ -77,13 +77,34 @@ namespace QUARATOR.TypeManager.ConditionTree
 		private static string RemoveParentheses(string stringCondition)
 		{
 			stringCondition = stringCondition.Trim();
-			// The pattern also matches "(a) and (b)", which loses its outer characters here.
-			// Callers rely on this for text of the form "(...)".
-			while (Regex.IsMatch(stringCondition, @"^\((.*)\)$"))
+			// The pattern also matches "(a) and (b)", so the outer pair is removed only when it
+			// encloses the whole text. Callers rely on this for text of the form "(...)".
+			while (Regex.IsMatch(stringCondition, @"^\((.*)\)$") && OuterParenthesesEncloseAll(stringCondition))
 			{
 				stringCondition = stringCondition.Substring(1, stringCondition.Length - 2);
 			}
 			return stringCondition;
-		}   
+		}
+
+		private static bool OuterParenthesesEncloseAll(string text)
+		{
+			int depth = 0;
+			for (int i = 0; i < text.Length - 1; i++)
+			{
+				if (text[i] == '(')
+				{
+					depth++;
+				}
+				else if (text[i] == ')')
+				{
+					depth--;
+				}
+				if (depth == 0)
+				{
+					return false;
+				}
+			}
+			return true;
+		}
 	}
 }
