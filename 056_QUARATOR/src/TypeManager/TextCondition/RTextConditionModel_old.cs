@@ -255,12 +255,13 @@ namespace QUARATOR.TypeManager.TextCondition
 		}
 
 		/// <summary>
-		/// This constructor does not subscribe to innerPropertyChanged, so edits to the tree made
-		/// through it do not update ConditionText.
+		/// This constructor subscribes to innerPropertyChanged, so edits to the tree made
+		/// through it update ConditionText.
 		/// </summary>
 		public RTextConditionModel_old(IActivity activity, System.Windows.Window parentWindow)
 		{
 			LexomCollection = new RLexomCollection();
+			LexomCollection.innerPropertyChanged += new EventHandler(LexomCollection_innerPropertyChanged);
 		}
 
 		protected virtual void OnRezultCommand()
@@ -485,6 +486,10 @@ namespace QUARATOR.TypeManager.TextCondition
 			{
 				string sql = "select  a_test_2.TestCondition(:testCond,:testVars) from dual";
 				string rezult ="0";
+				if (this.LexomCollection.Count == 0)
+				{
+					return;
+				}
 				// The condition is rebuilt from the tree first, so the text that is tested matches
 				// what is shown.
 				string testCond = this.ConditionText = this.LexomCollection[0].getRezult();
