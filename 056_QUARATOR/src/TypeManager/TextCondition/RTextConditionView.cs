@@ -60,9 +60,10 @@ namespace QUARATOR.TypeManager.TextCondition
         {
             if (e.PropertyName == "ConditionText")
             {
-                // Set and cleared straight away, so the flag is false again before any later
-                // ConditionText change reaches OnConditionTextChanged.
+                // Set only while the model's text is copied into the dependency property, so
+                // OnConditionTextChanged does not push it back into the model.
                 insade = true;
+                ConditionText = ModelOld.ConditionText;
                 insade = false;
             }
         }
