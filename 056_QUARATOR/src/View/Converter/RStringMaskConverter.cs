@@ -87,11 +87,12 @@ namespace QUARATOR.View.Converter
 
                     StringBuilder lSB = new StringBuilder();
                     // Each '_' in the pattern takes one value character and other characters are
-                    // copied as they are; the output stops once it has as many characters as the
-                    // value.
+                    // copied as they are; with left alignment the output stops once it has as many
+                    // characters as the value, with right alignment once the value is used up.
+                    int lValUsed = 0;
                     for (int i = 0; i < lPattern.Length; i++)
                     {
-                        if (i == lStrVal.Length)
+                        if (lPatternIsLeft ? i == lStrVal.Length : lValUsed == lStrVal.Length)
                         {
                             break;
                         }
@@ -106,9 +107,13 @@ namespace QUARATOR.View.Converter
                             // Right alignment walks pattern and value from their ends, e.g.
                             // pattern "__-__" with "123" gives "1-23".
                             lIndex = lPattern.Length - 1 - i;
-                            lIndValue = lStrVal.Length - 1 - i;
+                            lIndValue = lStrVal.Length - 1 - lValUsed;
                         }
                         char lPatternChar = lPattern[lIndex];
+                        if (!lPatternIsLeft && lPatternChar == '_')
+                        {
+                            lValUsed++;
+                        }
                         // Left alignment indexes the value by pattern position, so a literal also
                         // consumes the value character at its place; "__-__" with "12345" gives
                         // "12-45".
