@@ -272,7 +272,7 @@ namespace QUARATOR.XamlControls.SpecialControls
                     }
                     else
                     {
-                        if (c.Country.ID == 643)
+                        if ((c.Country != null) && (c.Country.ID == 643))
                         {
                             c.bankAddress = REnvironment.Current.SystemPreferences.AddressManager.GetObjectFullAddressByTemplate(3, c.Bank);
                         }
