@@ -22,8 +22,8 @@ namespace QUARATOR.XamlControls.SpecialControls.ObjectLinks
 
             // value must hold at least two entries; a null role collection yields an empty list,
             // not null.
-            ITypicalLinkRoleCollection roles = (ITypicalLinkRoleCollection)value[0];
-            ITypicalLinkRole omitRole = (ITypicalLinkRole)value[1];
+            ITypicalLinkRoleCollection roles = value[0] as ITypicalLinkRoleCollection;
+            ITypicalLinkRole omitRole = value[1] as ITypicalLinkRole;
             if (roles != null)
             {
                 foreach (ITypicalLinkRole role in roles)
