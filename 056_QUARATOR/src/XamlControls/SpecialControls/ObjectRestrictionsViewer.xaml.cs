@@ -100,6 +100,8 @@ namespace QUARATOR.XamlControls.SpecialControls
 
 		void DeleteRestriction()
 		{
+			if (SelectedRestriction == null)
+				return;
 			if (MessageBox.Show("Удалить выбранное ограничение?", "Внимание", MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes)
 			{
 				// Deletion only sets the flag; the entry remains in Restrictions.
@@ -113,6 +115,8 @@ namespace QUARATOR.XamlControls.SpecialControls
         /// </summary>
         void EditRestriction()
         {
+            if (SelectedRestriction == null)
+                return;
             restrictionEditActivity = new ObjectRestrictionEditActivity();
 
             IActivityParameters parameters = new ActivityParameters();
