@@ -29,6 +29,15 @@ namespace QUARATOR.Tests.Reglament
         }
 
         [Test]
+        public void PeriodicalTimetableKeepsRunsAfterMidnightInANightWindow()
+        {
+            // Three runs a day inside the 22:00-02:00 window, which crosses midnight.
+            Timetable timetable = Timetable.GetTimetable("0;3;1;2;22:00:00;02:00:00");
+
+            Assert.AreEqual(new DateTime(2026, 3, 2, 1, 0, 0), timetable.GetNextDate(new DateTime(2026, 3, 2, 1, 0, 0), true));
+        }
+
+        [Test]
         public void RelationalTimetableRunsOnTheGivenDayOfEachMonth()
         {
             // The second day of every month, 10:00-12:00.
@@ -37,6 +46,15 @@ namespace QUARATOR.Tests.Reglament
             Assert.AreEqual(TimetableType.RelationalDate, timetable.TimetableType);
             Assert.AreEqual(new DateTime(2026, 3, 2, 10, 0, 0), timetable.GetNextDate(new DateTime(2026, 3, 2, 8, 0, 0), true));
             Assert.AreEqual(new DateTime(2026, 4, 2, 10, 0, 0), timetable.GetNextDate(new DateTime(2026, 3, 15, 8, 0, 0), true));
+        }
+
+        [Test]
+        public void RelationalTimetableAskedBeforeTheFirstPositionOfTheYearTakesIt()
+        {
+            // The second day of every month, asked on the first of January.
+            Timetable timetable = Timetable.GetTimetable("1;2;2;5;10:00:00;12:00:00");
+
+            Assert.AreEqual(new DateTime(2026, 1, 2, 10, 0, 0), timetable.GetNextDate(new DateTime(2026, 1, 1, 8, 0, 0), true));
         }
 
         [Test]
