@@ -318,6 +318,19 @@ namespace QUARATOR.TypeManager.Common
                     StringWriter stringWriter = new StringWriter(sb, CultureInfo.InvariantCulture); 
                     xmlSerializer.Serialize(stringWriter, this);
                     xml = sb.ToString();
+                    // The serializer skips the non-public ChoiceTreeID, so the link to the choice
+                    // list is written here, where its Order puts it.
+                    decimal choiceTreeID = ChoiceTreeID;
+                    if (choiceTreeID > 0)
+                    {
+                        XmlDocument doc = new XmlDocument();
+                        doc.PreserveWhitespace = true;
+                        doc.LoadXml(xml);
+                        XmlElement choiceElt = doc.CreateElement("ChoiceTreeID", doc.DocumentElement.NamespaceURI);
+                        choiceElt.InnerText = XmlConvert.ToString((long)choiceTreeID);
+                        doc.DocumentElement.InsertBefore(choiceElt, doc.DocumentElement.SelectSingleNode("CheckQuery"));
+                        xml = doc.OuterXml;
+                    }
                 }
                 catch (Exception)
                 {
