@@ -132,6 +132,7 @@ namespace QUARATOR.TypeManager.Common
                                          DateTime? date1 = Convert.ChangeType(value, typeof(DateTime)) as DateTime?;
                                          if (!date1.HasValue)
                                              throw new Exception(string.Format("У объекта {0} cвойство {1}={2} не получилось привести к дате ", filtredObject.GetType().Name, param.Name, value));
+                                         bool anyDateEqual = false;
                                          foreach (object vlaue in sqlParam.Values)
                                          {
                                             DateTime? date2 = Convert.ChangeType(vlaue, typeof(DateTime)) as DateTime?;
@@ -149,17 +150,20 @@ namespace QUARATOR.TypeManager.Common
                                                      return false;
                                                  case "=":
                                                      if ((date1 == date2) == true)
-                                                         continue;
-                                                     return false;
+                                                         anyDateEqual = true;
+                                                     continue;
                                                  default:
                                                      throw new Exception(string.Format("Условие {0}  не корректно для параметра типа дата параметр {1} ", condition, param.Name)); ;
                                              }
                                          }
+                                         if (condition == "=" && !anyDateEqual)
+                                             return false;
                                          break;
                                      case RPrimitiveTypes.String:
                                          string s1 = Convert.ChangeType(value, typeof(string)) as string;
                                          if( s1 == null)
                                           throw new Exception(string.Format("У объекта {0} cвойство {1}={2} не получилось привести к строке ", filtredObject.GetType().Name, param.Name, value));
+                                         bool anyStringEqual = false;
                                          foreach (object vlaue in sqlParam.Values)
                                          {
                                              string s2 = Convert.ChangeType(vlaue, typeof(string)) as string;
@@ -177,12 +181,14 @@ namespace QUARATOR.TypeManager.Common
                                                     return false;
                                                  case "=":
                                                      if (s1 == s2)
-                                                         continue;
-                                                     return false;
+                                                         anyStringEqual = true;
+                                                     continue;
                                                  default:
                                                      throw new Exception(string.Format("Условие {0}  не корректно для параметра типа string параметр {1} ", condition, param.Name)); ;
                                              }
                                          }
+                                         if (condition == "=" && !anyStringEqual)
+                                             return false;
                                          break;
                                  }
                              }
