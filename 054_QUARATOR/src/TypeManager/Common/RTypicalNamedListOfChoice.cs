@@ -347,6 +347,7 @@ namespace QUARATOR.TypeManager.Common
 
             this.SetTypeID(srcTNLoC.TypeID);
             this.Name = srcTNLoC.Name;
+            this.IdMetaType = srcTNLoC.IdMetaType;
             this.Description = srcTNLoC.Description;
             this.FlagsWithAbbreveationesOfSystemsWhereUse = srcTNLoC.FlagsWithAbbreveationesOfSystemsWhereUse;
             this.QueryWithSetOfAnaliticalSigns = srcTNLoC.QueryWithSetOfAnaliticalSigns;
