@@ -148,9 +148,8 @@ namespace QUARATOR.Business.Money
         }
         public override bool SimpleEquals(object obj)
         {
-            // Equality compares only IdDepartment; an object of another type that is not null
-            // throws NullReferenceException.
-            return obj != null && IdDepartment == (obj as RExchangeRateForDepartment).IdDepartment;
+            // Equality compares only IdDepartment; an object of another type is not equal.
+            return obj is RExchangeRateForDepartment && IdDepartment == (obj as RExchangeRateForDepartment).IdDepartment;
         }
         #endregion
     }
