@@ -48,7 +48,7 @@ namespace QUARATOR.TypeManager.Report
             get
             {
                 List < string > tmp = new List<string>();
-                foreach(var z in Reports.Select(p=>p.Author).Distinct().OrderBy(c=>c.ToString()))
+                foreach(var z in Reports.Select(p=>p.Author).Where(a=>a!=null).Distinct().OrderBy(c=>c.ToString()))
                 {
                     tmp.Add(z.ToString());
                 }
