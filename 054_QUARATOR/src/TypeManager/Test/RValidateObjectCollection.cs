@@ -99,7 +99,18 @@ namespace QUARATOR.TypeManager.Test
             }
             // The session row is saved first because every object result below uses its
             // TestSessionID and TestID.
-            tr1.Save(provider);
+            try
+            {
+                tr1.Save(provider);
+            }
+            catch
+            {
+                if (!inTransaction)
+                {
+                    provider.Rollback();
+                }
+                throw;
+            }
             if (!inTransaction)
             {
                 provider.Commit();
