@@ -380,11 +380,14 @@ namespace QUARATOR.TypeManager.Overloader
         internal void ResetNeed()
         {
             // Recomputed top-down, so each child reads its parent's value that was just refreshed.
+            // A child without an Item is skipped with everything under it, as FindNodeContainsItem
+            // skips it.
             _iNeed = getNeed();
             NotifyPropertyChanged(() => INeed);
             foreach (var child in ChildCollection)
             {
-                child.ResetNeed();
+                if (child.Item != null)
+                    child.ResetNeed();
             }
         }
 
