@@ -906,6 +906,9 @@ namespace QUARATOR.TypeManager.Applications.ViewModels
                 }
                 catch (Exception e)
                 {
+                    m_IsAddCommandExecuted = false;
+                    ShowErrors((new RGeneralException(e.ToString())).ErrorCollection);
+                    return;
                 }
                 // The MenuType stored on the new item follows the menu type: 1 for the main menus,
                 // 2 for report menus, 3 for operation catalogs and numbered operation menus; other
