@@ -1051,7 +1051,7 @@ namespace QUARATOR.Business.Payment
                 bankAddress = bank.BankJurAddress.Name;
             else
             {
-                bankAddress = bank.Country.ID == 643
+                bankAddress = (bank.Country != null) && (bank.Country.ID == 643)
                                   ? REnvironment.Current.SystemPreferences.AddressManager
                                         .GetObjectFullAddressByTemplate(3, bank)
                                   : REnvironment.Current.SystemPreferences.AddressManager
