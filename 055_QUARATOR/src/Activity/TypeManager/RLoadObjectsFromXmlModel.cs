@@ -69,8 +69,8 @@ namespace QUARATOR.Activity.TypeManager
 			                                      		{
 			                                      			_close = true;
 			                                      		}}));
-			// Terminate does not return from this method, so reading still proceeds with whatever
-			// Dlg.FileNames holds after a cancelled dialog.
+			// On the starting thread Terminate throws and ends the activity, so nothing is read
+			// after a cancelled dialog.
 			if (_close && this.Activity != null)
 				this.Activity.Terminate();
 			
