@@ -75,8 +75,8 @@ namespace QUARATOR.Activity.TypeManager
 				folderDialog.Description = "Выберите директорию сохранения файлов";
 				each_operation_in_a_separate_file = true;
                 folderDialog.SelectedPath = _directory;
-                // Cancelling the folder choice only clears _directory; _ok stays true and export
-                // still runs.
+                // Cancelling the folder choice clears _directory; with no file name either, the
+                // base's onStarting then ends the activity and nothing is exported.
                 if (folderDialog.ShowDialog() != System.Windows.Forms.DialogResult.OK)
                     _directory = null;
                 else

@@ -70,8 +70,8 @@ namespace QUARATOR.Activity.TypeManager
                     each_phase_in_a_separate_file = true;
                     folderDialog.SelectedPath = _directory;
 
-                    // On cancel _directory is cleared and the per-stage flag stays true, so each
-                    // file path below starts from a null directory.
+                    // On cancel _directory is cleared; with no file name either, the base's
+                    // onStarting then ends the activity and no stage file is written.
                     if (folderDialog.ShowDialog() != System.Windows.Forms.DialogResult.OK)
                     {
                         _directory = null;
