@@ -79,6 +79,7 @@ namespace QUARATOR.Business.TypeManager.SystemComponent
                         INotifyCollectionChanged collctionNotification = dependsFrom.SubComponents as INotifyCollectionChanged;
                         if (collctionNotification != null)
                         {
+                            collctionNotification.CollectionChanged -= NotifyCollectionChanged_CollectionChanged;
                             collctionNotification.CollectionChanged += NotifyCollectionChanged_CollectionChanged;
                         }
                     }

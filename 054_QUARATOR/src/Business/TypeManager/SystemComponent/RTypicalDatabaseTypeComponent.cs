@@ -93,11 +93,14 @@ namespace QUARATOR.Business.TypeManager.SystemComponent
                 {
                     if ((decimal)item.TypeID == (decimal)dependsOnType)
                     {
-                        // A handler is added on every call and never removed here, so repeated
-                        // calls stack subscriptions.
+                        // The handler is removed before it is added, so repeated calls keep one
+                        // subscription.
                         INotifyCollectionChanged notifyCC = item.SubComponents as INotifyCollectionChanged;
                         if (notifyCC != null)
+                        {
+                            notifyCC.CollectionChanged -= new NotifyCollectionChangedEventHandler(NotifyCollectionChanged_CollectionChanged);
                             notifyCC.CollectionChanged += new NotifyCollectionChangedEventHandler(NotifyCollectionChanged_CollectionChanged);
+                        }
                     }
                 }
             }

@@ -91,8 +91,9 @@ namespace QUARATOR.Business.TypeManager.SystemComponent
                         INotifyCollectionChanged collctionNotification = dependsFrom.SubComponents as INotifyCollectionChanged;
                         if (collctionNotification != null)
                         {
-                            // A handler is added on every call and never removed, so repeated
-                            // calls add more handlers to the same collection.
+                            // The handler is removed before it is added, so repeated calls keep
+                            // one handler on the same collection.
+                            collctionNotification.CollectionChanged -= NotifyCollectionChanged_CollectionChanged;
                             collctionNotification.CollectionChanged += NotifyCollectionChanged_CollectionChanged;
                         }
                     }

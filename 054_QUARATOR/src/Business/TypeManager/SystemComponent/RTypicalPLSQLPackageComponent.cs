@@ -102,11 +102,14 @@ namespace QUARATOR.Business.TypeManager.SystemComponent
                     // on the numeric type id.
                     if ((decimal)item.TypeID == (decimal)dependsOnType)
                     {
-                        // A handler is added on every call and never removed here, so repeated
-                        // calls add repeated subscriptions to the same collection.
+                        // The handler is removed before it is added, so repeated calls keep one
+                        // subscription to the same collection.
                         INotifyCollectionChanged notifyCC = item.SubComponents as INotifyCollectionChanged;
                         if (notifyCC != null)
+                        {
+                            notifyCC.CollectionChanged -= new NotifyCollectionChangedEventHandler(NotifyCollectionChanged_CollectionChanged);
                             notifyCC.CollectionChanged += new NotifyCollectionChangedEventHandler(NotifyCollectionChanged_CollectionChanged);
+                        }
                     }
                 }
             }

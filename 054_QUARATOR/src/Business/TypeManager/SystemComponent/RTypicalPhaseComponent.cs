@@ -90,7 +90,10 @@ namespace QUARATOR.Business.TypeManager.SystemComponent
                         // so they are rebuilt from the new lists.
                         System.Collections.Specialized.INotifyCollectionChanged observableCollection = component.SubComponents as System.Collections.Specialized.INotifyCollectionChanged;
                         if (observableCollection != null)
+                        {
+                            observableCollection.CollectionChanged -= new System.Collections.Specialized.NotifyCollectionChangedEventHandler(NotifyCollectionChanged_CollectionChanged);
                             observableCollection.CollectionChanged += new System.Collections.Specialized.NotifyCollectionChangedEventHandler(NotifyCollectionChanged_CollectionChanged);
+                        }
                     }
                 }
             }
