@@ -1007,10 +1007,8 @@ namespace QUARATOR.Business.TypeManager.Report
         string partName = match1.Groups[1].Value;
         foreach (string item in pairParamBaseNames)
         {
-          // The stored base name is the pattern and the item is the text. This is a substring
-          // regex match, so base "a" also matches a recorded "data", and any regex characters in a
-          // name are treated as pattern syntax.
-          if (System.Text.RegularExpressions.Regex.IsMatch(item, partName, System.Text.RegularExpressions.RegexOptions.IgnoreCase))
+          // A recorded base name is compared whole with this one, ignoring case.
+          if (string.Equals(item, partName, StringComparison.OrdinalIgnoreCase))
           {
             return returnVal = true;
           }
@@ -1029,9 +1027,9 @@ namespace QUARATOR.Business.TypeManager.Report
         }
         foreach (IReportParameter p in parameterList)
         {
-          // This is also a substring match on the parameter's own name, and the first hit wins.
-          // The parameter itself can be the hit if its name contains the opposite suffix.
-          if (System.Text.RegularExpressions.Regex.IsMatch(p.Name, partName, System.Text.RegularExpressions.RegexOptions.IgnoreCase))
+          // The other end is the parameter named by the base name and the opposite suffix,
+          // ignoring case, and the first hit wins.
+          if (string.Equals(p.Name, partName, StringComparison.OrdinalIgnoreCase))
           {
             if (parameterFrom == null)
             {
