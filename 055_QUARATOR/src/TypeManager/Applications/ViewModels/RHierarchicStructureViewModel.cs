@@ -694,14 +694,15 @@ namespace QUARATOR.TypeManager.Applications.ViewModels
         /// </summary>
         private void exitForm()
         {
-           // The user is asked only when something is unsaved. The window closes afterwards
-           // whatever the answer is or however saving turns out.
+           // The user is asked only when something is unsaved. A successful save closes the
+           // window itself; a failed one shows its error and keeps the window open.
            if (SomeMenuItemNeedToSave())
            {
                MessageBoxResult result = MessageBox.Show("Меню было изменено. Сохранить?", "Выход", MessageBoxButton.YesNo);
                if (result == MessageBoxResult.Yes)
                {
                    SaveMenuElem();
+                   return;
                }
            }
                 
