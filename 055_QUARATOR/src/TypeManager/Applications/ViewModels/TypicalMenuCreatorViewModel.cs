@@ -1119,9 +1119,6 @@ namespace QUARATOR.TypeManager.Applications.ViewModels
             if (messageBoxResult == MessageBoxResult.Yes)
             {
                 SaveMenuElem();
-                // The deleted-flag is cleared even when SaveMenuElem reported an error, because
-                // SaveMenuElem catches its own exceptions.
-                m_IsSomeMenuItemtWasDeleted = false;
             }
             else
             {
@@ -1172,6 +1169,7 @@ namespace QUARATOR.TypeManager.Applications.ViewModels
                 // After any successful save the view switches to update mode, so later saves
                 // update this menu instead of creating another.
                 m_DecWorkMode = 1;
+                m_IsSomeMenuItemtWasDeleted = false;
                 m_IsMenuSaved = true;
             }
             catch (RGeneralException e)
