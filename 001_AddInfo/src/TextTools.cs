@@ -377,9 +377,9 @@ namespace AddInfo
                                 // replacement is inserted there. Example: match "ab" with an empty
                                 // group at index 1 gives "a" + R + "b".
                                 int p = Regex.Match(m.Value, pattern, RegexOptions.Singleline).Groups[Group].Index;
-                                string s1 = m.Value.Substring(0, p);
-                                string s2 = m.Value.Substring(p);
-                                return s1 + replasement + s2;
+                                string beforeGroup = m.Value.Substring(0, p);
+                                string afterGroup = m.Value.Substring(p);
+                                return beforeGroup + replasement + afterGroup;
                             }
                         }
                         else return m.Value;
@@ -420,9 +420,9 @@ namespace AddInfo
                                // Same insertion rule as the string overload. The compiled regex is
                                // run again on the match text to locate the empty group.
                                int p = reg.Match(m.Value).Groups[Group].Index;
-                               string s1 = m.Value.Substring(0, p);
-                               string s2 = m.Value.Substring(p);
-                               return s1 + replasement + s2;
+                               string beforeGroup = m.Value.Substring(0, p);
+                               string afterGroup = m.Value.Substring(p);
+                               return beforeGroup + replasement + afterGroup;
                            }
                        }
                        else return m.Value;
@@ -490,10 +490,10 @@ namespace AddInfo
                                 // each other at the group's position. Unlike RegExReplace, this
                                 // search ignores case.
                                 int p = Regex.Match(m.Value, pattern, RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups[Group].Index;
-                                string s1 = m.Value.Substring(0, p);
-                                string s2 = m.Value.Substring(p);
+                                string beforeGroup = m.Value.Substring(0, p);
+                                string afterGroup = m.Value.Substring(p);
 
-                                return s1 + set_fore + s.Value + set_back + s2;
+                                return beforeGroup + set_fore + s.Value + set_back + afterGroup;
                             }
                         }
                         else return m.Value;
@@ -533,10 +533,10 @@ namespace AddInfo
                             {
                                 if (mode == 1) TextTools.Alert(m.Value + "\n заменили на \n\n" + set_fore + s.Value + set_back + "\n  " );
                                 int p = reg.Match(m.Value).Groups[Group].Index;
-                                string s1 = m.Value.Substring(0, p);
-                                string s2 = m.Value.Substring(p);
+                                string beforeGroup = m.Value.Substring(0, p);
+                                string afterGroup = m.Value.Substring(p);
 
-                                return s1 + set_fore + s.Value + set_back + s2;
+                                return beforeGroup + set_fore + s.Value + set_back + afterGroup;
                             }
                         }
                         else return m.Value;
@@ -611,10 +611,10 @@ namespace AddInfo
                 {
                     for (int i = 0; i < patch.GetLength(1); i++)
                     {
-                        string text1 = text.Substring(0, Start[0, i]);
+                        string beforeMatch = text.Substring(0, Start[0, i]);
                         string stext = text.Substring(Start[0, i], Len[0, i]);
-                        string text2 = text.Substring(Start[0, i] + Len[0, i]);
-                        text = text1 + text_for_replace + text2;
+                        string afterMatch = text.Substring(Start[0, i] + Len[0, i]);
+                        text = beforeMatch + text_for_replace + afterMatch;
                         break;
                     }
                 }
@@ -807,7 +807,7 @@ namespace AddInfo
         public static string implode_(int[] x)
         {
             string s = "";
-            string s6 = "";
+            string ranges = "";
             if (x != null)
             {
                 for (int i = 0; i < x.Length; i++)
@@ -830,10 +830,10 @@ namespace AddInfo
                         if (x[i - 1] == (x[i] - 1) && x[i + 1] == (x[i] + 1)) s = "";
                     }
 
-                    s6 += s;
+                    ranges += s;
                 }
             }
-            return s6;
+            return ranges;
         }
 
         //функция поиска всех файлов
@@ -1336,11 +1336,11 @@ namespace AddInfo
         {
             // Escapes parentheses so they are taken literally. The array is changed in place and
             // also returned.
-            string[] stock = { "(", ")" }, step1 ={ @"\(", @"\)" };
+            string[] stock = { "(", ")" }, escaped ={ @"\(", @"\)" };
             int j = 0;
             foreach (string i in array)
             {
-                if (isReg(@"\(|\)", i)) array[j] = Replace(stock, step1,array[j]);
+                if (isReg(@"\(|\)", i)) array[j] = Replace(stock, escaped,array[j]);
                 j++;
             }
             return array;
@@ -1548,7 +1548,7 @@ namespace AddInfo
             string p = "";
 
             string[] Arr;  //массив из которого берутся параметры
-            string[] param2 = new string[param.Length]; //выходной массив параметров
+            string[] values = new string[param.Length]; //выходной массив параметров
             // INI files are read as code page 1251.
             try { Arr = File.ReadAllLines(ini, Encoding.GetEncoding(1251)); }
             catch (System.Exception ex) { Alert(ex.Message); return null; }
@@ -1563,15 +1563,15 @@ namespace AddInfo
                         // to the last quote on the line. A later line for the same name overwrites
                         // an earlier one.
                         string[] Ar1 = Reg(param[i] + @"\s*=\s*'(.*)'", Arr[j]);
-                        if(Ar1 != null) param2[i] = Ar1[1];
+                        if(Ar1 != null) values[i] = Ar1[1];
                         else Alert("Параметр " + param[i] + " в строке " + j + " не определен корректно\\n");
                     }
                 }
             for (int i = 0; i < param.Length; i++)
-                if (param2[i] == null)
+                if (values[i] == null)
                     p += "параметр " + param[i] + " не найден в файле " + ini;
             if (p != "") Alert(p);
-            return param2;
+            return values;
         }
 
         //функция чтения из файла параметров
@@ -1582,7 +1582,7 @@ namespace AddInfo
             string p = "";
 
             string text;
-            string[] param2 = new string[param.Length]; //выходной массив параметров
+            string[] values = new string[param.Length]; //выходной массив параметров
             // Reads the whole file at once so a value can span several lines.
             try { text = File.ReadAllText(ini, Encoding.GetEncoding(1251)); }
             catch (System.Exception ex) { Alert(ex.Message); return null; }
@@ -1594,15 +1594,15 @@ namespace AddInfo
                     // Takes the first definition in the file outside comments. The lazy match ends
                     // at the first quote followed by optional ';' and the end of a line.
                     string[] Ar1 = Reg(@"^[^;//#\n]*?(?:\s|^)" + param[i] + @"\s*=\s*'(.*?)'\s*;*\s*($|\n)", text, RegexOptions.IgnoreCase | RegexOptions.Singleline | RegexOptions.Multiline);
-                    if (Ar1 != null) param2[i] = Ar1[1];
+                    if (Ar1 != null) values[i] = Ar1[1];
                     else Alert("Параметр " + param[i] + "  определен не корректно!");
                 }
             }
             for (int i = 0; i < param.Length; i++)
-                if (param2[i] == null)
+                if (values[i] == null)
                     p += "параметр " + param[i] + " не найден\n ";
             if (p != "") Alert(p);
-            return param2;
+            return values;
         }
 
         //Функция устанавливает строку под параметр и выдает ошибку если параметр не установлен
