@@ -418,20 +418,20 @@ namespace AddInfo
 			//Создаем структуру Value
 			string[] keys = { "incd", "recn", "prcn" };
 			string[] vals = { XML_t.incd, XML_t.B88RECN.ToString(), XML_t.B88PRCN.ToString() };
-			XmlNode node2 = CreateNode(document, "Value", keys, vals, "");
+			XmlNode valueNode = CreateNode(document, "Value", keys, vals, "");
 
 			//Создаем узлы Info и заносим внего данные из структуры
 			for (int i = 0; i < XML_t.Values.Length; i++) {
 				XmlNode xN = CreateNode(document, "Info", "", "", XML_t.Values[i]);
-				node2.AppendChild(xN);
+				valueNode.AppendChild(xN);
 			}
 
 			if (XML_t.type == "bin_") {
-				XmlNode node3 = CreateNode(document, "Binary_Data", "", "", Convert.ToBase64String(XML_t.binary));
-				node2.AppendChild(node3);
+				XmlNode binaryNode = CreateNode(document, "Binary_Data", "", "", Convert.ToBase64String(XML_t.binary));
+				valueNode.AppendChild(binaryNode);
 			}
 
-			node.AppendChild(node2);
+			node.AppendChild(valueNode);
 			root.AppendChild(node);
 		}
 
@@ -450,9 +450,9 @@ namespace AddInfo
 			XmlNode node = document.CreateNode(XmlNodeType.Element, name, "");
 			node.InnerText = innerText;
 			for (int i = 0; i < AttVal.Length; i++) {
-				XmlNode node2 = document.CreateNode(XmlNodeType.Attribute, AttKey[i], "");
-				node2.Value = AttVal[i];
-				node.Attributes.SetNamedItem(node2);
+				XmlNode attribute = document.CreateNode(XmlNodeType.Attribute, AttKey[i], "");
+				attribute.Value = AttVal[i];
+				node.Attributes.SetNamedItem(attribute);
 			}
 			return node;
 		}
@@ -469,10 +469,10 @@ namespace AddInfo
 		}
 
 		//Сохранить Base64-строку в файл
-		private void FileFromBase64String(String string_var, String fileName)
+		private void FileFromBase64String(String base64, String fileName)
 		{
-			byte[] new_var = Convert.FromBase64String(string_var);
-			File.WriteAllBytes(fileName, new_var);
+			byte[] bytes = Convert.FromBase64String(base64);
+			File.WriteAllBytes(fileName, bytes);
 		}
 	}
 }
