@@ -489,12 +489,12 @@ namespace TreeProject
 
 
             // Запись в базу изменённых запросов
-            for (int i1 = 0; (i1 < this.CBNumbersOfQuery.Items.Count); i1++)
+            for (int queryIndex = 0; (queryIndex < this.CBNumbersOfQuery.Items.Count); queryIndex++)
             {
                 if (this.CBNumbersOfQuery.Items.Count > 0)
                 {
-                    if ((int.Parse(this.CBNumbersOfQuery.Items[i1].ToString()) >= 500) || (this.operationMode))
-                        AFF.EditQuery(int.Parse(this.CBNumbersOfQuery.Items[i1].ToString()), masStrQuery[i1], oracleCon1);
+                    if ((int.Parse(this.CBNumbersOfQuery.Items[queryIndex].ToString()) >= 500) || (this.operationMode))
+                        AFF.EditQuery(int.Parse(this.CBNumbersOfQuery.Items[queryIndex].ToString()), masStrQuery[queryIndex], oracleCon1);
                 }
             }
             
@@ -534,10 +534,10 @@ namespace TreeProject
 
             // Rebuilds the same "numbers^sections" layout that InitForm parses. Empty sections keep
             // their separator, so later sections stay in place when read back.
-            for (int i1 = 0; i1 < this.CBNumbersOfQuery.Items.Count; i1++)
+            for (int queryIndex = 0; queryIndex < this.CBNumbersOfQuery.Items.Count; queryIndex++)
             {
-                pFiles1.Query = pFiles1.Query + this.CBNumbersOfQuery.Items[i1].ToString();
-                if (i1 == this.CBNumbersOfQuery.Items.Count-1) break;
+                pFiles1.Query = pFiles1.Query + this.CBNumbersOfQuery.Items[queryIndex].ToString();
+                if (queryIndex == this.CBNumbersOfQuery.Items.Count-1) break;
                 pFiles1.Query = pFiles1.Query + ",";
             }
             pFiles1.Query=pFiles1.Query+"^";
@@ -722,10 +722,10 @@ namespace TreeProject
 
                     // A name counts as a duplicate when any other entry uses it, in this format or
                     // another, as the add form checks it; the edited entry itself is skipped.
-                    for (int i1 = 0; i1 < TOFs.Count; i1++)
+                    for (int typeIndex = 0; typeIndex < TOFs.Count; typeIndex++)
                     {
-                        StructTypeOfFile st1 = TOFs.GetByIndex(i1);
-                        if (pFiles1.Name.Equals(st1.Name) && !(pFiles1.Index.Equals(st1.Index) && pFiles1.NameInFormat.Equals(st1.NameInFormat)))
+                        StructTypeOfFile existingType = TOFs.GetByIndex(typeIndex);
+                        if (pFiles1.Name.Equals(existingType.Name) && !(pFiles1.Index.Equals(existingType.Index) && pFiles1.NameInFormat.Equals(existingType.NameInFormat)))
                         {
                             buf = false;
                             MessageBox.Show("В рамках данного формата существует тип файла с таким наименованием");

@@ -79,10 +79,10 @@ namespace TreeProject
 		/// Text1 is set before the box, because the TextChanged handler then overwrites it with the
 		/// same value.
 		/// </summary>
-		public void Init(string text2)
+		public void Init(string text)
 		{
-			Text1 = text2;
-			TBText.Text = text2;
+			Text1 = text;
+			TBText.Text = text;
 		}
 
 

@@ -51,18 +51,18 @@ namespace TreeProject
 		/// StructContMessage is returned, so callers must compare its Rowid to tell a miss from a
 		/// hit.
 		/// </summary>
-		public StructContMessage GetByRowid(string row1)
+		public StructContMessage GetByRowid(string rowid)
 		{
-			StructContMessage str = new StructContMessage();
+			StructContMessage notFound = new StructContMessage();
 			// This is a linear scan by position. The list is keyed by slot number, so Rowid
 			// lookups cannot use the SortedList's own key search.
 			for(int i = 0; i<this.SLTreeNodes.Count; i++)
 			{
 				StructContMessage struc = (StructContMessage)this.SLTreeNodes.GetByIndex(i);
-				if(struc.Rowid.Equals(row1))
+				if(struc.Rowid.Equals(rowid))
 					return struc; 
 			}
-			return str;
+			return notFound;
 		}
 
 		/// <summary>
