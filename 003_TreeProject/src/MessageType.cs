@@ -53,16 +53,16 @@ namespace TreeProject
 		/// Returns a new, empty StructMessageOfFile rather than null when no entry has this Rowid.
 		/// Callers can't tell a miss from a null check.
 		/// </summary>
-		public StructMessageOfFile GetByRowid(string row1)
+		public StructMessageOfFile GetByRowid(string rowid)
 		{
-			StructMessageOfFile struct1 = new StructMessageOfFile();
+			StructMessageOfFile notFound = new StructMessageOfFile();
 			for(int i=0; i<SLTreeNodes.Count; i++)
 			{
-				StructMessageOfFile abc = (StructMessageOfFile)SLTreeNodes.GetByIndex(i);
-				if(abc.Rowid.Equals(row1))
-					return abc;
+				StructMessageOfFile entry = (StructMessageOfFile)SLTreeNodes.GetByIndex(i);
+				if(entry.Rowid.Equals(rowid))
+					return entry;
 			}	
-			return struct1;	
+			return notFound;	
 		}	
 
 		/// <summary>
@@ -89,57 +89,57 @@ namespace TreeProject
 		/// </summary>
 		public void Read(string algform, string number, CYDALIXConnection oracleCon)
 		{	
-			 CYDALIXCommand oracleCmd1 = new CYDALIXCommand("RFILE_MANAGER.TestedProcAlgFFilesSI", oracleCon);	
-			oracleCmd1.CommandType = CommandType.StoredProcedure;
+			 CYDALIXCommand oracleComm = new CYDALIXCommand("RFILE_MANAGER.TestedProcAlgFFilesSI", oracleCon);	
+			oracleComm.CommandType = CommandType.StoredProcedure;
 			OracleParameter myparam = new OracleParameter("p_number",number);
 			myparam.Direction = ParameterDirection.InputOutput;
-			oracleCmd1.Parameters.Add(myparam);
+			oracleComm.Parameters.Add(myparam);
 			myparam = new OracleParameter("p_algform",algform);
 			myparam.Direction = ParameterDirection.InputOutput;
-			oracleCmd1.Parameters.Add(myparam);
+			oracleComm.Parameters.Add(myparam);
 			myparam = new OracleParameter("p_funccode",OracleDbType.Int32);
 			myparam.Direction = ParameterDirection.Input;
-			oracleCmd1.Parameters.Add(myparam);
+			oracleComm.Parameters.Add(myparam);
 			myparam = new OracleParameter("p_name","");
 			myparam.Direction = ParameterDirection.Input;
-			oracleCmd1.Parameters.Add(myparam);
+			oracleComm.Parameters.Add(myparam);
 			myparam = new OracleParameter("p_code","");
 			myparam.Direction = ParameterDirection.Input;
-			oracleCmd1.Parameters.Add(myparam);
+			oracleComm.Parameters.Add(myparam);
 			myparam = new OracleParameter("p_type","");
 			myparam.Direction = ParameterDirection.Input;
-			oracleCmd1.Parameters.Add(myparam);
+			oracleComm.Parameters.Add(myparam);
 			myparam = new OracleParameter("p_identif",OracleDbType.Int32);
 			myparam.Direction = ParameterDirection.Input;
-			oracleCmd1.Parameters.Add(myparam);
+			oracleComm.Parameters.Add(myparam);
 			myparam = new OracleParameter("p_query","");
 			myparam.Direction = ParameterDirection.Input;
-			oracleCmd1.Parameters.Add(myparam);
+			oracleComm.Parameters.Add(myparam);
 			myparam = new OracleParameter("p_desc","");
 			myparam.Direction = ParameterDirection.Input;
-			oracleCmd1.Parameters.Add(myparam);
+			oracleComm.Parameters.Add(myparam);
 			myparam = new OracleParameter("p_operation",OracleDbType.Int32);
 			// Each method passes its own p_operation code (0, 10, 1, 2, 3, 4) to tell the
 			// procedure which action to take. Keep the codes in step with the procedure.
 			myparam.Value = 0;
 			myparam.Direction = ParameterDirection.Input;
-			oracleCmd1.Parameters.Add(myparam);
+			oracleComm.Parameters.Add(myparam);
 			myparam = new OracleParameter("p_rowid","");
 			myparam.Direction = ParameterDirection.InputOutput;
-			oracleCmd1.Parameters.Add(myparam);
+			oracleComm.Parameters.Add(myparam);
 			myparam = new OracleParameter("p_ofFormats",OracleDbType.RefCursor);
 			myparam.Direction = ParameterDirection.Output;
-			oracleCmd1.Parameters.Add(myparam);
+			oracleComm.Parameters.Add(myparam);
 			myparam = new OracleParameter("p_v_Mode",OracleDbType.Int32);
 			myparam.Value = 0;
 			myparam.Direction = ParameterDirection.Input;
-			oracleCmd1.Parameters.Add(myparam);	
+			oracleComm.Parameters.Add(myparam);	
 			// ODP.NET fetches up to this many characters of a LONG column on the first round trip,
 			// which lets the query text column be read in full.
-			oracleCmd1.InitialLONGFetchSize =65535;
+			oracleComm.InitialLONGFetchSize =65535;
 			try
 			{
-				IRDataReader dataReader = oracleCmd1.ExecuteReader();
+				IRDataReader dataReader = oracleComm.ExecuteReader();
 				while( dataReader.Read() )
 				{
 					StructMessageOfFile abc = new StructMessageOfFile();
@@ -191,7 +191,7 @@ namespace TreeProject
 			}
 			finally
 			{
-				oracleCmd1.Dispose();
+				oracleComm.Dispose();
 			}
 		}
 		/// <summary>
@@ -200,56 +200,56 @@ namespace TreeProject
 		/// </summary>
 		public void Read(string algform, CYDALIXConnection oracleCon)
 		{	
-			CYDALIXCommand oracleCmd1 = new CYDALIXCommand("RFILE_MANAGER.TestedProcAlgFFilesSI", oracleCon);	
-			oracleCmd1.CommandType = CommandType.StoredProcedure;
+			CYDALIXCommand oracleComm = new CYDALIXCommand("RFILE_MANAGER.TestedProcAlgFFilesSI", oracleCon);	
+			oracleComm.CommandType = CommandType.StoredProcedure;
 			OracleParameter myparam = new OracleParameter("p_number","");
 			myparam.Direction = ParameterDirection.InputOutput;
-			oracleCmd1.Parameters.Add(myparam);
+			oracleComm.Parameters.Add(myparam);
 			myparam = new OracleParameter("p_algform",algform);
 			myparam.Direction = ParameterDirection.InputOutput;
-			oracleCmd1.Parameters.Add(myparam);
+			oracleComm.Parameters.Add(myparam);
 			myparam = new OracleParameter("p_funccode",OracleDbType.Int32);
 			myparam.Direction = ParameterDirection.Input;
-			oracleCmd1.Parameters.Add(myparam);
+			oracleComm.Parameters.Add(myparam);
 			myparam = new OracleParameter("p_name","");
 			myparam.Direction = ParameterDirection.Input;
-			oracleCmd1.Parameters.Add(myparam);
+			oracleComm.Parameters.Add(myparam);
 			myparam = new OracleParameter("p_code","");
 			myparam.Direction = ParameterDirection.Input;
-			oracleCmd1.Parameters.Add(myparam);
+			oracleComm.Parameters.Add(myparam);
 			myparam = new OracleParameter("p_type","");
 			myparam.Direction = ParameterDirection.Input;
-			oracleCmd1.Parameters.Add(myparam);
+			oracleComm.Parameters.Add(myparam);
 			myparam = new OracleParameter("p_identif",OracleDbType.Int32);
 			myparam.Direction = ParameterDirection.Input;
-			oracleCmd1.Parameters.Add(myparam);
+			oracleComm.Parameters.Add(myparam);
 			myparam = new OracleParameter("p_query","");
 			myparam.Direction = ParameterDirection.Input;
-			oracleCmd1.Parameters.Add(myparam);
+			oracleComm.Parameters.Add(myparam);
 			myparam = new OracleParameter("p_desc","");
 			myparam.Direction = ParameterDirection.Input;
-			oracleCmd1.Parameters.Add(myparam);
+			oracleComm.Parameters.Add(myparam);
 			myparam = new OracleParameter("p_operation",OracleDbType.Int32);
 			myparam.Value = 10;
 			myparam.Direction = ParameterDirection.Input;
-			oracleCmd1.Parameters.Add(myparam);
+			oracleComm.Parameters.Add(myparam);
 			myparam = new OracleParameter("p_rowid","");
 			myparam.Direction = ParameterDirection.InputOutput;
-			oracleCmd1.Parameters.Add(myparam);
+			oracleComm.Parameters.Add(myparam);
 			myparam = new OracleParameter("p_ofFormats",OracleDbType.RefCursor);
 			myparam.Direction = ParameterDirection.Output;
-			oracleCmd1.Parameters.Add(myparam);
+			oracleComm.Parameters.Add(myparam);
 			// Kept so its Value, an OracleRefCursor filled by the call, can be read after
 			// execution.
 			OracleParameter formatsParam = myparam;
 			myparam = new OracleParameter("p_v_Mode",OracleDbType.Int32);
 			myparam.Value = 0;
 			myparam.Direction = ParameterDirection.Input;
-			oracleCmd1.Parameters.Add(myparam);	
-			oracleCmd1.InitialLONGFetchSize =65535;
+			oracleComm.Parameters.Add(myparam);	
+			oracleComm.InitialLONGFetchSize =65535;
 			try
 			{
-				oracleCmd1.ExecuteNonQuery();
+				oracleComm.ExecuteNonQuery();
 
 				// The cursor is only valid while the connection stays open.
 				OracleDataReader dataReader = ((OracleRefCursor)formatsParam.Value).GetDataReader();
@@ -295,7 +295,7 @@ namespace TreeProject
 			}
 			finally
 			{
-				oracleCmd1.Dispose();
+				oracleComm.Dispose();
 			}
 		}
 
@@ -305,59 +305,59 @@ namespace TreeProject
 		/// </summary>
 		public StructMessageOfFile Read(StructMessageOfFile messy1, CYDALIXConnection oracleCon)
 		{	
-			CYDALIXCommand oracleCmd1 = new CYDALIXCommand("RFILE_MANAGER.TestedProcAlgFFilesSI", oracleCon);	
-			oracleCmd1.CommandType = CommandType.StoredProcedure;
+			CYDALIXCommand oracleComm = new CYDALIXCommand("RFILE_MANAGER.TestedProcAlgFFilesSI", oracleCon);	
+			oracleComm.CommandType = CommandType.StoredProcedure;
 			OracleParameter myparam = new OracleParameter("p_number","");
 			myparam.Direction = ParameterDirection.InputOutput;
-			oracleCmd1.Parameters.Add(myparam);
+			oracleComm.Parameters.Add(myparam);
 			myparam = new OracleParameter("p_algform","");
 			myparam.Direction = ParameterDirection.InputOutput;
-			oracleCmd1.Parameters.Add(myparam);
+			oracleComm.Parameters.Add(myparam);
 			myparam = new OracleParameter("p_funccode",OracleDbType.Int32);
 			myparam.Value = 0;
 			myparam.Direction = ParameterDirection.Input;
-			oracleCmd1.Parameters.Add(myparam);
+			oracleComm.Parameters.Add(myparam);
 			myparam = new OracleParameter("p_name","");
 			myparam.Direction = ParameterDirection.Input;
-			oracleCmd1.Parameters.Add(myparam);
+			oracleComm.Parameters.Add(myparam);
 			myparam = new OracleParameter("p_code","");
 			myparam.Direction = ParameterDirection.Input;
-			oracleCmd1.Parameters.Add(myparam);
+			oracleComm.Parameters.Add(myparam);
 			myparam = new OracleParameter("p_type","");
 			myparam.Direction = ParameterDirection.Input;
-			oracleCmd1.Parameters.Add(myparam);
+			oracleComm.Parameters.Add(myparam);
 			myparam = new OracleParameter("p_identif",OracleDbType.Int32);
 			myparam.Value = 0;
 			myparam.Direction = ParameterDirection.Input;
-			oracleCmd1.Parameters.Add(myparam);
+			oracleComm.Parameters.Add(myparam);
 			myparam = new OracleParameter("p_query","");
 			myparam.Direction = ParameterDirection.Input;
-			oracleCmd1.Parameters.Add(myparam);
+			oracleComm.Parameters.Add(myparam);
 			myparam = new OracleParameter("p_desc","");
 			myparam.Direction = ParameterDirection.Input;
-			oracleCmd1.Parameters.Add(myparam);
+			oracleComm.Parameters.Add(myparam);
 			myparam = new OracleParameter("p_operation",OracleDbType.Int32);
 			myparam.Value = 1;
 			myparam.Direction = ParameterDirection.Input;
-			oracleCmd1.Parameters.Add(myparam);
+			oracleComm.Parameters.Add(myparam);
 			myparam = new OracleParameter("p_rowid",messy1.Rowid);
 			myparam.Direction = ParameterDirection.InputOutput;
-			oracleCmd1.Parameters.Add(myparam);
+			oracleComm.Parameters.Add(myparam);
 			myparam = new OracleParameter("p_ofFormats",OracleDbType.RefCursor);
 			myparam.Direction = ParameterDirection.Output;
-			oracleCmd1.Parameters.Add(myparam);
+			oracleComm.Parameters.Add(myparam);
 			myparam = new OracleParameter("p_v_Mode",OracleDbType.Int32);
 			myparam.Value = 0;
 			myparam.Direction = ParameterDirection.Input;
-			oracleCmd1.Parameters.Add(myparam);	
-			oracleCmd1.InitialLONGFetchSize =65535;
+			oracleComm.Parameters.Add(myparam);	
+			oracleComm.InitialLONGFetchSize =65535;
 			try
 			{
 				// The procedure is executed here and again by ExecuteReader below, so it runs
 				// twice for each call.
-				oracleCmd1.ExecuteNonQuery();
+				oracleComm.ExecuteNonQuery();
 
-				IRDataReader dataReader = oracleCmd1.ExecuteReader();
+				IRDataReader dataReader = oracleComm.ExecuteReader();
 				while( dataReader.Read() )
 				{
 					StructMessageOfFile abc = new StructMessageOfFile();
@@ -400,7 +400,7 @@ namespace TreeProject
 			}
 			finally
 			{
-				oracleCmd1.Dispose();
+				oracleComm.Dispose();
 			}
 			// Looks the entry up by Rowid, so the result does not depend on which slot it took.
 			// An empty StructMessageOfFile comes back when no entry has that Rowid.
@@ -413,15 +413,15 @@ namespace TreeProject
 		/// </summary>
 		public void Add(StructMessageOfFile tmessy, CYDALIXConnection oracleCon, bool operationMode)
 		{	
-			CYDALIXCommand oracleCmd1 = new CYDALIXCommand("RFILE_MANAGER.TestedProcAlgFFilesSI", oracleCon);	
-			oracleCmd1.CommandType = CommandType.StoredProcedure;
+			CYDALIXCommand oracleComm = new CYDALIXCommand("RFILE_MANAGER.TestedProcAlgFFilesSI", oracleCon);	
+			oracleComm.CommandType = CommandType.StoredProcedure;
 			// Ftype is sent as p_number, the same column the read methods put into Ftype.
 			OracleParameter myparam = new OracleParameter("p_number",tmessy.Ftype);
 			myparam.Direction = ParameterDirection.InputOutput;
-			oracleCmd1.Parameters.Add(myparam);
+			oracleComm.Parameters.Add(myparam);
 			myparam = new OracleParameter("p_algform",tmessy.Aform);
 			myparam.Direction = ParameterDirection.InputOutput;
-			oracleCmd1.Parameters.Add(myparam);
+			oracleComm.Parameters.Add(myparam);
 
 			myparam = new OracleParameter("p_funccode",OracleDbType.Int32);
 			// A parameter left without a Value is sent as null, which keeps a null FuncCode null
@@ -429,37 +429,37 @@ namespace TreeProject
 			if(!tmessy.FuncCodeS.IsNull)
 				myparam.Value = tmessy.FuncCode;
 			myparam.Direction = ParameterDirection.Input;
-			oracleCmd1.Parameters.Add(myparam);
+			oracleComm.Parameters.Add(myparam);
 			myparam = new OracleParameter("p_name",tmessy.Name);
 			myparam.Direction = ParameterDirection.Input;
-			oracleCmd1.Parameters.Add(myparam);
+			oracleComm.Parameters.Add(myparam);
 			myparam = new OracleParameter("p_code",tmessy.Code);
 			myparam.Direction = ParameterDirection.Input;
-			oracleCmd1.Parameters.Add(myparam);
+			oracleComm.Parameters.Add(myparam);
 			myparam = new OracleParameter("p_type",tmessy.Type);
 			myparam.Direction = ParameterDirection.Input;
-			oracleCmd1.Parameters.Add(myparam);
+			oracleComm.Parameters.Add(myparam);
 			myparam = new OracleParameter("p_identif",OracleDbType.Int32);
 			if(!tmessy.IdentifS.IsNull)
 				myparam.Value = tmessy.Identif;
 			myparam.Direction = ParameterDirection.Input;
-			oracleCmd1.Parameters.Add(myparam);
+			oracleComm.Parameters.Add(myparam);
 			myparam = new OracleParameter("p_query",tmessy.Query);
 			myparam.Direction = ParameterDirection.Input;
-			oracleCmd1.Parameters.Add(myparam);
+			oracleComm.Parameters.Add(myparam);
 			myparam = new OracleParameter("p_desc",tmessy.Description);
 			myparam.Direction = ParameterDirection.Input;
-			oracleCmd1.Parameters.Add(myparam);
+			oracleComm.Parameters.Add(myparam);
 			myparam = new OracleParameter("p_operation",OracleDbType.Int32);
 			myparam.Value = 2;
 			myparam.Direction = ParameterDirection.Input;
-			oracleCmd1.Parameters.Add(myparam);
+			oracleComm.Parameters.Add(myparam);
 			myparam = new OracleParameter("p_rowid","");
 			myparam.Direction = ParameterDirection.InputOutput;
-			oracleCmd1.Parameters.Add(myparam);
+			oracleComm.Parameters.Add(myparam);
 			myparam = new OracleParameter("p_ofFormats",OracleDbType.RefCursor);
 			myparam.Direction = ParameterDirection.Output;
-			oracleCmd1.Parameters.Add(myparam);
+			oracleComm.Parameters.Add(myparam);
 			myparam = new OracleParameter("p_v_Mode",OracleDbType.Int32);
 			// operationMode is passed to the procedure as 1 or 0 in p_v_Mode.
 			if(operationMode)
@@ -467,11 +467,11 @@ namespace TreeProject
 			else
 				myparam.Value = 0;
 			myparam.Direction = ParameterDirection.Input;
-			oracleCmd1.Parameters.Add(myparam);	
-			oracleCmd1.InitialLONGFetchSize =65535;
+			oracleComm.Parameters.Add(myparam);	
+			oracleComm.InitialLONGFetchSize =65535;
 			try
 			{
-				IRDataReader dataReader = oracleCmd1.ExecuteReader();
+				IRDataReader dataReader = oracleComm.ExecuteReader();
 				while( dataReader.Read() )
 				{
 					// The Rowid is assigned by the database, and the object is only added to the
@@ -497,7 +497,7 @@ namespace TreeProject
 			}
 			finally
 			{
-				oracleCmd1.Dispose();
+				oracleComm.Dispose();
 			}
 		}
 
@@ -508,61 +508,61 @@ namespace TreeProject
 		public void Redact(StructMessageOfFile tmessy, CYDALIXConnection oracleCon, bool operationMode)
 		{	
 			// The update/delete procedure takes no p_ofFormats parameter, so none is added here.
-			CYDALIXCommand oracleCmd1 = new CYDALIXCommand("RFILE_MANAGER.TestedProcAlgFFilesUD", oracleCon);	
-			oracleCmd1.CommandType = CommandType.StoredProcedure;
+			CYDALIXCommand oracleComm = new CYDALIXCommand("RFILE_MANAGER.TestedProcAlgFFilesUD", oracleCon);	
+			oracleComm.CommandType = CommandType.StoredProcedure;
 			OracleParameter myparam = new OracleParameter("p_number",tmessy.Ftype);
 			myparam.Direction = ParameterDirection.InputOutput;
-			oracleCmd1.Parameters.Add(myparam);
+			oracleComm.Parameters.Add(myparam);
 			myparam = new OracleParameter("p_algform",tmessy.Aform);
 			myparam.Direction = ParameterDirection.InputOutput;
-			oracleCmd1.Parameters.Add(myparam);
+			oracleComm.Parameters.Add(myparam);
 			myparam = new OracleParameter("p_funccode",OracleDbType.Int32);
 			if(!tmessy.FuncCodeS.IsNull)
 				myparam.Value = tmessy.FuncCode;
 			myparam.Direction = ParameterDirection.Input;
-			oracleCmd1.Parameters.Add(myparam);
+			oracleComm.Parameters.Add(myparam);
 			myparam = new OracleParameter("p_name",tmessy.Name);
 			myparam.Direction = ParameterDirection.Input;
-			oracleCmd1.Parameters.Add(myparam);
+			oracleComm.Parameters.Add(myparam);
 			myparam = new OracleParameter("p_code",tmessy.Code);
 			myparam.Direction = ParameterDirection.Input;
-			oracleCmd1.Parameters.Add(myparam);
+			oracleComm.Parameters.Add(myparam);
 			myparam = new OracleParameter("p_type",tmessy.Type);
 			myparam.Direction = ParameterDirection.Input;
-			oracleCmd1.Parameters.Add(myparam);
+			oracleComm.Parameters.Add(myparam);
 			myparam = new OracleParameter("p_identif",OracleDbType.Int32);
 			if(!tmessy.IdentifS.IsNull)
 				myparam.Value = tmessy.Identif;
 			myparam.Direction = ParameterDirection.Input;
-			oracleCmd1.Parameters.Add(myparam);
+			oracleComm.Parameters.Add(myparam);
 			myparam = new OracleParameter("p_query",tmessy.Query);
 			myparam.Direction = ParameterDirection.Input;
-			oracleCmd1.Parameters.Add(myparam);
+			oracleComm.Parameters.Add(myparam);
 			myparam = new OracleParameter("p_desc",tmessy.Description);
 			myparam.Direction = ParameterDirection.Input;
-			oracleCmd1.Parameters.Add(myparam);
+			oracleComm.Parameters.Add(myparam);
 			myparam = new OracleParameter("p_operation",OracleDbType.Int32);
 			myparam.Value = 3;
 			myparam.Direction = ParameterDirection.Input;
-			oracleCmd1.Parameters.Add(myparam);
+			oracleComm.Parameters.Add(myparam);
 			myparam = new OracleParameter("p_rowid",tmessy.Rowid);
 			myparam.Direction = ParameterDirection.InputOutput;
-			oracleCmd1.Parameters.Add(myparam);
+			oracleComm.Parameters.Add(myparam);
 			myparam = new OracleParameter("p_v_Mode",OracleDbType.Int32);
 			if(operationMode)
 				myparam.Value = 1;
 			else
 				myparam.Value = 0;
 			myparam.Direction = ParameterDirection.Input;
-			oracleCmd1.Parameters.Add(myparam);	
-			oracleCmd1.InitialLONGFetchSize =65535;
+			oracleComm.Parameters.Add(myparam);	
+			oracleComm.InitialLONGFetchSize =65535;
 			try
 			{
-				oracleCmd1.ExecuteNonQuery();
+				oracleComm.ExecuteNonQuery();
 			}
 			finally
 			{
-				oracleCmd1.Dispose();
+				oracleComm.Dispose();
 			}
 		}
 
@@ -571,55 +571,55 @@ namespace TreeProject
 		/// </summary>
 		public void Delete(StructMessageOfFile tmessy, CYDALIXConnection oracleCon, bool operationMode)
 		{	
-			CYDALIXCommand oracleCmd1 = new CYDALIXCommand("RFILE_MANAGER.TestedProcAlgFFilesUD", oracleCon);	
-			oracleCmd1.CommandType = CommandType.StoredProcedure;
+			CYDALIXCommand oracleComm = new CYDALIXCommand("RFILE_MANAGER.TestedProcAlgFFilesUD", oracleCon);	
+			oracleComm.CommandType = CommandType.StoredProcedure;
 			OracleParameter myparam = new OracleParameter("p_number","");
 			myparam.Direction = ParameterDirection.InputOutput;
-			oracleCmd1.Parameters.Add(myparam);
+			oracleComm.Parameters.Add(myparam);
 			myparam = new OracleParameter("p_algform","");
 			myparam.Direction = ParameterDirection.InputOutput;
-			oracleCmd1.Parameters.Add(myparam);
+			oracleComm.Parameters.Add(myparam);
 			myparam = new OracleParameter("p_funccode",OracleDbType.Int32);
 			myparam.Value = 0;
 			myparam.Direction = ParameterDirection.Input;
-			oracleCmd1.Parameters.Add(myparam);
+			oracleComm.Parameters.Add(myparam);
 			myparam = new OracleParameter("p_name","");
 			myparam.Direction = ParameterDirection.Input;
-			oracleCmd1.Parameters.Add(myparam);
+			oracleComm.Parameters.Add(myparam);
 			myparam = new OracleParameter("p_code","");
 			myparam.Direction = ParameterDirection.Input;
-			oracleCmd1.Parameters.Add(myparam);
+			oracleComm.Parameters.Add(myparam);
 			myparam = new OracleParameter("p_type","");
 			myparam.Direction = ParameterDirection.Input;
-			oracleCmd1.Parameters.Add(myparam);
+			oracleComm.Parameters.Add(myparam);
 			myparam = new OracleParameter("p_identif",OracleDbType.Int32);
 			myparam.Value = 0;
 			myparam.Direction = ParameterDirection.Input;
-			oracleCmd1.Parameters.Add(myparam);
+			oracleComm.Parameters.Add(myparam);
 			myparam = new OracleParameter("p_query","");
 			myparam.Direction = ParameterDirection.Input;
-			oracleCmd1.Parameters.Add(myparam);
+			oracleComm.Parameters.Add(myparam);
 			myparam = new OracleParameter("p_desc","");
 			myparam.Direction = ParameterDirection.Input;
-			oracleCmd1.Parameters.Add(myparam);
+			oracleComm.Parameters.Add(myparam);
 			myparam = new OracleParameter("p_operation",OracleDbType.Int32);
 			myparam.Value = 4;
 			myparam.Direction = ParameterDirection.Input;
-			oracleCmd1.Parameters.Add(myparam);
+			oracleComm.Parameters.Add(myparam);
 			myparam = new OracleParameter("p_rowid",tmessy.Rowid);
 			myparam.Direction = ParameterDirection.InputOutput;
-			oracleCmd1.Parameters.Add(myparam);
+			oracleComm.Parameters.Add(myparam);
 			myparam = new OracleParameter("p_v_Mode",OracleDbType.Int32);
 			if(operationMode)
 				myparam.Value = 1;
 			else
 				myparam.Value = 0;
 			myparam.Direction = ParameterDirection.Input;
-			oracleCmd1.Parameters.Add(myparam);
-			oracleCmd1.InitialLONGFetchSize =65535;
+			oracleComm.Parameters.Add(myparam);
+			oracleComm.InitialLONGFetchSize =65535;
 			try
 			{
-				oracleCmd1.ExecuteNonQuery();	
+				oracleComm.ExecuteNonQuery();	
 				// The entry leaves the list only when the procedure call succeeds.
 				int index = GetIndex(tmessy.Rowid);
 				// RemoveAt takes the position from GetIndex. The slot key it frees is reused by
@@ -629,7 +629,7 @@ namespace TreeProject
 			}
 			finally
 			{
-				oracleCmd1.Dispose();
+				oracleComm.Dispose();
 			}
 		}
 	
