@@ -76,19 +76,19 @@ namespace QUARATOR.Business.Schedule
 			// identical items give three errors, one for each pair.
 			for(int i= 0; i < Items.Count; i++)
 			{
-				RObjectSchedule os1 = Items[i] as RObjectSchedule;
-				if(!os1.Deleted)
+				RObjectSchedule firstSchedule = Items[i] as RObjectSchedule;
+				if(!firstSchedule.Deleted)
 				{
-					string scN = os1.ScheduleType.ID + "^" + os1.Name;
+					string firstKey = firstSchedule.ScheduleType.ID + "^" + firstSchedule.Name;
 					for (int j = i + 1; j < Items.Count; j++)
 					{
-						RObjectSchedule os2 = Items[j] as RObjectSchedule;
-						if (!os2.Deleted)
+						RObjectSchedule secondSchedule = Items[j] as RObjectSchedule;
+						if (!secondSchedule.Deleted)
 						{
-							string scN2 = os2.ScheduleType.ID + "^" + os2.Name;
-							if(scN.Equals(scN2))
+							string secondKey = secondSchedule.ScheduleType.ID + "^" + secondSchedule.Name;
+							if(firstKey.Equals(secondKey))
 							{
-								result.Add(new RError("TEXT", "Заданы одинаковые расписания '" + GetScheduleName(os1) + "'"));
+								result.Add(new RError("TEXT", "Заданы одинаковые расписания '" + GetScheduleName(firstSchedule) + "'"));
 							}
 						}
 					}
@@ -96,14 +96,14 @@ namespace QUARATOR.Business.Schedule
 			}
 			// Each schedule type that is mandatory for the owner's type needs at least one live
 			// schedule of that type.
-			RScheduleTypeLinkCollection tl = RScheduleTypeCollectionPull.GetObjectScheduleLinkTypes(Owner.TypeID);
-			foreach(RScheduleTypeLink tl1 in tl)
+			RScheduleTypeLinkCollection typeLinks = RScheduleTypeCollectionPull.GetObjectScheduleLinkTypes(Owner.TypeID);
+			foreach(RScheduleTypeLink typeLink in typeLinks)
 			{
-				if(tl1.IsMandatory)
+				if(typeLink.IsMandatory)
 				{
-					if(Items.Where(p=>!p.Deleted && p.ScheduleType.ID == tl1.ScheduleType.ID).FirstOrDefault() == null)
+					if(Items.Where(p=>!p.Deleted && p.ScheduleType.ID == typeLink.ScheduleType.ID).FirstOrDefault() == null)
 					{
-						result.Add(new RError("TEXT", "Для типа расписания '" + tl1.ScheduleType.Name + "' для объекта должно быть зарегистрировано хотя бы одно расписание"));
+						result.Add(new RError("TEXT", "Для типа расписания '" + typeLink.ScheduleType.Name + "' для объекта должно быть зарегистрировано хотя бы одно расписание"));
 					}
 				}
 			}
@@ -114,8 +114,8 @@ namespace QUARATOR.Business.Schedule
 					// A conditional schedule needs a non-conditional schedule of the same type,
 					// unless its type link marks the base as unnecessary. It also passes when its
 					// type has no link at all.
-					RScheduleTypeLink tl1 = tl.Where(p => p.ScheduleType.ID == os.ScheduleType.ID).FirstOrDefault();
-					if(tl1 != null && !tl1.IsBaseUnnecessary)
+					RScheduleTypeLink typeLink = typeLinks.Where(p => p.ScheduleType.ID == os.ScheduleType.ID).FirstOrDefault();
+					if(typeLink != null && !typeLink.IsBaseUnnecessary)
 					{
 						if(Items.Where(p => !p.Deleted && p.ScheduleType.ID == os.ScheduleType.ID && !p.IsContitionSchedule).FirstOrDefault() == null)
 						{
