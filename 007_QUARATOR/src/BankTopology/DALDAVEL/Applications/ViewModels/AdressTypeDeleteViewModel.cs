@@ -94,8 +94,8 @@ namespace QUARATOR.BankTopology.DALDAVEL.Applications.ViewModels
                     if (oQuery.Count > 0)
                     {
                         string sMsg = String.Format("Этот тип адреса используется в {0} участниках. Вы действительно хотите УДАЛИТЬ этот тип адреса?", oQuery.Count);
-                        MessageBoxServiceResult vRes1 = ShowMessageWindow(sMsg, "Сообщение", MessageBoxServiceButton.YesNo, MessageBoxServiceImage.Error);
-                        if (vRes1 == MessageBoxServiceResult.No)
+                        MessageBoxServiceResult answer = ShowMessageWindow(sMsg, "Сообщение", MessageBoxServiceButton.YesNo, MessageBoxServiceImage.Error);
+                        if (answer == MessageBoxServiceResult.No)
                             return;
                     }
 
