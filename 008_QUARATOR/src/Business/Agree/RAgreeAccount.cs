@@ -1505,7 +1505,7 @@ namespace QUARATOR.Business.Agree
 
 
             string sql = @"select interest.RATE_DESC(:P_ACNC, :P_FOR_DATE, :P_AGREE_SUM, :P_INSC, 0, :P_TSPC) from dual";
-            string sql1 = @"select interest.RATE_AGTP_ACGN_DESC(:P_AGTP, :P_ACGN, :P_CURC, :P_DTEF, :P_DTEX, :P_FOR_DATE ,:P_AGREE_SUM , :P_INSC, 0, :P_TSPC) from dual";
+            string productSliceSql = @"select interest.RATE_AGTP_ACGN_DESC(:P_AGTP, :P_ACGN, :P_CURC, :P_DTEF, :P_DTEX, :P_FOR_DATE ,:P_AGREE_SUM , :P_INSC, 0, :P_TSPC) from dual";
 
             DateTime? date = null;
 
@@ -1532,7 +1532,7 @@ namespace QUARATOR.Business.Agree
             // by type and currency.
             if (Agree.New || Account == null)
             {
-                objCommand = new RBaseCommand(sql1);
+                objCommand = new RBaseCommand(productSliceSql);
                 objCommand.Parameters.Add("P_AGTP", Agree.AGTP);
                 objCommand.Parameters.Add("P_ACGN", ProductAccount.AccountType.ID);
                 objCommand.Parameters.Add("P_CURC", ProductAccount.CurrencyID);
@@ -1612,8 +1612,8 @@ namespace QUARATOR.Business.Agree
             {
 
                 string sql = @"select interest.RATE_DESC(:P_ACNC, :P_FOR_DATE, :P_AGREE_SUM, :P_INSC, 0, :P_TSPC) from dual";
-                string sql1 = @"select interest.RATE_AGTP_ACGN_DESC(:P_AGTP, :P_ACGN, :P_CURC, :P_DTEF, :P_DTEX, :P_FOR_DATE ,:P_AGREE_SUM , :P_INSC, 0, :P_TSPC) from dual";
-                string sql2 = @"select interest.rate_acgn_desc(:P_AGID, :P_ACGN, :P_CURC, :P_FOR_DATE ,:P_AGREE_SUM , :P_INSC, 0, :P_TSPC) from dual";
+                string productSliceSql = @"select interest.RATE_AGTP_ACGN_DESC(:P_AGTP, :P_ACGN, :P_CURC, :P_DTEF, :P_DTEX, :P_FOR_DATE ,:P_AGREE_SUM , :P_INSC, 0, :P_TSPC) from dual";
+                string agreeSql = @"select interest.rate_acgn_desc(:P_AGID, :P_ACGN, :P_CURC, :P_FOR_DATE ,:P_AGREE_SUM , :P_INSC, 0, :P_TSPC) from dual";
 
                 DateTime? date = null;
                 DateTime? dt = null;
@@ -1635,7 +1635,7 @@ namespace QUARATOR.Business.Agree
                 // account code.
                 if (Agree.New)
                 {
-                    objCommand = new RBaseCommand(sql1);
+                    objCommand = new RBaseCommand(productSliceSql);
                     objCommand.Parameters.Add("P_AGTP", Agree.AGTP);
                     objCommand.Parameters.Add("P_ACGN", ProductAccount.AccountType.ID);
                     objCommand.Parameters.Add("P_CURC", ProductAccount.CurrencyID);
@@ -1648,7 +1648,7 @@ namespace QUARATOR.Business.Agree
                 }
                 else if (Account == null)
                 {
-                    objCommand = new RBaseCommand(sql2);
+                    objCommand = new RBaseCommand(agreeSql);
                     objCommand.Parameters.Add("P_AGID", Agree.ID);
                     objCommand.Parameters.Add("P_ACGN", ProductAccount.AccountType.ID);
                     objCommand.Parameters.Add("P_CURC", ProductAccount.CurrencyID);

@@ -1802,11 +1802,11 @@ namespace QUARATOR.Business.Agree
 				SaveVirtualTableN30();
 
 				//Очистить таблицу доп. информации
-				AddInfoClearVirtualService ss = new AddInfoClearVirtualService();
-				ss.Execute();
+				AddInfoClearVirtualService clearService = new AddInfoClearVirtualService();
+				clearService.Execute();
 
 				//Заполнить таблицу доп. инфы
-				AddInfoSaveVirtualService ss2 = new AddInfoSaveVirtualService(this);
+				AddInfoSaveVirtualService saveService = new AddInfoSaveVirtualService(this);
 
 				IType t = RTypePull.GetTypeDeclaration(TypeID);
 				var sameAttrList = t.AllAttributes.Where(p => p.IsHasDopInfoRealization).ToList();
@@ -1815,13 +1815,13 @@ namespace QUARATOR.Business.Agree
 				{
 					if (TryGetValue(srcAttr, out av) && !av.IsEmpty)
 					{
-						ss2.Attr = av;
-						ss2.Execute();
+						saveService.Attr = av;
+						saveService.Execute();
 					}
 				}
 				// This runs once more after the loop, with Attr still holding the last value set,
 				// or unset when no attribute qualified.
-				ss2.Execute();
+				saveService.Execute();
 			}
 		}
 

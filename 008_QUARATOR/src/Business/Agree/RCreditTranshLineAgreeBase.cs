@@ -150,10 +150,10 @@ namespace QUARATOR.Business.Agree
             //сохранение данных в N58
             QUARATOR.Agree.Services.N58ClearVirtualService clear = new QUARATOR.Agree.Services.N58ClearVirtualService();
             clear.Execute();
-            QUARATOR.Agree.Services.N58SaveVirtualService save2 = new QUARATOR.Agree.Services.N58SaveVirtualService(BaseAgree.ID, TrushForCreditLine.TranshCount, ID, TrushForCreditLine.DateEffective,
+            QUARATOR.Agree.Services.N58SaveVirtualService save = new QUARATOR.Agree.Services.N58SaveVirtualService(BaseAgree.ID, TrushForCreditLine.TranshCount, ID, TrushForCreditLine.DateEffective,
                 TrushForCreditLine.TranshSumm, TrushForCreditLine.ProductCode, TrushForCreditLine.OperationDocumentID, TrushForCreditLine.BankingAccomodationType,
                 TrushForCreditLine.AdditionalDaysCount, TrushForCreditLine.PeriodsTypeOfActionDaterange, TrushForCreditLine.PeriodsNumberOfActionDaterange);
-            save2.Execute();
+            save.Execute();
         }
         #endregion RCreditAgreeBase
 
