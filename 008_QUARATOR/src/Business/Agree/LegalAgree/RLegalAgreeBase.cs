@@ -117,7 +117,7 @@ namespace QUARATOR.Business.Agree.LegalAgree
 
             // If this typical link is not found, both collections stay empty rather than null, so
             // Users never returns null.
-            ITypicalLink objOfficerTypicalLink = RTypicalLinkCollectionPull.TypicalLinkCollection.FindByID((StandardTypicalLink)192);
+            ITypicalLink objOfficerTypicalLink = RTypicalLinkCollectionPull.TypicalLinkCollection.FindByID(StandardTypicalLink.RESPONSIBLE_OFFICER_OF_CREDIT_INSTITUTE);
 
             if (objOfficerTypicalLink != null)
             {
@@ -155,7 +155,7 @@ namespace QUARATOR.Business.Agree.LegalAgree
             lst_legalSignDocuments = new RLegalSigDocumentsCollection();
             lst_initialLegalSignDocuments = new RLegalSigDocumentsCollection();
 
-            ITypicalLink objLegalSignDocumentTypicalLink = RTypicalLinkCollectionPull.TypicalLinkCollection.FindByID((StandardTypicalLink)186);
+            ITypicalLink objLegalSignDocumentTypicalLink = RTypicalLinkCollectionPull.TypicalLinkCollection.FindByID(StandardTypicalLink.LEGAL_SIGN_DOCUMENT_BINDING);
             // Set before the filter below because the lambda reads the field; assigning it later
             // would make the query match link member 0.
             d_legalSignDocumentLinkID = 353;
@@ -199,7 +199,7 @@ namespace QUARATOR.Business.Agree.LegalAgree
             lst_accOperTrusts = new RLegalTrustCollection();
             lst_initialAccOperTrusts = new RLegalTrustCollection();
             
-            ITypicalLink objAccTrustTypicalLink = RTypicalLinkCollectionPull.TypicalLinkCollection.FindByID((StandardTypicalLink)11); //trust
+            ITypicalLink objAccTrustTypicalLink = RTypicalLinkCollectionPull.TypicalLinkCollection.FindByID(StandardTypicalLink.WARRANT_AGREES); //trust
             // Set before the filter below for the same reason as the signature document link ID.
             d_accountOperationsTrustLinkID = 374;
             if (objAccTrustTypicalLink != null)
@@ -380,7 +380,7 @@ namespace QUARATOR.Business.Agree.LegalAgree
                 if (!String.IsNullOrWhiteSpace(NonTradeOperationCode))
                 {
                     // Returns null if the code is missing from user collection 260.
-                    return RUserCollectionPull.GetUserCollection((RUserCollectionTypes)260).FindByID(NonTradeOperationCode);
+                    return RUserCollectionPull.GetUserCollection(RUserCollectionTypes.NonTradeOperations).FindByID(NonTradeOperationCode);
                 }
                 return null;
             }
