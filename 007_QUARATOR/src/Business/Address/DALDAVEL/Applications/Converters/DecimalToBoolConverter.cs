@@ -28,7 +28,7 @@ namespace QUARATOR.Business.Address.DALDAVEL.Applications.Converters
             {
                 if (D.Value == true)
                 {
-                    return ((int)1);
+                    return 1;
                 }
             }
             return null;
