@@ -1451,8 +1451,7 @@ namespace AddInfo
             // Splits only on '\'. Everything before the last '\' is returned, without the
             // separator.
             int i = patch.LastIndexOf("\\");
-            string p = patch.Substring(0, i);
-            return p;
+            return patch.Substring(0, i);
         }
 
         //функция преобразует массив строк в массив чисел
@@ -1716,8 +1715,7 @@ namespace AddInfo
             byte[] windowsArr = Windows1251.GetBytes(x);
             byte[] dos866Arr = Encoding.Convert(Windows1251, Dos866, windowsArr);
 
-            string Out = Dos866.GetString(dos866Arr);
-            return Out;
+            return Dos866.GetString(dos866Arr);
         }
 
         //функция преобразования из 866 в 1251 кодировку
@@ -1731,8 +1729,7 @@ namespace AddInfo
             byte[] dos866Arr = Dos866.GetBytes(x);
             byte[] windowsArr = Encoding.Convert(Dos866, Windows1251, dos866Arr);
 
-            string Out = Windows1251.GetString(windowsArr);
-            return Out;
+            return Windows1251.GetString(windowsArr);
         }
 
         public static string GetTableNameFromQuery(string Query)

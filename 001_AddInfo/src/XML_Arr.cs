@@ -586,8 +586,7 @@ namespace AddInfo {
         public int GetDepth(string prnt)
         {
             string[] dubl = new string[0];
-            int res = GetDepth(prnt, 0, dubl);            
-            return res;
+            return GetDepth(prnt, 0, dubl);
         }
         public void SetBounds()
         {
