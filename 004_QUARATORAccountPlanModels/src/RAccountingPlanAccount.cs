@@ -339,8 +339,7 @@ namespace QUARATOR.AccountPlan.Models
         {
             get
             {
-                bool ret = _getValueFlag(this.NodeFlags, 5) == "1";
-                return ret;
+                return _getValueFlag(this.NodeFlags, 5) == "1";
             }
             set
             {
@@ -357,8 +356,7 @@ namespace QUARATOR.AccountPlan.Models
         {
             get
             {
-                bool ret = _getValueFlag(this.NodeFlags, 1) == "1";
-                return ret;
+                return _getValueFlag(this.NodeFlags, 1) == "1";
             }
             set
             {
@@ -418,8 +416,7 @@ namespace QUARATOR.AccountPlan.Models
         {
             get
             {
-                bool ret = _getValueFlag(this.NodeFlags, 4) == "1";
-                return ret;
+                return _getValueFlag(this.NodeFlags, 4) == "1";
             }
             set
             {
@@ -473,8 +470,7 @@ namespace QUARATOR.AccountPlan.Models
         {
             get
             {
-                bool ret = ActivePassiveState == ActivePassiveStates.Active;
-                return ret;
+                return ActivePassiveState == ActivePassiveStates.Active;
             }
             // Setting false clears the state only when it is Active now. It never turns Passive
             // into None.
@@ -497,8 +493,7 @@ namespace QUARATOR.AccountPlan.Models
         {
             get
             {
-                bool ret = ActivePassiveState == ActivePassiveStates.Passive;
-                return ret;
+                return ActivePassiveState == ActivePassiveStates.Passive;
             }
             // Setting false clears the state only when it is Passive now. It never turns Active
             // into None.
@@ -521,8 +516,7 @@ namespace QUARATOR.AccountPlan.Models
         {
             get
             {
-                bool ret = ActivePassiveState == ActivePassiveStates.None;
-                return ret;
+                return ActivePassiveState == ActivePassiveStates.None;
             }
             // Setting false does nothing; only the Active or Passive setters move the state away
             // from None.
@@ -543,8 +537,7 @@ namespace QUARATOR.AccountPlan.Models
         {
             get
             {
-                bool ret = _getValueFlag(NodeFlags, 7) == "1";
-                return ret;
+                return _getValueFlag(NodeFlags, 7) == "1";
             }
             set
             {
@@ -708,8 +701,7 @@ namespace QUARATOR.AccountPlan.Models
         {
             get
             {
-                bool ret = _getValueFlag(NodeFlags, 13) == "1";
-                return ret;
+                return _getValueFlag(NodeFlags, 13) == "1";
             }
             set
             {

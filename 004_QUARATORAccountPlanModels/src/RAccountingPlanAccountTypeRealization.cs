@@ -25,8 +25,7 @@ namespace QUARATOR.AccountPlan.Models
         /// </summary>
         public IAccountingPlanAccount GetIIAccountFromNumber(string AccountNumber)
         {
-            IAccountingPlanAccount result = RAccountingPlanAccount.GetIIAccountFromNumber(AccountNumber);
-            return result;
+            return RAccountingPlanAccount.GetIIAccountFromNumber(AccountNumber);
         }
     }
 }
