@@ -689,8 +689,7 @@ namespace QUARATOR.AccountPlan.Applications.ViewModels
         {
             // Cancel is only meaningful while creating or editing. In Read mode the button stays
             // disabled.
-            bool ok = ((obj is RAccountType) && (AcgnWorkMode == WorkMode.Create || AcgnWorkMode == WorkMode.Edit));
-            return ok;
+            return ((obj is RAccountType) && (AcgnWorkMode == WorkMode.Create || AcgnWorkMode == WorkMode.Edit));
         }
         /// <summary>
         /// выполняет отмену действий и перевод в режим просмотра
@@ -910,8 +909,7 @@ namespace QUARATOR.AccountPlan.Applications.ViewModels
         {
             // Creation is possible from either a group name, taking its parent, or a standard
             // object node, taking the node itself.
-            bool ok = (obj is RAccountType || obj is StdObjectWithAccount);
-            return ok;
+            return (obj is RAccountType || obj is StdObjectWithAccount);
         }
         /// <summary>
         /// выполняет создание нового группового имени
@@ -1095,8 +1093,7 @@ namespace QUARATOR.AccountPlan.Applications.ViewModels
         /// <returns></returns>
         private bool LoadFilehAcgnsCanExecute(object obj)
         {
-            bool ok = true;
-            return ok;
+            return true;
         }
 
         /// <summary>
@@ -1768,8 +1765,7 @@ namespace QUARATOR.AccountPlan.Applications.ViewModels
         /// <returns></returns>
         private bool CancelAccCanExecute(object obj)
         {
-            bool ok = ((obj is RAccountingPlanAccount) && (AccWorkMode == WorkMode.Create || AccWorkMode == WorkMode.Edit));
-            return ok;
+            return ((obj is RAccountingPlanAccount) && (AccWorkMode == WorkMode.Create || AccWorkMode == WorkMode.Edit));
         }
         /// <summary>
         /// выполняет команду
@@ -1812,8 +1808,7 @@ namespace QUARATOR.AccountPlan.Applications.ViewModels
         /// <returns></returns>
         private bool OkAccCanExecute(object obj)
         {
-            bool ok = ((obj is RAccountingPlanAccount) && (obj as RAccountingPlanAccount).NeedToSave && (AccWorkMode == WorkMode.Create || AccWorkMode == WorkMode.Edit));
-            return ok;
+            return ((obj is RAccountingPlanAccount) && (obj as RAccountingPlanAccount).NeedToSave && (AccWorkMode == WorkMode.Create || AccWorkMode == WorkMode.Edit));
         }
         /// <summary>
         /// выполняет команду

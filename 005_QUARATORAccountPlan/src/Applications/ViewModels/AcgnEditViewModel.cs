@@ -211,8 +211,7 @@ namespace QUARATOR.AccountPlan.Applications.ViewModels
 
         public bool IsReadOnlySelectedAcgn {
             get{
-                var result = SelectedAcgn == null || (WorkMode != WorkMode.Edit && WorkMode != WorkMode.Create);
-                return result;
+                return SelectedAcgn == null || (WorkMode != WorkMode.Edit && WorkMode != WorkMode.Create);
             }
         }
         
@@ -233,8 +232,7 @@ namespace QUARATOR.AccountPlan.Applications.ViewModels
         {
             get
             {
-                var result = WorkMode == WorkMode.Read ? Visibility.Collapsed : Visibility.Visible;
-                return result;
+                return WorkMode == WorkMode.Read ? Visibility.Collapsed : Visibility.Visible;
             }
         }
 
@@ -251,8 +249,7 @@ namespace QUARATOR.AccountPlan.Applications.ViewModels
         public string CancelButtonCaption
         {
             get{
-                var result = (WorkMode == WorkMode.Read) ? "Закрыть" : "Отмена";
-                return result;
+                return (WorkMode == WorkMode.Read) ? "Закрыть" : "Отмена";
             }
         }
 

@@ -200,8 +200,7 @@ namespace QUARATOR.AccountPlan.Applications.ViewModels
             get{
                 // Only Edit and Create allow changes; Read, Delete, and a missing element are
                 // read-only.
-                var result = SelectedElement == null || (WorkMode != WorkMode.Edit && WorkMode != WorkMode.Create);
-                return result;
+                return SelectedElement == null || (WorkMode != WorkMode.Edit && WorkMode != WorkMode.Create);
             }
         }
         
@@ -224,8 +223,7 @@ namespace QUARATOR.AccountPlan.Applications.ViewModels
         {
             get
             {
-                var result = WorkMode == WorkMode.Read ? Visibility.Collapsed : Visibility.Visible;
-                return result;
+                return WorkMode == WorkMode.Read ? Visibility.Collapsed : Visibility.Visible;
             }
         }
 
@@ -244,8 +242,7 @@ namespace QUARATOR.AccountPlan.Applications.ViewModels
         public string CancelButtonCaption
         {
             get{
-                var result = (WorkMode == WorkMode.Read) ? "Закрыть" : "Отмена";
-                return result;
+                return (WorkMode == WorkMode.Read) ? "Закрыть" : "Отмена";
             }
         }
 

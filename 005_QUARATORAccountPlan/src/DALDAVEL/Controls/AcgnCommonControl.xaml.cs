@@ -411,8 +411,7 @@ namespace QUARATOR.AccountPlan.DALDAVEL.Controls
 			get
 			{
 				// The account kind is not checked here.
-				bool result = (!IsReadOnlyMode) && (Element != null);
-				return result;
+				return (!IsReadOnlyMode) && (Element != null);
 			}
 		}
 
@@ -515,8 +514,7 @@ namespace QUARATOR.AccountPlan.DALDAVEL.Controls
 				if ((Element != null) && (MbstCollection != null) && (MbstCollection.Count > 0))
 				{
 					var mbst = (int) Element.MemberType;
-					var item = MbstCollection.FirstOrDefault(itm => itm.ID == mbst);
-					return item;
+					return MbstCollection.FirstOrDefault(itm => itm.ID == mbst);
 				}
 
 				return null;
