@@ -23,8 +23,7 @@ namespace QUARATOR.Business.Address
 
       // Each call returns a new filtered collection, but its items are shared with the cache.
       IEnumerable<RContactInfoType> coll = objContactInfoTypeCollection.Where(entry => entry.OwnerTypeID == p_nObjectTypeId);
-      RContactInfoTypeCollection objFilteredCollection = new RContactInfoTypeCollection(coll, objContactInfoTypeCollection.OwnerType);
-      return objFilteredCollection;
+      return new RContactInfoTypeCollection(coll, objContactInfoTypeCollection.OwnerType);
     }
 
     public static RContactInfoTypeCollection GetEmptyContactInfoTypeCollection()
@@ -42,8 +41,7 @@ namespace QUARATOR.Business.Address
 
       var collAccessed = objCollection.Where(entry => entry.Deleted == false);
       var coll = collAccessed.OrderBy(entry => entry.SortOrder);
-      RContactInfoTypeCollection objOrdredCollection = new RContactInfoTypeCollection(coll, p_nObjectTypeId);
-      return objOrdredCollection;
+      return new RContactInfoTypeCollection(coll, p_nObjectTypeId);
     }
 
     public static RContactInfoTypeCollection ReOrderContactInfoTypeCollection(RContactInfoTypeCollection ContactInfoTypeCollection, decimal OwnerTypeID)
@@ -52,8 +50,7 @@ namespace QUARATOR.Business.Address
       // SortOrder keep their order.
       var collAccessed = ContactInfoTypeCollection.Where(entry => entry.Deleted == false);
       var coll = collAccessed.OrderBy(entry => entry.SortOrder);
-      RContactInfoTypeCollection objOrdredCollection = new RContactInfoTypeCollection(coll, OwnerTypeID);
-      return objOrdredCollection;
+      return new RContactInfoTypeCollection(coll, OwnerTypeID);
     }
 
     public static RAddressTypeCollection GetAddressTypeCollection(decimal p_nObjectTypeId)
@@ -67,8 +64,7 @@ namespace QUARATOR.Business.Address
       // Same scheme as the contact types: one full load of address types, then filtering by owner
       // type.
       IEnumerable<RAddressType> coll = objAddressTypeCollection.Where(entry => entry.OwnerType == p_nObjectTypeId);
-      RAddressTypeCollection objFilteredCollection = new RAddressTypeCollection(coll);
-      return objFilteredCollection;
+      return new RAddressTypeCollection(coll);
     }
   }
 }

@@ -98,8 +98,7 @@ namespace QUARATOR.Business.Address
     {
       // Returns the first match only; if two rows share a contact type, the later ones are never
       // returned.
-      var objContact = this.FirstOrDefault(p => p.ContactInfoType.ID == p_objContactInfoType.ID);
-      return objContact;
+      return this.FirstOrDefault(p => p.ContactInfoType.ID == p_objContactInfoType.ID);
     }
 
     public IContactInfo FindByContactSystemName(string systemName)

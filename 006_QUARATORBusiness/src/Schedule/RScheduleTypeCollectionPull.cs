@@ -61,8 +61,7 @@ namespace QUARATOR.Business.Schedule
                        where pm.ObjectTypeID == typeId
                        orderby p.Name
                        select p);
-            RScheduleTypeCollection newCol = new RScheduleTypeCollection(col);
-            return newCol;
+            return new RScheduleTypeCollection(col);
         }
 
         /// <summary>
@@ -77,8 +76,7 @@ namespace QUARATOR.Business.Schedule
                        where pm.ObjectTypeID == typeId
                        orderby pm.Name
                        select pm);
-            RScheduleTypeLinkCollection newCol = new RScheduleTypeLinkCollection(col);
-            return newCol;
+            return new RScheduleTypeLinkCollection(col);
         }
 
         /// <summary>

@@ -56,8 +56,7 @@ namespace QUARATOR.Business.Address.Services
 			}
 			else
 			{
-				decimal result = service.TEID;
-				return result;
+				return service.TEID;
 			}
 		}
 	}
