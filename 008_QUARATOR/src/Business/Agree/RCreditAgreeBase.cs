@@ -725,8 +725,7 @@ namespace QUARATOR.Business.Agree
             CreditAgreeDebtFromDateService service = new CreditAgreeDebtFromDateService(this.ID, dateDebt, codesDebt);
             service.Execute();
             decimal debt = service.Debt;
-            QUARATOR.Business.Money.RSum sum = new QUARATOR.Business.Money.RSum(AgreeCurrency, debt);
-            return sum;
+            return new QUARATOR.Business.Money.RSum(AgreeCurrency, debt);
         }
 
         public QUARATOR.Business.Money.RSum GetFullDebtFromDate(DateTime date)
@@ -736,8 +735,7 @@ namespace QUARATOR.Business.Agree
 
             decimal debt = service.Debt;
 
-            QUARATOR.Business.Money.RSum sum = new QUARATOR.Business.Money.RSum(AgreeCurrency, debt);
-            return sum;
+            return new QUARATOR.Business.Money.RSum(AgreeCurrency, debt);
         }
         #endregion
     }

@@ -77,8 +77,7 @@ namespace QUARATOR.Business.Agree
             get {
                 if (TrushForCreditLine != null)
                 {
-                    RCreditLineAgree creditLine=  TrushForCreditLine.BaseAgree as RCreditLineAgree;
-                    return creditLine;
+                    return TrushForCreditLine.BaseAgree as RCreditLineAgree;
                 }
                 return null;
             }

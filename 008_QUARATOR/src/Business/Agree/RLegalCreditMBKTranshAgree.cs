@@ -37,8 +37,7 @@ namespace QUARATOR.Business.Agree
             {
                 if (TrushForCreditLine != null)
                 {
-                    RLegalCreditLineMBKAgree creditLine = TrushForCreditLine.BaseAgree as RLegalCreditLineMBKAgree;
-                    return creditLine;
+                    return TrushForCreditLine.BaseAgree as RLegalCreditLineMBKAgree;
                 }
                 return null;
             }

@@ -78,8 +78,7 @@ namespace QUARATOR.Business.Agree.LegalAgree
                 adapter.Execute();
                 var agreeCurrency = AgreeCurrency.CRCF;
                 // The service result is multiplied by the agreement currency CRCF.
-                var sum = adapter.Result * agreeCurrency;
-                return sum;
+                return adapter.Result * agreeCurrency;
             }
         }
 

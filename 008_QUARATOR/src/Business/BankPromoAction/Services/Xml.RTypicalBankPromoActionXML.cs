@@ -52,8 +52,7 @@ namespace QUARATOR.Business.BankPromoAction.Services
             service.Execute(provider);
             if (!string.IsNullOrEmpty(service.Error))
                 throw new RGeneralException(service.Error, service.ErrorParam);
-            decimal result = service.RDID;
-            return result;
+            return service.RDID;
         }
 
     }
