@@ -155,22 +155,22 @@ namespace TreeProject
 			
 			for (int i=0; i<typesfile.Count; i++)
 			{
-				StructTypeOfFile struc1=typesfile.GetByIndex(i);
-				string query1=struc1.Query;
-				string query2;
+				StructTypeOfFile fileType=typesfile.GetByIndex(i);
+				string typeQuery=fileType.Query;
+				string queryNumbers;
 				// A file type's Query holds comma-separated query numbers before the first '^';
 				// only that part is matched here, and any entry that is not an integer makes
 				// int.Parse throw.
-				query2=query1.Split('^')[0];
-				if (query2!="")
+				queryNumbers=typeQuery.Split('^')[0];
+				if (queryNumbers!="")
 				{
-					string[] mas1;
+					string[] numbers;
 					
-					mas1=query2.Split(',');
+					numbers=queryNumbers.Split(',');
 					
-					for (int h=0; h<mas1.Length; h++)
+					for (int h=0; h<numbers.Length; h++)
 					{
-						if (int.Parse(mas1[h].ToString())==cfiles.Code)
+						if (int.Parse(numbers[h].ToString())==cfiles.Code)
 						{
 							// Records the file type's position in typesfile, so each list row maps
 							// to masIndex at the same position; more than 200 matching types
@@ -213,7 +213,7 @@ namespace TreeProject
 		{
 			if (LBPlaces.SelectedIndex<0) return;
 			
-			StructTypeOfFile stf1=typesfile.GetByIndex(masIndex[LBPlaces.SelectedIndex]);
+			StructTypeOfFile selectedType=typesfile.GetByIndex(masIndex[LBPlaces.SelectedIndex]);
 			
 			int y = 0;
 			while (y < Application.OpenForms.Count)
@@ -221,7 +221,7 @@ namespace TreeProject
 				// f is false only for an open FileEditForm whose file type matches on both Index
 				// and NameInFormat; such a form is brought to the front instead of opening a
 				// second one.
-				bool f=(Application.OpenForms[y].Name == "FileEditForm" && stf1.Index.Equals(((FileEditForm)Application.OpenForms[y]).PFiles1.Index)) ? !stf1.NameInFormat.Equals (((FileEditForm)Application.OpenForms[y]).PFiles1.NameInFormat) : true;
+				bool f=(Application.OpenForms[y].Name == "FileEditForm" && selectedType.Index.Equals(((FileEditForm)Application.OpenForms[y]).PFiles1.Index)) ? !selectedType.NameInFormat.Equals (((FileEditForm)Application.OpenForms[y]).PFiles1.NameInFormat) : true;
 				
 				if (!f)
 				{
@@ -239,7 +239,7 @@ namespace TreeProject
 				formC.Name="FileEditForm";
 				formC.MdiParent=MdiParent;
 				
-				formC.InitForm(stf1.Index,stf1.NameInFormat);
+				formC.InitForm(selectedType.Index,selectedType.NameInFormat);
 				
 				// Both handlers run when the editor closes: the owner form is notified first, then
 				// this list is rebuilt.
@@ -608,10 +608,10 @@ Text = "Форма добавления запроса на выборку фа�
 		protected void TBNumber_TextChanged(object sender, EventArgs e)
 		{
 			AlgFormationFiles aff1=new AlgFormationFiles();
-			int n1=0;
+			int parsedNumber=0;
 			if (TBNumber.Text.ToString()!="")
 			{
-				if (!int.TryParse(TBNumber.Text.ToString(), out n1))
+				if (!int.TryParse(TBNumber.Text.ToString(), out parsedNumber))
 				{
 					MessageBox.Show("Неверно заполнено поле идентификатора запроса");
 				}
@@ -634,19 +634,19 @@ Text = "Форма добавления запроса на выборку фа�
 			
 					for (int i=0; i<typesfile.Count; i++)
 					{
-						StructTypeOfFile struc1=typesfile.GetByIndex(i);
-						string query1=struc1.Query;
-						string query2;
-						query2=query1.Split('^')[0];
-						if (query2!="")
+						StructTypeOfFile fileType=typesfile.GetByIndex(i);
+						string typeQuery=fileType.Query;
+						string queryNumbers;
+						queryNumbers=typeQuery.Split('^')[0];
+						if (queryNumbers!="")
 						{
-							string[] mas1;
+							string[] numbers;
 					
-							mas1=query2.Split(',');
+							numbers=queryNumbers.Split(',');
 					
-							for (int h=0; h<mas1.Length; h++)
+							for (int h=0; h<numbers.Length; h++)
 							{
-								if (int.Parse(mas1[h].ToString())==numberQ)
+								if (int.Parse(numbers[h].ToString())==numberQ)
 								{
 									masIndex[j++]=i;
 									break;
@@ -702,8 +702,8 @@ Text = "Форма добавления запроса на выборку фа�
 		{
 			if (TBNumber.Text!="")
 			{
-				int n1=0;
-				if (int.TryParse(TBNumber.Text, out n1))
+				int parsedNumber=0;
+				if (int.TryParse(TBNumber.Text, out parsedNumber))
 				{
 					// This check uses a strict greater-than, so number 500 is refused here while
 					// the edit dialog accepts it.
@@ -713,31 +713,31 @@ Text = "Форма добавления запроса на выборку фа�
 						{
 							for (int i=0; i<typesfile.Count; i++)
 							{
-								StructTypeOfFile struc1=typesfile.GetByIndex(i);
+								StructTypeOfFile fileType=typesfile.GetByIndex(i);
 								// The target file type is found by matching both Index and
 								// NameInFormat with TofFile, which must therefore be set before
 								// this button is used.
-								if (struc1.Index==tofFile.Index)
-									if (struc1.NameInFormat==tofFile.NameInFormat)
+								if (fileType.Index==tofFile.Index)
+									if (fileType.NameInFormat==tofFile.NameInFormat)
 									{
 										AlgFormationFiles aff1=new AlgFormationFiles();
 										
 										aff1.AddQuery(numberQ, TBText.Text, oracleCon1);
 										
-										string query1=tofFile.Query;
-										string[] mas1=query1.Split('^');
+										string typeQuery=tofFile.Query;
+										string[] queryParts=typeQuery.Split('^');
 										// Appends the new number to the list before the first '^',
 										// e.g. "3,7^x" with number 12 gives the first part
 										// "3,7,12".
-										mas1[0]=mas1[0]+","+numberQ.ToString();
-										tofFile.Query=mas1[0];
-										// The '^' parts are appended to struc1.Query while only
+										queryParts[0]=queryParts[0]+","+numberQ.ToString();
+										tofFile.Query=queryParts[0];
+										// The '^' parts are appended to fileType.Query while only
 										// the first part is stored in tofFile.Query; what this
 										// produces depends on whether both refer to the same
 										// object.
-										for (int j=1; j<mas1.Length; j++)
-											struc1.Query=struc1.Query+"^"+mas1[j];
-										typesfile.Redact(struc1, typesfile.Read(struc1.Index, struc1.NameInFormat, oracleCon1), oracleCon1);
+										for (int j=1; j<queryParts.Length; j++)
+											fileType.Query=fileType.Query+"^"+queryParts[j];
+										typesfile.Redact(fileType, typesfile.Read(fileType.Index, fileType.NameInFormat, oracleCon1), oracleCon1);
 										// flag1 tells the caller after closing that a query was
 										// added.
 										flag1=true;
@@ -767,8 +767,8 @@ Text = "Форма добавления запроса на выборку фа�
 		{
 			if (TBNumber.Text!="")
 			{
-				int n1=0;
-				if (int.TryParse(TBNumber.Text, out n1))
+				int parsedNumber=0;
+				if (int.TryParse(TBNumber.Text, out parsedNumber))
 				{
 					if (int.Parse(TBNumber.Text)>500||operationMode)
 					{
@@ -807,12 +807,12 @@ Text = "Форма добавления запроса на выборку фа�
 		{
 			if (LBPlaces.SelectedIndex<0) return;
 			
-			StructTypeOfFile stf1=typesfile.GetByIndex(masIndex[LBPlaces.SelectedIndex]);
+			StructTypeOfFile selectedType=typesfile.GetByIndex(masIndex[LBPlaces.SelectedIndex]);
 			
 			int y = 0;
 			while (y < Application.OpenForms.Count)
 			{
-				bool f=(Application.OpenForms[y].Name == "FileEditForm" && stf1.Index.Equals(((FileEditForm)Application.OpenForms[y]).PFiles1.Index)) ? !stf1.NameInFormat.Equals (((FileEditForm)Application.OpenForms[y]).PFiles1.NameInFormat) : true;
+				bool f=(Application.OpenForms[y].Name == "FileEditForm" && selectedType.Index.Equals(((FileEditForm)Application.OpenForms[y]).PFiles1.Index)) ? !selectedType.NameInFormat.Equals (((FileEditForm)Application.OpenForms[y]).PFiles1.NameInFormat) : true;
 				
 				if (!f)
 				{
@@ -828,7 +828,7 @@ Text = "Форма добавления запроса на выборку фа�
 				formC.Name="FileEditForm";
 				formC.MdiParent=MdiParent;
 				
-				formC.InitForm(stf1.Index,stf1.NameInFormat);
+				formC.InitForm(selectedType.Index,selectedType.NameInFormat);
 				
 				formC.FormClosing+=new FormClosingEventHandler(ownerOfThis.forConcreteFiles);
 				formC.FormClosing+=new FormClosingEventHandler(RenewList);
