@@ -221,14 +221,14 @@ namespace TreeProject {
 			// This needs a selected row. A null version cell gives an empty string from ToString,
 			// so it maps to VersionS.IsNull instead of going to int.Parse.
 			if (dataGridView1.SelectedRows.Count == 0) return;
-			StrSubFields subS1 = new StrSubFields();
-			subS1.AlgForm = dataGridView1.SelectedRows[0].Cells[3].Value.ToString();
-			if(!dataGridView1.SelectedRows[0].Cells[1].Value.ToString().Equals("")) subS1.Version = int.Parse(dataGridView1.SelectedRows[0].Cells[1].Value.ToString()); else subS1.VersionS.IsNull = true;
-			subS1.Code = dataGridView1.SelectedRows[0].Cells[0].Value.ToString();
-			subS1.Name = dataGridView1.SelectedRows[0].Cells[4].Value.ToString();
-			subS1.FieldList = dataGridView1.SelectedRows[0].Cells[2].Value.ToString();
+			StrSubFields subfield = new StrSubFields();
+			subfield.AlgForm = dataGridView1.SelectedRows[0].Cells[3].Value.ToString();
+			if(!dataGridView1.SelectedRows[0].Cells[1].Value.ToString().Equals("")) subfield.Version = int.Parse(dataGridView1.SelectedRows[0].Cells[1].Value.ToString()); else subfield.VersionS.IsNull = true;
+			subfield.Code = dataGridView1.SelectedRows[0].Cells[0].Value.ToString();
+			subfield.Name = dataGridView1.SelectedRows[0].Cells[4].Value.ToString();
+			subfield.FieldList = dataGridView1.SelectedRows[0].Cells[2].Value.ToString();
 
-			string algForm = subS1.AlgForm;
+			string algForm = subfield.AlgForm;
 			int i;
 			// Editors are matched by algorithm only, so any row with an algorithm that is already
 			// open activates that editor and does not open a second one.
@@ -243,7 +243,7 @@ namespace TreeProject {
 			if (i == Application.OpenForms.Count) {
 				SubfieldRedactForm SFR = new SubfieldRedactForm(oracleCon1, operationMode,mesList);
 				SFR.MdiParent = this.MdiParent;
-				SFR.Init(subS1);
+				SFR.Init(subfield);
 				editedRows[SFR] = ((DataRowView)dataGridView1.SelectedRows[0].DataBoundItem).Row;
 				SFR.FormClosed += delegate { editedRows.Remove(SFR); };
 				// When the editor closes, the grid is updated from its result without re-querying
@@ -258,12 +258,12 @@ namespace TreeProject {
 		/// the pending addition and is reused.
 		/// </summary>
 		private void dataGridView1_DoubleClick2(object sender, EventArgs e) {
-			StrSubFields subS1 = new StrSubFields();
-			subS1.AlgForm = "";
-			subS1.VersionS.IsNull = true;
-			subS1.Code = "";
-			subS1.Name = "";
-			subS1.FieldList = "";
+			StrSubFields subfield = new StrSubFields();
+			subfield.AlgForm = "";
+			subfield.VersionS.IsNull = true;
+			subfield.Code = "";
+			subfield.Name = "";
+			subfield.FieldList = "";
 
 			int i;
 			for (i = 0; i < Application.OpenForms.Count; i++) {
@@ -277,7 +277,7 @@ namespace TreeProject {
 			if (i == Application.OpenForms.Count) {
 				SubfieldRedactForm SFR = new SubfieldRedactForm(oracleCon1, operationMode, mesList);
 				SFR.MdiParent = this.MdiParent;
-				SFR.Init(subS1);
+				SFR.Init(subfield);
 				SFR.FormClosing += new FormClosingEventHandler(this.dataGridView1_DoubleClick3);
 				SFR.ShowForm();
 			}

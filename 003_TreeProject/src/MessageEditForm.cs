@@ -100,50 +100,50 @@ namespace TreeProject
 		/// </summary>
 		protected override void button2_Click(object sender, System.EventArgs e)
 		{
-			bool redined = true;int int1=0;
-			StructContMessage conMes1=new StructContMessage();
-			conMes1.Aform = TBAlgForm.Text;
-			conMes1.Ftype = TBNameInF.Text;
-			conMes1.Name = TBName.Text;
-			conMes1.Query = TBQuery.Text;
-			conMes1.Rowid= conMes.Rowid;
+			bool redined = true;int parsedCode=0;
+			StructContMessage editedMessage=new StructContMessage();
+			editedMessage.Aform = TBAlgForm.Text;
+			editedMessage.Ftype = TBNameInF.Text;
+			editedMessage.Name = TBName.Text;
+			editedMessage.Query = TBQuery.Text;
+			editedMessage.Rowid= conMes.Rowid;
 			// An empty box means null; a non-empty box must parse as int, otherwise a message is
 			// shown and nothing is saved.
 			if (!TBIdenCode.Text.Equals(""))
-				if (!int.TryParse(TBIdenCode.Text,out int1))
+				if (!int.TryParse(TBIdenCode.Text,out parsedCode))
 				{
 					MessageBox.Show("Поле идентификационного кода заполнено неверно.");
 					redined=false;
 				}
 				else
-					conMes1.Identif = int.Parse(TBIdenCode.Text);
+					editedMessage.Identif = int.Parse(TBIdenCode.Text);
 			else
-				conMes1.IdentifS.IsNull = true;
+				editedMessage.IdentifS.IsNull = true;
 			if (!TBFuncCode.Text.Equals(""))
-				if (!int.TryParse(TBFuncCode.Text,out int1))
+				if (!int.TryParse(TBFuncCode.Text,out parsedCode))
 				{
 					MessageBox.Show("Поле Функционального кода заполнено неверно.");
 					redined=false;
 				}
 				else
-					conMes1.FuncCode = int.Parse(TBFuncCode.Text);
+					editedMessage.FuncCode = int.Parse(TBFuncCode.Text);
 			else
-				conMes1.FuncCodeS.IsNull = true;
-			conMes1.Code = TBCode.Text;
-			conMes1.TypeCPr=CBTypeCPr.Text;
+				editedMessage.FuncCodeS.IsNull = true;
+			editedMessage.Code = TBCode.Text;
+			editedMessage.TypeCPr=CBTypeCPr.Text;
 			// conMes is updated only after Redact returns, so if Redact throws the form keeps the
 			// previous values and stays open.
 			if (redined)
 			{
-				newMes.Redact(conMes1,oracleCon1,operationMode);
-				conMes.Aform = conMes1.Aform;
-				conMes.Code = conMes1.Code;
-				conMes.Ftype = conMes1.Ftype;
-				conMes.FuncCodeS = conMes1.FuncCodeS;
-				conMes.IdentifS = conMes1.IdentifS;
-				conMes.Name = conMes1.Name;
-				conMes.Query = conMes1.Query;
-				conMes.TypeCPr = conMes1.TypeCPr;
+				newMes.Redact(editedMessage,oracleCon1,operationMode);
+				conMes.Aform = editedMessage.Aform;
+				conMes.Code = editedMessage.Code;
+				conMes.Ftype = editedMessage.Ftype;
+				conMes.FuncCodeS = editedMessage.FuncCodeS;
+				conMes.IdentifS = editedMessage.IdentifS;
+				conMes.Name = editedMessage.Name;
+				conMes.Query = editedMessage.Query;
+				conMes.TypeCPr = editedMessage.TypeCPr;
 				// flagOk tells the caller that a save happened before the form closed.
 				this.flagOk = true;
 				this.Close();
@@ -172,15 +172,15 @@ namespace TreeProject
 			// The loop reaches Count only when no matching fields form was found and activated.
 			if (i == Application.OpenForms.Count)
 			{
-				TreeProject.StrFields strF1=new StrFields();
+				TreeProject.StrFields fields=new StrFields();
 				TreeProject.FieldMessageC newField=new TreeProject.FieldMessageC();
 				// The field record is read for algForm and the selected text; an empty selection
 				// passes an empty identifier.
-				strF1= newField.Read(algForm,identifF,oracleCon1);
+				fields= newField.Read(algForm,identifF,oracleCon1);
 
 				TreeProject.FieldsRedactForm formR=new FieldsRedactForm(oracleCon1,operationMode,this.newMes);
 				formR.MdiParent = this.MdiParent;
-				formR.Init(strF1);
+				formR.Init(fields);
 				formR.ShowForm();
 			}
 		}
@@ -204,13 +204,13 @@ namespace TreeProject
 			}
 			if (i == Application.OpenForms.Count)
 			{
-				TreeProject.StrFields strF1=new StrFields();
+				TreeProject.StrFields fields=new StrFields();
 				TreeProject.FieldMessageC newField=new TreeProject.FieldMessageC();
-				strF1= newField.Read(algForm,identifF,oracleCon1);
+				fields= newField.Read(algForm,identifF,oracleCon1);
 
 				TreeProject.FieldsRedactForm formR=new FieldsRedactForm(oracleCon1,operationMode,this.newMes);
 				formR.MdiParent = this.MdiParent;
-				formR.Init(strF1);
+				formR.Init(fields);
 				formR.ShowForm();
 			}
 		}
