@@ -65,7 +65,7 @@ namespace AddInfo
         public XmlSchema GetSchema(string xsd)
         {
             // Stays null when the text is not well-formed XML, and the message is shown instead.
-            XmlSchema xsd1 = null;
+            XmlSchema schema = null;
             TextReader tr = new StringReader(xsd);
              XmlTextReader r=new XmlTextReader(tr);
             // External entities referenced by the schema text are not fetched.
@@ -74,7 +74,7 @@ namespace AddInfo
             {
                 // Schema errors go to SchemaReadError and are only shown, so reading continues
                 // past them.
-                xsd1 = XmlSchema.Read(r, new ValidationEventHandler(SchemaReadError));
+                schema = XmlSchema.Read(r, new ValidationEventHandler(SchemaReadError));
             }
             catch (XmlException ex)
             {
@@ -86,7 +86,7 @@ namespace AddInfo
                 r.Close();
             }
             
-            return xsd1;
+            return schema;
         }
         private void SchemaReadError(object sender, ValidationEventArgs arguments)
         {
