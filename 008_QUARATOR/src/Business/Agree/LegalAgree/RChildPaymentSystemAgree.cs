@@ -53,7 +53,7 @@ namespace QUARATOR.Business.Agree.LegalAgree
                         routingUtilityPayments.Load();
                     }
                 }
-                return (RRoutingUtilityPayments)routingUtilityPayments;
+                return routingUtilityPayments;
             }
             set
             {
