@@ -94,10 +94,8 @@ namespace TreeProject
 		}
 		public StructFormatsOfFile GetFormat(int number)
 		{//Формат
-			StructFormatsOfFile structFormats;
 			// Returns null when the number is not cached.
-			structFormats = (StructFormatsOfFile)this.SLTreeNodes[number];
-			return structFormats;
+			return (StructFormatsOfFile)this.SLTreeNodes[number];
 		}
 
 		/// <summary>
