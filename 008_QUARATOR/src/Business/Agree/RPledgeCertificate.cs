@@ -467,9 +467,7 @@ namespace QUARATOR.Business.Agree
 		{
 			get
 			{
-				IStateCollection res;
-				res = this.MetadataObject.ApplicationStates;
-				return res;
+				return this.MetadataObject.ApplicationStates;
 			}
 		}
 		#endregion
