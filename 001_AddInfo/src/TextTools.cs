@@ -1065,10 +1065,10 @@ namespace AddInfo
             catch { Arr = new int[0]; Len = Arr.Length; }
             // Each call builds a new array one longer than before, so adding n items one at a time
             // copies O(n²) elements.
-            int[] Arr2 = new int[Len + 1];
-            Arr.CopyTo(Arr2, 0);
-            Arr2[Len] = x;
-            return Arr2;
+            int[] extended = new int[Len + 1];
+            Arr.CopyTo(extended, 0);
+            extended[Len] = x;
+            return extended;
         }
 
         //Добавление в массив чисел
@@ -1080,10 +1080,10 @@ namespace AddInfo
                 Len = Arr.Length;
             }
             catch { Arr = new decimal[0]; Len = Arr.Length; }
-            decimal[] Arr2 = new decimal[Len + 1];
-            Arr.CopyTo(Arr2, 0);
-            Arr2[Len] = x;
-            return Arr2;
+            decimal[] extended = new decimal[Len + 1];
+            Arr.CopyTo(extended, 0);
+            extended[Len] = x;
+            return extended;
         }
 
         //Добавление в массив строку
@@ -1092,10 +1092,10 @@ namespace AddInfo
             int Len = 0;
             if (Arr == null) { Arr = new string[0]; Len = 0; }
             else { Len = Arr.Length; }
-            string[] Arr2 = new string[Len + 1];
-            Arr.CopyTo(Arr2, 0);
-            Arr2[Len] = x;
-            return Arr2;
+            string[] extended = new string[Len + 1];
+            Arr.CopyTo(extended, 0);
+            extended[Len] = x;
+            return extended;
         }
 
         //Отдает массив без последнего элемента
@@ -1104,24 +1104,24 @@ namespace AddInfo
             // A null or empty array is returned unchanged, as the same instance.
             if (Arr == null) return Arr;
             if (Arr.Length == 0) return Arr;
-            string[] Arr1 = new string[Arr.Length - 1];
+            string[] withoutLast = new string[Arr.Length - 1];
             for (int i = 0; i < Arr.Length - 1; i++)
             {
-                Arr1[i] = Arr[i];
+                withoutLast[i] = Arr[i];
             }
-            return Arr1;
+            return withoutLast;
         }
 
         public static int[] ArrRemoveLast(int[] Arr)
         {
             if (Arr == null) return Arr;
             if (Arr.Length == 0) return Arr;
-            int[] Arr1 = new int[Arr.Length - 1];
+            int[] withoutLast = new int[Arr.Length - 1];
             for (int i = 0; i < Arr.Length - 1; i++)
             {
-                Arr1[i] = Arr[i];
+                withoutLast[i] = Arr[i];
             }
-            return Arr1;
+            return withoutLast;
         }
 
         //Отдает массив содержаний указанное кол-во  первых слов
@@ -1131,12 +1131,12 @@ namespace AddInfo
             if (Arr.Length == 0) return Arr;
             // When nothing needs cutting, the same array is returned rather than a copy.
             if (Arr.Length <= len) return Arr;
-            string[] Arr1 = new string[len];
-            for (int i = 0; i < Arr1.Length; i++)
+            string[] firstItems = new string[len];
+            for (int i = 0; i < firstItems.Length; i++)
             {
-                Arr1[i] = Arr[i];
+                firstItems[i] = Arr[i];
             }
-            return Arr1;
+            return firstItems;
         }
 
         //Добавление в массив строку целого массива строк
@@ -1155,10 +1155,10 @@ namespace AddInfo
                 Len2 = Arr2.Length;
             }
             catch { Arr2 = new string[0]; Len2 = Arr2.Length; }
-            string[] Arr3 = new string[Len1 + Len2];
-            Arr1.CopyTo(Arr3, 0);
-            Arr2.CopyTo(Arr3, Len1);
-            return Arr3;
+            string[] joined = new string[Len1 + Len2];
+            Arr1.CopyTo(joined, 0);
+            Arr2.CopyTo(joined, Len1);
+            return joined;
         }
 
         //Добавление в массив чисел массива чисел
@@ -1167,10 +1167,10 @@ namespace AddInfo
             // Unlike the string overload, this one does not accept null arrays.
             int Len1 = Arr1.Length;
             int Len2 = Arr2.Length;
-            int[] Arr3 = new int[Len1 + Len2];
-            Arr1.CopyTo(Arr3, 0);
-            Arr2.CopyTo(Arr3, Len1);
-            return Arr3;
+            int[] joined = new int[Len1 + Len2];
+            Arr1.CopyTo(joined, 0);
+            Arr2.CopyTo(joined, Len1);
+            return joined;
         }
 
         //Добавление в таблицу строк новой строки
@@ -1179,40 +1179,40 @@ namespace AddInfo
             int Len1 = Arr1.GetLength(0);
             int Len2 = Arr2.Length;
             if (Arr1.GetLength(1) > Len2) Len2 = Arr1.GetLength(1);
-            string[,] Arr3 = new string[Len1 + 1, Len2];
+            string[,] extended = new string[Len1 + 1, Len2];
             for (int i = 0; i < Len1; i++)
-                for (int j = 0; j < Arr1.GetLength(1); j++) Arr3[i, j] = Arr1[i, j];
-            for (int j = 0; j < Arr2.Length; j++) Arr3[Len1, j] = Arr2[j];
-            return Arr3;
+                for (int j = 0; j < Arr1.GetLength(1); j++) extended[i, j] = Arr1[i, j];
+            for (int j = 0; j < Arr2.Length; j++) extended[Len1, j] = Arr2[j];
+            return extended;
         }
 
 
         //проверка наличия элемента в массиве
         public static bool inArray(int[] Arr1, int x)
         {
-            foreach (int x1 in Arr1)
-                if (x1 == x) return true;
+            foreach (int item in Arr1)
+                if (item == x) return true;
             return false;
         }
 
         public static bool inArray(string[] Arr1, string x)
         {
-            foreach (string x1 in Arr1)
-                if (x1 == x) return true;
+            foreach (string item in Arr1)
+                if (item == x) return true;
             return false;
         }
 
         //проверка наличия элемента в массиве с учетом регистра и без учета регистра
         public static bool inArray(string[] Arr1, string x, bool Case)
         {
-            string x1 = "";
+            string compared = "";
             // Case == true means compare ignoring case, by turning both sides to upper case.
             if (Case) x = x.ToUpper();
-            foreach (string x2 in Arr1)
+            foreach (string item in Arr1)
             {
-                if (Case) { x1 = x2.ToUpper(); }
-                else x1 = x2;
-                if (x1 == x) return true;
+                if (Case) { compared = item.ToUpper(); }
+                else compared = item;
+                if (compared == x) return true;
             }
             return false;
         }
@@ -1230,9 +1230,9 @@ namespace AddInfo
         public static int ArraySearch(string[] Arr1, string x)
         {
             int i = 0;
-            foreach (string x1 in Arr1)
+            foreach (string item in Arr1)
             {
-                if (x1 == x) return i;
+                if (item == x) return i;
                 i++;
             }
             // Returns -1 when the value is absent, otherwise the first index.
@@ -1242,14 +1242,14 @@ namespace AddInfo
         //проверка наличия элемента в массиве с учетом регистра и без учета регистра
         public static int ArraySearch(string[] Arr1, string x, bool Case)
         {
-            string x1 = "";
+            string compared = "";
             if (Case) x = x.ToUpper();
             int i = 0;
-            foreach (string x2 in Arr1)
+            foreach (string item in Arr1)
             {
-                if (Case) { x1 = x2.ToUpper(); }
-                else x1 = x2;
-                if (x1 == x) return i;
+                if (Case) { compared = item.ToUpper(); }
+                else compared = item;
+                if (compared == x) return i;
                 i++;
             }
             return -1;
@@ -1258,9 +1258,9 @@ namespace AddInfo
         public static int ArraySearch(int[] Arr1, int x)
         {
             int i = 0;
-            foreach (int x1 in Arr1)
+            foreach (int item in Arr1)
             {
-                if (x1 == x) return i;
+                if (item == x) return i;
                 i++;
             }
             return -1;
@@ -1269,12 +1269,12 @@ namespace AddInfo
         public static int ArrayMax(int[] Arr1)
         {
             // Starts from 0, so an empty or all-negative array gives 0.
-            int x2 = 0;
-            foreach (int x1 in Arr1)
+            int max = 0;
+            foreach (int item in Arr1)
             {
-                if (x1 > x2) x2 = x1;
+                if (item > max) max = item;
             }
-            return x2;
+            return max;
         }
 
        //поиск  совпадений
