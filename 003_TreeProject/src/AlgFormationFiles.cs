@@ -168,10 +168,10 @@ namespace TreeProject
 
             CYDALIXCommand cmd = new CYDALIXCommand(strQuery.ToString(), oracleCon);
             cmd.CommandType = CommandType.Text;
-            OracleParameter OrclParam1 = new OracleParameter("query1", query);
-            OracleParameter OrclParam2 = new OracleParameter("identif1", identif);
-            cmd.Parameters.Add(OrclParam1);
-            cmd.Parameters.Add(OrclParam2);
+            OracleParameter queryParam = new OracleParameter("query1", query);
+            OracleParameter identifParam = new OracleParameter("identif1", identif);
+            cmd.Parameters.Add(queryParam);
+            cmd.Parameters.Add(identifParam);
             cmd.InitialLONGFetchSize = 65535;
             try
             {
@@ -197,10 +197,10 @@ namespace TreeProject
             CYDALIXCommand cmd = new CYDALIXCommand(strQuery.ToString(), oracleCon);
             cmd.CommandType = CommandType.Text;
             cmd.InitialLONGFetchSize = 65535;
-            OracleParameter OrclParam1 = new OracleParameter("query1", query);
-            OracleParameter OrclParam2 = new OracleParameter("identif1", identif);
-            cmd.Parameters.Add(OrclParam1);
-            cmd.Parameters.Add(OrclParam2);
+            OracleParameter queryParam = new OracleParameter("query1", query);
+            OracleParameter identifParam = new OracleParameter("identif1", identif);
+            cmd.Parameters.Add(queryParam);
+            cmd.Parameters.Add(identifParam);
             try
             {
                 int i = cmd.ExecuteNonQuery();

@@ -2671,8 +2671,8 @@ namespace TreeProject
 		//добавление запроса к форматам
 		protected void OnBAddNumberQuery_Click(object sender, System.EventArgs e)
 		{
-			AlgFormationFiles AFF1=new AlgFormationFiles();
-			ConcreteFiles CF1=new ConcreteFiles();
+			AlgFormationFiles AFF=new AlgFormationFiles();
+			ConcreteFiles storedQuery=new ConcreteFiles();
 
 			//инициализация возвращаемого запроса
 			int iRes=0;
@@ -2698,7 +2698,7 @@ namespace TreeProject
 						if ((Int32.Parse(CBNumbersOfQuery.Text)>maxUserNumber) && 
 							((Int32.Parse(CBNumbersOfQuery.Text)>=500)||(operationMode)) &&
 							//и такой запрос не существует в глобальном множестве запросов
-							(!AFF1.isExist(Int32.Parse(CBNumbersOfQuery.Text), oracleCon1)))
+							(!AFF.isExist(Int32.Parse(CBNumbersOfQuery.Text), oracleCon1)))
 						{
 							this.CBNumbersOfQuery.Items.Add(this.CBNumbersOfQuery.Text);
 							this.masNewQuery[countNewQuery++]=Int32.Parse(this.CBNumbersOfQuery.Text);
@@ -2715,8 +2715,8 @@ namespace TreeProject
 						{
 							try
 							{
-								CF1=AFF1.GetQuery(Int32.Parse(this.CBNumbersOfQuery.Text), oracleCon1);
-								this.TBQueryFForm.Text=CF1.Query;
+								storedQuery=AFF.GetQuery(Int32.Parse(this.CBNumbersOfQuery.Text), oracleCon1);
+								this.TBQueryFForm.Text=storedQuery.Query;
 								this.CBNumbersOfQuery.Items.Add(this.CBNumbersOfQuery.Text);
 								this.masStrQuery[CBNumbersOfQuery.Items.Count-1]=this.TBQueryFForm.Text;
 							}
@@ -2728,7 +2728,7 @@ namespace TreeProject
 					}
 					else
 						//если данный запрос уже включён в множество запросов (для дальнейшего добавления)
-						if ((!AFF1.isExist(Int32.Parse(this.CBNumbersOfQuery.Text), oracleCon1))&&
+						if ((!AFF.isExist(Int32.Parse(this.CBNumbersOfQuery.Text), oracleCon1))&&
 						((Int32.Parse(CBNumbersOfQuery.Text)>=500)||(operationMode)))
 					{
 						this.masNewQuery[countNewQuery++]=Int32.Parse(this.CBNumbersOfQuery.Text);
@@ -2829,7 +2829,7 @@ namespace TreeProject
 		//показать большую форму с запросами
 		private void Bmini1_Click(object sender, System.EventArgs e)
 		{
-			MaximizeForm MF1 = new MaximizeForm();
+			MaximizeForm maximizeForm = new MaximizeForm();
 
 			//определяем имя элемента на форме, при нажатии на который мы попали в данный метод
 			if (((Button) sender).Name.Equals("Bmini1")) 
@@ -2837,13 +2837,13 @@ namespace TreeProject
 				//определим расположение больших форм. Правый верхний угол, рядом с формой для выбора запроса.
 				Point LocationForm = new System.Drawing.Point(this.Bmini1.Location.X+this.Location.X-590,
 					this.Bmini1.Location.Y+this.Location.Y+75);
-				MF1.Location=LocationForm;
-				MF1.Text="Запросы на формирование файлов";
-				MF1.Init(this.TBQueryFForm.Text);
+				maximizeForm.Location=LocationForm;
+				maximizeForm.Text="Запросы на формирование файлов";
+				maximizeForm.Init(this.TBQueryFForm.Text);
 				//открываем дочернюю форму
-				DialogResult result=MF1.ShowDialog();
+				DialogResult result=maximizeForm.ShowDialog();
 				//если нажата кнопка ОК, то подгружаем введённый текст
-				if (result.Equals(DialogResult.OK)) this.TBQueryFForm.Text=MF1.Text1;
+				if (result.Equals(DialogResult.OK)) this.TBQueryFForm.Text=maximizeForm.Text1;
 			}
 
 			if (((Button) sender).Name.Equals("Bmini2")) 
@@ -2851,13 +2851,13 @@ namespace TreeProject
 				//определим расположение больших форм. Правый верхний угол, рядом с формой для выбора запроса.
 				Point LocationForm = new System.Drawing.Point(this.Bmini2.Location.X+this.Location.X-590,
 					this.Bmini2.Location.Y+this.Location.Y+75);
-				MF1.Location=LocationForm;
-				MF1.Text="Запросы на откат по сформированным файлам";
-				MF1.Init(this.TBQueryRecoilF.Text);
+				maximizeForm.Location=LocationForm;
+				maximizeForm.Text="Запросы на откат по сформированным файлам";
+				maximizeForm.Init(this.TBQueryRecoilF.Text);
 				//открываем дочернюю форму
-				DialogResult result=MF1.ShowDialog();
+				DialogResult result=maximizeForm.ShowDialog();
 				//если нажата кнопка ОК, то подгружаем введённый текст
-				if (result.Equals(DialogResult.OK)) this.TBQueryRecoilF.Text=MF1.Text1;
+				if (result.Equals(DialogResult.OK)) this.TBQueryRecoilF.Text=maximizeForm.Text1;
 			}
 
 			if (((Button) sender).Name.Equals("Bmini3")) 
@@ -2865,13 +2865,13 @@ namespace TreeProject
 				//определим расположение больших форм. Правый верхний угол, рядом с формой для выбора запроса.
 				Point LocationForm = new System.Drawing.Point(this.Bmini3.Location.X+this.Location.X-590,
 					this.Bmini3.Location.Y+this.Location.Y+75);
-				MF1.Location=LocationForm;
-				MF1.Text="Запросы на проверку наличия обработанных сообщений в принятом файле";
-				MF1.Init(this.TBCheckWMess.Text);
+				maximizeForm.Location=LocationForm;
+				maximizeForm.Text="Запросы на проверку наличия обработанных сообщений в принятом файле";
+				maximizeForm.Init(this.TBCheckWMess.Text);
 				//открываем дочернюю форму
-				DialogResult result=MF1.ShowDialog();
+				DialogResult result=maximizeForm.ShowDialog();
 				//если нажата кнопка ОК, то подгружаем введённый текст
-				if (result.Equals(DialogResult.OK)) this.TBCheckWMess.Text=MF1.Text1;
+				if (result.Equals(DialogResult.OK)) this.TBCheckWMess.Text=maximizeForm.Text1;
 			}
 
 			if (((Button) sender).Name.Equals("Bmini4")) 
@@ -2879,13 +2879,13 @@ namespace TreeProject
 				//определим расположение больших форм. Правый верхний угол, рядом с формой для выбора запроса.
 				Point LocationForm = new System.Drawing.Point(this.Bmini4.Location.X+this.Location.X-590,
 					this.Bmini4.Location.Y+this.Location.Y+75);
-				MF1.Location=LocationForm;
-				MF1.Text="Запросы на откат принятого файла";
-				MF1.Init(this.TBQueryRecoilR.Text);
+				maximizeForm.Location=LocationForm;
+				maximizeForm.Text="Запросы на откат принятого файла";
+				maximizeForm.Init(this.TBQueryRecoilR.Text);
 				//открываем дочернюю форму
-				DialogResult result=MF1.ShowDialog();
+				DialogResult result=maximizeForm.ShowDialog();
 				//если нажата кнопка ОК, то подгружаем введённый текст
-				if (result.Equals(DialogResult.OK)) this.TBQueryRecoilR.Text=MF1.Text1;
+				if (result.Equals(DialogResult.OK)) this.TBQueryRecoilR.Text=maximizeForm.Text1;
 			}
 
 			if (((Button) sender).Name.Equals("Bmini5")) 
@@ -2893,13 +2893,13 @@ namespace TreeProject
 				//определим расположение больших форм. Правый верхний угол, рядом с формой для выбора запроса.
 				Point LocationForm = new System.Drawing.Point(this.Bmini5.Location.X+this.Location.X-590,
 					this.Bmini5.Location.Y+this.Location.Y+75);
-				MF1.Location=LocationForm;
-				MF1.Text="Запросы на запуск процедур, необходимых для отката";
-				MF1.Init(this.TBQueryProcR.Text);
+				maximizeForm.Location=LocationForm;
+				maximizeForm.Text="Запросы на запуск процедур, необходимых для отката";
+				maximizeForm.Init(this.TBQueryProcR.Text);
 				//открываем дочернюю форму
-				DialogResult result=MF1.ShowDialog();
+				DialogResult result=maximizeForm.ShowDialog();
 				//если нажата кнопка ОК, то подгружаем введённый текст
-				if (result.Equals(DialogResult.OK)) this.TBQueryProcR.Text=MF1.Text1;
+				if (result.Equals(DialogResult.OK)) this.TBQueryProcR.Text=maximizeForm.Text1;
 			}
 
 			if (((Button) sender).Name.Equals("Bmini6")) 
@@ -2907,13 +2907,13 @@ namespace TreeProject
 				//определим расположение больших форм. Правый верхний угол, рядом с формой для выбора запроса.
 				Point LocationForm = new System.Drawing.Point(this.Bmini6.Location.X+this.Location.X-590,
 					this.Bmini6.Location.Y+this.Location.Y+75);
-				MF1.Location=LocationForm;
-				MF1.Text="Итоговый запрос";
-				MF1.Init(this.TBFinalQuery.Text);
+				maximizeForm.Location=LocationForm;
+				maximizeForm.Text="Итоговый запрос";
+				maximizeForm.Init(this.TBFinalQuery.Text);
 				//открываем дочернюю форму
-				DialogResult result=MF1.ShowDialog();
+				DialogResult result=maximizeForm.ShowDialog();
 				//если нажата кнопка ОК, то подгружаем введённый текст
-				if (result.Equals(DialogResult.OK)) this.TBFinalQuery.Text=MF1.Text1;
+				if (result.Equals(DialogResult.OK)) this.TBFinalQuery.Text=maximizeForm.Text1;
 			}
 		}
         //отменить выбор запроса
