@@ -74,10 +74,10 @@ namespace TreeProject
 				while (reader.Read())
 				{
 					StructFormatsOfFile formatsOfFileEx = new StructFormatsOfFile();
-					formatsOfFileEx.Name=((Object)reader["T80CLDS"]).ToString();
+					formatsOfFileEx.Name=reader["T80CLDS"].ToString();
 					// The format number must parse as int; the cache key is that number.
-					formatsOfFileEx.Index=int.Parse(((Object)reader["T80CNMK"]).ToString());
-					formatsOfFileEx.Type=((Object)reader["T80CSTK"]).ToString();
+					formatsOfFileEx.Index=int.Parse(reader["T80CNMK"].ToString());
+					formatsOfFileEx.Type=reader["T80CSTK"].ToString();
 					this.SLTreeNodes.Add(formatsOfFileEx.Index, formatsOfFileEx);
 				}
 				reader.Close();
@@ -158,7 +158,7 @@ namespace TreeProject
 					oracleCom.ExecuteNonQuery();
 					// Only after the insert succeeds is the number read and cached; a non-numeric
 					// value or an already cached number throws here.
-					formatsOfFileEx.Index = int.Parse(((Object)parametr1.Value).ToString());
+					formatsOfFileEx.Index = int.Parse(parametr1.Value.ToString());
 					this.SLTreeNodes.Add(formatsOfFileEx.Index,formatsOfFileEx);
 				}
 				finally

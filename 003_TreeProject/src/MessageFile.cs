@@ -158,32 +158,32 @@ namespace TreeProject
 					messy = new StructContMessage();
 					// A DBNull column converts to "" through ToString, so database NULLs and empty
 					// strings both leave the StructContMessage field at its default.
-					if (!((object)dataReader["X07DSCR"]).ToString().Equals(""))
-						messy.Name = ((object)dataReader["X07DSCR"]).ToString();
-					if(!((object)dataReader["X07TOFT"]).ToString().Equals(""))
-						messy.Aform = ((object)dataReader["X07TOFT"]).ToString();
-					if(!((object)dataReader["X07FLTP"]).ToString().Equals(""))
-						messy.Ftype = ((object)dataReader["X07FLTP"]).ToString();
-					if (!((object)dataReader["X07ESH9"]).ToString().Equals(""))
-						messy.TypeCPr = ((object)dataReader["X07ESH9"]).ToString();
-					if(!((object)dataReader["X07MDEF"]).ToString().Equals(""))
-						messy.Query = ((object)dataReader["X07MDEF"]).ToString();
-					if (!((object)dataReader["X07FRCD"]).ToString().Equals(""))
-						messy.Code = ((object)dataReader["X07FRCD"]).ToString();
+					if (!dataReader["X07DSCR"].ToString().Equals(""))
+						messy.Name = dataReader["X07DSCR"].ToString();
+					if(!dataReader["X07TOFT"].ToString().Equals(""))
+						messy.Aform = dataReader["X07TOFT"].ToString();
+					if(!dataReader["X07FLTP"].ToString().Equals(""))
+						messy.Ftype = dataReader["X07FLTP"].ToString();
+					if (!dataReader["X07ESH9"].ToString().Equals(""))
+						messy.TypeCPr = dataReader["X07ESH9"].ToString();
+					if(!dataReader["X07MDEF"].ToString().Equals(""))
+						messy.Query = dataReader["X07MDEF"].ToString();
+					if (!dataReader["X07FRCD"].ToString().Equals(""))
+						messy.Code = dataReader["X07FRCD"].ToString();
 								
 					// int.Parse throws FormatException on a decimal value with a fractional part,
 					// such as "12.5", and OverflowException above Int32.MaxValue. Either one
 					// aborts the whole load, and only the finally block runs.
-					if (!((object)dataReader["X07FFUN"]).ToString().Equals(""))
-						messy.FuncCode = int.Parse(((object)dataReader["X07FFUN"]).ToString());
+					if (!dataReader["X07FFUN"].ToString().Equals(""))
+						messy.FuncCode = int.Parse(dataReader["X07FFUN"].ToString());
 					else
 						messy.FuncCodeS.IsNull = true;
-					if (!((object)dataReader["X07IDEN"]).ToString().Equals(""))
-						messy.Identif = int.Parse(((object)dataReader["X07IDEN"]).ToString());
+					if (!dataReader["X07IDEN"].ToString().Equals(""))
+						messy.Identif = int.Parse(dataReader["X07IDEN"].ToString());
 					else
 						messy.IdentifS.IsNull = true;
-					if(!((object)dataReader["X07ROWID"]).ToString().Equals(""))
-						messy.Rowid = ((object)dataReader["X07ROWID"]).ToString();
+					if(!dataReader["X07ROWID"].ToString().Equals(""))
+						messy.Rowid = dataReader["X07ROWID"].ToString();
 
 					// Rows whose Rowid is already held are skipped, so repeated loads do not
 					// create duplicates. The scan continues after a match and costs Count
@@ -286,33 +286,33 @@ namespace TreeProject
 				{
 					StructContMessage messy;
 					messy = new StructContMessage();
-					if (!((object)dataReader["X07DSCR"]).ToString().Equals(""))
-						messy.Name = ((object)dataReader["X07DSCR"]).ToString();
-					if(!((object)dataReader["X07TOFT"]).ToString().Equals(""))
-						messy.Aform = ((object)dataReader["X07TOFT"]).ToString();
-					if(!((object)dataReader["X07FLTP"]).ToString().Equals(""))
-						messy.Ftype = ((object)dataReader["X07FLTP"]).ToString();
-					if (!((object)dataReader["X07ESH9"]).ToString().Equals(""))
-						messy.TypeCPr = ((object)dataReader["X07ESH9"]).ToString();
-					if(!((object)dataReader["X07MDEF"]).ToString().Equals(""))
-						messy.Query = ((object)dataReader["X07MDEF"]).ToString();
-					if (!((object)dataReader["X07FRCD"]).ToString().Equals(""))
-						messy.Code = ((object)dataReader["X07FRCD"]).ToString();
+					if (!dataReader["X07DSCR"].ToString().Equals(""))
+						messy.Name = dataReader["X07DSCR"].ToString();
+					if(!dataReader["X07TOFT"].ToString().Equals(""))
+						messy.Aform = dataReader["X07TOFT"].ToString();
+					if(!dataReader["X07FLTP"].ToString().Equals(""))
+						messy.Ftype = dataReader["X07FLTP"].ToString();
+					if (!dataReader["X07ESH9"].ToString().Equals(""))
+						messy.TypeCPr = dataReader["X07ESH9"].ToString();
+					if(!dataReader["X07MDEF"].ToString().Equals(""))
+						messy.Query = dataReader["X07MDEF"].ToString();
+					if (!dataReader["X07FRCD"].ToString().Equals(""))
+						messy.Code = dataReader["X07FRCD"].ToString();
 								
-					if (!((object)dataReader["X07FFUN"]).ToString().Equals(""))
-						messy.FuncCode = int.Parse(((object)dataReader["X07FFUN"]).ToString());
+					if (!dataReader["X07FFUN"].ToString().Equals(""))
+						messy.FuncCode = int.Parse(dataReader["X07FFUN"].ToString());
 					else
 					{
 						messy.FuncCodeS.IsNull = true;
 					}
-					if (!((object)dataReader["X07IDEN"]).ToString().Equals(""))
-						messy.Identif = int.Parse(((object)dataReader["X07IDEN"]).ToString());
+					if (!dataReader["X07IDEN"].ToString().Equals(""))
+						messy.Identif = int.Parse(dataReader["X07IDEN"].ToString());
 					else
 					{
 						messy.IdentifS.IsNull = true;
 					}
-					if(!((object)dataReader["X07ROWID"]).ToString().Equals(""))
-						messy.Rowid = ((object)dataReader["X07ROWID"]).ToString();
+					if(!dataReader["X07ROWID"].ToString().Equals(""))
+						messy.Rowid = dataReader["X07ROWID"].ToString();
 
 					bool poisk = false;
 					for(int i = 0; i<this.SLTreeNodes.Count; i++)
@@ -410,29 +410,29 @@ namespace TreeProject
 				{
 					StructContMessage messy;
 					messy = new StructContMessage();
-					if (!((object)dataReader["X07DSCR"]).ToString().Equals(""))
-						messy.Name = ((object)dataReader["X07DSCR"]).ToString();
-					if(!((object)dataReader["X07TOFT"]).ToString().Equals(""))
-						messy.Aform = ((object)dataReader["X07TOFT"]).ToString();
-					if(!((object)dataReader["X07FLTP"]).ToString().Equals(""))
-						messy.Ftype = ((object)dataReader["X07FLTP"]).ToString();
-					if (!((object)dataReader["X07ESH9"]).ToString().Equals(""))
-						messy.TypeCPr = ((object)dataReader["X07ESH9"]).ToString();
-					if(!((object)dataReader["X07MDEF"]).ToString().Equals(""))
-						messy.Query = ((object)dataReader["X07MDEF"]).ToString();
-					if (!((object)dataReader["X07FRCD"]).ToString().Equals(""))
-						messy.Code = ((object)dataReader["X07FRCD"]).ToString();
+					if (!dataReader["X07DSCR"].ToString().Equals(""))
+						messy.Name = dataReader["X07DSCR"].ToString();
+					if(!dataReader["X07TOFT"].ToString().Equals(""))
+						messy.Aform = dataReader["X07TOFT"].ToString();
+					if(!dataReader["X07FLTP"].ToString().Equals(""))
+						messy.Ftype = dataReader["X07FLTP"].ToString();
+					if (!dataReader["X07ESH9"].ToString().Equals(""))
+						messy.TypeCPr = dataReader["X07ESH9"].ToString();
+					if(!dataReader["X07MDEF"].ToString().Equals(""))
+						messy.Query = dataReader["X07MDEF"].ToString();
+					if (!dataReader["X07FRCD"].ToString().Equals(""))
+						messy.Code = dataReader["X07FRCD"].ToString();
 								
-					if (!((object)dataReader["X07FFUN"]).ToString().Equals(""))
-						messy.FuncCode = int.Parse(((object)dataReader["X07FFUN"]).ToString());
+					if (!dataReader["X07FFUN"].ToString().Equals(""))
+						messy.FuncCode = int.Parse(dataReader["X07FFUN"].ToString());
 					else
 						messy.FuncCodeS.IsNull = true;
-					if (!((object)dataReader["X07IDEN"]).ToString().Equals(""))
-						messy.Identif = int.Parse(((object)dataReader["X07IDEN"]).ToString());
+					if (!dataReader["X07IDEN"].ToString().Equals(""))
+						messy.Identif = int.Parse(dataReader["X07IDEN"].ToString());
 					else
 						messy.IdentifS.IsNull = true;
-					if(!((object)dataReader["X07ROWID"]).ToString().Equals(""))
-						messy.Rowid = ((object)dataReader["X07ROWID"]).ToString();
+					if(!dataReader["X07ROWID"].ToString().Equals(""))
+						messy.Rowid = dataReader["X07ROWID"].ToString();
 
 					bool poisk = false;
 					for(int i = 0; i<this.SLTreeNodes.Count; i++)
@@ -536,7 +536,7 @@ namespace TreeProject
 					// The Rowid is overwritten on every row read. If the cursor returns several
 					// rows, messy1 ends with the last Rowid, and the duplicate check stops it
 					// being stored twice.
-					messy1.Rowid = ((object)dataReader["X07ROWID"]).ToString();
+					messy1.Rowid = dataReader["X07ROWID"].ToString();
 					
 					bool poisk = false;
 					for(int i = 0; i<this.SLTreeNodes.Count; i++)

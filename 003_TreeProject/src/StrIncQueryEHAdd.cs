@@ -151,16 +151,16 @@ namespace TreeProject
 					StrIncQueryAddIExp strI = new StrIncQueryAddIExp();
 					// Empty columns leave the property null; a non-empty function code must parse
 					// as int, otherwise int.Parse throws.
-					if (!((Object)reader["X01TOFT"]).ToString().Equals(""))
-						strI.AlgForm = ((Object)reader["X01TOFT"]).ToString();
-					if (!((Object)reader["X01CYDALIX"]).ToString().Equals(""))
-						strI.NumbQuery = ((Object)reader["X01CYDALIX"]).ToString();
-					if (!((Object)reader["X01FRCD"]).ToString().Equals(""))
-						strI.Code = ((Object)reader["X01FRCD"]).ToString();
-					if (!((Object)reader["X01MTID"]).ToString().Equals(""))
-						strI.Identif = ((Object)reader["X01MTID"]).ToString();
-					if (!((Object)reader["X01FFUN"]).ToString().Equals(""))
-						strI.FuncCode = int.Parse(((Object)reader["X01FFUN"]).ToString());
+					if (!reader["X01TOFT"].ToString().Equals(""))
+						strI.AlgForm = reader["X01TOFT"].ToString();
+					if (!reader["X01CYDALIX"].ToString().Equals(""))
+						strI.NumbQuery = reader["X01CYDALIX"].ToString();
+					if (!reader["X01FRCD"].ToString().Equals(""))
+						strI.Code = reader["X01FRCD"].ToString();
+					if (!reader["X01MTID"].ToString().Equals(""))
+						strI.Identif = reader["X01MTID"].ToString();
+					if (!reader["X01FFUN"].ToString().Equals(""))
+						strI.FuncCode = int.Parse(reader["X01FFUN"].ToString());
 					else
 						strI.FuncCodeS.IsNull=true;
 					// Keys come from the current Count, so repeated Read calls append rows after
