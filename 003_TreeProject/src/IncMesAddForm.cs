@@ -372,7 +372,7 @@ namespace TreeProject
 			int i = 0;
 			while (i < Application.OpenForms.Count)
 			{
-				if (Application.OpenForms[i].Name == "MainFormQueries" && algForm.Equals(((MainFormQueries)(object)Application.OpenForms[i]).QueryVar.AlgForm) && isNumber && ((MainFormQueries)(object)Application.OpenForms[i]).QueryVar.Identif == number)
+				if (Application.OpenForms[i].Name == "MainFormQueries" && algForm.Equals(((MainFormQueries)Application.OpenForms[i]).QueryVar.AlgForm) && isNumber && ((MainFormQueries)Application.OpenForms[i]).QueryVar.Identif == number)
 				{
 					Application.OpenForms[i].Activate();
 					break;
@@ -399,7 +399,7 @@ namespace TreeProject
 			while (i < Application.OpenForms.Count)
 			{
 				// Here the query number is compared as text, not parsed as an integer.
-				if (Application.OpenForms[i].Name == "MainFormAddInfQueries" && algForm.Equals(((MainFormAddInfQueries)(object)Application.OpenForms[i]).QueryVar.AlgForm) && ((MainFormAddInfQueries)(object)Application.OpenForms[i]).QueryVar.Identif == text.ToString())
+				if (Application.OpenForms[i].Name == "MainFormAddInfQueries" && algForm.Equals(((MainFormAddInfQueries)Application.OpenForms[i]).QueryVar.AlgForm) && ((MainFormAddInfQueries)Application.OpenForms[i]).QueryVar.Identif == text.ToString())
 				{
 					Application.OpenForms[i].Activate();
 					break;
@@ -422,7 +422,7 @@ namespace TreeProject
 			int i = 0;
 			while (i < Application.OpenForms.Count)
 			{
-				if (Application.OpenForms[i].Name == "FieldsRedactForm" && algForm.Equals(((FieldsRedactForm)(object)Application.OpenForms[i]).OldFields.AlgForm) && ((FieldsRedactForm)(object)Application.OpenForms[i]).OldFields.IdenField == text)
+				if (Application.OpenForms[i].Name == "FieldsRedactForm" && algForm.Equals(((FieldsRedactForm)Application.OpenForms[i]).OldFields.AlgForm) && ((FieldsRedactForm)Application.OpenForms[i]).OldFields.IdenField == text)
 				{
 					Application.OpenForms[i].Activate();
 					break;
@@ -450,7 +450,7 @@ namespace TreeProject
 			{
 				// Subfield lists are matched by algorithm alone, so at most one is reused for each
 				// algorithm.
-				if (Application.OpenForms[i].Name == "MainFormSubfields" && algForm.Equals(((MainFormSubfields)(object)Application.OpenForms[i]).SubfieldVar.AlgForm))
+				if (Application.OpenForms[i].Name == "MainFormSubfields" && algForm.Equals(((MainFormSubfields)Application.OpenForms[i]).SubfieldVar.AlgForm))
 				{
 					Application.OpenForms[i].Activate();
 					break;
