@@ -2391,8 +2391,8 @@ namespace QUARATOR.Business.Agree
 					if (Owner == null) errors.Add(new RError("TEXT", "Не задан клиент"));
 					break;
 				case "AccessGroup":
-					// Products whose owner type is 109 do not require an access group.
-					if ((AccessGroup == null || AccessGroup.ID == 0) && BankProduct.OwnerTypeID != 109)
+					// Products whose owner type is JuridicalAgreement do not require an access group.
+					if ((AccessGroup == null || AccessGroup.ID == 0) && BankProduct.OwnerTypeID != (long)RObjectStandardTypes.JuridicalAgreement)
 					{
 						errors.Add(new RError("TEXT", "Не задана группа доступа"));
 					}
