@@ -791,34 +791,34 @@ namespace QUARATOR.Agree.DALDAVEL.Activity
 
                     u_grid = new Grid();
 
-                    RowDefinition rd1 = new RowDefinition();
-                    RowDefinition rd2 = new RowDefinition();
-                    rd2.Height = GridLength.Auto;
+                    RowDefinition contentRow = new RowDefinition();
+                    RowDefinition buttonRow = new RowDefinition();
+                    buttonRow.Height = GridLength.Auto;
 
-                    u_grid.RowDefinitions.Add(rd1);
-                    u_grid.RowDefinitions.Add(rd2);
+                    u_grid.RowDefinitions.Add(contentRow);
+                    u_grid.RowDefinitions.Add(buttonRow);
 
                     u_grid.Children.Add((FrameworkElement)v_base);
                     Grid.SetRow((FrameworkElement)v_base, 0);
 
-                    Button v_button1 = new Button();
+                    Button v_continueButton = new Button();
                     // The button has both this Click handler and the ContinueCommand binding
                     // below.
-                    v_button1.Click += new RoutedEventHandler(b1_Click);
-                    v_button1.Width = 100;
-                    v_button1.Content = "Продолжить";
-                    v_button1.HorizontalAlignment = System.Windows.HorizontalAlignment.Right;
+                    v_continueButton.Click += new RoutedEventHandler(ContinueButton_Click);
+                    v_continueButton.Width = 100;
+                    v_continueButton.Content = "Продолжить";
+                    v_continueButton.HorizontalAlignment = System.Windows.HorizontalAlignment.Right;
 
                     // The button's Command comes from ContinueCommand on the current view model,
                     // so OnGetViewModel must run before this.
-                    Binding b1 = new Binding();
-                    b1.Source = this.dataGridViewModel;
-                    b1.Path = new System.Windows.PropertyPath("ContinueCommand");
-                    b1.Mode = BindingMode.TwoWay;
-                    v_button1.SetBinding(Button.CommandProperty, b1);
+                    Binding continueBinding = new Binding();
+                    continueBinding.Source = this.dataGridViewModel;
+                    continueBinding.Path = new System.Windows.PropertyPath("ContinueCommand");
+                    continueBinding.Mode = BindingMode.TwoWay;
+                    v_continueButton.SetBinding(Button.CommandProperty, continueBinding);
 
-                    u_grid.Children.Add(v_button1);
-                    Grid.SetRow(v_button1, 1);
+                    u_grid.Children.Add(v_continueButton);
+                    Grid.SetRow(v_continueButton, 1);
 
                     v_content.Content = u_grid;
                     return v_content;
@@ -831,7 +831,7 @@ namespace QUARATOR.Agree.DALDAVEL.Activity
         /// Casts to RSelectAgreeViewModel. In number-assigning mode the view model is
         /// RSetUpAgreeNumberViewModel, and the cast only succeeds if that type derives from it.
         /// </summary>
-        void b1_Click(object sender, RoutedEventArgs e)
+        void ContinueButton_Click(object sender, RoutedEventArgs e)
         {
             ((RSelectAgreeViewModel)dataGridViewModel).pr_ContinueCommandCommandCommand();
         }

@@ -88,13 +88,13 @@ namespace QUARATOR.Agree.DALDAVEL.ViewModels
     /// </summary>
     public class HelperClassSchemaComparer : System.Collections.Generic.EqualityComparer<IStandardCollectionItem>
     {
-        public override bool Equals(IStandardCollectionItem b1, IStandardCollectionItem b2)
+        public override bool Equals(IStandardCollectionItem x, IStandardCollectionItem y)
         {
-            return b1.ID == b2.ID;
+            return x.ID == y.ID;
         }
-        public override int GetHashCode(IStandardCollectionItem bx)
+        public override int GetHashCode(IStandardCollectionItem obj)
         {
-            return bx.ID.GetHashCode();
+            return obj.ID.GetHashCode();
         }
     }
 

@@ -144,26 +144,26 @@ namespace QUARATOR.Agree.DALDAVEL.ViewModels
 
                     foreach (var item in coll)
                     {
-                        decimal num = decimal.Parse(item.Row.ItemArray[okIndex].ToString());
+                        decimal isMainValue = decimal.Parse(item.Row.ItemArray[okIndex].ToString());
 
-                        decimal num1 = decimal.Parse(item.Row.ItemArray[bingbIndex].ToString());
+                        decimal useAccInGroupValue = decimal.Parse(item.Row.ItemArray[bingbIndex].ToString());
 
-                        decimal num2 = decimal.Parse(item.Row.ItemArray[isBINBGIndex].ToString());
+                        decimal useInGroupValue = decimal.Parse(item.Row.ItemArray[isBINBGIndex].ToString());
 
-                        decimal num3 = decimal.Parse(item.Row.ItemArray[agrcIndex].ToString());
+                        decimal productId = decimal.Parse(item.Row.ItemArray[agrcIndex].ToString());
 
-                        decimal num4 = decimal.Parse(item.Row.ItemArray[acgnIndex].ToString());
+                        decimal accountGroupName = decimal.Parse(item.Row.ItemArray[acgnIndex].ToString());
 
-                        decimal num5 = decimal.Parse(item.Row.ItemArray[acrcIndex].ToString());
+                        decimal currencyId = decimal.Parse(item.Row.ItemArray[acrcIndex].ToString());
 
-                        decimal num6 = decimal.Parse(item.Row.ItemArray[insuncIndex].ToString());
+                        decimal schemaId = decimal.Parse(item.Row.ItemArray[insuncIndex].ToString());
 
                         // Compares the current OK value with OK_0 as loaded, so only rows the user
                         // changed reach the adapter. A value of 1 passes true.
-                        if (num != decimal.Parse(item.Row.ItemArray[ok0Index].ToString()))
+                        if (isMainValue != decimal.Parse(item.Row.ItemArray[ok0Index].ToString()))
                         {
-                            bool flag = num == 1;
-                            ChangeMainSchemaInProductAdapter cimsipa = new ChangeMainSchemaInProductAdapter(num3, num4, num5, num6, flag);
+                            bool isMain = isMainValue == 1;
+                            ChangeMainSchemaInProductAdapter cimsipa = new ChangeMainSchemaInProductAdapter(productId, accountGroupName, currencyId, schemaId, isMain);
 
                             cimsipa.Execute();
                         }
@@ -171,15 +171,15 @@ namespace QUARATOR.Agree.DALDAVEL.ViewModels
                         // One adapter call covers both columns, and the two flags tell it which
                         // one changed. For example, BDING 1 against BDING_0 0 with BINBG unchanged
                         // gives changeAcService true and changeService false.
-                        if ((num1 != decimal.Parse(item.Row.ItemArray[bingb0Index].ToString())) || 
-                            (num2 != decimal.Parse(item.Row.ItemArray[isBINBG0Index].ToString())))
+                        if ((useAccInGroupValue != decimal.Parse(item.Row.ItemArray[bingb0Index].ToString())) || 
+                            (useInGroupValue != decimal.Parse(item.Row.ItemArray[isBINBG0Index].ToString())))
                         {
-                            bool changeAcService = num1 != decimal.Parse(item.Row.ItemArray[bingb0Index].ToString());
-                            bool changeService = num2 != decimal.Parse(item.Row.ItemArray[isBINBG0Index].ToString());
+                            bool changeAcService = useAccInGroupValue != decimal.Parse(item.Row.ItemArray[bingb0Index].ToString());
+                            bool changeService = useInGroupValue != decimal.Parse(item.Row.ItemArray[isBINBG0Index].ToString());
 
-                            bool useAccInGroup = num1 == 1;
-                            bool useInGroup = num2 == 1;
-                            UpdateSchemaInAccountProductAdapter usiapa = new UpdateSchemaInAccountProductAdapter(num3, num4, num5, num6, useAccInGroup, useInGroup, changeAcService, changeService);
+                            bool useAccInGroup = useAccInGroupValue == 1;
+                            bool useInGroup = useInGroupValue == 1;
+                            UpdateSchemaInAccountProductAdapter usiapa = new UpdateSchemaInAccountProductAdapter(productId, accountGroupName, currencyId, schemaId, useAccInGroup, useInGroup, changeAcService, changeService);
 
                             usiapa.Execute();
                         }

@@ -25,14 +25,14 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels
     {
       // New interest row is tied to the current agreement and loan debt account; Type 1 marks it
       // as interest, unlike Type 2 for commission.
-      PercentTableRow percentTableRow1 = new PercentTableRow()
+      PercentTableRow newRow = new PercentTableRow()
       {
         New = true,
         Agid = this.CreditAgree.ID,
         AccountNumber = new decimal?(this.LoanDebtAccount.ID),
         Type = new int?(1)
       };
-      this.RepayPercTableData.Add(percentTableRow1);
+      this.RepayPercTableData.Add(newRow);
       this.NotifyPropertyChanged<ObservableCollection<PercentTableRow>>((Expression<Func<ObservableCollection<PercentTableRow>>>) (() => this.RepayPercTableData));
       this.IsEnabledPercDelBut = true;
       this.IsChanges(true);
@@ -94,14 +94,14 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels
     protected void OnCommissionAddCommand()
     {
       // Type 2 puts this row in the commission schedule.
-      PercentTableRow percentTableRow1 = new PercentTableRow()
+      PercentTableRow newRow = new PercentTableRow()
       {
         New = true,
         Agid = this.CreditAgree.ID,
         AccountNumber = new decimal?(this.LoanDebtAccount.ID),
         Type = new int?(2)
       };
-      this.RepayCommTableData.Add(percentTableRow1);
+      this.RepayCommTableData.Add(newRow);
       this.NotifyPropertyChanged<ObservableCollection<PercentTableRow>>((Expression<Func<ObservableCollection<PercentTableRow>>>) (() => this.RepayCommTableData));
       this.IsEnabledCommDelBut = true;
       this.IsChanges(true);

@@ -30,10 +30,10 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels
 
             if (mode == 1 || mode == 0)
             {
-                var sc = new StrmRepaymentDebtColl(CreditAgree.ID,
+                var debtSchedule = new StrmRepaymentDebtColl(CreditAgree.ID,
                     ScriptState.ODDT, mode, 1);
-                sc.Load();
-                ScheduleDebts = new List<StreamRepaymentDebt>(sc);
+                debtSchedule.Load();
+                ScheduleDebts = new List<StreamRepaymentDebt>(debtSchedule);
                 NotifyPropertyChanged(() => ScheduleDebts);
                 RepayDebtTableData.Clear();
                 if (ScheduleDebts.Any())
@@ -218,10 +218,10 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels
 
             if (mode == 0 || mode == 1 || mode == 2)
             {
-                var sc1 = new StrmRepaymentPercColl(CreditAgree.ID,
+                var percentSchedule = new StrmRepaymentPercColl(CreditAgree.ID,
                     ScriptState.ODDT, mode, PercOperationTypes.Percent);
-                sc1.Load();
-                SchedulePerc = new List<StreamRepayment>(sc1);
+                percentSchedule.Load();
+                SchedulePerc = new List<StreamRepayment>(percentSchedule);
                 NotifyPropertyChanged(() => SchedulePerc);
                 RepayPercTableData.Clear();
                 if (SchedulePerc.Any())
@@ -329,10 +329,10 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels
 
             if (mode == 0 || mode == 1 || mode == 3)
             {
-                var sc2 = new StrmRepaymentPercColl(CreditAgree.ID,
+                var commissionSchedule = new StrmRepaymentPercColl(CreditAgree.ID,
                     ScriptState.ODDT, mode, PercOperationTypes.Comission);
-                sc2.Load();
-                ScheduleComm = new List<StreamRepayment>(sc2);
+                commissionSchedule.Load();
+                ScheduleComm = new List<StreamRepayment>(commissionSchedule);
                 NotifyPropertyChanged(() => ScheduleComm);
                 RepayCommTableData.Clear();
                 if (ScheduleComm.Any())

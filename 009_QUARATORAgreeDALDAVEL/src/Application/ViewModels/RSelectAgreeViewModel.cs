@@ -1827,10 +1827,10 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels
                             // shows the error to the user.
                             throw ex;
                         }
-                        catch (Exception ex1)
+                        catch (Exception ex)
                         {
                             provider.Rollback();
-                            throw ex1;
+                            throw ex;
                         }
                     }
                 }                
@@ -2324,11 +2324,11 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels
                 var val = Convert.ChangeType(value, typeof(T));
                 columnValue = (T)(val);
             }
-            catch (System.InvalidCastException ex1)
+            catch (System.InvalidCastException castException)
             {
                 return false;
             }
-            catch (System.Exception ex2)
+            catch (System.Exception ex)
             {
                 return false;
             }
@@ -2348,11 +2348,11 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels
                 var val = Convert.ChangeType(value, typeof(T));
                 columnValue = (T)(val);
             }
-            catch (System.InvalidCastException ex1)
+            catch (System.InvalidCastException castException)
             {
                 return false;
             }
-            catch (System.Exception ex2)
+            catch (System.Exception ex)
             {
                 return false;
             }

@@ -108,10 +108,10 @@ namespace QUARATOR.Agree.DALDAVEL.Application.Presentations.Controls
                 // exactly these two parameters.
                 _getNotaryTypicalOperationParameters = new RNamedNullableValueList();
 
-                var param1 = new RNamedNullableValue("ВыбиратьОбъект", new NumberWrapper(1));
-                _getNotaryTypicalOperationParameters.Add(param1);
-                param1 = new RNamedNullableValue("ВидДеятельности", new StringWrapper("12"));
-                _getNotaryTypicalOperationParameters.Add(param1);
+                var parameter = new RNamedNullableValue("ВыбиратьОбъект", new NumberWrapper(1));
+                _getNotaryTypicalOperationParameters.Add(parameter);
+                parameter = new RNamedNullableValue("ВидДеятельности", new StringWrapper("12"));
+                _getNotaryTypicalOperationParameters.Add(parameter);
 
                 return _getNotaryTypicalOperationParameters;
             }
