@@ -32,7 +32,7 @@ namespace QUARATOR.Agree.DALDAVEL
         /// Resolves the ID of standard typical link 209 once per view model; links of that type are
         /// treated as pledges.
         /// </summary>
-        private decimal _pledgeTypicalLinkID = RTypicalLinkCollectionPull.TypicalLinkCollection.FindByID((StandardTypicalLink)209).ID;
+        private decimal _pledgeTypicalLinkID = RTypicalLinkCollectionPull.TypicalLinkCollection.FindByID(StandardTypicalLink.PLEDGE).ID;
         public RProvisionAgreeViewModel(QUARATOR.Activity.Core.IActivity activity, RProvisionAgree agree) : base(activity, agree) { }
 
         protected override void OnValidate()
