@@ -282,7 +282,7 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels
                             if (provider.ErrorCollection.ContainsOnlyWarnings && (this.Day ?? new decimal(0)) != new decimal(0) &&
                                 (this.PostponeData.Ppn3 == null || this.Day != this.PostponeData.Ppn3))
                             {
-                                // Save DetailDay property    IT-324
+                                // Save DetailDay property
                                 RAddInfo r = CreditAgree.AddInfo.Find(24);
                                 // The AddInfo entry with key 24 is read without a null check, so
                                 // it must exist on the agreement.

@@ -144,7 +144,6 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels
                 // result is an empty string.
                 if (BankProduct != null && BankProduct.TypicalAgreeCategory != null)
                 {
-                    // начало доработки #56182
                     _nameTypAgrCategory.Clear();
                     _nameTypAgrCategory.Append(BankProduct.TypicalAgreeCategory.Name);
                     // Overdraft is checked before one-off credit, so a product flagged as both is
@@ -168,7 +167,6 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels
                     _nameTypAgrCategory.Clear();
                 }
                 return _nameTypAgrCategory.ToString();
-                // конец доработки
             }
         }
 
@@ -216,7 +214,7 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels
                 // The rate is loaded lazily through GetRates(2) on the first read while it is
                 // null. If GetRates leaves it null, the load is repeated on every read.
                 if (!_epsRate.HasValue)
-                    GetRates(2);    // начало/конец доработки #63452
+                    GetRates(2);
                 return _epsRate;
             }
             set
@@ -355,7 +353,6 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels
                 // commission), the whole check and the dialog run again on the next read.
                 if (String.IsNullOrEmpty(_algCalcCommission))
                 {
-                    // начало доработки #56182   
                     if (CreditProduct.IsIncludeComissionInSchedule)
                     {
                         // Only the first product account marked as the loan debt account is
@@ -410,7 +407,6 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels
                     {
                         _algCalcCommission = "График для погашения комиссии не строится";
                     }
-                    // конец доработки
                 }
                 return _algCalcCommission;
             }
@@ -480,13 +476,13 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels
                 // While no date is set, the agreement's effective date is used and cached.
                 // Assigning null makes the next read fall back to that default again.
                 if (!_dateStartingCredit.HasValue)
-                    _dateStartingCredit = CreditAgree.OverdraftDateEffective;   // начало/конец доработки #62574.1
+                    _dateStartingCredit = CreditAgree.OverdraftDateEffective;
                 return _dateStartingCredit;
             }
             set
             {
                 _dateStartingCredit = value;
-                NotifyPropertyChanged(() => DateStartingCredit);    // начало доработки 62574.1
+                NotifyPropertyChanged(() => DateStartingCredit);
             }
         }
 
@@ -509,13 +505,12 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels
             set
             {
                 _nameDateStartCred = value;
-                NotifyPropertyChanged(() => NameDateStartCred);   // начало/конец доработки №61498
+                NotifyPropertyChanged(() => NameDateStartCred);
             }
         }
 
         /// <summary>
         /// Сумма кредита
-        /// начало доработки 60625
         /// </summary>
 
         public ISum SumCredit
@@ -546,7 +541,7 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels
             {
                 if (String.IsNullOrEmpty(_nameSumCredit))
                 {
-                    _nameSumCredit = "Сумма кредита";   //начало/конец доработки №61403.1
+                    _nameSumCredit = "Сумма кредита";
                 }
                 return _nameSumCredit;
             }
@@ -557,10 +552,6 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels
             }
         }
 
-        /// <summary>
-        /// конец доработки
-        /// </summary>
-        /// начало доработки #67976
         public ISum SumUnpaidDebt
         {
             get
@@ -577,7 +568,6 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels
                 NotifyPropertyChanged(() => SumUnpaidDebt);
             }
         }
-        /// конец доработки #67976
         /// <summary>
         /// Дата начала расчета графиков
         /// </summary>
@@ -610,7 +600,7 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels
             set
             {
                 _nameDateStartCalcSchd = value;
-                NotifyPropertyChanged(() => NameDateStartCalcSchd);   // начало/конец доработки №61498
+                NotifyPropertyChanged(() => NameDateStartCalcSchd);
             }
         }
 
@@ -751,7 +741,6 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels
                 NotifyPropertyChanged(() => NameSumPeriodPaying);
             }
         }
-        /// начало доработки #61162.1
         /// <summary>
         /// Состояния кредита
         /// </summary>
@@ -767,7 +756,6 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels
                 NotifyPropertyChanged(() => StatusCredit);
             }
         }
-        /// конец доработки #61162.1  
         /// <summary>
         /// Окончательная дата окончания кредита. Заполняется при расчете графиков
         /// </summary>
@@ -842,7 +830,6 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels
 
         /// <summary>
         /// Для показа на экране
-        /// начало доработки #63452
         /// </summary>
         public String PartRepaymentByProductS
         {
@@ -856,7 +843,6 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels
                     return String.Empty;
             }
         }
-        /// конец доработки #63452
 
         public string PaymentDay
         {
@@ -871,7 +857,6 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels
             }
         }
 
-        /// начало доработки #63729
         /// <summary>
         /// Информация о переносах (или разбивке) выбранного платежа.
         /// </summary>
@@ -901,7 +886,6 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels
                 return ("Текущая просрочка: " + (ArrearSum == 0 ? "0" : ArrearSum.ToString()));
             }
         }
-        /// Конец доработки #63729
 
         /// <summary>
         /// Строка информации по обещанию
@@ -1038,7 +1022,6 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels
             }
         }
 
-        /// начало доработки #62785
         public string ToolTipPartRepayByProd
         {
             get
@@ -1062,7 +1045,6 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels
                        "3. Сумма доли погашения"; 
             }
         }
-        /// конец доработки #62785
         /// <summary>
         /// Кнопка Получить аннуитет. Подсказка
         /// </summary>
@@ -1344,7 +1326,6 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels
         /// <summary>
         /// Свойство для работы с активностью 
         /// "Выполнение сценария для разработки схем начисления процентов"
-        /// начало доработки #66080
         /// </summary>
         public SchemaAccrualsPercentActivity SchemaPercentActivity
         {
@@ -1365,6 +1346,5 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels
                 _schemaPercentActivity = value;
             }
         }
-        /// конец доработки #66080
     }
 }
