@@ -33,14 +33,14 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels
         Type = new int?(1)
       };
       this.RepayPercTableData.Add(newRow);
-      this.NotifyPropertyChanged<ObservableCollection<PercentTableRow>>((Expression<Func<ObservableCollection<PercentTableRow>>>) (() => this.RepayPercTableData));
+      this.NotifyPropertyChanged<ObservableCollection<PercentTableRow>>(() => this.RepayPercTableData);
       this.IsEnabledPercDelBut = true;
       this.IsChanges(true);
       this.SelectedPercRows.Clear();
       // The new row becomes the only selection so the grid focuses on it; this relies on Add
       // placing it last in the collection.
       this.SelectedPercRows.Add((object) this.RepayPercTableData.Last<PercentTableRow>());
-      this.NotifyPropertyChanged<ObservableCollectionAdv<object>>((Expression<Func<ObservableCollectionAdv<object>>>) (() => this.SelectedPercRows));
+      this.NotifyPropertyChanged<ObservableCollectionAdv<object>>(() => this.SelectedPercRows);
     }
 
     protected void OnPercentDelCommand()
@@ -49,7 +49,7 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels
         return;
       // The filtered selection is copied into a List before removing, so the loop does not
       // enumerate a sequence built over the selection while the table changes.
-      foreach (PercentTableRow percentTableRow in new List<PercentTableRow>(this.SelectedPercRows.Cast<PercentTableRow>().Where<PercentTableRow>((Func<PercentTableRow, bool>) (r =>
+      foreach (PercentTableRow percentTableRow in new List<PercentTableRow>(this.SelectedPercRows.Cast<PercentTableRow>().Where<PercentTableRow>(r =>
       {
         if (!((RBaseObject) r).Deleted)
         {
@@ -59,7 +59,7 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels
           return scde.GetValueOrDefault() < 0 && scde.HasValue;
         }
         return false;
-      }))))
+      })))
         this.RepayPercTableData.Remove(percentTableRow);
       decimal? fcnStatus = this.FcnStatus;
       // After removal the change flag is set only when FcnStatus equals 0; a null or non-zero
@@ -72,7 +72,7 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels
     {
       // Must use the same filter as OnPercentDelCommand, so the delete button is enabled exactly
       // when at least one selected row would be removed.
-      return this.SelectedPercRows.Cast<PercentTableRow>().Any<PercentTableRow>((Func<PercentTableRow, bool>) (r =>
+      return this.SelectedPercRows.Cast<PercentTableRow>().Any<PercentTableRow>(r =>
       {
         if (!((RBaseObject) r).Deleted)
         {
@@ -80,7 +80,7 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels
           return scde.GetValueOrDefault() < 0 && scde.HasValue;
         }
         return false;
-      }));
+      });
     }
 
     protected void OnRecalcSumPercentCommand()
@@ -102,12 +102,12 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels
         Type = new int?(2)
       };
       this.RepayCommTableData.Add(newRow);
-      this.NotifyPropertyChanged<ObservableCollection<PercentTableRow>>((Expression<Func<ObservableCollection<PercentTableRow>>>) (() => this.RepayCommTableData));
+      this.NotifyPropertyChanged<ObservableCollection<PercentTableRow>>(() => this.RepayCommTableData);
       this.IsEnabledCommDelBut = true;
       this.IsChanges(true);
       this.SelectedCommRows.Clear();
       this.SelectedCommRows.Add((object) this.RepayCommTableData.Last<PercentTableRow>());
-      this.NotifyPropertyChanged<ObservableCollectionAdv<object>>((Expression<Func<ObservableCollectionAdv<object>>>) (() => this.SelectedCommRows));
+      this.NotifyPropertyChanged<ObservableCollectionAdv<object>>(() => this.SelectedCommRows);
     }
 
     protected void OnCommissionDelCommand()
@@ -116,7 +116,7 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels
         return;
       // Same rule as the interest table: only unsaved, non-deleted commission rows are removed,
       // using a copied list so the table can change during the loop.
-      foreach (PercentTableRow percentTableRow in new List<PercentTableRow>(this.SelectedCommRows.Cast<PercentTableRow>().Where<PercentTableRow>((Func<PercentTableRow, bool>) (r =>
+      foreach (PercentTableRow percentTableRow in new List<PercentTableRow>(this.SelectedCommRows.Cast<PercentTableRow>().Where<PercentTableRow>(r =>
       {
         if (!((RBaseObject) r).Deleted)
         {
@@ -124,7 +124,7 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels
           return scde.GetValueOrDefault() < 0 && scde.HasValue;
         }
         return false;
-      }))))
+      })))
         this.RepayCommTableData.Remove(percentTableRow);
       decimal? fcnStatus = this.FcnStatus;
       // Change flag follows FcnStatus exactly as in OnPercentDelCommand.
@@ -135,7 +135,7 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels
     protected bool OnCanCommissionDelCommand()
     {
       // Keep in step with the filter in OnCommissionDelCommand.
-      return this.SelectedCommRows.Cast<PercentTableRow>().Any<PercentTableRow>((Func<PercentTableRow, bool>) (r =>
+      return this.SelectedCommRows.Cast<PercentTableRow>().Any<PercentTableRow>(r =>
       {
         if (!((RBaseObject) r).Deleted)
         {
@@ -143,7 +143,7 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels
           return scde.GetValueOrDefault() < 0 && scde.HasValue;
         }
         return false;
-      }));
+      });
     }
 
     protected void OnRecalcSumCommissionCommand()
@@ -186,41 +186,41 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels
     /// Each getter builds a new command object on every access; 0 and 1 choose the interest or
     /// commission template.
     /// </summary>
-    public ICommand ShowSchemaPercentCommand => (ICommand) new RDelegateCommand((Action) (() => this.OnShowSchemaCommand(0)));
+    public ICommand ShowSchemaPercentCommand => new RDelegateCommand(() => this.OnShowSchemaCommand(0));
 
-    public ICommand ShowSchemaCommissionCommand => (ICommand) new RDelegateCommand((Action) (() => this.OnShowSchemaCommand(1)));
+    public ICommand ShowSchemaCommissionCommand => new RDelegateCommand(() => this.OnShowSchemaCommand(1));
 
-    public ICommand GetAnnuityPaymentCommand => (ICommand) new RDelegateCommand((Action) (() => this.OnGetAnnuityPaymentCommand(0)));
+    public ICommand GetAnnuityPaymentCommand => new RDelegateCommand(() => this.OnGetAnnuityPaymentCommand(0));
 
-    public ICommand CalcGrafCommand => (ICommand) new RDelegateCommand((Action) (() => this.OnCalcGrafCommand(0)));
+    public ICommand CalcGrafCommand => new RDelegateCommand(() => this.OnCalcGrafCommand(0));
 
-    public ICommand ShowHistoryPostponeCommand => (ICommand) new RDelegateCommand((Action) (() => this.OnShowHistoryPostponeCommand()));
+    public ICommand ShowHistoryPostponeCommand => new RDelegateCommand(() => this.OnShowHistoryPostponeCommand());
 
-    public ICommand SsudAddCommand => (ICommand) new RDelegateCommand((Action) (() => this.OnSsudAddCommand()));
+    public ICommand SsudAddCommand => new RDelegateCommand(() => this.OnSsudAddCommand());
 
-    public ICommand SsudDelCommand => (ICommand) new RDelegateCommand((Action) (() => this.OnSsudDelCommand()));
+    public ICommand SsudDelCommand => new RDelegateCommand(() => this.OnSsudDelCommand());
 
-    public ICommand SsudDelAllCommand => (ICommand) new RDelegateCommand((Action) (() => this.OnSsudDelAllCommand()));
+    public ICommand SsudDelAllCommand => new RDelegateCommand(() => this.OnSsudDelAllCommand());
 
-    public ICommand SsudDistributeCommand => (ICommand) new RDelegateCommand((Action) (() => this.OnSsudDistributeCommand()));
+    public ICommand SsudDistributeCommand => new RDelegateCommand(() => this.OnSsudDistributeCommand());
 
-    public ICommand RecalcPercCommGrafsCommand => (ICommand) new RDelegateCommand((Action) (() => this.OnRecalcPercCommGrafsCommand()));
+    public ICommand RecalcPercCommGrafsCommand => new RDelegateCommand(() => this.OnRecalcPercCommGrafsCommand());
 
-    public ICommand RecalcSumPercCommCommand => (ICommand) new RDelegateCommand((Action) (() => this.OnRecalcSumPercCommCommand()));
+    public ICommand RecalcSumPercCommCommand => new RDelegateCommand(() => this.OnRecalcSumPercCommCommand());
 
-    public ICommand PercentAddCommand => (ICommand) new RDelegateCommand((Action) (() => this.OnPercentAddCommand()));
+    public ICommand PercentAddCommand => new RDelegateCommand(() => this.OnPercentAddCommand());
 
     /// <summary>
     /// Only the delete commands have a can-execute check.
     /// </summary>
-    public ICommand PercentDelCommand => (ICommand) new RDelegateCommand((Action) (() => this.OnPercentDelCommand()), (Func<bool>) (() => this.OnCanPercentDelCommand()));
+    public ICommand PercentDelCommand => new RDelegateCommand(() => this.OnPercentDelCommand(), () => this.OnCanPercentDelCommand());
 
-    public ICommand RecalcSumPercentCommand => (ICommand) new RDelegateCommand((Action) (() => this.OnRecalcSumPercentCommand()));
+    public ICommand RecalcSumPercentCommand => new RDelegateCommand(() => this.OnRecalcSumPercentCommand());
 
-    public ICommand CommissionAddCommand => (ICommand) new RDelegateCommand((Action) (() => this.OnCommissionAddCommand()));
+    public ICommand CommissionAddCommand => new RDelegateCommand(() => this.OnCommissionAddCommand());
 
-    public ICommand CommissionDelCommand => (ICommand) new RDelegateCommand((Action) (() => this.OnCommissionDelCommand()), (Func<bool>) (() => this.OnCanCommissionDelCommand()));
+    public ICommand CommissionDelCommand => new RDelegateCommand(() => this.OnCommissionDelCommand(), () => this.OnCanCommissionDelCommand());
 
-    public ICommand RecalcSumCommissionCommand => (ICommand) new RDelegateCommand((Action) (() => this.OnRecalcSumCommissionCommand()));
+    public ICommand RecalcSumCommissionCommand => new RDelegateCommand(() => this.OnRecalcSumCommissionCommand());
   }
 }

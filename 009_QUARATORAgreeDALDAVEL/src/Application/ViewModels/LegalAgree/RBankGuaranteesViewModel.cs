@@ -643,10 +643,9 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels.LegalAgree
                 return;
             }
             string propertyName = e.PropertyName;
-            string text = propertyName;
             // Changing the product can change the normative context, so the reserve bounds are
             // recomputed before the base class handles the change.
-            if (text != null && text == "BankProduct")
+            if (propertyName != null && propertyName == "BankProduct")
             {
                 this.SetMaxMinRezProcent();
             }
@@ -765,11 +764,9 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels.LegalAgree
         protected override IErrorCollection VirtCheckValue(string propName, object propValue)
         {
             IErrorCollection _listErrors = base.VirtCheckValue(propName, propValue);
-            string text = propName;
-            string text2 = text;
-            if (text2 != null)
+            if (propName != null)
             {
-                switch (text2)
+                switch (propName)
                 {
                     case "CreditSumm":
                         _listErrors = this.ValidCreditSumm(_listErrors, propValue);
