@@ -332,7 +332,7 @@ namespace QUARATOR.AnalyticalSign.Models
 
         /// <summary>
         /// Parses the second character of Flag. A non-digit leaves 0, and a Flag shorter than two
-        /// characters falls back to Optional. For example, "D1" gives (RAnalyticalSignMandatory)1.
+        /// characters falls back to Optional. For example, "D1" gives Mandatory.
         /// </summary>
         public RAnalyticalSignMandatory Mandatory
         {
