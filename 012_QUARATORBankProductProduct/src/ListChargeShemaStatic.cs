@@ -457,14 +457,14 @@ namespace QUARATOR.BankProduct.Product
     public class BankingAccomodationCategoryComparer : EqualityComparer<IStandardCollectionItem>
     {
 
-        public override bool Equals(IStandardCollectionItem b1, IStandardCollectionItem b2)
+        public override bool Equals(IStandardCollectionItem x, IStandardCollectionItem y)
         {
-            return (b1.ID == b2.ID);
+            return (x.ID == y.ID);
         }
 
-        public override int GetHashCode(IStandardCollectionItem bx)
+        public override int GetHashCode(IStandardCollectionItem obj)
         {
-            return bx.ID.GetHashCode();
+            return obj.ID.GetHashCode();
         }
     }
 }
