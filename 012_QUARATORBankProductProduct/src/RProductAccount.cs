@@ -456,7 +456,7 @@ namespace QUARATOR.BankProduct.Product
 					{
 						XmlNode xmlNode_Temp;
 						NamedValue objTempItem;
-						foreach (IStandardCollectionItem objItem in RStandardCollectionPull.GetStandardCollection((RStandardCollectionTypes)156))
+						foreach (IStandardCollectionItem objItem in RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.PeriodicityStatements))
 						{
 							xmlNode_Temp = xmlRoot.SelectSingleNode("/root/" + objValuesNode.StringID + "/" + objItem.StringID);
 							if (xmlNode_Temp != null && xmlNode_Temp.InnerText == "true")
@@ -524,7 +524,7 @@ namespace QUARATOR.BankProduct.Product
 					{
 						XmlNode xmlNode_Temp;
 						NamedValue objTempItem;
-						foreach (IStandardCollectionItem objItem in RStandardCollectionPull.GetStandardCollection((RStandardCollectionTypes)153))
+						foreach (IStandardCollectionItem objItem in RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.WhoProvidedStatements))
 						{
 							xmlNode_Temp = xmlRoot.SelectSingleNode("/root/" + objValuesNode.StringID + "/" + objItem.StringID);
 							if (xmlNode_Temp != null && xmlNode_Temp.InnerText == "true")
@@ -584,7 +584,7 @@ namespace QUARATOR.BankProduct.Product
 					{
 						XmlNode xmlNode_Temp;
 						NamedValue objTempItem;
-						foreach (IStandardCollectionItem objItem in RStandardCollectionPull.GetStandardCollection((RStandardCollectionTypes)123))
+						foreach (IStandardCollectionItem objItem in RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.ProcedureIssuingStatements))
 						{
 							xmlNode_Temp = xmlRoot.SelectSingleNode("/root/" + objValuesNode.StringID + "/" + objItem.StringID);
 							if (xmlNode_Temp != null && xmlNode_Temp.InnerText == "true")
@@ -760,7 +760,7 @@ namespace QUARATOR.BankProduct.Product
 				bool? bool_NamedValue = objChangedItem.Value as bool?;
 				if (objValuesNode != null && xmlRoot != null)
 				{
-					List<IStandardCollectionItem> objTempList = RStandardCollectionPull.GetStandardCollection((RStandardCollectionTypes)153).Where(entry => entry.Name == objChangedItem.Name).ToList();
+					List<IStandardCollectionItem> objTempList = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.WhoProvidedStatements).Where(entry => entry.Name == objChangedItem.Name).ToList();
 					foreach (IStandardCollectionItem objItem in objTempList)
 					{
 						string xPath = "/root/" + objValuesNode.StringID + "/" + objItem.StringID;
@@ -787,7 +787,7 @@ namespace QUARATOR.BankProduct.Product
 					// does not cascade further.
 					if (bool_NamedValue == true)
 					{
-						objTempList = RStandardCollectionPull.GetStandardCollection((RStandardCollectionTypes)156).Where(entry => entry.ShortName == "Cancel").ToList();
+						objTempList = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.PeriodicityStatements).Where(entry => entry.ShortName == "Cancel").ToList();
 						foreach (IStandardCollectionItem objItem in objTempList)
 						{
 							List<NamedValue> objTempList_1 = SelectedPeriodicityStatementsList.Where(entry => entry.Name == objItem.Name && (bool?)entry.Value == true).ToList();
@@ -814,7 +814,7 @@ namespace QUARATOR.BankProduct.Product
 				bool? bool_NamedValue = objChangedItem.Value as bool?;
 				if (objValuesNode != null && xmlRoot != null)
 				{
-					List<IStandardCollectionItem> objTempList = RStandardCollectionPull.GetStandardCollection((RStandardCollectionTypes)123).Where(entry => entry.Name == objChangedItem.Name).ToList();
+					List<IStandardCollectionItem> objTempList = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.ProcedureIssuingStatements).Where(entry => entry.Name == objChangedItem.Name).ToList();
 					foreach (IStandardCollectionItem objItem in objTempList)
 					{
 						string xPath = "/root/" + objValuesNode.StringID + "/" + objItem.StringID;
@@ -836,7 +836,7 @@ namespace QUARATOR.BankProduct.Product
 					NotifyPropertyChanged(() => ExtendPropertiesXML);
 					if (bool_NamedValue == true)
 					{
-						objTempList = RStandardCollectionPull.GetStandardCollection((RStandardCollectionTypes)156).Where(entry => entry.ShortName == "Cancel").ToList();
+						objTempList = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.PeriodicityStatements).Where(entry => entry.ShortName == "Cancel").ToList();
 						foreach (IStandardCollectionItem objItem in objTempList)
 						{
 							List<NamedValue> objTempList_1 = SelectedPeriodicityStatementsList.Where(entry => entry.Name == objItem.Name && (bool?)entry.Value == true).ToList();
@@ -862,7 +862,7 @@ namespace QUARATOR.BankProduct.Product
 				bool? bool_NamedValue = objChangedItem.Value as bool?;
 				if (objValuesNode != null && xmlRoot != null)
 				{
-					List<IStandardCollectionItem> objTempList = RStandardCollectionPull.GetStandardCollection((RStandardCollectionTypes)156).Where(entry => entry.Name == objChangedItem.Name).ToList();
+					List<IStandardCollectionItem> objTempList = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.PeriodicityStatements).Where(entry => entry.Name == objChangedItem.Name).ToList();
 					// A change to a "Cancel" item is detected through the collection items that
 					// share the changed entry's Name. An item counts as cancel when its ShortName
 					// is "Cancel".
@@ -926,7 +926,7 @@ namespace QUARATOR.BankProduct.Product
 						// periodicity, so cancel and a real period are never both stored as true.
 						if (bool_NamedValue == true)
 						{
-							objTempList = RStandardCollectionPull.GetStandardCollection((RStandardCollectionTypes)156).Where(entry => entry.ShortName == "Cancel").ToList();
+							objTempList = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.PeriodicityStatements).Where(entry => entry.ShortName == "Cancel").ToList();
 							foreach (IStandardCollectionItem objItem in objTempList)
 							{
 								List<NamedValue> objTempList_1 = SelectedPeriodicityStatementsList.Where(entry => entry.Name == objItem.Name && (bool?)entry.Value == true).ToList();
@@ -3309,7 +3309,7 @@ namespace QUARATOR.BankProduct.Product
 			}
 			if (objAccountType != null)
 			{
-				List<IStandardCollectionItem> objCancelKeyTempList = RStandardCollectionPull.GetStandardCollection((RStandardCollectionTypes)156).Where(entry => entry.ShortName == "Cancel").ToList();
+				List<IStandardCollectionItem> objCancelKeyTempList = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.PeriodicityStatements).Where(entry => entry.ShortName == "Cancel").ToList();
 
 				// Only lists that were built, shown or edited in this session are checked. Lists
 				// never read are skipped even when the stored XML has nothing selected.
