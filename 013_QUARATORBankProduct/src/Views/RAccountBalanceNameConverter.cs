@@ -43,7 +43,7 @@ namespace QUARATOR.BankProduct.Views
                         // A false or null flag is skipped. Only true produces the other-contract
                         // text.
                         bool? fl = item as bool?;
-                        IAccountingPlanAccount ap1 = item as IAccountingPlanAccount;
+                        IAccountingPlanAccount planAccount = item as IAccountingPlanAccount;
                         IAccountType at = item as IAccountType;
 
                         if (fl == true)
@@ -63,9 +63,9 @@ namespace QUARATOR.BankProduct.Views
                                 sReturn = string.Format("Ссылка на другой счёт договора {0} [{1}]", at.Name, at.ID);
                             }
                         }
-                        else if (ap1 != null)
+                        else if (planAccount != null)
                         {
-                            sReturn = ap1.Name;
+                            sReturn = planAccount.Name;
                         }
 
                         // An empty name keeps the loop going to the next value.
