@@ -197,14 +197,14 @@ namespace QUARATOR.Business.BankTopology
 
             if (checker.IsNameExists == true)
             {
-                RError err2 = new RError("TEXT", "Роль с таким именем уже существует");
-                err.Add(err2);
+                RError nameExistsError = new RError("TEXT", "Роль с таким именем уже существует");
+                err.Add(nameExistsError);
             }
 
             if (DepartmentID == 0 || RegistrationDepartment == null)
             {
-                RError err3 = new RError("Не задано подразделение регистрации роли");
-                err.Add(err3);
+                RError departmentError = new RError("Не задано подразделение регистрации роли");
+                err.Add(departmentError);
             }
             return err;
         }
