@@ -355,19 +355,19 @@ namespace QUARATOR.BankTopology.DALDAVEL.Applications.ViewModels
                                         SaveRole(pConnection);
                                         pConnection.Commit();
                                     }
-                                    catch (RGeneralException ex1)
+                                    catch (RGeneralException retryException)
                                     {
                                         // Any real error on the second attempt rolls back; only
                                         // informational messages let the transaction commit.
-                                        if (ex1.ErrorCollection.GetOnlyErrorsCollection.Count > 0)
+                                        if (retryException.ErrorCollection.GetOnlyErrorsCollection.Count > 0)
                                         {
                                             //ошибка посерьезней
                                             if (pConnection.IsTransactionActive)
                                             {
                                                 pConnection.Rollback();
                                             }
-                                            ScriptState.ErrorCollection.Add(ex1);
-                                            ShowErrors(ex1.ErrorCollection);
+                                            ScriptState.ErrorCollection.Add(retryException);
+                                            ShowErrors(retryException.ErrorCollection);
                                             isException = false;
                                         }
                                         else
@@ -385,14 +385,14 @@ namespace QUARATOR.BankTopology.DALDAVEL.Applications.ViewModels
 
 
 
-                                    catch (Exception ex1)
+                                    catch (Exception retryException)
                                     {
                                         if (pConnection.IsTransactionActive)
                                         {
                                             pConnection.Rollback();
                                         }
-                                        ScriptState.ErrorCollection.Add(ex1);
-                                        ShowErrors(ex1);
+                                        ScriptState.ErrorCollection.Add(retryException);
+                                        ShowErrors(retryException);
                                         isException = false;
                                     }
 

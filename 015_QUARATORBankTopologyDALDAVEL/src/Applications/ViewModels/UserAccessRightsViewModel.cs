@@ -561,9 +561,9 @@ namespace QUARATOR.BankTopology.DALDAVEL.Applications.ViewModels
             {
                 // For non-role rights the latest state replaces any earlier entry, so repeated
                 // toggles save only the final value.
-                Boolean flag1 = right.IsAccessEnabled;
+                Boolean isAccessEnabled = right.IsAccessEnabled;
                 m_NotRolesAccessRightsForSaveDictionary.Remove(right);
-                m_NotRolesAccessRightsForSaveDictionary.Add(right, flag1);
+                m_NotRolesAccessRightsForSaveDictionary.Add(right, isAccessEnabled);
             }
         }
 
@@ -609,8 +609,8 @@ namespace QUARATOR.BankTopology.DALDAVEL.Applications.ViewModels
         private void chooseUnchooseAll()
         {
             Boolean innerEthalonUserAccessFlag = m_EthalonUserAccessFlag;
-            IEnumerable<RVisualPotentialAccessRight> enumerable = VisualRightsCollection.Where(cur => cur.TypeID == 110);
-            IEnumerable<RVisualPotentialAccessRight> enumerable1 = enumerable;
+            IEnumerable<RVisualPotentialAccessRight> roleRights = VisualRightsCollection.Where(cur => cur.TypeID == 110);
+            IEnumerable<RVisualPotentialAccessRight> pendingRoleRights = roleRights;
             decimal prvCount = 0;
             decimal caccess = 0;
             Boolean isflag = false;
@@ -618,10 +618,10 @@ namespace QUARATOR.BankTopology.DALDAVEL.Applications.ViewModels
             // nested roles and reloads the view. A pass can therefore leave other roles still
             // differing from the target. Roles that contain the owner are never counted as
             // pending.
-            while (enumerable1.FirstOrDefault(cur => cur.IsAccessEnabled != innerEthalonUserAccessFlag && !cur.IsAccessRightContainOwner)!=null)
+            while (pendingRoleRights.FirstOrDefault(cur => cur.IsAccessEnabled != innerEthalonUserAccessFlag && !cur.IsAccessRightContainOwner)!=null)
             {
-                enumerable1 = enumerable.Where(cur => cur.IsAccessEnabled != innerEthalonUserAccessFlag && !cur.IsAccessRightContainOwner);
-                foreach (RVisualPotentialAccessRight cur in enumerable1)
+                pendingRoleRights = roleRights.Where(cur => cur.IsAccessEnabled != innerEthalonUserAccessFlag && !cur.IsAccessRightContainOwner);
+                foreach (RVisualPotentialAccessRight cur in pendingRoleRights)
                 {
                     // Items flagged by IsRoleAccesRight are not toggled directly in this pass.
                     if (!cur.IsRoleAccesRight)
@@ -640,7 +640,7 @@ namespace QUARATOR.BankTopology.DALDAVEL.Applications.ViewModels
                     // Whenever the pending count has not shrunk since the previous pass, the stall
                     // counter grows. After 101 stalls the loop stops so it cannot run forever.
                     // prvCount starts at 0, so the first pass rarely counts as a stall.
-                    if (prvCount == enumerable1.Count())
+                    if (prvCount == pendingRoleRights.Count())
                     {
                         if (caccess++ == 100)
                         {
@@ -649,7 +649,7 @@ namespace QUARATOR.BankTopology.DALDAVEL.Applications.ViewModels
                     }
                 }
                 
-                prvCount = enumerable1.Count();
+                prvCount = pendingRoleRights.Count();
                 if (isflag) break;
             }
 
@@ -918,18 +918,18 @@ namespace QUARATOR.BankTopology.DALDAVEL.Applications.ViewModels
                 this.ShowErrors(exc);
             }
 
-            IRSaveProvider provider1 = REnvironment.Current.SaveProviderPool.GetProvider();
+            IRSaveProvider inclusionProvider = REnvironment.Current.SaveProviderPool.GetProvider();
             try
             {
-                provider1.BeginTransaction(ScriptState);
+                inclusionProvider.BeginTransaction(ScriptState);
 
                 InitRolesInclusionTableService service = user != null ? new InitRolesInclusionTableService(user) : new InitRolesInclusionTableService(role);
-                service.Execute(provider1);
-                provider1.Commit();
+                service.Execute(inclusionProvider);
+                inclusionProvider.Commit();
             }
             catch (Exception exc)
             {
-                provider1.Rollback();
+                inclusionProvider.Rollback();
                 this.ShowErrors(exc);
             }
         }
