@@ -66,16 +66,16 @@ namespace QUARATOR.Legal
                  // here as a missing amount.
                  if (Sum == null)
                  {
-                     IError err1 = new RError("TEXT", "Не указана требуемая сумма, для выдачи наличных");
-                     errors.Add(err1);
+                     IError amountError = new RError("TEXT", "Не указана требуемая сумма, для выдачи наличных");
+                     errors.Add(amountError);
                      break;
                  }
                  // Both a missing amount and a non-positive amount give the same error.
                  if (Sum.Amount == null ||
                      Sum.Amount <= 0)
                  {
-                     IError err2 = new RError("TEXT", "Не указана требуемая сумма, для выдачи наличных");
-                     errors.Add(err2);
+                     IError amountError = new RError("TEXT", "Не указана требуемая сумма, для выдачи наличных");
+                     errors.Add(amountError);
                  }
                  break;
 
@@ -84,8 +84,8 @@ namespace QUARATOR.Legal
                  if (Currency == null ||
                      Currency.ID == 0)
                  {
-                     IError err3 = new RError("TEXT", "Не указана валюта требуемой суммы, для выдачи наличных");
-                     errors.Add(err3);
+                     IError currencyError = new RError("TEXT", "Не указана валюта требуемой суммы, для выдачи наличных");
+                     errors.Add(currencyError);
                  }
                  break;
          }
