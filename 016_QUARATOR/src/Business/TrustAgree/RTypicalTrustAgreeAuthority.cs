@@ -791,7 +791,7 @@ namespace QUARATOR.Business.TrustAgree
         /// This empty type object is built from type value 0 and shared by all instances as the "no
         /// deal type" placeholder.
         /// </summary>
-        private static IType _EmptyTypeObject = RTypePull.CreateMetadataType((RObjectStandardTypes)0) as IType;
+        private static IType _EmptyTypeObject = RTypePull.CreateMetadataType(RObjectStandardTypes.Unknown) as IType;
 
         /// <summary>
         /// The template takes one argument, the name of the missing field.
