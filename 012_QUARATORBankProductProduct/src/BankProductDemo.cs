@@ -15,8 +15,8 @@ namespace QUARATOR.BankProduct.Product
         public BankProductDemo():base()
         { }
 
-        public BankProductDemo(bool new1)
-            :base(new1)
+        public BankProductDemo(bool isNew)
+            :base(isNew)
         {}
         
 
