@@ -126,7 +126,7 @@ namespace QUARATOR.BankTopology.DALDAVEL.Applications.ViewModels
                         // Removes each owner from its own list so a user or role can't be given
                         // rights over itself; an owner of type 220 matches a right entry of type
                         // 110, the role type in the list.
-                        RVisualPotentialAccessRight rVisualPotentialAccessRight = this.m_AllAccessRights.ObservableCollection.FirstOrDefault( ( RVisualPotentialAccessRight cur1 ) => cur1.AccessRight.ID == current.ID && ( cur1.AccessRight.TypeID == current.TypeID || cur1.AccessRight.TypeID == 110M && current.TypeID == 220M ) );
+                        RVisualPotentialAccessRight rVisualPotentialAccessRight = this.m_AllAccessRights.ObservableCollection.FirstOrDefault( ( RVisualPotentialAccessRight visualRight ) => visualRight.AccessRight.ID == current.ID && ( visualRight.AccessRight.TypeID == current.TypeID || visualRight.AccessRight.TypeID == 110M && current.TypeID == 220M ) );
                         if( rVisualPotentialAccessRight != null )
                         {
                             this.m_AllAccessRights.ObservableCollection.Remove( rVisualPotentialAccessRight );
@@ -540,13 +540,13 @@ namespace QUARATOR.BankTopology.DALDAVEL.Applications.ViewModels
             doc.AppendChild(rootAccessRights);
             XmlElement description = doc.CreateElement("Description");
             description.InnerText = "Аудит смены прав доступа.";
-            XmlElement owner1 = doc.CreateElement("Owner");
-            owner1.InnerText = "Пользователь - " + ((IName)owner).Name;
+            XmlElement ownerElement = doc.CreateElement("Owner");
+            ownerElement.InnerText = "Пользователь - " + ((IName)owner).Name;
             XmlElement header = doc.CreateElement("Header");
             header.InnerText = " Объекты:";
             XmlElement objects = doc.CreateElement("Objects");
             rootAccessRights.AppendChild(description);
-            rootAccessRights.AppendChild(owner1);
+            rootAccessRights.AppendChild(ownerElement);
             rootAccessRights.AppendChild(header);
             rootAccessRights.AppendChild(objects);
 
@@ -598,17 +598,17 @@ namespace QUARATOR.BankTopology.DALDAVEL.Applications.ViewModels
                 ShowErrors(ex);
             }
 
-            IRSaveProvider prov2 = REnvironment.Current.SaveProviderPool.GetProvider();
+            IRSaveProvider inclusionProvider = REnvironment.Current.SaveProviderPool.GetProvider();
             try
             {
-                prov2.BeginTransaction(ScriptState);
-                var exUserRightsChanged2 = usr != null ? new InitRolesInclusionTableService((IUser)usr) : new InitRolesInclusionTableService((IUserRole)role);
-                exUserRightsChanged2.Execute(prov2);
-                prov2.Commit();
+                inclusionProvider.BeginTransaction(ScriptState);
+                var inclusionTableService = usr != null ? new InitRolesInclusionTableService((IUser)usr) : new InitRolesInclusionTableService((IUserRole)role);
+                inclusionTableService.Execute(inclusionProvider);
+                inclusionProvider.Commit();
             }
             catch (Exception ex)
             {
-                prov2.Rollback();
+                inclusionProvider.Rollback();
                 ShowErrors(ex);
             }
         }

@@ -917,28 +917,28 @@ namespace QUARATOR.BankTopology.DALDAVEL.Applications.ViewModels
         {
             // Raising modify events refreshes the cached users and roles. Failures are rolled back
             // without being shown.
-            IRSaveProvider prov2 = REnvironment.Current.SaveProviderPool.GetProvider();
+            IRSaveProvider prov = REnvironment.Current.SaveProviderPool.GetProvider();
             try
             {
-                prov2.BeginTransaction(ScriptState);
+                prov.BeginTransaction(ScriptState);
 
                 //перезагружаем объекты, так как права доступа в фабрике объектов нужны для работы
                 foreach (IObject owner in savedObjects)
                 {
                     if (owner is RUser)
                     {
-                        (owner as RUser).RaiseModifyEvent(prov2);
+                        (owner as RUser).RaiseModifyEvent(prov);
                     }
                     else if (owner is RUserRole)
                     {
-                        (owner as RUserRole).RaiseModifyEvent(prov2);
+                        (owner as RUserRole).RaiseModifyEvent(prov);
                     }
                 }
-                prov2.Commit();
+                prov.Commit();
             }
             catch (Exception)
             {
-                prov2.Rollback();
+                prov.Rollback();
             }
         }
 
@@ -1086,10 +1086,10 @@ namespace QUARATOR.BankTopology.DALDAVEL.Applications.ViewModels
                 ShowErrors(exc);
             }
 
-            IRSaveProvider prov2 = REnvironment.Current.SaveProviderPool.GetProvider();
+            IRSaveProvider inclusionProvider = REnvironment.Current.SaveProviderPool.GetProvider();
             try
             {
-                prov2.BeginTransaction(ScriptState);
+                inclusionProvider.BeginTransaction(ScriptState);
 
                 InitRolesInclusionTableService include;
 
@@ -1105,12 +1105,12 @@ namespace QUARATOR.BankTopology.DALDAVEL.Applications.ViewModels
                 {
                     include = new InitRolesInclusionTableService(workStation);
                 }
-                include.Execute(prov2);
-                prov2.Commit();
+                include.Execute(inclusionProvider);
+                inclusionProvider.Commit();
             }
             catch (Exception exc)
             {
-                prov2.Rollback();
+                inclusionProvider.Rollback();
                 ShowErrors(exc);
             }
         }
