@@ -354,8 +354,7 @@ namespace QUARATOR.Agree.DALDAVEL.Application.Presentations.Controls
                     {
                         _sum += _provAgr.Summ.AmountInMinimalUnit.Value;
                     }
-                    ISum res = new RSum(this.Agree.AgreeCurrency, _sum);
-                    return res;
+                    return new RSum(this.Agree.AgreeCurrency, _sum);
                 }
 
                 return null;
@@ -453,8 +452,7 @@ namespace QUARATOR.Agree.DALDAVEL.Application.Presentations.Controls
         {
             get 
             {
-                RNamedNullableValueListBase _list = new RNamedNullableValueList();
-                return _list; 
+                return new RNamedNullableValueList(); 
             }
         }
 
@@ -507,8 +505,7 @@ namespace QUARATOR.Agree.DALDAVEL.Application.Presentations.Controls
         {
             get
             {
-                RNamedNullableValueListBase _list = new RNamedNullableValueList();
-                return _list;
+                return new RNamedNullableValueList();
             }
         }
 
