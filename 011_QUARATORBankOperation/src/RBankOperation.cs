@@ -33,8 +33,7 @@ namespace QUARATOR.BankOperation
                 AgencyID = agencyId
             };
             service.Execute();
-            var operation = GetOperation(service.OperationID);
-            return operation;
+            return GetOperation(service.OperationID);
         }
 
 

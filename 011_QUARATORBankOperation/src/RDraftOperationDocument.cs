@@ -43,8 +43,7 @@ namespace QUARATOR.BankOperation
         {
             get
             {
-                ITypicalOperationDocument top = RTypicalOperationDocument.GetTypicalOperationDocument(this.TypicalOperationDocumentID);
-                return top;
+                return RTypicalOperationDocument.GetTypicalOperationDocument(this.TypicalOperationDocumentID);
             }
         }
         
