@@ -195,8 +195,7 @@ namespace QUARATOR.BankProduct.Product
             {
                 // Owner type 101 selects natural-person groups, 109 selects legal-person groups.
                 // The filter runs again on each read over the cached group list.
-                List<RProductGroup> lstBankProductGroupList = BankProductGroupList.Where(entry => entry.OwnerTypeID == 101).ToList();
-                return lstBankProductGroupList;
+                return BankProductGroupList.Where(entry => entry.OwnerTypeID == 101).ToList();
             }
         }
 
@@ -204,8 +203,7 @@ namespace QUARATOR.BankProduct.Product
         {
             get
             {
-                List<RProductGroup> lstBankProductGroupList = BankProductGroupList.Where(entry => entry.OwnerTypeID == 109).ToList();
-                return lstBankProductGroupList;
+                return BankProductGroupList.Where(entry => entry.OwnerTypeID == 109).ToList();
             }
         }
         #endregion

@@ -2781,8 +2781,7 @@ namespace QUARATOR.BankProduct.Product
     /// <returns>Список конфликтов, если объект не конфликтует, то в списке 0 элементов</returns>
     public override List<ConflictStruct> GetConflicts()
     {
-      List<ConflictStruct> objResult = new List<ConflictStruct>();
-      return objResult;
+      return new List<ConflictStruct>();
     }//GetConflicts
     #endregion UNITTEST
 
