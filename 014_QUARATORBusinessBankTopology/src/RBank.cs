@@ -1090,8 +1090,7 @@ namespace QUARATOR.Business.BankTopology
         {
             // First throws InvalidOperationException when no bank has this ID; it never returns
             // null and never throws RBankNotFoundException.
-            RBank pBank = this.First(p => p.ID == p_nSBCD);
-            return pBank;
+            return this.First(p => p.ID == p_nSBCD);
         }
     }
 

@@ -646,8 +646,7 @@ namespace QUARATOR.Business.BankTopology
         {
             get
             {
-                var dep = ParentOwnerId != -1 ? RBusinessObjectFactory.Current.GetObject<IDepartment>(ParentOwnerId) : null;
-                return dep;
+                return ParentOwnerId != -1 ? RBusinessObjectFactory.Current.GetObject<IDepartment>(ParentOwnerId) : null;
             }
             set
             {
@@ -685,8 +684,7 @@ namespace QUARATOR.Business.BankTopology
         {
             get
             {
-                var dep = ParentOwner1Id != -1 ? RBusinessObjectFactory.Current.GetObject<IDepartment>(ParentOwner1Id) : null;
-                return dep;
+                return ParentOwner1Id != -1 ? RBusinessObjectFactory.Current.GetObject<IDepartment>(ParentOwner1Id) : null;
             }
             set
             {
@@ -724,8 +722,7 @@ namespace QUARATOR.Business.BankTopology
         {
             get
             {
-                var dep = ParentOwner2Id != -1 ? RBusinessObjectFactory.Current.GetObject<IDepartment>(ParentOwner2Id) : null;
-                return dep;
+                return ParentOwner2Id != -1 ? RBusinessObjectFactory.Current.GetObject<IDepartment>(ParentOwner2Id) : null;
             }
             set
             {

@@ -94,8 +94,7 @@ namespace QUARATOR.Business.BankTopology
     /// </summary>
     public IDepartment Find(decimal p_nOWID)
     {
-      IDepartment result = this.First<IDepartment>(p => p.ID == p_nOWID);
-      return result;
+      return this.First<IDepartment>(p => p.ID == p_nOWID);
     }
 
     /// <summary>

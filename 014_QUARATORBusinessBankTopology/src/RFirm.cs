@@ -225,8 +225,7 @@ namespace QUARATOR.Business.BankTopology {
 
     public IStateCollection StateList {
       get {
-        IStateCollection coll = MetadataObject.ApplicationStates;
-        return coll;
+        return MetadataObject.ApplicationStates;
       }
     }
 

@@ -112,8 +112,7 @@ namespace QUARATOR.Business.BankTopology
             get
             {
                 // True if any item has unsaved changes. An empty collection gives false.
-                bool result = this.Any(itm => itm.NeedToSave);
-                return result;
+                return this.Any(itm => itm.NeedToSave);
             }
         }
         #endregion

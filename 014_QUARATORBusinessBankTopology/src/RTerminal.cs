@@ -543,8 +543,7 @@ namespace QUARATOR.Business.BankTopology
             get
             {
                 IAttribute attr = MetadataObject.AllAttributes.FindByAnyName("Suspect");
-                INamedValueCollection col = attr.GetPossibleValues();
-                return col;
+                return attr.GetPossibleValues();
             }
         }
 
@@ -581,8 +580,7 @@ namespace QUARATOR.Business.BankTopology
             {
                 //прием банкнот
                 IAttribute attr = MetadataObject.AllAttributes.FindByAnyName("CashIn");
-                INamedValueCollection col = attr.GetPossibleValues();
-                return col;
+                return attr.GetPossibleValues();
             }
         }
 
