@@ -603,8 +603,7 @@ namespace QUARATOR.BankTopology.DALDAVEL.Applications.ViewModels
         private bool AddLimitRowCanExecute()
         {
             // Adding is allowed while at least one payment system has no limit for this firm.
-            bool res = this.Firm != null && this.PaySysCollection.Count > 0;
-            return res;
+            return this.Firm != null && this.PaySysCollection.Count > 0;
         }
 
         //--------------------------------------------------------------------------

@@ -248,8 +248,7 @@ namespace QUARATOR.BankTopology.DALDAVEL.Applications.ViewModels
 
             foreach (RSimpleUserRoleWithCheckBox item in AllRoles)
             {
-                RSimpleUserRoleWithCheckBox simpleRole2 = item;
-                item.IsChecked = role.Roles.Where(r => r.ID == simpleRole2.ID).Count() > 0;
+                item.IsChecked = role.Roles.Where(r => r.ID == item.ID).Count() > 0;
             }
             // Raised on the whole collection so bindings re-read the IsChecked values changed
             // above.
