@@ -39,7 +39,7 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels
       this.SelectedPercRows.Clear();
       // The new row becomes the only selection so the grid focuses on it; this relies on Add
       // placing it last in the collection.
-      this.SelectedPercRows.Add((object) this.RepayPercTableData.Last<PercentTableRow>());
+      this.SelectedPercRows.Add(this.RepayPercTableData.Last<PercentTableRow>());
       this.NotifyPropertyChanged<ObservableCollectionAdv<object>>(() => this.SelectedPercRows);
     }
 
@@ -51,7 +51,7 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels
       // enumerate a sequence built over the selection while the table changes.
       foreach (PercentTableRow percentTableRow in new List<PercentTableRow>(this.SelectedPercRows.Cast<PercentTableRow>().Where<PercentTableRow>(r =>
       {
-        if (!((RBaseObject) r).Deleted)
+        if (!r.Deleted)
         {
           int? scde = r.Scde;
           // Only rows still unsaved (Scde has a value below zero) and not marked Deleted can be
@@ -74,7 +74,7 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels
       // when at least one selected row would be removed.
       return this.SelectedPercRows.Cast<PercentTableRow>().Any<PercentTableRow>(r =>
       {
-        if (!((RBaseObject) r).Deleted)
+        if (!r.Deleted)
         {
           int? scde = r.Scde;
           return scde.GetValueOrDefault() < 0 && scde.HasValue;
@@ -106,7 +106,7 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels
       this.IsEnabledCommDelBut = true;
       this.IsChanges(true);
       this.SelectedCommRows.Clear();
-      this.SelectedCommRows.Add((object) this.RepayCommTableData.Last<PercentTableRow>());
+      this.SelectedCommRows.Add(this.RepayCommTableData.Last<PercentTableRow>());
       this.NotifyPropertyChanged<ObservableCollectionAdv<object>>(() => this.SelectedCommRows);
     }
 
@@ -118,7 +118,7 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels
       // using a copied list so the table can change during the loop.
       foreach (PercentTableRow percentTableRow in new List<PercentTableRow>(this.SelectedCommRows.Cast<PercentTableRow>().Where<PercentTableRow>(r =>
       {
-        if (!((RBaseObject) r).Deleted)
+        if (!r.Deleted)
         {
           int? scde = r.Scde;
           return scde.GetValueOrDefault() < 0 && scde.HasValue;
@@ -137,7 +137,7 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels
       // Keep in step with the filter in OnCommissionDelCommand.
       return this.SelectedCommRows.Cast<PercentTableRow>().Any<PercentTableRow>(r =>
       {
-        if (!((RBaseObject) r).Deleted)
+        if (!r.Deleted)
         {
           int? scde = r.Scde;
           return scde.GetValueOrDefault() < 0 && scde.HasValue;
