@@ -98,19 +98,19 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels
         }
       }
       catch { rAnnuityPayment = null; }
-      IAttributeValue ратutPaymentDefInt;
+      IAttributeValue rAnnuityPaymentDefInt;
       try
       {
-        ратutPaymentDefInt = CreditAgree[AttributeSystemName.AMOUNT_OF_ANNUITY_PAYMENT_WITH_DEFERRED_INTEREST];
-        if (ратutPaymentDefInt != null && !ратutPaymentDefInt.IsEmpty)
+        rAnnuityPaymentDefInt = CreditAgree[AttributeSystemName.AMOUNT_OF_ANNUITY_PAYMENT_WITH_DEFERRED_INTEREST];
+        if (rAnnuityPaymentDefInt != null && !rAnnuityPaymentDefInt.IsEmpty)
         {
           // The same parse rules apply to the default annuity, which is read independently of
           // whether the explicit one was found.
-          if (Decimal.TryParse(ратutPaymentDefInt.Value.ToString(), out pay))
+          if (Decimal.TryParse(rAnnuityPaymentDefInt.Value.ToString(), out pay))
             if (pay > 0) AnnuityPaymentDefInt = pay;
         }
       }
-      catch { ратutPaymentDefInt = null; }
+      catch { rAnnuityPaymentDefInt = null; }
 
       // Only mode 0 sets SumPeriodPaying; any other mode still reads both attributes into the
       // properties but computes nothing and shows no message.

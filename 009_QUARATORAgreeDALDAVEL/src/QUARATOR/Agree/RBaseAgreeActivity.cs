@@ -625,18 +625,18 @@ namespace QUARATOR.Agree
         {
             get
             {
-                if (сhangeACCNNotPermiss == null)
+                if (changeACCNNotPermiss == null)
                 {
-                    сhangeACCNNotPermiss = new BoolWrapper();
+                    changeACCNNotPermiss = new BoolWrapper();
                 }
-                return сhangeACCNNotPermiss;
+                return changeACCNNotPermiss;
             }
             set
             {
-                сhangeACCNNotPermiss = value;
+                changeACCNNotPermiss = value;
             }
         }
-        BoolWrapper сhangeACCNNotPermiss;
+        BoolWrapper changeACCNNotPermiss;
 
         #endregion //InputParams
 
