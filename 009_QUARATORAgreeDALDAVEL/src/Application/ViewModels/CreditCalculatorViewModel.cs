@@ -1785,8 +1785,8 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels
                             string text = (MonthlyPayment == 0 ? "Ежемесячный платеж не задан" : "");
                             if (this.MethodCredit != null && this.MethodCredit == 2 && MonthlyPayment > partOfProfit)
                             {
-                                var part2 = this.MaxPartOfProfit * this.MonthlyIncome / 100;
-                                text += "Ежемесячный платёж не должен превышать " + part2 + " (" + this.MaxPartOfProfit + "% от ежемесячного дохода).";
+                                var paymentLimit = this.MaxPartOfProfit * this.MonthlyIncome / 100;
+                                text += "Ежемесячный платёж не должен превышать " + paymentLimit + " (" + this.MaxPartOfProfit + "% от ежемесячного дохода).";
                             }
                             IError error = new RError("Text", text);
                             errorCollection.Add(error);

@@ -2548,13 +2548,13 @@ namespace QUARATOR.Agree.DALDAVEL.Application.Presentations.Controls
                 srvModel = new _serviceViewModel(ParentActivity);
                 srvModel.StartBankOperation(tOper, nParams);
             }
-            catch (RGeneralException e1)
+            catch (RGeneralException ex)
             {
-                srvModel.ShowErrors(e1);
+                srvModel.ShowErrors(ex);
             }
-            catch (Exception e2)
+            catch (Exception ex)
             {
-                srvModel.ShowErrors(e2);
+                srvModel.ShowErrors(ex);
             }
         }
 
@@ -2589,13 +2589,13 @@ namespace QUARATOR.Agree.DALDAVEL.Application.Presentations.Controls
                 srvModel = new _serviceViewModel(ParentActivity);
                 srvModel.StartBankOperation(LPKOperation, LPKOperationParameters);
             }
-            catch (RGeneralException e1)
+            catch (RGeneralException ex)
             {
-                srvModel.ShowErrors(e1);
+                srvModel.ShowErrors(ex);
             }
-            catch (Exception e2)
+            catch (Exception ex)
             {
-                srvModel.ShowErrors(e2);
+                srvModel.ShowErrors(ex);
             }
         }
 
