@@ -112,10 +112,8 @@ namespace QUARATOR.Agree.DALDAVEL.Application.Presentations.Controls
                     // IDs 0 and 1 are reserved pseudo-portfolios. The provision formulas treat
                     // PortfolioID above 1 as a real portfolio and below 1 as "not yet in a
                     // portfolio".
-                    var cutObject = new CutObject { ID = 0, Name = "Договор пока не входит в портфели" };
-                    _portfolioList.Add(cutObject);
-                    var cutObject1 = new CutObject {ID = 1, Name = "Договор не должен входить в портфели"};
-                    _portfolioList.Add(cutObject1);
+                    _portfolioList.Add(new CutObject { ID = 0, Name = "Договор пока не входит в портфели" });
+                    _portfolioList.Add(new CutObject {ID = 1, Name = "Договор не должен входить в портфели"});
                     foreach (RLegalAgreeBase legalAgree in RPortfolioList.PortfolioList)
                     {
                         _portfolioList.Add(new CutObject
