@@ -97,30 +97,30 @@ namespace QUARATOR.Business.TrustAgree
             {
                 // These two lists run in parallel: index i of each describes the same entry, so
                 // they must be filled together and in the same order.
-                List<decimal> itLst = new List<decimal>();
-                List<string> itLst1 = new List<string>();
+                List<decimal> secondaryObjectIds = new List<decimal>();
+                List<string> compatibilityFlags = new List<string>();
 
                 // Only entries whose flag differs from "0000" are sent, compared as exact strings;
                 // default entries are left out of the save.
                 var ln = this.Where(itm => !itm.CompFlag.Equals("0000"));
                 foreach (var l in ln)
                 {
-                    itLst.Add(l.SOID);
-                    itLst1.Add(l.CompFlag);
+                    secondaryObjectIds.Add(l.SOID);
+                    compatibilityFlags.Add(l.CompFlag);
                 }
 
                 // With no non-default entries, a single pair of -1 and an empty flag is sent, so
                 // the save call always runs with non-empty arrays.
-                if (itLst.Count < 1)
+                if (secondaryObjectIds.Count < 1)
                 {
-                    itLst.Add(-1);
-                    itLst1.Add("");
+                    secondaryObjectIds.Add(-1);
+                    compatibilityFlags.Add("");
                 }
 
                 _SaveCompatibilityList saveCmd = new _SaveCompatibilityList();
                 saveCmd.PrimaryObjId = OwnerTypicalAuthID;
-                saveCmd.ArrSecondaryObjId = itLst.ToArray();
-                saveCmd.ArrCompatibilityFlag = itLst1.ToArray();
+                saveCmd.ArrSecondaryObjId = secondaryObjectIds.ToArray();
+                saveCmd.ArrCompatibilityFlag = compatibilityFlags.ToArray();
                 saveCmd.Execute(provider);
             }
         }
