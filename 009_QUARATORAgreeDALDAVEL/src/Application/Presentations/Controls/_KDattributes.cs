@@ -151,7 +151,7 @@ namespace QUARATOR.Agree.DALDAVEL.Application.Presentations.Controls
 		// Using a DependencyProperty as the backing store for ErrorsExist.  This enables animation, styling, binding, etc...
 		public static readonly DependencyProperty ErrorsExistProperty =
 			DependencyProperty.Register("ErrorsExist", typeof(bool), typeof(_KDattributes),
-			new FrameworkPropertyMetadata((bool)false));
+			new FrameworkPropertyMetadata(false));
 
 		public bool ErrorsExist
 		{
