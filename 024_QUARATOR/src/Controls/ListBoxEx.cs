@@ -143,7 +143,7 @@ namespace QUARATOR.Controls
 
         private void SetSelectedValues(IList newItems)
         {
-            bool flag = false;
+            bool hasUnmatchedValue = false;
             if (!this.m_DisablePropertyProcessing)
             {
                 try
@@ -161,28 +161,28 @@ namespace QUARATOR.Controls
                     }
                     if (newItems != null)
                     {
-                        List<object> list = new List<object>(newItems.Count);
+                        List<object> itemsToSelect = new List<object>(newItems.Count);
                         foreach (object current in newItems)
                         {
                             if (current != null)
                             {
-                                object obj = this.FindItemWithValue(current);
-                                if (obj != null && obj != DependencyProperty.UnsetValue)
+                                object item = this.FindItemWithValue(current);
+                                if (item != null && item != DependencyProperty.UnsetValue)
                                 {
-                                    list.Add(obj);
+                                    itemsToSelect.Add(item);
                                 }
                                 else
                                 {
                                     // A value with no matching item (e.g. items not yet loaded)
                                     // stops the loop; the values are retried when the items change.
-                                    flag = true;
+                                    hasUnmatchedValue = true;
                                     break;
                                 }
                             }
                         }
-                        if (list.Count > 0)
+                        if (itemsToSelect.Count > 0)
                         {
-                            this.SetSelectedItems(list);
+                            this.SetSelectedItems(itemsToSelect);
                         }
                     }
                 }
@@ -192,7 +192,7 @@ namespace QUARATOR.Controls
                 }
             }
             // Keeps the list for a retry at Background priority once the items change.
-            this.m_PendingValues = flag ? newItems : null;
+            this.m_PendingValues = hasUnmatchedValue ? newItems : null;
         }
 
         protected override void OnItemsChanged(NotifyCollectionChangedEventArgs e)

@@ -228,12 +228,12 @@ namespace QUARATOR.Controls
         {
             try
             {
-                var s1 = StructInStr.Split(',').ToList();
+                var fragments = StructInStr.Split(',').ToList();
                 var structInArray = new List<KeyValuePair<string, string>>();
-                for (int i = 0; i < s1.Count; i++)
+                for (int i = 0; i < fragments.Count; i++)
                 {
-                    var s2 = s1[i].Split('=');
-                    structInArray.Add(new KeyValuePair<string, string>(s2[0].Trim(), s2[1].Trim()));
+                    var sides = fragments[i].Split('=');
+                    structInArray.Add(new KeyValuePair<string, string>(sides[0].Trim(), sides[1].Trim()));
                 }
                 return structInArray;
             }

@@ -79,7 +79,7 @@ namespace QUARATOR.Controls.Xaml
             // The selection is cleared first, so that when no value matches, nothing stays
             // selected.
             comboBox.SelectedItem = null;
-            object obj2;
+            object rowID;
             // Every value is tried in turn. When several values match rows, the last matching
             // value decides the selection.
             foreach (object Value in base.Values)
@@ -88,11 +88,11 @@ namespace QUARATOR.Controls.Xaml
                 {
                     try
                     {
-                        obj2 = view[base.IDColumn];
+                        rowID = view[base.IDColumn];
                         // Three comparisons are tried so that a value still matches when the types
                         // differ, for example the number 5 against the string "5". The ToString
                         // comparison throws on a null value.
-                        if ((obj2.Equals(Value) || (obj2 == Value)) || (obj2.ToString() == Value.ToString()))
+                        if ((rowID.Equals(Value) || (rowID == Value)) || (rowID.ToString() == Value.ToString()))
                         {
                             comboBox.SelectedItem = view;
                             break;

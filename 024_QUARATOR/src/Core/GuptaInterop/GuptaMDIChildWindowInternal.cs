@@ -144,11 +144,11 @@ namespace QUARATOR.Core.GuptaInterop
             return;
           CreateParams cp = this.CreateParams;
 
-          int num3 =  this.WindowStyle ;
+          int windowStyle =  this.WindowStyle ;
           int windowExStyle = this.WindowExStyle ;
 
           // Writes a style only when it differs from the current one.
-          if (num3 != cp.Style)
+          if (windowStyle != cp.Style)
             WindowStyle = cp.Style ;
           if (windowExStyle != cp.ExStyle)
             this.WindowExStyle = cp.ExStyle ;
@@ -326,8 +326,8 @@ namespace QUARATOR.Core.GuptaInterop
           System.Drawing.Point point;
           // Size comes from the client size through AdjustWindowRectEx with some style bits masked
           // out first, so those bits are left out of the frame size.
-          int num = cp.Style & -553648129;
-          Size size = this.ComputeWindowSize(this.m_Form.ClientSize, num, cp.ExStyle);
+          int maskedStyle = cp.Style & -553648129;
+          Size size = this.ComputeWindowSize(this.m_Form.ClientSize, maskedStyle, cp.ExStyle);
           cp.Width = size.Width;
           cp.Height = size.Height;
 
@@ -356,8 +356,8 @@ namespace QUARATOR.Core.GuptaInterop
                 {
                     // An MDI child is centred within the client area of the host, measured from
                     // 0,0.
-                    Size size2 = Parent.ClientSize;
-                    screen = new System.Drawing.Rectangle(new System.Drawing.Point(0, 0), size2);
+                    Size clientSize = Parent.ClientSize;
+                    screen = new System.Drawing.Rectangle(new System.Drawing.Point(0, 0), clientSize);
                     cp.X = Math.Max(screen.X, screen.X + (screen.Width - cp.Width) / 2);
                     cp.Y = Math.Max(screen.Y, screen.Y + (screen.Height - cp.Height) / 2);
                 }

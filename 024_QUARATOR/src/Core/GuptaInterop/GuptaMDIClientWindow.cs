@@ -142,79 +142,79 @@ namespace QUARATOR.Core.GuptaInterop
     /// </summary>
     internal System.Drawing.Point GetNextDefaultPosition(Size preferredSize)
     {
-      int num1 = 0;
+      int tries = 0;
       int maxTries = GuptaMDIClientWindow.MAX_TRIES;
       Size workingArea = this.WorkingArea;
       bool fixedWidth = workingArea.Width < preferredSize.Width;
       bool fixedHeight = workingArea.Height < preferredSize.Height;
-      NativeMethods.POINT lpPoint1 = new NativeMethods.POINT(0, 0);
-      NativeMethods.ClientToScreen(new HandleRef((object) this, this.Handle), lpPoint1);
-      System.Drawing.Point point1 = new System.Drawing.Point(lpPoint1.x, lpPoint1.y);
-      NativeMethods.POINT lpPoint2 = new NativeMethods.POINT(this.m_LastDefaultPosition.X, this.m_LastDefaultPosition.Y);
-      NativeMethods.ClientToScreen(new HandleRef((object) this, this.Handle), lpPoint2);
-      System.Drawing.Point point2 = new System.Drawing.Point(lpPoint2.x, lpPoint2.y);
-      bool flag = false;
+      NativeMethods.POINT nativeOrigin = new NativeMethods.POINT(0, 0);
+      NativeMethods.ClientToScreen(new HandleRef((object) this, this.Handle), nativeOrigin);
+      System.Drawing.Point clientOrigin = new System.Drawing.Point(nativeOrigin.x, nativeOrigin.y);
+      NativeMethods.POINT nativePosition = new NativeMethods.POINT(this.m_LastDefaultPosition.X, this.m_LastDefaultPosition.Y);
+      NativeMethods.ClientToScreen(new HandleRef((object) this, this.Handle), nativePosition);
+      System.Drawing.Point position = new System.Drawing.Point(nativePosition.x, nativePosition.y);
+      bool keepSearching = false;
       if (this.m_Parent.OpenedForms.Count > 0 && (!fixedWidth || !fixedHeight))
       {
         do
         {
-          flag = false;
+          keepSearching = false;
           foreach (GuptaMDIChildWindowInternal openedForm in this.m_Parent.OpenedForms)
           {
             if (openedForm.IsVisible)
             {
               NativeMethods.RECT lpRect = new NativeMethods.RECT();
               NativeMethods.GetWindowRect(openedForm.Handle, ref lpRect);
-              if (lpRect.Left == point2.X && lpRect.Top == point2.Y)
+              if (lpRect.Left == position.X && lpRect.Top == position.Y)
               {
-                flag = true;
+                keepSearching = true;
                 break;
               }
             }
           }
           // If a step runs past the working area, that axis returns to the client origin plus 5.
-          if (flag)
+          if (keepSearching)
           {
-            point2.X += fixedWidth ? 0 : SystemInformation.SmallIconSize.Width;
-            point2.Y += fixedHeight ? 0 : SystemInformation.CaptionHeight;
-            NativeMethods.POINT lpPoint3 = new NativeMethods.POINT(point2.X, point2.Y);
-            NativeMethods.ScreenToClient(new HandleRef((object) this, this.Handle), lpPoint3);
-            if (lpPoint3.x > workingArea.Width)
-              point2.X = point1.X + GuptaMDIClientWindow.DEFAULT_POSITION_OFFSET;
-            if (lpPoint3.y > workingArea.Height)
-              point2.Y = point1.Y + GuptaMDIClientWindow.DEFAULT_POSITION_OFFSET;
+            position.X += fixedWidth ? 0 : SystemInformation.SmallIconSize.Width;
+            position.Y += fixedHeight ? 0 : SystemInformation.CaptionHeight;
+            NativeMethods.POINT clientPoint = new NativeMethods.POINT(position.X, position.Y);
+            NativeMethods.ScreenToClient(new HandleRef((object) this, this.Handle), clientPoint);
+            if (clientPoint.x > workingArea.Width)
+              position.X = clientOrigin.X + GuptaMDIClientWindow.DEFAULT_POSITION_OFFSET;
+            if (clientPoint.y > workingArea.Height)
+              position.Y = clientOrigin.Y + GuptaMDIClientWindow.DEFAULT_POSITION_OFFSET;
           }
           else if (!fixedHeight || !fixedWidth)
           {
-            NativeMethods.POINT lpPoint3 = new NativeMethods.POINT(point2.X, point2.Y);
-            NativeMethods.ScreenToClient(new HandleRef((object) this, this.Handle), lpPoint3);
+            NativeMethods.POINT clientPoint = new NativeMethods.POINT(position.X, position.Y);
+            NativeMethods.ScreenToClient(new HandleRef((object) this, this.Handle), clientPoint);
             // If the window would stick out of the working area at the free spot, that axis
             // returns to the origin and the search goes on.
-            if (!fixedHeight && lpPoint3.y + preferredSize.Height > workingArea.Height)
+            if (!fixedHeight && clientPoint.y + preferredSize.Height > workingArea.Height)
             {
-              point2.Y = point1.Y;
-              flag = true;
+              position.Y = clientOrigin.Y;
+              keepSearching = true;
             }
-            if (!fixedWidth && lpPoint3.x + preferredSize.Width > workingArea.Width)
+            if (!fixedWidth && clientPoint.x + preferredSize.Width > workingArea.Width)
             {
-              point2.X = point1.X;
-              flag = true;
+              position.X = clientOrigin.X;
+              keepSearching = true;
             }
           }
-          if (!flag)
+          if (!keepSearching)
             break;
-          ++num1;
+          ++tries;
         }
-        while (num1 < maxTries);
+        while (tries < maxTries);
         // After 1000 tries with no free spot, the client origin is used.
-        if (flag)
-          point2 = point1;
+        if (keepSearching)
+          position = clientOrigin;
       }
-      NativeMethods.POINT lpPoint4 = new NativeMethods.POINT(point2.X, point2.Y);
-      NativeMethods.ScreenToClient(new HandleRef((object) this, this.Handle), lpPoint4);
-      point2 = new System.Drawing.Point(lpPoint4.x, lpPoint4.y);
-      this.m_LastDefaultPosition = point2;
-      return point2;
+      NativeMethods.POINT clientPosition = new NativeMethods.POINT(position.X, position.Y);
+      NativeMethods.ScreenToClient(new HandleRef((object) this, this.Handle), clientPosition);
+      position = new System.Drawing.Point(clientPosition.x, clientPosition.y);
+      this.m_LastDefaultPosition = position;
+      return position;
     }
 
     /// <summary>

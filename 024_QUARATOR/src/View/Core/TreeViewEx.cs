@@ -105,10 +105,10 @@ namespace QUARATOR.View.Core
                 {
                     try
                     {
-                        DependencyObject obj2 = ItemContainerGenerator.ContainerFromIndex(index);
-                        while (obj2 != null)
+                        DependencyObject childContainer = ItemContainerGenerator.ContainerFromIndex(index);
+                        while (childContainer != null)
                         {
-                            if (obj2 is TreeViewItemEx child)
+                            if (childContainer is TreeViewItemEx child)
                             {
                                 container = child.GetContainerFromItem(item);
                                 if (container != null)
@@ -118,7 +118,7 @@ namespace QUARATOR.View.Core
                             }
 
                             index++;
-                            obj2 = ItemContainerGenerator.ContainerFromIndex(index);
+                            childContainer = ItemContainerGenerator.ContainerFromIndex(index);
                         }
                     }
                     catch (NullReferenceException)

@@ -268,9 +268,9 @@ namespace QUARATOR.View.Core
                         if (itemX != null)
                         {
                             // 查找节点对应的TreeViewItemEx对象。
-                            if (itemX is TreeViewItemEx obj2)
+                            if (itemX is TreeViewItemEx childItem)
                             {
-                                tvi = obj2.GetContainerFromItemNew(obj);
+                                tvi = childItem.GetContainerFromItemNew(obj);
                                 if (tvi != null)
                                 {
                                     break;
