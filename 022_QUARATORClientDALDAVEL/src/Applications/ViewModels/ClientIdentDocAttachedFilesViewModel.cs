@@ -485,7 +485,7 @@ namespace QUARATOR.Client.DALDAVEL.Applications.ViewModels
                         RClientIdentDoc document = this.Documents.Where(p => p.Type.ID == dctp).FirstOrDefault();
                         if (document != null)
                         {
-                            var flag = false;
+                            var hasNoActualImage = false;
                             if (this.ImageHelper.WorkMode == ImageFilesWorkModes.Edit) //режим редактирования
                             {
                                 //если активных изображений нет, ругаемся
@@ -495,7 +495,7 @@ namespace QUARATOR.Client.DALDAVEL.Applications.ViewModels
                                          p.ApplicationState == RFileObjectStates.New)
                                         ).FirstOrDefault() == null)
                                 {
-                                    flag = true;
+                                    hasNoActualImage = true;
                                 }
                             }
                             else if (this.ImageHelper.WorkMode == ImageFilesWorkModes.Controller) //режим проверки
@@ -511,11 +511,11 @@ namespace QUARATOR.Client.DALDAVEL.Applications.ViewModels
                                         )
                                         ).FirstOrDefault() == null)
                                 {
-                                    flag = true;
+                                    hasNoActualImage = true;
                                 }
                             }
 
-                            if (flag)
+                            if (hasNoActualImage)
                             {
                                 ec.Add(new RError("Не задано ни одного актуального изображения для документа " + document.Type.Name));
                             }
