@@ -469,12 +469,12 @@ namespace QUARATOR.ClientServicing.LinkUsersOfAccounts {
                     }                    
                     // The placeholder is added after the real users are copied, so the shared
                     // static list never contains it.
-                    var innser = new RUser(true);
-                    innser.Name = "<<все>>";
-                    innser.ID = 0;
-                    var tmp = new RUser2();
-                    tmp.User = innser;
-                    _UserCollection.Insert(0, tmp);
+                    var allUsersPlaceholder = new RUser(true);
+                    allUsersPlaceholder.Name = "<<все>>";
+                    allUsersPlaceholder.ID = 0;
+                    var allUsersRow = new RUser2();
+                    allUsersRow.User = allUsersPlaceholder;
+                    _UserCollection.Insert(0, allUsersRow);
                 }
                 return _UserCollection;
             }
