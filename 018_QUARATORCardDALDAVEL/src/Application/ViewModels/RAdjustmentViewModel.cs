@@ -631,9 +631,8 @@ namespace QUARATOR.Card.DALDAVEL.Application.ViewModels
                 {
                     _objAdjustmentTypes = EnumUtility.GetDictionary<AdjustmentSumType>();
                 }
-                // Each read of the list resets the selected type to 20000. That value is cast
-                // without a check, so it is not tied to any defined member.
-                AdjustmentSumType = (AdjustmentSumType)20000;
+                // Each read of the list resets the selected type to debit.
+                AdjustmentSumType = AdjustmentSumType.Debet;
                 return _objAdjustmentTypes;
             }
         }
@@ -779,8 +778,8 @@ namespace QUARATOR.Card.DALDAVEL.Application.ViewModels
                     }
                 }
 
-                // Only 220000 is kept as is; every other chosen type is saved as 20000.
-                AdjustmentMessage.P003 = (int)AdjustmentSumType == 220000 ? 220000 : 20000;
+                // Only the credit type is saved as 220000; every other chosen type is saved as 20000.
+                AdjustmentMessage.P003 = AdjustmentSumType == AdjustmentSumType.Credit ? 220000 : 20000;
 
                saveOk = Save(false, AdjustmentMessage);
             }
