@@ -144,7 +144,7 @@ namespace QUARATOR.Business.Client
                 {
                     // ищем документ клиента на СНИЛС
                     RClientIdentDoc objDoc =
-                        IdentDocs.Where(doc => doc.Type.ID == 14 && doc.IsActive && !doc.Deleted)
+                        IdentDocs.Where(doc => doc.Type.ID == (decimal)WellKnownClientIdentDocTypes.Snils && doc.IsActive && !doc.Deleted)
                             .FirstOrDefault();
                     // если документа нет - создаем
                     if (objDoc == null)

@@ -88,7 +88,7 @@ namespace QUARATOR.Business.Client
 			// carries a type ID. An ID already assigned is kept.
 			if (TypeID == 0)
 			{
-				TypeID = 782;
+				TypeID = (long)RObjectStandardTypes.Client_Identity_Card;
 			}
 		}
 

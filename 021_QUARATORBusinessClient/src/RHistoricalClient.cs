@@ -736,10 +736,10 @@ namespace QUARATOR.Business.Client
         {
             get
             {
-                // Takes the first identity document whose type ID is 14. Returns an empty string
+                // Takes the first identity document whose type is SNILS. Returns an empty string
                 // when there is none.
                 var doc = (from d in IdentDocs
-                           where d.Type.ID == 14
+                           where d.Type.ID == (decimal)WellKnownClientIdentDocTypes.Snils
                            select d).FirstOrDefault();
                 if (doc != null)
                 {
