@@ -58,9 +58,7 @@ namespace QUARATOR.Card
 
         // An empty parameter means rank 0. The stored text is parsed as a 16-bit value, so
         // anything outside -32768..32767 throws even though the property is Int32.
-        Int32 result = (s == String.Empty) ? 0 : Convert.ToInt16(s);
-
-        return result;
+        return (s == String.Empty) ? 0 : Convert.ToInt16(s);
       }
       set
       {

@@ -1163,8 +1163,7 @@ namespace QUARATOR.Business.Card
             {
                 // Returns a new copy on each read. Changes to the list do not reach
                 // LimitActivityCollection.
-                IList<ICardLimitActivityBase> limitActivities = new List<ICardLimitActivityBase>(this.LimitActivityCollection);
-                return limitActivities;
+                return new List<ICardLimitActivityBase>(this.LimitActivityCollection);
             }
         }
         #endregion

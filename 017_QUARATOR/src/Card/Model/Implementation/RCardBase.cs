@@ -1771,8 +1771,7 @@ namespace QUARATOR.Card.Model.Implementation
             if(Agree == null  ) return null;
             RCardGroupCollection res = new RCardGroupCollection(Agree.CreateDepartment.ID, Agree.BankProduct.ID);
             res.Load();
-            RCardGroupCollection sRes = new RCardGroupCollection(from p in res orderby p.Name select p);
-            return sRes;
+            return new RCardGroupCollection(from p in res orderby p.Name select p);
         }
 
         /// <summary>
@@ -1792,8 +1791,7 @@ namespace QUARATOR.Card.Model.Implementation
         /// </summary>
         public QUARATOR.Business.Card.ICardDising getCardDising()
         {
-            RCardDising _card = new RCardDising(DesignCode);
-            return _card;
+            return new RCardDising(DesignCode);
         }
         #endregion Methods
 

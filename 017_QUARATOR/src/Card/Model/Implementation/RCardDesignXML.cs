@@ -45,9 +45,7 @@ namespace QUARATOR.Card.Model.Implementation
                 throw new RGeneralException(service.Error, service.ErrorParam);
             }
 
-            decimal designCode = service.DECO;
-
-            return designCode;
+            return service.DECO;
         }
     }
 }

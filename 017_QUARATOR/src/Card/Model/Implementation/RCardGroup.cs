@@ -743,8 +743,7 @@ namespace QUARATOR.Card.Model.Implementation
         {
             get
             {
-                IList<ICardLimitActivityBase> list = new List<ICardLimitActivityBase>(LimitsCollection);
-                return list;
+                return new List<ICardLimitActivityBase>(LimitsCollection);
             }
         }
 
@@ -908,8 +907,7 @@ namespace QUARATOR.Card.Model.Implementation
             {
                 throw new RGeneralException(xmlService.Error, xmlService.ErrorParam);
             }
-            var id = xmlService.CGCD;
-            return id;
+            return xmlService.CGCD;
         }
     }
 

@@ -152,9 +152,7 @@ namespace QUARATOR.Card.Model.Implementation
                 join rng in ranges on all.CardBinRange.ID equals rng.ID
                 select all;
 
-            RCardGroupCollection groupsByRanges = new RCardGroupCollection(groups);
-
-            return groupsByRanges;
+            return new RCardGroupCollection(groups);
         }
 
         public static ICardGroup GetCardGroup(decimal groupID)

@@ -2119,16 +2119,14 @@ namespace QUARATOR.Card.Model.Implementation
                 // gives null.
                 if (phAgree != null)
                 {
-                    string cardCode = mn.GenerateCardNumber(this, phAgree, opid, null);
-                    return cardCode;
+                    return mn.GenerateCardNumber(this, phAgree, opid, null);
                 }
                 else
                 {
                     var legalAgree = agree as QUARATOR.Business.Agree.LegalAgree.RLegalAgreeBase;
                     if (legalAgree != null)
                     {
-                        string cardCode = mn.GenerateCardNumber(this, legalAgree, opid, null);
-                        return cardCode;
+                        return mn.GenerateCardNumber(this, legalAgree, opid, null);
                     }
                 }
                 return null;

@@ -49,9 +49,7 @@ namespace QUARATOR.Card.Model.Implementation
                 throw new RGeneralException(serv.Error, serv.ErrorParam);
             }
 
-            decimal id = serv.IBRC;
-          
-            return id;
+            return serv.IBRC;
         }
 
     }
