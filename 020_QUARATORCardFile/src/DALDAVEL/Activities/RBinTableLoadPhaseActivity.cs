@@ -112,8 +112,7 @@ namespace QUARATOR.CardFile.DALDAVEL.Activities
 
             // The view model gets plain values rather than the wrappers, so it never has to deal
             // with wrapper nulls itself.
-            var viewModel = new BinTableLoadPhaseViewModel(this, protocolPath, sourceFilePath, fileFormat, mode, autoStart);
-            return viewModel;
+            return new BinTableLoadPhaseViewModel(this, protocolPath, sourceFilePath, fileFormat, mode, autoStart);
         }
     }
 }

@@ -56,8 +56,7 @@ namespace QUARATOR.CardFile.DALDAVEL.Applications.Activities
         {
             // The view model is handed this activity, so it can read WorkingMode, which OnStarting
             // has already set.
-            IViewModel cardDesignViewModel = new CardBinRangeEditViewModel(this);
-            return cardDesignViewModel;
+            return new CardBinRangeEditViewModel(this);
         }
 
         /// <summary>

@@ -55,8 +55,7 @@ namespace QUARATOR.CardFile.DALDAVEL.Applications.Activities
         {
             // The view model is handed this activity, so it can read WorkingMode, which OnStarting
             // has already set.
-            IViewModel cardDesignViewModel = new CardGroupEditViewModel(this);
-            return cardDesignViewModel;
+            return new CardGroupEditViewModel(this);
         }
 
         /// <summary>

@@ -143,8 +143,7 @@ namespace QUARATOR.CardFile.DALDAVEL.CurrencyCardIssueOrder.ViewModels
         /// </summary>
         public static List<IDepartment> GetSortedDepartments(List<IDepartment> deps)
         {
-            List<IDepartment> mctd = new List<IDepartment>((from p in deps where p.State == RDepartmentState.Active && ((p.Status == RDepartmentStatus.Bank || p.Status == RDepartmentStatus.Branch || p.Status == RDepartmentStatus.Division || p.Status == RDepartmentStatus.Department) && p.IsVisibleToCurrentUser()) select p).OrderBy(p => p.Name).ToList<IDepartment>());
-            return mctd;
+            return new List<IDepartment>((from p in deps where p.State == RDepartmentState.Active && ((p.Status == RDepartmentStatus.Bank || p.Status == RDepartmentStatus.Branch || p.Status == RDepartmentStatus.Division || p.Status == RDepartmentStatus.Department) && p.IsVisibleToCurrentUser()) select p).OrderBy(p => p.Name).ToList<IDepartment>());
         }
     }
 }
