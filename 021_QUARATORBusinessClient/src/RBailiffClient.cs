@@ -29,9 +29,7 @@ namespace QUARATOR.Business.Client
             // identity-document and address checks.
             IsValidateAddresses = false;
             IsValidateIdentDoc = false;
-            IErrorCollection objErrors = base.VirtValidateBeforeSaving(provider);
-
-            return objErrors;
+            return base.VirtValidateBeforeSaving(provider);
         }
 
    }

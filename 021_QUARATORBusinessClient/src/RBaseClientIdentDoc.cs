@@ -156,8 +156,7 @@ namespace QUARATOR.Business.Client
 		/// <returns>Ошибки.</returns>
 		protected override IErrorCollection VirtValidateBeforeSaving(IRSaveProvider provider)
 		{
-			IErrorCollection errors = base.VirtValidateBeforeSaving(provider);
-			return errors;
+			return base.VirtValidateBeforeSaving(provider);
 		}
 
 		#endregion

@@ -71,8 +71,7 @@ namespace QUARATOR.Business.Client {
     /// <returns>Элемент</returns>
     public RClientIdentDocType Find(decimal p_nDCTP) {
       // Returns null when no item has that ID; with duplicate IDs the first wins.
-      RClientIdentDocType ret = this.FirstOrDefault(p => p.ID == p_nDCTP);
-      return ret;
+      return this.FirstOrDefault(p => p.ID == p_nDCTP);
     }
   }
 }

@@ -80,9 +80,7 @@ namespace QUARATOR.Business.Client.Services
             }
 
             // DCTP is the identifier of the saved type, as returned by the procedure.
-            decimal ndctp = service.DCTP;
-
-            return ndctp;
+            return service.DCTP;
         }
     }
 }
