@@ -414,8 +414,7 @@ namespace QUARATOR.Client.DALDAVEL.Presentation
             // Only ActiveIdentDocs is searched, so a type used only by an inactive document counts
             // as unused. If several documents share a type, only the first one's Deleted flag is
             // seen.
-            INaturalIdentDoc result = Client.ActiveIdentDocs.FirstOrDefault(p => p.Type.ID == iD);
-            return result;
+            return Client.ActiveIdentDocs.FirstOrDefault(p => p.Type.ID == iD);
         }
 
         /// <summary>

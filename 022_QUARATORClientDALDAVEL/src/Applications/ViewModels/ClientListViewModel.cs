@@ -471,8 +471,7 @@ namespace QUARATOR.Client.DALDAVEL.Applications.ViewModels
         {
             get
             {
-                RNamedNullableValueListBase operationParameters = new RNamedNullableValueList();
-                return operationParameters;
+                return new RNamedNullableValueList();
             }
         }
 

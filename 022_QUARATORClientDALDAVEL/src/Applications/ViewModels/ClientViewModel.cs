@@ -315,8 +315,7 @@ namespace QUARATOR.Client.DALDAVEL.Applications.ViewModels
                 {
                     // Decimal.Parse allows a value written as "2.0". The value is truncated to int
                     // before the enum cast. A non-numeric Name throws FormatException.
-                    StoplistCheckForChangedClientOptions res = (StoplistCheckForChangedClientOptions)(int)Decimal.Parse(needToCheckForStoplistChanges[0].Name);
-                    return res;
+                    return (StoplistCheckForChangedClientOptions)(int)Decimal.Parse(needToCheckForStoplistChanges[0].Name);
                 }
             }
         }
