@@ -28,8 +28,7 @@ namespace QUARATOR.Controls.Utils
         public static bool GetWebCamIsAvailable()
         {
             // False when no video input device is listed.
-            bool result = GetAllCapturesDevices().Count > 0;
-            return result;
+            return GetAllCapturesDevices().Count > 0;
         }
         static RWebCamActivity webCamActivity;
         /// <summary>

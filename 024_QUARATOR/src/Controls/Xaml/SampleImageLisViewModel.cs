@@ -27,8 +27,7 @@ namespace QUARATOR.Controls.Xaml
         {
             get
             {
-                var imageList = RImageFactory.GetImageList();
-                return imageList;
+                return RImageFactory.GetImageList();
             }
         }
     }

@@ -84,8 +84,7 @@ namespace QUARATOR.View.Converter
         {
             // The edited value goes back to the source unchanged, with no conversion on the way
             // back.
-            object result = o;
-            return result;
+            return o;
         }
     }
 

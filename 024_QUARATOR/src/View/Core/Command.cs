@@ -72,9 +72,7 @@ namespace QUARATOR.View.Core
 			Type type = _object.GetType();
 
 			// Lets figure out if eventname is correct
-			EventInfo eventInfo = type.GetEvent(eventName);
-
-			return eventInfo;
+			return type.GetEvent(eventName);
 		}
 
 		private Delegate GetDelegate()
@@ -83,9 +81,7 @@ namespace QUARATOR.View.Core
 
 			// Binding this (object, EventArgs) method to events with more specific argument types
 			// relies on parameter contravariance.
-			Delegate _handler = Delegate.CreateDelegate(eventInfo.EventHandlerType, this, this.GetType().GetMethod("Handler"), true);
-
-			return _handler;
+			return Delegate.CreateDelegate(eventInfo.EventHandlerType, this, this.GetType().GetMethod("Handler"), true);
 		}
 
 		/// <summary>

@@ -26,8 +26,7 @@ namespace QUARATOR.View.Core
             {
                 m_ScrollContentPresenter.AdornerLayer.Update();
             }
-            Size result = base.ArrangeOverride(arrangeSize);
-            return result;
+            return base.ArrangeOverride(arrangeSize);
         }
     }
 }
