@@ -1345,7 +1345,7 @@ namespace QUARATOR.Card.Model.Implementation
         }
         private IList<QUARATOR.Business.Card.ICardLimitActivityBase> limitActivitiesList
         {
-            get { IList<QUARATOR.Business.Card.ICardLimitActivityBase> selectList1 = new List<QUARATOR.Business.Card.ICardLimitActivityBase>(LimitsCollection); return selectList1; }
+            get { return new List<QUARATOR.Business.Card.ICardLimitActivityBase>(LimitsCollection); }
         }
 
         private QUARATOR.Business.Card.ICardOnlineParameters objOnlineParameters;
