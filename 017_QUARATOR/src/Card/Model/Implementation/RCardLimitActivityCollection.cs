@@ -51,13 +51,13 @@ namespace QUARATOR.Card.Model.Implementation
                     
                     // A second entry gives the template one entry per variant: all limits on one
                     // operation and limits on operations.
-                    var limitActivity2 = new RCardLimitActivity 
+                    var secondLimitActivity = new RCardLimitActivity 
                             {
                                 New = true
                             };
-                    limitActivity2.SetEmpty();
-                    limitActivity2.ActivityVariant = LimitActivityVariants.Second;
-                    ((ICollection<ICardLimitActivity>)emptyLimitActivitiesList).Add(limitActivity2);
+                    secondLimitActivity.SetEmpty();
+                    secondLimitActivity.ActivityVariant = LimitActivityVariants.Second;
+                    ((ICollection<ICardLimitActivity>)emptyLimitActivitiesList).Add(secondLimitActivity);
                 }
 
                 return emptyLimitActivitiesList;
