@@ -35,10 +35,10 @@ namespace QUARATOR.Card.DALDAVEL.Application.ViewModels
         public RRegisterFinMessageListViewModel(IVisualActivity activity, CYDALIXCollection sqlCollection, CydaLixReport report, RegisterWorkingMode nMode)
             : base(activity, sqlCollection, report)
         {
-            var activity1 = (RRegisterFinMessageListActivity)activity;
+            var registerActivity = (RRegisterFinMessageListActivity)activity;
             // The activity's own Opid wins; the script state OPID is used only when Opid is null.
             // Any other activity type makes the cast throw.
-            OPID = activity1.Opid ?? ((RBasePhaseActivity)activity1).ScriptState.OPID;
+            OPID = registerActivity.Opid ?? ((RBasePhaseActivity)registerActivity).ScriptState.OPID;
             Mode = nMode;
         }
         #endregion
