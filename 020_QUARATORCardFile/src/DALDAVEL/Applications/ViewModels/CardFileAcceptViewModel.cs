@@ -240,15 +240,15 @@ namespace QUARATOR.CardFile.DALDAVEL.Applications.ViewModels
 					mi = contextMenuItems.FirstOrDefault(cur => cur.Header == "Операции с выбранными объектами");
 					if (mi != null)
 					{
-						IViewModelMenuItem mi2 = mi.ChildrenItems.FirstOrDefault(cur => cur.Header == "Акцепт");
-						if (mi2 != null)
+						IViewModelMenuItem acceptItem = mi.ChildrenItems.FirstOrDefault(cur => cur.Header == "Акцепт");
+						if (acceptItem != null)
 						{
-							mi.ChildrenItems.Remove(mi2);
+							mi.ChildrenItems.Remove(acceptItem);
 						}
-						mi2 = mi.ChildrenItems.FirstOrDefault(cur => cur.Header == "Частичный акцепт");
-						if (mi2 != null)
+						acceptItem = mi.ChildrenItems.FirstOrDefault(cur => cur.Header == "Частичный акцепт");
+						if (acceptItem != null)
 						{
-							mi.ChildrenItems.Remove(mi2);
+							mi.ChildrenItems.Remove(acceptItem);
 						}
 					}
 				}

@@ -390,17 +390,17 @@ namespace QUARATOR.CardFile.DALDAVEL.Applications.ViewModels
 
 							result = true;
 						}
-						catch (RGeneralException gen1)
+						catch (RGeneralException saveException)
 						{
 							// An exception that carries only warnings leaves the open transaction
 							// committed, so the save counts as successful. Any real error rolls it
 							// back instead.
-							if (gen1.ErrorCollection.GetOnlyErrorsCollection.Count > 0)
+							if (saveException.ErrorCollection.GetOnlyErrorsCollection.Count > 0)
 							{
 								if (sp.IsTransactionActive)
 									sp.Rollback();
 
-								ShowErrors(gen1.ErrorCollection);
+								ShowErrors(saveException.ErrorCollection);
 							}
 							else
 							{

@@ -387,11 +387,11 @@ namespace QUARATOR.CardFile.DALDAVEL.Applications.ViewModels
                                 bResult = true;
                             }
                         }
-                        catch (Exception exc2)
+                        catch (Exception retryException)
                         {
                             if (savePool.IsTransactionActive)
                                 savePool.Rollback();
-                            ShowErrors(exc2);
+                            ShowErrors(retryException);
                         }
                     }
                 }
