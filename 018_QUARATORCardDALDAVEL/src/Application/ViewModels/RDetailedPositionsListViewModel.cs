@@ -224,9 +224,9 @@ namespace QUARATOR.Card.DALDAVEL.Application.ViewModels
                     // CDPID goes through its string form; a value that is not a decimal raises
                     // FormatException, which is counted below. Other exceptions are not caught and
                     // stop the loop, leaving earlier rows committed.
-                    decimal dpidvalue = System.Convert.ToDecimal(((object)row["CDPID"]).ToString());
+                    decimal dpidvalue = System.Convert.ToDecimal(row["CDPID"].ToString());
                     sp.dpid = dpidvalue;
-                    using (Common.IRSaveProvider provider = (IRSaveProvider)QUARATOR.Common.REnvironment.Current.SaveProviderPool.GetProvider())
+                    using (Common.IRSaveProvider provider = QUARATOR.Common.REnvironment.Current.SaveProviderPool.GetProvider())
                     {
                         lock (provider)
                         {
@@ -241,7 +241,7 @@ namespace QUARATOR.Card.DALDAVEL.Application.ViewModels
                     exceptionCount++;
                     // The ids that failed are collected here, but the builder is cleared before
                     // the message is built, so they are not shown to the user.
-                    builder = builder != null ? builder.Append("," + ((object)row["CDPID"]).ToString()) : new StringBuilder(((object)row["CDPID"]).ToString());
+                    builder = builder != null ? builder.Append("," + row["CDPID"].ToString()) : new StringBuilder(row["CDPID"].ToString());
                 }
             }
             if (exceptionCount > 0)
@@ -292,9 +292,9 @@ namespace QUARATOR.Card.DALDAVEL.Application.ViewModels
             string CSEIDs = string.Empty;
             // Rows with an empty CSEID are skipped. The ids are joined with commas and no spaces,
             // for example "12,15,20".
-            foreach (CYDALIXDataRowWrapper row in SelectedRows.Where(r => !string.IsNullOrEmpty(((object)r["CSEID"]).ToString())))
+            foreach (CYDALIXDataRowWrapper row in SelectedRows.Where(r => !string.IsNullOrEmpty(r["CSEID"].ToString())))
             {
-                CSEIDs += string.IsNullOrEmpty(CSEIDs) ? ((object)row["CSEID"]).ToString() : "," + ((object)row["CSEID"]).ToString();
+                CSEIDs += string.IsNullOrEmpty(CSEIDs) ? row["CSEID"].ToString() : "," + row["CSEID"].ToString();
             }
             // The report starts only if at least one id was collected.
             if (!string.IsNullOrEmpty(CSEIDs))
@@ -309,7 +309,7 @@ namespace QUARATOR.Card.DALDAVEL.Application.ViewModels
         {
             if (IsExistSelectedRows)
             {
-                return SelectedRows.Any(r => !string.IsNullOrEmpty(((object)r["CSEID"]).ToString()));
+                return SelectedRows.Any(r => !string.IsNullOrEmpty(r["CSEID"].ToString()));
             }
             return false;
         }
@@ -319,14 +319,14 @@ namespace QUARATOR.Card.DALDAVEL.Application.ViewModels
             StringBuilder builder = new StringBuilder();
             // The filter converts CDPID before the try block, so a value that is not a number
             // throws out of the filter and is not caught by the catch below.
-            foreach (CYDALIXDataRowWrapper row in SelectedRows.Where(r => !string.IsNullOrEmpty(((object)r["CDPID"]).ToString()) && Convert.ToDecimal(((object)r["CDPID"]).ToString()) > 0))
+            foreach (CYDALIXDataRowWrapper row in SelectedRows.Where(r => !string.IsNullOrEmpty(r["CDPID"].ToString()) && Convert.ToDecimal(r["CDPID"].ToString()) > 0))
             {
                 try
                 {
                     if (builder.Length == 0)
-                        builder.Append(((object)row["CDPID"]).ToString());
+                        builder.Append(row["CDPID"].ToString());
                     else
-                        builder.Append("," + ((object)row["CDPID"]).ToString());
+                        builder.Append("," + row["CDPID"].ToString());
                 }
                 catch (FormatException)
                 { }
@@ -347,7 +347,7 @@ namespace QUARATOR.Card.DALDAVEL.Application.ViewModels
             {
                 // Same filter as OnMessages, so the command is enabled exactly when OnMessages
                 // would find an id to send.
-                return SelectedRows.Any(r => !string.IsNullOrEmpty(((object)r["CDPID"]).ToString()) && Convert.ToDecimal(((object)r["CDPID"]).ToString()) > 0);
+                return SelectedRows.Any(r => !string.IsNullOrEmpty(r["CDPID"].ToString()) && Convert.ToDecimal(r["CDPID"].ToString()) > 0);
             }
             return false;
         }
