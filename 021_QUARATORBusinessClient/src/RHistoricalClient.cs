@@ -352,7 +352,7 @@ namespace QUARATOR.Business.Client
                 {//Проверяем все обязательные
                     if (item.IsRequired)
                     {//Если контактная информация обязательна - проверяем.
-                        contactInfo = ContactInfoCollection.FindByContactInfoType(item) as RHistoricalContactInfo;
+                        contactInfo = ContactInfoCollection.FindByContactInfoType(item);
                         //Если контактной информации нет, или задано пустое значение
                         if (contactInfo == null || (contactInfo != null && (contactInfo.Value == null || contactInfo.Value == String.Empty)))
                             ret.Add(new RGeneralException(@"Не задано значение контактной информации типа '" + item.Name + @"'"));
