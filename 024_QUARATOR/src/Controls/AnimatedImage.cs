@@ -173,7 +173,7 @@ namespace QUARATOR.Controls
         /// </summary>
         public object BinarySource
         {
-            get { return (object)GetValue(BinarySourceProperty); }
+            get { return GetValue(BinarySourceProperty); }
             set { SetValue(BinarySourceProperty, value); }
         }
 

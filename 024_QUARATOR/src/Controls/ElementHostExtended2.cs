@@ -135,7 +135,7 @@ namespace QUARATOR.Controls
                 System.Windows.Interop.HwndSourceParameters parameters = new System.Windows.Interop.HwndSourceParameters("XAMLWrapperPanel:" + this.Name, Width, Height);
                 parameters.PositionX = 0;
                 parameters.PositionY = 0;
-                parameters.ExtendedWindowStyle = (int)0;
+                parameters.ExtendedWindowStyle = 0;
                 parameters.WindowStyle = (int)WindowStyles.WS_CHILD | (int)WindowStyles.WS_VISIBLE | (int)WindowStyles.WS_CLIPCHILDREN;
                 parameters.WindowClassStyle = 0;
                 parameters.ParentWindow = this.Handle;

@@ -115,7 +115,7 @@ namespace QUARATOR.Controls
                 HwndSourceParameters parameters = new HwndSourceParameters("XAMLWrapper:" + this.Name, Width, Height);
                 parameters.PositionX = 0;
                 parameters.PositionY = 0;
-                parameters.ExtendedWindowStyle = (int)0;
+                parameters.ExtendedWindowStyle = 0;
                 // WS_CHILD with this.Handle as parent makes the WPF window live inside the panel.
                 parameters.WindowStyle = (int)WindowStyles.WS_CHILD | (int)WindowStyles.WS_VISIBLE | (int)WindowStyles.WS_CLIPCHILDREN;
                 parameters.WindowClassStyle = 0;

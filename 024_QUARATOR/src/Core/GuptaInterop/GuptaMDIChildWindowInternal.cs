@@ -114,12 +114,12 @@ namespace QUARATOR.Core.GuptaInterop
           if (this.m_Form != null)
           {
             this.m_Form.TextChanged -= new EventHandler(this.form_TextChanged);
-            this.m_Form = (RMdiChildForm) null;
+            this.m_Form = null;
           }
           if (this.m_SmallIcon != null)
           {
             this.m_SmallIcon.Dispose();
-            this.m_SmallIcon = (Icon) null;
+            this.m_SmallIcon = null;
           }
           base.Destroy();
        }
@@ -225,7 +225,7 @@ namespace QUARATOR.Core.GuptaInterop
             else
               cmdShow = 5;
           }
-          NativeMethods.ShowWindow(this.Handle, (int) cmdShow);
+          NativeMethods.ShowWindow(this.Handle, cmdShow);
           if (!visible)
             return;
           this.Activate();
@@ -529,7 +529,7 @@ namespace QUARATOR.Core.GuptaInterop
                 System.Reflection.PropertyInfo prop = typeofForm.GetProperty("CloseReason", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
                 if (prop != null)
                     prop.SetValue(m_Form, CloseReason.UserClosing, null);
-                this.SendMessage((HandleRef)new HandleRef(this, this.m_Form.Handle), WindowMessages.WM_CLOSE, 0, 0);
+                this.SendMessage(new HandleRef(this, this.m_Form.Handle), WindowMessages.WM_CLOSE, 0, 0);
             }
        }
 

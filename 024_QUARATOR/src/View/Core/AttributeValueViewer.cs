@@ -179,7 +179,7 @@ namespace QUARATOR.View.Core
         {
             get
             {
-                return (Object)GetValue(SelectedCategoryProperty);
+                return GetValue(SelectedCategoryProperty);
             }
             set
             {

@@ -80,7 +80,7 @@ namespace QUARATOR.View.Core
         public static readonly DependencyProperty
             ShowOutlinesProperty = DependencyProperty.Register(
             "ShowOutlines", typeof(bool), typeof(TreeViewEx),
-            new FrameworkPropertyMetadata((bool)true));
+            new FrameworkPropertyMetadata(true));
 
         public bool ShowOutlines
         {

@@ -17,7 +17,7 @@ namespace QUARATOR.View.Core
     {
         static readonly DependencyPropertyKey IsLastChildPropertyKey =
              DependencyProperty.RegisterReadOnly("IsLastChild", typeof(bool), typeof(TreeViewItemEx),
-                new FrameworkPropertyMetadata((bool)false));
+                new FrameworkPropertyMetadata(false));
 
         public static readonly DependencyProperty IsLastChildProperty =
              IsLastChildPropertyKey.DependencyProperty;
@@ -25,7 +25,7 @@ namespace QUARATOR.View.Core
 
         static readonly DependencyPropertyKey IsFirstChildPropertyKey =
             DependencyProperty.RegisterReadOnly("IsFirstChild", typeof(bool), typeof(TreeViewItemEx),
-               new FrameworkPropertyMetadata((bool)false));
+               new FrameworkPropertyMetadata(false));
 
         public static readonly DependencyProperty IsFirstChildProperty =
             IsFirstChildPropertyKey.DependencyProperty;
@@ -37,7 +37,7 @@ namespace QUARATOR.View.Core
         private static readonly DependencyPropertyKey IsHighlightedPropertyKey =
             DependencyProperty.RegisterReadOnly(
             "IsHighlighted", typeof(bool), typeof(TreeViewItemEx),
-                new FrameworkPropertyMetadata((bool)false));
+                new FrameworkPropertyMetadata(false));
 
         public static readonly DependencyProperty IsHighlightedProperty =
             IsHighlightedPropertyKey.DependencyProperty;
@@ -345,7 +345,7 @@ namespace QUARATOR.View.Core
         {
             get
             {
-                return ItemsControl.ItemsControlFromItemContainer(this) as ItemsControl;
+                return ItemsControl.ItemsControlFromItemContainer(this);
             }
         }
 
@@ -379,7 +379,7 @@ namespace QUARATOR.View.Core
         {
             base.OnApplyTemplate();
 
-            var itemsControl = ItemsControl.ItemsControlFromItemContainer(this) as ItemsControl;
+            var itemsControl = ItemsControl.ItemsControlFromItemContainer(this);
 
             // The flags come from the DataContext's position in the parent's Items. They are
             // computed only when the template is applied, not on later item changes. IsFirstChild
