@@ -152,8 +152,8 @@ namespace QUARATOR.Business.Client
 					{
                         if (!string.IsNullOrEmpty(_sValue) && !string.IsNullOrEmpty(Type.NumberInputMask))
                         {
-                            RBaseMask _oSerialMask = new RBaseMask(Type.NumberInputMask);
-                            if (_oSerialMask.IsCorrectForMask(_sValue) == false)
+                            RBaseMask _oNumberMask = new RBaseMask(Type.NumberInputMask);
+                            if (_oNumberMask.IsCorrectForMask(_sValue) == false)
                             {
                                 errors.Add(new RError("TEXT", "Номер документа не соответствует маске ввода"));
                             }
