@@ -403,7 +403,7 @@ namespace QUARATOR.Card.Model.Implementation
             #endregion
 
             #region COTB logic emulate
-                COTB = (decimal?)(Int32)(OTBCode == CardOnlineOTBCodes.enable ? 0 : 1);
+                COTB = (decimal?)(OTBCode == CardOnlineOTBCodes.enable ? 0 : 1);
             #endregion
 
             #region OVDL logic emulate
