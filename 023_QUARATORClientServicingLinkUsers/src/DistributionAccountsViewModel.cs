@@ -730,8 +730,8 @@ namespace QUARATOR.ClientServicing.LinkUsersOfAccounts {
                     RObjectLink link;
                     foreach (RUser2 u in UsersStaticCollection.All) {
                         IsLink = true;
-                        foreach (RUserAccount it2 in _SelectedUserAccountCollection) {
-                            link = u.User.ObjectLinkCollection.FirstOrDefault(o => o.Member.ID == it2.AccountID && o.TypicalLink.ID == 182) as RObjectLink;
+                        foreach (RUserAccount userAccount in _SelectedUserAccountCollection) {
+                            link = u.User.ObjectLinkCollection.FirstOrDefault(o => o.Member.ID == userAccount.AccountID && o.TypicalLink.ID == 182) as RObjectLink;
                             if (link == null) {
                                 IsLink = false;
                                 break;
