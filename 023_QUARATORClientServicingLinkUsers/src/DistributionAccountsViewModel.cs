@@ -122,7 +122,7 @@ namespace QUARATOR.ClientServicing.LinkUsersOfAccounts {
                             // Only links of type 182 are touched here. The same type id is used
                             // when links are created, shown and checked for duplicates, so all of
                             // these places must keep the same value.
-                            if (linkit.TypicalLink.ID == 182) {
+                            if (linkit.TypicalLink.ID == RUser2.ServingLinkTypeID) {
                                 foreach (RUser2 v in this.SelectedUser2Collection as IEnumerable)
                                 {
                                     if (linkit.Member.ID == v.User.ID)
@@ -131,7 +131,7 @@ namespace QUARATOR.ClientServicing.LinkUsersOfAccounts {
                                         // Member is the user, and once as a reverse copy on the
                                         // user, whose Member is the account. Both copies are
                                         // removed so the two sides stay in step.
-                                        link = v.User.ObjectLinkCollection.FirstOrDefault(o => o.TypicalLink.ID == 182 && o.Member.ID == accountit.AccountID) as RObjectLink;
+                                        link = v.User.ObjectLinkCollection.FirstOrDefault(o => o.TypicalLink.ID == RUser2.ServingLinkTypeID && o.Member.ID == accountit.AccountID) as RObjectLink;
                                         if (link != null)
                                             v.User.ObjectLinkCollection.Remove(link);
                                         //удаление из коллекции счетов для печати
@@ -204,7 +204,7 @@ namespace QUARATOR.ClientServicing.LinkUsersOfAccounts {
                             var innmember = typlink.MemberCollection.FirstOrDefault(p => p.SecondaryMemberType.ID == accountit.TypeID);
                             // Existing links are skipped, so pressing the button twice for the
                             // same user and account pair never creates a second link.
-                            if (!IsExistsLink(accountit.ObjectLinkCollection, userit.User.ID, 182)) { 
+                            if (!IsExistsLink(accountit.ObjectLinkCollection, userit.User.ID, RUser2.ServingLinkTypeID)) { 
                                 RObjectLink link = new RObjectLink();
                                 link.Create(innmember, accountit, null, userit.User, null, DateTime.Now, userit.ExpirationDate, REnvironment.Current.User, string.Empty, RTypicalLinkMemberState.Active);
                                 link.Save(provider);
@@ -567,7 +567,7 @@ namespace QUARATOR.ClientServicing.LinkUsersOfAccounts {
                         if(objlinkcoll != null && objlinkcoll.Count > 0){
                             bool IsEnt = false;
                             foreach (RObjectLink linkit in objlinkcoll) {
-                                if (linkit.TypicalLink.ID == 182)
+                                if (linkit.TypicalLink.ID == RUser2.ServingLinkTypeID)
                                 {
                                     // The account list is filtered to the accounts linked to this
                                     // user with link type 182.
@@ -683,7 +683,7 @@ namespace QUARATOR.ClientServicing.LinkUsersOfAccounts {
                         objlinkcoll = acc.ObjectLinkCollection;
                         if (objlinkcoll != null && objlinkcoll.Count > 0) {
                             foreach (RObjectLink lnkit in objlinkcoll) {
-                                if (lnkit.TypicalLink.ID == 182)
+                                if (lnkit.TypicalLink.ID == RUser2.ServingLinkTypeID)
                                 {
                                     var user2 = UsersStaticCollection.All.FirstOrDefault(o => o.User.ID == lnkit.Member.ID);
                                     if (user2 != null)
@@ -731,7 +731,7 @@ namespace QUARATOR.ClientServicing.LinkUsersOfAccounts {
                     foreach (RUser2 u in UsersStaticCollection.All) {
                         IsLink = true;
                         foreach (RUserAccount userAccount in _SelectedUserAccountCollection) {
-                            link = u.User.ObjectLinkCollection.FirstOrDefault(o => o.Member.ID == userAccount.AccountID && o.TypicalLink.ID == 182) as RObjectLink;
+                            link = u.User.ObjectLinkCollection.FirstOrDefault(o => o.Member.ID == userAccount.AccountID && o.TypicalLink.ID == RUser2.ServingLinkTypeID) as RObjectLink;
                             if (link == null) {
                                 IsLink = false;
                                 break;
