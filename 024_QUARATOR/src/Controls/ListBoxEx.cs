@@ -123,18 +123,18 @@ namespace QUARATOR.Controls
                 }
                 else
                 {
-                    Type t2 = typeof(System.Windows.Data.BindingExpression);
+                    Type activateOwnerType = typeof(System.Windows.Data.BindingExpression);
                     // Activates the internal binding on the item, reads its value, then
                     // deactivates it; all three members are non-public and found by reflection on
                     // each call.
-                    MethodInfo method2 = t2.GetMethod("Activate", BindingFlags.Instance | BindingFlags.NonPublic, null, new Type[] { typeof(object) }, null);
-                    method2.Invoke(bindingExpression, new object[] { item });
-                    Type t3 = typeof(System.Windows.Data.BindingExpressionBase);
-                    PropertyInfo propertyInfo = t3.GetProperty("Value", BindingFlags.Instance | BindingFlags.NonPublic);
+                    MethodInfo activateMethod = activateOwnerType.GetMethod("Activate", BindingFlags.Instance | BindingFlags.NonPublic, null, new Type[] { typeof(object) }, null);
+                    activateMethod.Invoke(bindingExpression, new object[] { item });
+                    Type valueOwnerType = typeof(System.Windows.Data.BindingExpressionBase);
+                    PropertyInfo propertyInfo = valueOwnerType.GetProperty("Value", BindingFlags.Instance | BindingFlags.NonPublic);
                     object val = propertyInfo.GetValue(bindingExpression, null);
-                    Type t4 = typeof(System.Windows.Data.BindingExpression);
-                    MethodInfo method3 = t4.GetMethod("Deactivate", BindingFlags.Instance | BindingFlags.NonPublic);
-                    method3.Invoke(bindingExpression, null);
+                    Type deactivateOwnerType = typeof(System.Windows.Data.BindingExpression);
+                    MethodInfo deactivateMethod = deactivateOwnerType.GetMethod("Deactivate", BindingFlags.Instance | BindingFlags.NonPublic);
+                    deactivateMethod.Invoke(bindingExpression, null);
                     result = val;
                 }
             }
