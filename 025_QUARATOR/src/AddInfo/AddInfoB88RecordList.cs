@@ -111,8 +111,8 @@ namespace QUARATOR.AddInfo
                               };
              foreach (var item in groupResult) {
                  List<AddInfoValueRecord> l = new List<AddInfoValueRecord>();
-                 foreach (var item2 in item.rec) {
-                     l.Add(item2);
+                 foreach (var record in item.rec) {
+                     l.Add(record);
                  }
                  retVal.Add(l);
              }

@@ -204,9 +204,9 @@ namespace QUARATOR.Common
             if (istproppos > 0)
             {
                 string firstname = name.Substring(0, istproppos);
-                object o1 = GetObjectSubItem(obj, firstname);
+                object firstItem = GetObjectSubItem(obj, firstname);
                 subobj = name.Substring(istproppos + 1);
-                return GetObjectSubItem(o1, subobj, out ret_type, bindingFlags);
+                return GetObjectSubItem(firstItem, subobj, out ret_type, bindingFlags);
             }
             name = name.Trim();
             name = name.Trim(new char[] { '.' });
@@ -271,11 +271,11 @@ namespace QUARATOR.Common
                 if (istproppos > 0)
                 {
                     string firstname = name.Substring(0, istproppos);
-                    object o1 = GetObjectSubItem(obj, firstname, bindingFlags);
+                    object firstItem = GetObjectSubItem(obj, firstname, bindingFlags);
                     string subobj = name.Substring(istproppos + 1);
                     // The setter is applied to the object read at the first segment, so writing
                     // through a value-type segment changes only a boxed copy.
-                    SetSubItem(o1, subobj, val, bindingFlags);
+                    SetSubItem(firstItem, subobj, val, bindingFlags);
                 }
                 else
                 {

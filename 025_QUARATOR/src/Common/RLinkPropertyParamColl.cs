@@ -116,9 +116,9 @@ namespace QUARATOR.Common
             string err_message = valstr as string;
             if (!string.IsNullOrWhiteSpace(err_message))            
             {
-                object val2 = FindByParam(ERROR_PARAM)._Param.Value;               
-                var val2str=QUARATOR.Core.RParamConverter.ToObject(val2, typeof(string));
-                string param = val2str as string;
+                object errorParamValue = FindByParam(ERROR_PARAM)._Param.Value;               
+                var errorParamText=QUARATOR.Core.RParamConverter.ToObject(errorParamValue, typeof(string));
+                string param = errorParamText as string;
                 RErrorCollection rc = new RErrorCollection(err_message, param);
                 if (rc.ContainsOnlyWarnings)
                 {

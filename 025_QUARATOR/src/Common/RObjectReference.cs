@@ -1124,10 +1124,10 @@ namespace QUARATOR.Common
 				// same ID is not equal.
 				if (GetType() == obj.GetType())
 				{
-					RObjectReference obj2 = obj as RObjectReference;
+					RObjectReference other = obj as RObjectReference;
 					// Two saved objects with the same ID are equal. If either is new, equality
 					// falls back to the base comparison.
-					if (ID == obj2.ID && !New && !obj2.New)
+					if (ID == other.ID && !New && !other.New)
 					{
 						res = true;
 					}

@@ -260,20 +260,20 @@ namespace QUARATOR.Common
 			if (baseValue == null && otherValue == null)
 				return true;
 			// Values are compared by their formatted text, so 1 (int) and "1" count as equal.
-			var s1 = string.Format("{0}", baseValue);
-			var s2 = string.Format("{0}", otherValue);
+			var baseText = string.Format("{0}", baseValue);
+			var otherText = string.Format("{0}", otherValue);
 
-			var compare = string.Compare(s1, s2, StringComparison.InvariantCulture);
+			var compare = string.Compare(baseText, otherText, StringComparison.InvariantCulture);
 			if (compare != 0)
 			{
 				// Only the side that sorts greater has carriage returns removed, so "a\r\nb"
 				// against "a\nb" becomes equal on the retry.
 				if (compare > 0)
-					s1 = s1.Replace("\r", "");
+					baseText = baseText.Replace("\r", "");
 				else
-					s2 = s2.Replace("\r", "");
+					otherText = otherText.Replace("\r", "");
 
-				compare = string.Compare(s1, s2, StringComparison.InvariantCulture);
+				compare = string.Compare(baseText, otherText, StringComparison.InvariantCulture);
 
 				if (compare != 0)
 					return false;

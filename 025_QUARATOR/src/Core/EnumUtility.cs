@@ -88,15 +88,15 @@ namespace QUARATOR.Core
 			if (list != null)
 			{
 				Type type = null;
-				foreach (object obj2 in list)
+				foreach (object enumValue in list)
 				{
 					// The type of the first element is used for every element, so the list must
 					// hold values of a single enum type.
 					if (type == null)
-						type = obj2.GetType();
-					long num = Convert.ToInt64(obj2);
-					string name = Enum.GetName(type, obj2);
-					FieldInfo field = type.GetField(obj2.ToString());
+						type = enumValue.GetType();
+					long num = Convert.ToInt64(enumValue);
+					string name = Enum.GetName(type, enumValue);
+					FieldInfo field = type.GetField(enumValue.ToString());
 					if (field != null)
 					{
 						// Members marked NoDisplay are left out of the map entirely.
@@ -112,7 +112,7 @@ namespace QUARATOR.Core
 						}
 					}
 					// Add throws on a duplicate, so the list must not repeat a value.
-					dictionary.Add(obj2, name);
+					dictionary.Add(enumValue, name);
 				}
 			}
 			return dictionary;

@@ -23,12 +23,12 @@ namespace QUARATOR.Core
 				INamedNullableValue p=null;
 				for(int i=0 ; i<this.Count ; i++)
 				{
-					INamedNullableValue p1=this[i];
+					INamedNullableValue item=this[i];
 					// A null name matches only items whose Name is null, as string.Compare treats
 					// two nulls as equal.
-					if (string.Compare(p1.Name, name, true)==0)
+					if (string.Compare(item.Name, name, true)==0)
 					{
-						p=p1;
+						p=item;
 						break;
 					}
 				}

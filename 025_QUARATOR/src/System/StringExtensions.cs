@@ -338,8 +338,8 @@ namespace System
                {
                   if ( item == findFirst || item == findSecond )
                   {
-                     string s1 = input.Substring(i, findLength);
-                     if ( Regex.IsMatch(s1, find, RegexOptions.IgnoreCase) )
+                     string candidate = input.Substring(i, findLength);
+                     if ( Regex.IsMatch(candidate, find, RegexOptions.IgnoreCase) )
                      {
                         return i;
                      }

@@ -126,10 +126,10 @@ namespace QUARATOR.Collection.Builder
 							{
 								if (param.ChildParameters != null && param.ChildParameters.Count > 0)
 								{
-									foreach (CydaLixParameter p1 in param.ChildParameters)
-										if (p1.Name == parameterMetaData.Name)
+									foreach (CydaLixParameter childParameter in param.ChildParameters)
+										if (childParameter.Name == parameterMetaData.Name)
 										{
-											list.Add(p1);
+											list.Add(childParameter);
 											findParam = true;
 											break;
 										}

@@ -36,15 +36,15 @@ namespace QUARATOR.Collection.Builder
                 RExpression leftUnionExpression = (RExpression) LeftUnionExpression;
                 if (leftUnionExpression != null)
                 {
-                    string text2 = leftUnionExpression.GetText(sqlQuery, parameters, forExec);
-                    builder.Append(text2);
+                    string leftText = leftUnionExpression.GetText(sqlQuery, parameters, forExec);
+                    builder.Append(leftText);
                 }
                 builder.Append(text);
                 RExpression rightUnionExpression = (RExpression) RightUnionExpression;
                 if (rightUnionExpression != null)
                 {
-                    string text3 = rightUnionExpression.GetText(sqlQuery, parameters, forExec);
-                    builder.Append(text3);
+                    string rightText = rightUnionExpression.GetText(sqlQuery, parameters, forExec);
+                    builder.Append(rightText);
                 }
             }
             return builder.ToString();

@@ -396,13 +396,13 @@ namespace QUARATOR.Collection.Builder
 			builder.AppendLine("end if;");
 			builder.AppendLine("end;");
 
-			var p1 = new RSavedParam();
-			p1.Name = "cond";
-			p1.OraType = DbParameterType.Decimal;
-			p1.TypeVal = typeof(int);
-			p1.Direct = ParameterDirection.Output;
+			var condParam = new RSavedParam();
+			condParam.Name = "cond";
+			condParam.OraType = DbParameterType.Decimal;
+			condParam.TypeVal = typeof(int);
+			condParam.Direct = ParameterDirection.Output;
 
-			Params.Add(p1);
+			Params.Add(condParam);
 			var annAdapter = new RPLSQLAnonumousBlockAdapter(builder.ToString(), false, Params);
 
 			using (var saveProvider = REnvironment.Current.SaveProviderPool.GetProvider())
@@ -412,7 +412,7 @@ namespace QUARATOR.Collection.Builder
 					annAdapter.Execute(saveProvider);
 					// A nonzero cond becomes true; any failure while running the block is reported
 					// with the rewritten condition text.
-					res = Convert.ToBoolean(p1.Value);
+					res = Convert.ToBoolean(condParam.Value);
 				}
 				catch (Exception exp)
 				{

@@ -55,22 +55,22 @@ namespace QUARATOR.Collection.Builder
 
         protected override string VirtGetText(CydaLixQuery sqlQuery, CydaLixParameterCollection parameters, bool forExec)
         {
-            string text2 = Text;
+            string result = Text;
             // Conditional blocks are resolved first, so token replacement runs on the text that
             // survives the conditions.
             if (IsContainsConditionCompilation)
             {
                 RIfElseConditionBlockExpression expression = RIfElseConditionBlockExpression.Made(Text);
-                text2 = expression.GetText(sqlQuery, parameters, forExec);
+                result = expression.GetText(sqlQuery, parameters, forExec);
             }
             // Tokens are applied in collection order, and text produced by an earlier token can be
             // matched by a later token name.
             foreach (RToken token in Tokens)
             {
                 string text = token.Expression.GetText(sqlQuery, parameters, forExec);
-                text2 = text2.ReplaceNotCommented(token.Name, text);
+                result = result.ReplaceNotCommented(token.Name, text);
             }
-            return text2;
+            return result;
         }
     }
 }

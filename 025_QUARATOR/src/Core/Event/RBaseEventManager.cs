@@ -117,29 +117,29 @@ namespace QUARATOR.Core.Event
 			add
 			{
 				OnEventHandler initial;
-				OnEventHandler value2;
+				OnEventHandler previous;
 				do
 				{
 					// Lock-free subscribe. The combined delegate is published only if the field
 					// still holds the snapshot, otherwise the loop retries with the new value, so
 					// concurrent adds are not lost.
 					initial = this.m_ClassAdded;
-					OnEventHandler value3 = (OnEventHandler) Delegate.Combine(initial, value);
-					value2 = System.Threading.Interlocked.CompareExchange<OnEventHandler>(ref this.m_ClassAdded, value3, initial);
-				} while(value2 != initial);
+					OnEventHandler updated = (OnEventHandler) Delegate.Combine(initial, value);
+					previous = System.Threading.Interlocked.CompareExchange<OnEventHandler>(ref this.m_ClassAdded, updated, initial);
+				} while(previous != initial);
 			}
 			remove
 			{
 				OnEventHandler initial;
-				OnEventHandler value2;
+				OnEventHandler previous;
 				do
 				{
 					// Same retry loop for removal. Removing a handler that was never added leaves
 					// the field unchanged.
 					initial = this.m_ClassAdded;
-					OnEventHandler value3 = (OnEventHandler) Delegate.Remove(initial, value);
-					value2 = System.Threading.Interlocked.CompareExchange<OnEventHandler>(ref this.m_ClassAdded, value3, initial);
-				} while(value2 != initial);
+					OnEventHandler updated = (OnEventHandler) Delegate.Remove(initial, value);
+					previous = System.Threading.Interlocked.CompareExchange<OnEventHandler>(ref this.m_ClassAdded, updated, initial);
+				} while(previous != initial);
 			}
 		}
 
@@ -148,24 +148,24 @@ namespace QUARATOR.Core.Event
 			add
 			{
 				OnEventHandler initial;
-				OnEventHandler value2;
+				OnEventHandler previous;
 				do
 				{
 					initial = this.m_ClassDeleted;
-					OnEventHandler value3 = (OnEventHandler) Delegate.Combine(initial, value);
-					value2 = System.Threading.Interlocked.CompareExchange<OnEventHandler>(ref this.m_ClassDeleted, value3, initial);
-				} while(value2 != initial);
+					OnEventHandler updated = (OnEventHandler) Delegate.Combine(initial, value);
+					previous = System.Threading.Interlocked.CompareExchange<OnEventHandler>(ref this.m_ClassDeleted, updated, initial);
+				} while(previous != initial);
 			}
 			remove
 			{
 				OnEventHandler initial;
-				OnEventHandler value2;
+				OnEventHandler previous;
 				do
 				{
 					initial = this.m_ClassDeleted;
-					OnEventHandler value3 = (OnEventHandler) Delegate.Remove(initial, value);
-					value2 = System.Threading.Interlocked.CompareExchange<OnEventHandler>(ref this.m_ClassDeleted, value3, initial);
-				} while(value2 != initial);
+					OnEventHandler updated = (OnEventHandler) Delegate.Remove(initial, value);
+					previous = System.Threading.Interlocked.CompareExchange<OnEventHandler>(ref this.m_ClassDeleted, updated, initial);
+				} while(previous != initial);
 			}
 		}
 
@@ -174,24 +174,24 @@ namespace QUARATOR.Core.Event
 			add
 			{
 				OnEventHandler initial;
-				OnEventHandler value2;
+				OnEventHandler previous;
 				do
 				{
 					initial = this.m_ClassModified;
-					OnEventHandler value3 = (OnEventHandler) Delegate.Combine(initial, value);
-					value2 = System.Threading.Interlocked.CompareExchange<OnEventHandler>(ref this.m_ClassModified, value3, initial);
-				} while(value2 != initial);
+					OnEventHandler updated = (OnEventHandler) Delegate.Combine(initial, value);
+					previous = System.Threading.Interlocked.CompareExchange<OnEventHandler>(ref this.m_ClassModified, updated, initial);
+				} while(previous != initial);
 			}
 			remove
 			{
 				OnEventHandler initial;
-				OnEventHandler value2;
+				OnEventHandler previous;
 				do
 				{
 					initial = this.m_ClassModified;
-					OnEventHandler value3 = (OnEventHandler) Delegate.Remove(initial, value);
-					value2 = System.Threading.Interlocked.CompareExchange<OnEventHandler>(ref this.m_ClassModified, value3, initial);
-				} while(value2 != initial);
+					OnEventHandler updated = (OnEventHandler) Delegate.Remove(initial, value);
+					previous = System.Threading.Interlocked.CompareExchange<OnEventHandler>(ref this.m_ClassModified, updated, initial);
+				} while(previous != initial);
 			}
 		}
 		#endregion
@@ -207,24 +207,24 @@ namespace QUARATOR.Core.Event
 			add
 			{
 				OnEventHandler initial;
-				OnEventHandler value2;
+				OnEventHandler previous;
 				do
 				{
 					initial = this.m_AttributeAdded;
-					OnEventHandler value3 = (OnEventHandler) Delegate.Combine(initial, value);
-					value2 = System.Threading.Interlocked.CompareExchange<OnEventHandler>(ref this.m_AttributeAdded, value3, initial);
-				} while(value2 != initial);
+					OnEventHandler updated = (OnEventHandler) Delegate.Combine(initial, value);
+					previous = System.Threading.Interlocked.CompareExchange<OnEventHandler>(ref this.m_AttributeAdded, updated, initial);
+				} while(previous != initial);
 			}
 			remove
 			{
 				OnEventHandler initial;
-				OnEventHandler value2;
+				OnEventHandler previous;
 				do
 				{
 					initial = this.m_AttributeAdded;
-					OnEventHandler value3 = (OnEventHandler) Delegate.Remove(initial, value);
-					value2 = System.Threading.Interlocked.CompareExchange<OnEventHandler>(ref this.m_AttributeAdded, value3, initial);
-				} while(value2 != initial);
+					OnEventHandler updated = (OnEventHandler) Delegate.Remove(initial, value);
+					previous = System.Threading.Interlocked.CompareExchange<OnEventHandler>(ref this.m_AttributeAdded, updated, initial);
+				} while(previous != initial);
 			}
 		}
 
@@ -233,24 +233,24 @@ namespace QUARATOR.Core.Event
 			add
 			{
 				OnEventHandler initial;
-				OnEventHandler value2;
+				OnEventHandler previous;
 				do
 				{
 					initial = this.m_AttributeDeleted;
-					OnEventHandler value3 = (OnEventHandler) Delegate.Combine(initial, value);
-					value2 = System.Threading.Interlocked.CompareExchange<OnEventHandler>(ref this.m_AttributeDeleted, value3, initial);
-				} while(value2 != initial);
+					OnEventHandler updated = (OnEventHandler) Delegate.Combine(initial, value);
+					previous = System.Threading.Interlocked.CompareExchange<OnEventHandler>(ref this.m_AttributeDeleted, updated, initial);
+				} while(previous != initial);
 			}
 			remove
 			{
 				OnEventHandler initial;
-				OnEventHandler value2;
+				OnEventHandler previous;
 				do
 				{
 					initial = this.m_AttributeDeleted;
-					OnEventHandler value3 = (OnEventHandler) Delegate.Remove(initial, value);
-					value2 = System.Threading.Interlocked.CompareExchange<OnEventHandler>(ref this.m_AttributeDeleted, value3, initial);
-				} while(value2 != initial);
+					OnEventHandler updated = (OnEventHandler) Delegate.Remove(initial, value);
+					previous = System.Threading.Interlocked.CompareExchange<OnEventHandler>(ref this.m_AttributeDeleted, updated, initial);
+				} while(previous != initial);
 			}
 		}
 
@@ -259,24 +259,24 @@ namespace QUARATOR.Core.Event
 			add
 			{
 				OnEventHandler initial;
-				OnEventHandler value2;
+				OnEventHandler previous;
 				do
 				{
 					initial = this.m_AttributeModified;
-					OnEventHandler value3 = (OnEventHandler) Delegate.Combine(initial, value);
-					value2 = System.Threading.Interlocked.CompareExchange<OnEventHandler>(ref this.m_AttributeModified, value3, initial);
-				} while(value2 != initial);
+					OnEventHandler updated = (OnEventHandler) Delegate.Combine(initial, value);
+					previous = System.Threading.Interlocked.CompareExchange<OnEventHandler>(ref this.m_AttributeModified, updated, initial);
+				} while(previous != initial);
 			}
 			remove
 			{
 				OnEventHandler initial;
-				OnEventHandler value2;
+				OnEventHandler previous;
 				do
 				{
 					initial = this.m_AttributeModified;
-					OnEventHandler value3 = (OnEventHandler) Delegate.Remove(initial, value);
-					value2 = System.Threading.Interlocked.CompareExchange<OnEventHandler>(ref this.m_AttributeModified, value3, initial);
-				} while(value2 != initial);
+					OnEventHandler updated = (OnEventHandler) Delegate.Remove(initial, value);
+					previous = System.Threading.Interlocked.CompareExchange<OnEventHandler>(ref this.m_AttributeModified, updated, initial);
+				} while(previous != initial);
 			}
 		}
 		#endregion
@@ -292,24 +292,24 @@ namespace QUARATOR.Core.Event
 			add
 			{
 				OnEventHandler initial;
-				OnEventHandler value2;
+				OnEventHandler previous;
 				do
 				{
 					initial = this.m_MethodAdded;
-					OnEventHandler value3 = (OnEventHandler) Delegate.Combine(initial, value);
-					value2 = System.Threading.Interlocked.CompareExchange<OnEventHandler>(ref this.m_MethodAdded, value3, initial);
-				} while(value2 != initial);
+					OnEventHandler updated = (OnEventHandler) Delegate.Combine(initial, value);
+					previous = System.Threading.Interlocked.CompareExchange<OnEventHandler>(ref this.m_MethodAdded, updated, initial);
+				} while(previous != initial);
 			}
 			remove
 			{
 				OnEventHandler initial;
-				OnEventHandler value2;
+				OnEventHandler previous;
 				do
 				{
 					initial = this.m_MethodAdded;
-					OnEventHandler value3 = (OnEventHandler) Delegate.Remove(initial, value);
-					value2 = System.Threading.Interlocked.CompareExchange<OnEventHandler>(ref this.m_MethodAdded, value3, initial);
-				} while(value2 != initial);
+					OnEventHandler updated = (OnEventHandler) Delegate.Remove(initial, value);
+					previous = System.Threading.Interlocked.CompareExchange<OnEventHandler>(ref this.m_MethodAdded, updated, initial);
+				} while(previous != initial);
 			}
 		}
 
@@ -318,24 +318,24 @@ namespace QUARATOR.Core.Event
 			add
 			{
 				OnEventHandler initial;
-				OnEventHandler value2;
+				OnEventHandler previous;
 				do
 				{
 					initial = this.m_MethodDeleted;
-					OnEventHandler value3 = (OnEventHandler) Delegate.Combine(initial, value);
-					value2 = System.Threading.Interlocked.CompareExchange<OnEventHandler>(ref this.m_MethodDeleted, value3, initial);
-				} while(value2 != initial);
+					OnEventHandler updated = (OnEventHandler) Delegate.Combine(initial, value);
+					previous = System.Threading.Interlocked.CompareExchange<OnEventHandler>(ref this.m_MethodDeleted, updated, initial);
+				} while(previous != initial);
 			}
 			remove
 			{
 				OnEventHandler initial;
-				OnEventHandler value2;
+				OnEventHandler previous;
 				do
 				{
 					initial = this.m_MethodDeleted;
-					OnEventHandler value3 = (OnEventHandler) Delegate.Remove(initial, value);
-					value2 = System.Threading.Interlocked.CompareExchange<OnEventHandler>(ref this.m_MethodDeleted, value3, initial);
-				} while(value2 != initial);
+					OnEventHandler updated = (OnEventHandler) Delegate.Remove(initial, value);
+					previous = System.Threading.Interlocked.CompareExchange<OnEventHandler>(ref this.m_MethodDeleted, updated, initial);
+				} while(previous != initial);
 			}
 		}
 
@@ -344,24 +344,24 @@ namespace QUARATOR.Core.Event
 			add
 			{
 				OnEventHandler initial;
-				OnEventHandler value2;
+				OnEventHandler previous;
 				do
 				{
 					initial = this.m_MethodModified;
-					OnEventHandler value3 = (OnEventHandler) Delegate.Combine(initial, value);
-					value2 = System.Threading.Interlocked.CompareExchange<OnEventHandler>(ref this.m_MethodModified, value3, initial);
-				} while(value2 != initial);
+					OnEventHandler updated = (OnEventHandler) Delegate.Combine(initial, value);
+					previous = System.Threading.Interlocked.CompareExchange<OnEventHandler>(ref this.m_MethodModified, updated, initial);
+				} while(previous != initial);
 			}
 			remove
 			{
 				OnEventHandler initial;
-				OnEventHandler value2;
+				OnEventHandler previous;
 				do
 				{
 					initial = this.m_MethodModified;
-					OnEventHandler value3 = (OnEventHandler) Delegate.Remove(initial, value);
-					value2 = System.Threading.Interlocked.CompareExchange<OnEventHandler>(ref this.m_MethodModified, value3, initial);
-				} while(value2 != initial);
+					OnEventHandler updated = (OnEventHandler) Delegate.Remove(initial, value);
+					previous = System.Threading.Interlocked.CompareExchange<OnEventHandler>(ref this.m_MethodModified, updated, initial);
+				} while(previous != initial);
 			}
 		}
 		#endregion
@@ -377,24 +377,24 @@ namespace QUARATOR.Core.Event
 			add
 			{
 				OnEventHandler initial;
-				OnEventHandler value2;
+				OnEventHandler previous;
 				do
 				{
 					initial = this.m_StateAdded;
-					OnEventHandler value3 = (OnEventHandler) Delegate.Combine(initial, value);
-					value2 = System.Threading.Interlocked.CompareExchange<OnEventHandler>(ref this.m_StateAdded, value3, initial);
-				} while(value2 != initial);
+					OnEventHandler updated = (OnEventHandler) Delegate.Combine(initial, value);
+					previous = System.Threading.Interlocked.CompareExchange<OnEventHandler>(ref this.m_StateAdded, updated, initial);
+				} while(previous != initial);
 			}
 			remove
 			{
 				OnEventHandler initial;
-				OnEventHandler value2;
+				OnEventHandler previous;
 				do
 				{
 					initial = this.m_StateAdded;
-					OnEventHandler value3 = (OnEventHandler) Delegate.Remove(initial, value);
-					value2 = System.Threading.Interlocked.CompareExchange<OnEventHandler>(ref this.m_StateAdded, value3, initial);
-				} while(value2 != initial);
+					OnEventHandler updated = (OnEventHandler) Delegate.Remove(initial, value);
+					previous = System.Threading.Interlocked.CompareExchange<OnEventHandler>(ref this.m_StateAdded, updated, initial);
+				} while(previous != initial);
 			}
 		}
 
@@ -403,24 +403,24 @@ namespace QUARATOR.Core.Event
 			add
 			{
 				OnEventHandler initial;
-				OnEventHandler value2;
+				OnEventHandler previous;
 				do
 				{
 					initial = this.m_StateDeleted;
-					OnEventHandler value3 = (OnEventHandler) Delegate.Combine(initial, value);
-					value2 = System.Threading.Interlocked.CompareExchange<OnEventHandler>(ref this.m_StateDeleted, value3, initial);
-				} while(value2 != initial);
+					OnEventHandler updated = (OnEventHandler) Delegate.Combine(initial, value);
+					previous = System.Threading.Interlocked.CompareExchange<OnEventHandler>(ref this.m_StateDeleted, updated, initial);
+				} while(previous != initial);
 			}
 			remove
 			{
 				OnEventHandler initial;
-				OnEventHandler value2;
+				OnEventHandler previous;
 				do
 				{
 					initial = this.m_StateDeleted;
-					OnEventHandler value3 = (OnEventHandler) Delegate.Remove(initial, value);
-					value2 = System.Threading.Interlocked.CompareExchange<OnEventHandler>(ref this.m_StateDeleted, value3, initial);
-				} while(value2 != initial);
+					OnEventHandler updated = (OnEventHandler) Delegate.Remove(initial, value);
+					previous = System.Threading.Interlocked.CompareExchange<OnEventHandler>(ref this.m_StateDeleted, updated, initial);
+				} while(previous != initial);
 			}
 		}
 
@@ -429,24 +429,24 @@ namespace QUARATOR.Core.Event
 			add
 			{
 				OnEventHandler initial;
-				OnEventHandler value2;
+				OnEventHandler previous;
 				do
 				{
 					initial = this.m_StateModified;
-					OnEventHandler value3 = (OnEventHandler) Delegate.Combine(initial, value);
-					value2 = System.Threading.Interlocked.CompareExchange<OnEventHandler>(ref this.m_StateModified, value3, initial);
-				} while(value2 != initial);
+					OnEventHandler updated = (OnEventHandler) Delegate.Combine(initial, value);
+					previous = System.Threading.Interlocked.CompareExchange<OnEventHandler>(ref this.m_StateModified, updated, initial);
+				} while(previous != initial);
 			}
 			remove
 			{
 				OnEventHandler initial;
-				OnEventHandler value2;
+				OnEventHandler previous;
 				do
 				{
 					initial = this.m_StateModified;
-					OnEventHandler value3 = (OnEventHandler) Delegate.Remove(initial, value);
-					value2 = System.Threading.Interlocked.CompareExchange<OnEventHandler>(ref this.m_StateModified, value3, initial);
-				} while(value2 != initial);
+					OnEventHandler updated = (OnEventHandler) Delegate.Remove(initial, value);
+					previous = System.Threading.Interlocked.CompareExchange<OnEventHandler>(ref this.m_StateModified, updated, initial);
+				} while(previous != initial);
 			}
 		}
 		#endregion
@@ -462,24 +462,24 @@ namespace QUARATOR.Core.Event
 			add
 			{
 				OnEventHandler initial;
-				OnEventHandler value2;
+				OnEventHandler previous;
 				do
 				{
 					initial = this.m_TransitionAdded;
-					OnEventHandler value3 = (OnEventHandler) Delegate.Combine(initial, value);
-					value2 = System.Threading.Interlocked.CompareExchange<OnEventHandler>(ref this.m_TransitionAdded, value3, initial);
-				} while(value2 != initial);
+					OnEventHandler updated = (OnEventHandler) Delegate.Combine(initial, value);
+					previous = System.Threading.Interlocked.CompareExchange<OnEventHandler>(ref this.m_TransitionAdded, updated, initial);
+				} while(previous != initial);
 			}
 			remove
 			{
 				OnEventHandler initial;
-				OnEventHandler value2;
+				OnEventHandler previous;
 				do
 				{
 					initial = this.m_TransitionAdded;
-					OnEventHandler value3 = (OnEventHandler) Delegate.Remove(initial, value);
-					value2 = System.Threading.Interlocked.CompareExchange<OnEventHandler>(ref this.m_TransitionAdded, value3, initial);
-				} while(value2 != initial);
+					OnEventHandler updated = (OnEventHandler) Delegate.Remove(initial, value);
+					previous = System.Threading.Interlocked.CompareExchange<OnEventHandler>(ref this.m_TransitionAdded, updated, initial);
+				} while(previous != initial);
 			}
 		}
 
@@ -488,24 +488,24 @@ namespace QUARATOR.Core.Event
 			add
 			{
 				OnEventHandler initial;
-				OnEventHandler value2;
+				OnEventHandler previous;
 				do
 				{
 					initial = this.m_TransitionDeleted;
-					OnEventHandler value3 = (OnEventHandler) Delegate.Combine(initial, value);
-					value2 = System.Threading.Interlocked.CompareExchange<OnEventHandler>(ref this.m_TransitionDeleted, value3, initial);
-				} while(value2 != initial);
+					OnEventHandler updated = (OnEventHandler) Delegate.Combine(initial, value);
+					previous = System.Threading.Interlocked.CompareExchange<OnEventHandler>(ref this.m_TransitionDeleted, updated, initial);
+				} while(previous != initial);
 			}
 			remove
 			{
 				OnEventHandler initial;
-				OnEventHandler value2;
+				OnEventHandler previous;
 				do
 				{
 					initial = this.m_TransitionDeleted;
-					OnEventHandler value3 = (OnEventHandler) Delegate.Remove(initial, value);
-					value2 = System.Threading.Interlocked.CompareExchange<OnEventHandler>(ref this.m_TransitionDeleted, value3, initial);
-				} while(value2 != initial);
+					OnEventHandler updated = (OnEventHandler) Delegate.Remove(initial, value);
+					previous = System.Threading.Interlocked.CompareExchange<OnEventHandler>(ref this.m_TransitionDeleted, updated, initial);
+				} while(previous != initial);
 			}
 		}
 
@@ -514,24 +514,24 @@ namespace QUARATOR.Core.Event
 			add
 			{
 				OnEventHandler initial;
-				OnEventHandler value2;
+				OnEventHandler previous;
 				do
 				{
 					initial = this.m_TransitionModified;
-					OnEventHandler value3 = (OnEventHandler) Delegate.Combine(initial, value);
-					value2 = System.Threading.Interlocked.CompareExchange<OnEventHandler>(ref this.m_TransitionModified, value3, initial);
-				} while(value2 != initial);
+					OnEventHandler updated = (OnEventHandler) Delegate.Combine(initial, value);
+					previous = System.Threading.Interlocked.CompareExchange<OnEventHandler>(ref this.m_TransitionModified, updated, initial);
+				} while(previous != initial);
 			}
 			remove
 			{
 				OnEventHandler initial;
-				OnEventHandler value2;
+				OnEventHandler previous;
 				do
 				{
 					initial = this.m_TransitionModified;
-					OnEventHandler value3 = (OnEventHandler) Delegate.Remove(initial, value);
-					value2 = System.Threading.Interlocked.CompareExchange<OnEventHandler>(ref this.m_TransitionModified, value3, initial);
-				} while(value2 != initial);
+					OnEventHandler updated = (OnEventHandler) Delegate.Remove(initial, value);
+					previous = System.Threading.Interlocked.CompareExchange<OnEventHandler>(ref this.m_TransitionModified, updated, initial);
+				} while(previous != initial);
 			}
 		}
 		#endregion
@@ -545,24 +545,24 @@ namespace QUARATOR.Core.Event
 			add
 			{
 				OnEventHandler initial;
-				OnEventHandler value2;
+				OnEventHandler previous;
 				do
 				{
 					initial = this.m_ValidationRuleAdded;
-					OnEventHandler value3 = (OnEventHandler) Delegate.Combine(initial, value);
-					value2 = System.Threading.Interlocked.CompareExchange<OnEventHandler>(ref this.m_ValidationRuleAdded, value3, initial);
-				} while(value2 != initial);
+					OnEventHandler updated = (OnEventHandler) Delegate.Combine(initial, value);
+					previous = System.Threading.Interlocked.CompareExchange<OnEventHandler>(ref this.m_ValidationRuleAdded, updated, initial);
+				} while(previous != initial);
 			}
 			remove
 			{
 				OnEventHandler initial;
-				OnEventHandler value2;
+				OnEventHandler previous;
 				do
 				{
 					initial = this.m_ValidationRuleAdded;
-					OnEventHandler value3 = (OnEventHandler) Delegate.Remove(initial, value);
-					value2 = System.Threading.Interlocked.CompareExchange<OnEventHandler>(ref this.m_ValidationRuleAdded, value3, initial);
-				} while(value2 != initial);
+					OnEventHandler updated = (OnEventHandler) Delegate.Remove(initial, value);
+					previous = System.Threading.Interlocked.CompareExchange<OnEventHandler>(ref this.m_ValidationRuleAdded, updated, initial);
+				} while(previous != initial);
 			}
 		}
 		public event OnEventHandler OnValidationRuleDeleted
@@ -570,24 +570,24 @@ namespace QUARATOR.Core.Event
 			add
 			{
 				OnEventHandler initial;
-				OnEventHandler value2;
+				OnEventHandler previous;
 				do
 				{
 					initial = this.m_ValidationRuleDeleted;
-					OnEventHandler value3 = (OnEventHandler) Delegate.Combine(initial, value);
-					value2 = System.Threading.Interlocked.CompareExchange<OnEventHandler>(ref this.m_ValidationRuleDeleted, value3, initial);
-				} while(value2 != initial);
+					OnEventHandler updated = (OnEventHandler) Delegate.Combine(initial, value);
+					previous = System.Threading.Interlocked.CompareExchange<OnEventHandler>(ref this.m_ValidationRuleDeleted, updated, initial);
+				} while(previous != initial);
 			}
 			remove
 			{
 				OnEventHandler initial;
-				OnEventHandler value2;
+				OnEventHandler previous;
 				do
 				{
 					initial = this.m_ValidationRuleDeleted;
-					OnEventHandler value3 = (OnEventHandler) Delegate.Remove(initial, value);
-					value2 = System.Threading.Interlocked.CompareExchange<OnEventHandler>(ref this.m_ValidationRuleDeleted, value3, initial);
-				} while(value2 != initial);
+					OnEventHandler updated = (OnEventHandler) Delegate.Remove(initial, value);
+					previous = System.Threading.Interlocked.CompareExchange<OnEventHandler>(ref this.m_ValidationRuleDeleted, updated, initial);
+				} while(previous != initial);
 			}
 		}
 		public event OnEventHandler OnValidationRuleModified
@@ -595,24 +595,24 @@ namespace QUARATOR.Core.Event
 			add
 			{
 				OnEventHandler initial;
-				OnEventHandler value2;
+				OnEventHandler previous;
 				do
 				{
 					initial = this.m_ValidationRuleModified;
-					OnEventHandler value3 = (OnEventHandler) Delegate.Combine(initial, value);
-					value2 = System.Threading.Interlocked.CompareExchange<OnEventHandler>(ref this.m_ValidationRuleModified, value3, initial);
-				} while(value2 != initial);
+					OnEventHandler updated = (OnEventHandler) Delegate.Combine(initial, value);
+					previous = System.Threading.Interlocked.CompareExchange<OnEventHandler>(ref this.m_ValidationRuleModified, updated, initial);
+				} while(previous != initial);
 			}
 			remove
 			{
 				OnEventHandler initial;
-				OnEventHandler value2;
+				OnEventHandler previous;
 				do
 				{
 					initial = this.m_ValidationRuleModified;
-					OnEventHandler value3 = (OnEventHandler) Delegate.Remove(initial, value);
-					value2 = System.Threading.Interlocked.CompareExchange<OnEventHandler>(ref this.m_ValidationRuleModified, value3, initial);
-				} while(value2 != initial);
+					OnEventHandler updated = (OnEventHandler) Delegate.Remove(initial, value);
+					previous = System.Threading.Interlocked.CompareExchange<OnEventHandler>(ref this.m_ValidationRuleModified, updated, initial);
+				} while(previous != initial);
 			}
 		}
 		#endregion
@@ -626,24 +626,24 @@ namespace QUARATOR.Core.Event
 			add
 			{
 				OnEventHandler initial;
-				OnEventHandler value2;
+				OnEventHandler previous;
 				do
 				{
 					initial = this.m_AuditRuleAdded;
-					OnEventHandler value3 = (OnEventHandler) Delegate.Combine(initial, value);
-					value2 = System.Threading.Interlocked.CompareExchange<OnEventHandler>(ref this.m_AuditRuleAdded, value3, initial);
-				} while(value2 != initial);
+					OnEventHandler updated = (OnEventHandler) Delegate.Combine(initial, value);
+					previous = System.Threading.Interlocked.CompareExchange<OnEventHandler>(ref this.m_AuditRuleAdded, updated, initial);
+				} while(previous != initial);
 			}
 			remove
 			{
 				OnEventHandler initial;
-				OnEventHandler value2;
+				OnEventHandler previous;
 				do
 				{
 					initial = this.m_AuditRuleAdded;
-					OnEventHandler value3 = (OnEventHandler) Delegate.Remove(initial, value);
-					value2 = System.Threading.Interlocked.CompareExchange<OnEventHandler>(ref this.m_AuditRuleAdded, value3, initial);
-				} while(value2 != initial);
+					OnEventHandler updated = (OnEventHandler) Delegate.Remove(initial, value);
+					previous = System.Threading.Interlocked.CompareExchange<OnEventHandler>(ref this.m_AuditRuleAdded, updated, initial);
+				} while(previous != initial);
 			}
 		}
 		
@@ -652,24 +652,24 @@ namespace QUARATOR.Core.Event
 			add
 			{
 				OnEventHandler initial;
-				OnEventHandler value2;
+				OnEventHandler previous;
 				do
 				{
 					initial = this.m_AuditRuleDeleted;
-					OnEventHandler value3 = (OnEventHandler) Delegate.Combine(initial, value);
-					value2 = System.Threading.Interlocked.CompareExchange<OnEventHandler>(ref this.m_AuditRuleDeleted, value3, initial);
-				} while(value2 != initial);
+					OnEventHandler updated = (OnEventHandler) Delegate.Combine(initial, value);
+					previous = System.Threading.Interlocked.CompareExchange<OnEventHandler>(ref this.m_AuditRuleDeleted, updated, initial);
+				} while(previous != initial);
 			}
 			remove
 			{
 				OnEventHandler initial;
-				OnEventHandler value2;
+				OnEventHandler previous;
 				do
 				{
 					initial = this.m_AuditRuleDeleted;
-					OnEventHandler value3 = (OnEventHandler) Delegate.Remove(initial, value);
-					value2 = System.Threading.Interlocked.CompareExchange<OnEventHandler>(ref this.m_AuditRuleDeleted, value3, initial);
-				} while(value2 != initial);
+					OnEventHandler updated = (OnEventHandler) Delegate.Remove(initial, value);
+					previous = System.Threading.Interlocked.CompareExchange<OnEventHandler>(ref this.m_AuditRuleDeleted, updated, initial);
+				} while(previous != initial);
 			}
 		}
 		
@@ -678,24 +678,24 @@ namespace QUARATOR.Core.Event
 			add
 			{
 				OnEventHandler initial;
-				OnEventHandler value2;
+				OnEventHandler previous;
 				do
 				{
 					initial = this.m_AuditRuleModified;
-					OnEventHandler value3 = (OnEventHandler) Delegate.Combine(initial, value);
-					value2 = System.Threading.Interlocked.CompareExchange<OnEventHandler>(ref this.m_AuditRuleModified, value3, initial);
-				} while(value2 != initial);
+					OnEventHandler updated = (OnEventHandler) Delegate.Combine(initial, value);
+					previous = System.Threading.Interlocked.CompareExchange<OnEventHandler>(ref this.m_AuditRuleModified, updated, initial);
+				} while(previous != initial);
 			}
 			remove
 			{
 				OnEventHandler initial;
-				OnEventHandler value2;
+				OnEventHandler previous;
 				do
 				{
 					initial = this.m_AuditRuleModified;
-					OnEventHandler value3 = (OnEventHandler) Delegate.Remove(initial, value);
-					value2 = System.Threading.Interlocked.CompareExchange<OnEventHandler>(ref this.m_AuditRuleModified, value3, initial);
-				} while(value2 != initial);
+					OnEventHandler updated = (OnEventHandler) Delegate.Remove(initial, value);
+					previous = System.Threading.Interlocked.CompareExchange<OnEventHandler>(ref this.m_AuditRuleModified, updated, initial);
+				} while(previous != initial);
 			}
 		}
 		#endregion
@@ -1216,11 +1216,11 @@ namespace QUARATOR.Core.Event
 				// Each general handler is called separately, so one that throws is logged and the
 				// rest still run. Typed handlers below have no such guard: their exceptions reach
 				// the caller of SetEvent.
-				foreach (OnEventHandler event1 in onEvents.GetInvocationList())
+				foreach (OnEventHandler handler in onEvents.GetInvocationList())
 				{
 					try
 					{
-						event1(e);
+						handler(e);
 					}
 					catch(Exception exc)
 					{

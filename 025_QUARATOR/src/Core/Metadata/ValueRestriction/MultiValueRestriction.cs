@@ -164,10 +164,10 @@ namespace QUARATOR.Core.Metadata.ValueRestriction
                             }
 
                             // Такая же проверка с учетом MCOD
-                            NamedValue v1 = new AttributeNamedValue(Attribute, val.Value, String.Empty);
+                            NamedValue candidate = new AttributeNamedValue(Attribute, val.Value, String.Empty);
                             // Non-string values are wrapped the same way as the tested value so
                             // both sides are converted by the attribute before Equals.
-                            if (TestedValue.Value.Equals(v1.Value))
+                            if (TestedValue.Value.Equals(candidate.Value))
                             {
                                 Found = true;
                                 break;

@@ -45,11 +45,11 @@ namespace System.Collections.Generic
         /// Получает первый элемент, равный <paramref name="findItem"/>
         /// </summary>
         /// <typeparam name="T">Тип элемента коллекции</typeparam>
-        /// <param name="arr1">коллекция</param>
+        /// <param name="collection">коллекция</param>
         /// <param name="findItem">искомое значение</param>
-        public static T Find<T>(this IEnumerable<T> arr1, T findItem) where T : class
+        public static T Find<T>(this IEnumerable<T> collection, T findItem) where T : class
         {
-            foreach (var item in arr1)
+            foreach (var item in collection)
             {
                 // Throws if the collection contains a null item; returns null when nothing
                 // matches.
@@ -60,23 +60,23 @@ namespace System.Collections.Generic
         }
 
         /// <summary>
-        /// ищет все элементы множества <paramref name="arr1"/>, имеющие свойство <paramref name="findItemPropName"/> со значением <paramref name="val"/>
+        /// ищет все элементы множества <paramref name="collection"/>, имеющие свойство <paramref name="findItemPropName"/> со значением <paramref name="val"/>
         /// </summary>
-        /// <param name="arr1">множество перебираемых объектов</param>
+        /// <param name="collection">множество перебираемых объектов</param>
         /// <param name="findItemPropName">имя свойства объекта из множества</param>
         /// <param name="val">искомое значение свойства</param>
-        public static List<object> Find(this IEnumerable arr1, string findItemPropName, object val)
+        public static List<object> Find(this IEnumerable collection, string findItemPropName, object val)
         {
             List<object> result = new List<object>();
-            if (arr1 != null)
+            if (collection != null)
             {
-                foreach (object item in arr1)
+                foreach (object item in collection)
                 {
-                    object val1 = ObjectHelper.GetObjectSubItem(item, findItemPropName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+                    object itemValue = ObjectHelper.GetObjectSubItem(item, findItemPropName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
                     // Values compare by their ToString text, so 1 and "1" match; two nulls also
                     // match.
-                    if ((val1 != null && val != null && val1.ToString() == val.ToString()) ||
-                        (val1 == null && val == null))
+                    if ((itemValue != null && val != null && itemValue.ToString() == val.ToString()) ||
+                        (itemValue == null && val == null))
                         result.Add(item);
                 }
             }
@@ -84,40 +84,40 @@ namespace System.Collections.Generic
         }
 
         /// <summary>
-        /// проверяет есть ли в множестве <paramref name="arr1"/> объект, имеющий свойство <paramref name="findItemPropName"/> со значением <paramref name="val"/>.
+        /// проверяет есть ли в множестве <paramref name="collection"/> объект, имеющий свойство <paramref name="findItemPropName"/> со значением <paramref name="val"/>.
         /// </summary>
-        /// <param name="arr1">множество перебираемых объектов</param>
+        /// <param name="collection">множество перебираемых объектов</param>
         /// <param name="findItemPropName">имя свойства объекта из множества</param>
         /// <param name="val">искомое значение свойства</param>
-        public static bool Exists(this IEnumerable arr1, string findItemPropName, object val)
+        public static bool Exists(this IEnumerable collection, string findItemPropName, object val)
         {
             // Unlike Find, a null collection throws here.
-            foreach (object item in arr1)
+            foreach (object item in collection)
             {
-                object val1 = ObjectHelper.GetObjectSubItem(item, findItemPropName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-                if ((val1 != null && val != null && val1.ToString() == val.ToString()) ||
-                    (val1 == null && val == null))
+                object itemValue = ObjectHelper.GetObjectSubItem(item, findItemPropName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+                if ((itemValue != null && val != null && itemValue.ToString() == val.ToString()) ||
+                    (itemValue == null && val == null))
                     return true;
             }
             return false;
         }
 
 		/// <summary>
-		/// проверяет есть ли в множестве <paramref name="arr1"/> объект, у которого свойство <paramref name="findItemPropName"/> совпадает с тем же свойством объекта <paramref name="val"/>.
+		/// проверяет есть ли в множестве <paramref name="collection"/> объект, у которого свойство <paramref name="findItemPropName"/> совпадает с тем же свойством объекта <paramref name="val"/>.
 		/// </summary>
-		/// <param name="arr1">множество перебираемых объектов</param>
+		/// <param name="collection">множество перебираемых объектов</param>
 		/// <param name="findItemPropName">имя свойства объекта из множества</param>
 		/// <param name="val">объект с искомым значением свойства</param>
-		public static bool Exists2(this IEnumerable arr1, string findItemPropName, object val)
+		public static bool Exists2(this IEnumerable collection, string findItemPropName, object val)
 		{
 			// The value is read from val and compared against each item's property text; two
 			// nulls also match.
-			object val2 = ObjectHelper.GetObjectSubItem(val, findItemPropName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-			foreach (object item in arr1)
+			object soughtValue = ObjectHelper.GetObjectSubItem(val, findItemPropName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+			foreach (object item in collection)
 			{
-				object val1 = ObjectHelper.GetObjectSubItem(item, findItemPropName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-				if ((val2 != null && val1 != null && val2.ToString() == val1.ToString()) ||
-					(val2 == null && val1 == null))
+				object itemValue = ObjectHelper.GetObjectSubItem(item, findItemPropName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+				if ((soughtValue != null && itemValue != null && soughtValue.ToString() == itemValue.ToString()) ||
+					(soughtValue == null && itemValue == null))
 					return true;
 			}
 			return false;
@@ -317,13 +317,13 @@ namespace System.Collections.Generic
         /// <summary>
         /// Получает признак наличия элемента в множестве
         /// </summary>
-        /// <param name="arr1">коллекция</param>
+        /// <param name="collection">коллекция</param>
         /// <param name="findItem">элемент</param>
-        public static bool Exist<T>(this IEnumerable<T> arr1, T findItem) where T : class
+        public static bool Exist<T>(this IEnumerable<T> collection, T findItem) where T : class
         {
             // Throws if the collection contains a null item.
-            object i = arr1.Find(findItem);
-            if (i == null) return false;
+            object found = collection.Find(findItem);
+            if (found == null) return false;
             return true;
         }
     }
