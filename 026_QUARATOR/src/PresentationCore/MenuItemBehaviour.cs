@@ -28,25 +28,25 @@ namespace QUARATOR.PresentationCore
 
         private static void OnIsBroughtIntoViewWhenSelectedChanged(DependencyObject depObj, DependencyPropertyChangedEventArgs e)
         {
-            MenuItem item = depObj as MenuItem;
-            TreeViewItem item1 = depObj as TreeViewItem;
+            MenuItem menuItem = depObj as MenuItem;
+            TreeViewItem treeViewItem = depObj as TreeViewItem;
             if (!(e.NewValue is bool))
                 return;
 
             // Anything that is not a MenuItem is treated as a TreeViewItem, so other element types
             // throw here.
-            if (item == null)
+            if (menuItem == null)
             {
                 if ((bool)e.NewValue)
-                    item1.Selected += item_Loaded;
+                    treeViewItem.Selected += item_Loaded;
                 else
-                    item1.Selected -= item_Loaded;
+                    treeViewItem.Selected -= item_Loaded;
             }
             else
              if ((bool)e.NewValue)
-                item.Loaded += item_Loaded;
+                menuItem.Loaded += item_Loaded;
             else
-                item.Loaded -= item_Loaded;
+                menuItem.Loaded -= item_Loaded;
         }
 
         static void item_Loaded(object sender, RoutedEventArgs e)
@@ -56,13 +56,13 @@ namespace QUARATOR.PresentationCore
             if (!object.ReferenceEquals(sender, e.OriginalSource))
                 return;
 
-            MenuItem item = e.OriginalSource as MenuItem;
-            TreeViewItem item1 = e.OriginalSource as TreeViewItem;
+            MenuItem menuItem = e.OriginalSource as MenuItem;
+            TreeViewItem treeViewItem = e.OriginalSource as TreeViewItem;
 
-            if (item != null)
-                item.BringIntoView();
+            if (menuItem != null)
+                menuItem.BringIntoView();
             else
-                item1.BringIntoView();
+                treeViewItem.BringIntoView();
         }
     }
 }

@@ -626,7 +626,7 @@ namespace QUARATOR.Reports
             MainReportDocument mainDoc = rpa.MainDoc;
 
             ExportOptions exportOpts = null;
-            string str2 = string.Empty;
+            string extension = string.Empty;
 
             if (mainDoc != null)
             {
@@ -634,10 +634,10 @@ namespace QUARATOR.Reports
                 dialog.RestoreDirectory = true;
 
                 int num;
-                string[] strArray = new string[13];
+                string[] formatNames = new string[13];
                 for (num = 0; num < 13; num++)
                 {
-                    strArray[num] = string.Empty;
+                    formatNames[num] = string.Empty;
                 }
                 int index = 0;
                 // filter out unlicensed export formats
@@ -647,7 +647,7 @@ namespace QUARATOR.Reports
                 if (mainDoc != null && mask != 0)
                 {
                     dialog.FileName = mainDoc.ReportInfo.ReportTitle;
-                    index = MadeDialog(dialog, strArray, index, mask);
+                    index = MadeDialog(dialog, formatNames, index, mask);
 
                     bool? nullable;
                     try
@@ -669,29 +669,29 @@ namespace QUARATOR.Reports
                     _storedIndex = dialog.FilterIndex;
                     exportOpts = new ExportOptions();
                     exportOpts.ExportFormatType = CrystalDecisions.Shared.ExportFormatType.CrystalReport;
-                    // FilterIndex is 1-based while strArray is 0-based; for example, picking the
-                    // third filter gives num3 = 2.
-                    int num3 = dialog.FilterIndex - 1;
-                    string str = string.Empty;
+                    // FilterIndex is 1-based while formatNames is 0-based; for example, picking the
+                    // third filter gives filterIndex = 2.
+                    int filterIndex = dialog.FilterIndex - 1;
+                    string formatName = string.Empty;
 
-                    // An index past the filled entries leaves str empty, which falls to the
+                    // An index past the filled entries leaves formatName empty, which falls to the
                     // default case and cancels the export.
-                    if (num3 < index)
+                    if (filterIndex < index)
                     {
-                        str = strArray[num3];
+                        formatName = formatNames[filterIndex];
                     }
 
-                    str2 = string.Empty;
-                    switch (str)
+                    extension = string.Empty;
+                    switch (formatName)
                     {
                         case "PDF":
                             exportOpts.ExportFormatType = CrystalDecisions.Shared.ExportFormatType.PortableDocFormat;
-                            str2 = ".pdf";
+                            extension = ".pdf";
                             break;
 
                         case "CSV":
                             exportOpts.ExportFormatType = CrystalDecisions.Shared.ExportFormatType.CharacterSeparatedValues;
-                            str2 = ".csv";
+                            extension = ".csv";
                             break;
 
                         case "Excel":
@@ -700,38 +700,38 @@ namespace QUARATOR.Reports
                             converts.ExcelUseConstantColumnWidth = false;
                             converts.ExcelAreaType = AreaSectionKind.WholeReport;
                             exportOpts.FormatOptions = converts;
-                            str2 = ".xls";
+                            extension = ".xls";
                             break;
 
                         case "ExcelRecord":
                             exportOpts.ExportFormatType = CrystalDecisions.Shared.ExportFormatType.ExcelRecord;
                             SetExcelOptions(exportOpts);
-                            str2 = ".xls";
+                            extension = ".xls";
                             break;
 
                         case "Word":
                             exportOpts.ExportFormatType = CrystalDecisions.Shared.ExportFormatType.WordForWindows;
-                            str2 = ".doc";
+                            extension = ".doc";
                             break;
 
                         case "RTF":
                             exportOpts.ExportFormatType = CrystalDecisions.Shared.ExportFormatType.RichText;
-                            str2 = ".rtf";
+                            extension = ".rtf";
                             break;
 
                         case "RPT":
                             exportOpts.ExportFormatType = CrystalDecisions.Shared.ExportFormatType.CrystalReport;
-                            str2 = ".rpt";
+                            extension = ".rpt";
                             break;
 
                         case "ERTF":
                             exportOpts.ExportFormatType = CrystalDecisions.Shared.ExportFormatType.EditableRTF;
-                            str2 = ".rtf";
+                            extension = ".rtf";
                             break;
 
                         case "XML":
                             exportOpts.ExportFormatType = CrystalDecisions.Shared.ExportFormatType.Xml;
-                            str2 = ".xml";
+                            extension = ".xml";
                             break;
 
                         case "TXT":
@@ -742,17 +742,17 @@ namespace QUARATOR.Reports
                             if (exp.Model.Cansel)
                                 return;
                             exportOpts.FormatOptions = exp.Model.TextFormatOptions;
-                            str2 = ".txt";
+                            extension = ".txt";
                             break;
                         case "RPTR":
                             exportOpts.ExportFormatType = CrystalDecisions.Shared.ExportFormatType.RPTR;
-                            str2 = ".rptr";
+                            extension = ".rptr";
                             break;
 
                         case "ExcelWorkbook":
                             exportOpts.ExportFormatType = CrystalDecisions.Shared.ExportFormatType.ExcelWorkbook;
                             SetExcelOptions(exportOpts);
-                            str2 = ".xlsx";
+                            extension = ".xlsx";
                             break;
 
                         default:
@@ -766,9 +766,9 @@ namespace QUARATOR.Reports
                     string fileName = dialog.FileName;
                     // Appends the format's extension when the typed name lacks it exactly; the
                     // comparison is case-sensitive, so "a.PDF" becomes "a.PDF.pdf".
-                    if (System.IO.Path.GetExtension(fileName) != str2)
+                    if (System.IO.Path.GetExtension(fileName) != extension)
                     {
-                        fileName = fileName + str2;
+                        fileName = fileName + extension;
                     }
 
                     // The previous override cursor is kept so the finally block restores it even
@@ -816,95 +816,95 @@ namespace QUARATOR.Reports
             exportOpts.FormatOptions = converts;
         }
 
-        private static int MadeDialog(Microsoft.Win32.SaveFileDialog dialog, string[] strArray, int index, int num3)
+        private static int MadeDialog(Microsoft.Win32.SaveFileDialog dialog, string[] formatNames, int index, int mask)
         {
             dialog.Title = "Экспорт отчета";
-            string str2 = "|";
-            string str4 = string.Empty;
+            string separator = "|";
+            string filter = string.Empty;
             // Text is always offered, whatever bits the mask holds; every other entry needs its
-            // own bit in num3.
+            // own bit in the mask.
             if (index < 13)
             {
-                str4 = str4 + "Текст (*.txt)|*.txt" + str2;
-                strArray[index] = "TXT";
+                filter = filter + "Текст (*.txt)|*.txt" + separator;
+                formatNames[index] = "TXT";
                 index++;
             }
-            if ((index < 13) && ((num3 & 0x10) != 0))
+            if ((index < 13) && ((mask & 0x10) != 0))
             {
-                str4 = str4 + "Crystal Reports (*.rpt)|*.rpt" + str2;
-                strArray[index] = "RPT";
+                filter = filter + "Crystal Reports (*.rpt)|*.rpt" + separator;
+                formatNames[index] = "RPT";
                 index++;
             }
-            if ((index < 13) && ((num3 & 0x100) != 0))
+            if ((index < 13) && ((mask & 0x100) != 0))
             {
-                str4 = str4 + "Crystal Reports Read-Only (*.rptr)|*.rptr" + str2;
-                strArray[index] = "RPTR";
+                filter = filter + "Crystal Reports Read-Only (*.rptr)|*.rptr" + separator;
+                formatNames[index] = "RPTR";
                 index++;
             }
-            if ((index < 13) && ((num3 & 1) != 0))
+            if ((index < 13) && ((mask & 1) != 0))
             {
-                str4 = str4 + "PDF (*.pdf)|*.pdf" + str2;
-                strArray[index] = "PDF";
+                filter = filter + "PDF (*.pdf)|*.pdf" + separator;
+                formatNames[index] = "PDF";
                 index++;
             }
-            if ((index < 13) && ((num3 & 0x400) != 0))
+            if ((index < 13) && ((mask & 0x400) != 0))
             {
-                str4 = str4 + "Character Separated Values (CSV) (*.csv)|*.csv" + str2;
-                strArray[index] = "CSV";
+                filter = filter + "Character Separated Values (CSV) (*.csv)|*.csv" + separator;
+                formatNames[index] = "CSV";
                 index++;
             }
-            if ((index < 13) && ((num3 & 2) != 0))
+            if ((index < 13) && ((mask & 2) != 0))
             {
-                str4 = str4 + "Microsoft Excel (97-2003) (*.xls)|*.xls" + str2;
-                strArray[index] = "Excel";
+                filter = filter + "Microsoft Excel (97-2003) (*.xls)|*.xls" + separator;
+                formatNames[index] = "Excel";
                 index++;
             }
-            if ((index < 13) && ((num3 & 0x20) != 0))
+            if ((index < 13) && ((mask & 0x20) != 0))
             {
-                str4 = str4 + "Microsoft Excel (97-2003) - только данные (*.xls)|*.xls" + str2;
-                strArray[index] = "ExcelRecord";
+                filter = filter + "Microsoft Excel (97-2003) - только данные (*.xls)|*.xls" + separator;
+                formatNames[index] = "ExcelRecord";
                 index++;
             }
-            if ((index < 13) && ((num3 & 0x200) != 0))
+            if ((index < 13) && ((mask & 0x200) != 0))
             {
-                str4 = str4 + "Книга Microsoft Excel - только данные (*.xlsx)|*.xlsx" + str2;
-                strArray[index] = "ExcelWorkbook";
+                filter = filter + "Книга Microsoft Excel - только данные (*.xlsx)|*.xlsx" + separator;
+                formatNames[index] = "ExcelWorkbook";
                 index++;
             }
-            if ((index < 13) && ((num3 & 4) != 0))
+            if ((index < 13) && ((mask & 4) != 0))
             {
-                str4 = str4 + "Microsoft Word (97-2003) (*.doc)|*.doc" + str2;
-                strArray[index] = "Word";
+                filter = filter + "Microsoft Word (97-2003) (*.doc)|*.doc" + separator;
+                formatNames[index] = "Word";
                 index++;
             }
-            if ((index < 13) && ((num3 & 0x40) != 0))
+            if ((index < 13) && ((mask & 0x40) != 0))
             {
-                str4 = str4 + "Microsoft Word (97-2003) - с редактированием (*.rtf)|*.rtf" + str2;
-                strArray[index] = "ERTF";
+                filter = filter + "Microsoft Word (97-2003) - с редактированием (*.rtf)|*.rtf" + separator;
+                formatNames[index] = "ERTF";
                 index++;
             }
-            if ((index < 13) && ((num3 & 8) != 0))
+            if ((index < 13) && ((mask & 8) != 0))
             {
-                str4 = str4 + "Текст в формате RTF (*.rtf)|*.rtf" + str2;
-                strArray[index] = "RTF";
+                filter = filter + "Текст в формате RTF (*.rtf)|*.rtf" + separator;
+                formatNames[index] = "RTF";
                 index++;
             }
-            if ((index < 13) && ((num3 & 0x80) != 0))
+            if ((index < 13) && ((mask & 0x80) != 0))
             {
-                str4 = str4 + "XML (*.xml)|*.xml";
-                strArray[index] = "XML";
+                filter = filter + "XML (*.xml)|*.xml";
+                formatNames[index] = "XML";
                 index++;
             }
 
             // The last entry normally has no trailing separator; this trim covers the case where
             // the last added entry did end with one, since a trailing "|" would give the dialog an
             // empty filter pair.
-            if (str4.EndsWith(str2))
+            if (filter.EndsWith(separator))
             {
-                str4 = str4.Substring(0, str4.Length - str2.Length);
+                filter = filter.Substring(0, filter.Length - separator.Length);
             }
 
-            dialog.Filter = str4;
+            dialog.Filter = filter;
             // Reuses the filter position the user picked last time, across all instances, because
             // _storedIndex is static. The position is by index only, so a report with a different
             // mask may preselect a different format.
@@ -913,7 +913,7 @@ namespace QUARATOR.Reports
                 dialog.FilterIndex = RCrystalReportViewer._storedIndex;
             }
             // Returns how many entries were added; the caller uses it to bound lookups into
-            // strArray.
+            // formatNames.
             return index;
         }
 

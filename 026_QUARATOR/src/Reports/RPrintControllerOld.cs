@@ -183,9 +183,9 @@ namespace QUARATOR.Reports
                             // can throw as well, hence its own try.
                             REnvironment.Current.Protocol.PutDebugMessage("IsXpsDevice=" + m_printDlg.PrintQueue.IsXpsDevice);
                         }
-                        catch (Exception ex1)
+                        catch (Exception xpsDeviceException)
                         {
-                            REnvironment.Current.Protocol.PutDebugMessage("IsXpsDevice=Fall" + Environment.NewLine + ex1);
+                            REnvironment.Current.Protocol.PutDebugMessage("IsXpsDevice=Fall" + Environment.NewLine + xpsDeviceException);
                         }
                     }
 

@@ -352,8 +352,8 @@ namespace QUARATOR.CoreActivities.Protocol
             Debug.Listeners.Add(_testTraceListener);
 
             // Runs on the application dispatcher at background priority, once per 1000 ms.
-            DispatcherTimer dt2 = new DispatcherTimer(new TimeSpan(0, 0, 0, 0, 1000), DispatcherPriority.Background, dt_Tick, System.Windows.Application.Current.Dispatcher);
-            dt2.Start();
+            DispatcherTimer timer = new DispatcherTimer(new TimeSpan(0, 0, 0, 0, 1000), DispatcherPriority.Background, dt_Tick, System.Windows.Application.Current.Dispatcher);
+            timer.Start();
             _testTraceListener.PropertyChanged += _testTraceListenerPropertyChanged;
         }
 

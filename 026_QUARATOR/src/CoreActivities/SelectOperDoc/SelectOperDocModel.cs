@@ -313,9 +313,9 @@ namespace QUARATOR.CoreActivities.SelectOperDoc
                             bool bIntoSelection = true;
                             // The selection is scanned once for each report row, so the cost grows
                             // with report rows times selected rows.
-                            foreach (object item2 in this.SelectedRows)
+                            foreach (object selectedRow in this.SelectedRows)
                             {
-                                if (item.Equals(item2))
+                                if (item.Equals(selectedRow))
                                 {
                                     bIntoSelection = false;
                                     break;

@@ -774,10 +774,10 @@ namespace QUARATOR.PresentationCore.RViewModelResources
                             {
                                 RTypicalMenuItem item = new RTypicalMenuItem();
                                 item.New = true;
-                                RActionedTransitionMenuItem item1 = new RActionedTransitionMenuItem(item);
-                                item1.Transition = trs;
-                                item1.ItemCommand = ActionCommand;
-                                m_menuActioned.Add(item1);
+                                RActionedTransitionMenuItem transitionItem = new RActionedTransitionMenuItem(item);
+                                transitionItem.Transition = trs;
+                                transitionItem.ItemCommand = ActionCommand;
+                                m_menuActioned.Add(transitionItem);
                             }
                         }
                     }

@@ -66,9 +66,9 @@ namespace QUARATOR.PresentationCore.RViewModelResources
                 // IViewModelMenuItem type throws here.
                 foreach (RBaseVisualViewModelTreeItem item in menuItems)
                 {
-                    RBaseVisualViewModelTreeItemWithObject obj1 = item as RBaseVisualViewModelTreeItemWithObject;
-                    // A plain item makes obj1 null, so only its children are searched.
-                    if (obj1 != null && obj1.ID == id)
+                    RBaseVisualViewModelTreeItemWithObject itemWithObject = item as RBaseVisualViewModelTreeItemWithObject;
+                    // A plain item makes itemWithObject null, so only its children are searched.
+                    if (itemWithObject != null && itemWithObject.ID == id)
                     {
                         ret = item;
                         break;
@@ -93,10 +93,10 @@ namespace QUARATOR.PresentationCore.RViewModelResources
         protected RBaseVisualViewModelTreeItem findSelectedInChildren(RBaseVisualViewModelTreeItem menuItemsParent, decimal id)
         {
             RBaseVisualViewModelTreeItem ret = null;
-            RBaseVisualViewModelTreeItemWithObject obj2 = menuItemsParent as RBaseVisualViewModelTreeItemWithObject;
-            // As in findSelected, obj2 is null for an item without an object, and then only its
+            RBaseVisualViewModelTreeItemWithObject parentWithObject = menuItemsParent as RBaseVisualViewModelTreeItemWithObject;
+            // As in findSelected, parentWithObject is null for an item without an object, and then only its
             // children are searched.
-            if (obj2 != null && obj2.ID == id)
+            if (parentWithObject != null && parentWithObject.ID == id)
             {
                 ret = menuItemsParent; 
             }

@@ -31,11 +31,11 @@ namespace QUARATOR.CoreActivities.DataExport.Crystall
 
             if (File.Exists(path))
             {
-                var s = File.ReadAllText(path);
-                var s2 = XamlReader.Parse(s) as ContentControl;
-                if (s2 != null)
+                var xaml = File.ReadAllText(path);
+                var savedView = XamlReader.Parse(xaml) as ContentControl;
+                if (savedView != null)
                 {
-                    this.Content = s2.Content;
+                    this.Content = savedView.Content;
                 }
             }
 #endif
