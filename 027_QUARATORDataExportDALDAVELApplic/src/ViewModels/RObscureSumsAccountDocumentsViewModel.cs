@@ -427,8 +427,8 @@ namespace QUARATOR.DataExport.DALDAVEL.Applications.ViewModels
             catch (Exception ex)
             {
                 provider.Rollback();
-                QUARATOR.Common.RGeneralException ex1 = new QUARATOR.Common.RGeneralException(String.Empty, ex);
-                ShowErrors(ex1.ErrorCollection);
+                QUARATOR.Common.RGeneralException wrapped = new QUARATOR.Common.RGeneralException(String.Empty, ex);
+                ShowErrors(wrapped.ErrorCollection);
             }
             // The ID is returned even after a rollback, so callers cannot tell that the save
             // failed.
@@ -452,8 +452,8 @@ namespace QUARATOR.DataExport.DALDAVEL.Applications.ViewModels
             catch (Exception ex)
             {
                 provider.Rollback();
-                QUARATOR.Common.RGeneralException ex1 = new QUARATOR.Common.RGeneralException(String.Empty, ex);
-                ShowErrors(ex1.ErrorCollection);
+                QUARATOR.Common.RGeneralException wrapped = new QUARATOR.Common.RGeneralException(String.Empty, ex);
+                ShowErrors(wrapped.ErrorCollection);
             }
         }
 
