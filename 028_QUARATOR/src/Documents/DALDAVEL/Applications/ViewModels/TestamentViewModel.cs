@@ -582,12 +582,12 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.ViewModels
 
 										base.OnOkCommand();
 									}
-									catch (RGeneralException ex2)
+									catch (RGeneralException retryException)
 									{
 										// A second failure carrying only warnings is not treated
 										// as failure: an open transaction is committed and the
 										// dialog closes.
-										if (ex2.ErrorCollection.GetOnlyErrorsCollection.Count > 0)
+										if (retryException.ErrorCollection.GetOnlyErrorsCollection.Count > 0)
 										{
 											if (provider.IsTransactionActive)
 											{
@@ -596,7 +596,7 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.ViewModels
 												RaisePropertyChanged(() => this.Testament);
 											}
 
-											base.ShowErrors(ex2.ErrorCollection);
+											base.ShowErrors(retryException.ErrorCollection);
 										}
 										else
 										{

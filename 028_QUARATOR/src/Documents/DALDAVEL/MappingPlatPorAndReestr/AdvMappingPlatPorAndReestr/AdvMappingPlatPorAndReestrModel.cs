@@ -219,7 +219,7 @@ namespace QUARATOR.Documents.DALDAVEL.MappingPlatPorAndReestr.AdvMappingPlatPorA
                 bool IsUniqDate = false;
                 string nom = string.Empty;
                 bool IsUniqNom = false;
-                object o, o1;
+                object sum, reestrId;
                 string s_val;
 
                 string ss_date;
@@ -229,15 +229,15 @@ namespace QUARATOR.Documents.DALDAVEL.MappingPlatPorAndReestr.AdvMappingPlatPorA
                 foreach (CYDALIXDataRowWrapper item in SelectedNotMappedReestrs)
                 {
 
-                    o = item["N12SUM"];
-                    if (o != DBNull.Value && o != null)
+                    sum = item["N12SUM"];
+                    if (sum != DBNull.Value && sum != null)
                     {
-                        o1 = item["N12REID"];
+                        reestrId = item["N12REID"];
                         if (sb.Length > 0)
                         {
                             sb.Append(',');
                         }
-                        sb.Append(o1);
+                        sb.Append(reestrId);
                         _summNotMappedReestr += Convert.ToDecimal(item["N12SUM"]);
                         s_val = item["VALUTA"] == DBNull.Value ? null : item["VALUTA"].ToString();
                         // A currency differing from the first one seen stops the loop with a
@@ -1085,14 +1085,14 @@ namespace QUARATOR.Documents.DALDAVEL.MappingPlatPorAndReestr.AdvMappingPlatPorA
                     {
                         if (state.HasValue)
                         {
-                            object o1 = item["N52STAT"];
+                            object rowState = item["N52STAT"];
 
-                            if (o1 != DBNull.Value && String.Format("{0:N0}", o1) == state.ToString())
+                            if (rowState != DBNull.Value && String.Format("{0:N0}", rowState) == state.ToString())
                                 return false;
                         }
-                        object o2 = item.Row["N42DOID"];
+                        object documentId = item.Row["N42DOID"];
 
-                        if (o2 != DBNull.Value && o2 != null && !string.IsNullOrEmpty(o2.ToString())) return true;
+                        if (documentId != DBNull.Value && documentId != null && !string.IsNullOrEmpty(documentId.ToString())) return true;
                     }
                     catch (Exception)
                     {
@@ -1904,17 +1904,17 @@ namespace QUARATOR.Documents.DALDAVEL.MappingPlatPorAndReestr.AdvMappingPlatPorA
                     {
                         if(clip.NeedToSave)
                         {
-                            QUARATOR.Core.CutObject b = new QUARATOR.Core.CutObject { ID = clip.ID, TypeID = clip.TypeID, TagObject = clip };
-                            cl.Add(b);
+                            QUARATOR.Core.CutObject clipObject = new QUARATOR.Core.CutObject { ID = clip.ID, TypeID = clip.TypeID, TagObject = clip };
+                            cl.Add(clipObject);
                             foreach (var p in clip.ReestrCollection)
                             {
-                                QUARATOR.Core.CutObject b1 = new QUARATOR.Core.CutObject { ID = p.ID, TypeID = p.TypeID };
-                                cl.Add(b1);
+                                QUARATOR.Core.CutObject linkedObject = new QUARATOR.Core.CutObject { ID = p.ID, TypeID = p.TypeID };
+                                cl.Add(linkedObject);
                             }
                             foreach (var p in clip.PlatPorCollection)
                             {
-                                QUARATOR.Core.CutObject b1 = new QUARATOR.Core.CutObject { ID = p.ID, TypeID = p.TypeID };
-                                cl.Add(b1);
+                                QUARATOR.Core.CutObject linkedObject = new QUARATOR.Core.CutObject { ID = p.ID, TypeID = p.TypeID };
+                                cl.Add(linkedObject);
                             }
                         }
                         
@@ -2249,12 +2249,12 @@ namespace QUARATOR.Documents.DALDAVEL.MappingPlatPorAndReestr.AdvMappingPlatPorA
                             REnvironment.Current.Protocol.PutDebugMessage("Начитали папку отчетом ");
 
                             CYDALIXDataRowWrapper repData = null;
-                            decimal val1 = Convert.ToDecimal(RedyCydalixCollection[0].Value);
+                            decimal readyValue = Convert.ToDecimal(RedyCydalixCollection[0].Value);
                             bool IsPresent = false;
                             foreach (var row in ClipReportContext2.SqlCollection)
                             {
-                                decimal val2 = Convert.ToDecimal(row.Value);
-                                if (val1 == val2)
+                                decimal rowValue = Convert.ToDecimal(row.Value);
+                                if (readyValue == rowValue)
                                 {
                                     repData = row;
                                     IsPresent = true;
