@@ -13,7 +13,7 @@ namespace QUARATOR.TypeManager
         {
             // Zero is the fallback for null, blank or unparseable input; TryParse also leaves zero
             // on failure.
-            AttributeSystemName result = (AttributeSystemName)0;
+            AttributeSystemName result = AttributeSystemName.None;
             if (!string.IsNullOrWhiteSpace(sysName))
             {
                 if (sysName.StartsWith("3", StringComparison.InvariantCultureIgnoreCase))

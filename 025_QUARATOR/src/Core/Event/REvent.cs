@@ -386,7 +386,7 @@ namespace QUARATOR.Core.Event
             {
                 RObjectStandardTypes type = (RObjectStandardTypes)this.ObjectTypeID;
                 if (!Enum.IsDefined(typeof(RObjectStandardTypes), type))
-                    type = (RObjectStandardTypes)0;
+                    type = RObjectStandardTypes.Unknown;
                 return type;
             }
         }
