@@ -209,8 +209,8 @@ namespace QUARATOR.ViewModel.Documents
     {
       // Type 99 is the legal client type and 612 the natural one. Later checks against TypeID 99
       // rely on this pairing.
-      m_LegalClientType = REnvironment.Current.SystemPreferences.MetadataManager.GetBusinessMetadataType((RObjectStandardTypes)99);
-      m_NaturalClientType = REnvironment.Current.SystemPreferences.MetadataManager.GetBusinessMetadataType((RObjectStandardTypes)612);
+      m_LegalClientType = REnvironment.Current.SystemPreferences.MetadataManager.GetBusinessMetadataType(RObjectStandardTypes.LegalClient);
+      m_NaturalClientType = REnvironment.Current.SystemPreferences.MetadataManager.GetBusinessMetadataType(RObjectStandardTypes.NaturalClient);
       // Natural is the default. It covers a missing applicant too; only a loaded applicant of type
       // 99 switches to legal.
       ApplicantType = m_NaturalClientType;
@@ -631,7 +631,7 @@ namespace QUARATOR.ViewModel.Documents
           if (bailiff != null)
           {
             IAttributeValue wp = null;
-            if (bailiff.TryGetValue((AttributeSystemName)20, out wp) && wp.Value != null)
+            if (bailiff.TryGetValue(AttributeSystemName.WORK_POST, out wp) && wp.Value != null)
               strWP = Convert.ToString(wp.Value);
           }
         }
@@ -654,7 +654,7 @@ namespace QUARATOR.ViewModel.Documents
           if (bailiff != null)
           {
             IAttributeValue depart = null;
-            if (bailiff.TryGetValue((AttributeSystemName)19, out depart) && depart.Value != null)
+            if (bailiff.TryGetValue(AttributeSystemName.WORK_PLACE, out depart) && depart.Value != null)
               strDepart = Convert.ToString(depart.Value);
           }
         }
@@ -770,7 +770,7 @@ namespace QUARATOR.ViewModel.Documents
         // legal.
         return new List<IType>
                       {
-                        REnvironment.Current.SystemPreferences.MetadataManager.GetBusinessMetadataType((RObjectStandardTypes)612),
+                        REnvironment.Current.SystemPreferences.MetadataManager.GetBusinessMetadataType(RObjectStandardTypes.NaturalClient),
                         m_LegalClientType
                       };
       }
