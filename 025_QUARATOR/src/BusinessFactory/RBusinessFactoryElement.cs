@@ -60,8 +60,7 @@ namespace QUARATOR.BusinessFactory {
 
         public IObject ActiveObject {
             get {
-                IObject result = this.GetActiveObject();
-                return result;
+                return this.GetActiveObject();
             }
         }
 

@@ -66,8 +66,7 @@ namespace QUARATOR.BusinessFactory {
         }
 
         public QUARATOR.Business.Core.IObject GetObject(decimal objectID, RObjectStandardTypes typeID) {
-            QUARATOR.Business.Core.IObject result = GetObject(objectID, Convert.ToInt64(typeID));
-            return result;
+            return GetObject(objectID, Convert.ToInt64(typeID));
         }
 
         public QUARATOR.Business.Core.IObject GetObject(decimal objectID, decimal typeID) {
@@ -164,8 +163,7 @@ namespace QUARATOR.BusinessFactory {
         }
 
         public T GetObject<T>(decimal objectID) where T : QUARATOR.Business.Core.IObject {
-            T result = (T)(object)GetObject(objectID, typeof(T));
-            return result;
+            return (T)(object)GetObject(objectID, typeof(T));
         }
 
 
@@ -244,8 +242,7 @@ namespace QUARATOR.BusinessFactory {
         }
 
         public QUARATOR.Business.Core.IObject CreateObject(RObjectStandardTypes typeID) {
-            QUARATOR.Business.Core.IObject obj = CreateObject((long)typeID);
-            return obj;
+            return CreateObject((long)typeID);
         }
 
         public QUARATOR.Business.Core.IObject CreateObject(long typeID) {
@@ -265,8 +262,7 @@ namespace QUARATOR.BusinessFactory {
         }
 
         public QUARATOR.Business.Core.IObject CreateObject(decimal id, RObjectStandardTypes typeID) {
-            QUARATOR.Business.Core.IObject obj = CreateObject(id, (long)typeID);
-            return obj;
+            return CreateObject(id, (long)typeID);
         }
 
         public QUARATOR.Business.Core.IObject CreateObject(decimal id, long typeID) {

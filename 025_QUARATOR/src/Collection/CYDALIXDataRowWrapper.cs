@@ -151,8 +151,7 @@ namespace QUARATOR.Collection
         {
             get
             {
-                var col = Row[index];
-                return col;
+                return Row[index];
             }
             set
             {
@@ -299,8 +298,7 @@ namespace QUARATOR.Collection
 
 		PropertyDescriptorCollection ICustomTypeDescriptor.GetProperties()
 		{
-			PropertyDescriptorCollection rtn= ((ICustomTypeDescriptor) this).GetProperties(null);
-			return rtn;
+			return ((ICustomTypeDescriptor) this).GetProperties(null);
 		}
 
 		PropertyDescriptorCollection ICustomTypeDescriptor.GetProperties(Attribute[] attributes)

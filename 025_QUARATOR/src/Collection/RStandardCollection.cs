@@ -989,8 +989,7 @@ namespace QUARATOR.Collection
 
         public static IUserCollection GetAccessTagCollection(RAccessTagType accessTagType, bool checkRights = true)
         {
-            IUserCollection collection = GetUserCollection((RUserCollectionTypes)accessTagType, false, string.Empty, checkRights);
-            return collection;
+            return GetUserCollection((RUserCollectionTypes)accessTagType, false, string.Empty, checkRights);
         }
 
         #region  GetUserCollection(public)

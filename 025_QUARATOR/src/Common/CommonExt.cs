@@ -486,8 +486,7 @@ namespace QUARATOR.Common
 
                 }
             }
-            var retKey = new System.Windows.Input.KeyGesture(key, modkey); 
-            return retKey;
+            return new System.Windows.Input.KeyGesture(key, modkey);
           
         }
 

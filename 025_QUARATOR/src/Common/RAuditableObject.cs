@@ -50,9 +50,7 @@ namespace QUARATOR.Common
                     builder.Append(typeID + ":" + id + "^");
                 }
             }
-            string res = builder.ToString();
-
-            return res;
+            return builder.ToString();
         }
 
         /// <summary>

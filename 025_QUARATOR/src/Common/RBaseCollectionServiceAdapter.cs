@@ -41,16 +41,14 @@ namespace QUARATOR.Common
     /// </summary>
     public virtual DataTable ReadCollection(IRSaveProvider provider)
     {
-			var result = provider.GetCollection(this.ServiceName, ConvertToSP(this.Parameters));
-      return result;
+      return provider.GetCollection(this.ServiceName, ConvertToSP(this.Parameters));
     }
 
     public virtual IRDataReader GetDataReader(IRSaveProvider provider)
     {
 			// Unlike the other readers, the parameters are passed to the provider as they are,
 			// without conversion.
-			var result = provider.GetDataReader(this.ServiceName, this.Parameters);
-      return result;
+      return provider.GetDataReader(this.ServiceName, this.Parameters);
     }
 
 		public virtual IRDataReader ExecuteReader(IRSaveProvider provider)

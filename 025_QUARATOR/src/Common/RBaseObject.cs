@@ -651,8 +651,7 @@ namespace QUARATOR.Common
 
 		internal decimal GetTypeID(PropertyInfo prop, String path)
 		{
-			decimal temp = new decimal(0);
-			return temp;
+			return new decimal(0);
 		}
 
 		#region Save & Delete
@@ -1593,8 +1592,7 @@ namespace QUARATOR.Common
 
 		protected virtual ICompareResult VirtCompare(IComparableObject otherObj, IList<string> ignoreNames)
 		{
-			ICompareResult rez = CompareObjectExt.Compare(this, otherObj, ignoreNames, this._forVisualizationComparation);
-			return rez;
+			return CompareObjectExt.Compare(this, otherObj, ignoreNames, this._forVisualizationComparation);
 		}
 		#endregion
 

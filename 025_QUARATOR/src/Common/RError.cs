@@ -149,8 +149,7 @@ namespace QUARATOR.Common
         private string GetText()
         {
             ITypicalErrorManager Manager = REnvironment.Current.SystemPreferences.TypicalErrorManager;
-            string Result = Manager.GetText(Code, Parameters);
-            return Result;
+            return Manager.GetText(Code, Parameters);
         }
 
         /// <summary>
@@ -159,8 +158,7 @@ namespace QUARATOR.Common
         private string GetDescription()
         {
             ITypicalErrorManager Manager = REnvironment.Current.SystemPreferences.TypicalErrorManager;
-            string Result = Manager.GetDescription(Code, Parameters);
-            return Result;
+            return Manager.GetDescription(Code, Parameters);
         }
 
         /// <summary>

@@ -122,8 +122,7 @@ namespace QUARATOR.Common
                 // Runtime type of the first item, so the collection must hold at least one item.
                 // The PropertyInfo values cached below come from this type and are then used on
                 // every item.
-                Type itemType = this[0].GetType();
-                return itemType;
+                return this[0].GetType();
             }
         }
 

@@ -837,9 +837,7 @@ namespace QUARATOR.Common
             RBusinessObjectFactory factory = RBusinessObjectFactory.Current;
 
             // A non-zero typeID wins; the CLR type is used only when typeID is 0.
-            IObject obj = typeID != 0 ? factory.CreateObject(id, typeID) : factory.CreateObject(id, type);
-
-            return obj;
+            return typeID != 0 ? factory.CreateObject(id, typeID) : factory.CreateObject(id, type);
         }
 
         internal static IObject CallFactory(IObject obj)

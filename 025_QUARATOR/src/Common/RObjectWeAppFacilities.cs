@@ -56,8 +56,7 @@ namespace QUARATOR.Common
         {
             get
             {
-                bool b = base.NeedToSave;
-                return b;
+                return base.NeedToSave;
             }
         }
     }
@@ -78,8 +77,7 @@ namespace QUARATOR.Common
         {
             get
             {
-                bool b = base.NeedToSave;
-                return b;
+                return base.NeedToSave;
             }
         }
 

@@ -667,8 +667,7 @@ namespace QUARATOR.Common
 
         public bool IsFullLoaded(RBaseObject pitem)
         {
-            bool ret = NoLoadedProperty(pitem, RObjectService.Load) == string.Empty;
-            return ret;
+            return NoLoadedProperty(pitem, RObjectService.Load) == string.Empty;
         }
 
         public bool IsFullSetting(RBaseObject pitem)

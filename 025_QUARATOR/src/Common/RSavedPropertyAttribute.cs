@@ -447,8 +447,7 @@ namespace QUARATOR.Common
 
         public static object NewObject(Type pt)
         {
-            object temp = RBusinessObjectFactory.Current.CreateObject(pt);
-            return temp;
+            return RBusinessObjectFactory.Current.CreateObject(pt);
         }
 
         /// <summary>

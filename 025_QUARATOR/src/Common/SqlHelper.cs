@@ -79,7 +79,7 @@ namespace QUARATOR.Common
       public static object ExecuteSelectSimple(string select, IRSaveProvider provider, params NamedValue[] par)
       {
          RBaseCommand cmd = SqlHelper.MadeCommand(select, par);
-         using (IDataReader dr = provider.ExecuteReader((string)cmd.SQL, (IDynamicPropertyCollection)cmd.Parameters))
+         using (IDataReader dr = provider.ExecuteReader(cmd.SQL, (IDynamicPropertyCollection)cmd.Parameters))
          {
             if (dr.Read())
                return dr[0];

@@ -56,9 +56,7 @@ namespace QUARATOR.Common {
 						Microsoft.Xml.XQuery.XQueryNavigator result = expr.Execute(navColl);
 
 						// Return the results as XML.
-						String ss = result.ToXml();
-
-						return ss;
+						return result.ToXml();
 				}
 		}
 }

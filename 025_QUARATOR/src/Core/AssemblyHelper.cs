@@ -10,8 +10,7 @@ namespace QUARATOR.Core
 			// The name is lower-cased and the .dll extension dropped, and the load is always
 			// pinned to this fixed version.
 			AssemblyName name = new AssemblyName(string.Format("{0}, Version={1}, Culture=neutral, PublicKeyToken=null", assemblyName.ToLowerInvariant().Replace(".dll", String.Empty), "2.8.14.0"));
-			Assembly a = Assembly.Load(name);
-			return a;
+			return Assembly.Load(name);
 		}
 	}
 }

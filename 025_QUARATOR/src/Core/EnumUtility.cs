@@ -60,8 +60,7 @@ namespace QUARATOR.Core
 			List<T> _list = new List<T>();
 			foreach (var _value in _array)
 				_list.Add((T)_value);
-			var retVal = GetDictionary<T>(_list, sortByName);
-			return retVal;
+			return GetDictionary<T>(_list, sortByName);
 		}
 
 		public static IDictionary<T, string> GetDictionary<T>() where T : struct
@@ -79,8 +78,7 @@ namespace QUARATOR.Core
 		internal static IDictionary<object, string> GetDictionary(Type tp)
 		{
 			var _array = Enum.GetValues(tp);
-			var retVal = GetDictionary(_array);
-			return retVal;
+			return GetDictionary(_array);
 		}
 		private static IDictionary<object, string> GetDictionary(IEnumerable list)
 		{

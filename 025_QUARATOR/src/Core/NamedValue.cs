@@ -74,8 +74,7 @@ namespace QUARATOR.Core
 		/// </summary>
 		public override string ToString()
 		{
-			string result = $"{Name}={Value}";
-			return result;
+			return $"{Name}={Value}";
 		}
 	}
 }

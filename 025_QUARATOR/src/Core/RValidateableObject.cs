@@ -170,8 +170,7 @@ namespace QUARATOR.Core
         protected T GetField<T>(object key) where T : class
         {
             object objValue = this.GetField(key);
-            var rt = objValue as T;
-            return rt;
+            return objValue as T;
         }
 
         /// <summary>
@@ -239,8 +238,7 @@ namespace QUARATOR.Core
         {
             get
             {
-                var errorsCollection = this.DataErrorInfoWrapper.ErrorCollection;
-                return errorsCollection;
+                return this.DataErrorInfoWrapper.ErrorCollection;
             }
         }
 
@@ -453,9 +451,7 @@ namespace QUARATOR.Core
         /// </summary>
         TypeConverter ICustomTypeDescriptor.GetConverter()
         {
-            TypeConverter customTypeConverter = new TypeConverter();
-
-            return customTypeConverter;
+            return new TypeConverter();
         }
 
         EventDescriptor ICustomTypeDescriptor.GetDefaultEvent()
@@ -489,8 +485,7 @@ namespace QUARATOR.Core
 
         PropertyDescriptorCollection ICustomTypeDescriptor.GetProperties()
         {
-            var rt = ((ICustomTypeDescriptor)this).GetProperties(null);
-            return rt;
+            return ((ICustomTypeDescriptor)this).GetProperties(null);
         }
 
         PropertyDescriptorCollection ICustomTypeDescriptor

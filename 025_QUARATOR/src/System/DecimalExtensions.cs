@@ -15,8 +15,7 @@ namespace System
       /// </summary>
       public static string OracleToChar(this decimal value)
       {
-         string res = value.ToString(new NumberFormatInfo { NumberDecimalSeparator = REnvironment.Current.OracleDecimalSeparator, NumberGroupSeparator = string.Empty }); 
-         return res;
+         return value.ToString(new NumberFormatInfo { NumberDecimalSeparator = REnvironment.Current.OracleDecimalSeparator, NumberGroupSeparator = string.Empty });
       }
    }
 }

@@ -252,8 +252,7 @@ namespace System
       // useful for case-insensitive string comparison
       public static int IndexOf(this StringBuilder s, string value, StringComparison comparisonType)
       {
-         string s1 = s.ToString();
-         return s1.IndexOf(value, comparisonType);
+         return s.ToString().IndexOf(value, comparisonType);
       }
 
       public static string NormalazeLineBreak(string input)
@@ -311,8 +310,7 @@ namespace System
             }
          }
 
-         string res = m_RemoveSingleLineComment.Replace(m_Normalase.Replace(m_RemoveMultyLineComment.Replace(sql, " "), "\n"), "\n");
-         return res;
+         return m_RemoveSingleLineComment.Replace(m_Normalase.Replace(m_RemoveMultyLineComment.Replace(sql, " "), "\n"), "\n");
       }
       /// <summary>
       /// Поиск нового места не находящегося в комментарии(по старому) 

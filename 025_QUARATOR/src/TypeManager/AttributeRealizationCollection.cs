@@ -15,8 +15,7 @@ namespace QUARATOR.TypeManager
 		/// </summary>
 		public IAttributeRealization FindByID(decimal id)
 		{
-			IAttributeRealization result = this.FirstOrDefault((IAttributeRealization p) => p.ID == id);
-			return result;
+			return this.FirstOrDefault((IAttributeRealization p) => p.ID == id);
 		}
 
 		/// <summary>
@@ -120,8 +119,7 @@ namespace QUARATOR.TypeManager
 		/// </summary>
 		protected override ICollectionView VirtCreateView()
 		{
-			RAttributeRealizationCollectionView result = new RAttributeRealizationCollectionView(this);
-			return result;
+			return new RAttributeRealizationCollectionView(this);
 		}
 	}
 	internal class RAttributeRealizationCollectionView : RListCollectionView

@@ -142,8 +142,7 @@ namespace QUARATOR.TypeManager
 
 		protected override ITypeCollection GetChildren()
 		{
-			RTypeCollection lst = new RTypeCollection();
-			return lst;
+			return new RTypeCollection();
 		}
 
 		public override bool HasChildren

@@ -536,8 +536,7 @@ namespace QUARATOR.TypeManager
 		{
 			get
 			{
-				RDomainCollection deliveries = this.GetAllChildren();
-				return deliveries;
+				return this.GetAllChildren();
 			}
 		}
 	}

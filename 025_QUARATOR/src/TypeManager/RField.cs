@@ -1521,8 +1521,7 @@ namespace QUARATOR.TypeManager
 				// HasPossibleValues casts Domain to IHavePossibleValues with a hard cast, so a
 				// domain that does not implement it throws InvalidCastException here rather than
 				// yielding false.
-				bool result = (Restriction is IHavePossibleValues && ((IHavePossibleValues)Restriction).HasPossibleValues) || IsStateRole || ((IHavePossibleValues)Domain).HasPossibleValues;
-				return result;
+				return (Restriction is IHavePossibleValues && ((IHavePossibleValues)Restriction).HasPossibleValues) || IsStateRole || ((IHavePossibleValues)Domain).HasPossibleValues;
 			}
 		}
 
@@ -1531,8 +1530,7 @@ namespace QUARATOR.TypeManager
 		{
 			get
 			{
-				bool result = Restriction is IMultiValueRestriction && ((IMultiValueRestriction)Restriction).IsEditable;
-				return result;
+				return Restriction is IMultiValueRestriction && ((IMultiValueRestriction)Restriction).IsEditable;
 			}
 		}
 
@@ -2125,8 +2123,7 @@ namespace QUARATOR.TypeManager
 		{
 			get
 			{
-				bool isDate = Domain.IsDate;
-				return isDate;
+				return Domain.IsDate;
 			}
 		}
 
@@ -5162,8 +5159,7 @@ namespace QUARATOR.TypeManager
 		protected ICollection<ROldStyleDopInfoRestrictionAttributePropertyModifier> GetOldStyleRestrictionsPropertyModifiersCollection()
 		{
 			MakeOldStylePropertyModifiersCollection();
-			var result = m_OldStyleRestrictionsPropertyModifiersCollection;
-			return result;
+			return m_OldStyleRestrictionsPropertyModifiersCollection;
 		}
 
 		#endregion
@@ -5504,8 +5500,7 @@ namespace QUARATOR.TypeManager
 		#region Режимы атрибута по доп инфо
 		public object GetDefaultValue(IObjectReference obj)
 		{
-			object result = GetDefaultValue(obj, null);
-			return result;
+			return GetDefaultValue(obj, null);
 		}
 
 		public object GetDefaultValue(IObjectReference obj, IAttributeValue contextValue)
@@ -5574,8 +5569,7 @@ namespace QUARATOR.TypeManager
         {
             get
             {
-                RField result = this;
-                return result;
+                return this;
             }
         }
         #endregion
@@ -5610,9 +5604,7 @@ namespace QUARATOR.TypeManager
 		{
 			get
 			{
-				var result = new RParameterMetaDataCollection();
-
-				return result;
+				return new RParameterMetaDataCollection();
 			}
 		}
 
@@ -5637,8 +5629,7 @@ namespace QUARATOR.TypeManager
 		{
 			get
 			{
-				var result = this.Domain.PrimitiveType;
-				return result;
+				return this.Domain.PrimitiveType;
 			}
 		}
 
@@ -5698,8 +5689,7 @@ namespace QUARATOR.TypeManager
 		{
 			get
 			{
-				RValueCollection result = null;
-				return result;
+				return null;
 			}
 		}
 

@@ -1417,8 +1417,7 @@ namespace QUARATOR.TypeManager
         {
             get
             {
-                bool result = false;
-                return result;
+                return false;
             }
         }
 

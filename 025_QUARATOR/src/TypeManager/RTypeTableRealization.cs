@@ -330,9 +330,7 @@ namespace QUARATOR.TypeManager
 
         private string GetSQLUpdate()
         {
-            string res = GetSQLUpdate(Attributes);
-
-            return res;
+            return GetSQLUpdate(Attributes);
         }
 
         internal string GetSQLUpdate(IAttributeCollection attributes)
@@ -407,9 +405,7 @@ namespace QUARATOR.TypeManager
 
         private string GetSQLInsert()
         {
-            string res = GetSQLInsert(Attributes);
-
-            return res;
+            return GetSQLInsert(Attributes);
         }
 
         internal string GetSQLInsert(IAttributeCollection attributes)
@@ -580,16 +576,12 @@ namespace QUARATOR.TypeManager
 
         private string GetSQLSave()
         {
-            string res = GetSQLSave(Attributes);
-
-            return res;
+            return GetSQLSave(Attributes);
         }
 
         public string GetSQLSave(IAttributeCollection attributes)
         {
-            string sql = null;
-
-            return sql;
+            return null;
         }
 
         [XmlIgnore]

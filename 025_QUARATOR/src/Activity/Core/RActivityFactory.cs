@@ -158,9 +158,7 @@ namespace QUARATOR.Activity.Core
             where T : class
         {
 
-            T result = this.CreateActivity(typeof(T)) as T;
-
-            return result;
+            return this.CreateActivity(typeof(T)) as T;
         }
 
 
@@ -301,9 +299,7 @@ namespace QUARATOR.Activity.Core
        }
 
 
-       ReadOnlyActivityCollection result = new ReadOnlyActivityCollection(all);
-
-       return result;
+       return new ReadOnlyActivityCollection(all);
    }
 
 
@@ -329,9 +325,7 @@ namespace QUARATOR.Activity.Core
            }
        }
 
-       ReadOnlyActivityCollection result = new ReadOnlyActivityCollection(typedActivities);
-
-       return result;
+       return new ReadOnlyActivityCollection(typedActivities);
    }
 
    /// <summary>

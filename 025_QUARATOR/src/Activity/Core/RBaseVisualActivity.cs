@@ -168,8 +168,7 @@ namespace QUARATOR.Activity.Core
     }
     protected virtual IView OnGetView()
     {
-        var v = new RStubView();
-        return v;
+        return new RStubView();
     }
 
     IViewModel OnGetViewModelInternal()

@@ -285,8 +285,7 @@ namespace QUARATOR.Business.Core
         /// </summary>
         protected override IErrorCollection VirtCheckValue(string propName, object propValue)
         {
-            IErrorCollection res = base.VirtCheckValue(propName, propValue);
-            return res;
+            return base.VirtCheckValue(propName, propValue);
         }
     }
     #region Group type load

@@ -380,8 +380,7 @@ namespace QUARATOR.Business.TypeManager
         {
             // The linkState argument is ignored. This overload always uses stState_1 with no dates
             // and the current user.
-            IObjectLink linkPrimary = GetLink(firstObject, secondObject, null, null, REnvironment.Current.User, "Автогенерация", RTypicalLinkMemberState.stState_1);
-            return linkPrimary;
+            return GetLink(firstObject, secondObject, null, null, REnvironment.Current.User, "Автогенерация", RTypicalLinkMemberState.stState_1);
         }
 
         public IObjectLink GetLink(IObject firstObject, IObject secondObject, DateTime? DBEG, DateTime? DEND,
@@ -404,8 +403,7 @@ namespace QUARATOR.Business.TypeManager
                                             string comment)
         {
             // The link starts on the current operation date and has no end date.
-            IObjectLink linkPrimary = TryCreateLink(firstObject, secondObject, REnvironment.Current.OperDate, null, REnvironment.Current.User, comment, RTypicalLinkMemberState.stState_1);
-            return linkPrimary;
+            return TryCreateLink(firstObject, secondObject, REnvironment.Current.OperDate, null, REnvironment.Current.User, comment, RTypicalLinkMemberState.stState_1);
         }
 
         public IObjectLink TryCreateLink(IObject firstObject, IObject secondObject,

@@ -55,9 +55,7 @@ namespace QUARATOR.Business.TypeManager
 		public ITypicalLink FindByID(decimal typicalLinkID)
 		{
 			// Returns null when no link has this ID. If IDs repeat, the first match wins.
-			ITypicalLink result = this.FirstOrDefault(p => p.ID.Equals(typicalLinkID));
-
-			return result;
+			return this.FirstOrDefault(p => p.ID.Equals(typicalLinkID));
 		}
 
 		public ITypicalLink FindByID(StandardTypicalLink typicalLinkID)

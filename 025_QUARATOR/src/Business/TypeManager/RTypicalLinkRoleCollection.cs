@@ -46,8 +46,7 @@ namespace QUARATOR.Business.TypeManager
         public ITypicalLinkRole FindLinkRole(decimal typicalLinkRoleID)
         {
             // Returns null when no role has that ID.
-            ITypicalLinkRole lRole = this.FirstOrDefault<ITypicalLinkRole>(p => p.ID == typicalLinkRoleID);
-            return lRole;
+            return this.FirstOrDefault<ITypicalLinkRole>(p => p.ID == typicalLinkRoleID);
         }
 
         protected override void SetItem(int index, ITypicalLinkRole item)

@@ -19,8 +19,7 @@ namespace QUARATOR.Collection.Builder
                 }
             }            
             
-            var tempRez = base.VirtGetText(sqlQuery, parameters, forExec);
-            return tempRez;
+            return base.VirtGetText(sqlQuery, parameters, forExec);
         }        
     }
 }

@@ -712,8 +712,7 @@ namespace QUARATOR.Core.Event
 			// BeginInvoke runs SetEvent on a thread-pool thread. The callback and state are passed
 			// through unchanged.
 			OnEventHandler caller = this.SetEvent;
-			IAsyncResult result = caller.BeginInvoke(ev, callback, state);
-			return result;
+			return caller.BeginInvoke(ev, callback, state);
 		}
 		public void EndSetEvent(IAsyncResult ar)
 		{
@@ -736,8 +735,7 @@ namespace QUARATOR.Core.Event
 		public IAsyncResult BeginSendMessage(String message, AsyncCallback callback, Object state)
 		{
 			SendMessageHandler caller = this.SendMessage;
-			IAsyncResult result = caller.BeginInvoke(message, callback, state);
-			return result;
+			return caller.BeginInvoke(message, callback, state);
 		}
 		public void SendMessage(String message)
 		{
@@ -746,8 +744,7 @@ namespace QUARATOR.Core.Event
 		public IAsyncResult BeginSendOperationMessage(String message, AsyncCallback callback, Object state)
 		{
 			SendMessageHandler caller = this.SendOperationMessage;
-			IAsyncResult result = caller.BeginInvoke(message, callback, state);
-			return result;
+			return caller.BeginInvoke(message, callback, state);
 		}
 		public void SendOperationMessage(String message)
 		{

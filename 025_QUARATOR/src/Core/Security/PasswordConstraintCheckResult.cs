@@ -123,8 +123,7 @@ namespace QUARATOR.Core.Security
             // A null password is checked as an empty string, so subclasses never get null.
             if (password == null)
                 password = string.Empty;
-            RErrorCollection res = VirtCheck(password);
-            return res;
+            return VirtCheck(password);
         }
         /// <summary>
         ///     Описание
@@ -151,8 +150,7 @@ namespace QUARATOR.Core.Security
         protected virtual RErrorCollection VirtCheck(string password)
         {
             // The base check returns a new empty collection, and overrides add their errors to it.
-            RErrorCollection errCollRes = new RErrorCollection();
-            return errCollRes;
+            return new RErrorCollection();
         }
 
         /// <summary>

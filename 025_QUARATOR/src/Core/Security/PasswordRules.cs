@@ -139,8 +139,7 @@ namespace QUARATOR.Core.Security
             {
                 errColl.AddRange(passwordConstraint.Check(password));
             }
-            PasswordConstraintCheckResult checkRes = new PasswordConstraintCheckResult(errColl);
-            return checkRes;
+            return new PasswordConstraintCheckResult(errColl);
         }
 
 

@@ -178,8 +178,7 @@ namespace QUARATOR.Unity.Core
 		}
 		public T TryResolve<T>()
 		{
-			T retVal = _TryResolve<T>();
-			return retVal;
+			return _TryResolve<T>();
 		}
 		public object Resolve(Type objectType)
 		{

@@ -16,8 +16,7 @@ namespace QUARATOR.Business.Core.AdditionalInfo {
 		protected override AttributeValue CreateItem() {
 			// Items get this list's own parent value as their parent, not the list itself as in
 			// the string, number and date lists.
-			AttributeSingleValueBinary item = new AttributeSingleValueBinary(this.Owner, this.Attribute, ParentAttributeValue);
-			return item;
+			return new AttributeSingleValueBinary(this.Owner, this.Attribute, ParentAttributeValue);
 		}
 
 		/// <summary>

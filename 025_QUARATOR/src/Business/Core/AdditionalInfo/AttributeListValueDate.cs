@@ -12,8 +12,7 @@ namespace QUARATOR.Business.Core.AdditionalInfo {
 		internal AttributeListValueDate(IObjectReference owner, IAttribute attribute, AttributeValue parentAttributeValue) : base(owner, attribute, parentAttributeValue) { }
 
 		protected override AttributeValue CreateItem() {
-			AttributeSingleValueDate item = new AttributeSingleValueDate(this.Owner, this.Attribute, this);
-			return item;
+			return new AttributeSingleValueDate(this.Owner, this.Attribute, this);
 		}
 
 		/// <summary>

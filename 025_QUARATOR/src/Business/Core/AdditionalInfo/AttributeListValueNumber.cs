@@ -12,8 +12,7 @@ namespace QUARATOR.Business.Core.AdditionalInfo {
 		internal AttributeListValueNumber(IObjectReference owner, IAttribute attribute, AttributeValue parentAttributeValue) : base(owner, attribute, parentAttributeValue) { }
 
 		protected override AttributeValue CreateItem() {
-			AttributeSingleValueNumber item = new AttributeSingleValueNumber(this.Owner, this.Attribute, this);
-			return item;
+			return new AttributeSingleValueNumber(this.Owner, this.Attribute, this);
 		}
 
 		/// <summary>

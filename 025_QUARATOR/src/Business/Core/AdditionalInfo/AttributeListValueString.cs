@@ -11,8 +11,7 @@ namespace QUARATOR.Business.Core.AdditionalInfo {
 		internal AttributeListValueString(IObjectReference owner, IAttribute attribute, AttributeValue parentAttributeValue) : base(owner, attribute, parentAttributeValue) { }
 
 		protected override AttributeValue CreateItem() {
-			AttributeSingleValueString item = new AttributeSingleValueString(this.Owner, this.Attribute, this);
-			return item;
+			return new AttributeSingleValueString(this.Owner, this.Attribute, this);
 		}
 
 		/// <summary>

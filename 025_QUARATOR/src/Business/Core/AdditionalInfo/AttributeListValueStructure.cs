@@ -50,8 +50,7 @@ namespace QUARATOR.Business.Core.AdditionalInfo {
 		}
 
 		protected override AttributeValue CreateItem() {
-			AttributeSingleValueStructure item = new AttributeSingleValueStructure(this.Owner, this.Attribute, ParentAttributeValue);
-			return item;
+			return new AttributeSingleValueStructure(this.Owner, this.Attribute, ParentAttributeValue);
 		}
 
 		/// <summary>

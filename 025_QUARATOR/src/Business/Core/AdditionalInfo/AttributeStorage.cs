@@ -536,8 +536,7 @@ namespace QUARATOR.Business.Core.AdditionalInfo
         /// </summary>
         protected override object GetValue()
         {
-            Object val = base.GetValue();
-            return val;
+            return base.GetValue();
         }
 		/// <summary>
 		/// Возвращает коллекцию значений из указанного объекта

@@ -43,8 +43,7 @@ namespace QUARATOR.Business.Core.AdditionalInfo
 
 		protected override bool IsChanged()
 		{
-			bool result = !Owner.IsHistoryMode && base.IsChanged();
-			return result;
+			return !Owner.IsHistoryMode && base.IsChanged();
 		}
 
 		protected override bool IsDeleted()

@@ -211,8 +211,7 @@ namespace QUARATOR.Business.Core.AdditionalInfo
 
         internal virtual AttributeValue FindByAttribute(IAttribute attribute)
         {
-            AttributeValue result = Attribute.Equals(attribute) ? this : null;
-            return result;
+            return Attribute.Equals(attribute) ? this : null;
         }
 
         public virtual System.Collections.Generic.IList<IAttributeValue> FindValuesByAttribute(IAttribute attribute, bool ifLoaded)
@@ -606,8 +605,7 @@ namespace QUARATOR.Business.Core.AdditionalInfo
         {
             get
             {
-                object val = ValueInternal;
-                return val;
+                return ValueInternal;
             }
             set
             {
@@ -758,8 +756,7 @@ namespace QUARATOR.Business.Core.AdditionalInfo
 
         private System.Collections.Generic.ICollection<INamedValue> GetValuesDependsFromAttributes_PossibleValues()
         {
-            System.Collections.Generic.ICollection<INamedValue> values = Attribute.GetValuesDependsFromAttributes_PossibleValues(Owner, this);
-            return values;
+            return Attribute.GetValuesDependsFromAttributes_PossibleValues(Owner, this);
         }
 
         /// <summary>

@@ -183,8 +183,7 @@ namespace QUARATOR.Business.TypeManager.Report
         }
         private IParameterMetaData GetSqlParameterMetaData(IAttribute attr)
         {
-            IParameterMetaData sqlParamMetaData = attr as IParameterMetaData;
-            return sqlParamMetaData;
+            return attr as IParameterMetaData;
         }
         private ISqlQueryExpression GetExpression()
         {

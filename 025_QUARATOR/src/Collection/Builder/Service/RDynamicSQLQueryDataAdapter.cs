@@ -104,8 +104,7 @@ namespace QUARATOR.Collection.Builder.Service
         /// <returns>IRDataReader</returns>
         public override IRDataReader GetDataReader(IRSaveProvider provider)
         {
-            IRDataReader reader = ExecuteReader(provider);
-            return reader;
+            return ExecuteReader(provider);
         }
 
         /// <summary>

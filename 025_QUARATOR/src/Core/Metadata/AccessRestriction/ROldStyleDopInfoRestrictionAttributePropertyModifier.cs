@@ -106,8 +106,7 @@ namespace QUARATOR.Core.Metadata.AccessRestriction
       // Visibility and mandatory each call GetValues separately, so subclasses that query the
       // database do so twice.
       IList<long> values = this.GetValues(obj, context, contextValue);
-      var result = this.CheckValueOnVisibility(values);
-      return result;
+      return this.CheckValueOnVisibility(values);
     }
 
     /// <summary>
@@ -127,8 +126,7 @@ namespace QUARATOR.Core.Metadata.AccessRestriction
     protected override bool GetMandatoryResult(IObjectReference obj, object context, IAttributeValue contextValue)
     {
       IList<long> values = this.GetValues(obj, context, contextValue);
-      var result = this.CheckValueOnMandatory(values);
-      return result;
+      return this.CheckValueOnMandatory(values);
     }
 
     #endregion

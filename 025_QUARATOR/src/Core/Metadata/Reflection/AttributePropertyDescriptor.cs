@@ -214,8 +214,7 @@ namespace QUARATOR.Core.Metadata.Reflection
         {
             get
             {
-                Type type = typeof(AttributeValue);
-                return type;
+                return typeof(AttributeValue);
             }
         }
 
@@ -390,9 +389,7 @@ namespace QUARATOR.Core.Metadata.Reflection
         {
             get
             {
-                System.Type type = typeof(object);
-
-                return type;
+                return typeof(object);
             }
         }
 
