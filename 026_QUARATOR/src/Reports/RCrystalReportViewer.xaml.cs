@@ -659,9 +659,8 @@ namespace QUARATOR.Reports
                         dialog.FileName = string.Empty;
                         nullable = dialog.ShowDialog();
                     }
-                    bool? flag = nullable;
                     // Both a cancelled dialog and a null result end the export here.
-                    if (!flag.GetValueOrDefault())
+                    if (!nullable.GetValueOrDefault())
                     {
                         return;
                     }

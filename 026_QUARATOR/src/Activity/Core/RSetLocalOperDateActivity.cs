@@ -16,8 +16,7 @@ namespace QUARATOR.Activity.Core
 
         protected override IView OnGetView()
         {
-            var view = new SetLocalOperDateView();
-            return view;
+            return new SetLocalOperDateView();
         }
         protected override IViewModel OnGetViewModel()
         {

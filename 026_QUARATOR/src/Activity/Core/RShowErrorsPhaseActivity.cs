@@ -78,8 +78,7 @@ namespace QUARATOR.Activity.Core
                 errors = Errors.Value;
             if (ErrorParams != null)
                 errParams = ErrorParams.Value;
-            IErrorCollection result = new RErrorCollection(errors, errParams);
-            return result;
+            return new RErrorCollection(errors, errParams);
         }
 
         protected override IView OnGetView()
@@ -90,8 +89,7 @@ namespace QUARATOR.Activity.Core
         protected override IViewModel OnGetViewModel()
         {
        
-            IViewModel viewModel = new RShowErrorViewModel(this, m_ErrorCollection);
-            return viewModel;
+            return new RShowErrorViewModel(this, m_ErrorCollection);
         }
     }
 }

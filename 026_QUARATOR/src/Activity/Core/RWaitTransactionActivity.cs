@@ -59,8 +59,7 @@ namespace QUARATOR.Activity.Core
 
         protected override IViewModel OnGetViewModel()
         {
-            RWaitingTransactionViewModel vm = new RWaitingTransactionViewModel(this);            
-            return vm;
+            return new RWaitingTransactionViewModel(this);
         }
 
         #endregion

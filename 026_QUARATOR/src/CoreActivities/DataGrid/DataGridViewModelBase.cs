@@ -701,8 +701,7 @@ namespace QUARATOR.CoreActivities.DataGrid
 
 		protected bool CanExecuteThis(TransitionSystemName transitionSystemName)
 		{
-            bool ret = REnvironment.Current.OperationEngineHelper.CanExecuteTransitionBySystemName(this.Report, transitionSystemName);
-			return ret;
+			return REnvironment.Current.OperationEngineHelper.CanExecuteTransitionBySystemName(this.Report, transitionSystemName);
 		}
 
 

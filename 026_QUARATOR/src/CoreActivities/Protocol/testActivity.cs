@@ -37,8 +37,7 @@ namespace QUARATOR.CoreActivities.Protocol
     /// </summary>
     protected override IView OnGetView()
     {
-      testWindow win = new testWindow();
-        return win;
+        return new testWindow();
     }
 
     protected override IViewModel OnGetViewModel()

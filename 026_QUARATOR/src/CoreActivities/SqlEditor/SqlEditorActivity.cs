@@ -55,8 +55,7 @@ namespace QUARATOR.CoreActivities.SqlEditor
             {
                 text = SqlQuery.Value;
             }
-            SqlEditorModel viewModel = new SqlEditorModel(this, text);
-            return viewModel;
+            return new SqlEditorModel(this, text);
         }
         #endregion
     }

@@ -126,8 +126,7 @@ namespace QUARATOR.PresentationCore.RViewModelResources
             {
                 // An empty tooltip text is returned as null, so bindings get no tooltip content
                 // rather than an empty string.
-                string ret = TypicalMenuItem.ToolTip == string.Empty ?  null : (Item as RTypicalMenuItem).ToolTip;
-                return ret;
+                return TypicalMenuItem.ToolTip == string.Empty ?  null : (Item as RTypicalMenuItem).ToolTip;
             }
             set
             {

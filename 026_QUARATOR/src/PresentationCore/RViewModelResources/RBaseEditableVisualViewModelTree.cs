@@ -26,8 +26,7 @@ namespace QUARATOR.PresentationCore.RViewModelResources
             newMI.Gesture = new KeyGesture(Key.None);
             // A non-null current item becomes the parent, so the new element is added as its last
             // child rather than as a sibling.
-            var ret = add_element(newMI, curItem as RBaseVisualViewModelTreeItem);
-            return ret;
+            return add_element(newMI, curItem as RBaseVisualViewModelTreeItem);
         }
         /// <summary>
         ///Добавление нового элемента-разделителя.
@@ -51,8 +50,7 @@ namespace QUARATOR.PresentationCore.RViewModelResources
         /// </summary>
         public virtual RBaseVisualViewModelTreeItem FindSelected(decimal id)
         {
-            RBaseVisualViewModelTreeItem ret = findSelected(ObservableMenu,id);
-            return ret;
+            return findSelected(ObservableMenu,id);
         }
         /// <summary>
         /// Найти выбранный атрибут по ID.
