@@ -160,8 +160,7 @@ namespace QUARATOR.DataExport.DALDAVEL.Applications.ViewModels
                 // so "12,,34," gives two numbers and an empty string gives an empty list.
                 var strarr = AdditionalInfoString.Split(new char[] {','},StringSplitOptions.RemoveEmptyEntries);
                 // Split never returns null, so the fallback branch is never taken.
-                var result = strarr != null ? strarr.ToList() : new List<string>();
-                return result;
+                return strarr != null ? strarr.ToList() : new List<string>();
             }
         }
 
