@@ -382,8 +382,7 @@ namespace QUARATOR.ViewModel.Documents
         {
             get
             {
-                bool result = false;
-                return result;
+                return false;
             }
         }
 

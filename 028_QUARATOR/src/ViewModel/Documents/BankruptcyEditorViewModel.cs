@@ -121,8 +121,7 @@ namespace QUARATOR.ViewModel.Documents
         {
             get
             {//Совокупность исключительно безакцептных ограничений (только тех что предназначены для обработки деб. инкассо)
-                var restrictions = REnvironment.Current.SystemPreferences.TypicalRestrictionCollection.Where(restriction => (restriction.LimitCategory == TypicalRestricitonCategory.TypicalRestrictionForBankruptcyCase));
-                return restrictions;
+                return REnvironment.Current.SystemPreferences.TypicalRestrictionCollection.Where(restriction => (restriction.LimitCategory == TypicalRestricitonCategory.TypicalRestrictionForBankruptcyCase));
             }
 
         }

@@ -40,8 +40,7 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.Activities
             {
                 // An empty mode parameter means view mode; any other number is cast without range
                 // checking.
-                DealViewModelEditMode workingMode = (WorkingModeParam.Value.HasValue) ? ((DealViewModelEditMode)WorkingModeParam.Value.Value) : DealViewModelEditMode.ViewObject;
-                return workingMode;
+                return (WorkingModeParam.Value.HasValue) ? ((DealViewModelEditMode)WorkingModeParam.Value.Value) : DealViewModelEditMode.ViewObject;
             }
         }
         /// <summary>

@@ -41,9 +41,7 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.Activities
 			{
 				// Casting the nullable value throws when the parameter is unset, and a fractional
 				// value is truncated toward zero (for example, 2.7 becomes 2).
-				int mode = (int)WorkingModeParam.Value;
-
-				return mode;
+				return (int)WorkingModeParam.Value;
 			}
 		}
 

@@ -598,8 +598,7 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.ViewModels
             {
                 // First throws if the deal's TypeID is not among the child types, including -1 and
                 // the base type itself.
-                var ret = this.VidOperList.First(itm => Convert.ToInt64(itm.Value) == this.VidOperID);
-                return ret;
+                return this.VidOperList.First(itm => Convert.ToInt64(itm.Value) == this.VidOperID);
             }
 
             set

@@ -653,8 +653,7 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.ViewModels
         {
             get
             {
-                var token = GetIdCodeToken(2);
-                return token;
+                return GetIdCodeToken(2);
             }
 
             set
@@ -1037,8 +1036,7 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.ViewModels
 
         private String GetIdCodeToken(Int32 position)
         {
-            var token = FreezeAssetsStoplistSubjectCodeHelper.GetIdCodeToken(FrozenAccountDocument.DocCondition, position);
-            return token;
+            return FreezeAssetsStoplistSubjectCodeHelper.GetIdCodeToken(FrozenAccountDocument.DocCondition, position);
         }
 
         /// <summary>

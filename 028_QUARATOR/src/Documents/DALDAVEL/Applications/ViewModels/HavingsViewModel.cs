@@ -296,9 +296,7 @@ namespace QUARATOR.Documents.DALDAVEL.Applications.ViewModels
         private Boolean AddPledgeRowCanExecute()
         {
            
-            bool result =   this.PledgeCollection != null;
-             
-            return result;
+            return this.PledgeCollection != null;
         }
 
         private object AddPledgeRowExecute()

@@ -523,8 +523,7 @@ namespace QUARATOR.Documents.DALDAVEL.TrustAgree.ViewModels
 
         protected bool ViewClientCommandCanExecute(object obj)
         {
-            bool ret = true;
-            return ret;
+            return true;
         }
 
         ICommand _execAuth;

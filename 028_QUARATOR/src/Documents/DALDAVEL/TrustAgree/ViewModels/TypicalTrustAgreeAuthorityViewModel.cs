@@ -145,8 +145,7 @@ namespace QUARATOR.Documents.DALDAVEL.TrustAgree.ViewModels
             {
                 // Delete mode is also read-only, so the fields cannot be edited while the record
                 // is being deleted.
-                bool result = (EditMode == ViewModelEditMode.Read || EditMode == ViewModelEditMode.Delete);
-                return result;
+                return (EditMode == ViewModelEditMode.Read || EditMode == ViewModelEditMode.Delete);
             }
         }
 
@@ -154,8 +153,7 @@ namespace QUARATOR.Documents.DALDAVEL.TrustAgree.ViewModels
         {
             get
             {
-                bool result = (EditMode != ViewModelEditMode.Read);
-                return result;
+                return (EditMode != ViewModelEditMode.Read);
             }
         }
 
@@ -482,8 +480,7 @@ namespace QUARATOR.Documents.DALDAVEL.TrustAgree.ViewModels
         {
             get
             {
-                RStandardCollection result = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.TrustAgreeAuthorityСategory);
-                return result;
+                return RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.TrustAgreeAuthorityСategory);
             }
         }
 
@@ -817,8 +814,7 @@ namespace QUARATOR.Documents.DALDAVEL.TrustAgree.ViewModels
                     ValidateResult = TypicalAuthority.Validate().ContainsOnlyWarnings;
                 }
             }
-            bool result = base.OnCanOkCommand() && (NeedToSave && ValidateResult);
-            return result;
+            return base.OnCanOkCommand() && (NeedToSave && ValidateResult);
         }
 
         protected override void OnOkCommand()
