@@ -559,7 +559,7 @@ namespace QUARATOR.Common
         /// </summary>
         public static bool ParametrExistInParametersString(string paramString, string parameterName)
         {
-            bool flag = false;
+            bool exists = false;
             if (!String.IsNullOrEmpty(paramString.Trim()))
             {
                 // Splits on every ';', quoted or not, unlike ParseParametersString.
@@ -574,17 +574,17 @@ namespace QUARATOR.Common
                         string par_att; string par_val;
                         string par = ParseParam(s, out par_att, out par_val);
 
-                        flag = (parameterName == par);
+                        exists = (parameterName == par);
                     }
                     catch
                     {
                         continue;
                     }
-                    if (flag)
+                    if (exists)
                         break;
                 }
             }
-            return flag;
+            return exists;
         }
 
         public static void ParseParametersString(this CYDALIXCollection sqlCollection, string paramString, bool ignoreNotExsistingParam = false)

@@ -408,14 +408,14 @@ namespace QUARATOR.Common
             
             // Numbers follow current list position from 1 and overwrite loaded values; sorted [5,
             // 9, 12] becomes [1, 2, 3].
-            int num = 1;
+            int ordinalNumber = 1;
             // Заполняем порядковые номера только для 1-его уровня вложенности
             foreach (IObject iItem in this)
             {
                 if (ParentOrdinalNumberInfo != null)
                 {
                     // Заполняем порядковый номер
-                    ParentOrdinalNumberInfo.SetValue(iItem, (decimal)(num++), null);
+                    ParentOrdinalNumberInfo.SetValue(iItem, (decimal)(ordinalNumber++), null);
                 }
             }
 
@@ -497,7 +497,7 @@ namespace QUARATOR.Common
         /// </summary>
         public void ParentIDChildsInitialize(decimal ParentID)
         {            
-            int num = 1;
+            int ordinalNumber = 1;
             // Заполняем порядковые номера только для 1-его уровня вложенности
             foreach (IObject iItem in this)
             {
@@ -506,7 +506,7 @@ namespace QUARATOR.Common
                     if (ParentOrdinalNumberInfo != null)
                     {
                         // Заполняем порядковый номер
-                        ParentOrdinalNumberInfo.SetValue(iItem, (decimal)(num++), null);
+                        ParentOrdinalNumberInfo.SetValue(iItem, (decimal)(ordinalNumber++), null);
                     }
 
                     // Заполняем ссылку на родительский объект

@@ -138,16 +138,16 @@ namespace QUARATOR.TypeManager
 		/// </summary>
 		private bool NonDeletedFilter(object item)
 		{
-			bool flag = true;
+			bool visible = true;
 			if (item is IBaseObject baseObject)
 			{
-				flag = !baseObject.Deleted;
+				visible = !baseObject.Deleted;
 			}
-			if (flag)
+			if (visible)
 			{
-				flag = !(item is IAttributeRealizationCSharpTypeProperty);
+				visible = !(item is IAttributeRealizationCSharpTypeProperty);
 			}
-			return flag;
+			return visible;
 		}
 	}
 }

@@ -245,11 +245,11 @@ namespace QUARATOR.TypeManager
 				{
 					// Each row gives a count of values and an attribute name; only counts above
 					// zero raise a warning, and the delete is not blocked.
-					decimal num = reader.GetDecimal(0);
+					decimal valueCount = reader.GetDecimal(0);
 					string sTXT = reader.GetString(1);
-					if (num > 0)
+					if (valueCount > 0)
 					{
-						result.Add(new RWarning(null, string.Format("Для атрибута '{0}' существует {1} значений в таблице B88", sTXT, num)));
+						result.Add(new RWarning(null, string.Format("Для атрибута '{0}' существует {1} значений в таблице B88", sTXT, valueCount)));
 					}
 				}
 			}

@@ -299,17 +299,17 @@ namespace QUARATOR.TypeManager
 			RMethodLoadService rmethodLoadService = new RMethodLoadService(base.ID, (decimal)this.m_nTypeDeclarationID);
 			using (IRDataReader datareader = rmethodLoadService.GetDataReader(provider))
 			{
-				int num = 0;
+				int rowCount = 0;
 				while (datareader.Read())
 				{
 					this.Load(datareader);
-					num++;
+					rowCount++;
 				}
-				if (num > 1)
+				if (rowCount > 1)
 				{
-					throw new InvalidOperationException(string.Format("Для метода {0} загружено {1} строк данных", base.ID, num));
+					throw new InvalidOperationException(string.Format("Для метода {0} загружено {1} строк данных", base.ID, rowCount));
 				}
-				if (num == 0)
+				if (rowCount == 0)
 				{
 					throw new RMethodDeclarationNotFoundException(base.ID);
 				}

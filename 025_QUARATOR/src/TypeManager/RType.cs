@@ -2257,12 +2257,12 @@ namespace QUARATOR.TypeManager
                                 while (reader2.Read() == true)
                                 {
                                     string st2 = Convert.ToString(reader2["B94INFO"]);
-                                    long num = Convert.ToInt64(reader2["B94MCOD"]);
+                                    long mcod = Convert.ToInt64(reader2["B94MCOD"]);
 
                                     //Для того, чтобы использовать MCOD = -1, необходимо было создать хранимую процедуру в схеме QUARATOR,
                                     //которая бы возвращала курсор с таблицей пар ""-"" - <Строка с запросом, выполняемая клиентом>"".
                                    
-                                    if (num == -1)
+                                    if (mcod == -1)
                                     {
                                         st2 = st2.Replace("CALCULATE:", string.Empty);
 
@@ -2282,7 +2282,7 @@ namespace QUARATOR.TypeManager
                                             field.Restriction = lit;
                                         }
 
-                                        var item = new MCODNamedValue(field, st2, st2, num);
+                                        var item = new MCODNamedValue(field, st2, st2, mcod);
                                         lit.List.Add(item);
                                     }
                                 }

@@ -37,17 +37,17 @@ namespace QUARATOR.Core.Extensions
         /// </summary>
         public static bool IsRealizeInterface(this Type typeObject, Type interfaceObject)
         {
-            bool flag = false;
+            bool found = false;
                Type[] Ifaces = typeObject.GetInterfaces();
                foreach (Type t in Ifaces)
                {
             	if (t == interfaceObject)
             	{
-            		flag = true;
+            		found = true;
             		break;
             	}
                }
-            return flag;
+            return found;
         }
     }
 }

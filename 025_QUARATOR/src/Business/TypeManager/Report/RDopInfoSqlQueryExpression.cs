@@ -18,9 +18,9 @@ namespace QUARATOR.Business.TypeManager.Report
 
 		protected override string VirtGetText(CydaLixQuery sqlQuery, CydaLixParameterCollection parameters, bool forExec)
 		{
-			// num counts the enabled parameters, excluding the condition-operation parameter and
+			// enabledCount counts the enabled parameters, excluding the condition-operation parameter and
 			// the group-count parameter itself.
-			int num = 0;
+			int enabledCount = 0;
 			CydaLixParameter groupCountParameter = null;
 			string conditionOperation = null;
 			foreach (CydaLixParameter cydalixParameter in parameters)
@@ -33,7 +33,7 @@ namespace QUARATOR.Business.TypeManager.Report
 				{
 					if (string.Compare(cydalixParameter.Name, this.GroupCountConditionParameterName, false) != 0)
 					{
-						num++;
+						enabledCount++;
 					}
 				}
 				if (cydalixParameter.ParameterMetaData.Role == CydaLixParameterRole.ConditionOperation && cydalixParameter.IsEnabled)
@@ -49,10 +49,10 @@ namespace QUARATOR.Business.TypeManager.Report
 			if (groupCountParameter != null)
 			{
 				groupCountParameter.IsEnabled = false;
-				if (num > 1 && string.Compare(conditionOperation, "AND", true) == 0)
+				if (enabledCount > 1 && string.Compare(conditionOperation, "AND", true) == 0)
 				{
 					groupCountParameter.IsEnabled = true;
-					groupCountParameter.Value = num;
+					groupCountParameter.Value = enabledCount;
 				}
 			}
 			// Parameters are adjusted before the base renders the text, so the rendered text sees

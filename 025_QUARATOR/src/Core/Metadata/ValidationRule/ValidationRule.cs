@@ -99,17 +99,17 @@ namespace QUARATOR.Core.Metadata.ValidationRule
 			get
 			{
 				CheckLoad();
-				decimal num = m_nTypeDeclarationID;
+				decimal typeDeclarationID = m_nTypeDeclarationID;
 				if (OwnedObject is IAttribute)
 				{
 					IAttribute attribute = Attribute;
-					num = attribute.TypeDeclaration.ID;
+					typeDeclarationID = attribute.TypeDeclaration.ID;
 				}
 				else if (OwnedObject is IType)
 				{
-					num = OwnedObject.ID;
+					typeDeclarationID = OwnedObject.ID;
 				}
-				return num;
+				return typeDeclarationID;
 			}
 			set
 			{
@@ -620,12 +620,12 @@ namespace QUARATOR.Core.Metadata.ValidationRule
 			{
 				// Only root rules can be standard-enabled; inherited copies follow their base
 				// rule.
-				bool flag = base.IsStandardEnabled;
-				if (flag)
+				bool isStandardEnabled = base.IsStandardEnabled;
+				if (isStandardEnabled)
 				{
-					flag = IsRoot;
+					isStandardEnabled = IsRoot;
 				}
-				return flag;
+				return isStandardEnabled;
 			}
 		}
 
@@ -646,12 +646,12 @@ namespace QUARATOR.Core.Metadata.ValidationRule
 		{
 			get
 			{
-				bool flag = IsStandardOwners;
-				if (flag)
+				bool isStandard = IsStandardOwners;
+				if (isStandard)
 				{
-					flag = BitUtility.BitGet(Flags, RValidationRuleFlags.Standard);
+					isStandard = BitUtility.BitGet(Flags, RValidationRuleFlags.Standard);
 				}
-				return flag;
+				return isStandard;
 			}
 			set
 			{

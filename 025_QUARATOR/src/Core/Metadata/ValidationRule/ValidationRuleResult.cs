@@ -261,10 +261,10 @@ namespace QUARATOR.Core.Metadata.ValidationRule
 				{
 					// Elements are matched by position; an element with no text leaves that
 					// parameter empty. Elements beyond the template's parameters are ignored.
-					int num = 0;
+					int parameterIndex = 0;
 					foreach (XmlNode item in xmlNodeList)
 					{
-						if (num >= Parameters.Count)
+						if (parameterIndex >= Parameters.Count)
 						{
 							break;
 						}
@@ -274,10 +274,10 @@ namespace QUARATOR.Core.Metadata.ValidationRule
 							XmlNode firstChild = item.FirstChild;
 							if (firstChild != null)
 							{
-								Parameters[num].Value = firstChild.Value;
+								Parameters[parameterIndex].Value = firstChild.Value;
 							}
 						}
-						num++;
+						parameterIndex++;
 					}
 				}
 			}
