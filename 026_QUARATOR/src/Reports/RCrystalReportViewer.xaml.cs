@@ -649,18 +649,18 @@ namespace QUARATOR.Reports
                     dialog.FileName = mainDoc.ReportInfo.ReportTitle;
                     index = MadeDialog(dialog, formatNames, index, mask);
 
-                    bool? nullable;
+                    bool? dialogResult;
                     try
                     {
-                        nullable = dialog.ShowDialog();
+                        dialogResult = dialog.ShowDialog();
                     }
                     catch (System.InvalidOperationException)
                     {
                         dialog.FileName = string.Empty;
-                        nullable = dialog.ShowDialog();
+                        dialogResult = dialog.ShowDialog();
                     }
                     // Both a cancelled dialog and a null result end the export here.
-                    if (!nullable.GetValueOrDefault())
+                    if (!dialogResult.GetValueOrDefault())
                     {
                         return;
                     }
