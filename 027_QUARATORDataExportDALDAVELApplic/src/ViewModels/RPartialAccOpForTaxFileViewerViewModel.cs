@@ -154,21 +154,21 @@ namespace QUARATOR.DataExport.DALDAVEL.Applications.ViewModels
         {
             get
             {
-                string str = String.Empty;
+                string displayText = String.Empty;
                 try
                 {
                     // XML bodies are reformatted by XElement. If parsing fails or gives an empty
                     // result, the raw text is shown.
-                    str = XElement.Parse(this.CurrentClobObject.Value).ToString();
+                    displayText = XElement.Parse(this.CurrentClobObject.Value).ToString();
                 }
                 catch (System.Exception ex)
                 {
                 }
 
-                if (str == String.Empty)
-                    str = this.CurrentClobObject.Value.ToString();
+                if (displayText == String.Empty)
+                    displayText = this.CurrentClobObject.Value.ToString();
                 
-                return str;
+                return displayText;
             }
         }
 
