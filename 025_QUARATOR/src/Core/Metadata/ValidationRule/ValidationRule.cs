@@ -547,8 +547,8 @@ namespace QUARATOR.Core.Metadata.ValidationRule
 
 		protected override void VirtLoad(IRSaveProvider provider)
 		{
-			string text = "select * from table(cast(TYPE_MANAGER.GetValidationRule(:nValidationRuleID) as P02_REC_T))";
-			RBaseCommand rBaseCommand = new RBaseCommand(text);
+			string sql = "select * from table(cast(TYPE_MANAGER.GetValidationRule(:nValidationRuleID) as P02_REC_T))";
+			RBaseCommand rBaseCommand = new RBaseCommand(sql);
 			rBaseCommand.Parameters.Add("nValidationRuleID", ID);
 			using (IDataReader reader = provider.ExecuteReader(rBaseCommand.SQL, rBaseCommand.Parameters))
 			{
@@ -571,16 +571,16 @@ namespace QUARATOR.Core.Metadata.ValidationRule
 			SetID(Convert.ToInt64(reader["P02APID"]));
 			TypeDeclarationID = Convert.ToInt64(reader["P02TPID"]);
 			AttributeID = Convert.ToInt64(reader["P02GRID"]);
-			string text = Convert.ToString(reader["P02NAME"]);
+			string fullName = Convert.ToString(reader["P02NAME"]);
 			// "Owner.Rule" becomes "Rule"; with more dots, only the second segment is kept.
-			string[] array = text.Split('.');
-			if (array.Length == 1)
+			string[] nameParts = fullName.Split('.');
+			if (nameParts.Length == 1)
 			{
-				Name = array[0];
+				Name = nameParts[0];
 			}
 			else
 			{
-				Name = array[1];
+				Name = nameParts[1];
 			}
 			Flags = (RValidationRuleFlags)Convert.ToInt32(reader["P02FLAG"]);
 			BaseValidationRuleID = Convert.ToInt64(reader["P02PRID"]);
@@ -589,10 +589,10 @@ namespace QUARATOR.Core.Metadata.ValidationRule
 			State = (ValidationRuleState)Convert.ToInt32(reader["P02STAT"]);
 			DummyExpression = Convert.ToString(reader["P02EXPR"]);
 			m_sAdditionalInfo = string.Empty;
-			object obj = reader["P02INFO"];
-			if (obj != DBNull.Value)
+			object additionalInfo = reader["P02INFO"];
+			if (additionalInfo != DBNull.Value)
 			{
-				m_sAdditionalInfo = Convert.ToString(obj);
+				m_sAdditionalInfo = Convert.ToString(additionalInfo);
 			}
 			// The flag is reset in finally, so a failure while applying properties does not leave
 			// the getter returning raw text.
