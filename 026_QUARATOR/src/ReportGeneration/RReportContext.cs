@@ -409,11 +409,11 @@ namespace QUARATOR.ReportGeneration
                 // The parameter string is applied again before each fill, so values set through
                 // ParametersString or ParameterList since the last fill take effect.
                 this.SqlCollection.ParseParametersString(this.ParametersString);
-                var str = SqlCollection.Parameters.GetNotValidParamsToString();
+                var invalidParams = SqlCollection.Parameters.GetNotValidParamsToString();
                 // Invalid parameters stop here, before any query runs.
-                if (!string.IsNullOrEmpty(str))
+                if (!string.IsNullOrEmpty(invalidParams))
                 {
-                    error = "В отчете " + this.ReportName + "ошибка  параметров " + Environment.NewLine + str;
+                    error = "В отчете " + this.ReportName + "ошибка  параметров " + Environment.NewLine + invalidParams;
                     return error;
 
                 }

@@ -343,8 +343,8 @@ namespace QUARATOR.ReportGeneration
                     }
                     catch (RReportNotFoundException)
                     {
-                        string str = "Не найден отчет " + ReportContext.ReportName;
-                        ErrorText.Text = str;
+                        string message = "Не найден отчет " + ReportContext.ReportName;
+                        ErrorText.Text = message;
                         return;
                     }
                 }

@@ -66,8 +66,8 @@ namespace QUARATOR.Reports
                 else result = value;
                 i++;
             }
-            var str = ExcelWorking.LetterAddres(Column) + rowNumber;
-            var rg = sheet.get_Range(str, str);
+            var address = ExcelWorking.LetterAddres(Column) + rowNumber;
+            var rg = sheet.get_Range(address, address);
          
             if (result == null) 
                 rg.Value2 = Value;
@@ -147,8 +147,8 @@ namespace QUARATOR.Reports
                 i++;
             }
 
-            var str = ExcelWorking.LetterAddres(Column) + rowNumber.ToString();
-            var rg = sheet.get_Range(str, str);
+            var address = ExcelWorking.LetterAddres(Column) + rowNumber.ToString();
+            var rg = sheet.get_Range(address, address);
             rg.Value2 = Value;
            
         }

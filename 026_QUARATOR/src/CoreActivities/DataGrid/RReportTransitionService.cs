@@ -1078,10 +1078,10 @@ namespace QUARATOR.CoreActivities.DataGrid
                             }
                             catch (Exception ex)
                             {
-                                var str = "Ошибка получения отчета \"" + reportToReportTransition.TargetReportName + "\" определенного в переходе";
-                                REnvironment.Current.Protocol.PutExceptionMessage(new Exception(str, ex));
+                                var message = "Ошибка получения отчета \"" + reportToReportTransition.TargetReportName + "\" определенного в переходе";
+                                REnvironment.Current.Protocol.PutExceptionMessage(new Exception(message, ex));
                                 vitem = new RViewModelMenuItem();
-                                vitem.Header = str;
+                                vitem.Header = message;
                                 vitem.Icon = Images.GetImageSourceX16("Failed");
                             }
                         }
