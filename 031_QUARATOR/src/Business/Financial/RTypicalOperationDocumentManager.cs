@@ -27,7 +27,7 @@ namespace QUARATOR.Business.Financial
         {
             // The cache is dropped only for delete and update events on object type 952; other
             // event types leave it in place.
-            if (e.ObjectType == (RObjectStandardTypes)952)
+            if (e.ObjectType == RObjectStandardTypes.TypicalOperationDocument)
             {
                 switch (e.EventType)
                 {
