@@ -46,12 +46,12 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.ViewModels
             // never clears it.
             var result = base.VirtValidateBeforeSaving(provider);
 
-            // The three attributes are looked up by numeric system name; each is cast to a
+            // The three attributes are looked up by system name; each is cast to a
             // single-value attribute and its Value to List<string>, so a missing attribute or a
             // value of another type ends in a NullReferenceException below.
-            var codeThree = this[(AttributeSystemName)102] as IAttributeSingleValue;
-            var flagsSuspicious = this[(AttributeSystemName)103] as IAttributeSingleValue;
-            var codesSuspicious = this[(AttributeSystemName)101] as IAttributeSingleValue;
+            var codeThree = this[AttributeSystemName.SUSPECT_OPERATION_CODES] as IAttributeSingleValue;
+            var flagsSuspicious = this[AttributeSystemName.UNUSUAL_OPERATION_CODES] as IAttributeSingleValue;
+            var codesSuspicious = this[AttributeSystemName.SUSPECT_OPERATION_CRITERIA] as IAttributeSingleValue;
 
             var codeThreeList = codeThree.Value as List<string>;
             var flagsSuspiciousList = flagsSuspicious.Value as List<string>;
