@@ -140,7 +140,7 @@ namespace QUARATOR.FinancialMonitoring.Oes
 			get { if( this.FORM != null )
 					return (FrozenStocksType)this.FORM.Value;
 				else
-					return (FrozenStocksType)0; }
+					return FrozenStocksType.NotSet; }
 			set { this.FORM = (int)value; }
 		}
 
