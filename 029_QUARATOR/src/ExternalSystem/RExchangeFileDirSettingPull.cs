@@ -66,10 +66,10 @@ namespace QUARATOR.ExternalSystem
                         }
                         // A non-empty name in the user directory collection overrides the
                         // configuration path for the same key.
-                        IStandardCollectionItem v1 = src.FindByID(v);
-                        if (v1 != null && !String.IsNullOrEmpty(v1.Name))
+                        IStandardCollectionItem userDirectory = src.FindByID(v);
+                        if (userDirectory != null && !String.IsNullOrEmpty(userDirectory.Name))
                         {
-                            value = v1.Name;
+                            value = userDirectory.Name;
                         }
                         // Add throws on a duplicate key, so every entry in ups must be unique.
                         allDirs.Add(v, value);

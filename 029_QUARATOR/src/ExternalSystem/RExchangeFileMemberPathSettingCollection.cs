@@ -76,10 +76,10 @@ namespace QUARATOR.ExternalSystem
                 fileSetting.FileType);
 
             // Ищем с типом файла
-            RExchangeFileMemberPathSetting v1 = null;
-            if (dic.TryGetValue(k, out v1))
+            RExchangeFileMemberPathSetting found = null;
+            if (dic.TryGetValue(k, out found))
             {
-                result = v1;
+                result = found;
             }
 
             // Ищем без типа файла
@@ -90,9 +90,9 @@ namespace QUARATOR.ExternalSystem
                     fileSetting.FileFormatID,
                     String.Empty);
 
-                if (dic.TryGetValue(k, out v1))
+                if (dic.TryGetValue(k, out found))
                 {
-                    result = v1;
+                    result = found;
                 }
             }
             // Ищем без формата файла и типа файла
@@ -103,9 +103,9 @@ namespace QUARATOR.ExternalSystem
                     null,
                     String.Empty);
 
-                if (dic.TryGetValue(k, out v1))
+                if (dic.TryGetValue(k, out found))
                 {
-                    result = v1;
+                    result = found;
                 }
             }
             // Ищем без участника, формата файла и типа файла
@@ -116,9 +116,9 @@ namespace QUARATOR.ExternalSystem
                     null,
                     String.Empty);
 
-                if (dic.TryGetValue(k, out v1))
+                if (dic.TryGetValue(k, out found))
                 {
-                    result = v1;
+                    result = found;
                 }
             }
             // Null when not even the generic row for this wdir exists.

@@ -18,11 +18,11 @@ namespace QUARATOR.Business.ExternalSystem
         public int Compare(object x, object y)
         {
             int retVal = 0;
-            IExternalSystemSubscribeObject x3 = x as IExternalSystemSubscribeObject;
-            IExternalSystemSubscribeObject y3 = y as IExternalSystemSubscribeObject;
-            if (x3 != null && y3 != null)
+            IExternalSystemSubscribeObject xSubscription = x as IExternalSystemSubscribeObject;
+            IExternalSystemSubscribeObject ySubscription = y as IExternalSystemSubscribeObject;
+            if (xSubscription != null && ySubscription != null)
             {
-                retVal = String.Compare(x3.ExternalSystem.Name, y3.ExternalSystem.Name, true);
+                retVal = String.Compare(xSubscription.ExternalSystem.Name, ySubscription.ExternalSystem.Name, true);
             }
             else
             {

@@ -616,25 +616,25 @@ namespace QUARATOR.Business.ExternalSystem
 		public override bool Equals(object p_objMessageHandler)
 		{
 			if (p_objMessageHandler == null) return false;
-			RMessageHandler objMessageHandler2 = p_objMessageHandler as RMessageHandler;
-			if (objMessageHandler2 == null) return false;
-			if (object.ReferenceEquals(this, objMessageHandler2)) return true;
+			RMessageHandler objOtherHandler = p_objMessageHandler as RMessageHandler;
+			if (objOtherHandler == null) return false;
+			if (object.ReferenceEquals(this, objOtherHandler)) return true;
 
 			// Auto-load is switched off on both objects so that reading ID does not start a
 			// database load. The previous values are restored on every return path.
-			bool bDisableAutoLoad1 = DisableAutoLoad;
-			bool bDisableAutoLoad2 = objMessageHandler2.DisableAutoLoad;
+			bool bOwnDisableAutoLoad = DisableAutoLoad;
+			bool bOtherDisableAutoLoad = objOtherHandler.DisableAutoLoad;
 			DisableAutoLoad = true;
-			objMessageHandler2.DisableAutoLoad = true;
+			objOtherHandler.DisableAutoLoad = true;
 			// Two unsaved handlers (ID 0) are never equal unless they are the same instance.
-			if (ID == objMessageHandler2.ID && ID != 0)
+			if (ID == objOtherHandler.ID && ID != 0)
 			{
-				DisableAutoLoad = bDisableAutoLoad1;
-				objMessageHandler2.DisableAutoLoad = bDisableAutoLoad2;
+				DisableAutoLoad = bOwnDisableAutoLoad;
+				objOtherHandler.DisableAutoLoad = bOtherDisableAutoLoad;
 				return true;
 			}
-			DisableAutoLoad = bDisableAutoLoad1;
-			objMessageHandler2.DisableAutoLoad = bDisableAutoLoad2;
+			DisableAutoLoad = bOwnDisableAutoLoad;
+			objOtherHandler.DisableAutoLoad = bOtherDisableAutoLoad;
 			return false;
 		}
 
