@@ -73,8 +73,8 @@ namespace QUARATOR.ExternalSystem.DALDAVEL.Applications.Activities
         private void SelectFolder()
         {
            
-            FolderBrowserDialog folderBrowserDialog1 = new FolderBrowserDialog();
-            folderBrowserDialog1.ShowNewFolderButton = false;
+            FolderBrowserDialog folderBrowserDialog = new FolderBrowserDialog();
+            folderBrowserDialog.ShowNewFolderButton = false;
 
             // The dialog opens on the preset path only if that folder exists. Otherwise it opens
             // at its default.
@@ -83,14 +83,14 @@ namespace QUARATOR.ExternalSystem.DALDAVEL.Applications.Activities
                 string fPath = SelectedPath.Value;
                 if (Directory.Exists(fPath))
                 {
-                    folderBrowserDialog1.SelectedPath = fPath;
+                    folderBrowserDialog.SelectedPath = fPath;
                 }
 
             }
                 
-            if (folderBrowserDialog1.ShowDialog() == DialogResult.OK && !string.IsNullOrEmpty(folderBrowserDialog1.SelectedPath))
+            if (folderBrowserDialog.ShowDialog() == DialogResult.OK && !string.IsNullOrEmpty(folderBrowserDialog.SelectedPath))
             {
-                SelectedPath.Value = folderBrowserDialog1.SelectedPath;
+                SelectedPath.Value = folderBrowserDialog.SelectedPath;
                 // A successful pick clears all errors already collected in the script state, not
                 // only the ones from this activity.
                 this.ScriptState.ErrorCollection.Clear();

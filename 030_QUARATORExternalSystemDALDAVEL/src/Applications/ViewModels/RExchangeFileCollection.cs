@@ -223,7 +223,7 @@ namespace QUARATOR.ExternalSystem.DALDAVEL.Applications.ViewModels
         /// </summary>
         public void AddUniqueFiles(List<FileInfo> files)
         {
-            var list = files.Where(t1 => ReceiveFiles.All(t2 => t1.Name != t2.Name));
+            var list = files.Where(file => ReceiveFiles.All(receivedFile => file.Name != receivedFile.Name));
             ReceiveFiles.AddRange(list);
         }
     }

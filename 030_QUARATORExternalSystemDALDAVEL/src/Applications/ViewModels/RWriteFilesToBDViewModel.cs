@@ -51,11 +51,11 @@ namespace QUARATOR.ExternalSystem.DALDAVEL.Applications.ViewModels
             foreach (IOperationDocument od in ScriptState.OperationDocuments)
             {
                 ROperationDocument operationDocument = (ROperationDocument)od;
-                IDataWrapper parameter1 = operationDocument[fileNameParameterName];
+                IDataWrapper fileNameParameter = operationDocument[fileNameParameterName];
                 string fileName  = string.Empty;
-                if (parameter1 != null && parameter1.IsNull == false)
+                if (fileNameParameter != null && fileNameParameter.IsNull == false)
                 {
-                    fileName = (string)parameter1.GetValue();
+                    fileName = (string)fileNameParameter.GetValue();
                 }
                 if (!string.IsNullOrEmpty(fileName))
                 {
