@@ -71,18 +71,18 @@ namespace QUARATOR.AccountingDocument.Models
                         // All rows are buffered first so the database reader can be closed before
                         // each document loads itself.
                         var dt = dr.FetchInDataTable(Int32.MaxValue);
-                        var dr2 = new DataTableReader(dt);
-                        using (dr2)
+                        var tableReader = new DataTableReader(dt);
+                        using (tableReader)
                         {
-                            while (dr2.Read())
+                            while (tableReader.Read())
                             {
-                                decimal docId = Convert.ToDecimal(dr2["T06DTID"]);
+                                decimal docId = Convert.ToDecimal(tableReader["T06DTID"]);
                                 // The factory caches these objects, so documents that are already
                                 // loaded are reused rather than read from this row again.
                                 RTypicalPrimaryDocument currDoc = RBusinessObjectFactory.Current.GetObject(docId, RObjectStandardTypes.TypicalAccountingDocument) as RTypicalPrimaryDocument;
                                 if (currDoc != null)
                                     if (!currDoc.IsLoaded)
-                                        currDoc.Load(dr2);
+                                        currDoc.Load(tableReader);
 
                                 // If the factory returns something that is not this type, null is
                                 // added to the list.

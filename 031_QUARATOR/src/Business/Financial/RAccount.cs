@@ -2271,9 +2271,9 @@ namespace QUARATOR.Business.Financial
                 bool exists = false;
                 bool deleted = u.Deleted;
 
-                foreach (IUser u2 in col_initialUsers)
+                foreach (IUser initialUser in col_initialUsers)
                 {
-                    if (u.ID == u2.ID)
+                    if (u.ID == initialUser.ID)
                     {
                         if (u.Deleted)
                         {

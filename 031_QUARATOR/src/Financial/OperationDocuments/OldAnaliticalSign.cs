@@ -58,9 +58,9 @@ namespace QUARATOR.Financial.OperationDocuments
                     }
                 }
 
-                RBaseCommand command1 = new RBaseCommand(sSQL1);
-                command1.Parameters.Add("IDTP", OperDocId);
-                using (IDataReader reader = cnn.ExecuteReader(command1.SQL, command1.Parameters))
+                RBaseCommand userCommand = new RBaseCommand(sSQL1);
+                userCommand.Parameters.Add("IDTP", OperDocId);
+                using (IDataReader reader = cnn.ExecuteReader(userCommand.SQL, userCommand.Parameters))
                 {
                     while (reader.Read())
                     {

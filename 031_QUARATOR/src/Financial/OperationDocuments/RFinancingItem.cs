@@ -69,11 +69,11 @@ namespace QUARATOR.Financial.OperationDocuments
             if (ForEdit && !string.IsNullOrEmpty(base.Name))
             {
                 var nameError = base["Name"];
-                decimal n1;
+                decimal parsedName;
                 // Names that parse as a decimal in the current culture are rejected. For example
                 // "123" and "1,5" are refused, but "A1" passes. The check runs only in edit mode
                 // and only for non-empty names.
-                if (decimal.TryParse(Name, out n1))
+                if (decimal.TryParse(Name, out parsedName))
                 {
                     AddError("Name", "only d", true, "Имя счета не может состоять только из цифр");
                 }

@@ -117,11 +117,11 @@ namespace QUARATOR.Financial.TaxAccounting
             set
             {
                 decimal ptsb = base.Ptsb;
-                decimal num2 = ptsb - (base.Ptsa ?? 0M);
+                decimal appliedDeduction = ptsb - (base.Ptsa ?? 0M);
                 this._taxableProfitSumBeforeDeduction = value;
                 // A null amount is stored as zero.
                 base.Ptsb = value.AmountInMinimalUnit ?? 0M;
-                base.Ptsa = new decimal?(base.Ptsb - num2);
+                base.Ptsa = new decimal?(base.Ptsb - appliedDeduction);
                 this.CalculateTaxPay();
             }
         }

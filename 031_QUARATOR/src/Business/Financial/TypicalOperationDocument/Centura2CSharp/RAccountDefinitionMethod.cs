@@ -139,14 +139,14 @@ namespace QUARATOR.Business.Financial.TypicalOperationDocument.Centura2CSharp
                 if (m_AccountSourceObject == RSettlementAgentMetod.OtherObjects)
                 {
                     //Проверим если имеется еще и ид типа
-                    var ar2 = ar[2].Split('.');
+                    var pathParts = ar[2].Split('.');
                     // For other objects the path is "type.code.sign", as written by Formula, so
                     // the sign name is the third part. The middle part is the numeric code Formula
                     // computes, and it is not read back here.
-                    m_TypicalAccountName = ar2[0];
-                    if (ar2.Length > 2)
+                    m_TypicalAccountName = pathParts[0];
+                    if (pathParts.Length > 2)
                     {
-                        m_AnalyticalSignName = ar2[2];
+                        m_AnalyticalSignName = pathParts[2];
                     }
                     else
                     {
@@ -160,18 +160,18 @@ namespace QUARATOR.Business.Financial.TypicalOperationDocument.Centura2CSharp
                 //для АК    'ТипСчета[.Признак]'
                 else
                 {
-                    var ar2 = ar[2].Split('.');
+                    var pathParts = ar[2].Split('.');
                     // For every other source the path is "type" or "type.sign". A path with more
                     // than two parts keeps only the first two.
-                    if (ar2.Length == 1)
+                    if (pathParts.Length == 1)
                     {
-                        m_TypicalAccountName = ar2[0];
+                        m_TypicalAccountName = pathParts[0];
                         m_AnalyticalSignName = string.Empty;
                     }
                     else
                     {
-                        m_TypicalAccountName = ar2[0];
-                        m_AnalyticalSignName = ar2[1];
+                        m_TypicalAccountName = pathParts[0];
+                        m_AnalyticalSignName = pathParts[1];
                     }
                 }
             }
@@ -306,10 +306,10 @@ namespace QUARATOR.Business.Financial.TypicalOperationDocument.Centura2CSharp
                                                            json.DataType == CydaLixType.String) ||
                                                           json.SignType == RTypicalAnalyticalSignType.ADD_INFO))
                                     {
-                                        var tik2 = new NamedValue(json.Name,
+                                        var entry = new NamedValue(json.Name,
                                                                   string.Format("{0} [АП] {1}", json.Name,
                                                                                 json.Comment));
-                                        temp.Add(tik2);
+                                        temp.Add(entry);
                                     }
                                 }
                             }
@@ -327,9 +327,9 @@ namespace QUARATOR.Business.Financial.TypicalOperationDocument.Centura2CSharp
                                                        (json.SignType == RTypicalAnalyticalSignType.USER_AP &&
                                                         json.DataType == CydaLixType.String))))
                                 {
-                                    var tik2 = new NamedValue(json.Name,
+                                    var entry = new NamedValue(json.Name,
                                                               string.Format("{0} [АП] {1}", json.Name, json.Comment));
-                                    temp.Add(tik2);
+                                    temp.Add(entry);
                                 }
                             }
                         }
@@ -788,8 +788,8 @@ namespace QUARATOR.Business.Financial.TypicalOperationDocument.Centura2CSharp
                             {
                                 if (!json.Deleted && json.SignType == RTypicalAnalyticalSignType.ACGN101_NUM_AP)
                                 {
-                                    var tik2 = new NamedValue(json.Name, json.Comment);
-                                    result.Add(tik2);
+                                    var entry = new NamedValue(json.Name, json.Comment);
+                                    result.Add(entry);
                                 }
                             }
                         }
@@ -815,8 +815,8 @@ namespace QUARATOR.Business.Financial.TypicalOperationDocument.Centura2CSharp
                             tik.Append(json.Comment);
                             // The key is the ID converted to an integer, so it matches the numeric
                             // lookup that Formula and FormulaReadable use.
-                            var tik2 = new NamedValue(Convert.ToInt32(json.ID).ToString(), tik.ToString());
-                            result.Add(tik2);
+                            var entry = new NamedValue(Convert.ToInt32(json.ID).ToString(), tik.ToString());
+                            result.Add(entry);
                         }
                     }
                 }

@@ -1213,13 +1213,13 @@ Select 1 FROM C39 WHERE C39IDTP = :ID)";
                 // conflict is reported in that case.
                 if (rows.Count>0)
                 {
-                    var res2 = rows[0]["FL"].ToString();
-                    if (!string.IsNullOrWhiteSpace(res2))
+                    var conflictFlags = rows[0]["FL"].ToString();
+                    if (!string.IsNullOrWhiteSpace(conflictFlags))
                     {
                         // The summed value is read as a set of conflict flags. Whenever the G45
                         // flag is present, G26 is added as well, so callers testing for G26 also
                         // see schemes that only raised G45.
-                        var type = (RConflictType)Convert.ToInt32(res2);
+                        var type = (RConflictType)Convert.ToInt32(conflictFlags);
                         if (type.BitGet(RConflictType.G45_CONFLICT))
                             type |= RConflictType.G26_CONFLICT;
 

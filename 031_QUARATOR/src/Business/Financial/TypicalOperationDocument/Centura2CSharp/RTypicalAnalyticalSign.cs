@@ -433,14 +433,14 @@ namespace QUARATOR.Business.Financial.TypicalOperationDocument.Centura2CSharp
                     result = this.Domain.IsComparableWith(domain);
                     if (result)
                     {
-                        RTypicalAnalyticalSignAsExpression expressionAnalyticalSign1 = this as RTypicalAnalyticalSignAsExpression;
-                        RTypicalAnalyticalSignAsExpression expressionAnalyticalSign2 = namedValueDescription as RTypicalAnalyticalSignAsExpression;
-                        if (expressionAnalyticalSign1 != null && expressionAnalyticalSign2 != null && expressionAnalyticalSign1.ComparableAnalyticalSigns.Count > 0)
+                        RTypicalAnalyticalSignAsExpression thisExpressionSign = this as RTypicalAnalyticalSignAsExpression;
+                        RTypicalAnalyticalSignAsExpression otherExpressionSign = namedValueDescription as RTypicalAnalyticalSignAsExpression;
+                        if (thisExpressionSign != null && otherExpressionSign != null && thisExpressionSign.ComparableAnalyticalSigns.Count > 0)
                         {
-                            result = expressionAnalyticalSign1.ComparableAnalyticalSigns.Contains((RTypicalAnalyticalSign)expressionAnalyticalSign2);
+                            result = thisExpressionSign.ComparableAnalyticalSigns.Contains((RTypicalAnalyticalSign)otherExpressionSign);
                             if (!result)
                             {
-                                result = expressionAnalyticalSign2.ComparableAnalyticalSigns.Contains((RTypicalAnalyticalSign)expressionAnalyticalSign1);
+                                result = otherExpressionSign.ComparableAnalyticalSigns.Contains((RTypicalAnalyticalSign)thisExpressionSign);
                             }
                         }
                     }
