@@ -1366,14 +1366,14 @@ namespace QUARATOR.Financial.DALDAVEL.TypicalOperationDocument
             else
             {
 
-                var action2 = activity as QUARATOR.CoreActivities.DataGrid.DataGridActivity;
-                if (action2 != null)
+                var gridAction = activity as QUARATOR.CoreActivities.DataGrid.DataGridActivity;
+                if (gridAction != null)
                 {
                     // The temporary search transaction is released before the selected ID is
                     // looked up, so FindByID works on the in-memory collection, not on rolled-back
                     // rows.
-                    base.CallVirtMainThreadMethod(action2);
-                    var id = action2.IdSelectedObject;
+                    base.CallVirtMainThreadMethod(gridAction);
+                    var id = gridAction.IdSelectedObject;
                     // A null wrapper or a database null means the user closed the grid without
                     // choosing a row; the current selection is then left as it is.
                     if (id != null && !((DataTypeWrapper)id).IsNull)

@@ -187,8 +187,8 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.Activities
             flag = this.EditAttributeClient.Value;
             model2.EditAttributeClient = flag.HasValue ? flag.GetValueOrDefault() : false;
             ((CashOperationViewModel) base.ViewModel).ExchangeRateTreeID = this.ExchangeRateTreeID.Value;
-            decimal? nullable2 = this.DefaultClientResident.Value;
-            if (nullable2.HasValue)
+            decimal? defaultResident = this.DefaultClientResident.Value;
+            if (defaultResident.HasValue)
             {
                 // This default ID is used when the parameter is 2 or more.
                 int unknownResidency = 2;

@@ -44,8 +44,8 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.Activities
             decimal num = 0M;
             // A unit count of zero is shown as no requirement at all (null) rather than a required
             // count of 0.
-            decimal? nullable2 = ((treasureUnitCount.GetValueOrDefault() == num) & treasureUnitCount.HasValue) ? null : this.treasureTurnover.TreasureUnitCount;
-            viewModel.RequiredUnitCount = nullable2;
+            decimal? requiredUnitCount = ((treasureUnitCount.GetValueOrDefault() == num) & treasureUnitCount.HasValue) ? null : this.treasureTurnover.TreasureUnitCount;
+            viewModel.RequiredUnitCount = requiredUnitCount;
             // For a debit on a piece-counted register, the user needs available valuables to pick
             // from, so an empty register list ends the step with a warning.
             if (this.treasureTurnover.PiecesRegister && this.treasureTurnover.IsDebit && (((CashOperationTreasuresViewModel) base.ViewModel).CurrentRegisterTreasureList.Count == 0))

@@ -131,8 +131,8 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.Activities
             }
             bool? flag;
             decimal? nullable = this.Mode.Value;
-            decimal num2 = 1M;
-            if ((!((nullable.GetValueOrDefault() == num2) & nullable.HasValue) ? 0 : 1) != 0)
+            decimal viewMode = 1M;
+            if ((!((nullable.GetValueOrDefault() == viewMode) & nullable.HasValue) ? 0 : 1) != 0)
             {
                 ((CurrencyOperationViewModel) base.ViewModel).IsEditMode = false;
                 CurrencyOperationViewModel viewModel = (CurrencyOperationViewModel) base.ViewModel;
@@ -146,8 +146,8 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.Activities
             else
             {
                 nullable = this.Mode.Value;
-                decimal num3 = 2M;
-                if ((!((nullable.GetValueOrDefault() == num3) & nullable.HasValue) ? 0 : 1) != 0)
+                decimal editMode = 2M;
+                if ((!((nullable.GetValueOrDefault() == editMode) & nullable.HasValue) ? 0 : 1) != 0)
                 {
                     ((CurrencyOperationViewModel) base.ViewModel).IsEditMode = true;
                     CurrencyOperationViewModel viewModel2 = (CurrencyOperationViewModel) base.ViewModel;
@@ -161,8 +161,8 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.Activities
                 else
                 {
                     nullable = this.Mode.Value;
-                    decimal num4 = 3M;
-                    if ((!((nullable.GetValueOrDefault() == num4) & nullable.HasValue) ? 0 : 1) != 0)
+                    decimal newMode = 3M;
+                    if ((!((nullable.GetValueOrDefault() == newMode) & nullable.HasValue) ? 0 : 1) != 0)
                     {
                         nullable = this.ReestrID.Value;
                         // A new operation with no register ID requires the user to belong to a

@@ -111,8 +111,8 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.Activities
                     ID = this.ReestrID.Value.Value
                 };
                 StringWrapper phaseWindowHeader = this.PhaseWindowHeader;
-                object[] objArray1 = new object[] { "Реестр валютных операций №", reestr.NextNumber, " от ", reestr.BeginDate.ToShortDateString(), " (", reestr.Employee.Name, ")" };
-                phaseWindowHeader.Value = string.Concat(objArray1);
+                object[] headerParts = new object[] { "Реестр валютных операций №", reestr.NextNumber, " от ", reestr.BeginDate.ToShortDateString(), " (", reestr.Employee.Name, ")" };
+                phaseWindowHeader.Value = string.Concat(headerParts);
             }
             if (Equals(this.FilterBehavior, null))
             {

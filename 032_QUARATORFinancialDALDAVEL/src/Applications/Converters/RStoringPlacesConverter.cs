@@ -54,29 +54,29 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.Converters
         /// </summary>
         public object Convert(object[] values, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            decimal? value0;
-            decimal? value3;
-            decimal? value4;
-            List<decimal> value5;
-            decimal? value6;
-            int value7 = values.Count();
+            decimal? fixedId;
+            decimal? branchDirect;
+            decimal? departmentId;
+            List<decimal> treasureIds;
+            decimal? treasureStateId;
+            int valueCount = values.Count();
             if (((values[0] != System.Windows.DependencyProperty.UnsetValue)) && (((values[3] != System.Windows.DependencyProperty.UnsetValue)) && ((values[4] != System.Windows.DependencyProperty.UnsetValue))))
             {
                 int? CurrentRecipient = values[0] as int?;
                 decimal? CurrentDepartment = values[1] as decimal?;
-                value0 = values[2] as decimal?;
-                value3 = values[3] as decimal?;
-                value4 = values[4] as decimal?;
-                value5 = (value7 > 5 ? values[5] : null) as List<decimal>;
-                value6 = (value7 > 6 ? values[6] : null) as decimal?;
+                fixedId = values[2] as decimal?;
+                branchDirect = values[3] as decimal?;
+                departmentId = values[4] as decimal?;
+                treasureIds = (valueCount > 5 ? values[5] : null) as List<decimal>;
+                treasureStateId = (valueCount > 6 ? values[6] : null) as decimal?;
                 // The loaded user list is cached in the field and reused on later calls; the
                 // fixed-id branch builds its own single-user list and leaves the cache untouched.
                 if (CurrentRecipient.Equals((int)RTreasuresStoringPlaceType.User)) //Пользователь
                 {
-                    if (value0.HasValue)
+                    if (fixedId.HasValue)
                     {
                         RUsers fixedUsers = new RUsers();
-                        fixedUsers.Add(RUser.GetUser(value0.Value));
+                        fixedUsers.Add(RUser.GetUser(fixedId.Value));
                         return fixedUsers;
                     }
                     else if (p_users == null)
@@ -85,7 +85,7 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.Converters
                         p_users = new RUsers();
                         // The "not set" entry is inserted at index 0 after loading so it always
                         // heads the list, with id -1 as its marker.
-                        p_users.Adapter = new RUsersCollectionAdater(value4, value3, value5, value6);
+                        p_users.Adapter = new RUsersCollectionAdater(departmentId, branchDirect, treasureIds, treasureStateId);
                         p_users.Load();
                         //Добавляем пользователя <Не задано>
                         IUser unsetUser = new RUserNotSet(-1, "<Не задано>", RUserType.Unassigned, null);
@@ -100,16 +100,16 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.Converters
                 }
                 else if (CurrentRecipient.Equals((int)RTreasuresStoringPlaceType.WorkPlace)) //Рабочее место
                 {
-                    if (value0.HasValue)
+                    if (fixedId.HasValue)
                     {
-                        return new List<RWorkstation>() { RWorkstation.GetWorkstation(value0.Value) };
+                        return new List<RWorkstation>() { RWorkstation.GetWorkstation(fixedId.Value) };
                     }
                     else if (p_Workstations == null)
                     {
-                        // value4 is dereferenced here and for sub-units with .Value, so a null
-                        // value4 throws InvalidOperationException.
-                        p_Workstations = new WorkstationGroupedByBankIdCollection(value4.Value);
-                        p_Workstations.Adapter = new RWorkstationRegisterCollection(value4.Value, value3, value5, value6);
+                        // departmentId is dereferenced here and for sub-units with .Value, so a null
+                        // departmentId throws InvalidOperationException.
+                        p_Workstations = new WorkstationGroupedByBankIdCollection(departmentId.Value);
+                        p_Workstations.Adapter = new RWorkstationRegisterCollection(departmentId.Value, branchDirect, treasureIds, treasureStateId);
                         p_Workstations.Load();
                         //Добавляем рабочее место <Не задано>
                         RWorkstation unsetWorkstation = new RWorkstationNotSet(-1, "<Не задано>");
@@ -129,7 +129,7 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.Converters
                     // type.
                     if (p_SubDepartment == null)
                     {
-                        p_SubDepartment = new RSubDepartmentsRegister(value4.Value, value3, value5, value6);
+                        p_SubDepartment = new RSubDepartmentsRegister(departmentId.Value, branchDirect, treasureIds, treasureStateId);
                         p_SubDepartment.Load();
                     }
 

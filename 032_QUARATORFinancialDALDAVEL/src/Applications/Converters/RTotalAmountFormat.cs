@@ -18,18 +18,18 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.Converters
         public object Convert(object[] values, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
             // A value of the wrong type or null becomes null and is shown as 0.
-            decimal? p1 = values[0] as decimal?;
-            bool? p2 = values[1] as bool?;
+            decimal? amount = values[0] as decimal?;
+            bool? isCash = values[1] as bool?;
 
-            if (p2 == true)
+            if (isCash == true)
             {
                 return 
-                (p1 ?? 0).ToString("N2");
+                (amount ?? 0).ToString("N2");
             }
             else
             {
                 
-                return (p1 ?? 0).ToString("N0");
+                return (amount ?? 0).ToString("N0");
             }
         }
 

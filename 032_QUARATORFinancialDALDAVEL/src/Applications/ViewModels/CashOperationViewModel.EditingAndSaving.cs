@@ -241,7 +241,7 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.ViewModels
                 lValue = new RNamedNullableValue("READ_ONLY", new NumberWrapper(1));
                 lListParams.Add(lValue);
             }
-            bool openClient4;
+            bool hasNameFilter;
             if (this.ClientDoc.Client != null)
             {
                 lValue = new RNamedNullableValue("GL_CLID", new NumberWrapper(ClientDoc.Client.ClientId));
@@ -251,24 +251,24 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.ViewModels
                 // and citizenship are passed as search filters.
                 if (ClientDoc.Client.ClientId == 0)
                 {
-                    openClient4 = false;
+                    hasNameFilter = false;
                     if (!string.IsNullOrEmpty((ClientDoc.Client as RBaseClient).NAMF))
                     {
                         lValue = new RNamedNullableValue("sNAMF", new StringWrapper((ClientDoc.Client as RBaseClient).NAMF));
                         lListParams.Add(lValue);
-                        openClient4 = true;
+                        hasNameFilter = true;
                     }
                     if (!string.IsNullOrEmpty((ClientDoc.Client as RBaseClient).NAMI))
                     {
                         lValue = new RNamedNullableValue("sNAMI", new StringWrapper((ClientDoc.Client as RBaseClient).NAMI));
                         lListParams.Add(lValue);
-                        openClient4 = true;
+                        hasNameFilter = true;
                     }
                     if (!string.IsNullOrEmpty((ClientDoc.Client as RBaseClient).NAMO))
                     {
                         lValue = new RNamedNullableValue("sNAMO", new StringWrapper((ClientDoc.Client as RBaseClient).NAMO));
                         lListParams.Add(lValue);
-                        openClient4 = true;
+                        hasNameFilter = true;
                     }
                     // Residency is passed only for values 0 and 1; any other value sends no
                     // filter.
@@ -295,7 +295,7 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.ViewModels
                     }
                     // The external name setting is sent only when at least one name part was
                     // entered.
-                    if (openClient4)
+                    if (hasNameFilter)
                     {
                         lValue = new RNamedNullableValue("UseExternalFIOSetting", new StringWrapper("1"));
                         lListParams.Add(lValue);

@@ -50,22 +50,22 @@ namespace QUARATOR.Activity.TypeManager
         // A missing or non-numeric ID is caught by the outer handler and shown, and this document
         // is skipped.
         this._loadedId = Convert.ToDecimal(xml.Attributes["ID"].Value);
-        bool flag1 = true;
+        bool hasName = true;
         try
         {
           name = xml.Attributes["Name"].Value;
         }
         catch
         {
-          // A node with no Name gets a generated unique "noName_N" name; flag1 then stops the
+          // A node with no Name gets a generated unique "noName_N" name; hasName then stops the
           // dialog from overwriting that name.
-          flag1 = false;
+          hasName = false;
           XmlAttribute xmlAttribute = xml.OwnerDocument.CreateAttribute("Name");
           xmlAttribute.Value = this.GetNewName("noName");
           xml.Attributes.Append(xmlAttribute);
         }
         // IDs above 10000 are logged as user-defined; the value is used only in the log line.
-        bool flag2 = this._loadedId > 10000M;
+        bool isUserDefined = this._loadedId > 10000M;
         // The cached list is reloaded so the clash check sees records saved by earlier documents
         // in this import.
         CutOperDoctList.Reload();
@@ -73,7 +73,7 @@ namespace QUARATOR.Activity.TypeManager
         REnvironment.Current.Protocol.PutDebugMessage(string.Format("Загрузка Операционного документа id={0} имя={1}", (object) this._loadedId, (object) name));
         if (existing != null)
         {
-          REnvironment.Current.Protocol.PutDebugMessage(string.Format("В базе есть операционный документ с таким же ID id={0} имя={1} пользовательский={2}", (object) existing.ID, (object) existing.Name, (object) flag2));
+          REnvironment.Current.Protocol.PutDebugMessage(string.Format("В базе есть операционный документ с таким же ID id={0} имя={1} пользовательский={2}", (object) existing.ID, (object) existing.Name, (object) isUserDefined));
           // When repeat is set, the dialog is skipped and the carried ConflictResult applies.
           if (!repeat)
           {
@@ -87,7 +87,7 @@ namespace QUARATOR.Activity.TypeManager
                 xml.Attributes["ID"].Value = docDialogModel.ID.ToString();
               else
                 xml.Attributes["ID"].Value = "0";
-              if (flag1)
+              if (hasName)
                 xml.Attributes["Name"].Value = docDialogModel.Name;
               this.saveOperDoc(xml);
               return;
