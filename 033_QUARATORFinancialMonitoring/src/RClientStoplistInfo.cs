@@ -227,19 +227,19 @@ namespace QUARATOR.FinancialMonitoring
                 // Matches are reduced to (stoplist ID, entry number) pairs, and anonymous types
                 // compare by value. Except works on sets, so order and duplicates are ignored:
                 // current {(1,5),(1,5)} against potential {(1,5)} gives no differences.
-                var l1 = this.CurrentStoplistEntries.Select(
+                var currentEntries = this.CurrentStoplistEntries.Select(
                     delegate(IStoplistMatchExtended slExt)
                     {
                         return new { StoplistID = slExt.StoplistEntry.Stoplist.ID, EntryNumber = slExt.StoplistEntry.Number };
                     });
-                var l2 = this.PotentialStoplistEntries.Select(
+                var potentialEntries = this.PotentialStoplistEntries.Select(
                     delegate(IStoplistMatchExtended slExt)
                     {
                         return new { StoplistID = slExt.StoplistEntry.Stoplist.ID, EntryNumber = slExt.StoplistEntry.Number };
                     });
 
-                if (l1.Except(l2).Count() == 0 &&
-                    l2.Except(l1).Count() == 0)
+                if (currentEntries.Except(potentialEntries).Count() == 0 &&
+                    potentialEntries.Except(currentEntries).Count() == 0)
                     return false;
                 return true;
             }

@@ -21,7 +21,7 @@ namespace QUARATOR.FinancialMonitoring
     {
       // Picks the first identification-document type whose ID matches; if none matches, item is
       // null and LoadByCollectionItem fails on item.ID.
-      IStandardCollectionItem item = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.StoplistIdentDocTypes).Where(item2 => item2.ID == nDocumentType).FirstOrDefault();
+      IStandardCollectionItem item = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.StoplistIdentDocTypes).Where(docType => docType.ID == nDocumentType).FirstOrDefault();
       LoadByCollectionItem(item);
     }
 
