@@ -1299,9 +1299,9 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.ViewModels {
                 objSetClientTypicalOperationParameterList.Clear();
 
                 RNamedNullableValue ТипКлиента = new RNamedNullableValue("ТипКлиента", new StringWrapper("8"));
-                RNamedNullableValue val3 = new RNamedNullableValue("autosearch", new StringWrapper("N"));
+                RNamedNullableValue autoSearch = new RNamedNullableValue("autosearch", new StringWrapper("N"));
                 objSetClientTypicalOperationParameterList.Add(ТипКлиента);
-                objSetClientTypicalOperationParameterList.Add(val3);
+                objSetClientTypicalOperationParameterList.Add(autoSearch);
 
                 return objSetClientTypicalOperationParameterList;
             }

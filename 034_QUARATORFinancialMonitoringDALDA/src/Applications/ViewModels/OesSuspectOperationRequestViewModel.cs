@@ -696,16 +696,16 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.ViewModels
                                     provider.Commit();
                                     base.OnOkCommand();
                                 }
-                                catch (QUARATOR.Common.RGeneralException ex2)
+                                catch (QUARATOR.Common.RGeneralException retryException)
                                 {
                                     // When only non-error messages are raised, the still-open
                                     // transaction is unlocked and committed rather than rolled
                                     // back.
-                                    if (ex2.ErrorCollection.GetOnlyErrorsCollection.Count > 0)
+                                    if (retryException.ErrorCollection.GetOnlyErrorsCollection.Count > 0)
                                     {
                                         if (provider.IsTransactionActive) provider.Rollback();
-                                        this.ScriptState.ErrorCollection.Add(ex2);
-                                        this.ShowErrors(ex2.ErrorCollection);
+                                        this.ScriptState.ErrorCollection.Add(retryException);
+                                        this.ShowErrors(retryException.ErrorCollection);
                                     }
                                     else
                                     {
@@ -717,11 +717,11 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.ViewModels
                                         }
                                     }
                                 }
-                                catch (Exception ex2)
+                                catch (Exception retryException)
                                 {
                                     if (provider.IsTransactionActive) provider.Rollback();
-                                    this.ScriptState.ErrorCollection.Add(ex2);
-                                    this.ShowErrors(ex2);
+                                    this.ScriptState.ErrorCollection.Add(retryException);
+                                    this.ShowErrors(retryException);
                                 }
                             }
 

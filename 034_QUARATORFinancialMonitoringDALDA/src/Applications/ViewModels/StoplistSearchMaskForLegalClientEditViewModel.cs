@@ -125,34 +125,34 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.ViewModels
 		{
             get
             {
-                int? nullable2 = 0;
+                int? coefficient = 0;
                 if (IsFuzzyMatch)
                 {
                     if (this.SelectedKslnComboBoxItem == this.m_sCoeficientDefault)
                     {
-                        nullable2 = RStoplistSearchMask.DefaultFuzzyMatchSameLanguagesCoefficient;
+                        coefficient = RStoplistSearchMask.DefaultFuzzyMatchSameLanguagesCoefficient;
                     }
                     else
                     {
-                        nullable2 = ((RStoplistSearchMask)Mask).FuzzyMatchSameLanguageCoefficient;
+                        coefficient = ((RStoplistSearchMask)Mask).FuzzyMatchSameLanguageCoefficient;
                     }
                 }
-                return nullable2.GetValueOrDefault();
+                return coefficient.GetValueOrDefault();
             }
 			set
 			{
                 RStoplistSearchMaskForLegalClient mask = Mask;
-                int? nullable;
+                int? storedCoefficient;
                 // Zero is stored as null, so 0 and "not set" cannot be told apart.
                 if (value != 0)
                 {
-                    nullable = new int?(value);
+                    storedCoefficient = new int?(value);
                 }
                 else
                 {
-                    nullable = null;
+                    storedCoefficient = null;
                 }
-                ((RStoplistSearchMask)mask).FuzzyMatchSameLanguageCoefficient = nullable;
+                ((RStoplistSearchMask)mask).FuzzyMatchSameLanguageCoefficient = storedCoefficient;
                 RaisePropertyChanged(() => FuzzyMatchSameLanguageCoefficient);
             }
 		}
@@ -161,7 +161,7 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.ViewModels
 		{
             get
             {
-                int? nullable2 = 0;
+                int? coefficient = 0;
                 // Unlike the registered-client version, only fuzzy matching is checked here. Yet
                 // EnableControls nulls this value whenever transliteration is off, so a manual
                 // value then reads as 0.
@@ -169,28 +169,28 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.ViewModels
                 {
                     if (this.SelectedKtrnComboBoxItem == this.m_sCoeficientDefault)
                     {
-                        nullable2 = RStoplistSearchMask.DefaultFuzzyMatchWithTransliterationCoefficient;
+                        coefficient = RStoplistSearchMask.DefaultFuzzyMatchWithTransliterationCoefficient;
                     }
                     else
                     {
-                        nullable2 = ((RStoplistSearchMask)Mask).FuzzyMatchWithTransliterationCoefficient;
+                        coefficient = ((RStoplistSearchMask)Mask).FuzzyMatchWithTransliterationCoefficient;
                     }
                 }
-                return nullable2.GetValueOrDefault();
+                return coefficient.GetValueOrDefault();
             }
 			set
 			{
                 RStoplistSearchMaskForLegalClient mask = Mask;
-                int? nullable;
+                int? storedCoefficient;
                 if (value != 0)
                 {
-                    nullable = new int?(value);
+                    storedCoefficient = new int?(value);
                 }
                 else
                 {
-                    nullable = null;
+                    storedCoefficient = null;
                 }
-                ((RStoplistSearchMask)mask).FuzzyMatchWithTransliterationCoefficient = nullable;
+                ((RStoplistSearchMask)mask).FuzzyMatchWithTransliterationCoefficient = storedCoefficient;
                 RaisePropertyChanged(() => FuzzyMatchWithTransliterationCoefficient);
             }
 		}

@@ -173,33 +173,33 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.ViewModels
         {
             get
             {
-                int? nullable1 = 0;
+                int? coefficient = 0;
                 if (IsFuzzyMatch)
                 {
                     // With the default combo item selected, the shared default is reported rather
                     // than the stored value, so a stored manual value is ignored until the manual
                     // item is picked.
                     if (SelectedKslnComboBoxItem == m_sCoeficientDefault)
-                        nullable1 = RStoplistSearchMask.DefaultFuzzyMatchSameLanguagesCoefficient;
+                        coefficient = RStoplistSearchMask.DefaultFuzzyMatchSameLanguagesCoefficient;
                     else
-                        nullable1 = ((RStoplistSearchMask) Mask).FuzzyMatchSameLanguageCoefficient;
+                        coefficient = ((RStoplistSearchMask) Mask).FuzzyMatchSameLanguageCoefficient;
                 }
 
                 // A null stored coefficient reads as 0 here, the same as "not set".
-                return nullable1.GetValueOrDefault();
+                return coefficient.GetValueOrDefault();
             }
             set
             {
                 RStoplistSearchMaskForRegisteredClient mask = Mask;
-                int? nullable;
+                int? storedCoefficient;
                 // Zero is stored as null, so 0 and "no coefficient" are the same value on the
                 // mask.
                 if (value != 0)
-                    nullable = value;
+                    storedCoefficient = value;
                 else
-                    nullable = new int?();
+                    storedCoefficient = new int?();
 
-                ((RStoplistSearchMask) mask).FuzzyMatchSameLanguageCoefficient = nullable;
+                ((RStoplistSearchMask) mask).FuzzyMatchSameLanguageCoefficient = storedCoefficient;
                 RaisePropertyChanged(() => FuzzyMatchSameLanguageCoefficient);
             }
         }
@@ -208,30 +208,30 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.ViewModels
         {
             get
             {
-                int? nullable1 = 0;
+                int? coefficient = 0;
                 // Unlike the same-language coefficient, this one needs both fuzzy matching and
                 // transliteration on; otherwise it reads as 0.
                 if (IsFuzzyMatch && IsTransliteration)
                 {
                     if (SelectedKtrnComboBoxItem == m_sCoeficientDefault)
-                        nullable1 = RStoplistSearchMask.DefaultFuzzyMatchWithTransliterationCoefficient;
+                        coefficient = RStoplistSearchMask.DefaultFuzzyMatchWithTransliterationCoefficient;
                     else
-                        nullable1 = ((RStoplistSearchMask) Mask).FuzzyMatchWithTransliterationCoefficient;
+                        coefficient = ((RStoplistSearchMask) Mask).FuzzyMatchWithTransliterationCoefficient;
                 }
 
-                return nullable1.GetValueOrDefault();
+                return coefficient.GetValueOrDefault();
             }
             set
             {
                 RStoplistSearchMaskForRegisteredClient mask = Mask;
-                int? nullable;
+                int? storedCoefficient;
                 // Zero maps to null, mirroring the same-language setter.
                 if (value != 0)
-                    nullable = value;
+                    storedCoefficient = value;
                 else
-                    nullable = new int?();
+                    storedCoefficient = new int?();
 
-                ((RStoplistSearchMask) mask).FuzzyMatchWithTransliterationCoefficient = nullable;
+                ((RStoplistSearchMask) mask).FuzzyMatchWithTransliterationCoefficient = storedCoefficient;
                 RaisePropertyChanged(() => FuzzyMatchWithTransliterationCoefficient);
             }
         }

@@ -396,10 +396,10 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.ViewModels
 
 									base.OnOkCommand(param);
 								}
-								catch (QUARATOR.Common.RGeneralException gex2)
+								catch (QUARATOR.Common.RGeneralException retryException)
 								{
 									//если не только предупреждения о перезаписи контента - то прерываем сохранение
-									if (gex2.ErrorCollection.GetOnlyErrorsCollection.Count > 0)
+									if (retryException.ErrorCollection.GetOnlyErrorsCollection.Count > 0)
 									{
 										if (provider.IsTransactionActive)
 										{
@@ -410,8 +410,8 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.ViewModels
 										// The failure is also recorded in the script errors so
 										// that the caller of the activity can see it after the
 										// screen closes.
-										this.ScriptState.ErrorCollection.Add(gex2);
-										this.ShowErrors(gex2.ErrorCollection);
+										this.ScriptState.ErrorCollection.Add(retryException);
+										this.ShowErrors(retryException.ErrorCollection);
 									}
 									else //продолжаем попытки сохранения
 									{
