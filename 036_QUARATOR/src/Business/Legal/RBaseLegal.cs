@@ -1484,12 +1484,12 @@ namespace QUARATOR.Business.Legal
             if (pb == true)
             {
                 // The remainder is taken modulo plen - 2. For plen = 13 that is modulo 11.
-                decimal val2 = val % (plen - 2);
-                string val3 = val2.ToString(System.Globalization.CultureInfo.InvariantCulture);
+                decimal remainder = val % (plen - 2);
+                string controlDigit = remainder.ToString(System.Globalization.CultureInfo.InvariantCulture);
                 // A two-digit remainder is cut to its second digit. For example, a remainder of 10
                 // becomes "0". A one-digit remainder is used as is.
-                val3 = val3.Length > 1 ? val3.Substring(1, 1) : val3;
-                if (val3 != pval.Substring(pval.Length - 1, 1))
+                controlDigit = controlDigit.Length > 1 ? controlDigit.Substring(1, 1) : controlDigit;
+                if (controlDigit != pval.Substring(pval.Length - 1, 1))
                 {
                     mess = new RWarning("TEXT", "Несоответствие контрольному алгоритму");
                 }
