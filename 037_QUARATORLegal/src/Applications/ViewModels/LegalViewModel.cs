@@ -598,14 +598,14 @@ namespace QUARATOR.Legal.Applications.ViewModels
             get
             {
                 var res = new RNamedNullableValueList();
-                var val = new RNamedNullableValue("READ_ONLY", new NumberWrapper(1m));
-                res.Add(val);
+                var readOnlyParameter = new RNamedNullableValue("READ_ONLY", new NumberWrapper(1m));
+                res.Add(readOnlyParameter);
                 // READ_ONLY is always sent; GL_CLID is added only when a client that already has
                 // an ID is selected, so the lookup opens on that client.
                 if (CurrentLegal.Client != null && CurrentLegal.Client.ID != 0)
                 {
-                    var val2 = new RNamedNullableValue("GL_CLID", new NumberWrapper(CurrentLegal.Client.ID));
-                    res.Add(val2);
+                    var clientParameter = new RNamedNullableValue("GL_CLID", new NumberWrapper(CurrentLegal.Client.ID));
+                    res.Add(clientParameter);
                 }
                 return res;
             }
@@ -766,12 +766,12 @@ namespace QUARATOR.Legal.Applications.ViewModels
             get
             {
                 var res = new RNamedNullableValueList();
-                var val = new RNamedNullableValue("READ_ONLY", new NumberWrapper(1m));
-                res.Add(val);
+                var readOnlyParameter = new RNamedNullableValue("READ_ONLY", new NumberWrapper(1m));
+                res.Add(readOnlyParameter);
                 if (CurrentSignPerson != null && CurrentSignPerson.Client != null && CurrentSignPerson.Client.ID != 0)
                 {
-                    var val2 = new RNamedNullableValue("GL_CLID", new NumberWrapper(CurrentSignPerson.Client.ID));
-                    res.Add(val2);
+                    var clientParameter = new RNamedNullableValue("GL_CLID", new NumberWrapper(CurrentSignPerson.Client.ID));
+                    res.Add(clientParameter);
                 }
                 return res;
             }

@@ -203,9 +203,9 @@ namespace QUARATOR.Legal.Applications.ViewModels
                 {
                     // Only children and deeper are tested, so a matching node is highlighted but
                     // not expanded because of its own match.
-                    foreach (RHierarchicalStructureItem item1 in item.Items)
+                    foreach (RHierarchicalStructureItem child in item.Items)
                     {
-                        if (SearchWordValue.ExpandedRecurs(item1))
+                        if (SearchWordValue.ExpandedRecurs(child))
                         {
                             flag = true;
                             break;

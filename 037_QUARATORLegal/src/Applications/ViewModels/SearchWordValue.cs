@@ -22,19 +22,19 @@ namespace QUARATOR.Legal.Applications.ViewModels
         /// Функция определяющий тпп параметра 1 или 2.
         /// 2 если поиск по номеру 1 если иначе
         /// </summary>
-        /// <param name="str1"></param>
+        /// <param name="searchText"></param>
         /// <returns></returns>
-        public static decimal FlagParameter2(string str1)
+        public static decimal FlagParameter2(string searchText)
         {
             
             // Code-shaped queries are two digits, optionally followed by one or two further
             // dot-separated groups of one or two digits; for example "01", "01.1", "01.11" and
             // "01.11.1".
-            bool f1 = Regex.IsMatch(str1, @"^\d{2}$");
-            bool f2 = Regex.IsMatch(str1, @"^\d{2}\.\d{1}$");
-            bool f3 = Regex.IsMatch(str1, @"^\d{2}\.\d{2}$");
-            bool f4 = Regex.IsMatch(str1, @"^\d{2}\.\d{2}\.\d{1}$");
-            bool f5 = Regex.IsMatch(str1, @"^\d{2}\.\d{2}\.\d{2}$");
+            bool f1 = Regex.IsMatch(searchText, @"^\d{2}$");
+            bool f2 = Regex.IsMatch(searchText, @"^\d{2}\.\d{1}$");
+            bool f3 = Regex.IsMatch(searchText, @"^\d{2}\.\d{2}$");
+            bool f4 = Regex.IsMatch(searchText, @"^\d{2}\.\d{2}\.\d{1}$");
+            bool f5 = Regex.IsMatch(searchText, @"^\d{2}\.\d{2}\.\d{2}$");
 
             if (f1 || f2 || f3 || f4 || f5)
             {
@@ -42,7 +42,7 @@ namespace QUARATOR.Legal.Applications.ViewModels
             }
 
             // The empty check runs after the regexes; Regex.IsMatch throws on null input.
-            if ( str1 == "" )
+            if ( searchText == "" )
             {
                 return 0 ;
             }
@@ -51,20 +51,20 @@ namespace QUARATOR.Legal.Applications.ViewModels
         }
 
          /// <summary>
-        /// В общем функция проверяет находится ли WordSearch в строке  str1 если да то return 1
+        /// В общем функция проверяет находится ли WordSearch в строке  itemText если да то return 1
         /// </summary>
-        /// <param name="str1"></param>
+        /// <param name="itemText"></param>
         /// <returns></returns>
-        public static decimal FlagParameter3(string str1)
+        public static decimal FlagParameter3(string itemText)
         {
-            bool flag2 = false;
+            bool containsValue = false;
             if (Value != null && Value != "")
             {
                 // Description search is case-insensitive substring matching, while code search
                 // needs an exact, case-sensitive match.
-                flag2 = ( str1.ToUpper().Contains( Value.ToUpper() ));
+                containsValue = ( itemText.ToUpper().Contains( Value.ToUpper() ));
             }
-            if ((Param == 1 && flag2 != false) || (Param == 2 && str1 == Value))
+            if ((Param == 1 && containsValue != false) || (Param == 2 && itemText == Value))
             {
                 return 1;
             }
