@@ -791,8 +791,8 @@ namespace QUARATOR.Business.Payment
         byte[] buf = BitConverter.GetBytes((int)this.nPRFL);
         BitArray bOut = new BitArray(buf);
         Int32 nIn = (Int32)value;
-        byte[] buf2 = BitConverter.GetBytes(nIn);
-        BitArray bIn = new BitArray(buf2);
+        byte[] roleBytes = BitConverter.GetBytes(nIn);
+        BitArray bIn = new BitArray(roleBytes);
         bOut.Set(4, bIn.Get(0));
         bOut.Set(5, bIn.Get(1));
         bOut.Set(6, bIn.Get(2));
