@@ -156,54 +156,54 @@ namespace QUARATOR.Business.Money
             // Reads every stored currency pair from the database on each call.
             CurrencyPair.Load();
             //Заполняем списалл валютных пар, в которых базовая валюта соответствует первой базовой валюте переданной коллекции
-            foreach (RCurrencyPair var in CurrencyPair)
+            foreach (RCurrencyPair pair in CurrencyPair)
             {
-                if (var.BaseCurrency.ID == IdBCurrency)
+                if (pair.BaseCurrency.ID == IdBCurrency)
                 {
-                    NewList.Add(var);
+                    NewList.Add(pair);
                 }
             }
             //Если в переданной коллекции есть валюты, которых нет в базе или совпадают все значения, то мы соответсвенно задаем параметры New и удаляем из переданной коллекции элемент перебора
             List<RCurrencyPair> SourceList = SList.ToList();
-            foreach (RCurrencyPair var2 in SourceList)
+            foreach (RCurrencyPair sourcePair in SourceList)
             {
                 // Iterates over a copy so that the Remove below can change SList without breaking
                 // the enumeration. An item starts as New and is cleared once any stored pair
                 // shares its second currency.
-                var2.New = true;
-                foreach (RCurrencyPair var3 in NewList)
+                sourcePair.New = true;
+                foreach (RCurrencyPair storedPair in NewList)
                 {
-                    if (var3.SecondCurrency.ID == var2.SecondCurrency.ID)
+                    if (storedPair.SecondCurrency.ID == sourcePair.SecondCurrency.ID)
                     {
-                        var2.New = false;
+                        sourcePair.New = false;
                     }
-                    if ((var3.SecondCurrency.ID == var2.SecondCurrency.ID)&&(var3.CountOfIdSecondCurrency == var2.CountOfIdSecondCurrency))
+                    if ((storedPair.SecondCurrency.ID == sourcePair.SecondCurrency.ID)&&(storedPair.CountOfIdSecondCurrency == sourcePair.CountOfIdSecondCurrency))
                     {
                         // An item whose second currency and CountOfIdSecondCurrency both match a
                         // stored pair is unchanged, so it drops out of the result.
-                        SList.Remove(var2);
+                        SList.Remove(sourcePair);
                     }
                 }
             }
             //Если в базе валюты которых нет в переданной коллекции, то мы соответствующе задаем параметры Deleted и добавляем в переданную коллекцию элемент перебора
-            foreach (RCurrencyPair var4 in NewList)
+            foreach (RCurrencyPair storedPair in NewList)
             {
                 // Flags are set on the freshly loaded objects. A stored pair stays Deleted unless
                 // some item of the caller's original list has the same second
                 // currency.
-                var4.Deleted = true;
-                foreach (RCurrencyPair var5 in SourceList)
+                storedPair.Deleted = true;
+                foreach (RCurrencyPair sourcePair in SourceList)
                 {
-                    if (var4.SecondCurrency.ID == var5.SecondCurrency.ID)
+                    if (storedPair.SecondCurrency.ID == sourcePair.SecondCurrency.ID)
                     {
-                        var4.Deleted = false;
+                        storedPair.Deleted = false;
                     }
                 }
-                if (var4.Deleted == true)
+                if (storedPair.Deleted == true)
                 {
                     // Deleted pairs are appended, so the result mixes the caller's items with
                     // stored ones.
-                    SList.Add(var4);
+                    SList.Add(storedPair);
                 }
             }
             // The caller's list itself is modified and returned. No new list is built.
