@@ -146,8 +146,7 @@ namespace QUARATOR.External_System
         public RAnyService FindByServiceName(string p_sServiceName)
         {
             // Returns the first match on ServiceId, or null; duplicate IDs are not detected.
-            RAnyService service = this.FirstOrDefault(p => p.ServiceId == p_sServiceName);
-            return service;
+            return this.FirstOrDefault(p => p.ServiceId == p_sServiceName);
         }
         #endregion
 

@@ -367,8 +367,7 @@ namespace QUARATOR.External_System
         /// </summary>
         public RProviderAnaliticalIndicationValue Find(string p_sProviderAnaliticalIndicationCode)
         {
-            RProviderAnaliticalIndicationValue objResult = this.FirstOrDefault(p => (!String.IsNullOrEmpty(p.Value)) && (p.Value.ToUpper() == p_sProviderAnaliticalIndicationCode.ToUpper()));
-            return objResult;
+            return this.FirstOrDefault(p => (!String.IsNullOrEmpty(p.Value)) && (p.Value.ToUpper() == p_sProviderAnaliticalIndicationCode.ToUpper()));
         }
 
         /// <summary>
@@ -376,8 +375,7 @@ namespace QUARATOR.External_System
         /// </summary>
         public RProviderAnaliticalIndicationValue FindByID(decimal iD)
         {
-            RProviderAnaliticalIndicationValue result = this.FirstOrDefault(p => (p.RefValue != null) && (p.RefValue.Value == iD));
-            return result;
+            return this.FirstOrDefault(p => (p.RefValue != null) && (p.RefValue.Value == iD));
         }
 
         #endregion
@@ -652,8 +650,7 @@ namespace QUARATOR.External_System
 
         public static RExternalIdentDocTypeReference CreateNewReference(QUARATOR.FinancialMonitoring.IStoplist stoplist)
         {
-            RExternalIdentDocTypeReference result = CreateNewReference(GetSystemNameByStoplist(stoplist), String.Format("Удостоверения личности для стоп-листа \"{0}\"", stoplist.Name));
-            return result;
+            return CreateNewReference(GetSystemNameByStoplist(stoplist), String.Format("Удостоверения личности для стоп-листа \"{0}\"", stoplist.Name));
         }
 
         public RExternalIdentDocTypeReference Find(string p_sSystemName)

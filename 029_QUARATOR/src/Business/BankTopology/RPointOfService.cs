@@ -316,8 +316,7 @@ namespace QUARATOR.Business.BankTopology
             {
                 // Each position holds one decimal digit; for example, mask "1234" at position 1
                 // gives 2. A character that is not a digit throws FormatException.
-                int result = int.Parse(MASK.Substring(pos, 1));
-                return result;
+                return int.Parse(MASK.Substring(pos, 1));
             }
         }
 

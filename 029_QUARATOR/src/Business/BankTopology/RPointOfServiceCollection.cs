@@ -253,8 +253,7 @@ namespace QUARATOR.Business.BankTopology
         {
             // Exact, case-sensitive match; the first match wins, and null is returned when nothing
             // matches.
-            RPointOfService lc_objItem = this.FirstOrDefault(p => p.Code == p_sCode);
-            return lc_objItem;
+            return this.FirstOrDefault(p => p.Code == p_sCode);
            
         }
 

@@ -18,8 +18,7 @@ namespace QUARATOR.Business.ExternalSystem
 		/// <returns></returns>
 		public IExternalSystemCollection getSystems(ExternalSystemObjectFlags flag)
         {
-            RExternalSystemCollection systemCollection = new RExternalSystemCollection(flag);
-            return systemCollection;
+            return new RExternalSystemCollection(flag);
         }
 
         #endregion

@@ -55,8 +55,7 @@ namespace QUARATOR.ExternalSystem.Services
             // value is turned into an exception here. On failure the ID is not returned.
             if (!String.IsNullOrEmpty(service.Error))
                 throw new RGeneralException(service.Error, service.ErrorParam);
-            decimal resultID = service.ID;
-            return resultID;
+            return service.ID;
         }
     }
 

@@ -84,8 +84,7 @@ namespace QUARATOR.ExternalSystem.DALDAVEL.Applications.ViewModels
         {
             // The arguments are swapped (y before x), so later ReceivedDate sorts first and the
             // protocol shows newest entries on top.
-            int nCompareResult = DateTime.Compare(y.ReceivedDate, x.ReceivedDate);
-            return nCompareResult;
+            return DateTime.Compare(y.ReceivedDate, x.ReceivedDate);
         }
     }
 
@@ -104,8 +103,7 @@ namespace QUARATOR.ExternalSystem.DALDAVEL.Applications.ViewModels
         {
             // LP06-00001325 --
             // Представление коллекции
-            QUARATOR.Collection.RListCollectionView listCollectionView = new QUARATOR.Collection.RListCollectionView(this);
-            return listCollectionView;
+            return new QUARATOR.Collection.RListCollectionView(this);
             // LP06-00001325 ++
         }
 
