@@ -48,8 +48,7 @@ namespace QUARATOR.ExternalSystem.DALDAVEL.Applications.Activities
         /// </summary>
         protected override IViewModel OnGetViewModel()
         {
-            ExternalMessageMonitorViewModel viewModel = new ExternalMessageMonitorViewModel(this);
-            return viewModel;
+            return new ExternalMessageMonitorViewModel(this);
         }
     }
 }

@@ -375,8 +375,7 @@ namespace QUARATOR.ExternalSystem.DALDAVEL.Applications.ViewModels
         /// </summary>
         public bool IsFind(Decimal sluiceID, Decimal receiverID)
         {
-            bool res = Files.Where(v => v.SluiceMember.Sluice.ID == sluiceID && v.Sender.ID == receiverID).FirstOrDefault() != null;
-            return res;
+            return Files.Where(v => v.SluiceMember.Sluice.ID == sluiceID && v.Sender.ID == receiverID).FirstOrDefault() != null;
         }
 
         /// <summary>
@@ -519,8 +518,7 @@ namespace QUARATOR.ExternalSystem.DALDAVEL.Applications.ViewModels
 
         public RFileSluiceInputVariable Find(Decimal sluiceID, Decimal receiverID)
         {
-            RFileSluiceInputVariable rFanVar = this.Where(v => v.IsFind(sluiceID, receiverID)).FirstOrDefault();
-            return rFanVar;
+            return this.Where(v => v.IsFind(sluiceID, receiverID)).FirstOrDefault();
         }
     }
 }

@@ -449,8 +449,7 @@ namespace QUARATOR.ExternalSystem.DALDAVEL.Applications.ViewModels
 
         private bool CanFind()
         {
-            bool flag = !doRequestFlag;
-            return flag;
+            return !doRequestFlag;
         }
 
         private void doFind()
