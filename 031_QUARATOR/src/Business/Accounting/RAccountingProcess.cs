@@ -37,8 +37,7 @@ namespace QUARATOR.Business.Accounting
             sum.Load();
 
             RProtocolMessage lMsg = new RProtocolMessage(RProtocolMessageTypes.Message, lService.Protocol);
-            RAccountingProcessResult lRes = new RAccountingProcessResult(lMsg, atx, sum);
-            return lRes;
+            return new RAccountingProcessResult(lMsg, atx, sum);
         }
 
         public static void RemoveAccountingTransactions(IRSaveProvider pConnection, IOperationDocument operDoc, int phaseID)

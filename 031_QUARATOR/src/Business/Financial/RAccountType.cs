@@ -537,8 +537,7 @@ namespace QUARATOR.Business.Financial
     {
       get
       {
-        bool val = _getValueFlag(Flags, 2) != "1";
-        return val;
+        return _getValueFlag(Flags, 2) != "1";
       }
       set
       {
@@ -554,8 +553,7 @@ namespace QUARATOR.Business.Financial
       get
       {
         var value = _getValueFlag(Flags, 4);
-        bool val = value == "1";
-        return val;
+        return value == "1";
       }
       set
       {
@@ -637,8 +635,7 @@ namespace QUARATOR.Business.Financial
       get
       {
         var value = _getValueFlag(Flags, 1);
-        bool val = value == "1";
-        return val;
+        return value == "1";
       }
       set
       {
@@ -659,8 +656,7 @@ namespace QUARATOR.Business.Financial
     {
       get
       {
-        bool val = _getValueFlag(Flags, 3) == "1";
-        return val;
+        return _getValueFlag(Flags, 3) == "1";
       }
       set
       {
@@ -694,8 +690,7 @@ namespace QUARATOR.Business.Financial
     {
       get
       {
-        bool val = Flags.ByteGet(6, "0").Equals("1");
-        return val;
+        return Flags.ByteGet(6, "0").Equals("1");
       }
       set
       {
@@ -737,8 +732,7 @@ namespace QUARATOR.Business.Financial
     {
       get
       {
-        string strResult = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.StandardObjectTypesHaveAccount).FindByID(Convert.ToInt32(this.MemberType)).Name;
-        return strResult;
+        return RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.StandardObjectTypesHaveAccount).FindByID(Convert.ToInt32(this.MemberType)).Name;
       }
     }
 

@@ -218,8 +218,7 @@ namespace QUARATOR.Business.Financial
         {
             // Yields null if the factory returns an object that does not implement
             // IConsolidatedAccountType.
-            IConsolidatedAccountType receivedRecord = RBusinessObjectFactory.Current.GetObject(nACGN, typeof(IConsolidatedAccountType)) as IConsolidatedAccountType;
-            return receivedRecord;
+            return RBusinessObjectFactory.Current.GetObject(nACGN, typeof(IConsolidatedAccountType)) as IConsolidatedAccountType;
         }
 
     }

@@ -236,8 +236,7 @@ namespace QUARATOR.Financial.Account
         /// </summary>
         public static RCounter GetCounterById(decimal id)
         {
-            var result = RBusinessObjectFactory.Current.GetObject(id, typeof (RCounter)) as RCounter;
-            return result;
+            return RBusinessObjectFactory.Current.GetObject(id, typeof (RCounter)) as RCounter;
         }
 
         /// <summary>

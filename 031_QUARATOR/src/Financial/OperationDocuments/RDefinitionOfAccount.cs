@@ -86,8 +86,7 @@ namespace QUARATOR.Financial.OperationDocuments
         {
             get
             {
-                bool ret = base.NeedToSave;
-                return ret;
+                return base.NeedToSave;
             }
         }
 

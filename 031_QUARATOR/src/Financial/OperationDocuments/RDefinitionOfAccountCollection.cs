@@ -102,8 +102,7 @@ namespace QUARATOR.Financial.OperationDocuments
         {
             get
             {
-                bool ret = base.Changed;
-                return ret;
+                return base.Changed;
             }
         }
     }

@@ -435,8 +435,7 @@ namespace QUARATOR.Business.Financial.TypicalOperationDocument.Centura2CSharp
         /// </summary>
         protected override System.ComponentModel.ICollectionView VirtCreateView()
         {
-            var view = new RBaseObjectNonDeletedCollectionView(this);
-            return view;
+            return new RBaseObjectNonDeletedCollectionView(this);
         }
         #endregion
 

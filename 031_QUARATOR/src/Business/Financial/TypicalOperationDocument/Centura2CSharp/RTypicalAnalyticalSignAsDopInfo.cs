@@ -143,8 +143,7 @@ namespace QUARATOR.Business.Financial.TypicalOperationDocument.Centura2CSharp
 
         protected override IErrorCollection VirtValidateBeforeSaving(IRSaveProvider provider)
         {
-            IErrorCollection list = base.VirtValidateBeforeSaving(provider);
-            return list;
+            return base.VirtValidateBeforeSaving(provider);
         }
 
         private RAnalyticalSignObjectSource m_AnalyticalSignObjectSource;

@@ -271,8 +271,7 @@ namespace QUARATOR.Business.Financial.TypicalOperationDocument.Centura2CSharp
 
         protected override IDomain VirtGetDomain()
         {
-            IDomain domain = base.VirtGetDomain();
-            return domain;
+            return base.VirtGetDomain();
         }
 
         /// <summary>

@@ -191,8 +191,7 @@ namespace QUARATOR.Business.Financial.TypicalOperationDocument.Centura2CSharp
     /// <returns>Вид коллекции</returns>
     protected override ICollectionView VirtCreateView()
     {
-      var view = new RTypicalWireCollectionView(this);
-      return view;
+      return new RTypicalWireCollectionView(this);
     }
 
     /// <summary>Выполняет поиск типовой проводки по ее уникальному идентификатору</summary>
