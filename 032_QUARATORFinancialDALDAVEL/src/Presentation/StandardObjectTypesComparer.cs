@@ -18,7 +18,6 @@ internal class StandardObjectTypesComparer : IEqualityComparer<IStandardCollecti
   /// </summary>
   public int GetHashCode(IStandardCollectionItem obj)
   {
-      int hash = obj.ID.GetHashCode();
-      return hash;
+      return obj.ID.GetHashCode();
     }
 }

@@ -57,8 +57,7 @@ namespace QUARATOR.Financial.DALDAVEL.TypicalOperationDocument
                 isBalance = Convert.ToBoolean(IsBalance.Value.Value);
             }
 
-            var vm = new FinancialAccountingSxemaEditorViewModel(this, typicalDocumentID, isBalance, editMode);
-            return vm;
+            return new FinancialAccountingSxemaEditorViewModel(this, typicalDocumentID, isBalance, editMode);
         }
     }
 }

@@ -434,8 +434,7 @@ namespace QUARATOR.Financial.DALDAVEL.TypicalOperationDocument
 
         private bool CanExecuteAddAssignmentTemplateCommand(object param)
         {
-            bool canExecute = this.IsCanEditObject;
-            return canExecute;
+            return this.IsCanEditObject;
         }
 
         private void ExecuteAddAssignmentTemplateCommand(object param)
@@ -937,8 +936,7 @@ namespace QUARATOR.Financial.DALDAVEL.TypicalOperationDocument
 
         private bool CanExecuteAddUserAnalyticalSignCommand(object param)
         {
-            bool canExecute = this.IsCanEditObject;
-            return canExecute;
+            return this.IsCanEditObject;
         }
 
         private void ExecuteAddUserAnalyticalSignCommand(object param)
@@ -984,8 +982,7 @@ namespace QUARATOR.Financial.DALDAVEL.TypicalOperationDocument
             RTypicalAnalyticalSign analyticalSign = param as RTypicalAnalyticalSign;
             // Standard and inherited signs cannot be deleted. A param that is not a sign but not
             // null gives a null cast and throws here.
-            bool canExecute = this.IsCanEditObject && param != null && !analyticalSign.IsStandard && !analyticalSign.IsInherited;
-            return canExecute;
+            return this.IsCanEditObject && param != null && !analyticalSign.IsStandard && !analyticalSign.IsInherited;
         }
 
         private void ExecuteDeleteUserAnalyticalSignCommand(object param)
@@ -1124,8 +1121,7 @@ namespace QUARATOR.Financial.DALDAVEL.TypicalOperationDocument
         private bool CanExecuteDeleteWireCommand(object param)
         {
             RTypicalWire wire = param as RTypicalWire;
-            bool canExecute = ((wire != null) && (this.IsNewObject || this.IsEditObject));
-            return canExecute;
+            return ((wire != null) && (this.IsNewObject || this.IsEditObject));
         }
 
         private void ExecuteDeleteWireCommand(object param)
@@ -1159,8 +1155,7 @@ namespace QUARATOR.Financial.DALDAVEL.TypicalOperationDocument
 
         private bool CanExecuteSearchWireCommand(object param)
         {
-            bool canExecute = true;
-            return canExecute;
+            return true;
         }
 
         private void ExecuteSearchWireCommand(object param)
@@ -1222,8 +1217,7 @@ namespace QUARATOR.Financial.DALDAVEL.TypicalOperationDocument
 
         private bool CanExecuteAddWireCommand(object param)
         {
-            bool canExecute = this.IsCanEditObject;
-            return canExecute;
+            return this.IsCanEditObject;
         }
 
         private void ExecuteAddWireSeparatorCommand(object param)
@@ -1415,8 +1409,7 @@ namespace QUARATOR.Financial.DALDAVEL.TypicalOperationDocument
         private bool CanExecuteEditWireCommand(object param)
         {
             RTypicalWire wire = param as RTypicalWire;
-            bool canExecute = wire != null && wire.IsSeparator == false;
-            return canExecute;
+            return wire != null && wire.IsSeparator == false;
         }
 
         private void ExecuteEditWireCommand(object param)
@@ -1491,8 +1484,7 @@ namespace QUARATOR.Financial.DALDAVEL.TypicalOperationDocument
 
         private bool CanExecuteAddCardDetailTemplateCommand(object param)
         {
-            bool canExecute = this.IsCanEditObject;
-            return canExecute;
+            return this.IsCanEditObject;
         }
 
         private void ExecuteAddCardDetailTemplateCommand(object param)
@@ -1767,8 +1759,7 @@ namespace QUARATOR.Financial.DALDAVEL.TypicalOperationDocument
 
         private bool CanExecuteAddValidationRuleCommand(object param)
         {
-            bool canExecute = this.IsCanEditObject;
-            return canExecute;
+            return this.IsCanEditObject;
         }
 
         private void ExecuteAddValidationRuleCommand(object param)
@@ -1885,8 +1876,7 @@ namespace QUARATOR.Financial.DALDAVEL.TypicalOperationDocument
 
         private bool CanExecuteAddCourseRateCriteriaDefinitionCommand(object param)
         {
-            bool canExecute = this.IsCanEditObject;
-            return canExecute;
+            return this.IsCanEditObject;
         }
 
         private void ExecuteAddCourseRateCriteriaDefinitionCommand(object param)
@@ -2385,8 +2375,7 @@ namespace QUARATOR.Financial.DALDAVEL.TypicalOperationDocument
 
         private bool CanExecuteAddTaxAccountingDetailTemplateCommand(object param)
         {
-            bool canExecute = this.IsCanEditObject;
-            return canExecute;
+            return this.IsCanEditObject;
         }
 
         private void ExecuteAddTaxAccountingDetailTemplateCommand(object param)
@@ -2536,8 +2525,7 @@ namespace QUARATOR.Financial.DALDAVEL.TypicalOperationDocument
 
         private bool CanExecuteAddAccountAsCopyCommand(object param)
         {
-            bool canExecute = this.IsCanEditObject && (param is RAccountDefinition);
-            return canExecute;
+            return this.IsCanEditObject && (param is RAccountDefinition);
         }
 
         private void ExecuteAddAccountAsCopyCommand(object param)
@@ -2572,8 +2560,7 @@ namespace QUARATOR.Financial.DALDAVEL.TypicalOperationDocument
 
         private bool CanExecuteAddAccountCommand(object param)
         {
-            bool canExecute = this.IsCanEditObject;
-            return canExecute;
+            return this.IsCanEditObject;
         }
 
         private void ExecuteAddAccountCommand(object param)
@@ -2609,8 +2596,7 @@ namespace QUARATOR.Financial.DALDAVEL.TypicalOperationDocument
         {
             RFinSummOld summaRow = param as RFinSummOld;
             // Base amounts cannot be deleted.
-            bool canExecute = this.IsCanEditObject && (summaRow != null) && !summaRow.IsBase;
-            return canExecute;
+            return this.IsCanEditObject && (summaRow != null) && !summaRow.IsBase;
         }
 
         private void ExecuteDeleteSummaCommand(object param)
@@ -2643,8 +2629,7 @@ namespace QUARATOR.Financial.DALDAVEL.TypicalOperationDocument
 
         private bool CanExecuteAddSummaAsCopyCommand(object param)
         {
-            bool canExecute = this.IsCanEditObject && (param is RFinSummOld);
-            return canExecute;
+            return this.IsCanEditObject && (param is RFinSummOld);
         }
 
         private void ExecuteAddSummaAsCopyCommand(object param)
@@ -2685,8 +2670,7 @@ namespace QUARATOR.Financial.DALDAVEL.TypicalOperationDocument
 
         private bool CanExecuteAddSummaCommand(object param)
         {
-            bool canExecute = this.IsCanEditObject;
-            return canExecute;
+            return this.IsCanEditObject;
         }
 
         private void ExecuteAddSummaCommand(object param)

@@ -76,8 +76,7 @@ namespace QUARATOR.Financial.DALDAVEL.TypicalOperationDocument
         {
             get
             {
-                string result = _fileName;
-                return result;
+                return _fileName;
             }
             set
             {
@@ -130,8 +129,7 @@ namespace QUARATOR.Financial.DALDAVEL.TypicalOperationDocument
         {
             get
             {
-                ITypicalOperationDocument result = _baseTypicalOperationDocument;
-                return result;
+                return _baseTypicalOperationDocument;
             }
             set
             {

@@ -147,8 +147,7 @@ namespace QUARATOR.Financial.DALDAVEL.TypicalOperationDocument
             // Always returns an empty list, built afresh on each read.
             get
             {
-                RNamedNullableValueList parameters = new RNamedNullableValueList();
-                return parameters;
+                return new RNamedNullableValueList();
             }
         }
 
@@ -221,8 +220,7 @@ namespace QUARATOR.Financial.DALDAVEL.TypicalOperationDocument
 		private bool CanExecuteTestTemplateCommand(object param)
 		{
 			string expression = param as string;
-			bool result = !String.IsNullOrWhiteSpace(expression);
-			return result;
+			return !String.IsNullOrWhiteSpace(expression);
 		}
 
 		private void ExecuteTestTemplateCommand(object param)
@@ -349,8 +347,7 @@ namespace QUARATOR.Financial.DALDAVEL.TypicalOperationDocument
 
 		private bool CanExecuteAddAssignmentTemplateCommand(object param)
 		{
-			bool result = IsCanEditObject;
-			return result;
+			return IsCanEditObject;
 		}
 
 		private void ExecuteAddAssignmentTemplateCommand(object param)
@@ -381,8 +378,7 @@ namespace QUARATOR.Financial.DALDAVEL.TypicalOperationDocument
 
 		private bool CanExecuteDeleteAssignmentTemplateCommand(object param)
 		{
-			bool result = IsCanEditObject && param is IAssignmentTemplate;
-			return result;
+			return IsCanEditObject && param is IAssignmentTemplate;
 		}
 
 		private void ExecuteDeleteAssignmentTemplateCommand(object param)

@@ -22,8 +22,7 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.Activities
 
         protected override IView OnGetView()
         {
-            var temp = base.OnGetView();
-            return temp;
+            return base.OnGetView();
         }
 
         protected override IViewModel OnGetViewModel()

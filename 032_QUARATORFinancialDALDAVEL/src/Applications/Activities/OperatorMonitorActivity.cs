@@ -23,8 +23,7 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.Activities
         /// <returns></returns>
         protected override IView OnGetView()
         {
-            IView view = base.OnGetView();
-            return view;
+            return base.OnGetView();
         }
 
         protected override IViewModel OnGetViewModel()

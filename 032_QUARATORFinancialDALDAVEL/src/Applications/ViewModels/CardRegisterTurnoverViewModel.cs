@@ -1268,8 +1268,7 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.ViewModels
                 {
                     RTypicalOperation operation = new RTypicalOperation((decimal)typeOperation);
                     operation.Load();
-                    IBankOperation bankOperation = this.OperationEngineHelper.CreateBankOperation(provider, operation, null, null, StartBankOperationOptions.Default);
-                    return bankOperation;
+                    return this.OperationEngineHelper.CreateBankOperation(provider, operation, null, null, StartBankOperationOptions.Default);
                 }
                 else return null;
             }
