@@ -359,8 +359,7 @@ namespace QUARATOR.FinancialMonitoring
 
     private IStoplistEntryRole GetRoleByComment(string comment)
     {
-      IStoplistEntryRole role = Entry.Roles.Where(p => p.Comment.Equals(comment)).FirstOrDefault();
-      return role;
+      return Entry.Roles.Where(p => p.Comment.Equals(comment)).FirstOrDefault();
     }
 
     private string GetRoleTitleByComment(string comment)

@@ -48,8 +48,7 @@ namespace QUARATOR.FinancialMonitoring
       getter.ClientAddressTypeID = nClientAddressTypeID;
       getter.Execute();
 
-      RStoplistEntryAddressType result = RStoplistEntryAddressTypeCollection.GetAddressTypeByID(memberType, getter.Result);
-      return result;
+      return RStoplistEntryAddressTypeCollection.GetAddressTypeByID(memberType, getter.Result);
     }
 
     #region Свойства

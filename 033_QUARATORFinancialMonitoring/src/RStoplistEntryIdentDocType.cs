@@ -69,8 +69,7 @@ namespace QUARATOR.FinancialMonitoring
       getter.StoplistID = nStoplistID;
       getter.Execute();
 
-      RStoplistEntryIdentDocType result = RStoplistEntryIdentDocTypeCollection.GetDocumentTypeByID(getter.Result, nStoplistID);
-      return result;
+      return RStoplistEntryIdentDocTypeCollection.GetDocumentTypeByID(getter.Result, nStoplistID);
     }
 
     /// <summary>
