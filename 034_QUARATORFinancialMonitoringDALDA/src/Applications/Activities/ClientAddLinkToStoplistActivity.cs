@@ -93,8 +93,7 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.Activities
 		/// </summary>
 		protected override IViewModel OnGetViewModel()
 		{
-			ClientAddLinkToStoplistViewModel clientAddLinkToStoplistViewModel = new ClientAddLinkToStoplistViewModel(this);
-			return clientAddLinkToStoplistViewModel;
+			return new ClientAddLinkToStoplistViewModel(this);
 		}
 
 		/// <summary>

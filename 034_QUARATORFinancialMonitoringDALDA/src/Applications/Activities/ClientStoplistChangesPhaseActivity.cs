@@ -79,8 +79,7 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.Activities
 		/// </summary>
 		protected override IViewModel OnGetViewModel()
 		{
-			ClientStoplistChangesViewModel aViewModel = new ClientStoplistChangesViewModel(this);
-			return aViewModel;
+			return new ClientStoplistChangesViewModel(this);
 		}
 		
 		/// <summary>
@@ -154,8 +153,7 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.Activities
 				}
 				// Only the first element counts; its Name must parse as an integer or Int32.Parse
 				// throws.
-				StoplistCheckForChangedClientOptions aResult = (StoplistCheckForChangedClientOptions)Int32.Parse(optionsCollection[0].Name);
-				return aResult;
+				return (StoplistCheckForChangedClientOptions)Int32.Parse(optionsCollection[0].Name);
 			}	
 		}
 	}	

@@ -53,8 +53,7 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.Activities
 		protected override IViewModel OnGetViewModel()
 		{
 			// The filter view model gets the grid activity and the report collection.
-			LegalSuspectOperationsSearchFilterViewModel filterViewModel = new LegalSuspectOperationsSearchFilterViewModel(m_PhaseActivity) { SqlCollection = SqlCollection };
-			return filterViewModel;
+			return new LegalSuspectOperationsSearchFilterViewModel(m_PhaseActivity) { SqlCollection = SqlCollection };
 		}
 		#endregion
 	}

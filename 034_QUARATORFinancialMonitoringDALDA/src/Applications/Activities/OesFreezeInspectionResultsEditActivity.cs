@@ -42,8 +42,7 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.Activities
         /// </summary>
         protected override IViewModel OnGetViewModel()
         {
-            OesFreezeInspectionResultsEditViewModel oesViewModel = new OesFreezeInspectionResultsEditViewModel(this);
-            return oesViewModel;
+            return new OesFreezeInspectionResultsEditViewModel(this);
         }
         #endregion
 

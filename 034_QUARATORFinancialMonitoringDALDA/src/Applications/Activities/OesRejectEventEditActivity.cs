@@ -55,18 +55,15 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.Activities
             switch (aMessageType)
             {
                 case RejectOesPhaseProcessingType.RejectMakeAgreement:      //Отказ от заключения
-                    OesRejectMakeAgreementViewModel orMakeAgreementviewModel = new OesRejectMakeAgreementViewModel(this);
-                    return orMakeAgreementviewModel;
+                    return new OesRejectMakeAgreementViewModel(this);
 
                 case RejectOesPhaseProcessingType.RejectPerformOperation:      //Отказ от проведения операции
-                    OesRejectPerformOperationViewModel orPerformOperationviewModel = new OesRejectPerformOperationViewModel(this);
-                    return orPerformOperationviewModel;
+                    return new OesRejectPerformOperationViewModel(this);
 
                 // Every other value, including unknown ones, falls through to the
                 // agreement-termination view model.
                 default:                                                //Отказ от осуществления операций в рамках договора
-                    OesTerminateAgreementViewModel orTerminateAgreementviewModel = new OesTerminateAgreementViewModel(this);
-                    return orTerminateAgreementviewModel;
+                    return new OesTerminateAgreementViewModel(this);
             }
         }
         #endregion

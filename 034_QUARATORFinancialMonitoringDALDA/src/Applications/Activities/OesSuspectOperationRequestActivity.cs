@@ -35,8 +35,7 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.Activities
         protected override IViewModel OnGetViewModel()
         {
             // The view model receives this activity to read its parameters.
-            OesSuspectOperationRequestViewModel suspectViewModel = new OesSuspectOperationRequestViewModel(this);
-            return suspectViewModel;
+            return new OesSuspectOperationRequestViewModel(this);
         }
     }
 }

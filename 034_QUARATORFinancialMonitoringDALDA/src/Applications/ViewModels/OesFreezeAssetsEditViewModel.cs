@@ -158,8 +158,7 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.ViewModels {
         /// </summary>
         protected IMessageBoxService MessageBox {
             get {
-                IMessageBoxService MsgBox = ServiceLocator.Instance.Resolve<IMessageBoxService>();
-                return MsgBox;
+                return ServiceLocator.Instance.Resolve<IMessageBoxService>();
             }
         }
         /// <summary>
@@ -480,8 +479,7 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.ViewModels {
         protected override bool OnCanOkCommand() {
             // OK stays disabled while any temporary (unconverted input) error exists, on top of
             // the base rules.
-            bool result = base.OnCanOkCommand() && GetTemporaryErrors.Count() == 0;
-            return result;
+            return base.OnCanOkCommand() && GetTemporaryErrors.Count() == 0;
         }
         protected override void OnCloseCommand() {
             // Closing leaves a single user-cancel entry in the script state, so the caller sees a
@@ -723,8 +721,7 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.ViewModels {
         [Required(ErrorMessage = "Номер перечня должен быть задан")]
         public string StoplistNumber {
             get {
-                string result = GetIdCodeToken(2);
-                return result;
+                return GetIdCodeToken(2);
             }
             set {
                 if(!string.IsNullOrWhiteSpace(value)) {
@@ -996,8 +993,7 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.ViewModels {
         /// date, 2 = number, 3 = entry number, for both reasons.
         /// </summary>
         private string GetIdCodeToken(int position) {
-            var result = FreezeAssetsStoplistSubjectCodeHelper.GetIdCodeToken(Oes.FreezeAssetsInfo.IdCode, position);
-            return result;
+            return FreezeAssetsStoplistSubjectCodeHelper.GetIdCodeToken(Oes.FreezeAssetsInfo.IdCode, position);
         }
 
         /// <summary>

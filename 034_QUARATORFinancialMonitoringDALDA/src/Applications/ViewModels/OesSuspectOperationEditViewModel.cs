@@ -149,8 +149,7 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.ViewModels
 			get
 			{
 				// Resolved on every access, not cached.
-				var mbox = ServiceLocator.Instance.Resolve<IMessageBoxService>();
-				return mbox;
+				return ServiceLocator.Instance.Resolve<IMessageBoxService>();
 			}
 		}
 
@@ -1171,8 +1170,7 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.ViewModels
 			get
 			{
 				// The source of the operation can be chosen only while the report is new.
-				var isNewObject = IsNewObject;
-				return isNewObject;
+				return IsNewObject;
 			}
 		}
 		#region Работа с ОД
