@@ -1076,8 +1076,7 @@ namespace QUARATOR.Legal.Applications.ViewModels
             {
                 // A new filtered wrapper is built on every read; group links are those of link
                 // type 147.
-                var res = new RObjectLinkCollection(CurrentLegal.ObjectLinkCollection.Where((o => o.TypicalLink.ID == 147)));
-                return res;
+                return new RObjectLinkCollection(CurrentLegal.ObjectLinkCollection.Where((o => o.TypicalLink.ID == 147)));
             }
         }
 
@@ -1335,8 +1334,7 @@ namespace QUARATOR.Legal.Applications.ViewModels
         {
             get
             {
-                var res = new RObjectLinkCollection(CurrentLegal.ObjectLinkCollection.Where(o => o.TypicalLink.ID == 199 && o.OwnerTypicalRole.ID == CapitalOwnerRole));
-                return res;
+                return new RObjectLinkCollection(CurrentLegal.ObjectLinkCollection.Where(o => o.TypicalLink.ID == 199 && o.OwnerTypicalRole.ID == CapitalOwnerRole));
             }
         }
 
@@ -1495,8 +1493,7 @@ namespace QUARATOR.Legal.Applications.ViewModels
         {
             get
             {
-                var res = new RObjectLinkCollection(CurrentLegal.ObjectLinkCollection.Where(o => o.TypicalLink.ID == 199 && o.OwnerTypicalRole.ID == CapitalMemberRole));
-                return res;
+                return new RObjectLinkCollection(CurrentLegal.ObjectLinkCollection.Where(o => o.TypicalLink.ID == 199 && o.OwnerTypicalRole.ID == CapitalMemberRole));
             }
         }
 

@@ -171,8 +171,7 @@ namespace QUARATOR.Legal.Applications.ViewModels
                         {
                             strNotBasicNumder = strNotBasicNumder + " " + pars[i];
                         }
-                        var mndrxsNotBase = ItemsGrid(menu, strNotBasicNumder);
-                        return mndrxsNotBase;
+                        return ItemsGrid(menu, strNotBasicNumder);
                     }
                 }
                 else return null;
