@@ -109,8 +109,7 @@ namespace QUARATOR.Business.Payment
 			// collection order that covers the day is returned, so overlapping versions resolve by
 			// order. If none covers the day, the result is null. For example, versions starting on
 			// 01.01 and 01.06 with no end dates both match 15.07, and whichever comes first wins.
-			var result = this.Where(i => nvl(i.ActualDate, date) <= date && nvl(i.EndDate, date) >= date).FirstOrDefault() as RTypicalLegalPaymentTemplate;
-			return result;
+			return this.Where(i => nvl(i.ActualDate, date) <= date && nvl(i.EndDate, date) >= date).FirstOrDefault() as RTypicalLegalPaymentTemplate;
 		}
 
         [RServiceProperty("p_nTEMP")]
