@@ -51,8 +51,7 @@ namespace QUARATOR.Business.Money
                 // A new filtered collection is built on every access; it reuses the cached items
                 // and does not query the database for the list.
                 var query = from entry in CurrencyCollection where entry.IsService orderby entry.Name select entry;
-                var returned = new RCurrencyCollection(query);
-                return returned;
+                return new RCurrencyCollection(query);
             }
         }
 
@@ -62,8 +61,7 @@ namespace QUARATOR.Business.Money
             get
             {
                 var query = from entry in CurrencyCollection where entry.IsPreciousMetal orderby entry.Name select entry;
-                var returned = new RCurrencyCollection(query);
-                return returned;
+                return new RCurrencyCollection(query);
             }
         }
 
