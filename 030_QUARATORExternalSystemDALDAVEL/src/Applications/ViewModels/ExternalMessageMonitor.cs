@@ -28,7 +28,7 @@ namespace QUARATOR.ExternalSystem.DALDAVEL.Applications.ViewModels
         // Имя
         private string m_sName;
 
-        // LP06-00001325 Дата получения
+        // Дата получения
         private DateTime m_dtReceivedDate;
 
         #endregion
@@ -49,7 +49,6 @@ namespace QUARATOR.ExternalSystem.DALDAVEL.Applications.ViewModels
             }
         }
 
-        // LP06-00001325 --
         // Дата получения
         public DateTime ReceivedDate
         {
@@ -63,13 +62,11 @@ namespace QUARATOR.ExternalSystem.DALDAVEL.Applications.ViewModels
                 RaisePropertyChanged<DateTime>(() => ReceivedDate);
             }
         }
-        // LP06-00001325 ++
 
         #endregion
     }
 
     /// <summary>
-    /// LP06-00001325
     /// Компаратор по дате получения сообщения
     /// </summary>
     class RMessageMonitorItemComparer : Comparer<ExternalMessageModel>
@@ -101,10 +98,8 @@ namespace QUARATOR.ExternalSystem.DALDAVEL.Applications.ViewModels
         /// </summary>
         public System.ComponentModel.ICollectionView CreateView()
         {
-            // LP06-00001325 --
             // Представление коллекции
             return new QUARATOR.Collection.RListCollectionView(this);
-            // LP06-00001325 ++
         }
 
         #endregion
@@ -252,7 +247,6 @@ namespace QUARATOR.ExternalSystem.DALDAVEL.Applications.ViewModels
                     }
                     catch (System.Exception)
                     {
-                        // LP06-00000848
                         // Внешний контейнер перехватывает искючения,
                         // поэтому обрабатываю искючения здесь
                     }
@@ -265,28 +259,26 @@ namespace QUARATOR.ExternalSystem.DALDAVEL.Applications.ViewModels
         #region Методы для обработки извещений
 
         /// <summary>
-        /// Обработка LP06-00000848 (ранее TFS479053)
+        /// Processes one incoming message.
         /// </summary>
         private void ProcessMessage(decimal strf)
         {
             // Обработка одного сообщения
 
-            // LP06-00001300 -- Обработчик сообщения из справочника или ПЛСКЛ процедура
+            // Обработчик сообщения из справочника или ПЛСКЛ процедура
             ITypicalOperation operation = null;
             // The flags chosen inside the claim transaction decide which path runs after the lock
             // is released: bank operation, PL/SQL processing, or nothing.
             bool isPlSql = false;
-            // LP06-00005253
             QUARATOR.Common.IRSaveProvider provider = m_Provider;
 
-            // LP06-00001300 ++
 
             RExternalSystemRequest request = new RExternalSystemRequest();
             // The request is identified only by the message ID; StartHandling loads the rest,
             // including ExternalSystem and Name used in the log lines.
             request.ID = strf;
 
-            // LP06-00001300 Признак того, что запись была взята на обработку в таблице STR_NumberF - O_STRF
+            // Признак того, что запись была взята на обработку в таблице STR_NumberF - O_STRF
             bool isHandling;
 
             // All threads share one provider, so the lock keeps one thread's BeginTransaction,
@@ -302,10 +294,10 @@ namespace QUARATOR.ExternalSystem.DALDAVEL.Applications.ViewModels
                 // in this try clears isHandling, so the claim is rolled back.
                 try
                 {
-                    // LP06-00001300 Вызов мегаметода для перевода сообщения в статус обработка начата и дальше при AutoMode = true начинается обработка сообщения
+                    // Вызов мегаметода для перевода сообщения в статус обработка начата и дальше при AutoMode = true начинается обработка сообщения
                     isHandling = request.StartHandling(true, provider);
 
-                    // LP06-00001300 Для обработки PLSQL процедурой из справочника
+                    // Для обработки PLSQL процедурой из справочника
                     if (isHandling)
                     {
                         // Формирование текстовой информации для монитора сообщений
@@ -456,10 +448,8 @@ namespace QUARATOR.ExternalSystem.DALDAVEL.Applications.ViewModels
             // The entry is stamped with the local time it is logged, which is the key the comparer
             // sorts on.
             ExternalMessageModel item = new ExternalMessageModel() { Name = message };
-            // LP06-00001325 --
             // Дата получения = Текущая дата
             item.ReceivedDate = System.DateTime.Now;
-           // LP06-00001325 ++
             lock (SyncObject)
             {
                 // Добавление информации в коллекцию протокола монитора сообщений
@@ -515,7 +505,6 @@ namespace QUARATOR.ExternalSystem.DALDAVEL.Applications.ViewModels
         }
 
         /// <summary>
-        /// LP06-00005253
         /// Имитация контейнера
         /// Перевалидация команд
         /// </summary>

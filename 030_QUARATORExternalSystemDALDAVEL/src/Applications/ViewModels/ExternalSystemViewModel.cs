@@ -186,7 +186,7 @@ namespace QUARATOR.ExternalSystem.DALDAVEL.Applications.ViewModels
         }
 
         /// <summary>
-        /// SUPBPRW-73493
+        /// The transport list, read from RExternalSystem.
         /// </summary>
         public RUserCollection TransportList
         {
@@ -226,7 +226,7 @@ namespace QUARATOR.ExternalSystem.DALDAVEL.Applications.ViewModels
                 {
                     this.objExternalSystemProtocols = new List<CheckedItem>();
 
-                    // TFS164571: использование новых типовых классов протоколов
+                    // использование новых типовых классов протоколов
 
                     RExternalSystemProtocol objExternalSystemProtocol;
                     Boolean bChecked;
