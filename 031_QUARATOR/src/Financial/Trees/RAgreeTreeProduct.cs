@@ -5,7 +5,7 @@ namespace QUARATOR.Financial.Trees
     /// <summary>
     /// Общие платежных продукты (Продукты бизнеса UnionPay COMMON)
     /// Расширено для
-    //  QUARATOR-58159 Доработка экранных форм (работа с признаваемыми платежными продуктами QUARATOR)
+    //  Доработка экранных форм (работа с признаваемыми платежными продуктами QUARATOR)
     /// </summary>
     public enum RAgreeTreeProduct
     {
