@@ -48,7 +48,7 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.Converters
                         rtypicalTreasure.Currency.Name;
                 }
 
-                // Значение статаьи трезора для зологого слитка (ISS-19345):
+                // Значение статаьи трезора для зологого слитка:
                 if (rtypicalTreasure.Unit != null)
                 {
                     // The same ID 0 placeholder rule applies to unit-based items such as bullion.
