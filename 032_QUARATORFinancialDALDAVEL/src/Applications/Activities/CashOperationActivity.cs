@@ -134,10 +134,10 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.Activities
             decimal? nullable3;
             bool? flag;
             decimal? nullable = this.Mode.Value;
-            decimal num = 1M;
+            decimal viewMode = 1M;
             // Mode 1 opens the document read-only. Any other value, including an unset one, opens
             // it as a new editable document.
-            if ((!((nullable.GetValueOrDefault() == num) & nullable.HasValue) ? 0 : 1) != 0)
+            if ((!((nullable.GetValueOrDefault() == viewMode) & nullable.HasValue) ? 0 : 1) != 0)
             {
                 ((CashOperationViewModel) base.ViewModel).IsEditMode = false;
             }

@@ -111,8 +111,8 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.Activities
             if ((base.ScriptState.OperationDocuments.Count == 0) && !this.CurrencyOperID.Value.HasValue)
             {
                 decimal? value = this.Mode.Value;
-                decimal num = 3M;
-                if ((!((value.GetValueOrDefault() == num) & value.HasValue) ? 1 : 0) != 0)
+                decimal newMode = 3M;
+                if ((!((value.GetValueOrDefault() == newMode) & value.HasValue) ? 1 : 0) != 0)
                 {
                     value = this.ReestrID.Value;
                     if (!value.HasValue)

@@ -205,10 +205,10 @@ namespace QUARATOR.Activity.TypeManager
     {
       get
       {
-        string str = string.Empty;
+        string allErrors = string.Empty;
         foreach (string propertyName in this.errors.Keys)
-          str = str + this.errors[propertyName] + Environment.NewLine;
-        return str;
+          allErrors = allErrors + this.errors[propertyName] + Environment.NewLine;
+        return allErrors;
       }
     }
 

@@ -175,10 +175,10 @@ namespace QUARATOR.Activity.TypeManager
       catch (RDBSavedException ex)
       {
         pConnection.Rollback();
-        string str = string.Empty;
+        string errorText = string.Empty;
         foreach (IError error in ex.ErrorCollection)
-          str = str + error.Text + "\n";
-        REnvironment.Current.ShowExceptionMessage(new Exception("Ошибка сохранения Типового операционного документа \"" + this.OperDoc.Name + "\"\n" + str));
+          errorText = errorText + error.Text + "\n";
+        REnvironment.Current.ShowExceptionMessage(new Exception("Ошибка сохранения Типового операционного документа \"" + this.OperDoc.Name + "\"\n" + errorText));
       }
       catch (Exception ex)
       {
@@ -189,7 +189,7 @@ namespace QUARATOR.Activity.TypeManager
 
     private bool delete(IRSaveProvider pConnection)
       {
-      bool flag = false;
+      bool deleted = false;
       try
       {
         string name = this.OperDoc.Name;
@@ -197,32 +197,32 @@ namespace QUARATOR.Activity.TypeManager
         // The document is also removed from the condition tree list cache.
         RConditionTreeList.Delete((RObject) this.OperDoc);
         this.ErrorLog = this.ErrorLog + "Дерево  \"" + name + "\" удален \n";
-        flag = true;
+        deleted = true;
       }
       catch (RDBSavedException ex)
       {
         pConnection.Rollback();
-        string str = string.Empty;
+        string errorText = string.Empty;
         foreach (IError error in ex.ErrorCollection)
-          str = str + error.Text + "\n";
-        REnvironment.Current.ShowExceptionMessage(new Exception("Ошибка удаления Типового операционного документа \"" + this.OperDoc.Name + "\"\n" + str));
+          errorText = errorText + error.Text + "\n";
+        REnvironment.Current.ShowExceptionMessage(new Exception("Ошибка удаления Типового операционного документа \"" + this.OperDoc.Name + "\"\n" + errorText));
       }
       catch (Exception ex)
       {
         pConnection.Rollback();
         REnvironment.Current.ShowExceptionMessage(new Exception("Ошибка удаления Типового операционного документа \"" + this.OperDoc.Name + "\"\n", ex));
       }
-      return flag;
+      return deleted;
     }
 
     private string GetNewName()
       {
-      int num = 1;
+      int suffix = 1;
       string name;
       do
       {
-        name = this.OperDoc.Name + "_" + (object) num;
-        ++num;
+        name = this.OperDoc.Name + "_" + (object) suffix;
+        ++suffix;
       }
       while (RConditionTreeList.ExistName(name, new Decimal(-1)));
       return name;
@@ -234,15 +234,15 @@ namespace QUARATOR.Activity.TypeManager
     /// </summary>
     private string GetNewName(string name)
       {
-      int num = 1;
-      string str;
+      int suffix = 1;
+      string candidate;
       do
       {
-        str = name + "_" + (object) num;
-        ++num;
+        candidate = name + "_" + (object) suffix;
+        ++suffix;
       }
-      while (RConditionTreeList.ExistName(str, new Decimal(-1)));
-      return str;
+      while (RConditionTreeList.ExistName(candidate, new Decimal(-1)));
+      return candidate;
     }
   }
 }

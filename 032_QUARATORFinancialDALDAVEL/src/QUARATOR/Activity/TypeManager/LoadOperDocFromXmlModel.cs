@@ -44,10 +44,10 @@ namespace QUARATOR.Activity.TypeManager
         directoryName = string.Empty;
       }
       this.dlg.InitialDirectory = directoryName;
-      bool? nullable = this.dlg.ShowDialog();
+      bool? dialogResult = this.dlg.ShowDialog();
       // A cancelled or closed file dialog sets _ret, which makes onStarting end the activity
       // without importing.
-      if (!nullable.GetValueOrDefault() || !nullable.HasValue)
+      if (!dialogResult.GetValueOrDefault() || !dialogResult.HasValue)
         this._ret = true;
       // The directory is remembered for the rest of the process and used before the config value
       // next time.
