@@ -198,7 +198,7 @@ namespace QUARATOR.Legal.Applications.ViewModels
             {
                 var item = (RHierarchicalStructureItem)value ;
             
-                bool flag = false;
+                bool hasMatchingChild = false;
                 if (SearchWordValue.Value != null && SearchWordValue.Value != "")
                 {
                     // Only children and deeper are tested, so a matching node is highlighted but
@@ -207,13 +207,13 @@ namespace QUARATOR.Legal.Applications.ViewModels
                     {
                         if (SearchWordValue.ExpandedRecurs(child))
                         {
-                            flag = true;
+                            hasMatchingChild = true;
                             break;
                         }
                     }
                 }
             
-                return flag;
+                return hasMatchingChild;
 
             }
 

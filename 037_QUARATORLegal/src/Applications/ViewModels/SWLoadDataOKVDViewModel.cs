@@ -460,8 +460,8 @@ namespace QUARATOR.Legal.Applications.ViewModels
         {
             if ((CurrentMenuItem != null) && (SearchWordValue.FlagParameter2(CurrentMenuItem.Name) == 2))
             {
-                SWMenuItem flag = MenuItemsCollection.FirstOrDefault(e => e.ID == CurrentMenuItem.ID);
-                if (flag == null)
+                SWMenuItem existingItem = MenuItemsCollection.FirstOrDefault(e => e.ID == CurrentMenuItem.ID);
+                if (existingItem == null)
                 {
                     // The first code added becomes main by default, so a one-item list passes the
                     // save check.

@@ -79,33 +79,33 @@ namespace QUARATOR.Legal.Applications.ViewModels
         /// </summary>
         public static bool ExpandedRecurs( RHierarchicalStructureItem item )
         {
-            bool flag = false;
+            bool found = false;
             if ( Param == 1 )
             {
-                flag = ( item.Description.ToUpper().Contains( Value.ToUpper() ) );
-                if ( flag ) return flag;
+                found = ( item.Description.ToUpper().Contains( Value.ToUpper() ) );
+                if ( found ) return found;
                 foreach ( RHierarchicalStructureItem it in
                     item.Items )
                 {
                 
-                    flag = ExpandedRecurs(it );
-                    if ( flag ) return flag ;
+                    found = ExpandedRecurs(it );
+                    if ( found ) return found ;
                 }
             }
            
             if (Param == 2)
             {
-                flag = (item.Name == Value);
-                if (flag) return flag;
+                found = (item.Name == Value);
+                if (found) return found;
                 foreach (RHierarchicalStructureItem it in
                     item.Items)
                 {
             
-                    flag = ExpandedRecurs(it);
-                    if (flag) return flag;
+                    found = ExpandedRecurs(it);
+                    if (found) return found;
                 }
             }
-            return flag;
+            return found;
 
         }
         #endregion Вспомогательные функции
@@ -128,16 +128,16 @@ namespace QUARATOR.Legal.Applications.ViewModels
             {
                 //последнее значение - количество основных видов осуществляемой иккомерческой организацией деятельности
                 string[] pars = strNumdersID.Split();
-                int flag;
+                int basicCount;
                 string strBasicNumder = "";
                 string strNotBasicNumder = "";
-                bool res = int.TryParse( pars[pars.Length - 1] , out flag );
+                bool res = int.TryParse( pars[pars.Length - 1] , out basicCount );
                 if ( res )
                 {
-                    if ( flag != 0 )
+                    if ( basicCount != 0 )
                     {
-                        countBasicOut = flag;
-                        for ( int i = 0; i < flag; i++ )
+                        countBasicOut = basicCount;
+                        for ( int i = 0; i < basicCount; i++ )
                         {
                             strBasicNumder = strBasicNumder + " " + pars[i];
                         }
@@ -146,9 +146,9 @@ namespace QUARATOR.Legal.Applications.ViewModels
 
                         // Codes not found in the tree are dropped, so countBasicOut can exceed the
                         // number of main items actually returned.
-                        if ( flag < pars.Length )
+                        if ( basicCount < pars.Length )
                         {
-                            for ( int i = flag; i < pars.Length - 1; i++ )
+                            for ( int i = basicCount; i < pars.Length - 1; i++ )
                             {
                                 strNotBasicNumder = strNotBasicNumder + " " + pars[i];
                             }
