@@ -116,8 +116,7 @@ namespace QUARATOR.Financial.TaxAccounting
             // 800 give a deduction of 200; a new sum of 1500 makes Ptsa 1300.
             set
             {
-                decimal ptsb = base.Ptsb;
-                decimal appliedDeduction = ptsb - (base.Ptsa ?? 0M);
+                decimal appliedDeduction = base.Ptsb - (base.Ptsa ?? 0M);
                 this._taxableProfitSumBeforeDeduction = value;
                 // A null amount is stored as zero.
                 base.Ptsb = value.AmountInMinimalUnit ?? 0M;
