@@ -198,10 +198,9 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.Activities
                 {
                     nullable = this.DefaultClientResident.Value;
                     nullable3 = nullable.HasValue ? new decimal?(nullable.GetValueOrDefault() - 1M) : null;
-                    decimal? nullable4 = nullable3;
                     // The cast to int truncates the result. For example, a value of 0.5 gives
                     // -0.5, which becomes ID 0.
-                    unknownResidency = ((int) nullable4.Value) * -1;
+                    unknownResidency = ((int) nullable3.Value) * -1;
                 }
                 ((CashOperationViewModel) base.ViewModel).ClientDoc.Client.Residency = (IStandardCollectionItem) RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.ResidencyTypes).FindByID(unknownResidency);
             }

@@ -16,8 +16,7 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.ViewModels
 		{
 			get
 			{
-				bool flag = this.n29ReportContext == null;
-				if (flag)
+				if (this.n29ReportContext == null)
 				{
 					this.n29ReportContext = new RReportContext();
 					// Built only on first access, so the OPID is read once; a later change to
@@ -34,8 +33,7 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.ViewModels
 		{
 			get
 			{
-				bool flag = this.n08ReportContext == null;
-				if (flag)
+				if (this.n08ReportContext == null)
 				{
 					this.n08ReportContext = new RReportContext();
 					// Convert.ToUInt64 throws if OPID cannot be converted, so the getter fails

@@ -79,7 +79,7 @@ namespace QUARATOR.Activity.TypeManager
           {
             // A file that is not valid XML is reported and skipped; the other files are still
             // read.
-            int num = (int) MessageBox.Show("Ошибка чтения XML из файла \"" + fileName + "\"" + ex.Message);
+            MessageBox.Show("Ошибка чтения XML из файла \"" + fileName + "\"" + ex.Message);
             continue;
           }
           // All OperDocList elements from every chosen file are copied into one document, so all
@@ -94,7 +94,7 @@ namespace QUARATOR.Activity.TypeManager
             }
             catch (Exception ex)
             {
-              int num = (int) MessageBox.Show(ex.ToString());
+              MessageBox.Show(ex.ToString());
             }
           }
         }
@@ -133,7 +133,7 @@ namespace QUARATOR.Activity.TypeManager
         }));
         if (!string.IsNullOrEmpty(strErr))
         {
-          int num = (int) MessageBox.Show(strErr);
+          MessageBox.Show(strErr);
         }
         this.Activity.Terminate();
       }
