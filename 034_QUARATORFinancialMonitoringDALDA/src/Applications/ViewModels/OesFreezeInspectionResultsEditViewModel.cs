@@ -335,9 +335,8 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.ViewModels
 		protected override bool OnCanOkCommand(object param)
 		{
 			// Ok stays disabled while any temporary errors exist.
-			bool flag = base.OnCanOkCommand(param)
+			return base.OnCanOkCommand(param)
 						&& (GetTemporaryErrors.Count() == 0);
-			return flag;
 		}
 
 		/// <summary>
