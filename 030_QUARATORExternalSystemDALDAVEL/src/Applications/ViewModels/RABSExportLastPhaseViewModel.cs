@@ -160,9 +160,9 @@ namespace QUARATOR.ExternalSystem.DALDAVEL.Applications.ViewModels
                             break;
                         }
 
-                        string str = Encoding.Default.GetString(buffer, 0, readCount);
+                        string chunk = Encoding.Default.GetString(buffer, 0, readCount);
                         // A "???" split across two chunks is not seen by this test.
-                        if (str.IndexOf("???") != -1)
+                        if (chunk.IndexOf("???") != -1)
                         {
                             result = "Ошибка(и) в записях файла";
                             break;

@@ -426,8 +426,8 @@ namespace QUARATOR.ExternalSystem.DALDAVEL.Applications.ViewModels
                 foreach (var rp in Sluice.DialogVariables)
                 {
                     INamedValue nv = allParameters.Where(v => rp.Value != null && v.Name == rp.Value.Name).FirstOrDefault();
-                    String str = nv != null ? nv.Value.ToString() : String.Empty;
-                    list.Add(new NamedValue(str, rp.Variable.Code));
+                    String valueText = nv != null ? nv.Value.ToString() : String.Empty;
+                    list.Add(new NamedValue(valueText, rp.Variable.Code));
                 }
                 return list;
             }
