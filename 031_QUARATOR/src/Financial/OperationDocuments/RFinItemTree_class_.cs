@@ -712,14 +712,14 @@ $Procedurs;";
                         {
                             // At most 32000 rows are fetched.
                             _testResult = reader.FetchInDataTable(32000);
-                            int num;
+                            int documentNumber;
                             RFinancingItem item;
                             foreach (DataRow row in _testResult.Rows)
                             {
                                 // Each row is mapped to a posting by its DNUM document number; a
                                 // number with no posting adds a null entry.
-                                num = Convert.ToInt32(row["DNUM"]);
-                                item = this.OperDocument.FinItemCollection.FindByDocumentNumber(num);
+                                documentNumber = Convert.ToInt32(row["DNUM"]);
+                                item = this.OperDocument.FinItemCollection.FindByDocumentNumber(documentNumber);
                                 rez.Add(item);
 
                             }
@@ -885,12 +885,12 @@ public class RDopTree : RConditionTree
             // The base block is generated first; bind placeholders are then rewritten into FFF
             // getter calls using freshly built bind names, which must match those used by the base
             // generation.
-            string gg = base.MadePlTree();
+            string plBlock = base.MadePlTree();
             ICollection<IVariableDescription> usingVariables = GetUsingVariables(LanguagesOfScript.PL);
             Dictionary<string, IVariableDescription> _usingVariablesBindNames = this.MadeBindNames(usingVariables);
-            gg = RFinItemTree.SetFinansicalVariable(gg, _usingVariablesBindNames);
+            plBlock = RFinItemTree.SetFinansicalVariable(plBlock, _usingVariablesBindNames);
 
-            return gg;
+            return plBlock;
         }
 
       

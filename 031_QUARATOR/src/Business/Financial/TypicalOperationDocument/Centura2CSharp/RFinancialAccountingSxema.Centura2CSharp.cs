@@ -1246,28 +1246,28 @@ Select 1 FROM C39 WHERE C39IDTP = :ID)";
         protected override IErrorCollection VirtValidateBeforeSaving(IRSaveProvider provider)
         {
             IErrorCollection validateBeforeSaving = base.VirtValidateBeforeSaving(provider);
-            bool flag;
+            bool hasDocument;
             if (IsLoadedFromXmlInternal)
             {
                 // The check counts document rows for this ID. Any count other than 1 produces the
                 // warning.
-                flag = SqlHelper.ExecuteSelectSimpleLong("Select count(*) from T61 where T61FHTP =:ID", new NamedValue(ID, "ID")) == 1L;
-                if (!flag)
+                hasDocument = SqlHelper.ExecuteSelectSimpleLong("Select count(*) from T61 where T61FHTP =:ID", new NamedValue(ID, "ID")) == 1L;
+                if (!hasDocument)
                     validateBeforeSaving.Add((IError)new RWarning("TEXT", string.Format("Отсутствует типовой операционный документ для схемы разложения {0}", ID)));
             }
            
             // Each collection is read here only to force it to load and register in
             // _chaildCollections. Without these reads, collections that were never accessed would
             // not be validated.
-            var aaa = AccountDefinitionCollection;
-            var bbb = CourseRateCriteriaDefinitionCollection;
-            var ccc = ValidationRulesCollection;
-            var ddd = CardDetailTemplateCollection;
-            var eee = CurrencyReestrTemplateCollection;
-            var fff = TypicalWireCollection;
-            var ggg = SummCollection;
-            var hhh = AnalyticalSignCollection;
-            var jjj = TaxAccountingDetailTemplateCollection;
+            var accountDefinitions = AccountDefinitionCollection;
+            var courseRateCriteria = CourseRateCriteriaDefinitionCollection;
+            var validationRules = ValidationRulesCollection;
+            var cardDetailTemplates = CardDetailTemplateCollection;
+            var currencyReestrTemplates = CurrencyReestrTemplateCollection;
+            var typicalWires = TypicalWireCollection;
+            var summs = SummCollection;
+            var analyticalSigns = AnalyticalSignCollection;
+            var taxAccountingDetailTemplates = TaxAccountingDetailTemplateCollection;
             foreach (var list in _chaildCollections)
             {
                 foreach (var item in list)

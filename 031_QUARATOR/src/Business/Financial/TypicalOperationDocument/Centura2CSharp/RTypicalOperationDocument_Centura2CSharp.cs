@@ -584,12 +584,12 @@ namespace QUARATOR.Business.Financial.TypicalOperationDocument.Centura2CSharp
                 serviceAdapter.NumberTemplate = NumberTemplate;
                 serviceAdapter.PrintReportName = PrintReportName;
 
-                string flag = string.Empty;
+                string flags = string.Empty;
                 // Flag string positions 1 and 2 hold the natural- and legal-agreement flags,
                 // matching how VirtLoad reads them.
-                flag = flag.ByteSet(1, IsNaturalAgreeSupported ? "1" : "0");
-                flag = flag.ByteSet(2, IsLegalAgreeSupported ? "1" : "0");
-                serviceAdapter.Flags = flag;
+                flags = flags.ByteSet(1, IsNaturalAgreeSupported ? "1" : "0");
+                flags = flags.ByteSet(2, IsLegalAgreeSupported ? "1" : "0");
+                serviceAdapter.Flags = flags;
                 var cashFlag = RCashFlags.NoBits;
                 cashFlag = cashFlag.SetFlag(RCashFlags.IsCash, IsCash);
                 // The getters already mask withdraw and income by IsCash, so a non-cash document
