@@ -739,9 +739,9 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.ViewModels {
             // Unparsable text or an empty token reads as null, which CheckProperty reports as a
             // missing date. Example: 5 March 2021 is stored as 05032021.
             get {
-                var str = GetIdCodeToken(1);
+                var token = GetIdCodeToken(1);
                 DateTime? result = null;
-                if(DateTime.TryParseExact(str, "ddMMyyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime parsedDate)) {
+                if(DateTime.TryParseExact(token, "ddMMyyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime parsedDate)) {
                     result = parsedDate;
                 }
                 return result;
@@ -751,8 +751,8 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.ViewModels {
                 if(value.HasValue) {
                     // The format string has no culture, but dd, MM and yyyy are digits only, so
                     // the text parses back with the invariant culture used by the getter.
-                    var str = value.Value.ToString("ddMMyyyy");
-                    SetIdCodeToken(str, 1);
+                    var token = value.Value.ToString("ddMMyyyy");
+                    SetIdCodeToken(token, 1);
                     CheckProperty();
                     RaisePropertyChanged(() => StoplistDate);
                 }
@@ -767,9 +767,9 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.ViewModels {
             // Token 3. decimal.TryParse uses the current culture, and text that does not parse
             // reads as null.
             get {
-                var str = GetIdCodeToken(3);
+                var token = GetIdCodeToken(3);
                 decimal? result = null;
-                if(decimal.TryParse(str, out decimal parsedDecimal)) {
+                if(decimal.TryParse(token, out decimal parsedDecimal)) {
                     result = parsedDecimal;
                 }
                 return result;
@@ -792,9 +792,9 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.ViewModels {
             // Reads and writes the same token 1 as StoplistDate. Only one reason is active at a
             // time, so the value is interpreted by that reason.
             get {
-                var str = GetIdCodeToken(1);
+                var token = GetIdCodeToken(1);
                 DateTime? result = null;
-                if(DateTime.TryParseExact(str, "ddMMyyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime parsedDate)) {
+                if(DateTime.TryParseExact(token, "ddMMyyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime parsedDate)) {
                     result = parsedDate;
                 }
                 return result;
@@ -802,8 +802,8 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.ViewModels {
             }
             set {
                 if(value.HasValue) {
-                    var str = value.Value.ToString("ddMMyyyy");
-                    SetIdCodeToken(str, 1);
+                    var token = value.Value.ToString("ddMMyyyy");
+                    SetIdCodeToken(token, 1);
                     CheckProperty();
                     RaisePropertyChanged(() => DecisionDate);
                 }
@@ -817,9 +817,9 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.ViewModels {
             // Shares token 2 with StoplistNumber, but reads as a number. A non-numeric list number
             // therefore shows up here as null.
             get {
-                var str = GetIdCodeToken(2);
+                var token = GetIdCodeToken(2);
                 decimal? result = null;
-                if(decimal.TryParse(str, out decimal parsedDecimal)) {
+                if(decimal.TryParse(token, out decimal parsedDecimal)) {
                     result = parsedDecimal;
                 }
                 return result;
