@@ -616,8 +616,7 @@ namespace QUARATOR.FinancialMonitoring.Oes
             base.VirtLoad(rec);
 
             // В строки у ОИС это число
-            String str = System.Convert.ToInt64(rec["H09SEID"]).ToString();
-            SEID = str;
+            SEID = System.Convert.ToInt64(rec["H09SEID"]).ToString();
         }
 
         protected override void VirtSave(IRSaveProvider provider)
