@@ -360,7 +360,7 @@ namespace QUARATOR.Business.Financial
             get
             {
                 // Owner type null or 106 always gives the empty type, whatever ACGN holds.
-                if (ACGN != 0 && !(OwnerTypeID == null || OwnerTypeID == 106))
+                if (ACGN != 0 && !(OwnerTypeID == null || OwnerTypeID == (long)RObjectStandardTypes.ConsolidatedAccount))
                 {
                     // The cached type is reloaded only when ACGN no longer matches it.
                     if ((_accountType == null) || (ACGN != _accountType.ID))

@@ -933,7 +933,7 @@ namespace QUARATOR.Business.Financial
 
     public RAccountType() : base(false)
     {
-      TypeID = 920;
+      TypeID = (long)RObjectStandardTypes.RAccountType;
       this.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(RAccountType_PropertyChanged);
     }
 
@@ -944,19 +944,19 @@ namespace QUARATOR.Business.Financial
 
     public RAccountType(decimal id, string name, bool IsLoaded): base(id, name)
     {
-      TypeID = 920;
+      TypeID = (long)RObjectStandardTypes.RAccountType;
       _IsLoad = IsLoaded;
     }
 
     public RAccountType(bool IsLoaded)
     {
-      TypeID = 920;
+      TypeID = (long)RObjectStandardTypes.RAccountType;
       _IsLoad = IsLoaded;
     }
 
     public RAccountType(decimal id) : base(id)
     {
-      TypeID = 920;
+      TypeID = (long)RObjectStandardTypes.RAccountType;
     }
 
     #endregion
