@@ -156,10 +156,10 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.Activities
                 RDraftOperationDocument draftDocument = new RDraftOperationDocument();
                 // Base type 110 marks the primary and secondary objects as the user from
                 // ScriptState.
-                draftDocument.PrimaryObjectBaseTypeID = 110L;
+                draftDocument.PrimaryObjectBaseTypeID = (long)RObjectStandardTypes.Employee;
                 draftDocument.PrimaryObjectID = base.ScriptState.User.ID;
                 draftDocument.PrimaryObjectDivisionID = base.ScriptState.Department.ID;
-                draftDocument.SecondaryObjectBaseTypeID = 110L;
+                draftDocument.SecondaryObjectBaseTypeID = (long)RObjectStandardTypes.Employee;
                 draftDocument.SecondaryObjectID = base.ScriptState.User.ID;
                 draftDocument.SecondaryObjectDivisionID = base.ScriptState.Department.ID;
                 draftDocument.TypicalOperationDocumentID = base.ScriptState.BankOperation.TypicalOperationDocumentID.Value;

@@ -398,7 +398,7 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.ViewModels
 			{
 				// Owner type 101 is treated as a physical client; every other type follows the
 				// legal-client path.
-				return AccountWrapper.N67Account.Owner.TypeID == 101L;
+				return AccountWrapper.N67Account.Owner.TypeID == (long)RObjectStandardTypes.ClientAgreement;
 			}
 		}
 

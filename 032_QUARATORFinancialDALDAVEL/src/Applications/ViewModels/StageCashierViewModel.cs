@@ -1514,7 +1514,7 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.ViewModels
                                                                                        opd.PrimaryObjectDivisionID);
                         o_ldsrc.Save(p);
 
-                        opd.PrimaryObjectBaseTypeID = 110;
+                        opd.PrimaryObjectBaseTypeID = (long)RObjectStandardTypes.Employee;
                         opd.PrimaryObjectID = emid;
                         opd.PrimaryObjectDivisionID = oldowid;
 
@@ -1529,7 +1529,7 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.ViewModels
                                                                                        opd.SecondaryObjectID + ";" +
                                                                                        opd.SecondaryObjectDivisionID);
                         os_ldsrc.Save(p);
-                        opd.SecondaryObjectBaseTypeID = 110;
+                        opd.SecondaryObjectBaseTypeID = (long)RObjectStandardTypes.Employee;
                         opd.SecondaryObjectID = emid;
                         opd.SecondaryObjectDivisionID = oldowid;
                     }

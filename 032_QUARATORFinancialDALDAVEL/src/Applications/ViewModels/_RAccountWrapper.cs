@@ -690,7 +690,7 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.ViewModels
         {
           // The tariff scheme text is built only for owner types 101 and 109, the same types
           // pr_getAgree accepts. For any other owner the result stays null.
-          if (N67Account.Owner != null && (N67Account.Owner.TypeID == 101L || N67Account.Owner.TypeID == 109L))
+          if (N67Account.Owner != null && (N67Account.Owner.TypeID == (long)RObjectStandardTypes.ClientAgreement || N67Account.Owner.TypeID == (long)RObjectStandardTypes.JuridicalAgreement))
           {
             var sch = N67Account.GetTariffScheme(1, u_viewModel.ScriptState.ODDT);
 
@@ -1092,7 +1092,7 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.ViewModels
       {
         // An agreement is loaded only for owner types 101 and 109 with a positive owner id.
         // Failures are swallowed, Agree stays null, and the load is tried again on the next read.
-        if (N67Account.Owner.TypeID == 101L || N67Account.Owner.TypeID == 109L)
+        if (N67Account.Owner.TypeID == (long)RObjectStandardTypes.ClientAgreement || N67Account.Owner.TypeID == (long)RObjectStandardTypes.JuridicalAgreement)
         {
           if (N67Account.Owner.ID > 0)
           {
