@@ -1109,7 +1109,7 @@ namespace QUARATOR.ExternalSystem
         private string suse;
         #endregion
         #region Converters
-        private bool initСonverters;
+        private bool initConverters;
         private RExchangeFileConverterSetting converters;
         public RExchangeFileConverterSetting Converters
         {
@@ -1119,9 +1119,9 @@ namespace QUARATOR.ExternalSystem
                 // The flag, not a null check, guards the lookup, so a null result is also cached
                 // and the lookup runs only once per object. It keys on eftp and fltp as they are
                 // at that moment.
-                if(!initСonverters)
+                if(!initConverters)
                 {
-                    initСonverters = true;
+                    initConverters = true;
                     converters = RExchangeFileConverterSettingCollectionPull.GetConverter(eftp, fltp);
                 }
                 return converters;
