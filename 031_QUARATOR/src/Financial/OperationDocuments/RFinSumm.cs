@@ -119,13 +119,13 @@ namespace QUARATOR.Financial.OperationDocuments
             get { return _summFormul; }
         }
 
-        private bool _isСoefficient;
+        private bool _isCoefficient;
         /// <summary>
         /// Сумма-коэффициент: её валюта определяется способом "Коэффициент"
         /// </summary>
         public bool IsСoefficient
         {
-            get { return _isСoefficient; }
+            get { return _isCoefficient; }
         }
 
         /// <summary>
@@ -162,7 +162,7 @@ namespace QUARATOR.Financial.OperationDocuments
             if (value != DBNull.Value)
                 _summFormul = value.ToString();
             value = row["T60CRMT"];
-            _isСoefficient = value != DBNull.Value && Convert.ToInt32(value) == (int)RSummCurrencyCalculationMethod.Coefficient;
+            _isCoefficient = value != DBNull.Value && Convert.ToInt32(value) == (int)RSummCurrencyCalculationMethod.Coefficient;
             if (ForEdit)
             {
                 SavedPropColl.SetDinProp(this);

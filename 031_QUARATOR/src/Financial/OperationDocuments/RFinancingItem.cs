@@ -639,27 +639,27 @@ namespace QUARATOR.Financial.OperationDocuments
         }
 
 
-        private RTreeProvider _сreditSymbolNationalTree;
+        private RTreeProvider _creditSymbolNationalTree;
 
         public RTreeProvider CreditNationalTree
         {
 
             get
             {
-                if (_сreditSymbolNationalTree == null)
+                if (_creditSymbolNationalTree == null)
                 {
                     decimal n;
                     // TryParse sets n to 0 when the text is not numeric, so the tree is built from
                     // ID 0.
                     decimal.TryParse(CreditSymbolNationalCurrency, out n);
-                    _сreditSymbolNationalTree = new RTreeProvider("Дерево выбора  кассового  символа по кредиту для проводки " + Name,
+                    _creditSymbolNationalTree = new RTreeProvider("Дерево выбора  кассового  символа по кредиту для проводки " + Name,
                         n, _baseDocument.AvailableVariables,
                         _baseDocument.CashSymbolCollection2,
                         RBaseFunction.AllFunctionList,
                         RDomainPull.ObjectDomain, true);
-                    _сreditSymbolNationalTree.AvailableFunctions = RBaseFunction.AllFunctionList;
+                    _creditSymbolNationalTree.AvailableFunctions = RBaseFunction.AllFunctionList;
                 }
-                return _сreditSymbolNationalTree;
+                return _creditSymbolNationalTree;
             }
         }
         #endregion
