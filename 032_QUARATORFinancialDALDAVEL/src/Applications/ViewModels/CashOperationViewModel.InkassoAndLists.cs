@@ -114,7 +114,7 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.ViewModels
 
                 // Cheques are valuable category 2. States 5 and 6 are offered, but state 5 is
                 // preselected.
-                ListInTypicalTreasure = GetListСheck(new decimal[] { 5, 6 });
+                ListInTypicalTreasure = GetListCheck(new decimal[] { 5, 6 });
                 if (ListInTypicalTreasure.Count > 0)
                 {
                     SelectedInTreasure = ListInTypicalTreasure.FirstOrDefault();
@@ -168,7 +168,7 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.ViewModels
 
                 // Cheque returns use the single-state overload with state 4. Currency returns (ID
                 // 19) use state 2.
-                ListOutTypicalTreasure = GetListСheck(new decimal(4));
+                ListOutTypicalTreasure = GetListCheck(new decimal(4));
                 if (ListOutTypicalTreasure.Count > 0)
                 {
                     SelectedOutTreasure = ListOutTypicalTreasure.FirstOrDefault();
@@ -338,7 +338,7 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.ViewModels
         /// <summary>
         /// Cheque types (category 2) registered in the given state, each listed once.
         /// </summary>
-        private List<RTypicalTreasure> GetListСheck(decimal TreasureStateID)
+        private List<RTypicalTreasure> GetListCheck(decimal TreasureStateID)
         {
             return RegistersTreasureStates.Where(
                         z =>
@@ -352,7 +352,7 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.ViewModels
         /// Cheque types registered in any of the given states, each listed once. For example,
         /// states {5, 6} with rows (C, 5) and (C, 6) give [C].
         /// </summary>
-        private List<RTypicalTreasure> GetListСheck(decimal[] TreasureStatesID)
+        private List<RTypicalTreasure> GetListCheck(decimal[] TreasureStatesID)
         {
             return RegistersTreasureStates.Where(
                         z =>

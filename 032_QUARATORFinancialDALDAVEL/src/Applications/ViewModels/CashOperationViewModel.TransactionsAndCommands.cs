@@ -377,7 +377,7 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.ViewModels
         {
             get
             {
-                return new RDelegateCommand(new Action(() => SetSummСR()));
+                return new RDelegateCommand(new Action(() => SetSummCR()));
             }
         }
 
@@ -550,7 +550,7 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.ViewModels
             }
         }
 
-        private void SetSummСR()
+        private void SetSummCR()
         {
             // Amount type 1 is set only when no outgoing amount type is chosen yet. Both branches
             // copy SummCR into the document sum.

@@ -56,7 +56,7 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.ViewModels
 
                 // Cheques come in and currency goes out. GetListCurrency(2, 1) here differs from
                 // the (0, 1) call used in the small-change operations 9 and 13.
-                ListInTypicalTreasure = GetListСheck(3);
+                ListInTypicalTreasure = GetListCheck(3);
                 ListOutTypicalTreasure = GetListCurrency(2, 1);
 
                 // Both lists must be non-empty before anything is selected. The state lookups read
@@ -105,7 +105,7 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.ViewModels
                     SelectedOutAmountType = 3;
                 }
 
-                ListInTypicalTreasure = GetListСheck(3);
+                ListInTypicalTreasure = GetListCheck(3);
                 // Operations with small change request currency with first argument 0 instead of
                 // 2.
                 ListOutTypicalTreasure = GetListCurrency(0, 1);
@@ -136,7 +136,7 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.ViewModels
                 SelectedOutAmountType = 0;
 
                 ListInTypicalTreasure = GetListCurrency(2, 1);
-                ListOutTypicalTreasure = GetListСheck(1);
+                ListOutTypicalTreasure = GetListCheck(1);
 
                 if (ListInTypicalTreasure.Count != 0 && ListOutTypicalTreasure.Count != 0)
                 {
@@ -176,7 +176,7 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.ViewModels
                 }
 
                 ListInTypicalTreasure = GetListCurrency(0, 1);
-                ListOutTypicalTreasure = GetListСheck(1);
+                ListOutTypicalTreasure = GetListCheck(1);
 
                 if (ListInTypicalTreasure.Count != 0 && ListOutTypicalTreasure.Count != 0)
                 {
@@ -202,7 +202,7 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.ViewModels
 
                 // Cheques paid with an employee are requested with category 2, and their incoming
                 // state is matched on category state 2.
-                ListInTypicalTreasure = GetListСheck(2);
+                ListInTypicalTreasure = GetListCheck(2);
                 ListOutTypicalTreasure = GetListCurrency(2, 1);
 
                 if (ListInTypicalTreasure.Count != 0 && ListOutTypicalTreasure.Count != 0)
@@ -238,7 +238,7 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.ViewModels
                     SelectedOutAmountType = 3;
                 }
 
-                ListInTypicalTreasure = GetListСheck(2);
+                ListInTypicalTreasure = GetListCheck(2);
                 ListOutTypicalTreasure = GetListCurrency(0, 1);
 
                 if (ListInTypicalTreasure.Count != 0 && ListOutTypicalTreasure.Count != 0)
