@@ -213,10 +213,10 @@ namespace QUARATOR.Legal.Applications.ViewModels
 				// Moves the change handler from the old range to the new one, so edits on a range
 				// that is no longer selected are not handled.
 				if (_currentCardRange != null)
-					_currentCardRange.PropertyChanged -= _сardRangeChanged;
+					_currentCardRange.PropertyChanged -= _cardRangeChanged;
 				_currentCardRange = value;
 				if (_currentCardRange != null)
-					_currentCardRange.PropertyChanged += _сardRangeChanged;
+					_currentCardRange.PropertyChanged += _cardRangeChanged;
 				// Clears the cached prefix length so it is worked out again for the new range's
 				// owner.
 				_constRangeLen = 0;
@@ -243,7 +243,7 @@ namespace QUARATOR.Legal.Applications.ViewModels
 			RaisePropertyChanged(() => ChangeMaxRange);
 		}
 
-		private void _сardRangeChanged(object sender, PropertyChangedEventArgs e)
+		private void _cardRangeChanged(object sender, PropertyChangedEventArgs e)
 		{
 			switch (e.PropertyName)
 			{
