@@ -288,11 +288,11 @@ namespace QUARATOR.Money.Applications.ViewModels
 						 orderby "(" + pair.SecondCurrency.ShortName + ") " + pair.SecondCurrency.Name + " в (" + pair.BaseCurrency.ShortName + ") " + pair.BaseCurrency.Name
 						 select pair;
 
-                RAllCurrencyPairsCollection newCurrPairsColl2 = new RAllCurrencyPairsCollection();
+                RAllCurrencyPairsCollection sortedPairs = new RAllCurrencyPairsCollection();
                 foreach (var el in result)
-                    newCurrPairsColl2.Add(el);
+                    sortedPairs.Add(el);
 
-				return newCurrPairsColl2;
+				return sortedPairs;
 			}
 			set
 			{

@@ -372,16 +372,16 @@ namespace QUARATOR.Money.RWS.Applications.ViewModels
                     }
                     else
                     {
-                        int couto = 0;
+                        int occurrences = 0;
                         // Quadratic duplicate check; any value that appears twice stops the save.
-                        foreach (var item2 in DisplayListCurrencyPair)
+                        foreach (var otherPair in DisplayListCurrencyPair)
                         {
-                            if (item2.SecondCurrency == item.SecondCurrency)
+                            if (otherPair.SecondCurrency == item.SecondCurrency)
                             {
-                                couto++;
+                                occurrences++;
                             }
                         }
-                        if (couto > 1)
+                        if (occurrences > 1)
                         {
                             MessageBox.Show("Ошибка: В списке пар валют есть дублирующиеся базовые валюты, сохранение отменено!");
                             return;
@@ -415,28 +415,28 @@ namespace QUARATOR.Money.RWS.Applications.ViewModels
 
             // перед сохранением пар валют проверить чтобы новые пары не было в группах курсовых ставок
             // если это не так, то тронуть сохранение
-            bool flyF;
+            bool isMissingFromGrid;
             long val;
             foreach (var item in StartCurrencyPairList)
             {
                 // подсос new значения из сетки, сравнить с Start и удалить, если справа нет ни одного 
                 // Current (все id) равного
-                flyF = true;
-                foreach (sRCurrencyPair item2 in DisplayListCurrencyPair)
+                isMissingFromGrid = true;
+                foreach (sRCurrencyPair gridPair in DisplayListCurrencyPair)
                 {
                     if (ItCurrency.ID == 810)
                     {
                         // Grid cells hold "CODE Name", so the first three characters are compared
                         // with the short name; this assumes three-letter codes.
-                        if (item.SecondCurrency.ShortName == item2.SecondCurrency.Substring(0, 3)
-                            && item.BaseCurrency.ShortName == item2.BaseCurrency.Substring(0, 3))
-                            flyF = false;
+                        if (item.SecondCurrency.ShortName == gridPair.SecondCurrency.Substring(0, 3)
+                            && item.BaseCurrency.ShortName == gridPair.BaseCurrency.Substring(0, 3))
+                            isMissingFromGrid = false;
                     }
                     else
                     {
-                        if (item.SecondCurrency.ShortName == item2.BaseCurrency.Substring(0, 3)
-                            && item.BaseCurrency.ShortName == item2.SecondCurrency.Substring(0, 3))
-                            flyF = false;
+                        if (item.SecondCurrency.ShortName == gridPair.BaseCurrency.Substring(0, 3)
+                            && item.BaseCurrency.ShortName == gridPair.SecondCurrency.Substring(0, 3))
+                            isMissingFromGrid = false;
                     }
                 }
                 // A start pair that is no longer in the grid cannot be dropped while rate groups
@@ -445,7 +445,7 @@ namespace QUARATOR.Money.RWS.Applications.ViewModels
                 if (val > 0)
                 {
                     // если если счетчик>0000 и не нашлось пары и нет ни одной пары Current=Start то запрет сохранения
-                    if (flyF == true)
+                    if (isMissingFromGrid == true)
                     {
                         MessageBox.Show("Ошибка: Удаленная или измененная вами пара валют существует в группах курсовых ставок," +
                         " ее удаление или переопределение невозможно! Сперва удалите записи о валюте в группах курсовых ставок.");
@@ -465,11 +465,11 @@ namespace QUARATOR.Money.RWS.Applications.ViewModels
                     item.Save(m_provider);
                 }
             }
-            catch (Exception exc1)
+            catch (Exception exc)
             {
                 IsFly = true;
                 m_provider.Rollback();
-                this.ShowErrors(exc1);
+                this.ShowErrors(exc);
                 MessageBox.Show("Ошибка: Пару валют не удалось сохранить!");
                 return;
             }
@@ -478,21 +478,21 @@ namespace QUARATOR.Money.RWS.Applications.ViewModels
             {
                 for (int k = 0; k < DisplayListCurrencyPair.Count; k++)
                 {
-                    RCurrencyPair tmpi;
+                    RCurrencyPair newPair;
                     if (ItCurrency.ID == 810)
                     {
                         // For 810 the currency is the base of each new pair; otherwise it is the
                         // second currency. FindByShortName returning null would throw and roll
                         // back all inserts.
-                        tmpi = new RCurrencyPair(ItCurrency.ID, allCurr.FindByShortName(DisplayListCurrencyPair[k].SecondCurrency.Substring(0, 3)).ID);
+                        newPair = new RCurrencyPair(ItCurrency.ID, allCurr.FindByShortName(DisplayListCurrencyPair[k].SecondCurrency.Substring(0, 3)).ID);
                     }
                     else
                     {
-                        tmpi = new RCurrencyPair(allCurr.FindByShortName(DisplayListCurrencyPair[k].SecondCurrency.Substring(0, 3)).ID, ItCurrency.ID);
+                        newPair = new RCurrencyPair(allCurr.FindByShortName(DisplayListCurrencyPair[k].SecondCurrency.Substring(0, 3)).ID, ItCurrency.ID);
                     }
-                    tmpi.CountOfIdSecondCurrency = DisplayListCurrencyPair[k].CountOfIdSecondCurrency;
-                    tmpi.New = true;
-                    tmpi.Save(m_provider);
+                    newPair.CountOfIdSecondCurrency = DisplayListCurrencyPair[k].CountOfIdSecondCurrency;
+                    newPair.New = true;
+                    newPair.Save(m_provider);
                 }
                 m_provider.Commit(); // применение костыля
             }
