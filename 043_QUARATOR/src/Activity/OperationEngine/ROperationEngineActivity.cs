@@ -94,8 +94,8 @@ namespace QUARATOR.Activity.OperationEngine {
 			IWorkstation of = (IWorkstation)QUARATOR.BusinessFactory.RBusinessObjectFactory.Current.GetObject(ofid, typeof(IWorkstation));
 			IUser em = (IUser)QUARATOR.BusinessFactory.RBusinessObjectFactory.Current.GetObject(emid, typeof(IUser));
 			IDepartment ow = (IDepartment)QUARATOR.BusinessFactory.RBusinessObjectFactory.Current.GetObject(owid, typeof(IDepartment));
-			ITypicalOperation optp1 = RTypicalOperation.GetOperation((Int64)optp);
-			this.InitializeTypical(optp1, null, em, of, ow, operDate, null, parameters);
+			ITypicalOperation typicalOperation = RTypicalOperation.GetOperation((Int64)optp);
+			this.InitializeTypical(typicalOperation, null, em, of, ow, operDate, null, parameters);
 		}
 
 		internal void Initialize(IBankOperation bankOperation, bool rollback, IUser user, IWorkstation workstation, IDepartment department) {

@@ -430,15 +430,15 @@ namespace QUARATOR.Core.OperationEngine
             // SingleOperationDocumentID and OpDocumentCount.
             if (!this.BankOperation.IsVirtual)
             {
-                RRefreshOperationDocumentsCountService service1 = new RRefreshOperationDocumentsCountService();
-                service1.OperationID = this.BankOperation.ID;
-                service1.OperationDocumentID = null;
-                service1.OperationDocumentsCount = 0;
-                service1.Execute(provider);
+                RRefreshOperationDocumentsCountService countService = new RRefreshOperationDocumentsCountService();
+                countService.OperationID = this.BankOperation.ID;
+                countService.OperationDocumentID = null;
+                countService.OperationDocumentsCount = 0;
+                countService.Execute(provider);
                 // The service fills in the single document ID and the count; the values set just
                 // above are only its inputs.
-                this.BankOperation.SingleOperationDocumentID = service1.OperationDocumentID;
-                this.BankOperation.OpDocumentCount = Convert.ToInt32(service1.OperationDocumentsCount);
+                this.BankOperation.SingleOperationDocumentID = countService.OperationDocumentID;
+                this.BankOperation.OpDocumentCount = Convert.ToInt32(countService.OperationDocumentsCount);
             }
 
             // Passing 0 searches from the first phase; if no phase qualifies, the resume stops

@@ -379,53 +379,53 @@ namespace QUARATOR.ViewModel.OperationEngine
 				menuItem.Enabled = (SelectedItems != null) && (SelectedItems.Count > 0);
 				if (menuItem.Enabled)
 				{
-					RViewModelMenuItem itemChild1 = new RViewModelMenuItem();
+					RViewModelMenuItem itemUnlinkChild = new RViewModelMenuItem();
 					// "Отвязать от родительской"
-					itemChild1.Header = "Отвязать от родительской";
-					itemChild1.ItemCommand = UnlinkChildOperationCommand;
-					menuItem.ChildrenItems.Add(itemChild1);
+					itemUnlinkChild.Header = "Отвязать от родительской";
+					itemUnlinkChild.ItemCommand = UnlinkChildOperationCommand;
+					menuItem.ChildrenItems.Add(itemUnlinkChild);
 
-					RViewModelMenuItem itemChild2 = new RViewModelMenuItem();
+					RViewModelMenuItem itemMakeAnyWorkplace = new RViewModelMenuItem();
 					// "Доступен на рабочем месте, настроенном в типовой операции"
-					itemChild2.Header = "Доступен на рабочем месте, настроенном в типовой операции";
-					itemChild2.ItemCommand = MakeAnyWorkplaceCommand;
-					menuItem.ChildrenItems.Add(itemChild2);
+					itemMakeAnyWorkplace.Header = "Доступен на рабочем месте, настроенном в типовой операции";
+					itemMakeAnyWorkplace.ItemCommand = MakeAnyWorkplaceCommand;
+					menuItem.ChildrenItems.Add(itemMakeAnyWorkplace);
 
 					// "Разрешить откат этапа"
-					RViewModelMenuItem item3 = new RViewModelMenuItem();
-					item3.Header = "Разрешить откат этапа";
-					item3.ItemCommand = ClearRollbackDeniedFlagCommand;
-					menuItem.ChildrenItems.Add(item3);
+					RViewModelMenuItem itemClearRollbackDenied = new RViewModelMenuItem();
+					itemClearRollbackDenied.Header = "Разрешить откат этапа";
+					itemClearRollbackDenied.ItemCommand = ClearRollbackDeniedFlagCommand;
+					menuItem.ChildrenItems.Add(itemClearRollbackDenied);
 
-					RViewModelMenuItem item4 = new RViewModelMenuItem();
+					RViewModelMenuItem itemChangeOperDate = new RViewModelMenuItem();
 					// "Установить опердень для операции..."
-					item4.Header = "Установить опердень для операции...";
-					item4.ItemCommand = ChangeOperDateCommand;
-					menuItem.ChildrenItems.Add(item4);
+					itemChangeOperDate.Header = "Установить опердень для операции...";
+					itemChangeOperDate.ItemCommand = ChangeOperDateCommand;
+					menuItem.ChildrenItems.Add(itemChangeOperDate);
 
 					RViewModelMenuItem itemMoveToStateError = new RViewModelMenuItem();
 					itemMoveToStateError.Header = "Перевести в состояние 'Ошибка'";
 					itemMoveToStateError.ItemCommand = MoveToStateERRORCommand;
 					menuItem.ChildrenItems.Add(itemMoveToStateError);
 
-					RViewModelMenuItem itemChild3 = new RViewModelMenuItem();
+					RViewModelMenuItem itemDebugMode = new RViewModelMenuItem();
 					// "Режим отладки"
-					itemChild3.Header = "Режим отладки";
-					itemChild3.ItemCommand = DebugModeCommand;
-					menuItem.ChildrenItems.Add(itemChild3);
+					itemDebugMode.Header = "Режим отладки";
+					itemDebugMode.ItemCommand = DebugModeCommand;
+					menuItem.ChildrenItems.Add(itemDebugMode);
 
-					RViewModelMenuItem itemChild4 = new RViewModelMenuItem();
+					RViewModelMenuItem itemSQLTrace = new RViewModelMenuItem();
 					// "SQL трассировка"
-					itemChild4.Header = "SQL трассировка";
-					itemChild4.ItemCommand = SQLTraceCommand;
-					menuItem.ChildrenItems.Add(itemChild4);
+					itemSQLTrace.Header = "SQL трассировка";
+					itemSQLTrace.ItemCommand = SQLTraceCommand;
+					menuItem.ChildrenItems.Add(itemSQLTrace);
 
 
-					RViewModelMenuItem itemChild5 = new RViewModelMenuItem();
+					RViewModelMenuItem itemSpecialParameters = new RViewModelMenuItem();
 					// "Специальные параметры операции..."
-					itemChild5.Header = "Специальные параметры операции...";
-					itemChild5.Enabled = false;
-					menuItem.ChildrenItems.Add(itemChild5);
+					itemSpecialParameters.Header = "Специальные параметры операции...";
+					itemSpecialParameters.Enabled = false;
+					menuItem.ChildrenItems.Add(itemSpecialParameters);
 				}
 				menuItems.Add(menuItem);
 			}
@@ -541,9 +541,9 @@ namespace QUARATOR.ViewModel.OperationEngine
 
 								sp.Commit();
 							}
-							catch (Exception exc1)
+							catch (Exception transactionException)
 							{
-								exc = exc1;
+								exc = transactionException;
 								sp.Rollback();
 							}
 							finally
@@ -700,9 +700,9 @@ namespace QUARATOR.ViewModel.OperationEngine
 
 								sp.Commit();
 							}
-							catch (Exception exc1)
+							catch (Exception transactionException)
 							{
-								exc = exc1;
+								exc = transactionException;
 								sp.Rollback();
 							}
 							finally
@@ -825,9 +825,9 @@ namespace QUARATOR.ViewModel.OperationEngine
 							}
 							sp.Commit();
 						}
-						catch (Exception exc1)
+						catch (Exception transactionException)
 						{
-							exc = exc1;
+							exc = transactionException;
 							sp.Rollback();
 						}
 						finally
@@ -919,9 +919,9 @@ namespace QUARATOR.ViewModel.OperationEngine
 								}
 								sp.Commit();
 							}
-							catch (Exception exc1)
+							catch (Exception transactionException)
 							{
-								exc = exc1;
+								exc = transactionException;
 								sp.Rollback();
 							}
 							finally
@@ -1018,9 +1018,9 @@ namespace QUARATOR.ViewModel.OperationEngine
 								}
 								sp.Commit();
 							}
-							catch (Exception exc1)
+							catch (Exception transactionException)
 							{
-								exc = exc1;
+								exc = transactionException;
 								sp.Rollback();
 							}
 							finally
@@ -1115,9 +1115,9 @@ namespace QUARATOR.ViewModel.OperationEngine
 								}
 								sp.Commit();
 							}
-							catch (Exception exc1)
+							catch (Exception transactionException)
 							{
-								exc = exc1;
+								exc = transactionException;
 								sp.Rollback();
 							}
 							finally
