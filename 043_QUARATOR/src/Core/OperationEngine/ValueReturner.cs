@@ -190,7 +190,7 @@ namespace QUARATOR.Core.OperationEngine
 					case TypeOfParameter.Str:
 						rpval.OraType = DbParameterType.Varchar2;
 						rpval.TypeVal = typeof(string); 
-						((RSavedParam)rpval).Size =32000; 
+						rpval.Size =32000; 
 						break; 
 					case TypeOfParameter.Num:
 						rpval.OraType = DbParameterType.Decimal;
@@ -209,7 +209,7 @@ namespace QUARATOR.Core.OperationEngine
 					default:
 						rpval.OraType = DbParameterType.Varchar2;
 						rpval.TypeVal = typeof(string);
-						((RSavedParam)rpval).Size =32000; 
+						rpval.Size =32000; 
 						break; 
 				}
 				lstParams.Add(rpval); 

@@ -70,8 +70,7 @@ namespace QUARATOR.View.Converter
                     }
                 }
 
-                MonitorPhaseState state1 = state;
-                switch (state1)
+                switch (state)
                 {
 
                     // Sub-operation rows get their own brush per state so they stand apart from
