@@ -536,25 +536,25 @@ namespace QUARATOR.Business.Payment
             {
                 TransactionOriginalCredit.Save(pConnection);
             }
-            catch (RGeneralException exception2)
+            catch (RGeneralException exception)
             {
-                if (!exception2.ErrorCollection.ContainsOnlyWarnings)
+                if (!exception.ErrorCollection.ContainsOnlyWarnings)
                 {
-                    throw exception2;
+                    throw exception;
                 }
-                c.AddRange(exception2.ErrorCollection);
+                c.AddRange(exception.ErrorCollection);
             }
             try
             {
                 LinkCollection.Save(pConnection);
             }
-            catch (RGeneralException exception3)
+            catch (RGeneralException exception)
             {
-                if (!exception3.ErrorCollection.ContainsOnlyWarnings)
+                if (!exception.ErrorCollection.ContainsOnlyWarnings)
                 {
-                    throw exception3;
+                    throw exception;
                 }
-                c.AddRange(exception3.ErrorCollection);
+                c.AddRange(exception.ErrorCollection);
             }
             if (c.Count > 0)
             {
@@ -585,25 +585,25 @@ namespace QUARATOR.Business.Payment
             {
                 RemoveLinks(pConnection);
             }
-            catch (RGeneralException exception2)
+            catch (RGeneralException exception)
             {
-                if (!exception2.ErrorCollection.ContainsOnlyWarnings)
+                if (!exception.ErrorCollection.ContainsOnlyWarnings)
                 {
-                    throw exception2;
+                    throw exception;
                 }
-                c.AddRange(exception2.ErrorCollection);
+                c.AddRange(exception.ErrorCollection);
             }
             try
             {
                 base.VirtDelete(pConnection);
             }
-            catch (RGeneralException exception3)
+            catch (RGeneralException exception)
             {
-                if (!exception3.ErrorCollection.ContainsOnlyWarnings)
+                if (!exception.ErrorCollection.ContainsOnlyWarnings)
                 {
-                    throw exception3;
+                    throw exception;
                 }
-                c.AddRange(exception3.ErrorCollection);
+                c.AddRange(exception.ErrorCollection);
             }
             if (c.Count > 0)
             {
@@ -638,13 +638,13 @@ namespace QUARATOR.Business.Payment
                 // indexer fails, and only RGeneralException is caught here.
                 TransactionOriginalCredit.ID = LinkCollection[0].Member.ID;
             }
-            catch (RGeneralException exception2)
+            catch (RGeneralException exception)
             {
-                if (!exception2.ErrorCollection.ContainsOnlyWarnings)
+                if (!exception.ErrorCollection.ContainsOnlyWarnings)
                 {
-                    throw exception2;
+                    throw exception;
                 }
-                c.AddRange(exception2.ErrorCollection);
+                c.AddRange(exception.ErrorCollection);
             }
         }
 

@@ -565,13 +565,13 @@ namespace QUARATOR.Business.Repayment
                                 // and must be strictly after the start date.
                                 if (tranDate > creditAgree.AgreeDeActivateDate)
                                 {
-                                    IError error1 = new RError("Дата досрочного погашения не может быть больше даты окончания действия кредитного договора.");
-                                    err.Add(error1);
+                                    IError error = new RError("Дата досрочного погашения не может быть больше даты окончания действия кредитного договора.");
+                                    err.Add(error);
                                 }
                                 if (tranDate <= creditAgree.AgreeActivateDate)
                                 {
-                                    IError error2 = new RError("Дата досрочного погашения не может быть меньше даты начала действия кредитного договора.");
-                                    err.Add(error2);
+                                    IError error = new RError("Дата досрочного погашения не может быть меньше даты начала действия кредитного договора.");
+                                    err.Add(error);
                                 }
                             }
                             else if (propValue == null)
