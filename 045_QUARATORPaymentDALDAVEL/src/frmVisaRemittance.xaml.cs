@@ -149,10 +149,10 @@ namespace QUARATOR.Payment.DALDAVEL
             // The visual content is taken from the page registered under sXamlName. It is detached
             // from that page before being attached here, because a WPF element can have only one
             // logical parent.
-            System.Windows.Controls.Page object1 = (System.Windows.Controls.Page)objXAMLWindow.XAMLContent;
-            Object objObject = object1.Content;
+            System.Windows.Controls.Page xamlPage = (System.Windows.Controls.Page)objXAMLWindow.XAMLContent;
+            Object objObject = xamlPage.Content;
 
-            object1.Content = null;
+            xamlPage.Content = null;
             this.Content = objObject;
 
             // Everything below reads OperationDocuments[0] as the single draft document of this

@@ -756,16 +756,16 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                 QUARATOR.Business.TypeManager.IAttribute reportAttribute = ((QUARATOR.Business.TypeManager.IMetadataType)CurrentItem.MetadataObject).Attributes.FindBySystemName(QUARATOR.Business.TypeManager.AttributeSystemName.ReportBankOrder);
                 if (reportAttribute != null)
                 {
-                    RNamedNullableValue r1 = new RNamedNullableValue("ReportName", new StringWrapper(reportAttribute.DefaultValueExpression));
-                    reportParameters.Add(r1);
-                    r1 = new RNamedNullableValue("CloseMasterWindowIfOk", new StringWrapper("1"));
-                    reportParameters.Add(r1);
-                    r1 = new RNamedNullableValue("ReportDir", new StringWrapper(reportDir));
-                    reportParameters.Add(r1);
-                    r1 = new RNamedNullableValue("ShowFilter", new StringWrapper("2"));
-                    reportParameters.Add(r1);
-                    r1 = new RNamedNullableValue("ParametersString", new StringWrapper("Операция=" + ScriptState.BankOperation.ID + ";"));
-                    reportParameters.Add(r1);
+                    RNamedNullableValue parameter = new RNamedNullableValue("ReportName", new StringWrapper(reportAttribute.DefaultValueExpression));
+                    reportParameters.Add(parameter);
+                    parameter = new RNamedNullableValue("CloseMasterWindowIfOk", new StringWrapper("1"));
+                    reportParameters.Add(parameter);
+                    parameter = new RNamedNullableValue("ReportDir", new StringWrapper(reportDir));
+                    reportParameters.Add(parameter);
+                    parameter = new RNamedNullableValue("ShowFilter", new StringWrapper("2"));
+                    reportParameters.Add(parameter);
+                    parameter = new RNamedNullableValue("ParametersString", new StringWrapper("Операция=" + ScriptState.BankOperation.ID + ";"));
+                    reportParameters.Add(parameter);
                     this.ExecuteTypicalOperation(TypicalOperationSystemName.ReportManagerWithoutFilter, reportParameters, voidTerminated);
                 }
                 else
@@ -898,19 +898,19 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
         void selectDebit()
         {
             RNamedNullableValueListBase parameters = new RNamedNullableValueList();
-            RNamedNullableValue paramR1 = new RNamedNullableValue("SelectObject", new BoolWrapper(true));
-            parameters.Add(paramR1);
+            RNamedNullableValue parameter = new RNamedNullableValue("SelectObject", new BoolWrapper(true));
+            parameters.Add(parameter);
             // The first five characters, or else the first three, of the typed number are passed
             // as the balance account filter. Shorter input opens the chooser without a filter.
             if (DebitAccountNumber.Length >= 5)
             {
-                paramR1 = new RNamedNullableValue("AccountBalance", new StringWrapper(DebitAccountNumber.Substring(0,5)));
-                parameters.Add(paramR1);
+                parameter = new RNamedNullableValue("AccountBalance", new StringWrapper(DebitAccountNumber.Substring(0,5)));
+                parameters.Add(parameter);
             }
             else if (DebitAccountNumber.Length >= 3)
             {
-                paramR1 = new RNamedNullableValue("AccountBalance", new StringWrapper(DebitAccountNumber.Substring(0, 3)));
-                parameters.Add(paramR1);
+                parameter = new RNamedNullableValue("AccountBalance", new StringWrapper(DebitAccountNumber.Substring(0, 3)));
+                parameters.Add(parameter);
             }
             this.ExecuteTypicalOperation(TypicalOperationSystemName.AccountChoice, parameters, selectDebit_Terminated);
         }
@@ -918,17 +918,17 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
         void selectCredit()
         {
             RNamedNullableValueListBase parameters = new RNamedNullableValueList();
-            RNamedNullableValue paramR1 = new RNamedNullableValue("SelectObject", new BoolWrapper(true));
-            parameters.Add(paramR1);
+            RNamedNullableValue parameter = new RNamedNullableValue("SelectObject", new BoolWrapper(true));
+            parameters.Add(parameter);
             if (CreditAccountNumber.Length >= 5)
             {
-                paramR1 = new RNamedNullableValue("AccountBalance", new StringWrapper(CreditAccountNumber.Substring(0, 5)));
-                parameters.Add(paramR1);
+                parameter = new RNamedNullableValue("AccountBalance", new StringWrapper(CreditAccountNumber.Substring(0, 5)));
+                parameters.Add(parameter);
             }
             else if (CreditAccountNumber.Length >= 3)
             {
-                paramR1 = new RNamedNullableValue("AccountBalance", new StringWrapper(CreditAccountNumber.Substring(0, 3)));
-                parameters.Add(paramR1);
+                parameter = new RNamedNullableValue("AccountBalance", new StringWrapper(CreditAccountNumber.Substring(0, 3)));
+                parameters.Add(parameter);
             }
             this.ExecuteTypicalOperation(TypicalOperationSystemName.AccountChoice, parameters, selectCredit_Terminated);
         }

@@ -156,13 +156,13 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                     reportContext.ParameterList.Add(new NamedValue(valueStr, "NameReport"));
 
                     // Параметры отчета : CLID (id Клиента) и CURC (id валюты)
-                    NamedValue nv2 = new NamedValue(NewSourceDoc.Sum.Currency.ID.ToString(), "CURC");
-                    reportContext.ParameterList.Add(nv2);
+                    NamedValue currencyParameter = new NamedValue(NewSourceDoc.Sum.Currency.ID.ToString(), "CURC");
+                    reportContext.ParameterList.Add(currencyParameter);
                     valueStr = CydaLixReport.GetParameterString(
                             new List<NamedValue>()
                             {
                                 new NamedValue( AgreesOwner.ClientId.ToString(),"CLID"),
-                                nv2
+                                currencyParameter
                             });
                     reportContext.ParameterList.Add(new NamedValue(valueStr, "ParamReport"));
 

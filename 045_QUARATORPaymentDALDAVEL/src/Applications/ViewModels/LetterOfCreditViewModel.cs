@@ -2455,8 +2455,8 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
             {
                 _getLegalTypicalOperationParameters = new RNamedNullableValueList();
 
-                var param1 = new RNamedNullableValue("ВыбиратьОбъект", new NumberWrapper(1));
-                _getLegalTypicalOperationParameters.Add(param1);
+                var selectObjectParameter = new RNamedNullableValue("ВыбиратьОбъект", new NumberWrapper(1));
+                _getLegalTypicalOperationParameters.Add(selectObjectParameter);
 
                 return _getLegalTypicalOperationParameters;
             }
@@ -2494,19 +2494,19 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                 // is not narrowed to a person.
                 _getPayerIndividualAgreeTypicalOperationParameters = new RNamedNullableValueList();
 
-                var param1 = new RNamedNullableValue("AgreeStatus",new NumberWrapper(1));
-                _getPayerIndividualAgreeTypicalOperationParameters.Add(param1);
+                var agreeStatusParameter = new RNamedNullableValue("AgreeStatus",new NumberWrapper(1));
+                _getPayerIndividualAgreeTypicalOperationParameters.Add(agreeStatusParameter);
 
-                var param2 = new RNamedNullableValue("ВалютаДоговора", new StringWrapper( RCurrency.ResidentCurrency.ID.ToString()));
-                _getPayerIndividualAgreeTypicalOperationParameters.Add(param2);
+                var agreeCurrencyParameter = new RNamedNullableValue("ВалютаДоговора", new StringWrapper( RCurrency.ResidentCurrency.ID.ToString()));
+                _getPayerIndividualAgreeTypicalOperationParameters.Add(agreeCurrencyParameter);
 
                 if (LC.PayerIndividual != null && LC.PayerIndividual.Client != null)
                 {
-                    var param3 = new RNamedNullableValue("PersonID", new NumberWrapper(LC.PayerIndividual.Client.ID));
-                    _getPayerIndividualAgreeTypicalOperationParameters.Add(param3);
+                    var personParameter = new RNamedNullableValue("PersonID", new NumberWrapper(LC.PayerIndividual.Client.ID));
+                    _getPayerIndividualAgreeTypicalOperationParameters.Add(personParameter);
 
-                    var param5 = new RNamedNullableValue("НеМенятьУстановленныеПараметры", new NumberWrapper(1));
-                    _getPayerIndividualAgreeTypicalOperationParameters.Add(param5);
+                    var keepPresetParameter = new RNamedNullableValue("НеМенятьУстановленныеПараметры", new NumberWrapper(1));
+                    _getPayerIndividualAgreeTypicalOperationParameters.Add(keepPresetParameter);
                 }
 
                 return _getPayerIndividualAgreeTypicalOperationParameters;
@@ -2542,15 +2542,15 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
             {
                 _getPayerLegalAgreeTypicalOperationParameters = new RNamedNullableValueList();
 
-                var param1 = new RNamedNullableValue("ВыбиратьОбъект", new NumberWrapper(1));
-                _getPayerLegalAgreeTypicalOperationParameters.Add(param1);
+                var selectObjectParameter = new RNamedNullableValue("ВыбиратьОбъект", new NumberWrapper(1));
+                _getPayerLegalAgreeTypicalOperationParameters.Add(selectObjectParameter);
 
                 // The owner ID is passed only once a legal client is chosen. Otherwise the search
                 // covers all owners.
                 if (LC.PayerLegal != null && LC.PayerLegal.Legal != null)
                 {
-                    var param2 = new RNamedNullableValue("ИдВладельца", new NumberWrapper(LC.PayerLegal.Legal.ID));
-                    _getPayerLegalAgreeTypicalOperationParameters.Add(param2);
+                    var ownerParameter = new RNamedNullableValue("ИдВладельца", new NumberWrapper(LC.PayerLegal.Legal.ID));
+                    _getPayerLegalAgreeTypicalOperationParameters.Add(ownerParameter);
                 }
 
                 return _getPayerLegalAgreeTypicalOperationParameters;
@@ -2586,19 +2586,19 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
             {
                 _getRecipIndividualAgreeTypicalOperationParameters = new RNamedNullableValueList();
 
-                var param1 = new RNamedNullableValue("AgreeStatus", new NumberWrapper(1));
-                _getRecipIndividualAgreeTypicalOperationParameters.Add(param1);
+                var agreeStatusParameter = new RNamedNullableValue("AgreeStatus", new NumberWrapper(1));
+                _getRecipIndividualAgreeTypicalOperationParameters.Add(agreeStatusParameter);
 
-                var param2 = new RNamedNullableValue("ВалютаДоговора", new StringWrapper(RCurrency.ResidentCurrency.ID.ToString()));
-                _getRecipIndividualAgreeTypicalOperationParameters.Add(param2);
+                var agreeCurrencyParameter = new RNamedNullableValue("ВалютаДоговора", new StringWrapper(RCurrency.ResidentCurrency.ID.ToString()));
+                _getRecipIndividualAgreeTypicalOperationParameters.Add(agreeCurrencyParameter);
 
                 if (LC.RecipIndividual != null && LC.RecipIndividual.Client != null)
                 {
-                    var param3 = new RNamedNullableValue("PersonID", new NumberWrapper(LC.RecipIndividual.Client.ID));
-                    _getRecipIndividualAgreeTypicalOperationParameters.Add(param3);
+                    var personParameter = new RNamedNullableValue("PersonID", new NumberWrapper(LC.RecipIndividual.Client.ID));
+                    _getRecipIndividualAgreeTypicalOperationParameters.Add(personParameter);
 
-                    var param5 = new RNamedNullableValue("НеМенятьУстановленныеПараметры", new NumberWrapper(1));
-                    _getRecipIndividualAgreeTypicalOperationParameters.Add(param5);
+                    var keepPresetParameter = new RNamedNullableValue("НеМенятьУстановленныеПараметры", new NumberWrapper(1));
+                    _getRecipIndividualAgreeTypicalOperationParameters.Add(keepPresetParameter);
                 }
 
                 return _getRecipIndividualAgreeTypicalOperationParameters;
@@ -2634,13 +2634,13 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
             {
                 _getRecipLegalAgreeTypicalOperationParameters = new RNamedNullableValueList();
 
-                var param1 = new RNamedNullableValue("ВыбиратьОбъект", new NumberWrapper(1));
-                _getRecipLegalAgreeTypicalOperationParameters.Add(param1);
+                var selectObjectParameter = new RNamedNullableValue("ВыбиратьОбъект", new NumberWrapper(1));
+                _getRecipLegalAgreeTypicalOperationParameters.Add(selectObjectParameter);
 
                 if (LC.RecipLegal != null && LC.RecipLegal.Legal != null)
                 {
-                    var param2 = new RNamedNullableValue("ИдВладельца", new NumberWrapper(LC.RecipLegal.Legal.ID));
-                    _getRecipLegalAgreeTypicalOperationParameters.Add(param2);
+                    var ownerParameter = new RNamedNullableValue("ИдВладельца", new NumberWrapper(LC.RecipLegal.Legal.ID));
+                    _getRecipLegalAgreeTypicalOperationParameters.Add(ownerParameter);
                 }
 
                 return _getRecipLegalAgreeTypicalOperationParameters;

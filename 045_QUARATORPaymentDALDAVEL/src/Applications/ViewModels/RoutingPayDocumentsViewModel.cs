@@ -807,8 +807,8 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                                     electron.New = true;
                                     electron.Save(spTransacions);
                                     spTransacions.Commit();
-                                    IRSaveProvider spTransacions1 = REnvironment.Current.SaveProviderPool.GetProvider();
-                                    spTransacions1.BeginTransaction(ScriptState);
+                                    IRSaveProvider reisProvider = REnvironment.Current.SaveProviderPool.GetProvider();
+                                    reisProvider.BeginTransaction(ScriptState);
                                     // Getting the flight and number in flight runs in its own
                                     // transaction; a failure there is rolled back and swallowed,
                                     // so the document still counts as routed with those values
@@ -816,16 +816,16 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                                     try
                                     {
                                         GetReisAndNumberInReisAdapter execElectron = new GetReisAndNumberInReisAdapter(electron.ID);
-                                        ((RBaseExecServiceAdapter)execElectron).Execute(spTransacions1);
+                                        ((RBaseExecServiceAdapter)execElectron).Execute(reisProvider);
                                         electron.ReisID = execElectron.ReisID;
                                         electron.NumberInReis = execElectron.IDInReis;
                                         electron.New = false;
-                                        electron.Save(spTransacions1);
-                                        spTransacions1.Commit();
+                                        electron.Save(reisProvider);
+                                        reisProvider.Commit();
                                     }
                                     catch (Exception)
                                     {
-                                        spTransacions1.Rollback();
+                                        reisProvider.Rollback();
                                     }
                                 }
                                 // Only the in-memory rest of the chosen account is reduced, so the

@@ -334,9 +334,9 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
         /// </summary>
         private void InitNewReturnFromObscureSummAccount()
         {
-            // BasePayment loads lazily from OperationDocumentID. Every docFrom1 access below
+            // BasePayment loads lazily from OperationDocumentID. Every originalPayment access below
             // assumes that load returned an RDebitPayment.
-            RDebitPayment docFrom1 = BasePayment as RDebitPayment;
+            RDebitPayment originalPayment = BasePayment as RDebitPayment;
 
             m_CurrentItem = RBusinessObjectFactory.Current.CreateObject((Int64)(m_Activity.TypicalSourceDocID.Value ?? 743)) as RDebitPayment;
             m_CurrentItem.New = true;
@@ -363,12 +363,12 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
 
             // The sum object itself is assigned, not a copy of the amount. The return carries the
             // original amount.
-            m_CurrentItem.Sum = docFrom1.Sum;
+            m_CurrentItem.Sum = originalPayment.Sum;
             // The key names "Numb" and "CreateDate" are what the assignment template receives.
             // They supply the original document's number and date.
             var dictKeyValues = new Dictionary<String, String>();
-            dictKeyValues.Add("Numb", docFrom1.Number);
-            dictKeyValues.Add("CreateDate", docFrom1.Date.ToString());
+            dictKeyValues.Add("Numb", originalPayment.Number);
+            dictKeyValues.Add("CreateDate", originalPayment.Date.ToString());
             // The description is filled from the first assignment template only if the type
             // defines one. Otherwise it stays empty and the description check fails on save.
             if (m_CurrentItem.Type.AssignmentCollection.Count > 0)
@@ -377,14 +377,14 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
             }
             Date =  DateTime.Now;
             m_CurrentItem.Inspector = REnvironment.Current.User;
-            CreditINN = docFrom1.Payer.INN;
-            CreditKPP = docFrom1.Payer.KPP;
-            CreditCorAccount = String.IsNullOrEmpty(docFrom1.Payer.Bank.LoroAccount) ? "00000000000000000000" : docFrom1.Payer.Bank.LoroAccount;
-            CreditAccountNumber = docFrom1.Payer.Acc;
-            CreditName = docFrom1.Payer.Denomination;
-            CreditBankBIC = docFrom1.Payer.Bank.BIK;
+            CreditINN = originalPayment.Payer.INN;
+            CreditKPP = originalPayment.Payer.KPP;
+            CreditCorAccount = String.IsNullOrEmpty(originalPayment.Payer.Bank.LoroAccount) ? "00000000000000000000" : originalPayment.Payer.Bank.LoroAccount;
+            CreditAccountNumber = originalPayment.Payer.Acc;
+            CreditName = originalPayment.Payer.Denomination;
+            CreditBankBIC = originalPayment.Payer.Bank.BIK;
 
-            m_CurrentItem.Recipient.Bank.BIK = docFrom1.Payer.Bank.BIK;
+            m_CurrentItem.Recipient.Bank.BIK = originalPayment.Payer.Bank.BIK;
             var dep = REnvironment.Current.Department as RDepartment;
             // Department statuses 132 and 133 take the INN and KPP from the parent department's
             // legal person.
@@ -396,8 +396,8 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
             // The debit account is the credit side of the original payment's first transaction.
             // With no transactions it stays unset, and later steps that depend on it find no
             // account.
-            if (docFrom1.Transactions.Count > 0)
-                DebitAccountNumber = docFrom1.Transactions[0].CreditAccount.Name;
+            if (originalPayment.Transactions.Count > 0)
+                DebitAccountNumber = originalPayment.Transactions[0].CreditAccount.Name;
 
             // The account ID is looked up directly, because the DebitAccountNumber setter may not
             // have run if there were no transactions. Only an open account gives an ID.
@@ -409,7 +409,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
             // were filled.
             m_CurrentItem.Payer.Bank = REnvironment.Current.Department.Bank as Business.BankTopology.RBank;
             // Links the new return to the source payment. saveForm later sets the reverse link.
-            m_CurrentItem.LinkedRemittance = docFrom1;
+            m_CurrentItem.LinkedRemittance = originalPayment;
             
             // Reruns every setter so the checks and notifications reflect the values filled in
             // above. The account setters also repeat their account lookups.
