@@ -1307,9 +1307,9 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                 paramList.Add(param);
             }
 
-            // 499 is the typical operation code used for account selection here, and the same code
+            // N67_FILTER is the typical operation used for account selection here, and the same one
             // is used for credit.
-            ExecuteTypicalOperation((TypicalOperationSystemName)499, paramList,
+            ExecuteTypicalOperation(TypicalOperationSystemName.N67_FILTER, paramList,
                 selectDebit_Terminated);
         }
 
@@ -1388,7 +1388,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                 paramList.Add(param);
             }
 
-            ExecuteTypicalOperation((TypicalOperationSystemName)499, paramList,
+            ExecuteTypicalOperation(TypicalOperationSystemName.N67_FILTER, paramList,
                 selectCredit_Terminated);
         }
 

@@ -266,7 +266,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
             {
                 if (m_SenderAccountID > 0)
                 {
-                    SenderAccount = RBusinessObjectFactory.Current.GetObject(m_SenderAccountID, (RObjectStandardTypes)105) as RAccount;
+                    SenderAccount = RBusinessObjectFactory.Current.GetObject(m_SenderAccountID, RObjectStandardTypes.Account) as RAccount;
                 }
                 else
                 {
