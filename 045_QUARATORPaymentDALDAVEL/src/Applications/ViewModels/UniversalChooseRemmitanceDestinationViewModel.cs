@@ -409,7 +409,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                     RProviderAnaliticalIndicationCollection indCollection = new RProviderAnaliticalIndicationCollection();
                     indCollection.SystemName = PayInService.ProviderSysName;
                     indCollection.Load();
-                    availableCurriencies.ProviderAnaliticalIndication = indCollection.Find((string)"CURC");
+                    availableCurriencies.ProviderAnaliticalIndication = indCollection.Find("CURC");
                     availableCurriencies.Load();
                 }
                 return availableCurriencies;
