@@ -679,21 +679,21 @@ namespace QUARATOR.ProviderService.DALDAVEL.Applications.ViewModels
                                 currentSaveProvider.Commit();
                                 isSuccess = true;
                             }
-                            catch (RGeneralException gex2)
+                            catch (RGeneralException retryException)
                             {
                                 // An RGeneralException on the retry that carries no entries
                                 // counted as errors leaves the save in place: if the transaction
                                 // is still active it is committed and the form closes as a
                                 // success. Only a collection with real errors rolls back.
-                                if (gex2.ErrorCollection.GetOnlyErrorsCollection.Count() > 0)
+                                if (retryException.ErrorCollection.GetOnlyErrorsCollection.Count() > 0)
                                 {
                                     if (currentSaveProvider.IsTransactionActive)
                                     {
                                         currentSaveProvider.Rollback();
                                     }
 
-                                    this.ScriptState.ErrorCollection.Add(gex2);
-                                    this.ShowErrors(gex2.ErrorCollection);
+                                    this.ScriptState.ErrorCollection.Add(retryException);
+                                    this.ShowErrors(retryException.ErrorCollection);
                                 }
                                 else
                                 {
