@@ -176,42 +176,42 @@ namespace QUARATOR.ReportGeneration
        
             List<CutObject> accountElementResult = new List<CutObject>();
             string allkey = string.Empty;
-            int pri = 0;
+            int operationCount = 0;
 
-            foreach (var man in elementsLink)
+            foreach (var operationGroup in elementsLink)
             {
-                decimal li = 0;
+                decimal operationID = 0;
 
-                foreach (var gtr in man.Select)
+                foreach (var formGroup in operationGroup.Select)
                 {
-                    li = 0;
-                    string nms = string.Empty;
-                    string nms1 = string.Empty;
+                    operationID = 0;
+                    string formName = string.Empty;
+                    string documentTags = string.Empty;
 
-                    foreach (var zxc in gtr.Values)
+                    foreach (var document in formGroup.Values)
                     {
-                        nms = zxc.Name;
-                        li = zxc.ID;
+                        formName = document.Name;
+                        operationID = document.ID;
                         // Documents 10 and 12 under one form give the Tag "10,12" after trimming.
-                        nms1 += zxc.TagObject + ",";
+                        documentTags += document.TagObject + ",";
                     }
 
-                    CutObject czr = new CutObject();
-                    czr.Name = nms;
-                    czr.Tag = nms1.Trim(',');
-                    czr.ID = li;
-                    accountElementResult.Add(czr);
+                    CutObject printJob = new CutObject();
+                    printJob.Name = formName;
+                    printJob.Tag = documentTags.Trim(',');
+                    printJob.ID = operationID;
+                    accountElementResult.Add(printJob);
                 }
 
-                // All form groups here share one operation ID, so li is that operation's number,
-                // collected for the title.
-                allkey += li + ",";
-                pri++;
+                // All form groups here share one operation ID, so operationID is that operation's
+                // number, collected for the title.
+                allkey += operationID + ",";
+                operationCount++;
             }
 
             // One operation gives the ending "операции", any other count gives "операциям".
             string opi = "и";
-            if (pri != 1)
+            if (operationCount != 1)
             {
                 opi = "ям";
             }

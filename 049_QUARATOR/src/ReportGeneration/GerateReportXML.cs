@@ -197,7 +197,7 @@ namespace QUARATOR.ReportGeneration
                         // Path.GetDirectoryName returns null for a drive root such as "C:\", which
                         // already ends in a separator. "D:\Out" gives "D:\Out\Name.ReportXML";
                         // "C:\" gives "C:\Name.ReportXML".
-                        String Free = String.Empty; String directory1 = System.IO.Path.GetDirectoryName(directory);if (directory1 != null) { Free = "\\"; }
+                        String Free = String.Empty; String parentDirectory = System.IO.Path.GetDirectoryName(directory);if (parentDirectory != null) { Free = "\\"; }
                         var repFileName = directory + Free + Helper.GetCorrectFileName(ReportShortName) + ".ReportXML";
                         // An existing file prompts for a new name on the UI thread. Cancelling
                         // empties xml, so this report is not written.

@@ -200,16 +200,16 @@ namespace QUARATOR.Reports
                 // the root.
                 CollapseAll(ReportsMenu);
                 item.IsSelected = true;
-                RTypicalMenuItem item1 = item;
+                RTypicalMenuItem ancestor = item;
                 do
                 {
-                    item1 = FindParent(item1, ReportsMenu);
-                    if (item1 != null)
+                    ancestor = FindParent(ancestor, ReportsMenu);
+                    if (ancestor != null)
                     {
-                        item1.IsExpanded = true;
+                        ancestor.IsExpanded = true;
                     }
                 }
-                while (item1 != null);
+                while (ancestor != null);
             }
             catch
             {

@@ -2508,10 +2508,10 @@ namespace QUARATOR.Reports
             RReportParameter parameter = _report.AddParameter(0);
 
             parameter.Name = column.Name;
-            string short30 = column.Caption;
-            if (short30.Length > 59)
-              short30 = short30.Substring(0, 59);
-            parameter.Caption = short30;
+            string shortCaption = column.Caption;
+            if (shortCaption.Length > 59)
+              shortCaption = shortCaption.Substring(0, 59);
+            parameter.Caption = shortCaption;
 
             parameter.ParameterType = (CYDALIXParameterType)column.ColumnType;
 

@@ -14,7 +14,7 @@ namespace QUARATOR.report
     /// </summary>
     public class CompareReportSqlModel : ObservableObject
     {
-        FileSystemWatcher watcher1;
+        FileSystemWatcher watcher;
         public CompareReportSqlModel(Object ident1, Object ident2)
         {
             _sqlReport1 = CydaLixReport.LoadReport((string)ident1);
@@ -26,24 +26,24 @@ namespace QUARATOR.report
             // watching begins sets no flag.
             CompareObjectExt.StartWinMerge(Filename1, Filename2);
 
-            watcher1 = new FileSystemWatcher();
+            watcher = new FileSystemWatcher();
             // Watches the whole temp folder for any .sql file; the handler below keeps only
             // changes to this instance's two files.
-            watcher1.Path = System.IO.Path.GetTempPath();
-            watcher1.Filter = "*.sql";
-            watcher1.IncludeSubdirectories = false;
+            watcher.Path = System.IO.Path.GetTempPath();
+            watcher.Filter = "*.sql";
+            watcher.IncludeSubdirectories = false;
 
-            watcher1.NotifyFilter = NotifyFilters.LastAccess | NotifyFilters.LastWrite
+            watcher.NotifyFilter = NotifyFilters.LastAccess | NotifyFilters.LastWrite
                | NotifyFilters.FileName | NotifyFilters.Attributes;
 
             // Add event handlers.
-            watcher1.Changed += new FileSystemEventHandler(watcher1_Changed);
+            watcher.Changed += new FileSystemEventHandler(watcher_Changed);
 
             // Begin watching.
-            watcher1.EnableRaisingEvents = true;
+            watcher.EnableRaisingEvents = true;
         }
 
-        void watcher1_Changed(object sender, FileSystemEventArgs e)
+        void watcher_Changed(object sender, FileSystemEventArgs e)
         {
             // Matches on file name only, since the watcher sits on the temp folder itself and
             // subdirectories are off.
@@ -54,14 +54,14 @@ namespace QUARATOR.report
 
         }
 
-        public static String SaveSelectIntoTmpFile(CydaLixReport rep1)
+        public static String SaveSelectIntoTmpFile(CydaLixReport report)
         {
             // Swaps the ".tmp" ending of a fresh temp name for the report name plus ".sql", so the
             // file gets a readable name with the .sql extension the watcher filters on.
-            var fn = System.IO.Path.GetTempFileName().Replace(".tmp", FileHelper.GetCorrectFileName(rep1.ShortName) + ".sql");
+            var fn = System.IO.Path.GetTempFileName().Replace(".tmp", FileHelper.GetCorrectFileName(report.ShortName) + ".sql");
             // Written in code page 1251; SaveReport reads back with the same encoding, and the two
             // must stay in step.
-            System.IO.File.WriteAllText(fn, rep1.Query, System.Text.Encoding.GetEncoding(1251));
+            System.IO.File.WriteAllText(fn, report.Query, System.Text.Encoding.GetEncoding(1251));
             return fn;
         }
 
@@ -156,8 +156,8 @@ namespace QUARATOR.report
         internal void Clear()
         {
             // Detach before disposing so no further change events reach this model.
-            watcher1.Changed -= new FileSystemEventHandler(watcher1_Changed);
-            watcher1.Dispose();
+            watcher.Changed -= new FileSystemEventHandler(watcher_Changed);
+            watcher.Dispose();
         }
     }
 }

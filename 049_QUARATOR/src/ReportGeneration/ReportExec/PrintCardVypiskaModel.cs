@@ -141,7 +141,7 @@ namespace QUARATOR.ReportGeneration.ReportExec
     protected override void OnOkCommand(object param)
     {
       RBaseReportActivity repActivity = new RBaseReportActivity(ScriptState);
-      ActivityParameters aCollection1 = new ActivityParameters();
+      ActivityParameters reportParameters = new ActivityParameters();
 
       // An empty or blank report name falls back to the same default the activity uses.
       repActivity.ReportNameBase = _reportName;
@@ -167,7 +167,7 @@ namespace QUARATOR.ReportGeneration.ReportExec
       Activity.AddChildActivity(repActivity);
       // The handler removes itself, so each launched report reports its errors once.
       repActivity.Terminated += new TerminateEventHandler(printAct_Terminated);
-      repActivity.Start(aCollection1);
+      repActivity.Start(reportParameters);
 
     }
 
@@ -192,10 +192,10 @@ namespace QUARATOR.ReportGeneration.ReportExec
     {
       _reportName = reportName;
       _agreeId = agreeId;
-      List<CutCard> _cardList1 = new List<CutCard>();
+      List<CutCard> cards = new List<CutCard>();
       using (var pConnection = REnvironment.Current.SaveProviderPool.GetProvider())
       {
-        RBaseCommand agreeTypeNameComServer = new RBaseCommand(sql1);
+        RBaseCommand agreeTypeNameComServer = new RBaseCommand(agreeAndClientSql);
         agreeTypeNameComServer.Parameters.Add("AGID", ((IDraftOperationDocument)this.ScriptState.OperationDocuments[0]).PrimaryObjectID);
         // If several rows come back, the last one wins. If none come back, AgreeName and ClientFIO
         // keep their old values.
@@ -212,7 +212,7 @@ namespace QUARATOR.ReportGeneration.ReportExec
 
 
 
-        RBaseCommand cardComServer = new RBaseCommand(sql2);
+        RBaseCommand cardComServer = new RBaseCommand(cardsSql);
         cardComServer.Parameters.Add("AGID", ((IDraftOperationDocument)this.ScriptState.OperationDocuments[0]).PrimaryObjectID);
         using (IDataReader reader = pConnection.ExecuteReader(cardComServer.SQL, cardComServer.Parameters))
           while (reader.Read())
@@ -240,16 +240,16 @@ namespace QUARATOR.ReportGeneration.ReportExec
               cut.EndDate = Convert.ToDateTime(val);
 
             
-            _cardList1.Add(cut);
+            cards.Add(cut);
           }
         
         // Assigning through the property makes the first card the default selection.
-        CardList = _cardList1;
+        CardList = cards;
       }  
     }
     #endregion
 
-    private static string sql1 = "select  "+
+    private static string agreeAndClientSql = "select  "+
        "      N30AGCD, "+
        "   REPORT.GetClientName(n30clid, 8)as FIO"+
         " from "+
@@ -261,7 +261,7 @@ namespace QUARATOR.ReportGeneration.ReportExec
     /// The row order decides which card is preselected: B31PACT descending, then B31SPCF, then card
     /// number. CUTNUMB is cut to at most 19 characters.
     /// </summary>
-    private static string sql2 = "select" +
+    private static string cardsSql = "select" +
        "     B31P002 as NUMB" +
        ",SUBSTR(RCARD.P002(B31P002),1,19) as CUTNUMB" +
 
