@@ -178,8 +178,7 @@ namespace QUARATOR.Money.Applications.ViewModels
 			{
 				// Looks up the loaded pair with the same base and second currency ids as the
 				// selected row. It returns null when no row or no pair is selected.
-				RCurrencyPair pair = m_CurrencyPairsCollection.FirstOrDefault(cur => m_CurrentVisualExchPair != null && m_CurrentVisualExchPair.CurrencyPair != null && cur.IdSecondCurrency == m_CurrentVisualExchPair.CurrencyPair.SecondCurrency.ID && cur.IdBaseCurrency == m_CurrentVisualExchPair.CurrencyPair.BaseCurrency.ID);
-				return pair;
+				return m_CurrencyPairsCollection.FirstOrDefault(cur => m_CurrentVisualExchPair != null && m_CurrentVisualExchPair.CurrencyPair != null && cur.IdSecondCurrency == m_CurrentVisualExchPair.CurrencyPair.SecondCurrency.ID && cur.IdBaseCurrency == m_CurrentVisualExchPair.CurrencyPair.BaseCurrency.ID);
 			}
 			set
 			{
