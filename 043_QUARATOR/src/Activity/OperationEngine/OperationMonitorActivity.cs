@@ -55,8 +55,7 @@ namespace QUARATOR.Activity.OperationEngine
     /// <returns></returns>
     protected override QUARATOR.View.Core.IView OnGetView()
     {
-      IView voView = new View.OperationEngine.OperationMonitorView();
-      return voView;
+      return new View.OperationEngine.OperationMonitorView();
     }
 
     /// <summary>

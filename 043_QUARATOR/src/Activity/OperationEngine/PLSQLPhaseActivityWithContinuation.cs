@@ -44,8 +44,7 @@ namespace QUARATOR.Activity.OperationEngine
 
         protected override IView OnGetView()
         {
-            IView view = new PLSQLPhaseViewWithContinuation();
-            return view;
+            return new PLSQLPhaseViewWithContinuation();
         }
 
         protected override IViewModel OnGetViewModel()

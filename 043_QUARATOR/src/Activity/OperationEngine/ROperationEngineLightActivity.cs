@@ -324,8 +324,7 @@ namespace QUARATOR.Activity.OperationEngine
                 ITypicalOperation operation = this.ScriptState.BankOperation.TypicalOperation;
                 // Null when the current PHID is not among the operation's phases; callers then
                 // fail with a null dereference.
-                ITypicalPhaseInOperation phase = operation.TypicalPhasesInOperation.Find(this.ScriptState.PHID);
-                return phase;
+                return operation.TypicalPhasesInOperation.Find(this.ScriptState.PHID);
             }
         }
 

@@ -28,8 +28,7 @@ namespace QUARATOR.Activity.OperationEngine
     protected override IView OnGetView()
     {
       // Every monitor stage shows the same child operation view.
-      IView retVal = new RunChildOperationView();
-      return retVal;
+      return new RunChildOperationView();
     }
 
     /// <summary>

@@ -337,8 +337,7 @@ namespace QUARATOR.Core.OperationEngine
 
     private IBankOperationParameter GetPredefinedParameterValue(string paramName)
     {
-      RBankOperationParameter bankOperationParameter = new RBankOperationParameter(BankOperation, paramName);
-      return bankOperationParameter;
+      return new RBankOperationParameter(BankOperation, paramName);
     }
 
     private bool IsPredefinedParameterName(string paramName)

@@ -634,20 +634,17 @@ namespace QUARATOR.Core.OperationEngine
 
         public IBankOperation StartBankOperation(DateTime operDate, ITypicalOperation typicalOperation, ICollection<IDraftOperationDocument> operDocuments, INamedNullableValueList parameters)
         {
-            IBankOperation operation = this.StartBankOperation(operDate, typicalOperation, operDocuments, parameters, null);
-            return operation;
+            return this.StartBankOperation(operDate, typicalOperation, operDocuments, parameters, null);
         }
 
         public IBankOperation StartBankOperation(DateTime operDate, ITypicalOperation typicalOperation, ICollection<IDraftOperationDocument> operDocuments, INamedNullableValueList parameters, TerminateEventHandler terminateCallback)
         {
-            IBankOperation operation = this.StartBankOperation(operDate, typicalOperation, operDocuments, parameters, terminateCallback, StartBankOperationOptions.None);
-            return operation;
+            return this.StartBankOperation(operDate, typicalOperation, operDocuments, parameters, terminateCallback, StartBankOperationOptions.None);
         }
 
         public IBankOperation StartBankOperation(DateTime operDate, ITypicalOperation typicalOperation, ICollection<IDraftOperationDocument> operDocuments, INamedNullableValueList parameters, TerminateEventHandler terminateCallback, StartBankOperationOptions options)
         {
-            IBankOperation operation = this.StartBankOperation(operDate, typicalOperation, operDocuments, parameters, terminateCallback, null, options);
-            return operation;
+            return this.StartBankOperation(operDate, typicalOperation, operDocuments, parameters, terminateCallback, null, options);
         }
 
 
@@ -703,8 +700,7 @@ namespace QUARATOR.Core.OperationEngine
 
         public IBankOperation StartBankOperation(DateTime operDate, ITypicalOperation typicalOperation, ICollection<IDraftOperationDocument> operDocuments, INamedNullableValueList parameters, TerminateEventHandler terminateCallback, EventHandler startedCallback, StartBankOperationOptions options)
         {
-            IBankOperation operation = this.StartBankOperation(null, operDate, typicalOperation, operDocuments, parameters, terminateCallback, startedCallback, options);
-            return operation;
+            return this.StartBankOperation(null, operDate, typicalOperation, operDocuments, parameters, terminateCallback, startedCallback, options);
         }
 
         public IBankOperation CreateBankOperation(IRSaveProvider provider, ITypicalOperation typicalOperation, IBankOperation parentBankOperation, ICollection<IDraftOperationDocument> operDocuments, INamedNullableValueList parameters, IUser user, IWorkstation workstation, IDepartment department, DateTime operDate)
@@ -851,8 +847,7 @@ namespace QUARATOR.Core.OperationEngine
         public IBankOperationCollection StartChildBankOperation(IBankOperation parentOperation, ITypicalOperation typicalOperation, RChildOperationDocumentCopyingMode operationDocumentCopyingMode, Boolean copyOnlyMarkedOperationDocuments, RChildIDTPSettingMode IDTPSettingMode, decimal typicalOperationDocumentID, RChildOperDateSettingMode operDateSettingMode, ParametersCopyMode copyParameters, Boolean saveSourceDocumentID,
             Boolean linkChildOperationToParent, ChildOperationStartMode childOperationStartMode, Int32 shiftOperDate, Boolean unlinkDenied)
         {
-            var result = this.StartChildBankOperation(parentOperation, typicalOperation, operationDocumentCopyingMode, copyOnlyMarkedOperationDocuments, IDTPSettingMode, typicalOperationDocumentID, operDateSettingMode, copyParameters, saveSourceDocumentID, linkChildOperationToParent, childOperationStartMode, shiftOperDate, unlinkDenied, false);
-            return result;
+            return this.StartChildBankOperation(parentOperation, typicalOperation, operationDocumentCopyingMode, copyOnlyMarkedOperationDocuments, IDTPSettingMode, typicalOperationDocumentID, operDateSettingMode, copyParameters, saveSourceDocumentID, linkChildOperationToParent, childOperationStartMode, shiftOperDate, unlinkDenied, false);
         }
 
         /// <summary>

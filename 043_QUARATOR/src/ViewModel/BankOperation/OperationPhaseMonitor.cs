@@ -362,8 +362,7 @@ namespace QUARATOR.ViewModel.BankOperation
             {
                 // Built again on every read from the current code and parameters; nothing is
                 // cached.
-                IErrorCollection errors = new RErrorCollection(ErrorCode, ErrorParams);
-                return errors;
+                return new RErrorCollection(ErrorCode, ErrorParams);
             }
         }
 

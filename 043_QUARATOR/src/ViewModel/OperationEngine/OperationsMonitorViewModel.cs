@@ -336,15 +336,13 @@ namespace QUARATOR.ViewModel.OperationEngine
 		IList<IBankOperation> GetSelectedBankOperations()
 		{
 			FillSelectedBankOperations();
-			IList<IBankOperation> ops = m_SelectedBankOperations;
-			return ops;
+			return m_SelectedBankOperations;
 		}
 
 		ICollection<IBankPhase> GetSelectedBankOperationPhases()
 		{
 			FillSelectedBankOperations();
-			ICollection<IBankPhase> phases = m_SelectedBankOperationPhases;
-			return phases;
+			return m_SelectedBankOperationPhases;
 		}
 
 

@@ -144,8 +144,7 @@ namespace QUARATOR.ViewModel.OperationEngine
         protected override bool CanInterrupt()
         {
             // Interrupting is allowed only while the procedure is running.
-            bool result = this.ProcessState == LongProcedureProcessState.Running;
-            return result;
+            return this.ProcessState == LongProcedureProcessState.Running;
         }
     }
 }

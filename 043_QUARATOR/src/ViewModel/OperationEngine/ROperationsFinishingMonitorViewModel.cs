@@ -295,8 +295,7 @@ namespace QUARATOR.ViewModel.OperationEngine
 
     private bool CanRefreshCommand(object param)
     {
-      bool retval = true;
-      return retval;
+      return true;
     }
 
     /// <summary>
