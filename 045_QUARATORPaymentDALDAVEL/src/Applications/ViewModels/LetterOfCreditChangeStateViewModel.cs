@@ -112,8 +112,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
             // Always takes the first operation document as the credit; an empty document list
             // throws here.
             decimal lcID = ScriptState.OperationDocuments[0].PrimaryObjectID;
-            RLetterCredit _lc = RBusinessObjectFactory.Current.CreateObject<RLetterCredit>(lcID);
-            return _lc;
+            return RBusinessObjectFactory.Current.CreateObject<RLetterCredit>(lcID);
            
         }
 

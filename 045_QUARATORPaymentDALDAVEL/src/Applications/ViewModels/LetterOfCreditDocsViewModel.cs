@@ -113,8 +113,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
         private RLetterCredit _lcLoad(LetterOfCreditDocsActivity act)
         {
             decimal lcID = ScriptState.OperationDocuments[0].PrimaryObjectID;
-            RLetterCredit _lc = RBusinessObjectFactory.Current.CreateObject<RLetterCredit>(lcID);
-            return _lc;
+            return RBusinessObjectFactory.Current.CreateObject<RLetterCredit>(lcID);
            
         }
 

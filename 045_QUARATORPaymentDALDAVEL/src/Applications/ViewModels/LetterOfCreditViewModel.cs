@@ -2200,8 +2200,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
         {
             // Confirm and Refuse are available only in Control mode and only when the document has
             // a document list.
-            var res = LC != null && LC.DocList != null && IsControl;
-            return res;
+            return LC != null && LC.DocList != null && IsControl;
         }
 
         private void ConfirmExecute(object obj)

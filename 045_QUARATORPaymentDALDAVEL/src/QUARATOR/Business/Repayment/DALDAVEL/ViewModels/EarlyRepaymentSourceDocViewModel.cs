@@ -880,8 +880,7 @@ namespace QUARATOR.Business.Repayment.DALDAVEL.ViewModels
                 else
                 {
                     // With no account or balance, a zero in the resident currency is shown.
-                    ISum sum = new RSum(RCurrency.ResidentCurrency, 0);
-                    return sum;
+                    return new RSum(RCurrency.ResidentCurrency, 0);
                 }
             }
         }
