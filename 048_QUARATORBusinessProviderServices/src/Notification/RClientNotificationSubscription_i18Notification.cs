@@ -537,8 +537,7 @@ namespace QUARATOR.Business.ProviderServices.Notification
         /// </summary>
         public bool IsSubscribed(decimal p_nPackageNotifyEventID)
         {
-            bool bRet = FindByPackageID(p_nPackageNotifyEventID) != null ? true : false;
-            return bRet;
+            return FindByPackageID(p_nPackageNotifyEventID) != null ? true : false;
         }
 
         /// <param name="p_nPackageNotifyEventID">ID оповещения</param>
