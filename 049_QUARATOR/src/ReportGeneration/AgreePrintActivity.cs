@@ -153,8 +153,7 @@ namespace QUARATOR.ReportGeneration
 
 		protected override QUARATOR.View.Core.IView OnGetView()
 		{
-			PrintView View = new PrintView();
-			return View;
+			return new PrintView();
 		}
 
 		protected override QUARATOR.ViewModel.Core.IViewModel OnGetViewModel()

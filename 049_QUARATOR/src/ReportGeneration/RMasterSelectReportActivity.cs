@@ -40,8 +40,7 @@ namespace QUARATOR.ReportGeneration
 
         protected override IViewModel OnGetViewModel()
         {
-            var model = new QUARATOR.Reports.MasterReportSelectViewModel(this);
-            return model;
+            return new QUARATOR.Reports.MasterReportSelectViewModel(this);
         }
 
         protected override void OnStarted()

@@ -524,8 +524,7 @@ namespace QUARATOR.ReportGeneration
 		protected override bool OnCanOkCommand()
 		{
 			// OK requires no validation errors, so both names must be unique.
-			bool res = String.IsNullOrEmpty(((System.ComponentModel.IDataErrorInfo)this).Error);
-			return res;
+			return String.IsNullOrEmpty(((System.ComponentModel.IDataErrorInfo)this).Error);
 		}
 	}
 

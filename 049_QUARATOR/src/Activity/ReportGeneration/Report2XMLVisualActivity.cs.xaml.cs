@@ -89,8 +89,7 @@ namespace QUARATOR.Activity.ReportGeneration
         protected override QUARATOR.ViewModel.Core.IViewModel OnGetViewModel()
         {
             // Runs after OnStarting has set m_Report; otherwise this throws.
-            var model = new RReport2XMLViewModel(this, m_Report.Name);
-            return model;
+            return new RReport2XMLViewModel(this, m_Report.Name);
         }
 
         protected override void OnStarting(IActivityParameters parameters)

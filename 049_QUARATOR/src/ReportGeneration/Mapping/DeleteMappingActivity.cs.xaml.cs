@@ -26,8 +26,7 @@ namespace QUARATOR.ReportGeneration.Mapping
             {
                 selection.Add(((IDraftOperationDocument)oDoc).PrimaryObjectID);
             }
-            var model = new DeleteMappingModel(this, selection);
-            return model;
+            return new DeleteMappingModel(this, selection);
         }
     }
 }
