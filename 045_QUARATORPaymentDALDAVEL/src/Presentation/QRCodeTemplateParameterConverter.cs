@@ -23,20 +23,20 @@ namespace QUARATOR.Payment.DALDAVEL.Presentation
 			if (value != null)
 			{
 				string id = value.ToString();
-				bool flag = false;
+				bool found = false;
 				foreach (RStandardCollectionItem item in RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.TnQRCodeParameters))
 				{
 					if (item.StringID == id)
 					{
 						result = item.StringID + " (" + item.Name + ")";
-						flag = true;
+						found = true;
 						// First match wins, so a duplicate code in the list always shows the
 						// earliest item's name.
 						break;
 					}
 				}
 				// An unlisted code passes through as-is, e.g. "X1" stays "X1".
-				if (!flag)
+				if (!found)
 				{
 					result = id;
 				}
@@ -51,7 +51,7 @@ namespace QUARATOR.Payment.DALDAVEL.Presentation
 			if (value != null)
 			{
 				string id = value.ToString();
-				bool flag = false;
+				bool found = false;
 				foreach (RStandardCollectionItem item in RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.TnQRCodeParameters))
 				{
 					// Must build the label exactly as Convert does ("code (name)"); any change to
@@ -59,11 +59,11 @@ namespace QUARATOR.Payment.DALDAVEL.Presentation
 					if (item.StringID  + " (" + item.Name + ")" == id)
 					{
 						result = item.StringID;
-						flag = true;
+						found = true;
 						break;
 					}
 				}
-				if (!flag)
+				if (!found)
 				{
 					// Text typed without the exact label format is kept whole as the code.
 					result = id;
