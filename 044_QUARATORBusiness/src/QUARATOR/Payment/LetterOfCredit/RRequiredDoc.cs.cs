@@ -612,7 +612,7 @@ namespace QUARATOR.Payment.LetterOfCredit
         public bool IsCorrect {
             get
             {
-                bool b = false;
+                bool isCorrect = false;
                 if (_structDoc != null)
                 {
                     var val = _structDoc["IsCorrect"];
@@ -620,11 +620,11 @@ namespace QUARATOR.Payment.LetterOfCredit
                     {
                         // An unreadable flag counts as false. The document then counts as not
                         // confirmed and requires a rejection reason.
-                        try { b = Convert.ToBoolean(val.Value); }
-                        catch (Exception) { b = false; }
+                        try { isCorrect = Convert.ToBoolean(val.Value); }
+                        catch (Exception) { isCorrect = false; }
                     }
                 }
-                return b;
+                return isCorrect;
             }
             set
             {
@@ -713,15 +713,15 @@ namespace QUARATOR.Payment.LetterOfCredit
         {
             get
             {
-                bool b = false;
+                bool isDeleted = false;
                 if (_structDoc != null)
                 {
                     // Only structures that implement IBaseObject carry a deletion mark; for any
                     // other structure this property is always false and writes are ignored.
                     IBaseObject obj = _structDoc as IBaseObject;
-                    b = obj != null && obj.Deleted;
+                    isDeleted = obj != null && obj.Deleted;
                 }
-                return b;
+                return isDeleted;
             }
             set
             {
