@@ -301,7 +301,7 @@ namespace QUARATOR.Activity.OperationEngine
 
       bool denyunlink = false;
       if (UnLinkDenied != null && !UnLinkDenied.IsNull)
-        denyunlink = (bool)UnLinkDenied.Value.Value;
+        denyunlink = UnLinkDenied.Value.Value;
 
 			#region Старт дочерней операции
 

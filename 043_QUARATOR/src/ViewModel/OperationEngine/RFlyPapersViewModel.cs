@@ -150,7 +150,7 @@ namespace QUARATOR.ViewModel.OperationEngine
         /// <param name="e">Информация о событии</param>
         private void OnTimedEvent(object sender, System.Timers.ElapsedEventArgs e)
         {
-            TimeSpan span = (TimeSpan)(e.SignalTime - this.m_StartTime);
+            TimeSpan span = e.SignalTime - this.m_StartTime;
             // Only hours, minutes and seconds are shown: after 25 hours 3 minutes the clock reads
             // "01:03:00", because days are dropped.
             this.ElapsedTime = string.Format("{0}:{1}:{2}", span.Hours.ToString("00"), span.Minutes.ToString("00"), span.Seconds.ToString("00"));
