@@ -67,7 +67,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
             RoutingPayDocumentsViewActivity viewActivity = (RoutingPayDocumentsViewActivity)Activity;
 
             CurentBIK = REnvironment.Current.Department.Bank.BIK;
-            OperDate = (DateTime)viewActivity.OperDate.Value.GetValueOrDefault(REnvironment.Current.OperDate);
+            OperDate = viewActivity.OperDate.Value.GetValueOrDefault(REnvironment.Current.OperDate);
             OperDateNow = REnvironment.Current.OperDate;
             // Routing is allowed only when the activity's operation date is the current operation
             // date; any other date opens the form read-only.
