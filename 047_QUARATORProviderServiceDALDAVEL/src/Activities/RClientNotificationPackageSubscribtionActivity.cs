@@ -45,14 +45,14 @@ namespace QUARATOR.ProviderService.DALDAVEL.Activities
             {
                 // The operation id is cast to decimal so the error text carries it as a plain
                 // number.
-                base.ScriptState.AddError("VBS04", ((decimal)base.ScriptState.OPID).ToString());
+                base.ScriptState.AddError("VBS04", base.ScriptState.OPID.ToString());
                 base.Terminate();
                 return;
             }
 
             if (base.ScriptState.OperationDocuments.Count > 1)
             {
-                base.ScriptState.AddError("OPERDOC004", ((decimal)base.ScriptState.OPID).ToString());
+                base.ScriptState.AddError("OPERDOC004", base.ScriptState.OPID.ToString());
                 base.Terminate();
             }
 

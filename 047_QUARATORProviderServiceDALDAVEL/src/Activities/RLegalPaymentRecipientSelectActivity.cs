@@ -57,13 +57,13 @@ namespace QUARATOR.ProviderService.DALDAVEL.Activities
 			// model is filled only when exactly one document exists.
 			if (base.ScriptState.OperationDocuments.Count == 0)
 			{
-				base.ScriptState.AddError("VBS04", ((decimal)base.ScriptState.OPID).ToString());
+				base.ScriptState.AddError("VBS04", base.ScriptState.OPID.ToString());
 				base.Terminate();
 				return;
 			}
 			if (base.ScriptState.OperationDocuments.Count > 1)
 			{
-				base.ScriptState.AddError("OPERDOC004", ((decimal)base.ScriptState.OPID).ToString());
+				base.ScriptState.AddError("OPERDOC004", base.ScriptState.OPID.ToString());
 				base.Terminate();
 				return;
 			}

@@ -43,14 +43,14 @@ namespace QUARATOR.ProviderService.DALDAVEL.Activities
 
             if ((base.ScriptState.OperationDocuments.Count == 0) && (!WorkRegime.Value.HasValue || (WorkRegime.Value != 2)))
             {
-                base.ScriptState.AddError("VBS04", ((decimal)base.ScriptState.OPID).ToString());
+                base.ScriptState.AddError("VBS04", base.ScriptState.OPID.ToString());
                 base.Terminate();
                 return;
             }
 
             if (base.ScriptState.OperationDocuments.Count > 1)
             {
-                base.ScriptState.AddError("OPERDOC004", ((decimal)base.ScriptState.OPID).ToString());
+                base.ScriptState.AddError("OPERDOC004", base.ScriptState.OPID.ToString());
                 base.Terminate();
             }
 

@@ -44,14 +44,14 @@ namespace QUARATOR.ProviderService.DALDAVEL.Activities
             // Only mode 2 may run with no document, since it never reads the first document.
             if ((base.ScriptState.OperationDocuments.Count == 0) && (!WorkRegime.Value.HasValue || (WorkRegime.Value != 2)))
             {
-                base.ScriptState.AddError("VBS04", ((decimal)base.ScriptState.OPID).ToString());
+                base.ScriptState.AddError("VBS04", base.ScriptState.OPID.ToString());
                 base.Terminate();
                 return;
             }
 
             if (base.ScriptState.OperationDocuments.Count > 1)
             {
-                base.ScriptState.AddError("OPERDOC004", ((decimal)base.ScriptState.OPID).ToString());
+                base.ScriptState.AddError("OPERDOC004", base.ScriptState.OPID.ToString());
                 base.Terminate();
             }
           ((RPackageNotificationEventViewModel)ViewModel).NotifyEventPackage = new RPackageNotificationEvent();
