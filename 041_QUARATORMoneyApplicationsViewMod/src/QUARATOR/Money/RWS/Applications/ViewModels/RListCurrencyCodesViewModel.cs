@@ -20,15 +20,15 @@ namespace QUARATOR.Money.RWS.Applications.ViewModels
 {
     public class sRCurrencyPair
     {
-        public sRCurrencyPair(string BC, string SC1, decimal CI, List<string> LL,
-                             List<decimal> CF, bool nn = false)
+        public sRCurrencyPair(string baseCurrency, string secondCurrency, decimal countOfIdSecondCurrency, List<string> currencyList,
+                             List<decimal> currencyFactorList, bool isNew = false)
         {
-            BaseCurrency = BC;
-            SecondCurrency = SC1;
-            CountOfIdSecondCurrency = CI;
-            srcCurrencyList = LL;
-            CurrencyFactorList = CF;
-            New = nn;
+            BaseCurrency = baseCurrency;
+            SecondCurrency = secondCurrency;
+            CountOfIdSecondCurrency = countOfIdSecondCurrency;
+            srcCurrencyList = currencyList;
+            CurrencyFactorList = currencyFactorList;
+            New = isNew;
         }
         public string saveMode { get; set; }
         public string BaseCurrency { get; set; }
