@@ -280,10 +280,10 @@ namespace QUARATOR.Activity.OperationEngine
 									RBankOperation op = new RBankOperation(this.OperationID);
 									// State -2 is treated as cancellation on request, and Finished
 									// as normal completion; both end the wait.
-									if (op.State == BankOperationState.Finished || (int)op.State == -2) //-2 = ОтменаПоЗапросу
+									if (op.State == BankOperationState.Finished || op.State == BankOperationState.Canceled) //-2 = ОтменаПоЗапросу
 									{
 										terminated = true;
-										if ((int)op.State == -2)
+										if (op.State == BankOperationState.Canceled)
 										{
 											resultErrors = new RErrorCollection(RError.USER_CANCEL);
 											var typicalOperation = op.TypicalOperation;

@@ -780,7 +780,7 @@ namespace QUARATOR.ViewModel.OperationEngine
 						{
 							if (op.IsChildOperation && !op.IsDeniedUnlink &&
 								op.CurrentPhase.State != BankPhaseState.Commit &&
-								(int)op.CurrentPhase.State != -1)
+								op.CurrentPhase.State != BankPhaseState.InRollback)
 							{
 								status = true;
 								break;
@@ -815,7 +815,7 @@ namespace QUARATOR.ViewModel.OperationEngine
 							{
 								if (op.IsChildOperation && !op.IsDeniedUnlink &&
 									op.CurrentPhase.State != BankPhaseState.Commit &&
-									(int)op.CurrentPhase.State != -1)
+									op.CurrentPhase.State != BankPhaseState.InRollback)
 								{
 									RUnlinkOperationService so = new RUnlinkOperationService(op.ID);
 									so.Execute(sp);
@@ -873,7 +873,7 @@ namespace QUARATOR.ViewModel.OperationEngine
 					foreach (IBankPhase cmItem in helper)
 					{
 						if (cmItem == null || cmItem.State == BankPhaseState.Commit ||
-							(int)cmItem.State == -1)
+							cmItem.State == BankPhaseState.InRollback)
 						{
 							status = false;
 							break;
@@ -908,7 +908,7 @@ namespace QUARATOR.ViewModel.OperationEngine
 								{
 									// The state is re-checked because the data may have been
 									// refreshed since the menu was built.
-									if (bp.State != BankPhaseState.Commit && (int)bp.State != -1)
+									if (bp.State != BankPhaseState.Commit && bp.State != BankPhaseState.InRollback)
 									{
 										RMakeAnyPlaceService so = new RMakeAnyPlaceService(
 											bp.OperationID, bp.OrderNumber);
@@ -969,7 +969,7 @@ namespace QUARATOR.ViewModel.OperationEngine
 						status = true;
 						foreach (IBankPhase bp in helper)
 						{
-							if (bp == null || bp.State == BankPhaseState.Commit || (int)bp.State == -1)
+							if (bp == null || bp.State == BankPhaseState.Commit || bp.State == BankPhaseState.InRollback)
 							{
 								status = false;
 								break;
@@ -1067,7 +1067,7 @@ namespace QUARATOR.ViewModel.OperationEngine
 
 					foreach (IBankPhase bp in helper)
 					{
-						if (bp == null || (bp.State != BankPhaseState.Commit && (int)bp.State != -1))
+						if (bp == null || (bp.State != BankPhaseState.Commit && bp.State != BankPhaseState.InRollback))
 						{
 							status = false;
 							break;
