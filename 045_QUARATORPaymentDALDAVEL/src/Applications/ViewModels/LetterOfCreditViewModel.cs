@@ -465,9 +465,9 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
             {
                 System.Windows.Visibility res = System.Windows.Visibility.Visible;
                 
-                // The activity can hide the bank field only for type 1191. For every other type,
-                // or when the activity gives no value, the field stays visible.
-                if (LC != null && (int)LC.TypeLC == 1191)
+                // The activity can hide the bank field only for an internal letter of credit. For every
+                // other type, or when the activity gives no value, the field stays visible.
+                if (LC != null && LC.TypeLC == ETypeLeterCredit.Internal)
                 {
                     var a = Activity as LetterOfCreditActivity;
                     if (a !=null &&  a.IsVisibleBanks.IsBoolean)
