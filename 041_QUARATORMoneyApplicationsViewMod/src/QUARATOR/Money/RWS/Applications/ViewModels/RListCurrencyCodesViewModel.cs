@@ -310,7 +310,7 @@ namespace QUARATOR.Money.RWS.Applications.ViewModels
 
         private void SaveThisCurrSubOper()
         {
-            bool IsFly = false;
+            bool saveFailed = false;
             // проверка на отсутствие курсовых пар и реитераций кода валюты
             try
             {
@@ -407,7 +407,7 @@ namespace QUARATOR.Money.RWS.Applications.ViewModels
             }
             catch (Exception)
             {
-                IsFly = true;
+                saveFailed = true;
                 m_provider.Rollback();
                 MessageBox.Show("Ошибка: Поля валюты заполнены неверно, сохранение отменено!");
                 return;
@@ -467,7 +467,7 @@ namespace QUARATOR.Money.RWS.Applications.ViewModels
             }
             catch (Exception exc)
             {
-                IsFly = true;
+                saveFailed = true;
                 m_provider.Rollback();
                 this.ShowErrors(exc);
                 MessageBox.Show("Ошибка: Пару валют не удалось сохранить!");
@@ -498,14 +498,14 @@ namespace QUARATOR.Money.RWS.Applications.ViewModels
             }
             catch (Exception exc)
             {
-                IsFly = true;
+                saveFailed = true;
                 m_provider.Rollback();
                 this.ShowErrors(exc);
                 MessageBox.Show("Ошибка: Пару валют не удалось сохранить!");
             }
             // The screen closes only if no transaction failed; checks that stopped the save
             // earlier keep it open as well.
-            if (!IsFly)
+            if (!saveFailed)
             {
                 OnOkCommand();
             }
