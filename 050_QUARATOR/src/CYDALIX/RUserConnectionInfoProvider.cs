@@ -46,9 +46,9 @@ namespace QUARATOR.CYDALIX
         
         protected override void VirtOnConnect(IRSaveProvider conn)
         {
-            string str;
-            string str2;
-            string str3;
+            string rolePassword;
+            string roles;
+            string setRoleSql;
             IntPtr zero = IntPtr.Zero;
             CYDALIXCommand command = null;
             OracleParameter item;
@@ -58,19 +58,19 @@ namespace QUARATOR.CYDALIX
             try
             {
                 eval("abcd", this.m_sBaseCreator, zero);
-                str = Marshal.PtrToStringAnsi(zero);
+                rolePassword = Marshal.PtrToStringAnsi(zero);
             }
             finally
             {
                 Marshal.FreeHGlobal(zero);
             }
             // Holds the whole role list with its password, passed as one bound value.
-            str2 = "connect, resource, " + this.m_sBaseCreator + "$$UC identified by \"" + str + "\"";
-            str3 = "begin dbms_session.set_role(:s_role); end;";
-            using (command = new CYDALIXCommand(str3, conn))
+            roles = "connect, resource, " + this.m_sBaseCreator + "$$UC identified by \"" + rolePassword + "\"";
+            setRoleSql = "begin dbms_session.set_role(:s_role); end;";
+            using (command = new CYDALIXCommand(setRoleSql, conn))
             {
                 command.CommandType = CommandType.Text;
-                item = new OracleParameter("s_role", str2);
+                item = new OracleParameter("s_role", roles);
                 command.Parameters.Add(item);
                 command.ExecuteNonQuery(SQLSecurityOptions.IgnoreAll);
             }
