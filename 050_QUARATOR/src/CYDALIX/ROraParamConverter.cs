@@ -36,7 +36,7 @@ namespace QUARATOR.CYDALIX
             }
             else
             {
-                // Bug 59567: nullable parameters for embedded SQL. Для nullable типов (не реализованы или баг в Oracle ODP .Net)
+                // Nullable parameters for embedded SQL. Для nullable типов (не реализованы или баг в Oracle ODP .Net)
                 //            Oracle data type for nullable (i.e. Nullable<long>) shows as OracleParameterStatus.NullFetched when
                 //            its value wasn't initialized. This function leads to GPF.
                 //                -- pt исходный тип
@@ -55,7 +55,7 @@ namespace QUARATOR.CYDALIX
                 {
                     // The value may come back as some other CLR number, not OracleDecimal, so it
                     // goes through decimal first.
-                    OracleDecimal rs = (op.Value.GetType() == typeof(OracleDecimal)) ? (OracleDecimal)op.Value : new OracleDecimal(Convert.ToDecimal(op.Value)); // see bug 66590
+                    OracleDecimal rs = (op.Value.GetType() == typeof(OracleDecimal)) ? (OracleDecimal)op.Value : new OracleDecimal(Convert.ToDecimal(op.Value));
                     res = RParamConverter.ToObject(rs.Value, rt);
                 }
                 // Обработка DateTime

@@ -87,7 +87,6 @@ namespace QUARATOR.SaveProvider.Core
         /// <param name="server">строка подключения</param>
         public static void Initialize(string login, string password, string server, bool initSession)
         {
-            // Bug 57299: Добавить SQL трэйсинг сессии с настройкой через REGEDIT.
             try
             {
                 REnvironment.Current.Protocol.PutMessage(RProtocolMessageTypes.Information, "SaveProviderPoolManager: Инициализация пула соединений с базой данных " + server);
@@ -109,7 +108,6 @@ namespace QUARATOR.SaveProvider.Core
                 // Driver pooling is on only when the lifetime of unused connections is 0;
                 // otherwise the shared pool handles connection lifetime.
                 provider.Pooling = sec.LiveTimeUnusedConnection == 0;
-                // bug 60187: strange timeouts for UNITY (by separate host)
                 Initialize(provider, initSession);
             }
             catch (Exception ex)
@@ -181,7 +179,6 @@ namespace QUARATOR.SaveProvider.Core
             }
 
 
-            // bug 73136
             using (IRSaveProvider provider = REnvironment.Current.SaveProviderPool.GetProvider())
             {
                 REnvironment.Current.Protocol.PutMessage(RProtocolMessageTypes.Information,
