@@ -629,9 +629,9 @@ namespace RunDll
                     }
                 }
             }
-            catch (Exception ex1)
+            catch (Exception reportingError)
             {
-                REnvironment.Current.Protocol.PutMessage(RProtocolMessageTypes.ERROR, "Необработанная ошибка: " + ex1.ToString());
+                REnvironment.Current.Protocol.PutMessage(RProtocolMessageTypes.ERROR, "Необработанная ошибка: " + reportingError.ToString());
 
                 if (g_DispatcherUnhandledExceptionStarted == false)
                 {
@@ -1894,9 +1894,9 @@ namespace RunDll
                 REnvironment.Current.Protocol.PutMessage(RProtocolMessageTypes.ERROR, message);
                 System.Windows.Forms.MessageBox.Show(message, "Ошибка", MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
-            catch (Exception ex1)
+            catch (Exception reportingError)
             {
-                System.Windows.Forms.MessageBox.Show(ex1.Message, "Ошибка", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                System.Windows.Forms.MessageBox.Show(reportingError.Message, "Ошибка", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 // If even reporting the error fails, the WinForms message loops are ended.
                 System.Windows.Forms.Application.Exit();
             }
@@ -1932,9 +1932,9 @@ namespace RunDll
                     }
                 }
             }
-            catch (Exception ex1)
+            catch (Exception reportingError)
             {
-                REnvironment.Current.Protocol.PutMessage(RProtocolMessageTypes.ERROR, "Необработанная ошибка: " + ex1.ToString());
+                REnvironment.Current.Protocol.PutMessage(RProtocolMessageTypes.ERROR, "Необработанная ошибка: " + reportingError.ToString());
 
                 if (g_DispatcherUnhandledExceptionStarted == false)
                 {
