@@ -268,11 +268,11 @@ namespace QUARATOR.SpecialControls.Overloader
             // Expects the parameter to be an RConflictMember; any other value makes o null and the
             // next line throws.
             var o = p as RConflictMember;
-            IComparableObject obj1 = o.ConflictObject;
-            IComparableObject obj2 = SelectedItem.ItemObject;
-            if (obj1 != null)
+            IComparableObject conflictObject = o.ConflictObject;
+            IComparableObject selectedObject = SelectedItem.ItemObject;
+            if (conflictObject != null)
             {
-                CompareExt.CompateVisual(obj2, obj1);
+                CompareExt.CompateVisual(selectedObject, conflictObject);
             }
         }
 

@@ -260,15 +260,15 @@ namespace QUARATOR.SpecialControls.ObjectLoader.QUARATOR.Activity.TypeManager
                                         else
                                             individualFileName = null;
                                     }
-                                    catch (Exception ex1)
+                                    catch (Exception dialogError)
                                     {
                                         string messageError = @"Объект """ + objDiscr + @""" " + Environment.NewLine +
-                                                              " Ошибка задания имени файла   " + ex1.Message + Environment.NewLine + ex1;
+                                                              " Ошибка задания имени файла   " + dialogError.Message + Environment.NewLine + dialogError;
                                         protocolMessages.Add(new RProtocolMessage(global::QUARATOR.Protocol.Core.RProtocolMessageTypes.Error, messageError));
 
-                                        REnvironment.Current.Protocol.PutExceptionMessage(ex1);
+                                        REnvironment.Current.Protocol.PutExceptionMessage(dialogError);
                                         if (Activity is global::QUARATOR.Activity.Core.RBaseActivity)
-                                            REnvironment.Current.ShowExceptionMessage(ex1);
+                                            REnvironment.Current.ShowExceptionMessage(dialogError);
                                     }
                                 }));
 
