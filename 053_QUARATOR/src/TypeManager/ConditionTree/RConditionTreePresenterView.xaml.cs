@@ -46,7 +46,7 @@ namespace QUARATOR.TypeManager.ConditionTree
 
         public static readonly DependencyProperty ShowAvailableObjectsProperty =
             DependencyProperty.Register("ShowAvailableObjects", typeof(bool), typeof(RConditionTreePresenterView),
-                new FrameworkPropertyMetadata((bool)true, new PropertyChangedCallback(OnShowAvailableObjectsChanged)));
+                new FrameworkPropertyMetadata(true, new PropertyChangedCallback(OnShowAvailableObjectsChanged)));
 
         public bool ShowAvailableObjects
         {
