@@ -134,17 +134,17 @@ namespace QUARATOR.Business.Core
         {
             base.Initialize();
             
-            // Type 610 is the same type ID the link filters below match against for restrictions.
-            this.SetTypeID((RObjectStandardTypes)610);
+            // TypicalRestriction (610) is the same type ID the link filters below match against for restrictions.
+            this.SetTypeID(RObjectStandardTypes.TypicalRestriction);
             // Five positions, all off by default, one for each flag property.
             this.m_sFlags = "00000";
             this.m_nTag = 0;
-            this.m_nLimitCategory = (TypicalRestricitonCategory)0;
-            this.m_nUsedFor = (RRestrictUsedFor)0;
+            this.m_nLimitCategory = TypicalRestricitonCategory.None;
+            this.m_nUsedFor = RRestrictUsedFor.None;
             this.m_sUseCriteria = string.Empty;
             this.m_sValidCriteria = string.Empty;
             this.m_sExpression = string.Empty;
-            this.m_PeriodCode = (RPeriodCode)0;
+            this.m_PeriodCode = RPeriodCode.None;
             this.m_nPeriodCount = 0;
             // New restrictions start Active.
             this.m_nState = TypicalRestrictionState.Active;
@@ -487,7 +487,7 @@ namespace QUARATOR.Business.Core
                 // code. The same applies to PeriodCount.
                 if (this.Periodical == false)
                 {
-                    return (RPeriodCode)0;
+                    return RPeriodCode.None;
                 }
 
                 return this.m_PeriodCode;

@@ -1537,9 +1537,9 @@ namespace QUARATOR.Business.TypeManager
             get
             {
                 // A BusinessRoleID that is not defined in RBusinessRole yields
-                // (RBusinessRole)(-1). That value differs from None, so such a stage counts as
+                // UserDefined (-1). That value differs from None, so such a stage counts as
                 // having a role.
-                RBusinessRole result = (RBusinessRole)(-1);
+                RBusinessRole result = RBusinessRole.UserDefined;
                 if (Enum.IsDefined(typeof(RBusinessRole), BusinessRoleID))
                 {
                     result = (RBusinessRole)Enum.ToObject(typeof(RBusinessRole), BusinessRoleID);
