@@ -276,7 +276,7 @@ namespace QUARATOR.TypeManager.Overloader
                 else
                 {
                     prov.Rollback();
-                    ResultInfo = " ЗАГРУЗКА ОТКАЧЕНА ИЗ ЗА ОШИБОК! " + Environment.NewLine + (string)ResultInfo;
+                    ResultInfo = " ЗАГРУЗКА ОТКАЧЕНА ИЗ ЗА ОШИБОК! " + Environment.NewLine + ResultInfo;
                 }
             }
             SendProtocolMessage(RProtocolMessageTypes.Information, ResultInfo);

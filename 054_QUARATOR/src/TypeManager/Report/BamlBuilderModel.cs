@@ -361,7 +361,7 @@ namespace QUARATOR.TypeManager.Report
             else if (this.GroupControlName == QUARATOR.TypeManager.Report.GroupControlName.GroupBox && this.GroupControlName != null)
             {
                 XamlBuilder.AppendGrid(sb, ChaildItems.Count, 2);
-                XamlBuilder.AppendGroupBox(sb, Name, (int)CurrRow);
+                XamlBuilder.AppendGroupBox(sb, Name, CurrRow);
             }
             else if (this.GroupControlName == QUARATOR.TypeManager.Report.GroupControlName.Grid && this.GroupControlName != null)
             {
@@ -385,7 +385,7 @@ namespace QUARATOR.TypeManager.Report
             if (this.GroupControlName == QUARATOR.TypeManager.Report.GroupControlName.None)
             {
                 string s = sb.ToString();
-                sb = SetRow(s, (int)this.CurrRow);
+                sb = SetRow(s, this.CurrRow);
             }
             stringBuilder.Append(sb);
         }
