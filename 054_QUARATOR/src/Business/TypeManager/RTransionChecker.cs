@@ -748,10 +748,10 @@ namespace QUARATOR.Business.TypeManager
 				if (i > isx)
 				{
 					List<INamedValue> lstValue = isxCollColl[i];
-					for (int i2 = 0; i2 < lstValue.Count; i2++)
+					for (int valueIndex = 0; valueIndex < lstValue.Count; valueIndex++)
 					{
 						List<INamedValue> tmp2 = Clone(tmp);
-						tmp2.Add(lstValue[i2]);
+						tmp2.Add(lstValue[valueIndex]);
 						if (i < isxCollColl.Count - 1)
 						{
 							var r = GetValue(isxCollColl, i, tmp2);

@@ -868,9 +868,9 @@ namespace QUARATOR.Business.TypeManager
             if (sourcePhase != null)
             {
                 RTypicalPhaseBodyList realizationsList = (RTypicalPhaseBodyList)Realizations;
-                foreach (RTypicalPhaseBody b1 in sourcePhase.Realizations)
+                foreach (RTypicalPhaseBody sourceBody in sourcePhase.Realizations)
                 {
-                    RTypicalPhaseBody b = (RTypicalPhaseBody)realizationsList.FindBodyWithDeleted(b1.Language, b1.IsRollback);
+                    RTypicalPhaseBody b = (RTypicalPhaseBody)realizationsList.FindBodyWithDeleted(sourceBody.Language, sourceBody.IsRollback);
                     if (b != null)
                         b.Deleted = false;
                     else
@@ -879,7 +879,7 @@ namespace QUARATOR.Business.TypeManager
                         b.New = true;
                         realizationsList.Add(b);
                     }
-                    b.Merge(b1, mode);
+                    b.Merge(sourceBody, mode);
                 }
             }
 

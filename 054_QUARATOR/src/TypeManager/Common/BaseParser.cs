@@ -95,12 +95,12 @@ namespace QUARATOR.TypeManager.Common
         /// Strips outer brackets only when they enclose the whole text. "((a))" gives "a", but
         /// "(a)+(b)" stays as it is, because the inner text "a)+(b" is not balanced.
         /// </summary>
-        public static string TrimBasket(string arg1, char openChar = '(', char closeChar = ')')
+        public static string TrimBasket(string text, char openChar = '(', char closeChar = ')')
         {
-            arg1 = arg1.Trim();
-            while (arg1.StartsWith(openChar.ToString()) && arg1.EndsWith(closeChar.ToString()))
+            text = text.Trim();
+            while (text.StartsWith(openChar.ToString()) && text.EndsWith(closeChar.ToString()))
             {
-                string tempStr = arg1.Remove(0, 1);
+                string tempStr = text.Remove(0, 1);
                 tempStr = tempStr.Remove(tempStr.Length - 1).Trim();
                 // Balance is always checked with round brackets, even when '[' and ']' are
                 // stripped.
@@ -116,12 +116,12 @@ namespace QUARATOR.TypeManager.Common
                 // stops.
                 if ((index1 > -1 && index1 > index2) || (index1 == -1 && index2 == -1))
                 {
-                    arg1 = tempStr;
+                    text = tempStr;
                 }
                 else
                     break;
             }
-            return arg1;
+            return text;
         }
 
         public static bool BasketOk(string inputString, char openChar = '(', char closeChar = ')')

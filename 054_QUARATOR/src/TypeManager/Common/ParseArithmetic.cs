@@ -49,13 +49,13 @@ namespace QUARATOR.TypeManager.Common
                 {
                     if (i == 0 && isComment == Collection.Builder.CydaLixQuery.CommType.No)
                     {
-                        string str1 = condition.Substring(0, indx).Trim();
-                        string str2 = condition.Substring(indx + 1).Trim();
-                        if (!string.IsNullOrWhiteSpace(str1) && str1[str1.Length - 1] != '+' && str1[str1.Length - 1] != '-')
+                        string leftSide = condition.Substring(0, indx).Trim();
+                        string rightSide = condition.Substring(indx + 1).Trim();
+                        if (!string.IsNullOrWhiteSpace(leftSide) && leftSide[leftSide.Length - 1] != '+' && leftSide[leftSide.Length - 1] != '-')
                         {
                             // An operator with nothing after it ends the scan, and
                             // later operators are not tried.
-                            if (string.IsNullOrWhiteSpace(str2))
+                            if (string.IsNullOrWhiteSpace(rightSide))
                                 break;
                             split = indx;
                         }

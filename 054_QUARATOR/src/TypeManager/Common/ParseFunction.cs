@@ -53,12 +53,12 @@ namespace QUARATOR.TypeManager.Common
                 {
                     // Groups 1 and 5 depend on how many groups _pattern holds, so changing
                     // _pattern changes these numbers.
-                    string str1 = SetArg(match, 1);
-                    string str2 = SetArg(match, 5);
+                    string firstOperand = SetArg(match, 1);
+                    string secondOperand = SetArg(match, 5);
                     // Both operands must be non-empty, and the first regex that matches decides
                     // the result. An empty side returns false without trying the other regexes,
                     // and the arguments already added stay in the lists.
-                    if (str1.Length > 0 && str2.Length > 0)
+                    if (firstOperand.Length > 0 && secondOperand.Length > 0)
                     {
                         Group gr = match.Groups["fun"];
                         StrFunction = gr.Value;
@@ -80,9 +80,9 @@ namespace QUARATOR.TypeManager.Common
         protected virtual string SetArg(Match match, int index, int? place = null)
         {
             // Round brackets are stripped before square ones, so "[(a)]" keeps its round brackets.
-            string arg1 = match.Groups[index].Value.Trim();
-            arg1 = TrimBasket(arg1, '(', ')');
-            arg1 = TrimBasket(arg1, '[', ']');
+            string argument = match.Groups[index].Value.Trim();
+            argument = TrimBasket(argument, '(', ')');
+            argument = TrimBasket(argument, '[', ']');
             VarPlace varPlace = new VarPlace
                 {
                     Begin = match.Groups[index].Index,
@@ -93,14 +93,14 @@ namespace QUARATOR.TypeManager.Common
             if (place == null)
             {
                 ArgumentPlaceList.Add(varPlace);
-                StringArguments.Add(arg1);
+                StringArguments.Add(argument);
             }
             else
             {
                 ArgumentPlaceList.Insert((int)place, varPlace);
-                StringArguments.Insert((int)place, arg1);
+                StringArguments.Insert((int)place, argument);
             }
-            return arg1;
+            return argument;
         }
 
         internal static void testReg(string condition, System.Text.RegularExpressions.Match match)

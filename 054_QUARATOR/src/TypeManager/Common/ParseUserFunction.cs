@@ -77,7 +77,7 @@ namespace QUARATOR.TypeManager.Common
         /// Splits only on commas outside round brackets. "f(a,b),c" gives ["f(a,b)", "c"]. Quotes
         /// are not tracked, and parts are not trimmed. An empty input still gives one empty part.
         /// </summary>
-        protected static List<string> SplitComma(string arg1)
+        protected static List<string> SplitComma(string text)
         {
             List<string> list = new List<string>();
             int basket = 0;
@@ -85,7 +85,7 @@ namespace QUARATOR.TypeManager.Common
             int beginIndex = 0;
             string arg;
 
-            foreach (char chr in arg1)
+            foreach (char chr in text)
             {
                 if (chr == '(')
                 {
@@ -97,13 +97,13 @@ namespace QUARATOR.TypeManager.Common
                 }
                 if (chr == ',' && basket == 0)
                 {
-                    arg = arg1.Substring(beginIndex, indx - beginIndex);
+                    arg = text.Substring(beginIndex, indx - beginIndex);
                     list.Add(arg);
                     beginIndex = (indx + 1);
                 }
                 indx++;
             }
-            arg = arg1.Substring(beginIndex, indx - beginIndex);
+            arg = text.Substring(beginIndex, indx - beginIndex);
             list.Add(arg);
             return list;
         }

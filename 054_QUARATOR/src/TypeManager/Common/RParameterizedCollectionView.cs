@@ -160,14 +160,14 @@ namespace QUARATOR.TypeManager.Common
                                              return false;
                                          break;
                                      case RPrimitiveTypes.String:
-                                         string s1 = Convert.ChangeType(value, typeof(string)) as string;
-                                         if( s1 == null)
+                                         string propertyText = Convert.ChangeType(value, typeof(string)) as string;
+                                         if( propertyText == null)
                                           throw new Exception(string.Format("У объекта {0} cвойство {1}={2} не получилось привести к строке ", filtredObject.GetType().Name, param.Name, value));
                                          bool anyStringEqual = false;
                                          foreach (object vlaue in sqlParam.Values)
                                          {
-                                             string s2 = Convert.ChangeType(vlaue, typeof(string)) as string;
-                                            if (s2 == null)
+                                             string valueText = Convert.ChangeType(vlaue, typeof(string)) as string;
+                                            if (valueText == null)
                                                 throw new Exception(string.Format("Значение параметра {0}={1} не получилось привести к строке ", param.Name, vlaue));
                                             // The condition is matched case-insensitively for
                                             // strings. "like" compares case-insensitively as a
@@ -176,11 +176,11 @@ namespace QUARATOR.TypeManager.Common
                                             switch (condition.ToLower())
                                              {
                                                  case "like":
-                                                     if (s1.ToUpper().Contains(s2.ToUpper()))
+                                                     if (propertyText.ToUpper().Contains(valueText.ToUpper()))
                                                          continue;
                                                     return false;
                                                  case "=":
-                                                     if (s1 == s2)
+                                                     if (propertyText == valueText)
                                                          anyStringEqual = true;
                                                      continue;
                                                  default:

@@ -891,11 +891,11 @@ namespace QUARATOR.TypeManager.Overloader
                     // order Guid, Identifier, Name, SystemName. For example Change, MadeNew,
                     // AutoRename, Overload gives "CMAO". The cache is reset to null whenever one
                     // of the four methods changes.
-                    var s1 = GuidConflictResolve.ToString().Substring( 0, 1 );
-                    var s2 = IdentifierConflictResolve.ToString().Substring( 0, 1 );
-                    var s3 = NameConflictResolve.ToString().Substring( 0, 1 );
-                    var s4 = SystemNameConflictResolve.ToString().Substring( 0, 1 );
-                    _resolveConflictMethods = string.Format("{0}{1}{2}{3}", s1, s2, s3, s4);
+                    var guidLetter = GuidConflictResolve.ToString().Substring( 0, 1 );
+                    var identifierLetter = IdentifierConflictResolve.ToString().Substring( 0, 1 );
+                    var nameLetter = NameConflictResolve.ToString().Substring( 0, 1 );
+                    var systemNameLetter = SystemNameConflictResolve.ToString().Substring( 0, 1 );
+                    _resolveConflictMethods = string.Format("{0}{1}{2}{3}", guidLetter, identifierLetter, nameLetter, systemNameLetter);
                 }
                 return _resolveConflictMethods;
             }

@@ -22,11 +22,11 @@ namespace QUARATOR.TypeManager.Report
         {
             item.Default = !item.Default; 
             if(item.Default)
-            foreach (RUserSettingItem item1 in this)
+            foreach (RUserSettingItem otherItem in this)
             {
-                if (item1.Name != item.Name)
+                if (otherItem.Name != item.Name)
                 {
-                    item1.Default = false;
+                    otherItem.Default = false;
                 }
             }
         }

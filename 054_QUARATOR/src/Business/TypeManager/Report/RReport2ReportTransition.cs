@@ -285,10 +285,10 @@ namespace QUARATOR.Business.TypeManager.Report
             {
                 if (Target != null )
                 {
-                    string[] s1 = Target.Split('¤');
+                    string[] targetParts = Target.Split('¤');
                     // Without a '¤' in Target, OperParam is empty.
-                    if( s1.Length > 1)
-                        return s1[1];
+                    if( targetParts.Length > 1)
+                        return targetParts[1];
                 }
                 return String.Empty;
             }

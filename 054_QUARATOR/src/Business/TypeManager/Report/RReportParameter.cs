@@ -1573,13 +1573,13 @@ namespace QUARATOR.Business.TypeManager.Report
                     {
                         vs = new string[] {sValue};
                     }
-                    foreach (string s1 in vs)
+                    foreach (string valueText in vs)
                     {
-                        if (string.IsNullOrWhiteSpace(s1))
+                        if (string.IsNullOrWhiteSpace(valueText))
                         {
                             continue;
                         }
-                        object v = getValue(s1, sValue,
+                        object v = getValue(valueText, sValue,
                             "Невозможно разобрать выражение '{0}' для получения значения по умолчанию у параметра {1}");
                         ret.Add(v);
                     }
@@ -1781,9 +1781,9 @@ namespace QUARATOR.Business.TypeManager.Report
                             {
                                 string[] items = sqlFragment.Split(';');
                                 var lst = new NamedValueCollection();
-                                foreach (string s1 in items)
+                                foreach (string listItem in items)
                                 {
-                                    string[] values = s1.Split(',');
+                                    string[] values = listItem.Split(',');
                                     object d = getValue(values[0], re.Text,
                                         "Невозможно разобрать выражение '{0}' для получения списка допустимых значений параметра {1}");
                                     string s;
