@@ -502,11 +502,11 @@ namespace QUARATOR.TypeManager.DALDAVEL.Applications.ViewModels
                     // start on that tree.
                     if (CurrentItem.ChoiceTree != null && CurrentItem.ChoiceTree.ID > 0)
                     {
-                        RNamedNullableValue arg1 = new RNamedNullableValue("Идентификатор", new NumberWrapper(CurrentItem.ChoiceTree.ID));
-                        arg.Add(arg1);
+                        RNamedNullableValue treeIdValue = new RNamedNullableValue("Идентификатор", new NumberWrapper(CurrentItem.ChoiceTree.ID));
+                        arg.Add(treeIdValue);
                     }
-                    RNamedNullableValue arg2 = new RNamedNullableValue("ISEMPTYENABLED", new NumberWrapper(1));
-                    arg.Add(arg2);
+                    RNamedNullableValue emptyEnabledValue = new RNamedNullableValue("ISEMPTYENABLED", new NumberWrapper(1));
+                    arg.Add(emptyEnabledValue);
 
                     Boolean res = this.StartChildOperation(TypicalOperationSystemName.ClassListOfChoiceFromBankDayCard, FindMetricActivity_Terminated, arg);
                     // Find stays enabled if the child operation did not start, because then no

@@ -45,9 +45,9 @@ namespace QUARATOR.TypeManager.DALDAVEL.Applications.ViewModels
                     {
                         // The "#" format writes nothing for an ID of zero, but zero is rejected
                         // earlier.
-                        RDBNotFoundException ex1 = new RDBNotFoundException("Иерархической структуры с TPID=" + m_hierarchicalStructureTypeID.ToString("#") + " нет в системе.");
-                        ShowErrors(ex1);
-                        ScriptState.ErrorCollection.AddRange(ex1.ErrorCollection);
+                        RDBNotFoundException notFoundError = new RDBNotFoundException("Иерархической структуры с TPID=" + m_hierarchicalStructureTypeID.ToString("#") + " нет в системе.");
+                        ShowErrors(notFoundError);
+                        ScriptState.ErrorCollection.AddRange(notFoundError.ErrorCollection);
                         // After Terminate, Tree may still be set without a loaded state; the Title
                         // line below still reads Tree.
                         Activity.Terminate();

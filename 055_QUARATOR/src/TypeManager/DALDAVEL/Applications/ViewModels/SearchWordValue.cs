@@ -26,13 +26,13 @@ namespace QUARATOR.TypeManager.DALDAVEL.Applications.ViewModels
         /// <summary>
         /// Ускорение рекурсии для поиск нужного item
         /// </summary>
-        /// <param name="str1"> Наименование в результатах поиска</param>
+        /// <param name="name"> Наименование в результатах поиска</param>
         /// <returns> Метка наличия Параметра в контекстном меню</returns>
-        public static decimal FlagParameter3(string str1)
+        public static decimal FlagParameter3(string name)
         {
             // Returns 1 on a case-insensitive substring match, otherwise 2; an empty or whitespace
             // search word never matches. Value must not be null.
-            if (!String.IsNullOrEmpty(Value.Trim()) && str1.ToUpper().Contains(Value.Trim().ToUpper()))
+            if (!String.IsNullOrEmpty(Value.Trim()) && name.ToUpper().Contains(Value.Trim().ToUpper()))
                 return 1;
             return 2;
         }
