@@ -339,8 +339,8 @@ namespace QUARATOR.Controls.Xaml
 			{
 				dataTable.Columns.Add("VALUE");
 				dataTable.Columns.Add("NAME");
-				int num = 0;
-				int num1 = 1;
+				int valueColumn = 0;
+				int nameColumn = 1;
 				try
 				{
 					// An empty PossibleValues makes the indexer throw. The exception is swallowed,
@@ -354,10 +354,10 @@ namespace QUARATOR.Controls.Xaml
 							// column is column 1, value and name swap places.
 							if (possibleValues.ObjectIDColumnName.ToUpper() == possibleValues[0].Row.Table.Columns[i].ColumnName.ToUpper())
 							{
-								num = i;
+								valueColumn = i;
 								if (i == 1)
 								{
-									num1 = 0;
+									nameColumn = 0;
 								}
 							}
 						}
@@ -369,7 +369,7 @@ namespace QUARATOR.Controls.Xaml
 				foreach (CYDALIXDataRowWrapper value in Par.PossibleValues)
 				{
 					CYDALIXDataRowWrapper cydaLixDataRowWrapper = value;
-					dataTable.Rows.Add(new object[] { cydaLixDataRowWrapper[num], cydaLixDataRowWrapper[num1] });
+					dataTable.Rows.Add(new object[] { cydaLixDataRowWrapper[valueColumn], cydaLixDataRowWrapper[nameColumn] });
 				}
 			}
 		}
@@ -423,50 +423,50 @@ namespace QUARATOR.Controls.Xaml
 					{
 						// Values are joined with repl. For example, {"a","b","c"} gives "a,b,c",
 						// and an empty collection gives "".
-						foreach (object obj1 in strs)
+						foreach (object element in strs)
 						{
 							if (!flag)
 							{
-								str = string.Concat(str, ParameterViewModelHelper.repl, obj1.ToString());
+								str = string.Concat(str, ParameterViewModelHelper.repl, element.ToString());
 							}
 							else
 							{
-								str = string.Concat(str, obj1.ToString());
+								str = string.Concat(str, element.ToString());
 							}
 							flag = false;
 						}
 					}
-					catch (Exception exception1)
+					catch (Exception exception)
 					{
-						REnvironment.Current.ShowExceptionMessage(new Exception(string.Concat("Ошибка сериализации параметра", cydaLixParameter), exception1));
+						REnvironment.Current.ShowExceptionMessage(new Exception(string.Concat("Ошибка сериализации параметра", cydaLixParameter), exception));
 					}
 					break;
 				}
 				case RPrimitiveTypes.Float:
 				{
-					ObservableCollection<decimal?> nums1 = value as ObservableCollection<decimal?>;
+					ObservableCollection<decimal?> numbers = value as ObservableCollection<decimal?>;
 					flag = true;
 					try
 					{
-						foreach (decimal? num1 in nums1)
+						foreach (decimal? number in numbers)
 						{
 							// A null element boxes to null, so ToString throws. After the error is
 							// shown, the text built up to that element is returned.
-							object obj2 = num1;
+							object boxedNumber = number;
 							if (!flag)
 							{
-								str = string.Concat(str, ParameterViewModelHelper.repl, obj2.ToString());
+								str = string.Concat(str, ParameterViewModelHelper.repl, boxedNumber.ToString());
 							}
 							else
 							{
-								str = string.Concat(str, obj2.ToString());
+								str = string.Concat(str, boxedNumber.ToString());
 							}
 							flag = false;
 						}
 					}
-					catch (Exception exception2)
+					catch (Exception exception)
 					{
-						REnvironment.Current.ShowExceptionMessage(new Exception(string.Concat("Ошибка сериализации параметра", cydaLixParameter), exception2));
+						REnvironment.Current.ShowExceptionMessage(new Exception(string.Concat("Ошибка сериализации параметра", cydaLixParameter), exception));
 					}
 					break;
 				}
@@ -478,23 +478,23 @@ namespace QUARATOR.Controls.Xaml
 					{
 						foreach (DateTime? nullable in dateTimes)
 						{
-							object obj3 = nullable;
+							object boxedDate = nullable;
 							if (!flag)
 							{
 								// Each date is written with DateTime's default ToString for the
 								// current culture.
-								str = string.Concat(str, ParameterViewModelHelper.repl, obj3.ToString());
+								str = string.Concat(str, ParameterViewModelHelper.repl, boxedDate.ToString());
 							}
 							else
 							{
-								str = string.Concat(str, obj3.ToString());
+								str = string.Concat(str, boxedDate.ToString());
 							}
 							flag = false;
 						}
 					}
-					catch (Exception exception3)
+					catch (Exception exception)
 					{
-						REnvironment.Current.ShowExceptionMessage(new Exception(string.Concat("Ошибка сериализации параметра", cydaLixParameter), exception3));
+						REnvironment.Current.ShowExceptionMessage(new Exception(string.Concat("Ошибка сериализации параметра", cydaLixParameter), exception));
 					}
 					break;
 				}

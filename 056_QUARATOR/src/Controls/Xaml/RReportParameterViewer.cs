@@ -280,22 +280,22 @@ namespace QUARATOR.Controls.Xaml
 				}
 				if (this._contentElement == null)
 				{
-					string str1 = string.Empty;
+					string filterXaml = string.Empty;
 					if (rReportForm != null)
 					{
-						str1 = (rReportForm as RReportXamlForm).Xaml;
+						filterXaml = (rReportForm as RReportXamlForm).Xaml;
 					}
-					if (string.IsNullOrEmpty(str1))
+					if (string.IsNullOrEmpty(filterXaml))
 					{
-						str1 = paramReport.AnyFilterXAML;
+						filterXaml = paramReport.AnyFilterXAML;
 					}
 					if (!parameterMetaData.Report.IsEditMode)
 					{
-						this._contentElement = service.GetByKey(str, str1);
+						this._contentElement = service.GetByKey(str, filterXaml);
 					}
 					else
 					{
-						this._contentElement = service.GetBySource(str1);
+						this._contentElement = service.GetBySource(filterXaml);
 					}
 				}
 				if (this.ShowCheckBox)

@@ -885,9 +885,9 @@ namespace QUARATOR.Controls.Xaml.EditParameter
                     Temp.Add(item);
                 }
             }
-            foreach (var item2 in Temp)
+            foreach (var deadLink in Temp)
             {
-                ControlCollectionLinkCollecton.Remove(item2);
+                ControlCollectionLinkCollecton.Remove(deadLink);
             }
         }
 
