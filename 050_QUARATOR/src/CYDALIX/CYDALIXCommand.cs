@@ -1330,8 +1330,7 @@ namespace QUARATOR.CYDALIX
         public Object ExecuteScalar()
         {
             PutMessageToProrocolBefore();
-            object ret = this.Command.ExecuteScalar();
-            return ret;
+            return this.Command.ExecuteScalar();
         }
 
         internal OracleCommand Command
@@ -1693,8 +1692,7 @@ namespace QUARATOR.CYDALIX
             CommandType = CommandType.Text;
             CommandText = sql;
             SetParamBeforeExecute(param);
-            IRDataReader ret = ExecuteReader(behavior);
-            return ret;
+            return ExecuteReader(behavior);
         }
 
         public IRDataReader ExecuteReader(String sql, IDynamicPropertyCollection param)

@@ -233,14 +233,12 @@ namespace QUARATOR.CYDALIX
 
         public IRTransaction BeginTransaction(IScriptState scriptState)
         {
-            IRTransaction tResult = BeginTransaction(scriptState, false);
-            return tResult;
+            return BeginTransaction(scriptState, false);
         }
 
         public IRTransaction BeginTransaction(IScriptState scriptState, bool ignoreWarnings)
         {
-            IRTransaction tResult = BeginTransaction(scriptState, (ignoreWarnings) ? TransactionOptions.IgnoreWarnings : TransactionOptions.None);
-            return tResult;
+            return BeginTransaction(scriptState, (ignoreWarnings) ? TransactionOptions.IgnoreWarnings : TransactionOptions.None);
         }
 
         public IRTransaction BeginTransaction(IScriptState scriptState, TransactionOptions options)
@@ -974,8 +972,7 @@ namespace QUARATOR.CYDALIX
 
         public IRCommandProvider GetCommand()
         {
-            IRCommandProvider tResult = new CYDALIXCommand(this);
-            return tResult;
+            return new CYDALIXCommand(this);
         }
 
         public DataTable ExecuteAndGetTable(string sql)

@@ -975,8 +975,7 @@ namespace QUARATOR.CYDALIX
 
         public System.Xml.XmlReader GetXmlReader(int index)
         {
-            System.Xml.XmlReader result = this.OracleDataReader.GetXmlReader(index);
-            return result;
+            return this.OracleDataReader.GetXmlReader(index);
         }
 
         public bool IsClob(int index)

@@ -273,8 +273,7 @@ namespace QUARATOR.CYDALIX
         public System.Type GetFieldType(int i)
         {
             DataColumn dc = this.EtalonDataTable.Columns[i];
-            Type fieldType = dc.DataType;
-            return fieldType;
+            return dc.DataType;
         }
 
         public float GetFloat(int i)

@@ -142,8 +142,7 @@ namespace QUARATOR.Activity.Event
 				new CheckQueueListenerNeedingService();
 			checkQueueListenerNeedingService.Execute( provider );
 			// Any positive result means at least one event type uses the queue.
-			bool ret = checkQueueListenerNeedingService.Result > 0;
-			return ret;
+			return checkQueueListenerNeedingService.Result > 0;
 
 		}
 		/// <summary>
