@@ -352,8 +352,7 @@ namespace QUARATOR.TypeManager.ConditionTree
 
     private bool CanSave()
     {
-      bool result = ConditionTree.Changed;
-      return result;
+      return ConditionTree.Changed;
     }
     #endregion
 

@@ -34,8 +34,7 @@ namespace QUARATOR.SpecialControls.Overloader.Delete
             {
                 selection.Add(((IDraftOperationDocument)o_d).PrimaryObjectID);
             }
-            DeleteOverloaderModel model = new DeleteOverloaderModel(this,selection);
-            return model;
+            return new DeleteOverloaderModel(this,selection);
         }
     }
 

@@ -228,8 +228,7 @@ namespace QUARATOR.CardNET.DALDAVEL.Application.ViewModel
             {
                 // The operation ID constant is cast to the system-name enum. The operation is
                 // looked up again on every read.
-                ITypicalOperation secrteVisby = RTypicalOperation.GetOperation((TypicalOperationSystemName)u_VisibleOperationID);
-                return secrteVisby;
+                return RTypicalOperation.GetOperation((TypicalOperationSystemName)u_VisibleOperationID);
             }
         }
 
