@@ -1027,8 +1027,7 @@ namespace QUARATOR.Business.TypeManager
 					this.SetProperty(new RCheckedNamedValue(targetObjectId, DopVariables.TargetObjectId.ToString()));
 				}
 				MethodInfo methodInfo = this.ObjectType.GetMethod("GetResult");
-				bool result = (bool)methodInfo.Invoke(this.CSharpObject, null);
-				return result;
+				return (bool)methodInfo.Invoke(this.CSharpObject, null);
 			}
 			catch (Exception exp)
 			{

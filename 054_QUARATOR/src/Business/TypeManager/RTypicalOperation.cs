@@ -954,8 +954,7 @@ namespace QUARATOR.Business.TypeManager
         {
             get
             {
-                bool result = this.ID == 0;
-                return result;
+                return this.ID == 0;
             }
         }
         /// <summary>
@@ -1253,8 +1252,7 @@ namespace QUARATOR.Business.TypeManager
         {
             get
             {
-                ITypicalPhaseInOperationCollection result = GetTypicalPhasesInOperation();
-                return result;
+                return GetTypicalPhasesInOperation();
             }
         }
         #endregion дочерние объекты
@@ -1500,8 +1498,7 @@ namespace QUARATOR.Business.TypeManager
         {
             get
             {
-                bool result = base.NeedToSave;
-                return result;
+                return base.NeedToSave;
             }
         }
 

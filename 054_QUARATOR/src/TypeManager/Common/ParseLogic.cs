@@ -16,8 +16,7 @@ namespace QUARATOR.TypeManager.Common
 
         public override bool Parse(string condition)
         {            
-            bool ret = WiseParse(condition);
-            return ret;
+            return WiseParse(condition);
         }
 
         /// <summary>

@@ -152,8 +152,7 @@ namespace QUARATOR.TypeManager.Common
 
                 // Null when the description is a plain variable description rather than a function
                 // description.
-                IFunctionDescription retval = VariableDescription as IFunctionDescription;
-                return retval;
+                return VariableDescription as IFunctionDescription;
 
             }
             set 

@@ -269,8 +269,7 @@ namespace QUARATOR.TypeManager.Common
             get
             {
                 // This needs ParentFunction to be set.
-                bool CanUserInput = ParentFunction.GetParameter(this.Place).Domain.HasPossibleValues;
-                return CanUserInput;
+                return ParentFunction.GetParameter(this.Place).Domain.HasPossibleValues;
             }
         }
 
@@ -878,8 +877,7 @@ namespace QUARATOR.TypeManager.Common
         public override bool OldValidate()
         {
             ValidateProp();
-            bool res = base.OldValidate();
-            return res;
+            return base.OldValidate();
         }
 
         public override void ValidateProp()

@@ -42,8 +42,7 @@ namespace QUARATOR.TypeManager.Common
                 string val = GetParamValue(m_ReportIDXpath);
                 // An empty parameter reads as 0, so 0 and "not set" cannot be told apart;
                 // non-numeric text throws FormatException.
-                decimal val2 = val == string.Empty ? 0 : decimal.Parse(val);
-                return val2;
+                return val == string.Empty ? 0 : decimal.Parse(val);
             }
             set
             {
@@ -62,8 +61,7 @@ namespace QUARATOR.TypeManager.Common
             {
                 string val = GetParamValue(m_OwnerTypeIDXpath);
                 // Follows the same empty-is-zero rule as ReportID.
-                decimal val2 = val == string.Empty ? 0 : decimal.Parse(val);
-                return val2;
+                return val == string.Empty ? 0 : decimal.Parse(val);
             }
             set
             {

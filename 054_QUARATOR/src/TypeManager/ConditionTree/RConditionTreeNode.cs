@@ -508,8 +508,7 @@ namespace QUARATOR.TypeManager.ConditionTree
 
         public override bool Validate()
         {
-            var res = base.Validate();
-            return res;
+            return base.Validate();
         }
 
         public override void Save(IRSaveProvider pConnection)

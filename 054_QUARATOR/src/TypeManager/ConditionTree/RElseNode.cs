@@ -27,8 +27,7 @@ namespace QUARATOR.TypeManager.ConditionTree
             get
             {
                 // BaseNode must be set before this is read, or it throws NullReferenceException.
-                var value = IsIf ? BaseNode.CanAddInIfNode : BaseNode.CanAddInElseNode;
-                return value;
+                return IsIf ? BaseNode.CanAddInIfNode : BaseNode.CanAddInElseNode;
             }
         }
 
@@ -36,8 +35,7 @@ namespace QUARATOR.TypeManager.ConditionTree
         {
             get
             {
-                var value = IsIf ? BaseNode.IfNodes : BaseNode.ElseNodes;
-                return value;
+                return IsIf ? BaseNode.IfNodes : BaseNode.ElseNodes;
             }
         }
 

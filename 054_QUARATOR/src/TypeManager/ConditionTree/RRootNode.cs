@@ -86,8 +86,7 @@ namespace QUARATOR.TypeManager.ConditionTree
 
         public override bool OldValidate()
         {
-            bool result = IfNodes.Validate();
-            return result;
+            return IfNodes.Validate();
         }
 
         public override List<IVariableDescription> GetUsingVariables(QUARATOR.Business.TypeManager.LanguagesOfScript language)

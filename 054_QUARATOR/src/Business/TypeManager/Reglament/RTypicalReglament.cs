@@ -151,8 +151,7 @@ namespace QUARATOR.Business.TypeManager.Reglament
         {
             get
             {
-                bool bResult = base.NeedToSave;
-                return bResult;
+                return base.NeedToSave;
             }
         }
 

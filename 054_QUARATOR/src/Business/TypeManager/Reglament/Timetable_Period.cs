@@ -110,8 +110,7 @@ namespace QUARATOR.Business.TypeManager.Reglament
                 int nIntervalSecondsCount = Convert.ToInt32(tsInterval.TotalSeconds / Frequency);
                 dateResult = originDate.AddSeconds(nIntervalSecondsCount);
             }
-            DateTime dateNearestResult = GetNearestDate(dateResult);
-            return dateNearestResult;
+            return GetNearestDate(dateResult);
         }
 
         private DateTime GetNearestDate(DateTime currentDate)

@@ -168,8 +168,7 @@ namespace QUARATOR.Business.TypeManager.Reglament
 				// Integer arithmetic truncates the result. For example, 1 period of 60 minutes run
 				// 7 times gives 3600 / 7 = 514 seconds. A TimesInPeriod of zero throws
 				// DivideByZeroException.
-				int nResult = PeriodCount * GetPeriodInSeconds( Period) / TimesInPeriod;
-				return nResult;
+				return PeriodCount * GetPeriodInSeconds( Period) / TimesInPeriod;
 			}
 		}
 		#endregion	

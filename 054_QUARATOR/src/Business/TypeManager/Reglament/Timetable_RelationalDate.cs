@@ -75,8 +75,7 @@ namespace QUARATOR.Business.TypeManager.Reglament
                 // Later tries step by one whole period. The first try tests the origin itself.
                 dbeginDate = Add(originDate, this.PeriodType);
             }
-            DateTime dateNearestResult = GetNearestDate(dbeginDate);
-            return dateNearestResult;
+            return GetNearestDate(dbeginDate);
         }
 
         private DateTime GetNearestDate(DateTime currentDate)

@@ -230,8 +230,7 @@ namespace QUARATOR.Business.TypeManager.Report
                 default:
                     throw new Exception();
             }
-            IDomain parentDomain = new AnyDomain(Name, Description, commonDomain, _referenceToThePossibleValues);
-            return parentDomain;
+            return new AnyDomain(Name, Description, commonDomain, _referenceToThePossibleValues);
         }
 
         public bool Visible
@@ -452,8 +451,7 @@ namespace QUARATOR.Business.TypeManager.Report
 
         public INamedValueCollection GetPossibleValues(ICollection<INamedValue> parameters)
         {
-            INamedValueCollection possibleValues = GetPossibleValuesSt(_possibleSetOfValues, Domain, ReferenceToThePossibleValues, parameters, CachePossibleValues);
-            return possibleValues;
+            return GetPossibleValuesSt(_possibleSetOfValues, Domain, ReferenceToThePossibleValues, parameters, CachePossibleValues);
         }
 
         /// <summary>

@@ -560,8 +560,7 @@ namespace QUARATOR.Business.TypeManager.Report
 		{
 			// ID is left out so that equal content saved under different IDs compares as the same.
 			List<string> list = new List<string> {"ID"};
-			var result = VirtCompare(obj, list);
-			return result;
+			return VirtCompare(obj, list);
 		}
 
 

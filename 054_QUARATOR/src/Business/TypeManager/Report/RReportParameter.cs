@@ -2129,8 +2129,7 @@ namespace QUARATOR.Business.TypeManager.Report
             get
             {
                 // This always throws NotSupportedException, through the explicit method above.
-                INamedValueCollection ret = ((IHavePossibleValues) this).GetPossibleValues(null);
-                return ret;
+                return ((IHavePossibleValues) this).GetPossibleValues(null);
             }
         }
 

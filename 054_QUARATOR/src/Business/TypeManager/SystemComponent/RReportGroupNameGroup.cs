@@ -34,8 +34,7 @@ namespace QUARATOR.Business.TypeManager.SystemComponent
 
         protected override RTypicalSystemComponentCollection VirtGetSubComponents()
         {
-            RTypicalSystemComponentCollection col_ret = new RTypicalSystemComponentCollection();
-            return col_ret;
+            return new RTypicalSystemComponentCollection();
         }
     }
 }

@@ -50,8 +50,7 @@ namespace QUARATOR.Business.TypeManager.SystemComponent
         /// </summary>
         protected override RTypicalSystemComponentCollection VirtGetSubComponents()
         {
-            RTypicalSystemComponentCollection subComponents = new RTypicalSystemComponentCollection();
-            return subComponents;
+            return new RTypicalSystemComponentCollection();
         }
     }
 }

@@ -69,8 +69,7 @@ namespace QUARATOR.Business.TypeManager.SystemComponent
 
         protected override RTypicalSystemComponentCollection VirtGetSubComponents()
         {
-            RTypicalSystemComponentCollection result = new RTypicalSystemComponentCollection();
-            return result; 
+            return new RTypicalSystemComponentCollection();
         }
 
         protected override RTypicalSystemComponentLinkCollection VirtGetDependsOnLinks(ICollection<ITypicalSystemComponent> componentsPool)

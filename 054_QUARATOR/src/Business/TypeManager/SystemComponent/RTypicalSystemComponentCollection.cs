@@ -19,8 +19,7 @@ namespace QUARATOR.Business.TypeManager.SystemComponent
         /// <returns>Представление коллекции для отображения упорядоченного объекта с поддержкой указателя</returns>
         protected override ICollectionView VirtCreateView()
         {
-            ICollectionView view = new RBaseObjectCollectionView(this);
-            return view;
+            return new RBaseObjectCollectionView(this);
         }
         
         /// <summary>
@@ -58,8 +57,7 @@ namespace QUARATOR.Business.TypeManager.SystemComponent
                 subComponents = component.SubComponents;
             // The children are copied into a new list, so the sorted view does not follow later
             // additions to the source collection.
-            ListCollectionView collectionView = new ListCollectionView(subComponents.ToList()) { SortDescriptions = { new SortDescription("Name", ListSortDirection.Ascending) } };
-            return collectionView;
+            return new ListCollectionView(subComponents.ToList()) { SortDescriptions = { new SortDescription("Name", ListSortDirection.Ascending) } };
         }
         bool ITreeModel.HasChildren(object parent)
         {

@@ -79,8 +79,7 @@ namespace QUARATOR.Business.TypeManager.TypicalActivity
         /// <returns>Область, выявленная для данной вершины</returns>
         internal ActivityScope GetNearestScope()
         {
-            ActivityScope scope = ActivityScope.GetNearestActivityScope(InputRelations);
-            return scope;
+            return ActivityScope.GetNearestActivityScope(InputRelations);
         }
 
         /// <summary>

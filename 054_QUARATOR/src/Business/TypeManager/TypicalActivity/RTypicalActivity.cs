@@ -204,8 +204,7 @@ namespace QUARATOR.Business.TypeManager.TypicalActivity
             // The scope counter is reset only after validation, just before the tree is built from
             // the entry node.
             ActivityScope.AutoNameIndex = 0;
-            ActivityScope root = entryNode.Generate();
-            return root;
+            return entryNode.Generate();
         }
 
         protected override DiagramItemCollection GetItems()
