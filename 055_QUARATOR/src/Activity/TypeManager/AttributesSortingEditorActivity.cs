@@ -38,8 +38,7 @@ namespace QUARATOR.Activity.TypeManager
         /// </summary>
         protected override QUARATOR.ViewModel.Core.IViewModel OnGetViewModel()
         {
-            IViewModel viewModel = new QUARATOR.ViewModel.TypeManager.AttributesSortingEditorViewModel(this, m_EditMode, m_TypeDecl);
-            return viewModel;
+            return new QUARATOR.ViewModel.TypeManager.AttributesSortingEditorViewModel(this, m_EditMode, m_TypeDecl);
         }
     }
 }

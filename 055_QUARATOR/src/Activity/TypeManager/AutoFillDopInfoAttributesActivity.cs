@@ -46,8 +46,7 @@ namespace QUARATOR.Activity.TypeManager
         {
             // The flag passed here must match the one that chose the view, or the dialog and its
             // data disagree.
-            AutoFillDopInfoAttributesViewModel dopInfoAttributes_VM = new AutoFillDopInfoAttributesViewModel(this, m_TypeDecl, m_bIncludeChildTypes);
-            return dopInfoAttributes_VM;
+            return new AutoFillDopInfoAttributesViewModel(this, m_TypeDecl, m_bIncludeChildTypes);
         }
     }
 }

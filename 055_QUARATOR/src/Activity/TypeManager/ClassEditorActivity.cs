@@ -35,14 +35,12 @@ namespace QUARATOR.Activity.TypeManager
         /// </summary>
         protected override IView OnGetView()
         {
-            var res = new ClassEditorWindow();
-            return res;
+            return new ClassEditorWindow();
         }
 
         protected override ViewModel.Core.IViewModel OnGetViewModel()
         {
-            ClassEditorViewModel res = new ClassEditorViewModel(this, m_EditMode, m_TypeDecl);
-            return res;
+            return new ClassEditorViewModel(this, m_EditMode, m_TypeDecl);
         }
     }
 }

@@ -178,8 +178,7 @@ namespace QUARATOR.Activity.TypeManager
             {
                 // The query runs over the whole shared document, which holds only the nodes added
                 // by this call.
-                XmlNodeList phaseXMLList = document.DocumentElement.SelectNodes("//TypicalPhase");
-                return phaseXMLList;
+                return document.DocumentElement.SelectNodes("//TypicalPhase");
             }
 
         }

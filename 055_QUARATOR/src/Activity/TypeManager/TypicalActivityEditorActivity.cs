@@ -48,8 +48,7 @@ namespace QUARATOR.Activity.TypeManager
                 // value; fractions are rounded by Convert.ToInt32.
                 editMode = (ViewModelEditMode)Convert.ToInt32(EditMode.Value.Value);
             }
-            TypicalActivityEditorViewModel vm = new TypicalActivityEditorViewModel(this, typicalActivityID, editMode);
-            return vm;
+            return new TypicalActivityEditorViewModel(this, typicalActivityID, editMode);
 
         }
     }

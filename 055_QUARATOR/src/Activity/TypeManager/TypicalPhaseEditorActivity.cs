@@ -57,8 +57,7 @@ namespace QUARATOR.Activity.TypeManager
             if ((EditMode != null) && (EditMode.IsNull == false))
                 editMode = (ViewModelEditMode)Convert.ToInt32(EditMode.Value.Value);
 
-            TypicalPhaseEditorViewModel result = new TypicalPhaseEditorViewModel(this, typicalPhaseID, editMode);
-            return result;
+            return new TypicalPhaseEditorViewModel(this, typicalPhaseID, editMode);
         }
     }
 }

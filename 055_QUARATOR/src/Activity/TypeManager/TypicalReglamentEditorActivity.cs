@@ -51,8 +51,7 @@ namespace QUARATOR.Activity.TypeManager
 
 			// The ID is passed as a decimal, matching the decimal ID the routine object is loaded
 			// by.
-			var ViewModel = new TypicalReglamentEditorViewModel(this, InTypicalReglamentId, InEditMode);
-			return ViewModel;
+			return new TypicalReglamentEditorViewModel(this, InTypicalReglamentId, InEditMode);
 		}
 	}
 }

@@ -51,8 +51,7 @@ namespace QUARATOR.Activity.TypeManager
 			if (EditMode != null && !EditMode.IsNull)
 				InEditMode = (ViewModelEditMode)Convert.ToInt32(EditMode.Value.Value);
 
-			var ViewModel = new TypicalRestrictEditorViewModel(this, InTypicalReglamentId, InEditMode);
-			return ViewModel;
+			return new TypicalRestrictEditorViewModel(this, InTypicalReglamentId, InEditMode);
 		}
 	}
 }

@@ -239,8 +239,7 @@ namespace QUARATOR.ViewModel.TypeManager
         {
             get
             {
-                ITypicalOperation objReportSelAction = null;
-                return objReportSelAction;
+                return null;
             }
         }
         #endregion
@@ -270,8 +269,7 @@ namespace QUARATOR.ViewModel.TypeManager
         {
             get
             {
-                QUARATOR.Business.TypeManager.Report.IReport report = null;
-                return report;
+                return null;
             }
             set
             {
@@ -362,8 +360,7 @@ namespace QUARATOR.ViewModel.TypeManager
         {
             get
             {
-                Boolean result = false;
-                return result;
+                return false;
             }
         }
         #endregion

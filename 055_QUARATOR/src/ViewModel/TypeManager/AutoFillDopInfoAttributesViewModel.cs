@@ -117,8 +117,7 @@ namespace QUARATOR.ViewModel.TypeManager
             get
             {
                 // 100 and above count as user-defined; 99 does not.
-                Boolean res = CategoryID >= 100;
-                return res;
+                return CategoryID >= 100;
             }
         }
         public Boolean IsChecked
@@ -422,8 +421,7 @@ namespace QUARATOR.ViewModel.TypeManager
         /// </summary>
         protected override Boolean OnCanCloseCommand()
         {
-            Boolean res = !m_bIncludeChildTypes || (m_bIncludeChildTypes && (m_LoadingThread == null));
-            return res;
+            return !m_bIncludeChildTypes || (m_bIncludeChildTypes && (m_LoadingThread == null));
         }
         protected override void OnClose()
         {

@@ -141,8 +141,7 @@ namespace QUARATOR.ViewModel.TypeManager
         {
             get
             {
-                Boolean res = m_TypeDecl.IsStandardEnabled;
-                return res;
+                return m_TypeDecl.IsStandardEnabled;
             }
         }
 
@@ -175,8 +174,7 @@ namespace QUARATOR.ViewModel.TypeManager
         {
             get
             {
-                Boolean res = !m_TypeDecl.IsStructureType;
-                return res;
+                return !m_TypeDecl.IsStructureType;
             }
         }
 

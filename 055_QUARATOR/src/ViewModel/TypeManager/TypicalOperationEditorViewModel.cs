@@ -755,8 +755,7 @@ namespace QUARATOR.ViewModel.TypeManager
         private Boolean CanExecuteDeletePhaseCommand(object param)
         {
             ITypicalPhaseInOperation item = param as ITypicalPhaseInOperation;
-            Boolean result = (item != null) && (IsNewObject || IsEditObject);
-            return result;
+            return (item != null) && (IsNewObject || IsEditObject);
         }
 
         /// <summary>
