@@ -748,8 +748,7 @@ namespace QUARATOR.Controls.Xaml
 
         private bool CanShowTVFilter(Object x)
         {
-            bool ret = !this.ShowFindBox;
-            return ret;
+            return !this.ShowFindBox;
         }
         #endregion
         #region Доступ к HideFilterCommand

@@ -35,8 +35,7 @@ namespace QUARATOR.View.Converter
             {
                 try
                 {
-                    ImageSource lImage = lProp.GetValue(null, null) as ImageSource;
-                    return lImage;
+                    return lProp.GetValue(null, null) as ImageSource;
                 }
                 catch (System.Exception lE)
                 {
