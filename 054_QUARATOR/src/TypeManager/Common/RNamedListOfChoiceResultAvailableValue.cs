@@ -69,7 +69,7 @@ namespace QUARATOR.TypeManager.Common
                     catch (RDBNotFoundException)
                     { }
                 }
-                return (String)m_Code;
+                return m_Code;
             }
             set
             {
@@ -92,7 +92,7 @@ namespace QUARATOR.TypeManager.Common
                     catch (RDBNotFoundException)
                     { }
                 }
-                return (String)m_Name;
+                return m_Name;
             }
             set
             {
@@ -115,7 +115,7 @@ namespace QUARATOR.TypeManager.Common
                 {
                     CheckLoad();
                 }
-                return (decimal)m_IdNamedListOfChoice;
+                return m_IdNamedListOfChoice;
             }
             set
             {
@@ -129,7 +129,7 @@ namespace QUARATOR.TypeManager.Common
             get
             {
                 CheckLoad();
-                return (String)m_ReportShortName; 
+                return m_ReportShortName; 
             }
             set 
             { 
