@@ -31,16 +31,16 @@ namespace QUARATOR.Controls.Xaml
         static RParameterView()
         {
             IsParameterНаsErrorProperty = DependencyProperty.Register("IsParameterНаsError", typeof(bool), typeof(RParameterView),
-            new FrameworkPropertyMetadata((bool)false));
+            new FrameworkPropertyMetadata(false));
 
             IsCheckedProperty = DependencyProperty.Register(
             "IsChecked", typeof(bool), typeof(RParameterView),
-            new FrameworkPropertyMetadata((bool)false,
+            new FrameworkPropertyMetadata(false,
                 new PropertyChangedCallback(OnIsCheckedChanged)));
 
             IsReadOnlyProperty = DependencyProperty.Register(
          "IsReadOnly", typeof(bool), typeof(RParameterView),
-         new UIPropertyMetadata((bool)false,
+         new UIPropertyMetadata(false,
              new PropertyChangedCallback(OnReadOnlyChanged)));
 
             SqlCollectionProperty = DependencyProperty.Register(
@@ -55,12 +55,12 @@ namespace QUARATOR.Controls.Xaml
 
             ShowCheckBoxesProperty = DependencyProperty.Register(
              "ShowCheckBoxes", typeof(bool), typeof(RParameterView),
-             new FrameworkPropertyMetadata((bool)false,
+             new FrameworkPropertyMetadata(false,
                  new PropertyChangedCallback(OnShowCheckBoxesChanged)));
 
             ShowAllParamInParamStringProperty = DependencyProperty.Register(
              "ShowAllParamInParamString", typeof(bool), typeof(RParameterView),
-             new FrameworkPropertyMetadata((bool)false));
+             new FrameworkPropertyMetadata(false));
 
             ReportProperty = DependencyProperty.Register(
            "Report", typeof(IReport), typeof(RParameterView),
