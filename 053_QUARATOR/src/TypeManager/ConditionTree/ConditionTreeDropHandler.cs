@@ -275,16 +275,16 @@ namespace QUARATOR.TypeManager.ConditionTree
         /// Тест перемещения объекта-итема в ветвь ELSE
         /// </summary>
         /// <param name="targetNodeCollection">Коллекция, в которую добавляется объект</param>
-        /// <param name="targetЕlseNode">Элемент ELSE, в который добавляется объект</param>
+        /// <param name="targetElseNode">Элемент ELSE, в который добавляется объект</param>
         /// <param name="objectNode">Перемещаемый объект</param>
         /// <returns></returns>
-        private static bool? TestAddObjectNodeInElseNode(RNodeCollection targetNodeCollection, RElseNode targetЕlseNode, RObjectNode objectNode)
+        private static bool? TestAddObjectNodeInElseNode(RNodeCollection targetNodeCollection, RElseNode targetElseNode, RObjectNode objectNode)
         {
             if (targetNodeCollection == null
-                && targetЕlseNode != null
+                && targetElseNode != null
                 && objectNode != null)
             {
-                return targetЕlseNode.CanAdd;
+                return targetElseNode.CanAdd;
             }
 
             return null;
@@ -294,16 +294,16 @@ namespace QUARATOR.TypeManager.ConditionTree
         /// Тест перемещения объекта-итема в ветвь ELSE
         /// </summary>
         /// <param name="targetNodeCollection">Коллекция, в которую добавляется объект</param>
-        /// <param name="targetЕlseNode">Элемент ELSE, в который добавляется объект</param>
+        /// <param name="targetElseNode">Элемент ELSE, в который добавляется объект</param>
         /// <param name="objectNode">Перемещаемый объект</param>
         /// <returns></returns>
         private static bool? TestInsertObjectNodeInElseNode(RNodeCollection targetNodeCollection, 
-                                                            RElseNode targetЕlseNode, 
+                                                            RElseNode targetElseNode, 
                                                             RObjectNode objectNode,
                                                             DropInfo data)
         {
             if (targetNodeCollection != null
-                && targetЕlseNode == null
+                && targetElseNode == null
                 && objectNode != null)
             {
                 // For an ordinary collection the first child of the parent decides; for an else
