@@ -75,12 +75,12 @@ namespace QUARATOR.TypeManager
             }
         }
 
-        public void RemoveError(string PropertyName, string сode)
+        public void RemoveError(string PropertyName, string code)
         {
             if (errorsDictionry.ContainsKey(PropertyName))
             {
                 RErrorCollection erl = errorsDictionry[PropertyName];
-                RError er = erl.GetErrorByCode(сode);
+                RError er = erl.GetErrorByCode(code);
                 if (er == null)
                     return;
                 erl.Remove(er);

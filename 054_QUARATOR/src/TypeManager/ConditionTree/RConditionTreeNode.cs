@@ -230,7 +230,7 @@ namespace QUARATOR.TypeManager.ConditionTree
                     var pr = ParentNode.IfNodes.GetPrev(this);
                     if (pr != null)
                     {
-                        // Moves the previous sibling into this node's slot, and ReorderNоdes then
+                        // Moves the previous sibling into this node's slot, and ReorderNodes then
                         // renumbers. With Orders 0, 1, 2 and this node at 2, Move(1, 2) puts the
                         // former node 1 at index 2, so this node ends with Order 1.
                         ParentNode.IfNodes.Move(pr.Order, Order);
@@ -273,7 +273,7 @@ namespace QUARATOR.TypeManager.ConditionTree
                     if (pr != null)
                     {
                         // Moves the next sibling into this node's slot, so this node shifts one
-                        // place later once ReorderNоdes has run.
+                        // place later once ReorderNodes has run.
                         ParentNode.IfNodes.Move(pr.Order, Order);
                     }
                 }
@@ -362,7 +362,7 @@ namespace QUARATOR.TypeManager.ConditionTree
         }
 
         /// <summary>
-        /// The view sorts by Order and is kept so ReorderNоdes can refresh it. Before the view is
+        /// The view sorts by Order and is kept so ReorderNodes can refresh it. Before the view is
         /// created, reordering does not refresh anything.
         /// </summary>
         protected override ICollectionView VirtCreateView()
@@ -586,19 +586,19 @@ namespace QUARATOR.TypeManager.ConditionTree
         protected override void MoveItem(int oldIndex, int newIndex)
         {
             base.MoveItem(oldIndex, newIndex);
-            ReorderNоdes();
+            ReorderNodes();
         }
 
         /// <summary>
         /// Inserts first and then sets ParentNode and IsIf, so a node moved in from another list
-        /// takes on this list's parent. ReorderNоdes then gives every node its index as Order.
+        /// takes on this list's parent. ReorderNodes then gives every node its index as Order.
         /// </summary>
         protected override void InsertItem(int index, RBaseConditionTreeNode item)
         {
             base.InsertItem(index, item);
             item.ParentNode = ParentNode;
             item.IsIf = IsElseNodeColection;
-            ReorderNоdes();
+            ReorderNodes();
         }
 
         /// <summary>
@@ -606,7 +606,7 @@ namespace QUARATOR.TypeManager.ConditionTree
         /// every insert or move. MoveUp and MoveDown pass Order values to Move as indexes, and the
         /// sorted view reads Order, so both depend on this. Removal calls it as well.
         /// </summary>
-        private void ReorderNоdes()
+        private void ReorderNodes()
         {
             for (int i = 0; i < Count; i++)
             {
@@ -649,7 +649,7 @@ namespace QUARATOR.TypeManager.ConditionTree
             RBaseConditionTreeNode node = this[index];
             node.ParentNode = null;
             base.RemoveItem(index);
-            ReorderNоdes();
+            ReorderNodes();
         }
     }
     #endregion

@@ -23,7 +23,7 @@ namespace QUARATOR.TypeManager.Overloader
     public class ROverloader : RBusinessObject
     {
         private OverloaderMode _mode;
-        private string _serverSourсe;
+        private string _serverSource;
         private DateTime? _createTime;
         private string _desctiption;
         private string _autor;
@@ -62,10 +62,10 @@ namespace QUARATOR.TypeManager.Overloader
 
         public string ServerSourсe
         {
-            get { return _serverSourсe; }
+            get { return _serverSource; }
             private set 
             { 
-                _serverSourсe = value;
+                _serverSource = value;
                 RaisePropertyChanged(() => ServerSourсe);
             }
         }

@@ -458,7 +458,7 @@ namespace QUARATOR.Business.TypeManager.Report
         /// Precedence: a given set first, then the reference (0 means none), then the domain's own
         /// values. The result is an empty collection, never null, when none apply.
         /// </summary>
-        internal static INamedValueCollection GetPossibleValuesSt(SetOfValues possibleSetOfValues, IDomain domain, decimal referenceToThePossibleValues, ICollection<INamedValue> parameters, bool сachePossibleValues)
+        internal static INamedValueCollection GetPossibleValuesSt(SetOfValues possibleSetOfValues, IDomain domain, decimal referenceToThePossibleValues, ICollection<INamedValue> parameters, bool cachePossibleValues)
         {
             INamedValueCollection result = new NamedValueCollection();
             if (possibleSetOfValues == null)
@@ -467,7 +467,7 @@ namespace QUARATOR.Business.TypeManager.Report
                 {
                     // With caching on, the set comes from a shared lookup keyed by the reference.
                     // Otherwise a new set is built on each call.
-                    if (сachePossibleValues)
+                    if (cachePossibleValues)
                     {
                         possibleSetOfValues = ReportColumnPossibleValuesList.Find(referenceToThePossibleValues);
                     }

@@ -32,12 +32,12 @@ namespace QUARATOR.Business.TypeManager.Report
         [RServiceProperty("ColumnType", OutDbType = DbParameterType.Int32)]
         public CydaLixType ColumnType { get; private set; }
 
-        private decimal? _сolumnDomain;
+        private decimal? _columnDomain;
         [RServiceProperty("ColumnDomain")]
         public decimal? ColumnDomain
         {
-            get { return _сolumnDomain; }
-            set { _сolumnDomain = value; }
+            get { return _columnDomain; }
+            set { _columnDomain = value; }
         }
 
         [RServiceProperty("Width")]

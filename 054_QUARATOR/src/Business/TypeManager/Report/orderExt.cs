@@ -32,35 +32,35 @@ namespace QUARATOR.Business.TypeManager.Report
         /// <summary>
         /// Поиск следующего индекса элемента в коллекции без учета элементов которые помечены на удаление
         /// </summary>
-        /// <param name="сollection">коллекция</param>
+        /// <param name="collection">коллекция</param>
         /// <param name="currPos">текущий индекс</param>
         /// <returns>найденный индекс</returns>
-        public static int NextPosition<T>(this IList<T> сollection, int currPos) where T : RObject
+        public static int NextPosition<T>(this IList<T> collection, int currPos) where T : RObject
         {
             T coll;
-            return NextPosition(сollection, currPos, out coll);
+            return NextPosition(collection, currPos, out coll);
         }
 
         /// <summary>
         /// Поиск следующего индекса элемента в коллекции без учета элементов которые помечены на удаление
         /// </summary>
-        /// <param name="сollection">коллекция</param>
+        /// <param name="collection">коллекция</param>
         /// <param name="currPos">текущий индекс</param>
         /// <returns>найденный индекс</returns>
-        public static int NextPosition<T>(this IList<T> сollection, int currPos, out T coll) where T : IBaseObject
+        public static int NextPosition<T>(this IList<T> collection, int currPos, out T coll) where T : IBaseObject
         {
             coll = default(T);
 
             // A position of -1 returns Count + 1, an index past the end.
             if (currPos == -1)
-                return сollection.Count + 1;
+                return collection.Count + 1;
 
             var result = currPos;
-            for (int i = currPos; i <= сollection.Count; i++)
+            for (int i = currPos; i <= collection.Count; i++)
             {
                 // If nothing follows, the result is Count, so for 3 items starting at 1 with items
                 // 2 deleted the result is 3.
-                if (сollection.Count == i)
+                if (collection.Count == i)
                 {
                     result = i;
                     break;
@@ -69,10 +69,10 @@ namespace QUARATOR.Business.TypeManager.Report
                 // The starting item is skipped, so only later items can be chosen.
                 if (i > currPos)
                 {
-                    if (!сollection[i].Deleted)
+                    if (!collection[i].Deleted)
                     {
                         result = i;
-                        coll = сollection[i];
+                        coll = collection[i];
                         break;
                     }
                 }
@@ -83,38 +83,38 @@ namespace QUARATOR.Business.TypeManager.Report
         /// <summary>
         /// Поиск предыдущего индекса элемента в коллекции без учета элементов которые помечены на удаление
         /// </summary>
-        /// <param name="сollection">коллекция</param>
+        /// <param name="collection">коллекция</param>
         /// <param name="currPos">текущий индекс</param>
         /// <returns>найденный индекс</returns>
-        public static int PrevPosition<T>(this IList<T> сollection, int currPos) where T : IBaseObject
+        public static int PrevPosition<T>(this IList<T> collection, int currPos) where T : IBaseObject
         {
             T coll;
-            return PrevPosition(сollection, currPos, out coll);
+            return PrevPosition(collection, currPos, out coll);
         }
 
         /// <summary>
         /// Поиск предыдущего индекса элемента в коллекции без учета элементов которые помечены на удаление
         /// </summary>
-        /// <param name="сollection">коллекция</param>
+        /// <param name="collection">коллекция</param>
         /// <param name="currPos">текущий индекс</param>
         /// <returns>найденный индекс</returns>
-        public static int PrevPosition<T>(this IList<T> сollection, int currPos, out T coll) where T : IBaseObject
+        public static int PrevPosition<T>(this IList<T> collection, int currPos, out T coll) where T : IBaseObject
         {
             coll = default(T);
 
             // As in NextPosition, -1 returns Count + 1 rather than searching.
             if (currPos == -1)
-                return сollection.Count + 1;
+                return collection.Count + 1;
 
             var result = currPos;
             for (int i = currPos; i >= 0; i--)
             {
                 if (i < currPos)
                 {
-                    if (!сollection[i].Deleted)
+                    if (!collection[i].Deleted)
                     {
                         result = i;
-                        coll = сollection[i];
+                        coll = collection[i];
                         break;
                     }
                 }
@@ -127,20 +127,20 @@ namespace QUARATOR.Business.TypeManager.Report
         /// <summary>
         /// Поиск следующего индекса элемента в коллекции без учета элементов которые помечены на удаление
         /// </summary>
-        /// <param name="сollection">коллекция</param>
+        /// <param name="collection">коллекция</param>
         /// <param name="currPos">текущий индекс</param>
         /// <returns>найденный индекс</returns>
-        public static int NextPosition1(this IList<IOrderedObject> сollection, int currPos, out IOrderedObject coll)
+        public static int NextPosition1(this IList<IOrderedObject> collection, int currPos, out IOrderedObject coll)
         {
             coll = null;
 
             if (currPos == -1)
-                return сollection.Count + 1;
+                return collection.Count + 1;
 
             var result = currPos;
-            for (int i = currPos; i <= сollection.Count; i++)
+            for (int i = currPos; i <= collection.Count; i++)
             {
-                if (сollection.Count == i)
+                if (collection.Count == i)
                 {
                     result = i;
                     break;
@@ -148,10 +148,10 @@ namespace QUARATOR.Business.TypeManager.Report
 
                 if (i > currPos)
                 {
-                    if (!сollection[i].Deleted)
+                    if (!collection[i].Deleted)
                     {
                         result = i;
-                        coll = сollection[i];
+                        coll = collection[i];
                         break;
                     }
                 }
