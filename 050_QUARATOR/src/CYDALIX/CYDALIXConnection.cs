@@ -682,7 +682,7 @@ namespace QUARATOR.CYDALIX
         /// </summary>
         private void SetSQLTrace(bool bSet)
         {
-            bool? bSet2 = null;
+            bool? traceSwitchedOn = null;
             RTurnOnSQLTraceService serviceTurnOn = null;
             RTurnOffSQLTraceService serviceTurnOff = null;
             lock(SyncObject)
@@ -742,18 +742,18 @@ namespace QUARATOR.CYDALIX
                 if(serviceTurnOn != null)
                 {
                     serviceTurnOn.Execute(this);
-                    bSet2 = true;
+                    traceSwitchedOn = true;
                 }
             }
             else if(serviceTurnOff != null)
             {
                 serviceTurnOff.Execute(this);
-                bSet2 = false;
+                traceSwitchedOn = false;
             }
 
-            if (bSet2 != null)
+            if (traceSwitchedOn != null)
             {
-                if (bSet2.Value)
+                if (traceSwitchedOn.Value)
                 {
                     Protocol.PutMessage(RProtocolMessageTypes.Information, @"Connection: Включена SQL-трассировка");
                 }
