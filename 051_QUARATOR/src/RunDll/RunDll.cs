@@ -1393,17 +1393,17 @@ namespace RunDll
                     for (int i = 0; i < objects.Length; i++)
                     {
                         Type pt = objects[i].GetType();
-                        Type pt2 = miParameters[i].ParameterType;
-                        if (pt2.IsInterface)
+                        Type parameterType = miParameters[i].ParameterType;
+                        if (parameterType.IsInterface)
                         {
-                            if (pt.IsRealizeInterface(pt2) == false)
+                            if (pt.IsRealizeInterface(parameterType) == false)
                             {
-                                throw new ApplicationException(string.Format("Тип параметра '{0}' функции '{1}' не соответствует типу входного параметра этапа", pt2.FullName, nameMethod));
+                                throw new ApplicationException(string.Format("Тип параметра '{0}' функции '{1}' не соответствует типу входного параметра этапа", parameterType.FullName, nameMethod));
                             }
                         }
-                        else if (pt != pt2 && pt.IsSubclassOf(pt2) == false)
+                        else if (pt != parameterType && pt.IsSubclassOf(parameterType) == false)
                         {
-                            throw new ApplicationException(string.Format("Тип параметра '{0}' функции '{1}' не соответствует типу входного параметра этапа", pt2.FullName, nameMethod));
+                            throw new ApplicationException(string.Format("Тип параметра '{0}' функции '{1}' не соответствует типу входного параметра этапа", parameterType.FullName, nameMethod));
                         }
                     }
 
