@@ -415,15 +415,15 @@ namespace QUARATOR.SpecialControls.Overloader
                 directoryName = DirectoryName;
             if (String.IsNullOrWhiteSpace(directoryName))
             {
-                using (var folderBrowserDialog1 = new FolderBrowserDialog())
+                using (var folderBrowserDialog = new FolderBrowserDialog())
                 {
-                    folderBrowserDialog1.Description = "Выберите директорию для выгрузки файлов";
-                    folderBrowserDialog1.ShowNewFolderButton = false;
-                    var result = folderBrowserDialog1.ShowDialog();
+                    folderBrowserDialog.Description = "Выберите директорию для выгрузки файлов";
+                    folderBrowserDialog.ShowNewFolderButton = false;
+                    var result = folderBrowserDialog.ShowDialog();
                     // The dialog normally returns OK; Yes is accepted as well.
                     if (result == DialogResult.Yes || result == DialogResult.OK)
                     {
-                        directoryName = folderBrowserDialog1.SelectedPath;
+                        directoryName = folderBrowserDialog.SelectedPath;
                     }
                 }
             }

@@ -148,7 +148,7 @@ namespace QUARATOR.CardNET.DALDAVEL.Application.ViewModel
                     {
                         // IDs that the department manager does not know are dropped without error.
                         var ret = REnvironment.Current.SystemPreferences.DepartmentManager.GetDepartments()
-                        .Where(p1 => p1.ID == departmentID).FirstOrDefault();
+                        .Where(department => department.ID == departmentID).FirstOrDefault();
                         
                         if ( ret != null)
                         {
