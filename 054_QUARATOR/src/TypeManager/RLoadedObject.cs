@@ -648,19 +648,19 @@ namespace QUARATOR.TypeManager
 		internal void MergeApplicationStateId(RConflictType same)
 			{
 
-			RBusinessObject op1 = LoadedObject as RBusinessObject;
-			if (op1 == null)
+			RBusinessObject loadedBusinessObject = LoadedObject as RBusinessObject;
+			if (loadedBusinessObject == null)
 				{
 				throw new NotImplementedException("nax");
 				}
 
 			foreach (var conflict in ConflictList)
 				{
-				RBusinessObject op2 = conflict.ConflictObject as RBusinessObject;
+				RBusinessObject conflictBusinessObject = conflict.ConflictObject as RBusinessObject;
 
 				if (conflict.ConflictType.BitGet(same))
 					{
-					op1.ApplicationStateID = op2.ApplicationStateID;
+					loadedBusinessObject.ApplicationStateID = conflictBusinessObject.ApplicationStateID;
 					}
 				}
 			}

@@ -823,9 +823,9 @@ namespace QUARATOR.TypeManager
             {
                 if (rRLoadedObject.ObjectType == LoadedObjectsType.Operation)
                 {
-                    var operation1 = rRLoadedObject.LoadedObject as RTypicalOperation;
+                    var loadedOperation = rRLoadedObject.LoadedObject as RTypicalOperation;
 
-                    foreach (ITypicalPhaseInOperation itypicalPhaseInOperation in operation1.TypicalPhasesInOperation)
+                    foreach (ITypicalPhaseInOperation itypicalPhaseInOperation in loadedOperation.TypicalPhasesInOperation)
                     {
                         if (itypicalPhaseInOperation is RTypicalPhaseInOperationWithChaildObject)
                         {

@@ -110,19 +110,19 @@ namespace QUARATOR.Business.ScheduleTask
 
             if (!string.IsNullOrEmpty(this.ReportParametersString))
             {
-                string[] stringSeparators2 = new string[] { ";" };
+                string[] parameterSeparators = new string[] { ";" };
                 string[] strParameterList;
 
                 // The format is "name=value;name=value", for example "DATE=01.01;MODE=2" gives two
                 // items. StringSplitOptions.None keeps empty pieces, so a trailing ";" produces an
                 // item with no "=".
-                strParameterList = this.ReportParametersString.Split(stringSeparators2, StringSplitOptions.None);
+                strParameterList = this.ReportParametersString.Split(parameterSeparators, StringSplitOptions.None);
 
                 foreach (string strItem in strParameterList)
                 {
-                    string[] stringSeparators1 = new string[] { "=" };
+                    string[] valueSeparators = new string[] { "=" };
                     // Items without "=" are skipped; text after a second "=" is dropped.
-                    string[] strTrans = strItem.Split(stringSeparators1, StringSplitOptions.None);
+                    string[] strTrans = strItem.Split(valueSeparators, StringSplitOptions.None);
 
                     // NamedValue receives the value first and the name second, the reverse of the
                     // order in the string.

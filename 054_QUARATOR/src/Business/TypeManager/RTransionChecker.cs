@@ -750,16 +750,16 @@ namespace QUARATOR.Business.TypeManager
 					List<INamedValue> lstValue = isxCollColl[i];
 					for (int valueIndex = 0; valueIndex < lstValue.Count; valueIndex++)
 					{
-						List<INamedValue> tmp2 = Clone(tmp);
-						tmp2.Add(lstValue[valueIndex]);
+						List<INamedValue> extendedValues = Clone(tmp);
+						extendedValues.Add(lstValue[valueIndex]);
 						if (i < isxCollColl.Count - 1)
 						{
-							var r = GetValue(isxCollColl, i, tmp2);
+							var r = GetValue(isxCollColl, i, extendedValues);
 							result.AddRange(r);
 						}
-						else if (tmp2.Count == isxCollColl.Count)
+						else if (extendedValues.Count == isxCollColl.Count)
 						{
-							result.Add(tmp2);
+							result.Add(extendedValues);
 						}
 					}
 				}

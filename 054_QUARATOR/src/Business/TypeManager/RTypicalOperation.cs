@@ -377,9 +377,9 @@ namespace QUARATOR.Business.TypeManager
 
 
             {
-                XmlNodeList listNodes2 = xml.SelectNodes("Parameters/Parameter");
+                XmlNodeList parameterNodes = xml.SelectNodes("Parameters/Parameter");
                 m_Parameters = new RTypicalOperationParametersList();
-                foreach (XmlNode node in listNodes2)
+                foreach (XmlNode node in parameterNodes)
                 {
                     RTypicalOperationParameter param = new RTypicalOperationParameter(this, node, New);
                     m_Parameters.Add(param);
@@ -1661,10 +1661,10 @@ namespace QUARATOR.Business.TypeManager
                 // service.
                 if (ID == 0)
                 {
-                    RTypicalOperationGetNextIDService service2 = new RTypicalOperationGetNextIDService();
-                    service2.IsStandard = this.IsStandard;
-                    service2.Execute(provider);
-                    SetID(service2.TypicalOperationID);
+                    RTypicalOperationGetNextIDService nextIdService = new RTypicalOperationGetNextIDService();
+                    nextIdService.IsStandard = this.IsStandard;
+                    nextIdService.Execute(provider);
+                    SetID(nextIdService.TypicalOperationID);
                 }
                 service = new RTypicalOperationInsertService();
             }
@@ -2149,10 +2149,10 @@ namespace QUARATOR.Business.TypeManager
                     if (n != null)
                     {
                         RTypicalOperationParameter param;
-                        foreach (XmlNode node2 in n)
+                        foreach (XmlNode parameterNode in n)
                         {
                             param = new RTypicalOperationParameter(this, IsEditMode);
-                            param.LoadFromXML(node2);
+                            param.LoadFromXML(parameterNode);
                             m_Parameters.Add(param);
                         }
                     }

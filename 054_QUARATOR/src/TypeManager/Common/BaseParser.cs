@@ -109,12 +109,12 @@ namespace QUARATOR.TypeManager.Common
                 {
                     break;
                 }
-                int index1 = tempStr.IndexOf(closeChar);
-                int index2 = tempStr.IndexOf(openChar);
+                int firstClose = tempStr.IndexOf(closeChar);
+                int firstOpen = tempStr.IndexOf(openChar);
                 // Strips only if the first inner bracket is a close bracket, or there are none.
                 // The first close bracket must also sit after the first open bracket; otherwise it
                 // stops.
-                if ((index1 > -1 && index1 > index2) || (index1 == -1 && index2 == -1))
+                if ((firstClose > -1 && firstClose > firstOpen) || (firstClose == -1 && firstOpen == -1))
                 {
                     text = tempStr;
                 }

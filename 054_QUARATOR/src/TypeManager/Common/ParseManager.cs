@@ -288,9 +288,9 @@ namespace QUARATOR.TypeManager.Common
                         // added for them.
                         if (!argIsVerify && vList[i] != null && vList[i].VariableType != VariableType.Empty)
                         {
-                            TextConditionError error1 = new TextConditionError(returnResult, place, TextConditionErrorType.TypeMismatch, parser.Condition, error, new List<object> { functionParamC.Domain.Name, vList[i].Domain.Name, i + 1 });
-                            returnResult.AddError(returnResult.Name, TextConditionErrorType.TypeMismatch.ToString(), true, error1.ErrorDescription);
-                            errorList.Add(error1);
+                            TextConditionError typeMismatchError = new TextConditionError(returnResult, place, TextConditionErrorType.TypeMismatch, parser.Condition, error, new List<object> { functionParamC.Domain.Name, vList[i].Domain.Name, i + 1 });
+                            returnResult.AddError(returnResult.Name, TextConditionErrorType.TypeMismatch.ToString(), true, typeMismatchError.ErrorDescription);
+                            errorList.Add(typeMismatchError);
                         }
                         #endregion
                     }

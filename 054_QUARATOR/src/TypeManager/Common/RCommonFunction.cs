@@ -86,7 +86,7 @@ namespace QUARATOR.TypeManager.Common
             // list.
             IDomain valueDomain = this.GetParameter(var.Place).Domain;
             List<object> val = base.GetArgumentAvailable(var);
-            List<object> val2 = new List<object>();
+            List<object> result = new List<object>();
             
             
             // Name is set only for description items, so the message logged on failure may be null
@@ -110,12 +110,12 @@ namespace QUARATOR.TypeManager.Common
                     
                     if (vd != null && vd.Domain.IsComparableWith(valueDomain))
                     {
-                        val2.Add(vd);                     
+                        result.Add(vd);                     
                         // Possible values of an accepted description are listed right after it, so
                         // they can be chosen as arguments too.
                         if (vd.HasPossibleValues == true)
                         {
-                            val2.AddRange(vd.PossibleValues);
+                            result.AddRange(vd.PossibleValues);
                         }
                     }
                 }
@@ -128,12 +128,12 @@ namespace QUARATOR.TypeManager.Common
             }
             // A constant of the parameter's domain always goes first in the list, even when
             // nothing else matches.
-            val2.Insert(0, new RConstantDescription(
+            result.Insert(0, new RConstantDescription(
                 valueDomain.Name, 
                 "Константа " + valueDomain.Name, 
                 valueDomain));
 
-            return val2;
+            return result;
         }
 
         /// <summary>

@@ -68,17 +68,17 @@ namespace QUARATOR.TypeManager.Common
             // Reduces the base list to RVariable items with a boolean-comparable domain; plain
             // descriptions and other objects are dropped.
             List<object> val = base.GetArgumentAvailable(var);
-            List<object> val2 = new List<object>();
+            List<object> result = new List<object>();
 
             foreach (object vr in val)
             {
                 RVariable rvr = vr as RVariable;
                 if (rvr != null && rvr.VariableDescription.Domain.IsComparableWith(RDomainPull.BooleanDomain))
                 {
-                    val2.Add(rvr);
+                    result.Add(rvr);
                 }
             }
-            return val2;
+            return result;
         }
 
         public override void DeleteVariable(RVariable variable)

@@ -88,16 +88,16 @@ namespace QUARATOR.TypeManager.Common
                                  switch (sqlParam.ParameterType)
                                  {
                                      case RPrimitiveTypes.Decimal:
-                                         decimal? d1 = Convert.ChangeType(value, typeof(decimal)) 
+                                         decimal? propertyNumber = Convert.ChangeType(value, typeof(decimal)) 
                                              as decimal?;
-                                         if (!d1.HasValue)
+                                         if (!propertyNumber.HasValue)
                                              throw new Exception(string.Format("У объекта {0} cвойство {1}={2} не получилось привести к числу. Параметр {3}", filtredObject.GetType().Name, rel.FieldName, value, param.Name));
                                          bool anyEqual = false;
                                          foreach (object orValue in sqlParam.Values)
                                          {
-                                             decimal? d2 = Convert.ChangeType(orValue, typeof(decimal)) 
+                                             decimal? valueNumber = Convert.ChangeType(orValue, typeof(decimal)) 
                                                  as decimal?;
-                                             if(!d2.HasValue)
+                                             if(!valueNumber.HasValue)
                                                  throw new Exception(string.Format("Значение параметра {0}={1} не получилось привести к числу ", param.Name, orValue));
                                              // For "<" and ">", every value of the parameter must
                                              // satisfy the condition, because continue only moves on
@@ -110,15 +110,15 @@ namespace QUARATOR.TypeManager.Common
                                                  case "<":
                                                     // Comparing against true turns the nullable
                                                     // comparison into a plain bool.
-                                                    if ((d1 < d2) == true)
+                                                    if ((propertyNumber < valueNumber) == true)
                                                         continue;
                                                      return false;
                                                  case ">":
-                                                    if ((d1 > d2) == true)
+                                                    if ((propertyNumber > valueNumber) == true)
                                                         continue;
                                                      return false;
                                                  case "=":
-                                                     if ((d1 == d2) == true)
+                                                     if ((propertyNumber == valueNumber) == true)
                                                          anyEqual = true;
                                                      continue;
                                                  default:
@@ -129,27 +129,27 @@ namespace QUARATOR.TypeManager.Common
                                              return false;
                                          break;
                                      case RPrimitiveTypes.DateTime:
-                                         DateTime? date1 = Convert.ChangeType(value, typeof(DateTime)) as DateTime?;
-                                         if (!date1.HasValue)
+                                         DateTime? propertyDate = Convert.ChangeType(value, typeof(DateTime)) as DateTime?;
+                                         if (!propertyDate.HasValue)
                                              throw new Exception(string.Format("У объекта {0} cвойство {1}={2} не получилось привести к дате ", filtredObject.GetType().Name, param.Name, value));
                                          bool anyDateEqual = false;
                                          foreach (object vlaue in sqlParam.Values)
                                          {
-                                            DateTime? date2 = Convert.ChangeType(vlaue, typeof(DateTime)) as DateTime?;
-                                            if (!date2.HasValue)
+                                            DateTime? valueDate = Convert.ChangeType(vlaue, typeof(DateTime)) as DateTime?;
+                                            if (!valueDate.HasValue)
                                                 throw new Exception(string.Format("Значение параметра {0}={1} не получилось привести к дате ", param.Name, vlaue));
                                             switch (condition)
                                              {
                                                  case "<":
-                                                     if ((date1 < date2)==true)
+                                                     if ((propertyDate < valueDate)==true)
                                                          continue;
                                                     return false;
                                                  case ">":
-                                                     if ((date1 > date2)==true)
+                                                     if ((propertyDate > valueDate)==true)
                                                          continue;
                                                      return false;
                                                  case "=":
-                                                     if ((date1 == date2) == true)
+                                                     if ((propertyDate == valueDate) == true)
                                                          anyDateEqual = true;
                                                      continue;
                                                  default:

@@ -89,7 +89,7 @@ namespace QUARATOR.TypeManager.Test
                 ValidateList.Add(new RValidateObject(testedObject));
             }
 
-            var tr1 = new RValidateResult(_scriptState);
+            var validateResult = new RValidateResult(_scriptState);
             // Begin and commit only when no outer transaction exists, so a caller's open
             // transaction is joined, not committed early.
             var inTransaction = provider.IsTransactionActive;
@@ -101,7 +101,7 @@ namespace QUARATOR.TypeManager.Test
             // TestSessionID and TestID.
             try
             {
-                tr1.Save(provider);
+                validateResult.Save(provider);
             }
             catch
             {
@@ -122,7 +122,7 @@ namespace QUARATOR.TypeManager.Test
                 // Current is raised before validating, so with three objects the UI shows 1, 2, 3
                 // while each is in progress.
                 Current++;
-                testedObject.ValidateObject(_scriptState, provider, tr1.TestSessionID, tr1.TestID);
+                testedObject.ValidateObject(_scriptState, provider, validateResult.TestSessionID, validateResult.TestID);
                 ValidatedObjectName = testedObject.ValidatedObjectName;
             }
         }

@@ -180,22 +180,22 @@ namespace QUARATOR.Business.TypeManager.Reglament
 
         protected override void VirtMerge(IBaseObject source, MergeMode mode)
         {
-            var source2 = source as RExecuteProfile;
-            if (source2 != null)
+            var sourceProfile = source as RExecuteProfile;
+            if (sourceProfile != null)
             {
-                Name = source2.Name;
-                SetTypeID(source2.TypeID);
-                ApplicationStateID = source2.ApplicationStateID;
-                ProfileParametersExpressionsString = source2.ProfileParametersExpressionsString;
+                Name = sourceProfile.Name;
+                SetTypeID(sourceProfile.TypeID);
+                ApplicationStateID = sourceProfile.ApplicationStateID;
+                ProfileParametersExpressionsString = sourceProfile.ProfileParametersExpressionsString;
                 Expressions = null;
-                ReglamentOwnerType = source2.ReglamentOwnerType;
+                ReglamentOwnerType = sourceProfile.ReglamentOwnerType;
 
-                Condition = source2.Condition;
-                SerializedParameters = source2.SerializedParameters;
-                TypicalOperationID = source2.TypicalOperationID;
-                RepeatPeriod = source2.RepeatPeriod;
+                Condition = sourceProfile.Condition;
+                SerializedParameters = sourceProfile.SerializedParameters;
+                TypicalOperationID = sourceProfile.TypicalOperationID;
+                RepeatPeriod = sourceProfile.RepeatPeriod;
 
-                DecFlags = source2.DecFlags;
+                DecFlags = sourceProfile.DecFlags;
             }
         }
 

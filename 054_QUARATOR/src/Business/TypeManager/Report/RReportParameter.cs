@@ -891,20 +891,20 @@ namespace QUARATOR.Business.TypeManager.Report
                 // dependencies deleted.
                 if (value)
                 {
-                    foreach (RDependedParameterLabel l1 in this.DependsOnParametersCollection)
+                    foreach (RDependedParameterLabel label in this.DependsOnParametersCollection)
                     {
-                        l1.Deleted = true;
+                        label.Deleted = true;
                     }
                 }
                 else
                 {
-                    foreach (RDependedParameterLabel l2 in this.MinDependsOnParametersCollection)
+                    foreach (RDependedParameterLabel label in this.MinDependsOnParametersCollection)
                     {
-                        l2.Deleted = true;
+                        label.Deleted = true;
                     }
-                    foreach (RDependedParameterLabel l3 in this.MaxDependsOnParametersCollection)
+                    foreach (RDependedParameterLabel label in this.MaxDependsOnParametersCollection)
                     {
-                        l3.Deleted = true;
+                        label.Deleted = true;
                     }
                 }
                 Flags = flags.SetFlag(RReportParameterFlags.UseRange, value);
@@ -996,9 +996,9 @@ namespace QUARATOR.Business.TypeManager.Report
                         }
                     }
                 }
-                foreach (RDependedParameterLabel l1 in this.DependsOnParametersCollection)
+                foreach (RDependedParameterLabel label in this.DependsOnParametersCollection)
                 {
-                    l1.ResetAvaiableParameters();
+                    label.ResetAvaiableParameters();
                 }
                 NotifyPropertyChanged(() => LateLoadPossibleValues);
             }
@@ -3023,14 +3023,14 @@ where r02rtcd = 0 And (r02prid=:GeneralId or r02Name=:GeneralParamName)",
             {
                 if (map.SourceType == ReportMappingSourceType.Constant)
                 {
-                    foreach (CydaLixParameter par1 in par.ChildParameters)
+                    foreach (CydaLixParameter childParameter in par.ChildParameters)
                     {
                         // Constant mappings fix the matching child parameter's value and mark it
                         // as a slave.
-                        if (par1.Name == map.DestinationParameterName)
+                        if (childParameter.Name == map.DestinationParameterName)
                         {
-                            par1.IsSlave = true;
-                            par1.Values.ValuesStr = map.Source;
+                            childParameter.IsSlave = true;
+                            childParameter.Values.ValuesStr = map.Source;
                             break;
                         }
                     }

@@ -148,17 +148,17 @@ namespace QUARATOR.Business.TypeManager.SystemComponent
                                         // group is searched one level deeper for a matching name.
                                         if (ccompGroup != null)            //Это может быть группа наименований
                                         {
-                                            foreach (ITypicalSystemComponent depComponent2 in ccompGroup.SubComponents)
+                                            foreach (ITypicalSystemComponent groupedComponent in ccompGroup.SubComponents)
                                             {
                                                 // The name match ignores case, and a reference to
                                                 // this component itself is skipped so that it does
                                                 // not link to itself.
-                                                if (this != depComponent2 && string.Compare(depComponent2.Name, name, true) == 0)
+                                                if (this != groupedComponent && string.Compare(groupedComponent.Name, name, true) == 0)
                                                 {
                                                     // Every match gives a separate link, so a name found
                                                     // under several pool entries produces more than one
                                                     // link.
-                                                    RTypicalSystemComponentLink link = new RTypicalSystemComponentLink(this, depComponent2, this.IsEditMode);
+                                                    RTypicalSystemComponentLink link = new RTypicalSystemComponentLink(this, groupedComponent, this.IsEditMode);
                                                     link.New = false;
                                                     link.Deleted = false;
                                                     link.IsStandard = this.IsStandard;
