@@ -89,13 +89,13 @@ namespace QUARATOR.Activity.TypeManager
                 // gives "in ()", which the query rejects.
                 var sb = new StringBuilder(items.Count * 2);
                 bool first = true;
-                foreach (var decimal1 in items)
+                foreach (var id in items)
                 {
                     if (!first)
                     {
                         sb.Append(',');
                     }
-                    sb.Append(decimal1);
+                    sb.Append(id);
 
                     first = false;
                 }

@@ -765,9 +765,9 @@ namespace QUARATOR.TypeManager.DALDAVEL.Applications.ViewModels
             // undo the addition; saving relies on it to abort.
             foreach (var cur in CurrentItemFunctionAnaliticalSigns)
             {
-                foreach (var cur2 in CurrentItemFunctionAnaliticalSigns)
+                foreach (var other in CurrentItemFunctionAnaliticalSigns)
                 {
-                    if (cur.Name == cur2.Name && !cur.Deleted && !cur.Deleted && cur != cur2)
+                    if (cur.Name == other.Name && !cur.Deleted && !cur.Deleted && cur != other)
                     {
                         throw new RGeneralException("Невозможно ввести аналитический признак с уже существующим кодом: " + cur.Name);
                     }

@@ -2146,7 +2146,7 @@ namespace QUARATOR.TypeManager.DALDAVEL.Applications.ViewModels
                 CurrentNamedListItem.ResultsCollection[0].New = true;
                 // If the node's first result is missing from the current results, for example
                 // after the results source was changed, all of the node's results are cleared.
-                RNamedListOfChoiceResultAvailableValue resultInResults = CurrentNamedListOfChoiceResultsCollection.FirstOrDefault(val1 => val1.Code == CurrentNamedListItem.ResultsCollection[0].Code && val1.Name == CurrentNamedListItem.ResultsCollection[0].Name);
+                RNamedListOfChoiceResultAvailableValue resultInResults = CurrentNamedListOfChoiceResultsCollection.FirstOrDefault(availableValue => availableValue.Code == CurrentNamedListItem.ResultsCollection[0].Code && availableValue.Name == CurrentNamedListItem.ResultsCollection[0].Name);
                 if (resultInResults == null)
                 {
                     CurrentNamedListItem.ResultsCollection.Clear();
