@@ -202,7 +202,7 @@ namespace QUARATOR.Controls.Xaml
 
                 List<FrameworkElement> fElements =Helper.GetAllVisualChildren(cell);
 
-                List<FrameworkElement> fElements1 = 
+                List<FrameworkElement> textElements = 
                     fElements.FindAll(delegate(FrameworkElement x)
                     { 
                         // Only these element kinds supply text; other visual children of the cell
@@ -215,7 +215,7 @@ namespace QUARATOR.Controls.Xaml
                 int countTextBlock = 0;
                 // Template cells with none of these elements fall back to the value at the
                 // column's SortMemberPath.
-                if (fElements1.Count == 0)
+                if (textElements.Count == 0)
                 {
                     string path = cell.Column.SortMemberPath;
                     if (!String.IsNullOrWhiteSpace(path))
@@ -234,7 +234,7 @@ namespace QUARATOR.Controls.Xaml
                         }
                     }
                 }
-                foreach (FrameworkElement fElement in fElements1)
+                foreach (FrameworkElement fElement in textElements)
                 {
                     CheckBox ch = fElement as CheckBox;
                     if (ch != null)

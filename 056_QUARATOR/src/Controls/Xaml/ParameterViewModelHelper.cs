@@ -51,8 +51,8 @@ namespace QUARATOR.Controls.Xaml
 
 		private static void OnEventHandler(IEvent e)
 		{
-			string str;
-			bool flag = false;
+			string cacheKey;
+			bool lockTaken = false;
 			// Only events whose ObjectType is 616 evict cache entries. All other events are
 			// ignored.
 			if ((long)e.ObjectType == (long)616)
@@ -61,21 +61,21 @@ namespace QUARATOR.Controls.Xaml
 				try
 				{
 					// The lock object is the dictionary instance itself, so any other code
-					// touching _typeDictionary must lock the same object. The ref flag makes sure
+					// touching _typeDictionary must lock the same object. The ref lockTaken makes sure
 					// Exit runs only if the lock was actually taken.
-					Monitor.Enter(strs, ref flag);
+					Monitor.Enter(strs, ref lockTaken);
 					foreach (IEventObject @object in e.Objects)
 					{
 						// The cache key is "<ObjectID>@<ObjectTypeID>". For example, object 42 of
 						// type id 7 removes "42@7". Removing a key that is not present does
 						// nothing.
-						str = string.Concat(@object.ObjectID, "@", e.ObjectTypeID);
-						ParameterViewModelHelper._typeDictionary.Remove(str);
+						cacheKey = string.Concat(@object.ObjectID, "@", e.ObjectTypeID);
+						ParameterViewModelHelper._typeDictionary.Remove(cacheKey);
 					}
 				}
 				finally
 				{
-					if (flag)
+					if (lockTaken)
 					{
 						Monitor.Exit(strs);
 					}
@@ -264,27 +264,27 @@ namespace QUARATOR.Controls.Xaml
 				iLGenerator.Emit(OpCodes.Ldfld, fieldBuilder);
 				iLGenerator.EmitCall(OpCodes.Callvirt, propertyInfo.GetGetMethod(), null);
 				iLGenerator.Emit(OpCodes.Ret);
-				MethodBuilder methodBuilder1 = typeBuilder.DefineMethod(string.Concat("Set_", propertyInfo.Name), MethodAttributes.Public, null, new Type[] { propertyInfo.PropertyType });
-				ILGenerator iLGenerator1 = methodBuilder1.GetILGenerator();
-				iLGenerator1.Emit(OpCodes.Ldarg_0);
-				iLGenerator1.Emit(OpCodes.Ldfld, fieldBuilder);
-				iLGenerator1.Emit(OpCodes.Ldarg_1);
-				iLGenerator1.EmitCall(OpCodes.Callvirt, propertyInfo.GetSetMethod(), null);
-				iLGenerator1.Emit(OpCodes.Ret);
+				MethodBuilder setMethodBuilder = typeBuilder.DefineMethod(string.Concat("Set_", propertyInfo.Name), MethodAttributes.Public, null, new Type[] { propertyInfo.PropertyType });
+				ILGenerator setILGenerator = setMethodBuilder.GetILGenerator();
+				setILGenerator.Emit(OpCodes.Ldarg_0);
+				setILGenerator.Emit(OpCodes.Ldfld, fieldBuilder);
+				setILGenerator.Emit(OpCodes.Ldarg_1);
+				setILGenerator.EmitCall(OpCodes.Callvirt, propertyInfo.GetSetMethod(), null);
+				setILGenerator.Emit(OpCodes.Ret);
 				propertyBuilder.SetGetMethod(methodBuilder);
-				propertyBuilder.SetSetMethod(methodBuilder1);
+				propertyBuilder.SetSetMethod(setMethodBuilder);
 				num++;
 			}
 			// The constructor runs object's constructor first, then stores the wrapped instance in
 			// _owner for the accessors to use.
 			ConstructorBuilder constructorBuilder = typeBuilder.DefineConstructor(MethodAttributes.Public, CallingConventions.Standard, new Type[] { Class.GetType() });
-			ILGenerator iLGenerator2 = constructorBuilder.GetILGenerator();
-			iLGenerator2.Emit(OpCodes.Ldarg_0);
-			iLGenerator2.Emit(OpCodes.Call, typeof(object).GetConstructor(new Type[0]));
-			iLGenerator2.Emit(OpCodes.Ldarg_0);
-			iLGenerator2.Emit(OpCodes.Ldarg_1);
-			iLGenerator2.Emit(OpCodes.Stfld, fieldBuilder);
-			iLGenerator2.Emit(OpCodes.Ret);
+			ILGenerator constructorILGenerator = constructorBuilder.GetILGenerator();
+			constructorILGenerator.Emit(OpCodes.Ldarg_0);
+			constructorILGenerator.Emit(OpCodes.Call, typeof(object).GetConstructor(new Type[0]));
+			constructorILGenerator.Emit(OpCodes.Ldarg_0);
+			constructorILGenerator.Emit(OpCodes.Ldarg_1);
+			constructorILGenerator.Emit(OpCodes.Stfld, fieldBuilder);
+			constructorILGenerator.Emit(OpCodes.Ret);
 			return Activator.CreateInstance(typeBuilder.CreateType(), new object[] { Class });
 		}
 

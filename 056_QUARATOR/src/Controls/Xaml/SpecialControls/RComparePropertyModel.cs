@@ -163,13 +163,13 @@ namespace QUARATOR.Controls.Xaml.SpecialControls
         /// </summary>
         public static void CompateVisual(this IComparableObject r1, IComparableObject r2)
         {
-            var r11 = r1.Compare(r2, true) as RCompareResalt;
+            var compareResult = r1.Compare(r2, true) as RCompareResalt;
             Window window = new Window();
             window.Title = "Сравнение объектов по свойствам";
             try
             {
                 RComparePropertyControl rCompareControl = new RComparePropertyControl();
-                rCompareControl.CompareResalt = r11;
+                rCompareControl.CompareResalt = compareResult;
                 window.Content = rCompareControl;
                 window.ShowDialog();
             }
