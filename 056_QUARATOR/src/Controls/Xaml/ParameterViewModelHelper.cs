@@ -53,9 +53,9 @@ namespace QUARATOR.Controls.Xaml
 		{
 			string cacheKey;
 			bool lockTaken = false;
-			// Only events whose ObjectType is 616 evict cache entries. All other events are
+			// Only events whose ObjectType is Report (616) evict cache entries. All other events are
 			// ignored.
-			if ((long)e.ObjectType == (long)616)
+			if ((long)e.ObjectType == (long)RObjectStandardTypes.Report)
 			{
 				Dictionary<string, Type> strs = ParameterViewModelHelper._typeDictionary;
 				try
