@@ -140,14 +140,13 @@ namespace QUARATOR.Controls.Xaml
 				Activity = activity,
 				SqlCollection = collection
 			};
-			ParameterViewModelBase parameterViewModelBase1 = parameterViewModelBase;
 			// The parameter collection is attached only when no SQL collection is given. If both
 			// are passed, param is ignored.
 			if (collection == null && param != null)
 			{
-				parameterViewModelBase1.ParameterCollection = param;
+				parameterViewModelBase.ParameterCollection = param;
 			}
-			return parameterViewModelBase1;
+			return parameterViewModelBase;
 		}
 
 		private static ParameterViewModelBase CreateDataObject(IActivity activity, CYDALIXCollection collection, CydaLixParameterCollection param, Type dynamicType)

@@ -312,9 +312,8 @@ namespace QUARATOR.Controls.Xaml
 					this.ContentLoaded(this, EventArgs.Empty);
 				}
 			}
-			catch (Exception exception1)
+			catch (Exception exception)
 			{
-				Exception exception = exception1;
 				this.Content = exception.Message;
 			}
 		}
