@@ -123,24 +123,24 @@ namespace QUARATOR.AvalonEdit.Description
                 // entry built without an image never shows an icon.
                 if (Image != null)
                 {
-                    System.Windows.FrameworkElement t1 = new System.Windows.Controls.Image
+                    System.Windows.FrameworkElement icon = new System.Windows.Controls.Image
                     {
                         Source = Image,
                         Width = 16,
                         Height = 16
                     };
-                    grid.Children.Add(t1);
-                    System.Windows.Controls.Grid.SetColumn(t1, 0);
+                    grid.Children.Add(icon);
+                    System.Windows.Controls.Grid.SetColumn(icon, 0);
                 }
 
-                System.Windows.FrameworkElement t2 = new System.Windows.Controls.TextBlock
+                System.Windows.FrameworkElement nameText = new System.Windows.Controls.TextBlock
                 {
                     Text = Text,
                     FontWeight = System.Windows.FontWeights.Bold,
                     Foreground = brush
                 };
-                grid.Children.Add(t2);
-                System.Windows.Controls.Grid.SetColumn(t2, 1);
+                grid.Children.Add(nameText);
+                System.Windows.Controls.Grid.SetColumn(nameText, 1);
 
                 System.Windows.FrameworkElement t = new System.Windows.Controls.TextBlock
                 {

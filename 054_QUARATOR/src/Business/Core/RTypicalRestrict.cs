@@ -1099,21 +1099,21 @@ namespace QUARATOR.Business.Core
             ITypicalLink pLink = RTypicalLinkCollectionPull.TypicalLinkCollection.FindByID(StandardTypicalLink.TypicalLink_RestrictionForOperations2);
 
             // "внутренняя" сторона. Типовая операция (материнский компонент)
-            RTypicalLinkMember pTLMember29 = RBusinessObjectFactory.Current.GetObject(471, typeof(RTypicalLinkMember)) as RTypicalLinkMember;
+            RTypicalLinkMember typicalLinkMember = RBusinessObjectFactory.Current.GetObject(471, typeof(RTypicalLinkMember)) as RTypicalLinkMember;
             
             ITypicalLinkRole internalRole = null;
             ITypicalLinkRole externalRole = null;
 
             // определяем роли сторон
-            if (pTLMember29.PrimaryMemberRole.ID == 339)
+            if (typicalLinkMember.PrimaryMemberRole.ID == 339)
             {
-                internalRole = pTLMember29.PrimaryMemberRole;
-                externalRole = pTLMember29.SecondaryMemberRole;
+                internalRole = typicalLinkMember.PrimaryMemberRole;
+                externalRole = typicalLinkMember.SecondaryMemberRole;
             }
             else
             {
-                externalRole = pTLMember29.PrimaryMemberRole;
-                internalRole = pTLMember29.SecondaryMemberRole;
+                externalRole = typicalLinkMember.PrimaryMemberRole;
+                internalRole = typicalLinkMember.SecondaryMemberRole;
             }
 
             List<RObjectLink> deletedLinks = new List<RObjectLink>();
@@ -1140,7 +1140,7 @@ namespace QUARATOR.Business.Core
                     // The new link puts this restriction on the internal side and the released
                     // restriction on the external side, using the roles chosen above. It is
                     // created as Active and added to this object's collection.
-                    objectLink.Create(pTLMember29, this, internalRole, pTR, externalRole, null, null, provider.ScriptState.User, string.Empty, RTypicalLinkMemberState.Active);
+                    objectLink.Create(typicalLinkMember, this, internalRole, pTR, externalRole, null, null, provider.ScriptState.User, string.Empty, RTypicalLinkMemberState.Active);
                     this.ObjectLinkCollection.Add(objectLink);
                 }
 

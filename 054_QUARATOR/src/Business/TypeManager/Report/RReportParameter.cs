@@ -1733,7 +1733,7 @@ namespace QUARATOR.Business.TypeManager.Report
                 IParameterMetaData omd = this;
                 if (omd.HasPossibleValues)
                 {
-                    INamedValueCollection ret2 = null;
+                    INamedValueCollection contextValues = null;
                     if (DependsOnParametersCollection.HasNotSqlDependency)
                     {
                         // Weak links map a context to the collection previously returned for it,
@@ -1754,7 +1754,7 @@ namespace QUARATOR.Business.TypeManager.Report
                                 &&
                                 link.ContextWeakReference.Target.Equals(context))
                             {
-                                ret2 = link.DataWeakReference.Target as INamedValueCollection;
+                                contextValues = link.DataWeakReference.Target as INamedValueCollection;
                             }
                         }
                     }
@@ -1762,7 +1762,7 @@ namespace QUARATOR.Business.TypeManager.Report
                     // yet, or when the parameter is not cacheable and either no non-SQL filter
                     // applies or no earlier result for this context was found among the weak
                     // links.
-                    if ((cache== null) || (!this.IsCacheable && (!DependsOnParametersCollection.HasNotSqlDependency || ret2 == null)))
+                    if ((cache== null) || (!this.IsCacheable && (!DependsOnParametersCollection.HasNotSqlDependency || contextValues == null)))
                     {
                         RExpression expression = ParameterMetaData.PossibleValuesExpression;
                         if (expression != null)
@@ -1886,17 +1886,17 @@ namespace QUARATOR.Business.TypeManager.Report
                                 }
                             }
                         }
-                        if (ret2 == null)
+                        if (contextValues == null)
                         {
-                            ret2 = cache;
-                            linkCollecton.Add(new RWeakLink(ret2, context));
+                            contextValues = cache;
+                            linkCollecton.Add(new RWeakLink(contextValues, context));
                         }
                         if (fv.Count>0)
                         {
                             var nvc = new NamedValueCollection();
                             try
                             {
-                                foreach (var posVal in ret2)
+                                foreach (var posVal in contextValues)
                                 {
                                     if (FilterPossValues(fv, posVal))
                                     {

@@ -321,10 +321,10 @@ namespace QUARATOR.Business.TypeManager.Report
           // Walks the whole tab's parameters. paramName, paramCaption, hasChild and paramGroup end
           // up holding the values of the last non-hierarchy parameter, and that parameter decides
           // whether the tab is a sub-report tab.
-          foreach (var g2 in g.Values)
+          foreach (var innerGroup in g.Values)
           {
             rowNumberInInnerGroup++;
-            foreach (var p in g2.Values)
+            foreach (var p in innerGroup.Values)
             {
               if (p.Role != CydaLixParameterRole.HierarhyParameter)
               {
@@ -424,21 +424,21 @@ namespace QUARATOR.Business.TypeManager.Report
           }
 
         }
-        foreach (var g2 in g.Values)
+        foreach (var innerGroup in g.Values)
         {
           List<IReportParameter> sortedParam = new List<IReportParameter>();
-          foreach (var p in g2.Values)
+          foreach (var p in innerGroup.Values)
           {
             sortedParam.Add(p);
           }
-          if (!String.IsNullOrEmpty(g2.Key))
+          if (!String.IsNullOrEmpty(innerGroup.Key))
           {
-            paramsXaml.AppendLine("<GroupBox Header=\"" + g2.Key + "\">");
+            paramsXaml.AppendLine("<GroupBox Header=\"" + innerGroup.Key + "\">");
           }
           // Each inner group's parameters are laid out as their own Grid of rows; the ref flags
           // collect which styles they need.
           paramsXaml.AppendLine(XamlFilterContentCore(sortedParam, addCheckBox, ref addParamCheckBox, ref addParamTextBox, ref addParamMasked, ref addParamListBoxStyle, ref addParamCompboBox, ref addAutoCompleteBox, ref addParamDatePicker, ref addSign, enableSaveSettingTogether));
-          if (!String.IsNullOrEmpty(g2.Key))
+          if (!String.IsNullOrEmpty(innerGroup.Key))
           {
             paramsXaml.AppendLine("</GroupBox>");
           }
@@ -1001,10 +1001,10 @@ namespace QUARATOR.Business.TypeManager.Report
     {
       bool returnVal = false;
       // Spaces are removed before matching, so "sum _from" is read as "sum_from".
-      System.Text.RegularExpressions.Match match1 = PairParameterRegex.Match(parameter.Name.Replace(" ", ""));
-      if (match1.Success)
+      System.Text.RegularExpressions.Match pairMatch = PairParameterRegex.Match(parameter.Name.Replace(" ", ""));
+      if (pairMatch.Success)
       {
-        string partName = match1.Groups[1].Value;
+        string partName = pairMatch.Groups[1].Value;
         foreach (string item in pairParamBaseNames)
         {
           // A recorded base name is compared whole with this one, ignoring case.
@@ -1014,7 +1014,7 @@ namespace QUARATOR.Business.TypeManager.Report
           }
         }
         pairParamBaseNames.Add(partName);
-        string toFrom = match1.Groups[2].Value;
+        string toFrom = pairMatch.Groups[2].Value;
         if (System.Text.RegularExpressions.Regex.IsMatch(toFrom, "_from$", System.Text.RegularExpressions.RegexOptions.IgnoreCase))
         {
           parameterFrom = parameter;
@@ -1862,7 +1862,7 @@ namespace QUARATOR.Business.TypeManager.Report
     private static string ReplaceStyle(Match m)
     {
       Regex newstyleRe = new Regex(@"(\w+:RParameterAdapter.Parameter=""{Binding}"")");
-      Regex newstyleRe2 = new Regex(@"\w+:RParameterAdapter.IsChecked=""(.*?)""");
+      Regex isCheckedRe = new Regex(@"\w+:RParameterAdapter.IsChecked=""(.*?)""");
       string val = m.Groups[0].Value;
       switch (m.Groups[1].Value)
       {
@@ -1886,17 +1886,17 @@ namespace QUARATOR.Business.TypeManager.Report
             val = newstyleRe.Replace(val, @"Style=""{StaticResource ParamDatePickerStyle}""");
             break;
       }
-        val = newstyleRe2.Replace(val, " ");
+        val = isCheckedRe.Replace(val, " ");
       return val;
     }
         private static string ReplaceCheck(Match m)
     {
       string val = m.Groups[0].Value;
-      string val1 = m.Groups[2].Value;
+      string nameAttribute = m.Groups[2].Value;
       string checkName = m.Groups[3].Value;
       // For example "x:Name=\"sum_check\"" gets " IsChecked = \"{Binding sum.IsEnabled}\" "
       // appended after it.
-      val = val.Replace(val1, val1 + " IsChecked = \"{Binding " + checkName + ".IsEnabled}\" ");
+      val = val.Replace(nameAttribute, nameAttribute + " IsChecked = \"{Binding " + checkName + ".IsEnabled}\" ");
       return val;
     }
     #endregion
