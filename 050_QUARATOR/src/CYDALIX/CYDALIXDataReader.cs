@@ -988,9 +988,7 @@ namespace QUARATOR.CYDALIX
         public System.IO.Stream GetClobReader(int index)
         {
             OracleClob clob = this.OracleDataReader.GetOracleClob(index);
-            System.IO.Stream result = clob;
-
-            return result;
+            return clob;
         }
 
         public bool IsXmlType(int index)
@@ -1003,9 +1001,7 @@ namespace QUARATOR.CYDALIX
         {
             OracleXmlType xml = this.OracleDataReader.GetOracleXmlType(index);
             Oracle.DataAccess.Types.OracleXmlStream stream = xml.GetStream();
-            System.IO.Stream result = stream;
-
-            return result;
+            return stream;
         }
     }
 }
