@@ -1085,9 +1085,7 @@ namespace QUARATOR.Business.Core
             List<ITypicalRestriction> addTR = new List<ITypicalRestriction>();
             List<RObjectLink> undeleteLinks = new List<RObjectLink>();
 
-            bool result = this.CheckLiberationLinks(pLink, out deleteLinks, out addTR, out undeleteLinks);
-
-            return result;
+            return this.CheckLiberationLinks(pLink, out deleteLinks, out addTR, out undeleteLinks);
         }
 
         /// <summary>

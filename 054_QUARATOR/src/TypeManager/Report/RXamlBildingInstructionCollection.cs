@@ -24,9 +24,7 @@ namespace QUARATOR.TypeManager.Report
                 item.AppendToXML(xDoc.DocumentElement);
             }
 
-            var retStr = xDoc.DocumentElement.OuterXml;
-
-            return retStr;
+            return xDoc.DocumentElement.OuterXml;
         }
          
          

@@ -1855,9 +1855,7 @@ namespace QUARATOR.Business.TypeManager.Report
     }
     private static string ReplaceResource(Match m)
     {
-      string val = m.Groups[0].Value;
-
-      return val;
+      return m.Groups[0].Value;
     }
     private static string ReplaceStyle(Match m)
     {

@@ -141,9 +141,7 @@ namespace QUARATOR.Business.TypeManager.SystemComponent
         {
             // The subgroup loads nothing itself; its phases are added to SubComponents by the
             // caller.
-            RTypicalSystemComponentCollection result = new RTypicalSystemComponentCollection();
-
-            return result;
+            return new RTypicalSystemComponentCollection();
         }
 
         #endregion
