@@ -50,9 +50,7 @@ namespace QUARATOR.Activity.TypeManager
                 editMode = (ViewModelEditMode)Convert.ToInt32(EditMode.Value.Value);
             }
 
-            var vm = new TypicalOperationEditorViewModel(this, typicalActivityID, editMode);
-
-            return vm;
+            return new TypicalOperationEditorViewModel(this, typicalActivityID, editMode);
         }
 
 

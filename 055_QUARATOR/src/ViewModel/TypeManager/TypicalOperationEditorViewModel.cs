@@ -1046,9 +1046,7 @@ namespace QUARATOR.ViewModel.TypeManager
         /// <returns></returns>
         private Boolean GetNotFinishedCount()
         {
-            Boolean result = false;
-
-            return result;
+            return false;
         }
 
         /// <summary>
