@@ -139,9 +139,7 @@ namespace QUARATOR.Business.TypeManager.Report
 
         public FrameworkElement GetBySource(string xamlSource)
         {
-            FrameworkElement result = System.Windows.Markup.XamlReader.Parse(xamlSource) as FrameworkElement;
-
-            return result;
+            return System.Windows.Markup.XamlReader.Parse(xamlSource) as FrameworkElement;
         }
     }
 }
