@@ -6,7 +6,6 @@ namespace Agree { }
 namespace Constants { }
 namespace DALDAVEL.DALDAVELService { }
 namespace Dialogs { }
-namespace DynamicExpresso { }
 namespace EF.Enums { }
 namespace Ensurify { }
 namespace Helpers { }
@@ -14,7 +13,6 @@ namespace IBANCheck { }
 namespace Information { }
 namespace LANVOVO.Core.ViewModels { }
 namespace Lot { }
-namespace MB.JsEvaluator { }
 namespace MIROTOR.ProvidersStorage { }
 namespace PM.Business.PopUps { }
 namespace PelmeTec.QUARATOR.Base.Applications.Activities { }
@@ -238,7 +236,6 @@ namespace QUARATOR.Business.Accounts { }
 namespace QUARATOR.Business.ActionManager { }
 namespace QUARATOR.Business.Actions { }
 namespace QUARATOR.Business.Activities { }
-namespace QUARATOR.Business.Address.DALDAVEL.Applications.Activities { }
 namespace QUARATOR.Business.AddressClassifier { }
 namespace QUARATOR.Business.Admin { }
 namespace QUARATOR.Business.Affiliation { }
@@ -818,7 +815,6 @@ namespace QUARATOR.Card.Collections { }
 namespace QUARATOR.Card.Core { }
 namespace QUARATOR.Card.Core.Services.Factory { }
 namespace QUARATOR.Card.DALDAVEL.ViewModels { }
-namespace QUARATOR.Card.DALDAVEL.Views { }
 namespace QUARATOR.Card.DataAgent { }
 namespace QUARATOR.Card.Enums { }
 namespace QUARATOR.Card.Event { }
@@ -1054,7 +1050,6 @@ namespace QUARATOR.Controls.Wrappers.Search { }
 namespace QUARATOR.Controls.Xaml.DataGridConverters { }
 namespace QUARATOR.Controls.Xaml.EnterValueControl { }
 namespace QUARATOR.Controls.Xaml.Interface { }
-namespace QUARATOR.Controls.Xaml.SpecialControls { }
 namespace QUARATOR.Controls.XamlEditor { }
 namespace QUARATOR.ControlsView.Core { }
 namespace QUARATOR.Core.ADONETProvider.Oracle { }
@@ -1638,10 +1633,7 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.Services { }
 namespace QUARATOR.Financial.DALDAVEL.Applications.Views { }
 namespace QUARATOR.Financial.DALDAVEL.Applications.Views.Dialogs { }
 namespace QUARATOR.Financial.DALDAVEL.Collections { }
-namespace QUARATOR.Financial.DALDAVEL.EditOperationDocument.TypicalAdditionalFinItemSigns { }
-namespace QUARATOR.Financial.DALDAVEL.Presentation.TaxAccounting { }
 namespace QUARATOR.Financial.DALDAVEL.ReportFormParameters { }
-namespace QUARATOR.Financial.DALDAVEL.Views { }
 namespace QUARATOR.Financial.Data { }
 namespace QUARATOR.Financial.Document { }
 namespace QUARATOR.Financial.Enumerator { }
@@ -1818,7 +1810,6 @@ namespace QUARATOR.Logics { }
 namespace QUARATOR.Management.ReportQueryManager { }
 namespace QUARATOR.Mapper { }
 namespace QUARATOR.MetaData { }
-namespace QUARATOR.Metadata.EntityFramework { }
 namespace QUARATOR.MfoDialog.Model.Extensions { }
 namespace QUARATOR.Modeling { }
 namespace QUARATOR.ModuleInteractionFramework { }
@@ -1826,7 +1817,6 @@ namespace QUARATOR.ModuleInterface { }
 namespace QUARATOR.Modules.Security { }
 namespace QUARATOR.Money.Account { }
 namespace QUARATOR.Money.Account.XamlServices { }
-namespace QUARATOR.Money.Applications.Activities { }
 namespace QUARATOR.Money.BusinessLogic { }
 namespace QUARATOR.Money.BusinessObjects { }
 namespace QUARATOR.Money.Common { }
@@ -1837,7 +1827,6 @@ namespace QUARATOR.Money.DataAgent { }
 namespace QUARATOR.Money.Execution { }
 namespace QUARATOR.Money.MoneyPlan { }
 namespace QUARATOR.Money.MoneyRulePlan { }
-namespace QUARATOR.Money.RWS.Applications.Activities { }
 namespace QUARATOR.Money.RWS.CurrencyConverterView { }
 namespace QUARATOR.Money.Services { }
 namespace QUARATOR.Money.XamlControls { }
@@ -1973,10 +1962,8 @@ namespace QUARATOR.ReferenceBase { }
 namespace QUARATOR.Registry { }
 namespace QUARATOR.RelationshipManagement.Social.Person { }
 namespace QUARATOR.ReportGeneration.Engine.Export { }
-namespace QUARATOR.ReportGeneration.Mapping.FixReportParameter { }
 namespace QUARATOR.ReportGeneration.ReportEditor.Editor.View { }
 namespace QUARATOR.ReportGeneration.Reports.DataRows { }
-namespace QUARATOR.ReportGeneration.SubReport { }
 namespace QUARATOR.ReportGeneration.Trash.Formulas { }
 namespace QUARATOR.ReportSelector.ClientSettings { }
 namespace QUARATOR.ReportSetting.Report { }
@@ -2068,10 +2055,7 @@ namespace QUARATOR.Transport.Ajax.Xml { }
 namespace QUARATOR.Transport.Core { }
 namespace QUARATOR.TypeManager.Applications.Common { }
 namespace QUARATOR.TypeManager.Applications.DALDAVEL.Activities { }
-namespace QUARATOR.TypeManager.Applications.TypicalMenuCreatorNamespace { }
-namespace QUARATOR.TypeManager.Applications.TypicalMenuWithTransitions { }
 namespace QUARATOR.TypeManager.Applications.UCViewModels { }
-namespace QUARATOR.TypeManager.Applications.Views { }
 namespace QUARATOR.TypeManager.BankOperations.ObjectTypes { }
 namespace QUARATOR.TypeManager.Business.Core { }
 namespace QUARATOR.TypeManager.Business.Impl { }
@@ -2092,7 +2076,6 @@ namespace QUARATOR.TypeManager.DALDAVEL.Common.BusinessRulesEngine.Templates.Obj
 namespace QUARATOR.TypeManager.DALDAVEL.V1_8_14.Methodical.Reference { }
 namespace QUARATOR.TypeManager.DALDAVEL.V1_8_14.Methodical.ReferenceServices { }
 namespace QUARATOR.TypeManager.DALDAVEL.V1_8_14.Methodical.ServiceProvider { }
-namespace QUARATOR.TypeManager.DALDAVEL.View { }
 namespace QUARATOR.TypeManager.DALDAVEL.View.Core { }
 namespace QUARATOR.TypeManager.Data { }
 namespace QUARATOR.TypeManager.DataExchanger.RExport { }
@@ -2346,9 +2329,7 @@ namespace ZALTAVAN.Money.RWS { }
 namespace ZALTAVAN.Money.RWS.Converters { }
 namespace ZALTAVAN.Property.RWS { }
 namespace client { }
-namespace dadatacsharp { }
 namespace degCalc { }
-namespace suggestionscsharp { }
 namespace CrystalDecisions.ReportAppServer.Controllers { }
 namespace Microsoft.Practices.Prism.Commands { }
 namespace Microsoft.Practices.Prism.Regions { }
