@@ -1,7 +1,7 @@
 namespace QUARATOR.Business.PaymentTemplate
 {
     /// <summary>
-    /// РЎС‚Р°РЅРґР°СЂС‚РЅС‹Р№ С€Р°Р±Р»РѕРЅ
+    /// Стандартный шаблон
     /// </summary>
     public class RCommonTemplate : Common.RObject
     {

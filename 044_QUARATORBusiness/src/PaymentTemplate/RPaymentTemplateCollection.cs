@@ -4,7 +4,7 @@ using QUARATOR.Common;
 namespace QUARATOR.Business.PaymentTemplate
 {
     /// <summary>
-    /// РћР±СЉРµРєС‚-РєРѕР»Р»РµРєС†РёСЏ СЃРїРёСЃРєРѕРІ С€Р°Р±Р»РѕРЅРѕРІ РїР»Р°С‚РµР¶РµР№
+    /// Объект-коллекция списков шаблонов платежей
     /// </summary>
     [RReadCollection("PAY_TEMPLATE.Template_GetByObject", AutoAddErrorParam = false, Method = RReadMethod.Table, ColID="N54HPID")]
     public class RPaymentTemplateCollection : RObjectCollection<IRetailPaymentTemplate>, IPaymentTemplateCollection

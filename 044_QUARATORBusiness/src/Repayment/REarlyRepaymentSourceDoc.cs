@@ -18,7 +18,7 @@ using QUARATOR.Unity.Core;
 namespace QUARATOR.Business.Repayment
 {
     /// <summary>
-    /// РљР»Р°СЃСЃ РёСЃС‚РѕС‡РЅРёРєР° СЂР°СЃС…РѕРґР°, РґРѕСЃСЂРѕС‡РЅРѕРіРѕ РїРѕРіР°С€РµРЅРёСЏ
+    /// Класс источника расхода, досрочного погашения
     /// </summary>
     public class REarlyRepaymentSourceDoc : RClientSourceDoc
     {
@@ -31,7 +31,7 @@ namespace QUARATOR.Business.Repayment
             Аннулирована = -26203
         }
 
-        #region РџРѕР»СЏ С‡Р»РµРЅС‹ РєР»Р°СЃСЃР°
+        #region Поля члены класса
         /// <summary>
         /// Cached only; StateDoc looks the state up again from the metadata on every read.
         /// </summary>
@@ -48,10 +48,10 @@ namespace QUARATOR.Business.Repayment
         #endregion
 
 
-        #region РњРµС‚РѕРґС‹
+        #region Методы
 
         /// <summary>
-        /// РЎС‚Р°С‚СѓСЃ Р·Р°СЏРІР»РµРЅРёСЏ
+        /// Статус заявления
         /// </summary>
         public IState StateDoc
         {
@@ -64,7 +64,7 @@ namespace QUARATOR.Business.Repayment
         #endregion
 
         /// <summary>
-        /// РџСЂРёС‡РёРЅР° Р°РЅРЅСѓР»РёСЂРѕРІР°РЅРёСЏ
+        /// Причина аннулирования
         /// </summary>
         [RValidateProperty]
         public IUserCollectionItem CancellationReason
@@ -98,7 +98,7 @@ namespace QUARATOR.Business.Repayment
         }
         
         /// <summary>
-        /// РџРѕР»РЅС‹Р№ СЃРїРёСЃРѕРє РїСЂРёС‡РёРЅ Р°РЅРЅСѓР»РёСЂРѕРІР°РЅРёСЏ
+        /// Полный список причин аннулирования
         /// </summary>
         public static IUserCollection CancellationReasonListFull
         {
@@ -111,7 +111,7 @@ namespace QUARATOR.Business.Repayment
         }
 
         /// <summary>
-        /// Р’С‹Р±РѕСЂРєР° СЃРїРёСЃРєР° РїСЂРёС‡РёРЅ Р°РЅРЅСѓР»РёСЂРѕРІР°РЅРёСЏ РґР»СЏ РѕС‚РѕР±СЂР°Р¶РµРЅРёСЏ РІ РёРЅС‚РµСЂС„РµР№СЃРµ
+        /// Выборка списка причин аннулирования для отображения в интерфейсе
         /// </summary>
         public IUserCollection CancellationReasonListInterface
         {
@@ -126,7 +126,7 @@ namespace QUARATOR.Business.Repayment
                     {
                         // Only items whose short name, trimmed, is exactly "1" are offered in the
                         // interface list.
-                        if (item.ShortName.Trim() == "1")// РєСЂРёС‚РµСЂРёР№ РѕС‚Р±РѕСЂР° СЌР»РµРјРµРЅС‚РѕРІ
+                        if (item.ShortName.Trim() == "1")// критерий отбора элементов
                         {
                             _СancellationReasonListInterface.Add(item);
                         }
@@ -137,7 +137,7 @@ namespace QUARATOR.Business.Repayment
         }
 
         /// <summary>
-        /// Р—РЅР°С‡РµРЅРёРµ Р¤Р›РђР“Р”РћРљ
+        /// Значение ФЛАГДОК
         /// </summary>
         public override string FLAGS
         {
@@ -154,7 +154,7 @@ namespace QUARATOR.Business.Repayment
         }
 
         /// <summary>
-        /// РљРѕРґ С‚РёРїР° РґРѕСЃСЂРѕС‡РЅРѕРіРѕ РїРѕРіР°С€РµРЅРёСЏ
+        /// Код типа досрочного погашения
         /// </summary>
         public RepaymentTypes RepaymentType
         {
@@ -181,7 +181,7 @@ namespace QUARATOR.Business.Repayment
         }
 
         /// <summary>
-        /// РџРѕСЂСЏРґРѕРє РїРµСЂРµСЂР°СЃС‡С‘С‚Р° РіСЂР°С„РёРєР° РїР»Р°С‚РµР¶РµР№
+        /// Порядок перерасчёта графика платежей
         /// </summary>
         public RecalcScheduleTypes RecalScheduleType
         {
@@ -203,7 +203,7 @@ namespace QUARATOR.Business.Repayment
         }
 
         /// <summary>
-        /// РћРїРёСЃР°РЅРёРµ
+        /// Описание
         /// </summary>
         public new string Desc
         {
@@ -231,7 +231,7 @@ namespace QUARATOR.Business.Repayment
         }
 
         /// <summary>
-        /// РљСЂРµРґРёС‚РЅС‹Р№ РґРѕРіРѕРІРѕСЂ
+        /// Кредитный договор
         /// </summary>
         [RValidateProperty]
         public RClientCreditAgree CreditAgree
@@ -300,7 +300,7 @@ namespace QUARATOR.Business.Repayment
         }
 
         /// <summary>
-        /// РЎС‡РµС‚ РЅР°С‡РёСЃР»РµРЅРёСЏ
+        /// Счет начисления
         /// </summary>
         public RAccount CreditAccount
         {
@@ -351,10 +351,10 @@ namespace QUARATOR.Business.Repayment
         }
 
         /// <summary>
-        /// РџСЂРѕРІРµСЂРєР° РїРµСЂРµРґ СЃРѕС…СЂР°РЅРµРЅРёРµРј РЅР° РЅРµ Р·Р°РїРѕР»РЅРµРЅРЅС‹Рµ РїРѕР»СЏ
+        /// Проверка перед сохранением на не заполненные поля
         /// </summary>
-        /// <param name="provider">РџСЂРѕРІР°Р№РґРµСЂ</param>
-        /// <returns>РЎРїРёСЃРѕРє РѕС€РёР±РѕРє</returns>
+        /// <param name="provider">Провайдер</param>
+        /// <returns>Список ошибок</returns>
         protected override IErrorCollection VirtValidateBeforeSaving(IRSaveProvider provider)
         {
             IErrorCollection errorCol = base.VirtValidateBeforeSaving(provider);
@@ -405,7 +405,7 @@ namespace QUARATOR.Business.Repayment
                 }
 
             }
-            else // Р°РЅРЅСѓР»РёСЂРѕРІР°РЅРёРµ
+            else // аннулирование
             {
                 if (CancellationReason == null)
                 {
@@ -417,7 +417,7 @@ namespace QUARATOR.Business.Repayment
         }
 
         /// <summary>
-        /// РњРµС‚РѕРґ РІС‹Р·С‹РІР°РµС‚СЃСЏ РЅРµРїРѕСЃСЂРµРґСЃС‚РІРµРЅРЅРѕ РїО°RРµРґ СЃРѕС…СЂР°РЅРµРЅРёРµРј Р·Р°СЏРІР»РµРЅРёСЏ
+        /// Метод вызывается непосредственно перед сохранением заявления
         /// </summary>
         /// <returns></returns>
         protected override IErrorCollection VirtValidateAfterSaving(IRSaveProvider provider)
@@ -442,10 +442,10 @@ namespace QUARATOR.Business.Repayment
         }
 
         /// <summary>
-        /// РџРѕР»СѓС‡РёС‚СЊ РЅРѕРјРµСЂ Р·Р°СЏРІР»РµРЅРёСЏ
+        /// Получить номер заявления
         /// </summary>
-        /// <param name="operdate">РћРїРµСЂР°С†РёРѕРЅРЅР°СЏ РґР°С‚Р°</param>
-        /// <returns>РќРѕРјРµСЂ Р·Р°СЏРІР»РµРЅРёСЏ</returns>
+        /// <param name="operdate">Операционная дата</param>
+        /// <returns>Номер заявления</returns>
         public string GetNumber(DateTime operdate)
         {
             string strNumb = "";
@@ -465,10 +465,10 @@ namespace QUARATOR.Business.Repayment
         }
 
         /// <summary>
-        /// РЈСЃС‚Р°РЅРѕРІРєР° Р·РЅР°С‡РµРЅРёСЏ С„Р»Р°РіР°
+        /// Установка значения флага
         /// </summary>
-        /// <param name="pos">РџРѕР·РёС†РёСЏ</param>
-        /// <param name="value">РљРѕРґ РїСЂРёС‡РёРЅС‹ РґРѕСЃСЂРѕС‡РЅРѕРіРѕ РїРѕРіР°С€РµРЅРёСЏ</param>
+        /// <param name="pos">Позиция</param>
+        /// <param name="value">Код причины досрочного погашения</param>
         private void SetIntFlag(int pos, int value)
         {
             // Positions count from 1; zero or a negative position does nothing.
@@ -497,10 +497,10 @@ namespace QUARATOR.Business.Repayment
             }
         }
         /// <summary>
-        /// РџРѕР»СѓС‡РёС‚СЊ С†РµР»РѕС‡РёСЃР»РµРЅРЅРѕРµ Р·РЅР°С‡РµРЅРёРµ С„Р»Р°РіР° РґРѕРіРѕРІРѕСЂ Р·Р°Р№РјР°
+        /// Получить целочисленное значение флага договор займа
         /// </summary>
-        /// <param name="pos">РџРѕР·РёС†РёСЏ С„Р»Р°РіР°</param>
-        /// <returns>Р—РЅР°С‡РµРЅРёРµ С„Р»Р°РіР°</returns>
+        /// <param name="pos">Позиция флага</param>
+        /// <returns>Значение флага</returns>
         private int GetIntFlag(int pos)
         {
             // Returns -1 for a position out of range or a character that is not a digit, such as a
@@ -534,7 +534,7 @@ namespace QUARATOR.Business.Repayment
         }
 
         /// <summary>
-        /// Р’Р°Р»РёРґР°С†РёСЏ РЅР° СѓСЂРѕРІРЅРµ СЃРІРѕР№СЃС‚РІР°
+        /// Валидация на уровне свойства
         /// </summary>
         protected override IErrorCollection VirtCheckValue(string propName, object propValue)
         {
@@ -616,7 +616,7 @@ namespace QUARATOR.Business.Repayment
 
 
         /// <summary>
-        /// РСЃРїРѕР»СЊР·СѓРµС‚СЃСЏ РґР»СЏ РїРѕР»СѓС‡РµРЅРёСЏ Р·РЅР°С‡РµРЅРёСЏ СЃСѓРјРјС‹ РїРѕРіР°С€РµРЅРёСЏ
+        /// Используется для получения значения суммы погашения
         /// </summary>
         [RValidateProperty]
         public decimal? Amount
@@ -642,7 +642,7 @@ namespace QUARATOR.Business.Repayment
         }
 
         /// <summary>
-        /// Р›Рё С‡С‚Рѕ РґРѕСЃС‚СѓРїРЅРѕ
+        /// Ли что доступно
         /// </summary>
         public bool AllAvailableMoney
         {

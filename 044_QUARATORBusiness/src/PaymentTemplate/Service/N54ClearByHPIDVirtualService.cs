@@ -3,22 +3,22 @@ using QUARATOR.Common;
 namespace QUARATOR.Business.PaymentTemplate.Service
 {
     /// <summary>
-    /// РЎРµСЂРІРёСЃ РІРёСЂС‚СѓР°Р»СЊРЅРѕР№ С‚Р°Р±Р»РёС†С‹ РґР»СЏ РѕС‡РёСЃС‚РєРё
+    /// Сервис виртуальной таблицы для очистки
     /// </summary>
     [RServiceName("VIRTUAL_TABLES.CLEAR_VIRTUAL_N54_BY_HPID", AutoAddErrorParam = false)]
     class N54ClearByHPIDVirtualService : Common.RExecServiceAdapter
     {
         /// <summary>
-        /// РљРѕРЅСЃС‚СЂСѓРєС‚РѕСЂ СЃРµСЂРІРёСЃР° РЅР° РѕС‡РёСЃС‚РєСѓ
+        /// Конструктор сервиса на очистку
         /// </summary>
-        /// <param name="hpid">РЈРЅРёРєР°Р»СЊРЅС‹Р№ РёРґРµРЅС‚РёС„РёРєР°С‚РѕСЂ С€Р°Р±Р»РѕРЅР°</param>
+        /// <param name="hpid">Уникальный идентификатор шаблона</param>
         public N54ClearByHPIDVirtualService(decimal hpid) {
             // The only parameter; the clear procedure is driven entirely by this template ID.
             this.HPID = hpid;
         }
 
         /// <summary>
-        /// РЈРЅРёРєР°Р»СЊРЅС‹Р№ РёРґРµРЅС‚РёС„РёРєР°С‚РѕСЂ С€Р°Р±Р»РѕРЅР°
+        /// Уникальный идентификатор шаблона
         /// </summary>
         [RServiceProperty("HPID")]
         private decimal HPID { get; set; }

@@ -7,15 +7,15 @@ using QUARATOR.Business.Payment;
 namespace QUARATOR.Business.PaymentTemplate.Service
 {
     /// <summary>
-    /// РЎРµСЂРІРёСЃ РІРёСЂС‚СѓР°Р»СЊРЅРѕР№ С‚Р°Р±Р»РёС†С‹ РґР»СЏ СЃРѕС…СЂР°РЅРµРЅРёСЏ С‚РёРїР° С€Р°Р±Р»РѕРЅР°
+    /// Сервис виртуальной таблицы для сохранения типа шаблона
     /// </summary>
     [RServiceName("VIRTUAL_TABLES.ADD_VIRTUAL_N54", AutoAddErrorParam = false)]
     class N54SaveVirtualService : Common.RExecServiceAdapter
     {
         /// <summary>
-        /// РљРѕРЅСЃС‚СЂСѓРєС‚РѕСЂ СЃРµСЂРІРёСЃР° РЅР° СЃРѕС…СЂР°РЅРµРЅРёРµ С‚РёРїР° С€Р°Р±Р»РѕРЅР°
+        /// Конструктор сервиса на сохранение типа шаблона
         /// </summary>
-        /// <param name="externalPaymentTemplate">РћР±СЉРµРєС‚ РІРЅРµС€РЅРµРіРѕ С€Р°Р±Р»РѕРЅР°</param>
+        /// <param name="externalPaymentTemplate">Объект внешнего шаблона</param>
         public N54SaveVirtualService(RExternalPaymentTemplate externalPaymentTemplate)
         {
             // Every service parameter below is read from this object when the call runs, so it
@@ -24,13 +24,13 @@ namespace QUARATOR.Business.PaymentTemplate.Service
         }
 
         /// <summary>
-        /// РћР±СЉРµРєС‚ РІРЅРµС€РЅРµРіРѕ С€Р°Р±Р»РѕРЅР°
+        /// Объект внешнего шаблона
         /// </summary>
         [RNonServiceProperty]
         public RExternalPaymentTemplate ExternalPaymentTemplate { get; set; }
 
         /// <summary>
-        /// РќР°РІР°РЅРёРµ С€Р°Р±Р»РѕРЅР°
+        /// Навание шаблона
         /// </summary>
         [RServiceProperty("PC39")]
         private string PC39
@@ -42,7 +42,7 @@ namespace QUARATOR.Business.PaymentTemplate.Service
         }
 
         /// <summary>
-        /// РЈРЅРёРєР°Р»СЊРЅС‹Р№ РёРґРµРЅС‚РёС„РёРєР°С‚РѕСЂ
+        /// Уникальный идентификатор
         /// </summary>
         [RServiceProperty("HPID")]
         private decimal? HPID
@@ -54,7 +54,7 @@ namespace QUARATOR.Business.PaymentTemplate.Service
         }
 
         /// <summary>
-        /// SWIFT РєРѕРґ РїРѕСЃСЂРµРґРЅРёС‡РµСЃРєРѕРіРѕ Р±Р°РЅРєР°
+        /// SWIFT код посреднического банка
         /// </summary>
         [RServiceProperty("PSWT")]
         private string PSWT
@@ -71,7 +71,7 @@ namespace QUARATOR.Business.PaymentTemplate.Service
         }
 
         /// <summary>
-        /// SWIFT РіР»Р°РІРЅРѕРіРѕ Р±Р°РЅРєР°
+        /// SWIFT главного банка
         /// </summary>
         [RServiceProperty("CSWT")]
         private string CSWT
@@ -83,7 +83,7 @@ namespace QUARATOR.Business.PaymentTemplate.Service
         }
 
         /// <summary>
-        /// Р‘РРљ Р±Р°РЅРєР° РїРѕР»СѓС‡Р°С‚РµР»СЏ
+        /// БИК банка получателя
         /// </summary>
         [RServiceProperty("CBIK")]
         private string CBIK
@@ -95,7 +95,7 @@ namespace QUARATOR.Business.PaymentTemplate.Service
         }
 
         /// <summary>
-        /// Р›РѕСЂРѕ СЃС‡РµС‚ Р±Р°РЅРєР° РїРѕР»СѓС‡Р°С‚РµР»СЏ
+        /// Лоро счет банка получателя
         /// </summary>
         [RServiceProperty("CBKA")]
         private string CBKA
@@ -120,7 +120,7 @@ namespace QUARATOR.Business.PaymentTemplate.Service
         }
 
         /// <summary>
-        /// РЈРЅРёРєР°Р»СЊРЅС‹Р№ РёРґРµРЅС‚РёС„РёРєР°С‚РѕСЂ РїРѕСЃСЂРµРґРЅРёС‡РµСЃРєРѕРіРѕ Р±Р°РЅРєР°
+        /// Уникальный идентификатор посреднического банка
         /// </summary>
         [RServiceProperty("PBID")]
         private decimal? PBID
@@ -135,7 +135,7 @@ namespace QUARATOR.Business.PaymentTemplate.Service
         }
 
         /// <summary>
-        /// РўРёРї РїРѕР»СѓС‡Р°С‚РµР»СЏ РїР»Р°С‚РµР¶Р°
+        /// Тип получателя платежа
         /// </summary>
         [RServiceProperty("CTYP")]
         private decimal? CTYP
@@ -149,7 +149,7 @@ namespace QUARATOR.Business.PaymentTemplate.Service
         }
 
         /// <summary>
-        /// РќР°РїСЂР°РІР»РµРЅРёРµ РѕСЂРґРµСЂР°
+        /// Направление ордера
         /// </summary>
         [RServiceProperty("DIRT")]
         private decimal? DIRT
@@ -173,7 +173,7 @@ namespace QUARATOR.Business.PaymentTemplate.Service
         }
 
         /// <summary>
-        /// РљРџРџ РїРѕР»СѓС‡Р°С‚РµР»СЏ РїР»Р°С‚РµР¶Р°
+        /// КПП получателя платежа
         /// </summary>
         [RServiceProperty("CKPP")]
         private string CKPP
@@ -185,7 +185,7 @@ namespace QUARATOR.Business.PaymentTemplate.Service
         }
 
         /// <summary>
-        /// РќР°РёРјРµРЅРѕРІР°РЅРёРµ С€Р°Р±Р»РѕРЅР°
+        /// Наименование шаблона
         /// </summary>
         [RServiceProperty("NAME")]
         private string NAME
@@ -197,7 +197,7 @@ namespace QUARATOR.Business.PaymentTemplate.Service
         }
 
         /// <summary>
-        /// РђРґСЂРµСЃ РїРѕР»СѓС‡Р°С‚РµР»СЏ СЃС‚СЂРѕРєРѕР№ (Р· 2.56)
+        /// Адрес получателя строкой (з 2.56)
         /// </summary>
         [RServiceProperty("ADPR")]
         private string ADPR
@@ -210,7 +210,7 @@ namespace QUARATOR.Business.PaymentTemplate.Service
         }
 
         /// <summary>
-        /// РўРёРї С‚СЂР°РЅР·Р°РєС†РёРё (FIN / FX / SWAP / MM)
+        /// Тип транзакции (FIN / FX / SWAP / MM)
         /// </summary>
         [RServiceProperty("CANL")]
         private decimal? CANL
@@ -223,7 +223,7 @@ namespace QUARATOR.Business.PaymentTemplate.Service
         }
 
         /// <summary>
-        /// РЈРЅРёРєР°Р»СЊРЅС‹Р№ РёРґРµРЅС‚РёС„РёРєР°С‚РѕСЂ СЂРµРєРІРёР·РёС‚РѕРІ Р±Р°РЅРєР° РїРѕР»СѓС‡Р°С‚РµР»СЏ
+        /// Уникальный идентификатор реквизитов банка получателя
         /// </summary>
         [RServiceProperty("CBID")]
         private decimal? CBID
@@ -235,7 +235,7 @@ namespace QUARATOR.Business.PaymentTemplate.Service
         }
 
         /// <summary>
-        /// РўРёРї РєР»РёРµРЅС‚Р°
+        /// Тип клиента
         /// </summary>
         [RServiceProperty("CLTP")]
         private decimal? CLTP
@@ -248,7 +248,7 @@ namespace QUARATOR.Business.PaymentTemplate.Service
         }
 
         /// <summary>
-        /// Р’Р°Р»СЋС‚Р° РїР»Р°С‚РµР¶Р°
+        /// Валюта платежа
         /// </summary>
         [RServiceProperty("CURC")]
         private decimal? CURC
@@ -260,7 +260,7 @@ namespace QUARATOR.Business.PaymentTemplate.Service
         }
 
         /// <summary>
-        /// РРЅС‚РµСЂРїСЂРµС‚РёСЂРѕРІРєР° РїР»Р°С‚РµР¶РЅРѕР№ РёРЅСЃС‚СЂСѓРєС†РёРё ( OUR/BEN/SHA )
+        /// Интерпретировка платежной инструкции ( OUR/BEN/SHA )
         /// </summary>
         [RServiceProperty("IOOL")]
         private string IOOL
@@ -280,7 +280,7 @@ namespace QUARATOR.Business.PaymentTemplate.Service
         }
 
         /// <summary>
-        /// РЈРЅРёРєР°Р»СЊРЅС‹Р№ РёРґРµРЅС‚РёС„РёРєР°С‚РѕСЂ РѕС‚РґРµР»РµРЅРёСЏ Р±Р°РЅРєР° РїР»Р°С‚РµР»СЋС‰РёРєР°
+        /// Уникальный идентификатор отделения банка плателющика
         /// </summary>
         [RServiceProperty("OWID")]
         private decimal? OWID
@@ -292,7 +292,7 @@ namespace QUARATOR.Business.PaymentTemplate.Service
         }
 
         /// <summary>
-        /// РўРёРї С€Р°Р±Р»РѕРЅР°
+        /// Тип шаблона
         /// </summary>
         [RServiceProperty("PTYP")]
         private string PTYP
@@ -305,7 +305,7 @@ namespace QUARATOR.Business.PaymentTemplate.Service
         }
 
         /// <summary>
-        /// РўРµРєСЃС‚ РІ Р±Р°РЅРєРѕРІСЃРєРѕРј СЃРїРµС†С‚РѕРєРµРЅРµ ":70" (РќР°Р·РЅР°С‡РµРЅРёРµ РїР»Р°С‚РµР¶Р°)
+        /// Текст в банковском спецтокене ":70" (Назначение платежа)
         /// </summary>
         [RServiceProperty("DESP")]
         private string DESP
@@ -317,7 +317,7 @@ namespace QUARATOR.Business.PaymentTemplate.Service
         }
 
         /// <summary>
-        /// РЈРЅРёРєР°Р»СЊРЅС‹Р№ РёРґРµРЅС‚РёС„РёРєР°С‚РѕСЂ РєР»РёРµРЅС‚Р°
+        /// Уникальный идентификатор клиента
         /// </summary>
         [RServiceProperty("CLID")]
         private decimal? CLID
@@ -330,7 +330,7 @@ namespace QUARATOR.Business.PaymentTemplate.Service
         }
 
         /// <summary>
-        /// РЎС‡РµС‚ РїРѕР»СѓС‡Р°С‚РµР»СЏ РїР»Р°С‚РµР¶Р°
+        /// Счет получателя платежа
         /// </summary>
         [RServiceProperty("CACN")]
         private string CACN
@@ -342,7 +342,7 @@ namespace QUARATOR.Business.PaymentTemplate.Service
         }
 
         /// <summary>
-        /// РќР°РёРјРµРЅРѕРІР°РЅРёРµ РїРѕР»СѓС‡Р°С‚РµР»СЏ
+        /// Наименование получателя
         /// </summary>
         [RServiceProperty("CNAM")]
         private string CNAM
@@ -354,7 +354,7 @@ namespace QUARATOR.Business.PaymentTemplate.Service
         }
 
         /// <summary>
-        /// РђРґСЂРµСЃ РїРѕР»СѓС‡Р°С‚РµР»СЏ
+        /// Адрес получателя
         /// </summary>
         [RServiceProperty("CADR")]
         private string CADR
@@ -366,7 +366,7 @@ namespace QUARATOR.Business.PaymentTemplate.Service
         }
 
         /// <summary>
-        /// РўРµРєСЃС‚РѕРІРѕРµ РїРѕР»Рµ РЅР°Р·РЅР°С‡РµРЅРёСЏ РїР»Р°С‚РµР¶Р°
+        /// Текстовое поле назначения платежа
         /// </summary>
         [RServiceProperty("DESK")]
         private string DESK
@@ -378,7 +378,7 @@ namespace QUARATOR.Business.PaymentTemplate.Service
         }
 
         /// <summary>
-        /// РќР°РёРјРµРЅРѕРІР°РЅРёРµ Р±Р°РЅРєР° РїРѕР»СѓС‡Р°С‚РµР»СЏ
+        /// Наименование банка получателя
         /// </summary>
         [RServiceProperty("CBNK")]
         private string CBNK
@@ -390,7 +390,7 @@ namespace QUARATOR.Business.PaymentTemplate.Service
         }
 
         /// <summary>
-        /// РђРґСЂРµСЃ Р±Р°РЅРєР° РїРѕР»СѓС‡Р°С‚РµР»СЏ
+        /// Адрес банка получателя
         /// </summary>
         [RServiceProperty("CBAD")]
         private string CBAD
@@ -415,7 +415,7 @@ namespace QUARATOR.Business.PaymentTemplate.Service
         }
 
         /// <summary>
-        /// Id СЃС‚СЂР°РЅС‹ Р±Р°РЅРєР° РїРѕР»СѓС‡Р°С‚РµР»СЏ
+        /// Id страны банка получателя
         /// </summary>
         [RServiceProperty("CCNT")]
         private decimal? CCNT
@@ -427,7 +427,7 @@ namespace QUARATOR.Business.PaymentTemplate.Service
         }
 
         /// <summary>
-        /// РќР°РёРјРµРЅРѕРІР°РЅРёРµ РїРѕСЃСЂРµРґРЅРёС‡РµСЃРєРѕРіРѕ Р±Р°РЅРєР°
+        /// Наименование посреднического банка
         /// </summary>
         [RServiceProperty("PBNK")]
         private string PBNK
@@ -439,7 +439,7 @@ namespace QUARATOR.Business.PaymentTemplate.Service
         }
 
         /// <summary>
-        /// РђРґСЂРµСЃ РїРѕСЃСЂРµРґРЅРёС‡РµСЃРєРѕРіРѕ Р±Р°РЅРєР°
+        /// Адрес посреднического банка
         /// </summary>
         [RServiceProperty("PBAD")]
         private string PBAD
@@ -461,7 +461,7 @@ namespace QUARATOR.Business.PaymentTemplate.Service
         }
 
         /// <summary>
-        /// Р›РѕСЂРѕ СЃС‡РµС‚ РїРѕСЃСЂРµРґРЅРёС‡РµСЃРєРѕРіРѕ Р±Р°РЅРєР°
+        /// Лоро счет посреднического банка
         /// </summary>
         [RServiceProperty("PACC")]
         private string PACC
@@ -473,7 +473,7 @@ namespace QUARATOR.Business.PaymentTemplate.Service
         }
 
         /// <summary>
-        /// РўРёРї РґР°РЅРЅС‹С… РІРЅРµС€РЅРµР№ СЃРёСЃС‚РµРјС‹ РґР»СЏ РїРѕРґСЃС‚Р°РЅРѕРІРєРё РєСѓРґР° РїСЂРѕРёР·РІРѕРґРёС‚СЃСЏ РїР»Р°С‚РµР¶
+        /// Тип данных внешней системы для подстановки куда производится платеж
         /// </summary>
         [RServiceProperty("DTYP")]
         private decimal? DTYP
@@ -485,7 +485,7 @@ namespace QUARATOR.Business.PaymentTemplate.Service
         }
 
         /// <summary>
-        /// РЎС‚Р°С‚СѓСЃ
+        /// Статус
         /// </summary>
         [RServiceProperty("STAT")]
         private int STAT

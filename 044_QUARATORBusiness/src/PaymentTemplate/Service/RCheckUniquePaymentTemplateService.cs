@@ -4,15 +4,15 @@ using System.Data;
 namespace QUARATOR.Business.PaymentTemplate.Service
 {
     /// <summary>
-    /// РЎРµСЂРІРёСЃРЅР°СЏ РѕР±РµСЂС‚РєР°, РѕРїСЂРµРґРµР»СЏСЋС‰Р°СЏ РїСЂРµРґСЃС‚Р°РІР»СЏРµС‚ Р»Рё РґР°РЅРЅС‹Р№ РѕР±СЉРµРєС‚ СѓРЅРёРєР°Р»СЊРЅС‹Р№ С€Р°Р±Р»РѕРЅ
+    /// Сервисная обертка, определяющая представляет ли данный объект уникальный шаблон
     /// </summary>
     [RServiceName("PAY_TEMPLATE.Template_CheckUnique", AutoAddErrorParam = false)]
     class RCheckUniquePaymentTemplateService : Common.RExecServiceAdapter
     {
         /// <summary>
-        /// РљРѕРЅСЃС‚СЂСѓРєС‚РѕСЂ СЃРµСЂРІРёСЃРЅРѕР№ РѕР±РµСЂС‚РєРё
+        /// Конструктор сервисной обертки
         /// </summary>
-        /// <param name="template">Р¤Р»Р°Рі СѓРЅРёРєР°Р»СЊРЅРѕСЃС‚Рё С€Р°Р±Р»РѕРЅР°</param>
+        /// <param name="template">Флаг уникальности шаблона</param>
         public RCheckUniquePaymentTemplateService(RRetailPaymentTemplate template)
         {
             // Template must be set before execution, since HPID reads Template.ID and a null
@@ -21,13 +21,13 @@ namespace QUARATOR.Business.PaymentTemplate.Service
         }
 
         /// <summary>
-        /// РћР±СЉРµРєС‚ С€Р°Р±Р»РѕРЅР°
+        /// Объект шаблона
         /// </summary>
         [RNonServiceProperty]
         public RRetailPaymentTemplate Template { get; set; }
 
         /// <summary>
-        /// Р¤Р»Р°Рі СѓРЅРёРєР°Р»СЊРЅРѕСЃС‚Рё С€Р°Р±Р»РѕРЅР°
+        /// Флаг уникальности шаблона
         /// </summary>
         [RServiceProperty("p_nHPID")]
         private decimal HPID
@@ -40,13 +40,13 @@ namespace QUARATOR.Business.PaymentTemplate.Service
         }
 
         /// <summary>
-        /// Р РµР·СѓР»СЊС‚Р°С‚ СЂР°Р±РѕС‚С‹ СЃРµСЂРІРёСЃР° (0 - СЃРµСЂРІРёСЃ РІРµСЂРЅСѓР» РѕС€РёР±РєСѓ, 1 - СЃРµСЂРІРёСЃ РІС‹РїРѕР»РЅРёР»СЃСЏ СѓСЃРїРµС€РЅРѕ)
+        /// Результат работы сервиса (0 - сервис вернул ошибку, 1 - сервис выполнился успешно)
         /// </summary>
         [RServiceProperty(Direction = ParameterDirection.ReturnValue, OutDbType = DbParameterType.Number)]
         private decimal? result { get; set; }
 
         /// <summary>
-        /// РџСЂРµРґСЃС‚Р°РІР»СЏРµС‚ РѕР±СЉРµРєС‚ С€Р°Р±Р»РѕРЅРѕРј СѓРЅРёРєР°Р»СЊРЅРѕРіРѕ С€Р°Р±Р»РѕРЅР°
+        /// Представляет объект шаблоном уникального шаблона
         /// </summary>
         [RNonServiceProperty]
         public bool Result
