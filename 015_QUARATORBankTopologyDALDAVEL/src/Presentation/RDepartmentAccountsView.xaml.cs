@@ -521,7 +521,7 @@ namespace QUARATOR.BankTopology.DALDAVEL.Presentation
 
         #endregion
 
-        #region Сontrol for currency
+        #region Control for currency
 
         private ObservableCollectionWithViewFactory<ICurrency> currencyList;
         /// <summary>

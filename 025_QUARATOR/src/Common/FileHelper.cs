@@ -187,23 +187,23 @@ namespace QUARATOR.Common
             return fileName;
         }
 
-        private static string _сurrentDirectory;
+        private static string _currentDirectory;
         /// <summary>
         /// Folder of this assembly, not the process current directory. CodeBase is a URI, so it is
         /// unescaped to a file path. Computed once.
         /// </summary>
         public static string WorkingDirectory()
         {
-            if (_сurrentDirectory == null)
+            if (_currentDirectory == null)
             {
                 string myAssembly = Assembly.GetExecutingAssembly().CodeBase;
 
                 var uri = new UriBuilder(myAssembly);
                 string path = Uri.UnescapeDataString(uri.Path);
 
-                _сurrentDirectory = Path.GetDirectoryName(path);
+                _currentDirectory = Path.GetDirectoryName(path);
             }
-            return _сurrentDirectory;
+            return _currentDirectory;
         }
 
         /// <summary>

@@ -40,7 +40,7 @@ namespace QUARATOR.Business.Repayment
         /// Static caches are shared by every instance in the process and filled on first use only.
         /// </summary>
         private static IUserCollection _cancellationReasonListFull;
-        private static IUserCollection _СancellationReasonListInterface;
+        private static IUserCollection _CancellationReasonListInterface;
         private RClientCreditAgree _objCreditAgree;
         private RAccount _objCreditAccount;
         private bool _allAvailableMoney;
@@ -118,9 +118,9 @@ namespace QUARATOR.Business.Repayment
             get
             {
                 // Built once per process; later changes to the full list are not reflected.
-                if (_СancellationReasonListInterface == null)
+                if (_CancellationReasonListInterface == null)
                 {
-                    _СancellationReasonListInterface = new RUserCollection(false);
+                    _CancellationReasonListInterface = new RUserCollection(false);
 
                     foreach (IUserCollectionItem item in CancellationReasonListFull)
                     {
@@ -128,11 +128,11 @@ namespace QUARATOR.Business.Repayment
                         // interface list.
                         if (item.ShortName.Trim() == "1")// критерий отбора элементов
                         {
-                            _СancellationReasonListInterface.Add(item);
+                            _CancellationReasonListInterface.Add(item);
                         }
                     }
                 }
-                return _СancellationReasonListInterface;
+                return _CancellationReasonListInterface;
             }
         }
 

@@ -113,13 +113,13 @@ namespace QUARATOR.Reports
 
 
 
-        private Encoding _fаileEncoding;
+        private Encoding _faileEncoding;
         public Encoding FileEncoding
         {
-            get { return _fаileEncoding; }
+            get { return _faileEncoding; }
             set
             {
-                _fаileEncoding = value;
+                _faileEncoding = value;
                 this.RaisePropertyChanged(() => FileEncoding);
             }
         }

@@ -1900,7 +1900,7 @@ namespace QUARATOR.AccountPlan.Applications.ViewModels
             get
             {
                 return new RDelegateCommand(
-                              obj => DeleteAcсExecute(obj), obj => DeleteAcсCanExecute(obj));
+                              obj => DeleteAccExecute(obj), obj => DeleteAccCanExecute(obj));
             }
         }
         /// <summary>
@@ -1908,7 +1908,7 @@ namespace QUARATOR.AccountPlan.Applications.ViewModels
         /// </summary>
         /// <param name="obj">параметр команды</param>
         /// <returns></returns>
-        private bool DeleteAcсCanExecute(object obj)
+        private bool DeleteAccCanExecute(object obj)
         {
             bool ok = (obj is RAccountingPlanAccount);
             if (ok)
@@ -1922,7 +1922,7 @@ namespace QUARATOR.AccountPlan.Applications.ViewModels
         /// выполняет команду
         /// </summary>
         /// <param name="obj">параметр команды</param>
-        private void DeleteAcсExecute(object obj)
+        private void DeleteAccExecute(object obj)
         {
             RAccountingPlanAccount baseObj = (obj as RAccountingPlanAccount);
             if (baseObj != null)
@@ -1976,7 +1976,7 @@ namespace QUARATOR.AccountPlan.Applications.ViewModels
             get
             {
                 return new RDelegateCommand(
-                              obj => CreateAcсExecute(obj), obj => CreateAcсCanExecute(obj));
+                              obj => CreateAccExecute(obj), obj => CreateAccCanExecute(obj));
             }
         }
         /// <summary>
@@ -1984,7 +1984,7 @@ namespace QUARATOR.AccountPlan.Applications.ViewModels
         /// </summary>
         /// <param name="obj">параметр команды</param>
         /// <returns></returns>
-        private bool CreateAcсCanExecute(object obj)
+        private bool CreateAccCanExecute(object obj)
         {
             // A missing or non-int parameter counts as level 1. That is the root level and is
             // always allowed.
@@ -2012,7 +2012,7 @@ namespace QUARATOR.AccountPlan.Applications.ViewModels
         /// выполняет команду
         /// </summary>
         /// <param name="obj">параметр команды</param>
-        private void CreateAcсExecute(object obj)
+        private void CreateAccExecute(object obj)
         {
             int elemLevel = 1;
             if (obj != null && obj is int)

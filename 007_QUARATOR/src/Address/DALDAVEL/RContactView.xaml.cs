@@ -42,11 +42,11 @@ namespace QUARATOR.Address.DALDAVEL
         /// </summary>
         private RContactInfoCollection contactCollectionView = null;
         private RContactInfoTypeCollection contacInfoTypes = null;
-        private RContactInfoCollection сontactInfoCollection;
+        private RContactInfoCollection contactInfoCollection;
         private RContactInfoCollection ContactInfoCollection
         {
-            get { return сontactInfoCollection; }
-            set { сontactInfoCollection = value; }
+            get { return contactInfoCollection; }
+            set { contactInfoCollection = value; }
         }
 
         public RContactView()

@@ -178,22 +178,22 @@ namespace QUARATOR.Agree.Agree
                 // Creates the wrapper once from the current currency and amount. After that, every
                 // change on the wrapper writes its minimal-unit amount back into ConstantSum, and
                 // a null amount is stored as 0.
-                if (_сonstantSumS == null)
+                if (_constantSumS == null)
                 {
-                    _сonstantSumS = new RSum(this.Currency, this.ConstantSum);
-                    _сonstantSumS.PropertyChanged += delegate(object sender, PropertyChangedEventArgs args)
+                    _constantSumS = new RSum(this.Currency, this.ConstantSum);
+                    _constantSumS.PropertyChanged += delegate(object sender, PropertyChangedEventArgs args)
                     {
                         // Reacts to any property change of the wrapper, not only to amount changes
                         // as MinSumAgrS does.
-                        ConstantSum = _сonstantSumS.AmountInMinimalUnit ?? 0;
+                        ConstantSum = _constantSumS.AmountInMinimalUnit ?? 0;
                     };
                 }
 
-                return _сonstantSumS;
+                return _constantSumS;
             }
             set
             {
-                this._сonstantSumS = value;
+                this._constantSumS = value;
                 // The given wrapper is stored without subscribing to its changes. Later edits on
                 // it therefore do not reach ConstantSum, unlike a wrapper created by the getter. A
                 // null value throws here.
@@ -205,7 +205,7 @@ namespace QUARATOR.Agree.Agree
         /// <summary>
         /// Остаток по вкладу Сумма (поле)
         /// </summary>
-        private QUARATOR.Business.Money.ISum _сonstantSumS = null;
+        private QUARATOR.Business.Money.ISum _constantSumS = null;
 
         private DateTime _alterationDate;
 

@@ -91,7 +91,7 @@ namespace QUARATOR.Agree.Services
 
         #endregion
 
-        #region сonstants
+        #region constants
 
         /// <summary>
         /// Each account balance is multiplied by a factor looked up from the agreement's currency,

@@ -267,12 +267,12 @@ namespace QUARATOR.Business.Agree
                                     // balance mask contains '#' and that do not reference another
                                     // contract's account. It looks up the balance account valid
                                     // over the agreement's active period.
-                                    FindBaccPeriod сheckBaccPeriod = new FindBaccPeriod(account.ProductAccount.BalanceAccountNumber, _agree.AgreeActivateDate, _agree.AgreeDeActivateDate);
-                                    сheckBaccPeriod.Execute();                                
+                                    FindBaccPeriod checkBaccPeriod = new FindBaccPeriod(account.ProductAccount.BalanceAccountNumber, _agree.AgreeActivateDate, _agree.AgreeDeActivateDate);
+                                    checkBaccPeriod.Execute();                                
                                     // Remembering the old name here is what later triggers the
                                     // "number changed" warning. If the balance account still
                                     // matches, currAccNumber stays empty.
-                                    if (сheckBaccPeriod.Result != account.Account.BalanceAccountNumber)
+                                    if (checkBaccPeriod.Result != account.Account.BalanceAccountNumber)
                                     {
                                         //warning
                                         currAccNumber = account.Account.Name;

@@ -152,7 +152,7 @@ namespace QUARATOR.Business.Agree
 		private string nonTradeOperationCode;
 
 		///эл. G30... Требуемый процент обеспечения для поддержания маржинальности%
-		private decimal? мaintenanceМarginRequirementPercentage;
+		private decimal? maintenanceMarginRequirementPercentage;
 		private long? _productTpid;
 
 		//гибридный объект
@@ -1356,11 +1356,11 @@ namespace QUARATOR.Business.Agree
 			get
 			{
 				base.CheckLoad();
-				return мaintenanceМarginRequirementPercentage;
+				return maintenanceMarginRequirementPercentage;
 			}
 			set
 			{
-				мaintenanceМarginRequirementPercentage = value;
+				maintenanceMarginRequirementPercentage = value;
 				NotifyPropertyChanged(() => МaintenanceМarginRequirementPercentage);
 			}
 		}

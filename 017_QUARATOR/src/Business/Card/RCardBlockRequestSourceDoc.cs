@@ -28,7 +28,7 @@ namespace QUARATOR.Business.Card
         /// constructor, loaded by the collection or lazily built once the document has an ID.
         /// </summary>
         private RCardBlockRequestSourceDocExtension objStatusCardSourceDoc;
-        private IUser сancelRequestUser;
+        private IUser cancelRequestUser;
         private bool creationFlag = false;
         private RStandardCollectionItem cancellationReason;
 
@@ -80,17 +80,17 @@ namespace QUARATOR.Business.Card
             get
             {
                 CheckLoad();
-                if (сancelRequestUser == null)
+                if (cancelRequestUser == null)
                     if (ROID != null)
-                        сancelRequestUser = RBusinessObjectFactory.Current.GetObject(ROID.Value, typeof(IUser)) as IUser;
-                return сancelRequestUser;
+                        cancelRequestUser = RBusinessObjectFactory.Current.GetObject(ROID.Value, typeof(IUser)) as IUser;
+                return cancelRequestUser;
             }
             set
             {
-                сancelRequestUser = value;
+                cancelRequestUser = value;
                 // Keeps ROID in step with the user so that clearing the user also clears the
                 // stored ID.
-                ROID = сancelRequestUser == null ? null : (decimal?)сancelRequestUser.ID;
+                ROID = cancelRequestUser == null ? null : (decimal?)cancelRequestUser.ID;
                 RaisePropertyChanged(() => CancelRequestUser);
             }
         }

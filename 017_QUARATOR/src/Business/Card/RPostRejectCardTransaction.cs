@@ -25,8 +25,8 @@ namespace QUARATOR.Business.Card
     private static ICollection<MappedSaveableFieldProperty> _saveableCardTransactionProperties = null;
 
     private decimal? _origAmount = null;
-    private decimal? _сardTransactionRcvRejectId = null;
-    private RCardTransactionRcvReject _сardTransactionRcvReject = null;
+    private decimal? _cardTransactionRcvRejectId = null;
+    private RCardTransactionRcvReject _cardTransactionRcvReject = null;
     private RCardTransactionChangeableParametersCollection _cardTransactionChangeableParametersList = null;
 
     #endregion
@@ -162,11 +162,11 @@ namespace QUARATOR.Business.Card
       get
       {
         // Loaded lazily by id on first read; with no id the property returns null.
-        if (_сardTransactionRcvReject == null && _сardTransactionRcvRejectId.HasValue)
+        if (_cardTransactionRcvReject == null && _cardTransactionRcvRejectId.HasValue)
         {
-          _сardTransactionRcvReject = new RCardTransactionRcvReject(_сardTransactionRcvRejectId.Value);
+          _cardTransactionRcvReject = new RCardTransactionRcvReject(_cardTransactionRcvRejectId.Value);
         }
-        return _сardTransactionRcvReject;
+        return _cardTransactionRcvReject;
       }
     }
 

@@ -53,7 +53,7 @@ namespace QUARATOR.Core.Objects
 
 		private decimal? PBID = null;
 
-		private decimal? сhildID = null;
+		private decimal? childID = null;
 
 		public RRepositoryXMLDocument()
 			: base()
@@ -256,11 +256,11 @@ namespace QUARATOR.Core.Objects
 		{
 			get
 			{
-				return сhildID;
+				return childID;
 			}
 			private set
 			{
-				сhildID = value;
+				childID = value;
 				RaisePropertyChanged(() => ChildDocumentID);
 			}
 		}

@@ -557,25 +557,25 @@ namespace QUARATOR.CoreActivities.DataGrid
             {
                 RMdiChildForm nform = new RMdiChildForm();
                 nform.AutoSizeMode = System.Windows.Forms.AutoSizeMode.GrowAndShrink;
-                RDataGridView дataGridView = new RDataGridView();
+                RDataGridView dataGridView = new RDataGridView();
                 // On a remote session the grid skips binding-driven scrolling, which cuts redraw
                 // traffic while scrolling.
                 if (REnvironment.Current.IsRemoteMachine)
-                    дataGridView.dataGridView.ScrollBarMode = DataGridViewScrollBarMode.EnableWithoutBindingOnConnectedDataSource;
-                дataGridView.ItemsSource = this.SqlCollection;
-                дataGridView.CreateColumns(_tableForm as RReportTableForm);
-                дataGridView.Dock = System.Windows.Forms.DockStyle.Fill;
-                nform.Controls.Add(дataGridView);
+                    dataGridView.dataGridView.ScrollBarMode = DataGridViewScrollBarMode.EnableWithoutBindingOnConnectedDataSource;
+                dataGridView.ItemsSource = this.SqlCollection;
+                dataGridView.CreateColumns(_tableForm as RReportTableForm);
+                dataGridView.Dock = System.Windows.Forms.DockStyle.Fill;
+                nform.Controls.Add(dataGridView);
                 // Fixed starting size of 900 by 500 for the WinForms window; the grid fills it
                 // through Dock.Fill.
                 nform.Width = 900;
                 nform.Height = 500;
-                InitWinFormGrid(this.Report, this.SqlCollection, this.Report_Parameters, this.FilterCollectionBehavior, дataGridView, dataGridViewModel, gridForm_KeyDown, _InsertFilterInTable);
+                InitWinFormGrid(this.Report, this.SqlCollection, this.Report_Parameters, this.FilterCollectionBehavior, dataGridView, dataGridViewModel, gridForm_KeyDown, _InsertFilterInTable);
                 return nform;
             }
             #endregion To Win Form
-            FrameworkElement тableConteiner = this.TableConteiner;
-            InitGrid(this.Report, this.SqlCollection, this.Report_Parameters, this.FilterCollectionBehavior, ref m_dataGrid, ref тableConteiner, dataGridViewModel, gridForm_KeyDown, _InsertFilterInTable);
+            FrameworkElement tableConteiner = this.TableConteiner;
+            InitGrid(this.Report, this.SqlCollection, this.Report_Parameters, this.FilterCollectionBehavior, ref m_dataGrid, ref tableConteiner, dataGridViewModel, gridForm_KeyDown, _InsertFilterInTable);
             if (this.RDataGrid != null)
             {
                 // On remote sessions scrolling is deferred and throttled and columns are
@@ -605,9 +605,9 @@ namespace QUARATOR.CoreActivities.DataGrid
 
             // InitGrid may have wrapped the container in a filter host or a grid, so the wrapped
             // element is stored back and becomes the view root.
-            TableConteiner = тableConteiner;
-            IView уiew = ReportHelper.SetIViewAsRoot(тableConteiner);
-            return уiew;
+            TableConteiner = tableConteiner;
+            IView view = ReportHelper.SetIViewAsRoot(tableConteiner);
+            return view;
         }
 
         /// <summary>

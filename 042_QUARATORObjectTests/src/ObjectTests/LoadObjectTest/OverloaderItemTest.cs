@@ -521,7 +521,7 @@ IdentifierConflictResolveMethods method
         [TestCase(NameResolveConflictMethods.Hand, "Ручной выбор")]
         [TestCase(NameResolveConflictMethods.Ignore, "Ничего делать не надо")]
         public void testNameActions(
-            NameResolveConflictMethods namеConflictResolveMethod,
+            NameResolveConflictMethods nameConflictResolveMethod,
             string protokol)
         {
             RTypicalPhase testObject = TestHelper.GeneratePhase();
@@ -530,7 +530,7 @@ IdentifierConflictResolveMethods method
             {
                 testOverloaderItemFull(GuidConflictResolveMethods.Ignore,
               IdentifierConflictResolveMethods.Ignore,
-              namеConflictResolveMethod,
+              nameConflictResolveMethod,
               protokol,
                 testObject,
                1, false, true, false, true);

@@ -69,7 +69,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
 			get { return AccountingSumOrFactorCollection; }
 		}
 
-		private ICashSymbol сashSymbol;
+		private ICashSymbol cashSymbol;
 		private ICashSymbolCollection cashSymbols;
 
 		public virtual ICashSymbolCollection CashSymbols
@@ -107,15 +107,15 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
 
 		public virtual ICashSymbol CashSymbol
 		{
-			get { return сashSymbol; }
+			get { return cashSymbol; }
 			set
 			{
 				// A non-null symbol that the list cannot find by both code and name is added to
 				// it. Selecting a symbol therefore always keeps it in CashSymbols, which may load
 				// the list from the typical document.
-				сashSymbol = value;
-				if (сashSymbol != null && CashSymbols.Find(сashSymbol.Code, сashSymbol.Name) == null)
-					CashSymbols.Add(сashSymbol);
+				cashSymbol = value;
+				if (cashSymbol != null && CashSymbols.Find(cashSymbol.Code, cashSymbol.Name) == null)
+					CashSymbols.Add(cashSymbol);
 
 				RaisePropertyChanged(() => CashSymbol);
 			}

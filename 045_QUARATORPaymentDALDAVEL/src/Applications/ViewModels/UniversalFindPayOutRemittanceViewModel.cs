@@ -217,7 +217,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
       }
     }
 
-    private RCurrencyCollection сurriencies;
+    private RCurrencyCollection curriencies;
     /// <summary>
     /// Свойство, возвращающее коллекцию допустимых валют
     /// </summary>
@@ -225,9 +225,9 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
     {
       get
       {
-        if (сurriencies == null)
+        if (curriencies == null)
         {
-          сurriencies = new RCurrencyCollection();
+          curriencies = new RCurrencyCollection();
           RProviderAnaliticalIndicationValueCollection pvc = new RProviderAnaliticalIndicationValueCollection();
           RProviderAnaliticalIndicationCollection pac = new RProviderAnaliticalIndicationCollection();
           pac.SystemName = PayOutService.ProviderSysName;
@@ -239,10 +239,10 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
           {
             cur = RCurrencyCollection.CurrencyServicingCollection.Find(pav.RefValue.Value);
             if (cur != null)
-              сurriencies.Add(cur);
+              curriencies.Add(cur);
           }
         }
-        return сurriencies;
+        return curriencies;
       }
     }
 

@@ -17,7 +17,7 @@ namespace QUARATOR.Business.Agree.LegalAgree
         private string _bankKorrAccount;
         private decimal _currCode;
         private decimal legalExtSetting;
-        private decimal сorExternalSystem;
+        private decimal corExternalSystem;
 
         /// <summary>
         /// Настройки

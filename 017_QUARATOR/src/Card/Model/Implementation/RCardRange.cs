@@ -234,7 +234,7 @@ namespace QUARATOR.Card.Model.Implementation
             }
         }
 
-        private decimal? аddCompareTerms; // B62ADCT
+        private decimal? addCompareTerms; // B62ADCT
         /// <summary>
         /// Дополнительные условия для авторизации КСФОТО        
         /// </summary>
@@ -244,18 +244,18 @@ namespace QUARATOR.Card.Model.Implementation
             get
             {
                 this.CheckLoad();
-                return this.аddCompareTerms;
+                return this.addCompareTerms;
             }
             set
             {
-                this.аddCompareTerms = value;
+                this.addCompareTerms = value;
                 // A null value maps to None, while MatchingWithOutAuthorisation below becomes true
                 // only when a value, even 0, is stored.
                 rFinAuthorisation = value.HasValue ? (RFinAuthorisationFlags)value.Value : RFinAuthorisationFlags.None;
 
                 this.NotifyPropertyChanged<decimal?>(()=>this.АddCompareTerms);
                 this.NotifyPropertyChanged<RFinAuthorisationFlags>(()=>this.FinAuthorisation);
-                objMatchingWithOutAuthorisation = аddCompareTerms != null;
+                objMatchingWithOutAuthorisation = addCompareTerms != null;
                 this.NotifyPropertyChanged<bool>(() => this.MatchingWithOutAuthorisation);
                 this.NotifyPropertyChanged("Changed");
             }
@@ -277,8 +277,8 @@ namespace QUARATOR.Card.Model.Implementation
 
                 // Turning matching on with no terms stores 0 so the flag survives the null check
                 // on the next load.
-                if(objMatchingWithOutAuthorisation && аddCompareTerms== null)
-                    аddCompareTerms = 0;
+                if(objMatchingWithOutAuthorisation && addCompareTerms== null)
+                    addCompareTerms = 0;
             }
         }
         private RFinAuthorisationFlags rFinAuthorisation;
@@ -292,7 +292,7 @@ namespace QUARATOR.Card.Model.Implementation
 
                 // Keeps the saved number in step with the flags; only the field is written, so no
                 // change notice for АddCompareTerms is raised.
-                аddCompareTerms = (int)rFinAuthorisation;
+                addCompareTerms = (int)rFinAuthorisation;
             }
         }
 

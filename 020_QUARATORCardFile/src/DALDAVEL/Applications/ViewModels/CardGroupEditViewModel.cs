@@ -40,7 +40,7 @@ namespace QUARATOR.CardFile.DALDAVEL.Applications.ViewModels
         /// <summary>
         /// Список дизайнов карт
         /// </summary>
-        private RCardDisingCollection сardDesigns;
+        private RCardDisingCollection cardDesigns;
 
 
 
@@ -164,14 +164,14 @@ namespace QUARATOR.CardFile.DALDAVEL.Applications.ViewModels
         {
             get
             {
-                if (сardDesigns == null)
+                if (cardDesigns == null)
                 {
-                    сardDesigns = new RCardDisingCollection(RCardDesignCollectionPull.AllCardDesigns);
+                    cardDesigns = new RCardDisingCollection(RCardDesignCollectionPull.AllCardDesigns);
                     // The empty design at index 0 lets the list show the value that the CardDesign
                     // getter substitutes for a missing design.
-                    сardDesigns.Insert(0, RCardDesignCollectionPull.EmptyCardDesign);
+                    cardDesigns.Insert(0, RCardDesignCollectionPull.EmptyCardDesign);
                 }
-                return сardDesigns;
+                return cardDesigns;
             }
         }
         /// <summary>

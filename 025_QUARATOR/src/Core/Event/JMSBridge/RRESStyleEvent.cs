@@ -145,7 +145,7 @@ namespace QUARATOR.Core.Event.JMSBridge
 			RES_SUB_FOLDER = 604
 		}
 
-		#region IЕvent member
+		#region IEvent member
 		/// <summary>
 		/// Создает IEvent
 		/// </summary>

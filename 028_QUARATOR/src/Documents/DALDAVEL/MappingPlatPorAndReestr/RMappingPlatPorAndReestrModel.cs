@@ -835,7 +835,7 @@ namespace QUARATOR.Documents.DALDAVEL.MappingPlatPorAndReestr
                             {
                                 // Adding is allowed only to a hand-made folder, and only when none
                                 // of the selected rows already belongs to a folder.
-                                return !СanFindClip(SelectedNotMappedPlatPor, PlatPorReportName);
+                                return !CanFindClip(SelectedNotMappedPlatPor, PlatPorReportName);
                             }
                         }
                         break;
@@ -853,7 +853,7 @@ namespace QUARATOR.Documents.DALDAVEL.MappingPlatPorAndReestr
                         {
                             if (SelectedHandClip != null)
                             {
-                                return !СanFindClip(SelectedNotMappedReestrs, ReestrReportName);
+                                return !CanFindClip(SelectedNotMappedReestrs, ReestrReportName);
                             }
                         }
                         break;
@@ -865,10 +865,10 @@ namespace QUARATOR.Documents.DALDAVEL.MappingPlatPorAndReestr
                         break;
                     case "FindClipByReestr":
                     case "FindClipByReestrAndAdd":
-                        return СanFindClip(SelectedNotMappedReestrs, ReestrReportName);
+                        return CanFindClip(SelectedNotMappedReestrs, ReestrReportName);
                     case "FindClipByPlatPor":
                     case "FindClipByPlatPorAndAdd":
-                        return СanFindClip(SelectedNotMappedPlatPor, PlatPorReportName);
+                        return CanFindClip(SelectedNotMappedPlatPor, PlatPorReportName);
 
                     case "RemoveReestr":
                         if (SelectedMappedReestrs != null && SelectedMappedReestrs.Count > 0)
@@ -996,7 +996,7 @@ namespace QUARATOR.Documents.DALDAVEL.MappingPlatPorAndReestr
         /// Returns true when any selected row has a non-null N42DOID, meaning it already belongs to
         /// a folder. A report without that column logs a message and returns false.
         /// </summary>
-        private bool СanFindClip(System.Collections.IList selected, string repName)
+        private bool CanFindClip(System.Collections.IList selected, string repName)
         {
             if (selected != null)
             {

@@ -923,7 +923,7 @@ namespace QUARATOR.Documents.DALDAVEL.MappingPlatPorAndReestr.AdvMappingPlatPorA
                             // Adding orders needs a manual folder and is refused when any selected
                             // order is already in a folder, unless a Failure-state order comes
                             // first in the list.
-                            return !СanFindClip(SelectedNotMappedPlatPor, PlatPorReportName, (int)Business.Document.RClipStates.Failure);
+                            return !CanFindClip(SelectedNotMappedPlatPor, PlatPorReportName, (int)Business.Document.RClipStates.Failure);
                         }
                         break;
                     case "RemovePlatPor":
@@ -934,7 +934,7 @@ namespace QUARATOR.Documents.DALDAVEL.MappingPlatPorAndReestr.AdvMappingPlatPorA
                         break;
                     case "AddReestr":
                         if (SelectedNotMappedReestrs != null && SelectedNotMappedReestrs.Count > 0 && SelectedHandClip != null)
-                            return !СanFindClip(SelectedNotMappedReestrs, ReestrReportName);
+                            return !CanFindClip(SelectedNotMappedReestrs, ReestrReportName);
                         break;
                     case "RejectReestr":
                         // Rejection is allowed for exactly one selected register.
@@ -945,11 +945,11 @@ namespace QUARATOR.Documents.DALDAVEL.MappingPlatPorAndReestr.AdvMappingPlatPorA
                         break;
                     case "FindClipByReestr":
                     case "FindClipByReestrAndAdd":
-                        return СanFindClip(SelectedNotMappedReestrs, ReestrReportName);
+                        return CanFindClip(SelectedNotMappedReestrs, ReestrReportName);
 
                     case "FindClipByPlatPor":
                     case "FindClipByPlatPorAndAdd":
-                        return СanFindClip(SelectedNotMappedPlatPor, PlatPorReportName);
+                        return CanFindClip(SelectedNotMappedPlatPor, PlatPorReportName);
 
                     case "RemoveReestr":
                         if (SelectedMappedReestrs != null && SelectedMappedReestrs.Count > 0 && SelectedHandClip != null)
@@ -1075,7 +1075,7 @@ namespace QUARATOR.Documents.DALDAVEL.MappingPlatPorAndReestr.AdvMappingPlatPorA
         /// state given, a row whose N52STAT equals it returns false before N42DOID is looked at; a
         /// missing column also gives false.
         /// </summary>
-        private bool СanFindClip(IList selected, string repName, int? state = null)
+        private bool CanFindClip(IList selected, string repName, int? state = null)
         {
             if (selected != null)
             {
