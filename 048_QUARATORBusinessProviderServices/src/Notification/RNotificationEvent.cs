@@ -10,7 +10,7 @@ using QUARATOR.Business.ProviderServices.Notification.Service;
 namespace QUARATOR.Business.ProviderServices.Notification
 {
     /// <summary>
-    ///  ласс просмотра настроек внешних систем дл€ отправки уведомлений.  ласс не €вл€етс€ составным и €вл€етс€ белым объектом.
+    /// Класс просмотра настроек внешних систем для отправки уведомлений. Класс не является составным и является белым объектом.
     /// </summary>
     [Common.RSavedProcedure("RNOTIFY.NotifyEvent_ActionsAfterSaving", ThisOnly = false, CallLoad = false)]
     public class RNotificationEvent : RTuneObject, ITypicalNotificationForm
@@ -73,9 +73,9 @@ namespace QUARATOR.Business.ProviderServices.Notification
 
         #endregion
 
-        private string sSystemName = null; //»м€ системы.
+        private string sSystemName = null; //Имя системы.
         /// <summary>
-        /// »м€ системы.
+        /// Имя системы.
         /// </summary>
         public string SystemName
         {
@@ -110,9 +110,9 @@ namespace QUARATOR.Business.ProviderServices.Notification
         /// The cache counts as filled only once it has a value. If the stored text is missing or
         /// does not parse, every read tries to parse again and returns null.
         /// </summary>
-        private decimal? nAllChannelContactNumberLimit = null; //Ћимит кол-ва напоминаний во все каналы для клиента (-1, если нет ограничений)
+        private decimal? nAllChannelContactNumberLimit = null; //Лимит кол-ва напоминаний во все каналы для клиента (-1, если нет ограничений)
         /// <summary>
-        /// Ћимит кол-ва напоминаний во все каналы дл€ клиента (-1, если нет ограничений).
+        /// Лимит кол-ва напоминаний во все каналы для клиента (-1, если нет ограничений).
         /// </summary>
         public decimal? AllChannelContactNumberLimit
         {
@@ -141,9 +141,9 @@ namespace QUARATOR.Business.ProviderServices.Notification
         /// Works the same way as AllChannelContactNumberLimit: the value is parsed lazily,
         /// unparsable text reads as null, and null is stored as an empty string.
         /// </summary>
-        private decimal? nSpecialAttributesStructID = null; //»дентификатор доп.пол€ события
+        private decimal? nSpecialAttributesStructID = null; //Идентификатор доп.поля события
         /// <summary>
-        /// »дентификатор дополнительного пол€ событи€.
+        /// Идентификатор дополнительного поля события.
         /// </summary>
         public decimal? SpecialAttributesStructID
         {
@@ -169,9 +169,9 @@ namespace QUARATOR.Business.ProviderServices.Notification
         /// <summary>
         /// Same lazy parse and null-as-empty storage as the other decimal parameters.
         /// </summary>
-        private decimal? nPackageID = null; //Ёе.пакет нотификации этого обмена
+        private decimal? nPackageID = null; //Эе.пакет нотификации этого обмена
         /// <summary>
-        /// Ёлементарный пакет нотификации этого обмена.
+        /// Элементарный пакет нотификации этого обмена.
         /// </summary>
         public decimal? PackageID
         {
@@ -240,7 +240,7 @@ namespace QUARATOR.Business.ProviderServices.Notification
         }
 
         /// <summary>
-        /// ¬озвращает идентификатор свободного объекта (RETT)
+        /// Возвращает идентификатор свободного объекта (RETT)
         /// </summary>
         /// <returns></returns>
         public static decimal GetAvailableID()
@@ -274,7 +274,7 @@ namespace QUARATOR.Business.ProviderServices.Notification
     }
 
     /// <summary>
-    /// Ёлементы коллекции просмотра настроек внешних систем.
+    /// Элементы коллекции просмотра настроек внешних систем.
     /// </summary>
     public class RExternalNotificationEvent : RNotificationEvent
     {
@@ -282,9 +282,9 @@ namespace QUARATOR.Business.ProviderServices.Notification
         /// Lazily cached the same way as SystemName. The getter never returns null and a null
         /// assignment is stored as an empty string.
         /// </summary>
-        private string sExternalSystemName = null; //»м€ внешней системы.
+        private string sExternalSystemName = null; //Имя внешней системы.
         /// <summary>
-        /// »м€ внешней системы.
+        /// Имя внешней системы.
         /// </summary>
         public string ExternalSystemName
         {
@@ -391,7 +391,7 @@ namespace QUARATOR.Business.ProviderServices.Notification
     }
 
     /// <summary>
-    /// Ёлементы коллекции просмотра настроек формы
+    /// Элементы коллекции просмотра настроек формы
     /// </summary>
     public class RNotificationEventsCollection : RTuneObjectCollection<RNotificationEvent>
     {
@@ -420,7 +420,7 @@ namespace QUARATOR.Business.ProviderServices.Notification
     }
 
     /// <summary>
-    /// Ёлементы коллекции просмотра настроек внешних систем
+    /// Элементы коллекции просмотра настроек внешних систем
     /// </summary>
     public class RExternalNotificationEventsCollection : RTuneObjectCollection<RNotificationEvent>
     {

@@ -176,7 +176,7 @@ namespace QUARATOR.CoreActivities.DataGrid
 		}
 
         /// <summary>
-        /// “ип, выделенного объекта.
+        /// Тип, выделенного объекта.
         /// </summary>
         [ActivityParameter(AlternativeName = "ТипВыбранногоОбъекта")]
         public virtual QUARATOR.Core.NumberWrapper TypeSelectedObject { get { return typeSelectedObject; } set { typeSelectedObject = value; } }
@@ -190,7 +190,7 @@ namespace QUARATOR.CoreActivities.DataGrid
         QUARATOR.Core.NumberWrapper idSelectedObject = new QUARATOR.Core.NumberWrapper();
 
         /// <summary>
-        /// ƒополнительные параметры выбранного обхекта.
+        /// Дополнительные параметры выбранного обхекта.
         /// </summary>
         [ActivityParameter(AlternativeName = "ДополнительныеПараметрыВыбранногоОбъекта")]
         public virtual QUARATOR.Core.StringWrapper DopParamsSelectedObject { get { return _dopParamsSelectedObject; } set { _dopParamsSelectedObject = value; } }
@@ -212,13 +212,13 @@ namespace QUARATOR.CoreActivities.DataGrid
         }
 
         /// <summary>
-        /// ¬страивать фильтр в таблицу.
+        /// Встраивать фильтр в таблицу.
         /// </summary>
         [ActivityParameter(AlternativeName = "ВстраиватьФильтрВТаблицу")]
         public virtual QUARATOR.Core.BoolWrapper InsertFilterInTable { get; set; }
 
         /// <summary>
-        /// Ёто параметр комбинированный обновл€ть коллекцию при изменении параметра.
+        /// Это параметр комбинированный обновлять коллекцию при изменении параметра.
         /// </summary>
         [ActivityParameter(AlternativeName = "ОбновлятьКоллекциюПриИзмененииПараметра")]
         public virtual QUARATOR.Core.BoolWrapper ResetCollectionWhenParameterChanged
@@ -229,13 +229,13 @@ namespace QUARATOR.CoreActivities.DataGrid
         QUARATOR.Core.BoolWrapper resetCollectionWhenParameterChanged = new QUARATOR.Core.BoolWrapper(false);
 
         /// <summary>
-        /// «аголовок окна этапа.
+        /// Заголовок окна этапа.
         /// </summary>
         [ActivityParameter(AlternativeName = "ЗаголовокОкнаЭтапа")]
         public virtual QUARATOR.Core.StringWrapper PhaseWindowHeader { get; set; }
 
         /// <summary>
-        /// ”станавливать настройки
+        /// Устанавливать настройки
         /// </summary>
         [ActivityParameter(AlternativeName = "УстанавливатьНастройки")]
         public virtual QUARATOR.Core.BoolWrapper SetDefaultSettingOnStart { get; set; }
@@ -269,11 +269,11 @@ namespace QUARATOR.CoreActivities.DataGrid
 
 		#endregion —воийства
 
-		#region ƒополнительные свойствава
+		#region Дополнительные свойствава
 
         QUARATOR.Controls.Xaml.FilterActivity _filterFormAcivity = null;
         /// <summary>
-        /// јктивити дл€ работы с формами фильтра.
+        /// Активити для работы с формами фильтра.
         /// </summary>
         public QUARATOR.Controls.Xaml.FilterActivity CustomFilterFormAcivity
         {
@@ -292,7 +292,7 @@ namespace QUARATOR.CoreActivities.DataGrid
         CydaLixReport report = null;
 
         /// <summary>
-        /// ќтчет с коллекцией.
+        /// Отчет с коллекцией.
         /// </summary>
         public CydaLixReport Report
         {
@@ -318,9 +318,9 @@ namespace QUARATOR.CoreActivities.DataGrid
         {
             get { return this.DataGrid as RDataGrid; }
         }
-        #endregion ƒополнительные свойствава
+        #endregion Дополнительные свойствава
 
-		#region ƒополнительные переменные
+		#region Дополнительные переменные
         /// <summary>
         /// Builds the table element once from the table form. After a build error,
         /// _tableConteinerError stays set, so the build is not retried and the error is not shown
@@ -394,10 +394,10 @@ namespace QUARATOR.CoreActivities.DataGrid
         /// </summary>
         private DateTime? _lactChanded = null;
 
-        #endregion ƒополнительные переменные
+        #endregion Дополнительные переменные
 
 		#region  онструкторы
-		/// <param name="scriptState">устанавливаетс€ в качестве прав пользовател€</param>
+		/// <param name="scriptState">устанавливается в качестве прав пользователя</param>
 		public DataGridActivity(IScriptState scriptState) : base(scriptState)
 		{
 		}
@@ -407,7 +407,7 @@ namespace QUARATOR.CoreActivities.DataGrid
 
 		#endregion  онструкторы
 
-		#region ћетоды
+		#region Методы
         /// <summary>
         /// Resolves the report and builds its SQL collection and table/filter forms. The report
         /// comes from ReportName first, then from an already assigned Report, and otherwise from
@@ -480,7 +480,7 @@ namespace QUARATOR.CoreActivities.DataGrid
                 }
             }
 
-            // «ададим лимит на количество отборанных данных из коллекции
+            // Зададим лимит на количество отборанных данных из коллекции
             long? limit = QUARATOR.Common.REnvironment.Current.SystemPreferences.GetGridActivityRowsLimit();
             // The system-wide row cap is applied after the fetch size, so it bounds the total
             // rows, not the rows per batch.
@@ -493,7 +493,7 @@ namespace QUARATOR.CoreActivities.DataGrid
                 // explicitly named form can be found even when the normal lookup would not return
                 // it.
                 bool ForTest_Internal = ForTest;
-                // пока исключение если вы€снитс€ что это не работает отдель дл€ тестов ищем
+                // пока исключение если выяснится что это не работает отдель для тестов ищем
                 if (!ForTest_Internal)
                     if (!System.String.IsNullOrWhiteSpace(TableFormName.Value))
                         ForTest_Internal = true;
@@ -588,7 +588,7 @@ namespace QUARATOR.CoreActivities.DataGrid
                 }
                 RDataGrid.VerticalScrollBarDelay = 0;
             }
-            // ”станавливаем параметр отображени€ меню встроенных объектов
+            // Устанавливаем параметр отображения меню встроенных объектов
             RShowMenuFlags flags;
             if (ShowMenuFlags != null && !ShowMenuFlags.IsNull)
             {
@@ -635,7 +635,7 @@ namespace QUARATOR.CoreActivities.DataGrid
             if(dataGridViewModel ==null)
                 dataGridViewModel = new DataGridViewModel(this, SqlCollection, report) { ForTest = ForTest };
 
-            // “ут устанвавливаетс€ заголовок из параметров
+            // Тут устанвавливается заголовок из параметров
             if (PhaseWindowHeader != null && !PhaseWindowHeader.IsNull && dataGridViewModel != null &&
                 !string.IsNullOrWhiteSpace(PhaseWindowHeader.Value))
                 dataGridViewModel.Title = PhaseWindowHeader.Value;
@@ -656,7 +656,7 @@ namespace QUARATOR.CoreActivities.DataGrid
             RDataGridView dataGridView, DataGridViewModel dataGridViewModel, KeyEventHandler gridForm_KeyDown, bool insertFilterInTable
             )
         {
-            // ќбработаем параметры отчета
+            // Обработаем параметры отчета
             if (resetCollectionWhenParameterChanged.Value == true)
                 foreach (CydaLixParameter sqlParameter in SqlCollection.Parameters)
                     sqlParameter.ValueChanged += new EventHandler(param_ValueChanged);
@@ -686,7 +686,7 @@ namespace QUARATOR.CoreActivities.DataGrid
                 // Otherwise it follows the default transition.
                 dataGridView.RowDoubleClickCommand = dataGridViewModel.OkCommand;
 
-                //«адаем типо и ид(к сожалению передаем через datacontext дл€ события нажати€ на ссылку) обхекта
+                //Задаем типо и ид(к сожалению передаем через datacontext для события нажатия на ссылку) обхекта
                 dataGridViewModel.SelectObject = new BoolWrapper(Select_Object);
                 // The view model receives the same wrapper instances, so the chosen type, id and
                 // extra data flow back into this activity's output parameters.
@@ -763,7 +763,7 @@ namespace QUARATOR.CoreActivities.DataGrid
         /// </summary>
         private void InitGrid(CydaLixReport report, CYDALIXCollection sqlCollection, string reportParameters, int filterCollectionBehavior, ref DataGrid dataGrid, ref FrameworkElement tableConteiner, DataGridViewModel dataGridViewModel, KeyEventHandler gridForm_KeyDown, bool insertFilterInTable)
 		{
-			// ќбработаем параметры отчета
+			// Обработаем параметры отчета
             if (resetCollectionWhenParameterChanged.Value == true)
                 foreach (CydaLixParameter sqlParameter in SqlCollection.Parameters)
                     sqlParameter.ValueChanged += new EventHandler(param_ValueChanged);
@@ -809,7 +809,7 @@ namespace QUARATOR.CoreActivities.DataGrid
                         dataGrid.SelectionMode = DataGridSelectionMode.Extended;
                     if (rDataGrid != null)
                         rDataGrid.RowDoubleClickCommand = dataGridViewModel.OkCommand;
-                    //«адаем типо и ид(к сожалению передаем через datacontext дл€ события нажати€ на ссылку) обхекта
+                    //Задаем типо и ид(к сожалению передаем через datacontext для события нажатия на ссылку) обхекта
                     dataGridViewModel.SelectObject = new BoolWrapper(Select_Object);
                     dataGridViewModel.TypeSelectedObject = TypeSelectedObject;
                     dataGridViewModel.IdSelectedObject = IdSelectedObject;
@@ -1109,7 +1109,7 @@ namespace QUARATOR.CoreActivities.DataGrid
 		/// </summary>
 		protected override void OnStarting(IActivityParameters parameters)
 		{
-            // ѕроверк	а на количество строчек в активити
+            // Проверк	а на количество строчек в активити
             int? gridActivityLimitCount = QUARATOR.Common.REnvironment.Current.SystemPreferences.GetGridActivityLimit();
             if (gridActivityLimitCount.HasValue)
             {
@@ -1164,6 +1164,6 @@ namespace QUARATOR.CoreActivities.DataGrid
             // have finished.
             IsTerminated = true;
 		}
-		#endregion ћетоды
+		#endregion Методы
 	}
 }
