@@ -24,7 +24,7 @@ namespace QUARATOR.CoreActivities.DataGrid
 
 	public class DataGridActivity : RBasePhaseActivity, IDataGridActivity
 	{
-		#region —воийства
+		#region Своийства
 
         #region OldParam
 
@@ -183,7 +183,7 @@ namespace QUARATOR.CoreActivities.DataGrid
         QUARATOR.Core.NumberWrapper typeSelectedObject = new QUARATOR.Core.NumberWrapper();
 
         /// <summary>
-        /// » дентификатор выбранного объекта.
+        /// Идентификатор выбранного объекта.
         /// </summary>
         [ActivityParameter(AlternativeName = "ИдентификаторВыбранногоОбъекта")]
         public virtual QUARATOR.Core.NumberWrapper IdSelectedObject { get { return idSelectedObject; } set { idSelectedObject = value; } }
@@ -267,7 +267,7 @@ namespace QUARATOR.CoreActivities.DataGrid
 			set { this._forTest = value; }
 		}
 
-		#endregion —воийства
+		#endregion Своийства
 
 		#region Дополнительные свойствава
 
@@ -396,7 +396,7 @@ namespace QUARATOR.CoreActivities.DataGrid
 
         #endregion Дополнительные переменные
 
-		#region  онструкторы
+		#region Конструкторы
 		/// <param name="scriptState">устанавливается в качестве прав пользователя</param>
 		public DataGridActivity(IScriptState scriptState) : base(scriptState)
 		{
@@ -405,7 +405,7 @@ namespace QUARATOR.CoreActivities.DataGrid
 		{
 		}
 
-		#endregion  онструкторы
+		#endregion Конструкторы
 
 		#region Методы
         /// <summary>
