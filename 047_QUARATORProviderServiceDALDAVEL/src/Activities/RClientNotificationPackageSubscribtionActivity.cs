@@ -43,7 +43,7 @@ namespace QUARATOR.ProviderService.DALDAVEL.Activities
             // before anything reads the first document.
             if ((base.ScriptState.OperationDocuments.Count == 0) && (!WorkRegime.Value.HasValue || (WorkRegime.Value != 2)))
             {
-                // The operation id is cast to decimal so the error text carries it as a plain
+                // The operation id is a decimal, so the error text carries it as a plain
                 // number.
                 base.ScriptState.AddError("VBS04", base.ScriptState.OPID.ToString());
                 base.Terminate();
