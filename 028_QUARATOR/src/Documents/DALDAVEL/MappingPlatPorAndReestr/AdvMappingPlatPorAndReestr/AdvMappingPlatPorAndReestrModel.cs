@@ -1090,9 +1090,9 @@ namespace QUARATOR.Documents.DALDAVEL.MappingPlatPorAndReestr.AdvMappingPlatPorA
                             if (rowState != DBNull.Value && String.Format("{0:N0}", rowState) == state.ToString())
                                 return false;
                         }
-                        object documentId = item.Row["N42DOID"];
+                        object clipId = item.Row["N42DOID"];
 
-                        if (documentId != DBNull.Value && documentId != null && !string.IsNullOrEmpty(documentId.ToString())) return true;
+                        if (clipId != DBNull.Value && clipId != null && !string.IsNullOrEmpty(clipId.ToString())) return true;
                     }
                     catch (Exception)
                     {
