@@ -214,9 +214,11 @@ public class CreateFrozenAccountDocumentForCardFileActivity: RNonInterfacePhaseA
         GetAccountByAccNumberAndClientNameAdapter adapter = new GetAccountByAccNumberAndClientNameAdapter(account, client);
         adapter.Execute();
         // The adapter returns the account id in ACNC, and it stays 0 if the service sets nothing.
-        // An account that cannot be loaded or cast is added as null, and later loops would fail on
-        // it.
+        // An account that cannot be loaded or cast is reported by the catch and not added, so the
+        // later loops never meet a null.
         RAccount restrictedAcc = RBusinessObjectFactory.Current.GetObject(adapter.ACNC, RObjectStandardTypes.Account) as RAccount;
+        if (restrictedAcc == null)
+          throw new RGeneralException("TEXT", "Не найден счёт " + account + " клиента " + client);
         AccountsCollection.Add(restrictedAcc);
       }
       catch(Exception ex)
