@@ -69,7 +69,7 @@ public class CardFileViewModel : ContextMenuViewModel
                 m_CardFile.Load();
             }
 
-            var docType = m_CardFile[0].Document.Type;
+            var docType = m_CardFile.FirstOrDefault()?.Document.Type;
             return m_CardFile;
         }
         set { m_CardFile = value; }
