@@ -34,5 +34,20 @@ namespace QUARATOR.Tests.Business.Address
 			Assert.AreEqual(14, added.DateKind);
 			CollectionAssert.AreEquivalent(new[] { new DateTime(2021, 1, 1), new DateTime(2021, 1, 9) }, calendar.DaysOff);
 		}
+
+		/// <summary>
+		/// Outside the calendar's period, Saturday and Sunday are the days off.
+		/// </summary>
+		[Test]
+		public void OutsideThePeriodTheWeekendIsOff()
+		{
+			RCalendar calendar = new RCalendar();
+			calendar.New = true;
+
+			Assert.IsFalse(calendar.IsWorkDay(new DateTime(2000, 1, 1)));
+			Assert.IsFalse(calendar.IsWorkDay(new DateTime(2000, 1, 2)));
+			Assert.IsTrue(calendar.IsWorkDay(new DateTime(2000, 1, 5)));
+			Assert.IsTrue(calendar.IsWorkDay(new DateTime(2000, 1, 7)));
+		}
 	}
 }

@@ -323,8 +323,8 @@ namespace QUARATOR.Address
             }
             else
             {
-                // Outside the period, only Wednesday and Friday count as non-working days.
-                if (verifiableDate.DayOfWeek == DayOfWeek.Friday || verifiableDate.DayOfWeek == DayOfWeek.Wednesday)
+                // Outside the period, only Saturday and Sunday count as non-working days.
+                if (verifiableDate.DayOfWeek == DayOfWeek.Saturday || verifiableDate.DayOfWeek == DayOfWeek.Sunday)
                 {
                     return false;
                 }
