@@ -38,12 +38,17 @@ namespace QUARATOR.Business.Address.DALDAVEL.Applications.Converters
         }
 
         /// <summary>
-        /// Returns the mode named by the parameter regardless of the bound value.
+        /// A checked button returns the mode named by the parameter; an unchecked one leaves the
+        /// bound value as it is.
         /// </summary>
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
             int p = int.Parse(parameter.ToString());
             bool v = (bool)value;
+            if (!v)
+            {
+                return System.Windows.Data.Binding.DoNothing;
+            }
 
             if (p == 1)
             {
