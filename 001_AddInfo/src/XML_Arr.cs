@@ -119,26 +119,27 @@ namespace AddInfo {
         }
         public void Delete(string id)
         {
-            // The new array is one slot shorter than the list, so exactly one record may carry
-            // this id. An id that is not present makes the copy loop run past the end.
-            XML_T[] tmp = new XML_T[this.xml_types.Length - 1];
+            // The records kept are counted while they are copied, and the list is cut to them, so an
+            // id that is not present leaves the list as it was.
+            XML_T[] tmp = new XML_T[this.xml_types.Length];
             int n = 0;
             for (int i = 0; i < this.xml_types.Length; i++)
                 if (xml_types[i].id == id) {}
                 else
                 { tmp[n] = xml_types[i]; n++; }
+            Array.Resize(ref tmp, n);
             this.xml_types = tmp;
         }
         public void Delete(string[] id)
         {
-            // The size assumes every given id matches exactly one record, with no duplicates among
-            // them.
-            XML_T[] tmp = new XML_T[this.xml_types.Length - id.Length];
+            // As with one id, the list is cut to the records kept, whichever of the ids are present.
+            XML_T[] tmp = new XML_T[this.xml_types.Length];
             int n = 0;
             for (int i = 0; i < this.xml_types.Length; i++)
                 if (TextTools.inArray(id,xml_types[i].id)) { }
                 else
                 { tmp[n] = xml_types[i]; n++; }
+            Array.Resize(ref tmp, n);
             this.xml_types = tmp;
         }
         /// <summary>

@@ -107,6 +107,23 @@ namespace QUARATOR.Tests.AddInfo
             StringAssert.StartsWith("ab ab ab ", shown);
             StringAssert.DoesNotContain("\n", shown);
         }
+
+        /// <summary>
+        /// Deleting an id that the list does not hold leaves the list as it was.
+        /// </summary>
+        [Test]
+        public void DeletingAnAbsentIdKeepsTheList()
+        {
+            XML_Arr fields = new XML_().Read(Xml, Xsd, false);
+            int count = fields.xml_types.Length;
+
+            fields.Delete("9_0_0");
+            Assert.AreEqual(count, fields.xml_types.Length);
+
+            fields.Delete("2_1_0");
+            Assert.AreEqual(count - 1, fields.xml_types.Length);
+            Assert.IsNull(fields.Get("2_1_0"));
+        }
     }
 
     [TestFixture]
