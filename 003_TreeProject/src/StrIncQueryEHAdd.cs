@@ -89,12 +89,9 @@ namespace TreeProject
 		private SortedList SLTreeNodes;
 		#endregion
 		#region public class methods
-		/// <summary>
-		/// The cache holds StrIncQueryAddIExp items, so the cast to StrFields fails at run time.
-		/// </summary>
-		public StrFields GetByIndex(int index)
+		public StrIncQueryAddIExp GetByIndex(int index)
 		{
-			return (StrFields)SLTreeNodes.GetByIndex(index);
+			return (StrIncQueryAddIExp)SLTreeNodes.GetByIndex(index);
 		}
 
 
