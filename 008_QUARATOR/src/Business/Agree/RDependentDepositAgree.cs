@@ -185,9 +185,15 @@ namespace QUARATOR.Business.Agree
 			// new record is written; reversing the clear and write would remove the new record.
 			base.SaveVirtualTables(scriptState);
 		    new N58ClearVirtualService().Execute();
-            // Always writes the current operation date and the tranche sum, whether the agreement
-            // is new or already exists; BaseAgree must be non-null here.
-            new N58SaveVirtualService(BaseAgree.ID, null, ID, REnvironment.Current.OperDate, pLink.TranshSumm, pLink.ProductCode, pLink.OperationDocumentID, pLink.BankingAccomodationType, null, "", null).Execute();
+            // A new agreement takes today's operation date through BaseAgree, which must be
+            // non-null here; an existing one keeps the link's stored base ID, link ID and
+            // effective date.
+			if (New)
+			{
+                new N58SaveVirtualService(BaseAgree.ID, null, ID, REnvironment.Current.OperDate, pLink.TranshSumm, pLink.ProductCode, pLink.OperationDocumentID, pLink.BankingAccomodationType, null, "", null).Execute();
+				return;
+			}
+		    new N58SaveVirtualService(pLink.BaseAgreeID, null, pLink.ID, pLink.DateEffective, pLink.TranshSumm, pLink.ProductCode, pLink.OperationDocumentID, pLink.BankingAccomodationType, null, "", null).Execute();
 		}
 
 		#endregion Properties

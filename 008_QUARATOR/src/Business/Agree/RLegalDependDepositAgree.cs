@@ -162,9 +162,15 @@ namespace QUARATOR.Business.Agree
 			// so the clear does not remove it.
 			base.SaveVirtualTables ( scriptState );
             new N58ClearVirtualService().Execute();
-            // The record is written with the current operation date and tranche sum regardless of
-            // New; BaseAgree must not be null.
-            new N58SaveVirtualService(BaseAgree.ID, null, ID, REnvironment.Current.OperDate, pLink.TranshSumm, pLink.ProductCode, pLink.OperationDocumentID, pLink.BankingAccomodationType, null, "", null).Execute();
+            // A new agreement's record takes the current operation date through BaseAgree, which
+            // must not be null; an existing one keeps the link's stored base ID, link ID and
+            // effective date.
+			if ( New )
+			{
+                new N58SaveVirtualService(BaseAgree.ID, null, ID, REnvironment.Current.OperDate, pLink.TranshSumm, pLink.ProductCode, pLink.OperationDocumentID, pLink.BankingAccomodationType, null, "", null).Execute();
+				return;
+			}
+            new N58SaveVirtualService(pLink.BaseAgreeID, null, pLink.ID, pLink.DateEffective, pLink.TranshSumm, pLink.ProductCode, pLink.OperationDocumentID, pLink.BankingAccomodationType, null, "", null).Execute();
 		}
 	}
 }
