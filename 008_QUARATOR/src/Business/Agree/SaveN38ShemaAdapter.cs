@@ -91,7 +91,7 @@ namespace QUARATOR.Business.Agree
         public SaveN38ShemaAdapter(RAccountShema N38Shema, decimal Agree_ID)
         {
             AgreementCode = Agree_ID;
-            // InterestShemaCode is never assigned and is always sent as 0.
+            InterestShemaCode = N38Shema.ID;
             АccountNumberCode = N38Shema.AccountID;
             TariffShemaPurposeCode = N38Shema.TarifID;
             TariffShemaStartDate = N38Shema.StartDate;
