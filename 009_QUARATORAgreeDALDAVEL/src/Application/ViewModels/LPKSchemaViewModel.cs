@@ -163,10 +163,9 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels
             {
                 if (!string.IsNullOrEmpty(this.LPKSchema.AlgorithmDetermStartDay))
                 {
-                    // Position 2 is compared with the enum's name, but VirtOnSave writes "0" or
-                    // "1" there. Any other character, including the saved digits, is read as
-                    // following.
-                    this.selectedDateStartPeriod = this.LPKSchema.AlgorithmDetermStartDay.Substring(2, 1) == RDateStartPeriod.current.ToString() ? RDateStartPeriod.current : RDateStartPeriod.next;
+                    // Position 2 holds the "0" or "1" that VirtOnSave writes there: "0" is the
+                    // current period, and any other character is read as following.
+                    this.selectedDateStartPeriod = this.LPKSchema.AlgorithmDetermStartDay.Substring(2, 1) == "0" ? RDateStartPeriod.current : RDateStartPeriod.next;
                 }
                 return this.selectedDateStartPeriod;
             }
