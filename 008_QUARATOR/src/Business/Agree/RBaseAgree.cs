@@ -491,8 +491,8 @@ namespace QUARATOR.Business.Agree
 
 		/// <summary>
 		/// Copies the product's ID and currency into the agreement and resets the cached currency.
-		/// It then re-points Summ and MinimumBalance to the new currency, so those sums must stay
-		/// non-null here. With no product, AGTP and CURC are set to 0.
+		/// It then re-points Summ and MinimumBalance to the new currency where they exist: both are
+		/// null while the agreement has no currency. With no product, AGTP and CURC are set to 0.
 		/// </summary>
 		internal virtual void SetProduct()
 		{
@@ -513,8 +513,10 @@ namespace QUARATOR.Business.Agree
 			}
 			agreeCurrency = null;
 			NotifyPropertyChanged(() => AgreeCurrency);
-			this.Summ.Currency = this.AgreeCurrency;
-			this.MinimumBalance.Currency = this.AgreeCurrency;
+			if (this.Summ != null)
+				this.Summ.Currency = this.AgreeCurrency;
+			if (this.MinimumBalance != null)
+				this.MinimumBalance.Currency = this.AgreeCurrency;
 			base.RaisePropertyChanged(() => BankProduct);
 		}
 
@@ -1022,10 +1024,10 @@ namespace QUARATOR.Business.Agree
 		{
 			get
 			{
-				if (_minimumBalance == null)
+				// Built only once AgreeCurrency is set, as Summ is: the sum in minimal units needs
+				// the currency.
+				if (_minimumBalance == null && AgreeCurrency != null)
 				{
-					// Built even without a currency, so SetProduct can always assign
-					// MinimumBalance.Currency.
 					_minimumBalance = new RSum(AgreeCurrency, minBalanse ?? 0);
 					_minimumBalance.PropertyChanged += new PropertyChangedEventHandler(_minimumBalance_PropertyChanged);
 				}
@@ -1073,7 +1075,7 @@ namespace QUARATOR.Business.Agree
 		{
 			get
 			{
-				// Summ is null while AgreeCurrency is null, and SetProduct dereferences Summ then.
+				// Summ is null while AgreeCurrency is null.
 				if (_summ == null && AgreeCurrency != null)
 				{
 					_summ = new RSum(AgreeCurrency);

@@ -47,11 +47,13 @@ namespace QUARATOR.Business.Agree.LegalAgree
             }
 
             // AgreeCurrency is cleared and its change is raised, so the currency is read again
-            // from the new CURC. Summ and MinimumBalance then take that value.
+            // from the new CURC. Summ and MinimumBalance, where they exist, then take that value.
             AgreeCurrency = null;
             NotifyPropertyChanged(() => AgreeCurrency);
-            Summ.Currency = AgreeCurrency;
-            MinimumBalance.Currency = AgreeCurrency;
+            if (Summ != null)
+                Summ.Currency = AgreeCurrency;
+            if (MinimumBalance != null)
+                MinimumBalance.Currency = AgreeCurrency;
             RaisePropertyChanged(() => BankProduct);
         }
 
