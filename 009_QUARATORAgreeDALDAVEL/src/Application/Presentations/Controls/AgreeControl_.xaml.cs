@@ -2540,12 +2540,13 @@ namespace QUARATOR.Agree.DALDAVEL.Application.Presentations.Controls
         {
             try
             {
+                // Made first, so that the handlers below can show an error of any step.
+                srvModel = new _serviceViewModel(ParentActivity);
                 ITypicalOperation tOper = REnvironment.Current.SystemPreferences.TypicalOperationManager
                                 .GetTypicalOperation(TypicalOperationSystemName.SERV_VMOP);
                 RNamedNullableValueListBase nParams = new ActivityParameters();
                 nParams.Add(new RNamedNullableValue("schemeId", new NumberWrapper(CreditAgree.CompulsoryPaymentSchemeID)));
 
-                srvModel = new _serviceViewModel(ParentActivity);
                 srvModel.StartBankOperation(tOper, nParams);
             }
             catch (RGeneralException ex)
