@@ -54,13 +54,13 @@ namespace QUARATOR.BankProduct.Product
         /// <summary>
         /// Loads the settings of the product currently held, then turns each one into a new copy
         /// attached to p_objProduct. The order matters: if the product were reassigned before Load,
-        /// the setting's product would not be updated.
+        /// the settings of p_objProduct, not those of the source, would be read.
         /// </summary>
         public void CreateNewAsCopy(RCreditProductPart p_objProduct)
         {
-            this.Product = p_objProduct;
-
             this.Load();
+
+            this.Product = p_objProduct;
 
             foreach(RSettignUpRepaymentOnCredit obj in this)
             {
