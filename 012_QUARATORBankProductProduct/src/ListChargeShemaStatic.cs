@@ -334,8 +334,7 @@ namespace QUARATOR.BankProduct.Product
                 if (!_IsNotAll.GetValueOrDefault() && _IsNotAll.HasValue && _AgreeCategoryAll > 0)
                 {
                     All.Clear();
-                    // The guard tests _AgreeCategoryAll but the parameter set is _AgreeCategory.
-                    All.AgreeCategory = _AgreeCategory;
+                    All.AgreeCategory = _AgreeCategoryAll;
                     All.Load();
                     // Puts the "no charging" entry with ID -1 first, after the reload.
                     All.Insert(0, TempNull);
