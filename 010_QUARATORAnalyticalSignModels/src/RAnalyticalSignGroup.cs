@@ -283,6 +283,15 @@ namespace QUARATOR.AnalyticalSign.Models
         static System.Collections.Generic.List<cutAnalyticalSingGroup> cutAnalyticalSingGroups = new System.Collections.Generic.List<cutAnalyticalSingGroup>();
         private static bool isGroupsChanded = true;
 
+        /// <summary>
+        /// A group event marks the list changed, so a group created or renamed after the first
+        /// load is seen by the next check.
+        /// </summary>
+        static RAnalyticalSingGroupsList()
+        {
+            REnvironment.Current.EventManager.OnEvent += OnEventHandler;
+        }
+
         public static System.Collections.Generic.List<cutAnalyticalSingGroup> AnalyticalSingGroups
         {
             get
@@ -354,8 +363,7 @@ namespace QUARATOR.AnalyticalSign.Models
         }
 
         /// <summary>
-        /// Marks the cache stale on any event for the groups type. Nothing shown subscribes this
-        /// handler.
+        /// Marks the cache stale on any event for the groups type.
         /// </summary>
         static void OnEventHandler(QUARATOR.Core.Event.IEvent e)
         {
