@@ -18,7 +18,7 @@ namespace QUARATOR.Business.Document
     [RXmlDeleteProcedure("DOCUMENTS.Trust_Delete", UseCLOB = true)]
     [RXmlSavedProcedure("DOCUMENTS.Trust_Save", UseCLOB = true, AutoAddErrorParam = true, CallLoad = true)]
     [RSavedClassProperty("N42DOCN", "Name", "Name")]
-    [RSavedClassProperty("DocumentID", "p_nDocumentID", "ID", DeleteName = "DocumentID", SavedOraType = DbParameterType.ecmptRefCursor, SavedDirection = ParameterDirection.InputOutput, LoadOraType = DbParameterType.ecmptRefCursor, LoadDirection = ParameterDirection.InputOutput)]
+    [RSavedClassProperty("DocumentID", "p_nDocumentID", "ID", DeleteName = "DocumentID", SavedOraType = DbParameterType.Int64, SavedDirection = ParameterDirection.InputOutput, LoadOraType = DbParameterType.Int64, LoadDirection = ParameterDirection.InputOutput)]
     [RSavedClassProperty("N42SCDE", "State", "ApplicationStateID")]
     [DataContract]
     public class RTrust : RDocument<TrustState>, ITrust
