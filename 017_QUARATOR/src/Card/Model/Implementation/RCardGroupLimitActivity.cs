@@ -77,11 +77,10 @@ namespace QUARATOR.Card.Model.Implementation
         {
             try
             {
-                SaveCardGroupLimitActivityAdapter proc = new SaveCardGroupLimitActivityAdapter(this);
-                // An empty limit is saved with the Deleted flag. This must be set before Execute,
-                // while the adapter already copied Deleted in its constructor, so the procedure
-                // gets the value the object had before this line.
+                // An empty limit is saved with the Deleted flag. It is set before the adapter is
+                // built, because the constructor copies the flag at that moment.
                 this.Deleted = this.IsEmpty;
+                SaveCardGroupLimitActivityAdapter proc = new SaveCardGroupLimitActivityAdapter(this);
                 proc.Execute(pConnection);
             }
             catch (RDBSavedException rdg)
