@@ -7,6 +7,7 @@ namespace QUARATOR.Tests.Card
 	/// <summary>
 	/// A limit activity checks the start point of its period by the period's unit: a week starts at
 	/// point 1, a half month at 0 to 7, a month at 0 to 31; no check at all when validation is off.
+	/// Its save sends each of its values in the parameter of that value.
 	/// </summary>
 	[TestFixture]
 	public class CardLimitActivityTests
@@ -44,6 +45,21 @@ namespace QUARATOR.Tests.Card
 		public void NothingIsCheckedWhenValidationIsOff()
 		{
 			Assert.IsFalse(PeriodPointFails(LimitTimeUnitType.Week, 5, ActivityLimitValidateType.DoNotValidate));
+		}
+
+		[Test]
+		public void SaveSendsTheActivationMethodNotTheValidateType()
+		{
+			var activity = new RCardLimitActivity("4276000000000001", 0, true)
+			{
+				LimitActivationMethodType = LimitActivationMethodType.ReceivingFile,
+				ActivityLimitValidateType = ActivityLimitValidateType.DoNotValidate,
+			};
+
+			var save = new SaveRCardLimitActivityAdapter(activity);
+
+			Assert.AreEqual((decimal)LimitActivationMethodType.ReceivingFile, save.ActivizationMethodPeriod);
+			Assert.AreEqual((decimal)ActivityLimitValidateType.DoNotValidate, save.ActivityLimitsFlag);
 		}
 	}
 }

@@ -54,9 +54,7 @@ namespace QUARATOR.Card.Model.Implementation
         {
             PAN = limitActivity.PAN.ToString();
             ActivityVariant = (int)limitActivity.ActivityVariant;
-            // Both ActivizationMethodPeriod and ActivityLimitsFlag are taken from
-            // ActivityLimitValidateType, so the two parameters always carry the same number.
-            ActivizationMethodPeriod = (int)limitActivity.ActivityLimitValidateType;
+            ActivizationMethodPeriod = (int)limitActivity.LimitActivationMethodType;
             // The boolean is sent as a number: true becomes 1, false becomes 0.
             ActivityControlPeriodReset = (limitActivity.ActivityControlPeriodReset)?1:0;
             ActivityUnitPeriod = (int)limitActivity.LimitTimeUnitType;
