@@ -61,5 +61,13 @@ namespace QUARATOR.Tests.Card
 			Assert.AreEqual((decimal)LimitActivationMethodType.ReceivingFile, save.ActivizationMethodPeriod);
 			Assert.AreEqual((decimal)ActivityLimitValidateType.DoNotValidate, save.ActivityLimitsFlag);
 		}
+
+		[Test]
+		public void ALimitMadeForTheSecondVariantIsSavedUnderIt()
+		{
+			var activity = new RCardLimitActivity("4276000000000001", (decimal)LimitActivityVariants.Second, true);
+
+			Assert.AreEqual((decimal)LimitActivityVariants.Second, new SaveRCardLimitActivityAdapter(activity).ActivityVariant);
+		}
 	}
 }

@@ -53,6 +53,7 @@ namespace QUARATOR.Card.Model.Implementation
         public RCardLimitActivity(String CardNumber, Decimal limitActivityVariant, Boolean IsNew)
         {
             this.pAN = CardNumber;
+            this.ActivityVariant = (LimitActivityVariants)limitActivityVariant;
             this.New = IsNew;
         }
 
