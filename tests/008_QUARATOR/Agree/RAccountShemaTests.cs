@@ -1,7 +1,5 @@
-using System.Linq;
 using NUnit.Framework;
 using QUARATOR.Business.Agree;
-using QUARATOR.Common;
 
 namespace QUARATOR.Tests.Business.Agree
 {
