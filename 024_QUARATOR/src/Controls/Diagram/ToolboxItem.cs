@@ -90,13 +90,13 @@ namespace QUARATOR.Controls.Diagram
                     }
                     else if (resizeMode == DesignerItemResizeMode.WidthOnly)
                     {
-                        // WrapPanel.ItemWidth defaults to NaN when it is not set, and the width
+                        // WrapPanel.ItemHeight defaults to NaN when it is not set, and the height
                         // becomes NaN as well.
-                        dragObject.DesiredSize = new Size(parent.ItemWidth * scaleSize, toolBoxElement.ActualHeight * scaleSize);
+                        dragObject.DesiredSize = new Size(toolBoxElement.ActualWidth * scaleSize, parent.ItemHeight * scaleSize);
                     }
                     else if (resizeMode == DesignerItemResizeMode.HeightOnly)
                     {
-                        dragObject.DesiredSize = new Size(toolBoxElement.ActualWidth * scaleSize, parent.ItemHeight * scaleSize);
+                        dragObject.DesiredSize = new Size(parent.ItemWidth * scaleSize, toolBoxElement.ActualHeight * scaleSize);
                     }
                     else
                     {
