@@ -256,11 +256,11 @@ namespace QUARATOR.Controls.Xaml
         {
             if (_show)
                 return;
-            _show = true;
             if (ItemsSource == null)
                 return;
             if (_SearchTextBox == null)
                 return;
+            _show = true;
 
             // The filter object is built once per view, and the search box takes focus only then.
             if (textSearchFilter == null)
