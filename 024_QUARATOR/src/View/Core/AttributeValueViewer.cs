@@ -667,8 +667,8 @@ namespace QUARATOR.View.Core
                 }
 
                 m_FilterAttributesID = currentFilterAttributeIDs;
-                SetLogicalTree();
             }
+            SetLogicalTree();
         }
 
         protected override void OnPropertyChanged(DependencyPropertyChangedEventArgs e)
