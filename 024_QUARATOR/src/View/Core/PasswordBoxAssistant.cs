@@ -9,14 +9,8 @@ namespace QUARATOR.View.Core
     /// </summary>
     public class PasswordBoxAssistant
     {
-        /// <summary>
-        /// Shared by every PasswordBox, so after the first box subscribes, later boxes get their
-        /// handler only through the re-add in the unsubscribe/resubscribe step.
-        /// </summary>
-        private static bool _isEventSubscribedOnAttach = false;
-
         public static readonly DependencyProperty PasswordProperty = DependencyProperty.RegisterAttached("Psw", typeof(string), typeof(PasswordBoxAssistant), 
-            new FrameworkPropertyMetadata(null, OnPasswordChanged));
+            new FrameworkPropertyMetadata(null, OnPasswordChanged, OnCoercePassword));
 
         public static string GetPsw(UIElement obj)
         {
@@ -32,12 +26,6 @@ namespace QUARATOR.View.Core
         {
             if (d is PasswordBox passwordBox)
             {
-                if (!_isEventSubscribedOnAttach)
-                {
-                    passwordBox.PasswordChanged += box_PasswordChanged;
-                    _isEventSubscribedOnAttach = true;
-                }
-
                 // A change raised by the box's own typing is not written back into the box.
                 if (!_isValueSetFromTextBox)
                 {
@@ -48,6 +36,21 @@ namespace QUARATOR.View.Core
                     passwordBox.PasswordChanged += box_PasswordChanged;
                 }
             }
+        }
+
+        /// <summary>
+        /// Coercion runs for every value set or bound on a box, also for a null equal to the default,
+        /// which raises no change callback, so each box gets its typing handler here.
+        /// </summary>
+        private static object OnCoercePassword(DependencyObject d, object baseValue)
+        {
+            if (d is PasswordBox passwordBox)
+            {
+                // Detached first so that a box never holds the handler twice.
+                passwordBox.PasswordChanged -= box_PasswordChanged;
+                passwordBox.PasswordChanged += box_PasswordChanged;
+            }
+            return baseValue;
         }
 
         private static bool _isValueSetFromTextBox = false;
