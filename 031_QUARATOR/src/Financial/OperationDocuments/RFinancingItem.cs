@@ -32,7 +32,7 @@ namespace QUARATOR.Financial.OperationDocuments
         /// ID selects the line and BaseID selects the owning operation document. Both are bound in
         /// VirtLoad.
         /// </summary>
-        private static string sSQL = "Select * from T59 where t59asid=:ID and t59 =:BaseID";
+        private static string sSQL = "Select * from T59 where t59asid=:ID and t59idtp=:BaseID";
 
         internal RTypicalOperationDocument _baseDocument;
 
