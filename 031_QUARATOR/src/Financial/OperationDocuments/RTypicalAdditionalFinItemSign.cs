@@ -209,19 +209,17 @@ namespace QUARATOR.Financial.OperationDocuments
                 OperDocID = Convert.ToDecimal(val);
             }
 
-            // The type column is read only when C89UNUM is not null, so a row without a template
-            // number keeps the default type.
             val = row["C89UNUM"];
             if (val != DBNull.Value)
             {
                 TemplateNum = Convert.ToDecimal(val);
+            }
 
-                val = row["C89TYPE"];
-                if (val != DBNull.Value)
-                {
-                    // An unknown code makes convertType throw, which aborts the whole load.
-                    SygnType = convertType(val.ToString());
-                }
+            val = row["C89TYPE"];
+            if (val != DBNull.Value)
+            {
+                // An unknown code makes convertType throw, which aborts the whole load.
+                SygnType = convertType(val.ToString());
             }
 
             // Must follow the type assignment, because setting SygnType clears Name.
