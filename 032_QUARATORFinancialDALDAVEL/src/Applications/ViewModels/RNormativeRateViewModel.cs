@@ -216,8 +216,8 @@ namespace QUARATOR.Financial.DALDAVEL.Applications.ViewModels
                     var userCollection = RUserCollectionPull.GetUserCollection(RUserCollectionTypes.NormiliseInterestRates);
                     this.rateTypeCollection = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.BANK_RATE);
 
-                    // Items are added to the pooled standard collection before it is replaced with
-                    // the sorted copy, so that pooled instance keeps the user items.
+                    // The pull hands out a copy of the pooled standard collection, so the user items
+                    // are added to that copy only and the pooled instance stays as it was.
                     foreach (var item in userCollection) { this.rateTypeCollection.Add(item); }
 
                     var sortedCollection = this.rateTypeCollection.OrderBy(p => p.Name);
