@@ -252,8 +252,9 @@ namespace QUARATOR.FinancialMonitoring.Oes
         {
             get
             {
-                // When no item is marked main, mainCode is null and the next line throws.
+                // When no item is marked main, there is no main code and the result is null.
                 var mainCode = this.Where(code => code.CodeType == SuspectOperationCodeType.SuspectCode && code.IsMain).FirstOrDefault();
+                if (mainCode == null) return null;
                 // The result comes from the cached SuspectCodes. A main code added after the cache
                 // was built is not found, and the result is null.
                 return SuspectCodes.Where(refCode => refCode.CodeID == mainCode.CodeID).FirstOrDefault();
