@@ -196,15 +196,18 @@ namespace QUARATOR.FinancialMonitoring
         {
             get
             {
-                // The stored text is a source label, not an enum name, so it is mapped before
+                // The stored text is a source label or an enum name, so it is mapped before
                 // parsing.
                 if (string.IsNullOrEmpty(AlternativeNameTypeInner)) return null;
                 string result = AlternativeNameTypeInner;
-                // Only "Primary Name" gives fka and only "Formerly Known As" gives nka. Every
-                // other non-empty text gives aka, including enum names the setter itself wrote.
-                // For example, a stored "fka" reads back as aka.
+                // Only "Primary Name" gives fka and only "Formerly Known As" gives nka among the
+                // labels. The enum names "fka" and "nka" that the setter writes are kept as they
+                // are. Every other non-empty text gives aka.
                 switch (AlternativeNameTypeInner)
                 {
+                    case "fka":
+                    case "nka":
+                        break;
                     case "Primary Name":
                         result = "fka";
                         break;
@@ -238,8 +241,8 @@ namespace QUARATOR.FinancialMonitoring
                 }
                 else
                 {
-                    // Stores the enum name, not one of the source labels the getter's switch
-                    // recognises.
+                    // Stores the enum name, not one of the source labels; the getter's switch
+                    // reads it back as it is.
                     m_sAlternativeNameType = value.ToString();
                 }
 
