@@ -231,7 +231,7 @@ namespace QUARATOR.FinancialMonitoring.DALDAVEL.Applications.ViewModels
 						}
 						else if (EditMode == ViewModelEditMode.VIEW)
 						{
-							m_Oes = RBusinessObjectFactory.Current.GetObject(((OesRejectEventEditActivity)Activity).OesId.Value, RObjectStandardTypes.OesSuspectOperation) as ROesSuspectOperation;
+							m_Oes = RBusinessObjectFactory.Current.GetObject(((OesSuspectOperationEditActivity)Activity).OesId.Value, RObjectStandardTypes.OesSuspectOperation) as ROesSuspectOperation;
 						}
 					}
 
