@@ -112,12 +112,11 @@ namespace QUARATOR.Business.Money
             }
             set
             {
-                // Setting the destination sum overwrites the source sum and source currency; the
-                // amount parameter is left unchanged.
-                m_SourceSum = value;
+                // Setting the destination sum sets the target currency only; the source sum and
+                // the amount parameter are left unchanged.
                 if (value != null)
                 {
-                    CurrencyFrom = value.Currency.ID;
+                    DestinationCurrency = value.Currency;
                 }
             }
         }
