@@ -329,7 +329,8 @@ namespace QUARATOR.Business.BankTopology
         {
            // Replaces exactly one character; for example, "1234" with value 7 at position 1
            // becomes "1734". A value with more than one digit lengthens the mask and shifts the
-           // later positions.
+           // later positions. A mask not set yet, or shorter than pos, is first padded with zeros.
+           MASK = (MASK ?? string.Empty).PadRight(pos + 1, '0');
            MASK = MASK.Substring(0, pos) + p_nVal + MASK.Substring(pos + 1);
         }
 
