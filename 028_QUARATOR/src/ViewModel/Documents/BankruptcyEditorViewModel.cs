@@ -180,11 +180,11 @@ namespace QUARATOR.ViewModel.Documents
                         bankruptcyCaseStopListView = null;
                     }
 
+                    tryGetBankruptcyCaseStopListView = true;
+
                     // HasStopListRecord depends on this lazily built view, so the binding is told
                     // to re-read it once the fill has been attempted.
                     RaisePropertyChanged(() => HasStopListRecord);
-
-                    tryGetBankruptcyCaseStopListView = true;
                 }
                 return bankruptcyCaseStopListView;
             }
