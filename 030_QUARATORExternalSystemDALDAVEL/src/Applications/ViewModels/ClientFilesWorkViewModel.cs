@@ -345,8 +345,9 @@ namespace QUARATOR.ExternalSystem.DALDAVEL.Applications.ViewModels
                 ScriptState.ErrorCollection.Add(new RError("USER_BREAK"));
                 return;
             }
-            // Polls once a second until the activity is running, before continuing the phase.
-            while (Activity.State != ActivityState.Started)
+            // Polls once a second while the activity is still starting, before continuing the
+            // phase; an activity that has already ended is not waited for.
+            while (Activity.State == ActivityState.Created || Activity.State == ActivityState.Starting)
             {
                 Thread.Sleep(1000);
             }

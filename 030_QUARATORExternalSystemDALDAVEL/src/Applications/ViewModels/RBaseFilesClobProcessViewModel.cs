@@ -511,11 +511,17 @@ namespace QUARATOR.ExternalSystem.DALDAVEL.Applications.ViewModels
             
             while (true)
             {
-                // Busy-waits in half-second steps until the workflow has suspended the activity,
-                // and never times out.
+                // Busy-waits in half-second steps until the workflow has started the activity, and
+                // never times out. An activity that has ended before it was seen started processes
+                // nothing, and the run is reported as cancelled.
                 if (Activity.State == ActivityState.Started)
                 {
                     break;
+                }
+                else if (Activity.State != ActivityState.Created && Activity.State != ActivityState.Starting)
+                {
+                    e.Cancel = true;
+                    return;
                 }
                 else
                 {
