@@ -360,10 +360,8 @@ namespace QUARATOR.ExternalSystem.DALDAVEL.Applications.ViewModels
                         isOk = OnPrevProcessOk();
                         if (isOk)
                         {
+                            // OnProcessOk runs once, in the completed handler, after the commit.
                             pConnection.Commit();
-                            // The completed handler calls OnProcessOk again after a successful
-                            // run, so it runs twice for a successful batch.
-                            OnProcessOk();
                         
                         }
                         else
