@@ -83,10 +83,11 @@ namespace QUARATOR.Activity.Documents
                 fromReestrID = (decimal)ArrestID.Value;
             
             // Only when creating, and only if the first operation document has a nonzero base
-            // type, is that base type passed on as the source document.
+            // type, is that base type passed on as the type of the source document.
             if (mode == ViewModelEditMode.NewObject && base.ScriptState.OperationDocuments.Count > 0 && ((IDraftOperationDocument)base.ScriptState.OperationDocuments[0]).PrimaryObjectBaseTypeID != 0)
             {
-                // The base type ID, not the primary object ID, is passed as the source document.
+                // The base type ID is passed as the source document's type; the arrest above is
+                // its ID.
                 fromDocID = (decimal)((IDraftOperationDocument)base.ScriptState.OperationDocuments[0]).PrimaryObjectBaseTypeID;
             }
             return new CancelArrestEditorViewModel(this, cancelArrestID, mode, fromReestrID, fromDocID);
