@@ -333,9 +333,8 @@ namespace QUARATOR.AddInfo
             // "".
             _value = GetValue(Values);
             NotifyPropertyChanged("Value");
-            // Editing the list alone does not mark the field as changed; the flag is cleared
-            // here.
-            _changed = false;
+            // An entry added or removed is a change of the field, so the save writes it.
+            _changed = true;
         }
 
         private string GetValue(IList<object> Values)
