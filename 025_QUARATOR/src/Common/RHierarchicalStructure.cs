@@ -238,7 +238,7 @@ namespace QUARATOR.Common
                     }
                     else
                     {
-                        owner = (RObject)StdGet(structureItems, "Items");
+                        owner = (RObject)StdGet(owner, "Owner");
                     }
                 }
                 return owner;
