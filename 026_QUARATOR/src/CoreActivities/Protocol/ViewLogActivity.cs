@@ -386,19 +386,23 @@ namespace QUARATOR.CoreActivities.Protocol
         #region timerProtocol_Tick
         void dt_Tick(object sender, EventArgs e)
         {
-            // The timer reads the list without taking the lock.
+            // Only the count is read without the lock, to skip an empty list.
             if (_logList.Count == 0)
                 return;
 
             StringBuilder sb = new StringBuilder();
 
             // _messageId marks how many items were already appended; e.g. with 5 shown and 8 in
-            // the list, items 5 to 7 are appended and the mark becomes 8.
-            for (int i = _messageId; i < _logList.Count; i++)
+            // the list, items 5 to 7 are appended and the mark becomes 8. The items are read
+            // under the list lock, since messages from other threads are added under it.
+            lock (_logList)
             {
-                var logMessItem = _logList[i];
-                sb.Append(logMessItem.FullMessage);
-                _messageId++;
+                for (int i = _messageId; i < _logList.Count; i++)
+                {
+                    var logMessItem = _logList[i];
+                    sb.Append(logMessItem.FullMessage);
+                    _messageId++;
+                }
             }
             LogListCollectionView.Refresh();
             if (PortokolTextBox != null)
