@@ -35,10 +35,10 @@ namespace QUARATOR.PresentationCore.RViewModelResources
         #endregion Constructors
         #region Methods
         /// <summary>
-        /// This private method does not override the base bind, which the ObservableMenu getter
-        /// still calls. It reads children from ChildrenItems rather than by reflection.
+        /// Overrides the base bind, which the ObservableMenu getter calls, so the tree is built of
+        /// transition items. It reads children from ChildrenItems rather than by reflection.
         /// </summary>
-        private void bind(RTypicalMenuItem mi, RActionedTransitionMenuItem parentActionMi, ObservableCollection<IViewModelMenuItem> list)
+        protected override void bind(RTypicalMenuItem mi, RBaseVisualViewModelTreeItemWithObject parentActionMi, ObservableCollection<IViewModelMenuItem> list)
         {
             RActionedTransitionMenuItem actMi = new RActionedTransitionMenuItem(mi);
             actMi.Parent = parentActionMi;
