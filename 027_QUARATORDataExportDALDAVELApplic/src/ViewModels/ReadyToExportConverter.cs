@@ -18,11 +18,11 @@ namespace QUARATOR.DataExport.DALDAVEL.Applications.ViewModels
             bool enabled = false;
             for (int i = 0; i < value.Length; i++)
             {
-                // Any value that is not a string is unboxed as a decimal, so a binding with
-                // another type throws an exception.
+                // Only a decimal is taken as the flag; a null, an unset value or another type is
+                // skipped, so without a decimal flag the result is false.
                 if (value[i] is string)
                     state = value[i].ToString();
-                else
+                else if (value[i] is decimal)
                     flag = (decimal) value[i];
             }
 
