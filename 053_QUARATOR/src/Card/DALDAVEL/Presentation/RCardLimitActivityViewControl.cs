@@ -349,9 +349,9 @@ namespace QUARATOR.Card.DALDAVEL.Presentation
 		private static void LimitActivitiesPropertyUpdated(DependencyObject d, DependencyPropertyChangedEventArgs e) {
 			RCardLimitActivityViewControl cl = d as RCardLimitActivityViewControl;
 			if(cl != null && cl.LimitActivities != null && cl.LimitActivities.Count > 0) {
-				// The First variant is selected by default. If there is none, FirstOrDefault
-				// yields null, and CurrentActivity raises nothing.
-				cl.CurrentActivity = cl.LimitActivities.Where(l => l.ActivityVariant == LimitActivityVariants.First).FirstOrDefault();
+				// The First variant is selected by default. If there is none, the lowest variant
+				// shown in the list is selected, so the fields show an activity of this list.
+				cl.CurrentActivity = cl.LimitActivities.Where(l => l.ActivityVariant == LimitActivityVariants.First).FirstOrDefault() ?? cl.SortedLimitActivities[0];
 			}
 			cl.RaisePropertyChanged(() => cl.SortedLimitActivities);
 		}
