@@ -72,14 +72,14 @@ namespace QUARATOR.Card.DALDAVEL.Presentation
 
 
 		/// <summary>
-		/// A null value is stored but raises nothing, so bindings keep showing the previous
-		/// activity's values. The setters below dereference currentActivity unchecked and need a
-		/// current activity.
+		/// A null value (the list's selection cleared) is not stored: the activity whose values are
+		/// shown stays current and is announced again. The setters below dereference
+		/// currentActivity unchecked and need a current activity.
 		/// </summary>
 		public ICardLimitActivityBase CurrentActivity {
 			get { return currentActivity; }
 			set {
-				currentActivity = value;
+				if(value != null) currentActivity = value;
 				if(currentActivity != null) {
 					RaisePropertyChanged(() => CurrentActivity);
 					RaisePropertyChanged(() => SelectedActivityControlWay);
