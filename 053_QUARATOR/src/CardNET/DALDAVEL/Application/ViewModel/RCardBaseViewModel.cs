@@ -917,8 +917,8 @@ namespace QUARATOR.CardNET.DALDAVEL.Application.ViewModel
             // Форматы:
             //A - нужно соблюдать «А» в начале строки
             //0 - не следить за соблюдением условий (допускаются любые символы)
-            //1 - допускаются символы кириллицы в верхнем регистре
-            //2 - допускаются символы латиницы в верхнем регистре
+            //1 - uppercase Cyrillic letters are forbidden (the range bans Russian letters)
+            //2 - uppercase Latin letters are forbidden (the range bans English letters)
             if (!String.IsNullOrEmpty(strEMBA))
             {
                 if (strEMBA.StartsWith("A"))
