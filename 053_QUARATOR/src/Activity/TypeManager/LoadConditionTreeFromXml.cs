@@ -200,7 +200,7 @@ namespace QUARATOR.Activity.TypeManager
                         case ConflictResult.Cancel:
                             return;
                         case ConflictResult.ChangeExisting:
-                            this.ReloadConditionTree(xml, this._loadedId);
+                            this.ReloadConditionTree(xml, _tempObject.ID);
                             break;
                     }
                 }
