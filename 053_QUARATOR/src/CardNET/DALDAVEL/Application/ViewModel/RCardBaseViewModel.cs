@@ -582,8 +582,7 @@ namespace QUARATOR.CardNET.DALDAVEL.Application.ViewModel
             get
             {
                 // The card object itself acts as the identification text, and it is cached on
-                // first read. After a new card is created from a group, this still returns the
-                // first card.
+                // first read. Creating a new card from a group resets it to the new card.
                 if (identText == null) { identText = cardBase; }
                 return identText;
             }
@@ -1239,9 +1238,10 @@ namespace QUARATOR.CardNET.DALDAVEL.Application.ViewModel
                     // do not change the group.
                     selectedGroup.OnlineParameters.CopyTo(cardBase.OnlineParameters);
                     this.CompanyEmbossName = agree.LegalUnit.CompanyEmbossName;
-                    // The cached number context belongs to the old card, so it is reset and will
-                    // be rebuilt for this one.
+                    // The cached number context and identification text belong to the old card,
+                    // so they are reset and will be rebuilt for this one.
                     u_cardNumberContext = null;
+                    identText = null;
                     RaisePropertyChanged(() => SelectedDising);
                     RaisePropertyChanged(() => SelectedDepartment);
                     RaisePropertyChanged(() => EmbosName);
