@@ -39,9 +39,9 @@ namespace QUARATOR.ProviderService.DALDAVEL.Activities
                 WorkRegime.Value = new decimal?(0);
             }
 
-            // With no document attached, only mode 2 may go on. Every other mode stops here,
-            // before anything reads the first document.
-            if ((base.ScriptState.OperationDocuments.Count == 0) && (!WorkRegime.Value.HasValue || (WorkRegime.Value != 2)))
+            // The subscriber is the object of the first document, so with no document attached
+            // every mode stops here, before anything reads it.
+            if (base.ScriptState.OperationDocuments.Count == 0)
             {
                 // The operation id is a decimal, so the error text carries it as a plain
                 // number.
