@@ -154,7 +154,7 @@ namespace QUARATOR.ProviderService.DALDAVEL.Applications.ViewModels
                         }
                         if (bIsAdded)
                         {
-                            objContactInfoList.AddRange(this.Subscriber.ContactInfoCollection.Where(obj => (object)obj.ContactInfoType.SystemName == objConstantName));
+                            objContactInfoList.AddRange(this.Subscriber.ContactInfoCollection.Where(obj => obj.ContactInfoType.SystemName != null && obj.ContactInfoType.SystemName.StringID == objConstantName.StringID));
                         }
                     }
                     objContacts = new List<CheckedItem>();
