@@ -1,3 +1,4 @@
+using System.Collections;
 using QUARATOR.CoreActivities;
 using QUARATOR.Core.OperationEngine;
 using QUARATOR.Activity.Core;
@@ -7,7 +8,7 @@ using QUARATOR.ReportGeneration.ReportEditor.test;
 namespace QUARATOR.ReportGeneration.ReportEditor.TestReport
 {
     /// <summary>
-    /// Opens the test settings model with no arguments.
+    /// Opens the test settings model for this activity with an empty list of reports.
     /// </summary>
     public class REditTestSettingActivity : RBaseEditableVisualActivity
     {
@@ -17,7 +18,7 @@ namespace QUARATOR.ReportGeneration.ReportEditor.TestReport
         
         protected override IViewModel OnGetViewModel()
         {
-            return new RReportTestsSettingModel(null, null);
+            return new RReportTestsSettingModel(this, new ArrayList());
         }
     }
 }
