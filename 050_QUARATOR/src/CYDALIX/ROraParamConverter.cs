@@ -105,8 +105,8 @@ namespace QUARATOR.CYDALIX
         }
 
         /// <summary>
-        /// Returns the given value, or a new instance of pt when value is null, converted to
-        /// decimal? and set to null when the parameter fetched a null.
+        /// Returns the given value, or a new instance of pt when value is null, set to null when
+        /// the parameter fetched a null.
         /// </summary>
         public static object ToObject(OracleParameter op, Type pt, object value)
         {
@@ -129,9 +129,7 @@ namespace QUARATOR.CYDALIX
             }
 
             // Обработка Nullable (x?)
-            decimal? vnull = (decimal?)curVal;
-            vnull = isnull ? null : vnull;
-            curVal = vnull;
+            curVal = isnull ? null : curVal;
 
             return curVal;
 

@@ -55,5 +55,12 @@ namespace QUARATOR.Tests.CYDALIX
             Assert.AreEqual(5m, ROraParamConverter.ToObject(Output(OracleDbType.Decimal, null, OracleParameterStatus.Success), typeof(decimal?), 5m));
             Assert.IsNull(ROraParamConverter.ToObject(Output(OracleDbType.Decimal, null, OracleParameterStatus.NullFetched), typeof(decimal?), 5m));
         }
+
+        [Test]
+        public void GivenValueOfAnotherNullableTypeIsKept()
+        {
+            Assert.AreEqual(7L, ROraParamConverter.ToObject(Output(OracleDbType.Int64, null, OracleParameterStatus.Success), typeof(long?), 7L));
+            Assert.IsNull(ROraParamConverter.ToObject(Output(OracleDbType.Int64, null, OracleParameterStatus.NullFetched), typeof(long?), 7L));
+        }
     }
 }
