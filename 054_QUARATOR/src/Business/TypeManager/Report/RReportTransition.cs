@@ -472,15 +472,16 @@ namespace QUARATOR.Business.TypeManager.Report
 		{
 			// Moving a transition to another report makes it new, so the next save inserts it
 			// rather than updating the source row. Dynamic properties are captured before the
-			// report is swapped.
+			// report is swapped, and the stored mappings are read before the transition is marked
+			// new, because a new transition reads none.
 			ForEdit = true;
 			base.SavedPropColl.SetDinProp(this);
 			_report = prReport;
-			base.New = true;
 			foreach (RReportTransitionMapping mapping in Mappings)
 			{
 				mapping.ChangeReport(prReport);
 			}
+			base.New = true;
 		}
 		public override bool OldValidate()
 		{
