@@ -42,8 +42,9 @@ namespace QUARATOR.Business.TypeManager.Service
             }
             else
             {
-                // In the package function's XML the name is the sName attribute of the
-                // TypicalOperation element.
+                // In the package function's XML the name is the Name attribute of the
+                // TypicalOperation element; \s is the whitespace before it, so an attribute
+                // such as ConstantName does not match.
                 name = new Regex("<TypicalOperation [^>]*\\" + "sName=\"(.*?)\"", RegexOptions.Compiled);
                 request = "select TYPICAL_OPERATION.Get_TypicalOperation_XML(:ID).GetClobVal() from dual";
             }
