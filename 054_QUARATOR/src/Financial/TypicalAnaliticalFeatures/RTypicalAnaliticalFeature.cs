@@ -389,11 +389,11 @@ namespace QUARATOR.Financial.TypicalAnaliticalFeatures
             {
                 if (value)
                 {
-                    this.lstFlags[1] = "0";
+                    this.lstFlags[1] = "1";
                 }
                 else
                 {
-                    this.lstFlags[1] = "1";
+                    this.lstFlags[1] = "0";
                 }
                 this.pr_resetFlags();
                 this.RaisePropertyChanged(() => this.IsAPUsedInComissionRates);
