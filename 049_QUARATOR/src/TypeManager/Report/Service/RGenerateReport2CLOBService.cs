@@ -78,7 +78,7 @@ namespace QUARATOR.TypeManager.Report.Service
 		/// <summary>
 		/// Основной идентификатор CLOB для сформированного отчета
 		/// </summary>
-		[RServiceProperty("p_nClobID", Direction = ParameterDirection.Output, OutDbType = DbParameterType.RefObject)]
+		[RServiceProperty("p_nClobID", Direction = ParameterDirection.Output, OutDbType = DbParameterType.Decimal)]
 		public decimal LargeObjectID
 		{
 			get

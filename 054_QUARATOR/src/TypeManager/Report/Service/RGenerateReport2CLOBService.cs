@@ -56,13 +56,13 @@ namespace QUARATOR.TypeManager.Report.Service
       }
 
       /// <summary>
-      /// Filled from the output parameter after the call. The name and description say CLOB, but
-      /// the declared out type is BLOB.
+      /// Filled from the numeric output parameter after the call: the ID of the CLOB that holds
+      /// the result, not the CLOB itself.
       /// </summary>
       [
          RServicePropertyAttribute("p_nClobID",
          Direction = ParameterDirection.Output,
-         OutDbType = DbParameterType.PARAM_DB_TYPE_Oracle_BLOB)
+         OutDbType = DbParameterType.Decimal)
       ]
       public decimal LargeObjectID
       {
