@@ -414,16 +414,16 @@ namespace QUARATOR.Controls.Xaml
                             Content = XamlReader.Parse(Report.AnyFilterXAML);
                         else
                             Content = XamlReader.Parse(Report.AnyFormXAML);
-                        // Parameters loaded by a new layout must be locked again when the view is
-                        // already read-only.
-                        if (IsReadOnly)
-                            SetReadOnly();
                     }
                     FrameworkElement fe = Content as FrameworkElement;
                     // The view model is assigned even when Content already exists, so the layout
                     // always binds to the current parameters.
                     if (fe != null)
                         fe.DataContext = ParameterViewModel;
+                    // Parameters of a new layout, including a collection that the view model has
+                    // just built from the report, must be locked when the view is read-only.
+                    if (IsReadOnly)
+                        SetReadOnly();
                 }
                 catch (Exception _E)
                 {
