@@ -29,10 +29,10 @@ namespace QUARATOR.Business.Payment
         private RSum _sum;
         private String _symbol;
         /// <summary>
-        /// Static, so the section is shared by all instances. An instance without a matching owner
-        /// returns whatever section any instance set last, or 0 before any.
+        /// The section of this instance. An instance without a matching owner returns the section
+        /// it set last, or 0 before any.
         /// </summary>
-        private static int _part;
+        private int _part;
         private static RStandardCollection colAllCashSymbols;
         private RCashSymbolCollection colPartialCashSymbols, actualCashSymbols;
         private RCashSymbol _objCurItem;
@@ -147,7 +147,7 @@ namespace QUARATOR.Business.Payment
                 if (Owner != null)
                 {
                     // Owner types 948 and 745 map to section 1, and 951 and 949 to section 2.
-                    // Other types leave the shared value unchanged.
+                    // Other types leave the value unchanged.
                     if (Owner.TypeID == 948 || Owner.TypeID == 745)
                         _part = 1;
                     if (Owner.TypeID == 951 || Owner.TypeID == 949)
