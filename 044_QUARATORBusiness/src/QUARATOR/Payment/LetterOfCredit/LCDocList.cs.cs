@@ -105,7 +105,7 @@ namespace QUARATOR.Payment.LetterOfCredit
         /// Сумма возмещения
         /// </summary>
         [RServiceProperty("Result", Direction = ParameterDirection.ReturnValue, OutDbType = DbParameterType.Currency)]
-        public int RemunerationSumm
+        public decimal RemunerationSumm
         {
             get;
             set;

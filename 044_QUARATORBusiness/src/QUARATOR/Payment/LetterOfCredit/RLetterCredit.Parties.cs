@@ -516,7 +516,7 @@ namespace QUARATOR.Payment.LetterOfCredit
         /// Сумма вознаграждения по тарифу, calculated by LC.LC_CalcRemSumm for the operation and
         /// phase of the script.
         /// </summary>
-        public int CalcTarifSum(IScriptState scriptState)
+        public decimal CalcTarifSum(IScriptState scriptState)
         {
             RCalcRemSumm service = new RCalcRemSumm(scriptState.OPID, scriptState.PHID, TypeID, ID, TypeID);
             using (IRSaveProvider connection = REnvironment.Current.SaveProviderPool.GetProvider())
