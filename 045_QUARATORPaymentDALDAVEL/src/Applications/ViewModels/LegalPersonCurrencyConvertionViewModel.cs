@@ -283,8 +283,9 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
             {
                 if (m_CurrentDocument == null)
                 {
-                    // A document is created lazily only in new mode. In other modes the getter
-                    // returns whatever was assigned and may be null.
+                    // A document is created lazily in new mode. In the other modes the document
+                    // passed in is loaded; a copy is then made new, so saving it creates another
+                    // document.
                     if (IsNewMode)
                     {
                         //создадим новый документ
@@ -298,6 +299,14 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                         m_CurrentDocument.Department = REnvironment.Current.Department;
                         m_CurrentDocument.Creator = REnvironment.Current.User;
                         m_CurrentDocument.Inspector = REnvironment.Current.User;
+                    }
+                    else if (m_CurrentDocumentID > 0)
+                    {
+                        m_CurrentDocument = RBusinessObjectFactory.Current.CreateObject(m_CurrentDocumentID, 888) as RLegalConversionOperation;
+                        if (IsNewAsCopyMode)
+                        {
+                            m_CurrentDocument.CreateNewAsCopy();
+                        }
                     }
                 }
 
