@@ -32,9 +32,9 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
         /// <param name="e">Событие</param>
         protected override void OnEvent(IEvent e)
         {
-            // Update events for an object type other than InternalPayDoc go through the
-            // filter-clearing path; every other event goes to the base handler as is.
-            if ((e.ObjectType != RObjectStandardTypes.InternalPayDoc) && (e.EventType == REventType.Update))
+            // Update events for an internal payment document go through the filter-clearing
+            // path; every other event goes to the base handler as is.
+            if ((e.ObjectType == RObjectStandardTypes.InternalPayDoc) && (e.EventType == REventType.Update))
             {
                 if ((this.SqlCollection != null) && (e.Objects.Count > 0))
                 {
