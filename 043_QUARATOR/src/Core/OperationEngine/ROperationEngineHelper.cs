@@ -350,7 +350,8 @@ namespace QUARATOR.Core.OperationEngine
         /// Main named-transition path. Bank operations are split from other business objects. If
         /// the name matches a transition of the bank-operation type that has a system name,
         /// operations take the system-name path. Otherwise they are handled like business objects
-        /// through the named transition. The objects collection must not be null.
+        /// through the named transition. Without an objects collection, the named transition runs
+        /// on the objects already selected in the database session.
         /// </summary>
         public void ExecuteTransition(string transitionName, ICollection<IBDObjectReference> objects, INamedNullableValueList parameters, IUser user, IWorkstation workstation, IDepartment department, DateTime operDate, TerminateEventHandler terminateCallback)
         {
@@ -359,10 +360,10 @@ namespace QUARATOR.Core.OperationEngine
             // keeps its original case.
             transitionName.ToUpper();            
             
-            List<IBDObjectReference> otherObj = new List<IBDObjectReference>(objects.Count);
+            List<IBDObjectReference> otherObj = new List<IBDObjectReference>();
             List<IBDObjectReference> operationObj = new List<IBDObjectReference>();
 
-            foreach (IBDObjectReference obj in objects)
+            foreach (IBDObjectReference obj in objects ?? new List<IBDObjectReference>())
             {
                 // Отделяем операции
                 if (obj.TypeID == (Int64)RObjectStandardTypes.BANK_OPERATION)
@@ -407,7 +408,7 @@ namespace QUARATOR.Core.OperationEngine
             // В будущем можно будет составить план выполнения, причем он может получится смешанным (то есть часть - из потока обработки операций, часть из набора бизнес-объектов)
 
             // тут пока обрабатываем только бизнес-объекты
-            if (otherObj.Count > 0)
+            if (otherObj.Count > 0 || objects == null)
             {
                 IList<Int64> startedOperations = new List<Int64>();
 
