@@ -74,15 +74,15 @@ namespace QUARATOR.View.Converter
                     }
                 }
                 
-                // Raw integer codes; 2, 1, -1 and 3 use the same brushes as the phase states, and
-                // 5 is green for a parent and magenta for a sub-row.
+                // Raw integer codes; 2, 1, -1 and 5 (interrupted) use the same brushes as the phase
+                // states, and 3 (processed) is green for a parent and magenta for a sub-row.
                 switch (state)
                 {
                     
                     case 2:
                         color = (isSub) ? Brushes.Cyan : Brushes.Red;
                         break;
-                    case 5:
+                    case 3:
                         color = (isSub) ? Brushes.Magenta : Brushes.Green;
                         break;
                     case 1:
@@ -91,7 +91,7 @@ namespace QUARATOR.View.Converter
                     case -1:
                         color = (isSub) ? Brushes.Green : Brushes.Magenta;
                         break;
-                    case 3:
+                    case 5:
                         color = (isSub) ? Brushes.Yellow : Brushes.Peru;
                         break;
                     // State 0 and any unknown code use the system text brushes.
