@@ -213,31 +213,25 @@ namespace QUARATOR.Object.Tests.ObjectTests.LoadObjectTest
         public void Phase1006XmlTest()
         {
             // Phase 1006 is expected to exist already in the database and is opened read-only; it
-            // is the reference copy for the converted XML.
+            // is the reference copy for the converted XML and stays in the database for later runs.
             RTypicalPhase phase = new RTypicalPhase(1006, ObjectUsingMode.DBReadOnly);
-            try
-            {
-                // The XML is read straight from the vt12_xml table by phase ID, not produced by
-                // the object, so the loader is tested on stored external content.
-                const string selectStr = "select xml   from vt12_xml where T12phtp=:ID";
-                GetObjectAsString gObj = new GetObjectAsString(1006, selectStr);
-                string phase1006 = gObj.Content;
 
-                string errmess;
-                // The stored XML is formatted before loading; the error message returned is not
-                // checked.
-                phase1006 = XMLHelper.FormatXml(phase1006, out errmess);
+            // The XML is read straight from the vt12_xml table by phase ID, not produced by
+            // the object, so the loader is tested on stored external content.
+            const string selectStr = "select xml   from vt12_xml where T12phtp=:ID";
+            GetObjectAsString gObj = new GetObjectAsString(1006, selectStr);
+            string phase1006 = gObj.Content;
 
-                RTypicalPhase loadphase = new RTypicalPhase();
-                loadphase.LoadFromXML(phase1006);
-                loadphase.IsEditMode = false;
-                RCompareResalt compRez = loadphase.Compare(phase) as RCompareResalt;
-                Assert.That(compRez.AreEqual);
-            }
-            finally
-            {
-                TestHelper.DeleteRObject(phase);
-            }
+            string errmess;
+            // The stored XML is formatted before loading; the error message returned is not
+            // checked.
+            phase1006 = XMLHelper.FormatXml(phase1006, out errmess);
+
+            RTypicalPhase loadphase = new RTypicalPhase();
+            loadphase.LoadFromXML(phase1006);
+            loadphase.IsEditMode = false;
+            RCompareResalt compRez = loadphase.Compare(phase) as RCompareResalt;
+            Assert.That(compRez.AreEqual);
         }
     }
 }
