@@ -173,7 +173,7 @@ namespace QUARATOR.Object.Tests.ObjectTests.LoadObjectTest
                 overloader2.SaveObjects(provider, model);
                 // The test cases say whether each policy saves the report or stops it, and the
                 // protocol string gives the wording expected for that outcome.
-                overloader2.LoadProtocol.Contains(protokol);
+                StringAssert.Contains(protokol, overloader2.LoadProtocol);
             }
             finally
             {
@@ -318,7 +318,7 @@ namespace QUARATOR.Object.Tests.ObjectTests.LoadObjectTest
                 model.Mode = OverloaderMode.Auto;
                 overloader2.SaveObjects(provider, model);
 
-                overloader2.LoadProtocol.Contains(protokol);
+                StringAssert.Contains(protokol, overloader2.LoadProtocol);
 
             }
             finally
@@ -795,7 +795,7 @@ IdentifierConflictResolveMethods method
 
                 overloader1.SaveObjects(provider1, model);
 
-                overloader1.LoadProtocol.Contains(protokol);
+                StringAssert.Contains(protokol, overloader1.LoadProtocol);
 
                 // The ID is read after saving, so under the new-object and new-ID policies it
                 // points at the newly written copy rather than at the source.
