@@ -1413,6 +1413,18 @@ namespace QUARATOR.Core.OperationEngine
                                 result = result && tranValue;
                                 if (!result)
                                 {
+                                    // Objects gathered before this one are not checked now, so
+                                    // their provisional false is dropped rather than cached.
+                                    lock (SyncObject)
+                                    {
+                                        foreach (var checkObj in objsToCheck)
+                                        {
+                                            if (CanExecuteTransitionCache.TryGetValue(GetTransitionCacheKey(checkObj.ID, checkObj.TypeID), out tranDict))
+                                            {
+                                                tranDict.Remove(tranName);
+                                            }
+                                        }
+                                    }
                                     break;
                                 }
                             }
