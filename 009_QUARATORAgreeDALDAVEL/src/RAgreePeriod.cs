@@ -531,7 +531,8 @@ namespace QUARATOR.Agree.DALDAVEL
 			command.Parameters.Add("p_FLAG", 0);
 
 			List<INamedValue> list = new List<INamedValue>();
-			using (var dr = REnvironment.Current.SaveProviderPool.GetProvider().ExecuteReader(command.SQL, command.Parameters))
+			using (var provider = REnvironment.Current.SaveProviderPool.GetProvider())
+			using (var dr = provider.ExecuteReader(command.SQL, command.Parameters))
 			{
 				while (dr.Read())
 				{
