@@ -690,7 +690,10 @@ namespace QUARATOR.Agree.DALDAVEL
                                     AgreeDeActivateDate = DateFrom_;
                                 }
                                 
-								if (DateFrom_ == null)
+								// Without either bound the product sets no range, so there is nothing to show.
+								if (DateFrom_ == null && DateTo_ == null)
+									EndPeriodInfo = null;
+								else if (DateFrom_ == null)
 									EndPeriodInfo = "Допустимый срок окончания действия: до " + DateTo_.Value.ToShortDateString();
 								else if (DateTo_ == null)
 									EndPeriodInfo = "Допустимый срок окончания действия: после " + DateFrom_.Value.ToShortDateString();
