@@ -32,7 +32,7 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels
         private RStandardCollection periodTypes;
         private RStandardCollectionItem selectedDateType;
         private RStandardCollectionItem selectedPeriodType;
-        private RDateStartPeriod selectedDateStartPeriod;
+        private RDateStartPeriod? selectedDateStartPeriod;
         private Visibility isVisibileAgreeTab = Visibility.Collapsed;
 
         private IDictionary<RAccrualStartTypes, string> objAccrualInterestStartTypeList;
@@ -120,12 +120,11 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels
                 // AlgorithmDetermStartDay holds three one-character codes: day type, period type,
                 // then 0 or 1 for the current or following period. This getter reads position 0
                 // and VirtOnSave writes it back.
-                if (!string.IsNullOrEmpty(this.LPKSchema.AlgorithmDetermStartDay)
+                if (this.selectedDateType == null && !string.IsNullOrEmpty(this.LPKSchema.AlgorithmDetermStartDay)
                     && int.TryParse(this.LPKSchema.AlgorithmDetermStartDay.Substring(0, 1), out val))
                 {
-                    // The cached value is overwritten on every read while the stored code parses,
-                    // so a value set through the setter shows only until the code is rebuilt on
-                    // save.
+                    // The stored code is read only while nothing is selected, so a value set
+                    // through the setter is kept until VirtOnSave rebuilds the code from it.
                     this.selectedDateType = this.DateTypes.FindByID(val);
                 }
                 return this.selectedDateType;
@@ -142,7 +141,7 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels
         {
             get
             {
-                if (!string.IsNullOrEmpty(this.LPKSchema.AlgorithmDetermStartDay))
+                if (this.selectedPeriodType == null && !string.IsNullOrEmpty(this.LPKSchema.AlgorithmDetermStartDay))
                 {
                     // Position 1 of AlgorithmDetermStartDay is looked up by its string ID. A
                     // stored string shorter than two characters would throw here.
@@ -161,13 +160,13 @@ namespace QUARATOR.Agree.DALDAVEL.Application.ViewModels
         {
             get
             {
-                if (!string.IsNullOrEmpty(this.LPKSchema.AlgorithmDetermStartDay))
+                if (this.selectedDateStartPeriod == null && !string.IsNullOrEmpty(this.LPKSchema.AlgorithmDetermStartDay))
                 {
                     // Position 2 holds the "0" or "1" that VirtOnSave writes there: "0" is the
                     // current period, and any other character is read as following.
                     this.selectedDateStartPeriod = this.LPKSchema.AlgorithmDetermStartDay.Substring(2, 1) == "0" ? RDateStartPeriod.current : RDateStartPeriod.next;
                 }
-                return this.selectedDateStartPeriod;
+                return this.selectedDateStartPeriod.GetValueOrDefault();
             }
             set
             {
