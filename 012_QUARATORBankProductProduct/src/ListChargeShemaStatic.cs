@@ -192,8 +192,8 @@ namespace QUARATOR.BankProduct.Product
             {
                 if (_BankingAccomodationCategoryListObj == null)
                 {
-                    // AddRange appends the temporary categories into the collection returned by
-                    // the pool, so that shared collection is changed too.
+                    // AddRange appends the temporary categories into the copy returned by the
+                    // pool; the pool's cached collection is not changed.
                     RStandardCollection collection = ((RStandardCollection)RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.BankingAccomodationCategory));
                     var StCInTempCategory = RStandardCollectionPull.GetStandardCollection(RStandardCollectionTypes.BankingAccomodationCategoryTemp);
                     collection.AddRange(((RStandardCollection)StCInTempCategory));
