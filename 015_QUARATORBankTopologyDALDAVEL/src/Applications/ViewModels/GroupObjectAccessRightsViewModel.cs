@@ -513,6 +513,12 @@ namespace QUARATOR.BankTopology.DALDAVEL.Applications.ViewModels
                             {
                                 auditAccessRights(vpar, saveRight);
                             }
+                            else
+                            {
+                                // Other subjects, e.g. a workstation, hold no Rights collection,
+                                // so the right is saved on its own.
+                                saveRight.Save(provider);
+                            }
 
                             //заполнение коллекции объектов для сохранения. 
                             if (!savedObjects.Contains(ownerAccessRights))
