@@ -139,6 +139,7 @@ namespace TreeProject
 			// ExecuteReader, and only the second run's cursor is read.
 			oracleCom.InitialLONGFetchSize = 65535;
 			StrIncQueryAddIExp strIncQ = new StrIncQueryAddIExp();
+			int countBefore = SLTreeNodes.Count;
 			using (oracleCom)
 			{
 				oracleCom.ExecuteNonQuery();
@@ -168,7 +169,7 @@ namespace TreeProject
 			}
 			// With several rows, the result is the last one and the earlier rows only stay in the
 			// cache.
-			if (SLTreeNodes.Count!=0)
+			if (SLTreeNodes.Count > countBefore)
 				strIncQ = (StrIncQueryAddIExp) SLTreeNodes.GetByIndex(SLTreeNodes.Count - 1);
 			else
 			{
