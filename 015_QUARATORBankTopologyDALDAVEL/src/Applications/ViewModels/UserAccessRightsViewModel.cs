@@ -220,7 +220,7 @@ namespace QUARATOR.BankTopology.DALDAVEL.Applications.ViewModels
         {
             get
             {
-                return !(CurrentType == null);
+                return CurrentType.ID != 110;
             }
         }
 
