@@ -48,6 +48,8 @@ namespace QUARATOR.Controls.Xaml
             switch (type)
             {
                 case CydaLixType.Bool:
+                    return typeof(bool);
+                case CydaLixType.Date:
                     return typeof(DateTime);
                 case CydaLixType.Number:
                     return typeof(decimal);
