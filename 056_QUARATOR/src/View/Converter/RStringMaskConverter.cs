@@ -87,12 +87,11 @@ namespace QUARATOR.View.Converter
 
                     StringBuilder lSB = new StringBuilder();
                     // Each '_' in the pattern takes one value character and other characters are
-                    // copied as they are; with left alignment the output stops once it has as many
-                    // characters as the value, with right alignment once the value is used up.
+                    // copied as they are; the output stops once the value is used up.
                     int lValUsed = 0;
                     for (int i = 0; i < lPattern.Length; i++)
                     {
-                        if (lPatternIsLeft ? i == lStrVal.Length : lValUsed == lStrVal.Length)
+                        if (lValUsed == lStrVal.Length)
                         {
                             break;
                         }
@@ -100,7 +99,7 @@ namespace QUARATOR.View.Converter
                         if (lPatternIsLeft)
                         {
                             lIndex = i;
-                            lIndValue = i;
+                            lIndValue = lValUsed;
                         }
                         else
                         {
@@ -110,13 +109,12 @@ namespace QUARATOR.View.Converter
                             lIndValue = lStrVal.Length - 1 - lValUsed;
                         }
                         char lPatternChar = lPattern[lIndex];
-                        if (!lPatternIsLeft && lPatternChar == '_')
+                        if (lPatternChar == '_')
                         {
                             lValUsed++;
                         }
-                        // Left alignment indexes the value by pattern position, so a literal also
-                        // consumes the value character at its place; "__-__" with "12345" gives
-                        // "12-45".
+                        // Left alignment walks both from their starts, e.g. pattern "__-__" with
+                        // "1234" gives "12-34".
                         char lOutChar = lPatternChar == '_' ? lStrVal[lIndValue] : lPattern[lIndex];
                         if (lPatternIsLeft)
                         {
