@@ -882,8 +882,8 @@ namespace QUARATOR.Controls.Xaml
         /// <summary>
         /// Walks the items through the default CollectionView, so the view's filters and sort order
         /// apply. The stored paths therefore index items as the tree displays them. Item types
-        /// without a template description are neither matched nor descended into, and they do not
-        /// advance the index.
+        /// without a template description are neither matched nor descended into, but they still
+        /// advance the index, because the tree shows them as rows.
         /// </summary>
         public List<RFindObjectData> FindObjectByPropertyNames(IEnumerable itemsSource, List<int> path, string findText,
             int deep = 1)
@@ -952,7 +952,6 @@ namespace QUARATOR.Controls.Xaml
                             ret.AddRange(FindObjectByPropertyNames(idx, newPath, findText));
                         }
                     }
-                    indx++;
                     // Progress is posted asynchronously so the search thread does not wait on the
                     // UI for each root item.
                     if (deep == 0)
@@ -961,6 +960,7 @@ namespace QUARATOR.Controls.Xaml
                             this.Progress++;
                         }));
                 }
+                indx++;
             }
             return ret;
         }
