@@ -79,6 +79,11 @@ namespace QUARATOR.View.Core
                 _tree = null;
                 _parent = null;
 
+                // Tag is still set at this point, so the setter detaches both the collection
+                // handler and the tag handler it added with the source. After that, neither the
+                // source nor the tag calls back into a node that has no tree.
+                ChildrenSource = null;
+
                 if (Tag is System.ComponentModel.INotifyPropertyChanged)
                 {
                     (Tag as System.ComponentModel.INotifyPropertyChanged).PropertyChanged -=
@@ -86,11 +91,6 @@ namespace QUARATOR.View.Core
                 }
 
                 _tag = null;
-
-                // Tag is already cleared at this point, so the setter only detaches the collection
-                // handler. After that, the source no longer calls back into a node that has no
-                // tree.
-                ChildrenSource = null;
 
                 if (_children != null)
                 {
