@@ -344,6 +344,7 @@ namespace QUARATOR.Collection.Builder
 						case RPrimitiveTypes.Number: paramDefinitionBuilder.AppendLine("SERV.NUMBER_ARRAY;"); break;
 						case RPrimitiveTypes.Date: paramDefinitionBuilder.AppendLine("SERV.DATE_ARRAY;"); break;
 						case RPrimitiveTypes.String: paramDefinitionBuilder.AppendLine("SERV.STR_ARRAY;"); break;
+						case RPrimitiveTypes.Int: paramDefinitionBuilder.AppendLine("SERV.NUMBER_ARRAY;"); break;
 					}
 					if (param.IsEnabled)
 					{
@@ -369,7 +370,8 @@ namespace QUARATOR.Collection.Builder
 						case RPrimitiveTypes.Int:
 							p.OraType = DbParameterType.Integer;
 							p.TypeVal = typeof(int);
-							if(p.Value!=null)
+							// A list keeps its array of values; only a single value is converted.
+							if(p.Value is IConvertible)
 							{
 								p.Value = Convert.ToInt32(p.Value);
 							}
