@@ -404,6 +404,8 @@ namespace QUARATOR.CoreActivities.Protocol
                     _messageId++;
                 }
             }
+            // The shown text is kept for saving to a file.
+            _allProtocol += sb.ToString();
             LogListCollectionView.Refresh();
             if (PortokolTextBox != null)
             {
