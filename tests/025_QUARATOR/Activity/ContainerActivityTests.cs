@@ -58,18 +58,17 @@ namespace QUARATOR.Tests.Framework.Activity
 		}
 
 		[Test]
-		public void AndContainerEndsWithItsFirstFinishedChild()
+		public void AndContainerWaitsForAllItsChildren()
 		{
 			RAndRuleContainerActivity container = RActivityFactory.Current.CreateActivity<RAndRuleContainerActivity>();
 			// The quick step ends once the container has started (a child that ends while its
 			// container is still starting is not counted).
 			AddStep(container, "quick", delay: 500);
-			Step slow = AddStep(container, "slow", delay: 8000);
+			AddStep(container, "slow", delay: 1500);
 
 			RunToEnd(container);
 
-			CollectionAssert.AreEqual(new[] { "quick" }, m_Log);
-			Assert.AreNotEqual(ActivityState.Started, slow.State);
+			CollectionAssert.AreEqual(new[] { "quick", "slow" }, m_Log);
 		}
 
 		[Test]

@@ -21,9 +21,8 @@ namespace QUARATOR.Activity.Core
 		/// <exclude />
 		protected override bool CanTerminateOnTerminateChildActivity(IActivity activity)
 		{
-			// Any child that terminates ends the container, even while other children are still
-			// running.
-			return true;
+			// The container ends only after all its children have terminated.
+			return base.CanTerminateOnTerminateChildActivity(activity);
 		}
 	}
 }
