@@ -265,9 +265,10 @@ namespace QUARATOR.Core.Log4Net
 		{
 
 			// These properties feed %property{TreadId} and %property{levelShort}, e.g. thread 26
-			// becomes "001A" and Warning becomes "W".
+			// becomes "001A" and Warning becomes "W". The letter is taken by the level's number,
+			// since the level's other names (WARN, SQL, ...) may come back from ToString.
 			LogicalThreadContext.Properties["TreadId"] = Thread.CurrentThread.ManagedThreadId.ToString("X4");
-			LogicalThreadContext.Properties["levelShort"] = messageType.ToString().Substring(0, 1);
+			LogicalThreadContext.Properties["levelShort"] = "FEWIDST".Substring((int)messageType, 1);
 
 			if (ShouldLog(log, messageType))
 			{
