@@ -78,5 +78,16 @@ namespace QUARATOR.Tests.Framework.Collection
 			Assert.AreEqual(1, blocks.Count);
 			StringAssert.Contains("arrA000 SERV.NUMBER_ARRAY;", blocks[0]);
 		}
+
+		[Test]
+		public void AnUnsetIntegerIsBoundAsNull()
+		{
+			var number = new CydaLixParameter(new CydaLixParameterMetaData("N", RPrimitiveTypes.Int));
+
+			string text = Evaluate("#IF <N> = 1\nselect 1 from dual\n#ELSE\nselect 2 from dual\n#END", number);
+
+			Assert.AreEqual(1, blocks.Count);
+			StringAssert.Contains("select 2 from dual", text);
+		}
 	}
 }

@@ -370,8 +370,9 @@ namespace QUARATOR.Collection.Builder
 						case RPrimitiveTypes.Int:
 							p.OraType = DbParameterType.Integer;
 							p.TypeVal = typeof(int);
-							// A list keeps its array of values; only a single value is converted.
-							if(p.Value is IConvertible)
+							// A list keeps its array of values and an unset value stays DBNull; only a
+							// single value is converted.
+							if(p.Value is IConvertible && !(p.Value is DBNull))
 							{
 								p.Value = Convert.ToInt32(p.Value);
 							}
