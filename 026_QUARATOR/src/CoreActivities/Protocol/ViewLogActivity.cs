@@ -440,8 +440,8 @@ namespace QUARATOR.CoreActivities.Protocol
                 return false;
             if (TimeEndIsEnabled && mess.Time > TimeEnd)
                 return false;
-            // An enabled text filter with a null MessageContains throws here.
-            if (MessageContainsIsEnabled && !mess.Message.Contains(MessageContains))
+            // An enabled text filter with no text yet typed passes every item.
+            if (MessageContainsIsEnabled && !mess.Message.Contains(MessageContains ?? string.Empty))
                 return false;
             return true;
         }
