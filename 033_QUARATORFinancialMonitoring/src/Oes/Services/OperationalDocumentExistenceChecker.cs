@@ -15,8 +15,8 @@ namespace QUARATOR.FinancialMonitoring.Oes.Services
 			if (nOperationalDocumentID != 0)
 			{
 				cheackForLinking.Parameters.Add("nSEID", nOperationalDocumentID);				
-				using (var drCount = REnvironment.Current.SaveProviderPool.GetProvider().
-							ExecuteReader(cheackForLinking.SQL, cheackForLinking.Parameters))
+				using (var provider = REnvironment.Current.SaveProviderPool.GetProvider())
+				using (var drCount = provider.ExecuteReader(cheackForLinking.SQL, cheackForLinking.Parameters))
 				{
 					while (drCount.Read())
 					{
