@@ -59,8 +59,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
         public MigomLimitManagerViewModel(IActivity activity)
             : base(activity)
         {
-            // A provider is taken from the pool, and OnClose returns it only when the form is
-            // cancelled.
+            // A provider is taken from the pool, and OnClose returns it when the form closes.
             provider = REnvironment.Current.SaveProviderPool.GetProvider();
             limitManager = new MigomLimitManager(provider);
             backgroundWorker.DoWork += backgroundWorker_DoWork;
@@ -417,7 +416,7 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
                 provider.Commit();
                 messageboxService.Show("Лимит успешно установлен!", "Установка лимита");
                 ScriptState.ErrorCollection.Clear();
-                // Marks isOk, so OnClose does not add USER_CANCEL or release the provider.
+                // Marks isOk, so OnClose does not add USER_CANCEL.
                 OnOkCommand();
             }
             catch (RGeneralException ex)
@@ -468,16 +467,15 @@ namespace QUARATOR.Payment.DALDAVEL.Applications.ViewModels
         /// <summary>Метод по особому закрытию формы</summary>
         protected override void OnClose()
         {
-            // After OK the provider is not released and base.OnClose is not called here; on
-            // cancel, USER_CANCEL is recorded for the caller first.
+            // On cancel, USER_CANCEL is recorded for the caller first.
             if (!isOk)
             {
                 ScriptState.AddError("USER_CANCEL", "");
-                // Returned to the pool before the base close, after which the provider must not be
-                // used.
-                REnvironment.Current.SaveProviderPool.ReleaseProvider(provider);
-                base.OnClose();
             }
+            // Returned to the pool before the base close, after which the provider must not be
+            // used.
+            REnvironment.Current.SaveProviderPool.ReleaseProvider(provider);
+            base.OnClose();
         }
 
         #region приватные поля
