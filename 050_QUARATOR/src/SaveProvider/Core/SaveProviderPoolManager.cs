@@ -188,6 +188,11 @@ namespace QUARATOR.SaveProvider.Core
                 ChangePasswordService service = new ChangePasswordService(encryptedPassword,
                                                                           REnvironment.Current.User.ID);
                 service.Execute(provider);
+                // The procedure reports a refused change through its output code, not an exception.
+                if (service.ErrorCode != 0)
+                {
+                    throw new RGeneralException("SaveProviderPoolManager: Не удалось сменить пароль: " + service.ErrorText);
+                }
             }
         }
     }
