@@ -584,9 +584,9 @@ namespace QUARATOR.Card.Model.Implementation
             {
                 this.CheckLoad();
 
-                // Always returns true, whatever SignLuhnGenerate holds, so a stored 0 still reads
-                // back as "generate Luhn digit"; the setter only changes the saved value.
-                return true;
+                // The flag is not loaded with the range, so an unset flag reads as "generate Luhn
+                // digit"; only an explicit 0 turns it off.
+                return SignLuhnGenerate != decimal.Zero;
             }
             set
             {
