@@ -201,7 +201,8 @@ public class CardFileViewModel : ContextMenuViewModel
         try
         {
             saveProvider.BeginTransaction(ScriptState);
-            // Only the selected document is written inside this transaction.
+            // Both documents whose orders were swapped are written inside this transaction.
+            reference.Save(saveProvider);
             selected.Save(saveProvider);
             saveProvider.Commit();
         }
