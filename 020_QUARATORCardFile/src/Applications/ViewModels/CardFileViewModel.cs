@@ -213,6 +213,10 @@ public class CardFileViewModel : ContextMenuViewModel
             saveProvider.Rollback();
             ShowErrors(ex);
         }
+        finally
+        {
+            saveProvider.Dispose();
+        }
 
 
         refreshAll(CurrentCardFile);
