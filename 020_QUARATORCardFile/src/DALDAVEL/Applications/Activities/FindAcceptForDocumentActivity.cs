@@ -142,9 +142,9 @@ namespace QUARATOR.CardFile.DALDAVEL.Applications.Activities
 					m_ConditionTree = RBusinessObjectFactory.Current.GetObject(link.Member.ID, link.Member.TypeID) as RConditionTree;
 
 					var l = new List<INamedValue>(); 
-					// The cast to int drops the fraction of the sum, so 1500.75 is passed to the
-					// rules as 1500.
-					l.Add(new NamedValue((int)req.Sum.Amount.Value, "SUMM"));
+					// The sum is passed whole, with its fraction, so 1500.75 reaches the rules as
+					// 1500.75.
+					l.Add(new NamedValue(req.Sum.Amount.Value, "SUMM"));
 					l.Add(new NamedValue(req.Recipient.Denomination, "RECIP_NAME"));
 					l.Add(new NamedValue(req.Debit.SettlementBank.BIK, "RECIP_BIC"));
 					l.Add(new NamedValue(req.Debit.SettlementBank.Name, "RECIP_BANK"));
