@@ -1,13 +1,10 @@
-using System;
 using System.Collections.Generic;
-using System.Reflection;
-using System.Runtime.Remoting.Messaging;
-using System.Runtime.Remoting.Proxies;
+using System.Linq;
 using NUnit.Framework;
 using QUARATOR.Business.TypeManager;
 using QUARATOR.Collection.Builder;
 using QUARATOR.Common;
-using QUARATOR.SaveProvider.Core;
+using QUARATOR.Tests.SaveProvider;
 
 namespace QUARATOR.Tests.Framework.Collection
 {
@@ -18,46 +15,24 @@ namespace QUARATOR.Tests.Framework.Collection
 	[TestFixture]
 	public class RIfElseConditionBlockTests
 	{
-		private class Session : RealProxy
-		{
-			private readonly List<string> blocks;
-
-			public Session(Type type, List<string> blocks) : base(type)
-			{
-				this.blocks = blocks;
-			}
-
-			public override IMessage Invoke(IMessage msg)
-			{
-				var call = (IMethodCallMessage)msg;
-				Type type = ((MethodInfo)call.MethodBase).ReturnType;
-				if (call.MethodName == "ExecuteDml")
-					blocks.Add((string)call.Args[0]);
-				object result = type == typeof(void) ? null
-					: type.IsInterface ? new Session(type, blocks).GetTransparentProxy()
-					: type.IsValueType ? Activator.CreateInstance(type) : null;
-				return new ReturnMessage(result, null, 0, call.LogicalCallContext, call);
-			}
-		}
-
-		private static readonly FieldInfo PoolField =
-			typeof(SaveProviderPoolManager).GetField("m_SaveProviderPool", BindingFlags.NonPublic | BindingFlags.Static);
-
-		private List<string> blocks;
-		private object previousPool;
+		private RecordedSessionPool pool;
 
 		[SetUp]
 		public void SetUp()
 		{
-			blocks = new List<string>();
-			previousPool = PoolField.GetValue(null);
-			PoolField.SetValue(null, new Session(typeof(IRSaveProviderPool), blocks).GetTransparentProxy());
+			pool = new RecordedSessionPool();
 		}
 
 		[TearDown]
 		public void TearDown()
 		{
-			PoolField.SetValue(null, previousPool);
+			pool.Dispose();
+		}
+
+		/// <summary>The PL/SQL blocks sent to the database.</summary>
+		private List<string> Blocks
+		{
+			get { return pool.Messages.Where(m => m.MethodName == "ExecuteDml").Select(m => (string)m.Args[0]).ToList(); }
 		}
 
 		private static string Evaluate(string text, CydaLixParameter parameter)
@@ -75,8 +50,8 @@ namespace QUARATOR.Tests.Framework.Collection
 
 			Evaluate("#IF <IDS> IS NOT NULL\nselect 1 from dual\n#END", ids);
 
-			Assert.AreEqual(1, blocks.Count);
-			StringAssert.Contains("arrA000 SERV.NUMBER_ARRAY;", blocks[0]);
+			Assert.AreEqual(1, Blocks.Count);
+			StringAssert.Contains("arrA000 SERV.NUMBER_ARRAY;", Blocks[0]);
 		}
 
 		[Test]
@@ -86,7 +61,7 @@ namespace QUARATOR.Tests.Framework.Collection
 
 			string text = Evaluate("#IF <N> = 1\nselect 1 from dual\n#ELSE\nselect 2 from dual\n#END", number);
 
-			Assert.AreEqual(1, blocks.Count);
+			Assert.AreEqual(1, Blocks.Count);
 			StringAssert.Contains("select 2 from dual", text);
 		}
 	}
